@@ -1,0 +1,62 @@
+using System;
+using Pelvira.DatabaseServices;
+
+namespace Pelvira.Architecture.DynamicProperties
+{
+    /// <summary>
+    /// Holds a string value in memory; writes succeed only when the value changes and the owner can
+    /// be modified.
+    /// </summary>
+    internal abstract class StringDynamicProperty : TypedDynamicProperty<McEntity>
+    {
+        protected String _Value;
+        
+        protected StringDynamicProperty(McEntity owner, String name, String displayName, String description, String category, String defaultValue)
+            : base(owner, name, displayName, description, category)
+        {
+            _Value = defaultValue;
+        }
+
+        public override Boolean IsReadOnly
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        public override Type PropertyType
+        {
+            get
+            {
+                return typeof(String);
+            }
+        }
+
+        public override Object GetValue()
+        {
+            return _Value;
+        }
+
+        public override Boolean SetValue(Object value)
+        {
+            String stringValue = value as String;
+           
+            // Null, non-string input and an unchanged value return false without calling
+            // TryModify, so no modification is started for a no-op.
+            if (stringValue != null && _Value != stringValue)
+            {
+                if (!Owner.TryModify())
+                {
+                    return false;
+                }
+                // Assigned only after TryModify succeeds, so a refused modification leaves the old
+                // value.
+                _Value = stringValue;
+                return true;
+            }
+
+            return false;
+        }
+    }
+}

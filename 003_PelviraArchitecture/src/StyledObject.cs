@@ -1,0 +1,153 @@
+using System;
+using Pelvira.DatabaseServices;
+
+namespace Pelvira.Architecture
+{
+	internal class StyledObject : IStyledObject, IDisposable
+	{
+		private readonly McDbEntity _dbEntity;
+
+		private Persistance.RepositoryTransaction _transaction;
+
+		public StyledObject(McEntity entity, Persistance.RepositoryTransaction transaction) : this(entity == null ? null : entity.DbEntity, transaction)
+		{
+		}
+
+		public StyledObject(McDbEntity dbEntity, Persistance.RepositoryTransaction transaction)
+		{
+			_transaction = transaction;
+			_dbEntity = dbEntity;
+		}
+
+		#region IStyledObject
+
+		private bool IsInProject
+		{
+			get { return (DbEntity.ProjectNode != null); }
+		}
+		private McDbEntity DbEntity
+		{
+			get { return _dbEntity; }
+		}
+
+		public StyleNode GetStyle()
+		{
+			// After Dispose, every operation that depends on the transaction returns without doing
+			// anything.
+			if (_transaction == null)
+				return null;
+
+			var style = _transaction.GetActivatedNodeOf(DbEntity, "style") as StyleNode;
+			if (style == null)
+				return null;
+
+			var planObject = GetPlanObject();
+			// A style counts only if the plan object also holds a non-empty style id.
+			if (planObject == null || (planObject.StyleId == Guid.Empty))
+				return null;
+
+			return style; 
+		}
+
+		public void RemoveStyle()
+		{
+			if (_transaction == null)
+				return;
+
+			var storeyObjectNode = GetPlanObject();
+			if (storeyObjectNode != null)
+			{
+				storeyObjectNode.Style = null;
+
+				// After the style is removed, the entity's current material layers are copied into
+				// the project node, so the materials survive without the style.
+				var materialsTargetObject = DbEntity.Entity as IMaterialLayersObject;
+				if (materialsTargetObject != null)
+					new MaterialsObjectProjectStorer(storeyObjectNode.NodeRepository).Materials = materialsTargetObject.Materials;
+			}
+		}
+
+		public StoreyObjectCategory Category
+		{
+			get
+			{
+				return GetCategory(DbEntity);
+			}
+		}
+
+		public static StoreyObjectCategory GetCategory(McDbEntity dbEntity)
+		{
+			if (dbEntity == null)
+				return null;
+			var entity = dbEntity.Entity;
+			if (entity is McSlab)
+				return StoreyObjectCategory.Slab;
+			if (entity is McRoof)
+				return StoreyObjectCategory.Roof;
+			if (entity is McPTWall)
+				return StoreyObjectCategory.Wall;
+			if (entity is McPTWindow)
+				return StoreyObjectCategory.Window;
+			if (entity is McPTDoor)
+				return StoreyObjectCategory.Door;
+			if (entity is McPTColumn)
+				return StoreyObjectCategory.Column;
+			return null;
+		}
+
+        public void SetStyle(StyleNode style)
+        {
+            // The entity is opened for modification before any style change.
+            DbEntity.Entity.TryModify();
+
+			if (style == null)
+			{
+				RemoveStyle();
+				return;
+			}
+
+			style.BindObject(DbEntity);
+			StoreyObjectNode storeyObjectNode = GetPlanObject();
+			if(storeyObjectNode != null)
+				storeyObjectNode.Style = style;
+			style.UpdateObject(DbEntity, storeyObjectNode);
+        }
+
+		public bool IsInitializedByStyle(StyleNode style)
+		{
+			StoreyObjectNode storeyObjectNode = GetPlanObject();
+			if (storeyObjectNode == null)
+				return false;
+			// A null style matches an object whose style id is Guid.Empty.
+			Guid styleId = style != null ? style.Id : Guid.Empty;
+			if (storeyObjectNode.StyleId != styleId)
+				return false;
+			if (!Equals(GetStyle(), style))
+				return false;
+			return true;
+		}
+		#endregion
+
+		private StoreyObjectNode GetPlanObject()
+		{
+			return _transaction.GetActivatedNodeOf(DbEntity) as StoreyObjectNode;
+		}
+
+		private bool AssertNoStyle(McDbEntity dbEntity)
+		{
+			StoreyObjectNode storeyObjectNode = GetPlanObject();
+			if (storeyObjectNode == null)
+				return true;
+			if (storeyObjectNode.StyleId == Guid.Empty)
+				return true;
+			return false;
+		}
+
+		#region IDisposable
+		public void Dispose()
+		{
+			_transaction = null;
+		}
+		#endregion IDisposable
+	}
+}

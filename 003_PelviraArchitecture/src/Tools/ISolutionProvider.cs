@@ -1,0 +1,10 @@
+namespace Pelvira.Architecture.Tools
+{
+    /// <summary>
+    /// Supplies the current solution node.
+    /// </summary>
+    internal interface ISolutionProvider
+    {
+        SolutionNode Provide();
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace Pelvira.Wpf.Extensions
+{
+    #region enum WindowPersistedParameters
+
+    /// <summary>
+    /// Bit flags; combine them with OR to store several window values at once.
+    /// </summary>
+    [Flags]
+    public enum WindowPersistedParameters : uint
+    {
+        None = 0x00,
+        X = 0x01,
+        Y = 0x02,
+        Width = 0x04,
+        Height = 0x08,
+
+        Location = X | Y,
+        Size = Width | Height,
+        SizeAndLocation = Size | Location,
+        /// <summary>
+        /// All sets every bit, including bits not assigned here.
+        /// </summary>
+        All = 0xFFFFFFFF
+    }
+    #endregion
+}

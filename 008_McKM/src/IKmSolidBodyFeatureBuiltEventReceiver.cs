@@ -1,0 +1,12 @@
+using Multicad.ApplicationServices;
+
+namespace McKM
+{
+    /// <summary>
+    /// Implemented by objects that must react once a solid body feature has been built.
+    /// </summary>
+    public interface IKmSolidBodyFeatureBuiltEventReceiver
+    {
+        void OnSolidBodyFeatureIsBuilt(SolidBodyFeatureIsBuiltArgs args);
+    }
+}

@@ -1,0 +1,743 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Pelvira.Runtime;
+using Pelvira.Symbols.Tables;
+using McKM.Resources;
+
+namespace McKM
+{
+	public class KmCmnFunctionsOfTable
+	{
+		public enum KM_SpecificationType
+		{
+			None,
+			RolledSteelSpecification,
+			ElementsReport
+		}
+
+		public McTable m_Table;
+
+		protected Dictionary<BorderTypesEnum, int> maBorders = new Dictionary<BorderTypesEnum, int>();
+
+		protected HorizontalFitsEnum[] maHorizontalFits;
+
+		protected VerticalFitsEnum[] maVerticalFits;
+
+		protected static void CopyDefCellProps(McTable toTable, McTable fromTable)
+		{
+			if (toTable == null || fromTable == null)
+			{
+				return;
+			}
+			toTable.DefaultCell.TextStyle = fromTable.DefaultCell.TextStyle;
+		}
+
+		public void GetBordersFromTemplate(McTable table)
+		{
+			maBorders.Clear();
+			// The template row is the row after the header rows. Example: with 2 header rows, the
+			// borders come from row 3, column 0. If there is no such row, maBorders stays empty
+			// and later SetBordersToTable calls do nothing.
+			int num = GetHeaderSize(table) + 1;
+			if (num < table.Rows.Count && num > 0 && table.Columns.Count > 0)
+			{
+				Cell cell = table[num, 0];
+				int borderLineweight = cell.GetBorderLineweight(BorderTypesEnum.cBorderLeft);
+				int borderLineweight2 = cell.GetBorderLineweight(BorderTypesEnum.cBorderRight);
+				int borderLineweight3 = cell.GetBorderLineweight(BorderTypesEnum.cBorderBottom);
+				int borderLineweight4 = cell.GetBorderLineweight(BorderTypesEnum.cBorderTop);
+				maBorders.Add(BorderTypesEnum.cBorderLeft, borderLineweight);
+				maBorders.Add(BorderTypesEnum.cBorderRight, borderLineweight2);
+				maBorders.Add(BorderTypesEnum.cBorderBottom, borderLineweight3);
+				maBorders.Add(BorderTypesEnum.cBorderTop, borderLineweight4);
+			}
+		}
+
+		public void SetBordersToTable(McTable table, int nStartIndex, int nLastIndex)
+		{
+			// If no template borders were read, the table's existing borders are left as they are.
+			if (maBorders.Count == 0)
+			{
+				return;
+			}
+			checked
+			{
+				for (int i = nStartIndex; i <= nLastIndex; i++)
+				{
+					int num = table.Columns.Count - 1;
+					for (int j = 0; j <= num; j++)
+					{
+						Cell cell = table[i, j];
+						foreach (KeyValuePair<BorderTypesEnum, int> maBorder in maBorders)
+						{
+							cell.SetBorderLineweight(maBorder.Key, maBorder.Value);
+						}
+					}
+				}
+			}
+		}
+
+		public void GetFitsFromTemplate(McTable table)
+		{
+			// This clears the border template as well.
+			maBorders.Clear();
+			int num = GetHeaderSize(table) + 1;
+			int count = table.Columns.Count;
+			checked
+			{
+				if (num < table.Rows.Count && num > 0 && table.Columns.Count > 0)
+				{
+					maHorizontalFits = new HorizontalFitsEnum[count];
+					maVerticalFits = new VerticalFitsEnum[count];
+					int num2 = count - 1;
+					for (int i = 0; i <= num2; i++)
+					{
+						Cell cell = table[num, i];
+						maHorizontalFits[i] = cell.HorzFits;
+						maVerticalFits[i] = cell.VertFits;
+					}
+				}
+			}
+		}
+
+		public void SetFitsToTable(McTable table, int nStartIndex, int nLastIndex)
+		{
+			// This checks maBorders, not the fit arrays, so fits are applied only after
+			// GetBordersFromTemplate has filled borders. GetFitsFromTemplate clears maBorders, so
+			// it must run before GetBordersFromTemplate.
+			if (maBorders.Count == 0)
+			{
+				return;
+			}
+			checked
+			{
+				int num = table.Columns.Count - 1;
+				for (int i = 0; i <= num; i++)
+				{
+					// Columns beyond the template's width get right-horizontal and center-vertical
+					// alignment.
+					HorizontalFitsEnum horzFits = HorizontalFitsEnum.cHFitsRight;
+					VerticalFitsEnum vertFits = VerticalFitsEnum.cVFitsCenter;
+					if (maHorizontalFits != null && i < maHorizontalFits.Length)
+					{
+						horzFits = maHorizontalFits[i];
+					}
+					if (maVerticalFits != null && i < maVerticalFits.Length)
+					{
+						vertFits = maVerticalFits[i];
+					}
+					for (int j = nStartIndex; j <= nLastIndex; j++)
+					{
+						Cell cell = table[j, i];
+						cell.HorzFits = horzFits;
+						cell.VertFits = vertFits;
+					}
+				}
+			}
+		}
+
+		public void ResizeTable(int nNewRowCount, int nNewColCount, double dRowHeight = -1.0)
+		{
+			int count = m_Table.Rows.Count;
+			int num = GetFooterSize();
+			if (nNewRowCount > count)
+			{
+				// New rows are inserted before the footer block, so footer rows stay at the
+				// bottom. Example: 10 rows with a 2-row footer growing to 13 inserts 3 rows at
+				// index 8.
+				m_Table.Rows.AddRange(checked(count - num), checked(nNewRowCount - count));
+				if (dRowHeight > 0.0)
+				{
+					int num2 = checked(count - num);
+					int num3 = checked(nNewRowCount - count - 1);
+					int i = 0;
+					while (i <= num3)
+					{
+						m_Table.Rows[num2].Height = dRowHeight;
+						checked { num2++; }
+						checked { i++; }
+					}
+				}
+			}
+			if (nNewRowCount < count)
+			{
+				// Deletes rows that end just above the footer so the footer survives. Example: 13
+				// rows, footer 2, target 10 removes rows 8 to 10. With fewer than nNewRowCount
+				// rows above the footer, the start index falls into the header.
+				m_Table.Rows.DeleteRange(checked(nNewRowCount - num), checked(count - nNewRowCount));
+			}
+			int count2 = m_Table.Columns.Count;
+			if (nNewColCount > count2)
+			{
+				m_Table.Columns.AddRange(-1, checked(nNewColCount - count2));
+			}
+			if (nNewColCount < count2)
+			{
+				m_Table.Columns.DeleteRange(nNewColCount, checked(count2 - nNewColCount));
+			}
+			int headerSize = GetHeaderSize();
+			// Borders and fits are reapplied only to the body rows, from the first non-header row
+			// to the last row before the footer, so new rows match the template.
+			SetBordersToTable(m_Table, headerSize, checked(m_Table.Rows.Count - 1 - num));
+			SetFitsToTable(m_Table, headerSize, checked(m_Table.Rows.Count - 1 - num));
+		}
+
+		public virtual List<McTable> GetTablesFromGroup(KmGroup group, KmGroup ctxGroup)
+		{
+			return null;
+		}
+
+		public void UpdateTitle(KmGroup group, KmGroup ctxGroup, string sTitle)
+		{
+			List<McTable> tablesFromGroup = GetTablesFromGroup(group, ctxGroup);
+			IEnumerator<McTable> enumerator = tablesFromGroup.GetEnumerator();
+			while (enumerator.MoveNext())
+			{
+				SetTitleCell(enumerator.Current, sTitle);
+			}
+		}
+
+		public void SetTitleCell(McTable table, string sTitle)
+		{
+			table[0, 0].Value = sTitle;
+		}
+
+		public void SetTitleProperty(string sTitle)
+		{
+			m_Table.DbEntity.ObjectProperties.GetProperty("Title").SetValue(sTitle);
+		}
+
+		/// <summary>
+		/// Moves the table every mouse move so that its bounding-box maximum corner sits on the
+		/// cursor.
+		/// </summary>
+		protected void OnJigMouseMove(object _em, InputEventArgs args)
+		{
+			m_Table.TryModify(0u);
+			Point3d maximumPoint = m_Table.DbEntity.BoundingBox.GetMaximumPoint();
+			Matrix3d transformMatrix = Matrix3d.Displacement(args.Point - maximumPoint);
+			m_Table.DbEntity.Transform(transformMatrix);
+			m_Table.DbEntity.Update();
+		}
+
+		public hresult PlaceTableToDocument()
+		{
+			// The table must already be in the document for the jig to drag it. Cancelling erases
+			// it again and returns s_False.
+			m_Table.DbEntity.AddToCurrentDocument();
+			InputJig inputJig = new InputJig();
+			// Excluded so the point pick does not snap to the table being dragged.
+			inputJig.ExcludeObject(m_Table.ID);
+			inputJig.MouseMove = (EventHandler<InputEventArgs>)Delegate.Combine(inputJig.MouseMove, new EventHandler<InputEventArgs>(OnJigMouseMove));
+			if (inputJig.GetPoint(Strings.Tbl_Select_table_position).Result == InputResult.ResultCode.Cancel)
+			{
+				m_Table.DbEntity.Erase();
+				return hresult.s_False;
+			}
+			return hresult.s_Ok;
+		}
+
+		/// <summary>
+		/// Row 1 is never touched. Row 0 gets only a bottom border. Rows from 2 up to nSizeCaption
+		/// - 1 get all four sides. Row nSizeCaption gets a top border. The last row gets a bottom
+		/// border. Every row from 2 on also gets left and right borders.
+		/// </summary>
+		protected void SetBorderLineweight4Cells(int nSizeCaption)
+		{
+			int count = m_Table.Rows.Count;
+			int count2 = m_Table.Columns.Count;
+			checked
+			{
+				int num = count - 1;
+				for (int i = 0; i <= num; i++)
+				{
+					BorderTypesEnum borderTypesEnum = BorderTypesEnum.cBorderNone;
+					if (i == 0)
+					{
+						borderTypesEnum |= BorderTypesEnum.cBorderBottom;
+					}
+					if (i != 1)
+					{
+						if (i >= 2)
+						{
+							borderTypesEnum |= BorderTypesEnum.cBorderRight | BorderTypesEnum.cBorderLeft;
+						}
+						if (i >= 2 && i < nSizeCaption)
+						{
+							borderTypesEnum |= BorderTypesEnum.cBorderBottom | BorderTypesEnum.cBorderTop;
+						}
+						if (i == nSizeCaption)
+						{
+							borderTypesEnum |= BorderTypesEnum.cBorderTop;
+						}
+						if (i == count - 1)
+						{
+							borderTypesEnum |= BorderTypesEnum.cBorderBottom;
+						}
+						int num2 = count2 - 1;
+						for (int j = 0; j <= num2; j++)
+						{
+							// 50 is applied as a single lineweight to all flagged sides at once.
+							m_Table[i, j].SetBorderLineweight(borderTypesEnum, 50);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Same row rules as SetBorderLineweight4Cells, except that every row from 2 on gets all
+		/// four sides.
+		/// </summary>
+		protected void SetBorderLineweightAllSides()
+		{
+			int count = m_Table.Rows.Count;
+			int count2 = m_Table.Columns.Count;
+			BorderTypesEnum borderTypesEnum2 = BorderTypesEnum.cBorderNone;
+			borderTypesEnum2 |= BorderTypesEnum.cBorderRight | BorderTypesEnum.cBorderLeft | BorderTypesEnum.cBorderTop | BorderTypesEnum.cBorderBottom;
+			checked
+			{
+				int num = count - 1;
+				for (int i = 0; i <= num; i++)
+				{
+					if (i != 1)
+					{
+						BorderTypesEnum borderType;
+						if (i == 0)
+						{
+							borderType = BorderTypesEnum.cBorderNone;
+							borderType |= BorderTypesEnum.cBorderBottom;
+						}
+						else
+						{
+							borderType = borderTypesEnum2;
+						}
+						int num2 = count2 - 1;
+						for (int j = 0; j <= num2; j++)
+						{
+							m_Table[i, j].SetBorderLineweight(borderType, 50);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Counts leading rows whose section type is 0 or cSectionDelete1. It stops at the first
+		/// other row, and returns 0 for a null table.
+		/// </summary>
+		protected static int GetHeaderSize(McTable table)
+		{
+			if (table == null)
+			{
+				return 0;
+			}
+			int num = 0;
+			checked
+			{
+				int count = table.Rows.Count - 1;
+				for (int i = 0; i <= count; i++)
+				{
+					SectionTypeEnum sectionType = table.Rows[i].SectionType;
+					if (sectionType != 0 && sectionType != SectionTypeEnum.cSectionDelete1)
+					{
+						break;
+					}
+					num++;
+				}
+				return num;
+			}
+		}
+
+		public int GetHeaderSize()
+		{
+			return GetHeaderSize(m_Table);
+		}
+
+		/// <summary>
+		/// Counts trailing rows until it meets a cSectionDelete3 row. Row 0 is never examined. If
+		/// no such row exists, the result is Rows.Count - 1.
+		/// </summary>
+		public int GetFooterSize()
+		{
+			if (m_Table == null)
+			{
+				return 0;
+			}
+			int num = 0;
+			checked
+			{
+				for (int num2 = m_Table.Rows.Count - 1; num2 > 0; num2--)
+				{
+					if (m_Table.Rows[num2].SectionType == SectionTypeEnum.cSectionDelete3)
+					{
+						break;
+					}
+					num++;
+				}
+				return num;
+			}
+		}
+
+		public double getRowHeight(McTable table)
+		{
+			// 8.0 is the fallback when the table has no row after the header plus one.
+			double result = 8.0;
+			checked
+			{
+				int num = GetHeaderSize(table) + 1;
+				if (num < table.Rows.Count)
+				{
+					result = table.Rows[num].Height;
+				}
+				return result;
+			}
+		}
+
+		public double getRowHeight(long tableId)
+		{
+			double result = 8.0;
+			McTable mcTable = new McTable();
+			if (mcTable.LoadFromBase(tableId))
+			{
+				return getRowHeight(mcTable);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Rounds up, not to nearest. Example: 1.231 with 2 decimals gives 1.24. A negative
+		/// decimals value uses a factor of 10, so it behaves like 1 decimal.
+		/// </summary>
+		public static double GetRoundValue(double dValue, int decimals)
+		{
+			double num = 10.0;
+			if (decimals >= 0)
+			{
+				num = Math.Pow(10.0, decimals);
+			}
+			double value = dValue * num;
+			return Math.Ceiling(value) / num;
+		}
+
+		private static void AutoUpdate_KM_Table(KM_SpecificationType type, KmGroup group, KmGroup ctxGroup, bool bRecursively)
+		{
+			if (type == KM_SpecificationType.RolledSteelSpecification)
+			{
+				KmSpecTable kmSpecTable = new KmSpecTable();
+				bool bPutNew = true;
+				kmSpecTable.ShowUpdatedTable(group, ctxGroup, bPutNew);
+				// Each meta fence containing the group gets its own specification, but only when
+				// the group has rolled-steel bills for that fence's context.
+				IEnumerator<KmMetaFence> enumerator = group.GetContainingMetaFences().GetEnumerator();
+				while (enumerator.MoveNext())
+				{
+					KmMetaFence current = enumerator.Current;
+					string ctxName = RfSpecificationTable.GetCtxName(current);
+					if (group.GetBillsOfRolledSteel(true, bWithWarnings: false, ctxName).Count > 0)
+					{
+						KmSpecTable kmSpecTable2 = new KmSpecTable();
+						bool bPutNew2 = true;
+						kmSpecTable2.ShowUpdatedTable(current, group, bPutNew2);
+					}
+				}
+			}
+			if (type == KM_SpecificationType.ElementsReport)
+			{
+				KmElemReportTable kmElemReportTable = new KmElemReportTable();
+				bool bPutNew3 = true;
+				kmElemReportTable.ShowUpdatedTable(group, ctxGroup, bPutNew3);
+			}
+			if (!bRecursively)
+			{
+				return;
+			}
+			// Subgroups are walked recursively with this group as context. Assembly occurrences
+			// are updated one level only, so their own subgroups are not entered.
+			IEnumerator<KmGroup> enumerator2 = group.GetSubGroups().GetEnumerator();
+			while (enumerator2.MoveNext())
+			{
+				KmGroup current2 = enumerator2.Current;
+				AutoUpdate_KM_Table(type, current2, group, bRecursively: true);
+			}
+			IEnumerator<KmGroup> enumerator3 = group.GetContainingAsmOccs().GetEnumerator();
+			while (enumerator3.MoveNext())
+			{
+				KmGroup current3 = enumerator3.Current;
+				AutoUpdate_KM_Table(type, current3, group, bRecursively: false);
+			}
+		}
+
+		/// <summary>
+		/// Returns e_Fail when there is no current project. Otherwise it updates every root KM
+		/// group, with no context group.
+		/// </summary>
+		public static hresult AutoUpdate_All_KM_Tables(KM_SpecificationType type)
+		{
+			KmProject kmProject = KmProject.TryGetCurrent();
+			if (kmProject == null)
+			{
+				return hresult.e_Fail;
+			}
+			IEnumerator<KmGroup> enumerator = kmProject.GetRootGroups(KmProject.PrjType.KM).GetEnumerator();
+			while (enumerator.MoveNext())
+			{
+				KmGroup current = enumerator.Current;
+				AutoUpdate_KM_Table(type, current, null, bRecursively: true);
+			}
+			return hresult.s_Ok;
+		}
+	}
+	public class KmCmnFunctionsOfKMDTable : KmCmnFunctionsOfTable
+	{
+		public enum KMDSpecificationType
+		{
+			None,
+			SendingElementsSpec,
+			FastenersReport,
+			SendingElementsReport,
+			ConstructionsColoringReport
+		}
+
+		public KmGroup mActiveGroup;
+
+		public KMDSpecificationType mTableType;
+
+		public McTable mTableTemplate;
+
+		private KmGroup mCtxGroup;
+
+		public double mnRowHeight = -1.0;
+
+		/// <summary>
+		/// Unlike the base version, this rounds to nearest with .NET's default banker's rounding.
+		/// Example: 2.345 with 2 decimals can give 2.34 or 2.35, depending on binary
+		/// representation.
+		/// </summary>
+		public static double GetRoundValue(double dValue, int decimals)
+		{
+			double num = 10.0;
+			if (decimals >= 0)
+			{
+				num = Math.Pow(10.0, decimals);
+			}
+			return Math.Round(dValue * num) / num;
+		}
+
+		protected List<McTable> GetTablesFromGroup()
+		{
+			return GetTablesFromGroup(mActiveGroup, null);
+		}
+
+		/// <summary>
+		/// The parameters are ignored. The lists always come from mActiveGroup, and an unknown
+		/// table type yields null.
+		/// </summary>
+		public override List<McTable> GetTablesFromGroup(KmGroup group, KmGroup ctxGroup)
+		{
+			List<McTable> result = null;
+			if (mTableType == KMDSpecificationType.SendingElementsSpec)
+			{
+				result = mActiveGroup.GetSendingElementsSpecification(true, false);
+			}
+			else if (mTableType == KMDSpecificationType.FastenersReport)
+			{
+				result = mActiveGroup.GetFastenersReport(true, false);
+			}
+			else if (mTableType == KMDSpecificationType.SendingElementsReport)
+			{
+				result = mActiveGroup.GetSendingElementsReport(true, false);
+			}
+			else if (mTableType == KMDSpecificationType.ConstructionsColoringReport)
+			{
+				result = mActiveGroup.GetConstructionsColoringReport(true, false);
+			}
+			return result;
+		}
+
+		protected void AddTableToCurrentObject()
+		{
+			if (mTableType == KMDSpecificationType.SendingElementsSpec)
+			{
+				mActiveGroup.AddSendingElementsSpecification(m_Table);
+			}
+			else if (mTableType == KMDSpecificationType.FastenersReport)
+			{
+				mActiveGroup.AddFastenersReport(m_Table);
+			}
+			else if (mTableType == KMDSpecificationType.SendingElementsReport)
+			{
+				mActiveGroup.AddSendingElementsReport(m_Table);
+			}
+			else if (mTableType == KMDSpecificationType.ConstructionsColoringReport)
+			{
+				mActiveGroup.AddConstructionsColoringReport(m_Table);
+			}
+		}
+
+		protected virtual bool FillCurrentKMDTable(bool bUpdate)
+		{
+			KmUtil.DbgErrMsg("override this");
+			return false;
+		}
+
+		protected void CreateKMDTable()
+		{
+			try
+			{
+				GetTablesFromGroup();
+				m_Table = new McTable();
+				// The table is registered with the group only after it has been filled and the
+				// user has placed it. A cancelled placement leaves the group unchanged.
+				if (FillCurrentKMDTable(false) && PlaceTableToDocument() == hresult.s_Ok)
+				{
+					AddTableToCurrentObject();
+				}
+			}
+			catch
+			{
+				KmUtil.DbgErrMsg("Crash");
+			}
+		}
+
+		protected virtual void UpdateKMDTables()
+		{
+			try
+			{
+				List<McTable> tablesFromGroup = GetTablesFromGroup();
+				bool flag = false;
+				foreach (McTable item in tablesFromGroup)
+				{
+					if (item != null)
+					{
+						m_Table = item;
+						// The text style is copied from the template before refilling, so updated
+						// tables keep the template's style.
+						CopyDefCellProps(m_Table, mTableTemplate);
+						if (!FillCurrentKMDTable(bUpdate: true))
+						{
+							flag = true;
+						}
+					}
+				}
+				if (flag)
+				{
+					KmUtil.DbgErrMsg("Error");
+				}
+			}
+			catch
+			{
+				KmUtil.DbgErrMsg("Crash");
+			}
+		}
+
+		protected virtual void LoadParams()
+		{
+		}
+
+		public void ShowUpdatedKMDTable(KmGroup activegroup, KmGroup ctxGroup)
+		{
+			try
+			{
+				if (activegroup == null)
+				{
+					return;
+				}
+				LoadParams();
+				mActiveGroup = activegroup;
+				checked
+				{
+					mCtxGroup = ctxGroup;
+					List<McTable> tablesFromGroup = GetTablesFromGroup();
+					McTable mcTable = null;
+					McDocument activeDoc = McDocumentsManager.GetActiveDoc();
+					if (activeDoc == null)
+					{
+						return;
+					}
+					McDocument activeSheet = activeDoc.GetActiveSheet();
+					if (activeSheet == null)
+					{
+						return;
+					}
+					// Only a table on the active sheet counts as existing. If none is found, a new
+					// one is created even when tables exist on other sheets.
+					if (tablesFromGroup != null)
+					{
+						foreach (McTable item in tablesFromGroup)
+						{
+							if (item != null && item.DbEntity != null && item.DbEntity.DocumentID == activeSheet.ID)
+							{
+								mcTable = item;
+								break;
+							}
+						}
+					}
+					if (mcTable == null)
+					{
+						CreateKMDTable();
+						return;
+					}
+					// This refreshes every table of the group, not only the one found on the
+					// active sheet.
+					UpdateKMDTables();
+					if (activeDoc.ActiveView != null && mcTable.DbEntity != null)
+					{
+						activeDoc.ActiveView.MakeObjectVisible(mcTable.DbEntity.ID, 1.0);
+					}
+				}
+			}
+			catch
+			{
+				KmUtil.DbgErrMsg("Crash");
+			}
+		}
+
+		protected string AdaptToCurrentDecimalSeparator(string sData)
+		{
+			try
+			{
+				if (string.IsNullOrEmpty(sData))
+				{
+					return "";
+				}
+				// Dots are replaced with the current culture's currency decimal separator, not its
+				// number separator.
+				string currencyDecimalSeparator = NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator;
+				if (currencyDecimalSeparator.CompareTo(".") != 0)
+				{
+					return sData.Replace(".", currencyDecimalSeparator);
+				}
+				return sData;
+			}
+			catch
+			{
+			}
+			return "";
+		}
+
+		protected void ClearCells(int nCap)
+		{
+			checked
+			{
+				// Values are cleared from row nCap + 1 to the last row, including any footer rows.
+				// Cell formatting is kept.
+				int num = nCap + 1;
+				int count = m_Table.Rows.Count - 1;
+				for (int i = num; i <= count; i++)
+				{
+					int num2 = m_Table.Columns.Count - 1;
+					for (int j = 0; j <= num2; j++)
+					{
+						m_Table[i, j].Value = "";
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,80 @@
+using Pelvira;
+using Multicad.Annotations;
+using Pelvira.CustomObjectBase;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Pelvira.Symbols.StandardObjects;
+using Pelvira.Runtime;
+using Pelvira.Symbols;
+
+namespace McKM
+{
+	// ЭКЗЕМПЛЯР ЭЛЕМЕНТА ТИПА "СТЕРЖЕНЬ"
+	//*****************************************************************
+	public partial class RfBarInstance : McOverlappedBase, IMcDynamicProperties, IRfGenericObjInst, IRfDependedObjectsUpdater
+	{
+		private sealed partial class AnkerAngleGripData
+		{
+			/// <summary>
+			/// Both anchor-angle handlers pass the stored overhang point, the plane normal and the
+			/// tolerance to the matching anchor.
+			/// </summary>
+			internal void OnMoveLAngleGrip(RfBarInstance obj, McBaseGrip grip, Vector3d offset)
+			{
+				Vector3d n = plane.Normal;
+				obj.m_leftAnker.OnMoveAnkerAngleGrip(grip, offset, overhFirstPoint, n, overhFirstTangent, tol);
+			}
+
+			internal void OnMoveRAngleGrip(RfBarInstance obj, McBaseGrip grip, Vector3d offset)
+			{
+				Vector3d n = plane.Normal;
+				// The right anchor gets the negated last tangent, so its direction points outward
+				// from the bar end just as the left anchor's does.
+				obj.m_rightAnker.OnMoveAnkerAngleGrip(grip, offset, overhLastPoint, n, -overhLastTangent, tol);
+			}
+		}
+
+		public enum BarPlaceMode
+		{
+			Common,
+			Section,
+			Clamp,
+			Pin,
+			Staple
+		}
+
+		public enum ViewType
+		{
+			Line,
+			Fill,
+			AxisContour,
+			Sketch,
+			SimpleContour,
+			Hatch
+		}
+
+		public enum NodeBendMode
+		{
+			Rounding,
+			Offset
+		}
+
+		/// <summary>
+		/// The M-prefixed values are the mirrored counterparts of the plain angles; None means no
+		/// standard angle is set.
+		/// </summary>
+		public enum StandardAnkerAngle
+		{
+			None,
+			r45,
+			r90,
+			r135,
+			r180,
+			rM45,
+			rM90,
+			rM135,
+			rM180
+		}
+	}
+}

@@ -1,0 +1,418 @@
+using System.Collections.Generic;
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.Geometry;
+
+namespace McKM
+{
+	/// <summary>
+	/// Locates a point on a bar by segment index and signed distance, so the point can be rebuilt
+	/// after the bar's geometry changes.
+	/// </summary>
+	public class RfBarSnapParameter : IMcSerializable, IMcStreamSerializable
+	{
+        public enum SegmentType
+		{
+			Base,
+			LeftAnker,
+			RightAnker
+		}
+
+		public enum ShapSide
+		{
+			Axis,
+			Left,
+			Right
+		}
+
+		public McObjectId m_asmOccId = McObjectId.Null;
+
+		public McObjectId m_barId = McObjectId.Null;
+
+		public double m_rDist;
+		public RfBarSnapParameter.ShapSide m_side;
+		public RfBarSnapParameter.SegmentType m_segmType;
+
+		/// <summary>
+		/// Stays -1 until a segment is picked or the value is restored from storage.
+		/// </summary>
+		public int m_iSegmIdx = -1;
+
+		/// <summary>
+		/// A parameter with no bar id counts as empty, whatever the other fields hold.
+		/// </summary>
+		public bool IsNull
+		{
+			get
+			{
+				return this.m_barId.IsNull;
+			}
+		}
+
+		/// <summary>
+		/// Returns false only for a null polyline; otherwise the nearest segment is taken, even
+		/// when the point lies far from the curve.
+		/// </summary>
+		public bool SetSegmentSnap(Polyline3d pline, Point3d point, RfBarSnapParameter.SegmentType segmType)
+		{
+			bool result;
+			if (pline == null)
+			{
+				result = false;
+			}
+			else
+			{
+				this.m_segmType = segmType;
+				int nearestSegment = pline.Segments.GetNearestSegment(point, KmUtil.Tol);
+				this.m_iSegmIdx = nearestSegment;
+				this.SetDistanceOnCurve(pline.Segments[nearestSegment], point);
+				result = true;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Positive distance is measured from the segment start and negative from its end,
+		/// whichever end is nearer in parameter. On a segment of length 10, a point at length 3
+		/// stores 3 and a point at length 8 stores -2, so the point keeps its place near the end it
+		/// was measured from when the segment is resized.
+		/// </summary>
+		private void SetDistanceOnCurve(Curve3d curve, Point3d point)
+		{
+			Point3d point2 = curve.ClosestPointTo(point, KmUtil.Tol);
+			double num = curve.ParamOf(point2, KmUtil.Tol);
+			Interval interval = curve.GetInterval();
+			double num2 = interval.Length * 0.5;
+			// The split is at half of the parameter interval's length, not at its midpoint value,
+			// so for an interval that does not start at zero the choice of end can differ from the
+			// nearer end.
+			this.m_rDist = ((num > num2) ? (-curve.Length(num, interval.Upper)) : curve.Length(interval.Lower, num));
+		}
+
+		public bool GetSnapPointByDist(Curve3d curve, out Point3d point, out Vector3d tangent)
+		{
+			point = Point3d.Origin;
+			tangent = Vector3d.Identity;
+			bool result;
+			if (curve == null)
+			{
+				result = false;
+			}
+			else
+			{
+				Interval interval = curve.GetInterval();
+				double num = curve.Length(interval.Lower, interval.Upper);
+				double num2 = this.m_rDist;
+				// A negative distance is counted back from the end, then clamped to [0, length].
+				// On a curve of length 5, -2 gives 3 and -7 gives 0.
+				if (num2 < 0.0)
+				{
+					num2 += num;
+				}
+				if (num2 < 0.0)
+				{
+					num2 = 0.0;
+				}
+				if (num2 > num)
+				{
+					num2 = num;
+				}
+				double parameter = curve.ParamAtLength(interval.Lower, num2);
+				List<Vector3d> list;
+				point = curve.EvalPoint(parameter, 1, out list);
+				// The Y axis is the fallback tangent when no derivative comes back.
+				tangent = ((list != null && list.Count > 0) ? list[0] : Vector3d.YAxis);
+				result = true;
+			}
+			return result;
+		}
+
+		public bool CalculatePoint(out Point3d point)
+		{
+			Vector3d vector3d;
+			Curve3d curve3d;
+			return this.CalculatePoint(out point, out vector3d, out curve3d);
+		}
+
+		/// <summary>
+		/// The bar supplies the point in its own coordinates; point and segment are then moved into
+		/// the assembly occurrence's frame.
+		/// </summary>
+		public bool CalculatePoint(out Point3d point, out Vector3d normal, out Curve3d segment)
+		{
+			point = Point3d.Origin;
+			normal = Vector3d.Identity;
+			segment = null;
+			bool result;
+			if (this.m_barId.IsNull)
+			{
+				result = false;
+			}
+			else
+			{
+				RfBarInstance objectOfType = this.m_barId.GetObjectOfType<RfBarInstance>();
+				// A bar that is not in a document cannot be evaluated, so the result is false.
+				if (objectOfType.DbEntity.DocumentID.IsNull)
+				{
+					result = false;
+				}
+				else
+				{
+					bool pointAtSnapParameter = objectOfType.GetPointAtSnapParameter(out point, out normal, this, out segment);
+					if (pointAtSnapParameter)
+					{
+						Matrix3d matrix3d = this.AlignTransformToAsmOcc();
+						point = point.TransformBy(matrix3d);
+						segment.TransformBy(matrix3d);
+					}
+					result = pointAtSnapParameter;
+				}
+			}
+			return result;
+		}
+
+		public Matrix3d AlignTransformToAsmOcc()
+		{
+			return RfUtil.AlignTransformToAsmOcc(this.m_asmOccId);
+		}
+
+		public bool CalculateSegment(out Curve3d segment)
+		{
+			Point3d point3d;
+			Vector3d vector3d;
+			return this.CalculatePoint(out point3d, out vector3d, out segment);
+		}
+
+		public bool RecalculateParameter(Point3d point)
+		{
+			bool result;
+			if (this.m_barId.IsNull)
+			{
+				result = false;
+			}
+			else
+			{
+				RfBarInstance objectOfType = this.m_barId.GetObjectOfType<RfBarInstance>();
+				if (objectOfType.DbEntity.DocumentID.IsNull)
+				{
+					result = false;
+				}
+				else
+				{
+					KmAsmOccInst objectOfType2 = this.m_asmOccId.GetObjectOfType<KmAsmOccInst>();
+					RfBarSnapParameter snapParameterAtPoint = objectOfType.GetSnapParameterAtPoint(point, objectOfType2);
+					// Copies every field except the bar id, so the parameter stays bound to the
+					// same bar.
+					this.m_asmOccId = snapParameterAtPoint.m_asmOccId;
+					this.m_iSegmIdx = snapParameterAtPoint.m_iSegmIdx;
+					this.m_rDist = snapParameterAtPoint.m_rDist;
+					this.m_segmType = snapParameterAtPoint.m_segmType;
+					this.m_side = snapParameterAtPoint.m_side;
+					result = true;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Field-by-field copy; the ids are value-type handles, so the clone shares no mutable
+		/// state.
+		/// </summary>
+		public RfBarSnapParameter GetClone()
+		{
+			return new RfBarSnapParameter
+			{
+				m_barId = this.m_barId,
+				m_asmOccId = this.m_asmOccId,
+				m_iSegmIdx = this.m_iSegmIdx,
+				m_rDist = this.m_rDist,
+				m_side = this.m_side,
+				m_segmType = this.m_segmType
+			};
+		}
+
+		/// <summary>
+		/// This format has no assembly occurrence id, so it is lost through this path, while the
+		/// stream format keeps it.
+		/// </summary>
+		public hresult OnMcSerialization(McSerializationInfo info)
+		{
+			bool flag = info == null;
+			hresult result;
+			if (flag)
+			{
+				result = hresult.e_Fail;
+			}
+			else
+			{
+				info.Add("Major", 1);
+				info.Add("Minor", 0);
+				info.Add("brId", this.m_barId);
+				info.Add("iSegId", this.m_iSegmIdx);
+				info.Add("rDst", this.m_rDist);
+				info.Add("side", (int)this.m_side);
+				info.Add("segT", (int)this.m_segmType);
+				result = hresult.s_Ok;
+			}
+			return result;
+		}
+
+		public hresult OnMcDeserialization(McSerializationInfo info)
+		{
+			bool flag = info == null;
+			hresult result;
+			if (flag)
+			{
+				result = hresult.e_Fail;
+			}
+			else
+			{
+				int num;
+				bool flag2 = !info.GetValue("Major", out num);
+				if (flag2)
+				{
+					result = hresult.e_Fail;
+				}
+				else
+				{
+					int num2;
+					bool flag3 = !info.GetValue("Minor", out num2);
+					if (flag3)
+					{
+						result = hresult.e_Fail;
+					}
+					else
+					{
+						// Only major version 1 is accepted; the minor version is read but not
+						// checked.
+						bool flag4 = num != 1;
+						if (flag4)
+						{
+							result = hresult.e_InvalidData;
+						}
+						else
+						{
+							bool flag5 = !info.GetValue("brId", ref this.m_barId);
+							if (flag5)
+							{
+								result = hresult.e_Fail;
+							}
+							else
+							{
+								// Fields are read in order, and the first missing one fails the
+								// whole read. Fields read before it stay overwritten.
+								bool flag6 = !info.GetValue("iSegId", out this.m_iSegmIdx);
+								if (flag6)
+								{
+									result = hresult.e_Fail;
+								}
+								else
+								{
+									bool flag7 = !info.GetValue("rDst", out this.m_rDist);
+									if (flag7)
+									{
+										result = hresult.e_Fail;
+									}
+									else
+									{
+										int num3;
+										bool flag8 = !info.GetValue("side", out num3);
+										if (flag8)
+										{
+											result = hresult.e_Fail;
+										}
+										else
+										{
+											this.m_side = (RfBarSnapParameter.ShapSide)num3;
+											int num4;
+											bool flag9 = !info.GetValue("segT", out num4);
+											if (flag9)
+											{
+												result = hresult.e_Fail;
+											}
+											else
+											{
+												this.m_segmType = (RfBarSnapParameter.SegmentType)num4;
+												result = hresult.s_Ok;
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		public hresult read(McStream S)
+		{
+			short num;
+			short iVerMinor;
+			bool flag = !S.GetVersion(out num, out iVerMinor);
+			hresult result;
+			if (flag)
+			{
+				result = hresult.e_InvalidData;
+			}
+			else
+			{
+				// Major versions 2 and 3 are read the same way, except that only version 3 has a
+				// block terminator.
+				bool flag2 = num != 2 && num != 3;
+				if (flag2)
+				{
+					result = hresult.e_InvalidData;
+				}
+				else
+				{
+					S.GetId(ref this.m_barId);
+					S.GetInt(out this.m_iSegmIdx);
+					S.GetDouble(out this.m_rDist);
+					int num2;
+					S.GetInt(out num2);
+					this.m_side = (RfBarSnapParameter.ShapSide)num2;
+					int num3;
+					S.GetInt(out num3);
+					this.m_segmType = (RfBarSnapParameter.SegmentType)num3;
+					// The assembly occurrence id is present from minor version 1; older data
+					// leaves it at its current value.
+					bool flag3 = iVerMinor >= 1;
+					if (flag3)
+					{
+						S.GetId(ref this.m_asmOccId);
+					}
+					bool flag4 = num == 3;
+					if (flag4)
+					{
+						S.ReadVersionBlockEnd();
+					}
+					result = hresult.s_Ok;
+				}
+			}
+			return result;
+		}
+
+		public hresult write(McStream S)
+		{
+			// Always writes 3.1, so the field order below must match the 3.1 branch of the read
+			// method.
+			S.PutVersion(3, 1);
+			S.PutId(this.m_barId);
+			S.PutInt(this.m_iSegmIdx);
+			S.PutDouble(this.m_rDist);
+			S.PutInt((int)this.m_side);
+			S.PutInt((int)this.m_segmType);
+			S.PutId(this.m_asmOccId);
+			S.WriteVersionBlockEnd();
+			return hresult.s_Ok;
+		}
+
+		public bool SupportMcStreamSerialization()
+		{
+			return true;
+		}
+	}
+}

@@ -1,0 +1,498 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Drawing.Text;
+using System.Data;
+using Renlelia;
+using Renlelia.Properties;
+
+using Pelvira;
+using Pelvira.Symbols.Specification;
+
+using Pelvira.Text.RTF;
+
+using McObjectId = Multicad.McObjectId;
+using Pelvira.AplicationServices;
+using Pelvira.Runtime;
+using McObject = Multicad.McObject;
+using Pelvira.Symbols;
+using Pelvira.Symbols.Specification;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Pelvira.DatabaseServices.StandardObjects;
+using Multicad.UI;
+
+namespace Pelvira.Text
+{
+    /// <summary>
+    /// Helper methods and functions for RTF.Node create and modify.
+    /// </summary>
+    public static class McEmbedHelper
+    {
+        /// <summary>
+        /// Make field reference to viewport. Used in {@link McMText#InsertField McMText.InsertField()}
+        /// </summary>
+        public static McEmbed MakeFieldRef(uint refID, string embdText)
+        {
+            // refID is ignored. Only the type and the displayed text are set.
+            McEmbed embd = new McEmbed();
+            embd.Type = "ref";
+            embd.Value = embdText;
+            return embd;
+        }
+
+        /// <summary>
+        /// Make property reference. Used in {@link McMText#InsertPropertyRef McMText.InsertPropertyRef()}
+        /// </summary>
+        public static McEmbed MakePropertyRef(string objID, uint refID, string embdText)
+        {
+            McEmbed embd = new McEmbed();
+            embd.Type = "ref";
+            embd.Value = embdText;
+            // A null objID leaves out the obj field, and id is always written with the context
+            // culture.
+            if (objID != null)
+                embd.Fields["obj"] = objID;
+            embd.Fields["id"] = refID.ToString(McContext.GetCulture());
+
+            return embd;
+        }
+
+        /// <summary>
+        /// Make geometry reference. Used in {@link McMText#InsertGeometry McMText.InsertGeometry()}
+        /// </summary>
+        public static McEmbed MakeGeometryRef(McObjectId objID)
+        {
+            McObject obj = objID.GetObject();
+            McEmbed embd = new McEmbed();
+            embd.Type = "obj";
+            string v = Renlelia.Properties.RichEditResources.Geometry;
+            // Uses the class name as the display text only for entities whose explosion yields
+            // geometry. Otherwise the generic resource caption is kept.
+            if (obj is McEntity)
+            {
+                List<EntityGeometry> geoms = (obj as McEntity).DbEntity.Explode();
+                if (geoms != null && geoms.Count > 0)
+                    v = McObjectManager.GetClassName(obj.ClassID);
+            }
+            embd.Value = v;
+            embd.Fields["zoom"] = "-1";
+            // The serialized geometry is stored in the field so that the reference can be drawn
+            // without the source object.
+            embd.Fields["stream"] = GeometrySerializator.Serialize(obj.Cast<McEntity>());
+            embd.Fields["obj"] = Util.ObjectToString(objID);
+            return embd;
+        }
+
+        /// <summary>
+        /// Make position reference for specidfic record of section. Used in {@link Multicad.Symbols.Specification.McSpecification#MakeRecordPosRef McSpecification.MakeRecordPosRef()}
+        /// </summary>
+        public static McEmbed MakeSpecificationPosRef(McSpecification spec, int recId, McObjectId leaderId)
+        {
+            // If the record is not found, an empty McEmbed with no type or fields is returned.
+            McEmbed posRef = new McEmbed();
+            string position = "";
+            string zone = "";
+            SpecRecord rec = spec.GetRecordRef(recId);
+            if (rec != null)
+            {
+                GetPositionRecordInfo(rec, out position, out zone);
+                posRef = new McEmbed();
+                posRef.Type = "spcref";
+                posRef.Fields["obj"] = Util.ObjectToString(leaderId);
+                posRef.Fields["spec"] = Util.ObjectToString(spec.GetSpecObjectID());
+                // Removes braces from the object id string so that they cannot unbalance the RTF
+                // group holding the field.
+                posRef.Fields["spec"] = posRef.Fields["spec"].Trim(new char[] { '}', '{' });
+                posRef.Fields["record"] = recId.ToString(McContext.GetCulture());
+                posRef.Fields["pos"] = position;
+                posRef.Value = "поз. " + posRef.Fields["pos"];
+                bool show_zone = false;
+                // Parameter 7110 holds a boolean choice. Any other type, or null, means false.
+                object obj = McParamManager.GetParam(7110);
+                if (obj is bool && obj !=null)
+                {
+                    show_zone = (bool)obj;
+                }
+                if (show_zone && zone != "")
+                {
+                    posRef.Fields["zone"] = zone;
+                    posRef.Value += " (зона " + posRef.Fields["zone"] + ")";
+                }
+            }
+            return posRef;
+        }
+
+        /// <summary>
+        /// Used in {@link McMText McMText.class}
+        /// </summary>
+        public static McEmbed MakeHyperlinkRef(string address, string text)
+        {
+            McEmbed embd = new McEmbed();
+            embd.Type = "href";
+            embd.Value = text;
+            embd.Fields["address"] = address;
+            return embd;
+        }
+
+        /// <summary>
+        /// Used in some get/set methods of {@link McMText#SetFieldInfo McMText.SetFieldInfo()}
+        /// </summary>
+        public static string GetEmbedFieldInfo(Node embdNode, string fieldName)
+        {
+            // A field is matched either as {\*\NAME value} or as {\NAME value}, and it needs at
+            // least three fragments. The value is everything after the tag, joined and trimmed.
+            if (embdNode.Fragments[0] is Tag && (embdNode.Fragments[0] as Tag).Name == "mcembed")
+            {
+                for (int i = 0; i < embdNode.Fragments.Count; i++)
+                {
+                    if (embdNode.Fragments[i] is Node)
+                    {
+                        IList<Fragment> nodeFr = (embdNode.Fragments[i] as Node).Fragments;
+                        int fragmOffset = 1;
+                        bool condition = (nodeFr.Count > 2) &&
+                            (((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == "*") &&
+                            (nodeFr[1] is Tag && ((nodeFr[1] as Tag).Name == fieldName))) ||
+                            ((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == fieldName)));
+                        if (condition)
+                        {
+                            if ((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == "*"))
+                                fragmOffset = 2;
+                            string fldInfo = "";
+                            for (int j = fragmOffset; j < nodeFr.Count; j++)
+                                fldInfo += nodeFr[j];
+                            return fldInfo.Trim();
+                        }
+                    }
+                }
+                // Returns an empty string when the group is not an embedded field or the field is
+                // absent.
+                return "";
+            }
+            else return "";
+        }
+
+        /// <summary>
+        /// Replaces an existing field's value, or appends a new {\*\NAME value} group if the field
+        /// is absent. Does nothing if the group is not an embedded field.
+        /// </summary>
+        public static void SetEmbedFieldInfo(Node embdNode, string fieldName, string newValue)
+        {
+            if (embdNode.Fragments[0] is Tag && (embdNode.Fragments[0] as Tag).Name == "mcembed")
+            {
+                for (int i = 0; i < embdNode.Fragments.Count; i++)
+                {
+                    if (embdNode.Fragments[i] is Node)
+                    {
+                        IList<Fragment> nodeFr = (embdNode.Fragments[i] as Node).Fragments;
+                        int fragmOffset = 1;
+                        bool condition = (nodeFr.Count > 2) &&
+                                         (((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == "*") &&
+                                           (nodeFr[1] is Tag && ((nodeFr[1] as Tag).Name == fieldName))) ||
+                                          ((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == fieldName)));
+                        if (condition)
+                        {
+                            // A null value becomes a single space. Braces are removed so that the
+                            // value cannot break the group.
+                            Plain newPlain = new Plain((newValue == null) ? " " : newValue.Trim(new char[] { '}', '{' }));
+                            if ((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == "*"))
+                                fragmOffset = 2;
+                            // Keeps the tags and the separator at fragmOffset, removes everything
+                            // after them, and then inserts the new value in one fragment.
+                            while (fragmOffset + 1 < nodeFr.Count)
+                                (embdNode.Fragments[i] as Node).RemoveFragment(fragmOffset + 1);
+                            (embdNode.Fragments[i] as Node).InsertFragment(fragmOffset + 1, newPlain);
+                            return;
+                        }
+                    }
+                }
+
+                Node newNode = new Node();
+                Tag tagC = Tag.Parse(@"\*");
+                Tag tag = Tag.Parse(@"\" + fieldName);
+                Plain sep = new Plain(" ");
+                Plain plain = new Plain(newValue, true);
+
+                newNode.InsertFragment(newNode.Fragments.Count, tagC);
+                newNode.InsertFragment(newNode.Fragments.Count, tag);
+                newNode.InsertFragment(newNode.Fragments.Count, sep);
+                newNode.InsertFragment(newNode.Fragments.Count, plain);
+                embdNode.InsertFragment(embdNode.Fragments.Count, newNode);
+            }
+        }
+
+        /// <summary>
+        /// Removes the first matching field group. Returns false if none is found or the group is
+        /// not an embedded field.
+        /// </summary>
+        public static bool DeleteEmbedFieldInfo(Node embdNode, string fieldName)
+        {
+            if (embdNode.Fragments[0] is Tag && (embdNode.Fragments[0] as Tag).Name == "mcembed")
+            {
+                for (int i = 0; i < embdNode.Fragments.Count; i++)
+                {
+                    if (embdNode.Fragments[i] is Node)
+                    {
+                        IList<Fragment> nodeFr = (embdNode.Fragments[i] as Node).Fragments;
+                        bool condition = (nodeFr.Count > 2) &&
+                            (((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == "*") &&
+                            (nodeFr[1] is Tag && ((nodeFr[1] as Tag).Name == fieldName))) ||
+                            ((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == fieldName)));
+                        if (condition)
+                        {
+                            embdNode.RemoveFragment(i);
+                            return true;
+                        }
+                    }
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// destinationPropertyName is ignored, and the property is always "TT info".
+        /// </summary>
+        public static ReferenceInfo GetViewCutsReferenceInfo(string objID, string destinationPropertyName)
+        {
+            return GetPropertyReferenceInfo(objID, "TT info", "Text");
+        }
+
+        public static ReferenceInfo GetPropertyReferenceInfo(string objID, string propertyName, string destinationPropertyName)
+        {
+            // objID must convert to GUID text, or the Guid constructor throws.
+            McObjectId oID = new McObjectId(new Guid(Util.ObjectToString(objID)));
+            return new ReferenceInfo(oID.GetObject(), propertyName, "Text");
+        }
+
+        public static bool EmbedIsHyperlink(Node embdNode)
+        {
+            // Looks only at direct tags and tags one level down for \mchref.
+            for (int i = 0; i < embdNode.Fragments.Count; i++)
+            {
+                if (embdNode.Fragments[i] is Tag && (embdNode.Fragments[i] as Tag).Name == "mchref")
+                    return true;
+                if (embdNode.Fragments[i] is Node)
+                {
+                    foreach (Fragment f in (embdNode.Fragments[i] as Node).Fragments)
+                        if (f is Tag && (f as Tag).Name == "mchref")
+                            return true;
+                }
+            }
+            return false;
+        }
+        //Update leader's linked specification position data.
+        public static void UpdateLinkedPositionData(Node node, string specId, string recordId, string position, string zone)
+        {
+            // Each field group {\*\mcNAME value} is rewritten so that only "\*" and the tag
+            // remain, followed by a space and the new value.
+            for (int i = 0; i < node.Fragments.Count; i++)
+            {
+                if (node.Fragments[i] is Node)
+                {
+                    IList<Fragment> nodeFr = (node.Fragments[i] as Node).Fragments;
+
+                    if ((nodeFr.Count > 1) && (nodeFr[1] is Tag))
+                    {
+                        switch ((nodeFr[1] as Tag).Name)
+                        {
+                            case "mcspec":
+                                while (nodeFr.Count > 2)
+                                    (node.Fragments[i] as Node).RemoveFragment(nodeFr.Count - 1);
+                                // Each insert goes at the current end, which nodeFr reports live,
+                                // so the space comes before the value.
+                                Plain mcspecWSpc = new Plain(" ");
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcspecWSpc);
+                                Plain mcspecplain = new Plain();
+                                mcspecplain.Text = specId;
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcspecplain);
+                                break;
+                            case "mcrecord":
+                                while (nodeFr.Count > 2)
+                                    (node.Fragments[i] as Node).RemoveFragment(nodeFr.Count - 1);
+                                Plain mcrecordWSpc = new Plain(" ");
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcrecordWSpc);
+                                Plain mcrecordplain = new Plain(recordId);
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcrecordplain);
+                                break;
+                            case "mcpos":
+                                while (nodeFr.Count > 2)
+                                    (node.Fragments[i] as Node).RemoveFragment(nodeFr.Count - 1);
+                                Plain mcposWSpc = new Plain(" ");
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcposWSpc);
+                                Plain mcposplain = new Plain(position);
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcposplain);
+                                break;
+                            case "mczone":
+                                while (nodeFr.Count > 2)
+                                    (node.Fragments[i] as Node).RemoveFragment(nodeFr.Count - 1);
+                                Plain mczoneWSpc = new Plain(" ");
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mczoneWSpc);
+                                Plain mczoneplain = new Plain(zone);
+                                (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mczoneplain);
+                                break;
+                        }
+                    }
+                    // The first value group gets the "поз." text, and the update stops there.
+                    // Field groups that come after it are not updated.
+                    if ((nodeFr.Count > 1) && ((nodeFr[0] is Tag) && ((nodeFr[0] as Tag).Name == "mcval")))
+                    {
+                        bool show_zone = false;
+                        object obj = McParamManager.GetParam(7110);
+                        if (obj is bool && obj !=null)
+                        {
+                            show_zone = (bool)obj;
+                        }
+                        string posValue = "поз. " + position;
+                        if (show_zone == true && zone != "")
+                            posValue += "  (зона " + zone + ")";
+
+                        // Removes fragments from the end until the \mcval tag is last. If no such
+                        // tag is found, the group is emptied.
+                        while (nodeFr.Count > 0)
+                        {
+                            if (nodeFr[nodeFr.Count - 1] is Tag && (nodeFr[nodeFr.Count - 1] as Tag).Name == "mcval")
+                                break;
+                            (node.Fragments[i] as Node).RemoveFragment(nodeFr.Count - 1);
+                        }
+
+                        Plain valueWSpc = new Plain(" ");
+                        (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, valueWSpc);
+                        Plain mcvalueplain = new Plain(posValue);
+                        (node.Fragments[i] as Node).InsertFragment(nodeFr.Count, mcvalueplain);
+                        return;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the position from field column 3 and the zone from column 2. A missing value gives
+        /// an empty string.
+        /// </summary>
+        public static void GetPositionRecordInfo(SpecRecord rec, out string position, out string zone)
+        {
+            object specPosition = rec.GetFieldCont(3);
+            if (specPosition != null)
+                position = Util.ObjectToString(specPosition);
+            else
+                position = "";
+            object specZone = rec.GetFieldCont(2);
+            if (specZone != null)
+                zone = Util.ObjectToString(specZone);
+            else
+                zone = "";
+        }
+        /// <summary>
+        /// Writes an embedded field as cross-reference text wrapped in \embo\impr ... \embo0\impr0.
+        /// An \mcobj tag stops the walk, so geometry fields are not converted.
+        /// </summary>
+        public static string ConvertMcEmbedToCxRefPropertyRef(Node embdNode)
+        {
+            if (embdNode == null) return string.Empty;
+            StringBuilder text = new StringBuilder("");
+            bool complText = false;
+            bool isEmbedField = false;
+            bool complted = false;
+            bool embedded = false;
+            string fType = "";
+            // complted stops the loop once \mcobj is met. The text gathered so far is still closed
+            // and returned.
+            for (int i = 0; i < embdNode.Fragments.Count && complted == false; i++)
+            {
+                Fragment frgm = embdNode.Fragments[i];
+                if (frgm is Tag)
+                {
+                    switch ((frgm as Tag).Name)
+                    {
+                        case "mccmptbl":
+                            break;
+                        case "mcembed":
+                            text.Length = 0;
+                            text.Append(@"\embo\impr\v <");
+                            embedded = true;
+                            if ((embdNode.Fragments[i + 1] is Plain) && ((embdNode.Fragments[i + 1] as Plain).Text == " "))
+                                i++;
+                            break;
+                        case "mcref" when !complText:
+                            fType = "ref";
+                            text.Append(fType);
+                            break;
+                        case "mcprj" when !complText:
+                            fType = "prj";
+                            text.Append(fType);
+                            break;
+                        case "mcobj":
+                            complted = true;
+                            break;
+                        case "mcval" when !complText:
+                            text.Length = 0;
+                            break;
+                        case "mccode":
+                            text.Length = 0;
+                            text.Append(" code=\"");
+                            i += 2;
+                            while (i < embdNode.Fragments.Count)
+                            {
+                                text.Append(embdNode.Fragments[i].ToString().Replace("\"", "&quot;"));
+                                i++;
+                            }
+                            isEmbedField = true;
+                            break;
+                        case "*":
+                            {
+                                complText = true;
+                                break;
+                            }
+                        default:
+                            {
+                                if (complText && ((frgm as Tag).Name[0] == 'm' && (frgm as Tag).Name[1] == 'c'))
+                                {
+                                    text.Length = 0;
+                                    text.Append(" ");
+                                    text.Append((frgm as Tag).Name.Substring(2));
+                                    text.Append("=\"");
+                                    if (embdNode.Fragments[i + 1] is Plain && (embdNode.Fragments[i + 1] as Plain).Text == " ")
+                                        i++;
+                                    isEmbedField = true;
+                                }
+                                else
+                                    if ((frgm as Tag).Name != "*") text.Append(frgm);
+                                break;
+                            }
+                    }
+                }
+                else if (frgm is Node)
+                {
+                    if (embedded && i + 1 == embdNode.Fragments.Count)
+                        text.Append(@">\embo0\v0");
+                    text.Append(ConvertMcEmbedToCxRefPropertyRef(frgm as Node));
+                }
+                else if (frgm is Plain)
+                    text.Append((frgm as Plain).ToString()); ;
+            }
+            if (embedded)
+            {
+                text.Append(@"\v\embo </");
+                text.Append(fType);
+                text.Append(@">\v0");
+                text.Append(@"\embo0");
+                text.Append(@"\impr0");
+            }
+            if (isEmbedField)
+                text.Append("\"");
+            return text.ToString();
+        }
+        /// <summary>
+        /// If the text does not parse, the input is returned as it is. Otherwise references become
+        /// plain embedded fields with no \mccmptbl mark.
+        /// </summary>
+        public static string ConvertAllCxRefs(string oldRichText)
+        {
+            Node node = Node.Parse(oldRichText, true);
+            if (node == null)
+                return oldRichText;
+            
+            return Compatibility.searchAndReplaceCxRefs(node, false).ToString();            
+        } 
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Windows.Forms;
+using Pelvira.Runtime;
+using Pelvira.Runtime.Forms;
+using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.AplicationServices;
+using Pelvira.DatabaseServices.TypedValues;
+using Pelvira.Geometry;
+using System.Security.Cryptography;
+using System.Security.Permissions;
+using System.Collections.Generic;
+using System.Globalization;
+using Multicad.Plugins.MulticadCOM;
+
+namespace Pelvira
+{
+  public static class Util
+  {
+    private static NumberFormatInfo CultInfo = InitializeInVInfo();
+    private static NumberFormatInfo InitializeInVInfo()
+    {
+      // InvariantInfo is read-only; the clone is what makes the separator writable.
+      var cultInfo = (NumberFormatInfo) NumberFormatInfo.InvariantInfo.Clone();
+      cultInfo.NumberDecimalSeparator = ",";
+      return cultInfo;
+    }
+
+    public static double ToDoubleEx(string str)
+    {
+      return ToDoubleEx(str, 0.0);
+    }
+
+    /// <summary>
+    /// Tries current culture, then invariant (dot), then the comma-decimal format, so "1.5" and
+    /// "1,5" both read as 1.5 on any machine; anything unparsable returns curVal.
+    /// </summary>
+    public static double ToDoubleEx(string str, double curVal)
+    {
+      var val = curVal;
+      if (!double.TryParse(str, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out val))
+      {
+        if (!double.TryParse(str, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out val))
+        {
+          // NumberStyles.Float allows no group separators, so "1,5" fails the invariant try and
+          // only parses here.
+          if (!double.TryParse(str, NumberStyles.Float, CultInfo, out val))
+            val = curVal;
+        }
+      }
+      return val;
+    }
+
+    public static double ToDoubleEx(string str, object curVal)
+    {
+      // curVal must be a boxed double; a boxed int or null throws on unboxing.
+      var val = (double) curVal;
+      return ToDoubleEx(str, val);
+    }
+
+    public static int ToInt32Ex(string str, int curVal)
+    {
+
+      var val = curVal;
+      if (!int.TryParse(str, out val))
+        val = curVal;
+      return val;
+    }
+    public static int ToInt32Ex(string str, object curVal)
+    {
+
+      // curVal must be a boxed int, otherwise the cast throws.
+      var val = (int)curVal;
+      if (!int.TryParse(str, out val))
+        val = (int)curVal;
+      return val;
+    }
+
+    public static int CompareStrDigit(string s1, string s2)
+    {
+      // Null and empty count as equal and sort before any non-empty string.
+      if (string.IsNullOrEmpty(s1) && string.IsNullOrEmpty(s2))
+      {
+        return 0;
+      }
+
+      if (string.IsNullOrEmpty(s1))
+      {
+        return -1;
+      }
+
+      if (string.IsNullOrEmpty(s2))
+      {
+        return 1;
+      }
+
+      int a, b;
+      int i = 0, j = 0;
+
+      // Stops at the shorter string; when one is a prefix of the other, the result is 0.
+      while (i < s1.Length && j < s2.Length)
+      {
+        if ((char.IsDigit(s1[i])) && (char.IsDigit(s2[j])))
+        {
+          a = System.Convert.ToInt16(s1[i]);
+          for (i++; (i < s1.Length) && (char.IsDigit(s1[i])); i++)
+            a = a*10 + System.Convert.ToInt16(s1[i]);
+          b = System.Convert.ToInt16(s2[j]);
+          for (j++; (j < s2.Length) && (char.IsDigit(s2[j])); j++)
+            b = b*10 + System.Convert.ToInt16(s2[j]);
+          if (a < b)
+          {
+            return -1;
+          }
+
+          if (a > b)
+          {
+            return 1;
+          }
+        }
+        else
+        {
+          if (s1[i] < s2[j])
+          {
+            return -1;
+          }
+
+          if (s1[i] > s2[j])
+          {
+            return 1;
+          }
+
+          i++;
+          j++;
+        }
+      }
+      return 0;
+    }
+
+    public static List<T> ToList<T>(IEnumerable<T> a)
+    {
+      var lst = new List<T>();
+      foreach (var item in a)
+      {
+        lst.Add(item);
+      }
+      return lst;
+    }
+
+    public static TSource FirstOrDefault<TSource>(this IEnumerable<TSource> source,
+                                                  Func<TSource, bool> predicate, TSource def)
+    {
+      foreach (TSource local in source)
+      {
+        if (predicate(local))
+        {
+          return local;
+        }
+      }
+      return def;
+    }
+    public class ToolStripSystemRendererWithoutLine : ToolStripSystemRenderer
+    {
+        public ToolStripSystemRendererWithoutLine()
+        {
+        }
+
+        /// <summary>
+        /// Left empty so the toolbar draws without its border line.
+        /// </summary>
+        protected override void OnRenderToolStripBorder(ToolStripRenderEventArgs e)
+        {
+        }
+    }
+  }
+}

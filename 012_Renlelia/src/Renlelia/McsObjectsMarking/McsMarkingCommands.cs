@@ -1,0 +1,29 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+using Pelvira.Symbols;
+using Pelvira.Runtime;
+using Pelvira.Geometry;
+using Multicad.Design;
+using Pelvira.AplicationServices;
+using Pelvira.DatabaseServices;
+using Multicad.EditorInput;
+using Pelvira;
+using Renlelia.McsObjectsMarking;
+
+namespace Renlelia.McsObjectsMarking
+{
+    public class McsMarkingCommands
+    {
+        /// <summary>
+        /// The markob command opens the marking dialog modelessly with the application icon.
+        /// </summary>
+        [CommandMethod("markob")]
+        public void markObjects()
+        {
+            McsMarkingDialog dialog = new McsMarkingDialog();
+            dialog.Icon = McContext.MainIcon;
+            dialog.Show();
+        }
+    }
+}

@@ -1,0 +1,839 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using TestTool;
+
+namespace TestSQL
+{
+    public partial class Form1 : Form
+    {          
+        private void btnTestRun_Click(object sender, EventArgs e)
+        {
+            setSqlParams();
+        }
+
+        /// <summary>
+        /// setParams has to run first, because every value copied below comes from the fields it
+        /// fills in. Each click appends a new entry to Program.lParams; nothing is replaced or
+        /// removed.
+        /// </summary>
+        private void setSqlParams()
+        {           
+            setParams();
+            sqlParams sqlParams = new();
+            sqlParams.cBase = Base;
+            sqlParams.cUnion = Union;
+            sqlParams.cPath = Folder;
+            sqlParams.cFile = File1;
+            sqlParams.cName = NameObj;
+            sqlParams.cNameOr = NameObjOr;
+            sqlParams.cComment = CommentObj;
+            sqlParams.cCommentOr = CommentObjOr;
+            sqlParams.cClass = ClassObj;
+            sqlParams.cClassOr = ClassObjOr;
+            sqlParams.cSpec = SpecObj;
+            sqlParams.cSpecOr = SpecObjOr;
+            sqlParams.cResource = Resource;
+            sqlParams.cResourceOr = ResourceOr;
+            sqlParams.cFormRes = FormResource;
+            sqlParams.cFormResOr = FormResourceOr;
+            sqlParams.cScript = Script;
+            sqlParams.cScriptOr = ScriptOr;
+            sqlParams.cStandart = Standart;
+            sqlParams.cStandartOr = StandartOr;
+            sqlParams.cViews = View;
+            sqlParams.cViewsOr = ViewOr;
+            sqlParams.c3DView = View3d;
+            sqlParams.cEmbed = Embed;
+            sqlParams.c3DOnly = Only3D;
+            sqlParams.cLang = Lang;
+            sqlParams.cSQL = Sql;
+            Program.lParams.Add(sqlParams);
+        }
+
+        /// <summary>
+        /// Copies the form state into the fields read by setSqlParams and setTest. The standards
+        /// and views strings are built fresh on each call.
+        /// </summary>
+        private void setParams()
+        {
+            Base = txtBase.Text;
+            Union = txtUnion.Text;
+            Folder = txtFolder.Text;
+            File1 = txtFile.Text;
+            NameObj = txtName.Text;
+            NameObjOr = txtNameOr.Text;
+            CommentObj = txtComment.Text;
+            CommentObjOr = txtCommentOr.Text;
+            ClassObj = txtClass.Text;
+            ClassObjOr = txtClassOr.Text;
+            SpecObj = txtSpec.Text;
+            SpecObjOr = txtSpecOr.Text;
+            Resource = getResource(cmbResource, txtResource);
+            ResourceOr = getResource(cmbResourceOr, txtResourceOr);
+            FormResource = getResource(cmbFormResource, txtFormResource);
+            FormResourceOr = getResource(cmbFormResourceOr, txtFormResourceOr);
+            Script = txtScript.Text;
+            ScriptOr = txtScriptOr.Text;
+            Standart = getStandartsValue(true);
+            StandartOr = getStandartsValue(false);
+            View = getViewsValue(true);
+            ViewOr = getViewsValue(false);
+            View3d = getComboBoxValue(ref cmbView3d);
+            Embed = getComboBoxValue(ref cmbEmbed);
+            Only3D = getComboBoxValue(ref cmbOnly3d);
+            Lang = cmbLang.Text;
+            Sql = richSQL.Text;
+        }
+
+        private void btnSave_Click(object sender, EventArgs e)
+        {
+
+        }
+
+        private void btnDelete_Click(object sender, EventArgs e)
+        {
+            getPath();
+            checkedTests();         
+            loadTestFile();
+        }
+
+        /// <summary>
+        /// Collects only second-level nodes, the tests under each group node. A checked group node
+        /// itself is never included, and deeper levels are not walked.
+        /// </summary>
+        private List<string> checkedTests()
+        {
+            List<string> checkedNodes = new List<string>();
+            for (int n = 0; n < treeTest.Nodes.Count; n++)
+            {
+                TreeNode parentNode = treeTest.Nodes[n];
+                for (int i = 0; i < parentNode.Nodes.Count; i++)
+                {
+                    TreeNode fileNode = parentNode.Nodes[i];
+                    if (fileNode.Checked)
+                    {
+                        checkedNodes.Add(fileNode.Text);
+                    }
+                }               
+            }
+            return checkedNodes;
+        }
+
+        private void btnEditTest_Click(object sender, EventArgs e)
+        {
+        }
+        
+        /// <summary>
+        /// UTF8Encoding(true) only marks the encoding as BOM-capable. GetBytes does not emit a
+        /// preamble, so the file is written without a BOM. File.Create overwrites any existing
+        /// file.
+        /// </summary>
+        private static void createJSON(string path, string jsonString)
+        {
+            using (FileStream fStream = System.IO.File.Create(path))
+            {
+                byte[] byteArray = new UTF8Encoding(true).GetBytes(jsonString);
+                fStream.Write(byteArray, 0, byteArray.Length);
+            }
+        }
+
+        /// <summary>
+        /// Refreshes the fields through setParams before copying them. Output is not set by
+        /// setParams, so it keeps whatever value it held last. The group is added only when
+        /// groupName is neither null nor empty.
+        /// </summary>
+        private  TestFile setTest(string testName, string groupName)
+        {           
+            setParams();
+                
+            TestFile testFile = new TestFile();
+            testFile.TestName = testName;
+            if (groupName!=null && groupName !="")
+            {
+                testFile.Group.Add(groupName);
+            }
+            testFile.Base = Base;
+            testFile.Union = Union;
+            testFile.File = File1;
+            testFile.Folder = Folder;
+            testFile.NameObj = NameObj;
+            testFile.NameObjOr = NameObjOr;
+            testFile.CommentObj = CommentObj;
+            testFile.CommentObjOr = CommentObjOr;
+            testFile.ClassObj = ClassObj;
+            testFile.ClassObjOr = ClassObjOr;
+            testFile.SpecObj = SpecObj;
+            testFile.SpecObjOr = SpecObjOr;
+            testFile.Output = Output;
+            testFile.View3d = View3d;
+            testFile.Embed = Embed;
+            testFile.Only3D = Only3D;
+            testFile.Resource = Resource;
+            testFile.ResourceOr = ResourceOr;
+            testFile.FormResource = FormResource;
+            testFile.FormResourceOr = FormResourceOr;
+            testFile.Lang = Lang;
+            testFile.Sql = Sql;
+            testFile.Script = Script;
+            testFile.ScriptOr = ScriptOr;
+            // Radio and combo states are read straight from the controls here, in the same
+            // "1"/"0"/"" encoding used by the getters, not from the joined strings.
+            testFile.MODELS3D = getRadioButtonValue(rbtn3DMODELS);
+            testFile.MODELS3DOr = getRadioButtonValue(rbtn3DMODELSOr);
+            testFile.ALL = getRadioButtonValue(rbtnALL);
+            testFile.ALLOr = getRadioButtonValue(rbtnALLOr);
+            testFile.ALL_ARCH = getRadioButtonValue(rbtnALL_ARCH);
+            testFile.ALL_ARCHOr = getRadioButtonValue(rbtnALL_ARCHOr);
+            testFile.ALL_FOREIGN = getRadioButtonValue(rbtnALL_FOREIGN);
+            testFile.ALL_FOREIGNOr = getRadioButtonValue(rbtnALL_FOREIGNOr);
+            testFile.ALL_MECH = getRadioButtonValue(rbtnALL_MECH);
+            testFile.ALL_MECHOr = getRadioButtonValue(rbtnALL_MECHOr);
+            testFile.INV = getRadioButtonValue(rbtnINV);
+            testFile.INVOr = getRadioButtonValue(rbtnINVOr);
+            testFile.NANO = getRadioButtonValue(rbtnNANO);
+            testFile.NANOOr = getRadioButtonValue(rbtnNANOOr);
+            testFile.Standarts = getRadioButtonValue(rbtnStandarts);
+            testFile.StandartsOr = getRadioButtonValue(rbtnStandartsOr);
+            testFile.View = getRadioButtonValue(rbtnView);
+            testFile.ViewOr = getRadioButtonValue(rbtnViewOr);
+            testFile.ANSI = getComboBoxValue(ref cmbANSI);
+            testFile.ANSIOr = getComboBoxValue(ref cmbANSIOR);
+            testFile.CONSTS = getComboBoxValue(ref cmbCONSTS);
+            testFile.CONSTSOr = getComboBoxValue(ref cmbCONSTSOR);
+            testFile.CSN = getComboBoxValue(ref cmbCSN);
+            testFile.CSNOr = getComboBoxValue(ref cmbCSNOR);
+            testFile.CUSTOM = getComboBoxValue(ref cmbCUSTOM);
+            testFile.CUSTOMOr = getComboBoxValue(ref cmbCUSTOMOR);
+            testFile.DATA = getComboBoxValue(ref cmbDATA);
+            testFile.DATAOr = getComboBoxValue(ref cmbDATAOR);
+            testFile.DIN = getComboBoxValue(ref cmbDIN);
+            testFile.DINOr = getComboBoxValue(ref cmbDINOR);
+            testFile.GB = getComboBoxValue(ref cmbGB);
+            testFile.GBOr = getComboBoxValue(ref cmbGBOR);
+            testFile.GC2D = getComboBoxValue(ref cmbGC2D);
+            testFile.GC2DOr = getComboBoxValue(ref cmbGC2DOR);
+            testFile.GOST = getComboBoxValue(ref cmbGOST);
+            testFile.GOSTOr = getComboBoxValue(ref cmbGOSTOR);
+            testFile.IAM = getComboBoxValue(ref cmbIAM);
+            testFile.IAMOr = getComboBoxValue(ref cmbIAMOR);
+            testFile.IPT = getComboBoxValue(ref cmbIPT);
+            testFile.IPTOr = getComboBoxValue(ref cmbIPTOR);
+            testFile.IS = getComboBoxValue(ref cmbIS);
+            testFile.ISOr = getComboBoxValue(ref cmbISOR);
+            testFile.ISO = getComboBoxValue(ref cmbISO);
+            testFile.ISOOr = getComboBoxValue(ref cmbISOOR);
+            testFile.ISO_ARCH = getComboBoxValue(ref cmbISO_ARCH);
+            testFile.ISO_ARCHOr = getComboBoxValue(ref cmbISO_ARCHOR);
+            testFile.JUS = getComboBoxValue(ref cmbJUS);
+            testFile.JUSOr = getComboBoxValue(ref cmbJUSOR);
+            testFile.M3D = getComboBoxValue(ref cmbM3D);
+            testFile.M3DOr = getComboBoxValue(ref cmbM3DOR);
+            testFile.MC2D = getComboBoxValue(ref cmbMC2D);
+            testFile.MC2DOr = getComboBoxValue(ref cmbMC2DOR);
+            testFile.MC3D = getComboBoxValue(ref cmbMC3D);
+            testFile.MC3DOr = getComboBoxValue(ref cmbMC3DOR);
+            testFile.MCFORM = getComboBoxValue(ref cmbMCFORM);
+            testFile.MCFORMOr = getComboBoxValue(ref cmbMCFORMOR);
+            testFile.NF = getComboBoxValue(ref cmbNF);
+            testFile.NFOr = getComboBoxValue(ref cmbNFOR);
+            testFile.PIPE = getComboBoxValue(ref cmbPIPE);
+            testFile.PIPEOr = getComboBoxValue(ref cmbPIPEOR);
+            testFile.PN = getComboBoxValue(ref cmbPN);
+            testFile.PNOr = getComboBoxValue(ref cmbPNOR);
+            testFile.SPDS = getComboBoxValue(ref cmbSPDS);
+            testFile.SPDSOr = getComboBoxValue(ref cmbSPDSOR);
+            testFile.UNKOBJ = getComboBoxValue(ref cmbUNKOBJ);
+            testFile.UNKOBJOr = getComboBoxValue(ref cmbUNKOBJOR);
+
+            return testFile;
+        }
+
+        private void treeTest_AfterCheck(object sender, TreeViewEventArgs e)
+        {
+        }
+
+        private void btnChooseFile_Click(object sender, EventArgs e)
+        {
+            if (openFile.ShowDialog() == DialogResult.OK)
+            {
+                var filename = openFile.FileName;
+                txtChooseFile.Text = filename;          
+                // The chosen path is saved in the registry under "testFile" before loading, so it
+                // is available the next time the tool starts.
+                Windows.SetRegistryValue("testFile", filename);               
+                loadTestFile();
+            }
+        }
+
+        private void btnGroupJoin_Click(object sender, EventArgs e)
+        {
+            if (cmbGroups.SelectedItem !=null)
+            {
+                loadTestFile();
+            }
+            else
+            {
+                MessageBox.Show("Выбирете группу");
+            }          
+        }     
+
+        /// <summary>
+        /// Records which node was right-clicked, so the context-menu delete knows its target. A
+        /// left click leaves the previous target in place.
+        /// </summary>
+        private void treeTest_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        {
+            if (e.Button == System.Windows.Forms.MouseButtons.Right)
+            {
+                nodeDelete = e.Node;
+            }
+        }
+
+        private void toolDeleteGroup_Click(object sender, EventArgs e)
+        {
+            loadTestFile();
+        }
+
+        private void btnCreateGroup_Click(object sender, EventArgs e)
+        {
+            string groupName = txtGroup.Text;
+            // Group names act as tree keys, so a duplicate is rejected. The duplicate case shows
+            // the same prompt as an empty name.
+            if (groupName != "" && !treeTest.Nodes.ContainsKey(groupName))
+            {
+                treeTest.Nodes.Add(groupName, groupName);
+                cmbGroups.Items.Add(groupName);
+            }
+            else
+            {
+                MessageBox.Show("Введите название группы");
+            }
+        }
+
+        #region CheckValueParams
+        /// <summary>
+        /// Saved test files store radio states as the strings "1" and "0" rather than booleans.
+        /// setRadioValue reads the same encoding back.
+        /// </summary>
+        private string getRadioButtonValue(RadioButton radioBtn)
+        {
+            if (radioBtn.Checked)
+                return "1";
+            else
+                return "0";
+        }
+        /// <summary>
+        /// Values other than "1" and "0" leave the radio as it is. Because radios in one group
+        /// uncheck each other, setting true here can clear a sibling.
+        /// </summary>
+        private void setRadioValue(ref RadioButton radioBtn, string val)
+        {
+            if (val == "1")
+            {
+                radioBtn.Checked = true;
+            }
+            if (val == "0")
+            {
+                radioBtn.Checked = false;
+            }
+        }
+
+        private void setComboBoxValue(ref ComboBox cmb, string val)
+        {
+
+            // Index mapping shared with getComboBoxValue: 0 means blank (no filter), 1 means "1"
+            // (include), 2 means "0" (exclude). Any other val leaves the selection unchanged.
+            if (val == "0")
+                cmb.SelectedIndex = 2;
+            if (val == "1")
+                cmb.SelectedIndex = 1;
+            if (val == "")
+                cmb.SelectedIndex = 0;
+        }
+
+        /// <summary>
+        /// Inverse of setComboBoxValue: index 1 gives "1", index 2 gives "0", and index 0, -1 or
+        /// anything else gives "". Keep both methods in step if the item order in the combos
+        /// changes.
+        /// </summary>
+        private string getComboBoxValue(ref ComboBox cmb)
+        {
+            var result = "";
+            if (cmb.SelectedIndex == 1)
+                result = "1";
+            if (cmb.SelectedIndex == 2)
+                result = "0";
+            return result;
+        }
+        private static void setComboParams(ref string par, string val, string param)
+        {           
+            if (val == "1")
+            {
+                    // The comma goes in only after the first entry. Example: "" then "X" gives
+                    // "X", and a second call with "Y" gives "X,Y".
+                    par = par.Length > 0 ? par += "," + param : param;                
+            }
+            if (val == "0")
+            {
+                // When par is empty the result is "-" plus param. When par already holds text,
+                // ",-" plus param is appended. Example: par "A" with val "0" and param "B" gives
+                // "A,-B". An empty val, meaning "any", leaves par unchanged.
+                par = par.Length > 0 ? par += ",-" + param : par = "-" + param;                
+            }                         
+        }
+        /// <summary>
+        /// Gives "item#text" only when an item is selected; with no selection the result is "". The
+        /// text itself may be empty, which gives "item#".
+        /// </summary>
+        private string getResource(ComboBox cmb, TextBox txt)
+        {
+            string res = "";
+            if (txt.Text != null && cmb.SelectedItem != null)
+            {
+                res = cmb.SelectedItem.ToString() + '#' + txt.Text;
+            }
+
+            return res;
+        }
+
+        /// <summary>
+        /// The or flag is reversed: false reads the ...Or controls and true reads the plain ones.
+        /// The ALL radios and the per-standard tokens are joined with no separator between them.
+        /// </summary>
+        private string getStandartsValue(bool or)
+        {
+            char d = '#';
+            string all = "ALL";
+            string all_arch = "ALL_ARCH";
+            string all_foreign = "ALL_FOREIGN";
+            string all_mech = "ALL_MECH";
+            string gost = "GOST";
+            string standarts = "IS";
+            string iso = "ISO";
+            string spds = "SPDS";
+            string din = "DIN";
+            string csn = "CSN";
+            string pn = "PN";
+            string jus = "JUS";
+            string nf = "NF";
+            string gb = "GB";
+            string custom = "CUSTOM";
+            string ansi = "ANSI";
+            string iso_arch = "ISO_ARCH";
+            string result = "";
+
+            if (or == false)
+            {
+                if (rbtnALLOr.Checked)
+                    result += all;
+
+                if (rbtnALL_ARCHOr.Checked)
+                    result += all_arch;
+
+                if (rbtnALL_FOREIGNOr.Checked)
+                    result += all_foreign;
+
+                if (rbtnALL_MECHOr.Checked)
+                    result += all_mech;
+
+                // The per-standard combos count only while this radio is on. A value appended
+                // above by an ALL radio has no trailing '#', so the trim below removes the last
+                // '#' of the combo tokens, not part of it.
+                if (rbtnStandartsOr.Checked)
+                {
+                    result = setValue(ref cmbGOSTOR, gost + d, result);
+                    result = setValue(ref cmbISOR, standarts + d, result);
+                    result = setValue(ref cmbSPDSOR, spds + d, result);
+                    result = setValue(ref cmbDINOR, din + d, result);
+                    result = setValue(ref cmbCSNOR, csn + d, result);
+                    result = setValue(ref cmbPNOR, pn + d, result);
+                    result = setValue(ref cmbJUSOR, jus + d, result);
+                    result = setValue(ref cmbNFOR, nf + d, result);
+                    result = setValue(ref cmbISOOR, iso + d, result);
+                    result = setValue(ref cmbCUSTOMOR, custom + d, result);
+                    result = setValue(ref cmbANSIOR, ansi + d, result);
+                    result = setValue(ref cmbISO_ARCHOR, iso_arch + d, result);
+                    result = setValue(ref cmbGBOR, gb + d, result);
+
+                    // Every token added by setValue ends in '#'. Only the last '#' is removed, so
+                    // "GOST#-DIN#" becomes "GOST#-DIN". If no combo was set, result stays empty
+                    // and nothing is removed.
+                    if (result.Length > 0)
+                        result = result.Remove(result.LastIndexOf(d), 1);
+                }
+            }
+            else
+            {
+                if (rbtnALL.Checked)
+                    result += all;
+
+                if (rbtnALL_ARCH.Checked)
+                    result += all_arch;
+
+                if (rbtnALL_FOREIGN.Checked)
+                    result += all_foreign;
+
+                if (rbtnALL_MECH.Checked)
+                    result += all_mech;
+
+                if (rbtnStandarts.Checked)
+                {
+                    result = setValue(ref cmbGOST, gost + d, result);
+                    result = setValue(ref cmbIS, standarts + d, result);
+                    result = setValue(ref cmbSPDS, spds + d, result);
+                    result = setValue(ref cmbDIN, din + d, result);
+                    result = setValue(ref cmbCSN, csn + d, result);
+                    result = setValue(ref cmbPN, pn + d, result);
+                    result = setValue(ref cmbJUS, jus + d, result);
+                    result = setValue(ref cmbNF, nf + d, result);
+                    result = setValue(ref cmbISO, iso + d, result);
+                    result = setValue(ref cmbCUSTOM, custom + d, result);
+                    result = setValue(ref cmbANSI, ansi + d, result);
+                    result = setValue(ref cmbISO_ARCH, iso_arch + d, result);
+                    result = setValue(ref cmbGB, gb + d, result);
+
+                    // Same trailing-separator trim as the OR branch: only the final '#' added by
+                    // setValue is removed.
+                    if (result.Length > 0)
+                        result = result.Remove(result.LastIndexOf(d), 1);
+                }
+            }
+                
+            return result;
+        }
+
+        /// <summary>
+        /// The local names come from getStandartsValue; the string each one holds is what reaches
+        /// the output, for example all_mech is "M3D". As in getStandartsValue, false selects the
+        /// ...Or controls.
+        /// </summary>
+        private string getViewsValue(bool or)
+        {
+            char d = '#';
+            string all = "3DMODELS";
+            string all_arch = "INV_3DMODELS";
+            string all_foreign = "NANO_3DMODELS";
+            string all_mech = "M3D";
+            string gost = "MC3D";
+            string standarts = "IPT";
+            string iso = "MC2D";
+            string spds = "MCFORM";
+            string din = "PIPE";
+            string csn = "UNKOBJ";
+            string pn = "IAM";
+            string jus = "GC2D";
+            string nf = "CONSTS";
+            string gb = "DATA";
+            string result = "";
+
+            if (or == false)
+            {
+                if (rbtn3DMODELSOr.Checked)
+                    result += all;
+
+                if (rbtnINVOr.Checked)
+                    result += all_arch;
+
+                if (rbtnNANOOr.Checked)
+                    result += all_foreign;
+
+                // The combo tokens are read only while the view radio is on. When it is off, its
+                // CheckedChanged handler also resets these combos to index 0.
+                if (rbtnViewOr.Checked)
+                {
+                    result = setValue(ref cmbMC3DOR, gost + d, result);
+                    result = setValue(ref cmbM3DOR, all_mech + d, result);
+                    result = setValue(ref cmbIPTOR, standarts + d, result);
+                    result = setValue(ref cmbMC2DOR, iso + d, result);
+                    result = setValue(ref cmbMCFORMOR, spds + d, result);
+                    result = setValue(ref cmbPIPEOR, din + d, result);
+                    result = setValue(ref cmbUNKOBJOR, csn + d, result);
+                    result = setValue(ref cmbIAMOR, pn + d, result);
+                    result = setValue(ref cmbGC2DOR, jus + d, result);
+                    result = setValue(ref cmbCONSTSOR, nf + d, result);
+                    result = setValue(ref cmbDATAOR, gb + d, result);
+
+                    // Drops the trailing '#' left by the last setValue token. Example:
+                    // "MC3D#-IPT#" becomes "MC3D#-IPT".
+                    if (result.Length > 0)
+                        result = result.Remove(result.LastIndexOf(d), 1);
+                }
+            }
+            else
+            {
+                if (rbtn3DMODELS.Checked)
+                    result += all;
+
+                if (rbtnINV.Checked)
+                    result += all_arch;
+
+                if (rbtnNANO.Checked)
+                    result += all_foreign;
+
+                if (rbtnView.Checked)
+                {
+                    result = setValue(ref cmbMC3D, gost + d, result);
+                    result = setValue(ref cmbM3D, all_mech + d, result);
+                    result = setValue(ref cmbIPT, standarts + d, result);
+                    result = setValue(ref cmbMC2D, iso + d, result);
+                    result = setValue(ref cmbMCFORM, spds + d, result);
+                    result = setValue(ref cmbPIPE, din + d, result);
+                    result = setValue(ref cmbUNKOBJ, csn + d, result);
+                    result = setValue(ref cmbIAM, pn + d, result);
+                    result = setValue(ref cmbGC2D, jus + d, result);
+                    result = setValue(ref cmbCONSTS, nf + d, result);
+                    result = setValue(ref cmbDATA, gb + d, result);
+
+                    // Same trailing '#' trim as the OR branch of this method.
+                    if (result.Length > 0)
+                        result = result.Remove(result.LastIndexOf(d), 1);
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// name already carries its trailing '#'. An exclusion is written with a leading "-", for
+        /// example "DIN#" becomes "-DIN#". A blank combo adds nothing.
+        /// </summary>
+        private string setValue(ref ComboBox cmb, string name, string value)
+        {
+            if (getComboBoxValue(ref cmb) == "1")           
+                value += name;
+
+            if (getComboBoxValue(ref cmb) == "0")           
+                value += "-" + name;
+            
+            return value;
+        }
+
+        /// <summary>
+        /// Turning the radio off disables the panel and resets its combos to blank, so stale
+        /// choices cannot leak into getViewsValue.
+        /// </summary>
+        private void rbtnView_CheckedChanged(object sender, EventArgs e)
+        {
+            if (rbtnView.Checked)
+                panelView.Enabled = true;
+            else
+            { 
+                panelView.Enabled = false;
+                clearViews();
+            }
+        }
+
+        private void rbtnViewOr_CheckedChanged(object sender, EventArgs e)
+        {
+            if (rbtnViewOr.Checked)
+                panelViewOr.Enabled = true;
+            else
+            {
+                panelViewOr.Enabled = false;
+                clearViewsOr();
+            }
+        }
+
+        private void rbtnStandartsOr_CheckedChanged(object sender, EventArgs e)
+        {
+            if (rbtnStandartsOr.Checked)
+                panelStandartOr.Enabled = true;
+            else
+            {
+                panelStandartOr.Enabled = false;
+                clearStandartsOr();
+            }
+        }
+
+        private void rbtnStandarts_CheckedChanged(object sender, EventArgs e)
+        {
+            if (rbtnStandarts.Checked)
+                panelStandart.Enabled = true;
+            else
+            {
+                panelStandart.Enabled = false;
+                clearStandarts();
+            }
+        }
+
+        /// <summary>
+        /// Any key press clears the typed text, so only a selection from the list is kept as the
+        /// value.
+        /// </summary>
+        private void cmbResource_KeyUp(object sender, KeyEventArgs e)
+        {
+            cmbResource.Text = "";
+        }
+
+        private void cmbFormResource_KeyUp(object sender, KeyEventArgs e)
+        {
+            cmbFormResource.Text = "";
+        }
+
+        private void cmbResourceOr_KeyUp(object sender, KeyEventArgs e)
+        {
+            cmbResourceOr.Text = "";
+        }
+
+        private void cmbFormResourceOr_KeyUp(object sender, KeyEventArgs e)
+        {
+            cmbFormResourceOr.Text = "";
+        }
+
+        private void cmbLang_KeyUp(object sender, KeyEventArgs e)
+        {
+            cmbLang.Text = "";
+        }
+
+        private void btnClear_Click(object sender, EventArgs e)
+        {
+            clearParameters();
+        }
+
+
+        /// <summary>
+        /// Resets both the controls and the cached fields. Setting the Standarts and View radios to
+        /// checked also enables their panels through the CheckedChanged handlers. The combos are
+        /// then reset explicitly, because those handlers clear them only when the radio is turned
+        /// off.
+        /// </summary>
+        private void clearParameters()
+        {
+            string empty = "";
+            bool valfalse = false;
+            bool valtrue = true;
+
+            txtBase.Text = empty;
+            txtUnion.Text = empty;
+            txtFolder.Text = empty;
+            txtFile.Text = empty;
+            // Output gets index 1 rather than 0, and Lang gets index 2 below. Both depend on the
+            // order of the items in those combos.
+            cmbOutput.SelectedIndex = 1;
+            txtName.Text = empty;
+            txtNameOr.Text = empty;
+            txtComment.Text = empty;
+            txtCommentOr.Text = empty;
+            txtClass.Text = empty;
+            txtClassOr.Text = empty;
+            txtSpec.Text = empty;
+            txtSpecOr.Text = empty;
+            txtScript.Text = empty;
+            txtScriptOr.Text = empty;
+            txtResource.Text = empty;
+            txtResourceOr.Text = empty;
+            txtFormResource.Text = empty;
+            txtFormResourceOr.Text = empty;
+            richSQL.Clear();
+            cmbOnly3d.SelectedIndex = 0;
+            cmbEmbed.SelectedIndex = 0;
+            cmbView3d.SelectedIndex = 0;
+            cmbLang.SelectedIndex = 2;
+            rbtnALL.Checked = valfalse;
+            rbtnALLOr.Checked = valfalse;
+            rbtn3DMODELS.Checked = valfalse;
+            rbtn3DMODELSOr.Checked = valfalse;
+            rbtnStandarts.Checked = valtrue;
+            rbtnStandartsOr.Checked = valtrue;
+            rbtnView.Checked = valtrue;
+            rbtnViewOr.Checked = valtrue;
+            clearStandarts();
+            clearStandartsOr();
+            clearViews();
+            clearViewsOr();
+
+            Base = empty;
+            Union = empty;
+            Folder = empty;
+            File1 = empty;
+            Output = empty;
+            NameObj = empty;
+            NameObjOr = empty;
+            CommentObj = empty;
+            CommentObjOr = empty;
+            ClassObj = empty;
+            ClassObjOr = empty;
+            SpecObj = empty;
+            SpecObjOr = empty;
+            Resource = empty;
+            ResourceOr = empty;
+            FormResource=empty;
+            FormResourceOr=empty;
+            Script = empty;
+            ScriptOr = empty;
+            Standart = empty;
+            StandartOr = empty;
+            View = empty;
+            ViewOr = empty;
+            View3d = empty;
+            Embed = empty;
+            Only3D = empty;
+            Lang = empty;
+            Sql = empty;
+        }
+        private void clearViews()
+        {
+            cmbMC2D.SelectedIndex = 0;
+            cmbMC3D.SelectedIndex = 0;
+            cmbMCFORM.SelectedIndex = 0;
+            cmbPIPE.SelectedIndex = 0;
+            cmbUNKOBJ.SelectedIndex = 0;
+            cmbIPT.SelectedIndex = 0;
+            cmbIAM.SelectedIndex = 0;
+            cmbGC2D.SelectedIndex = 0;
+            cmbDATA.SelectedIndex = 0;
+            cmbCONSTS.SelectedIndex = 0;
+        }
+        private void clearViewsOr()
+        {
+            cmbMC2DOR.SelectedIndex = 0;
+            cmbMC3DOR.SelectedIndex = 0;
+            cmbMCFORMOR.SelectedIndex = 0;
+            cmbPIPEOR.SelectedIndex = 0;
+            cmbUNKOBJOR.SelectedIndex = 0;
+            cmbIPTOR.SelectedIndex = 0;
+            cmbIAMOR.SelectedIndex = 0;
+            cmbGC2DOR.SelectedIndex = 0;
+            cmbDATAOR.SelectedIndex = 0;
+            cmbCONSTSOR.SelectedIndex = 0;
+        }
+        private void clearStandarts()
+        {
+            cmbNF.SelectedIndex = 0;
+            cmbPN.SelectedIndex = 0;
+            cmbSPDS.SelectedIndex = 0;
+            cmbJUS.SelectedIndex = 0;
+            cmbISO_ARCH.SelectedIndex = 0;
+            cmbISO.SelectedIndex = 0;
+            cmbIS.SelectedIndex = 0;
+            cmbGOST.SelectedIndex = 0;
+            cmbGB.SelectedIndex = 0;
+            cmbDIN.SelectedIndex = 0;
+            cmbCUSTOM.SelectedIndex = 0;
+            cmbCSN.SelectedIndex = 0;
+            cmbANSI.SelectedIndex = 0;
+             
+        }
+        private void clearStandartsOr()
+        {
+            cmbNFOR.SelectedIndex = 0;
+            cmbPNOR.SelectedIndex = 0;
+            cmbSPDSOR.SelectedIndex = 0;
+            cmbJUSOR.SelectedIndex = 0;
+            cmbISO_ARCHOR.SelectedIndex = 0;
+            cmbISOOR.SelectedIndex = 0;
+            cmbISOR.SelectedIndex = 0;
+            cmbGOSTOR.SelectedIndex = 0;
+            cmbGBOR.SelectedIndex = 0;
+            cmbDINOR.SelectedIndex = 0;
+            cmbCUSTOMOR.SelectedIndex = 0;
+            cmbCSNOR.SelectedIndex = 0;
+            cmbANSIOR.SelectedIndex = 0;
+        }
+        #endregion CheckValueParams
+    }
+}

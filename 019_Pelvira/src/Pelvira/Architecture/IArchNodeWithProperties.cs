@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace Pelvira.Architecture
+{
+    /// <summary>
+    /// Node that exposes its properties through a type descriptor, for property grids.
+    /// </summary>
+    internal interface IArchNodeWithProperties:IArchNode
+    {
+        ICustomTypeDescriptor Properties { get; }
+    }
+}

@@ -1,0 +1,23 @@
+namespace Pelvira.Architecture
+{
+    /// <summary>
+    /// Объект со стилем и слоями материалов.
+    /// </summary>
+    internal interface IStyledMaterialObject
+    {
+        /// <summary>
+        /// Стиль объекта.
+        /// </summary>
+        StyleNode Style { get; }
+
+        /// <summary>
+        /// Слои материалов.
+        /// </summary>
+        MaterialLayerCollection Materials { get; }
+
+        /// <summary>
+        /// Толщина.
+        /// </summary>
+        double Thickness { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelvira.Ifc.IfcViewer
+{
+	/// <summary>
+	/// Produces a new instance on every call.
+	/// </summary>
+	interface IFactory<out T>
+	{
+		T Create();
+	}
+}

@@ -1,0 +1,34 @@
+using System;
+using Pelvira.Controls.McsPropertyGrid.Base;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+
+namespace Pelvira.Controls.McsPropertyGrid.Secondary
+{
+    internal class McsServiceProviderClass : System.IServiceProvider
+    {
+
+        McsDropDown _controlDropDown;
+        System.Windows.Forms.Design.IWindowsFormsEditorService _propertyManager;
+
+        public McsServiceProviderClass(McsDropDown control, Form owner)
+        {
+            _controlDropDown = control;
+            _propertyManager = new McsEditorService(_controlDropDown, owner);
+        }
+
+        #region IServiceProvider Members
+
+        /// <summary>
+        /// Returns the editor service whatever serviceType is asked for, so every GetService call
+        /// yields the same object.
+        /// </summary>
+        public object GetService(System.Type serviceType)
+        {
+
+            return _propertyManager;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+namespace Pelvira.Text.Rtf
+{
+    /// <summary>
+    /// Represents state of an RTF document.
+    /// </summary>
+    public enum RtfWriterDocumentState
+    {
+        /// <summary>
+        /// Document is being built.
+        /// </summary>
+        Initial,
+
+        /// <summary>
+        /// Document has been opened.
+        /// </summary>
+        Opened,
+
+        /// <summary>
+        /// Document has been closed.
+        /// </summary>
+        Closed
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace McBimChecking {
+  /// <summary>
+  /// Root of the rules JSON; starts with an empty list, so a document without rules yields an empty
+  /// report.
+  /// </summary>
+  public class JsRuleRoot {
+    private List<JsRuleQuery> m_rules = new List<JsRuleQuery>();
+
+    public List<JsRuleQuery> rules {
+      get => m_rules;
+      set {
+        // The list is swapped only when the sequence differs; if the current list is null it is
+        // always replaced.
+        if (m_rules == null || !m_rules.SequenceEqual(value)) {
+          m_rules = value;
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+using vc.cppcli.attributes.w;
+
+/// <summary>
+/// Opaque native block whose size is pinned at 120 bytes, larger than most sibling interfaces.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size=120)]
+[NativeCppClass]
+internal struct IMc3dSmFlanging
+{
+private long nativeData;
+}

@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+using vc.cppcli.attributes.w;
+
+/// <summary>
+/// Opaque native block whose size is pinned at 80 bytes.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size=80)]
+[NativeCppClass]
+internal struct IMc3dSmJumping
+{
+private long nativeData;
+}

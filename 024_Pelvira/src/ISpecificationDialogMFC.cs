@@ -1,0 +1,14 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+using vc.cppcli.attributes.w;
+
+/// <summary>
+/// Opaque native block whose size is pinned at 8 bytes, the size of one 64-bit field.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size=8)]
+[NativeCppClass]
+internal struct ISpecificationDialogMFC
+{
+private long nativeData;
+}

@@ -1,0 +1,37 @@
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+internal partial class McAngularDimensionHandle : System.IDisposable
+{
+	public unsafe IMcAngularDimension* AngularDimensionPtr;
+
+	private void DestroyHandle()
+	{
+		ReleasePointer();
+	}
+
+	/// <summary>
+	/// No null check: a null handle throws, and the pointer is returned even after release.
+	/// </summary>
+	public static unsafe implicit operator IMcAngularDimension*(McAngularDimensionHandle handle)
+	{
+		return handle.AngularDimensionPtr;
+	}
+	[HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		// Both paths end in ReleasePointer; the disposing path goes through DestroyHandle.
+		if (!disposing)
+		{
+			ReleasePointer();
+			return;
+		}
+		DestroyHandle();
+	}
+
+	public void Dispose()
+	{
+		Dispose(true);
+        System.GC.SuppressFinalize(this);
+	}
+}

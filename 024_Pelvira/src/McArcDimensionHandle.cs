@@ -1,0 +1,37 @@
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+internal partial class McArcDimensionHandle : System.IDisposable
+{
+	public unsafe IMcArcDimension* ArcDimensionPtr;
+
+	private void DestroyHandle()
+	{
+		ReleasePointer();
+	}
+
+	/// <summary>
+	/// No null check: a null handle throws, and the pointer is returned even after release.
+	/// </summary>
+	public static unsafe implicit operator IMcArcDimension*(McArcDimensionHandle handle)
+	{
+		return handle.ArcDimensionPtr;
+	}
+	[HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		// Both paths end in ReleasePointer; the disposing path goes through DestroyHandle.
+		if (!disposing)
+		{
+			ReleasePointer();
+			return;
+		}
+		DestroyHandle();
+	}
+
+	public void Dispose()
+	{
+		Dispose(true);
+        System.GC.SuppressFinalize(this);
+	}
+}

@@ -1,0 +1,15 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+using vc.cppcli.attributes.w;
+
+/// <summary>
+/// Opaque native block of 72 bytes, marked UnsafeValueType.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size=72)]
+[NativeCppClass]
+[UnsafeValueType]
+internal struct McDrawingViewLocalCutData
+{
+private long nativeData;
+}

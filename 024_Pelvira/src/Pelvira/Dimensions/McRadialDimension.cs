@@ -1,0 +1,56 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace Pelvira.Dimensions
+{
+    public class McRadialDimension : McDimension
+    {
+        /// <summary>
+        /// This field hides McDimension.m_pClass, so each level of the hierarchy caches its own
+        /// interface pointer.
+        /// </summary>
+        [NonSerialized]
+        internal unsafe global::IMcRadialDimension* m_pClass;
+
+        /// <summary>
+        /// Caches this level's interface on first call; the handle is always disposed before
+        /// returning.
+        /// </summary>
+        internal unsafe global::IMcRadialDimension* GetImpObj()
+        {
+            McRadialDimensionHandle handle;
+            McRadialDimensionHandle guard = null;
+            if (this.m_pClass == null)
+            {
+                handle = new McRadialDimensionHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                bool assigned = false;
+                try
+                {
+                    guard = handle;
+                    // The pointer is kept after the handle below is disposed.
+                    this.m_pClass = guard.RadialDimensionPtr;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((global::System.IDisposable)guard).Dispose();
+                    }
+                    ((global::System.IDisposable)handle).Dispose();
+                }
+            }
+            return this.m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            // Clears only this level's cache; base.mcs_reset then clears McDimension's cache.
+            this.m_pClass = (global::IMcRadialDimension*)global::System.IntPtr.Zero.ToPointer();
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+using vc.cppcli.attributes.w;
+
+namespace Pelvira.Mc3D
+{
+    /// <summary>
+    /// Opaque native block of 120 bytes, marked UnsafeValueType.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size=120)]
+    [UnsafeValueType]
+    [NativeCppClass]
+    internal struct CMc3dSmBead
+    {
+    private long nativeData;
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security.Permissions;
+using System.Runtime.ConstrainedExecution;
+using System.ComponentModel;
+using System.Windows;
+
+using Multicad.Constructive;
+using Pelvira.Geometry;
+using Multicad.TransientGraphics;
+using Pelvira.DatabaseServices;
+
+namespace Pelvira.Mc3D
+{
+  /// <summary>
+  /// Axis coordinate system
+  /// </summary>
+  public class WorkAxis : CoordSysObject
+  {
+    [NonSerialized]
+    internal unsafe IMc3dWorkAxis* m_pClass;
+
+    /// <summary>
+    /// Caches the native interface on first call; the temporary handle is disposed immediately
+    /// after its pointer is copied.
+    /// </summary>
+    internal unsafe IMc3dWorkAxis* GetImpObj()
+    {
+      WorkAxisHandle val2;
+      WorkAxisHandle val = null;
+      if (m_pClass == null)
+      {
+        val2 = new WorkAxisHandle((IUnknown*)GetIntPtr());
+        bool val3 = false;
+        try
+        {
+          val = val2;
+          m_pClass = (IMc3dWorkAxis*)val2;
+          val3 = true;
+        }
+        finally
+        {
+          if (!val3)
+          {
+            ((IDisposable)val).Dispose();
+          }
+        }
+        ((IDisposable)val2).Dispose();
+      }
+      return (IMc3dWorkAxis*)m_pClass;
+    }
+
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+    {
+      // This class's cached pointer is cleared before the base classes clear theirs.
+      m_pClass = null;
+      base.mcs_reset(bCallFromDispose);
+    }
+  }
+}

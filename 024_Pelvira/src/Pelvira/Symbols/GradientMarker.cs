@@ -1,0 +1,1557 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Renlelia.Types.Generics;
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.Symbols;
+
+internal partial class GradientHandle : IDisposable
+{
+    public unsafe IMcGradient* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcGradient*(GradientHandle a)
+    {
+        return a.Handle;
+    }
+
+    /// <summary>
+    /// Release() runs on both paths. A finalizer call (disposing false) releases directly, and an
+    /// explicit Dispose goes through _Dispose.
+    /// </summary>
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    /// <summary>
+    /// SuppressFinalize stops the finalizer from calling Release again after an explicit Dispose.
+    /// </summary>
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols
+{
+    public class McOldRoughness : McCdEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcEntitySurf* m_pClass;
+
+        internal McGeomParam geoPar;
+
+        /// <summary>
+        /// The members are declared out of numeric order. The explicit values are what identify
+        /// each member, so reordering the lines changes nothing, but changing a number changes the
+        /// meaning.
+        /// </summary>
+        public enum EDirectionType
+        {
+            Custom = 6,
+            Circular = 5,
+            Radial = 4,
+            Crossing = 3,
+            Perpendicular = 2,
+            Null = 0,
+            Parallel = 1
+        }
+
+        internal unsafe McOldRoughness(IMcEntitySurf* p)
+            : base((IMcCdEntity*)p)
+        {
+        }
+
+        /// <summary>
+        /// Builds the typed native pointer on first use and caches it. Later calls return the
+        /// cached value until mcs_reset clears it.
+        /// </summary>
+        internal unsafe IMcEntitySurf* GetImpObj()
+        {
+            EntitySurfHandle handle;
+            if (m_pClass == null)
+            {
+                // The handle wraps the object's own IUnknown pointer. The cast below takes the
+                // typed interface pointer out of it, and that raw pointer is what gets cached in
+                // m_pClass.
+                handle = new EntitySurfHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcEntitySurf*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    // On success the handle is disposed just after this block, so it is released
+                    // on every path. Only the raw pointer in m_pClass lives on past this call.
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            // Clearing the cache before the base reset means the next GetImpObj builds a fresh
+            // pointer instead of returning one tied to the reset object.
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class EntitySurfHandle : IDisposable
+{
+    public unsafe IMcEntitySurf* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcEntitySurf*(EntitySurfHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols
+{
+    public class McRoughness : McCdEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcEntityRoughness* m_pClass;
+
+        internal McGeomParam geoPar;
+
+        internal unsafe McRoughness(IMcEntityRoughness* p)
+            : base((IMcCdEntity*)p)
+        {
+        }
+
+        /// <summary>
+        /// Same lazy caching as the other wrappers: the handle is always disposed, and m_pClass
+        /// keeps the typed pointer until mcs_reset.
+        /// </summary>
+        internal unsafe IMcEntityRoughness* GetImpObj()
+        {
+            RoughnessHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new RoughnessHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcEntityRoughness*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class RoughnessHandle : IDisposable
+{
+    public unsafe IMcEntityRoughness* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcEntityRoughness*(RoughnessHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols
+{
+    public class McWeldJoint : McCdEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcWeldJoint* m_pClass;
+
+        /// <summary>
+        /// The explicit numbers are the identity of each member, so keep them stable. Undefined is
+        /// 0, the default value of an unset field.
+        /// </summary>
+        public enum WeldJointTypes
+        {
+            CornerTwoPlates = 7,
+            ButtTwoPlates = 6,
+            LapTwoPlates = 5,
+            TeeTwoPlates = 4,
+            TeeRodWithPlate = 3,
+            LapRodWithPlate = 2,
+            LapTwoRods = 1,
+            Undefined = 0
+        }
+
+        public enum WeldSeamTypes
+        {
+            ButtTwoSide = 7,
+            ButtOneSide = 6,
+            CornerTwoSide = 5,
+            CornerOneSide = 4,
+            BeadJoint = 3,
+            TwoSide = 2,
+            OneSide = 1,
+            Undefined = 0
+        }
+
+        /// <summary>
+        /// pptNoPreparation is 0, so a default-initialized field reads as no preparation.
+        /// </summary>
+        public enum WeldPartPreparationTypes
+        {
+            pptTwoSymmetricChamfersOfOneEdge = 4,
+            pptChamferOfOneEdge = 3,
+            pptNoChamfer = 2,
+            pptHoleCountersinkInPlate = 1,
+            pptNoPreparation = 0
+        }
+
+        internal unsafe McWeldJoint(IMcWeldJoint* p)
+            : base((IMcCdEntity*)p)
+        {
+        }
+
+        internal unsafe IMcWeldJoint* GetImpObj()
+        {
+            WeldJointHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new WeldJointHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcWeldJoint*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class WeldJointHandle : IDisposable
+{
+    public unsafe IMcWeldJoint* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcWeldJoint*(WeldJointHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols
+{
+    public class McHoleFill : McEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcEntityHoleFill* m_pClass;
+
+        /// <summary>
+        /// The members are listed out of numeric order. Cross is 3 and DotBlank is 2, and these
+        /// values, not the line order, are what matter.
+        /// </summary>
+        public enum CenterMarkName
+        {
+            Dot = 1,
+            Cross = 3,
+            DotBlank = 2,
+            None = 0
+        }
+
+        /// <summary>
+        /// Lazy typed-pointer cache, as in the other entity wrappers. It is rebuilt only after
+        /// mcs_reset nulls it.
+        /// </summary>
+        internal unsafe IMcEntityHoleFill* GetImpObj()
+        {
+            HoleFillHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new HoleFillHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcEntityHoleFill*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class HoleFillHandle : IDisposable
+{
+    public unsafe IMcEntityHoleFill* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcEntityHoleFill*(HoleFillHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    /// <summary>
+    /// A plain holder pairing a performance number with a letter. It does no validation.
+    /// </summary>
+    public class SpecPerformanceItem
+    {
+        internal int iPN;
+
+        internal char chL;
+
+        public int iPerfomanceNumber
+        {
+            get
+            {
+                return iPN;
+            }
+            set
+            {
+                iPN = value;
+            }
+        }
+
+        /// <summary>
+        /// Marshalled as an unsigned 16-bit value, which matches the size of a .NET char.
+        /// </summary>
+        public char chLit
+        {
+            [return: MarshalAs(UnmanagedType.U2)]
+            get
+            {
+                return chL;
+            }
+            [param: MarshalAs(UnmanagedType.U2)]
+            set
+            {
+                chL = value;
+            }
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    /// <summary>
+    /// A plain holder of four strings. Every field stays null until it is set.
+    /// </summary>
+    public class SpecStampInfo
+    {
+        internal string m_strSysName;
+
+        internal string m_strLocName;
+
+        internal string m_strDesc;
+
+        internal string m_strCont;
+
+        public string SysName
+        {
+            get
+            {
+                return m_strSysName;
+            }
+            set
+            {
+                m_strSysName = value;
+            }
+        }
+
+        public string LocName
+        {
+            get
+            {
+                return m_strLocName;
+            }
+            set
+            {
+                m_strLocName = value;
+            }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return m_strDesc;
+            }
+            set
+            {
+                m_strDesc = value;
+            }
+        }
+
+        public string Content
+        {
+            get
+            {
+                return m_strCont;
+            }
+            set
+            {
+                m_strCont = value;
+            }
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public partial class SpecRecord : IDisposable
+    {
+        internal unsafe IRecord* m_pRec;
+
+        internal bool m_bIsDisposed;
+
+        /// <summary>
+        /// The flag makes repeated explicit Dispose calls release only once. The finalizer path in
+        /// Dispose(bool) calls Release without checking or setting the flag.
+        /// </summary>
+        private void _Dispose()
+        {
+            if (!m_bIsDisposed)
+            {
+                Release();
+                m_bIsDisposed = true;
+            }
+        }
+
+        /// <summary>
+        /// disposing false means a finalizer call, which releases directly. true goes through the
+        /// guarded _Dispose.
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (!disposing)
+            {
+                Release();
+                return;
+            }
+            _Dispose();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    /// <summary>
+    /// Both lists start null, and the getters hand out the stored lists themselves, not copies.
+    /// </summary>
+    public class SpecObjectInfo
+    {
+        internal McObjectId m_idObject;
+
+        internal int m_iRecordId;
+
+        internal System.Collections.Generic.List<int> m_iAttrIds;
+
+        internal System.Collections.Generic.List<object> m_varAttrValues;
+
+        public McObjectId idObject
+        {
+            get
+            {
+                return m_idObject;
+            }
+            set
+            {
+                m_idObject = value;
+            }
+        }
+
+        public int iRecordId
+        {
+            get
+            {
+                return m_iRecordId;
+            }
+            set
+            {
+                m_iRecordId = value;
+            }
+        }
+
+        public System.Collections.Generic.List<int> iAttrIds
+        {
+            get
+            {
+                return m_iAttrIds;
+            }
+            set
+            {
+                m_iAttrIds = value;
+            }
+        }
+
+        public System.Collections.Generic.List<object> varAttrValues
+        {
+            get
+            {
+                return m_varAttrValues;
+            }
+            set
+            {
+                m_varAttrValues = value;
+            }
+        }
+
+        public SpecObjectInfo()
+        {
+            // The record id starts at -1 until a caller assigns one.
+            m_iRecordId = -1;
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public class SpecLeaderItemInfo
+    {
+        public int iPosition;
+
+        public int iRecordId;
+
+        public McObjectId idObject;
+
+        public string strOutInfo;
+
+        public string strName;
+
+        public bool bVisible;
+
+        public int iOldOffset;
+
+        public int iCountForLeader;
+
+        /// <summary>
+        /// Position and record id start at -1, items start visible, and the offset and leader count
+        /// start at zero.
+        /// </summary>
+        public SpecLeaderItemInfo()
+        {
+            iPosition = -1;
+            iRecordId = -1;
+            bVisible = true;
+            iOldOffset = 0;
+            iCountForLeader = 0;
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public class SpecLeaderInfo
+    {
+        public string strFormat;
+
+        public McObjectId idLeader;
+
+        public System.Collections.Generic.Dictionary<int, string> RecordIDToZone;
+
+        public System.Collections.Generic.List<Pelvira.Symbols.Specification.SpecLeaderItemInfo> items;
+
+        /// <summary>
+        /// Field initializers have not run at this point, so both checks are always true. After
+        /// construction, items and RecordIDToZone are never null unless they are reassigned.
+        /// </summary>
+        public SpecLeaderInfo()
+        {
+            if (items == null)
+            {
+                items = new System.Collections.Generic.List<Pelvira.Symbols.Specification.SpecLeaderItemInfo>();
+            }
+            if (RecordIDToZone == null)
+            {
+                RecordIDToZone = new System.Collections.Generic.Dictionary<int, string>();
+            }
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public partial class SpecLinkedFileManager : IDisposable
+    {
+        internal unsafe ILinkedFileManager* m_pFM;
+
+        internal bool m_bIsDisposed;
+
+        /// <summary>
+        /// The flag makes repeated explicit Dispose calls release only once. The finalizer path
+        /// does not consult it.
+        /// </summary>
+        private void _Dispose()
+        {
+            if (!m_bIsDisposed)
+            {
+                Release();
+                m_bIsDisposed = true;
+            }
+        }
+
+        /// <summary>
+        /// This overload passes McObjectId.Null as the key and true as the last argument.
+        /// </summary>
+        public int Open(string filename, DateTime dt)
+        {
+            // A null id is passed as the key, so this overload ties the opened file to no object.
+            var idKey = McObjectId.Null;
+            return Open(filename, dt, idKey, true);
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (!disposing)
+            {
+                Release();
+                return;
+            }
+            _Dispose();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public class SpecPartPosNumInfo
+    {
+        public int iContinPosition;
+
+        public int iPositionIncrease;
+
+        public int iPartitionSkip;
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    /// <summary>
+    /// Both sheet ids are typed double, not McObjectId.
+    /// </summary>
+    public class SpecTableExportParams
+    {
+        public double idFirstSheet;
+
+        public double idNextSheet;
+
+        public bool bUpdateSheets;
+
+        public bool bSelectByRect;
+
+        public bool bExportOnClose;
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public partial class SpecStyle : IDisposable
+    {
+        internal unsafe ISpecificationStyle* m_pSS;
+
+        internal bool m_bIsDisposed;
+
+        /// <summary>
+        /// This guard applies only to the explicit dispose path.
+        /// </summary>
+        private void _Dispose()
+        {
+            if (!m_bIsDisposed)
+            {
+                Release();
+                m_bIsDisposed = true;
+            }
+        }
+
+        /// <summary>
+        /// The overloads below fill their last argument with true.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsFieldVisible(int fieldId)
+        {
+            return IsFieldVisible(fieldId, true);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool SetFieldVisible(int fieldId, [MarshalAs(UnmanagedType.U1)] bool bShownAsSpc)
+        {
+            return SetFieldVisible(fieldId, bShownAsSpc, true);
+        }
+
+        public int GetFieldWidth(int fieldId)
+        {
+            return GetFieldWidth(fieldId, true);
+        }
+
+        public int InsertPartition(int index, int iPartId, string szName)
+        {
+            return InsertPartition(index, iPartId, szName, true);
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool SetPartitionHasPositions(int iPartId)
+        {
+            return SetPartitionHasPositions(iPartId, true);
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (!disposing)
+            {
+                Release();
+                return;
+            }
+            _Dispose();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public partial class McSpecification : System.IDisposable
+    {
+        internal unsafe ISpcBase* m_pSpec;
+
+        internal bool m_bIsDisposed;
+
+        /// <summary>
+        /// The flag makes repeated explicit Dispose calls release only once. The finalizer path
+        /// calls Release directly.
+        /// </summary>
+        private void _Dispose()
+        {
+            if (!m_bIsDisposed)
+            {
+                Release();
+                m_bIsDisposed = true;
+            }
+        }
+
+        /// <summary>
+        /// This overload copies with no style, passing a null SpecStyle.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool Copy(SpecRecord pRecordTo, int iRecordFrom)
+        {
+            return Copy(pRecordTo, iRecordFrom, (SpecStyle)null);
+        }
+
+        /// <summary>
+        /// This overload passes 0 as the unsigned second argument.
+        /// </summary>
+        public List<int> Select(SpecSelectionType type)
+        {
+            return Select(type, 0u);
+        }
+
+        /// <summary>
+        /// This overload passes -1 as the second argument of SortPartition.
+        /// </summary>
+        public void SortPartition(int iPartition)
+        {
+            SortPartition(iPartition, -1);
+        }
+
+        /// <summary>
+        /// This overload passes -2 as the final argument. Both three-argument overloads below end
+        /// up with the same -2.
+        /// </summary>
+        public int FindRecord(string szName, string szMark, int iPerfNum, [MarshalAs(UnmanagedType.U1)] bool bObjectLink)
+        {
+            return FindRecord(szName, szMark, iPerfNum, bObjectLink, -2);
+        }
+
+        /// <summary>
+        /// This overload searches with bObjectLink false and -2 as the final argument.
+        /// </summary>
+        public int FindRecord(string szName, string szMark, int iPerfNum)
+        {
+            return FindRecord(szName, szMark, iPerfNum, false, -2);
+        }
+
+        /// <summary>
+        /// Identical to FindRecord with bObjectLink true. It reaches -2 through the four-argument
+        /// overload.
+        /// </summary>
+        public int FindObjectLinkedRecord(string szName, string szMark, int iPerfNum)
+        {
+            return FindRecord(szName, szMark, iPerfNum, true);
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (!disposing)
+            {
+                Release();
+                return;
+            }
+            _Dispose();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public class McSpecificationObject : McEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcSpecificationObject* m_pClass;
+
+        internal unsafe McSpecificationObject(IMcSpecificationObject* p)
+            : base((IMcEntity*)p)
+        {
+        }
+
+        /// <summary>
+        /// Lazy typed-pointer cache. The temporary handle is always disposed, and mcs_reset clears
+        /// the cache.
+        /// </summary>
+        internal unsafe IMcSpecificationObject* GetImpObj()
+        {
+            SpecificationObjectHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new SpecificationObjectHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcSpecificationObject*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class SpecificationObjectHandle : IDisposable
+{
+    public unsafe IMcSpecificationObject* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcSpecificationObject*(SpecificationObjectHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public partial class McSpecLeader : McEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcSpcLeader* m_pClass;
+
+        internal unsafe McSpecLeader(IMcSpcLeader* p)
+            : base((IMcEntity*)p)
+        {
+        }
+
+        /// <summary>
+        /// Lazy typed-pointer cache. The temporary handle is always disposed, and mcs_reset clears
+        /// the cache.
+        /// </summary>
+        internal unsafe IMcSpcLeader* GetImpObj()
+        {
+            SpcLeaderHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new SpcLeaderHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcSpcLeader*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+
+        /// <summary>
+        /// The parameterless forms use the LINE head and origin types.
+        /// </summary>
+        public void setHeadType()
+        {
+            setHeadType(SpecLeaderHeadType.SL_HEAD_LINE);
+        }
+
+        public void setOriginType()
+        {
+            setOriginType(SpecLeaderOriginType.SL_ORIGIN_LINE);
+        }
+
+        /// <summary>
+        /// This overload passes true as the second argument.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool UpdateSpecification(McSpecification Spec)
+        {
+            return UpdateSpecification(Spec, true);
+        }
+    }
+}
+
+internal partial class SpcLeaderHandle : IDisposable
+{
+    public unsafe IMcSpcLeader* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcSpcLeader*(SpcLeaderHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public static class SpecUtils
+    {
+        /// <summary>
+        /// Both arguments are passed as null, so this works on the current document, as the method
+        /// name says.
+        /// </summary>
+        public static unsafe hresult EraseCurDocSpec()
+        {
+            // The native int result is converted to hresult, so callers inspect the returned value
+            // rather than catching an exception.
+            return Module1.IntToHresult(Module1.EraseDocSpec(null, null));
+        }
+    }
+}
+
+namespace Pelvira.Symbols.Specification
+{
+    public class McSpecNativeCodeUtilities : McObject
+    {
+        [NonSerialized]
+        internal unsafe IMcSpecNativeCodeUtilities* m_pClass;
+
+        /// <summary>
+        /// Lazy typed-pointer cache. The temporary handle is always disposed, and mcs_reset clears
+        /// the cache.
+        /// </summary>
+        internal unsafe IMcSpecNativeCodeUtilities* GetImpObj()
+        {
+            SpecNativeCodeUtilitiesHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new SpecNativeCodeUtilitiesHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcSpecNativeCodeUtilities*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class SpecNativeCodeUtilitiesHandle : IDisposable
+{
+    public unsafe IMcSpecNativeCodeUtilities* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcSpecNativeCodeUtilities*(SpecNativeCodeUtilitiesHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Architecture
+{
+    /// <summary>
+    /// controlList is created empty, so handlers can add to it without a null check.
+    /// </summary>
+    public class OnShowFormEventArgs : EventArgs
+    {
+        public System.Collections.Generic.List<object> controlList;
+
+        public OnShowFormEventArgs()
+        {
+            controlList = new System.Collections.Generic.List<object>();
+        }
+    }
+}
+
+namespace Pelvira.Architecture
+{
+    public class McRoom : McSquare
+    {
+        [NonSerialized]
+        internal unsafe IMcRoom* m_pClass;
+
+        /// <summary>
+        /// This is a public static field, not an event, so any code can replace or clear the whole
+        /// handler list. It is shared by all rooms.
+        /// </summary>
+        public static EventHandler<Pelvira.Architecture.OnShowFormEventArgs> OnShowForm;
+
+        /// <summary>
+        /// Lazy typed-pointer cache. The temporary handle is always disposed, and mcs_reset clears
+        /// the cache.
+        /// </summary>
+        internal unsafe IMcRoom* GetImpObj()
+        {
+            RoomHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new RoomHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcRoom*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+
+        /// <summary>
+        /// The null check skips the call when no handler is attached. The field is read twice, once
+        /// for the check and once for the call.
+        /// </summary>
+        public static void Fire_OnShowForm(object sender, Pelvira.Architecture.OnShowFormEventArgs @params)
+        {
+            if (Pelvira.Architecture.McRoom.OnShowForm != null)
+            {
+                Pelvira.Architecture.McRoom.OnShowForm(sender, @params);
+            }
+        }
+    }
+}
+
+internal partial class RoomHandle : IDisposable
+{
+    public unsafe IMcRoom* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcRoom*(RoomHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Architecture
+{
+    public class McPtObject : McCdEntity
+    {
+        [NonSerialized]
+        internal unsafe IMcPTObject* m_pClass;
+
+        /// <summary>
+        /// Lazy typed-pointer cache. The temporary handle is always disposed, and mcs_reset clears
+        /// the cache.
+        /// </summary>
+        internal unsafe IMcPTObject* GetImpObj()
+        {
+            PtObjectHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new PtObjectHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcPTObject*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+    }
+}
+
+internal partial class PtObjectHandle : IDisposable
+{
+    public unsafe IMcPTObject* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcPTObject*(PtObjectHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Architecture
+{
+    public class McPTBaseWall : McPtObject
+    {
+        /// <summary>
+        /// This field hides the base class's m_pClass. Each level keeps and resets its own cached
+        /// pointer, and this reset calls the base reset too.
+        /// </summary>
+        [NonSerialized]
+        internal unsafe IMcPTBaseWall* m_pClass;
+
+        internal Pelvira.Architecture.McPTBaseWall.WallSubObjectsCollection m_pCollection;
+
+        public Pelvira.Architecture.McPTBaseWall.WallSubObjectsCollection SubObjects
+        {
+            get
+            {
+                // The collection is created once per wrapper on first access and then reused.
+                if ((object)m_pCollection == null)
+                {
+                    m_pCollection = new Pelvira.Architecture.McPTBaseWall.WallSubObjectsCollection(this);
+                }
+                return m_pCollection;
+            }
+        }
+
+        /// <summary>
+        /// Lazy typed-pointer cache. The temporary handle is always disposed, and mcs_reset clears
+        /// the cache.
+        /// </summary>
+        internal unsafe IMcPTBaseWall* GetImpObj()
+        {
+            PtBaseWallHandle handle;
+            if (m_pClass == null)
+            {
+                handle = new PtBaseWallHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                var assigned = default(bool);
+                try
+                {
+                    m_pClass = (IMcPTBaseWall*)handle;
+                    assigned = true;
+                }
+                finally
+                {
+                    if (!assigned)
+                    {
+                        ((IDisposable)handle).Dispose();
+                    }
+                }
+                ((IDisposable)handle).Dispose();
+            }
+            return m_pClass;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+
+        public class WallSubObjectsCollection : CustomICollection<McObjectId>
+        {
+            internal Pelvira.Architecture.McPTBaseWall m_owner;
+
+            /// <summary>
+            /// Keeps a back-reference to the wall, so the collection works on that wall's
+            /// sub-objects.
+            /// </summary>
+            internal WallSubObjectsCollection(Pelvira.Architecture.McPTBaseWall obj)
+            {
+                m_owner = obj;
+            }
+        }
+    }
+}
+
+internal partial class PtBaseWallHandle : IDisposable
+{
+    public unsafe IMcPTBaseWall* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcPTBaseWall*(PtBaseWallHandle a)
+    {
+        return a.Handle;
+    }
+
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
+    }
+}
+
+namespace Pelvira.Architecture
+{
+    public class TryModifyCancelEventArgs : System.ComponentModel.CancelEventArgs
+    {
+        /// <summary>
+        /// Cancel starts as false, so modification proceeds unless a handler sets it.
+        /// </summary>
+        public TryModifyCancelEventArgs() :
+                base(default(bool))
+        {
+        }
+    }
+}

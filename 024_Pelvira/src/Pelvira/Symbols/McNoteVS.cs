@@ -1,0 +1,66 @@
+namespace Pelvira.Symbols
+{
+	using System.ComponentModel;
+	using System.Runtime.InteropServices;
+
+	public class McNoteVS : McEntityVS
+	{
+		/// <summary>
+		/// Circle=0, Rectangle=1; keep the order if the values are stored.
+		/// </summary>
+		public enum TypesViews
+		{
+			Circle,
+			Rectangle
+		}
+
+		/// <summary>
+		/// This field hides the base m_pClass; both caches exist, and each mcs_reset clears its own
+		/// before chaining down.
+		/// </summary>
+		[global::System.NonSerialized]
+		internal unsafe global::IMcEntityEView* m_pClass;
+
+		internal unsafe McNoteVS(global::IMcEntityEView* p)
+			: base((global::IMcEntityVS*)p)
+		{
+		}
+
+		/// <summary>
+		/// Caches the view interface on first use; the temporary handle is released once the
+		/// pointer is stored.
+		/// </summary>
+		internal unsafe global::IMcEntityEView* GetImpObj()
+		{
+			global::McEntityEViewHandle handle;
+			global::McEntityEViewHandle pending = default(global::McEntityEViewHandle);
+			if (this.m_pClass == null)
+			{
+				handle = new global::McEntityEViewHandle((global::IUnknown*)base.GetIntPtr());
+				bool flag = false;
+				try
+				{
+					pending = handle;
+					this.m_pClass = (global::IMcEntityEView*)handle;
+					flag = true;
+				}
+				finally
+				{
+					if (!flag)
+					{
+						((global::System.IDisposable)pending).Dispose();
+					}
+				}
+				((global::System.IDisposable)handle).Dispose();
+			}
+			return this.m_pClass;
+		}
+
+		[global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+		public override unsafe void mcs_reset([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool bCallFromDispose)
+		{
+			this.m_pClass = null;
+			base.mcs_reset(bCallFromDispose);
+		}
+	}
+}

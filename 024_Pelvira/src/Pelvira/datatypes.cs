@@ -1,0 +1,436 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Reflection;
+using Pelvira.Units;
+
+namespace Pelvira
+{
+    /// <summary>
+    /// Base model for one editable value shown in the property grid; subclasses supply the value,
+    /// its name and its type, and every other member has a neutral default.
+    /// </summary>
+    [global::System.Serializable()]
+    abstract public class McDynamicProperty
+    {
+        abstract public object GetValue();
+        virtual public bool IsBrowsable { get { return true; } }
+        virtual public bool IsReadOnly { get { return false; } }
+        /// <summary>
+        /// Returns false by default, so a property that does not override this reports that the
+        /// write was refused.
+        /// </summary>
+        virtual public bool SetValue(object val) { return false; }
+
+        virtual public ExAttributesProperties ExtendedAtributes { get { return ExAttributesProperties.Default; } }
+        virtual public Pelvira.Units.MeasureCategory UnitCategory { get { return Pelvira.Units.MeasureCategory.NONE; } }
+        virtual public Pelvira.Units.Name UnitName { get { return Pelvira.Units.Name.NONE; } }
+
+        virtual public string Description { get { return string.Empty; } }
+        virtual public string DisplayName { get { return string.Empty; } }
+        abstract public string Name { get; }
+        virtual public string Category { get { return string.Empty; } }
+
+        virtual public System.ComponentModel.TypeConverter Converter { get { return null; } }
+        virtual public IMcDynamicPropertyEditor GetEditor() { return null; }
+
+        virtual public System.Collections.ICollection GetStandardValues() { return null; }
+        virtual public StandardValueTypeEnum GetStandardValueType() { return StandardValueTypeEnum.None; }
+
+        /// <summary>
+        /// Answers whether a property offers a list of choices and whether the user is limited to
+        /// that list.
+        /// </summary>
+        public enum StandardValueTypeEnum
+        {
+            None = 1,
+            Exclusive = 2,
+            NonExclusive = 3
+        }
+
+        abstract public Type PropertyType { get; }
+    }
+
+    /// <summary>
+    /// Holds a UITypeEditor for a property, but EditValue always returns false and never opens it.
+    /// </summary>
+    class McPDPropertyEditor : IMcDynamicPropertyEditor
+    {
+        public System.Drawing.Design.UITypeEditor m_pedit;
+        public McPDPropertyEditor(System.Drawing.Design.UITypeEditor pedit)
+        {
+            m_pedit = pedit;
+        }
+        public virtual bool EditValue(McDynamicProperty prop, System.Collections.Generic.List<McObjectId> selection, IWin32Window parent)
+        { return false; }
+    }
+
+    /// <summary>
+    /// Adapts a System.ComponentModel PropertyDescriptor and the object it reads from to the
+    /// McDynamicProperty model.
+    /// </summary>
+    public class McPDProperty:McDynamicProperty
+    {
+        private System.ComponentModel.PropertyDescriptor m_pd;
+        private object m_context;
+
+        public McPDProperty(McProperty pd)
+        {
+            // The McProperty is itself a PropertyDescriptor, and its Source becomes the object
+            // that values are read from and written to.
+            m_pd = (System.ComponentModel.PropertyDescriptor)pd;
+            m_context = pd.Source;
+        }
+        public McPDProperty(System.ComponentModel.PropertyDescriptor pd, object context)
+        {
+            m_pd = pd;
+            m_context = context;
+        }
+
+        public override object GetValue() { return m_pd.GetValue(m_context); }
+        /// <summary>
+        /// Always returns true; a failure inside the descriptor comes out as an exception instead
+        /// of false.
+        /// </summary>
+        public override bool SetValue(object val) { m_pd.SetValue(m_context, val); return true; }
+
+        override public string Name { get { return m_pd.Name; } }
+        public override bool IsBrowsable
+        {
+            get 
+            {
+                // Looks for a public parameterless ToString on the property type, including
+                // inherited ones.
+                System.Reflection.MethodInfo mi = m_pd.PropertyType
+                    .GetMethod("ToString", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.FlattenHierarchy, null, System.Type.EmptyTypes, null);
+                // A type whose only ToString is the one from object would show just its type name,
+                // so it is hidden from the grid.
+                if (mi == null || mi.DeclaringType == typeof(object))
+                    return false;
+                return m_pd.IsBrowsable; 
+            }
+        }
+        public override bool IsReadOnly { get { return m_pd.IsReadOnly; } }
+
+        public override ExAttributesProperties ExtendedAtributes
+        {
+            get 
+            {
+                // ExtendedPropertyAttribute is optional; without it the defaults from the base
+                // class apply.
+                ExtendedPropertyAttribute a = m_pd.Attributes[typeof(ExtendedPropertyAttribute)] as ExtendedPropertyAttribute;
+                if (a != null)
+                    return a.Flags;
+                return ExAttributesProperties.Default;
+            }
+        }
+        public override Pelvira.Units.MeasureCategory UnitCategory
+        {
+            get
+            {
+                ExtendedPropertyAttribute a = m_pd.Attributes[typeof(ExtendedPropertyAttribute)] as ExtendedPropertyAttribute;
+                if (a != null)
+                    return a.UnitCategory;
+                return MeasureCategory.NONE;
+            }
+        }
+
+        override public string Description { get { return m_pd.Description; } }
+        override public string DisplayName { get { return m_pd.DisplayName; } }
+        override public string Category { get { return m_pd.Category; } }
+
+        public override System.ComponentModel.TypeConverter Converter
+        {
+            get 
+            {
+                System.ComponentModel.TypeConverter td = m_pd.Converter;
+                // A framework converter is dropped for non-enum values that can be marshalled as
+                // they are, so such values go through with no converter; custom and enum
+                // converters are always kept.
+                if (td != null && td.GetType().Namespace.Contains("System.ComponentModel")
+                    && !m_pd.PropertyType.IsEnum)
+                    if (global::Module1.IsMarshalableValue(GetValue()))
+                        return null;
+                return td;
+            }
+        }
+        public override IMcDynamicPropertyEditor GetEditor()
+        {
+            System.Drawing.Design.UITypeEditor e = m_pd.GetEditor(typeof(System.Drawing.Design.UITypeEditor)) as System.Drawing.Design.UITypeEditor;
+            if (e != null)
+                return new McPDPropertyEditor(e);
+            return null;
+        }
+        override public System.Collections.ICollection GetStandardValues()
+        {
+            // Standard values exist only when there is a converter; this uses the same filtered
+            // Converter, so a dropped framework converter also means no list.
+            System.ComponentModel.TypeConverter c = Converter;
+            if (c != null)
+            {
+                // Standard-value calls get a context built from the owning object and this
+                // descriptor.
+                DummyTypeDescriptorContext context = new DummyTypeDescriptorContext(m_context, m_pd);
+                return c.GetStandardValues(context);
+            }
+            return null;
+        }
+        override public StandardValueTypeEnum GetStandardValueType()
+        {
+            System.ComponentModel.TypeConverter c = Converter;
+            if (c != null)
+            {
+                DummyTypeDescriptorContext context = new DummyTypeDescriptorContext(m_context, m_pd);
+                if (c.GetStandardValuesSupported(context))
+                    return c.GetStandardValuesExclusive(context) ? StandardValueTypeEnum.Exclusive : StandardValueTypeEnum.NonExclusive;
+            }
+            return StandardValueTypeEnum.None;
+        }
+        public override Type PropertyType
+        {
+            get { return m_pd.PropertyType;}
+        }
+    }
+
+    public partial class McProperties : System.MarshalByRefObject, System.ComponentModel.ICustomTypeDescriptor, IDisposable, System.Collections.IEnumerable
+    {
+        /// <summary>
+        /// Flag values for the property sets; each is cast straight to the native mcsPropertyType,
+        /// so the numbers must match it.
+        /// </summary>
+        public enum PropertyType
+        {
+            Field	= 0x10000,
+            Project = 0x80000,
+            User	= 0x40000,
+            Custom	= 0x4000,
+            Object	= 0x2000,
+            System	= 0x1000
+        }
+        internal hresult m_hr;
+        public virtual hresult result { get { return m_hr; } }
+
+        internal McPropertySource m_pPtr;
+        internal mcsPropertyType m_iPropType;
+        internal bool m_Disposed;
+        public McPropertySource Source { get { return m_pPtr; } }
+
+        internal McProperties(McPropertySource pSrc, mcsPropertyType iType)
+        {
+            m_Disposed = false;
+            m_pPtr = pSrc;
+            m_iPropType = iType;
+        }
+        public virtual System.ComponentModel.AttributeCollection GetAttributes()
+        {
+            return System.ComponentModel.TypeDescriptor.GetAttributes(this, true);
+        }
+        public virtual System.ComponentModel.TypeConverter GetConverter()
+        {
+            return System.ComponentModel.TypeDescriptor.GetConverter(this, true);
+        }
+        public virtual System.ComponentModel.EventDescriptorCollection GetEvents()
+        {
+            return System.ComponentModel.TypeDescriptor.GetEvents(this, true);
+        }
+        public virtual System.ComponentModel.EventDescriptorCollection GetEvents(System.Attribute[] attributes)
+        {
+            return System.ComponentModel.TypeDescriptor.GetEvents(this, attributes, true);
+        }
+        public virtual string GetComponentName()
+        {
+            return System.ComponentModel.TypeDescriptor.GetComponentName(this, true);
+        }
+        public virtual object GetPropertyOwner(System.ComponentModel.PropertyDescriptor pd)
+        {
+            // Every property belongs to this collection, so the grid reads and writes values
+            // through it.
+            return this;
+        }
+        public virtual System.ComponentModel.PropertyDescriptorCollection GetProperties()
+        {
+            return GetProperties(null);
+        }
+        public virtual System.ComponentModel.PropertyDescriptorCollection GetProperties(System.Attribute[] attributes)
+        {
+            // With no filter, every property is returned; otherwise only those whose attributes
+            // match all the given ones.
+            System.Collections.Generic.List<McProperty> list = GetProps();
+            if (attributes == null)
+                return new System.ComponentModel.PropertyDescriptorCollection(list.ToArray());
+
+            System.ComponentModel.PropertyDescriptorCollection res = new System.ComponentModel.PropertyDescriptorCollection(null);
+            foreach (McProperty prop in list)
+            {
+                if (prop.Attributes.Matches(attributes))
+                    res.Add(prop);
+            }
+            return res;
+        }
+        public virtual object GetEditor(System.Type editorBaseType)
+        {
+            return System.ComponentModel.TypeDescriptor.GetEditor(this, editorBaseType, true);
+        }
+        public virtual System.ComponentModel.PropertyDescriptor GetDefaultProperty()
+        {
+            return System.ComponentModel.TypeDescriptor.GetDefaultProperty(this, true);
+        }
+        public virtual System.ComponentModel.EventDescriptor GetDefaultEvent()
+        {
+            return System.ComponentModel.TypeDescriptor.GetDefaultEvent(this, true);
+        }
+        public virtual string GetClassName()
+        {
+            return System.ComponentModel.TypeDescriptor.GetClassName(this, true);
+        }
+        /// <summary>
+        /// Finalize and dispose do the same thing: drop the source reference and mark the object
+        /// disposed; there is no native resource to free here.
+        /// </summary>
+        void OnFinalize()
+        {
+            this.m_pPtr = null;
+            this.m_Disposed = true;
+        }
+        void OnDispose()
+        {
+            this.m_pPtr = null;
+            this.m_Disposed = true;
+        }
+        public virtual System.Collections.IEnumerator GetEnumerator()
+        {
+            return GetProperties().GetEnumerator();
+        }
+        [global::System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                this.OnDispose();
+            }
+            else
+            {
+                this.OnFinalize();
+            }
+        }
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        ~McProperties()
+        {
+            this.Dispose(false);
+        }
+    }
+    public class McPropertySource : McObject
+    {
+        internal McProperties m_ObjectProps;
+        internal McProperties m_CustomProps;
+        internal McProperties m_SystemProps;
+        [NonSerialized]
+        internal unsafe IMcPropertySource* m_pClass;
+
+        internal new void reset()
+        {
+            this.m_ObjectProps = null;
+            this.m_SystemProps = null;
+            this.m_CustomProps = null;
+        }
+        /// <summary>
+        /// Gets the native interface once and caches it; mcs_reset clears the cache so the next
+        /// call gets it again.
+        /// </summary>
+        internal new unsafe IMcPropertySource* GetImpObj()
+        {
+            if (this.m_pClass == null)
+            {
+                using (global::NativeComHandle handle = new global::NativeComHandle((IUnknown*)GetIntPtr()))
+                {
+                    // Only the raw pointer is kept from the handle, and the handle is disposed
+                    // when the using block ends.
+                    this.m_pClass = handle;
+                }
+            }
+            return this.m_pClass;
+        }
+        [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+        public override unsafe void mcs_reset([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool bCallFromDispose)
+        {
+            this.m_pClass = null;
+            base.mcs_reset(bCallFromDispose);
+        }
+        void OnFinalize()
+        {
+            reset();
+        }
+        void OnDispose()
+        {
+            reset();
+        }
+        /// <summary>
+        /// Makes a new collection on every call, unlike the three cached properties below.
+        /// </summary>
+        public virtual McProperties GetProperties(McProperties.PropertyType type)
+        {
+            return new McProperties(this, (mcsPropertyType)type);
+        }
+        public virtual McProperties ObjectProperties
+        {
+            get
+            { 
+                // Made on first access and kept until reset clears it.
+                if (this.m_ObjectProps == null)
+                    this.m_ObjectProps = new McProperties(this, (mcsPropertyType)McProperties.PropertyType.Object);
+                return this.m_ObjectProps;
+            }
+        }
+        public virtual McProperties CustomProperties
+        {
+            get
+            { 
+                if (this.m_CustomProps == null)
+                    this.m_CustomProps = new McProperties(this, (mcsPropertyType)McProperties.PropertyType.Custom);
+                return this.m_CustomProps;
+            }
+        }
+        public virtual McProperties SystemProperties
+        {
+            get
+            { 
+                if (this.m_SystemProps == null)
+                    this.m_SystemProps = new McProperties(this, (mcsPropertyType)McProperties.PropertyType.System);
+                return this.m_SystemProps;
+            }
+        }
+        [global::System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        {
+            // The finally block makes sure the base object is disposed even if clearing the cached
+            // collections throws.
+            if (disposing)
+            {
+                try
+                {
+                    this.OnDispose();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+                    this.OnFinalize();
+                }
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+
+using vc.cppcli.attributes.w;
+
+/// <summary>
+/// Opaque native block of 36 bytes. The declared field is an int, so Size alone sets the 36-byte
+/// layout.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size=36)]
+[UnsafeValueType]
+[NativeCppClass]
+internal struct SubentityInfo
+{
+private int nativeData;
+}

@@ -1,0 +1,52 @@
+#region Using directives
+
+
+using System.Windows;
+using System.Windows.Controls;
+
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Multicad.Plot;
+using Pelvira.Symbols;
+using Pelvira.Symbols.ParametricObjects;
+using Pelvira.Symbols.ParametricObjects.ParametricElements;
+using Pelvira.Symbols.ParameterSet;
+using Multicad.Settings;
+using Multicad.Standards;
+using Multicad.Standards.Drawings;
+using Multicad.Assembler;
+using Multicad.MG3DApi;
+using Pelvira.Wpf;
+using Pelvira.Wpf.Extensions;
+
+#endregion
+
+namespace Pelvira.Architecture.Controls
+{
+    /// <summary>
+    /// Логика взаимодействия для CreateFloorPlanDialog.xaml
+    /// </summary>
+    public partial class CreateFloorPlanDialog : McWindow
+    {
+        /// <summary>
+        /// The shared loaded handler from McWindow is attached here, so it runs each time this
+        /// dialog loads.
+        /// </summary>
+        public CreateFloorPlanDialog()
+        {
+            InitializeComponent();
+
+            this.Loaded += McWindow.CommonWindow_Loaded;
+        }
+
+        /// <summary>
+        /// Position and size are both persisted, so the dialog reopens where and how large it was
+        /// last left.
+        /// </summary>
+        protected override WindowPersistedParameters PersistedParameters
+        {
+            get { return WindowPersistedParameters.Position | WindowPersistedParameters.Size; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Pelvira.Architecture
+{
+    /// <summary>
+    /// Starts interactive placement of an object.
+    /// </summary>
+    internal interface IObjectPlacer
+    {
+        void StartObjectPlacement();
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using Pelvira.AplicationServices;
+using Pelvira.Architecture.Commands;
+using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.Geometry;
+
+namespace Pelvira.Architecture
+{
+    /// <summary>
+    /// Предоставляет размещение объекта на основе заданного стиля
+    /// </summary>
+    internal class StyledObjectPlacer : IObjectPlacer
+    {
+        /// <summary>
+        /// Never null; the constructor rejects null.
+        /// </summary>
+        private readonly StyleNode _style;
+        
+        /// <param name="style">Стиль размещаемого объекта</param>
+        public StyledObjectPlacer(StyleNode style)
+        {
+            if (style == null)
+            {
+                throw new ArgumentNullException("style");
+            }
+            _style = style;
+        }
+
+        /// <summary>
+        /// The style goes into a static field that the placement command reads. The current command
+        /// is terminated before the new one starts.
+        /// </summary>
+        public void StartObjectPlacement()
+        {
+            //Вернуть объектно-определяющий стиль при размещении элемента
+            ArchPlaceStyleCommand.StyleForNewObject = _style;
+            McContext.TerminateCommand();
+            var category = _style.Category;
+            // Categories are compared by reference, so only the shared StoreyObjectCategory
+            // instances match. Any other category sets the style but starts no command.
+            if (ReferenceEquals(category, StoreyObjectCategory.Window) ||
+                ReferenceEquals(category, StoreyObjectCategory.Door) ||
+                ReferenceEquals(category, StoreyObjectCategory.Wall) ||
+                ReferenceEquals(category, StoreyObjectCategory.Column)
+                )
+            {
+                McContext.ExecuteCommand(ArchInitializer.CommandNames.PlaceStyledObject, true);
+            }
+            else if (ReferenceEquals(category, StoreyObjectCategory.Slab))
+            {
+                McContext.ExecuteCommand(ArchInitializer.CommandNames.CreateSlab, true);
+            }
+            else if (ReferenceEquals(category, StoreyObjectCategory.Roof))
+            {
+                McContext.ExecuteCommand(ArchInitializer.CommandNames.CreateRoof, true);
+            }
+        }
+    }
+}
