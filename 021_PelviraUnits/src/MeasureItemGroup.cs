@@ -1,8 +1,6 @@
-using Pelvira.BCF;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using PelviRa.ServiceFunctions;
 
 namespace Pelvira.Units
 {

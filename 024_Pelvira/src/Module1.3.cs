@@ -906,17 +906,6 @@ internal static void FreeGCMem()
     mcReleaseGCVictims();
 }
 
-internal static void OnAssemblyLoad(object sender, System.AssemblyLoadEventArgs e)
-{
-    System.Reflection.Assembly v = e.LoadedAssembly;
-    // Only assemblies that the loader recognises get processed. Every other assembly load passes
-    // through untouched.
-    if (Pelvira.AssemblyManaging.gpNetLoader.isOurAssembly(v))
-    {
-        Pelvira.AssemblyManaging.gpNetLoader.ProcessAssembly(v);
-    }
-}
-
 internal static void alternateGates()
 {
     Renlelia.BTGate.Gate = new Renlelia.BTGateImpl();

@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 using Pelvira.Runtime;
 using Pelvira;
 using System;
-using Multicad.UI.CommandLine;
 
 namespace Pelvira.AplicationServices
 {
@@ -928,7 +927,7 @@ namespace Pelvira.AplicationServices
     /// Tab manager that uninitMcContext tears down. It may never be created, which is why
     /// uninitMcContext checks it for null.
     /// </summary>
-    internal static Pelvira.UI.CommandLine.McTabManager m_TabManager;
+    internal static McTabManager m_TabManager;
 
     internal static McTheme m_Theme;
 

@@ -1,0 +1,23 @@
+namespace Pelvira.Units
+{
+	// Имена единиц измерения; числа - значения атрибута id в XML-конфигурации
+	public enum Name
+	{
+		Undefined = -1,
+		Default = 0,
+		None = 1,
+		Millimeters = 2,
+		Centimeters = 3,
+		Meters = 4,
+		Inches = 5,
+		Feet = 6,
+		Degrees = 7,
+		Radians = 8,
+		Gradians = 9,
+		Minutes = 10,
+		Seconds = 11,
+		LinearSmall = 12,
+		LinearMiddle = 13,
+		LinearLarge = 14
+	}
+}

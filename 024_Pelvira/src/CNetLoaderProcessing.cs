@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Pelvira.Engine;
+using Pelvira.Runtime;
+
+/// <summary>
+/// Loading and processing of plug-in assemblies: extension applications and their commands.
+/// </summary>
+internal sealed partial class CNetLoader {
+  private const int E_FAIL = unchecked((int)0x80004005);
+
+  /// <summary>
+  /// Loads a .Net dll and processes it; an assembly that the domain already holds raises no load
+  /// event, so it is processed here as well.
+  /// </summary>
+  public int LoadDLL(string sPath, out Assembly ppNewAssm) {
+    ppNewAssm = null;
+    try {
+      ppNewAssm = Assembly.LoadFrom(sPath);
+    }
+    catch (Exception e) {
+      NativeHost.WriteMessage("Cannot load " + sPath + ": " + e.Message);
+      return E_FAIL;
+    }
+    return ProcessAssembly(ppNewAssm);
+  }
+
+  /// <summary>
+  /// Our assemblies are this one and those built against it.
+  /// </summary>
+  public bool isOurAssembly(Assembly pAssm) {
+    if (pAssm == excecutingAssm) {
+      return true;
+    }
+    if (pAssm.IsDynamic) {
+      return false;
+    }
+    foreach (AssemblyName refName in pAssm.GetReferencedAssemblies()) {
+      if (string.Equals(refName.Name, excecutingAssmName.Name, StringComparison.OrdinalIgnoreCase)) {
+        return true;
+      }
+    }
+    return false;
+  }
+
+  /// <summary>
+  /// Initialises the extension applications of an assembly once and registers its commands.
+  /// </summary>
+  public int ProcessAssembly(Assembly pAssm) {
+    if (m_pAssemblies.Contains(pAssm)) {
+      return 0;
+    }
+    m_pAssemblies.Add(pAssm);
+    Type[] types;
+    try {
+      types = pAssm.GetTypes();
+    }
+    catch (ReflectionTypeLoadException e) {
+      // Types that cannot load here (WPF under Mono) are skipped; the others are processed.
+      types = e.Types;
+    }
+    List<Type> commandClasses = new List<Type>();
+    foreach (CommandClassAttribute attr in pAssm.GetCustomAttributes(typeof(CommandClassAttribute), false)) {
+      commandClasses.Add(attr.Type);
+    }
+    int result = 0;
+    foreach (Type type in types) {
+      if (type == null) {
+        continue;
+      }
+      if (type.IsClass && !type.IsAbstract && typeof(IExtensionApplication).IsAssignableFrom(type)) {
+        try {
+          IExtensionApplication app = (IExtensionApplication)Activator.CreateInstance(type);
+          m_pExtApps.Add(app);
+          app.Initialize();
+          IUIExtensionApplication uiApp = app as IUIExtensionApplication;
+          if (uiApp != null) {
+            uiApp.InitializeUI();
+          }
+        }
+        catch (Exception e) {
+          NativeHost.WriteMessage(type.FullName + ": " + (e.InnerException ?? e).Message);
+          result = E_FAIL;
+        }
+      }
+      if (!commandClasses.Contains(type) && type.IsDefined(typeof(ContainsCommandsAttribute), false)) {
+        commandClasses.Add(type);
+      }
+    }
+    foreach (Type type in commandClasses) {
+      RegisterCommands(type);
+    }
+    return result;
+  }
+
+  private void RegisterCommands(Type type) {
+    object instance = null;
+    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
+      foreach (CommandMethodAttribute attr in method.GetCustomAttributes(typeof(CommandMethodAttribute), false)) {
+        MethodInfo target = method;
+        Action execute = delegate {
+          // An instance command runs on one object of its class, made at its first run.
+          if (!target.IsStatic && instance == null) {
+            instance = Activator.CreateInstance(type, true);
+          }
+          target.Invoke(target.IsStatic ? null : instance, null);
+        };
+        m_Commands.Add(NativeHost.AddCommand(attr.GlobalName, attr.Flags, execute, null));
+      }
+    }
+  }
+};

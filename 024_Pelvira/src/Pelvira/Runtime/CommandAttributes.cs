@@ -1,0 +1,78 @@
+using System;
+
+namespace Pelvira.Runtime
+{
+	/// <summary>
+	/// Метод - команда, вызываемая по имени из командной строки
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class CommandMethodAttribute : Attribute, ICommandLineCallable
+	{
+		public CommandMethodAttribute(string globalName) : this(globalName, CommandFlags.Modal) { }
+
+		public CommandMethodAttribute(string globalName, CommandFlags flags)
+		{
+			GlobalName = globalName;
+			Flags = flags;
+		}
+
+		public Type ContextMenuExtensionType { get; set; }
+		public CommandFlags Flags { get; private set; }
+		public string GlobalName { get; private set; }
+		public string GroupName { get; set; }
+		public string HelpFileName { get; set; }
+		public string HelpTopic { get; set; }
+		public string LocalizedNameId { get; set; }
+	}
+
+	/// <summary>
+	/// Класс, методы которого отмечены CommandMethodAttribute
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ContainsCommandsAttribute : Attribute
+	{
+	}
+
+	/// <summary>
+	/// Класс сборки с командами
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+	public sealed class CommandClassAttribute : Attribute
+	{
+		public CommandClassAttribute(Type type)
+		{
+			Type = type;
+		}
+
+		public Type Type { get; private set; }
+	}
+
+	/// <summary>
+	/// Пользовательский объект: идентификатор класса, имя и название
+	/// </summary>
+	public class CustomEntityAttribute : McImplementationAttribute
+	{
+		public CustomEntityAttribute(string classId, string uiName, string caption)
+			: base(classId, uiName, caption)
+		{
+		}
+
+		public CustomEntityAttribute(int majorVersion, string classId, string uiName, string caption)
+			: this(classId, uiName, caption)
+		{
+			_MajorVersion = majorVersion;
+		}
+	}
+
+	/// <summary>
+	/// Устаревший пользовательский объект, оставленный для чтения старых документов
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ObsoleteEntityAttribute : Attribute
+	{
+	}
+
+	public delegate void CommandDelegate();
+
+	public delegate bool IsCmdEnabledDelegate();
+}

@@ -1,0 +1,54 @@
+#!/usr/bin/env bash
+# build.sh test  - installs what is missing, builds everything, runs every test and ends with
+#                  the line "N passed, N failed".
+# build.sh start - builds and starts the host stand-in with every plug-in that builds; it reads
+#                  commands from standard input.
+set -eo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+install() {
+	if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
+		apt-get update -qq
+		DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb >/dev/null
+	fi
+}
+
+build() {
+	dotnet build Pelvira.slnx -nologo -v:q -clp:ErrorsOnly
+}
+
+# The plug-ins that the host stand-in loads: every plug-in assembly that builds.
+PLUGINS=()
+
+case "$1" in
+test)
+	install
+	build
+	runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+	rm -rf TestResults && mkdir -p TestResults
+	status=0
+	for project in tests/*/*.csproj; do
+		name=$(basename "$project" .csproj)
+		xvfb-run -a mono "$runner" "bin/$name.dll" -noappdomain -xml "TestResults/$name.xml" || status=1
+	done
+	python3 - <<'PY'
+import glob, xml.etree.ElementTree as ET
+passed = failed = 0
+for f in glob.glob("TestResults/*.xml"):
+    for a in ET.parse(f).getroot().iter("assembly"):
+        passed += int(a.get("passed", 0)); failed += int(a.get("failed", 0)) + int(a.get("errors", 0))
+print(f"{passed} passed, {failed} failed")
+PY
+	exit $status
+	;;
+start)
+	install
+	build
+	exec mono bin/CadHost.exe "${PLUGINS[@]/#/bin/}"
+	;;
+*)
+	echo "usage: $0 test|start" >&2
+	exit 2
+	;;
+esac

@@ -1,0 +1,29 @@
+// Stand-in for the native CAD host program: it starts the core as the host did, loads each
+// plug-in named on its command line through the core's loader, then runs the commands typed on
+// standard input (a command's prompts read the lines after it) until the input ends.
+using Pelvira.Engine;
+
+namespace CadHost
+{
+	internal static class Program
+	{
+		private static int Main(string[] args)
+		{
+			NativeHost.Start();
+			foreach (string path in args)
+			{
+				NativeHost.LoadPlugin(path);
+			}
+			string line;
+			while ((line = NativeHost.ReadInput("Command: ")) != null)
+			{
+				if (line.Trim().Length > 0)
+				{
+					NativeHost.RunCommand(line);
+				}
+			}
+			NativeHost.Stop();
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,116 @@
+// Stand-in for the native CAD host: its command table and command line. The native host started
+// the managed side, loaded the plug-ins through the core's loader and ran the commands that a user
+// typed; the host program (stubs/CadHost) and the tests do that through this class. Compiled into
+// the core, where the native code was.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Pelvira.Runtime;
+
+namespace Pelvira.Engine
+{
+	public static class NativeHost
+	{
+		private sealed class Command
+		{
+			public string Name;
+			public CommandFlags Flags;
+			public Action Execute;
+			public Func<bool> IsEnabled;
+		}
+
+		private static readonly List<Command> table = new List<Command>();
+		private static readonly Dictionary<string, Command> byName = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
+
+		/// <summary>Where prompts read the user's answers.</summary>
+		public static TextReader Input = Console.In;
+
+		/// <summary>Where messages and notifications go.</summary>
+		public static TextWriter Output = Console.Out;
+
+		/// <summary>Starts the managed side as the native host did: the core processes itself.</summary>
+		public static void Start()
+		{
+			AssemblyManaging.gpNetLoader.ProcessSelf();
+		}
+
+		/// <summary>Loads a plug-in through the core's loader; 0 on success.</summary>
+		public static int LoadPlugin(string path)
+		{
+			return AssemblyManaging.gpNetLoader.LoadDLL(path);
+		}
+
+		/// <summary>Terminates the extension applications and forgets the commands.</summary>
+		public static void Stop()
+		{
+			AssemblyManaging.gpNetLoader.Deattach();
+			table.Clear();
+			byName.Clear();
+		}
+
+		/// <summary>Adds a command to the table; the handle is its place in the table.</summary>
+		internal static IntPtr AddCommand(string name, CommandFlags flags, Action execute, Func<bool> isEnabled)
+		{
+			Command command = new Command { Name = name, Flags = flags, Execute = execute, IsEnabled = isEnabled };
+			table.Add(command);
+			byName[name] = command;
+			return new IntPtr(table.Count);
+		}
+
+		public static bool IsRegistered(string name)
+		{
+			return byName.ContainsKey(name);
+		}
+
+		public static CommandFlags GetFlags(string name)
+		{
+			return byName[name].Flags;
+		}
+
+		/// <summary>
+		/// Runs a command by name, as typed: a leading "_" (the global-name prefix) is dropped.
+		/// Returns false for a name that is not registered or a command that is not enabled now.
+		/// </summary>
+		public static bool RunCommand(string name)
+		{
+			Command command;
+			string key = name.Trim().TrimStart('_');
+			if (!byName.TryGetValue(key, out command))
+			{
+				WriteMessage("Unknown command \"" + key + "\".");
+				return false;
+			}
+			if (command.IsEnabled != null && !command.IsEnabled())
+			{
+				WriteMessage("Command \"" + command.Name + "\" is not available now.");
+				return false;
+			}
+			try
+			{
+				command.Execute();
+			}
+			catch (Exception e)
+			{
+				Exception inner = e.InnerException ?? e;
+				WriteMessage(command.Name + ": " + inner.GetType().Name + ": " + inner.Message);
+			}
+			return true;
+		}
+
+		/// <summary>Shows a prompt and reads the answer; null at the end of input.</summary>
+		public static string ReadInput(string prompt)
+		{
+			Output.Write(prompt);
+			Output.Flush();
+			string line = Input.ReadLine();
+			Output.WriteLine(line ?? "");
+			return line;
+		}
+
+		public static void WriteMessage(string message)
+		{
+			Output.WriteLine(message);
+			Output.Flush();
+		}
+	}
+}
