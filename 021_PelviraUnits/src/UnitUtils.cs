@@ -282,10 +282,10 @@ namespace Pelvira.Units
                         case HUND_TH_SEC:
                             // Precision codes 4 to 8 mean 1 to 5 decimals on the seconds, so
                             // precision 6 builds the format F2.
-                            outValue = string.Format(g_Culture, "{0:F0}d{1:F2}'{2:F" + (precision-4).ToString(g_Culture) + "}\"", deg, min, sec);
+                            outValue = string.Format(g_Culture, "{0:F0}d{1:F2}'{2:F" + (precision-4).ToString(g_Culture) + "}", deg, min, sec);
                             if (dimzin == AngularSuppressZero.SuppTrail ||
                                 dimzin == AngularSuppressZero.SuppLeadAndTrail)
-                                outValue.TrimEnd("0".ToCharArray());
+                                outValue = outValue.TrimEnd("0".ToCharArray());
                             outValue = outValue + "\"";
                             break;
                         default:
@@ -429,12 +429,11 @@ namespace Pelvira.Units
                         case THOU_SEC:
                         case TENT_TH_SEC:
                         case HUND_TH_SEC:
-                            outValue = ps + appendSpace + deg.ToString(g_Culture) + "d" + min.ToString("F0", g_Culture) + "'" + sec.ToString("F" + (precision - 4).ToString(g_Culture), g_Culture) + "\"" + appendSpace + pe;
-                            // We could do this here, but the meaning per AutoCAD is  to keep the
-                            // last quote mark    -  so we will do it below
+                            outValue = ps + appendSpace + deg.ToString(g_Culture) + "d" + min.ToString("F0", g_Culture) + "'" + sec.ToString("F" + (precision - 4).ToString(g_Culture), g_Culture);
+                            // Trailing zeroes are cut before the last quote mark, which is kept
                             if (dimzin == AngularSuppressZero.SuppTrail ||
                                 dimzin == AngularSuppressZero.SuppLeadAndTrail)
-                                outValue.TrimEnd("0".ToCharArray());
+                                outValue = outValue.TrimEnd("0".ToCharArray());
                             outValue = outValue + "\"";
                             outValue = outValue + appendSpace;
                             outValue = outValue + pe;
@@ -728,13 +727,13 @@ namespace Pelvira.Units
                         case LinearSuppressZero.SuppLeadAndTrail:
                             if (foot != 0)
                             {
-                                tmp = foot.ToString("0f", g_Culture);
+                                tmp = foot.ToString(g_Culture) + "'";
                                 outValue = outValue + tmp;
                                 dofoot = true;
                             }
                             break;
                         default:
-                            tmp = foot.ToString("0f", g_Culture);
+                            tmp = foot.ToString(g_Culture) + "'";
                             outValue = outValue + tmp;
                             dofoot = true;
                             break;
