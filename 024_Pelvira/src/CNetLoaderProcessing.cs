@@ -89,7 +89,15 @@ internal sealed partial class CNetLoader {
       }
     }
     foreach (Type type in commandClasses) {
-      RegisterCommands(type);
+      try {
+        RegisterCommands(type);
+      }
+      catch (Exception e) {
+        // A class whose methods name types that cannot load here keeps its commands out; the
+        // other classes still register theirs.
+        NativeHost.WriteMessage(type.FullName + ": " + e.Message);
+        result = E_FAIL;
+      }
     }
     return result;
   }
