@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-namespace Pelvira
+namespace Pelvira.WinForms
 {
     /// <summary>
     /// Saves form position, size and SplitContainer splitter distances under HKCU\root when the

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Windows.Forms;
-using Pelvira.WinForms.Controls.McsDbFilterCtr;
 
 namespace Pelvira.WinForms.Controls
 {

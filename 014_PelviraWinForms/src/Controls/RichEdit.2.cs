@@ -1,16 +1,10 @@
 using System;
+using Renlelia.GUI.Controls;
 using System.Windows.Forms;
 using Renlelia;
-using Pelvira.Symbology;
 using Pelvira;
-using MapiUtility;
-using MapiForms;
-using MapiBaseTypes;
 using System.Collections.Generic;
-using Renlelia.MetaDocument;
 using System.Linq;
-using IRenlelia.Editor;
-using IRenlelia.MultiLineText;
 
 namespace Pelvira.WinForms.Controls
 {
@@ -1076,12 +1070,12 @@ namespace Pelvira.WinForms.Controls
                 return;
 
             // вызываем события, если они установлены
-            if (be != null)
+            if (_elementClick != null)
             {
                 // The click handler fires only when an element lies under the click.
                 PrintElement pe = getElemetByPoint(e.Location);
                 if (pe != null)
-                    be(this, new EventArgs<PrintElement>(pe));
+                    _elementClick(this, new EventArgs<PrintElement>(pe));
             }
 
             base.OnMouseClick(e);

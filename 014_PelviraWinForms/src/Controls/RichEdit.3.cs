@@ -6,6 +6,7 @@ using Pelvira.Runtime;
 using Pelvira.Text;
 using Pelvira.Text.RTF;
 using System;
+using Renlelia.GUI.Controls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;

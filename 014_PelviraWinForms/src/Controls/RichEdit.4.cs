@@ -10,9 +10,7 @@ namespace Pelvira.WinForms.Controls {
     using Pelvira.Text;
     using Pelvira.DatabaseServices;
     using Renlelia.GUI;
-    using Pelvira.FieldProperties;
-    using Pelvira.DB.Units;
-    using Renlelia.Editor;
+    using Renlelia.GUI.Controls;
 
     public partial class RichEdit : UserControl, IDisposable {
         public sealed partial class CaretManager : IDisposable {

@@ -1,4 +1,5 @@
 using System;
+using Renlelia.GUI.Controls;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -514,7 +515,7 @@ namespace Pelvira.WinForms.Controls
                                             level.StartIndex = levelTag.Parameter;
                                             break;
                                         case "levelfollow":
-                                            level.LevelTextSeparator = (LevelTextNextSymbol)levelTag.Parameter;
+                                            level.LevelTextSeparator = (LevelFollow)levelTag.Parameter;
                                             break;
                                         case "fi":
                                             // Integer division drops fractions. For example, 730
@@ -932,32 +933,32 @@ namespace Pelvira.WinForms.Controls
                     processors.Add("qr", delegate(Node node, Tag tag, RtfDocumentState state, RTFDocument document)
                     {
                         // Alignment is set on both the open paragraph and the running state.
-                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.right;
-                        state.HorizontalAlignment = HorizontalAlignment.right;
+                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.Right;
+                        state.HorizontalAlignment = HorizontalAlignment.Right;
 
                         return true;
                     });
 
                     processors.Add("ql", delegate(Node node, Tag tag, RtfDocumentState state, RTFDocument document)
                     {
-                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.left;
-                        state.HorizontalAlignment = HorizontalAlignment.left;
+                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.Left;
+                        state.HorizontalAlignment = HorizontalAlignment.Left;
 
                         return true;
                     });
 
                     processors.Add("qc", delegate(Node node, Tag tag, RtfDocumentState state, RTFDocument document)
                     {
-                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.center;
-                        state.HorizontalAlignment = HorizontalAlignment.center;
+                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.Center;
+                        state.HorizontalAlignment = HorizontalAlignment.Center;
 
                         return true;
                     });
 
                     processors.Add("qj", delegate(Node node, Tag tag, RtfDocumentState state, RTFDocument document)
                     {
-                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.justified;
-                        state.HorizontalAlignment = HorizontalAlignment.justified;
+                        state.LastParagraphDelemitter.Properties.HorizontalAlignment = HorizontalAlignment.Justify;
+                        state.HorizontalAlignment = HorizontalAlignment.Justify;
 
                         return true;
                     });

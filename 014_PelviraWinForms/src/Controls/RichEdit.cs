@@ -1,4 +1,5 @@
 using System;
+using Renlelia.GUI.Controls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;

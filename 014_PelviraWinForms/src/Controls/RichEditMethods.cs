@@ -1,5 +1,6 @@
 using Pelvira.Text.RTF;
 using System;
+using Renlelia.GUI.Controls;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;

@@ -264,6 +264,43 @@ namespace Pelvira.Text
             return new ReferenceInfo(oID.GetObject(), propertyName, "Text");
         }
 
+        /// <summary>
+        /// The id of a reference embed (its "mcid" field); 0 when it has none.
+        /// </summary>
+        public static uint GetEmbedReferenceID(Node embdNode)
+        {
+            uint id;
+            return uint.TryParse(GetEmbedFieldInfo(embdNode, "mcid"), out id) ? id : 0;
+        }
+
+        /// <summary>
+        /// The {\mcval ...} group that holds the shown text of the embed, or null.
+        /// </summary>
+        public static Node GetVisibleEmbedNode(Node embdNode)
+        {
+            foreach (Fragment f in embdNode.Fragments)
+            {
+                Node n = f as Node;
+                if (n != null && n.Fragments.Count > 0 && n.Fragments[0] is Tag && (n.Fragments[0] as Tag).Name == "mcval")
+                    return n;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The shown text of the embed with its RTF tags, without the \mcval group around it.
+        /// </summary>
+        public static string GetVisibleEmbedTextWithTags(Node embdNode)
+        {
+            Node visible = GetVisibleEmbedNode(embdNode);
+            if (visible == null)
+                return string.Empty;
+            StringBuilder sb = new StringBuilder();
+            for (int i = 1; i < visible.Fragments.Count; i++)
+                sb.Append(visible.Fragments[i].ToString());
+            return sb.ToString().TrimStart(' ');
+        }
+
         public static bool EmbedIsHyperlink(Node embdNode)
         {
             // Looks only at direct tags and tags one level down for \mchref.

@@ -1,3 +1,5 @@
+// Stand-in for Microsoft.Office.Interop.Word (moved from 014): the embedded interop subset of the Word
+// COM types that the code calls. Word automation itself runs only where Word is installed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -367,5 +369,58 @@ namespace Microsoft.Office.Interop.Word
             [DispId(400)]
             get;
         }
+    }
+
+    /// <summary>
+    /// Separator written after a list number.
+    /// </summary>
+    public enum WdTrailingCharacter
+    {
+        wdTrailingTab = 0,
+        wdTrailingSpace = 1,
+        wdTrailingNone = 2
+    }
+
+    /// <summary>
+    /// Style of a list number.
+    /// </summary>
+    public enum WdListNumberStyle
+    {
+        wdListNumberStyleArabic = 0,
+        wdListNumberStyleUppercaseRoman = 1,
+        wdListNumberStyleLowercaseRoman = 2,
+        wdListNumberStyleUppercaseLetter = 3,
+        wdListNumberStyleLowercaseLetter = 4,
+        wdListNumberStyleOrdinal = 5,
+        wdListNumberStyleCardinalText = 6,
+        wdListNumberStyleOrdinalText = 7,
+        wdListNumberStyleBullet = 23,
+        wdListNumberStyleNone = 255
+    }
+
+    /// <summary>
+    /// Font properties of a range or the selection.
+    /// </summary>
+    [Guid("000209F5-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport]
+    public interface Font
+    {
+        int Bold { [DispId(130)] get; [param: In] [DispId(130)] set; }
+        int Italic { [DispId(131)] get; [param: In] [DispId(131)] set; }
+        float Size { [DispId(141)] get; [param: In] [DispId(141)] set; }
+        string Name { [return: MarshalAs(UnmanagedType.BStr)] [DispId(142)] get; [param: In] [param: MarshalAs(UnmanagedType.BStr)] [DispId(142)] set; }
+    }
+
+    /// <summary>
+    /// Paragraph formatting.
+    /// </summary>
+    [Guid("000209F4-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport]
+    public interface ParagraphFormat
+    {
+        float LeftIndent { [DispId(106)] get; [param: In] [DispId(106)] set; }
+        float FirstLineIndent { [DispId(108)] get; [param: In] [DispId(108)] set; }
+        float LineSpacing { [DispId(109)] get; [param: In] [DispId(109)] set; }
+        WdLineSpacing LineSpacingRule { [DispId(110)] get; [param: In] [DispId(110)] set; }
     }
 }

@@ -1,0 +1,67 @@
+using System.Linq;
+using Pelvira.WinForms.Controls;
+using Xunit;
+
+namespace WinForms.Tests
+{
+	public class RichEditTests
+	{
+		const string source = @"{\rtf1\ansi{\fonttbl{\f0\fnil Arial;}}\f0\fs20 one two\par three}";
+
+		static RichEdit load()
+		{
+			return new RichEdit { Rtf = source };
+		}
+
+		// Text positions: the caret counts the leading paragraph delimiter as one more.
+		static void select(RichEdit edit, int start, int length)
+		{
+			edit.Position = start + length;
+			edit.Caret.SelectionStart = start + 1;
+			edit.Caret.SelectionLength = length;
+		}
+
+		[Fact]
+		public void RtfIsLoadedEditedAndSaved()
+		{
+			using (RichEdit edit = load())
+			{
+				Assert.Equal("one two\r\nthree", edit.Text);
+				select(edit, 4, 3);
+				edit.Delete();
+				Assert.Equal("one \r\nthree", edit.Text);
+				using (RichEdit saved = new RichEdit { Rtf = edit.Rtf })
+					Assert.Equal("one \r\nthree", saved.Text);
+			}
+		}
+
+		[Fact]
+		public void EffectCoversTheSelectionOnly()
+		{
+			using (RichEdit edit = load())
+			{
+				select(edit, 4, 3);
+				edit.SetEffect(RichEdit.Effects.Bold);
+				using (RichEdit saved = new RichEdit { Rtf = edit.Rtf })
+				{
+					var runs = saved.Document.Elements.OfType<RichEdit.PrintText>().Where(t => t.Text.Trim().Length > 0).ToList();
+					Assert.Equal(new[] { "one", "two", "three" }, runs.Select(t => t.Text.Trim()));
+					Assert.Equal(new[] { false, true, false }, runs.Select(t => t.TextProperties.Font.Bold));
+				}
+			}
+		}
+
+		[Fact]
+		public void UndoRestoresTheText()
+		{
+			using (RichEdit edit = load())
+			{
+				select(edit, 3, 4);
+				edit.Delete();
+				Assert.Equal("one\r\nthree", edit.Text);
+				edit.History.Undo();
+				Assert.Equal("one two\r\nthree", edit.Text);
+			}
+		}
+	}
+}
