@@ -1,17 +1,11 @@
 using System;
 using System.Windows.Forms;
 using Pelvira.Runtime;
-using Pelvira.Runtime.Forms;
-using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.AplicationServices;
-using Pelvira.DatabaseServices.TypedValues;
-using Pelvira.Geometry;
 using System.Security.Cryptography;
 using System.Security.Permissions;
 using System.Collections.Generic;
 using System.Globalization;
-using Multicad.Plugins.MulticadCOM;
 
 namespace Pelvira
 {
@@ -159,6 +153,85 @@ namespace Pelvira
       }
       return def;
     }
+    /// <summary>
+    /// The culture in which values are shown and read.
+    /// </summary>
+    public static CultureInfo GetCulture()
+    {
+      return CultureInfo.CurrentCulture;
+    }
+
+    /// <summary>
+    /// The text a value is shown with: empty for null, formatted in GetCulture() where it can be.
+    /// </summary>
+    public static string ObjectToString(object value)
+    {
+      if (value == null)
+        return "";
+      var formattable = value as IFormattable;
+      if (formattable != null)
+        return formattable.ToString(null, GetCulture());
+      return value.ToString();
+    }
+
+    /// <summary>
+    /// Column letters of a table to the column's index: "A" is 0, "Z" 25, "AA" 26.
+    /// </summary>
+    public static int ConvertIndex(string column)
+    {
+      if (string.IsNullOrEmpty(column))
+        throw new ArgumentException("Column letters expected", "column");
+      var index = 0;
+      foreach (var c in column.ToUpperInvariant())
+      {
+        if (c < 'A' || c > 'Z')
+          throw new ArgumentException("Column letters expected", "column");
+        index = index * 26 + (c - 'A' + 1);
+      }
+      return index - 1;
+    }
+
+    /// <summary>
+    /// A column's index to its letters: 0 is "A", 26 "AA".
+    /// </summary>
+    public static string ConvertIndex(int index)
+    {
+      if (index < 0)
+        throw new ArgumentOutOfRangeException("index");
+      var letters = "";
+      for (index++; index > 0; index = (index - 1) / 26)
+        letters = (char)('A' + (index - 1) % 26) + letters;
+      return letters;
+    }
+
+    /// <summary>
+    /// The value of a static property or field named by its full path, such as
+    /// "Name.Space.Properties.Resources.Caption", in the loaded assemblies; @default when there is
+    /// none.
+    /// </summary>
+    public static object GetValue(string path, string @default)
+    {
+      var dot = path == null ? -1 : path.LastIndexOf('.');
+      if (dot <= 0)
+        return @default;
+      var typeName = path.Substring(0, dot);
+      var member = path.Substring(dot + 1);
+      const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+      foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+      {
+        var type = assembly.GetType(typeName, false);
+        if (type == null)
+          continue;
+        var property = type.GetProperty(member, flags);
+        if (property != null)
+          return property.GetValue(null, null) ?? @default;
+        var field = type.GetField(member, flags);
+        if (field != null)
+          return field.GetValue(null) ?? @default;
+      }
+      return @default;
+    }
+
     public class ToolStripSystemRendererWithoutLine : ToolStripSystemRenderer
     {
         public ToolStripSystemRendererWithoutLine()

@@ -1,5 +1,4 @@
 using System;
-using Renlelia.Core;
 using Renlelia.Types;
 
 

@@ -25,8 +25,8 @@ namespace Renlelia.StatementProcessor {
         /// <summary>
         /// Method performing evaluation of immediate value
         /// </summary>
-		public override object Process(Context context) {
-			return this.Value as object;
+		public override Object Process(Context context) {
+			return new Object(this.Value);
 		}
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
-using Renlelia.Core;
 using Renlelia.Types;
 
 namespace Renlelia.StatementProcessor

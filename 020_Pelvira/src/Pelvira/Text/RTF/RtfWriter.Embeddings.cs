@@ -138,7 +138,7 @@ namespace Pelvira.Text.Rtf
 
 			// For CS the value is buffered and later wrapped in hidden "<tag>" markup. The leading
 			// space is service text, so it never reaches the plain copy.
-			if (Format == RtfFormat.CS)
+			if (Format == RtfFormat.CxEdit)
 			{
 				Write(" ", true);
                 _embedding = embedding;
@@ -197,7 +197,7 @@ namespace Pelvira.Text.Rtf
             var type = _embedding.Type;
            
 
-            if (Format == RtfFormat.CS)
+            if (Format == RtfFormat.CxEdit)
             {
                 // Cleared first so the property values Write outputs below go to the main buffer
                 // instead of the embedding buffer.

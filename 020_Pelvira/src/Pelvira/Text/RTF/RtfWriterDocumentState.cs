@@ -8,7 +8,7 @@ namespace Pelvira.Text.Rtf
         /// <summary>
         /// Document is being built.
         /// </summary>
-        Initial,
+        Unopened,
 
         /// <summary>
         /// Document has been opened.

@@ -226,7 +226,7 @@ namespace Pelvira.Text.Rtf
 						}
 						break;
 
-					case RtfFormat.CS:
+					case RtfFormat.CxEdit:
 						switch (_data.CurrentProperties.BaselineAlignment)
 						{
 							case RtfBaselineAlignment.Baseline:

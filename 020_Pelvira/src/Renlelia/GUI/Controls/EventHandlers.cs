@@ -12,6 +12,6 @@ namespace Renlelia.GUI.Controls
     /// <summary>
     /// 레이아웃 화면에서 frame, inner line을 선택할 때 쓰이는 이벤트 핸들러
     /// </summary>
-    public delegate void PrintElementClickEventHandler (object sender, EventArgs<RichEdit.PrintElement> element);
+    public delegate void PrintElementClickEventHandler (object sender, EventArgs<Renlelia.RichEdit.PrintElement> element);
 
 }

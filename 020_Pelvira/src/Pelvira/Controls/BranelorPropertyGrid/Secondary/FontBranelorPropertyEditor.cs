@@ -2,9 +2,9 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Pelvira.Controls.BranelorPropertyGrid.Secondary
+namespace Pelvira.Controls.McsPropertyGrid.Secondary
 {
-    class FontBranelorPropertyEditor : IBranelorPropertyEditor
+    class FontMcsPropertyEditor : IMcsPropertyEditor
     {
         Button btn;
         FontDialog fd;
@@ -13,7 +13,7 @@ namespace Pelvira.Controls.BranelorPropertyGrid.Secondary
         /// Height is fixed at 46 here instead of the grid's standard control height, leaving room
         /// for a preview in the chosen font.
         /// </summary>
-        public FontBranelorPropertyEditor()
+        public FontMcsPropertyEditor()
         {
             btn = new Button();
             

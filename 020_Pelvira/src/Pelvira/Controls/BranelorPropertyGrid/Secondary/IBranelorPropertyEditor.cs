@@ -2,13 +2,13 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Pelvira.Controls.BranelorPropertyGrid.Secondary
+namespace Pelvira.Controls.McsPropertyGrid.Secondary
 {
     /// <summary>
     /// Base for grid editors: a subclass creates the control, stores it in _targetPropertyControl
     /// and fills it in InitializeControlVariable.
     /// </summary>
-    public abstract class IBranelorPropertyEditor
+    public abstract class IMcsPropertyEditor
     {
         #region properties and variables
 

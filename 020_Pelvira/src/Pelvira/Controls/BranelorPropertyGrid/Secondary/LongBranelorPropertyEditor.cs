@@ -1,12 +1,12 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Pelvira.Controls.BranelorPropertyGrid.Base;
+using Pelvira.Controls.McsPropertyGrid.Base;
 
 
-namespace Pelvira.Controls.BranelorPropertyGrid.Secondary
+namespace Pelvira.Controls.McsPropertyGrid.Secondary
 {
-    class LongBranelorPropertyEditor : IBranelorPropertyEditor
+    class LongMcsPropertyEditor : IMcsPropertyEditor
     {
         /// <summary>
         /// The numbers are stored in _mode as int, so the switch cases cast back to int to compare.
@@ -28,11 +28,11 @@ namespace Pelvira.Controls.BranelorPropertyGrid.Secondary
         int _mode;
         TextBox tb;
 
-        public LongBranelorPropertyEditor()
+        public LongMcsPropertyEditor()
         {
             tb = new TextBox();
             _targetPropertyControl = tb;
-            tb.Height = Base.BranelorPropertyGrid._standartControlHeight;
+            tb.Height = Base.McsPropertyGrid._standartControlHeight;
             tb.BorderStyle = BorderStyle.None;
             tb.Leave += new System.EventHandler(textBox_Leave);
             tb.TextChanged += new System.EventHandler(textBox_Changed);
