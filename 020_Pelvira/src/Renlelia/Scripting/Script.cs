@@ -141,7 +141,7 @@ namespace Renlelia.Scripting
                 compilerParams.GenerateInMemory = true;
 
                 CompilerResults results = provider.CompileAssemblyFromSource(compilerParams, new string[] { code });
-                if (results.Errors.Count == 0)
+                if (!results.Errors.HasErrors)
                 {
                     Type obejctType = results.CompiledAssembly.GetType("Main");
 

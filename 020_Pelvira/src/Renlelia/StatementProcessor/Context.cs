@@ -307,8 +307,8 @@ namespace Renlelia.StatementProcessor
 
 		/// <summary>
 		/// Lookup order: the prototype chain first, so a name there hides a local one with the same
-		/// name; then local entities; then the handlers. When all fail, a new empty Object is
-		/// returned, and it is stored under name only when create is true. Prototypes are searched
+		/// name; then local entities; then the handlers. When all fail, a new empty Object is stored
+		/// under name and returned when create is true, and null otherwise. Prototypes are searched
 		/// with create false, so nothing is written into a shared scope.
 		/// </summary>
 		public virtual Object GetEntity(string name, bool create)
@@ -337,9 +337,8 @@ namespace Renlelia.StatementProcessor
 					}
 				}
 
-				value = new Object();
 				if (create)
-					(entities ?? (entities = new Dictionary<string, Object>()))[name] = value;
+					(entities ?? (entities = new Dictionary<string, Object>()))[name] = value = new Object();
 			}
 			return value;
 		}
