@@ -49,7 +49,8 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary
             if (startPropertyValue != null)
             {
                 cb.Text = System.Convert.ToString(startPropertyValue);
-                cb.SelectedItem = System.Convert.ToString(startPropertyValue);
+                // The items are the enum's values, so the value itself selects its item.
+                cb.SelectedItem = startPropertyValue;
             }
 
             else
