@@ -136,7 +136,7 @@ namespace Pelvira.Text.Rtf
 				return false;
 			}
 
-			// For CS the value is buffered and later wrapped in hidden "<tag>" markup. The leading
+			// For CxEdit the value is buffered and later wrapped in hidden "<tag>" markup. The leading
 			// space is service text, so it never reaches the plain copy.
 			if (Format == RtfFormat.CxEdit)
 			{
@@ -261,7 +261,7 @@ namespace Pelvira.Text.Rtf
                 }
                 else if (type == RtfEmbeddingType.SpecPositionReference)
                 {
-                    // This type gets no tag in CS; its value is passed through as is.
+                    // This type gets no tag in CxEdit; its value is passed through as is.
                     _rtfTextBuffer.Append(_embeddingValueBuffer.Text);
                     _embeddingValueBuffer.Clear();
                     return true;

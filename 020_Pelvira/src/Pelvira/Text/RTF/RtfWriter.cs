@@ -8,7 +8,7 @@ namespace Pelvira.Text.Rtf
 	public partial class RtfWriter
 	{
 		/// <summary>
-		/// Selects the dialect; embeddings are written as hidden tags for CS and as ignorable
+		/// Selects the dialect; embeddings are written as hidden tags for CxEdit and as ignorable
 		/// destination groups for TT.
 		/// </summary>
 		readonly RtfFormat						_format;

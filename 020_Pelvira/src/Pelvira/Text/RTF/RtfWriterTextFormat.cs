@@ -9,7 +9,7 @@ namespace Pelvira.Text.Rtf
 	public class RtfWriterTextFormat
 	{
 		/// <summary>
-		/// Baseline shift in half-points for "up"/"dn" in the CS dialect.
+		/// Baseline shift in half-points for "up"/"dn" in the CxEdit dialect.
 		/// </summary>
 		const int IndexBaselineOffset = 4;
 		readonly RtfWriter _rtfWriter;
