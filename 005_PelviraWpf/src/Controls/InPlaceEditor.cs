@@ -1,0 +1,140 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Media;
+using Pelvira.Wpf.Extensions;
+
+namespace Pelvira.Wpf.Controls
+{
+    /// <summary>
+    /// An editor shown over its PlacementTarget while IsOpen: in a popup (IsPopup) or in the
+    /// adorner layer of the target. Its bindings form one BindingGroup: closing with
+    /// NeedCommitChanges writes the edited values back, closing without it drops them.
+    /// </summary>
+    public class InPlaceEditor : ContentControl
+    {
+        public static readonly DependencyProperty PlacementTargetProperty = DependencyProperty.Register("PlacementTarget",
+            typeof(UIElement), typeof(InPlaceEditor), new FrameworkPropertyMetadata(null, OnPlacementTargetPropertyChanged));
+
+        public static readonly DependencyProperty IsOpenProperty = DependencyProperty.Register("IsOpen",
+            typeof(bool), typeof(InPlaceEditor), new FrameworkPropertyMetadata(false, OnIsOpenPropertyChanged));
+
+        public static readonly DependencyProperty IsPopupProperty = DependencyProperty.Register("IsPopup",
+            typeof(bool), typeof(InPlaceEditor), new FrameworkPropertyMetadata(true));
+
+        private Popup _popup;
+
+        public InPlaceEditor()
+        {
+            BindingGroup = new BindingGroup();
+        }
+
+        public UIElement PlacementTarget
+        {
+            get { return (UIElement)GetValue(PlacementTargetProperty); }
+            set { SetValue(PlacementTargetProperty, value); }
+        }
+
+        public bool IsOpen
+        {
+            get { return (bool)GetValue(IsOpenProperty); }
+            set { SetValue(IsOpenProperty, value); }
+        }
+
+        public bool IsPopup
+        {
+            get { return (bool)GetValue(IsPopupProperty); }
+            set { SetValue(IsPopupProperty, value); }
+        }
+
+        /// <summary>
+        /// Whether closing keeps the edited values.
+        /// </summary>
+        public bool NeedCommitChanges { get; set; }
+
+        public event EventHandler Opened;
+        public event EventHandler Closed;
+
+        protected virtual void OnPlacementTargetChanged(UIElement oldElement, UIElement newElement)
+        {
+        }
+
+        protected virtual void OnOpened(EventArgs e)
+        {
+            BindingGroup.BeginEdit();
+            Opened?.Invoke(this, e);
+        }
+
+        protected virtual void OnClosed(EventArgs e)
+        {
+            if (NeedCommitChanges)
+                BindingGroup.CommitEdit();
+            else
+                BindingGroup.CancelEdit();
+            Closed?.Invoke(this, e);
+        }
+
+        /// <summary>
+        /// The scroll content presenter that shows the placement target, or null.
+        /// </summary>
+        protected FrameworkElement FindViewportElement()
+        {
+            return PlacementTarget?.FindVisualParent<ScrollContentPresenter>();
+        }
+
+        private static void OnPlacementTargetPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((InPlaceEditor)d).OnPlacementTargetChanged((UIElement)e.OldValue, (UIElement)e.NewValue);
+        }
+
+        private static void OnIsOpenPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var editor = (InPlaceEditor)d;
+            if ((bool)e.NewValue)
+                editor.Open();
+            else
+                editor.Close();
+        }
+
+        private void Open()
+        {
+            if (PlacementTarget == null)
+            {
+                IsOpen = false;
+                return;
+            }
+            if (DataContext == null && PlacementTarget is FrameworkElement target)
+                SetCurrentValue(DataContextProperty, target.DataContext);
+            _popup = new Popup
+            {
+                PlacementTarget = PlacementTarget,
+                Placement = PlacementMode.Relative,
+                AllowsTransparency = true,
+                StaysOpen = true,
+                Child = this,
+            };
+            if (!IsPopup)
+                _popup.PlacementTarget = FindViewportElement() ?? PlacementTarget;
+            if (!IsPopup && _popup.PlacementTarget != PlacementTarget)
+            {
+                Point location = PlacementTarget.GetLocationInVisual((Visual)_popup.PlacementTarget);
+                _popup.HorizontalOffset = location.X;
+                _popup.VerticalOffset = location.Y;
+            }
+            _popup.IsOpen = true;
+            OnOpened(EventArgs.Empty);
+        }
+
+        private void Close()
+        {
+            if (_popup == null)
+                return;
+            OnClosed(EventArgs.Empty);
+            _popup.IsOpen = false;
+            _popup.Child = null;
+            _popup = null;
+        }
+    }
+}
