@@ -54,7 +54,32 @@ namespace Pelvira.Wpf.Controls
         /// </summary>
         public bool NeedCommitChanges { get; set; }
 
+        /// <summary>
+        /// The element that edits: the content itself when it is an element, else the element
+        /// made from it by the content template.
+        /// </summary>
+        public UIElement ActualContent
+        {
+            get
+            {
+                if (Content is UIElement element)
+                    return element;
+                ContentPresenter presenter = this.FindVisualChild<ContentPresenter>();
+                return presenter != null && VisualTreeHelper.GetChildrenCount(presenter) > 0
+                    ? VisualTreeHelper.GetChild(presenter, 0) as UIElement
+                    : null;
+            }
+        }
+
+        /// <summary>
+        /// Raised before the editor opens; a handler that clears CanOpen keeps it closed.
+        /// </summary>
+        public event EventHandler<InPlaceEditorOpeningEventArgs> Opening;
         public event EventHandler Opened;
+        /// <summary>
+        /// Raised before the editor closes, while NeedCommitChanges tells whether the edit is kept.
+        /// </summary>
+        public event EventHandler<InPlaceEditorClosingEventArgs> Closing;
         public event EventHandler Closed;
 
         protected virtual void OnPlacementTargetChanged(UIElement oldElement, UIElement newElement)
@@ -100,7 +125,10 @@ namespace Pelvira.Wpf.Controls
 
         private void Open()
         {
-            if (PlacementTarget == null)
+            var opening = new InPlaceEditorOpeningEventArgs();
+            if (PlacementTarget != null)
+                Opening?.Invoke(this, opening);
+            if (PlacementTarget == null || !opening.CanOpen)
             {
                 IsOpen = false;
                 return;
@@ -131,10 +159,20 @@ namespace Pelvira.Wpf.Controls
         {
             if (_popup == null)
                 return;
+            Closing?.Invoke(this, new InPlaceEditorClosingEventArgs());
             OnClosed(EventArgs.Empty);
             _popup.IsOpen = false;
             _popup.Child = null;
             _popup = null;
         }
+    }
+
+    public class InPlaceEditorOpeningEventArgs : EventArgs
+    {
+        public bool CanOpen { get; set; } = true;
+    }
+
+    public class InPlaceEditorClosingEventArgs : EventArgs
+    {
     }
 }

@@ -10,6 +10,18 @@ namespace Pelvira.Wpf.Controls
     /// </summary>
     public class McTreeView : TreeView
     {
+        public static readonly DependencyProperty ItemEditorProperty = DependencyProperty.Register("ItemEditor",
+            typeof(McTreeViewItemEditor), typeof(McTreeView), new FrameworkPropertyMetadata(null));
+
+        /// <summary>
+        /// The editor that McTreeViewItem.BeginEdit opens over an item.
+        /// </summary>
+        public McTreeViewItemEditor ItemEditor
+        {
+            get { return (McTreeViewItemEditor)GetValue(ItemEditorProperty); }
+            set { SetValue(ItemEditorProperty, value); }
+        }
+
         public McTreeViewItemEditor ActiveItemEditor
         {
             get { return McTreeViewItemEditor.GetActiveItemEditor(this); }
@@ -67,6 +79,24 @@ namespace Pelvira.Wpf.Controls
         public McTreeView GetTreeView()
         {
             return this.FindVisualParent<McTreeView>();
+        }
+
+        /// <summary>
+        /// The data item that this container shows.
+        /// </summary>
+        public object GetItem()
+        {
+            ItemsControl owner = ItemsControl.ItemsControlFromItemContainer(this);
+            return owner != null ? owner.ItemContainerGenerator.ItemFromContainer(this) : DataContext;
+        }
+
+        /// <summary>
+        /// Opens the tree's item editor over this item.
+        /// </summary>
+        public bool BeginEdit()
+        {
+            McTreeView treeView = GetTreeView();
+            return treeView != null && treeView.ItemEditor != null && treeView.ItemEditor.BeginEdit(this);
         }
 
         protected override DependencyObject GetContainerForItemOverride()

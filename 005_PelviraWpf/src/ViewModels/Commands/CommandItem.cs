@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows.Media;
+using Pelvira.Wpf.Media;
 
 namespace Pelvira.Wpf.ViewModels.Commands
 {
@@ -14,6 +15,17 @@ namespace Pelvira.Wpf.ViewModels.Commands
     {
         public delegate void ExecuteDelegate(object parameter);
         public delegate bool CanExecuteDelegate(object parameter);
+
+        /// <summary>
+        /// Kinds of commands with a standard image: the value is the number of the image in the
+        /// host's common image list.
+        /// </summary>
+        public enum CommandType
+        {
+            AddMaterial = 2,
+            RemoveMaterial = 3,
+            EditMaterialHatch = 506
+        }
 
         private string _name;
         private string _description;
@@ -27,6 +39,10 @@ namespace Pelvira.Wpf.ViewModels.Commands
         public CommandItem(string name)
         {
             _name = name;
+        }
+
+        public CommandItem(string name, int imageId) : this(name, null, null, imageId)
+        {
         }
 
         public CommandItem(string name, ExecuteDelegate execute) : this(name)
@@ -48,18 +64,24 @@ namespace Pelvira.Wpf.ViewModels.Commands
 
         public CommandItem(string name, ExecuteDelegate execute, CanExecuteDelegate canExecute, int imageId) : this(name, execute, canExecute)
         {
-            ImageId = imageId;
+            if (imageId >= 0)
+            {
+                _image = McImageService.GetCommonImage(imageId);
+                _disabledImage = McImageService.GetCommonGrayedOutImage(imageId);
+            }
+        }
+
+        public CommandItem(string name, ExecuteDelegate execute, CommandType type) : this(name, execute, null, (int)type)
+        {
+        }
+
+        public CommandItem(string name, ExecuteDelegate execute, CanExecuteDelegate canExecute, CommandType type) : this(name, execute, canExecute, (int)type)
+        {
         }
 
         public ExecuteDelegate ExecuteEvent { get; set; }
 
         public CanExecuteDelegate CanExecuteEvent { get; set; }
-
-        /// <summary>
-        /// Number of the image in the host's common image list (-1: none); the images are
-        /// looked up when the item is shown.
-        /// </summary>
-        public int ImageId { get; set; } = -1;
 
         public string Name
         {
@@ -108,10 +130,25 @@ namespace Pelvira.Wpf.ViewModels.Commands
             set { _isEnabled = value; NotifyPropertyChanged(nameof(IsEnabled)); }
         }
 
+        private EventHandler _canExecuteChanged;
+
         public event EventHandler CanExecuteChanged
         {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
+            add
+            {
+                _canExecuteChanged += value;
+                CommandManager.RequerySuggested += value;
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                CommandManager.RequerySuggested -= value;
+            }
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            _canExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual bool CanExecute(object parameter)
