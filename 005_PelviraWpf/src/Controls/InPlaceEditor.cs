@@ -9,9 +9,10 @@ using Pelvira.Wpf.Extensions;
 namespace Pelvira.Wpf.Controls
 {
     /// <summary>
-    /// An editor shown over its PlacementTarget while IsOpen: in a popup (IsPopup) or in the
-    /// adorner layer of the target. Its bindings form one BindingGroup: closing with
-    /// NeedCommitChanges writes the edited values back, closing without it drops them.
+    /// An editor shown in a popup over its PlacementTarget while IsOpen. IsPopup tells derived
+    /// editors where to find the viewport that limits them (the owner's, or the target's scroll
+    /// presenter). Its bindings form one BindingGroup: closing with NeedCommitChanges writes the
+    /// edited values back, closing without it drops them.
     /// </summary>
     public class InPlaceEditor : ContentControl
     {
@@ -133,24 +134,16 @@ namespace Pelvira.Wpf.Controls
                 IsOpen = false;
                 return;
             }
-            if (DataContext == null && PlacementTarget is FrameworkElement target)
-                SetCurrentValue(DataContextProperty, target.DataContext);
+            // The editor, unless given its own DataContext, edits the item under the target.
             _popup = new Popup
             {
+                DataContext = (PlacementTarget as FrameworkElement)?.DataContext,
                 PlacementTarget = PlacementTarget,
                 Placement = PlacementMode.Relative,
                 AllowsTransparency = true,
                 StaysOpen = true,
                 Child = this,
             };
-            if (!IsPopup)
-                _popup.PlacementTarget = FindViewportElement() ?? PlacementTarget;
-            if (!IsPopup && _popup.PlacementTarget != PlacementTarget)
-            {
-                Point location = PlacementTarget.GetLocationInVisual((Visual)_popup.PlacementTarget);
-                _popup.HorizontalOffset = location.X;
-                _popup.VerticalOffset = location.Y;
-            }
             _popup.IsOpen = true;
             OnOpened(EventArgs.Empty);
         }
