@@ -25,6 +25,9 @@ namespace Pelvira.Engine
 		/// <summary>Where prompts read the user's answers.</summary>
 		public static TextReader Input = Console.In;
 
+		/// <summary>Lines typed ahead by the program (McContext.TestExecuteCommand), read before the user's.</summary>
+		private static readonly Queue<string> typedAhead = new Queue<string>();
+
 		/// <summary>Where messages and notifications go.</summary>
 		public static TextWriter Output = Console.Out;
 
@@ -46,6 +49,7 @@ namespace Pelvira.Engine
 			AssemblyManaging.gpNetLoader.Deattach();
 			table.Clear();
 			byName.Clear();
+			typedAhead.Clear();
 		}
 
 		/// <summary>Adds a command to the table; the handle is its place in the table.</summary>
@@ -102,9 +106,15 @@ namespace Pelvira.Engine
 		{
 			Output.Write(prompt);
 			Output.Flush();
-			string line = Input.ReadLine();
+			string line = typedAhead.Count > 0 ? typedAhead.Dequeue() : Input.ReadLine();
 			Output.WriteLine(line ?? "");
 			return line;
+		}
+
+		/// <summary>Types a line ahead: the next prompt or command line reads it.</summary>
+		public static void QueueInput(string line)
+		{
+			typedAhead.Enqueue(line);
 		}
 
 		public static void WriteMessage(string message)

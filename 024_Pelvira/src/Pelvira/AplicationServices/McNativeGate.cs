@@ -8,7 +8,7 @@ namespace Pelvira.AplicationServices
     /// <summary>
     /// Обеспечивает обращение управляемого кода к неуправляемому окружению системы.
     /// </summary>
-    public static class McNativeGate
+    public static partial class McNativeGate
     {
         /// <summary>
         /// Блокировать или разблокировать главное окно системы.

@@ -1,0 +1,145 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using Pelvira.Engine;
+
+namespace Pelvira
+{
+  /// <summary>The CAD platform the application runs on.</summary>
+  public enum PlatformID
+  {
+    Unsuported = 0,
+    PELVIRA = 1,
+    ACAD = 2,
+    AutoCAD = ACAD,
+    PELVIRA_MEP = 4,
+    BimManualPlatform = 4096,
+  }
+
+  /// <summary>The configuration of the platform (flags).</summary>
+  [Flags]
+  public enum ConfigurationID
+  {
+    None = 0,
+    BricsCAD = 0x1,
+    ZwCAD = 0x2,
+    MC3D_EMBEDDEDIN = 0x4,
+    ElektroKomplekt = 0x8,
+    ElektroKomplektPowerSupply = 0x10,
+    ElektroKomplektAutomation = 0x20,
+  }
+
+  /// <summary>The application built on the platform.</summary>
+  public enum ApplicationID
+  {
+    PELVIRA = 0,
+    Mc3D = 1,
+    mcadMechanical = 2,
+    BDSmart = 3,
+  }
+
+  /// <summary>The language of the user interface.</summary>
+  public enum LanguageID
+  {
+    English = 0,
+    Russian = 1,
+    ruRus = Russian,
+  }
+}
+
+namespace Pelvira.AplicationServices
+{
+  // The members of the application context that tell about the host: culture, data folders,
+  // platform, main window and images, and the test command line.
+  public static partial class McContext
+  {
+    static McContext()
+    {
+      imgList = new ImageList();
+      imgListDisabled = new ImageList();
+    }
+
+    /// <summary>The culture of the user interface.</summary>
+    public static CultureInfo GetCulture()
+    {
+      return CultureInfo.CurrentUICulture;
+    }
+
+    /// <summary>
+    /// A data folder or file of the host, under the Data folder beside the host program: a
+    /// DATA_FILE_name_ext kind names the file name.ext, any other kind a folder of its own name.
+    /// </summary>
+    public static string GetDataPath(DataPathType type)
+    {
+      string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+      string name = type.ToString();
+      const string filePrefix = "DATA_FILE_";
+      if (name.StartsWith(filePrefix, StringComparison.Ordinal))
+      {
+        name = name.Substring(filePrefix.Length);
+        int dot = name.LastIndexOf('_');
+        if (dot > 0)
+          name = name.Substring(0, dot) + "." + name.Substring(dot + 1);
+      }
+      return Path.Combine(root, name);
+    }
+
+    public static PlatformID PlatformID { get { return PlatformID.PELVIRA; } }
+
+    public static ConfigurationID ConfigurationID { get { return ConfigurationID.None; } }
+
+    public static ApplicationID ApplicationID { get { return ApplicationID.PELVIRA; } }
+
+    public static LanguageID LanguageID
+    {
+      get { return GetCulture().TwoLetterISOLanguageName == "ru" ? LanguageID.Russian : LanguageID.English; }
+    }
+
+    /// <summary>The handle of the host's main window: the console host has none.</summary>
+    public static IntPtr MainWindowHandle { get { return IntPtr.Zero; } }
+
+    /// <summary>The host's main window as the owner of dialogs.</summary>
+    public static IWin32Window MainWindow()
+    {
+      NativeWindow window = new NativeWindow();
+      if (MainWindowHandle != IntPtr.Zero)
+        window.AssignHandle(MainWindowHandle);
+      return window;
+    }
+
+    public static System.Drawing.Icon MainIcon { get { return System.Drawing.SystemIcons.Application; } }
+
+    public static ImageList GetImageList(bool enabled)
+    {
+      return enabled ? imgList : imgListDisabled;
+    }
+
+    /// <summary>
+    /// Types a command on the host's command line as a test does: the command, then the value of
+    /// each "key=value" answer (separated by spaces) for its prompts. The host runs it when the
+    /// running command ends.
+    /// </summary>
+    public static void TestExecuteCommand(string command, string answers)
+    {
+      NativeHost.QueueInput(command);
+      foreach (string answer in (answers ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+      {
+        int eq = answer.IndexOf('=');
+        NativeHost.QueueInput(eq < 0 ? answer : answer.Substring(eq + 1));
+      }
+    }
+
+    /// <summary>Sends a line to the host's command line.</summary>
+    public static void SendObject(string text)
+    {
+      NativeHost.QueueInput(text);
+    }
+
+    /// <summary>Shows a help topic: the host stand-in has no help viewer and names the topic.</summary>
+    public static void CallHelp(string topic, IntPtr parent)
+    {
+      ShowNotification("Help: " + topic);
+    }
+  }
+}
