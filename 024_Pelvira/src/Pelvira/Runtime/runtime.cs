@@ -25,29 +25,42 @@ namespace Pelvira.Runtime
 		UsePickSet = 2u,
 		Transparent = 1u,
 		Modal = 0u,
-		None = 0u,
+		/// <summary>
+		/// Platform uses the top bit 0x80000000, which is why the underlying type is uint.
+		/// </summary>
+		Platform = 2147483648u,
+		// Flags that the plug-ins name; the ones that repeat a flag above share its value, the
+		// rest take the free bits.
+		None = Modal,
+		SESSION = Session,
+		NOHISTORY = NoHistory,
+		TransparentCommand = Transparent,
+		RedrawScreen = Redraw,
 		NoBlockEditor = 8u,
 		NoUndoMarker = 16u,
 		Section = 128u,
 		NoInternalLock = 256u,
 		NoOem = 2048u,
 		NoMultiple = 4096u,
-		TransparentCommand = 8192u,
-		TestCommand = 16384u,
-		Sesvod = 32768u,
-		Doc = 65536u,
-		RedrawScreen = 131072u,
-		RequiresProjectLoaded = 262144u,
-		NoPreviewGeneration = 524288u,
-		NoInternalOverkill = 67108864u,
-		NoActionRecording = 134217728u,
-		ExcludeFromLisp = 268435456u,
-		AnonymousCommand = 536870912u,
-		NoActiveDocument = 1073741824u,
+		TestCommand = 8192u,
+		Sesvod = 16384u,
+		Doc = 32768u,
+		DocExclusiveLock = Doc,
+		RequiresProjectLoaded = 65536u,
 		/// <summary>
-		/// Platform uses the top bit 0x80000000, which is why the underlying type is uint.
+		/// The three flags of a recorded-action-free background command; they are always given
+		/// together.
 		/// </summary>
-		Platform = 2147483648u
+		NoActionRecording = 131072u,
+		NoInternalOverkill = NoActionRecording,
+		NoPreviewGeneration = NoActionRecording,
+		ExcludeFromLisp = 262144u,
+		AnonymousCommand = 524288u,
+		Undoable = 67108864u,
+		UndoGrouped = 134217728u,
+		Special = 268435456u,
+		NoActiveDocument = 536870912u,
+		RedrawSuppress = 1073741824u
 	}
 }
 namespace Pelvira.Runtime
