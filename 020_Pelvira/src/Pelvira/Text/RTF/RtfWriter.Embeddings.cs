@@ -136,9 +136,9 @@ namespace Pelvira.Text.Rtf
 				return false;
 			}
 
-			// For CS the value is buffered and later wrapped in hidden "<tag>" markup. The leading
+			// For CxEdit the value is buffered and later wrapped in hidden "<tag>" markup. The leading
 			// space is service text, so it never reaches the plain copy.
-			if (Format == RtfFormat.CS)
+			if (Format == RtfFormat.CxEdit)
 			{
 				Write(" ", true);
                 _embedding = embedding;
@@ -197,7 +197,7 @@ namespace Pelvira.Text.Rtf
             var type = _embedding.Type;
            
 
-            if (Format == RtfFormat.CS)
+            if (Format == RtfFormat.CxEdit)
             {
                 // Cleared first so the property values Write outputs below go to the main buffer
                 // instead of the embedding buffer.
@@ -261,7 +261,7 @@ namespace Pelvira.Text.Rtf
                 }
                 else if (type == RtfEmbeddingType.SpecPositionReference)
                 {
-                    // This type gets no tag in CS; its value is passed through as is.
+                    // This type gets no tag in CxEdit; its value is passed through as is.
                     _rtfTextBuffer.Append(_embeddingValueBuffer.Text);
                     _embeddingValueBuffer.Clear();
                     return true;
