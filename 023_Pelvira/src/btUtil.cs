@@ -1,10 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
 
+namespace Pelvira;
+
 /// <summary>
 /// Angle conversion and tolerant double comparisons; overloads without a tolerance use 0.0001.
 /// </summary>
-public static class BtUtil
+public static partial class Util
 {
 	public static double AtoR(double rAngle)
 	{

@@ -9,7 +9,7 @@ using System.Globalization;
 
 namespace Pelvira
 {
-  public static class Util
+  public static partial class Util
   {
     private static NumberFormatInfo CultInfo = InitializeInVInfo();
     private static NumberFormatInfo InitializeInVInfo()

@@ -6,23 +6,14 @@ using System.IO;
 using System.Xml;
 using System.Data;
 using Renlelia;
-using Renlelia.Properties;
 
 using Pelvira;
-using Pelvira.Symbols.Specification;
 
 using Pelvira.Text.RTF;
-using Pelvira.Symbols;
-using McObjectId = Multicad.McObjectId;
 using Pelvira.AplicationServices;
 using Pelvira.Runtime;
-using McObject = Multicad.McObject;
-using Pelvira.Symbols;
-using Pelvira.Symbols.Specification;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.UI;
 namespace Pelvira.Text
 {
     #region Compatibility

@@ -95,6 +95,33 @@ namespace Pelvira.Text.RTF
 		}
 
 		/// <summary>
+		/// Inserts the RTF group text at the given position of PlainText; the text there is split.
+		/// Past the end, the group goes at the end of this group.
+		/// </summary>
+		public void InsertAtTextPosition(int position, string rtf)
+		{
+			Node group = Parse(rtf);
+			foreach (Plain plain in PlainTextFragments)
+			{
+				if (position > plain.Text.Length)
+				{
+					position -= plain.Text.Length;
+					continue;
+				}
+				Node owner = (Node)plain.Parent;
+				int index = owner.fragments.IndexOf(plain);
+				if (position < plain.Text.Length)
+				{
+					owner.InsertFragment(index + 1, new Plain(plain.Text.Substring(position)));
+					plain.Text = plain.Text.Substring(0, position);
+				}
+				owner.InsertFragment(index + 1, group);
+				return;
+			}
+			Append(group);
+		}
+
+		/// <summary>
 		/// Removes every tag of this name from the group and its subgroups.
 		/// </summary>
 		public void RemoveAllTags(string name)

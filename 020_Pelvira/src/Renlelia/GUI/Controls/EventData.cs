@@ -118,19 +118,6 @@ namespace Renlelia.GUI.Controls
         public FontStyle FontStyle { get; set; }
     }
 
-    /// <summary>
-    /// Generic wrapper that carries one value of any type as Context, as used by
-    /// PrintElementClickEventHandler.
-    /// </summary>
-    public class EventArgs<T> : EventArgs
-    {
-        public EventArgs(T context)
-        {
-            Context = context;
-        }
-        public T Context { get; set; }
-    }
-
     public class MouseCursorDataEventArgs : EventArgs
     {
         public MouseCursorDataEventArgs(Cursor cursor, bool boundCursor)
