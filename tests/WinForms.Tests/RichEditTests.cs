@@ -56,9 +56,9 @@ namespace WinForms.Tests
 		{
 			using (RichEdit edit = load())
 			{
-				select(edit, 3, 4);
+				select(edit, 0, 4);
 				edit.Delete();
-				Assert.Equal("one\r\nthree", edit.Text);
+				Assert.Equal("two\r\nthree", edit.Text);
 				edit.History.Undo();
 				Assert.Equal("one two\r\nthree", edit.Text);
 			}

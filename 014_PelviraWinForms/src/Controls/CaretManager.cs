@@ -467,7 +467,7 @@ namespace Pelvira.WinForms.Controls
 				// Fast path: the caret stays inside the current element, so only the offset inside
 				// it moves. For example, with m_position 10, m_posInElement 3 and an element of
 				// Length 5 (covering 7..12), a value of 9 gives m_posInElement 2.
-				if (CurrentElement != null && m_posInElement <= (CurrentElement as PrintElement).Length && value >= (m_position - m_posInElement) && (m_posInElement + value - m_position) <= (CurrentElement as PrintElement).Length)
+				if (CurrentElement != null && !(CurrentElement is ParagraphDelimiter) && m_posInElement <= (CurrentElement as PrintElement).Length && value >= (m_position - m_posInElement) && (m_posInElement + value - m_position) <= (CurrentElement as PrintElement).Length)
 				{
 					// Мы не меняем положения элемента
 					newPos = 0;

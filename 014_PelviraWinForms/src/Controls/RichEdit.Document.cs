@@ -178,35 +178,39 @@ namespace Pelvira.WinForms.Controls
 				RtfWriteState ws = new RtfWriteState(this);
 				StringBuilder text = new StringBuilder();
 				int pos = 0;
-				bool first = true;
-				foreach (Element element in Elements)
+				for (int i = 0; i < Elements.Count && pos <= end; i++)
 				{
+					Element element = Elements[i];
 					PrintElement pe = element as PrintElement;
 					int length = pe == null ? 0 : pe.Length;
-					bool inside = pos >= start && pos < end || (length == 0 && pos >= start && pos <= end);
-					if (element is ParagraphDelimiter)
-					{
-						// The first paragraph's settings open the text; every other one is a \par.
-						if (first) ws.WriteParagraph((ParagraphDelimiter)element, text, false);
-						else if (inside) ws.WriteParagraph((ParagraphDelimiter)element, text, true);
-					}
-					else if (inside)
+					ParagraphDelimiter pd = element as ParagraphDelimiter;
+					// The first paragraph's settings open the text; every other one is a \par.
+					if (pd != null && i == 0) ws.WriteParagraph(pd, text, false);
+					else if (pos >= start && (pos < end || length == 0))
 					{
 						PrintText pt = element as PrintText;
-						if (pt != null && (pos + length > end) && !(pt is TextBlock))
-						{
-							PrintText part = new PrintText(this) { Text = pt.Text.Substring(0, end - pos) };
-							part.TextProperties.CopyFrom(pt.TextProperties);
-							part.ToRtf(ws, text);
-						}
+						if (pt != null && !(pt is TextBlock) && pos + length > end)
+							writePart(pt, 0, end - pos, ws, text);
+						else if (pd != null)
+							ws.WriteParagraph(pd, text, true);
 						else
 							element.ToRtf(ws, text);
 					}
-					first = false;
+					else if (pos < start && pos + length > start && element is PrintText && !(element is TextBlock))
+					{
+						// A run that the range starts inside gives only its selected part.
+						writePart((PrintText)element, start - pos, Math.Min(end, pos + length) - start, ws, text);
+					}
 					pos += length;
-					if (pos >= end && end != int.MaxValue && !(element is ParagraphDelimiter) && length > 0) break;
 				}
 				return ws.Header(FractionSize) + text.ToString() + "}";
+			}
+
+			private void writePart(PrintText pt, int from, int length, RtfWriteState ws, StringBuilder text)
+			{
+				PrintText part = new PrintText(this) { Text = pt.Text.Substring(from, length) };
+				part.TextProperties.CopyFrom(pt.TextProperties);
+				part.ToRtf(ws, text);
 			}
 
 			public override string ToString()
