@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Windows.Media.Media3D;
 
 using Xbim.BCF;
 using Xbim.BCF.XMLNodes;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Media.Imaging;
-using System.Windows.Media.Media3D;
 using LorraLix;
 using Newtonsoft.Json;
 

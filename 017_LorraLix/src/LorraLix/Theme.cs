@@ -515,7 +515,7 @@ namespace LorraLix
     /// failure, including a null argument, gives null. Only what the serializer writes survives the
     /// copy.
     /// </summary>
-    public static object CreateObjectCopy(object obj)
+    public static object CreateObjectCopy(this object obj)
     {
       object objCopy = null;
       try
@@ -537,7 +537,7 @@ namespace LorraLix
     /// <summary>
     /// Null or unparsable text gives false; only "true" or "false", in any case, parses.
     /// </summary>
-    public static bool ConvertStringToBool(string str)
+    public static bool ConvertStringToBool(this string str)
     {
       bool bRes = false;
       if (str != null)

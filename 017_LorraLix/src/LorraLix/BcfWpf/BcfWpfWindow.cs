@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
 
 namespace LorraLix.BcfWpf
 {
@@ -813,9 +814,9 @@ namespace LorraLix.BcfWpf
                                     // Host coordinates are divided into model units; e.g.
                                     // coefficient 1000 turns eye (5000, 0, 2000) into (5, 0, 2).
                                     // The up vector is only normalised, not scaled.
-                                    var cameraPosition = new Vector3D(eye.X, eye.Y, eye.Z) / m_platformCoefUnits;
-                                    var cameraDirection = new Vector3D(target.X, target.Y, target.Z) / m_platformCoefUnits;
-                                    var cameraUpVector = new Vector3D(up.X, up.Y, up.Z);
+                                    var cameraPosition = new BcfElementClasses.Vector3D(eye.X, eye.Y, eye.Z) / m_platformCoefUnits;
+                                    var cameraDirection = new BcfElementClasses.Vector3D(target.X, target.Y, target.Z) / m_platformCoefUnits;
+                                    var cameraUpVector = new BcfElementClasses.Vector3D(up.X, up.Y, up.Z);
                                     cameraUpVector.Normalize();
 
                                     if (isPerspective)
