@@ -36,6 +36,7 @@ namespace LorraLix.BcfWpf
         public event GetActiveSheetNameHandler BcfPanApi_GetActiveSheetName;
         public event ChangedHandler BcfPanApi_Changed;
         public event InitSaveDocumentHandler BcfPanApi_InitSaveDocument;
+        public event ActivatePanelHandler BcfPanApi_ActivatePanel;
 
         public delegate void ApplyViewpointEventHandler(CustomViewpoint viewpoint);
         public delegate void ShowNotificationEventHandler(string text);
@@ -51,6 +52,7 @@ namespace LorraLix.BcfWpf
         public delegate string GetActiveSheetNameHandler();
         public delegate void ChangedHandler();
         public delegate void InitSaveDocumentHandler();
+        public delegate void ActivatePanelHandler();
 
         #endregion
 
@@ -192,6 +194,9 @@ namespace LorraLix.BcfWpf
             {
                 m_hwndSource.AddHook(ChildHwndSourceHook);
             }
+
+            // The panel appears: the host sets up its camera for it.
+            BcfPanApi_ActivatePanel?.Invoke();
         }
 
         private void bcfWpfWindow_Unloaded(object sender, RoutedEventArgs e)
