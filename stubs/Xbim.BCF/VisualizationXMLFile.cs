@@ -14,12 +14,12 @@ namespace Xbim.BCF
 	[JsonConverter(typeof(VisualizationJsonConverter))]
 	public abstract class VisualizationXMLFile
 	{
-		[JsonProperty] private BCFOrthogonalCamera m_orthogonalCamera;
-		[JsonProperty] private BCFPerspectiveCamera m_perspectiveCamera;
-		[JsonProperty] private List<BCFLine> m_lines;
-		[JsonProperty] private List<BCFClippingPlane> m_clippingPlanes;
-		[JsonProperty] private List<BCFBitmap> m_bitmaps;
-		[JsonProperty] private string m_sheetName;
+		[JsonProperty("OrthogonalCamera")] private BCFOrthogonalCamera m_orthogonalCamera;
+		[JsonProperty("PerspectiveCamera")] private BCFPerspectiveCamera m_perspectiveCamera;
+		[JsonProperty("Lines")] private List<BCFLine> m_lines;
+		[JsonProperty("ClippingPlanes")] private List<BCFClippingPlane> m_clippingPlanes;
+		[JsonProperty("Bitmaps")] private List<BCFBitmap> m_bitmaps;
+		[JsonProperty("SheetName")] private string m_sheetName;
 
 		public BCFOrthogonalCamera GetOrthogonalCamera() { return m_orthogonalCamera; }
 		public void SetOrthogonalCamera(BCFOrthogonalCamera camera) { m_orthogonalCamera = camera; }
