@@ -183,7 +183,7 @@ namespace Pelvira.WinForms.Forms
                 // The main window is the fallback owner when the handle passed in is not a live
                 // window.
                 IWin32Window owner = McContext.MainWindow();
-                if (IsWindow(hWndOwner))
+                if (hWndOwner != IntPtr.Zero && IsWindow(hWndOwner))
                 {
                     NativeWindow win = new NativeWindow();
                     // The NativeWindow only wraps the existing handle so that ShowDialog can take
@@ -191,6 +191,8 @@ namespace Pelvira.WinForms.Forms
                     win.AssignHandle(hWndOwner);
                     owner = win;
                 }
+                // Without an owner window there is nothing to center on.
+                _centerOnOwner = owner != null && owner.Handle != IntPtr.Zero;
                 return ShowDialog(owner) == DialogResult.OK;
             }
             catch (Exception)
