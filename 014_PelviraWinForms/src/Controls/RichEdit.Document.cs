@@ -477,8 +477,10 @@ namespace Pelvira.WinForms.Controls
 				}
 				rtf.Append("\\li").Append((int)(pp.LineIndent * 20)).Append("\\fi").Append((int)(pp.FirstLineIndent * 20));
 				if (pp.TabIndent != null) rtf.Append("\\tx").Append((int)(pp.TabIndent.Value * 20));
-				if (pp.LineSpacingMult) rtf.Append("\\sl").Append((int)Math.Round(pp.LineSpacing * 240)).Append("\\slmult1");
-				else rtf.Append("\\sl-").Append((int)Math.Round(pp.LineSpacing * 50.8f)).Append("\\slmult0");
+				// \slmult goes first: the reader takes \sl as a multiple only when the paragraph
+				// already is one.
+				if (pp.LineSpacingMult) rtf.Append("\\slmult1\\sl").Append((int)Math.Round(pp.LineSpacing * 240));
+				else rtf.Append("\\slmult0\\sl-").Append((int)Math.Round(pp.LineSpacing * 50.8f));
 				if (pp.SpacingBefore != 0) rtf.Append("\\sb").Append((int)Math.Round(pp.SpacingBefore * 240));
 				if (pp.SpacingAfter != 0) rtf.Append("\\sa").Append((int)Math.Round(pp.SpacingAfter * 240));
 				switch (pp.HorizontalAlignment)
