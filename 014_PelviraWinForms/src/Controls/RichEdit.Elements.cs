@@ -331,7 +331,7 @@ namespace Pelvira.WinForms.Controls
 		}
 
 		/// <summary>
-		/// A forced line break inside a paragraph (Shift+Enter); one caret position.
+		/// Text inserted as one piece (InsertTextBlock): it takes one caret position.
 		/// </summary>
 		public class TextBlock : PrintText
 		{
