@@ -1,5 +1,4 @@
 using NiL.JS.Core;
-using NiL.JS.Core.Interop;
 using NiL.JS.Core.Modules;
 using System;
 using System.Globalization;
