@@ -1,20 +1,13 @@
 using NiL.JS.Core;
 using NiL.JS.Core.Modules;
 using NiL.JS.Core.TypeProxing;
-using NiL.JS.Extensions;
 using NiL.JS;
 using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Multicad.Application;
-using Pelvira.AplicationServices.ExtensionsMethods;
-using Multicad.CustomObjects;
 using Pelvira.Services;
-using Multicad.ConstructorDataManager;
-using Multicad.AcadAssocObjects;
-using Multicad.DynamicDimensions;
 
 
 namespace Pelvira {
