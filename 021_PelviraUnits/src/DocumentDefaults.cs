@@ -92,5 +92,10 @@ namespace Pelvira.Units
         {
             get { return DisplayFormat.Default; }
         }
+
+        /// <summary>Nothing to release here; the core's DocumentDefaultsImpl overrides it.</summary>
+        public virtual void Dispose()
+        {
+        }
     }
 }

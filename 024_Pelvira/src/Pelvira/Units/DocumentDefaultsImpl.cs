@@ -98,8 +98,8 @@ namespace Pelvira.Units
             // unknown, uses the linear precision.
             switch (category)
             {
-                case MeasureCategory.UNSIGNEDANGLE:
-                case MeasureCategory.SIGNEDANGLE:
+                case MeasureCategory.Angular:
+                case MeasureCategory.AngularDif:
                     object value = McNativeGate.GetSystemVariable(SystemVariable.AUPREC);
                     return value != null ? (int)value : base.getPrecision(category);
                 default:

@@ -30,7 +30,7 @@ namespace Pelvira.Units
         /// <param name="from">набор единиц измерения из которого делают перевод</param>
         /// <returns></returns>
         public virtual double GetUnitFactor(MeasureCategory category, Name from)
-        { return UnitUtils.GetUnitFactor(category, from, Name.USER_DEFAULT); }
+        { return UnitUtils.GetUnitFactor(category, from, Name.Default); }
         
         /// <summary>
         /// Возвращает строку с названием системы активных единиц измерения в зависимости от категории измеритиля
@@ -57,7 +57,7 @@ namespace Pelvira.Units
         /// <param name="category">категория измерителя</param>
         /// <returns></returns>
         public virtual string GetUnitString(MeasureCategory category)
-        { return UnitUtils.GetUnitString(category, Name.USER_DEFAULT); }
+        { return UnitUtils.GetUnitString(category, Name.Default); }
 
         /// <summary>
         /// Возвращает значение определяющее что строка содержит только допустимые при введении значения буквы
@@ -86,21 +86,21 @@ namespace Pelvira.Units
             // reading in inUnit, so the argument order is output first, then input.
             switch (category)
             {
-                case MeasureCategory.LINEAR:
+                case MeasureCategory.Linear:
                     IsParseb = UnitUtils.Str2Lin(value, out returnValue, outUnit, inUnit);
                     break;
-                case MeasureCategory.AREA:
+                case MeasureCategory.Areal:
                     IsParseb = UnitUtils.Str2Area(value, out returnValue, outUnit, inUnit);
                     break;
-                case MeasureCategory.VOLUME:
+                case MeasureCategory.Volumetric:
                     IsParseb = UnitUtils.Str2Volume(value, out returnValue, outUnit, inUnit);
                     break;
-                case MeasureCategory.UNSIGNEDANGLE:
+                case MeasureCategory.Angular:
                     // Unsigned angles pass the same special pair of values in every ParseUnit
                     // overload; keep them in step if one changes.
                     IsParseb = UnitUtils.Str2Ang(value, out returnValue, -777.7777, -1, outUnit, inUnit);
                     break;
-                case MeasureCategory.SIGNEDANGLE:
+                case MeasureCategory.AngularDif:
                     // Signed angles pass zero base and zero direction, so no base-angle offset or
                     // direction flip is applied.
                     IsParseb = UnitUtils.Str2Ang(value, out returnValue, 0.0, 0, outUnit, inUnit);
@@ -136,20 +136,20 @@ namespace Pelvira.Units
             // units.
             switch (category)
             {
-                case MeasureCategory.LINEAR:
-                    IsParseb = UnitUtils.Str2Lin(value, out returnValue, Name.USER_DEFAULT, inUnit);
+                case MeasureCategory.Linear:
+                    IsParseb = UnitUtils.Str2Lin(value, out returnValue, Name.Default, inUnit);
                     break;
-                case MeasureCategory.AREA:
-                    IsParseb = UnitUtils.Str2Area(value, out returnValue, Name.USER_DEFAULT, inUnit);
+                case MeasureCategory.Areal:
+                    IsParseb = UnitUtils.Str2Area(value, out returnValue, Name.Default, inUnit);
                     break;
-                case MeasureCategory.VOLUME:
-                    IsParseb = UnitUtils.Str2Volume(value, out returnValue, Name.USER_DEFAULT, inUnit);
+                case MeasureCategory.Volumetric:
+                    IsParseb = UnitUtils.Str2Volume(value, out returnValue, Name.Default, inUnit);
                     break;
-                case MeasureCategory.UNSIGNEDANGLE:
-                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, -777.7777, -1, Name.USER_DEFAULT, inUnit);
+                case MeasureCategory.Angular:
+                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, -777.7777, -1, Name.Default, inUnit);
                     break;
-                case MeasureCategory.SIGNEDANGLE:
-                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, 0.0, 0, Name.USER_DEFAULT, inUnit);
+                case MeasureCategory.AngularDif:
+                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, 0.0, 0, Name.Default, inUnit);
                     break;
                 default:
                     IsParseb = ((double.TryParse(value, out returnValue) ||
@@ -177,20 +177,20 @@ namespace Pelvira.Units
             // factor is applied, only parsing.
             switch (category)
             {
-                case MeasureCategory.LINEAR:
-                    IsParseb = UnitUtils.Str2Lin(value, out returnValue, Name.USER_DEFAULT, Name.USER_DEFAULT);
+                case MeasureCategory.Linear:
+                    IsParseb = UnitUtils.Str2Lin(value, out returnValue, Name.Default, Name.Default);
                     break;
-                case MeasureCategory.AREA:
-                    IsParseb = UnitUtils.Str2Area(value, out returnValue, Name.USER_DEFAULT, Name.USER_DEFAULT);
+                case MeasureCategory.Areal:
+                    IsParseb = UnitUtils.Str2Area(value, out returnValue, Name.Default, Name.Default);
                     break;
-                case MeasureCategory.VOLUME:
-                    IsParseb = UnitUtils.Str2Volume(value, out returnValue, Name.USER_DEFAULT, Name.USER_DEFAULT);
+                case MeasureCategory.Volumetric:
+                    IsParseb = UnitUtils.Str2Volume(value, out returnValue, Name.Default, Name.Default);
                     break;
-                case MeasureCategory.UNSIGNEDANGLE:
-                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, -777.7777, -1, Name.USER_DEFAULT, Name.USER_DEFAULT);
+                case MeasureCategory.Angular:
+                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, -777.7777, -1, Name.Default, Name.Default);
                     break;
-                case MeasureCategory.SIGNEDANGLE:
-                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, 0.0, 0, Name.USER_DEFAULT, Name.USER_DEFAULT);
+                case MeasureCategory.AngularDif:
+                    IsParseb = UnitUtils.Str2Ang(value, out returnValue, 0.0, 0, Name.Default, Name.Default);
                     break;
                 default:
                     IsParseb = ((double.TryParse(value, out returnValue) ||
@@ -231,17 +231,17 @@ namespace Pelvira.Units
             switch (category)
             {
                 // Unknown category is formatted as linear.
-                case MeasureCategory.UNKNOWN:
-                case MeasureCategory.LINEAR:
+                case MeasureCategory.Undefined:
+                case MeasureCategory.Linear:
                     UnitUtils.Lin2Str(rV, out returnValue, inUnit, outUnit, linMode, precision, lsz, displayFormat);
                     break;
-                case MeasureCategory.AREA:
+                case MeasureCategory.Areal:
                     UnitUtils.Area2Str(rV, out returnValue, inUnit, outUnit, linMode, precision, lsz, displayFormat);
                     break;
-                case MeasureCategory.VOLUME:
+                case MeasureCategory.Volumetric:
                     UnitUtils.Volume2Str(rV, out returnValue, inUnit, outUnit, linMode, precision, lsz, displayFormat);
                     break;
-                case MeasureCategory.UNSIGNEDANGLE:
+                case MeasureCategory.Angular:
                     // Only the unsigned case uses the document base angle and the given direction;
                     // the output is in inUnit, and outUnit is not passed to the angle formatters.
                     UnitUtils.Ang2Str(rV, out returnValue, DocumentDefaults.DEF_BASE_ANGLE,
@@ -249,7 +249,7 @@ namespace Pelvira.Units
                     break;
                 // Signed angles format with zero base and zero direction, matching how they are
                 // parsed.
-                case MeasureCategory.SIGNEDANGLE:
+                case MeasureCategory.AngularDif:
                     UnitUtils.Ang2Str(rV, out returnValue, 0.0, 0, angMode, inUnit, precision, asz, displayFormat);
                     break;
             }
@@ -321,7 +321,7 @@ namespace Pelvira.Units
         {
             // Each shorter overload fills the missing arguments with these defaults and forwards
             // to a longer one, so a change to a default applies to every overload below it.
-            return FormatValue(value, category, inUnit, outUnit, angMode, linMode, lsz, asz, DisplayFormat.USED_BYTE_DEFAULT);
+            return FormatValue(value, category, inUnit, outUnit, angMode, linMode, lsz, asz, DisplayFormat.Default);
         }
 
         /// <summary>
@@ -339,8 +339,8 @@ namespace Pelvira.Units
         public virtual string FormatValue(string value, MeasureCategory category, Name inUnit, Name outUnit,
                                           AngularMode angMode, LinearMode linMode)
         {
-            return FormatValue(value, category, inUnit, outUnit, angMode, linMode, LinearSuppressZero.UNKN_BYTE_DEFAULT,
-                                    AngularSuppressZero.UNKN_BYTE_DEFAULT, DisplayFormat.USED_BYTE_DEFAULT);
+            return FormatValue(value, category, inUnit, outUnit, angMode, linMode, LinearSuppressZero.Default,
+                                    AngularSuppressZero.Default, DisplayFormat.Default);
         }
 
         /// <summary>
@@ -355,8 +355,8 @@ namespace Pelvira.Units
         /// <returns></returns>
         public virtual string FormatValue(string value, MeasureCategory category, Name inUnit, Name outUnit)
         {
-            return FormatValue(value, category, inUnit, outUnit, AngularMode.UNKNOWN, LinearMode.UNKNOWN, LinearSuppressZero.UNKN_BYTE_DEFAULT,
-                AngularSuppressZero.UNKN_BYTE_DEFAULT, DisplayFormat.USED_BYTE_DEFAULT);
+            return FormatValue(value, category, inUnit, outUnit, AngularMode.Default, LinearMode.Default, LinearSuppressZero.Default,
+                AngularSuppressZero.Default, DisplayFormat.Default);
         }
 
         /// <summary>
@@ -372,8 +372,8 @@ namespace Pelvira.Units
         public virtual string FormatValue(string value, MeasureCategory category, Name inUnit, int precision)
         {
             // Output is the user default units; the precision is kept and forwarded.
-            return FormatValue(value, category, inUnit, Name.USER_DEFAULT, AngularMode.UNKNOWN, LinearMode.UNKNOWN, LinearSuppressZero.UNKN_BYTE_DEFAULT,
-                                                AngularSuppressZero.UNKN_BYTE_DEFAULT, DisplayFormat.USED_BYTE_DEFAULT, precision);
+            return FormatValue(value, category, inUnit, Name.Default, AngularMode.Default, LinearMode.Default, LinearSuppressZero.Default,
+                                                AngularSuppressZero.Default, DisplayFormat.Default, precision);
         }
 
         /// <summary>
@@ -387,8 +387,8 @@ namespace Pelvira.Units
         /// <returns></returns>
         public virtual string FormatValue(string value, MeasureCategory category, Name inUnit)
         {
-            return FormatValue(value, category, inUnit, Name.USER_DEFAULT, AngularMode.UNKNOWN, LinearMode.UNKNOWN, LinearSuppressZero.UNKN_BYTE_DEFAULT,
-                                                        AngularSuppressZero.UNKN_BYTE_DEFAULT, DisplayFormat.USED_BYTE_DEFAULT);
+            return FormatValue(value, category, inUnit, Name.Default, AngularMode.Default, LinearMode.Default, LinearSuppressZero.Default,
+                                                        AngularSuppressZero.Default, DisplayFormat.Default);
         }
 
         /// <summary>
@@ -400,8 +400,8 @@ namespace Pelvira.Units
         public virtual string FormatValue(string value, MeasureCategory category)
         {
             // Source and target are both the user default, so only reformatting takes place.
-            return FormatValue(value, category, Name.USER_DEFAULT, Name.USER_DEFAULT, AngularMode.UNKNOWN, LinearMode.UNKNOWN, LinearSuppressZero.UNKN_BYTE_DEFAULT,
-                                                            AngularSuppressZero.UNKN_BYTE_DEFAULT, DisplayFormat.USED_BYTE_DEFAULT);
+            return FormatValue(value, category, Name.Default, Name.Default, AngularMode.Default, LinearMode.Default, LinearSuppressZero.Default,
+                                                            AngularSuppressZero.Default, DisplayFormat.Default);
         }
 
         #endregion

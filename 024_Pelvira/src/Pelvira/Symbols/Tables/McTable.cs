@@ -402,36 +402,45 @@ namespace Pelvira.Symbols.Tables
 			return new Rectangle(col, row, 1, 1);
 		}
 
-		/// <summary>A row of the table.</summary>
-		public class Row
+		/// <summary>A row or a column of the table.</summary>
+		public abstract class Line
 		{
 			internal readonly McTable table;
 			internal readonly int index;
+			private readonly List<LineData> lines;
 
-			internal Row(McTable table, int index)
+			internal Line(McTable table, int index, bool isRow)
 			{
 				this.table = table;
 				this.index = index;
+				lines = isRow ? table.rows : table.columns;
 			}
+
+			internal LineData Data { get { return lines[index]; } }
+
+			public bool Hidden
+			{
+				get { return Data.Hidden; }
+				set { Data.Hidden = value; }
+			}
+		}
+
+		public class Row : Line
+		{
+			internal Row(McTable table, int index) : base(table, index, true) { }
 
 			public int RowIndex { get { return index; } }
 
 			public double Height
 			{
-				get { return table.rows[index].Size; }
-				set { table.rows[index].Size = value; }
-			}
-
-			public bool Hidden
-			{
-				get { return table.rows[index].Hidden; }
-				set { table.rows[index].Hidden = value; }
+				get { return Data.Size; }
+				set { Data.Size = value; }
 			}
 
 			public SectionTypeEnum SectionType
 			{
-				get { return table.rows[index].Section; }
-				set { table.rows[index].Section = value; }
+				get { return Data.Section; }
+				set { Data.Section = value; }
 			}
 
 			public IList<Cell> Cells
@@ -440,30 +449,16 @@ namespace Pelvira.Symbols.Tables
 			}
 		}
 
-		/// <summary>A column of the table.</summary>
-		public class Column
+		public class Column : Line
 		{
-			internal readonly McTable table;
-			internal readonly int index;
-
-			internal Column(McTable table, int index)
-			{
-				this.table = table;
-				this.index = index;
-			}
+			internal Column(McTable table, int index) : base(table, index, false) { }
 
 			public int ColumnIndex { get { return index; } }
 
 			public double Width
 			{
-				get { return table.columns[index].Size; }
-				set { table.columns[index].Size = value; }
-			}
-
-			public bool Hidden
-			{
-				get { return table.columns[index].Hidden; }
-				set { table.columns[index].Hidden = value; }
+				get { return Data.Size; }
+				set { Data.Size = value; }
 			}
 
 			public IList<Cell> Cells
