@@ -13,57 +13,6 @@ namespace Pelvira.Symbols.Tables
 	/// </summary>
 	public partial class McTable
 	{
-		/// <summary>The text and format of one cell.</summary>
-		[Serializable]
-		internal sealed class CellData
-		{
-			public string Text = "", Formula = "", Comment = "", TextStyle = "";
-			public HorizTextAlign HorizAlign;
-			public VertTextAlign VertAlign;
-			public HorizontalFitsEnum HorzFit;
-			public VerticalFitsEnum VertFit;
-			public double TextHeight = 2.5, TextScale = 1.0, TextIndent = 1.0, TextAngle, TextOblique;
-			public int TextWeight;
-			public Color TextColor = Color.Black;
-			public Color FillColor = Cell.FillColorNone;
-			public CellFormatEnum Type;
-			public CellPrecisionEnum Precision = CellPrecisionEnum.Auto;
-			public bool Zeros, Enabled = true, ReadOnly, Wipeout;
-			/// <summary>Lineweight and colour of the four sides: left, top, right, bottom.</summary>
-			public int[] BorderWeights = { -1, -1, -1, -1 };
-			public Color[] BorderColors = { Cell.BorderColorDefault, Cell.BorderColorDefault, Cell.BorderColorDefault, Cell.BorderColorDefault };
-			public McObjectId BlockId;
-			public string BlockName = "", BlockFileName = "";
-			[NonSerialized] public ICollection<EntityGeometry> Graphics;
-
-			/// <summary>A copy with the format; the text, formula and comment only when asked.</summary>
-			public CellData Copy(bool withContent)
-			{
-				CellData copy = (CellData)MemberwiseClone();
-				copy.BorderWeights = (int[])BorderWeights.Clone();
-				copy.BorderColors = (Color[])BorderColors.Clone();
-				if (!withContent)
-				{
-					copy.Text = copy.Formula = copy.Comment = "";
-				}
-				return copy;
-			}
-		}
-
-		/// <summary>Height and section of a row, or width and visibility of a column.</summary>
-		[Serializable]
-		internal sealed class LineData
-		{
-			public double Size;
-			public bool Hidden;
-			public SectionTypeEnum Section = SectionTypeEnum.None;
-
-			public LineData Copy()
-			{
-				return (LineData)MemberwiseClone();
-			}
-		}
-
 		/// <summary>A rectangle of cells, its bounds included: columns Left to Right, rows Top to Bottom.</summary>
 		[Serializable]
 		public struct RectRange
@@ -95,17 +44,17 @@ namespace Pelvira.Symbols.Tables
 			}
 		}
 
-		internal const double DefaultRowHeight = 8.0, DefaultColumnWidth = 30.0;
-
-		internal CellData defaultCell = new CellData();
-		/// <summary>Cells by row, then by column.</summary>
-		internal List<List<CellData>> cells = new List<List<CellData>>();
-		internal List<LineData> rows = new List<LineData>();
-		internal List<LineData> columns = new List<LineData>();
-		internal List<RectRange> merged = new List<RectRange>();
+		/// <summary>The engine's table that this wrapper shows.</summary>
+		internal Pelvira.Engine.NativeTable Native;
 
 		public McTable()
 		{
+			Native = new Pelvira.Engine.NativeTable();
+		}
+
+		internal Pelvira.Engine.NativeTable.CellData Data(int row, int col)
+		{
+			return Native.Data(row, col);
 		}
 
 		public Cell this[int row, int column]
@@ -133,122 +82,16 @@ namespace Pelvira.Symbols.Tables
 			get { return new ColumnsCollection(this); }
 		}
 
-		internal CellData Data(int row, int col)
-		{
-			if (row == -1 && col == -1)
-				return defaultCell;
-			if (row < 0 || row >= rows.Count || col < 0 || col >= columns.Count)
-				throw new ArgumentOutOfRangeException(row < 0 || row >= rows.Count ? "row" : "column", "No cell " + row + ", " + col + " in a table of " + rows.Count + " rows and " + columns.Count + " columns.");
-			return cells[row][col];
-		}
-
 		/// <summary>Merges the cells of the range into one; ranges that it overlaps are split first.</summary>
 		public bool Merge(RectRange range)
 		{
-			if (!Valid(range))
-				return false;
-			merged.RemoveAll(r => r.Intersects(range));
-			if (range.Left != range.Right || range.Top != range.Bottom)
-				merged.Add(range);
-			return true;
+			return Native.Merge(range, true);
 		}
 
 		/// <summary>Splits every merged range that has a cell in the range.</summary>
 		public bool UnMerge(RectRange range)
 		{
-			if (!Valid(range))
-				return false;
-			merged.RemoveAll(r => r.Intersects(range));
-			return true;
-		}
-
-		private bool Valid(RectRange r)
-		{
-			return r.Left >= 0 && r.Top >= 0 && r.Left <= r.Right && r.Top <= r.Bottom && r.Right < columns.Count && r.Bottom < rows.Count;
-		}
-
-		/// <summary>
-		/// Inserts count rows (or columns) at index, each a copy of the given cells or new ones of
-		/// the default format. Merged ranges below (right of) the place move on; a range that the
-		/// place cuts grows.
-		/// </summary>
-		internal void Insert(bool isRow, int index, int count, Func<int, LineData> line, Func<int, int, CellData> cell)
-		{
-			List<LineData> lines = isRow ? rows : columns;
-			for (int i = 0; i < count; i++)
-			{
-				lines.Insert(index + i, line(i));
-				if (isRow)
-				{
-					List<CellData> newRow = new List<CellData>();
-					for (int c = 0; c < columns.Count; c++)
-						newRow.Add(cell(i, c));
-					cells.Insert(index + i, newRow);
-				}
-				else
-				{
-					for (int r = 0; r < rows.Count; r++)
-						cells[r].Insert(index + i, cell(i, r));
-				}
-			}
-			for (int m = 0; m < merged.Count; m++)
-			{
-				RectRange r = merged[m];
-				if (isRow)
-				{
-					if (r.Top >= index) r.Top += count;
-					if (r.Bottom >= index) r.Bottom += count;
-				}
-				else
-				{
-					if (r.Left >= index) r.Left += count;
-					if (r.Right >= index) r.Right += count;
-				}
-				merged[m] = r;
-			}
-		}
-
-		/// <summary>Removes count rows (or columns) from index; merged ranges shrink or go.</summary>
-		internal bool Remove(bool isRow, int index, int count)
-		{
-			List<LineData> lines = isRow ? rows : columns;
-			if (index < 0 || count < 0 || index + count > lines.Count)
-				return false;
-			lines.RemoveRange(index, count);
-			if (isRow)
-				cells.RemoveRange(index, count);
-			else
-				foreach (List<CellData> row in cells)
-					row.RemoveRange(index, count);
-			int last = index + count - 1;
-			for (int m = merged.Count - 1; m >= 0; m--)
-			{
-				RectRange r = merged[m];
-				int from = isRow ? r.Top : r.Left, to = isRow ? r.Bottom : r.Right;
-				int newFrom = from > last ? from - count : Math.Min(from, index);
-				int newTo = to > last ? to - count : Math.Min(to, index - 1);
-				if (isRow) { r.Top = newFrom; r.Bottom = newTo; } else { r.Left = newFrom; r.Right = newTo; }
-				if (newTo < newFrom || (r.Left == r.Right && r.Top == r.Bottom))
-					merged.RemoveAt(m);
-				else
-					merged[m] = r;
-			}
-			return true;
-		}
-
-		internal bool CopyLines(bool isRow, int from, int to, int count, bool withContent, int times)
-		{
-			List<LineData> lines = isRow ? rows : columns;
-			if (from < 0 || count <= 0 || from + count > lines.Count || to > lines.Count)
-				return false;
-			if (to < 0)
-				to = lines.Count;
-			LineData[] sourceLines = lines.GetRange(from, count).ToArray();
-			CellData[][] source = new CellData[count][];
-			for (int i = 0; i < count; i++)
-				source[i] = isRow ? cells[from + i].ToArray() : cells.Select(r => r[from + i]).ToArray();
-			Insert(isRow, to, count * times, i => sourceLines[i % count].Copy(), (i, j) => source[i % count][j].Copy(withContent));
-			return true;
+			return Native.Merge(range, false);
 		}
 
 		// The members that Cell reads and writes: cell text and its format.
@@ -258,8 +101,8 @@ namespace Pelvira.Symbols.Tables
 		internal void SetCellFormula(int row, int col, string value) { Data(row, col).Formula = value ?? ""; }
 		internal string GetCellComment(int row, int col) { return Data(row, col).Comment; }
 		internal void SetCellComment(int row, int col, string value) { Data(row, col).Comment = value ?? ""; }
-		internal double GetColumnWidth(int col) { return col < 0 ? DefaultColumnWidth : columns[col].Size; }
-		internal double GetRowHeight(int row) { return row < 0 ? DefaultRowHeight : rows[row].Size; }
+		internal double GetColumnWidth(int col) { return col < 0 ? Pelvira.Engine.NativeTable.DefaultColumnWidth : Native.columns[col].Size; }
+		internal double GetRowHeight(int row) { return row < 0 ? Pelvira.Engine.NativeTable.DefaultRowHeight : Native.rows[row].Size; }
 		internal HorizTextAlign GetCellHorizAlign(int row, int col) { return Data(row, col).HorizAlign; }
 		internal void SetCellHorizAlign(HorizTextAlign value, int row, int col) { Data(row, col).HorizAlign = value; }
 		internal VertTextAlign GetCellVertAlign(int row, int col) { return Data(row, col).VertAlign; }
@@ -301,7 +144,7 @@ namespace Pelvira.Symbols.Tables
 		internal bool ResetCell(int row, int col)
 		{
 			Data(row, col);
-			cells[row][col] = defaultCell.Copy(false);
+			Native.cells[row][col] = Native.defaultCell.Copy(false);
 			return true;
 		}
 
@@ -319,15 +162,15 @@ namespace Pelvira.Symbols.Tables
 		/// </summary>
 		internal int GetCellBorderAbs(int row, int col, BorderTypesEnum borders, bool effective)
 		{
-			CellData data = Data(row, col);
+			Pelvira.Engine.NativeTable.CellData data = Data(row, col);
 			int side = Sides(borders).First();
 			int weight = data.BorderWeights[side];
-			return effective && weight == -1 ? defaultCell.BorderWeights[side] : weight;
+			return effective && weight == -1 ? Native.defaultCell.BorderWeights[side] : weight;
 		}
 
 		internal bool SetCellBorderAbs(BorderTypesEnum borders, int row, int col, int lineWeight)
 		{
-			CellData data = Data(row, col);
+			Pelvira.Engine.NativeTable.CellData data = Data(row, col);
 			foreach (int side in Sides(borders))
 				data.BorderWeights[side] = lineWeight;
 			return true;
@@ -339,14 +182,14 @@ namespace Pelvira.Symbols.Tables
 		/// </summary>
 		internal Color GetCellColorAbs(int row, int col, BorderTypesEnum borders, bool effective)
 		{
-			CellData data = Data(row, col);
-			Color[] colors = Sides(borders).Select(side => effective && data.BorderColors[side] == Cell.BorderColorDefault ? defaultCell.BorderColors[side] : data.BorderColors[side]).Distinct().ToArray();
+			Pelvira.Engine.NativeTable.CellData data = Data(row, col);
+			Color[] colors = Sides(borders).Select(side => effective && data.BorderColors[side] == Cell.BorderColorDefault ? Native.defaultCell.BorderColors[side] : data.BorderColors[side]).Distinct().ToArray();
 			return colors.Length == 1 ? colors[0] : Cell.BorderColorInconsistent;
 		}
 
 		internal bool SetCellColorAbs(int row, int col, BorderTypesEnum borders, Color color)
 		{
-			CellData data = Data(row, col);
+			Pelvira.Engine.NativeTable.CellData data = Data(row, col);
 			foreach (int side in Sides(borders))
 				data.BorderColors[side] = color;
 			return true;
@@ -379,7 +222,7 @@ namespace Pelvira.Symbols.Tables
 
 		internal bool SetCellBlockAbs(int row, int col, string name, string fileName)
 		{
-			CellData data = Data(row, col);
+			Pelvira.Engine.NativeTable.CellData data = Data(row, col);
 			data.BlockName = name ?? "";
 			data.BlockFileName = fileName ?? "";
 			return true;
@@ -389,14 +232,14 @@ namespace Pelvira.Symbols.Tables
 		internal int GetGSMarkerOfCell(int row, int col)
 		{
 			Data(row, col);
-			return row * columns.Count + col + 1;
+			return row * Native.columns.Count + col + 1;
 		}
 
 		/// <summary>The cells that the cell covers: its merged range, or the cell alone (X column, Y row).</summary>
 		internal Rectangle GetCellRectAbs(int row, int col)
 		{
 			Data(row, col);
-			foreach (RectRange r in merged)
+			foreach (RectRange r in Native.merged)
 				if (r.Contains(row, col))
 					return new Rectangle(r.Left, r.Top, r.Right - r.Left + 1, r.Bottom - r.Top + 1);
 			return new Rectangle(col, row, 1, 1);
@@ -407,16 +250,16 @@ namespace Pelvira.Symbols.Tables
 		{
 			internal readonly McTable table;
 			internal readonly int index;
-			private readonly List<LineData> lines;
+			private readonly List<Pelvira.Engine.NativeTable.LineData> lines;
 
 			internal Line(McTable table, int index, bool isRow)
 			{
 				this.table = table;
 				this.index = index;
-				lines = isRow ? table.rows : table.columns;
+				lines = isRow ? table.Native.rows : table.Native.columns;
 			}
 
-			internal LineData Data { get { return lines[index]; } }
+			internal Pelvira.Engine.NativeTable.LineData Data { get { return lines[index]; } }
 
 			public bool Hidden
 			{
@@ -445,7 +288,7 @@ namespace Pelvira.Symbols.Tables
 
 			public IList<Cell> Cells
 			{
-				get { return Enumerable.Range(0, table.columns.Count).Select(c => table[index, c]).ToList().AsReadOnly(); }
+				get { return Enumerable.Range(0, table.Native.columns.Count).Select(c => table[index, c]).ToList().AsReadOnly(); }
 			}
 		}
 
@@ -463,7 +306,7 @@ namespace Pelvira.Symbols.Tables
 
 			public IList<Cell> Cells
 			{
-				get { return Enumerable.Range(0, table.rows.Count).Select(r => table[r, index]).ToList().AsReadOnly(); }
+				get { return Enumerable.Range(0, table.Native.rows.Count).Select(r => table[r, index]).ToList().AsReadOnly(); }
 			}
 		}
 
@@ -484,7 +327,7 @@ namespace Pelvira.Symbols.Tables
 
 			internal abstract T Make(int index);
 
-			private List<LineData> Lines { get { return isRow ? table.rows : table.columns; } }
+			private List<Pelvira.Engine.NativeTable.LineData> Lines { get { return isRow ? table.Native.rows : table.Native.columns; } }
 
 			public int Count { get { return Lines.Count; } }
 
@@ -514,37 +357,37 @@ namespace Pelvira.Symbols.Tables
 					index = Count;
 				if (index > Count || count < 0)
 					return false;
-				double size = isRow ? DefaultRowHeight : DefaultColumnWidth;
-				table.Insert(isRow, index, count, i => new LineData { Size = size }, (i, j) => table.defaultCell.Copy(false));
+				double size = isRow ? Pelvira.Engine.NativeTable.DefaultRowHeight : Pelvira.Engine.NativeTable.DefaultColumnWidth;
+				table.Native.Insert(isRow, index, count, i => new Pelvira.Engine.NativeTable.LineData { Size = size }, (i, j) => table.Native.defaultCell.Copy(false));
 				return true;
 			}
 
 			public bool Delete(int index)
 			{
-				return table.Remove(isRow, index, 1);
+				return table.Native.Remove(isRow, index, 1);
 			}
 
 			public bool DeleteRange(int index, int count)
 			{
-				return table.Remove(isRow, index, count);
+				return table.Native.Remove(isRow, index, count);
 			}
 
 			/// <summary>Puts a copy of the row right after it.</summary>
 			public bool Copy(int index, bool withContent = true)
 			{
-				return table.CopyLines(isRow, index, index + 1, 1, withContent, 1);
+				return table.Native.CopyLines(isRow, index, index + 1, 1, withContent, 1);
 			}
 
 			/// <summary>Puts copies of count rows from index from at index to.</summary>
 			public bool CopyRange(int from, int to, int count, bool withContent)
 			{
-				return table.CopyLines(isRow, from, to, count, withContent, 1);
+				return table.Native.CopyLines(isRow, from, to, count, withContent, 1);
 			}
 
 			/// <summary>Puts count copies of the row at index to.</summary>
 			public bool DuplicateRow(int from, int to, int count, bool withContent)
 			{
-				return table.CopyLines(isRow, from, to, 1, withContent, count);
+				return table.Native.CopyLines(isRow, from, to, 1, withContent, count);
 			}
 
 			public IEnumerator<T> GetEnumerator()
