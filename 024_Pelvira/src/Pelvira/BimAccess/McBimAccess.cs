@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using vc.cppcli;
+using System.Linq;
+using Pelvira.AplicationServices;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
+using Pelvira.Geometry;
 
 namespace Pelvira.BimAccess
 {
@@ -37,6 +42,94 @@ namespace Pelvira.BimAccess
             // GetImpObj call returns a pointer to a released native object.
             m_pClass = null;
             base.mcs_reset(bCallFromDispose);
+        }
+
+        /// <summary>Imports an IFC file into the active document; false where it cannot be read or is there already.</summary>
+        public bool ImportIFC(string ifcFilePath, bool showProgress)
+        {
+            McDocument document = McDocumentsManager.GetActiveDoc();
+            return document != null && NativeBimAccess.Import(document.ID, ifcFilePath);
+        }
+
+        /// <summary>Removes an imported IFC file from the active document.</summary>
+        public bool RemoveIFC(string ifcFilePath)
+        {
+            McDocument document = McDocumentsManager.GetActiveDoc();
+            return document != null && NativeBimAccess.Remove(document.ID, ifcFilePath);
+        }
+
+        public List<string> GetImportedIfcPaths(McObjectId idDoc)
+        {
+            return NativeBimAccess.Files(idDoc).Select(f => f.Path).ToList();
+        }
+
+        /// <summary>The hash of the file as it was when imported; null for a file not imported.</summary>
+        public string GetImportedIfcHash(McObjectId idDoc, string ifcFilePath)
+        {
+            NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
+            return file == null ? null : file.Hash;
+        }
+
+        /// <summary>
+        /// Checks the files of a hash script, {"HashItems":[{"FilePath","FileHash"}, ...]}: each
+        /// item comes back with CheckDone (the file could be read) and CheckResult (its hash is
+        /// still the same).
+        /// </summary>
+        public string CheckIfcHashs(string hashScript)
+        {
+            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
+            var root = serializer.Deserialize<Dictionary<string, object>>(hashScript);
+            var items = new List<Dictionary<string, object>>();
+            foreach (Dictionary<string, object> item in (System.Collections.ArrayList)root["HashItems"])
+            {
+                string hash = NativeBimAccess.FileHash((string)item["FilePath"]);
+                item["CheckDone"] = hash != null;
+                item["CheckResult"] = hash != null && hash == (string)item["FileHash"];
+                items.Add(item);
+            }
+            return serializer.Serialize(new Dictionary<string, object> { { "HashItems", items } });
+        }
+
+        /// <summary>The nodes of an imported file, each with the indexes of its children in the list.</summary>
+        public List<McNetIfcNode> GetIfcNodes(McObjectId idDoc, string ifcFilePath)
+        {
+            NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
+            if (file == null)
+                return new List<McNetIfcNode>();
+            return file.Nodes.Select(n => new McNetIfcNode { Id = n.Id, Name = n.Name, IfcType = n.Type, ChildrenIndices = new List<int>(n.Children) }).ToList();
+        }
+
+        /// <summary>The attributes and property-set values of a node.</summary>
+        public ICollection<McDynamicProperty> GetNodeProperties(McObjectId idDoc, string ifcFilePath, Guid idNode)
+        {
+            NativeBimAccess.IfcNode node = Node(idDoc, ifcFilePath, idNode);
+            if (node == null)
+                return new List<McDynamicProperty>();
+            McIfcNodeDescriptor descriptor = new McIfcNodeDescriptor(idDoc, ifcFilePath, idNode);
+            return node.Properties.Select((p, i) => (McDynamicProperty)new McBimDynPropertyImpl(descriptor, p.Item1, p.Item2, p.Item3, i)).ToList();
+        }
+
+        public bool GetNodeVisibility(McObjectId idDoc, string ifcFilePath, Guid idNode, ref bool visibility)
+        {
+            NativeBimAccess.IfcNode node = Node(idDoc, ifcFilePath, idNode);
+            if (node == null)
+                return false;
+            visibility = node.Visible;
+            return true;
+        }
+
+        public void SetNodesVisibility(McObjectId idDoc, string ifcFilePath, ICollection<Guid> idNodes, bool visibility)
+        {
+            NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
+            if (file != null)
+                foreach (NativeBimAccess.IfcNode node in file.Nodes.Where(n => idNodes.Contains(n.Id)))
+                    node.Visible = visibility;
+        }
+
+        private static NativeBimAccess.IfcNode Node(McObjectId idDoc, string ifcFilePath, Guid idNode)
+        {
+            NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
+            return file == null ? null : file.Nodes.FirstOrDefault(n => n.Id == idNode);
         }
     }
 }

@@ -30,6 +30,17 @@ namespace Pelvira.BimAccess
         /// Held alongside the property data but not read by any member of this class.
         /// </summary>
         private McIfcNodeDescriptor _Descriptor;
+
+        /// <summary>A property of an IFC node, as the engine reads it from the file.</summary>
+        internal McBimDynPropertyImpl(McIfcNodeDescriptor descriptor, string category, string name, object value, long propertyID)
+        {
+            _Descriptor = descriptor;
+            _Category = category;
+            _Name = name;
+            _Value = value;
+            _IsReadOnly = true;
+            _PropertyID = propertyID;
+        }
         /// <summary>
         /// Имя параметра должно быть уникальным в пределах одного базы - иначе не работает кэширование
         /// </summary>

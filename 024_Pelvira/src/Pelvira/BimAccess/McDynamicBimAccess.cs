@@ -10,6 +10,14 @@ namespace Pelvira.BimAccess
         /// </summary>
         public McDynamicBimAccess()
         {
-        }    
+        }
+
+        /// <summary>The BIM access of the application.</summary>
+        public static McBimAccess GetAccess()
+        {
+            return access ?? (access = new McBimAccess());
+        }
+
+        private static McBimAccess access;
     }
 }
