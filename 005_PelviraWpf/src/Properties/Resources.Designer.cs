@@ -71,5 +71,10 @@ namespace Mapiwpf.Properties
         {
             get { return ResourceManager.GetString("TonSymbol", resourceCulture); }
         }
+
+        internal static string WeekDefault
+        {
+            get { return ResourceManager.GetString("WeekDefault", resourceCulture); }
+        }
     }
 }

@@ -574,7 +574,7 @@ namespace Pelvira.Wpf.Controls.McGanttChart
             // The short-circuit order matters: if the string does not parse or the chart is not
             // created, the current calendar is never read and the defaults are returned.
             return ParseDurationString(pprDuration, out duration, out netDurationType) && CheckChart() && // need initialized chart for getting current calendar
-                   ToMSPrjDuration(_chartViewModel.CurrentCalendar, duration, netDurationType, out msProjDuration, out msProjDurationType);
+                   McGanttConverter.ToMSPrjDuration(_chartViewModel.CurrentCalendar, duration, netDurationType, out msProjDuration, out msProjDurationType);
         }
 
         public bool ToMSPrjDuration(McNetScheduleCalendar netCalendar, string pprDuration, out string msProjDuration, out int msProjDurationType)
@@ -588,35 +588,7 @@ namespace Pelvira.Wpf.Controls.McGanttChart
             // The calendar comes from the caller here, but an initialized chart is still required
             // before any conversion takes place.
             return ParseDurationString(pprDuration, out duration, out netDurationType) && CheckChart() &&
-                   ToMSPrjDuration(McGanttConverter.Convert(netCalendar), duration, netDurationType, out msProjDuration, out msProjDurationType);
-        }
-
-        private bool ToMSPrjDuration(Calendar calendar, double duration, McNetGanttJobDurationType netDurationType,out string msProjDuration, out int msProjDurationType)
-        {
-            msProjDuration = "PT8H0M0S";
-            msProjDurationType = 7;
-
-            // A negative duration or a missing calendar leaves the defaults in place and returns
-            // false.
-            if (calendar != null && duration >= 0)
-            {
-                var ppjDurationType = (TaskDurationType) netDurationType;
-                msProjDurationType = McGanttConverter.PPRToMSPrjDurationUnit(ppjDurationType);
-                var msProjHours = McCalendarHelper.DurationToHours(calendar, duration, ppjDurationType);
-                // Adding the hours to a base date and subtracting it again turns fractional hours
-                // into whole days, hours, minutes and seconds; for example 9.5 hours gives 0 days,
-                // 9 hours and 30 minutes.
-                var timeSpan = new DateTime(1, 1, 1).AddHours(msProjHours) - new DateTime(1, 1, 1);
-
-                // Days are folded back into the hour count, so 30 hours is written as PT30H0M0S
-                // and never uses a day component.
-                msProjDuration = @"PT" + (timeSpan.Days*24 + timeSpan.Hours) //convert days to hours
-                                 + @"H" + timeSpan.Minutes
-                                 + @"M" + timeSpan.Seconds
-                                 + @"S";
-                return true;
-            }
-            return false;
+                   McGanttConverter.ToMSPrjDuration(McGanttConverter.Convert(netCalendar), duration, netDurationType, out msProjDuration, out msProjDurationType);
         }
 
         public bool ToMSPrjDependenceDelay(McNetScheduleCalendar activeCalendar, string pprDuration,
@@ -636,85 +608,18 @@ namespace Pelvira.Wpf.Controls.McGanttChart
         public bool ToMSPrjDependenceDelay( McNetScheduleCalendar activeCalendar, double pprDuration,
             McNetGanttJobDurationType pprDurationType, out int msprjDelayDuration, out int msprjDelayDurationType)
         {
-            msprjDelayDuration = 0;
-            var ppjDurationType = (TaskDurationType) pprDurationType;
-            // The unit is set before the calendar and sign checks, so it is filled in even when
-            // the method returns false.
-            msprjDelayDurationType = McGanttConverter.PPRToMSPrjDurationUnit(ppjDurationType);
-            if (activeCalendar != null && pprDuration >= 0)
-            {
-                var hoursInDelay = McCalendarHelper.DurationToHours(McGanttConverter.Convert(activeCalendar), pprDuration,ppjDurationType);
-                // MS Project stores delays in tenths of a minute, so one hour is 600 units; for
-                // example 1.5 hours becomes 900, rounded to the nearest whole unit.
-                msprjDelayDuration = (int)Math.Round(hoursInDelay * 600);
-                return true;
-            }
-            return false;
+            return McGanttConverter.ToMSPrjDependenceDelay(activeCalendar, pprDuration, pprDurationType, out msprjDelayDuration, out msprjDelayDurationType);
         }
 
         public bool ToPPRDuration(McNetScheduleCalendar netCalendar, string MSPrjDuration, int MSPrjDurationType, out string netPPRDuration, out double netDuration, out McNetGanttJobDurationType netDurationType)
         {
-            netDuration = 1.0;
-            netDurationType = McNetGanttJobDurationType.Unset;
-
-            // The output string is filled before parsing, so a failed parse still returns the text
-            // for the default duration of one unset unit.
-            netPPRDuration = GetDurationString(netDuration, netDurationType);
-            var ppjDurationType = McGanttConverter.MSPrjToPPRDurationType(MSPrjDurationType);
-
-            // The pattern is not anchored, so a longer string that contains PTnHnMnS still
-            // matches; the index lookups below take the first H, M and S in the whole string.
-            var dur = new System.Text.RegularExpressions.Regex(@"PT\d+H\d+M\d+S");
-            System.Text.RegularExpressions.Match ma = dur.Match(MSPrjDuration);
-            if (ma.Success)
-            {
-                var entryIdxPT = MSPrjDuration.IndexOf(@"PT");
-                var entryIdxH = MSPrjDuration.IndexOf(@"H");
-                var entryIdxM = MSPrjDuration.IndexOf(@"M");
-                var entryIdxS = MSPrjDuration.IndexOf(@"S");
-
-                int hour;
-                int min;
-                int sec;
-                // Each number is the text between two markers; for PT12H30M0S the hours come from
-                // between PT and H, the minutes from between H and M and the seconds from between
-                // M and S.
-                if (int.TryParse(MSPrjDuration.Substring(entryIdxPT + 2, entryIdxH - entryIdxPT - 2), out hour) && // 2 is length of "PT"
-                    int.TryParse(MSPrjDuration.Substring(entryIdxH + 1, entryIdxM - entryIdxH - 1), out min) && // 1 is length of "H"
-                    int.TryParse(MSPrjDuration.Substring(entryIdxM + 1, entryIdxS - entryIdxM - 1), out sec)) // 1 is length of "M"
-                {
-                    // For example 1 hour 30 minutes 36 seconds gives 1 + 0.5 + 0.01 = 1.51 hours.
-                    var hours = hour + min/60.0 + sec/3600.0;
-                    netDurationType = (McNetGanttJobDurationType) ppjDurationType;
-                    netDuration = McCalendarHelper.HoursToDuration(McGanttConverter.Convert(netCalendar), hours, ppjDurationType);
-                    netPPRDuration = GetDurationString(netDuration, netDurationType);
-                    return true;
-                }
-            }
-             return false;
+            return McGanttConverter.ToPPRDuration(netCalendar, MSPrjDuration, MSPrjDurationType, out netPPRDuration, out netDuration, out netDurationType);
         }
-        
+
         public bool ToPPRDependenceDelay( McNetScheduleCalendar activeCalendar, int msPrjDuration,
             int msPrjDurationType, out string pprDurationStr, out double pprDuration,out McNetGanttJobDurationType pprDurationType)
         {
-            pprDuration = 0.0;
-            pprDurationType = McNetGanttJobDurationType.Unset;
-            pprDurationStr = GetDurationString(pprDuration, pprDurationType);
-
-            // A type of zero or less is refused, and the zero, unset result from the start of the
-            // method is left in place.
-            if ((activeCalendar != null) && (msPrjDuration >= 0) && (msPrjDurationType > 0))
-            {
-                var ppjDurationType = McGanttConverter.MSPrjToPPRDurationType(msPrjDurationType);
-                pprDurationType = (McNetGanttJobDurationType) ppjDurationType;
-                // Inverse of the delay conversion: the value is in tenths of a minute, so 900
-                // units gives 1.5 hours before it is turned back into the requested duration unit.
-                var hoursInDelay = msPrjDuration/600.0;
-                pprDuration = McCalendarHelper.HoursToDuration(McGanttConverter.Convert(activeCalendar), hoursInDelay, ppjDurationType);
-                pprDurationStr = GetDurationString(pprDuration, pprDurationType);
-                return true;
-            }
-            return false;
+            return McGanttConverter.ToPPRDependenceDelay(activeCalendar, msPrjDuration, msPrjDurationType, out pprDurationStr, out pprDuration, out pprDurationType);
         }
         public List<McNetScheduleWeekDay> ToPPRDays(McNetScheduleConvertDayParameters param)
         {

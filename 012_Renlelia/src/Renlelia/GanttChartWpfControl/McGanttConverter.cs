@@ -122,10 +122,10 @@ namespace Renlelia.GanttChartWpfControl
 					Start = task.Start,
 					Finish = task.Finish,
 					Completed = task.Completed,
-					SchedulingType = task.SchedulingType,
+					SchedulingType = (McNetGanttJobSchedulingType)task.SchedulingType,
 					Index = task.Index,
 					Duration = task.Duration,
-					DurationType = task.DurationType
+					DurationType = (McNetGanttJobDurationType)task.DurationType
 				};
 
 				return netJob;
@@ -154,7 +154,7 @@ namespace Renlelia.GanttChartWpfControl
 		{
 			if (dependence != null)
 			{
-				return new McNetScheduleDepend(dependence.From, dependence.To, dependence.DependenceType, dependence.DelayDuration, dependence.DelayDurationUnit);
+				return new McNetScheduleDepend(dependence.From, dependence.To, (McNetGanttJobDependenceType)dependence.DependenceType, dependence.DelayDuration, (McNetGanttJobDurationType)dependence.DelayDurationUnit);
 			}
 
 			return null;
@@ -173,11 +173,11 @@ namespace Renlelia.GanttChartWpfControl
 					Start = job.Start,
 					Finish = job.Finish,
 					Completed = job.Completed,
-					SchedulingType = job.SchedulingType,
+					SchedulingType = (TaskSchedulingType)job.SchedulingType,
 					Index = job.Index,
 					IsVisiable = true,
 					Duration = job.Duration,
-					DurationType = job.DurationType
+					DurationType = (TaskDurationType)job.DurationType
 				};
 
 				return task;
@@ -230,7 +230,7 @@ namespace Renlelia.GanttChartWpfControl
 				List<Dependence> depends = new List<Dependence>(netScheduleVariant.Depends.Count);
 				foreach (McNetScheduleDepend netDependenc in netScheduleVariant.Depends)
 				{
-					depends.Add(new Dependence(netDependenc.IdFrom, netDependenc.IdTo, netDependenc.Type, netDependenc.DelayDuration, netDependenc.DelayDurationType));
+					depends.Add(new Dependence(netDependenc.IdFrom, netDependenc.IdTo, (DependenceType)netDependenc.Type, netDependenc.DelayDuration, (TaskDurationType)netDependenc.DelayDurationType));
 				}
 
 				// The time part of the variant date is discarded.
@@ -263,7 +263,7 @@ namespace Renlelia.GanttChartWpfControl
 					defaultCalendars.Add(Convert(netCalendar));
 				}
 
-				ScaleType chartScaleType = netProjectData.ChartScaleType;
+				ScaleType chartScaleType = (ScaleType)netProjectData.ChartScaleType;
 
 				return new McGanttProjectData(variants, calendars, defaultCalendars, netProjectData.ActiveVariantName, chartScaleType);
 			}
@@ -286,7 +286,7 @@ namespace Renlelia.GanttChartWpfControl
                 { 
                     // Name comes from resources. The new week has no days, so MakeDefault later
                     // fills all seven with empty periods.
-                    netDefaultWeek = new McNetScheduleWeek(Properties.Resources.WeekDefault, true, DateTime.MinValue, DateTime.MinValue, new List<McNetScheduleWeekDay>());
+                    netDefaultWeek = new McNetScheduleWeek(Mapiwpf.Properties.Resources.WeekDefault, true, DateTime.MinValue, DateTime.MinValue, new List<McNetScheduleWeekDay>());
 					netCalendar.Weeks.Add(netDefaultWeek);
 				}
 				netDefaultWeek.IsDefault = true;
@@ -478,58 +478,180 @@ namespace Renlelia.GanttChartWpfControl
 
 		/// <summary>
 		/// Several PPR units collapse into one external code, so this mapping does not round-trip.
-		/// For example, Minutes goes out as 4 and comes back as TenthMinutes. Unknown units give
-		/// 21, which the reverse conversion reads as Days.
+		/// For example, AstroSecond goes out as 4 and comes back as AstroMinute. Unknown units give
+		/// 21, which the reverse conversion reads as AstroHour.
 		/// </summary>
 		public static int PPRToMSPrjDurationUnit(TaskDurationType durationType)
 		{
 			switch (durationType)
 			{
-				case TaskDurationType.Minutes:
-				case TaskDurationType.TenthMinutes:
+				case TaskDurationType.AstroSecond:
+				case TaskDurationType.AstroMinute:
 					return 4;
-				case TaskDurationType.TenthHours:
-				case TaskDurationType.Hours:
+				case TaskDurationType.NormaSecond:
+				case TaskDurationType.NormaMinute:
 					return 3;
-				case TaskDurationType.Days:
+				case TaskDurationType.AstroHour:
 					return 6;
-				case TaskDurationType.TenthWeeks:
+				case TaskDurationType.NormaHour:
 					return 5;
-				case TaskDurationType.Months:
+				case TaskDurationType.AstroDay:
 					return 8;
-				case TaskDurationType.TenthMonths:
+				case TaskDurationType.NormaDay:
 					return 7;
-				case TaskDurationType.TenthMinor:
+				case TaskDurationType.AstroWeek:
 					return 10;
-				case TaskDurationType.Quarters:
+				case TaskDurationType.NormaWeek:
 					return 9;
-				case TaskDurationType.TenthQuarter:
-				case TaskDurationType.Quarter:
-				case TaskDurationType.Minor:
+				case TaskDurationType.NormaMonth:
+				case TaskDurationType.NormaQuarter:
+				case TaskDurationType.NormaYear:
 					return 11;
 				default: return 21;
 			}
 		}
 
 		/// <summary>
-		/// Codes not listed here, including 21, map to Days.
+		/// Codes not listed here, including 21, map to AstroHour.
 		/// </summary>
 		public static TaskDurationType MSPrjToPPRDurationType(int msPrjDurationType)
 		{
 			switch (msPrjDurationType)
 			{
-				case 3: return TaskDurationType.Hours;
-				case 4: return TaskDurationType.TenthMinutes;
-				case 5: return TaskDurationType.TenthWeeks;
-				case 6: return TaskDurationType.Days;
-				case 7: return TaskDurationType.TenthMonths;
-				case 8: return TaskDurationType.Months;
-				case 9: return TaskDurationType.Quarters;
-				case 10: return TaskDurationType.TenthMinor;
-				case 11: return TaskDurationType.TenthQuarter;
-				default: return TaskDurationType.Days;
+				case 3: return TaskDurationType.NormaMinute;
+				case 4: return TaskDurationType.AstroMinute;
+				case 5: return TaskDurationType.NormaHour;
+				case 6: return TaskDurationType.AstroHour;
+				case 7: return TaskDurationType.NormaDay;
+				case 8: return TaskDurationType.AstroDay;
+				case 9: return TaskDurationType.NormaWeek;
+				case 10: return TaskDurationType.AstroWeek;
+				case 11: return TaskDurationType.NormaMonth;
+				default: return TaskDurationType.AstroHour;
 			}
 		}
+
+		public static bool ToMSPrjDuration(Calendar calendar, double duration, McNetGanttJobDurationType netDurationType,out string msProjDuration, out int msProjDurationType)
+		{
+			msProjDuration = "PT8H0M0S";
+			msProjDurationType = 7;
+
+			// A negative duration or a missing calendar leaves the defaults in place and returns
+			// false.
+			if (calendar != null && duration >= 0)
+			{
+				var ppjDurationType = (TaskDurationType) netDurationType;
+				msProjDurationType = PPRToMSPrjDurationUnit(ppjDurationType);
+				var msProjHours = McCalendarHelper.DurationToHours(calendar, duration, ppjDurationType);
+				// Adding the hours to a base date and subtracting it again turns fractional hours
+				// into whole days, hours, minutes and seconds; for example 9.5 hours gives 0 days,
+				// 9 hours and 30 minutes.
+				var timeSpan = new DateTime(1, 1, 1).AddHours(msProjHours) - new DateTime(1, 1, 1);
+
+				// Days are folded back into the hour count, so 30 hours is written as PT30H0M0S
+				// and never uses a day component.
+				msProjDuration = @"PT" + (timeSpan.Days*24 + timeSpan.Hours) //convert days to hours
+								 + @"H" + timeSpan.Minutes
+								 + @"M" + timeSpan.Seconds
+								 + @"S";
+				return true;
+			}
+			return false;
+		}
+
+
+		public static bool ToMSPrjDependenceDelay( McNetScheduleCalendar activeCalendar, double pprDuration,
+			McNetGanttJobDurationType pprDurationType, out int msprjDelayDuration, out int msprjDelayDurationType)
+		{
+			msprjDelayDuration = 0;
+			var ppjDurationType = (TaskDurationType) pprDurationType;
+			// The unit is set before the calendar and sign checks, so it is filled in even when
+			// the method returns false.
+			msprjDelayDurationType = PPRToMSPrjDurationUnit(ppjDurationType);
+			if (activeCalendar != null && pprDuration >= 0)
+			{
+				var hoursInDelay = McCalendarHelper.DurationToHours(Convert(activeCalendar), pprDuration,ppjDurationType);
+				// MS Project stores delays in tenths of a minute, so one hour is 600 units; for
+				// example 1.5 hours becomes 900, rounded to the nearest whole unit.
+				msprjDelayDuration = (int)Math.Round(hoursInDelay * 600);
+				return true;
+			}
+			return false;
+		}
+
+		public static bool ToPPRDuration(McNetScheduleCalendar netCalendar, string MSPrjDuration, int MSPrjDurationType, out string netPPRDuration, out double netDuration, out McNetGanttJobDurationType netDurationType)
+		{
+			netDuration = 1.0;
+			netDurationType = McNetGanttJobDurationType.Unset;
+
+			// The output string is filled before parsing, so a failed parse still returns the text
+			// for the default duration of one unset unit.
+			netPPRDuration = GetDurationString(netDuration, netDurationType);
+			var ppjDurationType = MSPrjToPPRDurationType(MSPrjDurationType);
+
+			// The pattern is not anchored, so a longer string that contains PTnHnMnS still
+			// matches; the index lookups below take the first H, M and S in the whole string.
+			var dur = new System.Text.RegularExpressions.Regex(@"PT\d+H\d+M\d+S");
+			System.Text.RegularExpressions.Match ma = dur.Match(MSPrjDuration);
+			if (ma.Success)
+			{
+				var entryIdxPT = MSPrjDuration.IndexOf(@"PT");
+				var entryIdxH = MSPrjDuration.IndexOf(@"H");
+				var entryIdxM = MSPrjDuration.IndexOf(@"M");
+				var entryIdxS = MSPrjDuration.IndexOf(@"S");
+
+				int hour;
+				int min;
+				int sec;
+				// Each number is the text between two markers; for PT12H30M0S the hours come from
+				// between PT and H, the minutes from between H and M and the seconds from between
+				// M and S.
+				if (int.TryParse(MSPrjDuration.Substring(entryIdxPT + 2, entryIdxH - entryIdxPT - 2), out hour) && // 2 is length of "PT"
+					int.TryParse(MSPrjDuration.Substring(entryIdxH + 1, entryIdxM - entryIdxH - 1), out min) && // 1 is length of "H"
+					int.TryParse(MSPrjDuration.Substring(entryIdxM + 1, entryIdxS - entryIdxM - 1), out sec)) // 1 is length of "M"
+				{
+					// For example 1 hour 30 minutes 36 seconds gives 1 + 0.5 + 0.01 = 1.51 hours.
+					var hours = hour + min/60.0 + sec/3600.0;
+					netDurationType = (McNetGanttJobDurationType) ppjDurationType;
+					netDuration = McCalendarHelper.HoursToDuration(Convert(netCalendar), hours, ppjDurationType);
+					netPPRDuration = GetDurationString(netDuration, netDurationType);
+					return true;
+				}
+			}
+			 return false;
+		}
+		
+		public static bool ToPPRDependenceDelay( McNetScheduleCalendar activeCalendar, int msPrjDuration,
+			int msPrjDurationType, out string pprDurationStr, out double pprDuration,out McNetGanttJobDurationType pprDurationType)
+		{
+			pprDuration = 0.0;
+			pprDurationType = McNetGanttJobDurationType.Unset;
+			pprDurationStr = GetDurationString(pprDuration, pprDurationType);
+
+			// A type of zero or less is refused, and the zero, unset result from the start of the
+			// method is left in place.
+			if ((activeCalendar != null) && (msPrjDuration >= 0) && (msPrjDurationType > 0))
+			{
+				var ppjDurationType = MSPrjToPPRDurationType(msPrjDurationType);
+				pprDurationType = (McNetGanttJobDurationType) ppjDurationType;
+				// Inverse of the delay conversion: the value is in tenths of a minute, so 900
+				// units gives 1.5 hours before it is turned back into the requested duration unit.
+				var hoursInDelay = msPrjDuration/600.0;
+				pprDuration = McCalendarHelper.HoursToDuration(Convert(activeCalendar), hoursInDelay, ppjDurationType);
+				pprDurationStr = GetDurationString(pprDuration, pprDurationType);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The duration text of the chart for a duration in the host's unit.
+		/// </summary>
+		private static string GetDurationString(double duration, McNetGanttJobDurationType durationType)
+		{
+			return ScheduleDurationHelper.Instance.GetDurationString(duration, (TaskDurationType)durationType);
+		}
+
 
 
 

@@ -61,6 +61,10 @@ namespace Pelvira.GanttChart
 		/// <summary>
 		/// In years in Mc scale
 		/// </summary>
-		NormaYear
+		NormaYear,
+		/// <summary>
+		/// No unit given (the chart control's result when a duration is not read)
+		/// </summary>
+		Unset
 	}
 }
