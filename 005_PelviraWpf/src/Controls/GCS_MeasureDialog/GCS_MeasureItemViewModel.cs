@@ -83,10 +83,10 @@ namespace Pelvira.Wpf.Controls.GCS_MeasureDialog
             {
                 // Millimetres are the fallback for any unit not listed below, which matches a
                 // conversion factor of 1.
-                Pelvira.Units.Name name = Pelvira.Units.Name.eMillimeter;
+                Pelvira.Units.Name name = Pelvira.Units.Name.Millimeters;
                 if (GCS_Units.eCentimeters == this.Units)
                 {
-                    name = Pelvira.Units.Name.eCentimeter;
+                    name = Pelvira.Units.Name.Centimeters;
                 }
                 else if ( GCS_Units.eDecimeters == this.Units )
                 {
@@ -94,12 +94,12 @@ namespace Pelvira.Wpf.Controls.GCS_MeasureDialog
                 }
                 else if ( GCS_Units.eMeters == this.Units )
                 {
-                    name = Pelvira.Units.Name.eMeter;
+                    name = Pelvira.Units.Name.Meters;
                 }
 
                 // The label always comes from the length category, whatever the degree; any
                 // squared or cubed marking is not added here.
-                return Pelvira.Units.UnitUtils.GetUnitString(Pelvira.Units.MeasureCategory.eLength, name);
+                return Pelvira.Units.UnitUtils.GetUnitString(Pelvira.Units.MeasureCategory.Linear, name);
             }
         }
 

@@ -803,6 +803,10 @@ namespace Pelvira.AplicationServices
     /// </summary>
     public enum DataPathType
     {
+      /// <summary>
+      /// Settings of the special-symbols menu of the text fields (Data/SpecSymbolsSettings).
+      /// </summary>
+      SpecSymbolsSettings = 124,
       DATA_FILE_IfcImportSettings_xml = 123,
       DATA_FILE_IfcImportDefaultSettings_xml = 122,
       DATA_FILE_KmMaterials_xml = 100,
