@@ -76,5 +76,25 @@ namespace Mapiwpf.Properties
         {
             get { return ResourceManager.GetString("WeekDefault", resourceCulture); }
         }
+
+        internal static string DelayDurationInvalid
+        {
+            get { return ResourceManager.GetString("DelayDurationInvalid", resourceCulture); }
+        }
+
+        internal static string DelayDialogTitle
+        {
+            get { return ResourceManager.GetString("DelayDialogTitle", resourceCulture); }
+        }
+
+        internal static string DelayDialogPrompt
+        {
+            get { return ResourceManager.GetString("DelayDialogPrompt", resourceCulture); }
+        }
+
+        internal static string Cancel
+        {
+            get { return ResourceManager.GetString("Cancel", resourceCulture); }
+        }
     }
 }

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.Models;
-using Pelvira.Wpf.Models.Extensions;
 using Pelvira.Wpf.ViewModels.Commands;
 
 namespace Pelvira.Wpf.Controls.McGanttChart
