@@ -51,7 +51,7 @@ namespace Pelvira.WinForms.Forms
             // controls but loads their resources through McCompResMan.
             McInitializeComponent();
             Icon = McContext.MainIcon;  
-            _realMod = new RealModify(McContext.GetDataPath(McContext.DataPathType.RealModifyFolder) + @"\HyperlinkForm", this);
+            _realMod = new RealModify(McContext.GetDataPath(McContext.DataPathType.DATA_REG_PATH) + @"\HyperlinkForm", this);
             // Attempt to copy text from the clipboard into the URL field.  This 
             // is similar to the Windows hyperlink dialog
             if (Clipboard.ContainsText())
