@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Pelvira;                 // Required to access Multicad. namespace
-using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
-using Pelvira.Symbols;
 using Pelvira.Geometry;
 
 namespace Pelvira

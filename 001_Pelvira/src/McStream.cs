@@ -1095,7 +1095,7 @@ namespace Pelvira.Geometry
     /// и на плоскую геом.кривую и, конечно, для них определена предельная точка.
     /// </summary>
     [Serializable]
-    public class Point3dOnCurvEnt : GeEntity3d, ICloneable
+    public partial class Point3dOnCurvEnt : GeEntity3d, ICloneable
     {
 
 
@@ -1215,7 +1215,7 @@ namespace Pelvira.Geometry
     //!  или вообще может отсутствовать (точка на кривой)
     //! </summary>
     [Serializable]
-    public class Position3d : Point3dOnCurvEnt, ICloneable
+    public partial class Position3d : Point3dOnCurvEnt, ICloneable
     {
 
 

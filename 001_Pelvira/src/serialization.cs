@@ -64,6 +64,10 @@ namespace Pelvira
         Cloning = 1,
         Undo = 2,
         _Special = 3,
+        /// <summary>Filing of any other kind (McStream.modeNativeToManaged).</summary>
+        Filing = 4,
+        /// <summary>Resolving of hard pointer ids (McStream.modeNativeToManaged).</summary>
+        LinkResolving = 5,
     }
 
     /// <summary>

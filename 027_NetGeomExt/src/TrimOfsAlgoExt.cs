@@ -627,7 +627,7 @@ namespace NetGeomExt
             {
                 // The end point of the source segment is kept; crossings nearest it and the
                 // centres of linking arcs use it.
-                current.HasEndPoint(out untrimmedEndPoint);
+                current.HasEndPoint(ref untrimmedEndPoint);
                 Curve3d offsetFirst = current.GetUntrimmedOffset(distance, planeNormal, tol); // for lineseg and circle
                 // A null offset means the arc shrinks to nothing at this distance; the arc
                 // overload is then used and the helper is marked degenerated.
@@ -666,11 +666,11 @@ namespace NetGeomExt
             {
                 gnc = new GraphNodeConnection(curve, tol);
                 connections.Add(gnc);
-                if (curve.HasStartPoint(out curPoint))
+                if (curve.HasStartPoint(ref curPoint))
                 {
                     gnc.ConnectNodeAtPoint(curPoint, nodes, tol);
                 }
-                if (curve.HasEndPoint(out curPoint))
+                if (curve.HasEndPoint(ref curPoint))
                 {
                     gnc.ConnectNodeAtPoint(curPoint, nodes, tol);
                 }

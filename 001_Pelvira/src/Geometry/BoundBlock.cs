@@ -6,7 +6,7 @@ namespace Pelvira.Geometry
     /// Класс для создания произвольных прямоугольных призм (параллелограммов) в трехмерном пространстве.
     /// </summary>
     [global::System.Serializable]
-    public sealed unsafe partial class BoundBlock : global::System.IDisposable, global::System.Runtime.Serialization.ISerializable,global::Pelvira.Geometry.IMcSerializable, global::Pelvira.Geometry.IMcStreamSerializable
+    public sealed unsafe partial class BoundBlock : global::System.IDisposable, global::System.Runtime.Serialization.ISerializable,global::Pelvira.IMcSerializable, global::Pelvira.IMcStreamSerializable
     {
         /// <summary>
         /// Set once in the static constructor and not read in this part of the class.

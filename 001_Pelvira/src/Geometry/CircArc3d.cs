@@ -6,7 +6,7 @@ namespace Pelvira.Geometry
     /// Класс дуги окружности.
     /// </summary>
     [global::System.Serializable]
-    public partial class CircArc3d : Curve3d, global::System.ICloneable, global::Pelvira.Geometry.IMcStreamSerializable
+    public partial class CircArc3d : Curve3d, global::System.ICloneable, global::Pelvira.IMcStreamSerializable
     {
         /// <summary>
         /// Оператор перехода на указатель. 
@@ -46,7 +46,7 @@ namespace Pelvira.Geometry
             // The bool from native code is returned as an hresult.
             bool result = mcadincl.saveCircArc2MS(stream.m_pS, (McGeCircArc3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Pelvira.Geometry
             // Loads into the existing native arc in place.
             bool result = mcadincl.loadCircArcFromMS(stream.m_pS, (McGeCircArc3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>

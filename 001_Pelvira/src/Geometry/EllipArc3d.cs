@@ -6,7 +6,7 @@ namespace Pelvira.Geometry
     /// Класс дуги эллипитической.
     /// </summary>
     [global::System.Serializable]
-    public partial class EllipArc3d : Curve3d, global::Pelvira.Geometry.IMcStreamSerializable
+    public partial class EllipArc3d : Curve3d, global::Pelvira.IMcStreamSerializable
     {
         /// <summary>
         /// Оператор перехода на указатель. 
@@ -46,7 +46,7 @@ namespace Pelvira.Geometry
             // The bool from native code is returned as an hresult.
             bool result = mcadincl.saveEllipArc2MS(stream.m_pS, (McGeEllipArc3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Pelvira.Geometry
             // Loads into the existing native elliptical arc in place.
             bool result = mcadincl.loadEllipArcFromMS(stream.m_pS, (McGeEllipArc3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Pelvira.Geometry
     /// Класс Линия для создания производных.
     /// </summary>
     [global::System.Serializable]
-    public partial class Line3d : LineEnt3d, global::System.ICloneable, global::Pelvira.Geometry.IMcStreamSerializable
+    public partial class Line3d : LineEnt3d, global::System.ICloneable, global::Pelvira.IMcStreamSerializable
     {
         internal unsafe McGeLine3d* op_Implicit()
         {
@@ -51,7 +51,7 @@ namespace Pelvira.Geometry
             // The bool from native code is returned as an hresult.
             bool result = mcadincl.saveLine2MS(stream.m_pS, (McGeLine3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Pelvira.Geometry
             // Loads into the existing native line in place.
             bool result = mcadincl.loadLineFromMS(stream.m_pS, (McGeLine3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Pelvira.Geometry
     /// Базовый класс для классов линейные.
     /// </summary>
     [global::System.Serializable]
-    public class LineEnt3d : Curve3d, global::System.ICloneable
+    public partial class LineEnt3d : Curve3d, global::System.ICloneable
     {
         /// <summary>
         /// Passes serialization data and the entity id straight to Curve3d.

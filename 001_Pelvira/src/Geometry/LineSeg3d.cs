@@ -6,7 +6,7 @@ namespace Pelvira.Geometry
     /// Класс Линия для создания производных.
     /// </summary>
     [global::System.Serializable]
-    public partial class LineSeg3d : LineEnt3d, global::System.ICloneable, global::Pelvira.Geometry.IMcStreamSerializable
+    public partial class LineSeg3d : LineEnt3d, global::System.ICloneable, global::Pelvira.IMcStreamSerializable
     {
         internal unsafe McGeLineSeg3d* op_Implicit()
         {
@@ -42,7 +42,7 @@ namespace Pelvira.Geometry
             // The bool from native code is returned as an hresult.
             bool result = mcadincl.saveLineSeg2MS(stream.m_pS, (McGeLineSeg3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Pelvira.Geometry
             // Loads into the existing native segment in place.
             bool result = mcadincl.loadLineSegFromMS(stream.m_pS, (McGeLineSeg3d*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>

@@ -198,6 +198,61 @@ namespace Pelvira.Geometry
             return SetCoordinateSystem(origin, xAxis, yAxis, zAxis);
         }
 
+        /// <summary>Plane coordinates (its origin and axes) to world coordinates.</summary>
+        public static Matrix3d PlaneToWorld(Plane3d plane)
+        {
+            return SetCoordinateSystem(plane.Origin, plane.DirU, plane.DirV, plane.Normal);
+        }
+
+        public static Matrix3d WorldToPlane(Plane3d plane)
+        {
+            return PlaneToWorld(plane).Inverse();
+        }
+
+        /// <summary>World coordinates to those of the plane through the origin with this normal.</summary>
+        public static Matrix3d WorldToPlane(Vector3d normal)
+        {
+            return WorldToPlane(new Plane3d(Point3d.Origin, normal));
+        }
+
+        /// <summary>The reflection in the plane.</summary>
+        public static Matrix3d Mirroring(Plane3d plane)
+        {
+            Vector3d n = plane.Normal;
+            Matrix3d r = new Matrix3d(new double[]
+            {
+                1 - 2 * n.m_x * n.m_x, -2 * n.m_x * n.m_y, -2 * n.m_x * n.m_z, 0,
+                -2 * n.m_y * n.m_x, 1 - 2 * n.m_y * n.m_y, -2 * n.m_y * n.m_z, 0,
+                -2 * n.m_z * n.m_x, -2 * n.m_z * n.m_y, 1 - 2 * n.m_z * n.m_z, 0,
+                0, 0, 0, 1
+            });
+            return AboutPoint(r, plane.Origin);
+        }
+
+        /// <summary>The reflection in the line: a half turn about it.</summary>
+        public static Matrix3d Mirroring(Line3d line)
+        {
+            return Rotation(Math.PI, line.Direction, line.PointOnLine);
+        }
+
+        /// <summary>The native matrix (scratch memory read by the callee at once).</summary>
+        internal unsafe McGeMatrix3d* op_Implicit()
+        {
+            double* p = (double*)Pelvira.Engine.GeScratch.Take(16);
+            double[] a = ToArray();
+            for (int i = 0; i < 16; i++)
+                p[i] = a[i];
+            return (McGeMatrix3d*)p;
+        }
+
+        internal static unsafe Matrix3d FromNative(McGeMatrix3d* m)
+        {
+            double[] a = new double[16];
+            for (int i = 0; i < 16; i++)
+                a[i] = ((double*)m)[i];
+            return new Matrix3d(a);
+        }
+
         /// <summary>The transform m expressed relative to the system of basis: basis^-1 * m.</summary>
         public static Matrix3d MakeRelative(Matrix3d m, Matrix3d basis)
         {

@@ -10,7 +10,7 @@ namespace Pelvira.Geometry
     /// Plane is infinite in both directions 2D geometrical figure.
     /// </summary>
     [global::System.Serializable]
-    public partial class Plane3d : PlaneEnt3d, global::System.ICloneable, global::Pelvira.Geometry.IMcStreamSerializable
+    public partial class Plane3d : PlaneEnt3d, global::System.ICloneable, global::Pelvira.IMcStreamSerializable
     {
         internal unsafe Plane3d(McGePlane* pExt, GeEntityDelFlag atDel)
             : base(atDel)
@@ -48,7 +48,7 @@ namespace Pelvira.Geometry
             // The native function returns a bool, which is returned here as an hresult.
             bool result = mcadincl.savePlane2MS(stream.m_pS, (McGePlane*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Pelvira.Geometry
             // Loads into the existing native plane in place and never allocates a new one.
             bool result = mcadincl.loadPlaneFromMS(stream.m_pS, (McGePlane*)m_pUmObj);
             global::System.GC.KeepAlive(this);
-            return result;
+            return result ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>

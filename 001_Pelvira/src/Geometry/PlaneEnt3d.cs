@@ -7,7 +7,7 @@ namespace Pelvira.Geometry
     /// параметрами своих производных классов.
     /// </summary>
     [global::System.Serializable]
-    public class PlaneEnt3d : SurfaceEnt3d, global::System.ICloneable
+    public partial class PlaneEnt3d : SurfaceEnt3d, global::System.ICloneable
     {
         /// <summary>
         /// Starts empty. The serialization data is not read in this constructor.

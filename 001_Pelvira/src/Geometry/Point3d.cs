@@ -36,6 +36,22 @@ namespace Pelvira.Geometry
         {
         }
 
+        /// <summary>From a native point.</summary>
+        internal unsafe Point3d(McGePoint3d* p)
+            : this(((double*)p)[0], ((double*)p)[1], ((double*)p)[2])
+        {
+        }
+
+        /// <summary>The native point (scratch memory read by the callee at once).</summary>
+        internal unsafe McGePoint3d* op_Implicit()
+        {
+            double* p = (double*)Pelvira.Engine.GeScratch.Take(3);
+            p[0] = x;
+            p[1] = y;
+            p[2] = z;
+            return (McGePoint3d*)p;
+        }
+
         public double X { get { return x; } set { x = value; } }
         public double Y { get { return y; } set { y = value; } }
         public double Z { get { return z; } set { z = value; } }
@@ -80,6 +96,18 @@ namespace Pelvira.Geometry
         public Vector3d GetVectorTo(Point3d p)
         {
             return p - this;
+        }
+
+        /// <summary>The point moved along dir onto the plane.</summary>
+        public Point3d Project(Plane3d plane, Vector3d dir)
+        {
+            return plane.Pln.Project(this, dir);
+        }
+
+        /// <summary>The nearest point of the plane.</summary>
+        public Point3d OrthoProject(Plane3d plane)
+        {
+            return plane.Pln.Project(this, plane.Normal);
         }
 
         public Point3d Add(Vector3d v)

@@ -14,7 +14,7 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
     /// Кастинг. Позволяет использовать неуправляемые типы в коде на C#.
     /// </summary>
     /// <returns>Неуправляемый тип Pelvira.mcsPline3d.</returns>
-    unsafe internal static implicit operator mcsPline3d*(Polyline3d _this)
+    unsafe internal static mcsPline3d* op_Implicit(Polyline3d _this)
     {
         // Hands out the raw native pointer with no ownership transfer; the managed wrapper still
         // decides deletion, so the pointer must not outlive this object.
@@ -395,7 +395,7 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
     /// <summary>
     /// Базовый класс для задания данных о параметрах кривых в полилинии.
     /// </summary>
-    public class PolylineOffsetData : IDisposable
+    public partial class PolylineOffsetData : IDisposable
     {
         /// <summary>
         /// Индекс компонента полилинии.
@@ -582,7 +582,8 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
         /// <param name="idx">Номер вершины.</param>
         public virtual Pline3dVertex this[int idx]
         {
-            // Setter only, so the indexer cannot read a vertex back.
+            // The getter hands out a copy of the vertex; the enumerator reads through it.
+            get { return new Pline3dVertex(owner.Pline.Vertices[idx].Clone()); }
             set 
             {
                 // Null is ignored without error.

@@ -8,7 +8,7 @@ namespace Pelvira.Geometry
     /// Класс может быть базовым для класса твердых тел.
     /// </summary>
     [global::System.Serializable]
-    public unsafe class SurfaceEnt3d : GeEntity3d, global::System.ICloneable
+    public unsafe partial class SurfaceEnt3d : GeEntity3d, global::System.ICloneable
     {
         /// <summary>
         /// The deserialization constructor starts with no native object. The SerializationInfo is

@@ -1,5 +1,4 @@
 using System;
-using Pelvira.Geometry;
 
 namespace Pelvira.Geometry
 {
@@ -8,18 +7,6 @@ namespace Pelvira.Geometry
     /// </summary>
     public partial struct Tolerance
     {
-        internal double m_equalVector;
-        internal double m_equalPoint;
-
-        public Tolerance(double equalPoint, double equalVector)
-        {
-            m_equalPoint = equalPoint;
-            m_equalVector = equalVector;
-        }
-
-        public double EqualPoint { get { return m_equalPoint; } }
-        public double EqualVector { get { return m_equalVector; } }
-
         /// <summary>The tolerance used where a caller gives none.</summary>
         public static Tolerance Global
         {
@@ -30,6 +17,15 @@ namespace Pelvira.Geometry
         public Tolerance(double equalPoint)
             : this(equalPoint, equalPoint)
         {
+        }
+
+        /// <summary>The native tolerance (scratch memory read by the callee at once).</summary>
+        internal unsafe McGeTol* op_Implicit()
+        {
+            double* p = (double*)Pelvira.Engine.GeScratch.Take(2);
+            p[0] = m_equalPoint;
+            p[1] = m_equalVector;
+            return (McGeTol*)p;
         }
 
         /// <summary>True when the points are no farther apart than EqualPoint.</summary>

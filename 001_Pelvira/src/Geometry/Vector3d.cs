@@ -29,6 +29,28 @@ namespace Pelvira.Geometry
             m_z = z;
         }
 
+        /// <summary>From the array {x, y, z}.</summary>
+        internal Vector3d(double[] xyz)
+            : this(xyz[0], xyz[1], xyz[2])
+        {
+        }
+
+        /// <summary>From a native vector.</summary>
+        internal unsafe Vector3d(McGeVector3d* v)
+            : this(((double*)v)[0], ((double*)v)[1], ((double*)v)[2])
+        {
+        }
+
+        /// <summary>The native vector (scratch memory read by the callee at once).</summary>
+        internal unsafe McGeVector3d* op_Implicit()
+        {
+            double* p = (double*)Pelvira.Engine.GeScratch.Take(3);
+            p[0] = m_x;
+            p[1] = m_y;
+            p[2] = m_z;
+            return (McGeVector3d*)p;
+        }
+
         public double X { get { return m_x; } set { m_x = value; } }
         public double Y { get { return m_y; } set { m_y = value; } }
         public double Z { get { return m_z; } set { m_z = value; } }
@@ -92,6 +114,15 @@ namespace Pelvira.Geometry
             if (CrossProduct(v).DotProduct(refAxis) < 0.0)
                 angle = 2.0 * Math.PI - angle;
             return angle >= 2.0 * Math.PI ? 0.0 : angle;
+        }
+
+        /// <summary>Angle in [0, 2pi) of the projection onto the plane, from the plane's X axis.</summary>
+        public double AngleOnPlane(Plane3d plane)
+        {
+            Vector3d u, v;
+            plane.GetAxes(out u, out v);
+            double angle = Math.Atan2(DotProduct(v), DotProduct(u));
+            return angle < 0.0 ? angle + 2.0 * Math.PI : angle;
         }
 
         /// <summary>A unit vector perpendicular to this one (arbitrary axis rule).</summary>

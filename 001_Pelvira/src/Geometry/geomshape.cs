@@ -175,6 +175,8 @@ namespace Pelvira.Geometry {
         geMesh = 85,
         geObjGeomRef = 86,
         geMcPolyline = 1001,
+        /// <summary>The type of a curve degenerated to a point (Curve3d.IsDegenerate).</summary>
+        kPoint = gePointEnt3d,
     }
 
     /// <summary>
@@ -201,6 +203,9 @@ namespace Pelvira.Geometry {
         Fillet = 0,
         Chamfer = 1,
         Extend = 2,
+        /// <summary>Joins of arcs, as 027's offset names the fillet.</summary>
+        eOCX_TypeD = Fillet,
+        smoothed_arc = Fillet,
     }
 
     /// <summary>
