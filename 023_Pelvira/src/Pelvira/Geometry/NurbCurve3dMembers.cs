@@ -85,6 +85,12 @@ namespace Pelvira.Geometry
             m_pSrcNativeCurve = null;
         }
 
+        /// <summary>A copy with its own native curves (the source curve is a second handle).</summary>
+        public override object Clone()
+        {
+            return new OffsetCurve3d(this);
+        }
+
         public override GeEntityId Type
         {
             get { return GeEntityId.geOffsetCurve3d; }
