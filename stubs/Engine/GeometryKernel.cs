@@ -93,6 +93,16 @@ namespace Pelvira.Engine
 			return len;
 		}
 
+		/// <summary>
+		/// A point tolerance for comparing points computed near p: relative to the size of the
+		/// coordinates once they exceed 1, so that far from the origin the rounding of doubles
+		/// stays within it.
+		/// </summary>
+		public static double Scaled(double eqPoint, Point3d p)
+		{
+			return eqPoint * Math.Max(1.0, Math.Max(Math.Abs(p.X), Math.Max(Math.Abs(p.Y), Math.Abs(p.Z))));
+		}
+
 		/// <summary>The simple pieces (lines and arcs) of the curve, each with the curve's parameter range.</summary>
 		public virtual IEnumerable<KeyValuePair<GeCurve, double>> Pieces()
 		{
@@ -568,7 +578,7 @@ namespace Pelvira.Engine
 		/// </summary>
 		public bool Join(GeCurve c, double eqPoint)
 		{
-			Tolerance tol = new Tolerance(eqPoint, eqPoint);
+			Tolerance tol = new Tolerance(c.Bounded ? Scaled(eqPoint, c.StartPoint) : eqPoint, eqPoint);
 			GePline src = c as GePline;
 			if (Vertices.Count == 0)
 			{

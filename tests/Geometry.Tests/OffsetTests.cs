@@ -77,6 +77,10 @@ namespace Geometry.Tests
 			Polyline3d outer = Offset(pline, -1).Result.Single();
 			Assert.Equal(34 + 6 * Math.PI, outer.Length, 6);
 			Assert.Equal(6, outer.Segments.OfType<CircArc3d>().Single().Radius, 9);
+
+			// far from the origin the pieces still join into one closed outline
+			pline.TransformBy(Matrix3d.Displacement(new Vector3d(654321.123, 987654.321, 0)));
+			Assert.True(Offset(pline, 1).Result.Single().IsClosed());
 		}
 
 		[Fact]

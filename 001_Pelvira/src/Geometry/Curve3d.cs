@@ -249,7 +249,7 @@ namespace Pelvira.Geometry
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsClosed()
         {
-            return IsClosed(Tolerance.Global);
+            return Crv.IsClosed(GeCurve.Scaled(Tolerance.Global.EqualPoint, Crv.StartPoint));
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
