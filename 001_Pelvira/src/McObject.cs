@@ -29,7 +29,8 @@ namespace Pelvira
         {
             NoAddref_NoRelease,
             AddRef_n_Release,
-            DontSetObj_Addref_n_Release
+            DontSetObj_Addref_n_Release,
+            IsolateObject
         }
         [NonSerialized]
         internal unsafe IMcObject* m_pPtr;
@@ -96,9 +97,20 @@ namespace Pelvira
             return m_pPtr;
         }
 
-        internal virtual void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bFromDispose)
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        public virtual void mcs_reset([MarshalAs(UnmanagedType.U1)] bool bFromDispose)
         {
             return;
+        }
+
+        /// <summary>
+        /// A null pointer in add-ref-and-release mode is the empty state that derived wrappers fill
+        /// in later.
+        /// </summary>
+        protected unsafe McObject()
+        {
+            m_pPtr = null;
+            m_eAddRefMode = RefCountMode.AddRef_n_Release;
         }
 
         
@@ -122,9 +134,13 @@ namespace Pelvira
 
 
 
+        /// <summary>
+        /// Создаёт редактируемый объект по его GUID'у. GUID должен соответствовать
+        /// классу, производному от Pelvira::McObject.
+        /// </summary>
         public static McObject Create(Guid implId)
         {
-            return null;
+            return Pelvira.DatabaseServices.McObjectManager.Create(implId);
         }
 
 
@@ -133,6 +149,21 @@ namespace Pelvira
         private void _releaseObj()
         {
             _finalizeObj();
+        }
+
+        /// <summary>
+        /// Lets go of the native object: the wrapper forgets its pointer and cached interfaces; the
+        /// engine keeps the object as long as its drawing holds it.
+        /// </summary>
+        private unsafe void _finalizeObj()
+        {
+            mcs_reset(true);
+            m_pPtr = null;
+        }
+
+        ~McObject()
+        {
+            Dispose(false);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

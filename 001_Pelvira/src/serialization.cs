@@ -68,6 +68,8 @@ namespace Pelvira
         Filing = 4,
         /// <summary>Resolving of hard pointer ids (McStream.modeNativeToManaged).</summary>
         LinkResolving = 5,
+        /// <summary>The mode of a serialization context that is given none (filing).</summary>
+        Default = File,
     }
 
     /// <summary>

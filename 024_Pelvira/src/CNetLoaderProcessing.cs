@@ -64,6 +64,12 @@ internal sealed partial class CNetLoader {
     foreach (CommandClassAttribute attr in pAssm.GetCustomAttributes(typeof(CommandClassAttribute), false)) {
       commandClasses.Add(attr.Type);
     }
+    // The classes of objects are known by their class ids before any application starts.
+    foreach (Type type in types) {
+      if (type != null && type.IsDefined(typeof(McImplementationAttribute), false)) {
+        Pelvira.DatabaseServices.McObjectManager.RegisterImplementation(type);
+      }
+    }
     int result = 0;
     foreach (Type type in types) {
       if (type == null) {

@@ -26,21 +26,6 @@ using Pelvira.Projects;
 unsafe partial class Module1
 {
     /// <summary>
-    /// Release pattern shared by the native value types below: the cleanup call always runs, but
-    /// the storage itself is freed only when bit 0 of flags is set. The same pointer is returned in
-    /// both cases, so after a freeing call the caller must not use it.
-    /// </summary>
-    internal static void* ReleaseGeomEntArray(mcsGeomEntArray* self, uint flags)
-    {
-        ugb(self);
-        if ((flags & 1U) != 0U)
-        {
-            udt(self);
-        }
-        return self;
-    }
-
-    /// <summary>
     /// Same release pattern: cleanup always runs, and storage is freed only when (flags &amp; 1) is
     /// nonzero. For example, flags 0 cleans up in place and flags 1 also deletes.
     /// </summary>
@@ -368,18 +353,6 @@ unsafe partial class Module1
         GCHandle gcHandle = (GCHandle) pointer;
         gcHandle.Free();
         *(long*)handle = 0L;
-    }
-
-    /// <summary>
-    /// Every Wrap method maps a null native pointer to null instead of building a wrapper around
-    /// null. A new wrapper is created on each call, so two calls for the same pointer give two
-    /// distinct objects.
-    /// </summary>
-    internal static McDocument WrapDocument(IMcDocument* native)
-    {
-        if (native != null)
-            return new McDocument(native);
-        return null;
     }
 
     /// <summary>

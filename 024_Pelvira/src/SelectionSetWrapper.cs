@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using Pelvira.Symbols;
-using mapiBaseTypes;
 
 internal partial class SelectionSetWrapper : IDisposable
 {

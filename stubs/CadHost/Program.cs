@@ -1,6 +1,7 @@
 // Stand-in for the native CAD host program: it starts the core as the host did, loads each
 // plug-in named on its command line through the core's loader, then runs the commands typed on
-// standard input (a command's prompts read the lines after it) until the input ends.
+// standard input (a command's prompts read the lines after it) until the input ends. Like the
+// host, it opens a new drawing to work in.
 using Pelvira.Engine;
 
 namespace CadHost
@@ -10,6 +11,7 @@ namespace CadHost
 		private static int Main(string[] args)
 		{
 			NativeHost.Start();
+			Pelvira.DatabaseServices.McDocumentsManager.CreateDocument();
 			foreach (string path in args)
 			{
 				NativeHost.LoadPlugin(path);

@@ -5,22 +5,114 @@
 // was called. Compiled into the core.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+/// <summary>Native COM root interface (opaque).</summary>
+internal struct IUnknown { }
+
+/// <summary>Native engine object (opaque).</summary>
+internal struct IMcObject { }
 
 namespace Pelvira.Engine
 {
-	/// <summary>An object of a drawing: its id, handle, layer and properties, and the managed object.</summary>
-	public sealed class DrawingObject
+	/// <summary>
+	/// Native pointers handed to managed wrappers: each is a small native block that stands for one
+	/// engine object until it is released.
+	/// </summary>
+	internal static unsafe class NativeObjects
+	{
+		private static readonly Dictionary<IntPtr, object> targets = new Dictionary<IntPtr, object>();
+
+		public static T* New<T>(object target) where T : unmanaged
+		{
+			IntPtr p = Marshal.AllocHGlobal(Math.Max(sizeof(T), 1));
+			lock (targets)
+				targets[p] = target;
+			return (T*)p;
+		}
+
+		public static object Get(void* p)
+		{
+			object target;
+			lock (targets)
+				return p != null && targets.TryGetValue((IntPtr)p, out target) ? target : null;
+		}
+
+		public static void Release(void* p)
+		{
+			if (p == null)
+				return;
+			lock (targets)
+			{
+				if (!targets.Remove((IntPtr)p))
+					return;
+			}
+			Marshal.FreeHGlobal((IntPtr)p);
+		}
+	}
+
+	/// <summary>
+	/// An object of the engine that managed wrappers point at: its native pointer and its
+	/// properties, kept in groups (object, custom, system ... properties).
+	/// </summary>
+	public abstract class EngineObject
+	{
+		private readonly Dictionary<int, Dictionary<string, object>> groups = new Dictionary<int, Dictionary<string, object>>();
+
+		/// <summary>The native pointer that the managed wrappers of this object hold.</summary>
+		public readonly IntPtr Native;
+
+		protected unsafe EngineObject()
+		{
+			Native = (IntPtr)NativeObjects.New<IMcObject>(this);
+		}
+
+		public static unsafe EngineObject FromNative(void* native)
+		{
+			return NativeObjects.Get(native) as EngineObject;
+		}
+
+		/// <summary>The properties of a group, by name.</summary>
+		public Dictionary<string, object> Properties(int group)
+		{
+			Dictionary<string, object> properties;
+			if (!groups.TryGetValue(group, out properties))
+			{
+				properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+				groups.Add(group, properties);
+			}
+			return properties;
+		}
+	}
+
+	/// <summary>
+	/// An object of a drawing: the native side of a managed object (a custom object's entity),
+	/// with its id, handle and layer once it is in a drawing.
+	/// </summary>
+	public sealed class DrawingObject : EngineObject
 	{
 		public Guid Id;
 		public long Handle;
 		public Guid TypeId;
-		public object Managed;
+		public readonly object Managed;
+		public Drawing Drawing;
 		public string Layer = "0";
-		public readonly Dictionary<string, object> Properties = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>Set when the object was erased from its drawing.</summary>
+		public bool Erased;
+		/// <summary>The id of the object that owns this one (Guid.Empty for none).</summary>
+		public Guid Parent;
+		/// <summary>The objects told of this object's changes and erasure (persistent reactors).</summary>
+		public readonly List<Guid> Reactors = new List<Guid>();
+
+		public DrawingObject(object managed, Guid typeId)
+		{
+			Managed = managed;
+			TypeId = typeId;
+		}
 	}
 
 	/// <summary>A document with its drawing.</summary>
-	public sealed class Drawing
+	public sealed class Drawing : EngineObject
 	{
 		private readonly Dictionary<Guid, DrawingObject> objects = new Dictionary<Guid, DrawingObject>();
 		private readonly Dictionary<long, DrawingObject> byHandle = new Dictionary<long, DrawingObject>();
@@ -29,6 +121,10 @@ namespace Pelvira.Engine
 		public readonly Guid Id = Guid.NewGuid();
 		public string Path;
 		public bool IsHidden;
+		/// <summary>The document a sheet belongs to; null for a top document.</summary>
+		public Drawing Parent;
+		/// <summary>The managed wrapper of the document (one for each document).</summary>
+		public object Managed;
 		public readonly List<string> Layers = new List<string> { "0" };
 		public string CurrentLayer = "0";
 		/// <summary>The ids of the selected objects, in the order they were selected.</summary>
@@ -40,13 +136,32 @@ namespace Pelvira.Engine
 			get { return new List<DrawingObject>(objects.Values); }
 		}
 
-		/// <summary>Adds an object under a new id and handle, on the current layer.</summary>
-		public DrawingObject Add(object managed, Guid typeId)
+		/// <summary>Adds an object under a new id and handle, on the current layer; false if it is in a drawing already.</summary>
+		public bool Add(DrawingObject obj)
 		{
-			DrawingObject obj = new DrawingObject { Id = Guid.NewGuid(), Handle = nextHandle++, TypeId = typeId, Managed = managed, Layer = CurrentLayer };
+			if (obj.Drawing != null)
+				return false;
+			obj.Id = Guid.NewGuid();
+			obj.Handle = nextHandle++;
+			obj.Layer = CurrentLayer;
+			obj.Drawing = this;
 			objects.Add(obj.Id, obj);
 			byHandle.Add(obj.Handle, obj);
-			return obj;
+			return true;
+		}
+
+		/// <summary>Gives an object of the drawing another id; false if the id is taken.</summary>
+		public bool ChangeId(DrawingObject obj, Guid id)
+		{
+			if (obj.Drawing != this || objects.ContainsKey(id))
+				return false;
+			objects.Remove(obj.Id);
+			int selected = Selection.IndexOf(obj.Id);
+			if (selected >= 0)
+				Selection[selected] = id;
+			obj.Id = id;
+			objects.Add(id, obj);
+			return true;
 		}
 
 		public DrawingObject Find(Guid id)
@@ -70,6 +185,8 @@ namespace Pelvira.Engine
 			objects.Remove(id);
 			byHandle.Remove(obj.Handle);
 			Selection.Remove(id);
+			obj.Drawing = null;
+			obj.Erased = true;
 			return true;
 		}
 
@@ -80,10 +197,20 @@ namespace Pelvira.Engine
 		}
 	}
 
+	/// <summary>The drawing style: the scale of drawing and the scale of measurements.</summary>
+	public sealed class Style : EngineObject
+	{
+		public double Scale = 1.0;
+		public double MeasureScale = 1.0;
+		/// <summary>Whether measurements follow the measure scale rather than the drawing scale.</summary>
+		public bool MeasurementScaling;
+	}
+
 	/// <summary>The engine's documents, system variables and parameters.</summary>
 	public static class Database
 	{
 		public static readonly List<Drawing> Documents = new List<Drawing>();
+		public static readonly Style Style = new Style();
 		public static Drawing Active;
 
 		/// <summary>System variables by name, with the engine's defaults.</summary>

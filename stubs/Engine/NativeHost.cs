@@ -89,6 +89,7 @@ namespace Pelvira.Engine
 				WriteMessage("Command \"" + command.Name + "\" is not available now.");
 				return false;
 			}
+			Pelvira.AplicationServices.GlobalEvents.FireCommandStart(command.Name);
 			try
 			{
 				command.Execute();
@@ -98,6 +99,7 @@ namespace Pelvira.Engine
 				Exception inner = e.InnerException ?? e;
 				WriteMessage(command.Name + ": " + inner.GetType().Name + ": " + inner.Message);
 			}
+			Pelvira.AplicationServices.GlobalEvents.FireCommandEnded(command.Name);
 			return true;
 		}
 

@@ -284,6 +284,11 @@ namespace Pelvira.Geometry {
         sgNurb = 3,
         sgCoincident = 4,
         sgEmpty = 5,
+        // The names that the contour grips of custom objects use: a line or arc segment, or a
+        // vertex (no segment).
+        kLine = sgLine,
+        kArc = sgArc,
+        kVertex = -1,
     }
 
     /// <summary>

@@ -60,6 +60,12 @@ namespace Pelvira.AplicationServices
       imgListDisabled = new ImageList();
     }
 
+    /// <summary>Writes an exception to the host's debug output as an error.</summary>
+    public static void DebugOutputMessage(Exception e)
+    {
+      DebugOutputMessage(e.ToString(), DebugMessageTypeEnum.Error, true);
+    }
+
     /// <summary>The culture of the user interface.</summary>
     public static CultureInfo GetCulture()
     {

@@ -23,6 +23,7 @@ namespace Pelvira.AplicationServices
       if (value == null)
         return false;
       Database.Parameters[id] = value;
+      GlobalEvents.FireParamChanged(Pelvira.DatabaseServices.McDocumentsManager.GetActiveDoc(), id, value);
       return true;
     }
 

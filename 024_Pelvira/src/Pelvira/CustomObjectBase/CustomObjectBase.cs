@@ -9,12 +9,6 @@ using System.Runtime.Serialization;
 using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.NativeWrapper;
-using Multicad.Tools;
-using Multicad.Tools.NativeWrapper;
-using Pelvira.Geometry.NativeWrapper.Internal;
-using Pelvira.DatabaseServices.NativeWrapper.Internal;
-using Multicad.Internal;
 
 using Pelvira.CustomObjectBase.Serialization;
 using Pelvira.Runtime;
@@ -336,7 +330,7 @@ namespace Pelvira.CustomObjectBase
             // whose cast fails, are skipped.
             for (int i = 0; i < cntSegments; i++)
             {
-                SegPlType st = contour.Segments.SegType((uint)i);
+                SegPlType st = contour.Segments.SegType((uint)i, tol);
                 if (st == SegPlType.kLine)
                 {
                     LineSeg3d ls = (object)contour.Segments[i] as LineSeg3d;
@@ -715,7 +709,7 @@ namespace Pelvira.CustomObjectBase
     }
 
     [Serializable()]
-    public class McOverlappedBase : McCustomBase, IMcOverlay
+    public partial class McOverlappedBase : McCustomBase, IMcOverlay
     {
         /// <summary>
         /// This field hides McCustomBase.m_pClass and holds the pointer for a different native

@@ -6,8 +6,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Pelvira.Symbols.StandardObjects;
-using Pelvira.Symbols.CategoryTypes;
 
 using System.Xml.Serialization;
 using System.IO.Compression;
@@ -19,7 +17,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Permissions;
 using Pelvira.AplicationServices;
 
-using Pelvira.Symbols.AdditionalServices;
 using Pelvira.CustomObjectBase.Serialization;
 
 namespace Pelvira.CustomObjectBase

@@ -4,23 +4,15 @@ using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.GraphicsInterface;
 using Pelvira.CustomObjectBase;
 using Pelvira.CustomObjectBase.Serialization;
 using Pelvira;
 
-using Pelvira.Geometry.Transform;
 
 using System.Runtime.InteropServices.ComTypes;
-using Multicad.InteropWrapper;
 using Pelvira.Graphics;
-using Multicad.McBaseTypes;
 using Pelvira.Runtime;
-using Multicad.Customization;
-using Multicad.PropertyObjects;
-using Pelvira.DatabaseServices.CAM;
 using System.Drawing;
-using Pelvira.DatabaseServices.Atlas;
 
 namespace Pelvira.CustomObjectBase
 {
@@ -69,18 +61,6 @@ namespace Pelvira.CustomObjectBase
             // Zero width and the same -1 default.
             DrawLine(start, end, 0, -1);
 		}
-
-        public bool Draw3dImage(McCxImage Image3d)
-        {
-            // Mask and transparent color both come from the same packed value, so one color serves
-            // both roles.
-            Color xgMask = global::Module1.ConvertUIntToColor(0xFC000000u);
-
-            Color xgTransparent = global::Module1.ConvertUIntToColor(0xFC000000u);
-
-            return Draw3dImage(Image3d, xgMask, xgTransparent);
-        
-        }
 		
 		#endregion
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using Pelvira.Engine;
 
 namespace Pelvira.DataServices
@@ -31,6 +32,61 @@ namespace Pelvira.DataServices
       return Folder.Select(DataService.Root, filter, true);
     }
 
+    // The dialogs of the data service ask on the host's command line: the console host has no
+    // windows, so the owner window is not used.
+
+    /// <summary>Creates an element in a folder (a path below the root), asking for its name; the proposed name is kept on an empty answer.</summary>
+    public Element ShowCreateElementDialog(IWin32Window sender, string elementName, string folderPath)
+    {
+      string answer = NativeHost.ReadInput("Element name <" + elementName + ">: ");
+      if (answer == null)
+        return null;
+      string name = answer.Trim().Length > 0 ? answer.Trim() : elementName;
+      if (string.IsNullOrEmpty(name))
+        return null;
+      return new Element(DataService.CreateElement(DataService.GetFolder(folderPath, true), name, DbDataTypes.Default));
+    }
+
+    public Element ShowCreateElementDialog(IntPtr parentWindowHandle, string elementName, string folderPath)
+    {
+      return ShowCreateElementDialog((IWin32Window)null, elementName, folderPath);
+    }
+
+    /// <summary>Lists the elements that pass the filter and returns those whose ids are answered (separated by commas).</summary>
+    public ICollection<Element> ShowElementBrowseDialog(ElementFilter filter, IWin32Window sender)
+    {
+      ICollection<Element> candidates = GetElements(filter);
+      foreach (Element element in candidates)
+        NativeHost.WriteMessage(element.ID + " " + element.Name);
+      List<Element> chosen = new List<Element>();
+      string answer = NativeHost.ReadInput("Element: ") ?? "";
+      foreach (string item in answer.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+      {
+        long id;
+        foreach (Element element in candidates)
+        {
+          if (long.TryParse(item, out id) && element.ID == id)
+            chosen.Add(element);
+        }
+      }
+      return chosen;
+    }
+
+    public ICollection<Element> ShowElementBrowseDialog(ElementFilter filter, IntPtr parentWindowHandle)
+    {
+      return ShowElementBrowseDialog(filter, (IWin32Window)null);
+    }
+
+    /// <summary>Asks for a folder below a root path (the selected path on an empty answer).</summary>
+    public Folder ShowFolderBrowseDialog(string pathRoot, string selectedPath, IWin32Window sender)
+    {
+      string answer = NativeHost.ReadInput("Folder <" + selectedPath + ">: ");
+      if (answer == null)
+        return null;
+      string path = answer.Trim().Length > 0 ? answer.Trim() : selectedPath;
+      return GetRoot((pathRoot ?? "") + "\\" + (path ?? ""), false);
+    }
+
     /// <summary>The role of the signed-in user: the stand-in's user is an ordinary user.</summary>
     public UserRoleType GetUserRole()
     {
@@ -54,6 +110,15 @@ namespace Pelvira.DataServices
     public int ID { get { return Native.Id; } }
 
     public string Name { get { return Native.Name; } }
+
+    /// <summary>Whether the folder is still in the data service.</summary>
+    public bool IsValid()
+    {
+      DataFolder folder = Native;
+      while (folder != null && folder.Parent != null && folder.Parent.Folders.Contains(folder))
+        folder = folder.Parent;
+      return folder == DataService.Root;
+    }
 
     /// <summary>The folder that holds this one; null for the root.</summary>
     public Folder Parent

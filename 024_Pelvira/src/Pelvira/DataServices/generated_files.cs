@@ -89,7 +89,6 @@ namespace Pelvira.DataServices {
 
     using System;
     using System.ComponentModel;
-    using Multicad.Transaction;
     using Pelvira.Runtime;
     using Pelvira;
 

@@ -8,7 +8,7 @@ using Pelvira.Geometry;
 
 namespace Pelvira.DatabaseServices
 {
-    public class InputEventArgs : EventArgs
+    public partial class InputEventArgs : EventArgs
     {
         protected InputJig m_Owner;
         protected Pelvira.Geometry.Point3d m_pnt;
@@ -110,7 +110,7 @@ namespace Pelvira.DatabaseServices
         }
     }
 
-    public class CommandEventArgs : EventArgs
+    public partial class CommandEventArgs : EventArgs
     {
         protected String m_userInput;
         protected int m_command;
@@ -157,7 +157,7 @@ namespace Pelvira.DatabaseServices
             set { m_Result = value; }
         }
     }
-    public class InputResult : InputEventArgs
+    public partial class InputResult : InputEventArgs
     {
         public enum ResultCode
         {
@@ -214,7 +214,7 @@ namespace Pelvira.DatabaseServices
             set { m_DDC = value; }
         }
     }
-    public class DynamicDimensionValuesEventArgs : EventArgs
+    public partial class DynamicDimensionValuesEventArgs : EventArgs
     {
         protected List<uint> m_listIDs;
         protected List<double> m_listValues;

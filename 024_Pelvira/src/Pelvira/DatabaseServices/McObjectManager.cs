@@ -11,7 +11,7 @@ namespace Pelvira.DatabaseServices
     /// </summary>
     public static partial class McObjectManager
     {
-        public static class SelectionSet
+        public static partial class SelectionSet
         {
             /// <summary>
             /// Add entities to selection
@@ -124,7 +124,7 @@ namespace Pelvira.DatabaseServices
                 // process.
                 if (m_Style == null)
                 {
-                    m_Style = new Pelvira.DatabaseServices.McStyle(*(long*)Module1.__imp_gpMcStyleManager);
+                    m_Style = new Pelvira.DatabaseServices.McStyle(*(IMcStyleManager**)Module1.__imp_gpMcStyleManager);
                 }
                 return m_Style;
             }

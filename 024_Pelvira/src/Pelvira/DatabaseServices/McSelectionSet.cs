@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MapiBaseTypes;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;

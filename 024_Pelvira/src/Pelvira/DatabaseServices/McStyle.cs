@@ -6,7 +6,7 @@ namespace Pelvira.DatabaseServices
     /// <summary>
     /// Wraps a style-manager pointer that it does not own and never releases.
     /// </summary>
-    public class McStyle
+    public partial class McStyle
     {
         internal unsafe global::IMcStyleManager* m_pStyle;
 
@@ -23,6 +23,6 @@ namespace Pelvira.DatabaseServices
         /// <summary>
         /// Reports true only when the native scale query for measurement units returns 0.
         /// </summary>
-        public unsafe bool IsMeasurementScalingMode => (global::Module1.McSPDSLikeScale(null, Units.Measurement) == 0) ? true : false;
+        public unsafe bool IsMeasurementScalingMode => (global::Module1.McSPDSLikeScale(null, McUnits.Units.Measurement) == 0) ? true : false;
     }
 }

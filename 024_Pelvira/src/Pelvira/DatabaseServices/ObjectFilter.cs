@@ -6,7 +6,7 @@ namespace Pelvira.DatabaseServices
     /// m_Mask records which criteria are active; each setter turns on its bit so only filled
     /// criteria count.
     /// </summary>
-    public class ObjectFilter
+    public partial class ObjectFilter
     {
         internal int m_Mask;
         protected Pelvira.Geometry.BoundBlock m_Bound;

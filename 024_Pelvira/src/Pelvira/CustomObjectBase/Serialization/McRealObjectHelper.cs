@@ -6,8 +6,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Pelvira.Symbols.StandardObjects;
-using Pelvira.Symbols.CategoryTypes;
 
 using System.Xml.Serialization;
 using System.Linq;
@@ -22,7 +20,6 @@ using System.Reflection;
 using System.Security.Permissions;
 using Pelvira.AplicationServices;
 
-using Pelvira.Symbols.AdditionalServices;
 namespace Pelvira.CustomObjectBase.Serialization
 {
     /// <summary>
@@ -203,7 +200,7 @@ namespace Pelvira.CustomObjectBase.Serialization
     /// <summary>
     /// Maps type names that referred to the mapimgd assembly onto MapiBaseTypes.
     /// </summary>
-    internal class McRealObjectBinder : SerializationBinder
+    internal partial class McRealObjectBinder : SerializationBinder
     {
         private string assemVer;
         private string typeVer;

@@ -131,7 +131,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 			}
 		}
 
-		internal void OnReadID([Out] ref McObjectId id)
+		internal void OnReadID(ref McObjectId id)
 		{
 			this.m_ids.TryGetValue(id.m_id, out id);
 		}

@@ -24,8 +24,8 @@ namespace Pelvira.CustomObjectBase.Serialization
             this.m_WrappedObject = null;
             int iMajor = 0;
             int iMinor = 0;
-            info.GetValue("Major", ref iMajor);
-            info.GetValue("Minor", ref iMinor);
+            info.GetValue("Major", out iMajor);
+            info.GetValue("Minor", out iMinor);
             // Only major version 1 is accepted; the minor version is read but never checked, so
             // 1.x streams load while any other major is refused.
             if (iMajor != 1)
@@ -34,13 +34,13 @@ namespace Pelvira.CustomObjectBase.Serialization
                 return VersionError;
             }
             bool isObjNull = false;
-            info.GetValue("isObjNull", ref isObjNull);
+            info.GetValue("isObjNull", out isObjNull);
             // The isObjNull flag written by OnMcSerialization decides whether a WrappedObject
             // entry exists at all; reading it unconditionally would look up a key that a null
             // object never wrote.
             if (!isObjNull)
             {
-                info.GetValue("WrappedObject", ref this.m_WrappedObject);
+                info.GetValue("WrappedObject", out this.m_WrappedObject);
             }
             GC.KeepAlive(this);
             return ECmError.eOk;

@@ -6,8 +6,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Pelvira.Symbols.StandardObjects;
-using Pelvira.Symbols.CategoryTypes;
 
 using System.Xml.Serialization;
 using System.Linq;
@@ -21,7 +19,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Reflection;
 using Pelvira.AplicationServices;
 
-using Pelvira.Symbols.AdditionalServices;
 
 namespace Pelvira.CustomObjectBase.Serialization
 {

@@ -1,0 +1,146 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Pelvira.Engine;
+
+namespace Pelvira
+{
+  // The values of a property group: read and written by name on the engine object of the source.
+  // A custom object's own public properties are its object properties; other names are kept in
+  // the engine's group.
+  public partial class McProperties
+  {
+    internal unsafe Dictionary<string, object> Store
+    {
+      get
+      {
+        EngineObject obj = m_pPtr == null ? null : EngineObject.FromNative(m_pPtr.GetIntPtr());
+        return obj == null ? null : obj.Properties((int)m_iPropType);
+      }
+    }
+
+    /// <summary>The managed object behind the source (a custom object), whose public properties are its object properties.</summary>
+    internal unsafe object Managed
+    {
+      get
+      {
+        if ((int)m_iPropType != (int)PropertyType.Object)
+          return null;
+        DrawingObject obj = m_pPtr == null ? null : EngineObject.FromNative(m_pPtr.GetIntPtr()) as DrawingObject;
+        return obj == null ? null : obj.Managed;
+      }
+    }
+
+    private PropertyInfo ManagedProperty(string name)
+    {
+      object managed = Managed;
+      if (managed == null)
+        return null;
+      PropertyInfo info = managed.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+      return info != null && info.GetIndexParameters().Length == 0 ? info : null;
+    }
+
+    /// <summary>The value of a property; null if the source has no such property.</summary>
+    public object this[string name]
+    {
+      get
+      {
+        PropertyInfo info = ManagedProperty(name);
+        if (info != null && info.CanRead)
+          return info.GetValue(Managed, null);
+        object value;
+        Dictionary<string, object> store = Store;
+        m_hr = store != null && store.TryGetValue(name, out value) ? hresult.s_Ok : hresult.e_InvalidArg;
+        return m_hr == hresult.s_Ok ? store[name] : null;
+      }
+      set
+      {
+        PropertyInfo info = ManagedProperty(name);
+        if (info != null && info.CanWrite)
+        {
+          info.SetValue(Managed, value, null);
+          m_hr = hresult.s_Ok;
+          return;
+        }
+        Dictionary<string, object> store = Store;
+        if (store == null)
+        {
+          m_hr = hresult.e_Fail;
+          return;
+        }
+        store[name] = value;
+        m_hr = hresult.s_Ok;
+      }
+    }
+
+    /// <summary>The names of the properties of the group.</summary>
+    public List<string> GetNames()
+    {
+      List<string> names = new List<string>();
+      object managed = Managed;
+      if (managed != null)
+      {
+        foreach (PropertyInfo info in managed.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        {
+          if (info.GetIndexParameters().Length == 0 && info.DeclaringType.Assembly != typeof(McObject).Assembly)
+            names.Add(info.Name);
+        }
+      }
+      Dictionary<string, object> store = Store;
+      if (store != null)
+      {
+        foreach (string name in store.Keys)
+        {
+          if (!names.Contains(name))
+            names.Add(name);
+        }
+      }
+      return names;
+    }
+
+    /// <summary>The property of this name, or null.</summary>
+    public McProperty GetProperty(string name)
+    {
+      return GetNames().Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ? new McProperty(name, this) : null;
+    }
+
+    /// <summary>A property's value converted to T, or the default if it is missing or does not convert.</summary>
+    public T GetValueEx<T>(string name, T defaultValue)
+    {
+      object value = this[name];
+      if (value is T)
+        return (T)value;
+      if (value == null)
+        return defaultValue;
+      try
+      {
+        return (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+      }
+      catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
+      {
+        return defaultValue;
+      }
+    }
+
+    public int GetIntValue(string name)
+    {
+      return GetValueEx(name, 0);
+    }
+
+    /// <summary>The properties of the group.</summary>
+    public List<McProperty> GetProps()
+    {
+      return GetNames().ConvertAll(n => new McProperty(n, this));
+    }
+  }
+
+  public partial class McProperty
+  {
+    /// <summary>The named values offered for the property: the engine's properties offer none.</summary>
+    public virtual ICollection GetStandardStringValues()
+    {
+      return new List<string>();
+    }
+  }
+}

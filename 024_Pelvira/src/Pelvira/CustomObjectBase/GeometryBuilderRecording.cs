@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Pelvira.Geometry;
+
+namespace Pelvira.CustomObjectBase
+{
+  // The drawing of an entity (OnDraw): the host stand-in has no renderer, so the builder keeps
+  // what is drawn, each piece with the attributes current when it was drawn.
+  public partial class GeometryBuilder
+  {
+    /// <summary>A piece drawn: its geometry, marker and attributes.</summary>
+    public sealed class Primitive
+    {
+      public object Geometry;
+      public int GSMarker;
+      public Color Color;
+      public int LineWidth;
+      public int LineType;
+      public double LineTypeScale;
+      public double Width;
+    }
+
+    private readonly List<Primitive> m_drawn = new List<Primitive>();
+
+    public GeometryBuilder()
+    {
+      LineTypeScale = 1.0;
+    }
+
+    public Color Color { get; set; }
+
+    public int LineWidth { get; set; }
+
+    public int LineType { get; set; }
+
+    public double LineTypeScale { get; set; }
+
+    /// <summary>Whether the pieces are drawn in the 3D view.</summary>
+    public bool Is3d { get; set; }
+
+    /// <summary>What was drawn since the last Clear.</summary>
+    public IList<Primitive> Drawn { get { return m_drawn.AsReadOnly(); } }
+
+    public void Clear()
+    {
+      m_drawn.Clear();
+    }
+
+    private void Add(object geometry, int gsMarker, double width)
+    {
+      m_drawn.Add(new Primitive { Geometry = geometry, GSMarker = gsMarker, Color = Color, LineWidth = LineWidth, LineType = LineType, LineTypeScale = LineTypeScale, Width = width });
+    }
+
+    public void DrawGeometry(EntityGeometry geom)
+    {
+      DrawGeometry(geom, -1);
+    }
+
+    public void DrawGeometry(EntityGeometry geom, int gsMarker)
+    {
+      Add(geom, gsMarker, 0);
+    }
+
+    /// <summary>Draws a line of a width (0 for a thin one), its pieces marked with gsMarker (-1 for none).</summary>
+    public void DrawLine(Point3d start, Point3d end, double globalWidth, int gsMarker)
+    {
+      Add(new[] { start, end }, gsMarker, globalWidth);
+    }
+
+    public void DrawPolyline(Polyline3d polyline)
+    {
+      Add(polyline, -1, 0);
+    }
+
+    public void DrawArc(CircArc3d arc)
+    {
+      Add(arc, -1, 0);
+    }
+  }
+}

@@ -1,0 +1,331 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Pelvira.AplicationServices;
+using Pelvira.CustomObjectBase;
+using Pelvira.Engine;
+using Pelvira.Runtime;
+
+namespace Pelvira.DatabaseServices
+{
+  // The object manager's work on the engine's drawings: creating objects by their class id,
+  // finding them by id, adding them to a document, erasing them, and the selection.
+  public static partial class McObjectManager
+  {
+    /// <summary>The classes of the loaded assemblies by their class id ([McImplementation]/[CustomEntity]).</summary>
+    internal static readonly Dictionary<Guid, Type> gMapGuidToType = new Dictionary<Guid, Type>();
+
+    static McObjectManager()
+    {
+      gMapTypeToGuid = new Dictionary<Type, Guid>();
+    }
+
+    /// <summary>Makes a class known under its class id; the loader calls it for each class with [McImplementation].</summary>
+    internal static void RegisterImplementation(Type type)
+    {
+      object[] attributes = type.GetCustomAttributes(typeof(McImplementationAttribute), false);
+      if (attributes.Length != 1)
+        return;
+      McImplementationAttribute attribute = (McImplementationAttribute)attributes[0];
+      attribute.Type = type;
+      gMapTypeToGuid[type] = attribute.ClassID;
+      gMapGuidToType[attribute.ClassID] = type;
+    }
+
+    /// <summary>Creates an object of the class with this class id; null for an unknown id.</summary>
+    public static McObject Create(Guid implId)
+    {
+      Type type;
+      if (!gMapGuidToType.TryGetValue(implId, out type))
+        return null;
+      return (McObject)Activator.CreateInstance(type, true);
+    }
+
+    internal static DrawingObject Find(McObjectId id)
+    {
+      Drawing drawing;
+      return Database.FindObject(id.m_id, out drawing);
+    }
+
+    /// <summary>The object of an id in any open document, or null.</summary>
+    public static McObject GetObject(McObjectId id)
+    {
+      DrawingObject obj = Find(id);
+      return obj == null ? null : obj.Managed as McObject;
+    }
+
+    public static McObject GetObjectByGuid(Guid objectGuid)
+    {
+      return GetObject(new McObjectId(objectGuid));
+    }
+
+    /// <summary>The entity with this GUID in a document, or null.</summary>
+    public static McEntity GetObjectByGuid(Guid objectGuid, McDocument document)
+    {
+      McObjectId id = GetObjectIdByGuid(objectGuid, document);
+      return id.IsNull ? null : GetObject(id) as McEntity;
+    }
+
+    /// <summary>The id of the object with this GUID in a document (any open one when null), or Null.</summary>
+    public static McObjectId GetObjectIdByGuid(Guid objectGuid, McDocument document)
+    {
+      Drawing drawing;
+      DrawingObject obj = Database.FindObject(objectGuid, out drawing);
+      if (obj == null || (document != null && drawing != McDocument.DrawingOf(document)))
+        return McObjectId.Null;
+      return new McObjectId(obj.Id);
+    }
+
+    /// <summary>The class of the object of an id, or null.</summary>
+    public static Type QueryObjectType(McObjectId id)
+    {
+      DrawingObject obj = Find(id);
+      return obj == null || obj.Managed == null ? null : obj.Managed.GetType();
+    }
+
+    /// <summary>The class id of the object of an id, or Guid.Empty.</summary>
+    public static Guid QueryObjectTypeID(McObjectId id)
+    {
+      DrawingObject obj = Find(id);
+      return obj == null ? Guid.Empty : obj.TypeId;
+    }
+
+    /// <summary>Adds an object to the active document.</summary>
+    public static bool Add2Document(McDbObject obj)
+    {
+      return Add2Document(obj, McDocumentsManager.GetActiveDoc());
+    }
+
+    /// <summary>Adds an object to a document: it gets its id and handle there; false if it is in a document already.</summary>
+    public static bool Add2Document(McDbObject obj, McDocument document)
+    {
+      Drawing drawing = McDocument.DrawingOf(document);
+      DrawingObject native = obj == null ? null : obj.Native;
+      if (drawing == null || native == null || !drawing.Add(native))
+        return false;
+      McEntity entity = native.Managed as McEntity;
+      if (entity != null)
+        entity.OnEvent(McEntity.Events.AfterAdd, null);
+      GlobalEvents.FireObjectAppended(new McObjectId(native.Id));
+      return true;
+    }
+
+    /// <summary>Adds an object to the current container: the active document (no block is open for editing).</summary>
+    public static bool Add2Container(McDbObject obj)
+    {
+      return Add2Document(obj);
+    }
+
+    public static bool Add2Container(McEntity entity)
+    {
+      return entity != null && Add2Container(entity.DbEntity);
+    }
+
+    /// <summary>Erases the object of an id from its document; false if there is none.</summary>
+    public static bool Erase(McObjectId id)
+    {
+      Drawing drawing;
+      DrawingObject obj = Database.FindObject(id.m_id, out drawing);
+      if (obj == null)
+        return false;
+      McCustomBase custom = obj.Managed as McCustomBase;
+      if (custom != null)
+        custom.OnErase();
+      McDbEntity.NotifyReactors(obj, custom == null ? null : custom.DbEntity, true);
+      bool selected = drawing.Selection.Contains(id.m_id);
+      drawing.Erase(id.m_id);
+      GlobalEvents.FireObjectErased(id);
+      if (selected)
+        FireSelectionChanged();
+      return true;
+    }
+
+    public static int Erase(IEnumerable<McObjectId> ids)
+    {
+      int count = 0;
+      foreach (McObjectId id in ids)
+      {
+        if (Erase(id))
+          count++;
+      }
+      return count;
+    }
+
+    public static bool RemoveFromDocument(McObjectId id)
+    {
+      return Erase(id);
+    }
+
+    public static bool RemoveFromContainer(McObjectId id)
+    {
+      return Erase(id);
+    }
+
+    /// <summary>The update state of an object (ObjectUpdateQueueStatus): the stand-in updates at once, so nothing waits in a queue.</summary>
+    public static uint GetObjStatusInUpdateQueue(McObjectId id)
+    {
+      return (uint)ObjectUpdateQueueStatus.None;
+    }
+
+    /// <summary>Updates every object of the active document.</summary>
+    public static void UpdateAll()
+    {
+      if (Database.Active == null)
+        return;
+      foreach (DrawingObject obj in Database.Active.Objects)
+      {
+        McCustomBase custom = obj.Managed as McCustomBase;
+        if (custom != null)
+          custom.OnUpdate();
+      }
+      GlobalEvents.FireUpdateAll();
+    }
+
+    /// <summary>The command mode of the running command: the host stand-in runs plain commands.</summary>
+    public static CommandMode CurrentCommandMode { get { return CommandMode.None; } }
+
+    public static CommandMode AllCurrentCommandModes { get { return CommandMode.None; } }
+
+    /// <summary>Whether an object takes part in a group operation (copy, move of several objects): none runs in the host stand-in.</summary>
+    public static bool IsInGroupOperation(McObjectId id)
+    {
+      return false;
+    }
+
+    /// <summary>Selects an object in the active document (adding to the selection or replacing it).</summary>
+    public static bool Select(McObjectId id, bool addToSelection)
+    {
+      return Select(new[] { id }, addToSelection) == 1;
+    }
+
+    /// <summary>Selects objects of the active document; the count of the objects selected.</summary>
+    public static int Select(IEnumerable<McObjectId> ids, bool addToSelection)
+    {
+      Drawing drawing = Database.Active;
+      if (drawing == null)
+        return 0;
+      if (!addToSelection)
+        drawing.Selection.Clear();
+      int count = 0;
+      foreach (McObjectId id in ids)
+      {
+        if (drawing.Find(id.m_id) == null)
+          continue;
+        if (!drawing.Selection.Contains(id.m_id))
+          drawing.Selection.Add(id.m_id);
+        count++;
+      }
+      FireSelectionChanged();
+      return count;
+    }
+
+    internal static void FireSelectionChanged()
+    {
+      GlobalEvents.FireSelectionChanged(SelectionSet.CurrentSelection.ToArray());
+    }
+
+    /// <summary>The objects of the open documents that pass a filter.</summary>
+    public static List<McObjectId> SelectObjects(ObjectFilter filter)
+    {
+      List<McObjectId> result = new List<McObjectId>();
+      foreach (Drawing drawing in Database.Documents)
+      {
+        foreach (DrawingObject obj in drawing.Objects)
+        {
+          if (filter.Accepts(drawing, obj))
+            result.Add(new McObjectId(obj.Id));
+        }
+      }
+      return result;
+    }
+
+    /// <summary>Asks for objects: the answer names their handles (hexadecimal, "0x" allowed), separated by commas or spaces.</summary>
+    public static McObjectId[] SelectObjects(string prompt)
+    {
+      List<McObjectId> result = new List<McObjectId>();
+      string answer = NativeHost.ReadInput((prompt ?? "Select objects") + ": ");
+      if (answer == null)
+        return result.ToArray();
+      foreach (string item in answer.Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries))
+      {
+        McObjectId id = McObjectId.FromHandle(ParseHandle(item));
+        if (!id.IsNull && !result.Contains(id))
+          result.Add(id);
+      }
+      return result.ToArray();
+    }
+
+    /// <summary>
+    /// Objects of a class (its class id; any class for Guid.Empty): the current selection when
+    /// usePickSet is set and something is selected, else those the user names.
+    /// </summary>
+    public static McObjectId[] SelectObjects(string prompt, bool usePickSet, Guid typeId)
+    {
+      List<McObjectId> ids = usePickSet && SelectionSet.CurrentSelection.Count > 0 ? SelectionSet.CurrentSelection : new List<McObjectId>(SelectObjects(prompt));
+      return ids.FindAll(id => typeId == Guid.Empty || QueryObjectTypeID(id) == typeId).ToArray();
+    }
+
+    /// <summary>Asks for one object by its handle; Null when the answer names none.</summary>
+    public static McObjectId SelectObject(string prompt)
+    {
+      McObjectId[] ids = SelectObjects(prompt);
+      return ids.Length > 0 ? ids[0] : McObjectId.Null;
+    }
+
+    /// <summary>Asks for one object of a class (its class id); Null when the answer names none of that class.</summary>
+    public static McObjectId SelectObject(string prompt, Guid typeId)
+    {
+      McObjectId[] ids = SelectObjects(prompt, false, typeId);
+      return ids.Length > 0 ? ids[0] : McObjectId.Null;
+    }
+
+    internal static long ParseHandle(string text)
+    {
+      text = text.Trim();
+      if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+        text = text.Substring(2);
+      long handle;
+      return long.TryParse(text, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out handle) ? handle : 0;
+    }
+
+    public static partial class SelectionSet
+    {
+      /// <summary>The selected objects of the active document, in the order they were selected.</summary>
+      public static List<McObjectId> CurrentSelection
+      {
+        get
+        {
+          Drawing drawing = Database.Active;
+          return drawing == null ? new List<McObjectId>() : drawing.Selection.ConvertAll(g => new McObjectId(g));
+        }
+      }
+
+      public static void ClearSelection()
+      {
+        if (Database.Active == null)
+          return;
+        Database.Active.Selection.Clear();
+        FireSelectionChanged();
+      }
+
+      public static bool RemoveFromSelection(McObjectId id)
+      {
+        if (Database.Active == null || !Database.Active.Selection.Remove(id.m_id))
+          return false;
+        FireSelectionChanged();
+        return true;
+      }
+
+      public static int RemoveFromSelection(IEnumerable<McObjectId> ids)
+      {
+        int count = 0;
+        foreach (McObjectId id in new List<McObjectId>(ids))
+        {
+          if (RemoveFromSelection(id))
+            count++;
+        }
+        return count;
+      }
+    }
+  }
+}
