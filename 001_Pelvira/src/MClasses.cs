@@ -501,7 +501,7 @@ namespace Pelvira
     /// <summary>
     /// Объект-источник свойств
     /// </summary>
-    public class McPropertySource : McObject
+    public partial class McPropertySource : McObject
     {
         /// <summary>
         /// Свойства объекта

@@ -135,6 +135,19 @@ namespace Pelvira
     }
   }
 
+  public partial class McPropertySource
+  {
+    protected McPropertySource()
+    {
+    }
+
+    /// <summary>A property source over a native one.</summary>
+    internal unsafe McPropertySource(IMcPropertySource* source)
+    {
+      m_pPtr = (IMcObject*)source;
+    }
+  }
+
   public partial class McProperty
   {
     /// <summary>The named values offered for the property: the engine's properties offer none.</summary>

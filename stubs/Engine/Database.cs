@@ -197,6 +197,11 @@ namespace Pelvira.Engine
 		}
 	}
 
+	/// <summary>A set of properties of its own (a property source that is no object of a drawing).</summary>
+	public sealed class PropertySet : EngineObject
+	{
+	}
+
 	/// <summary>The drawing style: the scale of drawing and the scale of measurements.</summary>
 	public sealed class Style : EngineObject
 	{

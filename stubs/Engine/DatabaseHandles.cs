@@ -323,3 +323,24 @@ internal unsafe partial class ReportManagerHandle
 		ReportManager = null;
 	}
 }
+
+/// <summary>The holder of the XML property source interface taken from an object's IUnknown.</summary>
+internal unsafe class xy : IDisposable
+{
+	private IMcMgdXmlPropertySrc* pointer;
+
+	internal xy(IUnknown* unknown)
+	{
+		pointer = (IMcMgdXmlPropertySrc*)unknown;
+	}
+
+	public static implicit operator IMcMgdXmlPropertySrc*(xy holder)
+	{
+		return holder.pointer;
+	}
+
+	public void Dispose()
+	{
+		pointer = null;
+	}
+}

@@ -1,6 +1,3 @@
-using Multicad.CustomDialogs;
-using Multicad.UI;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.DataServices
 {

@@ -8,7 +8,7 @@ using McUnits;
 
 namespace Pelvira.DataServices
 {
-  public class McXmlPropertySrc : McPropertySource
+  public partial class McXmlPropertySrc : McPropertySource
   {
     [NonSerialized]
     internal unsafe IMcMgdXmlPropertySrc* m_pClass;
