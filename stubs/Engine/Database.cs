@@ -226,6 +226,9 @@ namespace Pelvira.Engine
 			{ "DIMAZIN", 0 }, { "OffsDist", 1.0 }, { "OffsetGapType", 0 }, { "kSimple2dMode", false },
 		};
 
+		/// <summary>The number of the current session of changes.</summary>
+		public static int Session = 1;
+
 		/// <summary>Application parameters (the options) by id; an id never set has no value.</summary>
 		public static readonly Dictionary<int, object> Parameters = new Dictionary<int, object>();
 

@@ -28,6 +28,9 @@ namespace Pelvira.Engine
 		/// <summary>Lines typed ahead by the program (McContext.TestExecuteCommand), read before the user's.</summary>
 		private static readonly Queue<string> typedAhead = new Queue<string>();
 
+		/// <summary>The name of the command running, or null.</summary>
+		public static string CurrentCommand { get; private set; }
+
 		/// <summary>Where messages and notifications go.</summary>
 		public static TextWriter Output = Console.Out;
 
@@ -90,6 +93,8 @@ namespace Pelvira.Engine
 				return false;
 			}
 			Pelvira.AplicationServices.GlobalEvents.FireCommandStart(command.Name);
+			string outer = CurrentCommand;
+			CurrentCommand = command.Name;
 			try
 			{
 				command.Execute();
@@ -99,6 +104,7 @@ namespace Pelvira.Engine
 				Exception inner = e.InnerException ?? e;
 				WriteMessage(command.Name + ": " + inner.GetType().Name + ": " + inner.Message);
 			}
+			CurrentCommand = outer;
 			Pelvira.AplicationServices.GlobalEvents.FireCommandEnded(command.Name);
 			return true;
 		}

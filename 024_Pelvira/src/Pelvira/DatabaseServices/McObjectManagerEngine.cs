@@ -186,10 +186,101 @@ namespace Pelvira.DatabaseServices
 
     public static CommandMode AllCurrentCommandModes { get { return CommandMode.None; } }
 
-    /// <summary>Whether an object takes part in a group operation (copy, move of several objects): none runs in the host stand-in.</summary>
+    /// <summary>The objects of the group operation under way (copying or moving several objects together).</summary>
+    private static ICollection<McObjectId> operationGroup = new List<McObjectId>();
+
+    public static ICollection<McObjectId> GetOperationGroupForModify()
+    {
+      return operationGroup;
+    }
+
+    public static void SetOperationGroup(ICollection<McObjectId> group)
+    {
+      operationGroup = group ?? new List<McObjectId>();
+    }
+
+    /// <summary>Whether an object takes part in the group operation under way.</summary>
     public static bool IsInGroupOperation(McObjectId id)
     {
-      return false;
+      return operationGroup.Contains(id);
+    }
+
+    /// <summary>Whether a command is running.</summary>
+    public static bool IsInCommand { get { return NativeHost.CurrentCommand != null; } }
+
+    /// <summary>The number of the current session of changes; caches made in an earlier one are stale.</summary>
+    public static int CurrentSession { get { return Database.Session; } }
+
+    /// <summary>Starts a new session of changes.</summary>
+    public static void RaiseCurrentSession()
+    {
+      Database.Session++;
+    }
+
+    /// <summary>The name of the class of a class id, or null.</summary>
+    public static string GetClassName(Guid classId)
+    {
+      Type type;
+      if (!gMapGuidToType.TryGetValue(classId, out type))
+        return null;
+      McImplementationAttribute attribute = (McImplementationAttribute)type.GetCustomAttributes(typeof(McImplementationAttribute), false)[0];
+      return attribute.LocalName ?? attribute.DatabaseName ?? type.Name;
+    }
+
+    /// <summary>Updates objects.</summary>
+    public static void UpdateObjects(IEnumerable<McObjectId> ids)
+    {
+      foreach (McObjectId id in ids)
+      {
+        McDbEntity entity = id.GetObjectOfType<McDbEntity>();
+        if (entity != null)
+          entity.Update();
+      }
+    }
+
+    /// <summary>Highlights objects of the active document.</summary>
+    public static void HighlightAuto(IEnumerable<McObjectId> ids)
+    {
+      foreach (McObjectId id in ids)
+      {
+        McDbEntity entity = id.GetObjectOfType<McDbEntity>();
+        if (entity != null)
+          entity.Highlight = true;
+      }
+    }
+
+    /// <summary>Takes the highlight off every object of the active document.</summary>
+    public static void UnhighlightAll()
+    {
+      if (Database.Active == null)
+        return;
+      foreach (DrawingObject obj in Database.Active.Objects)
+        new McDbEntity(obj.Native).Highlight = false;
+    }
+
+    /// <summary>
+    /// Copies objects (their managed objects, written and read back), into the document of each
+    /// when asked; the copy of each id by the id.
+    /// </summary>
+    public static Dictionary<McObjectId, McObjectId> CloneGroupEx(ICollection<McObjectId> ids, bool addToDocument)
+    {
+      Dictionary<McObjectId, McObjectId> copies = new Dictionary<McObjectId, McObjectId>();
+      foreach (McObjectId id in ids)
+      {
+        McDbEntity source = id.GetObjectOfType<McDbEntity>();
+        McDbEntity copy = source == null ? null : source.Clone(true) as McDbEntity;
+        if (copy == null)
+          continue;
+        if (addToDocument)
+          Add2Document(copy, source.Document);
+        copies[id] = copy.ID;
+      }
+      return copies;
+    }
+
+    public static Dictionary<McObjectId, McObjectId> CloneGroupEx(ICollection<McObjectId> ids)
+    {
+      return CloneGroupEx(ids, true);
     }
 
     /// <summary>Selects an object in the active document (adding to the selection or replacing it).</summary>
