@@ -56,8 +56,23 @@ namespace Pelvira.AplicationServices
   {
     static McContext()
     {
-      imgList = new ImageList();
-      imgListDisabled = new ImageList();
+      imgList = BlankImages();
+      imgListDisabled = BlankImages();
+    }
+
+    /// <summary>
+    /// The host's common images, one at each Images number: the console host has no image
+    /// resources, so each is a blank 16x16 image.
+    /// </summary>
+    private static ImageList BlankImages()
+    {
+      ImageList list = new ImageList();
+      int count = 0;
+      foreach (int value in Enum.GetValues(typeof(Images)))
+        count = Math.Max(count, value + 1);
+      for (int i = 0; i < count; i++)
+        list.Images.Add(new System.Drawing.Bitmap(16, 16));
+      return list;
     }
 
     /// <summary>Writes an exception to the host's debug output as an error.</summary>
