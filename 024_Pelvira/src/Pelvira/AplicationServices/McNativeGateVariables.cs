@@ -24,6 +24,22 @@ namespace Pelvira.AplicationServices
 
   public static partial class McNativeGate
   {
+    /// <summary>Whether the object of an id is of the class of a class id (or of a class derived from it).</summary>
+    public static bool QuickKindOf(McObjectId id, Guid typeId)
+    {
+      if (Pelvira.DatabaseServices.McObjectManager.QueryObjectTypeID(id) == typeId)
+        return true;
+      Type type = Pelvira.DatabaseServices.McObjectManager.QueryObjectType(id);
+      Type kind;
+      return type != null && Pelvira.DatabaseServices.McObjectManager.gMapGuidToType.TryGetValue(typeId, out kind) && kind.IsAssignableFrom(type);
+    }
+
+    /// <summary>Whether an external editor (a dialog of the host editing objects) is open: the console host has none.</summary>
+    public static bool IsExternalEditorActive()
+    {
+      return false;
+    }
+
     /// <summary>The value of a system variable, of the variable's own type.</summary>
     public static object GetSystemVariable(SystemVariable variable)
     {

@@ -261,6 +261,25 @@ namespace Pelvira.DatabaseServices
       }
     }
 
+    /// <summary>Asks for one of the jig's keywords: the answer is a Command (GetCommand tells which), Enter or Cancel.</summary>
+    public InputResult SelectKeyword(string prompt)
+    {
+      while (true)
+      {
+        string answer = Ask(prompt, null);
+        InputResult result = NonValue(answer);
+        if (result != null)
+          return result;
+        NativeHost.WriteMessage("Answer one of the keywords.");
+      }
+    }
+
+    /// <summary>Asks for an entity by its handle; the console host picks whole objects, whatever part the flags ask for.</summary>
+    public InputResult GetEntity(string prompt, uint flags)
+    {
+      return SelectObject(prompt);
+    }
+
     /// <summary>Asks for objects by their handles; the excluded ones are left out.</summary>
     public List<McObjectId> SelectObjects(string prompt)
     {
