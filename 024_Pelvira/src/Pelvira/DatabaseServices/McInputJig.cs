@@ -468,7 +468,7 @@ namespace Pelvira.DatabaseServices
                 return this;
             }
         }
-        public class PropertyInpector
+        public partial class PropertyInpector
         {
         }
         public class AreaManager

@@ -280,6 +280,30 @@ namespace Pelvira.DatabaseServices
       return SelectObject(prompt);
     }
 
+    /// <summary>
+    /// The property inspector shown while a jig asks: it shows the properties of a source object.
+    /// The console host shows no palette, so it only keeps the source.
+    /// </summary>
+    public partial class PropertyInpector
+    {
+      /// <summary>The object whose properties are shown.</summary>
+      public static object Source { get; private set; }
+
+      public static void SetSource(object source)
+      {
+        Source = source;
+      }
+
+      /// <summary>Shows the source's properties anew: there is no palette to refresh.</summary>
+      public static void UpdateProperties()
+      {
+      }
+
+      public static void UpdateProperty(string name)
+      {
+      }
+    }
+
     /// <summary>Asks for objects by their handles; the excluded ones are left out.</summary>
     public List<McObjectId> SelectObjects(string prompt)
     {
