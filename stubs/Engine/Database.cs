@@ -111,6 +111,16 @@ namespace Pelvira.Engine
 		}
 	}
 
+	/// <summary>A layer of a drawing: its name, colour and states.</summary>
+	public sealed class Layer : EngineObject
+	{
+		public string Name;
+		public System.Drawing.Color Color = System.Drawing.Color.White;
+		public bool Off;
+		public bool Frozen;
+		public bool Locked;
+	}
+
 	/// <summary>A document with its drawing.</summary>
 	public sealed class Drawing : EngineObject
 	{
@@ -125,7 +135,7 @@ namespace Pelvira.Engine
 		public Drawing Parent;
 		/// <summary>The managed wrapper of the document (one for each document).</summary>
 		public object Managed;
-		public readonly List<string> Layers = new List<string> { "0" };
+		public readonly List<Layer> Layers = new List<Layer> { new Layer { Name = "0" } };
 		public string CurrentLayer = "0";
 		/// <summary>The ids of the selected objects, in the order they were selected.</summary>
 		public readonly List<Guid> Selection = new List<Guid>();
@@ -190,10 +200,21 @@ namespace Pelvira.Engine
 			return true;
 		}
 
-		public void AddLayer(string name)
+		public Layer FindLayer(string name)
 		{
-			if (!Layers.Contains(name))
-				Layers.Add(name);
+			return Layers.Find(l => string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase));
+		}
+
+		/// <summary>The layer of a name, added to the drawing when it has none of that name.</summary>
+		public Layer AddLayer(string name)
+		{
+			Layer layer = FindLayer(name);
+			if (layer == null)
+			{
+				layer = new Layer { Name = name };
+				Layers.Add(layer);
+			}
+			return layer;
 		}
 	}
 
@@ -202,11 +223,19 @@ namespace Pelvira.Engine
 	{
 	}
 
-	/// <summary>The drawing style: the scale of drawing and the scale of measurements.</summary>
+	/// <summary>
+	/// The drawing style: the scale of drawing and of measurements, the scales offered (the
+	/// standard drafting scales, as the number that a length is divided by), the text styles and
+	/// line types of a new drawing, and the layer whose objects are not plotted.
+	/// </summary>
 	public sealed class Style : EngineObject
 	{
 		public double Scale = 1.0;
 		public double MeasureScale = 1.0;
+		public readonly List<double> Scales = new List<double> { 0.1, 0.2, 0.25, 0.4, 0.5, 1, 2, 2.5, 4, 5, 10, 15, 20, 25, 40, 50, 75, 100, 200, 400, 500, 800, 1000 };
+		public readonly List<string> TextStyles = new List<string> { "Standard" };
+		public readonly List<string> LineTypes = new List<string> { "ByLayer", "ByBlock", "Continuous" };
+		public string UnplottedLayer = "Defpoints";
 		/// <summary>Whether measurements follow the measure scale rather than the drawing scale.</summary>
 		public bool MeasurementScaling;
 	}

@@ -344,3 +344,19 @@ internal unsafe class xy : IDisposable
 		pointer = null;
 	}
 }
+
+/// <summary>The native layer interface (opaque).</summary>
+internal struct IMcLayer { }
+
+internal unsafe partial class McLayerHandle
+{
+	internal McLayerHandle(IUnknown* unknown)
+	{
+		LayerPtr = (IMcLayer*)unknown;
+	}
+
+	private void ReleasePointer()
+	{
+		LayerPtr = null;
+	}
+}

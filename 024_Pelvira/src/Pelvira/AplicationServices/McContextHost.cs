@@ -157,6 +157,12 @@ namespace Pelvira.AplicationServices
       NativeHost.QueueInput(text);
     }
 
+    /// <summary>The layer whose objects are not plotted.</summary>
+    public static string GetUnplottedLayerName()
+    {
+      return Pelvira.DatabaseServices.McObjectManager.CurrentStyle.DefUnplottedLayerName;
+    }
+
     /// <summary>Shows a help topic: the host stand-in has no help viewer and names the topic.</summary>
     public static void CallHelp(string topic, IntPtr parent)
     {

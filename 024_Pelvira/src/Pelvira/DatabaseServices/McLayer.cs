@@ -1,16 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
-using PelviraNative.MapBase;
-using Pelvira.CustomJig;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Pelvira.ApplicationServices;
-using PelviraUnit;
 using System.ComponentModel;
 
 namespace Pelvira.DatabaseServices
 {
-  public class McLayer : McObject
+  public partial class McLayer : McObject
   {
     [NonSerialized]
     internal unsafe IMcLayer* m_pClass;
