@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Pelvira;
@@ -29,6 +30,14 @@ namespace ObjectModel.Tests
 			info.GetValue("Width", out Width);
 			info.GetValue("Label", out Label);
 			return hresult.s_Ok;
+		}
+
+		/// <summary>What this box heard of the objects it reacts to: "changed" or "erased".</summary>
+		public readonly List<string> Heard = new List<string>();
+
+		public override void OnPersistentReactor(McDbObject ent, bool Erased)
+		{
+			Heard.Add(Erased ? "erased" : "changed");
 		}
 
 		/// <summary>Asks for the width and adds the box to the drawing.</summary>
@@ -131,6 +140,28 @@ namespace ObjectModel.Tests
 			NativeHost.Output = new StringWriter();
 			NativeHost.Input = new StringReader(string.Format("0x{0:x},{1:x} 0xffff\n", HandleOf(a), HandleOf(c)));
 			Assert.Equal(new[] { a, c }, McObjectManager.SelectObjects("Select"));
+		}
+
+		[Fact]
+		public void ReactorsAndEventsHearOfChangesAndErasure()
+		{
+			McObjectId a = AddBox(1), b = AddBox(2);
+			List<McObjectId> erased = new List<McObjectId>();
+			EventHandler<ObjectEventArgs> onErased = (sender, e) => erased.Add(e.ObjectId);
+			GlobalEvents.ObjectErased += onErased;
+			try
+			{
+				McDbEntity entity = a.GetObjectOfType<McDbEntity>();
+				Assert.True(entity.AddReactor(b, true));
+				Assert.True(entity.Update());
+				McObjectManager.Erase(a);
+			}
+			finally
+			{
+				GlobalEvents.ObjectErased -= onErased;
+			}
+			Assert.Equal(new[] { "changed", "erased" }, b.GetObjectOfType<TestBox>().Heard);
+			Assert.Equal(new[] { a }, erased);
 		}
 
 		[Fact]
