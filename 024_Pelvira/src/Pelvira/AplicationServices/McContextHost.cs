@@ -157,6 +157,14 @@ namespace Pelvira.AplicationServices
       NativeHost.QueueInput(text);
     }
 
+    /// <summary>The host's tab manager (its palette of sheets), made on first use.</summary>
+    public static unsafe McTabManager GetTabManager()
+    {
+      if (m_TabManager == null)
+        m_TabManager = new McTabManager(NativeObjects.New<IMcTabManager>(typeof(McTabManager)));
+      return m_TabManager;
+    }
+
     /// <summary>The layer whose objects are not plotted.</summary>
     public static string GetUnplottedLayerName()
     {
