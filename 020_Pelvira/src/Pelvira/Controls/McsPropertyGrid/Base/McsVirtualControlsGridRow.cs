@@ -461,7 +461,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Base
         /// <param name="extendingZoneBackBrush">Кисть цвета фона расширительной зоны</param>
         /// <param name="activeRowBrush">Кисть активной строки</param>
         /// <param name="activeRowColor">Цвет активной строки</param>
-        public void DrawRow(Graphics e, Pen pen, bool drawUpLefRight, Pen penMiddleLine, Brush extendingZoneBackBrush, Brush activeRowBrush, Color activeRowColor)
+        public void DrawRow(System.Drawing.Graphics e, Pen pen, bool drawUpLefRight, Pen penMiddleLine, Brush extendingZoneBackBrush, Brush activeRowBrush, Color activeRowColor)
          {
              int _allWidth = GetWidth();
              int _height = GetHeight();
