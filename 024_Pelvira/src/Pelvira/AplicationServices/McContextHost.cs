@@ -56,8 +56,29 @@ namespace Pelvira.AplicationServices
   {
     static McContext()
     {
-      imgList = new ImageList();
-      imgListDisabled = new ImageList();
+      imgList = BlankImages();
+      imgListDisabled = BlankImages();
+    }
+
+    /// <summary>
+    /// The host's common images, one at each Images number: the console host has no image
+    /// resources, so each is a blank 16x16 image.
+    /// </summary>
+    private static ImageList BlankImages()
+    {
+      ImageList list = new ImageList();
+      int count = 0;
+      foreach (int value in Enum.GetValues(typeof(Images)))
+        count = Math.Max(count, value + 1);
+      for (int i = 0; i < count; i++)
+        list.Images.Add(new System.Drawing.Bitmap(16, 16));
+      return list;
+    }
+
+    /// <summary>Writes an exception to the host's debug output as an error.</summary>
+    public static void DebugOutputMessage(Exception e)
+    {
+      DebugOutputMessage(e.ToString(), DebugMessageTypeEnum.Error, true);
     }
 
     /// <summary>The culture of the user interface.</summary>
@@ -134,6 +155,20 @@ namespace Pelvira.AplicationServices
     public static void SendObject(string text)
     {
       NativeHost.QueueInput(text);
+    }
+
+    /// <summary>The host's tab manager (its palette of sheets), made on first use.</summary>
+    public static unsafe McTabManager GetTabManager()
+    {
+      if (m_TabManager == null)
+        m_TabManager = new McTabManager(NativeObjects.New<IMcTabManager>(typeof(McTabManager)));
+      return m_TabManager;
+    }
+
+    /// <summary>The layer whose objects are not plotted.</summary>
+    public static string GetUnplottedLayerName()
+    {
+      return Pelvira.DatabaseServices.McObjectManager.CurrentStyle.DefUnplottedLayerName;
     }
 
     /// <summary>Shows a help topic: the host stand-in has no help viewer and names the topic.</summary>
