@@ -15,7 +15,7 @@ namespace Pelvira.WinForms.Controls
 	{
 		public const string TargetPropertyName = "Text";
 
-		private Graphics graphics;
+		private System.Drawing.Graphics graphics;
 
 		private BufferedGraphics gbuf;
 

@@ -187,7 +187,7 @@ namespace Pelvira.Text
         {
             // objID must convert to GUID text, or the Guid constructor throws.
             McObjectId oID = new McObjectId(new Guid(Util.ObjectToString(objID)));
-            return new ReferenceInfo(oID.GetObject(), propertyName, "Text");
+            return new ReferenceInfo(oID, propertyName, ReferenceInfo.PropertyType.Object, "Text");
         }
 
         /// <summary>
