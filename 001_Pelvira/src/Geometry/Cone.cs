@@ -108,7 +108,7 @@ namespace Pelvira.Geometry
         }
 
         // это для внутреннего использования, поэтому internal
-        internal Cone(SphereUtils.mcsCone inSph, GeEntityDelFlag needDelete)
+        internal unsafe Cone(SphereUtils.mcsCone inSph, GeEntityDelFlag needDelete)
             : base(needDelete)
         {
             bool bOk = false;
@@ -188,7 +188,7 @@ namespace Pelvira.Geometry
                 bResult = SphereUtils.writecon(m_pUmObj, stream.m_pS);
             }
             GC.KeepAlive(this);
-            return bResult;
+            return bResult ? hresult.s_Ok : hresult.e_Fail;
         }
 
         public virtual hresult read(McStream stream)
@@ -200,7 +200,7 @@ namespace Pelvira.Geometry
                 bResult = SphereUtils.readcon(m_pUmObj, stream.m_pS);
             }
             GC.KeepAlive(this);
-            return bResult;
+            return bResult ? hresult.s_Ok : hresult.e_Fail;
         }
 
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]

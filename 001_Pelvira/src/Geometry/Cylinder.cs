@@ -120,7 +120,7 @@ namespace Pelvira.Geometry
             }
         }
         // это для внутреннего использования, поэтому internal
-        internal Cylinder(SphereUtils.mcsCylinder inCyl, GeEntityDelFlag needDelete)
+        internal unsafe Cylinder(SphereUtils.mcsCylinder inCyl, GeEntityDelFlag needDelete)
             : base(needDelete)
         {
             bool bOk = false;
@@ -201,7 +201,7 @@ namespace Pelvira.Geometry
                 bResult = SphereUtils.writecyl(m_pUmObj, stream.m_pS);
             }
             GC.KeepAlive(this);
-            return bResult;
+            return bResult ? hresult.s_Ok : hresult.e_Fail;
         }
 
 
@@ -214,7 +214,7 @@ namespace Pelvira.Geometry
                 bResult = SphereUtils.readcyl(m_pUmObj, stream.m_pS);
             }
             GC.KeepAlive(this);
-            return bResult;
+            return bResult ? hresult.s_Ok : hresult.e_Fail;
 
         }
 

@@ -92,7 +92,7 @@ namespace Pelvira.Geometry
         }
 
         // это для внутреннего использования, поэтому internal
-        internal Sphere(SphereUtils.mcsSphere inSph, GeEntityDelFlag needDelete) : base(needDelete)
+        internal unsafe Sphere(SphereUtils.mcsSphere inSph, GeEntityDelFlag needDelete) : base(needDelete)
         {
             bool bOk = false;
             try
@@ -173,7 +173,7 @@ namespace Pelvira.Geometry
                 bResult = SphereUtils.writesph(m_pUmObj, stream.m_pS);
             }
             GC.KeepAlive(this);
-            return bResult;
+            return bResult ? hresult.s_Ok : hresult.e_Fail;
         }
 
         public virtual hresult read(McStream stream)
@@ -186,7 +186,7 @@ namespace Pelvira.Geometry
                 bResult = SphereUtils.readsph(m_pUmObj, stream.m_pS);
             }
             GC.KeepAlive(this);
-            return bResult;
+            return bResult ? hresult.s_Ok : hresult.e_Fail;
         }
 
         [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -225,6 +225,13 @@ namespace Pelvira.Geometry
 
         public Point3d Center
         {
+            get
+            {
+                unsafe
+                {
+                    return SphereUtils.getsphcnt(m_pUmObj);
+                }
+            }
             set
             {
                 unsafe
