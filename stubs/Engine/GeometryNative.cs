@@ -78,9 +78,29 @@ namespace Pelvira.Engine
 
 		public static object Get(void* p)
 		{
-			if (p == null)
+			if (p == null || IsRaw(p))
 				return null;
 			return GCHandle.FromIntPtr((IntPtr)p).Target;
+		}
+
+		/// <summary>Blocks of native memory with a layout of their own (not kernel objects).</summary>
+		private static readonly HashSet<IntPtr> raws = new HashSet<IntPtr>();
+
+		/// <summary>A zeroed block of native memory that Free releases.</summary>
+		public static void* Raw(ulong size)
+		{
+			IntPtr p = Marshal.AllocHGlobal((IntPtr)(long)size);
+			for (ulong i = 0; i < size; i++)
+				((byte*)p)[i] = 0;
+			lock (raws)
+				raws.Add(p);
+			return (void*)p;
+		}
+
+		private static bool IsRaw(void* p)
+		{
+			lock (raws)
+				return raws.Contains((IntPtr)p);
 		}
 
 		public static T Get<T>(void* p) where T : class
@@ -90,7 +110,14 @@ namespace Pelvira.Engine
 
 		public static void Free(void* p)
 		{
-			if (p != null)
+			if (p == null)
+				return;
+			bool raw;
+			lock (raws)
+				raw = raws.Remove((IntPtr)p);
+			if (raw)
+				Marshal.FreeHGlobal((IntPtr)p);
+			else
 				GCHandle.FromIntPtr((IntPtr)p).Free();
 		}
 
