@@ -8,7 +8,7 @@ using System.Linq;
 /// Conversions between native interop types and managed .NET types used when marshalling export
 /// data.
 /// </summary>
-public static class BimCvt
+internal static class BimCvt
 {
     /// <summary>
     /// Writes the vector into caller-owned native storage and returns the same pointer, so it can

@@ -83,24 +83,33 @@ namespace Pelvira.Engine
 			return GCHandle.FromIntPtr((IntPtr)p).Target;
 		}
 
-		/// <summary>Blocks of native memory with a layout of their own (not kernel objects).</summary>
-		private static readonly HashSet<IntPtr> raws = new HashSet<IntPtr>();
+		/// <summary>
+		/// Blocks of native memory with a layout of their own (not kernel objects), each with the
+		/// destructor of what it holds (the kernel objects that its fields name), or null.
+		/// </summary>
+		private static readonly Dictionary<IntPtr, Action<IntPtr>> raws = new Dictionary<IntPtr, Action<IntPtr>>();
 
 		/// <summary>A zeroed block of native memory that Free releases.</summary>
 		public static void* Raw(ulong size)
+		{
+			return Raw(size, null);
+		}
+
+		/// <summary>A zeroed block of native memory that Free releases, running destroy on it first.</summary>
+		public static void* Raw(ulong size, Action<IntPtr> destroy)
 		{
 			IntPtr p = Marshal.AllocHGlobal((IntPtr)(long)size);
 			for (ulong i = 0; i < size; i++)
 				((byte*)p)[i] = 0;
 			lock (raws)
-				raws.Add(p);
+				raws.Add(p, destroy);
 			return (void*)p;
 		}
 
 		private static bool IsRaw(void* p)
 		{
 			lock (raws)
-				return raws.Contains((IntPtr)p);
+				return raws.ContainsKey((IntPtr)p);
 		}
 
 		public static T Get<T>(void* p) where T : class
@@ -113,12 +122,29 @@ namespace Pelvira.Engine
 			if (p == null)
 				return;
 			bool raw;
+			Action<IntPtr> destroy;
 			lock (raws)
-				raw = raws.Remove((IntPtr)p);
+			{
+				raw = raws.TryGetValue((IntPtr)p, out destroy);
+				raws.Remove((IntPtr)p);
+			}
 			if (raw)
+			{
+				if (destroy != null)
+					destroy((IntPtr)p);
 				Marshal.FreeHGlobal((IntPtr)p);
+			}
 			else
 				GCHandle.FromIntPtr((IntPtr)p).Free();
+		}
+
+		/// <summary>The native assignment: the handle dst gets a copy of the kernel object of src.</summary>
+		public static void Assign(void* dst, void* src)
+		{
+			if (dst == src)
+				return;
+			GCHandle h = GCHandle.FromIntPtr((IntPtr)dst);
+			h.Target = Get<GeObject>(src).Copy();
 		}
 
 		/// <summary>The object of a pointer handed over by the callee; the handle is freed.</summary>

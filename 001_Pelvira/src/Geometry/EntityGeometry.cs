@@ -490,6 +490,20 @@ namespace Pelvira.Geometry
         /// </summary>
         public unsafe TextGeom Text
         {
+            get
+            {
+                // A view of the TextGeom held (null when another kind is held), valid while this
+                // geometry lives.
+                TextGeom held = Kernel.Held<TextGeom>(this.m_pUmObj);
+                if (held == null)
+                {
+                    return null;
+                }
+                TextGeom view = new TextGeom(held.op_Implicit(), GeEntityDelFlag.kReference);
+                view.SetSourceGeomOwner(this);
+                System.GC.KeepAlive(this);
+                return view;
+            }
             set
             {
                 if (value != null)
@@ -503,6 +517,20 @@ namespace Pelvira.Geometry
 
         public unsafe Hatch HatchGeom
         {
+            get
+            {
+                // A view of the Hatch held (null when another kind is held), valid while this
+                // geometry lives.
+                Hatch held = Kernel.Held<Hatch>(this.m_pUmObj);
+                if (held == null)
+                {
+                    return null;
+                }
+                Hatch view = new Hatch(held.op_Implicit(), false);
+                view.SetSourceGeomOwner(this);
+                System.GC.KeepAlive(this);
+                return view;
+            }
             set
             {
                 if (value != null)
@@ -516,6 +544,20 @@ namespace Pelvira.Geometry
 
         public unsafe Mesh MeshSurf
         {
+            get
+            {
+                // A view of the Mesh held (null when another kind is held), valid while this
+                // geometry lives.
+                Mesh held = Kernel.Held<Mesh>(this.m_pUmObj);
+                if (held == null)
+                {
+                    return null;
+                }
+                Mesh view = new Mesh(held.op_Implicit(), GeEntityDelFlag.kReference);
+                view.SetSourceGeomOwner(this);
+                System.GC.KeepAlive(this);
+                return view;
+            }
             set
             {
                 if (value != null)
@@ -711,6 +753,13 @@ namespace Pelvira.Geometry
 
         public unsafe int LineType
         {
+            get
+            {
+                int result = Kernel.GetLineType(this.m_pUmObj);
+                System.GC.KeepAlive(this);
+                return result;
+            }
+
             set
             {
                 Kernel.SetLineType(this.m_pUmObj, value);

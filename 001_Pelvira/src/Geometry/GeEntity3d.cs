@@ -17,6 +17,19 @@ namespace Pelvira.Geometry
             get { return GeHandles.Get<GeObject>(m_pUmObj); }
         }
 
+        /// <summary>The native object under the name that 024's shapes (Hatch, DimArrow) use.</summary>
+        internal unsafe void* pUmObj
+        {
+            get { return m_pUmObj; }
+            set { m_pUmObj = value; }
+        }
+
+        /// <summary>024's shapes pass whether the wrapper owns (deletes) its native object.</summary>
+        internal GeEntity3d(bool needDelete)
+            : this(needDelete ? GeEntityDelFlag.kOwnIt : GeEntityDelFlag.kReference)
+        {
+        }
+
         /// <summary>Attaches a new kernel object that this wrapper owns.</summary>
         internal unsafe void Attach(GeObject obj)
         {

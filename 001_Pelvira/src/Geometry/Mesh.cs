@@ -1834,7 +1834,7 @@ namespace Pelvira.Geometry
 
             public unsafe void PurgeFaceGsMarkers()
             {
-                m_mcsEdgesGsMarkerPurge((mcsMesh*)owner.m_pUmObj);
+                m_mcsFacesGsMarkerPurge((mcsMesh*)owner.m_pUmObj);
                 GC.KeepAlive(this);
             }
 
@@ -2238,7 +2238,7 @@ namespace Pelvira.Geometry
         {
             bool flag = m_mcsWriteMesh((mcsMesh*)m_pUmObj, stream.m_pS);
             GC.KeepAlive(this);
-            return flag;
+            return flag ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -2249,7 +2249,7 @@ namespace Pelvira.Geometry
         {
             bool flag = m_mcsReadMesh((mcsMesh*)m_pUmObj, stream.m_pS);
             GC.KeepAlive(this);
-            return flag;
+            return flag ? hresult.s_Ok : hresult.e_Fail;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

@@ -45,6 +45,12 @@ namespace Pelvira.Geometry
         }
 
         /// <summary>A copy of a native polyline.</summary>
+        /// <summary>024's Hatch passes whether the wrapper owns (deletes) its native polyline.</summary>
+        internal unsafe Polyline3d(mcsPline3d* extPln, bool needDelete)
+            : this(extPln, needDelete ? GeEntityDelFlag.kOwnIt : GeEntityDelFlag.kReference)
+        {
+        }
+
         internal unsafe Polyline3d(mcsPline3d* extPln)
             : base(GeEntityDelFlag.kOwnIt)
         {

@@ -171,10 +171,10 @@ namespace Pelvira.Geometry
             set
             {
                 // A null value is ignored and the current path stays as it is. Otherwise the
-                // native path struct is assigned over the field by value.
+                // native assignment copies the geometry into the field.
                 if (!(value is null))
                 {
-                    ((mcsRepeatedShape*)m_pUmObj)->_path = *value.op_Implicit();
+                    Kernel.AssignEntityGeometry(&((mcsRepeatedShape*)m_pUmObj)->_path, value.op_Implicit());
                     GC.KeepAlive(this);
                 }
             }

@@ -7,8 +7,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Customization;
-using Multicad.Utility;
 
 using System.Runtime.CompilerServices;
 
@@ -19,7 +17,7 @@ namespace Pelvira.Geometry
     /// </summary>    
     [Serializable()]
     
-    public class TextGeom: GeEntity3d, ICloneable, IMcStreamSerializable
+    public partial class TextGeom: GeEntity3d, ICloneable, IMcStreamSerializable
     {
         /// <summary>
         /// Wraps an existing native text; the flag passed to the base decides whether this wrapper
@@ -166,6 +164,11 @@ namespace Pelvira.Geometry
                 return retVal;
 
             }
+            set
+            {
+                Module1.SetText((mcsText*)m_pUmObj, value);
+                GC.KeepAlive(this);
+            }
         }
         public unsafe String TextStyle
         {
@@ -175,6 +178,11 @@ namespace Pelvira.Geometry
                 GC.KeepAlive(this);
 
                 return retVal;
+            }
+            set
+            {
+                Module1.SetTextStyle((mcsText*)m_pUmObj, value);
+                GC.KeepAlive(this);
             }
         }
         //-----------------------------------------------Origin____________________________________

@@ -114,6 +114,17 @@ namespace Pelvira.Geometry
 
                 return cList;
             }
+            set
+            {
+                // The contours are replaced by copies of the given ones; a null or empty list
+                // leaves them as they are.
+                if (value == null || value.Count == 0)
+                    return;
+                umHatchContoursClear(pUmObj);
+                foreach (Polyline3d contour in value)
+                    if (contour != null)
+                        umHatchContourAdd(pUmObj, Polyline3d.op_Implicit(contour));
+            }
         }
         #endregion
         #region Информационные свойства

@@ -1,0 +1,111 @@
+using System;
+using System.Drawing;
+using System.Runtime.Serialization;
+
+namespace Pelvira.Geometry
+{
+    /// <summary>
+    /// The members of EntityGeometry that its callers use and that no copy holds: colour, line
+    /// weight and transparency (extended properties like GSMarker), the distance to a point and
+    /// the serialization forms (the stream form of the geometry in a byte array).
+    /// </summary>
+    public partial class EntityGeometry
+    {
+        protected unsafe EntityGeometry(SerializationInfo info, StreamingContext context)
+            : this()
+        {
+            McStream stream = McStream.FromByteArray((byte[])info.GetValue("Geom", typeof(byte[])));
+            read(stream);
+        }
+
+        public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            McStream stream = new McStream();
+            write(stream);
+            info.AddValue("Geom", stream.ToByteArray());
+        }
+
+        public virtual hresult OnMcSerialization(McSerializationInfo info)
+        {
+            if (null == info)
+                return hresult.e_InvalidArg;
+            McStream stream = new McStream();
+            hresult hr = write(stream);
+            if (hr != hresult.s_Ok)
+                return hr;
+            info.AddVersion();
+            info.Add("Geom", stream.ToByteArray());
+            return hresult.s_Ok;
+        }
+
+        public virtual hresult OnMcDeserialization(McSerializationInfo info)
+        {
+            byte[] data;
+            if (null == info || !info.GetValue("Geom", out data))
+                return hresult.e_InvalidArg;
+            return read(McStream.FromByteArray(data));
+        }
+
+        public unsafe Color Color
+        {
+            get
+            {
+                Color result = Color.FromArgb(Kernel.GetInteger(this.m_pUmObj, EMcGeomExtendedProperties.kColor));
+                GC.KeepAlive(this);
+                return result;
+            }
+
+            set
+            {
+                Kernel.SetInteger(this.m_pUmObj, EMcGeomExtendedProperties.kColor, value.ToArgb());
+                GC.KeepAlive(this);
+            }
+        }
+
+        /// <summary>The line weight (-1 and the other negative values name the host's special weights).</summary>
+        public unsafe int Weight
+        {
+            get
+            {
+                int result = Kernel.GetInteger(this.m_pUmObj, EMcGeomExtendedProperties.kLineWeight);
+                GC.KeepAlive(this);
+                return result;
+            }
+
+            set
+            {
+                Kernel.SetInteger(this.m_pUmObj, EMcGeomExtendedProperties.kLineWeight, value);
+                GC.KeepAlive(this);
+            }
+        }
+
+        /// <summary>The transparency, from 0 (opaque) to 1.</summary>
+        public unsafe double Transparency
+        {
+            get
+            {
+                double result = Kernel.GetDouble(this.m_pUmObj, EMcGeomExtendedProperties.kTransparency);
+                GC.KeepAlive(this);
+                return result;
+            }
+
+            set
+            {
+                Kernel.SetDouble(this.m_pUmObj, EMcGeomExtendedProperties.kTransparency, value);
+                GC.KeepAlive(this);
+            }
+        }
+
+        /// <summary>
+        /// The distance from a point to the point, curve or plane held (other shapes are at no
+        /// measurable distance: double.MaxValue). No file tells what the flag asks beyond the
+        /// one-argument form, which passes false; both give the distance in space.
+        /// </summary>
+        public unsafe double DistanceTo(Point3d pnt, bool flag)
+        {
+            double result = Kernel.DistanceTo(this.m_pUmObj, pnt);
+            GC.KeepAlive(this);
+            return result;
+        }
+    }
+}
