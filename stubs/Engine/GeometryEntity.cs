@@ -285,6 +285,49 @@ internal static unsafe class Kernel
 		return c == null ? null : (McGeCurve3d*)GeHandles.New(c.GeObj);
 	}
 
+	/// <summary>The plane held, as the kernel plane itself; null for other shapes.</summary>
+	internal static McGePlane* AsPlane(McsEntityGeometry* p)
+	{
+		Plane3d plane = G(p).Shape as Plane3d;
+		return (object)plane == null ? null : (McGePlane*)GeHandles.New(plane.GeObj);
+	}
+
+	/// <summary>The box of a point, a curve, a hatch's contours, a mesh's vertices or a text; empty for the other shapes.</summary>
+	internal static BoundBlock Bounds(McsEntityGeometry* p)
+	{
+		object shape = G(p).Shape;
+		if (shape is Point3d)
+			return new BoundBlock((Point3d)shape, (Point3d)shape);
+		if (shape is Curve3d)
+			return ((Curve3d)shape).OrthoBoundBlock();
+		if (shape is TextGeom)
+			return ((TextGeom)shape).BoundBlock;
+		BoundBlock box = new BoundBlock(true);
+		if (shape is Hatch && ((Hatch)shape).Contours != null)
+			foreach (Polyline3d contour in ((Hatch)shape).Contours)
+				box.MergeWith(contour.OrthoBoundBlock());
+		if (shape is Mesh)
+		{
+			Mesh mesh = (Mesh)shape;
+			for (int r = 0; r < mesh.NumRows; r++)
+				for (int c = 0; c < mesh.NumCols; c++)
+					box.ExtendTo(mesh[r, c]);
+		}
+		return box;
+	}
+
+	internal static Point3d ClosestPointTo(McsEntityGeometry* p, Point3d pnt, Tolerance tol)
+	{
+		object shape = G(p).Shape;
+		if (shape is Point3d)
+			return (Point3d)shape;
+		if (shape is Curve3d)
+			return ((Curve3d)shape).ClosestPointTo(pnt, tol);
+		if (shape is Plane3d)
+			return ((Plane3d)shape).ClosestPointTo(pnt, tol);
+		return Point3d.Unknown;
+	}
+
 	/// <summary>The distance from a point to the point, curve or plane held; double.MaxValue for other shapes.</summary>
 	internal static double DistanceTo(McsEntityGeometry* p, Point3d pnt)
 	{

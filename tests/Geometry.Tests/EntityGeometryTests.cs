@@ -61,6 +61,12 @@ namespace Geometry.Tests
 			Assert.True(hatch.HatchGeom.Contours[0].IsEqualTo(moved.Contours[0], Tol));
 			Assert.True(StreamedCopy(hatch).IsEqualTo(hatch, Tol));
 			Assert.Equal(2.0, StreamedCopy(hatch).HatchGeom.PatternScale);
+			Assert.True(hatch.OrthoBndBlock.BasePoint.IsEqualTo(new Point3d(8, 0, 0), Tol) && hatch.OrthoBndBlock.Direction2.IsEqualTo(new Vector3d(0, 4, 0), Tol));
+
+			// a curve stands where a geometry is wanted
+			EntityGeometry seg = new LineSeg3d(Point3d.Origin, new Point3d(3, 4, 0));
+			Assert.Equal(5.0, seg.DistanceTo(new Point3d(3, 9, 0)), 9);
+			Assert.True(seg.GetClosestPointTo(new Point3d(3, 9, 0), Tol).IsEqualTo(new Point3d(3, 4, 0), Tol));
 		}
 
 		[Fact]

@@ -862,6 +862,12 @@ namespace Pelvira.Geometry
                 System.GC.KeepAlive(this);
                 return MarshalReturn;
             }
+
+            set
+            {
+                Kernel.SetString(this.m_pUmObj, EMcGeomExtendedProperties.kLineTypeName, value);
+                System.GC.KeepAlive(this);
+            }
         }
 
         public unsafe string Layer

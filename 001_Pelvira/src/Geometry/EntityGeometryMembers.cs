@@ -107,5 +107,84 @@ namespace Pelvira.Geometry
             GC.KeepAlive(this);
             return result;
         }
+
+        /// <summary>A curve (a segment, an arc, a polyline ...) where an entity geometry is wanted: a geometry holding a copy.</summary>
+        public static implicit operator EntityGeometry(Curve3d curve)
+        {
+            return (object)curve == null ? null : new EntityGeometry(curve);
+        }
+
+        public static implicit operator EntityGeometry(Hatch hatch)
+        {
+            return (object)hatch == null ? null : new EntityGeometry(hatch);
+        }
+
+        /// <summary>The segment held (a view, like AsCurve), or null.</summary>
+        public LineSeg3d LineSeg
+        {
+            get { return AsCurve() as LineSeg3d; }
+        }
+
+        public CircArc3d CircArc
+        {
+            get { return AsCurve() as CircArc3d; }
+        }
+
+        public Polyline3d Polyline
+        {
+            get { return AsCurve() as Polyline3d; }
+        }
+
+        /// <summary>The plane held (a view: changes to it change this geometry), or null.</summary>
+        public unsafe Plane3d Plane
+        {
+            get
+            {
+                McGePlane* plane = Kernel.AsPlane(this.m_pUmObj);
+                if (plane == null)
+                    return null;
+                Plane3d view = new Plane3d(plane, GeEntityDelFlag.kOwnIt);
+                view.SetSourceGeomOwner(this);
+                GC.KeepAlive(this);
+                return view;
+            }
+        }
+
+        /// <summary>
+        /// The box of the geometry held: of its point, curve, hatch contours, mesh vertices or text;
+        /// an empty box for the other shapes.
+        /// </summary>
+        public unsafe BoundBlock BndBlock
+        {
+            get
+            {
+                BoundBlock result = Kernel.Bounds(this.m_pUmObj);
+                GC.KeepAlive(this);
+                return result;
+            }
+        }
+
+        /// <summary>The box of the geometry held along the world axes.</summary>
+        public BoundBlock OrthoBndBlock
+        {
+            get
+            {
+                BoundBlock box = BndBlock;
+                if (!box.IsValid)
+                    return box;
+                BoundBlock ortho = new BoundBlock(box.BasePoint, box.BasePoint);
+                for (int i = 1; i < 8; i++)
+                    ortho.ExtendTo(box.BasePoint + ((i & 1) != 0 ? box.Direction1 : new Vector3d()) + ((i & 2) != 0 ? box.Direction2 : new Vector3d()) + ((i & 4) != 0 ? box.Direction3 : new Vector3d()));
+                return ortho;
+            }
+        }
+
+        /// <summary>The point of the point, curve or plane held nearest to pnt; Point3d.Unknown for other shapes.</summary>
+        public unsafe Point3d GetClosestPointTo(Point3d pnt, Tolerance tol)
+        {
+            Point3d result = Kernel.ClosestPointTo(this.m_pUmObj, pnt, tol);
+            GC.KeepAlive(this);
+            return result;
+        }
     }
 }
