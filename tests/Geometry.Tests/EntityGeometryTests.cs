@@ -67,6 +67,10 @@ namespace Geometry.Tests
 			EntityGeometry seg = new LineSeg3d(Point3d.Origin, new Point3d(3, 4, 0));
 			Assert.Equal(5.0, seg.DistanceTo(new Point3d(3, 9, 0)), 9);
 			Assert.True(seg.GetClosestPointTo(new Point3d(3, 9, 0), Tol).IsEqualTo(new Point3d(3, 4, 0), Tol));
+			double t;
+			Point3d mid = Point3d.Origin;
+			Assert.True(seg.GetParamAtPoint(new Point3d(1.5, 2, 0), out t) && seg.GetPointAtParam(t, ref mid) && mid.IsEqualTo(new Point3d(1.5, 2, 0), Tol));
+			Assert.False(seg.GetParamAtPoint(new Point3d(1.5, 3, 0), out t));
 		}
 
 		[Fact]

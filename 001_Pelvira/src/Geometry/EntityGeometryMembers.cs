@@ -186,5 +186,26 @@ namespace Pelvira.Geometry
             GC.KeepAlive(this);
             return result;
         }
+
+        /// <summary>The parameter of a point on the curve held; false when none is held or the point is off it.</summary>
+        public bool GetParamAtPoint(Point3d pnt, out double param)
+        {
+            param = 0.0;
+            Curve3d curve = AsCurve();
+            if ((object)curve == null || !curve.IsOn(pnt))
+                return false;
+            param = curve.ParamOf(pnt);
+            return true;
+        }
+
+        /// <summary>The point of the curve held at a parameter; false when none is held or the parameter is outside it.</summary>
+        public bool GetPointAtParam(double param, ref Point3d pnt)
+        {
+            Curve3d curve = AsCurve();
+            if ((object)curve == null || !curve.GetInterval().Contains(param))
+                return false;
+            pnt = curve.EvalPoint(param);
+            return true;
+        }
     }
 }

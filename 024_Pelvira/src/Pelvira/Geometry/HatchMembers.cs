@@ -5,10 +5,21 @@ namespace Pelvira.Geometry
 {
     /// <summary>
     /// The members of Hatch that only 001's copy holds and that EntityGeometry and the callers
-    /// use: the native pointer, the stream form, the transform and the comparison.
+    /// use: the constructor from a contour, the native pointer, the stream form, the transform
+    /// and the comparison.
     /// </summary>
     public partial class Hatch : IMcStreamSerializable
     {
+        /// <summary>A hatch of one contour (an empty one when null) with its angle, spacing and double pattern.</summary>
+        public Hatch(Polyline3d contour, double angle, double spacing, [MarshalAs(UnmanagedType.U1)] bool patternDouble)
+            : this()
+        {
+            Contours = new System.Collections.Generic.List<Polyline3d> { contour ?? new Polyline3d() };
+            Angle = angle;
+            Spacing = spacing;
+            PatternDouble = patternDouble;
+        }
+
         internal unsafe mcsHatch* op_Implicit()
         {
             return (mcsHatch*)pUmObj;
