@@ -18,6 +18,7 @@ namespace Pelvira.Units
 		Seconds = 11,
 		LinearSmall = 12,
 		LinearMiddle = 13,
-		LinearLarge = 14
+		LinearLarge = 14,
+		Decimeters = 15
 	}
 }

@@ -73,6 +73,7 @@ namespace Pelvira.Units
 				ig0.AddItem(new MeasureItem("-DEFAULT-", Name.Default, 1.0));
 				ig0.AddItem(new MeasureItem("cm", Name.Centimeters, 0.01));
 				ig0.AddItem(new MeasureItem("mm", Name.Millimeters, 0.001));
+				ig0.AddItem(new MeasureItem("dm", Name.Decimeters, 0.1));
 				ig0.AddItem(new MeasureItem("m", Name.Meters, 1.0));
 				// The same mark "'" means feet here and minutes in the angular group, so the
 				// category decides how it is read.

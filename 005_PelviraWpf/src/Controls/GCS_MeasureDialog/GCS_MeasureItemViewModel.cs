@@ -90,7 +90,7 @@ namespace Pelvira.Wpf.Controls.GCS_MeasureDialog
                 }
                 else if ( GCS_Units.eDecimeters == this.Units )
                 {
-                    name = Pelvira.Units.Name.eDecimeter;
+                    name = Pelvira.Units.Name.Decimeters;
                 }
                 else if ( GCS_Units.eMeters == this.Units )
                 {

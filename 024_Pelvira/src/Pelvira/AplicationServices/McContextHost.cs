@@ -120,6 +120,9 @@ namespace Pelvira.AplicationServices
     /// <summary>The handle of the host's main window: the console host has none.</summary>
     public static IntPtr MainWindowHandle { get { return IntPtr.Zero; } }
 
+    /// <summary>Whether the normative-documents system (its normacs: links) is installed: the console host has none.</summary>
+    public static bool NormaCSInstalled { get { return false; } }
+
     /// <summary>The host's main window as the owner of dialogs.</summary>
     public static IWin32Window MainWindow()
     {

@@ -9,7 +9,7 @@ namespace Pelvira.Text.Rtf
     /// <summary>
     /// Класс, содержащий методы расширения для <see cref="RtfEmbeddedReference"/>
     /// </summary>
-    public static class RtfEmbeddedReferenceExtensions
+    public static partial class RtfEmbeddedReferenceExtensions
     {
         /// <summary>
         /// Создание связи <see cref="RtfEmbeddedReference"/> путем добавления пользовательского поля
