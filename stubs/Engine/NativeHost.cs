@@ -38,6 +38,8 @@ namespace Pelvira.Engine
 		public static void Start()
 		{
 			AssemblyManaging.gpNetLoader.ProcessSelf();
+			// The host then gave scripts their global namespaces.
+			JSSubSystem.Init();
 		}
 
 		/// <summary>Loads a plug-in through the core's loader; 0 on success.</summary>
