@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Core024.Tests
 {
+	[Collection("host")]
 	public class ScriptTests
 	{
 		/// <summary>

@@ -11,7 +11,7 @@ namespace Pelvira.Symbols.Tables
 	/// merged ranges. Rows and columns are numbered from 0; the default cell (row and column -1)
 	/// holds the format that new cells start with. Cell reads and writes go through Cell.
 	/// </summary>
-	public partial class McTable
+	public partial class McTable : Pelvira.DatabaseServices.McEntity
 	{
 		/// <summary>A rectangle of cells, its bounds included: columns Left to Right, rows Top to Bottom.</summary>
 		[Serializable]
@@ -47,9 +47,19 @@ namespace Pelvira.Symbols.Tables
 		/// <summary>The engine's table that this wrapper shows.</summary>
 		internal Pelvira.Engine.NativeTable Native;
 
-		public McTable()
+		/// <summary>The class id of tables.</summary>
+		public static readonly Guid TypeID = new Guid("6C0E5A1D-7E32-4C6B-9A53-1D2B3F4A5E70");
+
+		/// <summary>A new, empty table: not yet in a document.</summary>
+		public unsafe McTable()
 		{
 			Native = new Pelvira.Engine.NativeTable();
+			m_pPtr = (IMcObject*)new Pelvira.Engine.DrawingObject(this, TypeID).Native;
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
 		}
 
 		internal Pelvira.Engine.NativeTable.CellData Data(int row, int col)
