@@ -12,7 +12,7 @@ namespace Pelvira.BimAccess
     /// <summary>
     /// Класс для доступа к информации проекта в формате IFC.
     /// </summary>
-    public class McBimAccess : McObject
+    public partial class McBimAccess : McObject
     {
         [NonSerialized] internal unsafe IMcBimAccess* m_pClass;
 
@@ -97,16 +97,6 @@ namespace Pelvira.BimAccess
             if (file == null)
                 return new List<McNetIfcNode>();
             return file.Nodes.Select(n => new McNetIfcNode { Id = n.Id, Name = n.Name, IfcType = n.Type, ChildrenIndices = new List<int>(n.Children) }).ToList();
-        }
-
-        /// <summary>The attributes and property-set values of a node.</summary>
-        public ICollection<McDynamicProperty> GetNodeProperties(McObjectId idDoc, string ifcFilePath, Guid idNode)
-        {
-            NativeBimAccess.IfcNode node = Node(idDoc, ifcFilePath, idNode);
-            if (node == null)
-                return new List<McDynamicProperty>();
-            McIfcNodeDescriptor descriptor = new McIfcNodeDescriptor(idDoc, ifcFilePath, idNode);
-            return node.Properties.Select((p, i) => (McDynamicProperty)new McBimDynPropertyImpl(descriptor, p.Item1, p.Item2, p.Item3, i)).ToList();
         }
 
         public bool GetNodeVisibility(McObjectId idDoc, string ifcFilePath, Guid idNode, ref bool visibility)
