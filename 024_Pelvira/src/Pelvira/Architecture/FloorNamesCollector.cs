@@ -5,8 +5,6 @@ using Pelvira.DatabaseServices;
 using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.Architecture;
-using Multicad.GraphicsInterface;
-using Multicad.Customization;
 
 namespace Pelvira.Architecture
 {

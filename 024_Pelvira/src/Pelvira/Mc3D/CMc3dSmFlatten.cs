@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

@@ -1,5 +1,4 @@
 using Pelvira.Runtime;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

@@ -2,7 +2,6 @@ using Pelvira.Geometry;
 using Pelvira.Runtime;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

@@ -2,7 +2,6 @@ using Pelvira.Geometry;
 using Pelvira.Runtime;
 using System;
 using System.Security;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Symbols.Specification
 {

@@ -1,5 +1,4 @@
 using Pelvira.CustomObjectBase;
-using vc.cppcli;
 
 namespace Pelvira.Symbols.Specification
 {
