@@ -49,6 +49,12 @@ namespace Pelvira
       m_flags = 0;
     }
 
+    /// <summary>The Guid of the id.</summary>
+    public Guid ToGuid()
+    {
+      return m_id;
+    }
+
     public McObjectId(McObjectId id, TypeModifier modifier)
     {
       m_id = id.m_id;

@@ -598,3 +598,15 @@ namespace Pelvira.DatabaseServices
     }
   }
 }
+
+namespace Pelvira
+{
+  public partial class McObject
+  {
+    /// <summary>The reset that wrappers without a dispose flag override (transactions, reinforcement items ...): nothing cached here.</summary>
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+    public virtual void mcs_reset()
+    {
+    }
+  }
+}

@@ -48,7 +48,7 @@ public partial class McPrjNode : McBasePrjNode {
 
   internal new unsafe global::IMcPrjNode* GetImpObj() {
     if (m_pClass == null) {
-      using (global::PrjNodeHandle handle = new global::PrjNodeHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::PrjNodeHandle handle = new global::PrjNodeHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }

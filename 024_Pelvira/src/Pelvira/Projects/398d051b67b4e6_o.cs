@@ -27,7 +27,7 @@ internal partial class ObjNodeHandle : IDisposable {
 }
 
 namespace Pelvira.Projects {
-public class McObjNode : McBasePrjNode {
+public partial class McObjNode : McBasePrjNode {
   /// <summary>
   /// Values are not sequential: GetCustom is 10, Get 2, SyncNode 1, Sync 0.
   /// </summary>
@@ -43,7 +43,7 @@ public class McObjNode : McBasePrjNode {
 
   internal new unsafe global::IMcObjNode* GetImpObj() {
     if (m_pClass == null) {
-      using (global::ObjNodeHandle handle = new global::ObjNodeHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::ObjNodeHandle handle = new global::ObjNodeHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }

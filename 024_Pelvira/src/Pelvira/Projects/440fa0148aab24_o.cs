@@ -27,13 +27,13 @@ internal partial class InsertionNodeHandle : IDisposable {
 }
 
 namespace Pelvira.Projects {
-public class McInsertionNode : McBasePrjNode {
+public partial class McInsertionNode : McBasePrjNode {
   [NonSerialized]
   internal new unsafe global::IMcInsertionNode* m_pClass;
 
   internal new unsafe global::IMcInsertionNode* GetImpObj() {
     if (m_pClass == null) {
-      using (global::InsertionNodeHandle handle = new global::InsertionNodeHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::InsertionNodeHandle handle = new global::InsertionNodeHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }

@@ -27,7 +27,7 @@ internal partial class ProjectHandle : IDisposable {
 }
 
 namespace Pelvira.Projects {
-public class McProject : McPrjNode {
+public partial class McProject : McPrjNode {
   [NonSerialized]
   internal new unsafe global::IMcProject* m_pClass;
 
@@ -36,7 +36,7 @@ public class McProject : McPrjNode {
   /// </summary>
   internal new unsafe global::IMcProject* GetImpObj() {
     if (m_pClass == null) {
-      using (global::ProjectHandle handle = new global::ProjectHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::ProjectHandle handle = new global::ProjectHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }

@@ -14,7 +14,7 @@ public class McObjectAdapter : McObject {
 
   internal unsafe global::IMcObjectAdapter* GetImpObj() {
     if (m_pClass == null) {
-      using (global::ObjectAdapterHandle handle = new global::ObjectAdapterHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::ObjectAdapterHandle handle = new global::ObjectAdapterHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }

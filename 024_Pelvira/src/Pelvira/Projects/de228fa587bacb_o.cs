@@ -29,7 +29,7 @@ internal partial class NodeGroupHandle : IDisposable {
 }
 
 namespace Pelvira.Projects {
-public class McNodeGroup : McBasePrjNode {
+public partial class McNodeGroup : McBasePrjNode {
   [NonSerialized]
   internal new unsafe global::IMcNodeGroup* m_pClass;
   /// <summary>
@@ -39,7 +39,7 @@ public class McNodeGroup : McBasePrjNode {
 
   internal new unsafe global::IMcNodeGroup* GetImpObj() {
     if (m_pClass == null) {
-      using (global::NodeGroupHandle handle = new global::NodeGroupHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::NodeGroupHandle handle = new global::NodeGroupHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }
@@ -62,7 +62,7 @@ public class McNodeGroup : McBasePrjNode {
     }
   }
 
-  protected class NodeGroupIdCollection : CustomICollection<McBasePrjNode> {
+  protected partial class NodeGroupIdCollection : CustomICollection<McBasePrjNode> {
     /// <summary>
     /// Owner group whose items this collection presents.
     /// </summary>

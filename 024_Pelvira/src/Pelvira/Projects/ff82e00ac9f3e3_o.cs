@@ -37,7 +37,7 @@ public partial class McBasePrjNode : McPropertySource {
     if (m_pClass == null) {
       // The temporary handle converts the generic native pointer; only the typed pointer is kept
       // after the handle is disposed.
-      using (global::BasePrjNodeHandle handle = new global::BasePrjNodeHandle((global::IUnknown*)GetIntPtr().ToPointer())) {
+      using (global::BasePrjNodeHandle handle = new global::BasePrjNodeHandle((global::IUnknown*)GetIntPtr())) {
         m_pClass = handle;
       }
     }

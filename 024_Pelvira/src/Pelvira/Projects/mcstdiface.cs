@@ -5,14 +5,8 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Multicad.DotNetStub;
 using Pelvira.Geometry;
-using Multicad.McAdInteropServices;
 using Pelvira.Runtime;
-using Pelvira.Symbols.Connections;
-using Pelvira.Symbols.LayoutDesign;
-using Pelvira.Symbols.LayoutDesign.Calculations;
-using Pelvira.Symbols.LayoutDesign.MultiplicityCount;
 using Pelvira.Symbols.Specification;
 
 namespace Pelvira.Projects
