@@ -201,3 +201,48 @@ internal static unsafe partial class NativeMethods
 		*target = default(SpcLeaderItemInfo);
 	}
 }
+
+/// <summary>The native list of data-service documents that an object container edits: their pointers.</summary>
+internal struct NativeRecord24
+{
+	internal static unsafe System.Collections.Generic.List<System.IntPtr> Of(NativeRecord24* list)
+	{
+		return Pelvira.Engine.NativeObjects.Get(list) as System.Collections.Generic.List<System.IntPtr>;
+	}
+}
+
+/// <summary>An object container of the data service: the element whose object it manages.</summary>
+internal sealed class ObjectContainer
+{
+	public unsafe IDBElement* Element;
+}
+
+internal unsafe partial class Module1
+{
+	/// <summary>Adds a document to a native document list.</summary>
+	internal static void vas(NativeRecord24* list, IDBDocument* document)
+	{
+		NativeRecord24.Of(list).Add((System.IntPtr)document);
+	}
+
+	/// <summary>Tells an object container the element it manages.</summary>
+	internal static void vau(IDBObjectContainer* container, IDBElement* element)
+	{
+		ObjectContainer target = Pelvira.Engine.NativeObjects.Get(container) as ObjectContainer;
+		if (target != null)
+			target.Element = element;
+	}
+}
+
+internal partial class DbObjectContainerHandle
+{
+	internal unsafe DbObjectContainerHandle(IUnknown* unknown)
+	{
+		ContainerPtr = (IDBObjectContainer*)unknown;
+	}
+
+	private unsafe void ReleasePointer()
+	{
+		ContainerPtr = null;
+	}
+}

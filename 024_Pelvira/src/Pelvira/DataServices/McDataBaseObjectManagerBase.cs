@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.ComponentModel;
-using PelviraNative.MapBase;
 using Pelvira.Runtime;
-using Pelvira.ApplicationServices;
-using PelviraUnit;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 
@@ -16,7 +13,7 @@ namespace Pelvira.DataServices
   /// Default container implementation; derived managers override CreateTemplate.
   /// </summary>
   [McImplementation("9A092BB7-18B0-4ec7-901B-C75B086268BD", "Standart McDBObjectContainer", "Standart McDBObjectContainer")]
-  public class McDataBaseObjectManagerBase : McObject
+  public partial class McDataBaseObjectManagerBase : McObject
   {
     [NonSerialized]
     internal unsafe IDBObjectContainer* m_pClass;
