@@ -7,6 +7,7 @@ using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
 using Pelvira.Runtime;
+using Pelvira.Symbols;
 using Xunit;
 
 namespace ObjectModel.Tests
@@ -140,6 +141,22 @@ namespace ObjectModel.Tests
 			NativeHost.Output = new StringWriter();
 			NativeHost.Input = new StringReader(string.Format("0x{0:x},{1:x} 0xffff\n", HandleOf(a), HandleOf(c)));
 			Assert.Equal(new[] { a, c }, McObjectManager.SelectObjects("Select"));
+		}
+
+		[Fact]
+		public void GroupInDrawingGivesItsObjectsStillThere()
+		{
+			McObjectId a = AddBox(1), b = AddBox(2);
+			McGroup group = new McGroup(new[] { a, b });
+			List<McObjectId> objects;
+			Assert.False(group.GetObjects(out objects));
+			Assert.True(group.DbEntity.AddToCurrentDocument());
+			Assert.True(group.ID.IdentifiesObjectOfType<McGroup>());
+			Assert.False(a.IdentifiesObjectOfType<McGroup>());
+
+			McObjectManager.Erase(b);
+			Assert.True(group.ID.GetObjectOfType<McGroup>().GetObjects(out objects));
+			Assert.Equal(new[] { a }, objects);
 		}
 
 		[Fact]
