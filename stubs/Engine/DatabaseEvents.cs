@@ -68,3 +68,7 @@ internal partial class Module1
 
 /// <summary>The native progress indicator (opaque).</summary>
 internal struct IMcsProgress { }
+
+/// <summary>The native adapter that hands the host's notifications to a managed reactor (opaque), and a native window.</summary>
+internal struct IMcNotifyReactor { }
+internal struct IMcWindow { }
