@@ -32,6 +32,8 @@ namespace ObjectModel.Tests
 			Assert.Equal(plate.ID, root.GetChildNode("metaplates").GetChildNode("metaplate").ID);
 			McPrjNode found = project.GetNode(plate.ID.ToGuid()).Cast<McPrjNode>();
 			Assert.Equal("metaplate", found.NodeType);
+			plate.ObjectProperties["objType"] = "plate";
+			Assert.Equal("plate", found.ObjectProperties["objType"]);
 			Assert.Equal(root.ID, found.ContextParent.ContextParent.ID);
 
 			TestBox box = new TestBox { Width = 1 };
