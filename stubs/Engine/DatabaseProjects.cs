@@ -123,7 +123,8 @@ namespace Pelvira.Engine
 	/// <summary>The project trees of the documents.</summary>
 	public static class Projects
 	{
-		private static readonly Dictionary<Drawing, ProjectNode> projects = new Dictionary<Drawing, ProjectNode>();
+		/// <summary>The project of each document, kept as long as the document lives.</summary>
+		private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Drawing, ProjectNode> projects = new System.Runtime.CompilerServices.ConditionalWeakTable<Drawing, ProjectNode>();
 
 		/// <summary>The project of a document, or null.</summary>
 		public static ProjectNode Of(Drawing document)
@@ -136,7 +137,8 @@ namespace Pelvira.Engine
 		public static ProjectNode Create(Drawing document)
 		{
 			ProjectNode project = ProjectNode.NewProject(document);
-			projects[document] = project;
+			projects.Remove(document);
+			projects.Add(document, project);
 			return project;
 		}
 	}
