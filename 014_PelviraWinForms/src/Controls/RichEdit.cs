@@ -1,4 +1,5 @@
 using System;
+using Renlelia.GUI.Controls;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -14,7 +15,7 @@ namespace Pelvira.WinForms.Controls
 	{
 		public const string TargetPropertyName = "Text";
 
-		private Graphics graphics;
+		private System.Drawing.Graphics graphics;
 
 		private BufferedGraphics gbuf;
 

@@ -51,7 +51,7 @@ namespace Pelvira.WinForms.Forms
             // controls but loads their resources through McCompResMan.
             McInitializeComponent();
             Icon = McContext.MainIcon;  
-            _realMod = new RealModify(this);
+            _realMod = new RealModify(McContext.GetDataPath(McContext.DataPathType.DATA_REG_PATH) + @"\HyperlinkForm", this);
             // Attempt to copy text from the clipboard into the URL field.  This 
             // is similar to the Windows hyperlink dialog
             if (Clipboard.ContainsText())
@@ -183,7 +183,7 @@ namespace Pelvira.WinForms.Forms
                 // The main window is the fallback owner when the handle passed in is not a live
                 // window.
                 IWin32Window owner = McContext.MainWindow();
-                if (IsWindow(hWndOwner))
+                if (hWndOwner != IntPtr.Zero && IsWindow(hWndOwner))
                 {
                     NativeWindow win = new NativeWindow();
                     // The NativeWindow only wraps the existing handle so that ShowDialog can take
@@ -191,6 +191,8 @@ namespace Pelvira.WinForms.Forms
                     win.AssignHandle(hWndOwner);
                     owner = win;
                 }
+                // Without an owner window there is nothing to center on.
+                _centerOnOwner = owner != null && owner.Handle != IntPtr.Zero;
                 return ShowDialog(owner) == DialogResult.OK;
             }
             catch (Exception)
