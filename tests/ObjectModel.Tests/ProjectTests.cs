@@ -41,6 +41,7 @@ namespace ObjectModel.Tests
 			Assert.True(found.SetObject(box.DbEntity, 1, "view"));
 			Assert.Equal(2, plate.GetInsertions(false).Count);
 			Assert.Null(plate.GetFirstObjectNode(0));
+			Assert.Equal(new[] { box.ID }, plate.GetInsertions(false)[1].GetObjectIDs());
 			McObjNode objNode = plate.GetFirstObjectNode(1);
 			Assert.Equal(box.ID, objNode.GetObject(false).ID);
 			Assert.Equal(objNode.ID, box.DbEntity.ProjectNode.ID);

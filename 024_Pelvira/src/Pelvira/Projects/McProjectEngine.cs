@@ -295,6 +295,11 @@ public partial class McInsertionNode {
     return Of<McObjNode>(Node.ChildrenOf(ProjectNodeKind.Object, null));
   }
 
+  /// <summary>The ids of the drawing's objects of the insertion.</summary>
+  public List<McObjectId> GetObjectIDs() {
+    return Node.ChildrenOf(ProjectNodeKind.Object, null).ConvertAll(n => new McObjectId(n.ObjectId));
+  }
+
   /// <summary>The document of the insertion.</summary>
   public McDocument Document {
     get { return McDocument.Of(Node.Document); }
