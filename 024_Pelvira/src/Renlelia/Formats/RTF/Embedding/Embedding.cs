@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using IMapClrWrap;
+using Pelvira.Text.RTF;
 
-namespace Renlelia.Formats.RTF.Embedding
+namespace Pelvira.Text.Embedding
 {
     /// <summary>
     /// Events arguments for Update event.
