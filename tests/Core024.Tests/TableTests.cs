@@ -12,8 +12,8 @@ namespace Core024.Tests
 	public class TableTests
 	{
 		/// <summary>
-		/// A table put in the drawing, as 018's test tables are, is found again by its id with its
-		/// cells (the test commands write their results into it).
+		/// A table put in the drawing (added, as 018's test tables are, or placed at a typed point)
+		/// is found again by its id with its cells: the test commands write their results into it.
 		/// </summary>
 		[Fact]
 		public void ATableInTheDrawingKeepsItsCellsWhenFoundByItsId()
@@ -25,10 +25,16 @@ namespace Core024.Tests
 			table.DbEntity.Layer = "0";
 			Assert.True(table.DbEntity.AddToCurrentDocument());
 			McObjectId id = table.ID;
-
 			McTable found = id.GetObject() as McTable;
 			found[1, 1].Value = found[1, 1].Value + ";0x1A";
 			Assert.Equal("1,1;0x1A", (id.GetObject() as McTable)[1, 1].Value);
+
+			NativeHost.Output = new System.IO.StringWriter();
+			NativeHost.Input = new System.IO.StringReader("\n10,20\n");
+			McTable placed = Table(1, 1);
+			Assert.Equal(hresult.e_Abort, placed.PlaceObject());
+			Assert.Equal(hresult.s_Ok, placed.PlaceObject());
+			Assert.Equal(new Point3d(10, 20, 0), (placed.ID.GetObject() as McTable).Origin);
 		}
 
 		/// <summary>A table of the given size whose cells hold "row,column".</summary>

@@ -62,6 +62,19 @@ namespace Pelvira.Symbols.Tables
 			get { return TypeID; }
 		}
 
+		/// <summary>The insertion point of the table: its top left corner.</summary>
+		public Point3d Origin;
+
+		/// <summary>Asks for the insertion point and puts the table there, in the current document.</summary>
+		public override hresult PlaceObject(PlaceFlags lInsertType)
+		{
+			Pelvira.DatabaseServices.InputResult point = new Pelvira.DatabaseServices.InputJig().GetPoint("Insertion point:");
+			if (point.Result != Pelvira.DatabaseServices.InputResult.ResultCode.Normal)
+				return hresult.e_Abort;
+			Origin = point.Point;
+			return DbEntity.AddToCurrentDocument() ? hresult.s_Ok : hresult.e_Fail;
+		}
+
 		internal Pelvira.Engine.NativeTable.CellData Data(int row, int col)
 		{
 			return Native.Data(row, col);
