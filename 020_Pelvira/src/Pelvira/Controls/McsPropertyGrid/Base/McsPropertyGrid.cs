@@ -1042,7 +1042,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 			// The Bitmap constructor throws ArgumentException when width or height is 0, so
 			// panelProp must have a nonzero size before any redraw.
 			panelProp.Image = new Bitmap(panelProp.Width, panelProp.Height);
-			Graphics buffer = Graphics.FromImage(panelProp.Image);
+			System.Drawing.Graphics buffer = System.Drawing.Graphics.FromImage(panelProp.Image);
 			if (fillColor) {
 				buffer.Clear(panelProp.BackColor);
 			}
