@@ -19,6 +19,8 @@ namespace Pelvira.Engine
 		{
 			public Guid Id;
 			public int StepId;
+			/// <summary>The handle of the node's drawing object; 0, as no drawing objects are made from IFC.</summary>
+			public long Handle;
 			public string Name, Type;
 			public bool Visible = true;
 			public readonly List<int> Children = new List<int>();

@@ -96,7 +96,7 @@ namespace Pelvira.BimAccess
             NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
             if (file == null)
                 return new List<McNetIfcNode>();
-            return file.Nodes.Select(n => new McNetIfcNode { Id = n.Id, Name = n.Name, IfcType = n.Type, ChildrenIndices = new List<int>(n.Children) }).ToList();
+            return file.Nodes.Select(n => new McNetIfcNode { Id = n.Id, Name = n.Name, IfcType = n.Type, Handle = n.Handle, ChildrenIndices = new List<int>(n.Children) }).ToList();
         }
 
         public bool GetNodeVisibility(McObjectId idDoc, string ifcFilePath, Guid idNode, ref bool visibility)
@@ -114,6 +114,45 @@ namespace Pelvira.BimAccess
             if (file != null)
                 foreach (NativeBimAccess.IfcNode node in file.Nodes.Where(n => idNodes.Contains(n.Id)))
                     node.Visible = visibility;
+        }
+
+        /// <summary>Selects the objects of the document with these handles; clear drops the selection first.</summary>
+        public void SelectObjects(McObjectId idDoc, ICollection<long> handles, bool clear)
+        {
+            List<McObjectId> ids = handles.Select(h => McObjectId.FromHandle(h, idDoc)).Where(id => !id.IsNull).ToList();
+            if (!clear)
+                ids.InsertRange(0, McObjectManager.SelectionSet.CurrentSelection);
+            McObjectManager.SelectionSet.SetSelection(ids.Distinct());
+        }
+
+        /// <summary>Erases the objects of the document with these handles.</summary>
+        public void EraseObjects(McObjectId idDoc, ICollection<long> handles)
+        {
+            foreach (long handle in handles)
+            {
+                McObjectId id = McObjectId.FromHandle(handle, idDoc);
+                if (!id.IsNull)
+                    McObjectManager.Erase(id);
+            }
+        }
+
+        /// <summary>The bounds of the object with this handle; null where the document has none.</summary>
+        public BoundBlock GetIfcObjectBound(McObjectId idDoc, long handle)
+        {
+            McObjectId id = McObjectId.FromHandle(handle, idDoc);
+            McDbEntity entity = id.IsNull ? null : id.GetObjectOfType<McDbEntity>();
+            return entity == null ? null : entity.BoundingBox;
+        }
+
+        /// <summary>
+        /// The drawing object of the file's IfcProject node; null where it has none (the engine
+        /// makes no drawing objects from IFC, so its nodes have none).
+        /// </summary>
+        public McEntity GetIfcProjectEntity(McObjectId idDoc, string ifcFilePath)
+        {
+            NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
+            NativeBimAccess.IfcNode project = file == null ? null : file.Nodes.FirstOrDefault(n => n.Type == "IFCPROJECT");
+            return project == null || project.Handle == 0 ? null : McObjectId.FromHandle(project.Handle, idDoc).GetObjectOfType<McEntity>();
         }
 
         private static NativeBimAccess.IfcNode Node(McObjectId idDoc, string ifcFilePath, Guid idNode)
