@@ -28,7 +28,39 @@ namespace Pelvira.Runtime
 		/// <summary>
 		/// Platform uses the top bit 0x80000000, which is why the underlying type is uint.
 		/// </summary>
-		Platform = 2147483648u
+		Platform = 2147483648u,
+		// Flags that the plug-ins name; the ones that repeat a flag above share its value, the
+		// rest take the free bits.
+		None = Modal,
+		SESSION = Session,
+		NOHISTORY = NoHistory,
+		TransparentCommand = Transparent,
+		RedrawScreen = Redraw,
+		NoBlockEditor = 8u,
+		NoUndoMarker = 16u,
+		Section = 128u,
+		NoInternalLock = 256u,
+		NoOem = 2048u,
+		NoMultiple = 4096u,
+		TestCommand = 8192u,
+		Sesvod = 16384u,
+		Doc = 32768u,
+		DocExclusiveLock = Doc,
+		RequiresProjectLoaded = 65536u,
+		/// <summary>
+		/// The three flags of a recorded-action-free background command; they are always given
+		/// together.
+		/// </summary>
+		NoActionRecording = 131072u,
+		NoInternalOverkill = NoActionRecording,
+		NoPreviewGeneration = NoActionRecording,
+		ExcludeFromLisp = 262144u,
+		AnonymousCommand = 524288u,
+		Undoable = 67108864u,
+		UndoGrouped = 134217728u,
+		Special = 268435456u,
+		NoActiveDocument = 536870912u,
+		RedrawSuppress = 1073741824u
 	}
 }
 namespace Pelvira.Runtime
