@@ -402,7 +402,7 @@ namespace Pelvira.Symbols.Tables
 			}
 
 			/// <summary>Puts copies of count rows from index from at index to.</summary>
-			public bool CopyRange(int from, int to, int count, bool withContent)
+			public bool CopyRange(int from, int to, int count, bool withContent = true)
 			{
 				return table.Native.CopyLines(isRow, from, to, count, withContent, 1);
 			}
