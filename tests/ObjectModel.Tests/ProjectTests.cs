@@ -32,6 +32,8 @@ namespace ObjectModel.Tests
 			Assert.Equal(plate.ID, root.GetChildNode("metaplates").GetChildNode("metaplate").ID);
 			McPrjNode found = project.GetNode(plate.ID.ToGuid()).Cast<McPrjNode>();
 			Assert.Equal("metaplate", found.NodeType);
+			plate.ObjectProperties["objType"] = "plate";
+			Assert.Equal("plate", found.ObjectProperties["objType"]);
 			Assert.Equal(root.ID, found.ContextParent.ContextParent.ID);
 
 			TestBox box = new TestBox { Width = 1 };
@@ -39,6 +41,7 @@ namespace ObjectModel.Tests
 			Assert.True(found.SetObject(box.DbEntity, 1, "view"));
 			Assert.Equal(2, plate.GetInsertions(false).Count);
 			Assert.Null(plate.GetFirstObjectNode(0));
+			Assert.Equal(new[] { box.ID }, plate.GetInsertions(false)[1].GetObjectIDs());
 			McObjNode objNode = plate.GetFirstObjectNode(1);
 			Assert.Equal(box.ID, objNode.GetObject(false).ID);
 			Assert.Equal(objNode.ID, box.DbEntity.ProjectNode.ID);
