@@ -7,7 +7,7 @@ namespace Pelvira.DatabaseServices
     /// Entity that exposes its overlay contours of a 3D model part.
     /// </summary>
     [Serializable]
-    public class McCdEntity : McEntity, IMcOverlay
+    public partial class McCdEntity : McEntity, IMcOverlay
     {
         #region Import object (OOP Invoke Mode)
 
