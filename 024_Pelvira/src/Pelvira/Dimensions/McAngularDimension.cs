@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Pelvira.Dimensions
 {
-    public class McAngularDimension : McDimension
+    public partial class McAngularDimension : McDimension
     {
         /// <summary>
         /// This field hides McDimension.m_pClass, so each level of the hierarchy caches its own
@@ -24,7 +24,7 @@ namespace Pelvira.Dimensions
             McAngularDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McAngularDimensionHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McAngularDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
                 bool assigned = false;
                 try
                 {

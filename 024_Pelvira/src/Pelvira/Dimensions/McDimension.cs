@@ -6,7 +6,7 @@ using System.Runtime.InteropServices.ComTypes;
 
 namespace Pelvira.Dimensions
 {
-    public class McDimension : Pelvira.DatabaseServices.McEntity
+    public partial class McDimension : Pelvira.DatabaseServices.McEntity
     {
         [NonSerialized]
         internal unsafe global::IMcDimension* m_pClass;
@@ -39,7 +39,7 @@ namespace Pelvira.Dimensions
             McDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McDimensionHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
                 bool assigned = false;
                 try
                 {

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Pelvira.Dimensions
 {
-    public class McLinearDimension : McDimension
+    public partial class McLinearDimension : McDimension
     {
         /// <summary>
         /// This field hides McDimension.m_pClass, so each level of the hierarchy caches its own
@@ -24,7 +24,7 @@ namespace Pelvira.Dimensions
             McLinearDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McLinearDimensionHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McLinearDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
                 bool assigned = false;
                 try
                 {
