@@ -8,51 +8,6 @@ using Pelvira.Units;
 namespace Pelvira
 {
     /// <summary>
-    /// Base model for one editable value shown in the property grid; subclasses supply the value,
-    /// its name and its type, and every other member has a neutral default.
-    /// </summary>
-    [global::System.Serializable()]
-    abstract public class McDynamicProperty
-    {
-        abstract public object GetValue();
-        virtual public bool IsBrowsable { get { return true; } }
-        virtual public bool IsReadOnly { get { return false; } }
-        /// <summary>
-        /// Returns false by default, so a property that does not override this reports that the
-        /// write was refused.
-        /// </summary>
-        virtual public bool SetValue(object val) { return false; }
-
-        virtual public ExAttributesProperties ExtendedAtributes { get { return ExAttributesProperties.Default; } }
-        virtual public Pelvira.Units.MeasureCategory UnitCategory { get { return Pelvira.Units.MeasureCategory.NONE; } }
-        virtual public Pelvira.Units.Name UnitName { get { return Pelvira.Units.Name.NONE; } }
-
-        virtual public string Description { get { return string.Empty; } }
-        virtual public string DisplayName { get { return string.Empty; } }
-        abstract public string Name { get; }
-        virtual public string Category { get { return string.Empty; } }
-
-        virtual public System.ComponentModel.TypeConverter Converter { get { return null; } }
-        virtual public IMcDynamicPropertyEditor GetEditor() { return null; }
-
-        virtual public System.Collections.ICollection GetStandardValues() { return null; }
-        virtual public StandardValueTypeEnum GetStandardValueType() { return StandardValueTypeEnum.None; }
-
-        /// <summary>
-        /// Answers whether a property offers a list of choices and whether the user is limited to
-        /// that list.
-        /// </summary>
-        public enum StandardValueTypeEnum
-        {
-            None = 1,
-            Exclusive = 2,
-            NonExclusive = 3
-        }
-
-        abstract public Type PropertyType { get; }
-    }
-
-    /// <summary>
     /// Holds a UITypeEditor for a property, but EditValue always returns false and never opens it.
     /// </summary>
     class McPDPropertyEditor : IMcDynamicPropertyEditor

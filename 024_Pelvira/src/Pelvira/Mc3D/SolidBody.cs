@@ -50,22 +50,22 @@ namespace Pelvira.Mc3D
 		#region GetSubEntsMethods
 
 		/// <summary>
-		/// Subentities are picked by geometry mask; faces and edges use the Xt solid masks, while
-		/// vertices use the Point type.
+		/// Subentities are picked by geometry mask: faces by the surface types, edges by the curve
+		/// types, vertices by the point type.
 		/// </summary>
 		public virtual long[] GetFaces()
 		{
-			return GetSubentsByMask(EntityGeomType.XtSolidFaceMask);
+			return GetSubentsByMask(EntityGeomType.kSurfaceEntities);
 		}
 
 		public virtual long[] GetEdges()
 		{
-			return GetSubentsByMask(EntityGeomType.XtSolidEdgeMask);
+			return GetSubentsByMask(EntityGeomType.kCurveEntities);
 		}
 
 		public virtual long[] GetVertices()
 		{
-			return GetSubentsByMask(EntityGeomType.Point);
+			return GetSubentsByMask(EntityGeomType.kPoint);
 		}
 		#endregion GetSubEntsMethods
 

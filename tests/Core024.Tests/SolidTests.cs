@@ -1,0 +1,45 @@
+using Pelvira;
+using Pelvira.Geometry;
+using Pelvira.Mc3D;
+using Xunit;
+
+namespace Core024.Tests
+{
+	public class SolidTests
+	{
+		/// <summary>
+		/// A plate as 008 builds it: its contour extruded by its thickness, then cut; a fragment cut
+		/// off by another body (the body appended, then intersected) and a copy without history
+		/// moved into place, each read back with its features and box.
+		/// </summary>
+		[Fact]
+		public void ABodyBuiltByFeaturesKeepsThemAndItsBox()
+		{
+			SolidBody plate = new SolidBody(false);
+			Assert.True(plate.IsEmpty);
+			Polyline3d contour = new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(100, 0, 0), new Point3d(100, 50, 0), new Point3d(0, 50, 0), new Point3d(0, 0, 0) });
+			Assert.True(plate.Extrude(contour, Vector3d.ZAxis, 10, BoolOperType.kJoin));
+			Polyline3d hole = new Polyline3d(new[] { new Point3d(40, 20, 0), new Point3d(60, 20, 0), new Point3d(60, 30, 0), new Point3d(40, 20, 0) });
+			Assert.True(plate.Extrude(hole, Vector3d.ZAxis, 10, BoolOperType.kCut));
+			Assert.False(plate.IsEmpty);
+			Assert.Equal(2, plate.NumberOfFeatures);
+			Assert.Equal(new Point3d(100, 50, 10), plate.Bounds.GetMaximumPoint());
+
+			SolidBody tool = new SolidBody(false);
+			tool.Extrude(new Polyline3d(new[] { new Point3d(80, -10, -5), new Point3d(120, 70, -5) }), Vector3d.ZAxis, 20, BoolOperType.kJoin);
+			SolidBody fragment = new SolidBody(false);
+			Assert.True(fragment.AppendModelFrom(plate));
+			Assert.True(fragment.BooleanOperation(tool, PartFeatureOperation.Intersect));
+			Assert.Equal(3, fragment.NumberOfFeatures);
+			Assert.Equal(new Point3d(80, 0, 0), fragment.Bounds.GetMinimumPoint());
+			Assert.Equal(2, plate.NumberOfFeatures);
+
+			SolidBody moved = fragment.CloneAndPurgeHistory();
+			moved.TransformBy(Matrix3d.Displacement(new Vector3d(0, 0, 100)));
+			Assert.False(moved.HasHistory);
+			Assert.Equal(1, moved.NumberOfFeatures);
+			Assert.Equal(new Point3d(100, 50, 110), moved.Bounds.GetMaximumPoint());
+			Assert.Equal(new Point3d(100, 50, 10), fragment.Bounds.GetMaximumPoint());
+		}
+	}
+}
