@@ -32,7 +32,7 @@ END-ISO-10303-21;
 
 		/// <summary>
 		/// An imported IFC file gives its objects as a tree of nodes (GlobalIds as GUIDs), whose
-		/// visibility the panel sets, and its hash, with which the panel finds changed files.
+		/// visibility the panel sets and whose properties it shows, and its hash, with which the panel finds changed files.
 		/// </summary>
 		[Fact]
 		public void ImportedIfcGivesItsNodeTreeAndTellsWhenTheFileChanged()
@@ -58,6 +58,9 @@ END-ISO-10303-21;
 				Assert.Equal(storey, nodes[nodes[nodes[0].ChildrenIndices.Single()].ChildrenIndices.Single()]);
 
 				Guid wall = nodes[3].Id;
+				Pelvira.McDynamicProperty fireRating = access.GetNodeProperties(doc, path, wall).Single(p => p.Name == "FireRating");
+				Assert.Equal("EI 60", fireRating.GetValue());
+				Assert.Equal("Pset_WallCommon", fireRating.Category);
 				bool visible = false;
 				access.SetNodesVisibility(doc, path, new[] { wall }, false);
 				Assert.True(access.GetNodeVisibility(doc, path, wall, ref visible));

@@ -1,6 +1,5 @@
 using Pelvira.Runtime;
 using System;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.AplicationServices
 {
