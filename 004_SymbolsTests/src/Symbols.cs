@@ -634,9 +634,9 @@ namespace SymbolsTests
                         // The tables are created in this fixed order, after all the scalar
                         // properties have been set.
                         if (numbers) cs.NumberHoles(true);
-                        if (chart) { cs.CreateTable(Pelvira.Symbols.McCoordSystem.TableTypes.tabSymbols); }
-                        if (table) { cs.CreateTable(Pelvira.Symbols.McCoordSystem.TableTypes.tabHoles); }
-                        if (coords) { cs.CreateTable(Pelvira.Symbols.McCoordSystem.TableTypes.tabTable); }
+                        if (chart) { cs.CreateTable(Pelvira.Symbols.McCoordSystem.TableTypes.kttDesignationTable); }
+                        if (table) { cs.CreateTable(Pelvira.Symbols.McCoordSystem.TableTypes.kttHoleTable); }
+                        if (coords) { cs.CreateTable(Pelvira.Symbols.McCoordSystem.TableTypes.kttListOfCoordinates); }
                         Common.addObject(cs.DbEntity);
                         testSet.handleCheckCoordSystem("Объекты", param, mcObjectIds);
                     }

@@ -8,45 +8,6 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Symbols;
 
-internal partial class GradientHandle : IDisposable
-{
-    public unsafe IMcGradient* Handle;
-
-    private void _Dispose()
-    {
-        Release();
-    }
-
-    public static unsafe implicit operator IMcGradient*(GradientHandle a)
-    {
-        return a.Handle;
-    }
-
-    /// <summary>
-    /// Release() runs on both paths. A finalizer call (disposing false) releases directly, and an
-    /// explicit Dispose goes through _Dispose.
-    /// </summary>
-    [HandleProcessCorruptedStateExceptions]
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
-    {
-        if (!disposing)
-        {
-            Release();
-            return;
-        }
-        _Dispose();
-    }
-
-    /// <summary>
-    /// SuppressFinalize stops the finalizer from calling Release again after an explicit Dispose.
-    /// </summary>
-    public void Dispose()
-    {
-        Dispose(true);
-        GC.SuppressFinalize(this);
-    }
-}
-
 namespace Pelvira.Symbols
 {
     public class McOldRoughness : McCdEntity

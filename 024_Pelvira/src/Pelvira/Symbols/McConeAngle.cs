@@ -4,8 +4,8 @@ using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 
 namespace Pelvira.Symbols
 {
@@ -41,7 +41,15 @@ namespace Pelvira.Symbols
 			/// <summary>
 			/// Обычный вид(без округления).
 			/// </summary>
-			Simple = 0
+			Simple = 0,
+			/// <summary>
+			/// Знак справа (флаг вида, в битах ниже формата).
+			/// </summary>
+			cvSymbolRight = 1,
+			/// <summary>
+			/// Текст снизу от точки (флаг вида, в битах ниже формата).
+			/// </summary>
+			cvPointTextBottom = 2
 		}
 
 		/// <summary>
@@ -78,6 +86,64 @@ namespace Pelvira.Symbols
 		/// </summary>
 		internal McGeomParam geoPar; //Задает параметры положения элемента
 		
+        internal unsafe McConeAngle(IMcGradient* p) : base((IMcEntity*)p)
+        {
+        }
+
+        /// <summary>A new cone angle (taper) mark: not yet in a document.</summary>
+        public unsafe McConeAngle() : this((IMcGradient*)null)
+        {
+        }
+
+        /// <summary>The point the mark stands at.</summary>
+        public Point3d Position
+        {
+            get { return NativeGet("Position", Point3d.Origin); }
+            set { NativeSet("Position", value); }
+        }
+
+        /// <summary>The position of the text.</summary>
+        public Point3d TextPos
+        {
+            get { return NativeGet("TextPos", Point3d.Origin); }
+            set { NativeSet("TextPos", value); }
+        }
+
+        /// <summary>The direction of the surface that the mark stands on.</summary>
+        public Vector3d Direction
+        {
+            get { return NativeGet("Direction", Vector3d.XAxis); }
+            set { NativeSet("Direction", value); }
+        }
+
+        /// <summary>Whether the text stands on a leader shelf.</summary>
+        public bool Leader
+        {
+            get { return NativeGet("Leader", false); }
+            set { NativeSet("Leader", value); }
+        }
+
+        /// <summary>Whether the text reads from right to left.</summary>
+        public bool RightToLeft
+        {
+            get { return NativeGet("RightToLeft", false); }
+            set { NativeSet("RightToLeft", value); }
+        }
+
+        /// <summary>Taper or cone, and its side.</summary>
+        public ConeType Type
+        {
+            get { return NativeGet("Type", ConeType.ConeLeft); }
+            set { NativeSet("Type", value); }
+        }
+
+        /// <summary>The format of the value and the view flags.</summary>
+        public ConeView View
+        {
+            get { return NativeGet("View", ConeView.Simple); }
+            set { NativeSet("View", value); }
+        }
+
         /// <summary>
         /// Returns the gradient interface. It is queried once from GetIntPtr() and then cached
         /// until mcs_reset.
@@ -111,5 +177,44 @@ namespace Pelvira.Symbols
             m_pClass = null;
             base.mcs_reset(bCallFromDispose);
         }
+    }
+}
+
+internal partial class GradientHandle : IDisposable
+{
+    public unsafe IMcGradient* Handle;
+
+    private void _Dispose()
+    {
+        Release();
+    }
+
+    public static unsafe implicit operator IMcGradient*(GradientHandle a)
+    {
+        return a.Handle;
+    }
+
+    /// <summary>
+    /// Release() runs on both paths. A finalizer call (disposing false) releases directly, and an
+    /// explicit Dispose goes through _Dispose.
+    /// </summary>
+    [HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (!disposing)
+        {
+            Release();
+            return;
+        }
+        _Dispose();
+    }
+
+    /// <summary>
+    /// SuppressFinalize stops the finalizer from calling Release again after an explicit Dispose.
+    /// </summary>
+    public void Dispose()
+    {
+        Dispose(true);
+        GC.SuppressFinalize(this);
     }
 }

@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
 
 namespace Pelvira.Symbols
 {
@@ -69,6 +67,75 @@ namespace Pelvira.Symbols
         /// </summary>
         internal unsafe McCoordSystem(IMcCoordSystem* p) : base((IMcEntity*)p)
         { }
+
+        /// <summary>A new coordinate system of holes: not yet in a document.</summary>
+        public unsafe McCoordSystem() : this((IMcCoordSystem*)null)
+        {
+        }
+
+        /// <summary>The origin of the system.</summary>
+        public Pelvira.Geometry.Point3d Origin
+        {
+            get { return NativeGet("Origin", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Origin", value); }
+        }
+
+        /// <summary>The angle of the X axis, in degrees.</summary>
+        public double Angle
+        {
+            get { return NativeGet("Angle", 0.0); }
+            set { NativeSet("Angle", value); }
+        }
+
+        /// <summary>Cartesian (true) or polar coordinates.</summary>
+        public bool Cartesian
+        {
+            get { return NativeGet("Cartesian", true); }
+            set { NativeSet("Cartesian", value); }
+        }
+
+        /// <summary>The name of the system.</summary>
+        public string Name
+        {
+            get { return NativeGet("Name", ""); }
+            set { NativeSet("Name", value); }
+        }
+
+        /// <summary>Whether the axes of the system are shown.</summary>
+        public bool ShowCoordSystem
+        {
+            get { return NativeGet("ShowCoordSystem", false); }
+            set { NativeSet("ShowCoordSystem", value); }
+        }
+
+        /// <summary>Whether the mark of the origin is shown.</summary>
+        public bool ShowOriginIndicator
+        {
+            get { return NativeGet("ShowOriginIndicator", false); }
+            set { NativeSet("ShowOriginIndicator", value); }
+        }
+
+        /// <summary>Numbers the holes of the system (or takes their numbers away).</summary>
+        public void NumberHoles(bool number)
+        {
+            NativeSet("NumberHoles", number);
+        }
+
+        /// <summary>The tables of the system, in the order they were made.</summary>
+        public TableTypes[] Tables
+        {
+            get { return NativeGet("Tables", new TableTypes[0]); }
+        }
+
+        /// <summary>Makes a table of the system of a type; false when it has one of the type already.</summary>
+        public bool CreateTable(TableTypes type)
+        {
+            TableTypes[] tables = Tables;
+            if (Array.IndexOf(tables, type) >= 0)
+                return false;
+            NativeSet("Tables", tables.Concat(new[] { type }).ToArray());
+            return true;
+        }
 
         /// <summary>
         /// Returns the coordinate-system interface. It is queried once from GetIntPtr() and then

@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
 using Pelvira.Geometry;
 
 namespace Pelvira.Symbols
@@ -96,6 +94,32 @@ namespace Pelvira.Symbols
         /// </summary>
         internal unsafe McDatumIdentifier(IMcDatumIdentifier* p) : base((IMcCdEntity*)p)
         {}
+
+        /// <summary>A new datum identifier: not yet in a document.</summary>
+        public unsafe McDatumIdentifier() : this((IMcDatumIdentifier*)null)
+        {
+        }
+
+        /// <summary>The point on the object that the datum names.</summary>
+        public Point3d ObjectPoint
+        {
+            get { return NativeGet("ObjectPoint", Point3d.Origin); }
+            set { NativeSet("ObjectPoint", value); }
+        }
+
+        /// <summary>The point where the leader bends.</summary>
+        public Point3d MiddlePoint
+        {
+            get { return NativeGet("MiddlePoint", Point3d.Origin); }
+            set { NativeSet("MiddlePoint", value); }
+        }
+
+        /// <summary>The position of the sign (the frame with the letter).</summary>
+        public Point3d SignPoint
+        {
+            get { return NativeGet("SignPoint", Point3d.Origin); }
+            set { NativeSet("SignPoint", value); }
+        }
 
         /// <summary>
         /// Returns the datum-identifier interface. It is queried once from GetIntPtr() and then

@@ -1,0 +1,32 @@
+// Stand-in for the native interfaces of the symbol objects (drafting symbols, notes, welds ...)
+// and the handles that take one of them from an object's IUnknown for a moment: in the engine
+// stand-in every interface of an object is the object's own pointer, and the release lets go of
+// the handle's reference only. Compiled into the core.
+
+/// <summary>Native interfaces of the symbol objects (opaque).</summary>
+internal struct IMcGradient { }
+internal struct IMcCoordSystem { }
+internal struct IMcDatumIdentifier { }
+
+internal sealed unsafe class CoordSystemHandle : InterfacePtr<IMcCoordSystem>
+{
+	internal CoordSystemHandle(IUnknown* unknown) : base(unknown) { }
+}
+
+internal sealed unsafe class DatumIdentifierHandle : InterfacePtr<IMcDatumIdentifier>
+{
+	internal DatumIdentifierHandle(IUnknown* unknown) : base(unknown) { }
+}
+
+internal partial class GradientHandle
+{
+	internal unsafe GradientHandle(IUnknown* unknown)
+	{
+		Handle = (IMcGradient*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}

@@ -1,0 +1,51 @@
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Symbols;
+using Xunit;
+
+namespace Core024.Tests
+{
+	[Collection("host")]
+	public class SymbolTests
+	{
+		/// <summary>
+		/// A symbol made and added as 004's API tests do (T_SYMBOLS_CREATE_GRAD_MCAD,
+		/// _HOLECHART_MCAD): the drawing holds it as its own class, and its properties read back
+		/// through the database entity.
+		/// </summary>
+		[Fact]
+		public void SymbolAddedToTheDrawingIsFoundWithItsClassAndProperties()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			McConeAngle cone = new McConeAngle();
+			cone.Position = new Point3d(10, 20, 0);
+			cone.Type = McConeAngle.ConeType.TaperRight;
+			cone.View = McConeAngle.ConeView.cvSymbolRight | McConeAngle.ConeView.Percent;
+			McDbEntity entity = cone.DbEntity;
+			Assert.True(entity.AddToCurrentDocument());
+			entity.Update();
+
+			long handle = 0;
+			McObjectId document = McObjectId.Null;
+			entity.ID.ToHandle(ref handle, ref document);
+			McObjectId id = McObjectId.FromHandle(handle);
+			Assert.Equal("McConeAngle", id.GetObject().GetType().Name);
+			McDbEntity found = id.GetObjectOfType<McDbEntity>();
+			Assert.Equal(new Point3d(10, 20, 0), found.ObjectProperties.GetProperty("Position").GetValue());
+			Assert.Equal(McConeAngle.ConeType.TaperRight, id.GetObjectOfType<McConeAngle>().Type);
+			Assert.Equal((McConeAngle.ConeView)49, id.GetObjectOfType<McConeAngle>().View);
+
+			McCoordSystem cs = new McCoordSystem();
+			cs.CreateTable(McCoordSystem.TableTypes.kttHoleTable);
+			Assert.False(cs.CreateTable(McCoordSystem.TableTypes.kttHoleTable));
+			cs.CreateTable(McCoordSystem.TableTypes.kttListOfCoordinates);
+			Assert.True(cs.DbEntity.AddToCurrentDocument());
+			Assert.Equal(new[] { McCoordSystem.TableTypes.kttHoleTable, McCoordSystem.TableTypes.kttListOfCoordinates },
+				cs.ID.GetObjectOfType<McCoordSystem>().Tables);
+		}
+	}
+}
