@@ -30,3 +30,18 @@ internal partial class GradientHandle
 		Handle = null;
 	}
 }
+
+internal struct IMcEntityHoleFill { }
+
+internal partial class HoleFillHandle
+{
+	internal unsafe HoleFillHandle(IUnknown* unknown)
+	{
+		Handle = (IMcEntityHoleFill*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}

@@ -47,5 +47,28 @@ namespace Core024.Tests
 			Assert.Equal(new[] { McCoordSystem.TableTypes.kttHoleTable, McCoordSystem.TableTypes.kttListOfCoordinates },
 				cs.ID.GetObjectOfType<McCoordSystem>().Tables);
 		}
+
+		/// <summary>
+		/// 004's hole fill test switches the sectors and views of a new hole fill by name through
+		/// its entity's properties: a new hole fill has them all, and they stay with it in the drawing.
+		/// </summary>
+		[Fact]
+		public void NewHoleFillHasItsSwitchesAsEntityProperties()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			McHoleFill fill = new McHoleFill();
+			fill.Radius = 5;
+			fill.DbEntity.ObjectProperties.GetProperty("HF3").SetValue(true);
+			fill.DbEntity.ObjectProperties.GetProperty("HFShowText").SetValue(false);
+			Assert.True(fill.DbEntity.AddToCurrentDocument());
+
+			McProperties properties = fill.ID.GetObjectOfType<McDbEntity>().ObjectProperties;
+			Assert.Equal(true, properties.GetProperty("HF3").GetValue());
+			Assert.Equal(false, properties.GetProperty("HF1").GetValue());
+			Assert.Equal(false, properties.GetProperty("HFShowText").GetValue());
+			Assert.Equal(5.0, properties.GetProperty("Radius").GetValue());
+		}
 	}
 }
