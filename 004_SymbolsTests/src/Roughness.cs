@@ -234,7 +234,7 @@ namespace SymbolsTests {
                             if (int.Parse(test.Value["Стрелка"]) == 1) {
                                 Lp.SetArrows(Arrows.Arrow, 5);
                             } else {
-                                Lp.SetArrows(Arrows.NoArrow, 5);
+                                Lp.SetArrows(Arrows.None, 5);
                             }
                         }
                         Common.addObject(mrg.DbEntity);

@@ -45,3 +45,32 @@ internal partial class HoleFillHandle
 		Handle = null;
 	}
 }
+
+internal struct IMcEntityTolerance { }
+internal struct IMcEntityMark { }
+
+internal partial class ToleranceHandle
+{
+	internal unsafe ToleranceHandle(IUnknown* unknown)
+	{
+		ToleranceNative = (IMcEntityTolerance*)unknown;
+	}
+
+	private unsafe void ReleaseNative()
+	{
+		ToleranceNative = null;
+	}
+}
+
+internal partial class MarkHandle
+{
+	internal unsafe MarkHandle(IUnknown* unknown)
+	{
+		MarkNative = (IMcEntityMark*)unknown;
+	}
+
+	private unsafe void ReleaseNative()
+	{
+		MarkNative = null;
+	}
+}

@@ -1,3 +1,4 @@
+using System.Linq;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
@@ -69,6 +70,29 @@ namespace Core024.Tests
 			Assert.Equal(false, properties.GetProperty("HF1").GetValue());
 			Assert.Equal(false, properties.GetProperty("HFShowText").GetValue());
 			Assert.Equal(5.0, properties.GetProperty("Radius").GetValue());
+		}
+
+		/// <summary>
+		/// A mark's leader as 004's tests build it (branches added to the sign, then arrows set on
+		/// all of them): the branches and their arrows belong to the mark's entity, and an arrow is
+		/// found at the point its branch shows.
+		/// </summary>
+		[Fact]
+		public void LeaderBranchesAndArrowsStayWithTheirSymbol()
+		{
+			McMark mark = new McMark();
+			mark.Origin = new Point3d(50, 50, 0);
+			mark.Leader.AddSegment(new Point3d(0, 0, 0), mark.Origin);
+			mark.Leader.AddSegment(new Point3d(0, 10, 0), mark.Origin);
+			mark.Leader.SetArrows(Arrows.Dotsmall, 5);
+			Assert.True(mark.Leader.SetArrow(Arrows.Open, 1));
+			Assert.False(mark.Leader.SetArrow(Arrows.Open, 2));
+
+			McBaseLeader leader = mark.Leader;
+			Assert.Equal(new[] { Arrows.Dotsmall, Arrows.Open }, leader.Childs.Select(s => s.Arrow).ToArray());
+			Assert.Equal(1, leader.FindArrowID(new Point3d(0.5, 10, 0), 1));
+			Assert.Equal(Arrows.Unknown, leader.FindArrowType(mark.Origin, 1));
+			Assert.Empty(new McMark().Leader.Childs);
 		}
 	}
 }

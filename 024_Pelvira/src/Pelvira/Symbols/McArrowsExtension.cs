@@ -21,7 +21,7 @@ namespace Pelvira.Symbols
             McArrowsExtensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McArrowsExtensionHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McArrowsExtensionHandle((global::IUnknown*)((McObject)this).GetIntPtr());
                 bool assigned = false;
                 try
                 {
@@ -40,6 +40,47 @@ namespace Pelvira.Symbols
                 }
             }
             return this.m_pClass;
+        }
+
+        internal unsafe McArrowsExtension(global::IMcArrowsExtension* p)
+        {
+            m_pPtr = (global::IMcObject*)p;
+        }
+
+        /// <summary>The branches whose arrows these are.</summary>
+        internal unsafe System.Collections.Generic.List<Pelvira.Engine.NativeLeader.Branch> Branches
+        {
+            get { return global::Module1.LeaderOf(GetImpObj()).Branches; }
+        }
+
+        /// <summary>The number of the arrow at a point (within the aperture), or -1.</summary>
+        public int FindArrowID(Pelvira.Geometry.Point3d pnt, double Apperture)
+        {
+            return Branches.FindIndex(b => b.Start.DistanceTo(pnt) <= Apperture);
+        }
+
+        /// <summary>The type of the arrow at a point (within the aperture), or Unknown.</summary>
+        public Pelvira.Geometry.Arrows FindArrowType(Pelvira.Geometry.Point3d pnt, double Apperture)
+        {
+            int id = FindArrowID(pnt, Apperture);
+            return id < 0 ? Pelvira.Geometry.Arrows.Unknown : Branches[id].Arrow;
+        }
+
+        /// <summary>Sets the type of an arrow; false when there is no arrow of the number.</summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool SetArrow(Pelvira.Geometry.Arrows arrow, int id)
+        {
+            if (id < 0 || id >= Branches.Count || arrow == Pelvira.Geometry.Arrows.Unknown)
+                return false;
+            Branches[id].Arrow = arrow;
+            return true;
+        }
+
+        /// <summary>The types an arrow can take.</summary>
+        public System.Collections.Generic.List<Pelvira.Geometry.Arrows> GetAllowedArrows()
+        {
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(
+                (Pelvira.Geometry.Arrows[])Enum.GetValues(typeof(Pelvira.Geometry.Arrows)), a => a != Pelvira.Geometry.Arrows.Unknown));
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

@@ -35,7 +35,7 @@ namespace Pelvira.Symbols
             McBaseLeaderHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McBaseLeaderHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McBaseLeaderHandle((global::IUnknown*)((McObject)this).GetIntPtr());
                 bool assigned = false;
                 try
                 {
@@ -72,6 +72,24 @@ namespace Pelvira.Symbols
                 // Builds a new list object on every read, passing -1 as the second argument; the
                 // result is not cached.
                 return new McBLSegmentList((global::IMcComponent*)this.GetImpObj(), -1);
+            }
+        }
+
+        /// <summary>Adds a branch from the point it shows to the symbol.</summary>
+        public unsafe McBLSegment AddSegment(Pelvira.Geometry.Point3d start, Pelvira.Geometry.Point3d end)
+        {
+            Pelvira.Engine.NativeLeader.Branch branch = new Pelvira.Engine.NativeLeader.Branch { Start = start, End = end };
+            Branches.Add(branch);
+            return new McBLSegment(branch);
+        }
+
+        /// <summary>Sets the arrow, with its size, at the start of every branch.</summary>
+        public void SetArrows(Pelvira.Geometry.Arrows arrow, int size)
+        {
+            foreach (Pelvira.Engine.NativeLeader.Branch branch in Branches)
+            {
+                branch.Arrow = arrow;
+                branch.ArrowSize = size;
             }
         }
     }

@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
 
 namespace Pelvira.Symbols
 {
@@ -27,6 +25,52 @@ namespace Pelvira.Symbols
         /// </summary>
         internal unsafe McMark(IMcEntityMark* p) : base((IMcCdEntity*)p)
         {}
+
+        /// <summary>A new mark (marking or branding) of a part: not yet in a document.</summary>
+        public unsafe McMark() : this((IMcEntityMark*)null)
+        {
+        }
+
+        /// <summary>The position of the sign, where the leader's branches end.</summary>
+        public Pelvira.Geometry.Point3d Origin
+        {
+            get { return NativeGet("Origin", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Origin", value); }
+        }
+
+        /// <summary>Marking (true) or branding.</summary>
+        public bool Mark
+        {
+            get { return NativeGet("Mark", true); }
+            set { NativeSet("Mark", value); }
+        }
+
+        /// <summary>Whether the leader ends in a point rather than an arrow.</summary>
+        public bool Point
+        {
+            get { return NativeGet("Point", false); }
+            set { NativeSet("Point", value); }
+        }
+
+        /// <summary>The contents of the mark.</summary>
+        public string Contents
+        {
+            get { return NativeGet("Contents", ""); }
+            set { NativeSet("Contents", value); }
+        }
+
+        /// <summary>The method of putting the mark on.</summary>
+        public string Method
+        {
+            get { return NativeGet("Method", ""); }
+            set { NativeSet("Method", value); }
+        }
+
+        /// <summary>The leader of the sign.</summary>
+        public unsafe McBaseLeader Leader
+        {
+            get { return new McBaseLeader(Module1.GetLeader(this)); }
+        }
 
         /// <summary>
         /// Returns the mark interface. It is queried once from GetIntPtr() and then cached until

@@ -120,6 +120,13 @@ namespace Pelvira.Symbols
                 m_owner = owner;
                 m_Index = index;
             }
+
+            /// <summary>The text of the unit.</summary>
+            public string Value
+            {
+                get { return m_owner.NativeGet("Unit" + m_Index, ""); }
+                set { m_owner.NativeSet("Unit" + m_Index, value); }
+            }
             
         }
 
@@ -175,6 +182,31 @@ namespace Pelvira.Symbols
         /// </summary>
         internal unsafe McTolerance(IMcEntityTolerance* p) : base((IMcCdEntity*)p)
         { }
+
+        /// <summary>A new tolerance of form or position: not yet in a document.</summary>
+        public unsafe McTolerance() : this((IMcEntityTolerance*)null)
+        {
+        }
+
+        /// <summary>The point the frame stands at, where the leader's branches end.</summary>
+        public Pelvira.Geometry.Point3d Origin
+        {
+            get { return NativeGet("Origin", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Origin", value); }
+        }
+
+        /// <summary>The text above the frame.</summary>
+        public string UpperText
+        {
+            get { return NativeGet("UpperText", ""); }
+            set { NativeSet("UpperText", value); }
+        }
+
+        /// <summary>The leader of the frame.</summary>
+        public unsafe McBaseLeader Leader
+        {
+            get { return new McBaseLeader(Module1.GetLeader(this)); }
+        }
 
         /// <summary>
         /// Returns the tolerance interface. It is queried once from GetIntPtr() and then cached

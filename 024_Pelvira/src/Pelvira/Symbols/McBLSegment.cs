@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+
+namespace Pelvira.Symbols
+{
+    /// <summary>A branch of a symbol's leader: from the point it shows, where its arrow is, to the symbol.</summary>
+    public class McBLSegment
+    {
+        internal readonly NativeLeader.Branch m_branch;
+
+        internal McBLSegment(NativeLeader.Branch branch)
+        {
+            m_branch = branch;
+        }
+
+        public Point3d StartPoint
+        {
+            get { return m_branch.Start; }
+        }
+
+        public Point3d EndPoint
+        {
+            get { return m_branch.End; }
+        }
+
+        public Arrows Arrow
+        {
+            get { return m_branch.Arrow; }
+        }
+    }
+
+    /// <summary>The branches of a leader, in the order they were added.</summary>
+    public class McBLSegmentList : List<McBLSegment>
+    {
+        internal unsafe McBLSegmentList(global::IMcComponent* component, int level)
+        {
+            foreach (NativeLeader.Branch branch in global::Module1.LeaderOf(component).Branches)
+                Add(new McBLSegment(branch));
+        }
+    }
+}
