@@ -74,3 +74,46 @@ internal partial class MarkHandle
 		MarkNative = null;
 	}
 }
+
+internal struct IMcEntitySurf { }
+internal struct IMcEntityRoughness { }
+internal struct IMcWeldJoint { }
+
+internal partial class EntitySurfHandle
+{
+	internal unsafe EntitySurfHandle(IUnknown* unknown)
+	{
+		Handle = (IMcEntitySurf*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}
+
+internal partial class RoughnessHandle
+{
+	internal unsafe RoughnessHandle(IUnknown* unknown)
+	{
+		Handle = (IMcEntityRoughness*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}
+
+internal partial class WeldJointHandle
+{
+	internal unsafe WeldJointHandle(IUnknown* unknown)
+	{
+		Handle = (IMcWeldJoint*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}
