@@ -117,3 +117,33 @@ internal partial class WeldJointHandle
 		Handle = null;
 	}
 }
+
+internal struct IMcEntityNoteKnot { }
+
+internal partial class KnotHandle
+{
+	internal unsafe KnotHandle(IUnknown* unknown)
+	{
+		KnotNative = (IMcEntityNoteKnot*)unknown;
+	}
+
+	private unsafe void ReleaseNative()
+	{
+		KnotNative = null;
+	}
+}
+
+internal struct IMcEntityNotePosition { }
+
+internal partial class NotePositionHandle
+{
+	internal unsafe NotePositionHandle(IUnknown* unknown)
+	{
+		NotePositionNative = (IMcEntityNotePosition*)unknown;
+	}
+
+	private unsafe void ReleaseNative()
+	{
+		NotePositionNative = null;
+	}
+}

@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
 
 namespace Pelvira.Symbols
 {
@@ -30,6 +28,59 @@ namespace Pelvira.Symbols
         /// </summary>
         internal unsafe McNotePosition(IMcEntityNotePosition* p) : base((IMcCdEntity*)p)
         { }
+
+        /// <summary>A new position note: not yet in a document.</summary>
+        public unsafe McNotePosition() : this((IMcEntityNotePosition*)null)
+        {
+        }
+
+        /// <summary>The point the note stands at, where the leader's branches end.</summary>
+        public Pelvira.Geometry.Point3d Origin
+        {
+            get { return NativeGet("Origin", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Origin", value); }
+        }
+
+        /// <summary>The arrow of the leader.</summary>
+        public Pelvira.Geometry.Arrows Arrow
+        {
+            get { return NativeGet("Arrow", Pelvira.Geometry.Arrows.Dotsmall); }
+            set { NativeSet("Arrow", value); }
+        }
+
+        /// <summary>The step of the leader's angle, in radians.</summary>
+        public double LeaderAngleStep
+        {
+            get { return NativeGet("LeaderAngleStep", 0.0); }
+            set { NativeSet("LeaderAngleStep", value); }
+        }
+
+        /// <summary>The text above the shelf.</summary>
+        public string FirstLine
+        {
+            get { return NativeGet("FirstLine", ""); }
+            set { NativeSet("FirstLine", value); }
+        }
+
+        /// <summary>The text under the shelf.</summary>
+        public string SecondLine
+        {
+            get { return NativeGet("SecondLine", ""); }
+            set { NativeSet("SecondLine", value); }
+        }
+
+        /// <summary>The alignment of the text.</summary>
+        public Pelvira.Geometry.HorizTextAlign Align
+        {
+            get { return NativeGet("Align", Pelvira.Geometry.HorizTextAlign.Left); }
+            set { NativeSet("Align", value); }
+        }
+
+        /// <summary>The leader of the note.</summary>
+        public unsafe McBaseLeader Leader
+        {
+            get { return new McBaseLeader(Module1.GetLeader(this)); }
+        }
 
         /// <summary>
         /// Returns the position-marker interface. It is queried once from GetIntPtr() and then
