@@ -147,3 +147,75 @@ internal partial class NotePositionHandle
 		NotePositionNative = null;
 	}
 }
+
+/// <summary>Native interfaces of views, sections and their symbols (opaque).</summary>
+internal struct IMcEntityVS { }
+internal struct IMcEntityVSLegend { }
+internal struct IMcEntityView { }
+internal struct IMcEntityEView { }
+internal struct IMcEntitySection { }
+
+internal partial class McEntityVSHandle
+{
+	internal unsafe McEntityVSHandle(IUnknown* unknown)
+	{
+		Pointer = (IMcEntityVS*)unknown;
+	}
+
+	private unsafe void aaxx()
+	{
+		Pointer = null;
+	}
+}
+
+internal partial class McEntityEViewHandle
+{
+	internal unsafe McEntityEViewHandle(IUnknown* unknown)
+	{
+		Pointer = (IMcEntityEView*)unknown;
+	}
+
+	private unsafe void aayc()
+	{
+		Pointer = null;
+	}
+}
+
+internal partial class McEntitySectionHandle
+{
+	internal unsafe McEntitySectionHandle(IUnknown* unknown)
+	{
+		Pointer = (IMcEntitySection*)unknown;
+	}
+
+	private unsafe void aaye()
+	{
+		Pointer = null;
+	}
+}
+
+internal partial class EntityVSLegendHandle
+{
+	internal unsafe EntityVSLegendHandle(IUnknown* unknown)
+	{
+		Handle = (IMcEntityVSLegend*)unknown;
+	}
+
+	private unsafe void aayg()
+	{
+		Handle = null;
+	}
+}
+
+internal partial class EntityViewHandle
+{
+	internal unsafe EntityViewHandle(IUnknown* unknown)
+	{
+		Handle = (IMcEntityView*)unknown;
+	}
+
+	private unsafe void aayi()
+	{
+		Handle = null;
+	}
+}

@@ -94,5 +94,17 @@ namespace Core024.Tests
 			Assert.Equal(Arrows.Unknown, leader.FindArrowType(mark.Origin, 1));
 			Assert.Empty(new McMark().Leader.Childs);
 		}
+
+		/// <summary>004's section test adds the points of the trajectory one by one: the native section has them after each change.</summary>
+		[Fact]
+		public void SectionHasThePointsOfItsTrajectoryAsTheyChange()
+		{
+			McSectionVS section = new McSectionVS();
+			section.Points.Add(new Point3d(0, 0, 0));
+			section.Points.Add(new Point3d(10, 0, 0));
+			section.Points.Add(new Point3d(10, 5, 0));
+			section.Points.RemoveAt(0);
+			Assert.Equal(new[] { new Point3d(10, 0, 0), new Point3d(10, 5, 0) }, section.DbEntity.ObjectProperties.GetProperty("Points").GetValue());
+		}
 	}
 }

@@ -43,6 +43,39 @@ namespace Pelvira.Symbols
 		[global::System.NonSerialized]
 		internal unsafe global::IMcEntityVS* m_pClass;
 
+		internal unsafe McEntityVS(global::IMcEntityVS* p)
+			: base((global::IMcEntity*)p)
+		{
+		}
+
+		/// <summary>The letter of the view or section.</summary>
+		public string Word
+		{
+		    get { return NativeGet("Word", ""); }
+		    set { NativeSet("Word", value); }
+		}
+
+		/// <summary>The index after the letter.</summary>
+		public string Index
+		{
+		    get { return NativeGet("Index", ""); }
+		    set { NativeSet("Index", value); }
+		}
+
+		/// <summary>The zone of the sheet where the view or section is.</summary>
+		public string Zone
+		{
+		    get { return NativeGet("Zone", ""); }
+		    set { NativeSet("Zone", value); }
+		}
+
+		/// <summary>The number of the sheet where the view or section is.</summary>
+		public int Sheet
+		{
+		    get { return NativeGet("Sheet", 0); }
+		    set { NativeSet("Sheet", value); }
+		}
+
 		/// <summary>
 		/// Lazily caches the native interface; the temporary handle is disposed once the pointer is
 		/// stored.

@@ -26,6 +26,25 @@ namespace Pelvira.Symbols
         {
         }
 
+        /// <summary>A new view mark (an arrow with the letter of the view): not yet in a document.</summary>
+        public unsafe McEntityView() : this((IMcEntityView*)null)
+        {
+        }
+
+        /// <summary>The point the arrow shows.</summary>
+        public Pelvira.Geometry.Point3d Origin
+        {
+            get { return NativeGet("Origin", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Origin", value); }
+        }
+
+        /// <summary>The direction of the arrow, in radians.</summary>
+        public double Angle
+        {
+            get { return NativeGet("Angle", 0.0); }
+            set { NativeSet("Angle", value); }
+        }
+
         unsafe internal IMcEntityView* GetImpObj()
         {
             // Lazy cache: a handle is created only while m_pClass is null.

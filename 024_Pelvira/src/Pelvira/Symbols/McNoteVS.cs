@@ -26,6 +26,53 @@ namespace Pelvira.Symbols
 		{
 		}
 
+		/// <summary>A new note of a detail view (the outline of the detail with its letter): not yet in a document.</summary>
+		public unsafe McNoteVS() : this((global::IMcEntityEView*)null)
+		{
+		}
+
+		/// <summary>The outline of the detail.</summary>
+		public TypesViews Type
+		{
+		    get { return NativeGet("Type", TypesViews.Circle); }
+		    set { NativeSet("Type", value); }
+		}
+
+		/// <summary>The center of the outline.</summary>
+		public Pelvira.Geometry.Point3d Center
+		{
+		    get { return NativeGet("Center", Pelvira.Geometry.Point3d.Origin); }
+		    set { NativeSet("Center", value); }
+		}
+
+		/// <summary>The radius of the outline along X.</summary>
+		public double XRadius
+		{
+		    get { return NativeGet("XRadius", 0.0); }
+		    set { NativeSet("XRadius", value); }
+		}
+
+		/// <summary>The radius of the outline along Y.</summary>
+		public double YRadius
+		{
+		    get { return NativeGet("YRadius", 0.0); }
+		    set { NativeSet("YRadius", value); }
+		}
+
+		/// <summary>Whether the letter stands on a shelf.</summary>
+		public bool DrawRack
+		{
+		    get { return NativeGet("DrawRack", false); }
+		    set { NativeSet("DrawRack", value); }
+		}
+
+		/// <summary>The point of the shelf.</summary>
+		public Pelvira.Geometry.Point3d Rack
+		{
+		    get { return NativeGet("Rack", Pelvira.Geometry.Point3d.Origin); }
+		    set { NativeSet("Rack", value); }
+		}
+
 		/// <summary>
 		/// Caches the view interface on first use; the temporary handle is released once the
 		/// pointer is stored.

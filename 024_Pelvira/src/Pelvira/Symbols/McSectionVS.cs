@@ -5,8 +5,6 @@ namespace Pelvira.Symbols
 	using System.Runtime.InteropServices;
 	using Pelvira.DatabaseServices;
 	using Pelvira.Geometry;
-	using Pelvira.RuntimeServices;
-	using Pelvira.CAD;
 
 	public partial class McSectionVS : McEntityVS
 	{
@@ -18,6 +16,38 @@ namespace Pelvira.Symbols
 		internal unsafe McSectionVS(global::IMcEntitySection* p)
 			: base((global::IMcEntityVS*)p)
 		{
+		}
+
+		/// <summary>A new section mark (its strokes along a trajectory): not yet in a document.</summary>
+		public unsafe McSectionVS() : this((global::IMcEntitySection*)null)
+		{
+		}
+
+		/// <summary>The direction of the arrows.</summary>
+		public int Dir
+		{
+		    get { return NativeGet("Dir", 0); }
+		    set { NativeSet("Dir", value); }
+		}
+
+		/// <summary>A section (true) or a cut.</summary>
+		public bool IsSection
+		{
+		    get { return NativeGet("IsSection", false); }
+		    set { NativeSet("IsSection", value); }
+		}
+
+		/// <summary>The length of the strokes.</summary>
+		public double Len
+		{
+		    get { return NativeGet("Len", 0.0); }
+		    set { NativeSet("Len", value); }
+		}
+
+		/// <summary>The native section takes the points of its trajectory whenever they change.</summary>
+		private void ChangedHandler(object sender, McPointCollection.McPointChangedEventArgs e)
+		{
+			NativeSet("Points", System.Linq.Enumerable.ToArray(points_collection));
 		}
 
 		/// <summary>
@@ -58,6 +88,12 @@ namespace Pelvira.Symbols
 
 		public McPointCollection Points
 		{
+			get
+			{
+				if (this.points_collection == null)
+					this.points_collection = new McPointCollection(new EventHandler<McPointCollection.McPointChangedEventArgs>(this.ChangedHandler));
+				return this.points_collection;
+			}
 			set
 			{
 				// A null value is ignored and leaves the current points unchanged.

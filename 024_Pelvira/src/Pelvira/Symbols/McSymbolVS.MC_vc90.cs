@@ -30,6 +30,46 @@ namespace Pelvira.Symbols
         {
         }
 
+        /// <summary>A new symbol (the letter over a view or section): not yet in a document.</summary>
+        public unsafe McSymbolVS() : this((IMcEntityVSLegend*)null)
+        {
+        }
+
+        /// <summary>What the symbol names.</summary>
+        public VSTypesType Type
+        {
+            get { return NativeGet("Type", VSTypesType.Undefined); }
+            set { NativeSet("Type", value); }
+        }
+
+        /// <summary>The point the symbol stands at.</summary>
+        public Pelvira.Geometry.Point3d Origin
+        {
+            get { return NativeGet("Origin", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Origin", value); }
+        }
+
+        /// <summary>The scale shown with the symbol.</summary>
+        public string LScale
+        {
+            get { return NativeGet("LScale", ""); }
+            set { NativeSet("LScale", value); }
+        }
+
+        /// <summary>Whether the view is unfolded.</summary>
+        public bool IsUnfolded
+        {
+            get { return NativeGet("IsUnfolded", false); }
+            set { NativeSet("IsUnfolded", value); }
+        }
+
+        /// <summary>Whether the view is turned.</summary>
+        public bool IsTurned
+        {
+            get { return NativeGet("IsTurned", false); }
+            set { NativeSet("IsTurned", value); }
+        }
+
         unsafe internal IMcEntityVSLegend* GetImpObj()
         {
             // The interface is cached after the first call, so only the first call creates a
