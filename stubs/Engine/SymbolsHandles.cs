@@ -219,3 +219,18 @@ internal partial class EntityViewHandle
 		Handle = null;
 	}
 }
+
+internal struct IMcEntityNoteMultiLayer { }
+
+internal partial class MultiLayerHandle
+{
+	internal unsafe MultiLayerHandle(IUnknown* unknown)
+	{
+		MultiLayerNative = (IMcEntityNoteMultiLayer*)unknown;
+	}
+
+	private unsafe void ReleaseNative()
+	{
+		MultiLayerNative = null;
+	}
+}

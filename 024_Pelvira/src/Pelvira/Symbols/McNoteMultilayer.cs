@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
 
 namespace Pelvira.Symbols
 {
@@ -30,6 +28,61 @@ namespace Pelvira.Symbols
         /// and this class refer to one native object.
         /// </summary>
         internal unsafe McNoteMultilayer(IMcEntityNoteMultiLayer* p) : base((IMcCdEntity*)p) { }
+
+        /// <summary>A new multilayer note (a leader with a line of text per layer): not yet in a document.</summary>
+        public unsafe McNoteMultilayer() : this((IMcEntityNoteMultiLayer*)null)
+        {
+        }
+
+        /// <summary>The point the leader shows.</summary>
+        public Pelvira.Geometry.Point3d Start
+        {
+            get { return NativeGet("Start", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("Start", value); }
+        }
+
+        /// <summary>The position of the shelf.</summary>
+        public Pelvira.Geometry.Point3d End
+        {
+            get { return NativeGet("End", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("End", value); }
+        }
+
+        /// <summary>The arrow of the leader.</summary>
+        public Pelvira.Geometry.Arrows Arrow
+        {
+            get { return NativeGet("Arrow", Pelvira.Geometry.Arrows.Dotsmall); }
+            set { NativeSet("Arrow", value); }
+        }
+
+        /// <summary>Whether the leader meets the first line at its upper edge.</summary>
+        public bool IsOnUpCorner
+        {
+            get { return NativeGet("IsOnUpCorner", false); }
+            set { NativeSet("IsOnUpCorner", value); }
+        }
+
+        /// <summary>Whether the lines stand in a frame.</summary>
+        public bool IsVerticalLine
+        {
+            get { return NativeGet("IsVerticalLine", false); }
+            set { NativeSet("IsVerticalLine", value); }
+        }
+
+        /// <summary>The lines of the note, top down (kept by the native note).</summary>
+        public McNoteUnit.McNoteUnitCollection Units
+        {
+            get
+            {
+                if (m_Collection == null)
+                {
+                    m_Collection = NativeGet<McNoteUnit.McNoteUnitCollection>("Units", null);
+                    if (m_Collection == null)
+                        NativeSet("Units", m_Collection = new McNoteUnit.McNoteUnitCollection());
+                }
+                return m_Collection;
+            }
+        }
         
 
         /// <summary>
