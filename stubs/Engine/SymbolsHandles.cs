@@ -234,3 +234,18 @@ internal partial class MultiLayerHandle
 		MultiLayerNative = null;
 	}
 }
+
+internal struct IMcFix { }
+
+internal partial class FixHandle
+{
+	internal unsafe FixHandle(IUnknown* unknown)
+	{
+		FixNative = (IMcFix*)unknown;
+	}
+
+	private unsafe void ReleaseNative()
+	{
+		FixNative = null;
+	}
+}

@@ -22,6 +22,46 @@ namespace Pelvira.Symbols
         internal unsafe CalvoNiaFix(IMcFix* p) : base((IMcCdEntity*)p)
         { }
 
+        /// <summary>A new mark of a permanent joint (weld, solder, glue ...): not yet in a document.</summary>
+        public unsafe CalvoNiaFix() : this((IMcFix*)null)
+        {
+        }
+
+        /// <summary>The point of the joint.</summary>
+        public Pelvira.Geometry.Point3d BasePoint
+        {
+            get { return NativeGet("BasePoint", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("BasePoint", value); }
+        }
+
+        /// <summary>The point where the leader breaks.</summary>
+        public Pelvira.Geometry.Point3d BreakPoint
+        {
+            get { return NativeGet("BreakPoint", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("BreakPoint", value); }
+        }
+
+        /// <summary>The point of the leader's shelf.</summary>
+        public Pelvira.Geometry.Point3d FixPoint
+        {
+            get { return NativeGet("FixPoint", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("FixPoint", value); }
+        }
+
+        /// <summary>Whether the joint runs all round.</summary>
+        public bool Boundary
+        {
+            get { return NativeGet("Boundary", false); }
+            set { NativeSet("Boundary", value); }
+        }
+
+        /// <summary>The kind of joint.</summary>
+        public FixTypes FixType
+        {
+            get { return NativeGet("FixType", FixTypes.Weldedleg); }
+            set { NativeSet("FixType", value); }
+        }
+
         /// <summary>
         /// Returns the fix interface. It is queried once from GetIntPtr() and then cached until
         /// mcs_reset.
