@@ -249,3 +249,8 @@ internal partial class FixHandle
 		FixNative = null;
 	}
 }
+
+/// <summary>Native interfaces of the chain, comb and secant notes (opaque).</summary>
+internal struct IMcEntityNoteChain { }
+internal struct IMcEntityNoteComb { }
+internal struct IMcEntityNoteSecant { }

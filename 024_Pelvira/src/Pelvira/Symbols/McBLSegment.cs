@@ -14,14 +14,16 @@ namespace Pelvira.Symbols
             m_branch = branch;
         }
 
-        public Point3d StartPoint
+        public Point3d Start
         {
             get { return m_branch.Start; }
+            set { m_branch.Start = value; }
         }
 
-        public Point3d EndPoint
+        public Point3d End
         {
             get { return m_branch.End; }
+            set { m_branch.End = value; }
         }
 
         public Arrows Arrow

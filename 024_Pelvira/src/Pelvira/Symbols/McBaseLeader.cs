@@ -83,6 +83,21 @@ namespace Pelvira.Symbols
             return new McBLSegment(branch);
         }
 
+        /// <summary>The number of branches.</summary>
+        public int Count
+        {
+            get { return Branches.Count; }
+        }
+
+        /// <summary>Removes a branch; false when there is no branch of the number.</summary>
+        public bool DelSegment(int index)
+        {
+            if (index < 0 || index >= Branches.Count)
+                return false;
+            Branches.RemoveAt(index);
+            return true;
+        }
+
         /// <summary>Sets the arrow, with its size, at the start of every branch.</summary>
         public void SetArrows(Pelvira.Geometry.Arrows arrow, int size)
         {
