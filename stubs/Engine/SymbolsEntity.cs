@@ -73,6 +73,12 @@ namespace Pelvira.DatabaseServices
 		{
 		}
 
+		/// <summary>The McCdEntity wrapper of a native entity (any entity of the engine, a custom object's too).</summary>
+		internal static unsafe new McObject CastFrom(IntPtr native)
+		{
+			return native == IntPtr.Zero ? null : new McCdEntity((IMcCdEntity*)native);
+		}
+
 		/// <summary>How the entity takes part in the overlay of objects (kept by the engine object, as for overlapped objects).</summary>
 		public virtual OverlayOptionsEnum OverlayOptions
 		{

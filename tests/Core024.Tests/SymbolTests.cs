@@ -39,6 +39,7 @@ namespace Core024.Tests
 			Assert.Equal(new Point3d(10, 20, 0), found.ObjectProperties.GetProperty("Position").GetValue());
 			Assert.Equal(McConeAngle.ConeType.TaperRight, id.GetObjectOfType<McConeAngle>().Type);
 			Assert.Equal((McConeAngle.ConeView)49, id.GetObjectOfType<McConeAngle>().View);
+			Assert.Equal(id, cone.Cast<McCdEntity>().ID);
 
 			McCoordSystem cs = new McCoordSystem();
 			cs.CreateTable(McCoordSystem.TableTypes.kttHoleTable);
