@@ -103,6 +103,25 @@ namespace Pelvira
         public bool PutInt(int value) { return Put(TagType.Int, value); }
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetInt(out int value) { return Get(TagType.Int, out value); }
+        /// <summary>An unsigned 32-bit value, written as an int of the same bits.</summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool PutUInt32(uint value) { return PutInt(unchecked((int)value)); }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool GetUInt32(out uint value)
+        {
+            int bits;
+            bool ok = GetInt(out bits);
+            value = unchecked((uint)bits);
+            return ok;
+        }
+
+        /// <summary>What the stream is written for, from the filer type of the native stream (plain file storage unless the engine sets one).</summary>
+        public unsafe SerializationMode Mode
+        {
+            get { return modeNativeToManaged(Data.FilerType); }
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool PutI64(long value) { return Put(TagType.Int64, value); }
         [return: MarshalAs(UnmanagedType.U1)]

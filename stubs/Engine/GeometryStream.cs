@@ -33,6 +33,8 @@ namespace Pelvira.Engine
 		}
 
 		public List<Entry> Entries = new List<Entry>();
+		/// <summary>The kind of filing the stream serves (the engine's undo, cloning ... filers).</summary>
+		public McsStreamDwgFilerTypeEnum FilerType = McsStreamDwgFilerTypeEnum.mcsFiler_Undefined;
 		public int Position;
 
 		public void Put(McStream.TagType tag, object value)

@@ -1,6 +1,7 @@
 // Stand-in for the native text geometry of the geometric kernel behind TextGeom (mcsText and the
 // Module1 functions that TextGeom calls): a kernel object with the text, its style, origin,
-// direction, alignments, width, height, oblique angle, width scale, word wrap and background mask.
+// direction, alignments, width, height, oblique angle, width scale, word wrap, background mask
+// and whether it turns to face the camera.
 // The host has no fonts here: the text's box (Prepare) takes each character as wide as its height
 // times the width scale, set out from the origin by the alignments. Compiled into the core, where
 // the native code was.
@@ -32,7 +33,7 @@ namespace Pelvira.Engine
 		public HorizTextAlign Horiz;
 		public VertTextAlign Vert = VertTextAlign.Bottom;
 		public double Width, Height = 1.0, Oblique, Scale = 1.0;
-		public bool WordWrap, Mask;
+		public bool WordWrap, Mask, AlignedToCamera;
 		/// <summary>The pinned copies of Text and Style handed out as char*.</summary>
 		[NonSerialized]
 		public GCHandle TextPin, StylePin;
@@ -90,20 +91,20 @@ namespace Pelvira.Engine
 		{
 			return Text == o.Text && Style == o.Style && Origin.IsEqualTo(o.Origin, tol) && Direction.IsEqualTo(o.Direction, tol)
 				&& Horiz == o.Horiz && Vert == o.Vert && Math.Abs(Width - o.Width) <= tol.EqualPoint && Math.Abs(Height - o.Height) <= tol.EqualPoint
-				&& Math.Abs(Oblique - o.Oblique) <= tol.EqualVector && Math.Abs(Scale - o.Scale) <= tol.EqualVector && WordWrap == o.WordWrap && Mask == o.Mask;
+				&& Math.Abs(Oblique - o.Oblique) <= tol.EqualVector && Math.Abs(Scale - o.Scale) <= tol.EqualVector && WordWrap == o.WordWrap && Mask == o.Mask && AlignedToCamera == o.AlignedToCamera;
 		}
 
 		public bool Write(McStream ms)
 		{
 			return ms.PutString(Text) && ms.PutString(Style) && ms.PutPoint(Origin) && ms.PutVector(Direction) && ms.PutInt((int)Horiz) && ms.PutInt((int)Vert)
-				&& ms.PutDouble(Width) && ms.PutDouble(Height) && ms.PutDouble(Oblique) && ms.PutDouble(Scale) && ms.PutBool(WordWrap) && ms.PutBool(Mask);
+				&& ms.PutDouble(Width) && ms.PutDouble(Height) && ms.PutDouble(Oblique) && ms.PutDouble(Scale) && ms.PutBool(WordWrap) && ms.PutBool(Mask) && ms.PutBool(AlignedToCamera);
 		}
 
 		public bool Read(McStream ms)
 		{
 			int h = 0, v = 0;
 			bool ok = ms.GetString(out Text) && ms.GetString(out Style) && ms.GetPoint(ref Origin) && ms.GetVector(ref Direction) && ms.GetInt(out h) && ms.GetInt(out v)
-				&& ms.GetDouble(out Width) && ms.GetDouble(out Height) && ms.GetDouble(out Oblique) && ms.GetDouble(out Scale) && ms.GetBool(out WordWrap) && ms.GetBool(out Mask);
+				&& ms.GetDouble(out Width) && ms.GetDouble(out Height) && ms.GetDouble(out Oblique) && ms.GetDouble(out Scale) && ms.GetBool(out WordWrap) && ms.GetBool(out Mask) && ms.GetBool(out AlignedToCamera);
 			Horiz = (HorizTextAlign)h;
 			Vert = (VertTextAlign)v;
 			return ok;
@@ -169,6 +170,8 @@ internal unsafe partial class Module1
 	internal static void djk(mcsText* p, double v) { T(p).Scale = v; }
 	internal static bool djj(mcsText* p) { return T(p).WordWrap; }
 	internal static void dji(mcsText* p, bool v) { T(p).WordWrap = v; }
+	internal static bool TextAlignedToCamera(mcsText* p) { return T(p).AlignedToCamera; }
+	internal static void SetTextAlignedToCamera(mcsText* p, bool v) { T(p).AlignedToCamera = v; }
 	internal static bool cyq(mcsText* p) { return T(p).Mask; }
 	internal static void cyp(mcsText* p, bool v) { T(p).Mask = v; }
 	internal static void efy(mcsText* p, McGeMatrix3d* m) { T(p).Transform(Matrix3d.FromNative(m)); }

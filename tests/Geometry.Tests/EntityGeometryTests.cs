@@ -46,7 +46,7 @@ namespace Geometry.Tests
 			Assert.True(arc.IsEqualTo(expected, Tol));
 			Assert.False(arc.IsEqualTo(before, Tol));
 			Assert.Equal(EntityGeomType.kCircArc, arc.GeometryType);
-			Assert.True(((CircArc3d)arc.AsCurve()).StartPoint.IsEqualTo(new Point3d(10, 3, 0), Tol));
+			Assert.True(arc.AsCurve().StartPoint.IsEqualTo(new Point3d(10, 3, 0), Tol));
 			// properties count unless only the geometry is compared
 			expected.Weight = 30;
 			Assert.False(arc.IsEqualTo(expected, Tol));

@@ -115,5 +115,27 @@ namespace Pelvira.Geometry
             SetArray(box);
             return hresult.s_Ok;
         }
+
+        /// <summary>True when the boxes do not overlap (a gap between them along some axis).</summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool IsDisjoint(BoundBlock other)
+        {
+            if (!IsValid || (object)other == null || !other.IsValid)
+                return true;
+            Point3d min1 = GetMinimumPoint(), max1 = GetMaximumPoint(), min2 = other.GetMinimumPoint(), max2 = other.GetMaximumPoint();
+            return min1.X > max2.X || min2.X > max1.X || min1.Y > max2.Y || min2.Y > max1.Y || min1.Z > max2.Z || min2.Z > max1.Z;
+        }
+
+        /// <summary>From the base point to the opposite corner.</summary>
+        public Vector3d Diagonal
+        {
+            get { return Box.Dir[0] + Box.Dir[1] + Box.Dir[2]; }
+        }
+
+        /// <summary>The minimum and the maximum point.</summary>
+        public Point3d[] GetMinMaxPoints()
+        {
+            return new[] { GetMinimumPoint(), GetMaximumPoint() };
+        }
     }
 }
