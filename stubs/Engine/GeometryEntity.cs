@@ -115,6 +115,7 @@ namespace Pelvira.Engine
 			switch (type)
 			{
 				case EntityGeomType.kLine: return new LineSeg3d();
+				case EntityGeomType.kXLine: return new Line3d(Point3d.Origin, Vector3d.XAxis);
 				case EntityGeomType.kCircArc: return new CircArc3d();
 				case EntityGeomType.kEllipticArc: return new EllipArc3d();
 				case EntityGeomType.kPolyline: return new Polyline3d();
@@ -428,7 +429,7 @@ internal static unsafe class Kernel
 	{
 		GeEntityGeom g = G(p);
 		if ((EntityGeomType)type != g.Type)
-			g.SetShape((EntityGeomType)type, GeEntityGeom.NewShape((EntityGeomType)type));
+			g.SetShape((EntityGeomType)type, (EntityGeomType)type == EntityGeomType.kPoint ? (object)Point3d.Origin : GeEntityGeom.NewShape((EntityGeomType)type));
 	}
 
 	internal static void SetLineType(McsEntityGeometry* p, int lineType) { G(p).LineType = lineType; }
