@@ -64,7 +64,7 @@ namespace Pelvira.Geometry
 			return GeHandles.Get<List<IntPtr>>((void*)((mcsHatch*)p)->contours);
 		}
 
-		/// <summary>A new native hatch: one solid-free user pattern, scale 1, automatic origin, no contours.</summary>
+		/// <summary>A new native hatch: a user-defined pattern at scale 1 with an automatic origin and no contours.</summary>
 		internal static unsafe mcsHatch* umHatchNew()
 		{
 			mcsHatch* h = (mcsHatch*)GeHandles.Raw((ulong)sizeof(mcsHatch), b => umHatchContoursClear((void*)b));
