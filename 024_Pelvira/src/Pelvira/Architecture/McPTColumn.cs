@@ -11,7 +11,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Ã‡¯ËÌÎ¸Ì˚È ÍÎ‡ÒÒ ‰Îˇ ÍÓÎÓÌÌ˚.
     /// </summary>
-    public class McPTColumn : McPtObject
+    public partial class McPTColumn : McPtObject
     {
         #region API access
 

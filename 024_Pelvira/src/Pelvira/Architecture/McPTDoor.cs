@@ -11,7 +11,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Ã‡¯ËÌÎ¸Ì˚È ÍÎ‡ÒÒ ƒÀﬂ ƒ¬≈–≈… ‚ ÒÚÂÌÂ.
     /// </summary>
-    public class McPTDoor : McPTWallObjectBase
+    public partial class McPTDoor : McPTWallObjectBase
     {
         #region API access
 

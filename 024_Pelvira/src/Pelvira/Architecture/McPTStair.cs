@@ -10,7 +10,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Ã‡¯ÌËÌÎ¸Ì˚È ÍÎ‡ÒÒ ‰Îˇ ÎÂÒÚÌËˆ˚.
     /// </summary>
-    public class McPTStair : McPtObject
+    public partial class McPTStair : McPtObject
     {
         #region API access
 

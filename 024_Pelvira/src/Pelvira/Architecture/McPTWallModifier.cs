@@ -11,7 +11,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Ã‡¯ËÌÎ¸Ì˚È ÍÎ‡ÒÒ ƒÀﬂ Œ¡˙≈ “Œ¬ –≈ƒ¿ “»–Œ¬¿Õ»ﬂ Õ¿—≈◊Õ€’ —“≈Õ.
     /// </summary>
-    public class McPTWallModifier : McPTWallObjectBase
+    public partial class McPTWallModifier : McPTWallObjectBase
     {
         #region API access
 

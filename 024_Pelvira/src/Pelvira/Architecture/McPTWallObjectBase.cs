@@ -13,7 +13,7 @@ namespace Pelvira.Architecture
     /// <remarks>
     /// «‰ÂÒ¸ ÏÓÊÌÓ ‚˚ÔÓÎÌˇÚ¸ Ó·˘Ë ‰ÂÈÒÚ‚Ëˇ Ò ÓÍÌ‡ÏË ‚ÒÂı ËÎË ÚÓÎ¸ÍÓ Ò ÓÍÌÓÏ.
     /// </remarks>
-    public abstract class McPTWallObjectBase : Architecture.McPtObject
+    public abstract partial class McPTWallObjectBase : Architecture.McPtObject
     {
         #region API access
 

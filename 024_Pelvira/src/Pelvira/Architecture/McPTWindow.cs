@@ -11,7 +11,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Ã‡¯ËÌÎ¸Ì˚È ÍÎ‡ÒÒ ‰” Œ Õ ¿.
     /// </summary>
-    public class McPTWindow : McPTWallObjectBase
+    public partial class McPTWindow : McPTWallObjectBase
     {
         #region API access
 

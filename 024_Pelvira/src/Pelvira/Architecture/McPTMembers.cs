@@ -1,0 +1,151 @@
+using System;
+using Pelvira.DatabaseServices;
+
+namespace Pelvira.Architecture
+{
+    // The constructors, class ids and parameters of the architecture objects that their callers
+    // (003, 019, 026) use; the parameters are held by the native object.
+
+    public partial class McPtObject
+    {
+        internal unsafe McPtObject(IMcPTObject* p)
+            : base((IMcCdEntity*)p)
+        {
+        }
+
+        /// <summary>A new object of the class, made from the template of that id.</summary>
+        internal unsafe McPtObject(Guid classId, long templateId)
+            : this((IMcPTObject*)null)
+        {
+            SetTemplate(templateId, true);
+        }
+
+        /// <summary>The template (style) of the object, which gives its parameters.</summary>
+        public long TemplateId
+        {
+            get { return NativeGet("TemplateId", 0L); }
+        }
+
+        /// <summary>Makes the object of the template of that id; resetParams drops the parameters set on it.</summary>
+        public void SetTemplate(long templateId, bool resetParams)
+        {
+            NativeSet("TemplateId", templateId);
+        }
+    }
+
+    public partial class McPTBaseWall
+    {
+        internal unsafe McPTBaseWall(IMcPTBaseWall* p)
+            : base((IMcPTObject*)p)
+        {
+        }
+    }
+
+    public abstract partial class McPTWallObjectBase
+    {
+        internal unsafe McPTWallObjectBase(Guid classId, long templateId)
+            : base(classId, templateId)
+        {
+        }
+
+        internal unsafe McPTWallObjectBase(IMcPTWindow* p)
+            : base((IMcPTObject*)p)
+        {
+        }
+
+        public double Width
+        {
+            get { return NativeGet("Width", 0.0); }
+            set { NativeSet("Width", value); }
+        }
+
+        public double Height
+        {
+            get { return NativeGet("Height", 0.0); }
+            set { NativeSet("Height", value); }
+        }
+
+        /// <summary>The wall that the object is set into.</summary>
+        public McObjectId WallID
+        {
+            get { return NativeGet("WallID", McObjectId.Null); }
+            set { NativeSet("WallID", value); }
+        }
+    }
+
+    public partial class McPTWindow
+    {
+        public static readonly Guid TypeID = NativeGlobals.WindowClassId;
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+
+        /// <summary>Where the window's panel stands in the depth of the wall.</summary>
+        public double PanelDisposition
+        {
+            get { return NativeGet("PanelDisposition", 0.0); }
+            set { NativeSet("PanelDisposition", value); }
+        }
+    }
+
+    public partial class McPTDoor
+    {
+        public static readonly Guid TypeID = NativeGlobals.DoorClassId;
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+
+        /// <summary>Whether the door opens the other way.</summary>
+        public bool IsMirrorX
+        {
+            get { return NativeGet("IsMirrorX", false); }
+            set { NativeSet("IsMirrorX", value); }
+        }
+    }
+
+    public partial class McPTWallModifier
+    {
+        public static readonly Guid TypeID = NativeGlobals.WallModifierClassId;
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+    }
+
+    public partial class McPTColumn
+    {
+        public static readonly Guid TypeID = NativeGlobals.ColumnClassId;
+
+        /// <summary>A new column: not yet in a document.</summary>
+        public unsafe McPTColumn()
+            : base((IMcPTObject*)null)
+        {
+        }
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+    }
+
+    public partial class McPTStair
+    {
+        public static readonly Guid TypeID = NativeGlobals.StairClassId;
+
+        /// <summary>A new stair: not yet in a document.</summary>
+        public unsafe McPTStair()
+            : base((IMcPTObject*)null)
+        {
+        }
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+// Stand-in for the native side of the architecture objects (walls, windows, doors, wall
+// modifiers, columns, stairs): their native interfaces, the class ids of the engine's
+// architecture classes (NativeGlobals) and the handles that take an interface from an object's
+// IUnknown for a moment (in the engine stand-in every interface of an object is the object's own
+// pointer). The objects themselves are entities of the drawing stand-in, their parameters held
+// as the native entity's properties. Compiled into the core.
+using System;
+
+/// <summary>Native interfaces of the architecture objects (opaque).</summary>
+internal struct IMcPTObject { }
+internal struct IMcPTBaseWall { }
+internal struct IMcPTWall { }
+internal struct IMcPTWindow { }
+internal struct IMcPTColumn { }
+internal struct IMcPTStair { }
+
+/// <summary>The class ids of the engine's architecture classes.</summary>
+internal static class NativeGlobals
+{
+	internal static readonly Guid WallClassId = new Guid("5E1A7C01-2B3D-4F60-8A91-3C7D2E4B6F10");
+	internal static readonly Guid WindowClassId = new Guid("5E1A7C03-2B3D-4F60-8A91-3C7D2E4B6F10");
+	internal static readonly Guid DoorClassId = new Guid("5E1A7C04-2B3D-4F60-8A91-3C7D2E4B6F10");
+	internal static readonly Guid WallModifierClassId = new Guid("5E1A7C05-2B3D-4F60-8A91-3C7D2E4B6F10");
+	internal static readonly Guid ColumnClassId = new Guid("5E1A7C06-2B3D-4F60-8A91-3C7D2E4B6F10");
+	internal static readonly Guid StairClassId = new Guid("5E1A7C07-2B3D-4F60-8A91-3C7D2E4B6F10");
+}
+
+internal partial class PtObjectHandle
+{
+	internal unsafe PtObjectHandle(IUnknown* unknown) { Handle = (IMcPTObject*)unknown; }
+	private unsafe void Release() { Handle = null; }
+}
+
+internal partial class PtBaseWallHandle
+{
+	internal unsafe PtBaseWallHandle(IUnknown* unknown) { Handle = (IMcPTBaseWall*)unknown; }
+	private unsafe void Release() { Handle = null; }
+}
+
+internal partial class PTWallHandle
+{
+	internal unsafe PTWallHandle(IUnknown* unknown) { Pointer = (IMcPTWall*)unknown; }
+	private unsafe void Release() { Pointer = null; }
+}
+
+internal partial class PTWindowHandle
+{
+	internal unsafe PTWindowHandle(IUnknown* unknown) { Pointer = (IMcPTWindow*)unknown; }
+	private unsafe void Release() { Pointer = null; }
+}
+
+internal partial class PTColumnHandle
+{
+	internal unsafe PTColumnHandle(IUnknown* unknown) { Pointer = (IMcPTColumn*)unknown; }
+	private unsafe void Release() { Pointer = null; }
+}
+
+internal partial class PTStairHandle
+{
+	internal unsafe PTStairHandle(IUnknown* unknown) { Pointer = (IMcPTStair*)unknown; }
+	private unsafe void Release() { Pointer = null; }
+}

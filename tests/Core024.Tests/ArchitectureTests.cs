@@ -1,0 +1,49 @@
+using Pelvira.Architecture;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Xunit;
+
+namespace Core024.Tests
+{
+	[Collection("host")]
+	public class ArchitectureTests
+	{
+		/// <summary>
+		/// A wall and a window made and joined as 003's floor plans do (FloorPlansMethods): read back
+		/// from the drawing by id, the wall keeps its points and justification and holds the window,
+		/// which is known by its class id (as the openings list picks windows and doors).
+		/// </summary>
+		[Fact]
+		public void WallWithWindowIsReadBackFromTheDrawing()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			McPTWall wall = new McPTWall();
+			wall.StartPoint = new Point3d(0, 0, 0);
+			wall.EndPoint = new Point3d(5000, 0, 0);
+			wall.Justtify = McPTWall.WallJusttify.WALL_JUSTIFY_LEFT;
+			wall.WallType = WallType.Partition;
+			Assert.True(wall.DbEntity.AddToCurrentDocument());
+			McPTWindow window = new McPTWindow();
+			window.Width = 1200;
+			window.WallID = wall.ID;
+			Assert.True(window.DbEntity.AddToCurrentDocument());
+			wall.SubObjects.Add(window.ID);
+			wall.SubObjects.Add(window.ID);
+
+			McPTWall found = wall.ID.GetObjectOfType<McPTWall>();
+			Assert.Equal(new Point3d(5000, 0, 0), found.EndPoint);
+			Assert.Equal(McPTWall.WallJusttify.WALL_JUSTIFY_LEFT, found.Justtify);
+			Assert.Equal(WallType.Partition, found.WallType);
+			Assert.Equal(new[] { window.ID }, found.SubObjects);
+			McEntity opening = window.ID.GetObjectOfType<McEntity>();
+			Assert.Equal(McPTWindow.TypeID, opening.ClassID);
+			Assert.NotEqual(McPTDoor.TypeID, opening.ClassID);
+			Assert.Equal(1200.0, ((McPTWindow)opening).Width);
+			Assert.Equal(wall.ID, ((McPTWindow)opening).WallID);
+			Assert.Equal(6126595229629365309L, ((McPTWindow)opening).TemplateId);
+		}
+	}
+}
