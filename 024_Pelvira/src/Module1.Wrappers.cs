@@ -1,7 +1,9 @@
+using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
+using Pelvira.Projects;
 
 /// <summary>
-/// The wrappers of native documents.
+/// The wrappers of native documents, projects and views.
 /// </summary>
 unsafe partial class Module1
 {
@@ -14,6 +16,20 @@ unsafe partial class Module1
     {
         if (native != null)
             return new McDocument(native);
+        return null;
+    }
+
+    internal static McProject WrapProject(IMcProject* native)
+    {
+        if (native != null)
+            return new McProject(native);
+        return null;
+    }
+
+    internal static NativeView WrapNativeView(IMcsNativeView* native)
+    {
+        if (native != null)
+            return new NativeView(native);
         return null;
     }
 }

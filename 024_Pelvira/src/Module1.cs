@@ -483,13 +483,6 @@ unsafe partial class Module1
         return result;
     }
 
-    internal static NativeView WrapNativeView(IMcsNativeView* native)
-    {
-        if (native != null)
-            return new NativeView(native);
-        return null;
-    }
-
     internal static McInsertionNode WrapInsertionNode(IMcInsertionNode* native)
     {
         if (native != null)
@@ -525,13 +518,6 @@ unsafe partial class Module1
     {
         if (native != null)
             return new McPrjNode(native);
-        return null;
-    }
-
-    internal static McProject WrapProject(IMcProject* native)
-    {
-        if (native != null)
-            return new McProject(native);
         return null;
     }
 

@@ -21,6 +21,11 @@ namespace Pelvira.AplicationServices
         [NonSerialized]
         internal unsafe IMcsNativeView* m_pClass;
 
+        internal unsafe NativeView(IMcsNativeView* native)
+        {
+            m_pPtr = (IMcObject*)native;
+        }
+
         /// <summary>
         /// Lazily queries the view interface once and caches it until mcs_reset.
         /// </summary>

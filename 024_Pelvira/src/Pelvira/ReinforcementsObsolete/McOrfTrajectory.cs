@@ -4,7 +4,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.StdObjects;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
 
