@@ -155,6 +155,22 @@ namespace Pelvira.BimAccess
             return project == null || project.Handle == 0 ? null : McObjectId.FromHandle(project.Handle, idDoc).GetObjectOfType<McEntity>();
         }
 
+        /// <summary>
+        /// Checks the model of a model script against the rules of a rules script and gives the
+        /// JSON report; empty where the host has no check tool.
+        /// </summary>
+        public string CheckModel(string modelScript, string rulesScript)
+        {
+            string report;
+            return NativeModelCheck.CheckModel(modelScript, rulesScript, out report) ? report : string.Empty;
+        }
+
+        /// <summary>The JSON template of the checking rules that the check tool offers; empty where there is none.</summary>
+        public string GetIfcCheckingRulesTemplate()
+        {
+            return NativeModelCheck.RulesTemplate ?? string.Empty;
+        }
+
         private static NativeBimAccess.IfcNode Node(McObjectId idDoc, string ifcFilePath, Guid idNode)
         {
             NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
