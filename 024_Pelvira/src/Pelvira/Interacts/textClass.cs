@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Pelvira.Runtime;
 using Pelvira.Text.Embedding;
 using Pelvira.Geometry;
-using Pelvira.Runtime.Diagnostics;
 using System.ComponentModel;
 
 namespace Pelvira.Interacts
