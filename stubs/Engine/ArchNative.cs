@@ -17,6 +17,7 @@ internal struct IMcPTStair { }
 /// <summary>The class ids of the engine's architecture classes.</summary>
 internal static class NativeGlobals
 {
+	internal static readonly Guid PtObjectClassId = new Guid("5E1A7C00-2B3D-4F60-8A91-3C7D2E4B6F10");
 	internal static readonly Guid WallClassId = new Guid("5E1A7C01-2B3D-4F60-8A91-3C7D2E4B6F10");
 	internal static readonly Guid WindowClassId = new Guid("5E1A7C03-2B3D-4F60-8A91-3C7D2E4B6F10");
 	internal static readonly Guid DoorClassId = new Guid("5E1A7C04-2B3D-4F60-8A91-3C7D2E4B6F10");
@@ -59,4 +60,41 @@ internal partial class PTStairHandle
 {
 	internal unsafe PTStairHandle(IUnknown* unknown) { Pointer = (IMcPTStair*)unknown; }
 	private unsafe void Release() { Pointer = null; }
+}
+
+namespace Pelvira.Engine
+{
+	using Pelvira.Geometry;
+
+	/// <summary>
+	/// The engine's outline of a wall: the closed contour of its two faces between its ends (for
+	/// an arc wall, arcs concentric with its axis). The engine joined the contours of connected
+	/// walls at their junctions; here each wall has the outline of its own.
+	/// </summary>
+	internal static class NativeWall
+	{
+		/// <param name="left">Offset of the left face from the axis (to the left of the way from start to end).</param>
+		/// <param name="right">Offset of the right face (negative: to the right).</param>
+		internal static Polyline3d Outline(Point3d start, Point3d end, double bulge, double left, double right)
+		{
+			Vector3d chord = end - start;
+			Vector3d leftNormal = Vector3d.ZAxis.CrossProduct(chord).GetNormal();
+			Vector3d startDir = leftNormal, endDir = leftNormal;
+			if (bulge != 0.0)
+			{
+				// The centre of the arc, to the left of the chord for a positive (counterclockwise) bulge.
+				Point3d centre = start + chord * 0.5 + leftNormal * (chord.Length * 0.5 * (1.0 - bulge * bulge) / (2.0 * bulge));
+				double side = Math.Sign(bulge);
+				startDir = (centre - start).GetNormal() * side;
+				endDir = (centre - end).GetNormal() * side;
+			}
+			Polyline3d outline = new Polyline3d();
+			outline.Pline.Vertices.Add(new GeVertex { Point = start + startDir * left, Bulge = bulge });
+			outline.Pline.Vertices.Add(new GeVertex { Point = end + endDir * left });
+			outline.Pline.Vertices.Add(new GeVertex { Point = end + endDir * right, Bulge = -bulge });
+			outline.Pline.Vertices.Add(new GeVertex { Point = start + startDir * right });
+			outline.Pline.Closed = true;
+			return outline;
+		}
+	}
 }

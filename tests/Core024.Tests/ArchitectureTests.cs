@@ -1,3 +1,4 @@
+using System.Linq;
 using Pelvira.Architecture;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
@@ -11,7 +12,7 @@ namespace Core024.Tests
 	{
 		/// <summary>
 		/// A wall and a window made and joined as 003's floor plans do (FloorPlansMethods): read back
-		/// from the drawing by id, the wall keeps its points and justification and holds the window,
+		/// from the drawing by id, the wall keeps its points and justification, has the outline of its faces and holds the window,
 		/// which is known by its class id (as the openings list picks windows and doors).
 		/// </summary>
 		[Fact]
@@ -25,6 +26,7 @@ namespace Core024.Tests
 			wall.EndPoint = new Point3d(5000, 0, 0);
 			wall.Justtify = McPTWall.WallJusttify.WALL_JUSTIFY_LEFT;
 			wall.WallType = WallType.Partition;
+			wall.Width = 200;
 			Assert.True(wall.DbEntity.AddToCurrentDocument());
 			McPTWindow window = new McPTWindow();
 			window.Width = 1200;
@@ -38,12 +40,15 @@ namespace Core024.Tests
 			Assert.Equal(McPTWall.WallJusttify.WALL_JUSTIFY_LEFT, found.Justtify);
 			Assert.Equal(WallType.Partition, found.WallType);
 			Assert.Equal(new[] { window.ID }, found.SubObjects);
+			Polyline3d outline = Assert.Single(found.GetConnectedContour());
+			Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(5000, 0, 0), new Point3d(5000, -200, 0), new Point3d(0, -200, 0) },
+				new[] { 0, 1, 2, 3 }.Select(i => outline.Vertices[i].Point));
 			McEntity opening = window.ID.GetObjectOfType<McEntity>();
 			Assert.Equal(McPTWindow.TypeID, opening.ClassID);
 			Assert.NotEqual(McPTDoor.TypeID, opening.ClassID);
 			Assert.Equal(1200.0, ((McPTWindow)opening).Width);
 			Assert.Equal(wall.ID, ((McPTWindow)opening).WallID);
-			Assert.Equal(6126595229629365309L, ((McPTWindow)opening).TemplateId);
+			Assert.Equal(6126595229629365309L, ((McPTWindow)opening).TemplateID);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
 
 namespace Pelvira.Architecture
 {
@@ -8,6 +9,9 @@ namespace Pelvira.Architecture
 
     public partial class McPtObject
     {
+        /// <summary>The class id that every architecture object is a kind of.</summary>
+        public static readonly Guid TypeID = NativeGlobals.PtObjectClassId;
+
         internal unsafe McPtObject(IMcPTObject* p)
             : base((IMcCdEntity*)p)
         {
@@ -21,9 +25,23 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>The template (style) of the object, which gives its parameters.</summary>
-        public long TemplateId
+        public long TemplateID
         {
             get { return NativeGet("TemplateId", 0L); }
+        }
+
+        /// <summary>The point where the object is placed.</summary>
+        public Point3d InsertPoint
+        {
+            get { return NativeGet("InsertPoint", Point3d.Origin); }
+            set { NativeSet("InsertPoint", value); }
+        }
+
+        /// <summary>The rotation of the object about its insertion point, in radians.</summary>
+        public double Angle
+        {
+            get { return NativeGet("Angle", 0.0); }
+            set { NativeSet("Angle", value); }
         }
 
         /// <summary>Makes the object of the template of that id; resetParams drops the parameters set on it.</summary>
@@ -75,7 +93,7 @@ namespace Pelvira.Architecture
 
     public partial class McPTWindow
     {
-        public static readonly Guid TypeID = NativeGlobals.WindowClassId;
+        public static new readonly Guid TypeID = NativeGlobals.WindowClassId;
 
         public override Guid ClassID
         {
@@ -92,7 +110,7 @@ namespace Pelvira.Architecture
 
     public partial class McPTDoor
     {
-        public static readonly Guid TypeID = NativeGlobals.DoorClassId;
+        public static new readonly Guid TypeID = NativeGlobals.DoorClassId;
 
         public override Guid ClassID
         {
@@ -109,7 +127,7 @@ namespace Pelvira.Architecture
 
     public partial class McPTWallModifier
     {
-        public static readonly Guid TypeID = NativeGlobals.WallModifierClassId;
+        public static new readonly Guid TypeID = NativeGlobals.WallModifierClassId;
 
         public override Guid ClassID
         {
@@ -119,7 +137,7 @@ namespace Pelvira.Architecture
 
     public partial class McPTColumn
     {
-        public static readonly Guid TypeID = NativeGlobals.ColumnClassId;
+        public static new readonly Guid TypeID = NativeGlobals.ColumnClassId;
 
         /// <summary>A new column: not yet in a document.</summary>
         public unsafe McPTColumn()
@@ -135,7 +153,7 @@ namespace Pelvira.Architecture
 
     public partial class McPTStair
     {
-        public static readonly Guid TypeID = NativeGlobals.StairClassId;
+        public static new readonly Guid TypeID = NativeGlobals.StairClassId;
 
         /// <summary>A new stair: not yet in a document.</summary>
         public unsafe McPTStair()

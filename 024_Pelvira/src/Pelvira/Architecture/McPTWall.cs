@@ -1,6 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Collections.Generic;
 using Pelvira;
+using Pelvira.Engine;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
@@ -23,7 +25,7 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>The class id of walls.</summary>
-        public static readonly Guid TypeID = NativeGlobals.WallClassId;
+        public static new readonly Guid TypeID = NativeGlobals.WallClassId;
 
         #region API access
 
@@ -109,6 +111,33 @@ namespace Pelvira.Architecture
         {
             get { return NativeGet("WallType", WallType.Main); }
             set { NativeSet("WallType", value); }
+        }
+
+        /// <summary>The thickness of the wall.</summary>
+        public double Width
+        {
+            get { return NativeGet("Width", 0.0); }
+            set { NativeSet("Width", value); }
+        }
+
+        public double Height
+        {
+            get { return NativeGet("Height", 0.0); }
+            set { NativeSet("Height", value); }
+        }
+
+        /// <summary>The outline of the wall, joined with the walls connected to it.</summary>
+        public List<Polyline3d> GetConnectedContour()
+        {
+            double width = Width, left;
+            switch (Justtify)
+            {
+                case WallJusttify.WALL_JUSTIFY_LEFT: left = 0.0; break;
+                case WallJusttify.WALL_JUSTIFY_RIGHT: left = width; break;
+                case WallJusttify.MC_WallInsertGLUEPOS: left = BaseLineOffset + width / 2; break;
+                default: left = width / 2; break;
+            }
+            return new List<Polyline3d> { NativeWall.Outline(StartPoint, EndPoint, IsArc ? Bulge : 0.0, left, left - width) };
         }
 
         /// <summary>Whether the layers of the wall run from its other side.</summary>
