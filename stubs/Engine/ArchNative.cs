@@ -1,5 +1,5 @@
 // Stand-in for the native side of the architecture objects (walls, windows, doors, wall
-// modifiers, columns, stairs): their native interfaces, the class ids of the engine's
+// modifiers, columns, stairs, rooms): their native interfaces, the class ids of the engine's
 // architecture classes (NativeGlobals) and the handles that take an interface from an object's
 // IUnknown for a moment (in the engine stand-in every interface of an object is the object's own
 // pointer). The objects themselves are entities of the drawing stand-in, their parameters held
@@ -13,6 +13,7 @@ internal struct IMcPTWall { }
 internal struct IMcPTWindow { }
 internal struct IMcPTColumn { }
 internal struct IMcPTStair { }
+internal struct IMcRoom { }
 
 /// <summary>The class ids of the engine's architecture classes.</summary>
 internal static class NativeGlobals
@@ -23,6 +24,7 @@ internal static class NativeGlobals
 	internal static readonly Guid DoorClassId = new Guid("5E1A7C04-2B3D-4F60-8A91-3C7D2E4B6F10");
 	internal static readonly Guid WallModifierClassId = new Guid("5E1A7C05-2B3D-4F60-8A91-3C7D2E4B6F10");
 	internal static readonly Guid ColumnClassId = new Guid("5E1A7C06-2B3D-4F60-8A91-3C7D2E4B6F10");
+	internal static readonly Guid RoomClassId = new Guid("5E1A7C08-2B3D-4F60-8A91-3C7D2E4B6F10");
 	internal static readonly Guid StairClassId = new Guid("5E1A7C07-2B3D-4F60-8A91-3C7D2E4B6F10");
 }
 
@@ -54,6 +56,12 @@ internal partial class PTColumnHandle
 {
 	internal unsafe PTColumnHandle(IUnknown* unknown) { Pointer = (IMcPTColumn*)unknown; }
 	private unsafe void Release() { Pointer = null; }
+}
+
+internal partial class RoomHandle
+{
+	internal unsafe RoomHandle(IUnknown* unknown) { Handle = (IMcRoom*)unknown; }
+	private unsafe void Release() { Handle = null; }
 }
 
 internal partial class PTStairHandle

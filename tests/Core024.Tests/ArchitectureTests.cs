@@ -50,5 +50,27 @@ namespace Core024.Tests
 			Assert.Equal(wall.ID, ((McPTWindow)opening).WallID);
 			Assert.Equal(6126595229629365309L, ((McPTWindow)opening).TemplateID);
 		}
+
+		/// <summary>
+		/// A room given its contour as 003's floor plans do (its Loops): read back from the drawing,
+		/// its area is that of its contour with the holes taken off, as the floor explication lists it.
+		/// </summary>
+		[Fact]
+		public void RoomAreaIsThatOfItsContoursLessTheirHoles()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			McRoom room = new McRoom();
+			room.Number = "101";
+			LocationLoops loops = new LocationLoops(Polyline3d.CreateRectangle(new Point3d(0, 0, 0), new Point3d(4000, 3000, 0)));
+			loops.Internal.Add(Polyline3d.CreateRectangle(new Point3d(1000, 1000, 0), new Point3d(1500, 1500, 0)));
+			room.Loops.Add(loops);
+			Assert.True(room.DbEntity.AddToCurrentDocument());
+
+			McRoom found = room.ID.GetObjectOfType<McRoom>();
+			Assert.Equal("101", found.Number);
+			Assert.Equal(4000.0 * 3000 - 500 * 500, found.Area, 6);
+		}
 	}
 }

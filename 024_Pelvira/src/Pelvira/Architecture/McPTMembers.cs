@@ -167,3 +167,40 @@ namespace Pelvira.Architecture
         }
     }
 }
+
+namespace Pelvira.Architecture
+{
+    public partial class McRoom
+    {
+        public static readonly Guid TypeID = NativeGlobals.RoomClassId;
+
+        /// <summary>A new room: not yet in a document.</summary>
+        public unsafe McRoom()
+            : base(null)
+        {
+        }
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+
+        public string Number
+        {
+            get { return NativeGet("Number", string.Empty); }
+            set { NativeSet("Number", value); }
+        }
+
+        public string Description
+        {
+            get { return NativeGet("Description", string.Empty); }
+            set { NativeSet("Description", value); }
+        }
+
+        public double Height
+        {
+            get { return NativeGet("Height", 0.0); }
+            set { NativeSet("Height", value); }
+        }
+    }
+}
