@@ -202,5 +202,39 @@ namespace Pelvira.Architecture
             get { return NativeGet("Height", 0.0); }
             set { NativeSet("Height", value); }
         }
+
+        /// <summary>The group of rooms that the room is listed under in the floor explication.</summary>
+        public string Group
+        {
+            get { return NativeGet("Group", string.Empty); }
+            set { NativeSet("Group", value); }
+        }
+
+        public string Category
+        {
+            get { return NativeGet("Category", string.Empty); }
+            set { NativeSet("Category", value); }
+        }
+
+        /// <summary>Whether the contour of the room is drawn.</summary>
+        public bool ShowBorder
+        {
+            get { return NativeGet("ShowBorder", false); }
+            set { NativeSet("ShowBorder", value); }
+        }
+
+        /// <summary>Whether the hatch of the room is drawn.</summary>
+        public bool DisplayHatch
+        {
+            get { return NativeGet("DisplayHatch", false); }
+            set { NativeSet("DisplayHatch", value); }
+        }
+
+        /// <summary>The hatch of the room; null for none.</summary>
+        public EntityGeometry HatchEntRoom
+        {
+            get { return NativeGet<EntityGeometry>("HatchEntRoom", null); }
+            set { NativeSet("HatchEntRoom", value); }
+        }
     }
 }
