@@ -12,7 +12,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// A straight or arc wall between two points, into which windows, doors and wall modifiers are set.
     /// </summary>
-    public class McPTWall : McPTBaseWall
+    public class McPTWall : McPTBaseWall, IMaterialLayersObject
     {
         /// <summary>How the wall lies against its axis, the line between its start and end points.</summary>
         public enum WallJusttify
@@ -138,6 +138,22 @@ namespace Pelvira.Architecture
                 default: left = width / 2; break;
             }
             return new List<Polyline3d> { NativeWall.Outline(StartPoint, EndPoint, IsArc ? Bulge : 0.0, left, left - width) };
+        }
+
+        /// <summary>The layers of materials of the wall, from its left face.</summary>
+        public MaterialLayerCollection Materials
+        {
+            get
+            {
+                MaterialLayerCollection layers = NativeGet<MaterialLayerCollection>("Materials", null);
+                if (layers == null)
+                {
+                    layers = new MaterialLayerCollection();
+                    NativeSet("Materials", layers);
+                }
+                return layers;
+            }
+            set { NativeSet("Materials", value); }
         }
 
         /// <summary>Whether the layers of the wall run from its other side.</summary>
