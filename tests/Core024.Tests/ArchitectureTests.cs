@@ -12,8 +12,9 @@ namespace Core024.Tests
 	{
 		/// <summary>
 		/// A wall and a window made and joined as 003's floor plans do (FloorPlansMethods): read back
-		/// from the drawing by id, the wall keeps its points and justification, has the outline of its faces and holds the window,
-		/// which is known by its class id (as the openings list picks windows and doors).
+		/// from the drawing by id, the wall keeps its points and justification, has the outline of
+		/// its faces and holds the window, which is known by its class id (as the openings list
+		/// picks windows and doors).
 		/// </summary>
 		[Fact]
 		public void WallWithWindowIsReadBackFromTheDrawing()
