@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
-using Renlelia.Types.Geometry;
-using Multicad.CustomDataTypes;
 using Pelvira.Geometry;
 
 namespace Pelvira.Objects
@@ -44,7 +42,7 @@ namespace Pelvira.Objects
       mcsExValueArray* arr = getArr();
       if(index < (int)arr->GetSize() && index >= 0)
       {
-        mcsExValue * test = arr->GetAt(index);
+        exValue * test = arr->GetAt(index);
         // The existing native element is overwritten in place. The array size does not change.
         test->Assign(val.GetImpl());
       }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using Multicad.CustomDataTypes;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;

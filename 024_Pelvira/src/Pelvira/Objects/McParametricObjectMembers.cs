@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Pelvira.Mc3D;
+
+namespace Pelvira.Objects
+{
+  // The members of McParametricObject, ExValueCollection and ExValue that their callers use (004's
+  // library tests, 008's parts) and that no file holds: a parametric object made from a library
+  // element, placed by its origin and direction, with its view and its public and protected
+  // parameters (held by the engine as native arrays of values, Pelvira.Engine.StdParts).
+  public partial class McParametricObject
+  {
+    /// <summary>The class id of parametric objects.</summary>
+    public static readonly Guid TypeID = new Guid("2F6B8C1E-4D0A-4E5B-8F3C-7A1D9E2B6C40");
+
+    /// <summary>A new parametric object: not yet in a document nor made from a library element.</summary>
+    public unsafe McParametricObject() : this((IMcStdPart*)null)
+    {
+    }
+
+    public override Guid ClassID
+    {
+      get { return TypeID; }
+    }
+
+    /// <summary>Makes the object from an element of the data service; false if there is no such element.</summary>
+    public bool Initialize(long elementId)
+    {
+      Pelvira.Engine.DataElement element = Pelvira.Engine.DataService.FindElement(elementId);
+      if (element == null)
+        return false;
+      NativeSet("ElementID", elementId);
+      if (string.IsNullOrEmpty(Name))
+        Name = element.Name;
+      return true;
+    }
+
+    /// <summary>The library element the object was made from (0 for none).</summary>
+    public long ElementID
+    {
+      get { return NativeGet("ElementID", 0L); }
+    }
+
+    public string Name
+    {
+      get { return NativeGet("Name", ""); }
+      set { NativeSet("Name", value); }
+    }
+
+    /// <summary>The insertion point.</summary>
+    public Point3d Origin
+    {
+      get { return NativeGet("Origin", Point3d.Origin); }
+      set { NativeSet("Origin", value); }
+    }
+
+    /// <summary>The direction of the object's X axis.</summary>
+    public Vector3d Direction
+    {
+      get { return NativeGet("Direction", Vector3d.XAxis); }
+      set { NativeSet("Direction", value); }
+    }
+
+    /// <summary>The view the object is shown in, in the XY plane.</summary>
+    public ViewType ViewInXY
+    {
+      get { return NativeGet("ViewInXY", ViewType.Front); }
+      set { NativeSet("ViewInXY", value); }
+    }
+
+    /// <summary>The view that is shown: the view flags of ViewInXY.</summary>
+    public ViewType RealView
+    {
+      get { return ViewInXY & ViewType.ViewTypeFilter; }
+    }
+
+    /// <summary>
+    /// Calls a method of the object's library element with its arguments; false when the element
+    /// has none of that name (the library elements of the engine stand-in have no methods).
+    /// </summary>
+    public bool CallMethod(string methodName, List<ExValue> args)
+    {
+      return false;
+    }
+
+    /// <summary>The solid body of the object (an empty one: the engine's library elements have no 3D model).</summary>
+    public SolidBody GetSolidBody()
+    {
+      if (m__pCachedSolidBody == null)
+        m__pCachedSolidBody = new SolidBody();
+      return m__pCachedSolidBody;
+    }
+  }
+
+  public partial class ExValueCollection
+  {
+    private unsafe mcsExValueArray* getArr()
+    {
+      return Pelvira.Engine.StdParts.Parameters(m_obj.GetImpObj(), m_public);
+    }
+
+    /// <summary>The parameter of a name, or null when there is none.</summary>
+    private unsafe ExValue getValue(string name)
+    {
+      mcsExValueArray* arr = getArr();
+      for (int i = 0; i < (int)arr->GetSize(); i++)
+      {
+        if (mcsStringW.GetString(&arr->GetAt(i)->Name) == name)
+          return new ExValue(arr->GetAt(i), false);
+      }
+      return null;
+    }
+
+    /// <summary>The parameter of a name, or an undefined value when there is none.</summary>
+    public ExValue GetOrDefault(string name)
+    {
+      return getValue(name) ?? new ExValue(name, null);
+    }
+
+    /// <summary>The parameter of a name, added (undefined) when there is none.</summary>
+    public ExValue GetOrCreate(string name)
+    {
+      ExValue value = getValue(name);
+      if (value == null)
+      {
+        Add(new ExValue(name, null));
+        value = getValue(name);
+      }
+      return value;
+    }
+  }
+}
+
+namespace Pelvira
+{
+  public partial class ExValue
+  {
+    /// <summary>A parameter of a name and value (a number, a string, a point or a vector; null leaves it undefined).</summary>
+    public unsafe ExValue(string name, object value)
+      : this()
+    {
+      autoDel = true;
+      pExValue->Name.Set(name);
+      if (value != null)
+        ParserVl.Value = value;
+    }
+
+    internal unsafe exValue* GetImpl()
+    {
+      return pExValue;
+    }
+
+    public string Name
+    {
+      get { return StrParName; }
+    }
+
+    /// <summary>The value: a double, a string, a Point3d or a Vector3d; null when undefined.</summary>
+    public object Value
+    {
+      get { return ParserVl.Value; }
+      set { ParserVl.Value = value; }
+    }
+
+    public bool IsUndefined
+    {
+      get { return Value == null; }
+    }
+  }
+}
