@@ -30,6 +30,7 @@ namespace Core024.Tests
 			Assert.False(part.Initialize(element.ID + 1));
 			Assert.True(part.Initialize(element.ID));
 			part.Origin = new Point3d(5, 6, 0);
+			part.ViewInXY = McParametricObject.ViewType.Back | (McParametricObject.ViewType)McParametricObject.VidType.Dimension;
 			part.Public.GetOrCreate("L").Value = 100;
 			part.Public.Add(new ExValue("Designation", "PL10"));
 			part.Protected.Add(new ExValue("P", new Point3d(1, 2, 3)));
@@ -40,6 +41,9 @@ namespace Core024.Tests
 			Assert.Equal(element.ID, found.ElementID);
 			Assert.Equal("Plate", found.Name);
 			Assert.Equal(new Point3d(5, 6, 0), found.Origin);
+			Assert.Equal(McParametricObject.ViewType.Back, found.RealView);
+			Assert.True(found.DimensionView);
+			Assert.False(found.SimpleView);
 			Assert.Equal(new[] { "L", "Designation" }, found.Public.Select(p => p.Name));
 			Assert.Equal(250.5, found.Public["L"].Value);
 			Assert.Equal("PL10", found.Public.GetOrDefault("Designation").Value);

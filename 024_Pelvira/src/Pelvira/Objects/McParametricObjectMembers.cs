@@ -76,6 +76,18 @@ namespace Pelvira.Objects
       get { return ViewInXY & ViewType.ViewTypeFilter; }
     }
 
+    /// <summary>Whether ViewInXY holds the flags of a simple view (VidType.Simple).</summary>
+    public bool SimpleView
+    {
+      get { return ((int)ViewInXY & (int)VidType.Simple) == (int)VidType.Simple; }
+    }
+
+    /// <summary>Whether ViewInXY holds the flags of a view with dimensions (VidType.Dimension).</summary>
+    public bool DimensionView
+    {
+      get { return ((int)ViewInXY & (int)VidType.Dimension) == (int)VidType.Dimension; }
+    }
+
     /// <summary>
     /// Calls a method of the object's library element with its arguments; false when the element
     /// has none of that name (the library elements of the engine stand-in have no methods).
