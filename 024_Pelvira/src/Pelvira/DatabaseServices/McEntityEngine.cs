@@ -56,6 +56,12 @@ namespace Pelvira.DatabaseServices
       return hresult.e_NotImplemented;
     }
 
+    /// <summary>Places the object; the additional parameters are for the overrides that take them.</summary>
+    public virtual hresult PlaceObject(PlaceFlags lInsertType, List<ExValue> AdditionalParameters)
+    {
+      return PlaceObject(lInsertType);
+    }
+
     public virtual bool OnGetOsnapPoints(OsnapMode osnapMode, Point3d pickPoint, Point3d lastPoint, List<Point3d> osnapPoints)
     {
       return false;

@@ -24,7 +24,7 @@ namespace Pelvira.Symbols
             McAnnotationHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McAnnotationHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McAnnotationHandle((global::IUnknown*)GetIntPtr());
                 bool assigned = false;
                 try
                 {

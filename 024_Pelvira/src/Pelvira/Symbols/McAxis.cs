@@ -12,7 +12,6 @@ namespace Pelvira.Symbols
 	using Pelvira.Geometry;
 	using Pelvira.DatabaseServices;
 
-	using brilelio;
 
     /// <summary>
     /// Represents an axis by entity.
@@ -113,6 +112,17 @@ namespace Pelvira.Symbols
 				// The single-argument form passes true as the second argument.
 				return AddFuzzy(axis, true);
 			} 
+
+			/// <summary>Adds the axis entity to the grid's axes, once; true when it was added.</summary>
+			[return: MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+			public bool AddFuzzy(McAxisEntity axis, bool fuzzy)
+			{
+				System.Collections.Generic.List<McObjectId> axes = ownGrid.GridAxes();
+				if (axis == null || axes.Contains(axis.ID))
+					return false;
+				axes.Add(axis.ID);
+				return true;
+			}
 
 			#region IDisposable members
 

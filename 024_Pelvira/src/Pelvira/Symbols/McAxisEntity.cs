@@ -7,7 +7,6 @@ using Pelvira.CommonServices;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 
-using brilelio;
 
 namespace Pelvira.Symbols
 {
@@ -18,6 +17,29 @@ namespace Pelvira.Symbols
     {
         [NonSerialized]
         unsafe internal ISpdsEntityCLine* m_pClass;
+
+        /// <summary>The class id of axis entities.</summary>
+        public static readonly Guid TypeID = Module1.AxisEntityClassId;
+
+        /// <summary>A new axis entity (a linear axis with one marker): not yet in a document.</summary>
+        public unsafe McAxisEntity() : this((ISpdsEntityCLine*)null)
+        {
+        }
+
+        unsafe internal McAxisEntity(ISpdsEntityCLine* p) : base((IMcEntity*)p)
+        {
+        }
+
+        public override Guid ClassID
+        {
+            get { return TypeID; }
+        }
+
+        /// <summary>The axis that the entity draws.</summary>
+        public unsafe McBasicAxis Axis
+        {
+            get { return new McBasicAxis((ISpdsAxis*)GetIntPtr()); }
+        }
 
         /// <summary>
         /// Fetches the line interface on first use and keeps it until mcs_reset clears it.

@@ -12,7 +12,6 @@ namespace Pelvira.Symbols
 	using Pelvira.Geometry;
 	using Pelvira.DatabaseServices;
 
-	using brilelio;
 
     /// <summary>
     /// Represents any axis.
@@ -21,6 +20,23 @@ namespace Pelvira.Symbols
 	{
         [NonSerialized]
 		unsafe internal ISpdsAxis* m_pClass;
+
+		public McBasicAxis()
+		{
+		}
+
+		/// <summary>The axis of a native axis entity.</summary>
+		unsafe internal McBasicAxis(ISpdsAxis* p)
+		{
+			m_pPtr = (IMcObject*)p;
+		}
+
+		/// <summary>The kind of the axis: linear, arc or circle.</summary>
+		public Axis_type TypeAxis
+		{
+			get { return AxisGet("Axis type", Axis_type.Axis_type_linear); }
+			set { AxisSet("Axis type", value); }
+		}
 
 		/// <summary>
 		/// Returns the cached axis interface and fetches it on first use. A null cache means "not
@@ -67,6 +83,13 @@ namespace Pelvira.Symbols
 
             internal McBasicAxis own;
             internal int index;
+
+            /// <summary>The text of the marker.</summary>
+            public string Value
+            {
+                get { return own.MarkerTexts()[index]; }
+                set { own.MarkerTexts()[index] = value; }
+            }
             #region IDisposable members
 
             [HandleProcessCorruptedStateExceptions]
@@ -96,6 +119,20 @@ namespace Pelvira.Symbols
             internal McMarkers(McBasicAxis own)
             {
                 ownerAx = own;
+            }
+
+            internal McBasicAxis ownerAx;
+
+            internal int getNumMarker()
+            {
+                return ownerAx.MarkerTexts().Count;
+            }
+
+            /// <summary>The angle at which the markers of a circle axis stand.</summary>
+            public double MarkerAngle
+            {
+                get { return ownerAx.AxisGet("Axis marker angle", 0.0); }
+                set { ownerAx.AxisSet("Axis marker angle", value); }
             }
 
             /// <summary>
@@ -286,6 +323,16 @@ namespace Pelvira.Symbols
             {
                 return isParallelTo(pLine, false, false);
             }
+
+            /// <summary>Whether the line of the axis entity is parallel to this axis (both straight).</summary>
+            public bool isParallelTo(McAxisEntity pLine, bool backThis, bool backLine)
+            {
+                McAxisSpecificLinear own = ownAx;
+                McAxisSpecificLinear line = pLine.Axis;
+                if (own == null || line == null)
+                    return false;
+                return (own.EndPoint - own.StartPoint).IsParallelTo(line.EndPoint - line.StartPoint);
+            }
         }
 
         /// <summary>
@@ -296,6 +343,20 @@ namespace Pelvira.Symbols
             internal McAxisSpecificLinear(McBasicAxis own)
                 : base(own)
             {
+            }
+
+            /// <summary>The start of the axis line.</summary>
+            public Point3d StartPoint
+            {
+                get { return ownAx.AxisGet("Axis start", Point3d.Origin); }
+                set { ownAx.AxisSet("Axis start", value); }
+            }
+
+            /// <summary>The end of the axis line.</summary>
+            public Point3d EndPoint
+            {
+                get { return ownAx.AxisGet("Axis end", Point3d.Origin + Vector3d.XAxis); }
+                set { ownAx.AxisSet("Axis end", value); }
             }
         }
         /// <summary>
@@ -316,6 +377,27 @@ namespace Pelvira.Symbols
                 : base(own)
             {
             }
+
+            /// <summary>The centre of the arc axis.</summary>
+            public Point3d Center
+            {
+                get { return ownAx.AxisGet("Axis center", Point3d.Origin); }
+                set { ownAx.AxisSet("Axis center", value); }
+            }
+
+            /// <summary>The angle at which the arc starts.</summary>
+            public double StartAngle
+            {
+                get { return ownAx.AxisGet("Axis start angle", 0.0); }
+                set { ownAx.AxisSet("Axis start angle", value); }
+            }
+
+            /// <summary>The angle at which the arc ends.</summary>
+            public double EndAngle
+            {
+                get { return ownAx.AxisGet("Axis end angle", 0.0); }
+                set { ownAx.AxisSet("Axis end angle", value); }
+            }
         }
         /// <summary>
         /// The conversion gives null when the axis is not an arc.
@@ -333,6 +415,13 @@ namespace Pelvira.Symbols
             internal McAxisSpecificCirc(McBasicAxis own)
                 : base(own)
             {
+            }
+
+            /// <summary>The centre of the circle axis.</summary>
+            public Point3d Center
+            {
+                get { return ownAx.AxisGet("Axis center", Point3d.Origin); }
+                set { ownAx.AxisSet("Axis center", value); }
             }
         }
         /// <summary>

@@ -9,7 +9,6 @@ namespace Pelvira.Symbols
     using Pelvira.Geometry;
     using Pelvira.DatabaseServices;
 
-    using brilelio;
 
     /// <summary>
     /// Interface for placing range.

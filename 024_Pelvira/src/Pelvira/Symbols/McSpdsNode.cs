@@ -9,7 +9,6 @@ namespace Pelvira.Symbols
 	using Pelvira.Geometry;
 	using Pelvira.DatabaseServices;
 
-	using brilelio;
 
     /// <summary>
     /// Represents Spds node, or group of spds entities.

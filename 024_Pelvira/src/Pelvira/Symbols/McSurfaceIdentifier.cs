@@ -4,8 +4,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Pelvira.Runtime.IM;
-using Multicad.AdditionalServices;
 
 namespace Pelvira.Symbols
 {

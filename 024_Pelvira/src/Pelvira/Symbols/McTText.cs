@@ -7,14 +7,11 @@ namespace Pelvira.Symbols
 	using System.Runtime.ExceptionServices;
 	using System.Runtime.InteropServices;
 	using Microsoft.VisualC;
-	using Microsoft.VisualC.StlClr;
-	using MapiBaseTypes;
 	using Pelvira;
 	using Pelvira.CommonServices;
 	using Pelvira.Geometry;
 	using Pelvira.DatabaseServices;
 
-	using brilelio;
 
     /// <summary>
     /// McTText technology var.
