@@ -107,5 +107,36 @@ namespace Core024.Tests
 			section.Points.RemoveAt(0);
 			Assert.Equal(new[] { new Point3d(10, 0, 0), new Point3d(10, 5, 0) }, section.DbEntity.ObjectProperties.GetProperty("Points").GetValue());
 		}
+
+		/// <summary>
+		/// An axis made as 003's floor plans make one (CreateAxis, then its ends set through the
+		/// linear axis): it keeps its marker text and its ends in the drawing, where the entity's
+		/// properties show them; as a circle axis it has no linear methods.
+		/// </summary>
+		[Fact]
+		public void AxisKeepsItsKindEndsAndMarkerInTheDrawing()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			McAxisEntity axisEntity = new McAxisEntity();
+			axisEntity.Axis.TypeAxis = Axis_type.Axis_type_linear;
+			axisEntity.Axis.Methods.Markers.First.Value = "A";
+			McBasicAxis.McAxisSpecificLinear linear = axisEntity.Axis;
+			linear.StartPoint = new Point3d(0, 5, 0);
+			linear.EndPoint = new Point3d(0, 6, 0);
+			Assert.True(axisEntity.DbEntity.AddToCurrentDocument());
+
+			McAxisEntity found = axisEntity.ID.GetObjectOfType<McAxisEntity>();
+			Assert.Equal(new Point3d(0, 6, 0), found.DbEntity.ObjectProperties.GetProperty("Axis end").GetValue());
+			McBasicAxis.McMarkers markers = found.Axis.Methods.Markers;
+			Assert.Equal(new[] { "A" }, markers.Select(m => m.Value));
+			Assert.Null(markers[1]);
+			Assert.True(((McBasicAxis.McAxisSpecificLinear)found.Axis).isParallelTo(axisEntity));
+
+			found.Axis.TypeAxis = Axis_type.Axis_type_circ;
+			Assert.IsType<McBasicAxis.McAxisSpecificCirc>(axisEntity.Axis.Methods);
+			Assert.Null((McBasicAxis.McAxisSpecificLinear)axisEntity.Axis);
+		}
 	}
 }

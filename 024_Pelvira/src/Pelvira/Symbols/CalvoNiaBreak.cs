@@ -22,6 +22,58 @@ namespace Pelvira.Symbols
         internal unsafe CalvoNiaBreak(IMcBreak* p) : base((IMcCdEntity*)p)
         { }
 
+        /// <summary>A new break: not yet in a document.</summary>
+        public unsafe CalvoNiaBreak() : this((IMcBreak*)null)
+        { }
+
+        /// <summary>The kind of the break line.</summary>
+        public BreakTypes BreakType
+        {
+            get { return NativeGet("BreakType", BreakTypes.Linear); }
+            set { NativeSet("BreakType", value); }
+        }
+
+        /// <summary>The start of the break line.</summary>
+        public Pelvira.Geometry.Point3d StartPoint
+        {
+            get { return NativeGet("StartPoint", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("StartPoint", value); }
+        }
+
+        /// <summary>The end of the break line.</summary>
+        public Pelvira.Geometry.Point3d EndPoint
+        {
+            get { return NativeGet("EndPoint", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("EndPoint", value); }
+        }
+
+        /// <summary>A point of the zone that the break clips.</summary>
+        public Pelvira.Geometry.Point3d ClipZonePoint
+        {
+            get { return NativeGet("ClipZonePoint", Pelvira.Geometry.Point3d.Origin); }
+            set { NativeSet("ClipZonePoint", value); }
+        }
+
+        /// <summary>How the offset of the break is given.</summary>
+        public OffsetTypes OffsetType
+        {
+            get { return NativeGet("OffsetType", OffsetTypes.FreeOffset); }
+            set { NativeSet("OffsetType", value); }
+        }
+
+        /// <summary>The offset of the break.</summary>
+        public double Offset
+        {
+            get { return NativeGet("Offset", 0.0); }
+            set { NativeSet("Offset", value); }
+        }
+
+        /// <summary>Whether the break was changed by moving one of its grip points (set by the engine).</summary>
+        public bool IsChangedByGripPoint
+        {
+            get { return NativeGet("IsChangedByGripPoint", false); }
+        }
+
         /// <summary>
         /// Returns the break interface. It is queried once from GetIntPtr() and then cached until
         /// mcs_reset.
@@ -79,7 +131,8 @@ namespace Pelvira.Symbols
             /// <summary>
             /// Трубчатый.
             /// </summary>
-            Tubular = 5
+            Tubular = 5,
+            btOffset = 6
         }
 
         /// <summary>
@@ -94,7 +147,8 @@ namespace Pelvira.Symbols
             /// <summary>
             /// Ортогональное смещение.
             /// </summary>
-            OrtoOffset = 2
+            OrtoOffset = 2,
+            otOffsetFromManyClips = 3
         }
     }
 }

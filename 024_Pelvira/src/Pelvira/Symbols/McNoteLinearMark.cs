@@ -33,6 +33,72 @@ namespace Pelvira.Symbols
         internal unsafe McNoteLinearMark(IMcEntityLinearMark* p) : base((IMcCdEntity*)p)
         { }
 
+        /// <summary>A new linear mark: not yet in a document.</summary>
+        public unsafe McNoteLinearMark() : this((IMcEntityLinearMark*)null)
+        { }
+
+        /// <summary>The first end of the marked length.</summary>
+        public Point3d FirstPnt
+        {
+            get { return NativeGet("FirstPnt", Point3d.Origin); }
+            set { NativeSet("FirstPnt", value); }
+        }
+
+        /// <summary>The second end of the marked length.</summary>
+        public Point3d SecondPnt
+        {
+            get { return NativeGet("SecondPnt", Point3d.Origin); }
+            set { NativeSet("SecondPnt", value); }
+        }
+
+        /// <summary>The position of the text.</summary>
+        public Point3d PntText
+        {
+            get { return NativeGet("PntText", Point3d.Origin); }
+            set { NativeSet("PntText", value); }
+        }
+
+        /// <summary>The object and parameter the first end is bound to (the mark keeps its own copy).</summary>
+        public McGeomParam FirstGeomParam
+        {
+            get { return new McGeomParam(NativeGet("FirstGeomParam", new McGeomParam())); }
+            set { NativeSet("FirstGeomParam", new McGeomParam(value)); }
+        }
+
+        /// <summary>The object and parameter the second end is bound to.</summary>
+        public McGeomParam SecondGeomParam
+        {
+            get { return new McGeomParam(NativeGet("SecondGeomParam", new McGeomParam())); }
+            set { NativeSet("SecondGeomParam", new McGeomParam(value)); }
+        }
+
+        /// <summary>The text above the shelf.</summary>
+        public string FirstLine
+        {
+            get { return NativeGet("FirstLine", ""); }
+            set { NativeSet("FirstLine", value); }
+        }
+
+        /// <summary>The text below the shelf.</summary>
+        public string SecondLine
+        {
+            get { return NativeGet("SecondLine", ""); }
+            set { NativeSet("SecondLine", value); }
+        }
+
+        /// <summary>The arrow of the leader.</summary>
+        public Arrows Arrow
+        {
+            get { return NativeGet("Arrow", Arrows.Dotsmall); }
+            set { NativeSet("Arrow", value); }
+        }
+
+        /// <summary>The leader of the mark.</summary>
+        public unsafe McBaseLeader Leader
+        {
+            get { return new McBaseLeader(Module1.GetLeader(this)); }
+        }
+
         /// <summary>
         /// Lazily queries the linear-mark interface from the base object's pointer and caches it in
         /// m_pClass.

@@ -22,6 +22,23 @@ namespace Pelvira.Symbols
 		/// The pointer goes to the base as an IMcCdEntity. The node cache starts empty.
 		/// </summary>
 		unsafe internal McSpdsNode(ISpdsNode* p) : base((IMcCdEntity*)p) { }
+
+		/// <summary>A new node mark: not yet in a document.</summary>
+		unsafe public McSpdsNode() : this((ISpdsNode*)null) { }
+
+        /// <summary>The designation of the node.</summary>
+        public string Text
+        {
+            get { return NativeGet("Text", ""); }
+            set { NativeSet("Text", value); }
+        }
+
+        /// <summary>The point the mark stands at.</summary>
+        public Point3d Position
+        {
+            get { return NativeGet("Position", Point3d.Origin); }
+            set { NativeSet("Position", value); }
+        }
 		/// <summary>
 		/// Fetches the node interface lazily and keeps it until mcs_reset.
 		/// </summary>
