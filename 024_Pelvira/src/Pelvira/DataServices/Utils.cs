@@ -1,7 +1,6 @@
 using System;
 using Microsoft.VisualC;
 
-using Multicad.Transaction;
 using Pelvira.DataServices;
 using Pelvira.Symbols;
 using Pelvira;
@@ -20,6 +19,7 @@ namespace Pelvira.DataServices {
       /// The same native pointer is passed to the base as IMcCalculator; this class keeps its own
       /// cache for the wider interface.
       /// </summary>
+      public McNetCalculator() { }
       internal unsafe McNetCalculator(IMcNetCalculator* p) : base((IMcCalculator*)p) { }
       //
       internal unsafe IMcNetCalculator* GetImpObj() {

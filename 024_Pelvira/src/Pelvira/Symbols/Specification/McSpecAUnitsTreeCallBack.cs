@@ -5,11 +5,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using Pelvira.DatabaseServices;
-using Multicad.DotNetStub;
 using Pelvira.Geometry;
-using Pelvira.Symbols.LayoutDesign;
-using Pelvira.Symbols.LayoutDesign.Calculations;
-using Pelvira.Symbols.LayoutDesign.MultiplicityCount;
 
 namespace Pelvira.Symbols.Specification
 {
