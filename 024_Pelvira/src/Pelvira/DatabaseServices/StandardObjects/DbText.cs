@@ -43,6 +43,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static new readonly Guid TypeID = StdObjectClassIds.Text;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbText() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The text.</summary>
+		public Pelvira.Geometry.TextGeom Text
+		{
+			get { return Geometry == null ? null : Geometry.Text; }
+			set { Geometry = new Pelvira.Geometry.EntityGeometry(value); }
+		}
 		/// <summary>
 		/// Implicit conversion: builds a new DbText and assigns the text through Text.
 		/// </summary>

@@ -43,6 +43,31 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static new readonly Guid TypeID = StdObjectClassIds.Circle;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbCircle() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The circle as a full arc.</summary>
+		public Pelvira.Geometry.CircArc3d Arc
+		{
+			get { return Geometry == null ? null : Geometry.CircArc; }
+			set { Geometry = value; }
+		}
+
+		/// <summary>The centre of the circle.</summary>
+		public Pelvira.Geometry.Point3d Center
+		{
+			get { return Arc == null ? Pelvira.Geometry.Point3d.Origin : Arc.Center; }
+		}
 		/// <summary>
 		/// Implicit conversion from CircArc3d, the same source type DbCircArc converts from; the
 		/// value is assigned through Arc.

@@ -6,7 +6,7 @@ namespace Pelvira.DatabaseServices.StandardObjects
 	/// <summary>
 	/// Class of MultiCAD geometry entity.
 	/// </summary>
-	public class DbGeometry : McObject
+	public partial class DbGeometry : McEntity
 	{
 		#region Import object (OOP Invoke Mode)
 
@@ -46,6 +46,29 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static readonly Guid TypeID = StdObjectClassIds.Geometry;
+
+		internal unsafe DbGeometry(IMcEntity* p) : base(p)
+		{
+		}
+
+		/// <summary>A new geometric object, not yet in a document.</summary>
+		public unsafe DbGeometry() : this((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The geometry of the object, held by its native entity.</summary>
+		public Pelvira.Geometry.EntityGeometry Geometry
+		{
+			get { return NativeGet<Pelvira.Geometry.EntityGeometry>("Geometry", null); }
+			set { NativeSet("Geometry", value); }
+		}
 	}
 
 }

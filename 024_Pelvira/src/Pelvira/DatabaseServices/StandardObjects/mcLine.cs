@@ -44,6 +44,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 
 		#endregion
 
+		public static new readonly Guid TypeID = StdObjectClassIds.Line;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbLine() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The segment of the line.</summary>
+		public Pelvira.Geometry.LineSeg3d Line
+		{
+			get { return Geometry == null ? null : Geometry.LineSeg; }
+			set { Geometry = value; }
+		}
+
 		/// <summary>
 		/// Implicit conversion: builds a new DbLine and assigns the segment through Line.
 		/// </summary>

@@ -43,6 +43,29 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static new readonly Guid TypeID = StdObjectClassIds.Point;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbPoint() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The position of the point.</summary>
+		public Pelvira.Geometry.Point3d Position
+		{
+			get { return NativeGet("Position", Pelvira.Geometry.Point3d.Origin); }
+			set
+			{
+				NativeSet("Position", value);
+				Geometry = new Pelvira.Geometry.EntityGeometry(value);
+			}
+		}
 	}
 }
 

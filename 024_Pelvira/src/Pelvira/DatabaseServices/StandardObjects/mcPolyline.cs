@@ -43,6 +43,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static new readonly Guid TypeID = StdObjectClassIds.Polyline;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbPolyline() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The polyline.</summary>
+		public Pelvira.Geometry.Polyline3d Polyline
+		{
+			get { return Geometry == null ? null : Geometry.Polyline; }
+			set { Geometry = value; }
+		}
 		/// <summary>
 		/// Implicit conversion: builds a new DbPolyline and assigns the polyline through Polyline.
 		/// </summary>

@@ -43,6 +43,18 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static new readonly Guid TypeID = StdObjectClassIds.Ray;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbRay() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
 	}
 }
 

@@ -43,6 +43,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 
 		#endregion
 
+		public static new readonly Guid TypeID = StdObjectClassIds.XLine;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbXLine() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The construction line.</summary>
+		public Pelvira.Geometry.Line3d XLine
+		{
+			get { return Geometry == null ? null : Geometry.AsCurve() as Pelvira.Geometry.Line3d; }
+			set { Geometry = value; }
+		}
+
 		/// <summary>
 		/// Implicit conversion: builds a new DbXLine from the infinite line through XLine.
 		/// </summary>
