@@ -2,7 +2,6 @@ using Pelvira.Geometry;
 using Pelvira.Runtime;
 using System.Security;
 using System.Security.Permissions;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.DatabaseServices
 {
