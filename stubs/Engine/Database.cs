@@ -55,7 +55,7 @@ namespace Pelvira.Engine
 	/// An object of the engine that managed wrappers point at: its native pointer and its
 	/// properties, kept in groups (object, custom, system ... properties).
 	/// </summary>
-	public abstract class EngineObject
+	public abstract partial class EngineObject
 	{
 		private readonly Dictionary<int, Dictionary<string, object>> groups = new Dictionary<int, Dictionary<string, object>>();
 
@@ -122,7 +122,7 @@ namespace Pelvira.Engine
 	}
 
 	/// <summary>A document with its drawing.</summary>
-	public sealed class Drawing : EngineObject
+	public sealed partial class Drawing : EngineObject
 	{
 		private readonly Dictionary<Guid, DrawingObject> objects = new Dictionary<Guid, DrawingObject>();
 		private readonly Dictionary<long, DrawingObject> byHandle = new Dictionary<long, DrawingObject>();

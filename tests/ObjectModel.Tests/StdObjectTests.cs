@@ -41,5 +41,28 @@ namespace ObjectModel.Tests
 			Assert.Equal(4, poly.Vertices.Count);
 			Assert.Equal(300, poly.Length, 9);
 		}
+
+		[Fact]
+		public void UndoPointTakesTheDrawingBackToItsStart()
+		{
+			DbLine kept = new LineSeg3d(Point3d.Origin, new Point3d(5, 0, 0));
+			kept.DbEntity.AddToCurrentDocument();
+			DbLine erased = new LineSeg3d(Point3d.Origin, new Point3d(0, 5, 0));
+			erased.DbEntity.AddToCurrentDocument();
+			McObjectId erasedId = erased.ID;
+
+			// As 008 does when a placement fails.
+			McUndoPoint undoPoint = new McUndoPoint(true);
+			kept.Line = new LineSeg3d(Point3d.Origin, new Point3d(7, 0, 0));
+			erased.DbEntity.Erase();
+			DbLine added = new LineSeg3d(Point3d.Origin, new Point3d(1, 1, 0));
+			added.DbEntity.AddToCurrentDocument();
+			undoPoint.Undo();
+			undoPoint.Dispose();
+
+			Assert.Equal(5, kept.Line.Length, 9);
+			Assert.Same(erased, erasedId.GetObject());
+			Assert.True(added.ID.IsNull);
+		}
 	}
 }

@@ -33,6 +33,45 @@ namespace Pelvira.DatabaseServices
 	    base.mcs_reset( bCallFromDispose);
 	}
 
+	/// <summary>The thread that made the undo point, the only one that stops it on dispose.</summary>
+	private uint m_dwOwnerThreadId;
+
+	internal McUndoPoint(IMcUndoPoint* p)
+	{
+	    m_pPtr = (IMcObject*)p;
+	    m_dwOwnerThreadId = Module1.GetCurrentThreadId();
+	}
+
+	/// <summary>A new undo point of the active document, not started yet.</summary>
+	public McUndoPoint() : this(false)
+	{
+	}
+
+	/// <summary>A new undo point of the active document, started at once when bStart is true.</summary>
+	public McUndoPoint(bool bStart) : this((IMcUndoPoint*)new Pelvira.Engine.UndoGroup().Native)
+	{
+	    if (bStart)
+		Start();
+	}
+
+	/// <summary>Starts the group: the changes from now on can be undone.</summary>
+	public void Start()
+	{
+	    Pelvira.Engine.UndoGroup.FromNative(GetImpObj()).Start();
+	}
+
+	/// <summary>Closes the group: its changes stay.</summary>
+	public void Stop()
+	{
+	    Pelvira.Engine.UndoGroup.FromNative(GetImpObj()).Stop();
+	}
+
+	/// <summary>Undoes the changes made since the start.</summary>
+	public void Undo()
+	{
+	    Pelvira.Engine.UndoGroup.FromNative(GetImpObj()).Undo();
+	}
+
 	private void Dispose_IMcUndoPoint()
 	{
 		// The undo group is only stopped on the thread that owns it. From any other thread,
