@@ -16,6 +16,9 @@ internal static class StdObjectClassIds
 	internal static readonly Guid Text = new Guid("6B2D5E05-7C41-4A8E-9F13-2D5A8C7E1B40");
 	internal static readonly Guid Ray = new Guid("6B2D5E06-7C41-4A8E-9F13-2D5A8C7E1B40");
 	internal static readonly Guid XLine = new Guid("6B2D5E07-7C41-4A8E-9F13-2D5A8C7E1B40");
+	internal static readonly Guid Spline = new Guid("6B2D5E08-7C41-4A8E-9F13-2D5A8C7E1B40");
+	internal static readonly Guid Arc = new Guid("6B2D5E09-7C41-4A8E-9F13-2D5A8C7E1B40");
+	internal static readonly Guid EllipticArc = new Guid("6B2D5E0A-7C41-4A8E-9F13-2D5A8C7E1B40");
 }
 
 internal struct IMcLine { }
@@ -115,6 +118,51 @@ internal partial class TextHandle
 	internal unsafe TextHandle(IUnknown* unknown)
 	{
 		NativePointer = (IMcText*)unknown;
+	}
+
+	private unsafe void OnFinalize()
+	{
+		NativePointer = null;
+	}
+}
+
+internal struct IMcSpline { }
+
+internal partial class SplinePtr
+{
+	internal unsafe SplinePtr(IUnknown* unknown)
+	{
+		Handle = (IMcSpline*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}
+
+internal struct IMcArc { }
+
+internal partial class ArcPtr
+{
+	internal unsafe ArcPtr(IUnknown* unknown)
+	{
+		Handle = (IMcArc*)unknown;
+	}
+
+	private unsafe void Release()
+	{
+		Handle = null;
+	}
+}
+
+internal struct IMcEllipticArc { }
+
+internal partial class EllipticArcHandle
+{
+	internal unsafe EllipticArcHandle(IUnknown* unknown)
+	{
+		NativePointer = (IMcEllipticArc*)unknown;
 	}
 
 	private unsafe void OnFinalize()

@@ -43,6 +43,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 	    base.mcs_reset( bCallFromDispose);
 	}
 
+	public static new readonly Guid TypeID = StdObjectClassIds.EllipticArc;
+
+	/// <summary>A new elliptic arc, not yet in a document.</summary>
+	public DbEllipticArc() : base((IMcEntity*)null)
+	{
+	}
+
+	public override Guid ClassID
+	{
+		get { return TypeID; }
+	}
+
+	/// <summary>The elliptic arc.</summary>
+	public EllipArc3d EllipArc
+	{
+		get { return Geometry == null ? null : Geometry.AsCurve() as EllipArc3d; }
+		set { Geometry = value; }
+	}
+
 	/// <summary> Implicit conversion from elliptic arc</summary>
 	public static implicit operator DbEllipticArc( EllipArc3d obj)
 	{

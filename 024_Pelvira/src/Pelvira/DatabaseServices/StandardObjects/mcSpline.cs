@@ -43,6 +43,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		}
 
 		#endregion
+
+		public static new readonly Guid TypeID = StdObjectClassIds.Spline;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbSpline() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The spline.</summary>
+		public Pelvira.Geometry.NurbCurve3d Spline
+		{
+			get { return Geometry == null ? null : Geometry.AsCurve() as Pelvira.Geometry.NurbCurve3d; }
+			set { Geometry = value; }
+		}
 		/// <summary>
 		/// Implicit conversion: builds a new DbSpline and assigns the NURBS curve through Spline.
 		/// </summary>

@@ -44,6 +44,25 @@ namespace Pelvira.DatabaseServices.StandardObjects
 
 		#endregion
 
+		public static new readonly Guid TypeID = StdObjectClassIds.Arc;
+
+		/// <summary>A new object, not yet in a document.</summary>
+		public unsafe DbCircArc() : base((IMcEntity*)null)
+		{
+		}
+
+		public override Guid ClassID
+		{
+			get { return TypeID; }
+		}
+
+		/// <summary>The arc.</summary>
+		public Pelvira.Geometry.CircArc3d Arc
+		{
+			get { return Geometry == null ? null : Geometry.CircArc; }
+			set { Geometry = value; }
+		}
+
 		/// <summary>
 		/// Implicit conversion: builds a new DbCircArc and assigns the arc through Arc.
 		/// </summary>
