@@ -1,5 +1,6 @@
 // Stand-in for the native side of the standard geometric objects (DbLine, DbPolyline, DbCircle,
-// DbText, splines, arcs, rays, construction lines, curves): their class ids and native interfaces,
+// DbText, splines, arcs, rays, construction lines, curves), images, foreign entities and text
+// styles: their class ids and native interfaces,
 // taken from the object's IUnknown (in the engine stand-in every interface of an object is the
 // object's own pointer; a release lets go of the wrapper's reference only). The geometry of such an
 // object is held by its native entity as an EntityGeometry. Compiled into the core.
@@ -168,5 +169,50 @@ internal partial class EllipticArcHandle
 	private unsafe void OnFinalize()
 	{
 		NativePointer = null;
+	}
+}
+
+internal struct IMcImageRef { }
+
+internal partial class ImageRefHandle
+{
+	internal unsafe ImageRefHandle(IUnknown* unknown)
+	{
+		NativePointer = (IMcImageRef*)unknown;
+	}
+
+	private unsafe void OnFinalize()
+	{
+		NativePointer = null;
+	}
+}
+
+internal struct IMcAlienEntity { }
+
+internal partial class AlienEntityHandle
+{
+	internal unsafe AlienEntityHandle(IUnknown* unknown)
+	{
+		NativePointer = (IMcAlienEntity*)unknown;
+	}
+
+	private unsafe void OnFinalize()
+	{
+		NativePointer = null;
+	}
+}
+
+internal struct IMcTextStyle { }
+
+internal partial class McTextStyleHandle
+{
+	internal unsafe McTextStyleHandle(IUnknown* unknown)
+	{
+		TextStylePtr = (IMcTextStyle*)unknown;
+	}
+
+	private unsafe void ReleasePointer()
+	{
+		TextStylePtr = null;
 	}
 }

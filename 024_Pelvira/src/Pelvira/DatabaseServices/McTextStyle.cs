@@ -1,12 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
-using PelviraNative.MapBase;
-using Pelvira.CustomJig;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Pelvira.ApplicationServices;
-using PelviraUnit;
 
 namespace Pelvira.DatabaseServices
 {
