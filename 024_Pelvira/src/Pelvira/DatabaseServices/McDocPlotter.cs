@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
@@ -38,6 +39,92 @@ namespace Pelvira.DatabaseServices
 	}
 
 	/// <summary> dispose of instance</summary>
+	/// <summary>A plotter of the host, with no device selected.</summary>
+	public McDocPlotter()
+	{
+	    m_pPtr = (IMcObject*)new Pelvira.Engine.Plotter().Native;
+	}
+
+	private Pelvira.Engine.Plotter Plotter
+	{
+	    get { return Pelvira.Engine.Plotter.FromNative(GetImpObj()); }
+	}
+
+	/// <summary>The names of the host's plot devices.</summary>
+	public List<string> EnumerateDevices()
+	{
+	    return Pelvira.Engine.Plotter.Devices.ConvertAll(d => d.Name);
+	}
+
+	public bool SelectDevice(string name)
+	{
+	    return Plotter.SelectDevice(name);
+	}
+
+	/// <summary>The plot styles of the selected device; null when none is selected.</summary>
+	public List<string> EnumerateStyles()
+	{
+	    return Plotter.Device == null ? null : new List<string>(Plotter.Device.Styles);
+	}
+
+	/// <summary>The paper sizes of the selected device, by keyword and by display name; their count.</summary>
+	public int EnumerateMedia(out List<string> keywords, out List<string> medias)
+	{
+	    keywords = null;
+	    medias = null;
+	    if (Plotter.Device == null)
+		return 0;
+	    keywords = Plotter.Device.Media.ConvertAll(m => m.Keyword);
+	    medias = Plotter.Device.Media.ConvertAll(m => m.Name);
+	    return keywords.Count;
+	}
+
+	public bool SelectMedia(string keyword)
+	{
+	    return Plotter.SelectMedia(keyword);
+	}
+
+	/// <summary>The margins of the selected paper size; false when none is selected.</summary>
+	public bool GetPlotPaperMargins(out double left, out double bottom, out double right, out double top)
+	{
+	    Pelvira.Engine.PlotMedia media = Plotter.Media;
+	    left = bottom = right = top = 0;
+	    if (media == null)
+		return false;
+	    left = media.Left;
+	    bottom = media.Bottom;
+	    right = media.Right;
+	    top = media.Top;
+	    return true;
+	}
+
+	/// <summary>The size of the selected paper; false when none is selected.</summary>
+	public bool GetPlotPaperSize(out double width, out double height)
+	{
+	    Pelvira.Engine.PlotMedia media = Plotter.Media;
+	    width = media == null ? 0 : media.Width;
+	    height = media == null ? 0 : media.Height;
+	    return media != null;
+	}
+
+	/// <summary>Whether the plot is shown before it is printed; false when no device is selected.</summary>
+	public bool SetPreview(bool preview)
+	{
+	    if (Plotter.Device == null)
+		return false;
+	    Plotter.Preview = preview;
+	    return true;
+	}
+
+	/// <summary>
+	/// Plots an area of a document (the active one when null) on the selected device and paper, with
+	/// the host's plot options and the job's name.
+	/// </summary>
+	public bool Plot(McDocument document, Pelvira.Geometry.BoundBlock area, int options, bool center, string jobName)
+	{
+	    return Plotter.Plot(McDocument.DrawingOf(document ?? McDocument.ActiveDocument));
+	}
+
 	[HandleProcessCorruptedStateExceptions( )]
 	protected override void Dispose( [MarshalAs(UnmanagedType.U1)]bool disposing)
 	{
