@@ -117,10 +117,10 @@ namespace Pelvira.DatabaseServices
 	}
 
 	/// <summary>
-	/// Plots an area of a document (the active one when null) on the selected device and paper, with
-	/// the host's plot options and the job's name.
+	/// Plots an area of a document (the active one when null) on the selected device and paper; the
+	/// mode, flag and name are the host's plot options, which the console host has no use for.
 	/// </summary>
-	public bool Plot(McDocument document, Pelvira.Geometry.BoundBlock area, int options, bool center, string jobName)
+	public bool Plot(McDocument document, Pelvira.Geometry.BoundBlock area, int mode, bool flag, string name)
 	{
 	    return Plotter.Plot(McDocument.DrawingOf(document ?? McDocument.ActiveDocument));
 	}
