@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
-using Renlelia.Types.Geometry;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using System.Runtime.InteropServices.ComTypes;
