@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using Pelvira;
 using Pelvira.Engine;
 using Pelvira.Geometry;
 using Pelvira.Services;
@@ -36,6 +39,36 @@ namespace Core024.Tests
 			Assert.Null(builder.BuildContour(ContourBuildMethod.Rectangle));
 			Assert.Equal(new Point3d(1, 1, 0), first);
 			Assert.Equal(ContourBuildMethod.RectangleBy3Points, builder.GetLastMethod());
+		}
+
+		/// <summary>
+		/// Geometry cut by a closed contour as 008 cuts a bar or a view: a segment and a circle
+		/// that cross it are split at the crossings and each piece goes in or out; a polyline
+		/// inside goes whole; with coincident parts deleted, a segment on the contour goes nowhere.
+		/// </summary>
+		[Fact]
+		public void GeometryCutByAContourIsSplitInsideAndOutside()
+		{
+			Polyline3d square = new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0), new Point3d(0, 10, 0) });
+			square.SetClosed(true, false);
+			EntityGeometry[] geometry =
+			{
+				new LineSeg3d(new Point3d(-5, 5, 0), new Point3d(15, 5, 0)),
+				new CircArc3d(new Point3d(5, 10, 0), Vector3d.ZAxis, 3),
+				new Polyline3d(new[] { new Point3d(1, 1, 0), new Point3d(2, 1, 0), new Point3d(2, 2, 0) }),
+			};
+			McCutter cutter = new McCutter();
+			Assert.Equal(hresult.s_Ok, cutter.Cut(geometry, square));
+			Assert.Equal(3, cutter.GetInnerGeometry().Count);
+			Assert.Equal(12 + 3 * Math.PI, cutter.GetInnerGeometry().Sum(g => g.AsCurve().GetLength()), 6);
+			Assert.Same(geometry[2], cutter.GetInnerGeometry().Last());
+			Assert.Equal(3, cutter.GetOuterGeometry().Count);
+			Assert.Equal(10 + 3 * Math.PI, cutter.GetOuterGeometry().Sum(g => g.AsCurve().GetLength()), 6);
+
+			cutter = new McCutter(new CutterParameters { CreateOutside = false, DeleteCoincident = true });
+			Assert.Equal(hresult.s_Ok, cutter.Cut(new EntityGeometry[] { new LineSeg3d(new Point3d(0, 0, 0), new Point3d(10, 0, 0)), geometry[0] }, square));
+			Assert.Equal(10.0, cutter.GetInnerGeometry().Single().AsCurve().GetLength(), 6);
+			Assert.Empty(cutter.GetOuterGeometry());
 		}
 	}
 }

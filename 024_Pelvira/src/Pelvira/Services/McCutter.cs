@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
-using Renlelia.Types.Geometry;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
