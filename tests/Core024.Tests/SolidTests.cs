@@ -1,4 +1,7 @@
+using System.Linq;
 using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Xunit;
@@ -40,6 +43,39 @@ namespace Core024.Tests
 			Assert.Equal(1, moved.NumberOfFeatures);
 			Assert.Equal(new Point3d(100, 50, 110), moved.Bounds.GetMaximumPoint());
 			Assert.Equal(new Point3d(100, 50, 10), fragment.Bounds.GetMaximumPoint());
+		}
+	}
+
+	[Collection("host")]
+	public class Mc3dSolidTests
+	{
+		/// <summary>
+		/// A solid in the drawing, as 008's 3D test command makes one: its features are made in its
+		/// document, name it as their solid and keep their parameters when found again by their
+		/// ids; its body is the one it keeps.
+		/// </summary>
+		[Fact]
+		public void FeaturesAddedToASolidAreFoundWithTheirParameters()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			Mc3dSolid solid = new Mc3dSolid();
+			Assert.True(solid.DbEntity.AddToCurrentDocument());
+			PlanarSketch sketch = solid.AddPlanarSketch();
+			Assert.False(sketch.ID.IsNull);
+
+			ExtrudeFeature extrude = solid.AddExtrudeFeature(sketch.ID, 25, 0.1, FeatureExtentDirection.Symmetric);
+			ExtrudeFeature found = extrude.ID.GetObjectOfType<ExtrudeFeature>();
+			Assert.Equal(25.0, found.Distance);
+			Assert.Equal(FeatureExtentDirection.Symmetric, found.Direction);
+			Assert.Equal(sketch.ID, found.ProfileID);
+			Assert.Same(solid, found.HostSolid);
+
+			ChamferFeature chamfer = solid.AddChamferFeature(new McObjectId[0], ChamferType.TwoDistances, ChamferSetbackType.Flat, 2, 4, 0);
+			Assert.Equal(4.0, chamfer.Distance2);
+			Assert.Equal(ChamferType.TwoDistances, chamfer.ChamferType);
+			Assert.Same(solid.GetSolidBody(), solid.GetSolidBody());
 		}
 	}
 }

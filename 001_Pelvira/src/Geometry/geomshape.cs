@@ -71,6 +71,13 @@ namespace Pelvira.Geometry {
         /// 3; it leaves out kDimArrow, kMesh, kText, kHatch, kComponent and higher bits.
         /// </summary>
         kAllEntities = 8388355,
+        /// <summary>
+        /// The names that the 3D model's calls (Pelvira.Mc3D) use: the surfaces of a volume, the
+        /// entities of the top level, and those with the components' own.
+        /// </summary>
+        SURFACES = kSurfaceEntities,
+        TOP_KERNEL = kAllEntities,
+        ALL_KERNEL = kAllEntities | kComponent,
     }
 
     /// <summary>

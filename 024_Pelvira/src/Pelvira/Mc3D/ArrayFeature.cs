@@ -31,7 +31,7 @@ namespace Pelvira.Mc3D
     /// на тот же принцип построения, что используется для моделей, генерирующих точные данные.)
     /// </br>
 	/// </summary>
-    public class ArrayFeature : FeatureEntity
+    public partial class ArrayFeature : FeatureEntity
 	{
         #region Загрузка интерфейсного указателя
         /// <summary>

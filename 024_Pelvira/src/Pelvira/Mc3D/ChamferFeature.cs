@@ -9,7 +9,7 @@ namespace Pelvira.Mc3D
     /// <summary>
     /// Шаг проектирования - фаска для ребер тела.
     /// </summary>
-    public class ChamferFeature : EdgeFeature
+    public partial class ChamferFeature : EdgeFeature
     {
         /// <summary>
         /// Chamfer pointer, hiding the EdgeFeature cache.

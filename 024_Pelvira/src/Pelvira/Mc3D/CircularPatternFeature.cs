@@ -37,7 +37,7 @@ namespace Pelvira.Mc3D
     /// на тот же принцип построения, что используется для моделей, генерирующих точные данные.)
     /// </br>
 	/// </summary>
-	public class CircularPatternFeature : ArrayFeature
+	public partial class CircularPatternFeature : ArrayFeature
 	{
         #region Загрузка интерфейсного указателя
         /// <summary>

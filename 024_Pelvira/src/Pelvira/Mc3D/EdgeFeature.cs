@@ -8,7 +8,7 @@ namespace Pelvira.Mc3D
     /// <summary>
     /// Ребра тела для скругления или фаски.
     /// </summary>
-    public class EdgeFeature : FeatureEntity
+    public partial class EdgeFeature : FeatureEntity
     {
         /// <summary>
         /// Edge-feature pointer shared by chamfer and fillet, hiding the FeatureEntity cache.

@@ -9,7 +9,7 @@ namespace Pelvira.Mc3D
     /// <summary>
     /// Шаг проектирования - скругление ребер тела.
     /// </summary>
-    public class FilletFeature : EdgeFeature
+    public partial class FilletFeature : EdgeFeature
     {       
         /// <summary>
         /// Fillet pointer, hiding the EdgeFeature cache.

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 
-using Multicad.Constructive;
 using Pelvira.Geometry;
-using Multicad.TransientGraphics;
 using Pelvira.DatabaseServices;
 
 namespace Pelvira.Mc3D

@@ -1,7 +1,6 @@
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using System.Collections.Generic;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

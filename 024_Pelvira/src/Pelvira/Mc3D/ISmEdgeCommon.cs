@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using System.Collections.Generic;
 using System.Security;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

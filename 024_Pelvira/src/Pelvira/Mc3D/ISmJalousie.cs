@@ -2,7 +2,6 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using System.Security;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

@@ -1,6 +1,5 @@
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
-using vc.cppcli.attributes.w;
 
 namespace Pelvira.Mc3D
 {

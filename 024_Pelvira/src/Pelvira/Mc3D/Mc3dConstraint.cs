@@ -10,7 +10,7 @@ namespace Pelvira.Mc3D
 	/// Представляет объект задания ограничений.
 	/// </summary>
 	/// <seealso cref="Pelvira.DatabaseServices.McObject"/>
-	public class Mc3dConstraint : McObject
+	public partial class Mc3dConstraint : McObject
 	{
 
 		/// <summary>

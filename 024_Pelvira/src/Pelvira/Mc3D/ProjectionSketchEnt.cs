@@ -5,7 +5,7 @@ using Pelvira.Geometry;
 
 namespace Pelvira.Mc3D
 {
-    public class ProjectionSketchEnt : HistoryItem
+    public partial class ProjectionSketchEnt : HistoryItem
     {
         /// <summary>
         /// Cached native pointer. It is excluded from serialization because a raw pointer has no
