@@ -37,6 +37,11 @@ internal struct IMcPlanarSketch { }
 internal struct IMcProjSketchEnt { }
 internal struct IMcSketchProfile { }
 internal struct IMc3dHistoryItem { }
+internal struct IMc3dCoordSysObject { }
+internal struct IMc3dWorkAxis { }
+internal struct IMc3dWorkPlane { }
+internal struct IMc3dWorkPoint { }
+internal struct IMc3dHole { }
 internal struct Mc3dHistItemErroInfo { }
 
 /// <summary>The native index of an element of an array feature.</summary>
@@ -190,6 +195,30 @@ internal partial class NetFeatureEntityHandle
 {
 	internal unsafe NetFeatureEntityHandle(IUnknown* unknown) { NetFeatureEntityPointer = (IMcNet3dFeatureEntity*)unknown; }
 	private unsafe void Release() { NetFeatureEntityPointer = null; }
+}
+
+internal partial class CoordSysObjectHandle
+{
+	internal unsafe CoordSysObjectHandle(IUnknown* unknown) { Pointer = (IMc3dCoordSysObject*)unknown; }
+	private unsafe void ReleaseUnmanaged() { Pointer = null; }
+}
+
+internal partial class WorkAxisHandle
+{
+	internal unsafe WorkAxisHandle(IUnknown* unknown) { Pointer = (IMc3dWorkAxis*)unknown; }
+	private unsafe void ReleaseUnmanaged() { Pointer = null; }
+}
+
+internal partial class WorkPlaneHandle
+{
+	internal unsafe WorkPlaneHandle(IUnknown* unknown) { Pointer = (IMc3dWorkPlane*)unknown; }
+	private unsafe void ReleaseUnmanaged() { Pointer = null; }
+}
+
+internal partial class WorkPointHandle
+{
+	internal unsafe WorkPointHandle(IUnknown* unknown) { Pointer = (IMc3dWorkPoint*)unknown; }
+	private unsafe void ReleaseUnmanaged() { Pointer = null; }
 }
 
 internal partial class Module1
@@ -483,6 +512,58 @@ namespace Pelvira.Mc3D
 		public double Distance { get { return Param("Distance", 0.0); } set { SetParam("Distance", value); } }
 		public double Distance2 { get { return Param("Distance2", 0.0); } set { SetParam("Distance2", value); } }
 		public double Angle { get { return Param("Angle", 0.0); } set { SetParam("Angle", value); } }
+	}
+
+	public partial class BooleanFeature
+	{
+		/// <summary>The other bodies that the operation joins, cuts or intersects.</summary>
+		internal List<McObjectId> GetOtherItems() { return new List<McObjectId>(ParamList<McObjectId>("OtherItems")); }
+	}
+
+	public partial class SketchProfile
+	{
+		/// <summary>Adds or removes the region of the sketch that the line crosses: the modeller stand-in finds no regions.</summary>
+		internal bool AddOrRemoveRegionByLine(Line3d line) { return false; }
+	}
+
+	public partial class CoordSysObject
+	{
+		public List<Mc3dConstraint> GetAttached3dConstraints() { return new List<Mc3dConstraint>(); }
+
+		public bool CanBeConstrainted { get { return false; } }
+	}
+
+	public partial class DrawingView
+	{
+		/// <summary>A child view is aligned on its parent view.</summary>
+		public bool AlignOnParent { get { return Param("AlignOnParent", false); } set { SetParam("AlignOnParent", value); } }
+		public McObjectId SectionID { get { return Param("Section", McObjectId.Null); } set { SetParam("Section", value); } }
+		public McObjectId ParentViewID { get { return Param("ParentView", McObjectId.Null); } set { SetParam("ParentView", value); } }
+		public ViewDirectionType DirectionType { get { return Param("Direction", ViewDirectionType.kViewNone); } set { SetParam("Direction", value); } }
+		public Plane3d ViewPlane { get { return Param<Plane3d>("ViewPlane", null); } set { SetParam("ViewPlane", value); } }
+		public Plane3d ProjPlane { get { return Param<Plane3d>("ProjPlane", null); } set { SetParam("ProjPlane", value); } }
+		public bool ShowHiddenLines { get { return Param("ShowHiddenLines", false); } set { SetParam("ShowHiddenLines", value); } }
+		public bool GeomChanged { get { return Param("GeomChanged", false); } set { SetParam("GeomChanged", value); } }
+
+		/// <summary>Whether the view is a section (a slice of its objects by its section).</summary>
+		public bool IsSlice { get { return Param("IsSlice", false); } }
+
+		public void SetIsSection(bool isSection) { SetParam("IsSlice", isSection); }
+
+		/// <summary>The 3D objects that the view shows.</summary>
+		public List<McObjectId> Get3dEntitiesInView() { return new List<McObjectId>(ParamList<McObjectId>("Objects")); }
+
+		/// <summary>Sets the 3D objects that the view shows (replacing those it showed, or adding to them).</summary>
+		public void Set3dEntsIds(IEnumerable<McObjectId> ids, bool replace)
+		{
+			List<McObjectId> objects = ParamList<McObjectId>("Objects");
+			if (replace)
+				objects.Clear();
+			objects.AddRange(ids.Where(id => !objects.Contains(id)));
+		}
+
+		/// <summary>Registers a view made from this one.</summary>
+		internal void AppendChild(McObjectId childId) { ParamList<McObjectId>("Children").Add(childId); }
 	}
 
 	public partial class FilletFeature

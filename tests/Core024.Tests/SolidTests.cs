@@ -77,5 +77,30 @@ namespace Core024.Tests
 			Assert.Equal(ChamferType.TwoDistances, chamfer.ChamferType);
 			Assert.Same(solid.GetSolidBody(), solid.GetSolidBody());
 		}
+
+		/// <summary>
+		/// A drawing view as 008's view prepares one: a child view made from it shows the same 3D
+		/// objects, on its plane unless given another, from the given direction, under it.
+		/// </summary>
+		[Fact]
+		public void AChildViewShowsTheObjectsOfItsParent()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			Mc3dSolid solid = new Mc3dSolid();
+			solid.DbEntity.AddToCurrentDocument();
+			DrawingView view = new DrawingView();
+			Assert.True(view.DbEntity.AddToCurrentDocument());
+			view.Set3dEntsIds(new[] { solid.ID }, false);
+			view.ViewPlane = new Plane3d(new Point3d(0, 0, 5), Vector3d.ZAxis);
+
+			DrawingView child = view.CreateChildView(DrawingView.ViewDirectionType.kViewTop, null);
+			Assert.Equal(new[] { solid.ID }, child.Get3dEntitiesInView());
+			Assert.Same(view.ViewPlane, child.ViewPlane);
+			Assert.Equal(view.ID, child.ParentViewID);
+			Assert.Equal(DrawingView.ViewDirectionType.kViewTop, child.DirectionType);
+			Assert.Null(view.CreateChildView(DrawingView.ViewDirectionType.kViewNone, null));
+		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using vc.cppcli;
 
 namespace Pelvira.Mc3D
 {

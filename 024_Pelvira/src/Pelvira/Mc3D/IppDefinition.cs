@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Pelvira.Geometry;
-using vc.cppcli;
 
 namespace Pelvira.Mc3D
 {

@@ -6,9 +6,7 @@ using System.Runtime.ConstrainedExecution;
 using System.ComponentModel;
 using System.Windows;
 
-using Multicad.Constructive;
 using Pelvira.Geometry;
-using Multicad.TransientGraphics;
 using Pelvira.DatabaseServices;
 
 namespace Pelvira.Mc3D
