@@ -96,10 +96,11 @@ namespace Pelvira.Services
 				return null;
 			}
 			InputJig jig = new InputJig();
-			On1stPtSelecting(Point3d.Origin);
 			InputResult first = jig.GetPoint("First point of the contour");
 			if (first.Result != InputResult.ResultCode.Normal)
 				return null;
+			// The command line has no cursor to follow: the point is told as chosen when it is typed.
+			On1stPtSelecting(first.Point);
 			On1stPtSelected(first.Point);
 			List<Point3d> points = new List<Point3d> { first.Point };
 			if (method == ContourBuildMethod.Polyline || method == ContourBuildMethod.Vertecies)

@@ -106,8 +106,10 @@ namespace Pelvira.Services
                 List<KeyValuePair<Curve3d, int>> pieces = new List<KeyValuePair<Curve3d, int>>();
                 foreach (Curve3d part in parts)
                     pieces.AddRange(Engine.CutContour.Split(cutters, part, EqualPoint));
-                if (pieces.All(p => p.Value == pieces[0].Value) && pieces.Count == parts.Count)
-                    Place(geom, pieces.Count == 0 ? 1 : pieces[0].Value);
+                if (pieces.Count == 0)
+                    continue;
+                if (pieces.Count == parts.Count && pieces.All(p => p.Value == pieces[0].Value))
+                    Place(geom, pieces[0].Value);
                 else
                     foreach (KeyValuePair<Curve3d, int> piece in pieces)
                         Place(new EntityGeometry(piece.Key), piece.Value);
