@@ -1,4 +1,7 @@
+using System.Linq;
 using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Xunit;
@@ -40,6 +43,64 @@ namespace Core024.Tests
 			Assert.Equal(1, moved.NumberOfFeatures);
 			Assert.Equal(new Point3d(100, 50, 110), moved.Bounds.GetMaximumPoint());
 			Assert.Equal(new Point3d(100, 50, 10), fragment.Bounds.GetMaximumPoint());
+		}
+	}
+
+	[Collection("host")]
+	public class Mc3dSolidTests
+	{
+		/// <summary>
+		/// A solid in the drawing, as 008's 3D test command makes one: its features are made in its
+		/// document, name it as their solid and keep their parameters when found again by their
+		/// ids; its body is the one it keeps.
+		/// </summary>
+		[Fact]
+		public void FeaturesAddedToASolidAreFoundWithTheirParameters()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			Mc3dSolid solid = new Mc3dSolid();
+			Assert.True(solid.DbEntity.AddToCurrentDocument());
+			PlanarSketch sketch = solid.AddPlanarSketch();
+			Assert.False(sketch.ID.IsNull);
+
+			ExtrudeFeature extrude = solid.AddExtrudeFeature(sketch.ID, 25, 0.1, FeatureExtentDirection.Symmetric);
+			ExtrudeFeature found = extrude.ID.GetObjectOfType<ExtrudeFeature>();
+			Assert.Equal(25.0, found.Distance);
+			Assert.Equal(FeatureExtentDirection.Symmetric, found.Direction);
+			Assert.Equal(sketch.ID, found.ProfileID);
+			Assert.Same(solid, found.HostSolid);
+
+			ChamferFeature chamfer = solid.AddChamferFeature(new McObjectId[0], ChamferType.TwoDistances, ChamferSetbackType.Flat, 2, 4, 0);
+			Assert.Equal(4.0, chamfer.Distance2);
+			Assert.Equal(ChamferType.TwoDistances, chamfer.ChamferType);
+			Assert.Same(solid.GetSolidBody(), solid.GetSolidBody());
+		}
+
+		/// <summary>
+		/// A drawing view as 008's view prepares one: a child view made from it shows the same 3D
+		/// objects, on its plane unless given another, from the given direction, under it.
+		/// </summary>
+		[Fact]
+		public void AChildViewShowsTheObjectsOfItsParent()
+		{
+			NativeHost.Start();
+			Database.Reset();
+			Database.NewDocument("Drawing1.dwg");
+			Mc3dSolid solid = new Mc3dSolid();
+			solid.DbEntity.AddToCurrentDocument();
+			DrawingView view = new DrawingView();
+			Assert.True(view.DbEntity.AddToCurrentDocument());
+			view.Set3dEntsIds(new[] { solid.ID }, false);
+			view.ViewPlane = new Plane3d(new Point3d(0, 0, 5), Vector3d.ZAxis);
+
+			DrawingView child = view.CreateChildView(DrawingView.ViewDirectionType.kViewTop, null);
+			Assert.Equal(new[] { solid.ID }, child.Get3dEntitiesInView());
+			Assert.Same(view.ViewPlane, child.ViewPlane);
+			Assert.Equal(view.ID, child.ParentViewID);
+			Assert.Equal(DrawingView.ViewDirectionType.kViewTop, child.DirectionType);
+			Assert.Null(view.CreateChildView(DrawingView.ViewDirectionType.kViewNone, null));
 		}
 	}
 }
