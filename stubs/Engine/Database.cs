@@ -5,6 +5,7 @@
 // was called. Compiled into the core.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 /// <summary>Native COM root interface (opaque).</summary>
@@ -241,7 +242,7 @@ namespace Pelvira.Engine
 	}
 
 	/// <summary>The engine's documents, system variables and parameters.</summary>
-	public static class Database
+	public static partial class Database
 	{
 		public static readonly List<Drawing> Documents = new List<Drawing>();
 		public static readonly Style Style = new Style();
@@ -286,13 +287,13 @@ namespace Pelvira.Engine
 
 		public static Drawing FindDocument(Guid id)
 		{
-			return Documents.Find(d => d.Id == id);
+			return Documents.Find(d => d.Id == id) ?? FindBlock(id);
 		}
 
-		/// <summary>Finds an object in any open document.</summary>
+		/// <summary>Finds an object in any open document or its blocks.</summary>
 		public static DrawingObject FindObject(Guid id, out Drawing drawing)
 		{
-			foreach (Drawing d in Documents)
+			foreach (Drawing d in Documents.SelectMany(doc => doc.Blocks.Prepend(doc)))
 			{
 				DrawingObject obj = d.Find(id);
 				if (obj != null)

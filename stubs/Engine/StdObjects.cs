@@ -20,6 +20,7 @@ internal static class StdObjectClassIds
 	internal static readonly Guid Spline = new Guid("6B2D5E08-7C41-4A8E-9F13-2D5A8C7E1B40");
 	internal static readonly Guid Arc = new Guid("6B2D5E09-7C41-4A8E-9F13-2D5A8C7E1B40");
 	internal static readonly Guid EllipticArc = new Guid("6B2D5E0A-7C41-4A8E-9F13-2D5A8C7E1B40");
+	internal static readonly Guid BlockRef = new Guid("6B2D5E0B-7C41-4A8E-9F13-2D5A8C7E1B40");
 }
 
 internal struct IMcLine { }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
@@ -40,6 +41,30 @@ namespace ObjectModel.Tests
 			Polyline3d poly = ((DbPolyline)read).Polyline;
 			Assert.Equal(4, poly.Vertices.Count);
 			Assert.Equal(300, poly.Length, 9);
+		}
+
+		[Fact]
+		public void BlockReferenceInsertedIsReadBackByIdWithItsBlock()
+		{
+			// As 008 does: an entity put in a new block, a reference to the block placed in the drawing.
+			McDocument drawing = McDocumentsManager.GetActiveDoc();
+			McDocument block = drawing.CreateBlock("testBlock", true);
+			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(4, 0, 0));
+			Assert.True(block.AddObject(line.DbEntity));
+			Assert.Single(McDocumentsManager.GetDocuments());
+
+			McBlockRef blockRef = new McBlockRef();
+			blockRef.SetBlock(McDocumentsManager.GetDocument(drawing.GetBlocks()[0]));
+			Assert.True(drawing.AddObject(blockRef.DbEntity));
+
+			McObjectId id = blockRef.ID;
+			Assert.True(id.IdentifiesObjectOfType<McBlockRef>());
+			McBlockRef read = id.GetObjectOfType<McBlockRef>();
+			Assert.Equal("testBlock", read.BlockName);
+			Assert.Equal(block.ID, read.BlockDocument.ID);
+			List<McObjectId> parts = new List<McObjectId>();
+			Assert.True(read.Decompose(parts));
+			Assert.Equal(4, parts[0].GetObjectOfType<DbLine>().Line.Length, 9);
 		}
 
 		[Fact]

@@ -4,10 +4,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.StdObjects;
-using Pelvira.DynamicBlocks;
 using Pelvira.Geometry;
-using Pelvira.Materials;
 using Pelvira.Mc3D;
 using Pelvira.Runtime;
 
