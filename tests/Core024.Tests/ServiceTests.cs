@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Pelvira;
 using Pelvira.Engine;
@@ -69,6 +70,37 @@ namespace Core024.Tests
 			Assert.Equal(hresult.s_Ok, cutter.Cut(new EntityGeometry[] { new LineSeg3d(new Point3d(0, 0, 0), new Point3d(10, 0, 0)), geometry[0] }, square));
 			Assert.Equal(10.0, cutter.GetInnerGeometry().Single().AsCurve().GetLength(), 6);
 			Assert.Empty(cutter.GetOuterGeometry());
+		}
+
+		/// <summary>
+		/// Holed areas combined as 008 combines a plate's contours: two overlapping rectangles
+		/// joined, cut and intersected; a rectangle inside another cuts (or, folded by Xor, makes)
+		/// a hole; geometry cut by the holed area goes out where it crosses the hole.
+		/// </summary>
+		[Fact]
+		public void HoledAreasAreJoinedCutAndIntersected()
+		{
+			Func<double, double, double, double, Polyline3d> rect = (x0, y0, x1, y1) =>
+			{
+				Polyline3d p = new Polyline3d(new[] { new Point3d(x0, y0, 0), new Point3d(x1, y0, 0), new Point3d(x1, y1, 0), new Point3d(x0, y1, 0) });
+				p.SetClosed(true, false);
+				return p;
+			};
+			LocationLoops[] plate = { new LocationLoops(rect(0, 0, 10, 10)) };
+			McHoledAreaCutter cutter = new McHoledAreaCutter();
+			Assert.Equal(130.0, cutter.Join(plate, rect(5, 2, 15, 8)).Single().GetArea(), 6);
+			Assert.Equal(70.0, cutter.Cut(plate, rect(5, 2, 15, 8)).Single().GetArea(), 6);
+			Assert.Equal(30.0, cutter.Intersect(plate, rect(5, 2, 15, 8)).Single().GetArea(), 6);
+
+			LocationLoops holed = cutter.Cut(plate, rect(2, 2, 4, 4)).Single();
+			Assert.Equal(96.0, holed.GetArea(), 6);
+			Assert.Equal(4.0, holed.Internal.Single().GetArea(), 6);
+			Assert.Equal(96.0, cutter.Xor(cutter.Xor(new LocationLoops[0], rect(2, 2, 4, 4)), rect(0, 0, 10, 10)).Single().GetArea(), 6);
+
+			ICollection<EntityGeometry> inner = null, outer = null;
+			cutter.Cut(new EntityGeometry[] { new LineSeg3d(new Point3d(1, 3, 0), new Point3d(9, 3, 0)) }, new[] { holed }, ref outer, ref inner, new CutterParameters());
+			Assert.Equal(6.0, inner.Sum(g => g.AsCurve().GetLength()), 6);
+			Assert.Equal(2.0, outer.Single().AsCurve().GetLength(), 6);
 		}
 	}
 }

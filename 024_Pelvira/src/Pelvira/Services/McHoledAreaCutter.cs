@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
-using Renlelia.Types.Geometry;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
@@ -11,7 +10,7 @@ namespace Pelvira.Services
 {
   #region class McHoledAreaCutter
   
-  public class McHoledAreaCutter : McObject
+  public partial class McHoledAreaCutter : McObject
   {
     #region Properties
 
