@@ -31,7 +31,10 @@ namespace Pelvira.Engine
 
 			public Piece Reversed()
 			{
-				Curve3d c = Curve is LineSeg3d ? new LineSeg3d(E, S) : Curve is CircArc3d ? (Curve3d)new CircArc3d(E, M, S) : Curve;
+				CircArc3d arc = Curve as CircArc3d;
+				Curve3d c = Curve is LineSeg3d ? new LineSeg3d(E, S)
+					: arc != null && (E - S).Length < (M - S).Length / 2 ? new CircArc3d(arc.Center, -arc.Normal, arc.Radius)
+					: arc != null ? (Curve3d)new CircArc3d(E, M, S) : Curve;
 				return new Piece { Curve = c, S = E, M = M, E = S, Side = Side, Same = Same };
 			}
 		}
@@ -117,8 +120,12 @@ namespace Pelvira.Engine
 			foreach (Piece p in pieces)
 			{
 				pts.Add(p.S);
-				if (!(p.Curve is LineEnt3d))
-					pts.Add(p.M);
+				if (p.Curve is LineEnt3d)
+					continue;
+				Interval iv = p.Curve.GetInterval();
+				bool back = (p.Curve.EvalPoint(iv.Upper) - p.S).Length < (p.Curve.EvalPoint(iv.Lower) - p.S).Length;
+				for (int i = 1; i < 16; i++)
+					pts.Add(p.Curve.EvalPoint(iv.Lower + (iv.Upper - iv.Lower) * (back ? 16 - i : i) / 16));
 			}
 			Vector3d n = new Vector3d(0, 0, 0);
 			for (int i = 0; i < pts.Count; i++)
