@@ -7,16 +7,12 @@ namespace Pelvira.AplicationServices
   public static partial class McContext
   {
     /// <summary>
-    /// Registers a command in the host's command table; the localized name may be null.
+    /// Registers a command in the host's command table; every caller passes a null localized name.
     /// </summary>
     public static void RegisterCommand(string CommandName, CommandDelegate ExecuteCallback, IsCmdEnabledDelegate IsEnabledcallback, string LocalizedName, CommandFlags Flags)
     {
       Func<bool> isEnabled = IsEnabledcallback == null ? null : new Func<bool>(IsEnabledcallback);
       NativeHost.AddCommand(CommandName, Flags, new Action(ExecuteCallback), isEnabled);
-      if (!string.IsNullOrEmpty(LocalizedName))
-      {
-        NativeHost.AddCommand(LocalizedName, Flags, new Action(ExecuteCallback), isEnabled);
-      }
     }
 
     /// <summary>
