@@ -1,10 +1,15 @@
-// Stand-in for the native side of McEntityExtension: the binding of an extension object (e.g. an
-// Mc3dSolid, named by its class id) to an entity, and the raw block of the extension's property
+// Stand-in for the native side of McEntityExtension: the engine's extension classes (the objects
+// an extension of a class id makes: an Mc3dSolid), the binding of such an object to an entity, the
+// handlers that the extension hands on to it, and the raw block of the extension's property
 // source. Compiled into the core.
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Pelvira.Mc3D;
+using Pelvira.CustomObjectBase;
 
 internal struct McEntExtProps { }
 
@@ -28,6 +33,12 @@ internal unsafe partial class Module1
 		BitConverter.GetBytes(g.Data4).CopyTo(b, 8);
 		return new Guid(b);
 	}
+
+	/// <summary>The engine's extension classes: the object an extension of each class id is made of.</summary>
+	internal static readonly Dictionary<Guid, Func<McEntity>> ExtensionClasses = new Dictionary<Guid, Func<McEntity>>
+	{
+		{ Mc3dSolid.TypeID, () => new Mc3dSolid() },
+	};
 
 	internal static void* usk(ulong size)
 	{
@@ -55,6 +66,9 @@ namespace Pelvira.Objects
 		/// <summary>The class of the extension object (e.g. Mc3dSolid.TypeID), empty for none.</summary>
 		internal Guid m_ExtClass;
 
+		/// <summary>The extension object made of the class and bound to the entity, null while unbound.</summary>
+		internal McEntity m_Extension;
+
 		public McEntityExtension()
 		{
 		}
@@ -79,13 +93,73 @@ namespace Pelvira.Objects
 			get { return m_ExtClass; }
 		}
 
+		public bool IsBound
+		{
+			get { return m_BoundEntity != null; }
+		}
+
+		/// <summary>Binds the extension object of the class (made once, kept over a new binding) to the entity.</summary>
 		private bool bind(McEntity entity, _GUID extObjClass)
 		{
 			if (entity == null)
 				return false;
+			Guid extClass = Module1.ExtensionGuid(extObjClass);
+			if (m_Extension == null || extClass != m_ExtClass)
+			{
+				Func<McEntity> make;
+				m_Extension = Module1.ExtensionClasses.TryGetValue(extClass, out make) ? make() : McObjectManager.Create(extClass) as McEntity;
+			}
 			m_BoundEntity = entity;
-			m_ExtClass = Module1.ExtensionGuid(extObjClass);
+			m_ExtClass = extClass;
 			return true;
+		}
+
+		/// <summary>Lets the entity go together with the extension object.</summary>
+		public bool Unbind()
+		{
+			if (!IsBound)
+				return false;
+			m_BoundEntity = null;
+			m_Extension = null;
+			return true;
+		}
+
+		/// <summary>The extension object as T (e.g. the Mc3dSolid), null when unbound or of another class.</summary>
+		public T Cast<T>() where T : class
+		{
+			return m_Extension as T;
+		}
+
+		public void OnDraw(GeometryBuilder dc)
+		{
+			if (m_Extension != null)
+				m_Extension.OnDraw(dc);
+		}
+
+		public hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
+		{
+			return m_Extension == null ? hresult.e_Fail : m_Extension.OnEdit(pnt, lFlag);
+		}
+
+		public hresult PlaceObject(McEntity.PlaceFlags lInsertType)
+		{
+			return m_Extension == null ? hresult.e_Fail : m_Extension.PlaceObject(lInsertType);
+		}
+
+		public hresult OnEvent(McEntity.Events ev, object param)
+		{
+			return m_Extension == null ? hresult.e_Fail : m_Extension.OnEvent(ev, param);
+		}
+
+		/// <summary>The objects the extension object depends on (RigidDependsOnly is the engine's; the stand-in knows no other kind).</summary>
+		public List<McObjectId> GetDependsOn(bool AutoReplaceSubentIdByParentId, bool RigidDependsOnly)
+		{
+			return m_Extension == null ? new List<McObjectId>() : m_Extension.GetDependsOn(AutoReplaceSubentIdByParentId);
+		}
+
+		public List<McObjectId> GetDependent()
+		{
+			return m_Extension == null ? new List<McObjectId>() : m_Extension.GetDependent();
 		}
 
 		public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
