@@ -1,7 +1,9 @@
-// Stand-in for the native side of McEntityExtension: the engine's extension classes (the objects
+// Stand-in for the native side of McEntityExtension: the engine's extension classes (the object
 // an extension of a class id makes: an Mc3dSolid), the binding of such an object to an entity, the
-// handlers that the extension hands on to it, and the raw block of the extension's property
-// source. Compiled into the core.
+// handlers of it that 008 calls, and the raw block of the extension's property source. Compiled
+// into the core. No static field of Module1 may name another class: Module1's type initializer
+// runs on every thread that touches it, and under Mono one that loads a class (Mc3dSolid with its
+// bases) while another thread loads that class and needs Module1 hangs both.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -9,7 +11,6 @@ using System.Runtime.Serialization;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
-using Pelvira.CustomObjectBase;
 
 internal struct McEntExtProps { }
 
@@ -33,12 +34,6 @@ internal unsafe partial class Module1
 		BitConverter.GetBytes(g.Data4).CopyTo(b, 8);
 		return new Guid(b);
 	}
-
-	/// <summary>The engine's extension classes: the object an extension of each class id is made of.</summary>
-	internal static readonly Dictionary<Guid, Func<McEntity>> ExtensionClasses = new Dictionary<Guid, Func<McEntity>>
-	{
-		{ Mc3dSolid.TypeID, () => new Mc3dSolid() },
-	};
 
 	internal static void* usk(ulong size)
 	{
@@ -69,28 +64,9 @@ namespace Pelvira.Objects
 		/// <summary>The extension object made of the class and bound to the entity, null while unbound.</summary>
 		internal McEntity m_Extension;
 
-		public McEntityExtension()
-		{
-		}
-
 		public McEntityExtension(McEntity pNetEntBindTo, Guid extObjClass)
 		{
 			Bind(pNetEntBindTo, extObjClass);
-		}
-
-		protected McEntityExtension(SerializationInfo info, StreamingContext context)
-		{
-			m_ExtClass = (Guid)info.GetValue("ExtClass", typeof(Guid));
-		}
-
-		public McEntity BoundEntity
-		{
-			get { return m_BoundEntity; }
-		}
-
-		public Guid ExtensionClass
-		{
-			get { return m_ExtClass; }
 		}
 
 		public bool IsBound
@@ -105,10 +81,7 @@ namespace Pelvira.Objects
 				return false;
 			Guid extClass = Module1.ExtensionGuid(extObjClass);
 			if (m_Extension == null || extClass != m_ExtClass)
-			{
-				Func<McEntity> make;
-				m_Extension = Module1.ExtensionClasses.TryGetValue(extClass, out make) ? make() : McObjectManager.Create(extClass) as McEntity;
-			}
+				m_Extension = extClass == Mc3dSolid.TypeID ? new Mc3dSolid() : McObjectManager.Create(extClass) as McEntity;
 			m_BoundEntity = entity;
 			m_ExtClass = extClass;
 			return true;
@@ -130,36 +103,34 @@ namespace Pelvira.Objects
 			return m_Extension as T;
 		}
 
-		public void OnDraw(GeometryBuilder dc)
+		/// <summary>The solid is rebuilt from its features by the engine; the stand-in's body keeps itself, so only the change is taken.</summary>
+		public hresult OnUpdate()
 		{
-			if (m_Extension != null)
-				m_Extension.OnDraw(dc);
+			Mc3dSolid solid = m_Extension as Mc3dSolid;
+			if (solid == null)
+				return hresult.e_Fail;
+			solid.GeomChanged = false;
+			return hresult.s_Ok;
 		}
 
-		public hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
+		/// <summary>The entity moved: its solid's body moves with it.</summary>
+		public void OnTransform(Matrix3d tfm)
 		{
-			return m_Extension == null ? hresult.e_Fail : m_Extension.OnEdit(pnt, lFlag);
+			Mc3dSolid solid = m_Extension as Mc3dSolid;
+			if (solid != null)
+				solid.GetSolidBody().TransformBy(tfm);
 		}
 
-		public hresult PlaceObject(McEntity.PlaceFlags lInsertType)
-		{
-			return m_Extension == null ? hresult.e_Fail : m_Extension.PlaceObject(lInsertType);
-		}
-
-		public hresult OnEvent(McEntity.Events ev, object param)
-		{
-			return m_Extension == null ? hresult.e_Fail : m_Extension.OnEvent(ev, param);
-		}
-
-		/// <summary>The objects the extension object depends on (RigidDependsOnly is the engine's; the stand-in knows no other kind).</summary>
+		/// <summary>The objects the extension object depends on, or null (RigidDependsOnly is the engine's; the stand-in knows no other kind).</summary>
 		public List<McObjectId> GetDependsOn(bool AutoReplaceSubentIdByParentId, bool RigidDependsOnly)
 		{
-			return m_Extension == null ? new List<McObjectId>() : m_Extension.GetDependsOn(AutoReplaceSubentIdByParentId);
+			return m_Extension?.GetDependsOn(AutoReplaceSubentIdByParentId);
 		}
 
+		/// <summary>The objects that depend on the extension object, or null.</summary>
 		public List<McObjectId> GetDependent()
 		{
-			return m_Extension == null ? new List<McObjectId>() : m_Extension.GetDependent();
+			return m_Extension?.GetDependent();
 		}
 
 		public virtual void GetObjectData(SerializationInfo info, StreamingContext context)

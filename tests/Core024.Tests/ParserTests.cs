@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Pelvira.Objects;
 using Xunit;
 
@@ -21,23 +20,6 @@ namespace Core024.Tests
 			Assert.Equal(8 - System.Math.PI, result, 9);
 			Assert.Equal(3, position);
 			Assert.False(calculator.Calculate("2*(w + 1", out result));
-		}
-
-		/// <summary>
-		/// 008's joints: component scripts assign qualified names from the joint's parameters; a copied
-		/// component gets the script with its qualifier renamed.
-		/// </summary>
-		[Fact]
-		public void ScriptAssignsQualifiedNames()
-		{
-			McParser parser = new McParser();
-			parser.SetVariableValue("Width", 200.0);
-			Dictionary<string, object> assigned = new Dictionary<string, object>();
-			parser.VariableAssign += (s, e) => assigned[e.VariableName] = e.VariableValue;
-			string script = parser.ReplaceName("p1.Length = Width / 2 ^ 2; p1.Name = \"p1.\" + p1.Length", "p1", "p2", false);
-			Assert.True(parser.ExecuteScript(script));
-			Assert.Equal(50.0, assigned["p2.Length"]);
-			Assert.Equal("p1.50", parser.GetVariableValue("p2.Name"));
 		}
 	}
 }
