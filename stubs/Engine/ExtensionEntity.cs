@@ -1,9 +1,7 @@
 // Stand-in for the native side of McEntityExtension: the engine's extension classes (the object
 // an extension of a class id makes: an Mc3dSolid), the binding of such an object to an entity, the
 // handlers of it that 008 calls, and the raw block of the extension's property source. Compiled
-// into the core. No static field of Module1 may name another class: Module1's type initializer
-// runs on every thread that touches it, and under Mono one that loads a class (Mc3dSolid with its
-// bases) while another thread loads that class and needs Module1 hangs both.
+// into the core.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

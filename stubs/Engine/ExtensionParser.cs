@@ -1,7 +1,8 @@
 // Stand-in for the engine's script parser behind McParser (ParserProvider): it runs scripts of
 // assignments and expressions ("a = 2*(b + 1); q.width = max(a, 3)") over named values, with
 // numbers, strings, + - * / ^, parentheses and functions, and raises McParser's events (a value
-// found, a name not found, an assignment, a custom function, a syntax error). Compiled into the core.
+// found, a name not found, an assignment, a custom function, a syntax error); and the native
+// interface of McScriptObject. Compiled into the core.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -375,5 +376,21 @@ namespace Pelvira.Objects
 			}
 			throw new ScriptError("unknown function " + name, position);
 		}
+	}
+}
+
+/// <summary>Native interface of a script object (a property source of the engine's scripts): in the stand-in, the object's own pointer.</summary>
+internal struct IMcScriptObject { }
+
+internal unsafe partial class ScriptObjectHandle
+{
+	internal ScriptObjectHandle(IUnknown* unknown)
+	{
+		Pointer = (IMcScriptObject*)unknown;
+	}
+
+	private void ReleaseHandle()
+	{
+		Pointer = null;
 	}
 }

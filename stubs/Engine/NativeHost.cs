@@ -37,6 +37,11 @@ namespace Pelvira.Engine
 		/// <summary>Starts the managed side as the native host did: the core processes itself.</summary>
 		public static void Start()
 		{
+			// The mixed-mode core's module initializer ran Module1's static set-up as it loaded. Run
+			// before the loader hooks Module1.OnAssemblyLoad: Mono raises AssemblyLoad holding its
+			// loader lock, and a first call that waited there for Module1's type initializer, being
+			// compiled on another thread that needs the lock, would hang both.
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Module1).TypeHandle);
 			AssemblyManaging.gpNetLoader.ProcessSelf();
 			// The host then gave scripts their global namespaces.
 			JSSubSystem.Init();
