@@ -384,13 +384,6 @@ internal struct IMcScriptObject { }
 
 internal unsafe partial class ScriptObjectHandle
 {
-	internal ScriptObjectHandle(IUnknown* unknown)
-	{
-		Pointer = (IMcScriptObject*)unknown;
-	}
-
-	private void ReleaseHandle()
-	{
-		Pointer = null;
-	}
+	internal ScriptObjectHandle(IUnknown* unknown) { Pointer = (IMcScriptObject*)unknown; }
+	private void ReleaseHandle() { Pointer = null; }
 }
