@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
-using vc.cppcli.attributes.w;
 
 /// <summary>
 /// Opaque block of native memory. Size fixes the layout at 8 bytes whatever the declared field

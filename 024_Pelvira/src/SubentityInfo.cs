@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
-using vc.cppcli.attributes.w;
 
 /// <summary>
 /// Opaque native block of 36 bytes. The declared field is an int, so Size alone sets the 36-byte

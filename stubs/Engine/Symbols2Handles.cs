@@ -70,9 +70,10 @@ internal sealed unsafe class NativeTextHandle : InterfacePtr<IMcTText>
 	internal NativeTextHandle(IUnknown* unknown) : base(unknown) { }
 }
 
-internal sealed unsafe class FeatureIdentifierHandle : InterfacePtr<IMcFeatureIdentifier>
+internal partial class FeatureIdentifierHandle
 {
-	internal FeatureIdentifierHandle(IUnknown* unknown) : base(unknown) { }
+	internal unsafe FeatureIdentifierHandle(IUnknown* unknown) { FeatureIdentifierNative = (IMcFeatureIdentifier*)unknown; }
+	private unsafe void ReleaseNative() { FeatureIdentifierNative = null; }
 }
 
 internal partial class BreakHandle

@@ -8,14 +8,16 @@ internal struct IMcGradient { }
 internal struct IMcCoordSystem { }
 internal struct IMcDatumIdentifier { }
 
-internal sealed unsafe class CoordSystemHandle : InterfacePtr<IMcCoordSystem>
+internal partial class CoordSystemHandle
 {
-	internal CoordSystemHandle(IUnknown* unknown) : base(unknown) { }
+	internal unsafe CoordSystemHandle(IUnknown* unknown) { CoordSystemNative = (IMcCoordSystem*)unknown; }
+	private unsafe void ReleaseNative() { CoordSystemNative = null; }
 }
 
-internal sealed unsafe class DatumIdentifierHandle : InterfacePtr<IMcDatumIdentifier>
+internal partial class DatumIdentifierHandle
 {
-	internal DatumIdentifierHandle(IUnknown* unknown) : base(unknown) { }
+	internal unsafe DatumIdentifierHandle(IUnknown* unknown) { DatumIdentifierNative = (IMcDatumIdentifier*)unknown; }
+	private unsafe void ReleaseNative() { DatumIdentifierNative = null; }
 }
 
 internal partial class GradientHandle

@@ -54,10 +54,10 @@ namespace Pelvira.Mc3D
         /// <summary>
         /// Возвращает матрицу преобразования из системы координат IPP в мировую систему координат.
         /// </summary>
-        /// <param name="idx1">(int) Индекс запрашиваемой позиции, 1-based.</param>
+        /// <param name="idx1">(int) Индекс запрашиваемой позиции, 0-based.</param>
         public hresult GetPosition(out Matrix3d tfmIppToWorld, int idx1)
         {
-            // Positions are 1-based, so the first insertion position is idx1 = 1, not 0.
+            // Positions are 0-based, so the first insertion position is idx1 = 0.
             return this.GetPosition(out tfmIppToWorld, idx1, 0);
         }
 
@@ -66,7 +66,7 @@ namespace Pelvira.Mc3D
         /// Возвращает глубину сопоставления
         /// </summary>
         /// <param name="depth">(double &amp;)глубину</param>
-        /// <param name="idx1">(int) Индекс запрашиваемой позиции, 1-based.</param>
+        /// <param name="idx1">(int) Индекс запрашиваемой позиции, 0-based.</param>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetDepth(out double depth, int idx1)
         {
