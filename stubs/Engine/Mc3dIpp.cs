@@ -40,12 +40,6 @@ namespace Pelvira.Mc3D
 {
 	public partial class IppDefinition
 	{
-		/// <summary>A new definition: a new native definition with one position at the origin.</summary>
-		public unsafe IppDefinition()
-		{
-			m_pPtr = (IMcObject*)new Pelvira.Engine.NativeIpp().Native;
-		}
-
 		private unsafe Pelvira.Engine.NativeIpp Native
 		{
 			get { return Pelvira.Engine.NativeObjects.Get(GetImpObj()) as Pelvira.Engine.NativeIpp; }
