@@ -1,4 +1,3 @@
-using MapiBaseTypes;
 using Pelvira.DatabaseServices;
 using System;
 using System.Runtime.InteropServices;
