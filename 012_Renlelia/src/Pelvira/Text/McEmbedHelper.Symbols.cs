@@ -4,7 +4,6 @@ using System.Text;
 using System.Drawing.Text;
 using System.Data;
 using Renlelia;
-using Renlelia.Properties;
 
 using Pelvira;
 using Pelvira.Symbols.Specification;
@@ -25,37 +24,11 @@ namespace Pelvira.Text
     /// Helper methods and functions for RTF.Node create and modify.
     /// </summary>
     /// <summary>
-    /// The members of McEmbedHelper that stand on the drawing's geometry and the specification
-    /// symbols (moved from McEmbedHelper.cs).
+    /// The members of McEmbedHelper that stand on the specification symbols (moved from
+    /// McEmbedHelper.cs; the geometry reference is in McEmbedHelper.Geometry.cs).
     /// </summary>
     public static partial class McEmbedHelper
     {
-        /// <summary>
-        /// Make geometry reference. Used in {@link McMText#InsertGeometry McMText.InsertGeometry()}
-        /// </summary>
-        public static McEmbed MakeGeometryRef(McObjectId objID)
-        {
-            McObject obj = objID.GetObject();
-            McEmbed embd = new McEmbed();
-            embd.Type = "obj";
-            string v = Pelvira.WinForms.Controls.RichEditResources.Geometry;
-            // Uses the class name as the display text only for entities whose explosion yields
-            // geometry. Otherwise the generic resource caption is kept.
-            if (obj is McEntity)
-            {
-                List<EntityGeometry> geoms = (obj as McEntity).DbEntity.Explode();
-                if (geoms != null && geoms.Count > 0)
-                    v = McObjectManager.GetClassName(obj.ClassID);
-            }
-            embd.Value = v;
-            embd.Fields["zoom"] = "-1";
-            // The serialized geometry is stored in the field so that the reference can be drawn
-            // without the source object.
-            embd.Fields["stream"] = GeometrySerializator.Serialize(obj.Cast<McEntity>());
-            embd.Fields["obj"] = Util.ObjectToString(objID);
-            return embd;
-        }
-
         /// <summary>
         /// Make position reference for specidfic record of section. Used in {@link Multicad.Symbols.Specification.McSpecification#MakeRecordPosRef McSpecification.MakeRecordPosRef()}
         /// </summary>

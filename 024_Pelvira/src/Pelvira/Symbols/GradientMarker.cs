@@ -539,7 +539,7 @@ namespace Pelvira.Symbols.Specification
 
 namespace Pelvira.Symbols.Specification
 {
-    public class McSpecificationObject : McEntity
+    public partial class McSpecificationObject : McEntity
     {
         [NonSerialized]
         internal unsafe IMcSpecificationObject* m_pClass;
@@ -558,7 +558,7 @@ namespace Pelvira.Symbols.Specification
             SpecificationObjectHandle handle;
             if (m_pClass == null)
             {
-                handle = new SpecificationObjectHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                handle = new SpecificationObjectHandle((IUnknown*)((McObject)this).GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
@@ -639,7 +639,7 @@ namespace Pelvira.Symbols.Specification
             SpcLeaderHandle handle;
             if (m_pClass == null)
             {
-                handle = new SpcLeaderHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                handle = new SpcLeaderHandle((IUnknown*)((McObject)this).GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
@@ -754,7 +754,7 @@ namespace Pelvira.Symbols.Specification
             SpecNativeCodeUtilitiesHandle handle;
             if (m_pClass == null)
             {
-                handle = new SpecNativeCodeUtilitiesHandle((IUnknown*)((McObject)this).GetIntPtr().ToPointer());
+                handle = new SpecNativeCodeUtilitiesHandle((IUnknown*)((McObject)this).GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
