@@ -19,6 +19,18 @@ internal static class BimCvt
         Module1.bct(pV, vec.X, vec.Y, vec.Z);
         return pV;
     }
+    public static unsafe Point3d convert(McGePoint3d* pnt)
+    {
+        return new Point3d(pnt);
+    }
+    public static unsafe Vector3d convert(McGeVector3d* vec)
+    {
+        return new Vector3d(vec);
+    }
+    public static unsafe object convertVariantToObject(MCSVariant* variant)
+    {
+        return Module1.ReadVariantValue(variant);
+    }
     public static unsafe Point convert(tagPOINT* pnt)
     {
         // Reads two consecutive 32-bit ints, x at offset 0 and y at offset 4, matching the native

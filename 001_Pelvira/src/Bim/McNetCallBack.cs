@@ -35,6 +35,15 @@ namespace Pelvira.Bim
         }
 
         /// <summary>
+        /// Hands a string (progress, state) to the native callback; nothing where there is none.
+        /// </summary>
+        public unsafe void OnCallback(string sParam)
+        {
+            if (m_pCallback != null)
+                Module1.InvokeCallback(m_pCallback, sParam);
+        }
+
+        /// <summary>
         /// Переопределяемый метод Dispose
         /// </summary>
         /// <param name="disposing"></param>

@@ -34,12 +34,6 @@ namespace Pelvira.Bim {
 		bool CheckModel(string sModelScript, string sRulesScript, out string sReportScript);
 	}
 }
-namespace Pelvira.Runtime {
-	public interface IExtensionApplication {
-		void Initialize();
-		void Terminate();
-	}
-}
 namespace Pelvira.Bim {
 	/// <summary>
 	/// Carries one string parameter per call.
