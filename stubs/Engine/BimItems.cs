@@ -102,7 +102,7 @@ internal unsafe struct McModelCheckTool
 			Marshal.FreeHGlobal((IntPtr)memory);
 	}
 
-	internal static McModelCheckTool* Construct(McModelCheckTool* memory, int addRef)
+	internal static McModelCheckTool* Construct(McModelCheckTool* memory, int owned)
 	{
 		memory->owner = GCHandle.ToIntPtr(GCHandle.Alloc(null));
 		return memory;
