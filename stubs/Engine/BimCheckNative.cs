@@ -1,7 +1,6 @@
 // Stand-in for the host's model-check service behind McBimAccess.CheckModel and
 // GetIfcCheckingRulesTemplate: the host handed the check to the model-check tool it had loaded
-// (a Pelvira.Bim.INetModelCheckTool such as 022's CheckTool, through 001's contract, which the
-// core does not build yet) and took the rules template from it. The console host loads no check
+// (a Pelvira.Bim.INetModelCheckTool such as 022's CheckTool) and took the rules template from it. The console host loads no check
 // tool: a check gives no report and there is no rules template. Compiled into the core.
 namespace Pelvira.Engine
 {
