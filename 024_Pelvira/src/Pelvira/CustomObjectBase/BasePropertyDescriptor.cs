@@ -10,10 +10,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Pelvira.Symbols.StandardObjects;
-using Pelvira.Symbols.CategoryTypes;
 using System.Reflection.Emit;
-using Pelvira.Symbols.AdditionalServices;
 namespace Pelvira.CustomObjectBase
 {
     /// <summary>

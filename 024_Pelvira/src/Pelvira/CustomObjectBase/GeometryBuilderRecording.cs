@@ -76,5 +76,14 @@ namespace Pelvira.CustomObjectBase
     {
       Add(arc, -1, 0);
     }
+
+    /// <summary>Draws an image; the colour of mask marks its transparent points.</summary>
+    public bool Draw3dImage(Pelvira.Graphics.McCxImage image, Color mask, Color transparent)
+    {
+      if (image == null)
+        return false;
+      Add(image, -1, 0);
+      return true;
+    }
   }
 }

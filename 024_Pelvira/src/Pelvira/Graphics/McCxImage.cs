@@ -6,7 +6,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using PointF     = System.Drawing.Point;
 using Pelvira.Runtime;
-using Pelvira.Runtime.Marshaling;
 
 namespace Pelvira.Graphics
 {
