@@ -1,4 +1,5 @@
 using System.Linq;
+using Pelvira;
 using Pelvira.Architecture;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
@@ -72,6 +73,9 @@ namespace Core024.Tests
 			McRoom found = room.ID.GetObjectOfType<McRoom>();
 			Assert.Equal("101", found.Number);
 			Assert.Equal(4000.0 * 3000 - 500 * 500, found.Area, 6);
+			// 003's finishing table takes the rooms among objects by their class.
+			Assert.True(found.DbEntity.IsKindOf(typeof(McRoom)));
+			Assert.False(found.DbEntity.IsKindOf(typeof(McPTWall)));
 		}
 	}
 }

@@ -311,7 +311,7 @@ namespace Pelvira.NativeLineTypes
     }
 
     [Serializable]
-    public class McNativeLineTypeMaker : McObject
+    public partial class McNativeLineTypeMaker : McObject
     {
         [NonSerialized]
         unsafe internal IMcNativeLineTypeMaker* m_pClass = null;
