@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using Pelvira;
 using Pelvira.CustomObjectBase;
+using Pelvira.CustomObjectBase.Serialization;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
 using Pelvira.Geometry;
@@ -50,6 +52,34 @@ namespace Core024.Tests
 
 			NativeHost.Input = new System.IO.StringReader("5,5\n");
 			Assert.Equal(hresult.e_Fail, new McLongObjectAssistant().PlaceObject(McEntity.PlaceFlags.Normal, null, jig));
+		}
+
+		/// <summary>
+		/// An assistant saved with its object as 002's traces are (through the serializer) and read
+		/// back keeps its line type, its path and its parameters, a colour among them.
+		/// </summary>
+		[Fact]
+		public void ALongObjectKeepsItsPathAndLineTypeWhenSaved()
+		{
+			McLongObjectAssistant saved = new McLongObjectAssistant();
+			saved.Polyline = new Polyline3d(new[] { Point3d.Origin, new Point3d(10, 0, 0) });
+			saved.Linetype = LineTypes.ENGINEER_TEXT_LINE;
+			LinetypeParameterCollection parameters = saved.Parameters;
+			parameters.Single(p => p.typeParam == LinetypeParameterTypes.ENGINEER_TEXT_LINE_TEXT).Value = "W1";
+			parameters.Single(p => p.typeParam == LinetypeParameterTypes.ENGINEER_TEXT_LINE_COLOR).Value = System.Drawing.Color.Red;
+			saved.Parameters = parameters;
+			McSerializer serializer = new McSerializer();
+			McSerializationContext context = new McSerializationContext(null) { CurrentObject = saved };
+			byte[] data = serializer.WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
+
+			McLongObjectAssistant read = new McLongObjectAssistant();
+			context = new McSerializationContext(null) { CurrentObject = read };
+			Assert.NotNull(serializer.ReadObject(new System.IO.MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
+			Assert.Equal(LineTypes.ENGINEER_TEXT_LINE, read.Linetype);
+			Assert.Equal(saved.Polyline.Points.ToArray(), read.Polyline.Points.ToArray());
+			Dictionary<LinetypeParameterTypes, object> values = read.Parameters.ToDictionary(p => p.typeParam, p => p.Value);
+			Assert.Equal("W1", values[LinetypeParameterTypes.ENGINEER_TEXT_LINE_TEXT]);
+			Assert.Equal(System.Drawing.Color.Red.ToArgb(), ((System.Drawing.Color)values[LinetypeParameterTypes.ENGINEER_TEXT_LINE_COLOR]).ToArgb());
 		}
 	}
 }

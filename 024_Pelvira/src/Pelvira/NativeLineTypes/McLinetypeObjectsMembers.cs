@@ -88,6 +88,9 @@ namespace Pelvira.NativeLineTypes
 
         protected override unsafe void Dispose(bool disposing)
         {
+            NativeLongObjectAssistant native = EngineObject.FromNative(m_pPtr) as NativeLongObjectAssistant;
+            if (native != null)
+                NativeObjects.Release((void*)native.Maker.Native);
             NativeObjects.Release(m_pPtr);
             m_pPtr = null;
             base.Dispose(disposing);
@@ -272,20 +275,18 @@ namespace Pelvira.NativeLineTypes
         public unsafe hresult PlaceObject(McEntity.PlaceFlags lInsertType, List<ExValue> AdditionalParameters, CustomJig jig)
         {
             NativeLongObjectAssistant native = Native;
-            List<Point3d> points = new List<Point3d>(native.Path.Points);
-            if (AdditionalParameters != null && AdditionalParameters.Exists(v => v.StrParName == "ExtendObject") && points.Count > 0)
-                points.RemoveAt(points.Count - 1);
+            if (AdditionalParameters != null && AdditionalParameters.Exists(v => v.StrParName == "ExtendObject") && native.Path.Points.Count > 0)
+                native.Path.Vertices.RemoveVertexAt((uint)(native.Path.Points.Count - 1));
             InputJig input = jig ?? new InputJig();
             while (true)
             {
-                InputResult result = input.GetPoint(points.Count == 0 ? "Specify start point" : "Specify next point",
-                    points.Count == 0 ? Point3d.Origin : points[points.Count - 1]);
+                bool first = native.Path.Points.Count == 0;
+                InputResult result = input.GetPoint(first ? "Specify start point" : "Specify next point", first ? Point3d.Origin : native.Path.Points.LastPoint);
                 if (result.Result == InputResult.ResultCode.Cancel)
                     return hresult.e_Fail;
                 if (result.Result != InputResult.ResultCode.Normal)
                     break;
-                points.Add(result.Point);
-                native.Path = new Polyline3d(points);
+                native.Path.Points.Add(result.Point);
                 McCdEntity longObject = native.LongObject;
                 if (longObject != null && longObject.ID.IsNull)
                     longObject.DbEntity.AddToCurrentDocument();
@@ -297,7 +298,7 @@ namespace Pelvira.NativeLineTypes
                         break;
                 }
             }
-            return points.Count < 2 ? hresult.e_Fail : hresult.s_Ok;
+            return native.Path.Points.Count < 2 ? hresult.e_Fail : hresult.s_Ok;
         }
 
         public override hresult OnMcSerialization(McSerializationInfo info)
@@ -305,7 +306,11 @@ namespace Pelvira.NativeLineTypes
             info.Add("Major", _MajorVersion);
             info.Add("Minor", _MinorVersion);
             info.Add("Linetype", (int)Linetype);
-            info.Add("Polyline", Native.Path);
+            using (McStream stream = new McStream())
+            {
+                Native.Path.write(stream);
+                info.Add("Polyline", stream.ToByteArray());
+            }
             foreach (KeyValuePair<LinetypeParameterTypes, object> value in Native.Values)
                 info.Add(value.Key.ToString(), value.Value);
             return hresult.s_Ok;
@@ -317,9 +322,15 @@ namespace Pelvira.NativeLineTypes
             if (!info.GetValue("Major", out major) || major > _MajorVersion || !info.GetValue("Linetype", out linetype))
                 return hresult.e_Fail;
             Linetype = (LineTypes)linetype;
+            byte[] data;
             Polyline3d path = new Polyline3d();
-            if (!info.GetObject("Polyline", path))
+            if (!info.GetValue("Polyline", out data))
                 return hresult.e_Fail;
+            using (McStream stream = McStream.FromByteArray(data))
+            {
+                if (path.read(stream) != hresult.s_Ok)
+                    return hresult.e_Fail;
+            }
             Native.Path = path;
             foreach (LinetypeParameterTypes type in new List<LinetypeParameterTypes>(Native.Values.Keys))
             {

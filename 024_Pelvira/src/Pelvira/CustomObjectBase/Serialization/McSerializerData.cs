@@ -112,16 +112,18 @@ namespace Pelvira.CustomObjectBase.Serialization
 			if (value is Matrix3d) { writer.Write(tagMatrix3d); WriteMatrix((Matrix3d)value, writer); return; }
 			if (value is bool[]) { WriteBoolArray(tagArBool, (bool[])value, writer); return; }
 			if (value is char[]) { WriteCharArray(tagArChar, (char[])value, writer); return; }
-			if (value is sbyte[]) { WriteSByteArray(tagArSByte, (sbyte[])value, writer); return; }
+			// Signed and unsigned arrays of one size pass each other's "is" test at run time, so the
+			// signed ones are told by their exact type.
+			if (value.GetType() == typeof(sbyte[])) { WriteSByteArray(tagArSByte, (sbyte[])value, writer); return; }
 			if (value is byte[])
 			{
 				byte[] bytes = (byte[])value;
 				writer.Write(tagArByte); writer.Write7BitEncodedInt(bytes.Length); writer.Write(bytes);
 				return;
 			}
-			if (value is short[]) { WriteInt16Array(tagArInt16, (short[])value, writer); return; }
+			if (value.GetType() == typeof(short[])) { WriteInt16Array(tagArInt16, (short[])value, writer); return; }
 			if (value is ushort[]) { WriteUInt16Array(tagArUInt16, (ushort[])value, writer); return; }
-			if (value is int[])
+			if (value.GetType() == typeof(int[]))
 			{
 				int[] ints = (int[])value;
 				writer.Write(tagArInt32); writer.Write7BitEncodedInt(ints.Length);
@@ -135,7 +137,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 				foreach (uint u in uints) writer.Write7BitEncodedUInt(u);
 				return;
 			}
-			if (value is long[]) { WriteInt64Array(tagArInt64, (long[])value, writer); return; }
+			if (value.GetType() == typeof(long[])) { WriteInt64Array(tagArInt64, (long[])value, writer); return; }
 			if (value is ulong[]) { WriteUInt64Array(tagArUInt64, (ulong[])value, writer); return; }
 			if (value is float[]) { WriteSingleArray(tagArSingle, (float[])value, writer); return; }
 			if (value is double[]) { WriteDoubleArray(tagArDouble, (double[])value, writer); return; }
