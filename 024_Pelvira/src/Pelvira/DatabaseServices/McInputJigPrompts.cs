@@ -60,9 +60,6 @@ namespace Pelvira.DatabaseServices
 
     public OsnapOverrideMode SnapOverrideMode { get; set; }
 
-    /// <summary>The classes of the objects whose offset the jig may take.</summary>
-    public List<Guid> OffsetTypes { get; set; }
-
     private unsafe void Release()
     {
       m_lastCommand = null;
