@@ -1,6 +1,5 @@
 using System;
 using Pelvira;
-using Pelvira.Bim;
 
 namespace Pelvira
 {

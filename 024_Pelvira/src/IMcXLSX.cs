@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
-using vc.cppcli.attributes.w;
 
 /// <summary>
 /// Opaque native block whose size is pinned at 72 bytes.

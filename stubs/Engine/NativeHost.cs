@@ -38,6 +38,9 @@ namespace Pelvira.Engine
 		public static void Start()
 		{
 			AssemblyManaging.gpNetLoader.ProcessSelf();
+			// The core's gates, as Module1.alternateGates set them (the mapping module's BTGate is in no file).
+			Renlelia.Gate.IMGate.Gate = new Renlelia.IMGateImpl();
+			typeof(Pelvira.Units.DefaultUnitFormater).GetField("implementation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Pelvira.Units.McUnitFormater());
 			// The host then gave scripts their global namespaces.
 			JSSubSystem.Init();
 		}

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Windows.Forms;
 using Pelvira.AplicationServices;
+using Pelvira.DatabaseServices;
 
 namespace Renlelia {
 internal class IMGateImpl : Renlelia.Gate.IMGate {
@@ -36,7 +39,7 @@ internal class IMGateImpl : Renlelia.Gate.IMGate {
     if (service == Renlelia.Gate.IMGate.ContextServiceType.Help) {
       McContext.CallHelp(id, parent);
     } else if (service == Renlelia.Gate.IMGate.ContextServiceType.Options) {
-      McParamManager.CallOptions(id, parent);
+      McParamManager.CallOptions(id, new Pelvira.WindowWrapper(parent));
     }
   }
 
@@ -47,6 +50,34 @@ internal class IMGateImpl : Renlelia.Gate.IMGate {
 
   public override Icon GetAppIcon() {
     return McContext.MainIcon;
+  }
+
+  /// <summary>
+  /// The form that 008's colour converters read back: "Цвет (r, g, b)".
+  /// </summary>
+  public override string FormatColorValue(Color color) {
+    return string.Format(CultureInfo.InvariantCulture, "Цвет ({0}, {1}, {2})", color.R, color.G, color.B);
+  }
+
+  public override ICollection<string> GetLayers() {
+    Pelvira.Engine.Drawing drawing = Pelvira.Engine.Database.Active;
+    return drawing == null ? new List<string>() : drawing.Layers.ConvertAll(layer => layer.Name);
+  }
+
+  public override ICollection<string> GetLinetypes() {
+    List<string> names = new List<string>();
+    McStyle style = McObjectManager.CurrentStyle;
+    for (string name = style.LineTypeIndexToName(0); name != null; name = style.LineTypeIndexToName(names.Count)) {
+      names.Add(name);
+    }
+    return names;
+  }
+
+  /// <summary>
+  /// The host's colour dialog is native; the console host has none, so the colour stays.
+  /// </summary>
+  public override Color ShowNativeColorDialog(Color color, IWin32Window owner) {
+    return color;
   }
 
 };

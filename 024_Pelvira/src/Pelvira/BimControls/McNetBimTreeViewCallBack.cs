@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using vc.cppcli;
 #pragma warning disable 1591
 
 namespace Pelvira.BimControls
@@ -27,6 +26,14 @@ namespace Pelvira.BimControls
         {
             return m_pNative;
         }          
+
+        /// <summary>
+        /// Drops the pointer to the tree control, which the callback set does not own.
+        /// </summary>
+        private unsafe void ReleaseNative()
+        {
+            m_pNative = null;
+        }
 
         #region IDisposable Members
 
