@@ -30,8 +30,9 @@ test)
 	status=0
 	for project in tests/*/*.csproj; do
 		name=$(basename "$project" .csproj)
-		# a run that hangs gets its threads dumped (SIGQUIT) after 10 minutes, then is stopped
-		xvfb-run -a timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -xml "TestResults/$name.xml" || status=1
+		# one test at a time, as the host runs its commands on one thread; a run that hangs gets
+		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped
+		xvfb-run -a timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || status=1
 	done
 	python3 - <<'PY'
 import glob, xml.etree.ElementTree as ET
