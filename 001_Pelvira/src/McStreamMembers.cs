@@ -332,12 +332,6 @@ namespace Pelvira
             Data.Position = 0;
         }
 
-        /// <summary>The tag of the next value; Unknown at the end.</summary>
-        public TagType NextTag
-        {
-            get { return Data.Position < Data.Entries.Count ? Data.Entries[Data.Position].Tag : TagType.Unknown; }
-        }
-
         /// <summary>The byte form of the stream, or of what is left to read.</summary>
         public byte[] ToByteArray([MarshalAs(UnmanagedType.U1)] bool fromCurrentPosition)
         {

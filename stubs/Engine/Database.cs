@@ -1,6 +1,6 @@
 // Stand-in for the native CAD engine's database: the documents with one in-memory drawing each
-// (objects with their ids, handles, layers and properties, the selection), the system variables,
-// the application parameters and the licence service. The core's object model (McObjectManager,
+// (objects with their ids, handles, layers and properties, the selection), the system variables and
+// the application parameters. The core's object model (McObjectManager,
 // McObjectId, McDocumentsManager, McParamManager, McNativeGate) calls it where the native engine
 // was called. Compiled into the core.
 using System;
@@ -312,15 +312,6 @@ namespace Pelvira.Engine
 			Documents.Clear();
 			Active = null;
 			Parameters.Clear();
-		}
-	}
-
-	/// <summary>The licence service: this stand-in grants no licence.</summary>
-	public static class LicenceService
-	{
-		public static bool Request(string feature)
-		{
-			return false;
 		}
 	}
 }

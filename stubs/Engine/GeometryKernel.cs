@@ -277,12 +277,6 @@ namespace Pelvira.Engine
 			return Eval(StartAng).DistanceTo(p) <= Eval(EndAng).DistanceTo(p) ? StartAng : EndAng;
 		}
 
-		public bool ContainsAngle(Point3d p, double eqPoint)
-		{
-			double a = AngleOf(p);
-			return a <= EndAng + eqPoint / Math.Max(Radius, eqPoint) || StartPoint.IsEqualTo(p, new Tolerance(eqPoint, eqPoint));
-		}
-
 		public override GeObject Copy() { return new GeArc(Center, Normal, RefVec, Radius, StartAng, EndAng); }
 
 		public override void Transform(Matrix3d m)

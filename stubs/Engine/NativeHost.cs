@@ -74,11 +74,6 @@ namespace Pelvira.Engine
 			return new IntPtr(table.Count);
 		}
 
-		public static bool IsRegistered(string name)
-		{
-			return byName.ContainsKey(name);
-		}
-
 		public static CommandFlags GetFlags(string name)
 		{
 			return byName[name].Flags;

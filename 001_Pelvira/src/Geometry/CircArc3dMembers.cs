@@ -228,11 +228,6 @@ namespace Pelvira.Geometry
             get { return Int.Hits.Count; }
         }
 
-        public Point3d GetIntPoint(int idx)
-        {
-            return Int.Hits[idx].Point;
-        }
-
         public Point3dOnCurve GetPointOnCurve1(int idx)
         {
             return new Point3dOnCurve(m_curve1, Int.Hits[idx].T1);

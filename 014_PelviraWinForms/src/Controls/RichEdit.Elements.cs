@@ -509,16 +509,6 @@ namespace Pelvira.WinForms.Controls
 				Update();
 			}
 
-			/// <summary>
-			/// Unlinks the paragraph from its neighbours, joining them.
-			/// </summary>
-			internal void Unlink()
-			{
-				if (PrevParagraph != null && PrevParagraph.NextParagraph == this) PrevParagraph.NextParagraph = NextParagraph;
-				if (NextParagraph != null && NextParagraph.PrevParagraph == this) NextParagraph.PrevParagraph = PrevParagraph;
-				PrevParagraph = NextParagraph = null;
-			}
-
 			public bool HasVisibleText()
 			{
 				foreach (Element element in Elements)

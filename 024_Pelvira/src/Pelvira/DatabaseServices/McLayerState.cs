@@ -24,13 +24,6 @@ namespace Pelvira.DatabaseServices
       set { Native.Color = value; }
     }
 
-    /// <summary>Whether the layer's objects are hidden.</summary>
-    public bool IsOff
-    {
-      get { return Native.Off; }
-      set { Native.Off = value; }
-    }
-
     public bool IsFrozen
     {
       get { return Native.Frozen; }
