@@ -37,6 +37,8 @@ namespace Pelvira.Engine
 		public string Name;
 		public int DataType;
 		public DataFolder Folder;
+		/// <summary>The object that an object container element holds (a template, a marker: an entity not in any drawing), or null.</summary>
+		public object Object;
 	}
 
 	/// <summary>The data-service tree: one root folder, folders and elements numbered as they are made.</summary>
@@ -161,10 +163,11 @@ internal static unsafe partial class NativeMethods
 		Pelvira.Engine.NativeObjects.Release(table);
 	}
 
-	/// <summary>Elements of this stand-in hold records, not object containers.</summary>
+	/// <summary>An element is an object container when it holds an object.</summary>
 	public static bool IsObjectContainer(IDBElement* element)
 	{
-		return false;
+		Pelvira.Engine.DataElement native = Pelvira.Engine.NativeObjects.Get(element) as Pelvira.Engine.DataElement;
+		return native != null && native.Object != null;
 	}
 }
 

@@ -24,6 +24,8 @@ namespace Pelvira.Engine
 			public Point3d End;
 			public Arrows Arrow = Arrows.None;
 			public int ArrowSize;
+			/// <summary>The place on an object's geometry that the branch starts at, or null.</summary>
+			public McGeomParam Companion;
 		}
 
 		public readonly List<Branch> Branches = new List<Branch>();

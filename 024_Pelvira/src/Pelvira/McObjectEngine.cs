@@ -25,19 +25,19 @@ namespace Pelvira
       }
     }
 
-    /// <summary>Whether the object is of a class id or interface id: its native class, or a class of its own or a base's.</summary>
+    /// <summary>Whether the object is of a class id or interface id: its native class (an annotation's interface too), or a class of its own or a base's.</summary>
     public bool IsKindOf(Guid typeId)
     {
       unsafe
       {
         DrawingObject obj = EngineObject.FromNative(GetIntPtr()) as DrawingObject;
-        if (obj != null && obj.TypeId == typeId)
+        if (obj != null && (obj.TypeId == typeId || (typeId == Pelvira.Symbols.McAnnotation.TypeID && Module1.IsAnnotation(GetIntPtr()))))
           return true;
       }
       for (Type type = GetType(); type != typeof(McObject); type = type.BaseType)
       {
         object[] attrs = type.GetCustomAttributes(typeof(McImplementationAttribute), false);
-        if ((attrs.Length != 0 && ((McImplementationAttribute)attrs[0]).ClassID == typeId) || McObjectManager.GetInterfaceID(type) == typeId)
+        if ((attrs.Length != 0 && ((McImplementationAttribute)attrs[0]).ClassID == typeId) || McObjectManager.GetInterfaceID(type) == typeId || type.GUID == typeId)
           return true;
       }
       return false;

@@ -5,7 +5,7 @@ namespace Pelvira {
 public static class McObjectExtensions {
   /// <summary>
   /// Returns false for a null type. Tries, in order, the implementation attribute's class id, then
-  /// the interface id, then a runtime type check on the opened object.
+  /// the interface id, then a runtime type check on the opened object or its native cast to the type.
   /// </summary>
   public static bool IsKindOf(this McObject @object, Type type) {
     if (object.ReferenceEquals(type, null)) {
@@ -25,7 +25,13 @@ public static class McObjectExtensions {
         if (object.ReferenceEquals(@object, null)) {
           return false;
         }
-        return type.IsAssignableFrom(@object.GetType());
+        if (type.IsAssignableFrom(@object.GetType())) {
+          return true;
+        }
+        // Else the object may still have the type's interface (a database entity, an annotation).
+        unsafe {
+          return McObject.Cast(type, (IntPtr)@object.GetIntPtr()) != null;
+        }
       }
     }
   }

@@ -5,7 +5,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
-using Multicad.DesignTools;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Renlelia.PlacingService.Wrappers;

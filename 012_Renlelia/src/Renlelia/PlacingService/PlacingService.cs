@@ -5,7 +5,6 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
-using Multicad.DesignTools;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
@@ -107,7 +106,7 @@ namespace Renlelia.PlacingService
                     var markElement = connection.GetElement(templateId);
                     if (markElement == null) continue;
 
-                    entity = markElement.ElementToEntity();
+                    entity = McsDbElementProvider.ElementToEntity(markElement);
                     if (entity == null) continue;
 
                     markers[loadedMarkers.Count - 1] = entity.ID;
@@ -195,7 +194,7 @@ namespace Renlelia.PlacingService
                         var markElement = connection.GetElement(markKvp.Key);
                         if (markElement == null) continue;
 
-                        m_old = markElement.ElementToEntity();
+                        m_old = McsDbElementProvider.ElementToEntity(markElement);
                         if (m_old == null) continue;
                     }
                     // The result is recorded before joints are built, so a marker with no matching

@@ -57,7 +57,7 @@ namespace Renlelia.PlacingService
             // Subfolders are walked by fillTree itself, so the filter must look in one folder at a
             // time.
             filter.IncludeSubfolders = false;
-            filter.SetDataTypes(DbDataTypes.Markers, DbDataTypes.Templates);
+            filter.SetDataTypes(new[] { DbDataTypes.Markers, DbDataTypes.Templates });
             fillTree(connection, filter, this.treeView1.Nodes, root);
 
         }

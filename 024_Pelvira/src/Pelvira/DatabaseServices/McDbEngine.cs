@@ -402,13 +402,16 @@ namespace Pelvira.DatabaseServices
       return custom == null ? null : custom.OnGetParamAtPoint(pnt);
     }
 
-    /// <summary>The bounds of the entity (null when it tells none).</summary>
+    /// <summary>The bounds of the entity: a custom object's own, the box of a standard object's geometry (null when it tells none).</summary>
     public BoundBlock BoundingBox
     {
       get
       {
         McCustomBase custom = Entity as McCustomBase;
-        return custom == null ? null : custom.GetBound();
+        if (custom != null)
+          return custom.GetBound();
+        EntityGeometry geometry = HeldGeometry;
+        return (object)geometry == null ? null : geometry.BndBlock;
       }
     }
 

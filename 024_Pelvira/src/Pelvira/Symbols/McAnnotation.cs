@@ -9,7 +9,7 @@ namespace Pelvira.Symbols
     /// The fixed Guid gives this type the same COM identity on every build, so it must not change.
     /// </summary>
     [Guid("00000054-0001-AAAA-AAAA-050B00000000")]
-    public class McAnnotation : McObject
+    public partial class McAnnotation : McObject
     {
         [NonSerialized]
         internal unsafe global::IMcAnnotation* m_pClass;

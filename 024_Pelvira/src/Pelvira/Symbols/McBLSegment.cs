@@ -30,6 +30,13 @@ namespace Pelvira.Symbols
         {
             get { return m_branch.Arrow; }
         }
+
+        /// <summary>The place on an object's geometry that the branch starts at (it follows the object), or null.</summary>
+        public McGeomParam Companion
+        {
+            get { return m_branch.Companion; }
+            set { m_branch.Companion = value; }
+        }
     }
 
     /// <summary>The branches of a leader, in the order they were added.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
@@ -63,7 +64,7 @@ namespace Renlelia.PlacingService.Joints
         {
             Point3d basePointMarker = calcPoint();
             basePointMarker.Z = 0;
-            McEntity markerComponent = ((McDbObject)Mark.Avatar).Entity;
+            McEntity markerComponent = Mark.Avatar.Entity;
 
             // Only the low three bits are used, so any index maps to one of eight directions;
             // index 9 behaves like 1.
@@ -122,7 +123,7 @@ namespace Renlelia.PlacingService.Joints
             if (p1 == p)
             {
                 List<Point3d> pts = new List<Point3d>();
-                ((McDbObject)Host.Avatar).Entity.OnGetOsnapPoints(OsnapMode.Nearest, p, p, pts);
+                Host.Avatar.Entity.OnGetOsnapPoints(OsnapMode.Near, p, p, pts);
                 if (pts.Count > 0)
                     p1 = pts[0];
             }

@@ -1,4 +1,5 @@
 using Renlelia.PlacingService.Wrappers;
+using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;

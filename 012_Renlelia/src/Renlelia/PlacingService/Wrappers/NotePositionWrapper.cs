@@ -1,7 +1,6 @@
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Topology;
 using System.Linq;
 
 namespace Renlelia.PlacingService.Wrappers
