@@ -39,6 +39,15 @@ namespace Pelvira.Engine
 		public DataFolder Folder;
 		/// <summary>The object that an object container element holds (a template, a marker: an entity not in any drawing), or null.</summary>
 		public object Object;
+		/// <summary>The documents of the element (a script, a description ...).</summary>
+		public readonly List<DataDocument> Documents = new List<DataDocument>();
+	}
+
+	/// <summary>A document of an element: its system name and its text.</summary>
+	public sealed class DataDocument
+	{
+		public string SysName;
+		public string Text;
 	}
 
 	/// <summary>The data-service tree: one root folder, folders and elements numbered as they are made.</summary>

@@ -157,6 +157,7 @@ namespace NiL.JS.Core
         public JSObject this[string name]
         {
             get { return GetMember(name); }
+            set { DefineMember(name).Assign(value); }
         }
 
         public JSObject GetMember(string name)
@@ -374,8 +375,14 @@ namespace NiL.JS.Core
         {
             get
             {
-                return jint ?? (jint = new Engine(o => o.Interop.WrapObjectHandler = (e, target, type) =>
-                    target is JSObject ? (ObjectInstance)((JSObject)target).ToJs(e) : ObjectWrapper.Create(e, target, type)));
+                return jint ?? (jint = new Engine(o =>
+                {
+                    o.Interop.WrapObjectHandler = (e, target, type) =>
+                        target is JSObject ? (ObjectInstance)((JSObject)target).ToJs(e) : ObjectWrapper.Create(e, target, type);
+                    // A host object's members are read from its .NET type: not through its
+                    // indexer by name, which reads them through the engine again.
+                    o.Interop.TypeResolver = new TypeResolver { MemberFilter = m => !(m is System.Reflection.PropertyInfo && m.DeclaringType == typeof(JSObject) && ((System.Reflection.PropertyInfo)m).GetIndexParameters().Length > 0) };
+                }));
             }
         }
 

@@ -232,6 +232,25 @@ namespace Pelvira
       return @default;
     }
 
+    /// <summary>Whether a string has no text (null or empty).</summary>
+    public static bool IsEmpty(string str)
+    {
+      return string.IsNullOrEmpty(str);
+    }
+
+    /// <summary>
+    /// Sorts a list stably in the order of compare, moving its elements only by the swap of two
+    /// indexes that the caller gives; a null list is left as it is.
+    /// </summary>
+    public static void MergeSort<T>(IList<T> list, Comparison<T> compare, Action<int, int> swap)
+    {
+      if (list == null)
+        return;
+      for (int i = 1; i < list.Count; i++)
+        for (int j = i; j > 0 && compare(list[j - 1], list[j]) > 0; j--)
+          swap(j - 1, j);
+    }
+
     public class ToolStripSystemRendererWithoutLine : ToolStripSystemRenderer
     {
         public ToolStripSystemRendererWithoutLine()

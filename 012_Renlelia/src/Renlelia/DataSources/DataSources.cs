@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renlelia.Scripting.Expressions;
-using Renlelia.Editor;
 
 namespace Renlelia.DataSources
 {

@@ -1,6 +1,5 @@
 using System;
 using Renlelia.DataSources;
-using Renlelia.Editor;
 using Microsoft.Office.Interop.Excel;
 using excel = Microsoft.Office.Interop.Excel;
 

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using NiL.JS.Core.TypeProxing;
 using NiL.JS.Core;
 using NiL.JS;
-using Renlelia.Entities.Table;
+using static Renlelia.Entities.Table;
 
 namespace Renlelia.DataSources
 {

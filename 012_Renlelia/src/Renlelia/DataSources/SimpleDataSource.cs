@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Renlelia.Entities.Table;
+using static Renlelia.Entities.Table;
 using Renlelia.DataSources.Features;
 
 

@@ -11,7 +11,7 @@ using NiL.JS;
 using NiL.JS.Core;
 using NiL.JS.BaseLibrary;
 
-using Renlelia.Scripting.Contexts;
+using static Renlelia.Scripting.Contexts;
 using Renlelia.Scripting.Expressions;
 using Renlelia.Scripting.JavaScript;
 

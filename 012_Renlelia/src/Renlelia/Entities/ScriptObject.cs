@@ -7,7 +7,7 @@ using Pelvira;
 using Pelvira.DataServices;
 using Pelvira.Runtime;
 using Pelvira.AplicationServices;
-using Renlelia.Scripting.Contexts;
+using static Renlelia.Scripting.Contexts;
 using NiL.JS;
 using NiL.JS.Core;
 using NiL.JS.BaseLibrary;
@@ -39,13 +39,13 @@ namespace Renlelia.Entities
             try
             {
                 // First throws if no "Script" document exists; that and any script error give
-                // E_FAIL with no message.
+                // e_Fail with no message.
                 new Script(element.GetDocuments().First(doc => doc.SysName == "Script").Text).Invoke();
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
             catch
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
         }
     }

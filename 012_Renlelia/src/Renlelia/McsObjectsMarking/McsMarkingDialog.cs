@@ -548,7 +548,7 @@ namespace Renlelia.McsObjectsMarking
 
 		private void toolStripButton_Help_Click(object sender, EventArgs e)
 		{
-			Pelvira.AplicationServices.McContext.CallHelp("");
+			Pelvira.AplicationServices.McContext.CallHelp("", Pelvira.AplicationServices.McContext.MainWindowHandle);
 		}
 
 		private void toolStripButton_SetParam_Click(object sender, EventArgs e)

@@ -914,6 +914,17 @@ namespace Pelvira.AplicationServices
       APP_ROOT = 3,
       CORE_DIR = 2,
       CORE_ROOT = 1,
+      // the data that 012 (renlelia) reads and writes: its script functions, rooms, floors and settings
+      MAX_RAW_APPLICATION_DATA_SUBPATH = 125,
+      RoomSettingsXml = 126,
+      FlooringSectionsDocument = 127,
+      ArchDataFolder = 128,
+      Database = 129,
+      EMF = 130,
+      Settings = 131,
+      System = 132,
+      defFixedData = 133,
+      HadRegPath = 134,
     }
 
     /// <summary>

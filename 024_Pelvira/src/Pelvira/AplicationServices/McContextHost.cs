@@ -93,7 +93,7 @@ namespace Pelvira.AplicationServices
     /// </summary>
     public static string GetDataPath(DataPathType type)
     {
-      string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
+      string root = Path.Combine(Path.GetDirectoryName(typeof(McContext).Assembly.Location), "Data");
       string name = type.ToString();
       const string filePrefix = "DATA_FILE_";
       if (name.StartsWith(filePrefix, StringComparison.Ordinal))

@@ -43,7 +43,7 @@ namespace Pelvira.CustomObjectBase
     }
 
     /// <summary>Opens the object for changes of every kind; false if it was erased.</summary>
-    public virtual bool TryModify()
+    public override bool TryModify()
     {
       return TryModify(false);
     }

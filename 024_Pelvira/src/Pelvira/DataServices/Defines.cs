@@ -272,7 +272,7 @@ namespace Pelvira.DataServices {
       }
     }
 
-    public class Document: IDisposable {
+    public partial class Document: IDisposable {
       /// <summary>
       /// Numeric values are fixed by the native side and are out of declaration order; keep them as
       /// they are.

@@ -1,13 +1,26 @@
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.Engine;
 using Pelvira.Geometry;
 
 namespace Pelvira.DatabaseServices
 {
   // What markers ask of the entities they mark and of themselves: the object a marker refers to,
-  // and the point and place of an entity's geometry nearest to a point.
+  // and the point and place of an entity's geometry nearest to a point; the opening of an entity
+  // for changes.
   public partial class McEntity
   {
+    /// <summary>Opens the entity for changes: it is modified until it is updated; false if it has no native entity or was erased.</summary>
+    public virtual bool TryModify()
+    {
+      McDbEntity entity = DbEntity;
+      DrawingObject native = entity == null ? null : entity.Native;
+      if (native == null || native.Erased)
+        return false;
+      entity.SetModified(true);
+      return true;
+    }
+
     /// <summary>Makes the entity refer to an object (the one it marks); false when it refers to it already.</summary>
     public bool CheckObjectReference(McObjectId objectId)
     {

@@ -224,7 +224,7 @@ namespace Renlelia.Formats.RTF
                                 segSp0x0E.Size.Width = sh * state.FontSize * 1.34;
                                 // The stroke colour comes from application parameter 4. Reading
                                 // .Value throws if that parameter is not an Int32.
-                                segSp0x0E.Color = Color.FromArgb((Pelvira.AplicationServices.McContext.GetParametrFromParamManager(4) as System.Int32?).Value);
+                                segSp0x0E.Color = Color.FromArgb((Pelvira.AplicationServices.McParamManager.GetParam(4) as System.Int32?).Value);
                                 
                                 res.Lines[res.Lines.Count - 1].Segments.Add(segSp0x0E);
                                 #endregion

@@ -6,7 +6,7 @@ namespace Renlelia.Scripting.Expressions
 	using System.Globalization;
 	using System.Linq;
 	using System.Text;
-	using Expressions.Auxilary;
+	using Operations = Renlelia.StatementProcessor.Operations;
 	using NiL.JS.Core.TypeProxing;
 	using FuncObject = NiL.JS.BaseLibrary.Function;
 
@@ -153,19 +153,20 @@ namespace Renlelia.Scripting.Expressions
 					{
 						modif = value[0];
 						value = value.Substring(1);
+						index++;
 					}
-					Expression expr = new Operation(code, false, false, index);
+					// The group's expression starts after the opening bracket.
+					int start = index + value.Length;
+					Expression expr = new Operation(code, false, false, start);
+					index = start + expr.Code.Length;
 					// A ';' straight after the inner expression marks a parenthesised sequence,
-					// which is re-parsed as a Train from the same index.
-					if (expr.Code.Length + value.Length < code.Length &&
-						code[expr.Code.Length + value.Length] == ';')
+					// which is re-parsed as a Train from the bracket; index is then its closing one.
+					if (index < code.Length && code[index] == ';')
 					{
-						expr = new Train(code, index);
-						value = "";
-						index--;
+						expr = new Train(code, start - 1);
+						index = start + expr.Code.Length - 2;
 					}
 					First = expr;
-					index = First.Code.Length + value.Length;
 					if (code.Length > index)
 					{
 						while (char.IsWhiteSpace(code[index]))
@@ -173,9 +174,7 @@ namespace Renlelia.Scripting.Expressions
 						if (code[index] == ')')
 							index++;
 					}
-					// Code here takes index as a length from SourceCodeIndex, while the final
-					// assignment at the end of the constructor takes index - SourceCodeIndex.
-					Code = code.Substring(SourceCodeIndex, index);
+					Code = code.Substring(SourceCodeIndex, index - SourceCodeIndex);
 				}
 				else
 					throw new ArgumentException("Invalid value format");

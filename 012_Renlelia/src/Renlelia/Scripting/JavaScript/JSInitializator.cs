@@ -27,7 +27,7 @@ namespace Renlelia.Scripting.JavaScript
 
                 for (int i = 0; i < lines.Count; i++)
                 {
-                    McContext.DebugOutputMessage(lines[i], McContext.DebugMessageTypeEnum.INFORM_MESSAGE);
+                    McContext.DebugOutputMessage(lines[i], McContext.DebugMessageTypeEnum.Simple);
                 }
 
                 // Lines are cleared after each flush so the next Added event does not print them
