@@ -58,7 +58,7 @@ namespace McBimChecking {
       ElementaryShellType shellType = ElementaryShellType.Cube;
       MbSolid result = null;
       //ElementarySolid operation creates a simplest solids and shells such as sphere, cube, parallelepiped, cone, etc.
-      ActionSolid.ElementarySolid(new MbElementarySolidParams(ref shellType, points, sn), ref result);
+      ActionSolid.ElementarySolid(new MbElementarySolidParams(ref shellType, points, sn), out result);
       // Stays null if the elementary solid operation produces nothing.
       return result;
     }
@@ -327,7 +327,7 @@ namespace McBimChecking {
             return false;
           if (!bool.TryParse(rule.Parameters[2].Value, out var isMatchCase))
             return false;
-          Methods.CheckValueOfStringAttribute(report, ruleName, objectsL, attributeName, value, isMatchCase);
+          Methods.CheckValueOfStringAttribute(report, ruleName, objectsL, attributeName, value, !isMatchCase);
         }
         else if (ruleType== "AngleBetweenObjectsAxes") {
         }

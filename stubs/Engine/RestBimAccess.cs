@@ -1,8 +1,9 @@
 // Stand-in for the native engine's BIM access service (behind McBimAccess): the IFC files imported
 // into each document, read from their STEP text into nodes (the objects with a GlobalId, their
-// aggregation and containment tree, their attributes and property sets), the visibility of the
-// nodes and the hash of each file as it was imported. No drawing objects are made from IFC
-// geometry, so nodes have no handle (0). Compiled into the core.
+// aggregation and containment tree, their attributes, property and quantity sets, and the meshes
+// of their geometry: RestBimGeometry.cs), the visibility of the nodes and the hash of each file as
+// it was imported. No drawing objects are made from IFC geometry, so nodes have no handle (0).
+// Compiled into the core.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,7 +14,7 @@ using System.Text;
 
 namespace Pelvira.Engine
 {
-	internal static class NativeBimAccess
+	internal static partial class NativeBimAccess
 	{
 		internal sealed class IfcNode
 		{
@@ -26,6 +27,8 @@ namespace Pelvira.Engine
 			public readonly List<int> Children = new List<int>();
 			/// <summary>Category, name and value of each property: attributes first, then property sets.</summary>
 			public readonly List<Tuple<string, string, object>> Properties = new List<Tuple<string, string, object>>();
+			/// <summary>The positions (x, y, z each) and triangles (indices of positions) of each mesh (RestBimGeometry.cs).</summary>
+			public readonly List<Tuple<double[], int[]>> Meshes = new List<Tuple<double[], int[]>>();
 		}
 
 		internal sealed class IfcFile
@@ -133,7 +136,8 @@ namespace Pelvira.Engine
 				node.Properties.Add(Tuple.Create(AttributesCategory, "IfcType", (object)type));
 				node.Properties.Add(Tuple.Create(AttributesCategory, "Name", (object)node.Name));
 				node.Properties.Add(Tuple.Create(AttributesCategory, "GlobalId", (object)globalId));
-				node.Properties.Add(Tuple.Create(AttributesCategory, "IfcId", (object)("#" + r.Key)));
+				node.Properties.Add(Tuple.Create(AttributesCategory, "IfcId", (object)r.Key));
+				node.Meshes.AddRange(Meshes(records, args));
 				index[r.Key] = nodes.Count;
 				nodes.Add(node);
 			}
@@ -148,16 +152,18 @@ namespace Pelvira.Engine
 				else if (r.Item1 == "IFCRELDEFINESBYPROPERTIES" && args[5] is StepRef)
 				{
 					Tuple<string, List<object>> set;
-					if (!records.TryGetValue(((StepRef)args[5]).Id, out set) || set.Item1 != "IFCPROPERTYSET")
+					if (!records.TryGetValue(((StepRef)args[5]).Id, out set) || (set.Item1 != "IFCPROPERTYSET" && set.Item1 != "IFCELEMENTQUANTITY"))
 						continue;
-					foreach (StepRef p in ((List<object>)set.Item2[4]).OfType<StepRef>())
+					foreach (StepRef p in ((List<object>)set.Item2[set.Item1 == "IFCPROPERTYSET" ? 4 : 5]).OfType<StepRef>())
 					{
 						Tuple<string, List<object>> property;
-						if (!records.TryGetValue(p.Id, out property) || property.Item1 != "IFCPROPERTYSINGLEVALUE")
+						string name;
+						object value;
+						if (!records.TryGetValue(p.Id, out property) || !PropertyValue(property, out name, out value))
 							continue;
 						foreach (StepRef o in ((List<object>)args[4]).OfType<StepRef>())
 							if (index.ContainsKey(o.Id))
-								nodes[index[o.Id]].Properties.Add(Tuple.Create(set.Item2[2] as string ?? "", property.Item2[0] as string ?? "", property.Item2[2]));
+								nodes[index[o.Id]].Properties.Add(Tuple.Create(set.Item2[2] as string ?? "", name, value));
 					}
 				}
 			}

@@ -307,6 +307,7 @@ namespace McBimChecking.C3DNetWrapper
             List<string> containerItemIds = new List<string>();
             foreach (ModelItem item in items)
             {
+                solids.Add(item.Solid);
                 containerItemIds.Add(item.IfcGlobalId);
             }
 
