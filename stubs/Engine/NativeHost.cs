@@ -50,10 +50,17 @@ namespace Pelvira.Engine
 			JSSubSystem.Init();
 		}
 
-		/// <summary>Loads a plug-in through the core's loader; 0 on success.</summary>
+		/// <summary>
+		/// Loads a plug-in through the core's loader; 0 on success. A model-check tool in it is
+		/// loaded into the host's model-check service, as the host's BIM side did.
+		/// </summary>
 		public static int LoadPlugin(string path)
 		{
-			return AssemblyManaging.gpNetLoader.LoadDLL(path);
+			System.Reflection.Assembly assembly;
+			int result = AssemblyManaging.gpNetLoader.LoadDLL(path, out assembly);
+			if (assembly != null)
+				NativeModelCheck.Load(assembly);
+			return result;
 		}
 
 		/// <summary>Terminates the extension applications and forgets the commands.</summary>
