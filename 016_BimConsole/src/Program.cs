@@ -495,7 +495,12 @@ namespace BimConsole
 			// Пишем в канал (в BimNet) вместе с завершающим нулём
 			byte[] arrParam = UnicodeEncoding.Unicode.GetBytes(sParam + "\0");
 			uint length = 0;
-			WriteFile(_handleWritePipe, arrParam, (uint)arrParam.Length, ref length, IntPtr.Zero);
+			// Where the pipe cannot be written (no kernel32 outside Windows), the progress is not
+			// sent and the run goes on.
+			try
+				{ WriteFile(_handleWritePipe, arrParam, (uint)arrParam.Length, ref length, IntPtr.Zero); }
+			catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+				{ }
     }
   }
 }
