@@ -269,6 +269,10 @@ namespace Pelvira
             /// Project
             /// </summary>
             Project = 524288,
+            /// <summary>
+            /// All the groups together
+            /// </summary>
+            All = System | Object | Custom | User | Field | Project,
         }
 
         /// <summary>

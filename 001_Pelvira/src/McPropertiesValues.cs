@@ -16,7 +16,15 @@ namespace Pelvira
       get
       {
         EngineObject obj = m_pPtr == null ? null : EngineObject.FromNative(m_pPtr.GetIntPtr());
-        return obj == null ? null : obj.Properties((int)m_iPropType);
+        if (obj == null || (int)m_iPropType != (int)PropertyType.All)
+          return obj == null ? null : obj.Properties((int)m_iPropType);
+        // All reads the properties of every group (a copy: values are set in their own group).
+        Dictionary<string, object> all = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        foreach (PropertyType type in Enum.GetValues(typeof(PropertyType)))
+          if (type != PropertyType.All)
+            foreach (KeyValuePair<string, object> property in obj.Properties((int)type))
+              all[property.Key] = property.Value;
+        return all;
       }
     }
 
@@ -25,7 +33,7 @@ namespace Pelvira
     {
       get
       {
-        if ((int)m_iPropType != (int)PropertyType.Object)
+        if (((int)m_iPropType & (int)PropertyType.Object) == 0)
           return null;
         DrawingObject obj = m_pPtr == null ? null : EngineObject.FromNative(m_pPtr.GetIntPtr()) as DrawingObject;
         return obj == null ? null : obj.Managed;

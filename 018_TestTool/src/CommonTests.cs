@@ -10,7 +10,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Pelvira.Symbols.Tables;
-using Multicad.UISystem;
 using Pelvira.DatabaseServices.StandardObjects;
 
 
@@ -1181,45 +1180,45 @@ namespace TestTool
                                     foreach (EntityGeometry sampleGeom in mainEntityGeometrySampleList)
                                     {
                                         //===================================
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomRegion && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomRegion)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kPlaneSegment && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kPlaneSegment)
                                         {
                                             // Two regions always count as equal: their shape is
                                             // not compared at all.
                                             rrrr = true;
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomCircArc && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomCircArc)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kCircArc && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kCircArc)
                                         {
 
                                             if (CompareCircArc(objectGeom.CircArc, minPointObject, sampleGeom.CircArc, minPointSample))
                                                 rrrr = true;
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomLineSeg && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomLineSeg)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kLine && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kLine)
                                         {
 
                                             if (CompareLine(objectGeom.LineSeg, minPointObject, sampleGeom.LineSeg, minPointSample))
                                                 rrrr = true;
 
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomEllipArc && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomEllipArc)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kEllipticArc && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kEllipticArc)
                                         {
 
                                             if (CompareEllipArc(objectGeom.EllipArc, minPointObject, sampleGeom.EllipArc, minPointSample))
                                                 rrrr = true;
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomPolyline && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomPolyline)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kPolyline && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kPolyline)
                                         {
 
                                             if (ComparePolyLine(objectGeom.Polyline, minPointObject, sampleGeom.Polyline, minPointSample))
                                                 rrrr = true;
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomText && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomText)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kText && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kText)
                                         {
 
                                             if (CompareTextGeom(objectGeom.Text, minPointObject, sampleGeom.Text, minPointSample))
                                                 rrrr = true;
 
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomPoint && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomPoint)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kPoint && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kPoint)
                                         {
                                             Pelvira.Geometry.Point3d point1 = new Pelvira.Geometry.Point3d(objectGeom.Point.X - minPointObject.X, objectGeom.Point.Y - minPointObject.Y, 0);
                                             Pelvira.Geometry.Point3d point2 = new Pelvira.Geometry.Point3d(sampleGeom.Point.X - minPointSample.X, sampleGeom.Point.Y - minPointSample.Y, 0);
@@ -1227,14 +1226,14 @@ namespace TestTool
                                             if (ComparePoint(point1, point2))
                                                 rrrr = true;
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomSpline && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomSpline)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kSpline && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kSpline)
                                         {
 
                                             if (CompareSpline(objectGeom.Nurb, sampleGeom.Nurb, minPointObject, minPointSample))
                                                 rrrr = true;
 
                                         }
-                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomHatch && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.GeomHatch)
+                                        if (objectGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kHatch && sampleGeom.GeometryType == Pelvira.Geometry.EntityGeomType.kHatch)
                                         {
 
                                             if (CompareHatch(objectGeom.HatchGeom, sampleGeom.HatchGeom, minPointObject, minPointSample))

@@ -396,7 +396,7 @@ namespace TestTool
             if (dbObj != null)
             {
                 // получаем хэндл вставленной фигуры
-                dbObj.ID.ToHandle(out longHandle, out foo);
+                dbObj.ID.ToHandle(ref longHandle, ref foo);
                 if (Test.IsDebug()) McContext.ShowNotification("Хендл:0x" + longHandle.ToString("X"));
                 // запоминаем для дальшей работы в таблице
                 McTable table = param.Table.GetObject() as McTable;

@@ -11,8 +11,6 @@ using Pelvira.Runtime;
 using Pelvira.Symbols;
 using Pelvira.Symbols.Tables;
 using Pelvira.Text;
-using Multicad.UI.WinForms;
-using Multicad.UI.WPF;
 
 namespace TestTool
 {
@@ -441,27 +439,27 @@ namespace TestTool
 							bool fl = false;
 							foreach (EntityGeometry g2Sum in secondGeom)
 							{
-								if (g1Sum.GeometryType == GeometryType.POINT && g2Sum.GeometryType == GeometryType.POINT)
+								if (g1Sum.GeometryType == EntityGeomType.kPoint && g2Sum.GeometryType == EntityGeomType.kPoint)
 								{
 									fl = true;
 								}
-								if (g1Sum.GeometryType == GeometryType.CIRCARC && g2Sum.GeometryType == GeometryType.CIRCARC)
+								if (g1Sum.GeometryType == EntityGeomType.kCircArc && g2Sum.GeometryType == EntityGeomType.kCircArc)
 								{
 									if (CommonTests.CompareCircArc(g1Sum.CircArc, p1, g2Sum.CircArc, p2)) fl = true;
 								}
-								if (g1Sum.GeometryType == GeometryType.LINESEG && g2Sum.GeometryType == GeometryType.LINESEG)
+								if (g1Sum.GeometryType == EntityGeomType.kLine && g2Sum.GeometryType == EntityGeomType.kLine)
 								{
 									if (CommonTests.CompareLine(g1Sum.LineSeg, p1, g2Sum.LineSeg, p2)) fl = true;
 								}
-								if (g1Sum.GeometryType == GeometryType.ELLIPARC && g2Sum.GeometryType == GeometryType.ELLIPARC)
+								if (g1Sum.GeometryType == EntityGeomType.kEllipticArc && g2Sum.GeometryType == EntityGeomType.kEllipticArc)
 								{
 									if (CommonTests.CompareEllipArc(g1Sum.EllipArc, p1, g2Sum.EllipArc, p2)) fl = true;
 								}
-								if (g1Sum.GeometryType == GeometryType.POLYLINE && g2Sum.GeometryType == GeometryType.POLYLINE)
+								if (g1Sum.GeometryType == EntityGeomType.kPolyline && g2Sum.GeometryType == EntityGeomType.kPolyline)
 								{
 									if (CommonTests.ComparePolyLine(g1Sum.Polyline, p1, g2Sum.Polyline, p2)) fl = true;
 								}
-								if (g1Sum.GeometryType == GeometryType.TEXT && g2Sum.GeometryType == GeometryType.TEXT)
+								if (g1Sum.GeometryType == EntityGeomType.kText && g2Sum.GeometryType == EntityGeomType.kText)
 								{
 									if (CommonTests.CompareTextGeom(g1Sum.Text, p1, g2Sum.Text, p2)) fl = true;
 								}

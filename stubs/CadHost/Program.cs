@@ -1,7 +1,8 @@
 // Stand-in for the native CAD host program: it starts the core as the host did, loads each
 // plug-in named on its command line through the core's loader, then runs the commands typed on
-// standard input (a command's prompts read the lines after it) until the input ends. Like the
-// host, it opens a new drawing to work in.
+// standard input or typed into its command-line window (a command's prompts read the lines after
+// it) until the standard input ends. Like the host, it opens a new drawing to work in.
+using System;
 using Pelvira.Engine;
 
 namespace CadHost
@@ -10,6 +11,7 @@ namespace CadHost
 	{
 		private static int Main(string[] args)
 		{
+			CommandLineWindow.Open(Console.In, Console.Out);
 			NativeHost.Start();
 			Pelvira.DatabaseServices.McDocumentsManager.CreateDocument();
 			foreach (string path in args)
@@ -25,6 +27,7 @@ namespace CadHost
 				}
 			}
 			NativeHost.Stop();
+			CommandLineWindow.Close();
 			return 0;
 		}
 	}

@@ -120,6 +120,9 @@ namespace Pelvira.Engine
 			Output.Write(prompt);
 			Output.Flush();
 			string line = typedAhead.Count > 0 ? typedAhead.Dequeue() : Input.ReadLine();
+			// Esc typed cancels the prompt of a command (as the end of input); at the command prompt it is nothing.
+			if (line != null && line.Contains(CommandLineWindow.Escape))
+				line = CurrentCommand == null ? "" : null;
 			Output.WriteLine(line ?? "");
 			return line;
 		}

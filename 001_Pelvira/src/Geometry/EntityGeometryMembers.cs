@@ -135,6 +135,22 @@ namespace Pelvira.Geometry
             get { return AsCurve() as Polyline3d; }
         }
 
+        public EllipArc3d EllipArc
+        {
+            get { return AsCurve() as EllipArc3d; }
+        }
+
+        public NurbCurve3d Nurb
+        {
+            get { return AsCurve() as NurbCurve3d; }
+        }
+
+        /// <summary>The point held (its box is the point alone), or Point3d.Unknown.</summary>
+        public Point3d Point
+        {
+            get { return GeometryType == EntityGeomType.kPoint ? BndBlock.BasePoint : Point3d.Unknown; }
+        }
+
         /// <summary>The plane held (a view: changes to it change this geometry), or null.</summary>
         public unsafe Plane3d Plane
         {

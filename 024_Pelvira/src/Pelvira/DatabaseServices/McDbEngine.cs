@@ -578,6 +578,12 @@ namespace Pelvira.DatabaseServices
       return Opened(drawing, !hidden);
     }
 
+    /// <summary>Opens a document from a file as the active drawing.</summary>
+    public static McDocument OpenDocument(string path, bool readOnly)
+    {
+      return OpenDocument(path, false, readOnly);
+    }
+
     public static void ActivateDocument(McDocument document)
     {
       Drawing drawing = McDocument.DrawingOf(document);
