@@ -64,6 +64,8 @@ internal sealed partial class CNetLoader {
     foreach (CommandClassAttribute attr in pAssm.GetCustomAttributes(typeof(CommandClassAttribute), false)) {
       commandClasses.Add(attr.Type);
     }
+    // An assembly that names no command classes has its commands found in all its classes.
+    bool anyClass = commandClasses.Count == 0;
     // The classes of objects are known by their class ids before any application starts.
     foreach (Type type in types) {
       if (type != null && type.IsDefined(typeof(McImplementationAttribute), false)) {
@@ -90,7 +92,7 @@ internal sealed partial class CNetLoader {
           result = E_FAIL;
         }
       }
-      if (!commandClasses.Contains(type) && type.IsDefined(typeof(ContainsCommandsAttribute), false)) {
+      if (!commandClasses.Contains(type) && (type.IsDefined(typeof(ContainsCommandsAttribute), false) || anyClass && DeclaresCommands(type))) {
         commandClasses.Add(type);
       }
     }
@@ -108,9 +110,21 @@ internal sealed partial class CNetLoader {
     return result;
   }
 
+  private const BindingFlags CommandMethods = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+
+  /// <summary>Whether a class has command methods; false for one whose methods name types that cannot load here (WPF under Mono).</summary>
+  private static bool DeclaresCommands(Type type) {
+    try {
+      return Array.Exists(type.GetMethods(CommandMethods), m => m.IsDefined(typeof(CommandMethodAttribute), false));
+    }
+    catch (Exception) {
+      return false;
+    }
+  }
+
   private void RegisterCommands(Type type) {
     object instance = null;
-    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
+    foreach (MethodInfo method in type.GetMethods(CommandMethods)) {
       foreach (CommandMethodAttribute attr in method.GetCustomAttributes(typeof(CommandMethodAttribute), false)) {
         MethodInfo target = method;
         Action execute = delegate {
