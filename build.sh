@@ -6,6 +6,8 @@
 set -eo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# the stand-in of cmd.exe, which the test tool (018) and 013 start
+export PATH="$PWD/stubs/cmd:$PATH"
 
 install() {
 	if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then

@@ -14,6 +14,21 @@ namespace TestTool
     public class Common
     {
         /// <summary>
+        /// Колонка хендлов созданных объектов.
+        /// </summary>
+        public const string OBJECTS = Constant.HANDLE_RESULT;
+
+        /// <summary>
+        /// Колонка образца для сравнения созданных объектов.
+        /// </summary>
+        public const string SAMPLE = Constant.PATTERN;
+
+        /// <summary>
+        /// Колонка количества созданных объектов.
+        /// </summary>
+        public const string AMOUNT = "Количество объектов";
+
+        /// <summary>
         /// Массив строковых значений тестовых данных.
         /// </summary>
         private List<string> dataList;

@@ -223,7 +223,7 @@ namespace TestTool
 
             // This also prompts for a row number. With 0, every existing TEST row is used to
             // filter duplicates below.
-            List<Param> lParams = getParams(strParams);
+            List<Param> lParams = getParams(strParams.TrimEnd(';'));
 
             StreamReader CSVfile = new StreamReader(CSV, Encoding.Default);
             try

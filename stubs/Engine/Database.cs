@@ -97,7 +97,8 @@ namespace Pelvira.Engine
 		public Guid TypeId;
 		public readonly object Managed;
 		public Drawing Drawing;
-		public string Layer = "0";
+		/// <summary>The layer; null until it is set or the object is added (on the current layer).</summary>
+		public string Layer;
 		/// <summary>Set when the object was erased from its drawing.</summary>
 		public bool Erased;
 		/// <summary>The id of the object that owns this one (Guid.Empty for none).</summary>
@@ -147,14 +148,15 @@ namespace Pelvira.Engine
 			get { return new List<DrawingObject>(objects.Values); }
 		}
 
-		/// <summary>Adds an object under a new id and handle, on the current layer; false if it is in a drawing already.</summary>
+		/// <summary>Adds an object under a new id and handle, on the layer set or else the current one; false if it is in a drawing already.</summary>
 		public bool Add(DrawingObject obj)
 		{
 			if (obj.Drawing != null)
 				return false;
 			obj.Id = Guid.NewGuid();
 			obj.Handle = nextHandle++;
-			obj.Layer = CurrentLayer;
+			obj.Layer = obj.Layer ?? CurrentLayer;
+			AddLayer(obj.Layer);
 			obj.Drawing = this;
 			objects.Add(obj.Id, obj);
 			byHandle.Add(obj.Handle, obj);

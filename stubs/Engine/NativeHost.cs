@@ -114,6 +114,16 @@ namespace Pelvira.Engine
 			return true;
 		}
 
+		/// <summary>Runs a command with its answers typed ahead of the lines typed before.</summary>
+		public static bool RunCommand(string name, IEnumerable<string> answers)
+		{
+			List<string> lines = new List<string>(answers);
+			lines.AddRange(typedAhead);
+			typedAhead.Clear();
+			lines.ForEach(typedAhead.Enqueue);
+			return RunCommand(name);
+		}
+
 		/// <summary>Shows a prompt and reads the answer; null at the end of input.</summary>
 		public static string ReadInput(string prompt)
 		{

@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using Pelvira;
 using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Symbols.Tables;
 using Xunit;
 
 namespace TestTool.Tests
@@ -10,6 +14,7 @@ namespace TestTool.Tests
 	public abstract class Host : IDisposable
 	{
 		protected readonly StringWriter Printed = new StringWriter();
+		protected readonly string Folder = Path.Combine(Path.GetTempPath(), "TestTool.Tests");
 
 		protected Host()
 		{
@@ -22,6 +27,7 @@ namespace TestTool.Tests
 			Assert.Equal(0, NativeHost.LoadPlugin(typeof(Test).Assembly.Location));
 			// The host then reads the line that the plug-in typed on its start.
 			Assert.Equal("register prj_snapshot", NativeHost.ReadInput("Command: "));
+			Directory.CreateDirectory(Folder);
 		}
 
 		public void Dispose()
@@ -36,6 +42,51 @@ namespace TestTool.Tests
 			NativeHost.Input = new StringReader(string.Join("\n", answers) + "\n");
 			NativeHost.RunCommand(command);
 			return Printed.ToString().Substring(start);
+		}
+
+		protected static McObjectId AddPoint(double x, double y)
+		{
+			DbPoint point = new DbPoint();
+			point.Position = new Point3d(x, y, 0);
+			point.DbEntity.AddToCurrentDocument();
+			return point.ID;
+		}
+
+		protected static McObjectId AddLine(double x1, double y1, double x2, double y2)
+		{
+			DbLine line = new LineSeg3d(new Point3d(x1, y1, 0), new Point3d(x2, y2, 0));
+			line.DbEntity.AddToCurrentDocument();
+			return line.ID;
+		}
+
+		protected static string Hex(McObjectId id)
+		{
+			long handle = 0;
+			McObjectId document = McObjectId.Null;
+			id.ToHandle(ref handle, ref document);
+			return "0x" + handle.ToString("X");
+		}
+
+		/// <summary>A test table on layer TEST: the first row names the columns.</summary>
+		protected static McTable Table(params string[][] rows)
+		{
+			McTable table = new McTable();
+			table.DbEntity.Layer = "TEST";
+			table.Columns.AddRange(0, rows[0].Length);
+			table.Rows.AddRange(0, rows.Length);
+			for (int i = 0; i < rows.Length; i++)
+				for (int j = 0; j < rows[i].Length; j++)
+					table[i, j].Value = rows[i][j];
+			table.DbEntity.AddToCurrentDocument();
+			return table;
+		}
+
+		/// <summary>Loads a test table on layer TEST from CSV lines (';'-separated, the first naming the columns) with T_LOADTESTTABLE.</summary>
+		protected string LoadTable(string columns, params string[] csv)
+		{
+			string file = Path.Combine(Folder, "table.csv");
+			File.WriteAllLines(file, csv);
+			return Run("T_LOADTESTTABLE", file, columns, "0");
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
@@ -141,17 +142,25 @@ namespace Pelvira.AplicationServices
 
     /// <summary>
     /// Types a command on the host's command line as a test does: the command, then the value of
-    /// each "key=value" answer (separated by spaces) for its prompts. The host runs it when the
-    /// running command ends.
+    /// each "key=value" answer (separated by spaces) for its prompts. Within a running command (a
+    /// test driving another) the command runs now, and has run when this returns; else the host
+    /// runs it next.
     /// </summary>
     public static void TestExecuteCommand(string command, string answers)
     {
-      NativeHost.QueueInput(command);
+      List<string> lines = new List<string>();
       foreach (string answer in (answers ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
       {
         int eq = answer.IndexOf('=');
-        NativeHost.QueueInput(eq < 0 ? answer : answer.Substring(eq + 1));
+        lines.Add(eq < 0 ? answer : answer.Substring(eq + 1));
       }
+      if (NativeHost.CurrentCommand != null)
+      {
+        NativeHost.RunCommand(command, lines);
+        return;
+      }
+      NativeHost.QueueInput(command);
+      lines.ForEach(NativeHost.QueueInput);
     }
 
     /// <summary>Sends a line to the host's command line.</summary>
