@@ -6,6 +6,8 @@
 set -eo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# the stand-in of cmd.exe, which the test tool (018) and 013 start
+export PATH="$PWD/stubs/cmd:$PATH"
 
 install() {
 	if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
@@ -19,7 +21,7 @@ build() {
 }
 
 # The plug-ins that the host stand-in loads: every plug-in assembly that builds.
-PLUGINS=(NetGeomExt.dll McBimChecking.dll)
+PLUGINS=(NetGeomExt.dll TestTool.dll McBimChecking.dll)
 
 case "$1" in
 test)
