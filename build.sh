@@ -48,7 +48,8 @@ PY
 	;;
 start)
 	install
-	build
+	# the build's messages go to standard error: standard output is the host's
+	build >&2
 	exec mono bin/CadHost.exe "${PLUGINS[@]/#/bin/}"
 	;;
 *)
