@@ -1,5 +1,6 @@
-// Stand-in for Microsoft.Office.Interop.Word (moved from 014): the embedded interop subset of the Word
-// COM types that the code calls. Word automation itself runs only where Word is installed.
+// Stand-in for Microsoft.Office.Interop.Word (moved from 014): the interop subset of the Word COM
+// types that the code calls (012's report adds its own in Interop.Word.Report.cs). Word automation
+// itself runs only where Word is installed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,9 +11,9 @@ namespace Microsoft.Office.Interop.Word
 {/// <summary>
     /// Параграф текста
     /// </summary>
-    [Guid("00020957-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Range")]
+    [Guid("00020957-0000-0000-C000-000000000046"), DefaultMember("Range")]
     [ComImport]
-    public interface Paragraph
+    public partial interface Paragraph
     {
         /// <summary>
         /// Range
@@ -45,9 +46,9 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Абзацы текста
     /// </summary>
-    [Guid("00020958-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Item")]
+    [Guid("00020958-0000-0000-C000-000000000046")]
     [ComImport]
-    public interface Paragraphs : IEnumerable
+    public partial interface Paragraphs : IEnumerable
     {
         /// <summary>
         /// Сброс номера в списке
@@ -71,8 +72,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Поведение выравнивания текста
     /// </summary>
-    [TypeIdentifier("00020905-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Word.WdListLevelAlignment")]
-    public enum WdListLevelAlignment
+        public enum WdListLevelAlignment
     {
         /// <summary>
         /// Выравнивание по левому краю
@@ -91,8 +91,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Взаимоотношения между строками абзаца
     /// </summary>
-    [TypeIdentifier("00020905-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Word.WdLineSpacing")]
-    public enum WdLineSpacing
+        public enum WdLineSpacing
     {
         /// <summary>
         /// Одинарный интервал
@@ -124,7 +123,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Уровень шаблона многоуровнего списка
     /// </summary>
-    [Guid("0002098D-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("ApplyPictureBullet")]
+    [Guid("0002098D-0000-0000-C000-000000000046"), DefaultMember("ApplyPictureBullet")]
     [ComImport]
     public interface ListLevel
     {
@@ -223,7 +222,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Уровень многоуровневого списка
     /// </summary>
-    [Guid("0002098E-0000-0000-C000-000000000046"), TypeIdentifier]
+    [Guid("0002098E-0000-0000-C000-000000000046")]
     [ComImport]
     public interface ListLevels : IEnumerable
     {
@@ -242,7 +241,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Шаблон многоуровневого списка
     /// </summary>
-    [Guid("0002098F-0000-0000-c000-000000000046"), TypeIdentifier]
+    [Guid("0002098F-0000-0000-c000-000000000046")]
     [ComImport]
     public interface ListTemplate
     {
@@ -251,8 +250,6 @@ namespace Microsoft.Office.Interop.Word
         /// </summary>
         ListLevels ListLevels
         {
-            // TypeIdentifier with a Guid makes this a local equivalent of the embedded interop
-            // type, so it stays compatible with other assemblies that embed the same type.
             [return: MarshalAs(UnmanagedType.Interface)]
             [DispId(2)]
             get;
@@ -262,7 +259,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Форматирование списка
     /// </summary>
-    [Guid("000209C0-0000-0000-c000-000000000046"), TypeIdentifier]
+    [Guid("000209C0-0000-0000-c000-000000000046")]
     [ComImport]
     public interface ListFormat
     {
@@ -276,9 +273,9 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Непрерывный сегмент документа
     /// </summary>
-    [Guid("0002095E-0000-0000-C000-000000000046"),TypeIdentifier, DefaultMember("Text")]
+    [Guid("0002095E-0000-0000-C000-000000000046"), DefaultMember("Text")]
     [ComImport]
-    public interface Range
+    public partial interface Range
     {
         /// <summary>
         /// Конечное выражение диапазона
@@ -338,7 +335,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Активная(выделенная)область или точка вставки в окне или панели
     /// </summary>
-    [Guid("00020975-0000-0000-C000-000000000046"), TypeIdentifier, DefaultMember("Text")]
+    [Guid("00020975-0000-0000-C000-000000000046"), DefaultMember("Text")]
     [ComImport]
     public interface Selection
     {
@@ -401,9 +398,9 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Font properties of a range or the selection.
     /// </summary>
-    [Guid("000209F5-0000-0000-C000-000000000046"), TypeIdentifier]
+    [Guid("000209F5-0000-0000-C000-000000000046")]
     [ComImport]
-    public interface Font
+    public partial interface Font
     {
         int Bold { [DispId(130)] get; [param: In] [DispId(130)] set; }
         int Italic { [DispId(131)] get; [param: In] [DispId(131)] set; }
@@ -414,7 +411,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Paragraph formatting.
     /// </summary>
-    [Guid("000209F4-0000-0000-C000-000000000046"), TypeIdentifier]
+    [Guid("000209F4-0000-0000-C000-000000000046")]
     [ComImport]
     public interface ParagraphFormat
     {

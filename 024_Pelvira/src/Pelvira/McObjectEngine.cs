@@ -25,6 +25,20 @@ namespace Pelvira
       }
     }
 
+    /// <summary>The class id of the object: an entity's own, else its native class's.</summary>
+    public Guid ClassID
+    {
+      get
+      {
+        unsafe
+        {
+          DrawingObject obj = EngineObject.FromNative(GetIntPtr()) as DrawingObject;
+          Pelvira.DatabaseServices.McEntity entity = obj == null ? null : obj.Managed as Pelvira.DatabaseServices.McEntity;
+          return entity != null ? entity.ClassID : obj == null ? Guid.Empty : obj.TypeId;
+        }
+      }
+    }
+
     /// <summary>Whether the object is of a class id or interface id: its native class (an annotation's interface too), or a class of its own or a base's.</summary>
     public bool IsKindOf(Guid typeId)
     {

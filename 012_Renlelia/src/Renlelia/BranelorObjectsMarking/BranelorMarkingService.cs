@@ -8,12 +8,12 @@ using Pelvira.DataServices;
 using Pelvira.Geometry;
 using Renlelia.TableToDocsShapers;
 
-namespace Renlelia.BranelorObjectsMarking
+namespace Renlelia.McsObjectsMarking
 {
 	/// <summary>
 	/// Класс для размещения выносок на объектах.
 	/// </summary>
-	public class BranelorMarkingService : IBranelorMarkingService
+	public class McsMarkingService : IMcsMarkingService
 	{
 		List<Guid> _classIds;
         List<MarkingSimpleRule> _markingRules;
@@ -21,7 +21,7 @@ namespace Renlelia.BranelorObjectsMarking
         /// <summary>
         /// Создаёт объект класса сервиса
         /// </summary>
-		public BranelorMarkingService()
+		public McsMarkingService()
 		{
 			_classIds = new List<Guid>();
             _markingRules = new List<MarkingSimpleRule>();
@@ -522,7 +522,7 @@ namespace Renlelia.BranelorObjectsMarking
         {
             Point3d[] corns = objBound.GetCorners();
             //LD RD RU LU
-            corns = BranelorMarkersPositionsBaseMethods.GetActualCorners(corns);
+            corns = McsMarkersPositionsBaseMethods.GetActualCorners(corns);
             MarkingSimpleRule currMarkerRule = defaultMarkerRule;
             // A per-class rule is used only when the caller's default is None. An explicit default
             // always wins over the class table.
@@ -757,7 +757,7 @@ namespace Renlelia.BranelorObjectsMarking
                 if (null == el)
                     continue;
 
-                var marker = BranelorDbElementProvider.ElementToEntity(el);
+                var marker = McsDbElementProvider.ElementToEntity(el);
                 if (null == marker)
                     continue;
 

@@ -53,7 +53,7 @@ namespace Renlelia.McsObjectsMarking
             {
                 // Update runs before TextPosition is set and before the marker bounds are read, so
                 // each radius comes from the marker's current geometry.
-                markers[i].Cast<McDbObject>().Update();
+                markers[i].Cast<McDbEntity>().Update();
                 markers[i].TextPosition = point;
                 // radiusCirclBy2DBoundBlock returns -1 for a flat box, which would give a negative
                 // share and shift every other angle.

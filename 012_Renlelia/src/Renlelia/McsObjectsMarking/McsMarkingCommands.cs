@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using Pelvira.Symbols;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
-using Multicad.Design;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
-using Multicad.EditorInput;
 using Pelvira;
 using Renlelia.McsObjectsMarking;
 

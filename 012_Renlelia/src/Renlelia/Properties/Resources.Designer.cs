@@ -1041,5 +1041,197 @@ namespace Renlelia.Properties {
                 return ResourceManager.GetString("YouHaveSelected", resourceCulture);
             }
         }
+
+        public static string BreakType {
+            get {
+                return ResourceManager.GetString("BreakType", resourceCulture);
+            }
+        }
+
+        public static string Current {
+            get {
+                return ResourceManager.GetString("Current", resourceCulture);
+            }
+        }
+
+        public static string Curved {
+            get {
+                return ResourceManager.GetString("Curved", resourceCulture);
+            }
+        }
+
+        public static string Erase {
+            get {
+                return ResourceManager.GetString("Erase", resourceCulture);
+            }
+        }
+
+        public static string Exit {
+            get {
+                return ResourceManager.GetString("Exit", resourceCulture);
+            }
+        }
+
+        public static string GapBetweenLine {
+            get {
+                return ResourceManager.GetString("GapBetweenLine", resourceCulture);
+            }
+        }
+
+        public static string Layer {
+            get {
+                return ResourceManager.GetString("Layer", resourceCulture);
+            }
+        }
+
+        public static string Linear {
+            get {
+                return ResourceManager.GetString("Linear", resourceCulture);
+            }
+        }
+
+        public static string Multiple {
+            get {
+                return ResourceManager.GetString("Multiple", resourceCulture);
+            }
+        }
+
+        public static string Pos {
+            get {
+                return ResourceManager.GetString("Pos", resourceCulture);
+            }
+        }
+
+        public static string SelectObject_Prompt {
+            get {
+                return ResourceManager.GetString("SelectObject_Prompt", resourceCulture);
+            }
+        }
+
+        public static string SelectSpecPosition_Prompt {
+            get {
+                return ResourceManager.GetString("SelectSpecPosition_Prompt", resourceCulture);
+            }
+        }
+
+        public static string Source {
+            get {
+                return ResourceManager.GetString("Source", resourceCulture);
+            }
+        }
+
+        public static string TOC_EraseLabel {
+            get {
+                return ResourceManager.GetString("TOC_EraseLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_EraseProp {
+            get {
+                return ResourceManager.GetString("TOC_EraseProp", resourceCulture);
+            }
+        }
+
+        public static string TOC_IncorrectDistanceNotify {
+            get {
+                return ResourceManager.GetString("TOC_IncorrectDistanceNotify", resourceCulture);
+            }
+        }
+
+        public static string TOC_LayerLabel {
+            get {
+                return ResourceManager.GetString("TOC_LayerLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_MainModeDistLabel {
+            get {
+                return ResourceManager.GetString("TOC_MainModeDistLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_MainModePointLabel {
+            get {
+                return ResourceManager.GetString("TOC_MainModePointLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_SecondModePointLabel {
+            get {
+                return ResourceManager.GetString("TOC_SecondModePointLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_SelectObjLabel {
+            get {
+                return ResourceManager.GetString("TOC_SelectObjLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_SettingsLabel {
+            get {
+                return ResourceManager.GetString("TOC_SettingsLabel", resourceCulture);
+            }
+        }
+
+        public static string TOC_UndoEndNotify {
+            get {
+                return ResourceManager.GetString("TOC_UndoEndNotify", resourceCulture);
+            }
+        }
+
+        public static string Through {
+            get {
+                return ResourceManager.GetString("Through", resourceCulture);
+            }
+        }
+
+        public static string Undo {
+            get {
+                return ResourceManager.GetString("Undo", resourceCulture);
+            }
+        }
+
+        public static string Zone {
+            get {
+                return ResourceManager.GetString("Zone", resourceCulture);
+            }
+        }
+
+        public static string breakIntersect {
+            get {
+                return ResourceManager.GetString("breakIntersect", resourceCulture);
+            }
+        }
+
+        public static string breakProperty {
+            get {
+                return ResourceManager.GetString("breakProperty", resourceCulture);
+            }
+        }
+
+        public static string selFirstPnt {
+            get {
+                return ResourceManager.GetString("selFirstPnt", resourceCulture);
+            }
+        }
+
+        public static string selGapPnt {
+            get {
+                return ResourceManager.GetString("selGapPnt", resourceCulture);
+            }
+        }
+
+        public static string selSecPnt {
+            get {
+                return ResourceManager.GetString("selSecPnt", resourceCulture);
+            }
+        }
+
+        public static string selectView {
+            get {
+                return ResourceManager.GetString("selectView", resourceCulture);
+            }
+        }
     }
 }

@@ -5,7 +5,6 @@ using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
-using Multicad.Boundary;
 using Pelvira.Geometry;
 using Pelvira.Symbols.Tables;
 

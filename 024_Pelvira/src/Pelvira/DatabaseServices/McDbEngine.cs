@@ -388,11 +388,14 @@ namespace Pelvira.DatabaseServices
       return true;
     }
 
-    /// <summary>The entities the entity breaks into (empty when it does not explode).</summary>
-    public List<McDbEntity> Explode()
+    /// <summary>The geometry the entity breaks into: a custom object's exploded geometry, a standard object's own (empty when it has none).</summary>
+    public List<EntityGeometry> Explode()
     {
       McCustomBase custom = Entity as McCustomBase;
-      return (custom == null ? null : custom.OnExplode()) ?? new List<McDbEntity>();
+      if (custom != null)
+        return custom.OnGetExplodedGeometry() ?? new List<EntityGeometry>();
+      EntityGeometry geometry = HeldGeometry;
+      return (object)geometry == null ? new List<EntityGeometry>() : new List<EntityGeometry> { geometry };
     }
 
     /// <summary>The place on the entity's geometry at a point (null when the entity tells none).</summary>

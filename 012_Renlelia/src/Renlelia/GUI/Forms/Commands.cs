@@ -5,11 +5,8 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.DatabaseServices.PropertyData;
 using Pelvira.Runtime;
 using Pelvira.Symbols.Tables;
-using Pelvira.Symbols.Geometry;
-using Pelvira.Geometry.Services;
 using System.Windows.Forms;
 
 namespace Renlelia.GUI.Forms
@@ -35,7 +32,7 @@ namespace Renlelia.GUI.Forms
             PropertyListForm frm = new PropertyListForm(mco);
             if (frm.ShowDialog() == DialogResult.OK)
             {
-                McDataProperty p = frm.Property;
+                McProperty p = frm.Property;
                 // Reports the property's display name, its internal name, the value read from the
                 // picked object, and the object with its id.
                 McContext.ShowNotification("Selected property: \"" + p.DisplayName + "\" (" + p.Name + ") = \"" + p.GetValue(mco) + "\" for object \"" + mco + "\" (" + mco.ID + ")");

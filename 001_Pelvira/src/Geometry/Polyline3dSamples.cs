@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace Pelvira.Geometry
+{
+    public unsafe partial class Polyline3d
+    {
+        /// <summary>Points at equal lengths along the polyline, from its start to its end (count of them, at least two).</summary>
+        public void GetSamplePoints(int count, ref List<Point3d> points)
+        {
+            points.Clear();
+            Interval range = GetInterval();
+            double length = GetLength();
+            count = System.Math.Max(count, 2);
+            for (int i = 0; i < count; i++)
+                points.Add(EvalPoint(ParamAtLength(range, length * i / (count - 1))));
+        }
+
+        /// <summary>The parameter at a length from the start, found by halving the interval.</summary>
+        private double ParamAtLength(Interval range, double length)
+        {
+            double low = range.Lower, high = range.Upper;
+            for (int i = 0; i < 60; i++)
+            {
+                double middle = (low + high) / 2;
+                if (Length(range.Lower, middle) < length)
+                    low = middle;
+                else
+                    high = middle;
+            }
+            return (low + high) / 2;
+        }
+    }
+}
