@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -30,21 +31,23 @@ namespace Renlelia.Tests
 		}
 
 		/// <summary>
-		/// Runs a command by name with the typed answers; each form it shows (a dialog) is handed,
-		/// once open, to the handler, which closes it. Returns what the host printed.
+		/// Runs a command by name with the typed answers. Each dialog it shows is handed, once
+		/// open, to the handler; a dialog that the handler leaves open is closed. Returns what the
+		/// host printed.
 		/// </summary>
 		public static string Run(string command, string typed, Action<Form> onForm = null)
 		{
 			StringWriter output = new StringWriter();
 			NativeHost.Output = output;
 			NativeHost.Input = new StringReader(typed);
+			HashSet<Form> handled = new HashSet<Form>();
 			EventHandler idle = (sender, e) =>
 			{
-				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal).ToList())
+				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && handled.Add(f)).ToList())
 				{
 					if (onForm != null)
 						onForm(form);
-					if (!form.IsDisposed && form.Visible)
+					if (!form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None)
 						form.Close();
 				}
 			};
@@ -58,6 +61,23 @@ namespace Renlelia.Tests
 				Application.Idle -= idle;
 			}
 			return output.ToString();
+		}
+
+		/// <summary>Answers a file dialog (the dialog of Mono's WinForms) with a file.</summary>
+		public static bool ChooseFile(Form dialog, string path)
+		{
+			Label label = dialog.Controls.OfType<Label>().FirstOrDefault(l => l.Text == "File name:");
+			if (label == null)
+				return false;
+			dialog.Controls.OfType<ComboBox>().OrderBy(c => Math.Abs(c.Top - label.Top)).First().Text = path;
+			dialog.Controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save").PerformClick();
+			return true;
+		}
+
+		/// <summary>The control of a form (at any depth) by its name.</summary>
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			return (T)parent.Controls.Find(name, true).First();
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Renlelia.GUI.Forms
         public PropertyListForm(McObject obj)
         {
             Text = obj.ToString();
-            McPropertySource source = obj.Cast<McPropertySource>();
+            McPropertySource source = obj.Cast<McDbObject>();
             if (source != null)
                 foreach (McProperty property in source.ObjectProperties.GetProps())
                     list.Items.Add(property);

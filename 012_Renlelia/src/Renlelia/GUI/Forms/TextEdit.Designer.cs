@@ -18,7 +18,7 @@ namespace Renlelia.GUI.Forms
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TextEdit));
-            this.richEdit1 = new Renlelia.GUI.Controls.RichEdit();
+            this.richEdit1 = new Pelvira.WinForms.Controls.RichEdit();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.saveButton = new System.Windows.Forms.ToolStripButton();
             this.openButton = new System.Windows.Forms.ToolStripButton();
@@ -84,7 +84,7 @@ namespace Renlelia.GUI.Forms
 
         #endregion
 
-        private Renlelia.GUI.Controls.RichEdit richEdit1;
+        private Pelvira.WinForms.Controls.RichEdit richEdit1;
         private System.Windows.Forms.ToolStrip toolStrip1;
         private System.Windows.Forms.ToolStripButton saveButton;
         private System.Windows.Forms.ToolStripButton openButton;
