@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Data.SqlClient;
-using TestForm;
 using System.Dynamic;
 namespace TestSQL
 {

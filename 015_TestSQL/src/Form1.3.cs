@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Drawing;
@@ -114,13 +115,14 @@ namespace TestSQL
                     if (basefilename1 == "")
                     {
                         filename1 = FormQuery(basefilename1, fname, count, $"{txtFolder.Text}\\{summF}_{fname}");
-                        // "CHCP 1251" is written as the first line of the command file so that cmd
-                        // reads Cyrillic text in code page 1251.
+                        // "CHCP 1251" is appended to the command file, whose commands FormQuery
+                        // writes in code page 1251.
                         File.AppendAllText($"{filename1}.cmd", "CHCP 1251\n");
                         AddCfg($"{filename1}");
                         command1.CommandText = "insert into count(filename, kol) values (@filename, @kol)";
                         command1.Parameters.AddWithValue("@filename", filename1);
                         command1.Parameters.AddWithValue("@kol", count1);
+                        command1.ExecuteNonQuery();
                     }
                     else
                     {
@@ -139,9 +141,9 @@ namespace TestSQL
                         file = FormQuery(filename1, fname1, countAll, filename);
 
                         AddCfg(filename2);
+                        File.AppendAllText($"{filename}.cmd", "CHCP 1251\n");
+                        AddCfg($"{filename}");
                     }
-                    File.AppendAllText($"{filename}.cmd", "CHCP 1251\n");
-                    AddCfg($"{filename}");
                 }
 
                 PB.progressBarLD.Visible = false;
@@ -154,8 +156,49 @@ namespace TestSQL
         {
         }
 
+        /// <summary>
+        /// Reads the filter of the form for a run: summQuery, the condition that a resource of R
+        /// meets (the AND tab's conditions, and one of the OR tab's), with its values in queryValues;
+        /// summF, the filter's name in the scripts' file names. The counts start anew.
+        /// </summary>
         public void TestIni()
         {
+            var and = new List<string>();
+            var or = new List<string>();
+            var names = new List<string>();
+            queryValues.Clear();
+            count = count1 = countAll = 0;
+            Filter(and, names, "Name", "Name", txtName.Text);
+            Filter(and, names, "Comment", "Comment", txtComment.Text);
+            Filter(and, names, "Class", "Class", txtClass.Text);
+            Filter(and, names, "File", "File", txtFile.Text);
+            Filter(and, names, "Spec", "Spec", txtSpec.Text);
+            Filter(and, names, "Script", "Script", txtScript.Text);
+            Filter(and, names, "Resource", cmbResource.Text, txtResource.Text);
+            Filter(and, names, "FormResource", cmbFormResource.Text, txtFormResource.Text);
+            Filter(or, names, "NameOr", "Name", txtNameOr.Text);
+            Filter(or, names, "CommentOr", "Comment", txtCommentOr.Text);
+            Filter(or, names, "ClassOr", "Class", txtClassOr.Text);
+            Filter(or, names, "SpecOr", "Spec", txtSpecOr.Text);
+            Filter(or, names, "ScriptOr", "Script", txtScriptOr.Text);
+            Filter(or, names, "ResourceOr", cmbResourceOr.Text, txtResourceOr.Text);
+            Filter(or, names, "FormResourceOr", cmbFormResourceOr.Text, txtFormResourceOr.Text);
+            Flag(and, names, "Only3D", cmbOnly3d);
+            Flag(and, names, "View3d", cmbView3d);
+            Flag(and, names, "Embed", cmbEmbed);
+            and.Add(Group(Standartsall()));
+            and.Add(Group(Viewsall()));
+            names.AddRange(new[] { rbtnALL_MECH, rbtnALL_ARCH, rbtnALL_FOREIGN }.Where(radio => radio.Checked).Select(radio => radio.Text));
+            names.AddRange(Chosen(rbtnStandarts, panelStandart).Concat(Chosen(rbtnView, panelView)).Select(FilterName));
+            foreach (var cmb in Chosen(rbtnStandartsOr, panelStandartOr).Concat(Chosen(rbtnViewOr, panelViewOr)))
+            {
+                or.Add(Has(cmb, cmb.Text));
+                names.Add(FilterName(cmb));
+            }
+            if (or.Count > 0)
+                and.Add("(" + string.Join(" or ", or) + ")");
+            summQuery = string.Join(" and ", and.Where(condition => condition != ""));
+            summF = string.Join("_", names);
         }
 
         /// <summary>

@@ -252,10 +252,6 @@ namespace TestSQL
             return testFile;
         }
 
-        private void treeTest_AfterCheck(object sender, TreeViewEventArgs e)
-        {
-        }
-
         private void btnChooseFile_Click(object sender, EventArgs e)
         {
             if (openFile.ShowDialog() == DialogResult.OK)
@@ -280,18 +276,6 @@ namespace TestSQL
                 MessageBox.Show("Выбирете группу");
             }          
         }     
-
-        /// <summary>
-        /// Records which node was right-clicked, so the context-menu delete knows its target. A
-        /// left click leaves the previous target in place.
-        /// </summary>
-        private void treeTest_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
-        {
-            if (e.Button == System.Windows.Forms.MouseButtons.Right)
-            {
-                nodeDelete = e.Node;
-            }
-        }
 
         private void toolDeleteGroup_Click(object sender, EventArgs e)
         {
@@ -695,145 +679,6 @@ namespace TestSQL
         }
 
 
-        /// <summary>
-        /// Resets both the controls and the cached fields. Setting the Standarts and View radios to
-        /// checked also enables their panels through the CheckedChanged handlers. The combos are
-        /// then reset explicitly, because those handlers clear them only when the radio is turned
-        /// off.
-        /// </summary>
-        private void clearParameters()
-        {
-            string empty = "";
-            bool valfalse = false;
-            bool valtrue = true;
-
-            txtBase.Text = empty;
-            txtUnion.Text = empty;
-            txtFolder.Text = empty;
-            txtFile.Text = empty;
-            // Output gets index 1 rather than 0, and Lang gets index 2 below. Both depend on the
-            // order of the items in those combos.
-            cmbOutput.SelectedIndex = 1;
-            txtName.Text = empty;
-            txtNameOr.Text = empty;
-            txtComment.Text = empty;
-            txtCommentOr.Text = empty;
-            txtClass.Text = empty;
-            txtClassOr.Text = empty;
-            txtSpec.Text = empty;
-            txtSpecOr.Text = empty;
-            txtScript.Text = empty;
-            txtScriptOr.Text = empty;
-            txtResource.Text = empty;
-            txtResourceOr.Text = empty;
-            txtFormResource.Text = empty;
-            txtFormResourceOr.Text = empty;
-            richSQL.Clear();
-            cmbOnly3d.SelectedIndex = 0;
-            cmbEmbed.SelectedIndex = 0;
-            cmbView3d.SelectedIndex = 0;
-            cmbLang.SelectedIndex = 2;
-            rbtnALL.Checked = valfalse;
-            rbtnALLOr.Checked = valfalse;
-            rbtn3DMODELS.Checked = valfalse;
-            rbtn3DMODELSOr.Checked = valfalse;
-            rbtnStandarts.Checked = valtrue;
-            rbtnStandartsOr.Checked = valtrue;
-            rbtnView.Checked = valtrue;
-            rbtnViewOr.Checked = valtrue;
-            clearStandarts();
-            clearStandartsOr();
-            clearViews();
-            clearViewsOr();
-
-            Base = empty;
-            Union = empty;
-            Folder = empty;
-            File1 = empty;
-            Output = empty;
-            NameObj = empty;
-            NameObjOr = empty;
-            CommentObj = empty;
-            CommentObjOr = empty;
-            ClassObj = empty;
-            ClassObjOr = empty;
-            SpecObj = empty;
-            SpecObjOr = empty;
-            Resource = empty;
-            ResourceOr = empty;
-            FormResource=empty;
-            FormResourceOr=empty;
-            Script = empty;
-            ScriptOr = empty;
-            Standart = empty;
-            StandartOr = empty;
-            View = empty;
-            ViewOr = empty;
-            View3d = empty;
-            Embed = empty;
-            Only3D = empty;
-            Lang = empty;
-            Sql = empty;
-        }
-        private void clearViews()
-        {
-            cmbMC2D.SelectedIndex = 0;
-            cmbMC3D.SelectedIndex = 0;
-            cmbMCFORM.SelectedIndex = 0;
-            cmbPIPE.SelectedIndex = 0;
-            cmbUNKOBJ.SelectedIndex = 0;
-            cmbIPT.SelectedIndex = 0;
-            cmbIAM.SelectedIndex = 0;
-            cmbGC2D.SelectedIndex = 0;
-            cmbDATA.SelectedIndex = 0;
-            cmbCONSTS.SelectedIndex = 0;
-        }
-        private void clearViewsOr()
-        {
-            cmbMC2DOR.SelectedIndex = 0;
-            cmbMC3DOR.SelectedIndex = 0;
-            cmbMCFORMOR.SelectedIndex = 0;
-            cmbPIPEOR.SelectedIndex = 0;
-            cmbUNKOBJOR.SelectedIndex = 0;
-            cmbIPTOR.SelectedIndex = 0;
-            cmbIAMOR.SelectedIndex = 0;
-            cmbGC2DOR.SelectedIndex = 0;
-            cmbDATAOR.SelectedIndex = 0;
-            cmbCONSTSOR.SelectedIndex = 0;
-        }
-        private void clearStandarts()
-        {
-            cmbNF.SelectedIndex = 0;
-            cmbPN.SelectedIndex = 0;
-            cmbSPDS.SelectedIndex = 0;
-            cmbJUS.SelectedIndex = 0;
-            cmbISO_ARCH.SelectedIndex = 0;
-            cmbISO.SelectedIndex = 0;
-            cmbIS.SelectedIndex = 0;
-            cmbGOST.SelectedIndex = 0;
-            cmbGB.SelectedIndex = 0;
-            cmbDIN.SelectedIndex = 0;
-            cmbCUSTOM.SelectedIndex = 0;
-            cmbCSN.SelectedIndex = 0;
-            cmbANSI.SelectedIndex = 0;
-             
-        }
-        private void clearStandartsOr()
-        {
-            cmbNFOR.SelectedIndex = 0;
-            cmbPNOR.SelectedIndex = 0;
-            cmbSPDSOR.SelectedIndex = 0;
-            cmbJUSOR.SelectedIndex = 0;
-            cmbISO_ARCHOR.SelectedIndex = 0;
-            cmbISOOR.SelectedIndex = 0;
-            cmbISOR.SelectedIndex = 0;
-            cmbGOSTOR.SelectedIndex = 0;
-            cmbGBOR.SelectedIndex = 0;
-            cmbDINOR.SelectedIndex = 0;
-            cmbCUSTOMOR.SelectedIndex = 0;
-            cmbCSNOR.SelectedIndex = 0;
-            cmbANSIOR.SelectedIndex = 0;
-        }
         #endregion CheckValueParams
     }
 }
