@@ -33,8 +33,9 @@ test)
 	for project in tests/*/*.csproj; do
 		name=$(basename "$project" .csproj)
 		# one test at a time, as the host runs its commands on one thread; a run that hangs gets
-		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped
-		xvfb-run -a timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || status=1
+		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped; each run looks for a free X
+		# display from a number of its own, so that runs side by side do not take one display
+		xvfb-run -a -n $((100 + RANDOM % 900)) timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || status=1
 	done
 	python3 - <<'PY'
 import glob, xml.etree.ElementTree as ET
