@@ -69,12 +69,17 @@ namespace Pelvira.Wpf {
 		virtual protected wmHostKeepFocus HostKeepFocusMessage { get { return wmHostKeepFocus.Ignore; } }
 
 		public Nullable<Boolean> ShowDialog(IntPtr hWndOwner) {
-			WindowInteropHelper oHelp = new WindowInteropHelper(this);
-			// An owner handle that is not a live window is skipped, and the dialog then opens
-			// without an owner.
-			if (IsWindow(hWndOwner))
-				oHelp.Owner = hWndOwner;
+			SetWin32Owner(hWndOwner);
 			return base.ShowDialog();
+		}
+
+		/// <summary>
+		/// Makes a native window the owner. An owner handle that is not a live window is skipped,
+		/// and the window then has no owner.
+		/// </summary>
+		public void SetWin32Owner(IntPtr hWndOwner) {
+			if (IsWindow(hWndOwner))
+				new WindowInteropHelper(this).Owner = hWndOwner;
 		}
 
 		protected override void OnClosing(CancelEventArgs e) {

@@ -64,7 +64,7 @@ namespace DalmeDex
         public const double BCF_PERSP_CAM_OPTIMAL_ANGLE = 65;
         //--------------------------------------------------------------
         public static readonly Dictionary<IfcCommonType, ImageSource> IfcNodeImages = new Dictionary<IfcCommonType, ImageSource> {
-            { IfcCommonType.Default, ImageStore.DefaultNode},
+            { IfcCommonType.IfcDefault, ImageStore.DefaultNode},
             { IfcCommonType.IfcBuilding, ImageStore.BuildingNode},
             { IfcCommonType.IfcColumn, ImageStore.ColumnNode},
             { IfcCommonType.IfcDoor, ImageStore.DoorNode},

@@ -13,14 +13,10 @@ using BcfInterfaces = LorraLix.BcfWpf.BcfInterfaces;
 
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.BimExtension;
 using Pelvira.AplicationServices;
 using Pelvira.BimAccess;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
-using Multicad.SelectionServices;
-using Multicad.SelectionServices.Filters;
-using Multicad.FileSystem;
 using LorraLix.BcfWpf;
 
 #endregion
@@ -286,6 +282,22 @@ namespace DalmeDex
 			catch (Exception ex)
 			{
 				McContext.DebugOutputMessage(ex);
+			}
+		}
+
+		/// <summary>
+		/// Снимок главного окна платформы для точки обзора (PNG); null, если окна нет.
+		/// </summary>
+		public byte[] BcfPanApi_GetByteRepresentedScreenshot()
+		{
+			var window = Control.FromHandle(McContext.MainWindowHandle);
+			if (window == null)
+				return null;
+
+			using (var bitmap = new Bitmap(window.Width, window.Height))
+			{
+				window.DrawToBitmap(bitmap, new Rectangle(0, 0, window.Width, window.Height));
+				return Utils.ConvertBitmapToByteArray(bitmap);
 			}
 		}
 
@@ -741,7 +753,7 @@ namespace DalmeDex
 				(!string.IsNullOrWhiteSpace(dataIdentifier.ToString())) &&
 				((data is byte[]) || (data == null)))
 			{
-				var platformDoc = McDocument.GetDocument(new McObjectId((Guid)documentIdentifier));
+				var platformDoc = McDocumentsManager.GetDocument(new McObjectId((Guid)documentIdentifier));
 				if (platformDoc != null)
 				{
 					// A null payload is accepted and passed through as null to WriteBynaryData.
@@ -764,7 +776,7 @@ namespace DalmeDex
 				(dataIdentifier is string) &&
 				(!string.IsNullOrWhiteSpace(dataIdentifier.ToString())))
 			{
-				var platformDoc = McDocument.GetDocument(new McObjectId((Guid)documentIdentifier));
+				var platformDoc = McDocumentsManager.GetDocument(new McObjectId((Guid)documentIdentifier));
 				if (platformDoc != null)
 				{
 					result = platformDoc.WriteDataFromExternalFile(externalFileName, dataIdentifier.ToString());
@@ -785,7 +797,7 @@ namespace DalmeDex
 				(bcfFileNames == null))
 				return false;
 
-			var platformDoc = McDocument.GetDocument(new McObjectId((Guid)documentIdentifier));
+			var platformDoc = McDocumentsManager.GetDocument(new McObjectId((Guid)documentIdentifier));
 			if (platformDoc == null)
 				return false;
 
@@ -808,7 +820,7 @@ namespace DalmeDex
 				if (!mcStream.WriteVersionBlockEnd())
 					return false;
 
-				if (!mcStream.GetRawData(ref rawData))
+				if (!mcStream.GetRawData(out rawData))
 					return false;
 			}
 
@@ -830,7 +842,7 @@ namespace DalmeDex
 				string.IsNullOrWhiteSpace(dataIdentifier.ToString()))
 				return false;
 
-			var platformDoc = McDocument.GetDocument(new McObjectId((Guid)documentIdentifier));
+			var platformDoc = McDocumentsManager.GetDocument(new McObjectId((Guid)documentIdentifier));
 			if (platformDoc == null)
 				return false;
 
@@ -852,7 +864,7 @@ namespace DalmeDex
 
 				// The version numbers are read but not checked, so any version block followed by a
 				// string array is accepted.
-				if (!mcStream.ReadVersionBlockStart(ref versionNumber, ref versionReference))
+				if (!mcStream.ReadVersionBlockStart(out versionNumber, out versionReference))
 					return false;
 
 				if (!mcStream.GetStringArr(out string[] readStringArr))
@@ -886,7 +898,7 @@ namespace DalmeDex
 				(dataIdentifier is string) &&
 				(!string.IsNullOrWhiteSpace(dataIdentifier.ToString())))
 			{
-				var platformDoc = McDocument.GetDocument(new McObjectId((Guid)documentIdentifier));
+				var platformDoc = McDocumentsManager.GetDocument(new McObjectId((Guid)documentIdentifier));
 				if (platformDoc != null)
 				{
 					result = platformDoc.ReadDataToExternalFile(externalFileName, dataIdentifier.ToString());

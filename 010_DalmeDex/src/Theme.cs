@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media;
 using System;
 using System.Linq.Expressions;
-using Multicad.Drawing;
 
 namespace DalmeDex
 {

@@ -8,6 +8,6 @@ namespace McBimChecking
     /// </summary>
     public class JsModelRoot
     {
-        public List<JsModelQuery> models { get; set; }
+        public List<JsModelQuery> models { get; set; } = new List<JsModelQuery>();
     }
 }

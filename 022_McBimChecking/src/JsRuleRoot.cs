@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 namespace McBimChecking {
@@ -7,9 +8,10 @@ namespace McBimChecking {
   /// report.
   /// </summary>
   public class JsRuleRoot {
-    private List<JsRuleQuery> m_rules = new List<JsRuleQuery>();
+    private ObservableCollection<JsRuleQuery> m_rules = new ObservableCollection<JsRuleQuery>();
 
-    public List<JsRuleQuery> rules {
+    /// <summary>The rules; the rules panel of 010 writes its tree here (one root folder).</summary>
+    public ObservableCollection<JsRuleQuery> rules {
       get => m_rules;
       set {
         // The list is swapped only when the sequence differs; if the current list is null it is

@@ -42,6 +42,11 @@ namespace Pelvira.Bim
 
 
         /// <summary>
+        /// Хэш IFC-файла при импорте (чтобы узнать, изменился ли файл)
+        /// </summary>
+        public String FileHash { get; set; }
+
+        /// <summary>
         /// Конструктор
         /// </summary>
         public JsModelQuery()

@@ -15,6 +15,10 @@ using Pelvira.AplicationServices;
 using Pelvira.BimAccess;
 using Pelvira.DatabaseServices;
 using Newtonsoft.Json;
+using McBimChecking;
+using McBimChecking.C3DNetWrapper.CheckReport;
+using Pelvira.Bim;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 
 namespace DalmeDex.CheckIM
 {
@@ -137,7 +141,7 @@ namespace DalmeDex.CheckIM
                                 short nVersionMajorRules = 0;
                                 short nVersionMinorRules = 0;
                                 string paramsRules;
-                                if (mcStreamRules.ReadVersionBlockStart(ref nVersionMajorRules, ref nVersionMinorRules) &&
+                                if (mcStreamRules.ReadVersionBlockStart(out nVersionMajorRules, out nVersionMinorRules) &&
                                     mcStreamRules.GetString(out paramsRules) &&
                                     mcStreamRules.ReadVersionBlockEnd())
                                 {
@@ -182,7 +186,7 @@ namespace DalmeDex.CheckIM
                                 short nVersionMajorReports = 0;
                                 short nVersionMinorReports = 0;
                                 string paramsReports;
-                                if (mcStreamReports.ReadVersionBlockStart(ref nVersionMajorReports, ref nVersionMinorReports) &&
+                                if (mcStreamReports.ReadVersionBlockStart(out nVersionMajorReports, out nVersionMinorReports) &&
                                     mcStreamReports.GetString(out paramsReports) &&
                                     mcStreamReports.ReadVersionBlockEnd())
                                 {
@@ -773,7 +777,7 @@ namespace DalmeDex.CheckIM
                             foreach (var keyPath in keyPathes)
                             {
                                 JsModelQuery queryItem = new JsModelQuery();
-                                queryItem.FilePath = keyPath;
+                                queryItem.Filepath = keyPath;
                                 queryItem.FileHash = access.GetImportedIfcHash(m_activeDoc.ID, keyPath);
                                 if (isObjectIdsUsed)
                                 {
@@ -1516,7 +1520,7 @@ namespace DalmeDex.CheckIM
 
                     // Each Loaded adds another handler; all of them only call the width
                     // notification.
-                    gridViewColumnHeader.Column.PropertyChanged += (columnSender, columnEventArgs) =>
+                    ((System.ComponentModel.INotifyPropertyChanged)gridViewColumnHeader.Column).PropertyChanged += (columnSender, columnEventArgs) =>
                     {
                         if (columnSender is GridViewColumn && columnEventArgs != null && columnEventArgs.PropertyName == "ActualWidth")
                         {
@@ -2374,7 +2378,7 @@ namespace DalmeDex.CheckIM
                 if (json != null)
                 {
                     McStream mcStream = new McStream();
-                    if (mcStream.PutVersion(1, 0) && mcStream.PutString(json) && mcStream.WriteVersionBlockEnd() && mcStream.GetRawData(ref rawData))
+                    if (mcStream.PutVersion(1, 0) && mcStream.PutString(json) && mcStream.WriteVersionBlockEnd() && mcStream.GetRawData(out rawData))
                     {
                         m_activeDoc.WriteBynaryData("IfcCheckModelRulesScriptStorage", rawData);
                     }
@@ -2393,7 +2397,7 @@ namespace DalmeDex.CheckIM
             if (json != null)
             {
                 McStream mcStream = new McStream();
-                if (mcStream.PutVersion(1, 0) && mcStream.PutString(json) && mcStream.WriteVersionBlockEnd() && mcStream.GetRawData(ref rawData))
+                if (mcStream.PutVersion(1, 0) && mcStream.PutString(json) && mcStream.WriteVersionBlockEnd() && mcStream.GetRawData(out rawData))
                 {
                     m_activeDoc.WriteBynaryData("IfcCheckModelReportsStorage", rawData);
                 }

@@ -8,6 +8,8 @@ using Pelvira.BimAccess;
 using DalmeDex.IfcWpf.GD;
 using System.Windows;
 using DalmeDex.CheckIM;
+using McBimChecking;
+using McBimChecking.C3DNetWrapper.CheckReport;
 
 
 namespace DalmeDex.IfcWpf

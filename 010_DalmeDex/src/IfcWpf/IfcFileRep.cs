@@ -9,10 +9,8 @@ using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.Geometry;
 using Pelvira.BimAccess;
-using Attributes = Pelvira.DatabaseServices.PredefinedCommandAttributes;
 
 using DalmeDex.IfcWpf.GD;
-using DalmeDex.IfcWpf.Helpers;
 
 using DalmeDex.Properties;
 
@@ -339,7 +337,7 @@ namespace DalmeDex.IfcWpf
                         int valueKey = 0;
                         // Common-type values first try the predefined indices, so known types keep
                         // fixed keys across files.
-                        if (groupingTypeKey == (int) GdGlobals.RegularGroupingTypes.IfcCommonType)
+                        if (groupingTypeKey == (int) GdGlobals.RegularGroupingTypes.IfcType)
                         {
                             string value = propertyValue.ToLower();
                             GdGlobals.RegularGroupingTypeIndices.TryGetValue(value, out valueKey);
@@ -347,7 +345,7 @@ namespace DalmeDex.IfcWpf
 
                         if (valueKey == 0 && !groupingValuesLookup[groupingTypeKey].TryGetValue(propertyValue, out valueKey))
                         {
-                            if (groupingTypeKey == (int) GdGlobals.RegularGroupingTypes.IfcCommonType)
+                            if (groupingTypeKey == (int) GdGlobals.RegularGroupingTypes.IfcType)
                             {
                                 // Example: with a common-type maximum of 20, the first custom type
                                 // gets 21. If the table already holds key 25, it gets 26 instead.
@@ -388,7 +386,7 @@ namespace DalmeDex.IfcWpf
                         }
 
                         // Определяем перечень индексов представлений узлов для конкретных типов объектов IFC
-                        if (groupingTypeKey == (int) GdGlobals.RegularGroupingTypes.IfcCommonType)
+                        if (groupingTypeKey == (int) GdGlobals.RegularGroupingTypes.IfcType)
                         {
                             IfcCommonType ifcCommonType = 0;
                             string value = propertyValue.ToLower();
@@ -677,7 +675,7 @@ namespace DalmeDex.IfcWpf
                     originalIfcNodeRep.Node,
                     originalIfcNodeRep.NodeIndex,
                     new Dictionary<int, int>(originalIfcNodeRep.PropertiesValues),
-                    ifcFileRep.Index)
+                    ifcFileRep.Index, false, originalIfcNodeRep.CustomTypeDescriptor)
                     {
                         ParentIndex = originalIfcNodeRep.ParentIndex,
                         Visibility = false,
@@ -687,9 +685,9 @@ namespace DalmeDex.IfcWpf
                 // Nodes without a handle whose common type is a grouping type are shown as erased
                 // in the copy. All other nodes take their erased state from the target document.
                 bool erasedDefaultTypes = false;
-                if (ifcNodeRep.PropertiesValues.ContainsKey((int)GdGlobals.RegularGroupingTypes.IfcCommonType))
+                if (ifcNodeRep.PropertiesValues.ContainsKey((int)GdGlobals.RegularGroupingTypes.IfcType))
                 {
-                    int typeKey = ifcNodeRep.PropertiesValues[(int)GdGlobals.RegularGroupingTypes.IfcCommonType];
+                    int typeKey = ifcNodeRep.PropertiesValues[(int)GdGlobals.RegularGroupingTypes.IfcType];
                     if (ifcNodeRep.Node.Handle == 0 && !GdGlobals.NonGroupingTypes.ContainsKey(typeKey))
                     {
                         ifcNodeRep.Erased = true;

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using DalmeDex.LorraLix;
-using DalmeDex.LorraLixIfc;
-using McTree;
 using Pelvira.BimAccess;
 using Pelvira.AplicationServices;
 
@@ -247,7 +244,7 @@ namespace DalmeDex.IfcWpf
                 // or no common type mapped for the value.
                 if (m_imageSource == null)
                 {
-                    m_imageSource = Globals.IfcNodeImages[IfcCommonType.UNDEFINED];
+                    m_imageSource = Globals.IfcNodeImages[IfcCommonType.IfcDefault];
                 }
             }
 

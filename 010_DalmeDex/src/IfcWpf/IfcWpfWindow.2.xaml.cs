@@ -1,4 +1,5 @@
 using System;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows;
@@ -12,12 +13,9 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.AplicationServices;
 using DalmeDex.IfcWpf.GD;
 using Pelvira.BimControls;
-using Multicad.BimData;
 using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
-using MulticadWpf;
-using Pelvira.Wpf.Controls.PropertyGrid.PropertySort;
 using System.Windows.Threading;
 
 namespace DalmeDex.IfcWpf
@@ -122,7 +120,7 @@ namespace DalmeDex.IfcWpf
                 // Set before Reset so that the tree selection event raised by the rebuild is
                 // treated as coming from the platform rather than from the panel; this is done
                 // only on the BRICS platform.
-                m_isSelectionChangedByPlatform = (McContext.PlatformID == PLATFORM_ID.BRICS);
+                m_isSelectionChangedByPlatform = ((McContext.ConfigurationID & ConfigurationID.BricsCAD) != 0);
                 treeView.Reset();
                 ShowIfcInTreeView(null);
                 UpdateNearVisibleNotExpandedTviParents();
@@ -370,6 +368,24 @@ namespace DalmeDex.IfcWpf
         {
             ImportIfcByDrop(e);
             e.Handled = true;
+        }
+
+        //---------------------------------------------------------------------
+
+        /// <summary>
+        /// The tree items that hold an item, from its parent up to the top of the tree.
+        /// </summary>
+        public List<TreeViewItem> GetAllTviParents(TreeViewItem tvi)
+        {
+            var parents = new List<TreeViewItem>();
+            DependencyObject parent = VisualTreeHelper.GetParent(tvi);
+            while (parent != null && !(parent is TreeView))
+            {
+                if (parent is TreeViewItem)
+                    parents.Add((TreeViewItem)parent);
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+            return parents;
         }
 
         //---------------------------------------------------------------------

@@ -7,20 +7,13 @@ using Pelvira;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Multicad.CustomEntities;
 using Pelvira.DatabaseServices;
-using Multicad.UI;
 using Pelvira.BimAccess;
 using Pelvira.BimControls;
-using MapiTypes.Wpf.Elements.Controls.PropertyGrid;
-using MapiBaseTypes.Elements;
-using MapiBaseTypes.Elements.RoutedEvents;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Wpf.Controls;
-using Multicad.Settings;
-using Pelvira.Wpf.Controls.PropertyGrid.LayoutStyles.Standard;
 
 namespace DalmeDex.IfcWpf
 {
@@ -148,7 +141,7 @@ namespace DalmeDex.IfcWpf
             if (m_aDocRep == null)
                 return;
 
-            var aDocument = McDocument.GetDocument(m_aDocRep.Id);
+            var aDocument = McDocumentsManager.GetDocument(m_aDocRep.Id);
             if (aDocument == null)
                 return;
 
@@ -461,7 +454,7 @@ namespace DalmeDex.IfcWpf
 
             foreach (var visibleMarkedTviRep in tviRepsMarkedAsVisibleToUpdateButton)
             {
-                UpdateGroupingTreeItemVisibleItemsCount(visibleMarkedTviRep, isNeedIncrementing: false);
+                UpdateGroupingTreeItemVisibleItemsCount(visibleMarkedTviRep, visibility: false);
             }
             
 
@@ -834,7 +827,7 @@ namespace DalmeDex.IfcWpf
                     var mcDbEntity = m_aDocRep.IfcFileReps[ifcFileRepKey].IfcProjectMcDbEntity;
                     if (mcDbEntity != null)
                     {
-                        mcDbEntity.Highlight(false);
+                        mcDbEntity.Highlight = false;
                     }
                 }
             }
@@ -861,7 +854,7 @@ namespace DalmeDex.IfcWpf
                         var mcDbEntity = m_aDocRep.IfcFileReps[ifcFileRepKey].IfcProjectMcDbEntity;
                         if (mcDbEntity != null)
                         {
-                            mcDbEntity.Highlight(true);
+                            mcDbEntity.Highlight = true;
                         }
                     }
                 }

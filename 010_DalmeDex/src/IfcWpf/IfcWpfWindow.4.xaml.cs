@@ -199,7 +199,7 @@ namespace DalmeDex.IfcWpf
             {
                 return;
             }
-            McDocument mcDocument = McDocument.GetDocument(m_aDocRep.Id);
+            McDocument mcDocument = McDocumentsManager.GetDocument(m_aDocRep.Id);
             if (mcDocument == null)
             {
                 return;
@@ -215,7 +215,7 @@ namespace DalmeDex.IfcWpf
                 {
                     return;
                 }
-                McDocument mcDocument = McDocument.GetDocument(m_aDocRep.Id);
+                McDocument mcDocument = McDocumentsManager.GetDocument(m_aDocRep.Id);
                 if (mcDocument == null)
                 {
                     return;
@@ -295,7 +295,7 @@ namespace DalmeDex.IfcWpf
                     {
                         return false;
                     }
-                    if (!mcStream.GetRawData(ref data))
+                    if (!mcStream.GetRawData(out data))
                     {
                         return false;
                     }
@@ -339,7 +339,7 @@ namespace DalmeDex.IfcWpf
                 // The version is read but not checked; the layout is assumed to match what the
                 // writer puts.
                 Int16 mcStreamVersion = 0, mcStreamSubVersion = 0;
-                if (!mcStreamFromData.ReadVersionBlockStart(ref mcStreamVersion, ref mcStreamSubVersion))
+                if (!mcStreamFromData.ReadVersionBlockStart(out mcStreamVersion, out mcStreamSubVersion))
                 {
                     return false;
                 }
@@ -418,7 +418,7 @@ namespace DalmeDex.IfcWpf
                     {
                         return false;
                     }
-                    if (!mcStream.GetRawData(ref data))
+                    if (!mcStream.GetRawData(out data))
                     {
                         return false;
                     }
@@ -460,7 +460,7 @@ namespace DalmeDex.IfcWpf
                     return false;
                 }
                 Int16 mcStreamVersion = 0, mcStreamSubVersion = 0;
-                if (!mcStreamFromData.ReadVersionBlockStart(ref mcStreamVersion, ref mcStreamSubVersion))
+                if (!mcStreamFromData.ReadVersionBlockStart(out mcStreamVersion, out mcStreamSubVersion))
                 {
                     return false;
                 }

@@ -17,13 +17,13 @@ using Pelvira.AplicationServices;
 using Pelvira.BimControls;
 using Pelvira.BimAccess;
 using Pelvira.DatabaseServices;
-using Multicad.DynamicBim;
 using Pelvira.Geometry;
 using DalmeDex.Properties;
+using DalmeDex.IfcWpf.GD;
 
 namespace DalmeDex.IfcWpf
 {
-	public partial class IfcWpfWindow : UserControl, IWpfNetBimTreeView, IDisposable, INotifyPropertyChanged, IComponentConnector, IStyleConnector
+	public partial class IfcWpfWindow : UserControl, IWpfNetBimTreeView, IDisposable, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Flattens a node's children for display when a grouping pattern is active. A non-grouping
@@ -384,10 +384,10 @@ namespace DalmeDex.IfcWpf
 									// The highlight is always cleared first and reapplied only
 									// when it is requested. Calling with false therefore removes
 									// any hover highlight.
-									mcDbEntity.Highlight(false);
+									mcDbEntity.Highlight = false;
 									if (highlightState)
 									{
-										mcDbEntity.Highlight(highlightState);
+										mcDbEntity.Highlight = highlightState;
 									}
 								}
 							}
@@ -778,7 +778,7 @@ namespace DalmeDex.IfcWpf
 				observableCollection = m_aDocRep.TviReps;
 				if (!string.IsNullOrWhiteSpace(text))
 				{
-					string[] array = text.Split('\\', StringSplitOptions.None);
+					string[] array = text.Split(new[] { '\\' }, StringSplitOptions.None);
 					for (int i = 0; i < array.Length; i++)
 					{
 						string text2 = array[i];
@@ -854,7 +854,7 @@ namespace DalmeDex.IfcWpf
 				string virtualCatalogPath = ifcFileRep.VirtualCatalogPath;
 				if (!string.IsNullOrWhiteSpace(virtualCatalogPath))
 				{
-					string[] array = virtualCatalogPath.Split('\\', StringSplitOptions.None);
+					string[] array = virtualCatalogPath.Split(new[] { '\\' }, StringSplitOptions.None);
 					for (int i = 0; i < array.Length; i++)
 					{
 						TviRepFolder tviRepFolder2 = null;
@@ -991,7 +991,7 @@ namespace DalmeDex.IfcWpf
 			string text = string.Empty;
 			if (!string.IsNullOrWhiteSpace(folderPath))
 			{
-				string[] array = folderPath.Split('\\', StringSplitOptions.None);
+				string[] array = folderPath.Split(new[] { '\\' }, StringSplitOptions.None);
 				int num = array.Length;
 				if (num > 0)
 				{

@@ -469,7 +469,7 @@ namespace DalmeDex.IfcWpf
         }
 
         //-------------------------------------------------
-        readonly string m_COMMAND_IMPORT_IFC_PLANS = "mc" + BimAccess.CommandNames.ImportIfcPlans;
+        readonly string m_COMMAND_IMPORT_IFC_PLANS = "mc" + Pelvira.BimAccess.CommandNames.ImportIfcPlans;
         readonly string m_COMMAND_PPR = "mcppr";
         HashSet<string> m_importedIfcFilePathsForImportIfcPlansCommand = new HashSet<string>();
         bool m_isSelectionChangedActionsRunnedByPprCommand;

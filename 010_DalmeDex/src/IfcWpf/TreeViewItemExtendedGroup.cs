@@ -27,9 +27,9 @@ namespace DalmeDex.IfcWpf
                 {
                     delta += ((TreeViewItemExtendedGroup)newItem).m_visibleIfcNodesCount;
                 }
-                else if (newItem.DataContext is IfcNodeRepresentation)
+                else if (newItem.DataContext is IfcNodeRep)
                 {
-                    var ifcNodeRepresentation = (IfcNodeRepresentation)newItem.DataContext;
+                    var ifcNodeRepresentation = (IfcNodeRep)newItem.DataContext;
                     // An entry counts only while its element is not erased.
                     if (!ifcNodeRepresentation.Erased)
                     {

@@ -39,7 +39,7 @@ namespace DalmeDex.IfcWpf
                 m_currentPosition = 0;
                 m_mcsProgress.SetPosition(m_currentPosition);
                 m_stepsCount = stepsCount;
-                m_mcsProgress.SetRange(0, m_RANGE_MAX_VALUE);
+                m_mcsProgress.SetRange(0, (int)m_RANGE_MAX_VALUE);
                 // Position is pushed to the host about every tenth of the steps; for example, 250
                 // steps give a grade of 25.
                 m_gradeStepsCount = (int)(m_stepsCount / m_GRADES_COUNT);
@@ -68,7 +68,7 @@ namespace DalmeDex.IfcWpf
                 m_mcsProgress.SetPosition(m_currentPosition);
                 m_stepsCount = 0;
 
-                m_mcsProgress.SetRange(0, m_RANGE_MAX_VALUE);
+                m_mcsProgress.SetRange(0, (int)m_RANGE_MAX_VALUE);
                 m_mcsProgress.SetText(string.Empty);
                 m_isProgressBarStarted = false;
 

@@ -328,7 +328,7 @@ namespace LorraLix
 
         // Convert Bitmap to ImageSource
         // http://stackoverflow.com/questions/43600833/wpf-image-system-argumentexception-value-does-not-fall-within-the-expected-r
-        private static ImageSource ConvertBitmapToImageSource(Bitmap bitmap)
+        public static ImageSource ConvertBitmapToImageSource(Bitmap bitmap)
         {
             // The PNG round-trip turns a GDI+ Bitmap into a WPF ImageSource through an in-memory
             // stream.

@@ -101,6 +101,18 @@ namespace Pelvira
       return obj == null ? Null : new McObjectId(obj.Id);
     }
 
+    /// <summary>The handle of the object in its document (0 if it is in none).</summary>
+    public long Handle
+    {
+      get
+      {
+        long handle = 0;
+        McObjectId document = Null;
+        ToHandle(ref handle, ref document);
+        return handle;
+      }
+    }
+
     /// <summary>The handle of the object in its document (0 if it is in none) and the id of the document.</summary>
     public void ToHandle(ref long handle, ref McObjectId document)
     {

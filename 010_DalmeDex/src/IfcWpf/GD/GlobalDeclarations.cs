@@ -112,18 +112,18 @@ namespace DalmeDex.IfcWpf.GD
         /// </summary>
         private static Dictionary<string, IfcCommonType> m_ifcCommonTypes = new Dictionary<string, IfcCommonType>
         {
-            {"ifcproject", IfcCommonType.Project},
-            {"ifcsite", IfcCommonType.Site},
-            {"ifcbuilding", IfcCommonType.Building},
-            {"ifcbuildingstorey", IfcCommonType.BuildingStorey},
-            {"ifcroof", IfcCommonType.RoofOrCeiling},
-            {"ifcspace", IfcCommonType.Space},
-            {"ifcstair", IfcCommonType.Stair},
-            {"ifcwall", IfcCommonType.Wall},
-            {"ifcslab", IfcCommonType.Floor},
-            {"ifccolumn", IfcCommonType.Column},
-            {"ifcdoor", IfcCommonType.Door},
-            {"ifcwindow", IfcCommonType.Window},
+            {"ifcproject", IfcCommonType.IfcProject},
+            {"ifcsite", IfcCommonType.IfcSite},
+            {"ifcbuilding", IfcCommonType.IfcBuilding},
+            {"ifcbuildingstorey", IfcCommonType.IfcStorey},
+            {"ifcroof", IfcCommonType.IfcRoof},
+            {"ifcspace", IfcCommonType.IfcSpace},
+            {"ifcstair", IfcCommonType.IfcStair},
+            {"ifcwall", IfcCommonType.IfcWall},
+            {"ifcslab", IfcCommonType.IfcSlab},
+            {"ifccolumn", IfcCommonType.IfcColumn},
+            {"ifcdoor", IfcCommonType.IfcDoor},
+            {"ifcwindow", IfcCommonType.IfcWindow},
         };
 
         public static Dictionary<string, IfcCommonType> IfcCommonTypes

@@ -78,7 +78,7 @@ namespace DalmeDex.IfcWpf.ISD
             {
                 // Applying always writes the whole merged document to the user path, so every
                 // class, including ones left at their default, becomes a user override.
-                string filePath = McContext.GetDataPath(McContext.DataPathType.IfcImportSettingsUser);
+                string filePath = McContext.GetDataPath(McContext.DataPathType.DATA_FILE_IfcImportSettings_xml);
                 SettingsCollectionProvider.Document.Save(filePath);
             }
             catch (Exception ex)

@@ -17,6 +17,9 @@ namespace McBimChecking.C3DNetWrapper.CheckReport
 
         public string Description { get; }
 
+        /// <summary>The rule's parameters as the rules panel shows them: [Name]="Value", ...</summary>
+        public string Parameters { get; set; }
+
         /// <summary>
         /// The checks that run in parallel add under a lock on this list.
         /// </summary>

@@ -31,6 +31,7 @@ namespace Pelvira.AplicationServices
     public static event EventHandler<EventArgs> Undo;
     public static event EventHandler<EventArgs> Redo;
     public static event EventHandler<EventArgs> UpdateAll;
+    public static event EventHandler<CustomEventEventArgs> CustomEvent;
 
     private static void Raise<T>(EventHandler<T> handler, T args) where T : EventArgs
     {

@@ -76,7 +76,7 @@ namespace Pelvira.AplicationServices
     }
 
     /// <summary>Writes an exception to the host's debug output as an error.</summary>
-    public static void DebugOutputMessage(Exception e)
+    public static void DebugOutputMessage(this Exception e)
     {
       DebugOutputMessage(e.ToString(), DebugMessageTypeEnum.Error, true);
     }

@@ -9,7 +9,7 @@ namespace Pelvira.AplicationServices
     /// <summary>
     /// Класс окружения (интерфейс) используется для задания цвета элементов управления.
     /// </summary>
-    public class McTheme : IDisposable
+    public partial class McTheme : IDisposable
     {
         /// <summary>
         /// Указатель на неуправляемый интерфейс IMcTheme.
@@ -56,7 +56,14 @@ namespace Pelvira.AplicationServices
             /// <summary>
             /// Цвет заднего фона элемента управления.
             /// </summary>
-            ControlBackground = 1
+            ControlBackground = 1,
+            /// <summary>
+            /// Заданный фон, текст и фон окна, неактивный текст.
+            /// </summary>
+            Background = 10,
+            WindowText = 11,
+            Window = 12,
+            GrayText = 13
         }
 
         /// <summary>

@@ -113,7 +113,10 @@ namespace Pelvira.BimAccess
             NativeBimAccess.IfcFile file = NativeBimAccess.Find(idDoc, ifcFilePath);
             if (file != null)
                 foreach (NativeBimAccess.IfcNode node in file.Nodes.Where(n => idNodes.Contains(n.Id)))
+                {
                     node.Visible = visibility;
+                    NoteVisibility(node.Id, node.Handle, visibility);
+                }
         }
 
         /// <summary>Selects the objects of the document with these handles; clear drops the selection first.</summary>
@@ -131,8 +134,8 @@ namespace Pelvira.BimAccess
             foreach (long handle in handles)
             {
                 McObjectId id = McObjectId.FromHandle(handle, idDoc);
-                if (!id.IsNull)
-                    McObjectManager.Erase(id);
+                if (!id.IsNull && McObjectManager.Erase(id))
+                    s_commandErased.Add(handle);
             }
         }
 

@@ -525,6 +525,8 @@ namespace Pelvira.DatabaseServices
   /// <summary>The open documents.</summary>
   public static class McDocumentsManager
   {
+    public static McDocument ActiveDoc { get { return GetActiveDoc(); } }
+
     public static McDocument GetActiveDoc()
     {
       return McDocument.Of(Database.Active);

@@ -34,7 +34,7 @@ namespace DalmeDex.IfcWpf.ISD.Tools
 
             // A missing defaults file is only reported here; later reads of it return null instead
             // of throwing.
-            string readOnlySettingsPath = McContext.GetDataPath(McContext.DataPathType.IfcImportSettingsDefault);
+            string readOnlySettingsPath = McContext.GetDataPath(McContext.DataPathType.DATA_FILE_IfcImportDefaultSettings_xml);
             if (!File.Exists(readOnlySettingsPath))
             {
                 McContext.DebugOutputMessage(
@@ -95,13 +95,13 @@ namespace DalmeDex.IfcWpf.ISD.Tools
 
         public static XmlDocument GetCurrentXmlSettings()
         {
-            return GetSettings(McContext.GetDataPath(McContext.DataPathType.IfcImportSettingsUser));
+            return GetSettings(McContext.GetDataPath(McContext.DataPathType.DATA_FILE_IfcImportSettings_xml));
         }
 
 
         public static XmlDocument GetDefaultXmlSettings()
         {
-            return GetSettings(McContext.GetDataPath(McContext.DataPathType.IfcImportSettingsDefault));   
+            return GetSettings(McContext.GetDataPath(McContext.DataPathType.DATA_FILE_IfcImportDefaultSettings_xml));   
         }
 
         /// <summary>
