@@ -5,10 +5,8 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Teigha.DatabaseServices;
 using TestTool;
 using Pelvira.AplicationServices;
-using Multicad.Visualize;
 
 namespace SymbolsTests {
   public class Breaks {

@@ -23,8 +23,7 @@ namespace SymbolsTests
 	/// table run, and records failure in testRun and testString. The run ends when testCheck
 	/// reports one result for all rows.
 	/// </summary>
-	[ContainsCommands]
-	class Common : IExtensionApplication
+	class Common
 	{
 
 		/// <summary>
@@ -45,15 +44,6 @@ namespace SymbolsTests
 		/// </summary>
 		private string testString;
 		private int rowNumber;
-
-		public void Initialize()
-		{
-			McContext.ShowNotification("\r\nSYMBOLSTESTS INITIALIZED\r\n");
-		}
-
-		public void Terminate()
-		{
-		}
 
 
 		public string TestName

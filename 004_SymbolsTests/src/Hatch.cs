@@ -6,11 +6,8 @@ using Pelvira.Symbols;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.Runtime;
-using Pelvira.Symbols.Hatchs;
-using Pelvira.Symbols.LandscapeLibrary;
 
 using TestTool;
-using Pelvira.Symbols.CompareLib;
 
 namespace SymbolsTests
 {

@@ -8,11 +8,9 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Runtime;
 using Pelvira.Objects;
 using Pelvira.Geometry;
-using Multicad.Constructions;
 using TestTool;
 using Pelvira.AplicationServices;
 using Pelvira.DataServices;
-using Pelvira.DataServices.View;
 
 namespace SymbolsTests
 {

@@ -6,7 +6,6 @@ using Pelvira.AplicationServices;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
 using TestTool;
-using MulticadTest;
 using Pelvira.Symbols;
 
 namespace SymbolsTests

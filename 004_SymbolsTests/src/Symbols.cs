@@ -6,6 +6,7 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.Geometry;
+using TestTool;
 
 namespace SymbolsTests
 {

@@ -8,9 +8,6 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
-using Multicad.CustomObjectServices;
-using Multicad.CustomObjectServices.ObjectIterators;
-using Pelvira.AplicationServices.McPluginStartupInfo;
 
 using Pelvira.Symbols;
 using Pelvira.Symbols.Tables;

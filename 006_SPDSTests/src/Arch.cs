@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
-using Multicad.EditorInput;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using TestTool;
-using Pelvira.Test;
 
 namespace SPDSTests
 {

@@ -5,7 +5,6 @@ using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
-using Multicad.GUI;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 using TestTool;

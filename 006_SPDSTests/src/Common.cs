@@ -17,20 +17,12 @@ namespace SPDSTests
     /// the failure message. The handleCheck methods colour newly created objects and record their
     /// handles in the test table.
     /// </summary>
-    [ContainsCommands]
-    class Common : Pelvira.Runtime.IExtensionApplication
+    class Common
     {
         private List<string> dataList;
         private List<TestTool.Param> list;
         private string testName;
         private bool localStatus;
-
-        public void Initialize()
-        {
-            McContext.ShowNotification("\rSPDSTests INITIALIZED\r\n");
-        }
-
-        public void Terminate() { }
 
         public string TestName
         { get { return testName; } set { testName = value; } }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.AplicationServices;
-using Multicad.EntityInteractive;
 using Pelvira.Geometry;
 using TestTool;
 

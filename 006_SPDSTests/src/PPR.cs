@@ -9,7 +9,6 @@ using MCT = Pelvira.Symbols.Tables;
 using Pelvira.DatabaseServices;
 using MCS = Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.AplicationServices;
-using Pelvira.Symbols.Nomenclature;
 
 namespace SPDSTests
 {

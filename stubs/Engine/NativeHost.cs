@@ -121,9 +121,11 @@ namespace Pelvira.Engine
 			return true;
 		}
 
-		/// <summary>Runs a command with its answers typed ahead of the lines typed before.</summary>
+		/// <summary>Runs a command with its answers typed ahead of the lines typed before (an unknown command takes none).</summary>
 		public static bool RunCommand(string name, IEnumerable<string> answers)
 		{
+			if (!byName.ContainsKey(name.Trim().TrimStart('_')))
+				return RunCommand(name);
 			List<string> lines = new List<string>(answers);
 			lines.AddRange(typedAhead);
 			typedAhead.Clear();

@@ -240,7 +240,7 @@ namespace Pelvira.DataServices {
       public DBTableColumnInfo() { }
     }
 
-    public class DBTable: IDisposable {
+    public partial class DBTable: IDisposable {
       internal UInt32 m_dwOwnerThreadID;
       internal unsafe IDBTable *m_pTable;
 

@@ -186,7 +186,11 @@ namespace Pelvira.DatabaseServices
 			/// <summary>
 			/// No position window.
 			/// </summary>
-			Wout_Position = 1
+			Wout_Position = 1,
+			/// <summary>
+			/// No window at all.
+			/// </summary>
+			All = Silent | Wout_Params | Wout_Position
 		}
 
 		/// <summary>

@@ -38,6 +38,7 @@ namespace Pelvira.Objects
       ContrDirectY = 0x200000,
       Back = 0x400000,
       Front = 0x20000,
+      In_ZY = 0x10000,
       ViewTypeFilter = 0xFF0000
     } ;
 

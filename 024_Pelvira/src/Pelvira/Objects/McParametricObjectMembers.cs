@@ -74,18 +74,26 @@ namespace Pelvira.Objects
     public ViewType RealView
     {
       get { return ViewInXY & ViewType.ViewTypeFilter; }
+      set { ViewInXY = (ViewInXY & ~ViewType.ViewTypeFilter) | (value & ViewType.ViewTypeFilter); }
     }
 
     /// <summary>Whether ViewInXY holds the flags of a simple view (VidType.Simple).</summary>
     public bool SimpleView
     {
       get { return ((int)ViewInXY & (int)VidType.Simple) == (int)VidType.Simple; }
+      set { SetVidFlags(VidType.Simple, value); }
     }
 
     /// <summary>Whether ViewInXY holds the flags of a view with dimensions (VidType.Dimension).</summary>
     public bool DimensionView
     {
       get { return ((int)ViewInXY & (int)VidType.Dimension) == (int)VidType.Dimension; }
+      set { SetVidFlags(VidType.Dimension, value); }
+    }
+
+    private void SetVidFlags(VidType flags, bool on)
+    {
+      ViewInXY = on ? (ViewType)((int)ViewInXY | (int)flags) : (ViewType)((int)ViewInXY & ~(int)flags);
     }
 
     /// <summary>
@@ -95,6 +103,53 @@ namespace Pelvira.Objects
     public bool CallMethod(string methodName, List<ExValue> args)
     {
       return false;
+    }
+
+    /// <summary>The implementation (the variant of the library element) the object is made in.</summary>
+    public string Implementation
+    {
+      get { return NativeGet("Implementation", ""); }
+    }
+
+    /// <summary>The implementation's name as shown (the engine stand-in has no translations of it).</summary>
+    public string LocalizedImplementation
+    {
+      get { return Implementation; }
+    }
+
+    /// <summary>Makes the object in another implementation and rebuilds it.</summary>
+    public void SetImplementationAndProcess(string implementation)
+    {
+      NativeSet("Implementation", implementation);
+      InvalidateView();
+    }
+
+    /// <summary>Whether the object is shown in section.</summary>
+    public bool SectionView
+    {
+      get { return NativeGet("SectionView", false); }
+      set { NativeSet("SectionView", value); }
+    }
+
+    /// <summary>Sets a public parameter (added when the object has none of its name); with process, the object is rebuilt.</summary>
+    public void Change(ExValue value, bool process)
+    {
+      Public.GetOrCreate(value.Name).Value = value.Value;
+      if (process)
+        InvalidateView();
+    }
+
+    /// <summary>Rebuilds the object's view (once it is in a document).</summary>
+    public void InvalidateView()
+    {
+      if (!ID.IsNull)
+        DbEntity.Update();
+    }
+
+    /// <summary>Places the object at its origin in the active document (the console host has no placing windows).</summary>
+    public override hresult PlaceObject(PlaceFlags lInsertType)
+    {
+      return DbEntity.AddToCurrentDocument() ? hresult.s_Ok : hresult.e_Fail;
     }
 
     /// <summary>The solid body of the object (an empty one: the engine's library elements have no 3D model).</summary>

@@ -131,7 +131,16 @@ namespace Pelvira.Symbols
             /// <summary>
             /// Сшивное.
             /// </summary>
-            Cross_linked = 7
+            Cross_linked = 7,
+            // The fillet and joint kinds of a fixing mark (004's weld tests set them).
+            ConnectFilletUp = 8,
+            ConnectFilletDown = 9,
+            ConnectFilletNone = 10,
+            ConnectFilletAll = 11,
+            ConnectFilletField = 12,
+            ConnectFilletSite = 13,
+            ConnectJointNone = 14,
+            ConnectJointAll = 15
         }
 
         /// <summary>

@@ -37,7 +37,8 @@ namespace Pelvira.Symbols
 			Tolerance = 0x040,
 			Dim = 0x100,
 			Surface = 0x080,
-			Other = 0x200
+			Other = 0x200,
+			PlanView = 0x400
 		}
 
 		[global::System.NonSerialized]

@@ -11,7 +11,8 @@ namespace Pelvira.Symbols
 		public enum TypesViews
 		{
 			Circle,
-			Rectangle
+			Rectangle,
+			EView
 		}
 
 		/// <summary>

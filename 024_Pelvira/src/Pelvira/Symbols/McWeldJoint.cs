@@ -32,6 +32,7 @@ namespace Pelvira.Symbols
 
         public enum WeldSeamTypes
         {
+            Model = 8,
             ButtTwoSide = 7,
             ButtOneSide = 6,
             CornerTwoSide = 5,
@@ -47,6 +48,7 @@ namespace Pelvira.Symbols
         /// </summary>
         public enum WeldPartPreparationTypes
         {
+            Standard = 5,
             pptTwoSymmetricChamfersOfOneEdge = 4,
             pptChamferOfOneEdge = 3,
             pptNoChamfer = 2,

@@ -67,7 +67,11 @@ namespace Pelvira.DatabaseServices.StandardObjects
 		public Pelvira.Geometry.EntityGeometry Geometry
 		{
 			get { return NativeGet<Pelvira.Geometry.EntityGeometry>("Geometry", null); }
-			set { NativeSet("Geometry", value); }
+			set
+			{
+				NativeSet("Geometry", value);
+				Module1.SetGeometryProperties(this, value);
+			}
 		}
 	}
 
