@@ -7,8 +7,6 @@ using Xbim.Ifc4.ProductExtension;
 
 using LorreVan.Architecture;
 using LorreVan.Units;
-using LorreVan.Classification;
-using LorreVan.Culture;
 using LorreVan.Internal;
 
 using Pelvira.Geometry;

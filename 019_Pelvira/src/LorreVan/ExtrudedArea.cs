@@ -1,6 +1,5 @@
-using McBimManaged;
 using Pelvira.Geometry;
-using xModelConversions;
+using LorreVan.Internal;
 
 namespace LorreVan
 {

@@ -1,10 +1,7 @@
-using McBimManaged;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Geometry;
-using xModelConversions;
-using xModelProducts;
 using ifc = Xbim.Ifc4.Interfaces;
 
 namespace LorreVan

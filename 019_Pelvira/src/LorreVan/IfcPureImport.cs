@@ -47,26 +47,5 @@ namespace LorreVan
 			return item;
 		}
 
-		// Путь до выполняемой динамической библиотеки
-		private static string _sAssemplyPath = null;
-		public static string AssemplyPath
-		{
-			get
-			{
-				// Resolved once and cached; when the application domain has no value, an empty
-				// string is cached, so the lookup is never retried.
-				if (null == _sAssemplyPath)
-				{
-					// Пробуем получить путь к основной сборке из данных домена приложения (независимо от места установки)
-					object obj = AppDomain.CurrentDomain.GetData("MCS_MAIN_ASSEMBLY_PATH");
-					if (null != obj)
-						_sAssemplyPath = obj.ToString();
-					else
-						_sAssemplyPath = "";
-				}
-				return _sAssemplyPath;
-			}
-		}
-
 	}
 }

@@ -5,7 +5,6 @@ using System.Globalization;
 using Xbim.Common;
 using Xbim.Ifc4.Interfaces;
 using Xbim.ModelGeometry.Scene;
-using XbimGeometry.Interfaces;
 
 namespace LorreVan
 {

@@ -97,8 +97,8 @@ namespace LorreVan
         {
           // The footprint area is in model length units squared (power 2), so it is converted into
           // the unit of the "Area" property.
-          UnitOfMeasure source = new UnitOfMeasure(Model, Model.Project.DefaultUnits.DefaultLengthUnit.UnitName, 2);
-          val = UnitConverter.ConvertValue<Double>(cont.Area, source, prop.Unit);
+          Unit source = new Unit(Model, Model.Project.DefaultUnits.DefaultLengthUnit.UnitName, 2);
+          val = UnitConverter.ConvertValue(cont.Area, source, prop.Unit);
         }
         return val;
       }

@@ -12,9 +12,7 @@ using System.ComponentModel;
 using Xbim.Ifc;
 using Xbim.Common;
 using Xbim.Common.Step21;
-using Xbim.Common.Enumerations;
 using Xbim.Common.Geometry;
-using Xbim.Common.ExpressValidation;
 using Xbim.Ifc.Validation;
 using Xbim.IO;
 using Xbim.IO.Esent;
@@ -124,6 +122,27 @@ namespace LorreVan
 				Xbim.IO.Memory.MemoryModel.CalculateModelFactors(model);
 		}
 
+		// Путь до выполняемой динамической библиотеки
+		private static string _sAssemplyPath = null;
+		public static string AssemplyPath
+		{
+			get
+			{
+				// Resolved once and cached; when the application domain has no value, an empty
+				// string is cached, so the lookup is never retried.
+				if (null == _sAssemplyPath)
+				{
+					// Пробуем получить путь к основной сборке из данных домена приложения (независимо от места установки)
+					object obj = AppDomain.CurrentDomain.GetData("MCS_MAIN_ASSEMBLY_PATH");
+					if (null != obj)
+						_sAssemplyPath = obj.ToString();
+					else
+						_sAssemplyPath = "";
+				}
+				return _sAssemplyPath;
+			}
+		}
+
 		private static string _sPathSettings = null;
 		/// <summary>
 		/// Конструктор
@@ -144,7 +163,7 @@ namespace LorreVan
 				// The settings file is looked for one folder above the assembly folder, in its
 				// Data subfolder; the path is computed once per process and then shared by every
 				// Model.
-				_sPathSettings = IfcPureImport.AssemplyPath;
+				_sPathSettings = AssemplyPath;
 				int nLevelRemove = 1; // надо снять уровень '\Bins', так как файл в '\Data'
 				string strPathExt = "\\Data\\settings.xml";
 				for (int i = 0; i < nLevelRemove; ++i)

@@ -6,13 +6,10 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.PropertyResource;
 using Xbim.Ifc4.ProductExtension;
 
-using LorreVan.Classification;
-using LorreVan.Culture;
 using LorreVan.Internal;
 using LorreVan.Units;
 
 using Pelvira.Geometry;
-using McBimManaged.Geometry;
 using Pelvira;
 
 namespace LorreVan

@@ -70,7 +70,7 @@ namespace LorreVan
       {
         if (_lorreVanDataPath == null)
         {
-          string assemplyPath = IfcPureImport.AssemplyPath;
+          string assemplyPath = Model.AssemplyPath;
           if (!string.IsNullOrEmpty(assemplyPath))
           {
             _lorreVanDataPath = assemplyPath;

@@ -1,7 +1,5 @@
-using McCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PropertySetsRepresentation;
 using LorreVan.IfcAccess;
 using LorreVan.Units;
 using System;
@@ -421,7 +419,7 @@ namespace LorreVan
     /// <summary>
     /// Gets the default unit of this property.
     /// </summary>
-    public UnitOfMeasure Unit => StandardProperty.Unit;
+    public Internal.Unit Unit => StandardProperty.Unit;
 
     /// <summary>
     /// Gets the name of the property.

@@ -8,9 +8,7 @@ using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.GeometricConstraintResource;
 using Xbim.Ifc4.PropertyResource;
-using LorreVan.Util;
 using Pelvira;
-using Multicad.Math.LA;
 
 namespace LorreVan
 {
@@ -227,7 +225,7 @@ namespace LorreVan
                 var property = this.Properties["Height"];
                 // The stored Height property is not read directly. The value is the bounding box Z
                 // extent, converted from the project length unit into the property's unit.
-                var postUnitValue = Units.UnitConverter.ConvertValue(BoundingBox.SizeByZ, Model.Project.DefaultUnits.DefaultLengthUnit, property.Unit);
+                var postUnitValue = Internal.UnitConverter.ConvertValue(BoundingBox.SizeByZ, Model.Project.DefaultUnits.DefaultLengthUnit, property.Unit);
                 return property.GetValue<double>(postUnitValue);
             }
         }

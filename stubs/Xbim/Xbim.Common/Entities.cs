@@ -50,7 +50,7 @@ namespace Xbim.Common
 		protected void Set<T>(Action<T> setter, T oldValue, T newValue)
 		{
 			setter(newValue);
-			(Owner as IUndoLog)?.Undo(() => setter(oldValue));
+			(Owner as IUndoLog)?.Undo(this, () => setter(oldValue));
 		}
 
 		/// <summary>The entities of this one's model of type T for which the predicate holds (inverse attributes).</summary>
@@ -63,7 +63,7 @@ namespace Xbim.Common
 	/// <summary>The undo log of a model's current transaction.</summary>
 	public interface IUndoLog
 	{
-		void Undo(Action undo);
+		void Undo(IPersistEntity changed, Action undo);
 	}
 
 	public interface IItemSet<T> : IList<T>
@@ -81,7 +81,7 @@ namespace Xbim.Common
 
 		public IPersistEntity OwningEntity { get; }
 
-		void Log(Action undo) => (OwningEntity?.Model as IUndoLog)?.Undo(undo);
+		void Log(Action undo) => (OwningEntity?.Model as IUndoLog)?.Undo(OwningEntity, undo);
 
 		public T this[int index]
 		{
@@ -153,10 +153,12 @@ namespace Xbim.Common
 	[AttributeUsage(AttributeTargets.Property)]
 	public class EntityAttributeAttribute : Attribute
 	{
-		public EntityAttributeAttribute(int order, bool isOptional = false, bool isSet = false)
+		public EntityAttributeAttribute(int order, bool isOptional = false, bool isSet = false, string inverseOf = null)
 		{
-			Order = order; IsOptional = isOptional; IsSet = isSet;
+			Order = order; IsOptional = isOptional; IsSet = isSet; InverseOf = inverseOf;
 		}
+		/// <summary>For an inverse: the attribute of the relation that refers to this entity.</summary>
+		public string InverseOf { get; }
 		public int Order { get; }
 		public bool IsOptional { get; }
 		public bool IsSet { get; }

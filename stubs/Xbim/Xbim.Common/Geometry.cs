@@ -1,5 +1,7 @@
-// Stand-in for Xbim.Common.Geometry (not served): points, vectors, matrices and boxes.
+// Stand-in for Xbim.Common.Geometry (not served): points, vectors, matrices and boxes, and the
+// interfaces of the geometry engine's shapes (which no one makes here).
 using System;
+using System.Collections.Generic;
 
 namespace Xbim.Common.Geometry
 {
@@ -15,7 +17,7 @@ namespace Xbim.Common.Geometry
 		public override string ToString() => $"{X} {Y} {Z}";
 	}
 
-	public struct XbimVector3D
+	public struct XbimVector3D : IVector3D
 	{
 		public XbimVector3D(double x, double y, double z) { X = x; Y = y; Z = z; }
 		public double X { get; set; }
@@ -76,4 +78,15 @@ namespace Xbim.Common.Geometry
 		public XbimPoint3D Max => new XbimPoint3D(X + SizeX, Y + SizeY, Z + SizeZ);
 		public bool IsEmpty => SizeX <= 0 && SizeY <= 0 && SizeZ <= 0;
 	}
+
+	public interface IVector3D { double X { get; } double Y { get; } double Z { get; } }
+
+	public enum XbimGeometryType : byte { Undefined, Polyhedron, PolyhedronBinary }
+
+	public interface IXbimShapeGeometryData { byte Format { get; } byte[] ShapeData { get; } }
+	public interface IXbimVertex { XbimPoint3D VertexGeometry { get; } }
+	public interface IXbimWire { IEnumerable<IXbimVertex> Vertices { get; } }
+	public interface IXbimFace { IXbimWire OuterBound { get; } IEnumerable<IXbimWire> InnerBounds { get; } }
+	public interface IXbimShell { IEnumerable<IXbimFace> Faces { get; } }
+	public interface IXbimSolid { IEnumerable<IXbimFace> Faces { get; } }
 }

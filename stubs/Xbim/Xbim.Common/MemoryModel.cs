@@ -44,7 +44,7 @@ namespace Xbim.IO.Memory
 			return _transaction = new XbimReadWriteTransaction(name, t => { if (_transaction == t) _transaction = null; });
 		}
 
-		void IUndoLog.Undo(Action undo) => _transaction?.Log(undo);
+		void IUndoLog.Undo(IPersistEntity changed, Action undo) => _transaction?.Log(changed, undo);
 
 		/// <summary>Removes the entity and every reference to it from the other entities of the model.</summary>
 		public void Delete(IPersistEntity entity)
@@ -134,14 +134,14 @@ namespace Xbim.IO.Memory
 				pe.Owner = _model;
 				_byLabel[label] = entity;
 				_next = Math.Max(_next, label + 1);
-				_model._transaction?.Log(() => _byLabel.Remove(label));
+				_model._transaction?.Log(entity, () => _byLabel.Remove(label));
 			}
 
 			internal bool Remove(IPersistEntity entity)
 			{
 				if (!Contains(entity)) return false;
 				_byLabel.Remove(entity.EntityLabel);
-				_model._transaction?.Log(() => _byLabel[entity.EntityLabel] = entity);
+				_model._transaction?.Log(null, () => _byLabel[entity.EntityLabel] = entity);
 				return true;
 			}
 

@@ -85,6 +85,31 @@ namespace Xbim.Common
 		public override int GetHashCode() => EntityLabel;
 	}
 
+	/// <summary>Which entity of one model stands for an entity of another.</summary>
+	public class XbimInstanceHandleMap : Dictionary<XbimInstanceHandle, XbimInstanceHandle>
+	{
+		public XbimInstanceHandleMap(IModel fromModel, IModel toModel) { FromModel = fromModel; ToModel = toModel; }
+		public IModel FromModel { get; }
+		public IModel ToModel { get; }
+	}
+
+	/// <summary>The powers of the base quantities in a unit.</summary>
+	public class XbimDimensionalExponents
+	{
+		public XbimDimensionalExponents(int length, int mass, int time, int electricCurrent, int temperature, int amountOfSubstance, int luminousIntensity)
+		{
+			LengthExponent = length; MassExponent = mass; TimeExponent = time; ElectricCurrentExponent = electricCurrent;
+			ThermodynamicTemperatureExponent = temperature; AmountOfSubstanceExponent = amountOfSubstance; LuminousIntensityExponent = luminousIntensity;
+		}
+		public int LengthExponent { get; }
+		public int MassExponent { get; }
+		public int TimeExponent { get; }
+		public int ElectricCurrentExponent { get; }
+		public int ThermodynamicTemperatureExponent { get; }
+		public int AmountOfSubstanceExponent { get; }
+		public int LuminousIntensityExponent { get; }
+	}
+
 	public static class PersistEntityExtensions
 	{
 		public static XbimInstanceHandle GetHandle(this IPersistEntity entity) => new XbimInstanceHandle(entity);
@@ -95,6 +120,7 @@ namespace Xbim.Common
 	public class XbimReadWriteTransaction : ITransaction
 	{
 		readonly List<Action> _undo = new List<Action>();
+		readonly List<IPersistEntity> _modified = new List<IPersistEntity>();
 		readonly Action<XbimReadWriteTransaction> _end;
 
 		public XbimReadWriteTransaction(string name, Action<XbimReadWriteTransaction> end) { Name = name; _end = end; }
@@ -102,7 +128,15 @@ namespace Xbim.Common
 		public string Name { get; }
 		public bool Finished { get; private set; }
 
-		public void Log(Action undo) { if (!Finished) _undo.Add(undo); }
+		public void Log(IPersistEntity changed, Action undo)
+		{
+			if (Finished) return;
+			_undo.Add(undo);
+			if (changed != null && !_modified.Contains(changed)) _modified.Add(changed);
+		}
+
+		/// <summary>The entities made or changed in this transaction.</summary>
+		public IEnumerable<IPersistEntity> Modified() => _modified.ToList();
 
 		public void Commit() { Finished = true; _end(this); }
 

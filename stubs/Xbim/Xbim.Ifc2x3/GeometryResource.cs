@@ -361,7 +361,7 @@ namespace Xbim.Ifc2x3.GeometryResource
 	[ExpressType("IfcRepresentationItem")]
 	public partial class IfcRepresentationItem : PersistEntity, Xbim.Ifc4.Interfaces.IIfcRepresentationItem
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "Item")]
 		public IEnumerable<Xbim.Ifc2x3.PresentationAppearanceResource.IfcStyledItem> StyledByItem => Inverse<Xbim.Ifc2x3.PresentationAppearanceResource.IfcStyledItem>(r => r.Item == this);
 		IEnumerable<IIfcStyledItem> IIfcRepresentationItem.StyledByItem => StyledByItem.OfType<IIfcStyledItem>();
 	}

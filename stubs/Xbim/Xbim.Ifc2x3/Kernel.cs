@@ -10,6 +10,9 @@ namespace Xbim.Ifc2x3.Kernel
 	[ExpressType("IfcObjectTypeEnum")]
 	public enum IfcObjectTypeEnum { PRODUCT, PROCESS, CONTROL, RESOURCE, ACTOR, GROUP, PROJECT, NOTDEFINED }
 
+	[ExpressType("IfcSequenceEnum")]
+	public enum IfcSequenceEnum { START_START, START_FINISH, FINISH_START, FINISH_FINISH, NOTDEFINED }
+
 	[ExpressType("IfcGroup")]
 	public partial class IfcGroup : Xbim.Ifc2x3.Kernel.IfcObject, Xbim.Ifc4.Interfaces.IIfcGroup
 	{
@@ -21,7 +24,7 @@ namespace Xbim.Ifc2x3.Kernel
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel? _objectType;
 		[EntityAttribute(5, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLabel? ObjectType { get => _objectType; set => Set(v => _objectType = v, _objectType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelDefines> IsDefinedBy => Inverse<Xbim.Ifc2x3.Kernel.IfcRelDefines>(r => r.RelatedObjects.Contains(this));
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcObject.ObjectType { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(ObjectType); set => ObjectType = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		IEnumerable<IIfcRelDefinesByProperties> IIfcObject.IsDefinedBy => IsDefinedBy.OfType<IIfcRelDefinesByProperties>();
@@ -31,13 +34,13 @@ namespace Xbim.Ifc2x3.Kernel
 	[ExpressType("IfcObjectDefinition")]
 	public partial class IfcObjectDefinition : Xbim.Ifc2x3.Kernel.IfcRoot, Xbim.Ifc4.Interfaces.IIfcObjectDefinition
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingObject")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelAggregates> IsDecomposedBy => Inverse<Xbim.Ifc2x3.Kernel.IfcRelAggregates>(r => r.RelatingObject == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelAggregates> Decomposes => Inverse<Xbim.Ifc2x3.Kernel.IfcRelAggregates>(r => r.RelatedObjects.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelAssociates> HasAssociations => Inverse<Xbim.Ifc2x3.Kernel.IfcRelAssociates>(r => r.RelatedObjects.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelAssigns> HasAssignments => Inverse<Xbim.Ifc2x3.Kernel.IfcRelAssigns>(r => r.RelatedObjects.Contains(this));
 		IEnumerable<IIfcRelAggregates> IIfcObjectDefinition.IsDecomposedBy => IsDecomposedBy.OfType<IIfcRelAggregates>();
 		IEnumerable<IIfcRelAggregates> IIfcObjectDefinition.Decomposes => Decomposes.OfType<IIfcRelAggregates>();
@@ -63,7 +66,7 @@ namespace Xbim.Ifc2x3.Kernel
 		private Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation _representation;
 		[EntityAttribute(7, true)]
 		public Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation Representation { get => _representation; set => Set(v => _representation = v, _representation, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingProduct")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelAssignsToProduct> ReferencedBy => Inverse<Xbim.Ifc2x3.Kernel.IfcRelAssignsToProduct>(r => r.RelatingProduct == this);
 		IIfcObjectPlacement IIfcProduct.ObjectPlacement { get => Cross.To<IIfcObjectPlacement>(ObjectPlacement); set => ObjectPlacement = Cross.To<Xbim.Ifc2x3.GeometricConstraintResource.IfcObjectPlacement>(value); }
 		IIfcProductRepresentation IIfcProduct.Representation { get => Cross.To<IIfcProductRepresentation>(Representation); set => Representation = Cross.To<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation>(value); }
@@ -109,9 +112,9 @@ namespace Xbim.Ifc2x3.Kernel
 	[ExpressType("IfcPropertySetDefinition")]
 	public partial class IfcPropertySetDefinition : Xbim.Ifc2x3.Kernel.IfcPropertyDefinition, Xbim.Ifc4.Interfaces.IIfcPropertySetDefinition
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingPropertyDefinition")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelDefinesByProperties> PropertyDefinitionOf => Inverse<Xbim.Ifc2x3.Kernel.IfcRelDefinesByProperties>(r => r.RelatingPropertyDefinition == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasPropertySets")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcTypeObject> DefinesType => Inverse<Xbim.Ifc2x3.Kernel.IfcTypeObject>(r => r.HasPropertySets.Contains(this));
 		IEnumerable<IIfcRelDefinesByProperties> IIfcPropertySetDefinition.DefinesOccurrence => Enumerable.Empty<IIfcRelDefinesByProperties>();
 		IEnumerable<IIfcTypeObject> IIfcPropertySetDefinition.DefinesType => DefinesType.OfType<IIfcTypeObject>();
@@ -219,6 +222,28 @@ namespace Xbim.Ifc2x3.Kernel
 		IItemSet<IIfcObjectDefinition> IIfcRelNests.RelatedObjects => Cross.List<IIfcObjectDefinition>(RelatedObjects);
 	}
 
+	[ExpressType("IfcRelSequence")]
+	public partial class IfcRelSequence : Xbim.Ifc2x3.Kernel.IfcRelConnects, Xbim.Ifc4.Interfaces.IIfcRelSequence
+	{
+		private Xbim.Ifc2x3.Kernel.IfcProcess _relatingProcess;
+		[EntityAttribute(5)]
+		public Xbim.Ifc2x3.Kernel.IfcProcess RelatingProcess { get => _relatingProcess; set => Set(v => _relatingProcess = v, _relatingProcess, value); }
+		private Xbim.Ifc2x3.Kernel.IfcProcess _relatedProcess;
+		[EntityAttribute(6)]
+		public Xbim.Ifc2x3.Kernel.IfcProcess RelatedProcess { get => _relatedProcess; set => Set(v => _relatedProcess = v, _relatedProcess, value); }
+		private Xbim.Ifc2x3.MeasureResource.IfcTimeMeasure _timeLag;
+		[EntityAttribute(7)]
+		public Xbim.Ifc2x3.MeasureResource.IfcTimeMeasure TimeLag { get => _timeLag; set => Set(v => _timeLag = v, _timeLag, value); }
+		private Xbim.Ifc2x3.Kernel.IfcSequenceEnum _sequenceType;
+		[EntityAttribute(8)]
+		public Xbim.Ifc2x3.Kernel.IfcSequenceEnum SequenceType { get => _sequenceType; set => Set(v => _sequenceType = v, _sequenceType, value); }
+		IIfcProcess IIfcRelSequence.RelatingProcess { get => Cross.To<IIfcProcess>(RelatingProcess); set => RelatingProcess = Cross.To<Xbim.Ifc2x3.Kernel.IfcProcess>(value); }
+		IIfcProcess IIfcRelSequence.RelatedProcess { get => Cross.To<IIfcProcess>(RelatedProcess); set => RelatedProcess = Cross.To<Xbim.Ifc2x3.Kernel.IfcProcess>(value); }
+		IPersistEntity IIfcRelSequence.TimeLag { get => Cross.To<IPersistEntity>(TimeLag); set => TimeLag = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcTimeMeasure>(value); }
+		Xbim.Ifc4.Interfaces.IfcSequenceEnum? IIfcRelSequence.SequenceType { get => Cross.To<Xbim.Ifc4.Interfaces.IfcSequenceEnum?>(SequenceType); set => SequenceType = Cross.To<Xbim.Ifc2x3.Kernel.IfcSequenceEnum>(value); }
+		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcRelSequence.UserDefinedSequenceType { get => default; set { } }
+	}
+
 	[ExpressType("IfcRelationship")]
 	public partial class IfcRelationship : Xbim.Ifc2x3.Kernel.IfcRoot, Xbim.Ifc4.Interfaces.IIfcRelationship
 	{
@@ -254,7 +279,7 @@ namespace Xbim.Ifc2x3.Kernel
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition> _hasPropertySets;
 		[EntityAttribute(6, true, true)]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition> HasPropertySets { get => _hasPropertySets ?? (_hasPropertySets = new ItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition>(this)); private set => _hasPropertySets = (ItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingType")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelDefinesByType> ObjectTypeOf => Inverse<Xbim.Ifc2x3.Kernel.IfcRelDefinesByType>(r => r.RelatingType == this);
 		Xbim.Ifc4.MeasureResource.IfcIdentifier? IIfcTypeObject.ApplicableOccurrence { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcIdentifier?>(ApplicableOccurrence); set => ApplicableOccurrence = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		IItemSet<IIfcPropertySetDefinition> IIfcTypeObject.HasPropertySets => Cross.List<IIfcPropertySetDefinition>(HasPropertySets);

@@ -21,7 +21,7 @@ namespace Xbim.Ifc2x3.MaterialResource
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel _name;
 		[EntityAttribute(1)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLabel Name { get => _name; set => Set(v => _name = v, _name, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RepresentedMaterial")]
 		public IEnumerable<Xbim.Ifc2x3.RepresentationResource.IfcMaterialDefinitionRepresentation> HasRepresentation => Inverse<Xbim.Ifc2x3.RepresentationResource.IfcMaterialDefinitionRepresentation>(r => r.RepresentedMaterial == this);
 		Xbim.Ifc4.MeasureResource.IfcLabel IIfcMaterial.Name { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel>(Name); set => Name = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel>(value); }
 		Xbim.Ifc4.MeasureResource.IfcText? IIfcMaterial.Description { get => default; set { } }
@@ -41,7 +41,7 @@ namespace Xbim.Ifc2x3.MaterialResource
 		private Xbim.Ifc2x3.MeasureResource.IfcLogical? _isVentilated;
 		[EntityAttribute(3, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLogical? IsVentilated { get => _isVentilated; set => Set(v => _isVentilated = v, _isVentilated, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "MaterialLayers")]
 		public Xbim.Ifc2x3.MaterialResource.IfcMaterialLayerSet ToMaterialLayerSet => Inverse<Xbim.Ifc2x3.MaterialResource.IfcMaterialLayerSet>(r => r.MaterialLayers.Contains(this)).FirstOrDefault();
 		IIfcMaterial IIfcMaterialLayer.Material { get => Cross.To<IIfcMaterial>(Material); set => Material = Cross.To<Xbim.Ifc2x3.MaterialResource.IfcMaterial>(value); }
 		Xbim.Ifc4.MeasureResource.IfcNonNegativeLengthMeasure IIfcMaterialLayer.LayerThickness { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcNonNegativeLengthMeasure>(LayerThickness); set => LayerThickness = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcPositiveLengthMeasure>(value); }

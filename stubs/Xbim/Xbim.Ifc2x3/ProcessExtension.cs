@@ -7,31 +7,6 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc2x3.ProcessExtension
 {
-	[ExpressType("IfcSequenceEnum")]
-	public enum IfcSequenceEnum { START_START, START_FINISH, FINISH_START, FINISH_FINISH, NOTDEFINED }
-
-	[ExpressType("IfcRelSequence")]
-	public partial class IfcRelSequence : Xbim.Ifc2x3.Kernel.IfcRelConnects, Xbim.Ifc4.Interfaces.IIfcRelSequence
-	{
-		private Xbim.Ifc2x3.Kernel.IfcProcess _relatingProcess;
-		[EntityAttribute(5)]
-		public Xbim.Ifc2x3.Kernel.IfcProcess RelatingProcess { get => _relatingProcess; set => Set(v => _relatingProcess = v, _relatingProcess, value); }
-		private Xbim.Ifc2x3.Kernel.IfcProcess _relatedProcess;
-		[EntityAttribute(6)]
-		public Xbim.Ifc2x3.Kernel.IfcProcess RelatedProcess { get => _relatedProcess; set => Set(v => _relatedProcess = v, _relatedProcess, value); }
-		private Xbim.Ifc2x3.MeasureResource.IfcTimeMeasure _timeLag;
-		[EntityAttribute(7)]
-		public Xbim.Ifc2x3.MeasureResource.IfcTimeMeasure TimeLag { get => _timeLag; set => Set(v => _timeLag = v, _timeLag, value); }
-		private Xbim.Ifc2x3.ProcessExtension.IfcSequenceEnum _sequenceType;
-		[EntityAttribute(8)]
-		public Xbim.Ifc2x3.ProcessExtension.IfcSequenceEnum SequenceType { get => _sequenceType; set => Set(v => _sequenceType = v, _sequenceType, value); }
-		IIfcProcess IIfcRelSequence.RelatingProcess { get => Cross.To<IIfcProcess>(RelatingProcess); set => RelatingProcess = Cross.To<Xbim.Ifc2x3.Kernel.IfcProcess>(value); }
-		IIfcProcess IIfcRelSequence.RelatedProcess { get => Cross.To<IIfcProcess>(RelatedProcess); set => RelatedProcess = Cross.To<Xbim.Ifc2x3.Kernel.IfcProcess>(value); }
-		IPersistEntity IIfcRelSequence.TimeLag { get => Cross.To<IPersistEntity>(TimeLag); set => TimeLag = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcTimeMeasure>(value); }
-		Xbim.Ifc4.Interfaces.IfcSequenceEnum? IIfcRelSequence.SequenceType { get => Cross.To<Xbim.Ifc4.Interfaces.IfcSequenceEnum?>(SequenceType); set => SequenceType = Cross.To<Xbim.Ifc2x3.ProcessExtension.IfcSequenceEnum>(value); }
-		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcRelSequence.UserDefinedSequenceType { get => default; set { } }
-	}
-
 	[ExpressType("IfcTask")]
 	public partial class IfcTask : Xbim.Ifc2x3.Kernel.IfcProcess, Xbim.Ifc4.Interfaces.IIfcTask
 	{

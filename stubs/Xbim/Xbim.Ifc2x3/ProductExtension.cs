@@ -55,7 +55,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	[ExpressType("IfcDistributionElement")]
 	public partial class IfcDistributionElement : Xbim.Ifc2x3.ProductExtension.IfcElement, Xbim.Ifc4.Interfaces.IIfcDistributionElement
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPortToElement> HasPorts => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPortToElement>(r => r.RelatedElement == this);
 		IEnumerable<IIfcRelConnectsPortToElement> IIfcDistributionElement.HasPorts => HasPorts.OfType<IIfcRelConnectsPortToElement>();
 	}
@@ -71,27 +71,27 @@ namespace Xbim.Ifc2x3.ProductExtension
 		private Xbim.Ifc2x3.MeasureResource.IfcIdentifier? _tag;
 		[EntityAttribute(8, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcIdentifier? Tag { get => _tag; set => Set(v => _tag = v, _tag, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure> ContainedInStructure => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedBuildingElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelFillsElement> FillsVoids => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelFillsElement>(r => r.RelatedBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingBuildingElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelVoidsElement> HasOpenings => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelVoidsElement>(r => r.RelatingBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelProjectsElement> HasProjections => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelProjectsElement>(r => r.RelatingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsElements> ConnectedTo => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsElements>(r => r.RelatingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsElements> ConnectedFrom => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsElements>(r => r.RelatedElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedBuildingElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelSpaceBoundary> ProvidesBoundaries => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelSpaceBoundary>(r => r.RelatedBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelReferencedInSpatialStructure> ReferencedInStructures => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelReferencedInSpatialStructure>(r => r.RelatedElements.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPortToElement> HasPorts => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPortToElement>(r => r.RelatedElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingBuildingElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelCoversBldgElements> HasCoverings => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelCoversBldgElements>(r => r.RelatingBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingElement")]
 		public IEnumerable<Xbim.Ifc2x3.StructuralAnalysisDomain.IfcRelConnectsStructuralElement> HasStructuralMember => Inverse<Xbim.Ifc2x3.StructuralAnalysisDomain.IfcRelConnectsStructuralElement>(r => r.RelatingElement == this);
 		Xbim.Ifc4.MeasureResource.IfcIdentifier? IIfcElement.Tag { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcIdentifier?>(Tag); set => Tag = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcIdentifier?>(value); }
 		IEnumerable<IIfcRelContainedInSpatialStructure> IIfcElement.ContainedInStructure => ContainedInStructure.OfType<IIfcRelContainedInSpatialStructure>();
@@ -141,7 +141,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	[ExpressType("IfcFeatureElementSubtraction")]
 	public partial class IfcFeatureElementSubtraction : Xbim.Ifc2x3.ProductExtension.IfcFeatureElement, Xbim.Ifc4.Interfaces.IIfcFeatureElementSubtraction
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedOpeningElement")]
 		public Xbim.Ifc2x3.ProductExtension.IfcRelVoidsElement VoidsElements => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelVoidsElement>(r => r.RelatedOpeningElement == this).FirstOrDefault();
 		IIfcRelVoidsElement IIfcFeatureElementSubtraction.VoidsElements => VoidsElements as IIfcRelVoidsElement;
 	}
@@ -163,7 +163,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 		private ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> _wAxes;
 		[EntityAttribute(10, true, true)]
 		public IItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> WAxes { get => _wAxes ?? (_wAxes = new ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>(this)); private set => _wAxes = (ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure> ContainedInStructure => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
 		IItemSet<IIfcGridAxis> IIfcGrid.UAxes => Cross.List<IIfcGridAxis>(UAxes);
 		IItemSet<IIfcGridAxis> IIfcGrid.VAxes => Cross.List<IIfcGridAxis>(VAxes);
@@ -184,11 +184,11 @@ namespace Xbim.Ifc2x3.ProductExtension
 		private Xbim.Ifc2x3.MeasureResource.IfcBoolean _sameSense;
 		[EntityAttribute(3)]
 		public Xbim.Ifc2x3.MeasureResource.IfcBoolean SameSense { get => _sameSense; set => Set(v => _sameSense = v, _sameSense, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "WAxes")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcGrid> PartOfW => Inverse<Xbim.Ifc2x3.ProductExtension.IfcGrid>(r => r.WAxes.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "VAxes")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcGrid> PartOfV => Inverse<Xbim.Ifc2x3.ProductExtension.IfcGrid>(r => r.VAxes.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "UAxes")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcGrid> PartOfU => Inverse<Xbim.Ifc2x3.ProductExtension.IfcGrid>(r => r.UAxes.Contains(this));
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcGridAxis.AxisTag { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(AxisTag); set => AxisTag = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		IIfcCurve IIfcGridAxis.AxisCurve { get => Cross.To<IIfcCurve>(AxisCurve); set => AxisCurve = Cross.To<Xbim.Ifc2x3.GeometryResource.IfcCurve>(value); }
@@ -201,7 +201,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	[ExpressType("IfcOpeningElement")]
 	public partial class IfcOpeningElement : Xbim.Ifc2x3.ProductExtension.IfcFeatureElementSubtraction, Xbim.Ifc4.Interfaces.IIfcOpeningElement
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingOpeningElement")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelFillsElement> HasFillings => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelFillsElement>(r => r.RelatingOpeningElement == this);
 		Xbim.Ifc4.Interfaces.IfcOpeningElementTypeEnum? IIfcOpeningElement.PredefinedType { get => default; set { } }
 		IEnumerable<IIfcRelFillsElement> IIfcOpeningElement.HasFillings => HasFillings.OfType<IIfcRelFillsElement>();
@@ -210,11 +210,11 @@ namespace Xbim.Ifc2x3.ProductExtension
 	[ExpressType("IfcPort")]
 	public partial class IfcPort : Xbim.Ifc2x3.Kernel.IfcProduct, Xbim.Ifc4.Interfaces.IIfcPort
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingPort")]
 		public Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPortToElement ContainedIn => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPortToElement>(r => r.RelatingPort == this).FirstOrDefault();
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedPort")]
 		public Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPorts ConnectedFrom => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPorts>(r => r.RelatedPort == this).FirstOrDefault();
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingPort")]
 		public Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPorts ConnectedTo => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsPorts>(r => r.RelatingPort == this).FirstOrDefault();
 		IIfcRelConnectsPortToElement IIfcPort.ContainedIn => ContainedIn as IIfcRelConnectsPortToElement;
 		IIfcRelConnectsPorts IIfcPort.ConnectedFrom => ConnectedFrom as IIfcRelConnectsPorts;
@@ -224,7 +224,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	[ExpressType("IfcProjectionElement")]
 	public partial class IfcProjectionElement : Xbim.Ifc2x3.ProductExtension.IfcFeatureElementAddition, Xbim.Ifc4.Interfaces.IIfcProjectionElement
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedFeatureElement")]
 		public Xbim.Ifc2x3.ProductExtension.IfcRelProjectsElement ProjectsElements => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelProjectsElement>(r => r.RelatedFeatureElement == this).FirstOrDefault();
 		Xbim.Ifc4.Interfaces.IfcProjectionElementTypeEnum? IIfcProjectionElement.PredefinedType { get => default; set { } }
 		IIfcRelProjectsElement IIfcProjectionElement.ProjectsElements => ProjectsElements as IIfcRelProjectsElement;
@@ -462,7 +462,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 		private Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure? _elevationWithFlooring;
 		[EntityAttribute(11, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure? ElevationWithFlooring { get => _elevationWithFlooring; set => Set(v => _elevationWithFlooring = v, _elevationWithFlooring, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingSpace")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelSpaceBoundary> BoundedBy => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelSpaceBoundary>(r => r.RelatingSpace == this);
 		Xbim.Ifc4.Interfaces.IfcSpaceTypeEnum? IIfcSpace.PredefinedType { get => default; set { } }
 		Xbim.Ifc4.MeasureResource.IfcLengthMeasure? IIfcSpace.ElevationWithFlooring { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLengthMeasure?>(ElevationWithFlooring); set => ElevationWithFlooring = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure?>(value); }
@@ -478,13 +478,13 @@ namespace Xbim.Ifc2x3.ProductExtension
 		private Xbim.Ifc2x3.ProductExtension.IfcElementCompositionEnum _compositionType;
 		[EntityAttribute(9)]
 		public Xbim.Ifc2x3.ProductExtension.IfcElementCompositionEnum CompositionType { get => _compositionType; set => Set(v => _compositionType = v, _compositionType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingStructure")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure> ContainsElements => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure>(r => r.RelatingStructure == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingSpace")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelSpaceBoundary> BoundedBy => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelSpaceBoundary>(r => r.RelatingSpace == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingStructure")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelReferencedInSpatialStructure> ReferencesElements => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelReferencedInSpatialStructure>(r => r.RelatingStructure == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedBuildings")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelServicesBuildings> ServicedBySystems => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelServicesBuildings>(r => r.RelatedBuildings.Contains(this));
 		Xbim.Ifc4.Interfaces.IfcElementCompositionEnum? IIfcSpatialStructureElement.CompositionType { get => Cross.To<Xbim.Ifc4.Interfaces.IfcElementCompositionEnum?>(CompositionType); set => CompositionType = Cross.To<Xbim.Ifc2x3.ProductExtension.IfcElementCompositionEnum>(value); }
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcSpatialElement.LongName { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(LongName); set => LongName = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }

@@ -31,9 +31,9 @@ namespace Xbim.Ifc2x3.PropertyResource
 		private Xbim.Ifc2x3.MeasureResource.IfcText? _description;
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasProperties")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcPropertySet> PartOfPset => Inverse<Xbim.Ifc2x3.Kernel.IfcPropertySet>(r => r.HasProperties.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasProperties")]
 		public IEnumerable<Xbim.Ifc2x3.PropertyResource.IfcComplexProperty> PartOfComplex => Inverse<Xbim.Ifc2x3.PropertyResource.IfcComplexProperty>(r => r.HasProperties.Contains(this));
 		Xbim.Ifc4.MeasureResource.IfcIdentifier IIfcProperty.Name { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcIdentifier>(Name); set => Name = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcIdentifier>(value); }
 		Xbim.Ifc4.MeasureResource.IfcText? IIfcProperty.Description { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcText?>(Description); set => Description = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcText?>(value); }

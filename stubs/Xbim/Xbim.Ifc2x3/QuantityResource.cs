@@ -37,7 +37,7 @@ namespace Xbim.Ifc2x3.QuantityResource
 		private Xbim.Ifc2x3.MeasureResource.IfcText? _description;
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasQuantities")]
 		public IEnumerable<Xbim.Ifc2x3.QuantityResource.IfcPhysicalComplexQuantity> PartOfComplex => Inverse<Xbim.Ifc2x3.QuantityResource.IfcPhysicalComplexQuantity>(r => r.HasQuantities.Contains(this));
 		Xbim.Ifc4.MeasureResource.IfcLabel IIfcPhysicalQuantity.Name { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel>(Name); set => Name = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel>(value); }
 		Xbim.Ifc4.MeasureResource.IfcText? IIfcPhysicalQuantity.Description { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcText?>(Description); set => Description = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcText?>(value); }

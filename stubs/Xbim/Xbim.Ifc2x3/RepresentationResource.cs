@@ -79,7 +79,7 @@ namespace Xbim.Ifc2x3.RepresentationResource
 		private ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation> _representations;
 		[EntityAttribute(3, false, true)]
 		public IItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation> Representations { get => _representations ?? (_representations = new ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation>(this)); private set => _representations = (ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "Representation")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcProduct> ShapeOfProduct => Inverse<Xbim.Ifc2x3.Kernel.IfcProduct>(r => r.Representation == this);
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcProductRepresentation.Name { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(Name); set => Name = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		Xbim.Ifc4.MeasureResource.IfcText? IIfcProductRepresentation.Description { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcText?>(Description); set => Description = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcText?>(value); }
@@ -102,9 +102,9 @@ namespace Xbim.Ifc2x3.RepresentationResource
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem> _items;
 		[EntityAttribute(4)]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem> Items { get => _items ?? (_items = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem>(this)); private set => _items = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "Representations")]
 		public IEnumerable<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation> OfProductRepresentation => Inverse<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation>(r => r.Representations.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "MappedRepresentation")]
 		public IEnumerable<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap> RepresentationMap => Inverse<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap>(r => r.MappedRepresentation == this);
 		IIfcRepresentationContext IIfcRepresentation.ContextOfItems { get => Cross.To<IIfcRepresentationContext>(ContextOfItems); set => ContextOfItems = Cross.To<Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext>(value); }
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcRepresentation.RepresentationIdentifier { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(RepresentationIdentifier); set => RepresentationIdentifier = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
@@ -134,6 +134,16 @@ namespace Xbim.Ifc2x3.RepresentationResource
 
 	[ExpressType("IfcShapeRepresentation")]
 	public partial class IfcShapeRepresentation : Xbim.Ifc2x3.RepresentationResource.IfcShapeModel, Xbim.Ifc4.Interfaces.IIfcShapeRepresentation
+	{
+	}
+
+	[ExpressType("IfcStyleModel")]
+	public partial class IfcStyleModel : Xbim.Ifc2x3.RepresentationResource.IfcRepresentation, Xbim.Ifc4.Interfaces.IIfcStyleModel
+	{
+	}
+
+	[ExpressType("IfcStyledRepresentation")]
+	public partial class IfcStyledRepresentation : Xbim.Ifc2x3.RepresentationResource.IfcStyleModel, Xbim.Ifc4.Interfaces.IIfcStyledRepresentation
 	{
 	}
 }

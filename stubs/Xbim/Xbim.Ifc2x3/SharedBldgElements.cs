@@ -97,9 +97,9 @@ namespace Xbim.Ifc2x3.SharedBldgElements
 		private Xbim.Ifc2x3.SharedBldgElements.IfcCoveringTypeEnum? _predefinedType;
 		[EntityAttribute(9, true)]
 		public Xbim.Ifc2x3.SharedBldgElements.IfcCoveringTypeEnum? PredefinedType { get => _predefinedType; set => Set(v => _predefinedType = v, _predefinedType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedCoverings")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelCoversSpaces> CoversSpaces => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelCoversSpaces>(r => r.RelatedCoverings.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedCoverings")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelCoversBldgElements> Covers => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelCoversBldgElements>(r => r.RelatedCoverings.Contains(this));
 		Xbim.Ifc4.Interfaces.IfcCoveringTypeEnum? IIfcCovering.PredefinedType { get => Cross.To<Xbim.Ifc4.Interfaces.IfcCoveringTypeEnum?>(PredefinedType); set => PredefinedType = Cross.To<Xbim.Ifc2x3.SharedBldgElements.IfcCoveringTypeEnum?>(value); }
 		IEnumerable<IIfcRelCoversSpaces> IIfcCovering.CoversSpaces => CoversSpaces.OfType<IIfcRelCoversSpaces>();

@@ -13,7 +13,7 @@ namespace Xbim.Ifc2x3.SharedBldgServiceElements
 	[ExpressType("IfcDistributionFlowElement")]
 	public partial class IfcDistributionFlowElement : Xbim.Ifc2x3.ProductExtension.IfcDistributionElement, Xbim.Ifc4.Interfaces.IIfcDistributionFlowElement
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingFlowElement")]
 		public IEnumerable<Xbim.Ifc2x3.SharedBldgServiceElements.IfcRelFlowControlElements> HasControlElements => Inverse<Xbim.Ifc2x3.SharedBldgServiceElements.IfcRelFlowControlElements>(r => r.RelatingFlowElement == this);
 		IEnumerable<IIfcRelFlowControlElements> IIfcDistributionFlowElement.HasControlElements => HasControlElements.OfType<IIfcRelFlowControlElements>();
 	}

@@ -8,7 +8,7 @@ using Xbim.Ifc4.Interfaces;
 namespace Xbim.Ifc4.ActorResource
 {
 	[ExpressType("IfcAddress")]
-	public partial class IfcAddress : PersistEntity, IIfcAddress
+	public partial class IfcAddress : PersistEntity, IIfcAddress, Xbim.Ifc4.PropertyResource.IfcObjectReferenceSelect
 	{
 		private Xbim.Ifc4.Interfaces.IfcAddressTypeEnum? _purpose;
 		[EntityAttribute(1, true)]
@@ -22,7 +22,7 @@ namespace Xbim.Ifc4.ActorResource
 	}
 
 	[ExpressType("IfcOrganization")]
-	public partial class IfcOrganization : PersistEntity, IIfcOrganization
+	public partial class IfcOrganization : PersistEntity, IIfcOrganization, Xbim.Ifc4.PropertyResource.IfcObjectReferenceSelect
 	{
 		private Xbim.Ifc4.MeasureResource.IfcIdentifier? _identification;
 		[EntityAttribute(1, true)]
@@ -42,7 +42,7 @@ namespace Xbim.Ifc4.ActorResource
 	}
 
 	[ExpressType("IfcPerson")]
-	public partial class IfcPerson : PersistEntity, IIfcPerson
+	public partial class IfcPerson : PersistEntity, IIfcPerson, Xbim.Ifc4.PropertyResource.IfcObjectReferenceSelect
 	{
 		private Xbim.Ifc4.MeasureResource.IfcIdentifier? _identification;
 		[EntityAttribute(1, true)]
@@ -71,7 +71,7 @@ namespace Xbim.Ifc4.ActorResource
 	}
 
 	[ExpressType("IfcPersonAndOrganization")]
-	public partial class IfcPersonAndOrganization : PersistEntity, IIfcPersonAndOrganization
+	public partial class IfcPersonAndOrganization : PersistEntity, IIfcPersonAndOrganization, Xbim.Ifc4.PropertyResource.IfcObjectReferenceSelect
 	{
 		private IIfcPerson _thePerson;
 		[EntityAttribute(1)]

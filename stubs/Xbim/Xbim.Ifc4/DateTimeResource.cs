@@ -8,7 +8,7 @@ using Xbim.Ifc4.Interfaces;
 namespace Xbim.Ifc4.DateTimeResource
 {
 	[ExpressType("IfcTimeStamp")]
-	public partial struct IfcTimeStamp : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcTimeStamp : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly long _value;
 		public IfcTimeStamp(long value) { _value = value; }

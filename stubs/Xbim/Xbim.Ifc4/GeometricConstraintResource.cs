@@ -7,6 +7,8 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.GeometricConstraintResource
 {
+	public partial interface IfcGridPlacementDirectionSelect : Xbim.Ifc4.Interfaces.IIfcGridPlacementDirectionSelect { }
+
 	[ExpressType("IfcConnectionCurveGeometry")]
 	public partial class IfcConnectionCurveGeometry : Xbim.Ifc4.GeometricConstraintResource.IfcConnectionGeometry, IIfcConnectionCurveGeometry
 	{

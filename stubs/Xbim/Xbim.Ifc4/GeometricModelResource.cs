@@ -7,8 +7,10 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.GeometricModelResource
 {
+	public partial interface IfcBooleanOperand : Xbim.Ifc4.Interfaces.IIfcBooleanOperand { }
+
 	[ExpressType("IfcBooleanResult")]
-	public partial class IfcBooleanResult : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcBooleanResult
+	public partial class IfcBooleanResult : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcBooleanResult, Xbim.Ifc4.GeometricModelResource.IfcBooleanOperand
 	{
 		private Xbim.Ifc4.Interfaces.IfcBooleanOperator _operator;
 		[EntityAttribute(1)]
@@ -33,7 +35,7 @@ namespace Xbim.Ifc4.GeometricModelResource
 	}
 
 	[ExpressType("IfcFaceBasedSurfaceModel")]
-	public partial class IfcFaceBasedSurfaceModel : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcFaceBasedSurfaceModel
+	public partial class IfcFaceBasedSurfaceModel : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcFaceBasedSurfaceModel, Xbim.Ifc4.GeometryResource.IfcSurfaceOrFaceSurface
 	{
 		private ItemSet<IIfcConnectedFaceSet> _fbsmFaces;
 		[EntityAttribute(1, false, true)]
@@ -54,7 +56,7 @@ namespace Xbim.Ifc4.GeometricModelResource
 	}
 
 	[ExpressType("IfcSolidModel")]
-	public partial class IfcSolidModel : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcSolidModel
+	public partial class IfcSolidModel : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcSolidModel, Xbim.Ifc4.GeometricModelResource.IfcBooleanOperand
 	{
 	}
 

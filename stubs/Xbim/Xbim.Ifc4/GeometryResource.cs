@@ -7,8 +7,16 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.GeometryResource
 {
+	public partial interface IfcAxis2Placement : Xbim.Ifc4.Interfaces.IIfcAxis2Placement { }
+
+	public partial interface IfcCurveOrEdgeCurve : Xbim.Ifc4.Interfaces.IIfcCurveOrEdgeCurve { }
+
+	public partial interface IfcSurfaceOrFaceSurface : Xbim.Ifc4.Interfaces.IIfcSurfaceOrFaceSurface { }
+
+	public partial interface IfcTrimmingSelect : Xbim.Ifc4.Interfaces.IIfcTrimmingSelect { }
+
 	[ExpressType("IfcAxis2Placement2D")]
-	public partial class IfcAxis2Placement2D : Xbim.Ifc4.GeometryResource.IfcPlacement, IIfcAxis2Placement2D
+	public partial class IfcAxis2Placement2D : Xbim.Ifc4.GeometryResource.IfcPlacement, IIfcAxis2Placement2D, Xbim.Ifc4.GeometryResource.IfcAxis2Placement
 	{
 		private IIfcDirection _refDirection;
 		[EntityAttribute(2, true)]
@@ -16,7 +24,7 @@ namespace Xbim.Ifc4.GeometryResource
 	}
 
 	[ExpressType("IfcAxis2Placement3D")]
-	public partial class IfcAxis2Placement3D : Xbim.Ifc4.GeometryResource.IfcPlacement, IIfcAxis2Placement3D
+	public partial class IfcAxis2Placement3D : Xbim.Ifc4.GeometryResource.IfcPlacement, IIfcAxis2Placement3D, Xbim.Ifc4.GeometryResource.IfcAxis2Placement
 	{
 		private IIfcDirection _axis;
 		[EntityAttribute(2, true)]
@@ -47,7 +55,7 @@ namespace Xbim.Ifc4.GeometryResource
 	}
 
 	[ExpressType("IfcBoundedCurve")]
-	public partial class IfcBoundedCurve : Xbim.Ifc4.GeometryResource.IfcCurve, IIfcBoundedCurve
+	public partial class IfcBoundedCurve : Xbim.Ifc4.GeometryResource.IfcCurve, IIfcBoundedCurve, Xbim.Ifc4.GeometryResource.IfcCurveOrEdgeCurve
 	{
 	}
 
@@ -57,7 +65,7 @@ namespace Xbim.Ifc4.GeometryResource
 	}
 
 	[ExpressType("IfcCartesianPoint")]
-	public partial class IfcCartesianPoint : Xbim.Ifc4.GeometryResource.IfcPoint, IIfcCartesianPoint
+	public partial class IfcCartesianPoint : Xbim.Ifc4.GeometryResource.IfcPoint, IIfcCartesianPoint, Xbim.Ifc4.GeometryResource.IfcTrimmingSelect
 	{
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcLengthMeasure> _coordinates;
 		[EntityAttribute(1)]
@@ -160,7 +168,7 @@ namespace Xbim.Ifc4.GeometryResource
 	}
 
 	[ExpressType("IfcDirection")]
-	public partial class IfcDirection : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcDirection
+	public partial class IfcDirection : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcDirection, Xbim.Ifc4.GeometricConstraintResource.IfcGridPlacementDirectionSelect
 	{
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcReal> _directionRatios;
 		[EntityAttribute(1)]
@@ -285,7 +293,7 @@ namespace Xbim.Ifc4.GeometryResource
 	}
 
 	[ExpressType("IfcSurface")]
-	public partial class IfcSurface : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcSurface
+	public partial class IfcSurface : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcSurface, Xbim.Ifc4.GeometryResource.IfcSurfaceOrFaceSurface
 	{
 	}
 

@@ -1714,11 +1714,19 @@ namespace Xbim.Ifc4.Interfaces
 		Xbim.Ifc4.Interfaces.IfcStairFlightTypeEnum? PredefinedType { get; set; }
 	}
 
+	public partial interface IIfcStyleModel : IIfcRepresentation
+	{
+	}
+
 	public partial interface IIfcStyledItem : IIfcRepresentationItem
 	{
 		IIfcRepresentationItem Item { get; set; }
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcStyleAssignmentSelect> Styles { get; }
 		Xbim.Ifc4.MeasureResource.IfcLabel? Name { get; set; }
+	}
+
+	public partial interface IIfcStyledRepresentation : IIfcStyleModel
+	{
 	}
 
 	public partial interface IIfcSurface : IIfcGeometricRepresentationItem, IIfcSurfaceOrFaceSurface

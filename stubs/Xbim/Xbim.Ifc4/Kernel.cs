@@ -7,8 +7,14 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.Kernel
 {
+	public partial interface IfcDefinitionSelect : Xbim.Ifc4.Interfaces.IIfcDefinitionSelect { }
+
+	public partial interface IfcProductSelect : Xbim.Ifc4.Interfaces.IIfcProductSelect { }
+
+	public partial interface IfcPropertySetDefinitionSelect : Xbim.Ifc4.Interfaces.IIfcPropertySetDefinitionSelect { }
+
 	[ExpressType("IfcPropertySetDefinitionSet")]
-	public partial struct IfcPropertySetDefinitionSet : IExpressComplexType, Xbim.Ifc4.Interfaces.IIfcPropertySetDefinitionSelect
+	public partial struct IfcPropertySetDefinitionSet : IExpressComplexType, Xbim.Ifc4.Kernel.IfcPropertySetDefinitionSelect
 	{
 		private readonly List<IPersistEntity> _value;
 		public IfcPropertySetDefinitionSet(List<IPersistEntity> value) { _value = value; }
@@ -48,26 +54,26 @@ namespace Xbim.Ifc4.Kernel
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _objectType;
 		[EntityAttribute(5, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? ObjectType { get => _objectType; set => Set(v => _objectType = v, _objectType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelDefinesByProperties> IsDefinedBy => Inverse<IIfcRelDefinesByProperties>(r => r.RelatedObjects.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelDefinesByType> IsTypedBy => Inverse<IIfcRelDefinesByType>(r => r.RelatedObjects.Contains(this));
 	}
 
 	[ExpressType("IfcObjectDefinition")]
-	public partial class IfcObjectDefinition : Xbim.Ifc4.Kernel.IfcRoot, IIfcObjectDefinition
+	public partial class IfcObjectDefinition : Xbim.Ifc4.Kernel.IfcRoot, IIfcObjectDefinition, Xbim.Ifc4.Kernel.IfcDefinitionSelect
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingObject")]
 		public IEnumerable<IIfcRelAggregates> IsDecomposedBy => Inverse<IIfcRelAggregates>(r => r.RelatingObject == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelAggregates> Decomposes => Inverse<IIfcRelAggregates>(r => r.RelatedObjects.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelAssociates> HasAssociations => Inverse<IIfcRelAssociates>(r => r.RelatedObjects.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelAssigns> HasAssignments => Inverse<IIfcRelAssigns>(r => r.RelatedObjects.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingObject")]
 		public IEnumerable<IIfcRelNests> IsNestedBy => Inverse<IIfcRelNests>(r => r.RelatingObject == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelNests> Nests => Inverse<IIfcRelNests>(r => r.RelatedObjects.Contains(this));
 	}
 
@@ -88,7 +94,7 @@ namespace Xbim.Ifc4.Kernel
 	}
 
 	[ExpressType("IfcProduct")]
-	public partial class IfcProduct : Xbim.Ifc4.Kernel.IfcObject, IIfcProduct
+	public partial class IfcProduct : Xbim.Ifc4.Kernel.IfcObject, IIfcProduct, Xbim.Ifc4.Kernel.IfcProductSelect
 	{
 		private IIfcObjectPlacement _objectPlacement;
 		[EntityAttribute(6, true)]
@@ -96,7 +102,7 @@ namespace Xbim.Ifc4.Kernel
 		private IIfcProductRepresentation _representation;
 		[EntityAttribute(7, true)]
 		public IIfcProductRepresentation Representation { get => _representation; set => Set(v => _representation = v, _representation, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingProduct")]
 		public IEnumerable<IIfcRelAssignsToProduct> ReferencedBy => Inverse<IIfcRelAssignsToProduct>(r => r.RelatingProduct == this);
 	}
 
@@ -106,7 +112,7 @@ namespace Xbim.Ifc4.Kernel
 	}
 
 	[ExpressType("IfcPropertyDefinition")]
-	public partial class IfcPropertyDefinition : Xbim.Ifc4.Kernel.IfcRoot, IIfcPropertyDefinition
+	public partial class IfcPropertyDefinition : Xbim.Ifc4.Kernel.IfcRoot, IIfcPropertyDefinition, Xbim.Ifc4.Kernel.IfcDefinitionSelect
 	{
 	}
 
@@ -119,11 +125,11 @@ namespace Xbim.Ifc4.Kernel
 	}
 
 	[ExpressType("IfcPropertySetDefinition")]
-	public partial class IfcPropertySetDefinition : Xbim.Ifc4.Kernel.IfcPropertyDefinition, IIfcPropertySetDefinition
+	public partial class IfcPropertySetDefinition : Xbim.Ifc4.Kernel.IfcPropertyDefinition, IIfcPropertySetDefinition, Xbim.Ifc4.Kernel.IfcPropertySetDefinitionSelect
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingPropertyDefinition")]
 		public IEnumerable<IIfcRelDefinesByProperties> DefinesOccurrence => Inverse<IIfcRelDefinesByProperties>(r => r.RelatingPropertyDefinition == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasPropertySets")]
 		public IEnumerable<IIfcTypeObject> DefinesType => Inverse<IIfcTypeObject>(r => r.HasPropertySets.Contains(this));
 	}
 
@@ -282,12 +288,12 @@ namespace Xbim.Ifc4.Kernel
 		private ItemSet<IIfcPropertySetDefinition> _hasPropertySets;
 		[EntityAttribute(6, true, true)]
 		public IItemSet<IIfcPropertySetDefinition> HasPropertySets { get => _hasPropertySets ?? (_hasPropertySets = new ItemSet<IIfcPropertySetDefinition>(this)); private set => _hasPropertySets = (ItemSet<IIfcPropertySetDefinition>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingType")]
 		public IEnumerable<IIfcRelDefinesByType> Types => Inverse<IIfcRelDefinesByType>(r => r.RelatingType == this);
 	}
 
 	[ExpressType("IfcTypeProduct")]
-	public partial class IfcTypeProduct : Xbim.Ifc4.Kernel.IfcTypeObject, IIfcTypeProduct
+	public partial class IfcTypeProduct : Xbim.Ifc4.Kernel.IfcTypeObject, IIfcTypeProduct, Xbim.Ifc4.Kernel.IfcProductSelect
 	{
 		private ItemSet<IIfcRepresentationMap> _representationMaps;
 		[EntityAttribute(7, true, true)]

@@ -7,6 +7,8 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.MaterialResource
 {
+	public partial interface IfcMaterialSelect : Xbim.Ifc4.Interfaces.IIfcMaterialSelect { }
+
 	[ExpressType("IfcMaterial")]
 	public partial class IfcMaterial : Xbim.Ifc4.MaterialResource.IfcMaterialDefinition, IIfcMaterial
 	{
@@ -19,7 +21,7 @@ namespace Xbim.Ifc4.MaterialResource
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _category;
 		[EntityAttribute(3, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? Category { get => _category; set => Set(v => _category = v, _category, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RepresentedMaterial")]
 		public IEnumerable<IIfcMaterialDefinitionRepresentation> HasRepresentation => Inverse<IIfcMaterialDefinitionRepresentation>(r => r.RepresentedMaterial == this);
 	}
 
@@ -58,7 +60,7 @@ namespace Xbim.Ifc4.MaterialResource
 	}
 
 	[ExpressType("IfcMaterialDefinition")]
-	public partial class IfcMaterialDefinition : PersistEntity, IIfcMaterialDefinition
+	public partial class IfcMaterialDefinition : PersistEntity, IIfcMaterialDefinition, Xbim.Ifc4.MaterialResource.IfcMaterialSelect, Xbim.Ifc4.PropertyResource.IfcObjectReferenceSelect
 	{
 	}
 
@@ -86,7 +88,7 @@ namespace Xbim.Ifc4.MaterialResource
 		private Xbim.Ifc4.MeasureResource.IfcInteger? _priority;
 		[EntityAttribute(7, true)]
 		public Xbim.Ifc4.MeasureResource.IfcInteger? Priority { get => _priority; set => Set(v => _priority = v, _priority, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "MaterialLayers")]
 		public IIfcMaterialLayerSet ToMaterialLayerSet => Inverse<IIfcMaterialLayerSet>(r => r.MaterialLayers.Contains(this)).FirstOrDefault();
 	}
 
@@ -125,7 +127,7 @@ namespace Xbim.Ifc4.MaterialResource
 	}
 
 	[ExpressType("IfcMaterialList")]
-	public partial class IfcMaterialList : PersistEntity, IIfcMaterialList
+	public partial class IfcMaterialList : PersistEntity, IIfcMaterialList, Xbim.Ifc4.MaterialResource.IfcMaterialSelect
 	{
 		private ItemSet<IIfcMaterial> _materials;
 		[EntityAttribute(1)]
@@ -133,7 +135,7 @@ namespace Xbim.Ifc4.MaterialResource
 	}
 
 	[ExpressType("IfcMaterialUsageDefinition")]
-	public partial class IfcMaterialUsageDefinition : PersistEntity, IIfcMaterialUsageDefinition
+	public partial class IfcMaterialUsageDefinition : PersistEntity, IIfcMaterialUsageDefinition, Xbim.Ifc4.MaterialResource.IfcMaterialSelect
 	{
 	}
 }

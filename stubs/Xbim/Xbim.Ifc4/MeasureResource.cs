@@ -7,8 +7,18 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.MeasureResource
 {
+	public partial interface IfcDerivedMeasureValue : Xbim.Ifc4.MeasureResource.IfcValue, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue { }
+
+	public partial interface IfcMeasureValue : Xbim.Ifc4.MeasureResource.IfcValue, Xbim.Ifc4.Interfaces.IIfcMeasureValue { }
+
+	public partial interface IfcSimpleValue : Xbim.Ifc4.MeasureResource.IfcValue, Xbim.Ifc4.Interfaces.IIfcSimpleValue { }
+
+	public partial interface IfcUnit : Xbim.Ifc4.Interfaces.IIfcUnit { }
+
+	public partial interface IfcValue : Xbim.Ifc4.Interfaces.IIfcValue { }
+
 	[ExpressType("IfcAbsorbedDoseMeasure")]
-	public partial struct IfcAbsorbedDoseMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcAbsorbedDoseMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcAbsorbedDoseMeasure(double value) { _value = value; }
@@ -20,7 +30,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcAccelerationMeasure")]
-	public partial struct IfcAccelerationMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcAccelerationMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcAccelerationMeasure(double value) { _value = value; }
@@ -32,7 +42,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcAmountOfSubstanceMeasure")]
-	public partial struct IfcAmountOfSubstanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcAmountOfSubstanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcAmountOfSubstanceMeasure(double value) { _value = value; }
@@ -44,7 +54,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcAngularVelocityMeasure")]
-	public partial struct IfcAngularVelocityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcAngularVelocityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcAngularVelocityMeasure(double value) { _value = value; }
@@ -56,7 +66,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcAreaDensityMeasure")]
-	public partial struct IfcAreaDensityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcAreaDensityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcAreaDensityMeasure(double value) { _value = value; }
@@ -68,7 +78,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcAreaMeasure")]
-	public partial struct IfcAreaMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcAreaMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcAreaMeasure(double value) { _value = value; }
@@ -80,7 +90,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcBinary")]
-	public partial struct IfcBinary : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcBinary : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcBinary(string value) { _value = value; }
@@ -92,7 +102,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcBoolean")]
-	public partial struct IfcBoolean : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcBoolean : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly bool _value;
 		public IfcBoolean(bool value) { _value = value; }
@@ -104,7 +114,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcComplexNumber")]
-	public partial struct IfcComplexNumber : IExpressComplexType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcComplexNumber : IExpressComplexType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly List<double> _value;
 		public IfcComplexNumber(List<double> value) { _value = value; }
@@ -115,7 +125,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcCompoundPlaneAngleMeasure")]
-	public partial struct IfcCompoundPlaneAngleMeasure : IExpressComplexType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcCompoundPlaneAngleMeasure : IExpressComplexType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly List<long> _value;
 		public IfcCompoundPlaneAngleMeasure(List<long> value) { _value = value; }
@@ -126,7 +136,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcContextDependentMeasure")]
-	public partial struct IfcContextDependentMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcContextDependentMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcContextDependentMeasure(double value) { _value = value; }
@@ -138,7 +148,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcCountMeasure")]
-	public partial struct IfcCountMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcCountMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly long _value;
 		public IfcCountMeasure(long value) { _value = value; }
@@ -150,7 +160,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcCurvatureMeasure")]
-	public partial struct IfcCurvatureMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcCurvatureMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcCurvatureMeasure(double value) { _value = value; }
@@ -162,7 +172,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDate")]
-	public partial struct IfcDate : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcDate : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcDate(string value) { _value = value; }
@@ -174,7 +184,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDateTime")]
-	public partial struct IfcDateTime : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcDateTime : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcDateTime(string value) { _value = value; }
@@ -186,7 +196,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDescriptiveMeasure")]
-	public partial struct IfcDescriptiveMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcDescriptiveMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly string _value;
 		public IfcDescriptiveMeasure(string value) { _value = value; }
@@ -210,7 +220,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDoseEquivalentMeasure")]
-	public partial struct IfcDoseEquivalentMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcDoseEquivalentMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcDoseEquivalentMeasure(double value) { _value = value; }
@@ -222,7 +232,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDuration")]
-	public partial struct IfcDuration : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcDuration : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcDuration(string value) { _value = value; }
@@ -234,7 +244,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDynamicViscosityMeasure")]
-	public partial struct IfcDynamicViscosityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcDynamicViscosityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcDynamicViscosityMeasure(double value) { _value = value; }
@@ -246,7 +256,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcElectricCapacitanceMeasure")]
-	public partial struct IfcElectricCapacitanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcElectricCapacitanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcElectricCapacitanceMeasure(double value) { _value = value; }
@@ -258,7 +268,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcElectricChargeMeasure")]
-	public partial struct IfcElectricChargeMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcElectricChargeMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcElectricChargeMeasure(double value) { _value = value; }
@@ -270,7 +280,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcElectricConductanceMeasure")]
-	public partial struct IfcElectricConductanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcElectricConductanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcElectricConductanceMeasure(double value) { _value = value; }
@@ -282,7 +292,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcElectricCurrentMeasure")]
-	public partial struct IfcElectricCurrentMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcElectricCurrentMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcElectricCurrentMeasure(double value) { _value = value; }
@@ -294,7 +304,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcElectricResistanceMeasure")]
-	public partial struct IfcElectricResistanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcElectricResistanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcElectricResistanceMeasure(double value) { _value = value; }
@@ -306,7 +316,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcElectricVoltageMeasure")]
-	public partial struct IfcElectricVoltageMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcElectricVoltageMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcElectricVoltageMeasure(double value) { _value = value; }
@@ -318,7 +328,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcEnergyMeasure")]
-	public partial struct IfcEnergyMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcEnergyMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcEnergyMeasure(double value) { _value = value; }
@@ -330,7 +340,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcForceMeasure")]
-	public partial struct IfcForceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcForceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcForceMeasure(double value) { _value = value; }
@@ -342,7 +352,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcFrequencyMeasure")]
-	public partial struct IfcFrequencyMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcFrequencyMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcFrequencyMeasure(double value) { _value = value; }
@@ -354,7 +364,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcHeatFluxDensityMeasure")]
-	public partial struct IfcHeatFluxDensityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcHeatFluxDensityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcHeatFluxDensityMeasure(double value) { _value = value; }
@@ -366,7 +376,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcHeatingValueMeasure")]
-	public partial struct IfcHeatingValueMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcHeatingValueMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcHeatingValueMeasure(double value) { _value = value; }
@@ -378,7 +388,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcIdentifier")]
-	public partial struct IfcIdentifier : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcIdentifier : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcIdentifier(string value) { _value = value; }
@@ -390,7 +400,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcIlluminanceMeasure")]
-	public partial struct IfcIlluminanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcIlluminanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcIlluminanceMeasure(double value) { _value = value; }
@@ -402,7 +412,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcInductanceMeasure")]
-	public partial struct IfcInductanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcInductanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcInductanceMeasure(double value) { _value = value; }
@@ -414,7 +424,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcInteger")]
-	public partial struct IfcInteger : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcInteger : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly long _value;
 		public IfcInteger(long value) { _value = value; }
@@ -426,7 +436,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcIntegerCountRateMeasure")]
-	public partial struct IfcIntegerCountRateMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcIntegerCountRateMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcIntegerCountRateMeasure(double value) { _value = value; }
@@ -438,7 +448,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcIonConcentrationMeasure")]
-	public partial struct IfcIonConcentrationMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcIonConcentrationMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcIonConcentrationMeasure(double value) { _value = value; }
@@ -450,7 +460,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcIsothermalMoistureCapacityMeasure")]
-	public partial struct IfcIsothermalMoistureCapacityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcIsothermalMoistureCapacityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcIsothermalMoistureCapacityMeasure(double value) { _value = value; }
@@ -462,7 +472,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcKinematicViscosityMeasure")]
-	public partial struct IfcKinematicViscosityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcKinematicViscosityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcKinematicViscosityMeasure(double value) { _value = value; }
@@ -474,7 +484,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLabel")]
-	public partial struct IfcLabel : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcLabel : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcLabel(string value) { _value = value; }
@@ -486,7 +496,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLengthMeasure")]
-	public partial struct IfcLengthMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcLengthMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcLengthMeasure(double value) { _value = value; }
@@ -498,7 +508,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLinearForceMeasure")]
-	public partial struct IfcLinearForceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcLinearForceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcLinearForceMeasure(double value) { _value = value; }
@@ -510,7 +520,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLinearMomentMeasure")]
-	public partial struct IfcLinearMomentMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcLinearMomentMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcLinearMomentMeasure(double value) { _value = value; }
@@ -522,7 +532,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLinearStiffnessMeasure")]
-	public partial struct IfcLinearStiffnessMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcLinearStiffnessMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcLinearStiffnessMeasure(double value) { _value = value; }
@@ -534,7 +544,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLinearVelocityMeasure")]
-	public partial struct IfcLinearVelocityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcLinearVelocityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcLinearVelocityMeasure(double value) { _value = value; }
@@ -546,7 +556,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLogical")]
-	public partial struct IfcLogical : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcLogical : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly bool? _value;
 		public IfcLogical(bool? value) { _value = value; }
@@ -558,7 +568,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLuminousFluxMeasure")]
-	public partial struct IfcLuminousFluxMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcLuminousFluxMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcLuminousFluxMeasure(double value) { _value = value; }
@@ -570,7 +580,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLuminousIntensityDistributionMeasure")]
-	public partial struct IfcLuminousIntensityDistributionMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcLuminousIntensityDistributionMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcLuminousIntensityDistributionMeasure(double value) { _value = value; }
@@ -582,7 +592,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcLuminousIntensityMeasure")]
-	public partial struct IfcLuminousIntensityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcLuminousIntensityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcLuminousIntensityMeasure(double value) { _value = value; }
@@ -594,7 +604,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMagneticFluxDensityMeasure")]
-	public partial struct IfcMagneticFluxDensityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMagneticFluxDensityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMagneticFluxDensityMeasure(double value) { _value = value; }
@@ -606,7 +616,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMagneticFluxMeasure")]
-	public partial struct IfcMagneticFluxMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMagneticFluxMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMagneticFluxMeasure(double value) { _value = value; }
@@ -618,7 +628,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMassDensityMeasure")]
-	public partial struct IfcMassDensityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMassDensityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMassDensityMeasure(double value) { _value = value; }
@@ -630,7 +640,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMassFlowRateMeasure")]
-	public partial struct IfcMassFlowRateMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMassFlowRateMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMassFlowRateMeasure(double value) { _value = value; }
@@ -642,7 +652,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMassMeasure")]
-	public partial struct IfcMassMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcMassMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcMassMeasure(double value) { _value = value; }
@@ -654,7 +664,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMassPerLengthMeasure")]
-	public partial struct IfcMassPerLengthMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMassPerLengthMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMassPerLengthMeasure(double value) { _value = value; }
@@ -666,7 +676,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcModulusOfElasticityMeasure")]
-	public partial struct IfcModulusOfElasticityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcModulusOfElasticityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcModulusOfElasticityMeasure(double value) { _value = value; }
@@ -678,7 +688,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcModulusOfLinearSubgradeReactionMeasure")]
-	public partial struct IfcModulusOfLinearSubgradeReactionMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcModulusOfLinearSubgradeReactionMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcModulusOfLinearSubgradeReactionMeasure(double value) { _value = value; }
@@ -690,7 +700,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcModulusOfRotationalSubgradeReactionMeasure")]
-	public partial struct IfcModulusOfRotationalSubgradeReactionMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcModulusOfRotationalSubgradeReactionMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcModulusOfRotationalSubgradeReactionMeasure(double value) { _value = value; }
@@ -702,7 +712,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcModulusOfSubgradeReactionMeasure")]
-	public partial struct IfcModulusOfSubgradeReactionMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcModulusOfSubgradeReactionMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcModulusOfSubgradeReactionMeasure(double value) { _value = value; }
@@ -714,7 +724,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMoistureDiffusivityMeasure")]
-	public partial struct IfcMoistureDiffusivityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMoistureDiffusivityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMoistureDiffusivityMeasure(double value) { _value = value; }
@@ -726,7 +736,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMolecularWeightMeasure")]
-	public partial struct IfcMolecularWeightMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMolecularWeightMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMolecularWeightMeasure(double value) { _value = value; }
@@ -738,7 +748,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMomentOfInertiaMeasure")]
-	public partial struct IfcMomentOfInertiaMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMomentOfInertiaMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMomentOfInertiaMeasure(double value) { _value = value; }
@@ -750,7 +760,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMonetaryMeasure")]
-	public partial struct IfcMonetaryMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcMonetaryMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcMonetaryMeasure(double value) { _value = value; }
@@ -762,7 +772,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcNonNegativeLengthMeasure")]
-	public partial struct IfcNonNegativeLengthMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcNonNegativeLengthMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcNonNegativeLengthMeasure(double value) { _value = value; }
@@ -774,7 +784,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcNormalisedRatioMeasure")]
-	public partial struct IfcNormalisedRatioMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcColourOrFactor, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcNormalisedRatioMeasure : IExpressValueType, Xbim.Ifc4.PresentationAppearanceResource.IfcColourOrFactor, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcNormalisedRatioMeasure(double value) { _value = value; }
@@ -786,7 +796,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcNumericMeasure")]
-	public partial struct IfcNumericMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcNumericMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcNumericMeasure(double value) { _value = value; }
@@ -798,7 +808,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPHMeasure")]
-	public partial struct IfcPHMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcPHMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcPHMeasure(double value) { _value = value; }
@@ -810,7 +820,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcParameterValue")]
-	public partial struct IfcParameterValue : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue, Xbim.Ifc4.Interfaces.IIfcTrimmingSelect
+	public partial struct IfcParameterValue : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue, Xbim.Ifc4.GeometryResource.IfcTrimmingSelect
 	{
 		private readonly double _value;
 		public IfcParameterValue(double value) { _value = value; }
@@ -822,7 +832,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPlanarForceMeasure")]
-	public partial struct IfcPlanarForceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcPlanarForceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcPlanarForceMeasure(double value) { _value = value; }
@@ -834,7 +844,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPlaneAngleMeasure")]
-	public partial struct IfcPlaneAngleMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcPlaneAngleMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcPlaneAngleMeasure(double value) { _value = value; }
@@ -846,7 +856,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPositiveInteger")]
-	public partial struct IfcPositiveInteger : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcPositiveInteger : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly long _value;
 		public IfcPositiveInteger(long value) { _value = value; }
@@ -858,7 +868,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPositiveLengthMeasure")]
-	public partial struct IfcPositiveLengthMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcPositiveLengthMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcPositiveLengthMeasure(double value) { _value = value; }
@@ -870,7 +880,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPositivePlaneAngleMeasure")]
-	public partial struct IfcPositivePlaneAngleMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcPositivePlaneAngleMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcPositivePlaneAngleMeasure(double value) { _value = value; }
@@ -882,7 +892,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPositiveRatioMeasure")]
-	public partial struct IfcPositiveRatioMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcPositiveRatioMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcPositiveRatioMeasure(double value) { _value = value; }
@@ -894,7 +904,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPowerMeasure")]
-	public partial struct IfcPowerMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcPowerMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcPowerMeasure(double value) { _value = value; }
@@ -906,7 +916,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcPressureMeasure")]
-	public partial struct IfcPressureMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcPressureMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcPressureMeasure(double value) { _value = value; }
@@ -918,7 +928,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcRadioActivityMeasure")]
-	public partial struct IfcRadioActivityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcRadioActivityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcRadioActivityMeasure(double value) { _value = value; }
@@ -930,7 +940,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcRatioMeasure")]
-	public partial struct IfcRatioMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcRatioMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcRatioMeasure(double value) { _value = value; }
@@ -942,7 +952,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcReal")]
-	public partial struct IfcReal : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcReal : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly double _value;
 		public IfcReal(double value) { _value = value; }
@@ -954,7 +964,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcRotationalFrequencyMeasure")]
-	public partial struct IfcRotationalFrequencyMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcRotationalFrequencyMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcRotationalFrequencyMeasure(double value) { _value = value; }
@@ -966,7 +976,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcRotationalMassMeasure")]
-	public partial struct IfcRotationalMassMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcRotationalMassMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcRotationalMassMeasure(double value) { _value = value; }
@@ -978,7 +988,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcRotationalStiffnessMeasure")]
-	public partial struct IfcRotationalStiffnessMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcRotationalStiffnessMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcRotationalStiffnessMeasure(double value) { _value = value; }
@@ -990,7 +1000,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSectionModulusMeasure")]
-	public partial struct IfcSectionModulusMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSectionModulusMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSectionModulusMeasure(double value) { _value = value; }
@@ -1002,7 +1012,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSectionalAreaIntegralMeasure")]
-	public partial struct IfcSectionalAreaIntegralMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSectionalAreaIntegralMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSectionalAreaIntegralMeasure(double value) { _value = value; }
@@ -1014,7 +1024,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcShearModulusMeasure")]
-	public partial struct IfcShearModulusMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcShearModulusMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcShearModulusMeasure(double value) { _value = value; }
@@ -1026,7 +1036,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSolidAngleMeasure")]
-	public partial struct IfcSolidAngleMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcSolidAngleMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcSolidAngleMeasure(double value) { _value = value; }
@@ -1038,7 +1048,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSoundPowerLevelMeasure")]
-	public partial struct IfcSoundPowerLevelMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSoundPowerLevelMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSoundPowerLevelMeasure(double value) { _value = value; }
@@ -1050,7 +1060,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSoundPowerMeasure")]
-	public partial struct IfcSoundPowerMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSoundPowerMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSoundPowerMeasure(double value) { _value = value; }
@@ -1062,7 +1072,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSoundPressureLevelMeasure")]
-	public partial struct IfcSoundPressureLevelMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSoundPressureLevelMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSoundPressureLevelMeasure(double value) { _value = value; }
@@ -1074,7 +1084,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSoundPressureMeasure")]
-	public partial struct IfcSoundPressureMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSoundPressureMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSoundPressureMeasure(double value) { _value = value; }
@@ -1086,7 +1096,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSpecificHeatCapacityMeasure")]
-	public partial struct IfcSpecificHeatCapacityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcSpecificHeatCapacityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcSpecificHeatCapacityMeasure(double value) { _value = value; }
@@ -1098,7 +1108,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSpecularExponent")]
-	public partial struct IfcSpecularExponent : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSpecularHighlightSelect
+	public partial struct IfcSpecularExponent : IExpressValueType, Xbim.Ifc4.PresentationAppearanceResource.IfcSpecularHighlightSelect
 	{
 		private readonly double _value;
 		public IfcSpecularExponent(double value) { _value = value; }
@@ -1110,7 +1120,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcSpecularRoughness")]
-	public partial struct IfcSpecularRoughness : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSpecularHighlightSelect
+	public partial struct IfcSpecularRoughness : IExpressValueType, Xbim.Ifc4.PresentationAppearanceResource.IfcSpecularHighlightSelect
 	{
 		private readonly double _value;
 		public IfcSpecularRoughness(double value) { _value = value; }
@@ -1122,7 +1132,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcTemperatureGradientMeasure")]
-	public partial struct IfcTemperatureGradientMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcTemperatureGradientMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcTemperatureGradientMeasure(double value) { _value = value; }
@@ -1134,7 +1144,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcTemperatureRateOfChangeMeasure")]
-	public partial struct IfcTemperatureRateOfChangeMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcTemperatureRateOfChangeMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcTemperatureRateOfChangeMeasure(double value) { _value = value; }
@@ -1146,7 +1156,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcText")]
-	public partial struct IfcText : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcText : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcText(string value) { _value = value; }
@@ -1158,7 +1168,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcThermalAdmittanceMeasure")]
-	public partial struct IfcThermalAdmittanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcThermalAdmittanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcThermalAdmittanceMeasure(double value) { _value = value; }
@@ -1170,7 +1180,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcThermalConductivityMeasure")]
-	public partial struct IfcThermalConductivityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcThermalConductivityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcThermalConductivityMeasure(double value) { _value = value; }
@@ -1182,7 +1192,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcThermalExpansionCoefficientMeasure")]
-	public partial struct IfcThermalExpansionCoefficientMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcThermalExpansionCoefficientMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcThermalExpansionCoefficientMeasure(double value) { _value = value; }
@@ -1194,7 +1204,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcThermalResistanceMeasure")]
-	public partial struct IfcThermalResistanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcThermalResistanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcThermalResistanceMeasure(double value) { _value = value; }
@@ -1206,7 +1216,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcThermalTransmittanceMeasure")]
-	public partial struct IfcThermalTransmittanceMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcThermalTransmittanceMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcThermalTransmittanceMeasure(double value) { _value = value; }
@@ -1218,7 +1228,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcThermodynamicTemperatureMeasure")]
-	public partial struct IfcThermodynamicTemperatureMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcThermodynamicTemperatureMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcThermodynamicTemperatureMeasure(double value) { _value = value; }
@@ -1230,7 +1240,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcTime")]
-	public partial struct IfcTime : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcSimpleValue
+	public partial struct IfcTime : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcSimpleValue
 	{
 		private readonly string _value;
 		public IfcTime(string value) { _value = value; }
@@ -1242,7 +1252,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcTimeMeasure")]
-	public partial struct IfcTimeMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcTimeMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcTimeMeasure(double value) { _value = value; }
@@ -1254,7 +1264,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcTorqueMeasure")]
-	public partial struct IfcTorqueMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcTorqueMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcTorqueMeasure(double value) { _value = value; }
@@ -1266,7 +1276,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcVaporPermeabilityMeasure")]
-	public partial struct IfcVaporPermeabilityMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcVaporPermeabilityMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcVaporPermeabilityMeasure(double value) { _value = value; }
@@ -1278,7 +1288,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcVolumeMeasure")]
-	public partial struct IfcVolumeMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcMeasureValue
+	public partial struct IfcVolumeMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
 		private readonly double _value;
 		public IfcVolumeMeasure(double value) { _value = value; }
@@ -1290,7 +1300,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcVolumetricFlowRateMeasure")]
-	public partial struct IfcVolumetricFlowRateMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcVolumetricFlowRateMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcVolumetricFlowRateMeasure(double value) { _value = value; }
@@ -1302,7 +1312,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcWarpingConstantMeasure")]
-	public partial struct IfcWarpingConstantMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcWarpingConstantMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcWarpingConstantMeasure(double value) { _value = value; }
@@ -1314,7 +1324,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcWarpingMomentMeasure")]
-	public partial struct IfcWarpingMomentMeasure : IExpressValueType, Xbim.Ifc4.Interfaces.IIfcDerivedMeasureValue
+	public partial struct IfcWarpingMomentMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcDerivedMeasureValue
 	{
 		private readonly double _value;
 		public IfcWarpingMomentMeasure(double value) { _value = value; }
@@ -1345,7 +1355,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcDerivedUnit")]
-	public partial class IfcDerivedUnit : PersistEntity, IIfcDerivedUnit
+	public partial class IfcDerivedUnit : PersistEntity, IIfcDerivedUnit, Xbim.Ifc4.MeasureResource.IfcUnit
 	{
 		private ItemSet<IIfcDerivedUnitElement> _elements;
 		[EntityAttribute(1, false, true)]
@@ -1407,7 +1417,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcMonetaryUnit")]
-	public partial class IfcMonetaryUnit : PersistEntity, IIfcMonetaryUnit
+	public partial class IfcMonetaryUnit : PersistEntity, IIfcMonetaryUnit, Xbim.Ifc4.MeasureResource.IfcUnit
 	{
 		private Xbim.Ifc4.MeasureResource.IfcLabel _currency;
 		[EntityAttribute(1)]
@@ -1415,7 +1425,7 @@ namespace Xbim.Ifc4.MeasureResource
 	}
 
 	[ExpressType("IfcNamedUnit")]
-	public partial class IfcNamedUnit : PersistEntity, IIfcNamedUnit
+	public partial class IfcNamedUnit : PersistEntity, IIfcNamedUnit, Xbim.Ifc4.MeasureResource.IfcUnit
 	{
 		private IIfcDimensionalExponents _dimensions;
 		[EntityAttribute(1)]

@@ -7,8 +7,18 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.PresentationAppearanceResource
 {
+	public partial interface IfcColourOrFactor : Xbim.Ifc4.Interfaces.IIfcColourOrFactor { }
+
+	public partial interface IfcPresentationStyleSelect : Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect { }
+
+	public partial interface IfcSpecularHighlightSelect : Xbim.Ifc4.Interfaces.IIfcSpecularHighlightSelect { }
+
+	public partial interface IfcStyleAssignmentSelect : Xbim.Ifc4.Interfaces.IIfcStyleAssignmentSelect { }
+
+	public partial interface IfcSurfaceStyleElementSelect : Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect { }
+
 	[ExpressType("IfcColourRgb")]
-	public partial class IfcColourRgb : Xbim.Ifc4.PresentationAppearanceResource.IfcColourSpecification, IIfcColourRgb
+	public partial class IfcColourRgb : Xbim.Ifc4.PresentationAppearanceResource.IfcColourSpecification, IIfcColourRgb, Xbim.Ifc4.PresentationAppearanceResource.IfcColourOrFactor
 	{
 		private Xbim.Ifc4.MeasureResource.IfcNormalisedRatioMeasure _red;
 		[EntityAttribute(2)]
@@ -35,7 +45,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 	}
 
 	[ExpressType("IfcPresentationStyle")]
-	public partial class IfcPresentationStyle : PersistEntity, IIfcPresentationStyle
+	public partial class IfcPresentationStyle : PersistEntity, IIfcPresentationStyle, Xbim.Ifc4.PresentationAppearanceResource.IfcStyleAssignmentSelect
 	{
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _name;
 		[EntityAttribute(1, true)]
@@ -43,7 +53,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 	}
 
 	[ExpressType("IfcPresentationStyleAssignment")]
-	public partial class IfcPresentationStyleAssignment : PersistEntity, IIfcPresentationStyleAssignment
+	public partial class IfcPresentationStyleAssignment : PersistEntity, IIfcPresentationStyleAssignment, Xbim.Ifc4.PresentationAppearanceResource.IfcStyleAssignmentSelect
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect> _styles;
 		[EntityAttribute(1, false, true)]
@@ -65,7 +75,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 	}
 
 	[ExpressType("IfcSurfaceStyle")]
-	public partial class IfcSurfaceStyle : Xbim.Ifc4.PresentationAppearanceResource.IfcPresentationStyle, IIfcSurfaceStyle
+	public partial class IfcSurfaceStyle : Xbim.Ifc4.PresentationAppearanceResource.IfcPresentationStyle, IIfcSurfaceStyle, Xbim.Ifc4.PresentationAppearanceResource.IfcPresentationStyleSelect
 	{
 		private Xbim.Ifc4.Interfaces.IfcSurfaceSide _side;
 		[EntityAttribute(2)]
@@ -102,7 +112,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 	}
 
 	[ExpressType("IfcSurfaceStyleShading")]
-	public partial class IfcSurfaceStyleShading : Xbim.Ifc4.PresentationAppearanceResource.IfcPresentationItem, IIfcSurfaceStyleShading
+	public partial class IfcSurfaceStyleShading : Xbim.Ifc4.PresentationAppearanceResource.IfcPresentationItem, IIfcSurfaceStyleShading, Xbim.Ifc4.PresentationAppearanceResource.IfcSurfaceStyleElementSelect
 	{
 		private IIfcColourRgb _surfaceColour;
 		[EntityAttribute(1)]

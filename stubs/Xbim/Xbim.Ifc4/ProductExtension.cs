@@ -7,6 +7,8 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.ProductExtension
 {
+	public partial interface IfcSpaceBoundarySelect : Xbim.Ifc4.Interfaces.IIfcSpaceBoundarySelect { }
+
 	[ExpressType("IfcBuilding")]
 	public partial class IfcBuilding : Xbim.Ifc4.ProductExtension.IfcSpatialStructureElement, IIfcBuilding
 	{
@@ -42,7 +44,7 @@ namespace Xbim.Ifc4.ProductExtension
 	[ExpressType("IfcDistributionElement")]
 	public partial class IfcDistributionElement : Xbim.Ifc4.ProductExtension.IfcElement, IIfcDistributionElement
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
 		public IEnumerable<IIfcRelConnectsPortToElement> HasPorts => Inverse<IIfcRelConnectsPortToElement>(r => r.RelatedElement == this);
 	}
 
@@ -57,25 +59,25 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.MeasureResource.IfcIdentifier? _tag;
 		[EntityAttribute(8, true)]
 		public Xbim.Ifc4.MeasureResource.IfcIdentifier? Tag { get => _tag; set => Set(v => _tag = v, _tag, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<IIfcRelContainedInSpatialStructure> ContainedInStructure => Inverse<IIfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedBuildingElement")]
 		public IEnumerable<IIfcRelFillsElement> FillsVoids => Inverse<IIfcRelFillsElement>(r => r.RelatedBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingBuildingElement")]
 		public IEnumerable<IIfcRelVoidsElement> HasOpenings => Inverse<IIfcRelVoidsElement>(r => r.RelatingBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingElement")]
 		public IEnumerable<IIfcRelProjectsElement> HasProjections => Inverse<IIfcRelProjectsElement>(r => r.RelatingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingElement")]
 		public IEnumerable<IIfcRelConnectsElements> ConnectedTo => Inverse<IIfcRelConnectsElements>(r => r.RelatingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
 		public IEnumerable<IIfcRelConnectsElements> ConnectedFrom => Inverse<IIfcRelConnectsElements>(r => r.RelatedElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedBuildingElement")]
 		public IEnumerable<IIfcRelSpaceBoundary> ProvidesBoundaries => Inverse<IIfcRelSpaceBoundary>(r => r.RelatedBuildingElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<IIfcRelReferencedInSpatialStructure> ReferencedInStructures => Inverse<IIfcRelReferencedInSpatialStructure>(r => r.RelatedElements.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
 		public IEnumerable<IIfcRelConnectsPortToElement> HasPorts => Inverse<IIfcRelConnectsPortToElement>(r => r.RelatedElement == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingBuildingElement")]
 		public IEnumerable<IIfcRelCoversBldgElements> HasCoverings => Inverse<IIfcRelCoversBldgElements>(r => r.RelatingBuildingElement == this);
 	}
 
@@ -121,7 +123,7 @@ namespace Xbim.Ifc4.ProductExtension
 	[ExpressType("IfcFeatureElementSubtraction")]
 	public partial class IfcFeatureElementSubtraction : Xbim.Ifc4.ProductExtension.IfcFeatureElement, IIfcFeatureElementSubtraction
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedOpeningElement")]
 		public IIfcRelVoidsElement VoidsElements => Inverse<IIfcRelVoidsElement>(r => r.RelatedOpeningElement == this).FirstOrDefault();
 	}
 
@@ -145,7 +147,7 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.Interfaces.IfcGridTypeEnum? _predefinedType;
 		[EntityAttribute(11, true)]
 		public Xbim.Ifc4.Interfaces.IfcGridTypeEnum? PredefinedType { get => _predefinedType; set => Set(v => _predefinedType = v, _predefinedType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<IIfcRelContainedInSpatialStructure> ContainedInStructure => Inverse<IIfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
 	}
 
@@ -161,11 +163,11 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.MeasureResource.IfcBoolean _sameSense;
 		[EntityAttribute(3)]
 		public Xbim.Ifc4.MeasureResource.IfcBoolean SameSense { get => _sameSense; set => Set(v => _sameSense = v, _sameSense, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "WAxes")]
 		public IEnumerable<IIfcGrid> PartOfW => Inverse<IIfcGrid>(r => r.WAxes.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "VAxes")]
 		public IEnumerable<IIfcGrid> PartOfV => Inverse<IIfcGrid>(r => r.VAxes.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "UAxes")]
 		public IEnumerable<IIfcGrid> PartOfU => Inverse<IIfcGrid>(r => r.UAxes.Contains(this));
 	}
 
@@ -175,18 +177,18 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.Interfaces.IfcOpeningElementTypeEnum? _predefinedType;
 		[EntityAttribute(9, true)]
 		public Xbim.Ifc4.Interfaces.IfcOpeningElementTypeEnum? PredefinedType { get => _predefinedType; set => Set(v => _predefinedType = v, _predefinedType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingOpeningElement")]
 		public IEnumerable<IIfcRelFillsElement> HasFillings => Inverse<IIfcRelFillsElement>(r => r.RelatingOpeningElement == this);
 	}
 
 	[ExpressType("IfcPort")]
 	public partial class IfcPort : Xbim.Ifc4.Kernel.IfcProduct, IIfcPort
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingPort")]
 		public IIfcRelConnectsPortToElement ContainedIn => Inverse<IIfcRelConnectsPortToElement>(r => r.RelatingPort == this).FirstOrDefault();
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedPort")]
 		public IIfcRelConnectsPorts ConnectedFrom => Inverse<IIfcRelConnectsPorts>(r => r.RelatedPort == this).FirstOrDefault();
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingPort")]
 		public IIfcRelConnectsPorts ConnectedTo => Inverse<IIfcRelConnectsPorts>(r => r.RelatingPort == this).FirstOrDefault();
 	}
 
@@ -196,7 +198,7 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.Interfaces.IfcProjectionElementTypeEnum? _predefinedType;
 		[EntityAttribute(9, true)]
 		public Xbim.Ifc4.Interfaces.IfcProjectionElementTypeEnum? PredefinedType { get => _predefinedType; set => Set(v => _predefinedType = v, _predefinedType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedFeatureElement")]
 		public IIfcRelProjectsElement ProjectsElements => Inverse<IIfcRelProjectsElement>(r => r.RelatedFeatureElement == this).FirstOrDefault();
 	}
 
@@ -365,7 +367,7 @@ namespace Xbim.Ifc4.ProductExtension
 	}
 
 	[ExpressType("IfcSpace")]
-	public partial class IfcSpace : Xbim.Ifc4.ProductExtension.IfcSpatialStructureElement, IIfcSpace
+	public partial class IfcSpace : Xbim.Ifc4.ProductExtension.IfcSpatialStructureElement, IIfcSpace, Xbim.Ifc4.ProductExtension.IfcSpaceBoundarySelect
 	{
 		private Xbim.Ifc4.Interfaces.IfcSpaceTypeEnum? _predefinedType;
 		[EntityAttribute(10, true)]
@@ -373,7 +375,7 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.MeasureResource.IfcLengthMeasure? _elevationWithFlooring;
 		[EntityAttribute(11, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLengthMeasure? ElevationWithFlooring { get => _elevationWithFlooring; set => Set(v => _elevationWithFlooring = v, _elevationWithFlooring, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingSpace")]
 		public IEnumerable<IIfcRelCoversSpaces> HasCoverings => Inverse<IIfcRelCoversSpaces>(r => r.RelatingSpace == this);
 	}
 
@@ -383,13 +385,13 @@ namespace Xbim.Ifc4.ProductExtension
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _longName;
 		[EntityAttribute(8, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? LongName { get => _longName; set => Set(v => _longName = v, _longName, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingStructure")]
 		public IEnumerable<IIfcRelContainedInSpatialStructure> ContainsElements => Inverse<IIfcRelContainedInSpatialStructure>(r => r.RelatingStructure == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingSpace")]
 		public IEnumerable<IIfcRelSpaceBoundary> BoundedBy => Inverse<IIfcRelSpaceBoundary>(r => r.RelatingSpace == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingStructure")]
 		public IEnumerable<IIfcRelReferencedInSpatialStructure> ReferencesElements => Inverse<IIfcRelReferencedInSpatialStructure>(r => r.RelatingStructure == this);
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedBuildings")]
 		public IEnumerable<IIfcRelServicesBuildings> ServicedBySystems => Inverse<IIfcRelServicesBuildings>(r => r.RelatedBuildings.Contains(this));
 	}
 

@@ -7,6 +7,8 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc4.PropertyResource
 {
+	public partial interface IfcObjectReferenceSelect : Xbim.Ifc4.Interfaces.IIfcObjectReferenceSelect { }
+
 	[ExpressType("IfcComplexProperty")]
 	public partial class IfcComplexProperty : Xbim.Ifc4.PropertyResource.IfcProperty, IIfcComplexProperty
 	{
@@ -27,9 +29,9 @@ namespace Xbim.Ifc4.PropertyResource
 		private Xbim.Ifc4.MeasureResource.IfcText? _description;
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc4.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasProperties")]
 		public IEnumerable<IIfcPropertySet> PartOfPset => Inverse<IIfcPropertySet>(r => r.HasProperties.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasProperties")]
 		public IEnumerable<IIfcComplexProperty> PartOfComplex => Inverse<IIfcComplexProperty>(r => r.HasProperties.Contains(this));
 	}
 

@@ -33,7 +33,7 @@ namespace Xbim.Ifc4.QuantityResource
 		private Xbim.Ifc4.MeasureResource.IfcText? _description;
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc4.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "HasQuantities")]
 		public IEnumerable<IIfcPhysicalComplexQuantity> PartOfComplex => Inverse<IIfcPhysicalComplexQuantity>(r => r.HasQuantities.Contains(this));
 	}
 

@@ -78,7 +78,7 @@ namespace Xbim.Ifc4.RepresentationResource
 		private ItemSet<IIfcRepresentation> _representations;
 		[EntityAttribute(3, false, true)]
 		public IItemSet<IIfcRepresentation> Representations { get => _representations ?? (_representations = new ItemSet<IIfcRepresentation>(this)); private set => _representations = (ItemSet<IIfcRepresentation>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "Representation")]
 		public IEnumerable<IIfcProduct> ShapeOfProduct => Inverse<IIfcProduct>(r => r.Representation == this);
 	}
 
@@ -97,9 +97,9 @@ namespace Xbim.Ifc4.RepresentationResource
 		private ItemSet<IIfcRepresentationItem> _items;
 		[EntityAttribute(4)]
 		public IItemSet<IIfcRepresentationItem> Items { get => _items ?? (_items = new ItemSet<IIfcRepresentationItem>(this)); private set => _items = (ItemSet<IIfcRepresentationItem>)value; }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "Representations")]
 		public IEnumerable<IIfcProductRepresentation> OfProductRepresentation => Inverse<IIfcProductRepresentation>(r => r.Representations.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "MappedRepresentation")]
 		public IEnumerable<IIfcRepresentationMap> RepresentationMap => Inverse<IIfcRepresentationMap>(r => r.MappedRepresentation == this);
 	}
 
@@ -117,7 +117,7 @@ namespace Xbim.Ifc4.RepresentationResource
 	[ExpressType("IfcRepresentationItem")]
 	public partial class IfcRepresentationItem : PersistEntity, IIfcRepresentationItem
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "Item")]
 		public IEnumerable<IIfcStyledItem> StyledByItem => Inverse<IIfcStyledItem>(r => r.Item == this);
 	}
 
@@ -139,6 +139,16 @@ namespace Xbim.Ifc4.RepresentationResource
 
 	[ExpressType("IfcShapeRepresentation")]
 	public partial class IfcShapeRepresentation : Xbim.Ifc4.RepresentationResource.IfcShapeModel, IIfcShapeRepresentation
+	{
+	}
+
+	[ExpressType("IfcStyleModel")]
+	public partial class IfcStyleModel : Xbim.Ifc4.RepresentationResource.IfcRepresentation, IIfcStyleModel
+	{
+	}
+
+	[ExpressType("IfcStyledRepresentation")]
+	public partial class IfcStyledRepresentation : Xbim.Ifc4.RepresentationResource.IfcStyleModel, IIfcStyledRepresentation
 	{
 	}
 }

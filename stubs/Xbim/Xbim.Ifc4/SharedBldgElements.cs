@@ -45,9 +45,9 @@ namespace Xbim.Ifc4.SharedBldgElements
 		private Xbim.Ifc4.Interfaces.IfcCoveringTypeEnum? _predefinedType;
 		[EntityAttribute(9, true)]
 		public Xbim.Ifc4.Interfaces.IfcCoveringTypeEnum? PredefinedType { get => _predefinedType; set => Set(v => _predefinedType = v, _predefinedType, value); }
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedCoverings")]
 		public IEnumerable<IIfcRelCoversSpaces> CoversSpaces => Inverse<IIfcRelCoversSpaces>(r => r.RelatedCoverings.Contains(this));
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatedCoverings")]
 		public IEnumerable<IIfcRelCoversBldgElements> Covers => Inverse<IIfcRelCoversBldgElements>(r => r.RelatedCoverings.Contains(this));
 	}
 

@@ -10,7 +10,7 @@ namespace Xbim.Ifc4.SharedBldgServiceElements
 	[ExpressType("IfcDistributionFlowElement")]
 	public partial class IfcDistributionFlowElement : Xbim.Ifc4.ProductExtension.IfcDistributionElement, IIfcDistributionFlowElement
 	{
-		[EntityAttribute(-1)]
+		[EntityAttribute(-1, inverseOf: "RelatingFlowElement")]
 		public IEnumerable<IIfcRelFlowControlElements> HasControlElements => Inverse<IIfcRelFlowControlElements>(r => r.RelatingFlowElement == this);
 	}
 

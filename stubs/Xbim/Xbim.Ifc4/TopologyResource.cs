@@ -53,7 +53,7 @@ namespace Xbim.Ifc4.TopologyResource
 	}
 
 	[ExpressType("IfcFaceSurface")]
-	public partial class IfcFaceSurface : Xbim.Ifc4.TopologyResource.IfcFace, IIfcFaceSurface
+	public partial class IfcFaceSurface : Xbim.Ifc4.TopologyResource.IfcFace, IIfcFaceSurface, Xbim.Ifc4.GeometryResource.IfcSurfaceOrFaceSurface
 	{
 		private IIfcSurface _faceSurface;
 		[EntityAttribute(2)]

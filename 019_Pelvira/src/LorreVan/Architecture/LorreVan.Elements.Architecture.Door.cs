@@ -13,15 +13,10 @@ using System.Linq.Expressions;
 using System.Windows.Media.Media3D;
 using Xbim.Common;
 using Xbim.Ifc4.DateTimeResource;
-using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.GeometryResource;
 using Xbim.Ifc4.PropertyResource;
-using Xbim.Ifc4.PresentationDefinitionResource;
 using Xbim.Ifc4.StructuralElementsDomain;
-using Xbim.Ifc4.ApprovalResource;
-using Xbim.Ifc4.ConstraintResource;
 using Xbim.Ifc4.ActorResource;
-using Xbim.Ifc4.ConstructionMgmtDomain;
 using Xbim.Ifc4.SharedBldgElements;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.ProcessExtension;
@@ -31,7 +26,6 @@ using Xbim.Ifc4.QuantityResource;
 using Xbim.Ifc4.MeasureResource;
 using Xbim.Ifc4.PresentationAppearanceResource;
 using Xbim.Ifc4.ProfileResource;
-using Xbim.Ifc4.CostResource;
 using LorreVan.Units;
 
 namespace LorreVan.Architecture
@@ -203,7 +197,7 @@ namespace LorreVan.Architecture
                 Property widthP = this.Properties["Width"];
                 // The fallback is the local X size, converted from the project length unit into
                 // the unit of the Width property.
-                double width = UnitConverter.ConvertValue(this.LocalSize.X, this.Model.Project.DefaultUnits.DefaultLengthUnit, widthP.Unit);
+                double width = Internal.UnitConverter.ConvertValue(this.LocalSize.X, this.Model.Project.DefaultUnits.DefaultLengthUnit, widthP.Unit);
                 return widthP.GetValue<double>(width);
             }
         }
@@ -217,7 +211,7 @@ namespace LorreVan.Architecture
             {
                 Property heightP = this.Properties["Height"];
                 // The height falls back to the local Z size, converted the same way as the width.
-                double height = UnitConverter.ConvertValue(this.LocalSize.Z, this.Model.Project.DefaultUnits.DefaultLengthUnit, heightP.Unit);
+                double height = Internal.UnitConverter.ConvertValue(this.LocalSize.Z, this.Model.Project.DefaultUnits.DefaultLengthUnit, heightP.Unit);
                 return heightP.GetValue<double>(height);
             }
         }

@@ -9,15 +9,10 @@ using System.Linq.Expressions;
 using System.Windows.Media.Media3D;
 using Xbim.Common;
 using Xbim.Ifc4.DateTimeResource;
-using Xbim.Ifc4.ExternalReferenceResource;
 using Xbim.Ifc4.GeometryResource;
 using Xbim.Ifc4.PropertyResource;
-using Xbim.Ifc4.PresentationDefinitionResource;
 using Xbim.Ifc4.StructuralElementsDomain;
-using Xbim.Ifc4.ApprovalResource;
-using Xbim.Ifc4.ConstraintResource;
 using Xbim.Ifc4.ActorResource;
-using Xbim.Ifc4.ConstructionMgmtDomain;
 using Xbim.Ifc4.SharedBldgElements;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.ProcessExtension;
@@ -27,7 +22,6 @@ using Xbim.Ifc4.QuantityResource;
 using Xbim.Ifc4.MeasureResource;
 using Xbim.Ifc4.PresentationAppearanceResource;
 using Xbim.Ifc4.ProfileResource;
-using Xbim.Ifc4.CostResource;
 
 namespace LorreVan.Architecture
 {

@@ -128,7 +128,7 @@ namespace LorreVan.Architecture
 			SetMaterialsUsage(materials, offsetFromBaseLine, directionSense, IfcLayerSetDirectionEnum.AXIS3);
 		}
 
-		public Internal.ExtrudedArea GetExtrudedAreaSolidBody()
+		public ExtrudedArea GetExtrudedAreaSolidBody()
 		{
 			var slabBody = Internal.Representation.GetExtrudedSolidBody(this);
 			if (slabBody != null)

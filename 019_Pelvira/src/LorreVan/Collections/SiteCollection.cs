@@ -1,5 +1,4 @@
 using Xbim.IO;
-using Xbim.Ifc2x3.IfcKernel;
 
 namespace LorreVan.Collections
 {

@@ -18,7 +18,7 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения значения атрибута.
         /// </summary>
-        public UnitOfMeasure Unit { get; internal set; }
+        public Internal.Unit Unit { get; internal set; }
 
         /// <summary>
         /// Значение свойства.
@@ -87,7 +87,7 @@ namespace LorreVan.IfcAccess
                 var eName = ifcProperty.PropertyInfo.Name;
                 object outValue = null;
                 var outValObj = ifcProperty.PropertyInfo.GetValue(sourceObj, null);
-                UnitOfMeasure unitOfMeasure = null;
+                Internal.Unit unitOfMeasure = null;
 
                 if (outValObj == null)
                 {

@@ -1,6 +1,4 @@
-using Geometry;
 using Pelvira.Geometry;
-using Multicad.Math;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -5,7 +5,6 @@ using Xbim.Common;
 using Xbim.Ifc4;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.MeasureResource;
-using LorreVan.MepSystems;
 using LorreVan.Internal;
 using LorreVan.Units;
 
@@ -118,7 +117,7 @@ namespace LorreVan.IfcAccess
         /// <param name="value">Значение свойства</param>
         /// <param name="unit">Единица измерения, в которой задается свойство; если не задана, то используется единица измерения в медели</param>
         /// <returns>Созданный или уже существовавший объект типа SingleValueProperty</returns>
-        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, UnitOfMeasure unit = null)
+        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, Unit unit = null)
         {
             SingleValueProperty singlePropertyForName;                        
             

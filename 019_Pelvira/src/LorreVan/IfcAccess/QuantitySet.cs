@@ -7,7 +7,6 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.MeasureResource;
 using LorreVan.Internal;
-using LorreVan.MepSystems;
 using LorreVan.Units;
 
 namespace LorreVan.IfcAccess
@@ -84,7 +83,7 @@ namespace LorreVan.IfcAccess
                 return null;
         }
 
-        internal override AbstractProperty SetSingleValueProperty(string quantityName, IIfcValue value, UnitOfMeasure unit = null)
+        internal override AbstractProperty SetSingleValueProperty(string quantityName, IIfcValue value, Unit unit = null)
         {
             // The type is checked before removal, so an unsupported value throws while the old
             // quantity is still there. A null value throws here as well.

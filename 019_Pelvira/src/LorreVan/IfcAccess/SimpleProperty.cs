@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Math;
 using LorreVan.Internal;
 using Xbim.Common;
 using Xbim.Ifc4.Interfaces;
@@ -32,6 +31,6 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public abstract UnitOfMeasure Unit { get; internal set; }
+        public abstract Unit Unit { get; internal set; }
     }
 }

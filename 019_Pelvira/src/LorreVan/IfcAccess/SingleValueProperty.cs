@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Math;
 using LorreVan.Internal;
 using Xbim.Common;
 using Xbim.Ifc4.Interfaces;
@@ -46,13 +45,13 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public override UnitOfMeasure Unit
+        public override Unit Unit
         {
             get
             {
                 // A unit set explicitly on the IFC property wins. Otherwise the project's default
                 // unit for the value's type is used, so null comes back only when neither exists.
-                UnitOfMeasure result = Native.Unit != null ? new UnitOfMeasure(Model, Native.Unit) : null;
+                Unit result = Native.Unit != null ? new Unit(Model, Native.Unit) : null;
                 if (result == null)
                 {
                     result = Model.Project.DefaultUnits.GetDefaultProjectUnitFor(this.Value);

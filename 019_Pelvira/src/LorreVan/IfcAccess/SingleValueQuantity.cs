@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Math;
 using LorreVan.Internal;
 using System;
 using Xbim.Common;
@@ -60,11 +59,11 @@ namespace LorreVan.IfcAccess
             }
         }
         
-        public override UnitOfMeasure Unit
+        public override Unit Unit
         {
             get
             {
-                UnitOfMeasure result = Native.Unit != null ? new UnitOfMeasure(Model, Native.Unit) : null;
+                Unit result = Native.Unit != null ? new Unit(Model, Native.Unit) : null;
                 if (result == null)
                 {
                     result = Model.Project.DefaultUnits.GetDefaultProjectUnitFor(this.Value);
@@ -75,7 +74,7 @@ namespace LorreVan.IfcAccess
             {
                 // A null value re-applies the current unit, explicit or project default. This
                 // writes the default onto the quantity explicitly.
-                UnitOfMeasure unit = value ?? Unit;
+                Unit unit = value ?? Unit;
                 // Quantities accept only named units. Any other unit kind is rejected before
                 // anything is written.
                 if (unit.Native is Xbim.Ifc4.MeasureResource.IfcNamedUnit == false)

@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Math;
 using LorreVan.Internal;
 using System;
 using Xbim.Common;
@@ -78,7 +77,7 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public override UnitOfMeasure Unit
+        public override Unit Unit
         {
             // Enum values carry no unit.
             get { return null; }

@@ -3,7 +3,6 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Common;
 using Xbim.Ifc4;
 using Xbim.Ifc;
-using Xbim.Common.Model;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.MeasureResource;
 using Pelvira.Geometry;

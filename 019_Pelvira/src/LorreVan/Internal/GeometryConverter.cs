@@ -877,7 +877,7 @@ namespace LorreVan.Internal
             {
                 int[] intArray = null;
 
-                Int32Collection triangleCollection = mediaMesh.TriangleIndices;
+                System.Windows.Media.Int32Collection triangleCollection = mediaMesh.TriangleIndices;
                 int triangleCount = triangleCollection.Count;
                 int mvNum = triangleCount / 3;
                 // Each triangle takes four slots: a vertex count of 3 followed by three indices.

@@ -5,7 +5,6 @@ using Xbim.Common;
 using Xbim.Ifc4;
 using Pelvira.Geometry;
 using Xbim.Ifc;
-using Xbim.Common.Model;
 using XbimXbimMatrix3D = Xbim.Common.Geometry.XbimMatrix3D;
 using Xbim.Ifc2x3.PropertyResource;
 using Xbim.Ifc4.SharedBldgElements;

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Logging;
 using LorreVan.Architecture;
-using LorreVan.Structural;
 using LorreVan.Technological;
 using LorreVan.Tools;
 using System;
@@ -14,7 +13,6 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.PresentationAppearanceResource;
 using Xbim.Ifc4.ProfileResource;
-using Xbim.Ifc4.Representation;
 using Xbim.IO;
 
 namespace LorreVan.Internal

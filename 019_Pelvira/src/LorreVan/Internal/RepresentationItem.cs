@@ -1,6 +1,5 @@
 using System;
 using McAD = Pelvira;
-using McAdDesign = Multicad.DesignTime;
 using McAdSymbols = Pelvira.Symbols;
 using Pelvira.Geometry;
 using Xbim.Ifc4.Interfaces;

@@ -16,7 +16,7 @@ namespace LorreVan.Technological
 
         internal new IfcElectricDistributionPoint Native
         {
-            get { return m_NativeIfcObject as IfcElectricDistributionPoint; }
+            get { return _NativeIfcObject as IfcElectricDistributionPoint; }
         }
 
         /// <summary>

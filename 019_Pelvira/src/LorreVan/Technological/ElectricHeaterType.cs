@@ -5,7 +5,6 @@ using Xbim.Ifc2x3.ElectricalDomain;
 using Xbim.Ifc2x3.RepresentationResource;
 using Xbim.Ifc2x3.SharedBldgServiceElements;
 using Xbim.Ifc2x3.SharedComponentElements;
-using Xbim.Ifc2x3.SharedFacilitiesElements;
 
 namespace LorreVan.Technological
 {
@@ -65,7 +64,7 @@ namespace LorreVan.Technological
 
         internal new IfcElectricHeaterType Native
         {
-            get { return m_NativeIfcObject as IfcElectricHeaterType; }
+            get { return _NativeIfcObject as IfcElectricHeaterType; }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Xbim.Ifc4;
 using Pelvira.Geometry;
-using Multicad.CustomDatas;
 using LorreVan.Internal;
 using LorreVan.Units;
 using Xbim.Ifc4.Interfaces;

@@ -1,8 +1,6 @@
 using System.Linq;
 using LorreVan.Collections;
 using LorreVan.Internal;
-using LorreVan.ServiceClasses;
-using Multicad.CustomDatas;
 using Pelvira;
 using Pelvira.Geometry;
 using Xbim.Ifc4;

@@ -1,0 +1,55 @@
+// Stand-in for Xbim.ModelGeometry.Scene and Xbim.Presentation (not served):
+// the shapes of a model belong to the geometry engine, which is not rebuilt here: a context gives
+// no shape instances and no shape geometries, and a mesh reads nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media.Media3D;
+using Xbim.Common;
+using Xbim.Common.Geometry;
+
+namespace Xbim.ModelGeometry.Scene
+{
+	public enum XbimGeometryRepresentationType { OpeningsAndAdditionsIncluded, OpeningsAndAdditionsExcluded, OpeningsAndAdditionsOnly }
+
+	public class XbimShapeInstance
+	{
+		public int IfcProductLabel { get; set; }
+		public int ShapeGeometryLabel { get; set; }
+		public XbimGeometryRepresentationType RepresentationType { get; set; }
+		public XbimMatrix3D Transformation { get; set; }
+		public XbimRect3D BoundingBox { get; set; }
+	}
+
+	public class XbimShapeGeometry
+	{
+		public byte Format { get; set; }
+		public byte[] ShapeData { get; set; }
+	}
+
+	/// <summary>The geometry of a model: none, since the geometry engine is not here.</summary>
+	public class Xbim3DModelContext
+	{
+		public Xbim3DModelContext(IModel model, string contextType = "model", string requiredContextIdentifier = null, Microsoft.Extensions.Logging.ILogger logger = null)
+		{
+			Model = model;
+		}
+
+		public IModel Model { get; }
+		public int MaxThreads { get; set; }
+
+		public bool CreateContext(object progressDelegate = null, bool adjustWcs = true) => true;
+		public IEnumerable<XbimShapeInstance> ShapeInstances() => Enumerable.Empty<XbimShapeInstance>();
+		public IEnumerable<XbimShapeInstance> ShapeInstancesOf(IPersistEntity product) => Enumerable.Empty<XbimShapeInstance>();
+		public XbimShapeGeometry ShapeGeometry(int shapeGeometryLabel) => null;
+	}
+}
+
+namespace Xbim.Presentation
+{
+	public static class MeshGeometry3DExtensions
+	{
+		/// <summary>Reads shape data of the geometry engine into the mesh: there is none here, so the mesh stays empty.</summary>
+		public static void Read(this MeshGeometry3D mesh, byte[] shapeData, XbimMatrix3D? transform = null) { }
+	}
+}
