@@ -10,6 +10,12 @@ namespace Pelvira.Units
         Areal = 1,
         Volumetric = 2,
         Angular = 3,
-        AngularDif = 5
+        AngularDif = 5,
+        // 019 LorreVan names the categories so
+        Length = Linear,
+        Area = Areal,
+        Volume = Volumetric,
+        Angle = Angular,
+        AngleSlope = AngularDif
     }
 }

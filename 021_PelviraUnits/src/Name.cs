@@ -19,6 +19,21 @@ namespace Pelvira.Units
 		LinearSmall = 12,
 		LinearMiddle = 13,
 		LinearLarge = 14,
-		Decimeters = 15
+		Decimeters = 15,
+		// 019 LorreVan's units of length
+		Anstrems = 16,
+		Nanometers = 17,
+		Microns = 18,
+		Dekameters = 19,
+		Hectometers = 20,
+		Kilometers = 21,
+		Gigameters = 22,
+		Microinches = 23,
+		Mils = 24,
+		Yards = 25,
+		Miles = 26,
+		AU = 27,
+		LightYears = 28,
+		Parsecs = 29
 	}
 }

@@ -98,6 +98,7 @@ namespace Pelvira.Geometry
         public double EndAng
         {
             get { return Arc.EndAng; }
+            set { Arc.EndAng = value; }
         }
 
         public Point3d StartPoint
@@ -187,8 +188,8 @@ namespace Pelvira.Geometry
         public Vector3d MajorAxis { get { return Ellipse.MajorAxis; } }
         public Vector3d MinorAxis { get { return Ellipse.MinorAxis; } }
         public Vector3d Normal { get { return Ellipse.MajorAxis.CrossProduct(Ellipse.MinorAxis); } }
-        public double MajorRadius { get { return Ellipse.MajorRadius; } }
-        public double MinorRadius { get { return Ellipse.MinorRadius; } }
+        public double MajorRadius { get { return Ellipse.MajorRadius; } set { Ellipse.MajorRadius = value; } }
+        public double MinorRadius { get { return Ellipse.MinorRadius; } set { Ellipse.MinorRadius = value; } }
         public double StartAng { get { return Ellipse.StartAng; } }
         public double EndAng { get { return Ellipse.EndAng; } }
         public Point3d StartPoint { get { return Ellipse.StartPoint; } }

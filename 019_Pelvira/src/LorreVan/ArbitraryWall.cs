@@ -48,7 +48,7 @@ namespace LorreVan
 				var prop = Properties["Height"];
 				// If no Height property value exists, the geometric Z extent is used, converted
 				// from the project's default length unit into the property's unit.
-				return prop.GetValue<double>(() => LorreVan.Internal.UnitConverter.ConvertValue(bound.SizeByZ, Model.Project.DefaultUnits.DefaultLengthUnit, prop.Unit));
+				return prop.GetValue<double>(() => LorreVan.Units.UnitConverter.ConvertValue(bound.SizeByZ, Model.Project.DefaultUnits.DefaultLengthUnit, prop.Unit));
 			}
 		}
 

@@ -40,8 +40,8 @@ namespace LorreVan
             {
                 double diameter = 20;
                 double height = 20;
-                Unit millimeters = new Unit(this.Model, UnitName.Millimeters);
-                Unit lengthUnit = Model.Project.DefaultUnits.DefaultLengthUnit;
+                UnitOfMeasure millimeters = new UnitOfMeasure(this.Model, UnitName.Millimeters);
+                UnitOfMeasure lengthUnit = Model.Project.DefaultUnits.DefaultLengthUnit;
                 double diameterProjectUnits = UnitConverter.ConvertValue(diameter, millimeters, lengthUnit);
                 IIfcProfileDef profile = IfcCreator.CircleProfileDef(Model, diameterProjectUnits);
                 double heightProjectUnits = UnitConverter.ConvertValue(height, millimeters, lengthUnit);

@@ -3,7 +3,8 @@ namespace LorreVan
     using System.Collections;
     using System.Collections.Generic;
 	using System.Linq;
-	using Pelvira.Bim;
+	using Pelvira;
+using Pelvira.Bim;
     using Xbim.Ifc4.MeasureResource;
     using Xbim.Ifc4.Interfaces;
 	using Xbim.Common;

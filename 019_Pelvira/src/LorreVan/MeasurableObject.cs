@@ -24,6 +24,12 @@ namespace LorreVan
     /// </summary>
     public abstract CoordinateAccessor Coordinates { get; }
 
+    /// <summary>
+    /// Builds the object's shape from the parameters its constructor gathered; false when they are
+    /// not of the kind the object draws from.
+    /// </summary>
+    protected virtual bool CreateRepresentation(object representationParameters) => false;
+
     #region Конструкторы и методы создания объекта.
     /// <summary>
     /// Конструктор создаёт объект обёртки строительного объекта и объект экземпляра сопряжённого объекта хранилища.
@@ -97,7 +103,7 @@ namespace LorreVan
         {
           // The footprint area is in model length units squared (power 2), so it is converted into
           // the unit of the "Area" property.
-          Unit source = new Unit(Model, Model.Project.DefaultUnits.DefaultLengthUnit.UnitName, 2);
+          UnitOfMeasure source = new UnitOfMeasure(Model, Model.Project.DefaultUnits.DefaultLengthUnit.UnitName, 2);
           val = UnitConverter.ConvertValue(cont.Area, source, prop.Unit);
         }
         return val;

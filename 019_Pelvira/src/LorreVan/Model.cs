@@ -624,6 +624,14 @@ namespace LorreVan
 		}
 
 		/// <summary>
+		/// A new entity of the model's schema of type T, made as New(factory) makes one.
+		/// </summary>
+		internal T New<T>() where T : IInstantiableEntity
+		{
+			return (T)New(f => XBimModel.Instances.New<T>());
+		}
+
+		/// <summary>
 		/// Модифицируем вновь созданный объект ifc
 		/// </summary>
 		/// <param name="res"></param>

@@ -419,7 +419,7 @@ namespace LorreVan
     /// <summary>
     /// Gets the default unit of this property.
     /// </summary>
-    public Internal.Unit Unit => StandardProperty.Unit;
+    public UnitOfMeasure Unit => StandardProperty.Unit;
 
     /// <summary>
     /// Gets the name of the property.

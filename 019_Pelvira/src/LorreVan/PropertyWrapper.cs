@@ -24,7 +24,7 @@ namespace LorreVan
     private string _propertyName;
     private string _displayName;
     private string _description;
-    private Internal.Unit _unit;
+    private UnitOfMeasure _unit;
 
     internal PropertyWrapper(Model model,
       IEnumerable<PropertyMapInfo> propertyMaps,
@@ -32,7 +32,7 @@ namespace LorreVan
       string propertyName,
       string displayName,
       string description,
-      Internal.Unit unit)
+      UnitOfMeasure unit)
     {
       _model = model;
       _pSets = propertySetCollection;
@@ -58,7 +58,7 @@ namespace LorreVan
       get { return _propertyName; }
     }
 
-    public Internal.Unit Unit
+    public UnitOfMeasure Unit
     {
       get { return _unit; }
     }
@@ -142,9 +142,9 @@ namespace LorreVan
 
       // Converts from the IFC unit to the property unit; SetValue converts in the opposite
       // direction.
-      if (Internal.UnitConverter.NeedToConvert(rawValue, ifcUnitOfMeasure, Unit))
+      if (UnitConverter.NeedToConvert(rawValue, ifcUnitOfMeasure, Unit))
       {
-        rawValue = Internal.UnitConverter.ConvertValue(Convert.ToDouble(rawValue), ifcUnitOfMeasure, Unit); 
+        rawValue = UnitConverter.ConvertValue(Convert.ToDouble(rawValue), ifcUnitOfMeasure, Unit); 
       }
 
       return rawValue;
@@ -273,7 +273,7 @@ namespace LorreVan
            }
           }
 
-          Internal.Unit unit = null;
+          UnitOfMeasure unit = null;
           // The property is first created with an empty value of the map's IFC value type. That
           // gives IsCompatible a concrete type to check against below.
           IIfcValue propValue = (IIfcValue)Activator.CreateInstance(GetPropertyValueType(map.IfcValueType));
@@ -294,17 +294,17 @@ namespace LorreVan
               throw new ArgumentException(String.Format("Попытка записать в свойство типа {0} несовместимое значение типа {1}", oldValue.GetType().Name, value.GetType().Name));
             }
 
-            Internal.Unit ifcUnitOfMeasure = this.GetIfcUnitOverwrite(map);
+            UnitOfMeasure ifcUnitOfMeasure = this.GetIfcUnitOverwrite(map);
             
             // Если в карте не задано переопределение IFC-единицы измерения. Тогда получаем IFC-единицу измерения из карты
             if (ifcUnitOfMeasure == null)
             {
-              ifcUnitOfMeasure = (map.IfcUnit != null) ? new Internal.Unit(_model, map.IfcUnit) : null;
+              ifcUnitOfMeasure = (map.IfcUnit != null) ? new UnitOfMeasure(_model, map.IfcUnit) : null;
             }
 
-            if (Internal.UnitConverter.NeedToConvert(value, Unit, ifcUnitOfMeasure))
+            if (UnitConverter.NeedToConvert(value, Unit, ifcUnitOfMeasure))
             {
-              value = Internal.UnitConverter.ConvertValue(Convert.ToDouble(value), Unit, ifcUnitOfMeasure);
+              value = UnitConverter.ConvertValue(Convert.ToDouble(value), Unit, ifcUnitOfMeasure);
             }
 
             // The new value keeps the exact IFC type of the old one and is rebuilt from the value
@@ -339,14 +339,14 @@ namespace LorreVan
       return String.Format("{0}: {1} {2}", Name, GetValue(), UnitString);
     }
 
-    private Internal.Unit GetIfcUnitOverwrite(PropertyMapInfo map)
+    private UnitOfMeasure GetIfcUnitOverwrite(PropertyMapInfo map)
     {
       if (string.IsNullOrEmpty(map.IfcUnitOverwrite))
       {
         return null; 
       }
 
-      return new Internal.Unit(_model, map.IfcUnitOverwrite);
+      return new UnitOfMeasure(_model, map.IfcUnitOverwrite);
     }
 
     /// <summary>

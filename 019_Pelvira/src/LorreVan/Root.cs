@@ -91,7 +91,7 @@ namespace LorreVan
         }
         public virtual string Name { get; internal set; }
 
-        protected internal void StartObjectChange(string actionName)
+        protected internal void StartObjectChange(string actionName = null)
         {
             _model.beginTransaction(actionName);
         }

@@ -225,7 +225,7 @@ namespace LorreVan
                 var property = this.Properties["Height"];
                 // The stored Height property is not read directly. The value is the bounding box Z
                 // extent, converted from the project length unit into the property's unit.
-                var postUnitValue = Internal.UnitConverter.ConvertValue(BoundingBox.SizeByZ, Model.Project.DefaultUnits.DefaultLengthUnit, property.Unit);
+                var postUnitValue = Units.UnitConverter.ConvertValue(BoundingBox.SizeByZ, Model.Project.DefaultUnits.DefaultLengthUnit, property.Unit);
                 return property.GetValue<double>(postUnitValue);
             }
         }

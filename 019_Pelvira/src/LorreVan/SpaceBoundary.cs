@@ -321,7 +321,7 @@ namespace LorreVan
             double areaInProperUnits; 
             // Throws a null reference when RelatedSpace is null.
             var areaProerty = RelatedSpace.Properties["Area"];
-            var convertingUnit = new Unit(Model, Model.Project.DefaultUnits.DefaultLengthUnit.UnitName, DimensionalExponents.Square);
+            var convertingUnit = new UnitOfMeasure(Model, Model.Project.DefaultUnits.DefaultLengthUnit.UnitName, DimensionalExponents.Square);
             if (BoundaryType == SpaceBoundaryType.Floor)
             {
                 var footPrintArea = UnitConverter.ConvertValue(Footprint.Area, convertingUnit, areaProerty.Unit);

@@ -9,22 +9,22 @@ namespace LorreVan
   /// </summary>
   internal static class SpatialHierahyAccessor
   {
-    public static Site GetSiteOf(MeasurableObject m)
+    public static Site GetSiteOf(this MeasurableObject m)
     {
       return m.Parents<Site>(true).FirstOrDefault();
     }
 
-    public static Building GetBuildingOf(MeasurableObject m)
+    public static Building GetBuildingOf(this MeasurableObject m)
     {
       return m.Parents<Building>(true).FirstOrDefault();
     }
 
-    public static Storey GetStoreyOf(MeasurableObject m)
+    public static Storey GetStoreyOf(this MeasurableObject m)
     {
       return m.Parents<Storey>(true).FirstOrDefault();
     }
 
-    public static Space GetSpaceOf(MeasurableObject m)
+    public static Space GetSpaceOf(this MeasurableObject m)
     {
       return m.Parents<Space>(true).FirstOrDefault();
     }

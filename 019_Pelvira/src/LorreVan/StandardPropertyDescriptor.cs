@@ -6,7 +6,7 @@ namespace LorreVan
   {
     private string _unitString;
     private bool _bUnitIsInitialized;
-    private Internal.Unit _unit;
+    private UnitOfMeasure _unit;
     private Model _model;
 
     public StandardPropertyDescriptor(Model model, string unitString, string name, string displayName, string description)
@@ -22,7 +22,7 @@ namespace LorreVan
     /// The unit is built lazily, on first access. An empty unit string leaves it null, and that
     /// null result is cached too.
     /// </summary>
-    public Internal.Unit Unit
+    public UnitOfMeasure Unit
     {
       get
       {
@@ -30,7 +30,7 @@ namespace LorreVan
         {
           if (_unitString.Length != 0)
           {
-            _unit = new Internal.Unit(_model, _unitString);
+            _unit = new UnitOfMeasure(_model, _unitString);
           }
 
           _bUnitIsInitialized = true;

@@ -70,6 +70,8 @@ namespace Xbim.Common
 	{
 		void AddRange(IEnumerable<T> values);
 		IPersistEntity OwningEntity { get; }
+		/// <summary>The first item of type TF for which the predicate holds.</summary>
+		TF FirstOrDefault<TF>(Func<TF, bool> predicate) where TF : T;
 	}
 
 	/// <summary>A list attribute of an entity.</summary>
@@ -92,6 +94,7 @@ namespace Xbim.Common
 		public bool IsReadOnly => false;
 		public void Add(T item) { _items.Add(item); Log(() => _items.Remove(item)); }
 		public void AddRange(IEnumerable<T> values) { foreach (var v in values.ToList()) Add(v); }
+		public TF FirstOrDefault<TF>(Func<TF, bool> predicate) where TF : T => _items.OfType<TF>().FirstOrDefault(predicate);
 		public void Clear() { var old = _items.ToList(); _items.Clear(); Log(() => _items.AddRange(old)); }
 		public bool Contains(T item) => _items.Contains(item);
 		public void CopyTo(T[] array, int arrayIndex) => _items.CopyTo(array, arrayIndex);
@@ -138,6 +141,7 @@ namespace Xbim.Common
 		public bool IsReadOnly => false;
 		public void Add(T item) => _inner.Add(_in(item));
 		public void AddRange(IEnumerable<T> values) { foreach (var v in values.ToList()) Add(v); }
+		public TF FirstOrDefault<TF>(Func<TF, bool> predicate) where TF : T => this.OfType<TF>().FirstOrDefault(predicate);
 		public void Clear() => _inner.Clear();
 		public bool Contains(T item) => _inner.Contains(_in(item));
 		public void CopyTo(T[] array, int arrayIndex) { foreach (var v in this) array[arrayIndex++] = v; }
@@ -159,6 +163,12 @@ namespace Xbim.Common
 		}
 		/// <summary>For an inverse: the attribute of the relation that refers to this entity.</summary>
 		public string InverseOf { get; }
+		/// <summary>Whether the attribute is a list.</summary>
+		public bool IsEnumerable { get; set; }
+		/// <summary>The least number of items of a list, per level of nesting.</summary>
+		public int[] MinCardinality { get; set; }
+		/// <summary>Whether a subtype derives this attribute (such attributes are written as '*', not held).</summary>
+		public bool IsDerivedOverride { get; set; }
 		public int Order { get; }
 		public bool IsOptional { get; }
 		public bool IsSet { get; }

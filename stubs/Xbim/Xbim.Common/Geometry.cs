@@ -24,6 +24,7 @@ namespace Xbim.Common.Geometry
 		public double Y { get; set; }
 		public double Z { get; set; }
 		public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+		public bool IsInvalid() => double.IsNaN(X) || double.IsNaN(Y) || double.IsNaN(Z);
 		public XbimVector3D Normalized() { var l = Length; return l == 0 ? this : new XbimVector3D(X / l, Y / l, Z / l); }
 		public XbimVector3D CrossProduct(XbimVector3D v) => new XbimVector3D(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
 		public double DotProduct(XbimVector3D v) => X * v.X + Y * v.Y + Z * v.Z;
@@ -43,6 +44,8 @@ namespace Xbim.Common.Geometry
 			M31 = m31; M32 = m32; M33 = m33; M34 = m34; OffsetX = offsetX; OffsetY = offsetY; OffsetZ = offsetZ; M44 = m44;
 		}
 		public double M11, M12, M13, M14, M21, M22, M23, M24, M31, M32, M33, M34, OffsetX, OffsetY, OffsetZ, M44;
+
+		public XbimVector3D Translation => new XbimVector3D(OffsetX, OffsetY, OffsetZ);
 
 		public static XbimMatrix3D Identity => new XbimMatrix3D(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1);
 
@@ -74,12 +77,17 @@ namespace Xbim.Common.Geometry
 		public double SizeX { get; set; }
 		public double SizeY { get; set; }
 		public double SizeZ { get; set; }
+		public XbimPoint3D Location => new XbimPoint3D(X, Y, Z);
 		public XbimPoint3D Min => new XbimPoint3D(X, Y, Z);
 		public XbimPoint3D Max => new XbimPoint3D(X + SizeX, Y + SizeY, Z + SizeZ);
 		public bool IsEmpty => SizeX <= 0 && SizeY <= 0 && SizeZ <= 0;
 	}
 
-	public interface IVector3D { double X { get; } double Y { get; } double Z { get; } }
+	public interface IVector3D { double X { get; } double Y { get; } double Z { get; } bool IsInvalid(); }
+
+	/// <summary>The geometry engine's store of shapes, read in a transaction.</summary>
+	public interface IGeometryStore { IGeometryStoreReader BeginRead(); }
+	public interface IGeometryStoreReader : IDisposable { IEnumerable<int> ContextIds { get; } }
 
 	public enum XbimGeometryType : byte { Undefined, Polyhedron, PolyhedronBinary }
 

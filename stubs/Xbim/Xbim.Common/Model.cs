@@ -93,23 +93,6 @@ namespace Xbim.Common
 		public IModel ToModel { get; }
 	}
 
-	/// <summary>The powers of the base quantities in a unit.</summary>
-	public class XbimDimensionalExponents
-	{
-		public XbimDimensionalExponents(int length, int mass, int time, int electricCurrent, int temperature, int amountOfSubstance, int luminousIntensity)
-		{
-			LengthExponent = length; MassExponent = mass; TimeExponent = time; ElectricCurrentExponent = electricCurrent;
-			ThermodynamicTemperatureExponent = temperature; AmountOfSubstanceExponent = amountOfSubstance; LuminousIntensityExponent = luminousIntensity;
-		}
-		public int LengthExponent { get; }
-		public int MassExponent { get; }
-		public int TimeExponent { get; }
-		public int ElectricCurrentExponent { get; }
-		public int ThermodynamicTemperatureExponent { get; }
-		public int AmountOfSubstanceExponent { get; }
-		public int LuminousIntensityExponent { get; }
-	}
-
 	public static class PersistEntityExtensions
 	{
 		public static XbimInstanceHandle GetHandle(this IPersistEntity entity) => new XbimInstanceHandle(entity);

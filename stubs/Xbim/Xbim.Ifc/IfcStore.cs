@@ -45,7 +45,7 @@ namespace Xbim.Ifc
 		public void Delete(IPersistEntity entity) => _model.Delete(entity);
 		public object Logger { get; set; }
 		/// <summary>The geometry engine's store of shapes: none here.</summary>
-		public object GeometryStore => null;
+		public Xbim.Common.Geometry.IGeometryStore GeometryStore => null;
 
 		public IIfcPersonAndOrganization DefaultOwningUser { get; private set; }
 		public IIfcApplication DefaultOwningApplication { get; private set; }

@@ -67,5 +67,8 @@ namespace Xbim.Ifc2x3.GeometricConstraintResource
 	[ExpressType("IfcObjectPlacement")]
 	public partial class IfcObjectPlacement : PersistEntity, Xbim.Ifc4.Interfaces.IIfcObjectPlacement
 	{
+		[EntityAttribute(-1, inverseOf: "ObjectPlacement")]
+		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcProduct> PlacesObject => Inverse<Xbim.Ifc2x3.Kernel.IfcProduct>(r => r.ObjectPlacement == this);
+		IEnumerable<IIfcProduct> IIfcObjectPlacement.PlacesObject => PlacesObject.OfType<IIfcProduct>();
 	}
 }

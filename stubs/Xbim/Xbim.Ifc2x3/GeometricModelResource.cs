@@ -10,7 +10,7 @@ namespace Xbim.Ifc2x3.GeometricModelResource
 	[ExpressType("IfcBooleanOperator")]
 	public enum IfcBooleanOperator { UNION, INTERSECTION, DIFFERENCE }
 
-	public partial interface IfcBooleanOperand : IExpressSelectType { }
+	public partial interface IfcBooleanOperand : IPersistEntity { }
 
 	[ExpressType("IfcBooleanResult")]
 	public partial class IfcBooleanResult : Xbim.Ifc2x3.GeometryResource.IfcGeometricRepresentationItem, Xbim.Ifc2x3.GeometricModelResource.IfcBooleanOperand, Xbim.Ifc4.Interfaces.IIfcBooleanResult
@@ -46,7 +46,7 @@ namespace Xbim.Ifc2x3.GeometricModelResource
 	public partial class IfcFaceBasedSurfaceModel : Xbim.Ifc2x3.GeometryResource.IfcGeometricRepresentationItem, Xbim.Ifc2x3.GeometryResource.IfcSurfaceOrFaceSurface, Xbim.Ifc4.Interfaces.IIfcFaceBasedSurfaceModel
 	{
 		private ItemSet<Xbim.Ifc2x3.TopologyResource.IfcConnectedFaceSet> _fbsmFaces;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.TopologyResource.IfcConnectedFaceSet> FbsmFaces { get => _fbsmFaces ?? (_fbsmFaces = new ItemSet<Xbim.Ifc2x3.TopologyResource.IfcConnectedFaceSet>(this)); private set => _fbsmFaces = (ItemSet<Xbim.Ifc2x3.TopologyResource.IfcConnectedFaceSet>)value; }
 		IItemSet<IIfcConnectedFaceSet> IIfcFaceBasedSurfaceModel.FbsmFaces => Cross.List<IIfcConnectedFaceSet>(FbsmFaces);
 	}

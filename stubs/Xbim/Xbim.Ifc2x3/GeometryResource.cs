@@ -16,11 +16,11 @@ namespace Xbim.Ifc2x3.GeometryResource
 	[ExpressType("IfcTrimmingPreference")]
 	public enum IfcTrimmingPreference { CARTESIAN, PARAMETER, UNSPECIFIED }
 
-	public partial interface IfcAxis2Placement : IExpressSelectType { }
+	public partial interface IfcAxis2Placement : IPersistEntity { }
 
-	public partial interface IfcCurveOrEdgeCurve : IExpressSelectType { }
+	public partial interface IfcCurveOrEdgeCurve : IPersistEntity { }
 
-	public partial interface IfcSurfaceOrFaceSurface : IExpressSelectType { }
+	public partial interface IfcSurfaceOrFaceSurface : IPersistEntity { }
 
 	public partial interface IfcTrimmingSelect : IExpressSelectType { }
 
@@ -53,7 +53,7 @@ namespace Xbim.Ifc2x3.GeometryResource
 		[EntityAttribute(1)]
 		public long Degree { get => _degree; set => Set(v => _degree = v, _degree, value); }
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint> _controlPointsList;
-		[EntityAttribute(2)]
+		[EntityAttribute(2, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint> ControlPointsList { get => _controlPointsList ?? (_controlPointsList = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint>(this)); private set => _controlPointsList = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint>)value; }
 		private Xbim.Ifc2x3.GeometryResource.IfcBSplineCurveForm _curveForm;
 		[EntityAttribute(3)]
@@ -85,7 +85,7 @@ namespace Xbim.Ifc2x3.GeometryResource
 	public partial class IfcCartesianPoint : Xbim.Ifc2x3.GeometryResource.IfcPoint, Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect, Xbim.Ifc4.Interfaces.IIfcCartesianPoint
 	{
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure> _coordinates;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure> Coordinates { get => _coordinates ?? (_coordinates = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure>(this)); private set => _coordinates = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcLengthMeasure>)value; }
 		IItemSet<Xbim.Ifc4.MeasureResource.IfcLengthMeasure> IIfcCartesianPoint.Coordinates => Cross.List<Xbim.Ifc4.MeasureResource.IfcLengthMeasure>(Coordinates);
 	}
@@ -159,14 +159,31 @@ namespace Xbim.Ifc2x3.GeometryResource
 	[ExpressType("IfcCompositeCurve")]
 	public partial class IfcCompositeCurve : Xbim.Ifc2x3.GeometryResource.IfcBoundedCurve, Xbim.Ifc4.Interfaces.IIfcCompositeCurve
 	{
-		private ItemSet<IPersistEntity> _segments;
-		[EntityAttribute(1)]
-		public IItemSet<IPersistEntity> Segments { get => _segments ?? (_segments = new ItemSet<IPersistEntity>(this)); private set => _segments = (ItemSet<IPersistEntity>)value; }
+		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCompositeCurveSegment> _segments;
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
+		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcCompositeCurveSegment> Segments { get => _segments ?? (_segments = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCompositeCurveSegment>(this)); private set => _segments = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCompositeCurveSegment>)value; }
 		private bool? _selfIntersect;
 		[EntityAttribute(2)]
 		public bool? SelfIntersect { get => _selfIntersect; set => Set(v => _selfIntersect = v, _selfIntersect, value); }
-		IItemSet<IPersistEntity> IIfcCompositeCurve.Segments => Cross.List<IPersistEntity>(Segments);
+		IItemSet<IIfcCompositeCurveSegment> IIfcCompositeCurve.Segments => Cross.List<IIfcCompositeCurveSegment>(Segments);
 		Xbim.Ifc4.MeasureResource.IfcLogical IIfcCompositeCurve.SelfIntersect { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLogical>(SelfIntersect); set => SelfIntersect = Cross.To<bool?>(value); }
+	}
+
+	[ExpressType("IfcCompositeCurveSegment")]
+	public partial class IfcCompositeCurveSegment : Xbim.Ifc2x3.GeometryResource.IfcGeometricRepresentationItem, Xbim.Ifc4.Interfaces.IIfcCompositeCurveSegment
+	{
+		private Xbim.Ifc2x3.GeometryResource.IfcTransitionCode _transition;
+		[EntityAttribute(1)]
+		public Xbim.Ifc2x3.GeometryResource.IfcTransitionCode Transition { get => _transition; set => Set(v => _transition = v, _transition, value); }
+		private bool _sameSense;
+		[EntityAttribute(2)]
+		public bool SameSense { get => _sameSense; set => Set(v => _sameSense = v, _sameSense, value); }
+		private Xbim.Ifc2x3.GeometryResource.IfcCurve _parentCurve;
+		[EntityAttribute(3)]
+		public Xbim.Ifc2x3.GeometryResource.IfcCurve ParentCurve { get => _parentCurve; set => Set(v => _parentCurve = v, _parentCurve, value); }
+		Xbim.Ifc4.Interfaces.IfcTransitionCode IIfcCompositeCurveSegment.Transition { get => Cross.To<Xbim.Ifc4.Interfaces.IfcTransitionCode>(Transition); set => Transition = Cross.To<Xbim.Ifc2x3.GeometryResource.IfcTransitionCode>(value); }
+		Xbim.Ifc4.MeasureResource.IfcBoolean IIfcCompositeCurveSegment.SameSense { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcBoolean>(SameSense); set => SameSense = Cross.To<bool>(value); }
+		IIfcCurve IIfcCompositeCurveSegment.ParentCurve { get => Cross.To<IIfcCurve>(ParentCurve); set => ParentCurve = Cross.To<Xbim.Ifc2x3.GeometryResource.IfcCurve>(value); }
 	}
 
 	[ExpressType("IfcConic")]
@@ -193,7 +210,7 @@ namespace Xbim.Ifc2x3.GeometryResource
 		[EntityAttribute(2)]
 		public Xbim.Ifc2x3.GeometryResource.IfcCurve OuterBoundary { get => _outerBoundary; set => Set(v => _outerBoundary = v, _outerBoundary, value); }
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve> _innerBoundaries;
-		[EntityAttribute(3, true, true)]
+		[EntityAttribute(3, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve> InnerBoundaries { get => _innerBoundaries ?? (_innerBoundaries = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve>(this)); private set => _innerBoundaries = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve>)value; }
 		IIfcPlane IIfcCurveBoundedPlane.BasisSurface { get => Cross.To<IIfcPlane>(BasisSurface); set => BasisSurface = Cross.To<Xbim.Ifc2x3.GeometryResource.IfcPlane>(value); }
 		IIfcCurve IIfcCurveBoundedPlane.OuterBoundary { get => Cross.To<IIfcCurve>(OuterBoundary); set => OuterBoundary = Cross.To<Xbim.Ifc2x3.GeometryResource.IfcCurve>(value); }
@@ -204,7 +221,7 @@ namespace Xbim.Ifc2x3.GeometryResource
 	public partial class IfcDirection : Xbim.Ifc2x3.GeometryResource.IfcGeometricRepresentationItem, Xbim.Ifc4.Interfaces.IIfcDirection
 	{
 		private ItemSet<double> _directionRatios;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<double> DirectionRatios { get => _directionRatios ?? (_directionRatios = new ItemSet<double>(this)); private set => _directionRatios = (ItemSet<double>)value; }
 		IItemSet<Xbim.Ifc4.MeasureResource.IfcReal> IIfcDirection.DirectionRatios => Cross.List<Xbim.Ifc4.MeasureResource.IfcReal>(DirectionRatios);
 	}
@@ -353,7 +370,7 @@ namespace Xbim.Ifc2x3.GeometryResource
 	public partial class IfcPolyline : Xbim.Ifc2x3.GeometryResource.IfcBoundedCurve, Xbim.Ifc4.Interfaces.IIfcPolyline
 	{
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint> _points;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint> Points { get => _points ?? (_points = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint>(this)); private set => _points = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint>)value; }
 		IItemSet<IIfcCartesianPoint> IIfcPolyline.Points => Cross.List<IIfcCartesianPoint>(Points);
 	}
@@ -391,10 +408,10 @@ namespace Xbim.Ifc2x3.GeometryResource
 		[EntityAttribute(1)]
 		public Xbim.Ifc2x3.GeometryResource.IfcCurve BasisCurve { get => _basisCurve; set => Set(v => _basisCurve = v, _basisCurve, value); }
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect> _trim1;
-		[EntityAttribute(2, false, true)]
+		[EntityAttribute(2, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect> Trim1 { get => _trim1 ?? (_trim1 = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect>(this)); private set => _trim1 = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect>)value; }
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect> _trim2;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect> Trim2 { get => _trim2 ?? (_trim2 = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect>(this)); private set => _trim2 = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcTrimmingSelect>)value; }
 		private bool _senseAgreement;
 		[EntityAttribute(4)]

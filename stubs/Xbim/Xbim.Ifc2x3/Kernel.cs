@@ -29,6 +29,8 @@ namespace Xbim.Ifc2x3.Kernel
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcObject.ObjectType { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(ObjectType); set => ObjectType = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		IEnumerable<IIfcRelDefinesByProperties> IIfcObject.IsDefinedBy => IsDefinedBy.OfType<IIfcRelDefinesByProperties>();
 		IEnumerable<IIfcRelDefinesByType> IIfcObject.IsTypedBy => Enumerable.Empty<IIfcRelDefinesByType>();
+		IEnumerable<IIfcRelDefinesByObject> IIfcObject.IsDeclaredBy => Enumerable.Empty<IIfcRelDefinesByObject>();
+		IEnumerable<IIfcRelDefinesByObject> IIfcObject.Declares => Enumerable.Empty<IIfcRelDefinesByObject>();
 	}
 
 	[ExpressType("IfcObjectDefinition")]
@@ -48,6 +50,7 @@ namespace Xbim.Ifc2x3.Kernel
 		IEnumerable<IIfcRelAssigns> IIfcObjectDefinition.HasAssignments => HasAssignments.OfType<IIfcRelAssigns>();
 		IEnumerable<IIfcRelNests> IIfcObjectDefinition.IsNestedBy => Enumerable.Empty<IIfcRelNests>();
 		IEnumerable<IIfcRelNests> IIfcObjectDefinition.Nests => Enumerable.Empty<IIfcRelNests>();
+		IEnumerable<IIfcRelDeclares> IIfcObjectDefinition.HasContext => Enumerable.Empty<IIfcRelDeclares>();
 	}
 
 	[ExpressType("IfcProcess")]
@@ -83,7 +86,7 @@ namespace Xbim.Ifc2x3.Kernel
 		[EntityAttribute(7, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLabel? Phase { get => _phase; set => Set(v => _phase = v, _phase, value); }
 		private ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext> _representationContexts;
-		[EntityAttribute(8, false, true)]
+		[EntityAttribute(8, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext> RepresentationContexts { get => _representationContexts ?? (_representationContexts = new ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext>(this)); private set => _representationContexts = (ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcUnitAssignment _unitsInContext;
 		[EntityAttribute(9)]
@@ -104,7 +107,7 @@ namespace Xbim.Ifc2x3.Kernel
 	public partial class IfcPropertySet : Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition, Xbim.Ifc4.Interfaces.IIfcPropertySet
 	{
 		private ItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty> _hasProperties;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty> HasProperties { get => _hasProperties ?? (_hasProperties = new ItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty>(this)); private set => _hasProperties = (ItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty>)value; }
 		IItemSet<IIfcProperty> IIfcPropertySet.HasProperties => Cross.List<IIfcProperty>(HasProperties);
 	}
@@ -144,7 +147,7 @@ namespace Xbim.Ifc2x3.Kernel
 	public partial class IfcRelAssigns : Xbim.Ifc2x3.Kernel.IfcRelationship, Xbim.Ifc4.Interfaces.IIfcRelAssigns
 	{
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition>(this)); private set => _relatedObjects = (ItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition>)value; }
 		private Xbim.Ifc2x3.Kernel.IfcObjectTypeEnum? _relatedObjectsType;
 		[EntityAttribute(6, true)]
@@ -166,7 +169,7 @@ namespace Xbim.Ifc2x3.Kernel
 	public partial class IfcRelAssociates : Xbim.Ifc2x3.Kernel.IfcRelationship, Xbim.Ifc4.Interfaces.IIfcRelAssociates
 	{
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcRoot> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcRoot> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<Xbim.Ifc2x3.Kernel.IfcRoot>(this)); private set => _relatedObjects = (ItemSet<Xbim.Ifc2x3.Kernel.IfcRoot>)value; }
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect> IIfcRelAssociates.RelatedObjects => Cross.List<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect>(RelatedObjects);
 	}
@@ -183,7 +186,7 @@ namespace Xbim.Ifc2x3.Kernel
 		[EntityAttribute(5)]
 		public Xbim.Ifc2x3.Kernel.IfcObjectDefinition RelatingObject { get => _relatingObject; set => Set(v => _relatingObject = v, _relatingObject, value); }
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition> _relatedObjects;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition>(this)); private set => _relatedObjects = (ItemSet<Xbim.Ifc2x3.Kernel.IfcObjectDefinition>)value; }
 	}
 
@@ -191,7 +194,7 @@ namespace Xbim.Ifc2x3.Kernel
 	public partial class IfcRelDefines : Xbim.Ifc2x3.Kernel.IfcRelationship, Xbim.Ifc4.Interfaces.IIfcRelDefines
 	{
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcObject> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcObject> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<Xbim.Ifc2x3.Kernel.IfcObject>(this)); private set => _relatedObjects = (ItemSet<Xbim.Ifc2x3.Kernel.IfcObject>)value; }
 	}
 
@@ -277,7 +280,7 @@ namespace Xbim.Ifc2x3.Kernel
 		[EntityAttribute(5, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLabel? ApplicableOccurrence { get => _applicableOccurrence; set => Set(v => _applicableOccurrence = v, _applicableOccurrence, value); }
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition> _hasPropertySets;
-		[EntityAttribute(6, true, true)]
+		[EntityAttribute(6, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition> HasPropertySets { get => _hasPropertySets ?? (_hasPropertySets = new ItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition>(this)); private set => _hasPropertySets = (ItemSet<Xbim.Ifc2x3.Kernel.IfcPropertySetDefinition>)value; }
 		[EntityAttribute(-1, inverseOf: "RelatingType")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcRelDefinesByType> ObjectTypeOf => Inverse<Xbim.Ifc2x3.Kernel.IfcRelDefinesByType>(r => r.RelatingType == this);
@@ -290,7 +293,7 @@ namespace Xbim.Ifc2x3.Kernel
 	public partial class IfcTypeProduct : Xbim.Ifc2x3.Kernel.IfcTypeObject, Xbim.Ifc4.Interfaces.IIfcTypeProduct
 	{
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap> _representationMaps;
-		[EntityAttribute(7, true, true)]
+		[EntityAttribute(7, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap> RepresentationMaps { get => _representationMaps ?? (_representationMaps = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap>(this)); private set => _representationMaps = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel? _tag;
 		[EntityAttribute(8, true)]

@@ -13,7 +13,7 @@ namespace Xbim.Ifc2x3.MaterialResource
 	[ExpressType("IfcLayerSetDirectionEnum")]
 	public enum IfcLayerSetDirectionEnum { AXIS1, AXIS2, AXIS3 }
 
-	public partial interface IfcMaterialSelect : IExpressSelectType { }
+	public partial interface IfcMaterialSelect : IPersistEntity { }
 
 	[ExpressType("IfcMaterial")]
 	public partial class IfcMaterial : PersistEntity, Xbim.Ifc2x3.MaterialResource.IfcMaterialSelect, Xbim.Ifc2x3.PropertyResource.IfcObjectReferenceSelect, Xbim.Ifc4.Interfaces.IIfcMaterial
@@ -57,7 +57,7 @@ namespace Xbim.Ifc2x3.MaterialResource
 	public partial class IfcMaterialLayerSet : PersistEntity, Xbim.Ifc2x3.MaterialResource.IfcMaterialSelect, Xbim.Ifc4.Interfaces.IIfcMaterialLayerSet
 	{
 		private ItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterialLayer> _materialLayers;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterialLayer> MaterialLayers { get => _materialLayers ?? (_materialLayers = new ItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterialLayer>(this)); private set => _materialLayers = (ItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterialLayer>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel? _layerSetName;
 		[EntityAttribute(2, true)]
@@ -93,7 +93,7 @@ namespace Xbim.Ifc2x3.MaterialResource
 	public partial class IfcMaterialList : PersistEntity, Xbim.Ifc2x3.MaterialResource.IfcMaterialSelect, Xbim.Ifc2x3.PropertyResource.IfcObjectReferenceSelect, Xbim.Ifc4.Interfaces.IIfcMaterialList
 	{
 		private ItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterial> _materials;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterial> Materials { get => _materials ?? (_materials = new ItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterial>(this)); private set => _materials = (ItemSet<Xbim.Ifc2x3.MaterialResource.IfcMaterial>)value; }
 		IItemSet<IIfcMaterial> IIfcMaterialList.Materials => Cross.List<IIfcMaterial>(Materials);
 	}

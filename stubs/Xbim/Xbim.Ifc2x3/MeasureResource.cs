@@ -22,15 +22,15 @@ namespace Xbim.Ifc2x3.MeasureResource
 	[ExpressType("IfcUnitEnum")]
 	public enum IfcUnitEnum { ABSORBEDDOSEUNIT, AMOUNTOFSUBSTANCEUNIT, AREAUNIT, DOSEEQUIVALENTUNIT, ELECTRICCAPACITANCEUNIT, ELECTRICCHARGEUNIT, ELECTRICCONDUCTANCEUNIT, ELECTRICCURRENTUNIT, ELECTRICRESISTANCEUNIT, ELECTRICVOLTAGEUNIT, ENERGYUNIT, FORCEUNIT, FREQUENCYUNIT, ILLUMINANCEUNIT, INDUCTANCEUNIT, LENGTHUNIT, LUMINOUSFLUXUNIT, LUMINOUSINTENSITYUNIT, MAGNETICFLUXDENSITYUNIT, MAGNETICFLUXUNIT, MASSUNIT, PLANEANGLEUNIT, POWERUNIT, PRESSUREUNIT, RADIOACTIVITYUNIT, SOLIDANGLEUNIT, THERMODYNAMICTEMPERATUREUNIT, TIMEUNIT, VOLUMEUNIT, USERDEFINED }
 
-	public partial interface IfcDerivedMeasureValue : Xbim.Ifc2x3.MeasureResource.IfcValue { }
+	public partial interface IfcDerivedMeasureValue : Xbim.Ifc2x3.MeasureResource.IfcValue, IExpressValueType { }
 
-	public partial interface IfcMeasureValue : Xbim.Ifc2x3.MeasureResource.IfcValue { }
+	public partial interface IfcMeasureValue : Xbim.Ifc2x3.MeasureResource.IfcValue, IExpressValueType { }
 
-	public partial interface IfcSimpleValue : Xbim.Ifc2x3.MeasureResource.IfcValue { }
+	public partial interface IfcSimpleValue : Xbim.Ifc2x3.MeasureResource.IfcValue, IExpressValueType { }
 
-	public partial interface IfcUnit : IExpressSelectType { }
+	public partial interface IfcUnit : IPersistEntity { }
 
-	public partial interface IfcValue : IExpressSelectType { }
+	public partial interface IfcValue : IExpressValueType { }
 
 	[ExpressType("IfcAbsorbedDoseMeasure")]
 	public partial struct IfcAbsorbedDoseMeasure : IExpressValueType, Xbim.Ifc2x3.MeasureResource.IfcDerivedMeasureValue
@@ -141,13 +141,13 @@ namespace Xbim.Ifc2x3.MeasureResource
 	[ExpressType("IfcCountMeasure")]
 	public partial struct IfcCountMeasure : IExpressValueType, Xbim.Ifc2x3.MeasureResource.IfcMeasureValue
 	{
-		private readonly long _value;
-		public IfcCountMeasure(long value) { _value = value; }
+		private readonly double _value;
+		public IfcCountMeasure(double value) { _value = value; }
 		public object Value => _value;
-		public Type UnderlyingSystemType => typeof(long);
-		public static implicit operator IfcCountMeasure(long value) => new IfcCountMeasure(value);
-		public static implicit operator long(IfcCountMeasure value) => value._value;
-		public override string ToString() => _value.ToString();
+		public Type UnderlyingSystemType => typeof(double);
+		public static implicit operator IfcCountMeasure(double value) => new IfcCountMeasure(value);
+		public static implicit operator double(IfcCountMeasure value) => value._value;
+		public override string ToString() => _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	[ExpressType("IfcCurvatureMeasure")]
@@ -1256,7 +1256,7 @@ namespace Xbim.Ifc2x3.MeasureResource
 	public partial class IfcDerivedUnit : PersistEntity, Xbim.Ifc2x3.MeasureResource.IfcUnit, Xbim.Ifc4.Interfaces.IIfcDerivedUnit
 	{
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcDerivedUnitElement> _elements;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcDerivedUnitElement> Elements { get => _elements ?? (_elements = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcDerivedUnitElement>(this)); private set => _elements = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcDerivedUnitElement>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcDerivedUnitEnum _unitType;
 		[EntityAttribute(2)]
@@ -1368,7 +1368,7 @@ namespace Xbim.Ifc2x3.MeasureResource
 	public partial class IfcUnitAssignment : PersistEntity, Xbim.Ifc4.Interfaces.IIfcUnitAssignment
 	{
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcUnit> _units;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcUnit> Units { get => _units ?? (_units = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcUnit>(this)); private set => _units = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcUnit>)value; }
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcUnit> IIfcUnitAssignment.Units => Cross.List<Xbim.Ifc4.Interfaces.IIfcUnit>(Units);
 	}

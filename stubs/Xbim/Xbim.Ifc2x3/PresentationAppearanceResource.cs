@@ -17,9 +17,9 @@ namespace Xbim.Ifc2x3.PresentationAppearanceResource
 
 	public partial interface IfcPresentationStyleSelect : IExpressSelectType { }
 
-	public partial interface IfcSpecularHighlightSelect : IExpressSelectType { }
+	public partial interface IfcSpecularHighlightSelect : IExpressValueType { }
 
-	public partial interface IfcSurfaceStyleElementSelect : IExpressSelectType { }
+	public partial interface IfcSurfaceStyleElementSelect : IPersistEntity { }
 
 	[ExpressType("IfcPresentationStyle")]
 	public partial class IfcPresentationStyle : PersistEntity, Xbim.Ifc4.Interfaces.IIfcPresentationStyle
@@ -34,7 +34,7 @@ namespace Xbim.Ifc2x3.PresentationAppearanceResource
 	public partial class IfcPresentationStyleAssignment : PersistEntity, Xbim.Ifc4.Interfaces.IIfcPresentationStyleAssignment
 	{
 		private ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleSelect> _styles;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleSelect> Styles { get => _styles ?? (_styles = new ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleSelect>(this)); private set => _styles = (ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleSelect>)value; }
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect> IIfcPresentationStyleAssignment.Styles => Cross.List<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect>(Styles);
 	}
@@ -46,7 +46,7 @@ namespace Xbim.Ifc2x3.PresentationAppearanceResource
 		[EntityAttribute(1, true)]
 		public Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem Item { get => _item; set => Set(v => _item = v, _item, value); }
 		private ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleAssignment> _styles;
-		[EntityAttribute(2, false, true)]
+		[EntityAttribute(2, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleAssignment> Styles { get => _styles ?? (_styles = new ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleAssignment>(this)); private set => _styles = (ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcPresentationStyleAssignment>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel? _name;
 		[EntityAttribute(3, true)]
@@ -63,7 +63,7 @@ namespace Xbim.Ifc2x3.PresentationAppearanceResource
 		[EntityAttribute(2)]
 		public Xbim.Ifc2x3.PresentationAppearanceResource.IfcSurfaceSide Side { get => _side; set => Set(v => _side = v, _side, value); }
 		private ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcSurfaceStyleElementSelect> _styles;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcSurfaceStyleElementSelect> Styles { get => _styles ?? (_styles = new ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcSurfaceStyleElementSelect>(this)); private set => _styles = (ItemSet<Xbim.Ifc2x3.PresentationAppearanceResource.IfcSurfaceStyleElementSelect>)value; }
 		Xbim.Ifc4.Interfaces.IfcSurfaceSide IIfcSurfaceStyle.Side { get => Cross.To<Xbim.Ifc4.Interfaces.IfcSurfaceSide>(Side); set => Side = Cross.To<Xbim.Ifc2x3.PresentationAppearanceResource.IfcSurfaceSide>(value); }
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect> IIfcSurfaceStyle.Styles => Cross.List<Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect>(Styles);

@@ -93,6 +93,8 @@ namespace Xbim.Ifc2x3.ProductExtension
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelCoversBldgElements> HasCoverings => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelCoversBldgElements>(r => r.RelatingBuildingElement == this);
 		[EntityAttribute(-1, inverseOf: "RelatingElement")]
 		public IEnumerable<Xbim.Ifc2x3.StructuralAnalysisDomain.IfcRelConnectsStructuralElement> HasStructuralMember => Inverse<Xbim.Ifc2x3.StructuralAnalysisDomain.IfcRelConnectsStructuralElement>(r => r.RelatingElement == this);
+		[EntityAttribute(-1, inverseOf: "RealizingElements")]
+		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsWithRealizingElements> IsConnectionRealization => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelConnectsWithRealizingElements>(r => r.RealizingElements.Contains(this));
 		Xbim.Ifc4.MeasureResource.IfcIdentifier? IIfcElement.Tag { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcIdentifier?>(Tag); set => Tag = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcIdentifier?>(value); }
 		IEnumerable<IIfcRelContainedInSpatialStructure> IIfcElement.ContainedInStructure => ContainedInStructure.OfType<IIfcRelContainedInSpatialStructure>();
 		IEnumerable<IIfcRelFillsElement> IIfcElement.FillsVoids => FillsVoids.OfType<IIfcRelFillsElement>();
@@ -104,6 +106,9 @@ namespace Xbim.Ifc2x3.ProductExtension
 		IEnumerable<IIfcRelReferencedInSpatialStructure> IIfcElement.ReferencedInStructures => ReferencedInStructures.OfType<IIfcRelReferencedInSpatialStructure>();
 		IEnumerable<IIfcRelConnectsPortToElement> IIfcElement.HasPorts => HasPorts.OfType<IIfcRelConnectsPortToElement>();
 		IEnumerable<IIfcRelCoversBldgElements> IIfcElement.HasCoverings => HasCoverings.OfType<IIfcRelCoversBldgElements>();
+		IEnumerable<IIfcRelInterferesElements> IIfcElement.IsInterferedByElements => Enumerable.Empty<IIfcRelInterferesElements>();
+		IEnumerable<IIfcRelInterferesElements> IIfcElement.InterferesElements => Enumerable.Empty<IIfcRelInterferesElements>();
+		IEnumerable<IIfcRelConnectsWithRealizingElements> IIfcElement.IsConnectionRealization => IsConnectionRealization.OfType<IIfcRelConnectsWithRealizingElements>();
 	}
 
 	[ExpressType("IfcElementQuantity")]
@@ -113,7 +118,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 		[EntityAttribute(5, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLabel? MethodOfMeasurement { get => _methodOfMeasurement; set => Set(v => _methodOfMeasurement = v, _methodOfMeasurement, value); }
 		private ItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity> _quantities;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity> Quantities { get => _quantities ?? (_quantities = new ItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity>(this)); private set => _quantities = (ItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity>)value; }
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcElementQuantity.MethodOfMeasurement { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(MethodOfMeasurement); set => MethodOfMeasurement = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		IItemSet<IIfcPhysicalQuantity> IIfcElementQuantity.Quantities => Cross.List<IIfcPhysicalQuantity>(Quantities);
@@ -155,13 +160,13 @@ namespace Xbim.Ifc2x3.ProductExtension
 	public partial class IfcGrid : Xbim.Ifc2x3.Kernel.IfcProduct, Xbim.Ifc4.Interfaces.IIfcGrid
 	{
 		private ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> _uAxes;
-		[EntityAttribute(8, false, true)]
+		[EntityAttribute(8, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> UAxes { get => _uAxes ?? (_uAxes = new ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>(this)); private set => _uAxes = (ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>)value; }
 		private ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> _vAxes;
-		[EntityAttribute(9, false, true)]
+		[EntityAttribute(9, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> VAxes { get => _vAxes ?? (_vAxes = new ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>(this)); private set => _vAxes = (ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>)value; }
 		private ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> _wAxes;
-		[EntityAttribute(10, true, true)]
+		[EntityAttribute(10, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis> WAxes { get => _wAxes ?? (_wAxes = new ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>(this)); private set => _wAxes = (ItemSet<Xbim.Ifc2x3.ProductExtension.IfcGridAxis>)value; }
 		[EntityAttribute(-1, inverseOf: "RelatedElements")]
 		public IEnumerable<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure> ContainedInStructure => Inverse<Xbim.Ifc2x3.ProductExtension.IfcRelContainedInSpatialStructure>(r => r.RelatedElements.Contains(this));
@@ -290,7 +295,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	public partial class IfcRelConnectsWithRealizingElements : Xbim.Ifc2x3.ProductExtension.IfcRelConnectsElements, Xbim.Ifc4.Interfaces.IIfcRelConnectsWithRealizingElements
 	{
 		private ItemSet<Xbim.Ifc2x3.ProductExtension.IfcElement> _realizingElements;
-		[EntityAttribute(8, false, true)]
+		[EntityAttribute(8, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.ProductExtension.IfcElement> RealizingElements { get => _realizingElements ?? (_realizingElements = new ItemSet<Xbim.Ifc2x3.ProductExtension.IfcElement>(this)); private set => _realizingElements = (ItemSet<Xbim.Ifc2x3.ProductExtension.IfcElement>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel? _connectionType;
 		[EntityAttribute(9, true)]
@@ -303,7 +308,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	public partial class IfcRelContainedInSpatialStructure : Xbim.Ifc2x3.Kernel.IfcRelConnects, Xbim.Ifc4.Interfaces.IIfcRelContainedInSpatialStructure
 	{
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcProduct> _relatedElements;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcProduct> RelatedElements { get => _relatedElements ?? (_relatedElements = new ItemSet<Xbim.Ifc2x3.Kernel.IfcProduct>(this)); private set => _relatedElements = (ItemSet<Xbim.Ifc2x3.Kernel.IfcProduct>)value; }
 		private Xbim.Ifc2x3.ProductExtension.IfcSpatialStructureElement _relatingStructure;
 		[EntityAttribute(6)]
@@ -319,7 +324,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 		[EntityAttribute(5)]
 		public Xbim.Ifc2x3.ProductExtension.IfcElement RelatingBuildingElement { get => _relatingBuildingElement; set => Set(v => _relatingBuildingElement = v, _relatingBuildingElement, value); }
 		private ItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering> _relatedCoverings;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering> RelatedCoverings { get => _relatedCoverings ?? (_relatedCoverings = new ItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering>(this)); private set => _relatedCoverings = (ItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering>)value; }
 		IIfcElement IIfcRelCoversBldgElements.RelatingBuildingElement { get => Cross.To<IIfcElement>(RelatingBuildingElement); set => RelatingBuildingElement = Cross.To<Xbim.Ifc2x3.ProductExtension.IfcElement>(value); }
 		IItemSet<IIfcCovering> IIfcRelCoversBldgElements.RelatedCoverings => Cross.List<IIfcCovering>(RelatedCoverings);
@@ -332,7 +337,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 		[EntityAttribute(5)]
 		public Xbim.Ifc2x3.ProductExtension.IfcSpace RelatedSpace { get => _relatedSpace; set => Set(v => _relatedSpace = v, _relatedSpace, value); }
 		private ItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering> _relatedCoverings;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering> RelatedCoverings { get => _relatedCoverings ?? (_relatedCoverings = new ItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering>(this)); private set => _relatedCoverings = (ItemSet<Xbim.Ifc2x3.SharedBldgElements.IfcCovering>)value; }
 		IIfcSpace IIfcRelCoversSpaces.RelatingSpace { get => default; set { } }
 		IItemSet<IIfcCovering> IIfcRelCoversSpaces.RelatedCoverings => Cross.List<IIfcCovering>(RelatedCoverings);
@@ -368,7 +373,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 	public partial class IfcRelReferencedInSpatialStructure : Xbim.Ifc2x3.Kernel.IfcRelConnects, Xbim.Ifc4.Interfaces.IIfcRelReferencedInSpatialStructure
 	{
 		private ItemSet<Xbim.Ifc2x3.Kernel.IfcProduct> _relatedElements;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.Kernel.IfcProduct> RelatedElements { get => _relatedElements ?? (_relatedElements = new ItemSet<Xbim.Ifc2x3.Kernel.IfcProduct>(this)); private set => _relatedElements = (ItemSet<Xbim.Ifc2x3.Kernel.IfcProduct>)value; }
 		private Xbim.Ifc2x3.ProductExtension.IfcSpatialStructureElement _relatingStructure;
 		[EntityAttribute(6)]
@@ -384,7 +389,7 @@ namespace Xbim.Ifc2x3.ProductExtension
 		[EntityAttribute(5)]
 		public Xbim.Ifc2x3.ProductExtension.IfcSystem RelatingSystem { get => _relatingSystem; set => Set(v => _relatingSystem = v, _relatingSystem, value); }
 		private ItemSet<Xbim.Ifc2x3.ProductExtension.IfcSpatialStructureElement> _relatedBuildings;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.ProductExtension.IfcSpatialStructureElement> RelatedBuildings { get => _relatedBuildings ?? (_relatedBuildings = new ItemSet<Xbim.Ifc2x3.ProductExtension.IfcSpatialStructureElement>(this)); private set => _relatedBuildings = (ItemSet<Xbim.Ifc2x3.ProductExtension.IfcSpatialStructureElement>)value; }
 		IIfcSystem IIfcRelServicesBuildings.RelatingSystem { get => Cross.To<IIfcSystem>(RelatingSystem); set => RelatingSystem = Cross.To<Xbim.Ifc2x3.ProductExtension.IfcSystem>(value); }
 		IItemSet<IIfcSpatialElement> IIfcRelServicesBuildings.RelatedBuildings => Cross.List<IIfcSpatialElement>(RelatedBuildings);

@@ -23,7 +23,7 @@ namespace Xbim.Ifc2x3.ProfileResource
 	public partial class IfcArbitraryProfileDefWithVoids : Xbim.Ifc2x3.ProfileResource.IfcArbitraryClosedProfileDef, Xbim.Ifc4.Interfaces.IIfcArbitraryProfileDefWithVoids
 	{
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve> _innerCurves;
-		[EntityAttribute(4, false, true)]
+		[EntityAttribute(4, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve> InnerCurves { get => _innerCurves ?? (_innerCurves = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve>(this)); private set => _innerCurves = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCurve>)value; }
 		IItemSet<IIfcCurve> IIfcArbitraryProfileDefWithVoids.InnerCurves => Cross.List<IIfcCurve>(InnerCurves);
 	}

@@ -7,7 +7,7 @@ using Xbim.Ifc4.Interfaces;
 
 namespace Xbim.Ifc2x3.PropertyResource
 {
-	public partial interface IfcObjectReferenceSelect : IExpressSelectType { }
+	public partial interface IfcObjectReferenceSelect : IPersistEntity { }
 
 	[ExpressType("IfcComplexProperty")]
 	public partial class IfcComplexProperty : Xbim.Ifc2x3.PropertyResource.IfcProperty, Xbim.Ifc4.Interfaces.IIfcComplexProperty
@@ -16,7 +16,7 @@ namespace Xbim.Ifc2x3.PropertyResource
 		[EntityAttribute(3)]
 		public Xbim.Ifc2x3.MeasureResource.IfcIdentifier UsageName { get => _usageName; set => Set(v => _usageName = v, _usageName, value); }
 		private ItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty> _hasProperties;
-		[EntityAttribute(4, false, true)]
+		[EntityAttribute(4, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty> HasProperties { get => _hasProperties ?? (_hasProperties = new ItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty>(this)); private set => _hasProperties = (ItemSet<Xbim.Ifc2x3.PropertyResource.IfcProperty>)value; }
 		Xbim.Ifc4.MeasureResource.IfcIdentifier IIfcComplexProperty.UsageName { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcIdentifier>(UsageName); set => UsageName = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcIdentifier>(value); }
 		IItemSet<IIfcProperty> IIfcComplexProperty.HasProperties => Cross.List<IIfcProperty>(HasProperties);
@@ -63,20 +63,37 @@ namespace Xbim.Ifc2x3.PropertyResource
 	public partial class IfcPropertyEnumeratedValue : Xbim.Ifc2x3.PropertyResource.IfcSimpleProperty, Xbim.Ifc4.Interfaces.IIfcPropertyEnumeratedValue
 	{
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> _enumerationValues;
-		[EntityAttribute(3)]
+		[EntityAttribute(3, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> EnumerationValues { get => _enumerationValues ?? (_enumerationValues = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>(this)); private set => _enumerationValues = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>)value; }
-		private IPersistEntity _enumerationReference;
+		private Xbim.Ifc2x3.PropertyResource.IfcPropertyEnumeration _enumerationReference;
 		[EntityAttribute(4, true)]
-		public IPersistEntity EnumerationReference { get => _enumerationReference; set => Set(v => _enumerationReference = v, _enumerationReference, value); }
+		public Xbim.Ifc2x3.PropertyResource.IfcPropertyEnumeration EnumerationReference { get => _enumerationReference; set => Set(v => _enumerationReference = v, _enumerationReference, value); }
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> IIfcPropertyEnumeratedValue.EnumerationValues => Cross.List<Xbim.Ifc4.Interfaces.IIfcValue>(EnumerationValues);
-		IPersistEntity IIfcPropertyEnumeratedValue.EnumerationReference { get => Cross.To<IPersistEntity>(EnumerationReference); set => EnumerationReference = Cross.To<IPersistEntity>(value); }
+		IIfcPropertyEnumeration IIfcPropertyEnumeratedValue.EnumerationReference { get => Cross.To<IIfcPropertyEnumeration>(EnumerationReference); set => EnumerationReference = Cross.To<Xbim.Ifc2x3.PropertyResource.IfcPropertyEnumeration>(value); }
+	}
+
+	[ExpressType("IfcPropertyEnumeration")]
+	public partial class IfcPropertyEnumeration : PersistEntity, Xbim.Ifc4.Interfaces.IIfcPropertyEnumeration
+	{
+		private Xbim.Ifc2x3.MeasureResource.IfcLabel _name;
+		[EntityAttribute(1)]
+		public Xbim.Ifc2x3.MeasureResource.IfcLabel Name { get => _name; set => Set(v => _name = v, _name, value); }
+		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> _enumerationValues;
+		[EntityAttribute(2, IsEnumerable = true, MinCardinality = new[] { 1 })]
+		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> EnumerationValues { get => _enumerationValues ?? (_enumerationValues = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>(this)); private set => _enumerationValues = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>)value; }
+		private Xbim.Ifc2x3.MeasureResource.IfcUnit _unit;
+		[EntityAttribute(3, true)]
+		public Xbim.Ifc2x3.MeasureResource.IfcUnit Unit { get => _unit; set => Set(v => _unit = v, _unit, value); }
+		Xbim.Ifc4.MeasureResource.IfcLabel IIfcPropertyEnumeration.Name { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel>(Name); set => Name = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel>(value); }
+		IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> IIfcPropertyEnumeration.EnumerationValues => Cross.List<Xbim.Ifc4.Interfaces.IIfcValue>(EnumerationValues);
+		Xbim.Ifc4.Interfaces.IIfcUnit IIfcPropertyEnumeration.Unit { get => Cross.To<Xbim.Ifc4.Interfaces.IIfcUnit>(Unit); set => Unit = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcUnit>(value); }
 	}
 
 	[ExpressType("IfcPropertyListValue")]
 	public partial class IfcPropertyListValue : Xbim.Ifc2x3.PropertyResource.IfcSimpleProperty, Xbim.Ifc4.Interfaces.IIfcPropertyListValue
 	{
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> _listValues;
-		[EntityAttribute(3)]
+		[EntityAttribute(3, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> ListValues { get => _listValues ?? (_listValues = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>(this)); private set => _listValues = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcUnit _unit;
 		[EntityAttribute(4, true)]
@@ -115,10 +132,10 @@ namespace Xbim.Ifc2x3.PropertyResource
 	public partial class IfcPropertyTableValue : Xbim.Ifc2x3.PropertyResource.IfcSimpleProperty, Xbim.Ifc4.Interfaces.IIfcPropertyTableValue
 	{
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> _definingValues;
-		[EntityAttribute(3)]
+		[EntityAttribute(3, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> DefiningValues { get => _definingValues ?? (_definingValues = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>(this)); private set => _definingValues = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>)value; }
 		private ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> _definedValues;
-		[EntityAttribute(4)]
+		[EntityAttribute(4, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue> DefinedValues { get => _definedValues ?? (_definedValues = new ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>(this)); private set => _definedValues = (ItemSet<Xbim.Ifc2x3.MeasureResource.IfcValue>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcText? _expression;
 		[EntityAttribute(5, true)]

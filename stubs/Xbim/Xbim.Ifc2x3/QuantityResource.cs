@@ -11,7 +11,7 @@ namespace Xbim.Ifc2x3.QuantityResource
 	public partial class IfcPhysicalComplexQuantity : Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity, Xbim.Ifc4.Interfaces.IIfcPhysicalComplexQuantity
 	{
 		private ItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity> _hasQuantities;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity> HasQuantities { get => _hasQuantities ?? (_hasQuantities = new ItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity>(this)); private set => _hasQuantities = (ItemSet<Xbim.Ifc2x3.QuantityResource.IfcPhysicalQuantity>)value; }
 		private Xbim.Ifc2x3.MeasureResource.IfcLabel _discrimination;
 		[EntityAttribute(4)]

@@ -77,7 +77,7 @@ namespace Xbim.Ifc2x3.RepresentationResource
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
 		private ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation> _representations;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation> Representations { get => _representations ?? (_representations = new ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation>(this)); private set => _representations = (ItemSet<Xbim.Ifc2x3.RepresentationResource.IfcRepresentation>)value; }
 		[EntityAttribute(-1, inverseOf: "Representation")]
 		public IEnumerable<Xbim.Ifc2x3.Kernel.IfcProduct> ShapeOfProduct => Inverse<Xbim.Ifc2x3.Kernel.IfcProduct>(r => r.Representation == this);
@@ -100,7 +100,7 @@ namespace Xbim.Ifc2x3.RepresentationResource
 		[EntityAttribute(3, true)]
 		public Xbim.Ifc2x3.MeasureResource.IfcLabel? RepresentationType { get => _representationType; set => Set(v => _representationType = v, _representationType, value); }
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem> _items;
-		[EntityAttribute(4)]
+		[EntityAttribute(4, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem> Items { get => _items ?? (_items = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem>(this)); private set => _items = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcRepresentationItem>)value; }
 		[EntityAttribute(-1, inverseOf: "Representations")]
 		public IEnumerable<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation> OfProductRepresentation => Inverse<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation>(r => r.Representations.Contains(this));

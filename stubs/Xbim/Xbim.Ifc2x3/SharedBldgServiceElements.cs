@@ -88,7 +88,7 @@ namespace Xbim.Ifc2x3.SharedBldgServiceElements
 	public partial class IfcRelFlowControlElements : Xbim.Ifc2x3.Kernel.IfcRelConnects, Xbim.Ifc4.Interfaces.IIfcRelFlowControlElements
 	{
 		private ItemSet<IPersistEntity> _relatedControlElements;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IPersistEntity> RelatedControlElements { get => _relatedControlElements ?? (_relatedControlElements = new ItemSet<IPersistEntity>(this)); private set => _relatedControlElements = (ItemSet<IPersistEntity>)value; }
 		private Xbim.Ifc2x3.SharedBldgServiceElements.IfcDistributionFlowElement _relatingFlowElement;
 		[EntityAttribute(6)]

@@ -16,25 +16,38 @@ namespace Xbim.Ifc2x3.TopologyResource
 	public partial class IfcConnectedFaceSet : Xbim.Ifc2x3.TopologyResource.IfcTopologicalRepresentationItem, Xbim.Ifc4.Interfaces.IIfcConnectedFaceSet
 	{
 		private ItemSet<Xbim.Ifc2x3.TopologyResource.IfcFace> _cfsFaces;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.TopologyResource.IfcFace> CfsFaces { get => _cfsFaces ?? (_cfsFaces = new ItemSet<Xbim.Ifc2x3.TopologyResource.IfcFace>(this)); private set => _cfsFaces = (ItemSet<Xbim.Ifc2x3.TopologyResource.IfcFace>)value; }
 		IItemSet<IIfcFace> IIfcConnectedFaceSet.CfsFaces => Cross.List<IIfcFace>(CfsFaces);
+	}
+
+	[ExpressType("IfcEdge")]
+	public partial class IfcEdge : Xbim.Ifc2x3.TopologyResource.IfcTopologicalRepresentationItem, Xbim.Ifc4.Interfaces.IIfcEdge
+	{
+		private Xbim.Ifc2x3.TopologyResource.IfcVertex _edgeStart;
+		[EntityAttribute(1)]
+		public Xbim.Ifc2x3.TopologyResource.IfcVertex EdgeStart { get => _edgeStart; set => Set(v => _edgeStart = v, _edgeStart, value); }
+		private Xbim.Ifc2x3.TopologyResource.IfcVertex _edgeEnd;
+		[EntityAttribute(2)]
+		public Xbim.Ifc2x3.TopologyResource.IfcVertex EdgeEnd { get => _edgeEnd; set => Set(v => _edgeEnd = v, _edgeEnd, value); }
+		IIfcVertex IIfcEdge.EdgeStart { get => Cross.To<IIfcVertex>(EdgeStart); set => EdgeStart = Cross.To<Xbim.Ifc2x3.TopologyResource.IfcVertex>(value); }
+		IIfcVertex IIfcEdge.EdgeEnd { get => Cross.To<IIfcVertex>(EdgeEnd); set => EdgeEnd = Cross.To<Xbim.Ifc2x3.TopologyResource.IfcVertex>(value); }
 	}
 
 	[ExpressType("IfcEdgeLoop")]
 	public partial class IfcEdgeLoop : Xbim.Ifc2x3.TopologyResource.IfcLoop, Xbim.Ifc4.Interfaces.IIfcEdgeLoop
 	{
-		private ItemSet<IPersistEntity> _edgeList;
-		[EntityAttribute(1, false, true)]
-		public IItemSet<IPersistEntity> EdgeList { get => _edgeList ?? (_edgeList = new ItemSet<IPersistEntity>(this)); private set => _edgeList = (ItemSet<IPersistEntity>)value; }
-		IItemSet<IPersistEntity> IIfcEdgeLoop.EdgeList => Cross.List<IPersistEntity>(EdgeList);
+		private ItemSet<Xbim.Ifc2x3.TopologyResource.IfcOrientedEdge> _edgeList;
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
+		public IItemSet<Xbim.Ifc2x3.TopologyResource.IfcOrientedEdge> EdgeList { get => _edgeList ?? (_edgeList = new ItemSet<Xbim.Ifc2x3.TopologyResource.IfcOrientedEdge>(this)); private set => _edgeList = (ItemSet<Xbim.Ifc2x3.TopologyResource.IfcOrientedEdge>)value; }
+		IItemSet<IIfcOrientedEdge> IIfcEdgeLoop.EdgeList => Cross.List<IIfcOrientedEdge>(EdgeList);
 	}
 
 	[ExpressType("IfcFace")]
 	public partial class IfcFace : Xbim.Ifc2x3.TopologyResource.IfcTopologicalRepresentationItem, Xbim.Ifc4.Interfaces.IIfcFace
 	{
 		private ItemSet<Xbim.Ifc2x3.TopologyResource.IfcFaceBound> _bounds;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.TopologyResource.IfcFaceBound> Bounds { get => _bounds ?? (_bounds = new ItemSet<Xbim.Ifc2x3.TopologyResource.IfcFaceBound>(this)); private set => _bounds = (ItemSet<Xbim.Ifc2x3.TopologyResource.IfcFaceBound>)value; }
 		IItemSet<IIfcFaceBound> IIfcFace.Bounds => Cross.List<IIfcFaceBound>(Bounds);
 	}
@@ -75,11 +88,25 @@ namespace Xbim.Ifc2x3.TopologyResource
 	{
 	}
 
+	[ExpressType("IfcOrientedEdge")]
+	[DerivedAttributes(1, 2)]
+	public partial class IfcOrientedEdge : Xbim.Ifc2x3.TopologyResource.IfcEdge, Xbim.Ifc4.Interfaces.IIfcOrientedEdge
+	{
+		private Xbim.Ifc2x3.TopologyResource.IfcEdge _edgeElement;
+		[EntityAttribute(3)]
+		public Xbim.Ifc2x3.TopologyResource.IfcEdge EdgeElement { get => _edgeElement; set => Set(v => _edgeElement = v, _edgeElement, value); }
+		private bool _orientation;
+		[EntityAttribute(4)]
+		public bool Orientation { get => _orientation; set => Set(v => _orientation = v, _orientation, value); }
+		IIfcEdge IIfcOrientedEdge.EdgeElement { get => Cross.To<IIfcEdge>(EdgeElement); set => EdgeElement = Cross.To<Xbim.Ifc2x3.TopologyResource.IfcEdge>(value); }
+		Xbim.Ifc4.MeasureResource.IfcBoolean IIfcOrientedEdge.Orientation { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcBoolean>(Orientation); set => Orientation = Cross.To<bool>(value); }
+	}
+
 	[ExpressType("IfcPolyLoop")]
 	public partial class IfcPolyLoop : Xbim.Ifc2x3.TopologyResource.IfcLoop, Xbim.Ifc4.Interfaces.IIfcPolyLoop
 	{
 		private ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint> _polygon;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint> Polygon { get => _polygon ?? (_polygon = new ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint>(this)); private set => _polygon = (ItemSet<Xbim.Ifc2x3.GeometryResource.IfcCartesianPoint>)value; }
 		IItemSet<IIfcCartesianPoint> IIfcPolyLoop.Polygon => Cross.List<IIfcCartesianPoint>(Polygon);
 	}

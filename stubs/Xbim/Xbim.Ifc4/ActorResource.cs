@@ -34,10 +34,10 @@ namespace Xbim.Ifc4.ActorResource
 		[EntityAttribute(3, true)]
 		public Xbim.Ifc4.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
 		private ItemSet<IPersistEntity> _roles;
-		[EntityAttribute(4, true, true)]
+		[EntityAttribute(4, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IPersistEntity> Roles { get => _roles ?? (_roles = new ItemSet<IPersistEntity>(this)); private set => _roles = (ItemSet<IPersistEntity>)value; }
 		private ItemSet<IIfcAddress> _addresses;
-		[EntityAttribute(5, true, true)]
+		[EntityAttribute(5, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcAddress> Addresses { get => _addresses ?? (_addresses = new ItemSet<IIfcAddress>(this)); private set => _addresses = (ItemSet<IIfcAddress>)value; }
 	}
 
@@ -54,19 +54,19 @@ namespace Xbim.Ifc4.ActorResource
 		[EntityAttribute(3, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? GivenName { get => _givenName; set => Set(v => _givenName = v, _givenName, value); }
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> _middleNames;
-		[EntityAttribute(4, true, true)]
+		[EntityAttribute(4, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> MiddleNames { get => _middleNames ?? (_middleNames = new ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>(this)); private set => _middleNames = (ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>)value; }
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> _prefixTitles;
-		[EntityAttribute(5, true, true)]
+		[EntityAttribute(5, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> PrefixTitles { get => _prefixTitles ?? (_prefixTitles = new ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>(this)); private set => _prefixTitles = (ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>)value; }
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> _suffixTitles;
-		[EntityAttribute(6, true, true)]
+		[EntityAttribute(6, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> SuffixTitles { get => _suffixTitles ?? (_suffixTitles = new ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>(this)); private set => _suffixTitles = (ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>)value; }
 		private ItemSet<IPersistEntity> _roles;
-		[EntityAttribute(7, true, true)]
+		[EntityAttribute(7, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IPersistEntity> Roles { get => _roles ?? (_roles = new ItemSet<IPersistEntity>(this)); private set => _roles = (ItemSet<IPersistEntity>)value; }
 		private ItemSet<IIfcAddress> _addresses;
-		[EntityAttribute(8, true, true)]
+		[EntityAttribute(8, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcAddress> Addresses { get => _addresses ?? (_addresses = new ItemSet<IIfcAddress>(this)); private set => _addresses = (ItemSet<IIfcAddress>)value; }
 	}
 
@@ -80,7 +80,7 @@ namespace Xbim.Ifc4.ActorResource
 		[EntityAttribute(2)]
 		public IIfcOrganization TheOrganization { get => _theOrganization; set => Set(v => _theOrganization = v, _theOrganization, value); }
 		private ItemSet<IPersistEntity> _roles;
-		[EntityAttribute(3, true, true)]
+		[EntityAttribute(3, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IPersistEntity> Roles { get => _roles ?? (_roles = new ItemSet<IPersistEntity>(this)); private set => _roles = (ItemSet<IPersistEntity>)value; }
 	}
 
@@ -91,7 +91,7 @@ namespace Xbim.Ifc4.ActorResource
 		[EntityAttribute(4, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? InternalLocation { get => _internalLocation; set => Set(v => _internalLocation = v, _internalLocation, value); }
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> _addressLines;
-		[EntityAttribute(5, true)]
+		[EntityAttribute(5, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.MeasureResource.IfcLabel> AddressLines { get => _addressLines ?? (_addressLines = new ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>(this)); private set => _addressLines = (ItemSet<Xbim.Ifc4.MeasureResource.IfcLabel>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _postalBox;
 		[EntityAttribute(6, true)]

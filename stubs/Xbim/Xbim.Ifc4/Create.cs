@@ -41,6 +41,7 @@ namespace Xbim.Ifc4.Interfaces
 		public IIfcCoveringType CoveringType(Action<IIfcCoveringType> init = null) => New(init);
 		public IIfcCurtainWall CurtainWall(Action<IIfcCurtainWall> init = null) => New(init);
 		public IIfcCurveBoundedPlane CurveBoundedPlane(Action<IIfcCurveBoundedPlane> init = null) => New(init);
+		public IIfcDimensionalExponents DimensionalExponents(Action<IIfcDimensionalExponents> init = null) => New(init);
 		public IIfcDirection Direction(Action<IIfcDirection> init = null) => New(init);
 		public IIfcDiscreteAccessory DiscreteAccessory(Action<IIfcDiscreteAccessory> init = null) => New(init);
 		public IIfcDistributionFlowElement DistributionFlowElement(Action<IIfcDistributionFlowElement> init = null) => New(init);

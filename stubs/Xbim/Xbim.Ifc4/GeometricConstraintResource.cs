@@ -61,5 +61,7 @@ namespace Xbim.Ifc4.GeometricConstraintResource
 	[ExpressType("IfcObjectPlacement")]
 	public partial class IfcObjectPlacement : PersistEntity, IIfcObjectPlacement
 	{
+		[EntityAttribute(-1, inverseOf: "ObjectPlacement")]
+		public IEnumerable<IIfcProduct> PlacesObject => Inverse<IIfcProduct>(r => r.ObjectPlacement == this);
 	}
 }

@@ -38,7 +38,7 @@ namespace Xbim.Ifc4.GeometricModelResource
 	public partial class IfcFaceBasedSurfaceModel : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcFaceBasedSurfaceModel, Xbim.Ifc4.GeometryResource.IfcSurfaceOrFaceSurface
 	{
 		private ItemSet<IIfcConnectedFaceSet> _fbsmFaces;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcConnectedFaceSet> FbsmFaces { get => _fbsmFaces ?? (_fbsmFaces = new ItemSet<IIfcConnectedFaceSet>(this)); private set => _fbsmFaces = (ItemSet<IIfcConnectedFaceSet>)value; }
 	}
 

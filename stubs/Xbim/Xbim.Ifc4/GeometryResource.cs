@@ -41,7 +41,7 @@ namespace Xbim.Ifc4.GeometryResource
 		[EntityAttribute(1)]
 		public Xbim.Ifc4.MeasureResource.IfcInteger Degree { get => _degree; set => Set(v => _degree = v, _degree, value); }
 		private ItemSet<IIfcCartesianPoint> _controlPointsList;
-		[EntityAttribute(2)]
+		[EntityAttribute(2, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcCartesianPoint> ControlPointsList { get => _controlPointsList ?? (_controlPointsList = new ItemSet<IIfcCartesianPoint>(this)); private set => _controlPointsList = (ItemSet<IIfcCartesianPoint>)value; }
 		private Xbim.Ifc4.Interfaces.IfcBSplineCurveForm _curveForm;
 		[EntityAttribute(3)]
@@ -68,7 +68,7 @@ namespace Xbim.Ifc4.GeometryResource
 	public partial class IfcCartesianPoint : Xbim.Ifc4.GeometryResource.IfcPoint, IIfcCartesianPoint, Xbim.Ifc4.GeometryResource.IfcTrimmingSelect
 	{
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcLengthMeasure> _coordinates;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.MeasureResource.IfcLengthMeasure> Coordinates { get => _coordinates ?? (_coordinates = new ItemSet<Xbim.Ifc4.MeasureResource.IfcLengthMeasure>(this)); private set => _coordinates = (ItemSet<Xbim.Ifc4.MeasureResource.IfcLengthMeasure>)value; }
 	}
 
@@ -132,12 +132,26 @@ namespace Xbim.Ifc4.GeometryResource
 	[ExpressType("IfcCompositeCurve")]
 	public partial class IfcCompositeCurve : Xbim.Ifc4.GeometryResource.IfcBoundedCurve, IIfcCompositeCurve
 	{
-		private ItemSet<IPersistEntity> _segments;
-		[EntityAttribute(1)]
-		public IItemSet<IPersistEntity> Segments { get => _segments ?? (_segments = new ItemSet<IPersistEntity>(this)); private set => _segments = (ItemSet<IPersistEntity>)value; }
+		private ItemSet<IIfcCompositeCurveSegment> _segments;
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
+		public IItemSet<IIfcCompositeCurveSegment> Segments { get => _segments ?? (_segments = new ItemSet<IIfcCompositeCurveSegment>(this)); private set => _segments = (ItemSet<IIfcCompositeCurveSegment>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLogical _selfIntersect;
 		[EntityAttribute(2)]
 		public Xbim.Ifc4.MeasureResource.IfcLogical SelfIntersect { get => _selfIntersect; set => Set(v => _selfIntersect = v, _selfIntersect, value); }
+	}
+
+	[ExpressType("IfcCompositeCurveSegment")]
+	public partial class IfcCompositeCurveSegment : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcCompositeCurveSegment
+	{
+		private Xbim.Ifc4.Interfaces.IfcTransitionCode _transition;
+		[EntityAttribute(1)]
+		public Xbim.Ifc4.Interfaces.IfcTransitionCode Transition { get => _transition; set => Set(v => _transition = v, _transition, value); }
+		private Xbim.Ifc4.MeasureResource.IfcBoolean _sameSense;
+		[EntityAttribute(2)]
+		public Xbim.Ifc4.MeasureResource.IfcBoolean SameSense { get => _sameSense; set => Set(v => _sameSense = v, _sameSense, value); }
+		private IIfcCurve _parentCurve;
+		[EntityAttribute(3)]
+		public IIfcCurve ParentCurve { get => _parentCurve; set => Set(v => _parentCurve = v, _parentCurve, value); }
 	}
 
 	[ExpressType("IfcConic")]
@@ -163,7 +177,7 @@ namespace Xbim.Ifc4.GeometryResource
 		[EntityAttribute(2)]
 		public IIfcCurve OuterBoundary { get => _outerBoundary; set => Set(v => _outerBoundary = v, _outerBoundary, value); }
 		private ItemSet<IIfcCurve> _innerBoundaries;
-		[EntityAttribute(3, true, true)]
+		[EntityAttribute(3, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcCurve> InnerBoundaries { get => _innerBoundaries ?? (_innerBoundaries = new ItemSet<IIfcCurve>(this)); private set => _innerBoundaries = (ItemSet<IIfcCurve>)value; }
 	}
 
@@ -171,7 +185,7 @@ namespace Xbim.Ifc4.GeometryResource
 	public partial class IfcDirection : Xbim.Ifc4.GeometryResource.IfcGeometricRepresentationItem, IIfcDirection, Xbim.Ifc4.GeometricConstraintResource.IfcGridPlacementDirectionSelect
 	{
 		private ItemSet<Xbim.Ifc4.MeasureResource.IfcReal> _directionRatios;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.MeasureResource.IfcReal> DirectionRatios { get => _directionRatios ?? (_directionRatios = new ItemSet<Xbim.Ifc4.MeasureResource.IfcReal>(this)); private set => _directionRatios = (ItemSet<Xbim.Ifc4.MeasureResource.IfcReal>)value; }
 	}
 
@@ -288,7 +302,7 @@ namespace Xbim.Ifc4.GeometryResource
 	public partial class IfcPolyline : Xbim.Ifc4.GeometryResource.IfcBoundedCurve, IIfcPolyline
 	{
 		private ItemSet<IIfcCartesianPoint> _points;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcCartesianPoint> Points { get => _points ?? (_points = new ItemSet<IIfcCartesianPoint>(this)); private set => _points = (ItemSet<IIfcCartesianPoint>)value; }
 	}
 
@@ -304,10 +318,10 @@ namespace Xbim.Ifc4.GeometryResource
 		[EntityAttribute(1)]
 		public IIfcCurve BasisCurve { get => _basisCurve; set => Set(v => _basisCurve = v, _basisCurve, value); }
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect> _trim1;
-		[EntityAttribute(2, false, true)]
+		[EntityAttribute(2, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect> Trim1 { get => _trim1 ?? (_trim1 = new ItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect>(this)); private set => _trim1 = (ItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect>)value; }
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect> _trim2;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect> Trim2 { get => _trim2 ?? (_trim2 = new ItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect>(this)); private set => _trim2 = (ItemSet<Xbim.Ifc4.Interfaces.IIfcTrimmingSelect>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcBoolean _senseAgreement;
 		[EntityAttribute(4)]

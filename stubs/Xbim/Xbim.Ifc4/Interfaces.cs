@@ -235,49 +235,49 @@ namespace Xbim.Ifc4.Interfaces
 	[ExpressType("IfcWindowTypePartitioningEnum")]
 	public enum IfcWindowTypePartitioningEnum { SINGLE_PANEL, DOUBLE_PANEL_VERTICAL, DOUBLE_PANEL_HORIZONTAL, TRIPLE_PANEL_VERTICAL, TRIPLE_PANEL_BOTTOM, TRIPLE_PANEL_TOP, TRIPLE_PANEL_LEFT, TRIPLE_PANEL_RIGHT, TRIPLE_PANEL_HORIZONTAL, USERDEFINED, NOTDEFINED }
 
-	public partial interface IIfcAxis2Placement : IExpressSelectType { }
+	public partial interface IIfcAxis2Placement : IPersistEntity { }
 
-	public partial interface IIfcBooleanOperand : IExpressSelectType { }
+	public partial interface IIfcBooleanOperand : IPersistEntity { }
 
 	public partial interface IIfcColourOrFactor : IExpressSelectType { }
 
-	public partial interface IIfcCurveOrEdgeCurve : IExpressSelectType { }
+	public partial interface IIfcCurveOrEdgeCurve : IPersistEntity { }
 
-	public partial interface IIfcDefinitionSelect : IExpressSelectType { }
+	public partial interface IIfcDefinitionSelect : IPersistEntity { }
 
-	public partial interface IIfcDerivedMeasureValue : Xbim.Ifc4.Interfaces.IIfcValue { }
+	public partial interface IIfcDerivedMeasureValue : Xbim.Ifc4.Interfaces.IIfcValue, IExpressValueType { }
 
-	public partial interface IIfcGridPlacementDirectionSelect : IExpressSelectType { }
+	public partial interface IIfcGridPlacementDirectionSelect : IPersistEntity { }
 
-	public partial interface IIfcMaterialSelect : IExpressSelectType { }
+	public partial interface IIfcMaterialSelect : IPersistEntity { }
 
-	public partial interface IIfcMeasureValue : Xbim.Ifc4.Interfaces.IIfcValue { }
+	public partial interface IIfcMeasureValue : Xbim.Ifc4.Interfaces.IIfcValue, IExpressValueType { }
 
-	public partial interface IIfcObjectReferenceSelect : IExpressSelectType { }
+	public partial interface IIfcObjectReferenceSelect : IPersistEntity { }
 
 	public partial interface IIfcPresentationStyleSelect : IExpressSelectType { }
 
-	public partial interface IIfcProductSelect : IExpressSelectType { }
+	public partial interface IIfcProductSelect : IPersistEntity { }
 
 	public partial interface IIfcPropertySetDefinitionSelect : IExpressSelectType { }
 
-	public partial interface IIfcSimpleValue : Xbim.Ifc4.Interfaces.IIfcValue { }
+	public partial interface IIfcSimpleValue : Xbim.Ifc4.Interfaces.IIfcValue, IExpressValueType { }
 
-	public partial interface IIfcSpaceBoundarySelect : IExpressSelectType { }
+	public partial interface IIfcSpaceBoundarySelect : IPersistEntity { }
 
-	public partial interface IIfcSpecularHighlightSelect : IExpressSelectType { }
+	public partial interface IIfcSpecularHighlightSelect : IExpressValueType { }
 
-	public partial interface IIfcStyleAssignmentSelect : IExpressSelectType { }
+	public partial interface IIfcStyleAssignmentSelect : IPersistEntity { }
 
-	public partial interface IIfcSurfaceOrFaceSurface : IExpressSelectType { }
+	public partial interface IIfcSurfaceOrFaceSurface : IPersistEntity { }
 
-	public partial interface IIfcSurfaceStyleElementSelect : IExpressSelectType { }
+	public partial interface IIfcSurfaceStyleElementSelect : IPersistEntity { }
 
 	public partial interface IIfcTrimmingSelect : IExpressSelectType { }
 
-	public partial interface IIfcUnit : IExpressSelectType { }
+	public partial interface IIfcUnit : IPersistEntity { }
 
-	public partial interface IIfcValue : IExpressSelectType { }
+	public partial interface IIfcValue : IExpressValueType { }
 
 	public partial interface IIfcAddress : IPersistEntity, IIfcObjectReferenceSelect
 	{
@@ -461,8 +461,15 @@ namespace Xbim.Ifc4.Interfaces
 
 	public partial interface IIfcCompositeCurve : IIfcBoundedCurve
 	{
-		IItemSet<IPersistEntity> Segments { get; }
+		IItemSet<IIfcCompositeCurveSegment> Segments { get; }
 		Xbim.Ifc4.MeasureResource.IfcLogical SelfIntersect { get; set; }
+	}
+
+	public partial interface IIfcCompositeCurveSegment : IIfcGeometricRepresentationItem
+	{
+		Xbim.Ifc4.Interfaces.IfcTransitionCode Transition { get; set; }
+		Xbim.Ifc4.MeasureResource.IfcBoolean SameSense { get; set; }
+		IIfcCurve ParentCurve { get; set; }
 	}
 
 	public partial interface IIfcConic : IIfcCurve
@@ -679,9 +686,15 @@ namespace Xbim.Ifc4.Interfaces
 		Xbim.Ifc4.Interfaces.IfcDuctSegmentTypeEnum PredefinedType { get; set; }
 	}
 
+	public partial interface IIfcEdge : IIfcTopologicalRepresentationItem
+	{
+		IIfcVertex EdgeStart { get; set; }
+		IIfcVertex EdgeEnd { get; set; }
+	}
+
 	public partial interface IIfcEdgeLoop : IIfcLoop
 	{
-		IItemSet<IPersistEntity> EdgeList { get; }
+		IItemSet<IIfcOrientedEdge> EdgeList { get; }
 	}
 
 	public partial interface IIfcElectricApplianceType : IIfcFlowTerminalType
@@ -707,6 +720,9 @@ namespace Xbim.Ifc4.Interfaces
 		IEnumerable<IIfcRelReferencedInSpatialStructure> ReferencedInStructures { get; }
 		IEnumerable<IIfcRelConnectsPortToElement> HasPorts { get; }
 		IEnumerable<IIfcRelCoversBldgElements> HasCoverings { get; }
+		IEnumerable<IIfcRelInterferesElements> IsInterferedByElements { get; }
+		IEnumerable<IIfcRelInterferesElements> InterferesElements { get; }
+		IEnumerable<IIfcRelConnectsWithRealizingElements> IsConnectionRealization { get; }
 	}
 
 	public partial interface IIfcElementComponent : IIfcElement
@@ -1020,6 +1036,8 @@ namespace Xbim.Ifc4.Interfaces
 		Xbim.Ifc4.MeasureResource.IfcLabel? ObjectType { get; set; }
 		IEnumerable<IIfcRelDefinesByProperties> IsDefinedBy { get; }
 		IEnumerable<IIfcRelDefinesByType> IsTypedBy { get; }
+		IEnumerable<IIfcRelDefinesByObject> IsDeclaredBy { get; }
+		IEnumerable<IIfcRelDefinesByObject> Declares { get; }
 	}
 
 	public partial interface IIfcObjectDefinition : IIfcRoot, IIfcDefinitionSelect
@@ -1030,10 +1048,12 @@ namespace Xbim.Ifc4.Interfaces
 		IEnumerable<IIfcRelAssigns> HasAssignments { get; }
 		IEnumerable<IIfcRelNests> IsNestedBy { get; }
 		IEnumerable<IIfcRelNests> Nests { get; }
+		IEnumerable<IIfcRelDeclares> HasContext { get; }
 	}
 
 	public partial interface IIfcObjectPlacement : IPersistEntity
 	{
+		IEnumerable<IIfcProduct> PlacesObject { get; }
 	}
 
 	public partial interface IIfcOffsetCurve2D : IIfcCurve
@@ -1064,6 +1084,12 @@ namespace Xbim.Ifc4.Interfaces
 		Xbim.Ifc4.MeasureResource.IfcText? Description { get; set; }
 		IItemSet<IPersistEntity> Roles { get; }
 		IItemSet<IIfcAddress> Addresses { get; }
+	}
+
+	public partial interface IIfcOrientedEdge : IIfcEdge
+	{
+		IIfcEdge EdgeElement { get; set; }
+		Xbim.Ifc4.MeasureResource.IfcBoolean Orientation { get; set; }
 	}
 
 	public partial interface IIfcOutletType : IIfcFlowTerminalType
@@ -1303,7 +1329,14 @@ namespace Xbim.Ifc4.Interfaces
 	public partial interface IIfcPropertyEnumeratedValue : IIfcSimpleProperty
 	{
 		IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> EnumerationValues { get; }
-		IPersistEntity EnumerationReference { get; set; }
+		IIfcPropertyEnumeration EnumerationReference { get; set; }
+	}
+
+	public partial interface IIfcPropertyEnumeration : IIfcPropertyAbstraction
+	{
+		Xbim.Ifc4.MeasureResource.IfcLabel Name { get; set; }
+		IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> EnumerationValues { get; }
+		Xbim.Ifc4.Interfaces.IIfcUnit Unit { get; set; }
 	}
 
 	public partial interface IIfcPropertyListValue : IIfcSimpleProperty
@@ -1544,6 +1577,15 @@ namespace Xbim.Ifc4.Interfaces
 	{
 		IItemSet<IPersistEntity> RelatedControlElements { get; }
 		IIfcDistributionFlowElement RelatingFlowElement { get; set; }
+	}
+
+	public partial interface IIfcRelInterferesElements : IIfcRelConnects
+	{
+		IIfcElement RelatingElement { get; set; }
+		IIfcElement RelatedElement { get; set; }
+		IIfcConnectionGeometry InterferenceGeometry { get; set; }
+		Xbim.Ifc4.MeasureResource.IfcIdentifier? InterferenceType { get; set; }
+		bool? ImpliedOrder { get; set; }
 	}
 
 	public partial interface IIfcRelNests : IIfcRelDecomposes

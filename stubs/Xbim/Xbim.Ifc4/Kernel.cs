@@ -36,7 +36,7 @@ namespace Xbim.Ifc4.Kernel
 		[EntityAttribute(7, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? Phase { get => _phase; set => Set(v => _phase = v, _phase, value); }
 		private ItemSet<IIfcRepresentationContext> _representationContexts;
-		[EntityAttribute(8, true, true)]
+		[EntityAttribute(8, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcRepresentationContext> RepresentationContexts { get => _representationContexts ?? (_representationContexts = new ItemSet<IIfcRepresentationContext>(this)); private set => _representationContexts = (ItemSet<IIfcRepresentationContext>)value; }
 		private IIfcUnitAssignment _unitsInContext;
 		[EntityAttribute(9, true)]
@@ -58,6 +58,10 @@ namespace Xbim.Ifc4.Kernel
 		public IEnumerable<IIfcRelDefinesByProperties> IsDefinedBy => Inverse<IIfcRelDefinesByProperties>(r => r.RelatedObjects.Contains(this));
 		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelDefinesByType> IsTypedBy => Inverse<IIfcRelDefinesByType>(r => r.RelatedObjects.Contains(this));
+		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
+		public IEnumerable<IIfcRelDefinesByObject> IsDeclaredBy => Inverse<IIfcRelDefinesByObject>(r => r.RelatedObjects.Contains(this));
+		[EntityAttribute(-1, inverseOf: "RelatingObject")]
+		public IEnumerable<IIfcRelDefinesByObject> Declares => Inverse<IIfcRelDefinesByObject>(r => r.RelatingObject == this);
 	}
 
 	[ExpressType("IfcObjectDefinition")]
@@ -75,6 +79,8 @@ namespace Xbim.Ifc4.Kernel
 		public IEnumerable<IIfcRelNests> IsNestedBy => Inverse<IIfcRelNests>(r => r.RelatingObject == this);
 		[EntityAttribute(-1, inverseOf: "RelatedObjects")]
 		public IEnumerable<IIfcRelNests> Nests => Inverse<IIfcRelNests>(r => r.RelatedObjects.Contains(this));
+		[EntityAttribute(-1, inverseOf: "RelatedDefinitions")]
+		public IEnumerable<IIfcRelDeclares> HasContext => Inverse<IIfcRelDeclares>(r => r.RelatedDefinitions.Contains(this));
 	}
 
 	[ExpressType("IfcPreDefinedPropertySet")]
@@ -120,7 +126,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcPropertySet : Xbim.Ifc4.Kernel.IfcPropertySetDefinition, IIfcPropertySet
 	{
 		private ItemSet<IIfcProperty> _hasProperties;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcProperty> HasProperties { get => _hasProperties ?? (_hasProperties = new ItemSet<IIfcProperty>(this)); private set => _hasProperties = (ItemSet<IIfcProperty>)value; }
 	}
 
@@ -156,7 +162,7 @@ namespace Xbim.Ifc4.Kernel
 		[EntityAttribute(5)]
 		public IIfcObjectDefinition RelatingObject { get => _relatingObject; set => Set(v => _relatingObject = v, _relatingObject, value); }
 		private ItemSet<IIfcObjectDefinition> _relatedObjects;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcObjectDefinition> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<IIfcObjectDefinition>(this)); private set => _relatedObjects = (ItemSet<IIfcObjectDefinition>)value; }
 	}
 
@@ -164,7 +170,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcRelAssigns : Xbim.Ifc4.Kernel.IfcRelationship, IIfcRelAssigns
 	{
 		private ItemSet<IIfcObjectDefinition> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcObjectDefinition> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<IIfcObjectDefinition>(this)); private set => _relatedObjects = (ItemSet<IIfcObjectDefinition>)value; }
 		private Xbim.Ifc4.Interfaces.IfcObjectTypeEnum? _relatedObjectsType;
 		[EntityAttribute(6, true)]
@@ -183,7 +189,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcRelAssociates : Xbim.Ifc4.Kernel.IfcRelationship, IIfcRelAssociates
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect>(this)); private set => _relatedObjects = (ItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect>)value; }
 	}
 
@@ -199,7 +205,7 @@ namespace Xbim.Ifc4.Kernel
 		[EntityAttribute(5)]
 		public IIfcContext RelatingContext { get => _relatingContext; set => Set(v => _relatingContext = v, _relatingContext, value); }
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect> _relatedDefinitions;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect> RelatedDefinitions { get => _relatedDefinitions ?? (_relatedDefinitions = new ItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect>(this)); private set => _relatedDefinitions = (ItemSet<Xbim.Ifc4.Interfaces.IIfcDefinitionSelect>)value; }
 	}
 
@@ -217,7 +223,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcRelDefinesByObject : Xbim.Ifc4.Kernel.IfcRelDefines, IIfcRelDefinesByObject
 	{
 		private ItemSet<IIfcObject> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcObject> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<IIfcObject>(this)); private set => _relatedObjects = (ItemSet<IIfcObject>)value; }
 		private IIfcObject _relatingObject;
 		[EntityAttribute(6)]
@@ -228,7 +234,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcRelDefinesByProperties : Xbim.Ifc4.Kernel.IfcRelDefines, IIfcRelDefinesByProperties
 	{
 		private ItemSet<IIfcObjectDefinition> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcObjectDefinition> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<IIfcObjectDefinition>(this)); private set => _relatedObjects = (ItemSet<IIfcObjectDefinition>)value; }
 		private Xbim.Ifc4.Interfaces.IIfcPropertySetDefinitionSelect _relatingPropertyDefinition;
 		[EntityAttribute(6)]
@@ -239,7 +245,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcRelDefinesByType : Xbim.Ifc4.Kernel.IfcRelDefines, IIfcRelDefinesByType
 	{
 		private ItemSet<IIfcObject> _relatedObjects;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcObject> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<IIfcObject>(this)); private set => _relatedObjects = (ItemSet<IIfcObject>)value; }
 		private IIfcTypeObject _relatingType;
 		[EntityAttribute(6)]
@@ -253,7 +259,7 @@ namespace Xbim.Ifc4.Kernel
 		[EntityAttribute(5)]
 		public IIfcObjectDefinition RelatingObject { get => _relatingObject; set => Set(v => _relatingObject = v, _relatingObject, value); }
 		private ItemSet<IIfcObjectDefinition> _relatedObjects;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcObjectDefinition> RelatedObjects { get => _relatedObjects ?? (_relatedObjects = new ItemSet<IIfcObjectDefinition>(this)); private set => _relatedObjects = (ItemSet<IIfcObjectDefinition>)value; }
 	}
 
@@ -286,7 +292,7 @@ namespace Xbim.Ifc4.Kernel
 		[EntityAttribute(5, true)]
 		public Xbim.Ifc4.MeasureResource.IfcIdentifier? ApplicableOccurrence { get => _applicableOccurrence; set => Set(v => _applicableOccurrence = v, _applicableOccurrence, value); }
 		private ItemSet<IIfcPropertySetDefinition> _hasPropertySets;
-		[EntityAttribute(6, true, true)]
+		[EntityAttribute(6, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcPropertySetDefinition> HasPropertySets { get => _hasPropertySets ?? (_hasPropertySets = new ItemSet<IIfcPropertySetDefinition>(this)); private set => _hasPropertySets = (ItemSet<IIfcPropertySetDefinition>)value; }
 		[EntityAttribute(-1, inverseOf: "RelatingType")]
 		public IEnumerable<IIfcRelDefinesByType> Types => Inverse<IIfcRelDefinesByType>(r => r.RelatingType == this);
@@ -296,7 +302,7 @@ namespace Xbim.Ifc4.Kernel
 	public partial class IfcTypeProduct : Xbim.Ifc4.Kernel.IfcTypeObject, IIfcTypeProduct, Xbim.Ifc4.Kernel.IfcProductSelect
 	{
 		private ItemSet<IIfcRepresentationMap> _representationMaps;
-		[EntityAttribute(7, true, true)]
+		[EntityAttribute(7, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcRepresentationMap> RepresentationMaps { get => _representationMaps ?? (_representationMaps = new ItemSet<IIfcRepresentationMap>(this)); private set => _representationMaps = (ItemSet<IIfcRepresentationMap>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _tag;
 		[EntityAttribute(8, true)]

@@ -55,7 +55,7 @@ namespace Xbim.Ifc4.MaterialResource
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc4.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
 		private ItemSet<IIfcMaterialConstituent> _materialConstituents;
-		[EntityAttribute(3, true)]
+		[EntityAttribute(3, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcMaterialConstituent> MaterialConstituents { get => _materialConstituents ?? (_materialConstituents = new ItemSet<IIfcMaterialConstituent>(this)); private set => _materialConstituents = (ItemSet<IIfcMaterialConstituent>)value; }
 	}
 
@@ -96,7 +96,7 @@ namespace Xbim.Ifc4.MaterialResource
 	public partial class IfcMaterialLayerSet : Xbim.Ifc4.MaterialResource.IfcMaterialDefinition, IIfcMaterialLayerSet
 	{
 		private ItemSet<IIfcMaterialLayer> _materialLayers;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcMaterialLayer> MaterialLayers { get => _materialLayers ?? (_materialLayers = new ItemSet<IIfcMaterialLayer>(this)); private set => _materialLayers = (ItemSet<IIfcMaterialLayer>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _layerSetName;
 		[EntityAttribute(2, true)]
@@ -130,7 +130,7 @@ namespace Xbim.Ifc4.MaterialResource
 	public partial class IfcMaterialList : PersistEntity, IIfcMaterialList, Xbim.Ifc4.MaterialResource.IfcMaterialSelect
 	{
 		private ItemSet<IIfcMaterial> _materials;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcMaterial> Materials { get => _materials ?? (_materials = new ItemSet<IIfcMaterial>(this)); private set => _materials = (ItemSet<IIfcMaterial>)value; }
 	}
 

@@ -150,13 +150,13 @@ namespace Xbim.Ifc4.MeasureResource
 	[ExpressType("IfcCountMeasure")]
 	public partial struct IfcCountMeasure : IExpressValueType, Xbim.Ifc4.MeasureResource.IfcMeasureValue
 	{
-		private readonly long _value;
-		public IfcCountMeasure(long value) { _value = value; }
+		private readonly double _value;
+		public IfcCountMeasure(double value) { _value = value; }
 		public object Value => _value;
-		public Type UnderlyingSystemType => typeof(long);
-		public static implicit operator IfcCountMeasure(long value) => new IfcCountMeasure(value);
-		public static implicit operator long(IfcCountMeasure value) => value._value;
-		public override string ToString() => _value.ToString();
+		public Type UnderlyingSystemType => typeof(double);
+		public static implicit operator IfcCountMeasure(double value) => new IfcCountMeasure(value);
+		public static implicit operator double(IfcCountMeasure value) => value._value;
+		public override string ToString() => _value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	[ExpressType("IfcCurvatureMeasure")]
@@ -1358,7 +1358,7 @@ namespace Xbim.Ifc4.MeasureResource
 	public partial class IfcDerivedUnit : PersistEntity, IIfcDerivedUnit, Xbim.Ifc4.MeasureResource.IfcUnit
 	{
 		private ItemSet<IIfcDerivedUnitElement> _elements;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcDerivedUnitElement> Elements { get => _elements ?? (_elements = new ItemSet<IIfcDerivedUnitElement>(this)); private set => _elements = (ItemSet<IIfcDerivedUnitElement>)value; }
 		private Xbim.Ifc4.Interfaces.IfcDerivedUnitEnum _unitType;
 		[EntityAttribute(2)]
@@ -1451,7 +1451,7 @@ namespace Xbim.Ifc4.MeasureResource
 	public partial class IfcUnitAssignment : PersistEntity, IIfcUnitAssignment
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcUnit> _units;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcUnit> Units { get => _units ?? (_units = new ItemSet<Xbim.Ifc4.Interfaces.IIfcUnit>(this)); private set => _units = (ItemSet<Xbim.Ifc4.Interfaces.IIfcUnit>)value; }
 	}
 }

@@ -56,7 +56,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 	public partial class IfcPresentationStyleAssignment : PersistEntity, IIfcPresentationStyleAssignment, Xbim.Ifc4.PresentationAppearanceResource.IfcStyleAssignmentSelect
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect> _styles;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect> Styles { get => _styles ?? (_styles = new ItemSet<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect>(this)); private set => _styles = (ItemSet<Xbim.Ifc4.Interfaces.IIfcPresentationStyleSelect>)value; }
 	}
 
@@ -67,7 +67,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 		[EntityAttribute(1, true)]
 		public IIfcRepresentationItem Item { get => _item; set => Set(v => _item = v, _item, value); }
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcStyleAssignmentSelect> _styles;
-		[EntityAttribute(2, false, true)]
+		[EntityAttribute(2, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcStyleAssignmentSelect> Styles { get => _styles ?? (_styles = new ItemSet<Xbim.Ifc4.Interfaces.IIfcStyleAssignmentSelect>(this)); private set => _styles = (ItemSet<Xbim.Ifc4.Interfaces.IIfcStyleAssignmentSelect>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _name;
 		[EntityAttribute(3, true)]
@@ -81,7 +81,7 @@ namespace Xbim.Ifc4.PresentationAppearanceResource
 		[EntityAttribute(2)]
 		public Xbim.Ifc4.Interfaces.IfcSurfaceSide Side { get => _side; set => Set(v => _side = v, _side, value); }
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect> _styles;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect> Styles { get => _styles ?? (_styles = new ItemSet<Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect>(this)); private set => _styles = (ItemSet<Xbim.Ifc4.Interfaces.IIfcSurfaceStyleElementSelect>)value; }
 	}
 

@@ -79,6 +79,12 @@ namespace Xbim.Ifc4.ProductExtension
 		public IEnumerable<IIfcRelConnectsPortToElement> HasPorts => Inverse<IIfcRelConnectsPortToElement>(r => r.RelatedElement == this);
 		[EntityAttribute(-1, inverseOf: "RelatingBuildingElement")]
 		public IEnumerable<IIfcRelCoversBldgElements> HasCoverings => Inverse<IIfcRelCoversBldgElements>(r => r.RelatingBuildingElement == this);
+		[EntityAttribute(-1, inverseOf: "RelatedElement")]
+		public IEnumerable<IIfcRelInterferesElements> IsInterferedByElements => Inverse<IIfcRelInterferesElements>(r => r.RelatedElement == this);
+		[EntityAttribute(-1, inverseOf: "RelatingElement")]
+		public IEnumerable<IIfcRelInterferesElements> InterferesElements => Inverse<IIfcRelInterferesElements>(r => r.RelatingElement == this);
+		[EntityAttribute(-1, inverseOf: "RealizingElements")]
+		public IEnumerable<IIfcRelConnectsWithRealizingElements> IsConnectionRealization => Inverse<IIfcRelConnectsWithRealizingElements>(r => r.RealizingElements.Contains(this));
 	}
 
 	[ExpressType("IfcElementComponent")]
@@ -98,7 +104,7 @@ namespace Xbim.Ifc4.ProductExtension
 		[EntityAttribute(5, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? MethodOfMeasurement { get => _methodOfMeasurement; set => Set(v => _methodOfMeasurement = v, _methodOfMeasurement, value); }
 		private ItemSet<IIfcPhysicalQuantity> _quantities;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcPhysicalQuantity> Quantities { get => _quantities ?? (_quantities = new ItemSet<IIfcPhysicalQuantity>(this)); private set => _quantities = (ItemSet<IIfcPhysicalQuantity>)value; }
 	}
 
@@ -136,13 +142,13 @@ namespace Xbim.Ifc4.ProductExtension
 	public partial class IfcGrid : Xbim.Ifc4.Kernel.IfcProduct, IIfcGrid
 	{
 		private ItemSet<IIfcGridAxis> _uAxes;
-		[EntityAttribute(8, false, true)]
+		[EntityAttribute(8, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcGridAxis> UAxes { get => _uAxes ?? (_uAxes = new ItemSet<IIfcGridAxis>(this)); private set => _uAxes = (ItemSet<IIfcGridAxis>)value; }
 		private ItemSet<IIfcGridAxis> _vAxes;
-		[EntityAttribute(9, false, true)]
+		[EntityAttribute(9, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcGridAxis> VAxes { get => _vAxes ?? (_vAxes = new ItemSet<IIfcGridAxis>(this)); private set => _vAxes = (ItemSet<IIfcGridAxis>)value; }
 		private ItemSet<IIfcGridAxis> _wAxes;
-		[EntityAttribute(10, true, true)]
+		[EntityAttribute(10, true, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<IIfcGridAxis> WAxes { get => _wAxes ?? (_wAxes = new ItemSet<IIfcGridAxis>(this)); private set => _wAxes = (ItemSet<IIfcGridAxis>)value; }
 		private Xbim.Ifc4.Interfaces.IfcGridTypeEnum? _predefinedType;
 		[EntityAttribute(11, true)]
@@ -253,7 +259,7 @@ namespace Xbim.Ifc4.ProductExtension
 	public partial class IfcRelConnectsWithRealizingElements : Xbim.Ifc4.ProductExtension.IfcRelConnectsElements, IIfcRelConnectsWithRealizingElements
 	{
 		private ItemSet<IIfcElement> _realizingElements;
-		[EntityAttribute(8, false, true)]
+		[EntityAttribute(8, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcElement> RealizingElements { get => _realizingElements ?? (_realizingElements = new ItemSet<IIfcElement>(this)); private set => _realizingElements = (ItemSet<IIfcElement>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLabel? _connectionType;
 		[EntityAttribute(9, true)]
@@ -264,7 +270,7 @@ namespace Xbim.Ifc4.ProductExtension
 	public partial class IfcRelContainedInSpatialStructure : Xbim.Ifc4.Kernel.IfcRelConnects, IIfcRelContainedInSpatialStructure
 	{
 		private ItemSet<IIfcProduct> _relatedElements;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcProduct> RelatedElements { get => _relatedElements ?? (_relatedElements = new ItemSet<IIfcProduct>(this)); private set => _relatedElements = (ItemSet<IIfcProduct>)value; }
 		private IIfcSpatialElement _relatingStructure;
 		[EntityAttribute(6)]
@@ -282,6 +288,26 @@ namespace Xbim.Ifc4.ProductExtension
 		public IIfcElement RelatedBuildingElement { get => _relatedBuildingElement; set => Set(v => _relatedBuildingElement = v, _relatedBuildingElement, value); }
 	}
 
+	[ExpressType("IfcRelInterferesElements")]
+	public partial class IfcRelInterferesElements : Xbim.Ifc4.Kernel.IfcRelConnects, IIfcRelInterferesElements
+	{
+		private IIfcElement _relatingElement;
+		[EntityAttribute(5)]
+		public IIfcElement RelatingElement { get => _relatingElement; set => Set(v => _relatingElement = v, _relatingElement, value); }
+		private IIfcElement _relatedElement;
+		[EntityAttribute(6)]
+		public IIfcElement RelatedElement { get => _relatedElement; set => Set(v => _relatedElement = v, _relatedElement, value); }
+		private IIfcConnectionGeometry _interferenceGeometry;
+		[EntityAttribute(7, true)]
+		public IIfcConnectionGeometry InterferenceGeometry { get => _interferenceGeometry; set => Set(v => _interferenceGeometry = v, _interferenceGeometry, value); }
+		private Xbim.Ifc4.MeasureResource.IfcIdentifier? _interferenceType;
+		[EntityAttribute(8, true)]
+		public Xbim.Ifc4.MeasureResource.IfcIdentifier? InterferenceType { get => _interferenceType; set => Set(v => _interferenceType = v, _interferenceType, value); }
+		private bool? _impliedOrder;
+		[EntityAttribute(9)]
+		public bool? ImpliedOrder { get => _impliedOrder; set => Set(v => _impliedOrder = v, _impliedOrder, value); }
+	}
+
 	[ExpressType("IfcRelProjectsElement")]
 	public partial class IfcRelProjectsElement : Xbim.Ifc4.Kernel.IfcRelDecomposes, IIfcRelProjectsElement
 	{
@@ -297,7 +323,7 @@ namespace Xbim.Ifc4.ProductExtension
 	public partial class IfcRelReferencedInSpatialStructure : Xbim.Ifc4.Kernel.IfcRelConnects, IIfcRelReferencedInSpatialStructure
 	{
 		private ItemSet<IIfcProduct> _relatedElements;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcProduct> RelatedElements { get => _relatedElements ?? (_relatedElements = new ItemSet<IIfcProduct>(this)); private set => _relatedElements = (ItemSet<IIfcProduct>)value; }
 		private IIfcSpatialElement _relatingStructure;
 		[EntityAttribute(6)]
@@ -311,7 +337,7 @@ namespace Xbim.Ifc4.ProductExtension
 		[EntityAttribute(5)]
 		public IIfcSystem RelatingSystem { get => _relatingSystem; set => Set(v => _relatingSystem = v, _relatingSystem, value); }
 		private ItemSet<IIfcSpatialElement> _relatedBuildings;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcSpatialElement> RelatedBuildings { get => _relatedBuildings ?? (_relatedBuildings = new ItemSet<IIfcSpatialElement>(this)); private set => _relatedBuildings = (ItemSet<IIfcSpatialElement>)value; }
 	}
 

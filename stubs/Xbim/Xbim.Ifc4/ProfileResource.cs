@@ -19,7 +19,7 @@ namespace Xbim.Ifc4.ProfileResource
 	public partial class IfcArbitraryProfileDefWithVoids : Xbim.Ifc4.ProfileResource.IfcArbitraryClosedProfileDef, IIfcArbitraryProfileDefWithVoids
 	{
 		private ItemSet<IIfcCurve> _innerCurves;
-		[EntityAttribute(4, false, true)]
+		[EntityAttribute(4, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcCurve> InnerCurves { get => _innerCurves ?? (_innerCurves = new ItemSet<IIfcCurve>(this)); private set => _innerCurves = (ItemSet<IIfcCurve>)value; }
 	}
 

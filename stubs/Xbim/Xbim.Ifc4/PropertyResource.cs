@@ -16,7 +16,7 @@ namespace Xbim.Ifc4.PropertyResource
 		[EntityAttribute(3)]
 		public Xbim.Ifc4.MeasureResource.IfcIdentifier UsageName { get => _usageName; set => Set(v => _usageName = v, _usageName, value); }
 		private ItemSet<IIfcProperty> _hasProperties;
-		[EntityAttribute(4, false, true)]
+		[EntityAttribute(4, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcProperty> HasProperties { get => _hasProperties ?? (_hasProperties = new ItemSet<IIfcProperty>(this)); private set => _hasProperties = (ItemSet<IIfcProperty>)value; }
 	}
 
@@ -61,18 +61,32 @@ namespace Xbim.Ifc4.PropertyResource
 	public partial class IfcPropertyEnumeratedValue : Xbim.Ifc4.PropertyResource.IfcSimpleProperty, IIfcPropertyEnumeratedValue
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcValue> _enumerationValues;
-		[EntityAttribute(3, true)]
+		[EntityAttribute(3, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> EnumerationValues { get => _enumerationValues ?? (_enumerationValues = new ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>(this)); private set => _enumerationValues = (ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>)value; }
-		private IPersistEntity _enumerationReference;
+		private IIfcPropertyEnumeration _enumerationReference;
 		[EntityAttribute(4, true)]
-		public IPersistEntity EnumerationReference { get => _enumerationReference; set => Set(v => _enumerationReference = v, _enumerationReference, value); }
+		public IIfcPropertyEnumeration EnumerationReference { get => _enumerationReference; set => Set(v => _enumerationReference = v, _enumerationReference, value); }
+	}
+
+	[ExpressType("IfcPropertyEnumeration")]
+	public partial class IfcPropertyEnumeration : Xbim.Ifc4.PropertyResource.IfcPropertyAbstraction, IIfcPropertyEnumeration
+	{
+		private Xbim.Ifc4.MeasureResource.IfcLabel _name;
+		[EntityAttribute(1)]
+		public Xbim.Ifc4.MeasureResource.IfcLabel Name { get => _name; set => Set(v => _name = v, _name, value); }
+		private ItemSet<Xbim.Ifc4.Interfaces.IIfcValue> _enumerationValues;
+		[EntityAttribute(2, IsEnumerable = true, MinCardinality = new[] { 1 })]
+		public IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> EnumerationValues { get => _enumerationValues ?? (_enumerationValues = new ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>(this)); private set => _enumerationValues = (ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>)value; }
+		private Xbim.Ifc4.Interfaces.IIfcUnit _unit;
+		[EntityAttribute(3, true)]
+		public Xbim.Ifc4.Interfaces.IIfcUnit Unit { get => _unit; set => Set(v => _unit = v, _unit, value); }
 	}
 
 	[ExpressType("IfcPropertyListValue")]
 	public partial class IfcPropertyListValue : Xbim.Ifc4.PropertyResource.IfcSimpleProperty, IIfcPropertyListValue
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcValue> _listValues;
-		[EntityAttribute(3, true)]
+		[EntityAttribute(3, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> ListValues { get => _listValues ?? (_listValues = new ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>(this)); private set => _listValues = (ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>)value; }
 		private Xbim.Ifc4.Interfaces.IIfcUnit _unit;
 		[EntityAttribute(4, true)]
@@ -105,10 +119,10 @@ namespace Xbim.Ifc4.PropertyResource
 	public partial class IfcPropertyTableValue : Xbim.Ifc4.PropertyResource.IfcSimpleProperty, IIfcPropertyTableValue
 	{
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcValue> _definingValues;
-		[EntityAttribute(3, true)]
+		[EntityAttribute(3, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> DefiningValues { get => _definingValues ?? (_definingValues = new ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>(this)); private set => _definingValues = (ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>)value; }
 		private ItemSet<Xbim.Ifc4.Interfaces.IIfcValue> _definedValues;
-		[EntityAttribute(4, true)]
+		[EntityAttribute(4, true, IsEnumerable = true, MinCardinality = new[] { 0 })]
 		public IItemSet<Xbim.Ifc4.Interfaces.IIfcValue> DefinedValues { get => _definedValues ?? (_definedValues = new ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>(this)); private set => _definedValues = (ItemSet<Xbim.Ifc4.Interfaces.IIfcValue>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcText? _expression;
 		[EntityAttribute(5, true)]

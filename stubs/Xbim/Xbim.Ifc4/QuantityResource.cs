@@ -11,7 +11,7 @@ namespace Xbim.Ifc4.QuantityResource
 	public partial class IfcPhysicalComplexQuantity : Xbim.Ifc4.QuantityResource.IfcPhysicalQuantity, IIfcPhysicalComplexQuantity
 	{
 		private ItemSet<IIfcPhysicalQuantity> _hasQuantities;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcPhysicalQuantity> HasQuantities { get => _hasQuantities ?? (_hasQuantities = new ItemSet<IIfcPhysicalQuantity>(this)); private set => _hasQuantities = (ItemSet<IIfcPhysicalQuantity>)value; }
 		private Xbim.Ifc4.MeasureResource.IfcLabel _discrimination;
 		[EntityAttribute(4)]

@@ -76,7 +76,7 @@ namespace Xbim.Ifc4.RepresentationResource
 		[EntityAttribute(2, true)]
 		public Xbim.Ifc4.MeasureResource.IfcText? Description { get => _description; set => Set(v => _description = v, _description, value); }
 		private ItemSet<IIfcRepresentation> _representations;
-		[EntityAttribute(3, false, true)]
+		[EntityAttribute(3, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcRepresentation> Representations { get => _representations ?? (_representations = new ItemSet<IIfcRepresentation>(this)); private set => _representations = (ItemSet<IIfcRepresentation>)value; }
 		[EntityAttribute(-1, inverseOf: "Representation")]
 		public IEnumerable<IIfcProduct> ShapeOfProduct => Inverse<IIfcProduct>(r => r.Representation == this);
@@ -95,7 +95,7 @@ namespace Xbim.Ifc4.RepresentationResource
 		[EntityAttribute(3, true)]
 		public Xbim.Ifc4.MeasureResource.IfcLabel? RepresentationType { get => _representationType; set => Set(v => _representationType = v, _representationType, value); }
 		private ItemSet<IIfcRepresentationItem> _items;
-		[EntityAttribute(4)]
+		[EntityAttribute(4, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcRepresentationItem> Items { get => _items ?? (_items = new ItemSet<IIfcRepresentationItem>(this)); private set => _items = (ItemSet<IIfcRepresentationItem>)value; }
 		[EntityAttribute(-1, inverseOf: "Representations")]
 		public IEnumerable<IIfcProductRepresentation> OfProductRepresentation => Inverse<IIfcProductRepresentation>(r => r.Representations.Contains(this));

@@ -167,7 +167,7 @@ namespace Xbim.Ifc4.SharedBldgElements
 		[EntityAttribute(5)]
 		public IIfcElement RelatingBuildingElement { get => _relatingBuildingElement; set => Set(v => _relatingBuildingElement = v, _relatingBuildingElement, value); }
 		private ItemSet<IIfcCovering> _relatedCoverings;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcCovering> RelatedCoverings { get => _relatedCoverings ?? (_relatedCoverings = new ItemSet<IIfcCovering>(this)); private set => _relatedCoverings = (ItemSet<IIfcCovering>)value; }
 	}
 
@@ -178,7 +178,7 @@ namespace Xbim.Ifc4.SharedBldgElements
 		[EntityAttribute(5)]
 		public IIfcSpace RelatingSpace { get => _relatingSpace; set => Set(v => _relatingSpace = v, _relatingSpace, value); }
 		private ItemSet<IIfcCovering> _relatedCoverings;
-		[EntityAttribute(6, false, true)]
+		[EntityAttribute(6, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcCovering> RelatedCoverings { get => _relatedCoverings ?? (_relatedCoverings = new ItemSet<IIfcCovering>(this)); private set => _relatedCoverings = (ItemSet<IIfcCovering>)value; }
 	}
 

@@ -87,7 +87,7 @@ namespace Xbim.Ifc4.SharedBldgServiceElements
 	public partial class IfcRelFlowControlElements : Xbim.Ifc4.Kernel.IfcRelConnects, IIfcRelFlowControlElements
 	{
 		private ItemSet<IPersistEntity> _relatedControlElements;
-		[EntityAttribute(5, false, true)]
+		[EntityAttribute(5, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IPersistEntity> RelatedControlElements { get => _relatedControlElements ?? (_relatedControlElements = new ItemSet<IPersistEntity>(this)); private set => _relatedControlElements = (ItemSet<IPersistEntity>)value; }
 		private IIfcDistributionFlowElement _relatingFlowElement;
 		[EntityAttribute(6)]

@@ -16,23 +16,34 @@ namespace Xbim.Ifc4.TopologyResource
 	public partial class IfcConnectedFaceSet : Xbim.Ifc4.TopologyResource.IfcTopologicalRepresentationItem, IIfcConnectedFaceSet
 	{
 		private ItemSet<IIfcFace> _cfsFaces;
-		[EntityAttribute(1, false, true)]
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcFace> CfsFaces { get => _cfsFaces ?? (_cfsFaces = new ItemSet<IIfcFace>(this)); private set => _cfsFaces = (ItemSet<IIfcFace>)value; }
+	}
+
+	[ExpressType("IfcEdge")]
+	public partial class IfcEdge : Xbim.Ifc4.TopologyResource.IfcTopologicalRepresentationItem, IIfcEdge
+	{
+		private IIfcVertex _edgeStart;
+		[EntityAttribute(1)]
+		public IIfcVertex EdgeStart { get => _edgeStart; set => Set(v => _edgeStart = v, _edgeStart, value); }
+		private IIfcVertex _edgeEnd;
+		[EntityAttribute(2)]
+		public IIfcVertex EdgeEnd { get => _edgeEnd; set => Set(v => _edgeEnd = v, _edgeEnd, value); }
 	}
 
 	[ExpressType("IfcEdgeLoop")]
 	public partial class IfcEdgeLoop : Xbim.Ifc4.TopologyResource.IfcLoop, IIfcEdgeLoop
 	{
-		private ItemSet<IPersistEntity> _edgeList;
-		[EntityAttribute(1, false, true)]
-		public IItemSet<IPersistEntity> EdgeList { get => _edgeList ?? (_edgeList = new ItemSet<IPersistEntity>(this)); private set => _edgeList = (ItemSet<IPersistEntity>)value; }
+		private ItemSet<IIfcOrientedEdge> _edgeList;
+		[EntityAttribute(1, false, true, IsEnumerable = true, MinCardinality = new[] { 1 })]
+		public IItemSet<IIfcOrientedEdge> EdgeList { get => _edgeList ?? (_edgeList = new ItemSet<IIfcOrientedEdge>(this)); private set => _edgeList = (ItemSet<IIfcOrientedEdge>)value; }
 	}
 
 	[ExpressType("IfcFace")]
 	public partial class IfcFace : Xbim.Ifc4.TopologyResource.IfcTopologicalRepresentationItem, IIfcFace
 	{
 		private ItemSet<IIfcFaceBound> _bounds;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcFaceBound> Bounds { get => _bounds ?? (_bounds = new ItemSet<IIfcFaceBound>(this)); private set => _bounds = (ItemSet<IIfcFaceBound>)value; }
 	}
 
@@ -68,11 +79,23 @@ namespace Xbim.Ifc4.TopologyResource
 	{
 	}
 
+	[ExpressType("IfcOrientedEdge")]
+	[DerivedAttributes(1, 2)]
+	public partial class IfcOrientedEdge : Xbim.Ifc4.TopologyResource.IfcEdge, IIfcOrientedEdge
+	{
+		private IIfcEdge _edgeElement;
+		[EntityAttribute(3)]
+		public IIfcEdge EdgeElement { get => _edgeElement; set => Set(v => _edgeElement = v, _edgeElement, value); }
+		private Xbim.Ifc4.MeasureResource.IfcBoolean _orientation;
+		[EntityAttribute(4)]
+		public Xbim.Ifc4.MeasureResource.IfcBoolean Orientation { get => _orientation; set => Set(v => _orientation = v, _orientation, value); }
+	}
+
 	[ExpressType("IfcPolyLoop")]
 	public partial class IfcPolyLoop : Xbim.Ifc4.TopologyResource.IfcLoop, IIfcPolyLoop
 	{
 		private ItemSet<IIfcCartesianPoint> _polygon;
-		[EntityAttribute(1)]
+		[EntityAttribute(1, IsEnumerable = true, MinCardinality = new[] { 1 })]
 		public IItemSet<IIfcCartesianPoint> Polygon { get => _polygon ?? (_polygon = new ItemSet<IIfcCartesianPoint>(this)); private set => _polygon = (ItemSet<IIfcCartesianPoint>)value; }
 	}
 

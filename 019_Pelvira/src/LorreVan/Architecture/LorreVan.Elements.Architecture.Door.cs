@@ -197,7 +197,7 @@ namespace LorreVan.Architecture
                 Property widthP = this.Properties["Width"];
                 // The fallback is the local X size, converted from the project length unit into
                 // the unit of the Width property.
-                double width = Internal.UnitConverter.ConvertValue(this.LocalSize.X, this.Model.Project.DefaultUnits.DefaultLengthUnit, widthP.Unit);
+                double width = UnitConverter.ConvertValue(this.LocalSize.X, this.Model.Project.DefaultUnits.DefaultLengthUnit, widthP.Unit);
                 return widthP.GetValue<double>(width);
             }
         }
@@ -211,7 +211,7 @@ namespace LorreVan.Architecture
             {
                 Property heightP = this.Properties["Height"];
                 // The height falls back to the local Z size, converted the same way as the width.
-                double height = Internal.UnitConverter.ConvertValue(this.LocalSize.Z, this.Model.Project.DefaultUnits.DefaultLengthUnit, heightP.Unit);
+                double height = UnitConverter.ConvertValue(this.LocalSize.Z, this.Model.Project.DefaultUnits.DefaultLengthUnit, heightP.Unit);
                 return heightP.GetValue<double>(height);
             }
         }

@@ -89,7 +89,7 @@ namespace LorreVan.Architecture
                     Vector3d dirSt = new Vector3d();
 
                     if (axis.GetNormalPoint(ptOnFp, out ptSt, new Tolerance(this.Project.Precision)) &&
-                        axis.GetFirstDeriv(ptSt.Point(), ref dirSt))
+                        axis.GetFirstDeriv(ptSt.Point(), out dirSt))
                     {
                         return dirSt.GetNormal();
                     }

@@ -45,7 +45,7 @@ namespace LorreVan.Architecture
 
         internal IfcPlate Native
         {
-            get { return _NativeIfcObject as IfcPlate; }
+            get { return m_NativeIfcObject as IfcPlate; }
         }
 
         protected IfcPlateType Template

@@ -173,7 +173,7 @@ namespace LorreVan.Architecture
 					{
 						// Other partitionings get one slab over the whole opening, 0.1 m deep in
 						// project units, and their panel property sets are not attached.
-						Unit uomMeters = new Unit(model, UnitName.Meters, UnitPrefix.None);
+						UnitOfMeasure uomMeters = new UnitOfMeasure(model, UnitName.Meters, UnitPrefix.None);
 
 						depth = UnitConverter.ConvertValue(0.1, Project.DefaultUnits.DefaultLengthUnit, uomMeters);
 

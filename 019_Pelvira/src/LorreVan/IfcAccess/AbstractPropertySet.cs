@@ -74,7 +74,7 @@ namespace LorreVan.IfcAccess
         /// <param name="value">Value of property</param>
         /// <param name="unit">Property value unit</param>
         /// <returns>Set property</returns>
-        internal abstract AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, Internal.Unit unit = null);
+        internal abstract AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, UnitOfMeasure unit = null);
 
         /// <summary>
         /// Remove property

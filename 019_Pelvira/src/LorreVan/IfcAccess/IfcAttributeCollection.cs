@@ -18,7 +18,7 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения значения атрибута.
         /// </summary>
-        public Internal.Unit Unit { get; internal set; }
+        public UnitOfMeasure Unit { get; internal set; }
 
         /// <summary>
         /// Значение свойства.
@@ -87,7 +87,7 @@ namespace LorreVan.IfcAccess
                 var eName = ifcProperty.PropertyInfo.Name;
                 object outValue = null;
                 var outValObj = ifcProperty.PropertyInfo.GetValue(sourceObj, null);
-                Internal.Unit unitOfMeasure = null;
+                UnitOfMeasure unitOfMeasure = null;
 
                 if (outValObj == null)
                 {

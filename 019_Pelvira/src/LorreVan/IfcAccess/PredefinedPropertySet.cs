@@ -137,7 +137,7 @@ namespace LorreVan.IfcAccess
                 owner.GetType().Name, propertyName));
         }
 
-        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, Internal.Unit unit = null)
+        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, UnitOfMeasure unit = null)
         {
             PropertyInfo prop;
             if (HasProperty(propertyName, out prop))

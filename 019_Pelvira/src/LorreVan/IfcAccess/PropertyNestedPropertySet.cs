@@ -42,7 +42,7 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Children are read-only through this set; edit them through the owning composite.
         /// </summary>
-        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, Internal.Unit unit = null)
+        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, UnitOfMeasure unit = null)
         {
             throw new NotSupportedException();
         }

@@ -117,7 +117,7 @@ namespace LorreVan.IfcAccess
         /// <param name="value">Значение свойства</param>
         /// <param name="unit">Единица измерения, в которой задается свойство; если не задана, то используется единица измерения в медели</param>
         /// <returns>Созданный или уже существовавший объект типа SingleValueProperty</returns>
-        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, Unit unit = null)
+        internal override AbstractProperty SetSingleValueProperty(string propertyName, IIfcValue value, UnitOfMeasure unit = null)
         {
             SingleValueProperty singlePropertyForName;                        
             

@@ -83,7 +83,7 @@ namespace LorreVan.IfcAccess
                 return null;
         }
 
-        internal override AbstractProperty SetSingleValueProperty(string quantityName, IIfcValue value, Unit unit = null)
+        internal override AbstractProperty SetSingleValueProperty(string quantityName, IIfcValue value, UnitOfMeasure unit = null)
         {
             // The type is checked before removal, so an unsupported value throws while the old
             // quantity is still there. A null value throws here as well.

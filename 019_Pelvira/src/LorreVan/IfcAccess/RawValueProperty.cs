@@ -52,7 +52,7 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public override Internal.Unit Unit
+        public override UnitOfMeasure Unit
         {
             get
             {

@@ -31,6 +31,6 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public abstract Unit Unit { get; internal set; }
+        public abstract UnitOfMeasure Unit { get; internal set; }
     }
 }

@@ -45,13 +45,13 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public override Unit Unit
+        public override UnitOfMeasure Unit
         {
             get
             {
                 // A unit set explicitly on the IFC property wins. Otherwise the project's default
                 // unit for the value's type is used, so null comes back only when neither exists.
-                Unit result = Native.Unit != null ? new Unit(Model, Native.Unit) : null;
+                UnitOfMeasure result = Native.Unit != null ? new UnitOfMeasure(Model, Native.Unit) : null;
                 if (result == null)
                 {
                     result = Model.Project.DefaultUnits.GetDefaultProjectUnitFor(this.Value);

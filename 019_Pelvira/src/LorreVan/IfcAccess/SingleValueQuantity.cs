@@ -59,11 +59,11 @@ namespace LorreVan.IfcAccess
             }
         }
         
-        public override Unit Unit
+        public override UnitOfMeasure Unit
         {
             get
             {
-                Unit result = Native.Unit != null ? new Unit(Model, Native.Unit) : null;
+                UnitOfMeasure result = Native.Unit != null ? new UnitOfMeasure(Model, Native.Unit) : null;
                 if (result == null)
                 {
                     result = Model.Project.DefaultUnits.GetDefaultProjectUnitFor(this.Value);
@@ -74,7 +74,7 @@ namespace LorreVan.IfcAccess
             {
                 // A null value re-applies the current unit, explicit or project default. This
                 // writes the default onto the quantity explicitly.
-                Unit unit = value ?? Unit;
+                UnitOfMeasure unit = value ?? Unit;
                 // Quantities accept only named units. Any other unit kind is rejected before
                 // anything is written.
                 if (unit.Native is Xbim.Ifc4.MeasureResource.IfcNamedUnit == false)

@@ -77,7 +77,7 @@ namespace LorreVan.IfcAccess
         /// <summary>
         /// Единица измерения свойства.
         /// </summary>
-        public override Unit Unit
+        public override UnitOfMeasure Unit
         {
             // Enum values carry no unit.
             get { return null; }

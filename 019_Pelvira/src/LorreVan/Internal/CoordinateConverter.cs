@@ -463,7 +463,7 @@ namespace LorreVan.Internal
                 /// <summary>
                 /// The copy constructor keeps the caller's block unchanged.
                 /// </summary>
-                public BoundBlockTransformer(BoundBlock b) : base(new BoundBlock(b: b))
+                public BoundBlockTransformer(BoundBlock b) : base(new BoundBlock(b))
                 {
                 }
 

@@ -70,7 +70,7 @@ namespace LorreVan.Internal
         public static IIfcBoundedCurve BoundedCurve(Model model, Polyline3d polyline, bool plane = false)
         {
             var points = polyline.Points.ToList();
-            if (polyline.IsClosed && points.Count > 1 && !points.First().IsEqualTo(points.Last()))
+            if (polyline.IsClosed() && points.Count > 1 && !points.First().IsEqualTo(points.Last()))
                 points.Add(points.First());
             return New(model, f => f.Polyline(p => p.Points.AddRange(points.Select(pt => CartesianPoint(model, pt, !plane)))));
         }
@@ -215,7 +215,7 @@ namespace LorreVan.Internal
         /// An empty shape representation of the given type and identifier; its context is set when
         /// the model is saved.
         /// </summary>
-        public static IIfcShapeRepresentation ShapeRepresentation(Model model, Representation.RepresentationType repType, Representation.RepresentationId repId)
+        internal static IIfcShapeRepresentation ShapeRepresentation(Model model, Representation.RepresentationType repType, Representation.RepresentationId repId)
             => New(model, f => f.ShapeRepresentation(r =>
             {
                 r.RepresentationType = (string)repType;
@@ -365,7 +365,7 @@ namespace LorreVan.Internal
                 r.RelatingElement = element;
             }));
 
-        public static IIfcRelFillsElement RelFillsElement(Model model, MaterialElement element, Opening opening)
+        public static IIfcRelFillsElement RelFillsElement(Model model, MaterialElement element, Architecture.Opening opening)
             => New(model, f => f.RelFillsElement(r =>
             {
                 r.RelatedBuildingElement = (IIfcElement)element.Native;

@@ -60,5 +60,25 @@ namespace LorreVan.Internal
             }
             return contour;
         }
+            /// <summary>
+        /// The contour of a profile in its own coordinates: an arbitrary closed profile's curves,
+        /// a rectangle or a circle centred on the origin; null for other kinds of profile.
+        /// </summary>
+        private static Contour GetContourCore(IIfcProfileDef profile)
+        {
+            switch (profile)
+            {
+                case IIfcArbitraryClosedProfileDef arbitrary:
+                    return arbitrary.Contour();
+                case IIfcRectangleProfileDef rectangle:
+                    double x = rectangle.XDim / 2.0, y = rectangle.YDim / 2.0;
+                    var outer = Polyline3d.CreateRectangle(new Point3d(-x, -y, 0), new Point3d(x, y, 0));
+                    return new Contour(outer);
+                case IIfcCircleProfileDef circle:
+                    return new Contour(new Polyline3d(new CircArc3d(Point3d.Origin, Vector3d.ZAxis, circle.Radius)));
+                default:
+                    return null;
+            }
+        }
     }
 }

@@ -107,7 +107,7 @@ namespace LorreVan.Internal
                 pSetDef.Name = qSetName;
                 if (elem is IIfcObject)
                 {
-                    var relDef = IfcCreator.RelDefinesByType(_model, pSetDef);
+                    var relDef = IfcCreator.RelDefinesByProperties(_model, pSetDef);
                     DefineByProperties(elem as IIfcObject, relDef);
                 }
                 else if (elem is IIfcTypeObject)

@@ -300,6 +300,17 @@ namespace LorreVan.Internal
             return result;
         }
 
+        /// <summary>
+        /// The extruded solid of a representation item: the item itself, or the one found in a
+        /// boolean clipping; otherwise null.
+        /// </summary>
+        internal static IIfcExtrudedAreaSolid GetExtrudedSolidBody(IIfcRepresentationItem item)
+        {
+            if (item is IIfcBooleanResult clip)
+                return RepresentationItem.GetExtrudedAreaSolid(clip);
+            return item as IIfcExtrudedAreaSolid;
+        }
+
         //returns the extruded solid of the first representation whose first item gives one,
         // otherwise null
         internal static IIfcExtrudedAreaSolid GetExtrudedSolidBody(MeasurableObject obj)

@@ -1,9 +1,12 @@
 namespace LorreVan.Internal
 {
+	using Xbim.Presentation;
 	using Xbim.IO;
 	using Xbim.Ifc2x3.SharedBldgElements;
 	using Xbim.Ifc2x3.MeasureResource;
 	using Xbim.Ifc2x3.PropertyResource;
+	using Xbim.Ifc2x3.Extensions;
+	using Xbim.Ifc2x3.ExternalReferenceResource;
 
 	/// <summary>
 	/// Represents unit which needs to be shifted relative to base-units (i.e. Temperature units).

@@ -53,9 +53,9 @@ namespace LorreVan.Internal
             {
                 // The IFC object is built lazily on first access, so constructing a Unit from a
                 // name does not write anything to the model.
-                if (_NativeIfcObject == null)
+                if (m_NativeIfcObject == null)
                     InitNative();
-                return _NativeIfcObject as IfcUnit;
+                return m_NativeIfcObject as IfcUnit;
             }
         }
         #endregion
@@ -82,7 +82,7 @@ namespace LorreVan.Internal
         /// <summary>
         /// Reuses the IFC object of a project default unit with the same name and category. Only
         /// when there is none does it create a new one inside an object change. The result is
-        /// cached in _NativeIfcObject, so this runs once per instance.
+        /// cached in m_NativeIfcObject, so this runs once per instance.
         /// </summary>
         private void InitNative()
         {
@@ -113,7 +113,7 @@ namespace LorreVan.Internal
             else
                 ifcNamedUnit = defaultNamedUnit.Native;
             
-            _NativeIfcObject = ifcNamedUnit;
+            m_NativeIfcObject = ifcNamedUnit;
         }
         private IfcDimensionalExponents Convert(Model model, XbimDimensionalExponents xbimDimExps)
         {

@@ -13,10 +13,13 @@ namespace LorreVan.Internal
 {
 	using System;
 	using System.Linq;
+	using Xbim.Presentation;
 	using Xbim.IO;
 	using Xbim.Ifc2x3.SharedBldgElements;
 	using Xbim.Ifc2x3.MeasureResource;
 	using Xbim.Ifc2x3.PropertyResource;
+	using Xbim.Ifc2x3.Extensions;
+	using Xbim.Ifc2x3.ExternalReferenceResource;
 
 	/// <summary>
 	/// Предоставляет функции конвертирования единиц измерения. 

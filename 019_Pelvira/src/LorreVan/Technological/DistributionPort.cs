@@ -98,8 +98,8 @@ namespace LorreVan.Technological
             // becomes 0.02 in a metre-based project.
             if (d1 > 0)
             {
-                Unit mm = new Unit(m, UnitName.Millimeters);
-                Unit curr = m.Project.DefaultUnits.DefaultLengthUnit;
+                UnitOfMeasure mm = new UnitOfMeasure(m, UnitName.Millimeters);
+                UnitOfMeasure curr = m.Project.DefaultUnits.DefaultLengthUnit;
                 double d = UnitConverter.ConvertValue(d1, mm, curr);
                 IIfcProfileDef profile = IfcCreator.CircleProfileDef(m, d);
                 d = UnitConverter.ConvertValue(d2, mm, curr);

@@ -35,7 +35,7 @@ namespace LorreVan.Technological
 
         internal new IfcFlowTerminal Native
         {
-            get { return _NativeIfcObject as IfcFlowTerminal; }
+            get { return m_NativeIfcObject as IfcFlowTerminal; }
         }
 
         /// <summary>

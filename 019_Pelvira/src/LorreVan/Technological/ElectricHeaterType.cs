@@ -5,6 +5,7 @@ using Xbim.Ifc2x3.ElectricalDomain;
 using Xbim.Ifc2x3.RepresentationResource;
 using Xbim.Ifc2x3.SharedBldgServiceElements;
 using Xbim.Ifc2x3.SharedComponentElements;
+using Xbim.Ifc2x3.SharedFacilitiesElements;
 
 namespace LorreVan.Technological
 {
@@ -64,7 +65,7 @@ namespace LorreVan.Technological
 
         internal new IfcElectricHeaterType Native
         {
-            get { return _NativeIfcObject as IfcElectricHeaterType; }
+            get { return m_NativeIfcObject as IfcElectricHeaterType; }
         }
     }
 }

@@ -34,7 +34,7 @@ namespace LorreVan.Technological
                 // Fixed size in millimetres, converted below into the project's length unit so
                 // that the geometry scales correctly.
                 double lampDiameter = 100; //диаметр лампы 100 мм
-                lampDiameter = UnitConverter.ConvertValue(lampDiameter, new Unit(Model, UnitName.Millimeters), Model.Project.DefaultUnits.DefaultLengthUnit);
+                lampDiameter = UnitConverter.ConvertValue(lampDiameter, new UnitOfMeasure(Model, UnitName.Millimeters), Model.Project.DefaultUnits.DefaultLengthUnit);
                 // Profile radius is a third of the diameter: 100 mm gives a radius of about 33.3
                 // mm, so the cylinder is narrower than the stated diameter.
                 var profile = IfcCreator.CircleProfileDef(model, lampDiameter / 3);

@@ -36,7 +36,7 @@ namespace LorreVan.Technological
                 // Fixed size in millimetres, converted into the project's length unit before the
                 // geometry is built.
                 double fixtureDiameter = 300; //диаметр светильника 300 мм
-                fixtureDiameter = UnitConverter.ConvertValue(fixtureDiameter, new Unit(Model, UnitName.Millimeters), Model.Project.DefaultUnits.DefaultLengthUnit);
+                fixtureDiameter = UnitConverter.ConvertValue(fixtureDiameter, new UnitOfMeasure(Model, UnitName.Millimeters), Model.Project.DefaultUnits.DefaultLengthUnit);
                 // The radius is half the diameter, 150 mm.
                 var profile = IfcCreator.CircleProfileDef(model, fixtureDiameter / 2);
                 // The depth is a sixth of the diameter, so 300 mm gives a disc 50 mm thick.

@@ -185,12 +185,12 @@ namespace LorreVan.Tools
                 return 1;
 
             var modelUnit = project.DefaultUnits.Native.LengthUnit();
-            var modelUnitOfMeasure = modelUnit == null ? null : new Internal.Unit(m, modelUnit);
+            var modelUnitOfMeasure = modelUnit == null ? null : new UnitOfMeasure(m, modelUnit);
             if (modelUnitOfMeasure == null)
                 return 1;
 
-            var mmMeasure = new Internal.Unit(m, UnitName.Millimeters, 1);
-            var scale = Internal.UnitConverter.ConvertValue(1, modelUnitOfMeasure, mmMeasure);
+            var mmMeasure = new UnitOfMeasure(m, UnitName.Millimeters, 1);
+            var scale = UnitConverter.ConvertValue(1, modelUnitOfMeasure, mmMeasure);
             return scale;
         }
 

@@ -18,12 +18,12 @@ namespace LorreVan.Tools
 
         public NodeEdge(Curve3d curve, GraphNode startNode, GraphNode endNode, Tolerance tol)
         {
-            Point3d startPoint;
-            if (!curve.HasStartPoint(out startPoint))
+            Point3d startPoint = new Point3d();
+            if (!curve.HasStartPoint(ref startPoint))
                 throw new ArgumentException("Edge curve should have a start point.", "curve");
 
-            Point3d endPoint;
-            if (!curve.HasEndPoint(out endPoint))
+            Point3d endPoint = new Point3d();
+            if (!curve.HasEndPoint(ref endPoint))
                 throw new ArgumentException("Edge curve should have an end point.", "curve");
 
             if (!startPoint.IsEqualTo(startNode.Point, tol)) 

@@ -45,7 +45,7 @@ namespace LorreVan.Tools
         public void AddEdge(Curve3d edge)
         {
             // Does edge already have a similar edge in the graph?
-            Point3d edgeStartPoint, edgeEndPoint;
+            Point3d edgeStartPoint = new Point3d(), edgeEndPoint = new Point3d();
             // Duplicate check compares whole curves within tolerance, so two different curves
             // joining the same two points are both kept.
             var isEdgeNew = true;
@@ -64,8 +64,8 @@ namespace LorreVan.Tools
             {
                 // Curves that are open-ended, closed or shorter than the tolerance are silently
                 // dropped, because an edge needs two distinct nodes.
-                if (!edge.HasStartPoint(out edgeStartPoint)) return;
-                if (!edge.HasEndPoint(out edgeEndPoint)) return;
+                if (!edge.HasStartPoint(ref edgeStartPoint)) return;
+                if (!edge.HasEndPoint(ref edgeEndPoint)) return;
                 if (_tol.EqualPoints(edgeStartPoint, edgeEndPoint)) return;
 
                 // Endpoints within tolerance of an existing node reuse it, which is what connects

@@ -6,6 +6,8 @@ using Xbim.Ifc4.DateTimeResource;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.MeasureResource;
 
+using LorreVan.Internal;
+
 namespace LorreVan.Units
 {   
     /// <summary>

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using Xbim.Ifc4.Interfaces;
 
+using LorreVan.Internal;
+
 namespace LorreVan.Units
 {
     static class UnitConverter

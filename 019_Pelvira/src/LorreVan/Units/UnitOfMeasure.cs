@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using LorreVan.Serialization;
-using LorreVan.Logic;
 using Pelvira;
-using McUnits = Pelvira.Units;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.MeasureResource;
 using System.Linq;
 using Xbim.Common;
+using LorreVan.Internal;
+
 namespace LorreVan.Units
 {
     public partial class UnitOfMeasure : Root
@@ -165,7 +164,7 @@ namespace LorreVan.Units
             IIfcUnit unit = null;
 
             // IfcSIUnit (1.0 * [Unit]) == 1m
-            if ((_UnitInfo.IfcSiUnitName != null) && (Pelvira.Bim.Util.FEQ(_UnitInfo.ConvertionFactorToSiUnit, 1.0)))
+            if ((_UnitInfo.IfcSiUnitName != null) && (Pelvira.Util.FEQ(_UnitInfo.ConvertionFactorToSiUnit, 1.0)))
             {
                 if (_UnitInfo.IfcUnitCategory != null)
                 {
@@ -184,7 +183,7 @@ namespace LorreVan.Units
             }
 
             // IfcSIUnit (N * [Unit]) == N метров.
-            if ((unit == null) && (_UnitInfo.IfcSiUnitName != null) && (Pelvira.Bim.Util.FNE(_UnitInfo.ConvertionFactorToSiUnit, 1.0)))
+            if ((unit == null) && (_UnitInfo.IfcSiUnitName != null) && (Pelvira.Util.FNE(_UnitInfo.ConvertionFactorToSiUnit, 1.0)))
             {
                 if (_UnitInfo.IfcUnitCategory != null)
                 {
@@ -382,10 +381,10 @@ namespace LorreVan.Units
         {
             string result = "";
 
-            McUnits.Name mcName;
-            McUnits.MeasureCategory mcMeasureCategory;
+            Pelvira.Units.Name mcName;
+            Pelvira.Units.MeasureCategory mcMeasureCategory;
             if (TryGetMcUnitName(this.UnitName, out mcName) && this.TryGetMcCategory(this.UnitCategory, out mcMeasureCategory))
-                result = McUnits.UnitUtils.GetUnitString(mcMeasureCategory, mcName);
+                result = Pelvira.Units.UnitUtils.GetUnitString(mcMeasureCategory, mcName);
             else
                 switch (this.UnitName)
                 {
@@ -462,24 +461,24 @@ namespace LorreVan.Units
         /// category is narrowed to Area or Volume by dimensionality. On failure the out value is
         /// -1, which is not a valid category.
         /// </summary>
-        internal bool TryGetMcCategory(UnitCategory category, out McUnits.MeasureCategory mcCategory)
+        internal bool TryGetMcCategory(UnitCategory category, out Pelvira.Units.MeasureCategory mcCategory)
         {
             if (Enum.TryParse(category.ToString(), out mcCategory))
             {
-                if (mcCategory == McUnits.MeasureCategory.Length)
+                if (mcCategory == Pelvira.Units.MeasureCategory.Length)
                 {
                     // sub-categories
                     if (this.Dimensionality == 2)
-                        mcCategory = McUnits.MeasureCategory.Area;
+                        mcCategory = Pelvira.Units.MeasureCategory.Area;
                     else if (this.Dimensionality == 3)
-                        mcCategory = McUnits.MeasureCategory.Volume;
+                        mcCategory = Pelvira.Units.MeasureCategory.Volume;
                 }
 
                 return true;
             }
 
             // Callers must check the returned bool and not rely on this value.
-            mcCategory = (McUnits.MeasureCategory)(-1);
+            mcCategory = (Pelvira.Units.MeasureCategory)(-1);
             return false;
         }
 
@@ -487,12 +486,12 @@ namespace LorreVan.Units
         /// This also matches by enum member name. On failure the out value is 0, and callers must
         /// check the result rather than the value.
         /// </summary>
-        internal static bool TryGetMcUnitName(UnitName name, out McUnits.Name mcUnitName)
+        internal static bool TryGetMcUnitName(UnitName name, out Pelvira.Units.Name mcUnitName)
         {
             if (Enum.TryParse(name.ToString(), out mcUnitName))
                 return true;
 
-            mcUnitName = (McUnits.Name)0;
+            mcUnitName = (Pelvira.Units.Name)0;
             return false;
         }
 
@@ -512,40 +511,40 @@ namespace LorreVan.Units
                 #region Linear
                 // An ångström is a tenth of a nanometre, so it is stored as NANO METRE with factor
                 // 0.1, not as a separate prefix.
-                Items.Add(UnitName.Angstroms, new UnitInfo(UnitName.Angstroms, IfcSIPrefix.NANO, 1E-1, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Anstrems));
-                Items.Add(UnitName.Nanometers, new UnitInfo(UnitName.Nanometers, IfcSIPrefix.NANO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Nanometers));
-                Items.Add(UnitName.Microns, new UnitInfo(UnitName.Microns, IfcSIPrefix.MICRO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Microns));
-                Items.Add(UnitName.Millimeters, new UnitInfo(UnitName.Millimeters, IfcSIPrefix.MILLI, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Millimeters));
-                Items.Add(UnitName.Centimeters, new UnitInfo(UnitName.Centimeters, IfcSIPrefix.CENTI, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Centimeters));
-                Items.Add(UnitName.Decimeters, new UnitInfo(UnitName.Decimeters, IfcSIPrefix.DECI, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Decimeters));
-                Items.Add(UnitName.Meters, new UnitInfo(UnitName.Meters, null, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Meters));
-                Items.Add(UnitName.Dekameters, new UnitInfo(UnitName.Dekameters, IfcSIPrefix.DECA, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Dekameters));
-                Items.Add(UnitName.Hectometers, new UnitInfo(UnitName.Hectometers, IfcSIPrefix.HECTO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Hectometers));
-                Items.Add(UnitName.Kilometers, new UnitInfo(UnitName.Kilometers, IfcSIPrefix.KILO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Kilometers));
-                Items.Add(UnitName.Gigameters, new UnitInfo(UnitName.Gigameters, IfcSIPrefix.GIGA, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Gigameters));
+                Items.Add(UnitName.Angstroms, new UnitInfo(UnitName.Angstroms, IfcSIPrefix.NANO, 1E-1, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Anstrems));
+                Items.Add(UnitName.Nanometers, new UnitInfo(UnitName.Nanometers, IfcSIPrefix.NANO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Nanometers));
+                Items.Add(UnitName.Microns, new UnitInfo(UnitName.Microns, IfcSIPrefix.MICRO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Microns));
+                Items.Add(UnitName.Millimeters, new UnitInfo(UnitName.Millimeters, IfcSIPrefix.MILLI, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Millimeters));
+                Items.Add(UnitName.Centimeters, new UnitInfo(UnitName.Centimeters, IfcSIPrefix.CENTI, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Centimeters));
+                Items.Add(UnitName.Decimeters, new UnitInfo(UnitName.Decimeters, IfcSIPrefix.DECI, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Decimeters));
+                Items.Add(UnitName.Meters, new UnitInfo(UnitName.Meters, null, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Meters));
+                Items.Add(UnitName.Dekameters, new UnitInfo(UnitName.Dekameters, IfcSIPrefix.DECA, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Dekameters));
+                Items.Add(UnitName.Hectometers, new UnitInfo(UnitName.Hectometers, IfcSIPrefix.HECTO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Hectometers));
+                Items.Add(UnitName.Kilometers, new UnitInfo(UnitName.Kilometers, IfcSIPrefix.KILO, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Kilometers));
+                Items.Add(UnitName.Gigameters, new UnitInfo(UnitName.Gigameters, IfcSIPrefix.GIGA, 1.0, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Gigameters));
 
                 // Imperial rows carry their factor in metres and no prefix, so CreateIfcEntity
                 // writes them as conversion-based units.
-                Items.Add(UnitName.Microinches, new UnitInfo(UnitName.Microinches, null, 0.0254 * Math.Pow(10, -6), IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Microinches));
-                Items.Add(UnitName.Mils, new UnitInfo(UnitName.Mils, null, 0.0254 * Math.Pow(10, -3), IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Mils));
+                Items.Add(UnitName.Microinches, new UnitInfo(UnitName.Microinches, null, 0.0254 * Math.Pow(10, -6), IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Microinches));
+                Items.Add(UnitName.Mils, new UnitInfo(UnitName.Mils, null, 0.0254 * Math.Pow(10, -3), IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Mils));
                 // The last argument is the IFC schema name, used to recognise conversion-based
                 // units by name when reading.
-                Items.Add(UnitName.Inches, new UnitInfo(UnitName.Inches, null, 0.0254, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Inches, "inch"));
-                Items.Add(UnitName.Feet, new UnitInfo(UnitName.Feet, null, 0.3048, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Feet, "foot"));
-                Items.Add(UnitName.Yards, new UnitInfo(UnitName.Yards, null, 0.914, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Yards, "yard"));
-                Items.Add(UnitName.Miles, new UnitInfo(UnitName.Miles, null, 1609, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Miles, "mile"));
+                Items.Add(UnitName.Inches, new UnitInfo(UnitName.Inches, null, 0.0254, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Inches, "inch"));
+                Items.Add(UnitName.Feet, new UnitInfo(UnitName.Feet, null, 0.3048, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Feet, "foot"));
+                Items.Add(UnitName.Yards, new UnitInfo(UnitName.Yards, null, 0.914, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Yards, "yard"));
+                Items.Add(UnitName.Miles, new UnitInfo(UnitName.Miles, null, 1609, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Miles, "mile"));
 
-                Items.Add(UnitName.Astronomical, new UnitInfo(UnitName.Astronomical, null, 1.49597871 * 100000000000, IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.AU));
-                Items.Add(UnitName.LightYears, new UnitInfo(UnitName.LightYears, null, 9.4607 * Math.Pow(10, 15), IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.LightYears));
-                Items.Add(UnitName.Parsecs, new UnitInfo(UnitName.Parsecs, null, 3.0857 * Math.Pow(10, 16), IfcSIUnitName.METRE, UnitCategory.Linear, McUnits.Name.Parsecs));
+                Items.Add(UnitName.Astronomical, new UnitInfo(UnitName.Astronomical, null, 1.49597871 * 100000000000, IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.AU));
+                Items.Add(UnitName.LightYears, new UnitInfo(UnitName.LightYears, null, 9.4607 * Math.Pow(10, 15), IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.LightYears));
+                Items.Add(UnitName.Parsecs, new UnitInfo(UnitName.Parsecs, null, 3.0857 * Math.Pow(10, 16), IfcSIUnitName.METRE, UnitCategory.Linear, Pelvira.Units.Name.Parsecs));
                 #endregion
 
                 #region Angular
-                Items.Add(UnitName.Radians, new UnitInfo(UnitName.Radians, null, 1.0, IfcSIUnitName.RADIAN, UnitCategory.Angular, McUnits.Name.Radians));
-                Items.Add(UnitName.Degrees, new UnitInfo(UnitName.Degrees, null, Math.PI / 180, IfcSIUnitName.RADIAN, UnitCategory.Angular, McUnits.Name.Degrees));
-                Items.Add(UnitName.Minutes, new UnitInfo(UnitName.Minutes, null, (Math.PI / 180) / 60, IfcSIUnitName.RADIAN, UnitCategory.Angular, McUnits.Name.Minutes));
-                Items.Add(UnitName.Seconds, new UnitInfo(UnitName.Seconds, null, (Math.PI / 180) / 60 / 60, IfcSIUnitName.RADIAN, UnitCategory.Angular, McUnits.Name.Seconds));
-                Items.Add(UnitName.Gradians, new UnitInfo(UnitName.Gradians, null, Math.PI / 200, IfcSIUnitName.RADIAN, UnitCategory.Angular, McUnits.Name.Gradians));
+                Items.Add(UnitName.Radians, new UnitInfo(UnitName.Radians, null, 1.0, IfcSIUnitName.RADIAN, UnitCategory.Angular, Pelvira.Units.Name.Radians));
+                Items.Add(UnitName.Degrees, new UnitInfo(UnitName.Degrees, null, Math.PI / 180, IfcSIUnitName.RADIAN, UnitCategory.Angular, Pelvira.Units.Name.Degrees));
+                Items.Add(UnitName.Minutes, new UnitInfo(UnitName.Minutes, null, (Math.PI / 180) / 60, IfcSIUnitName.RADIAN, UnitCategory.Angular, Pelvira.Units.Name.Minutes));
+                Items.Add(UnitName.Seconds, new UnitInfo(UnitName.Seconds, null, (Math.PI / 180) / 60 / 60, IfcSIUnitName.RADIAN, UnitCategory.Angular, Pelvira.Units.Name.Seconds));
+                Items.Add(UnitName.Gradians, new UnitInfo(UnitName.Gradians, null, Math.PI / 200, IfcSIUnitName.RADIAN, UnitCategory.Angular, Pelvira.Units.Name.Gradians));
                 #endregion
 
                 #region Areal
@@ -555,7 +554,7 @@ namespace LorreVan.Units
                 #region Volumetric
                 // The litre row points at the Mc decimetre unit. In a volume category this
                 // displays as cubic decimetres, which have the same size as a litre.
-                Items.Add(UnitName.Litre, new UnitInfo(UnitName.Litre, null, 0.001, IfcSIUnitName.CUBIC_METRE, UnitCategory.Volumetric, McUnits.Name.Decimeters, "litre"));
+                Items.Add(UnitName.Litre, new UnitInfo(UnitName.Litre, null, 0.001, IfcSIUnitName.CUBIC_METRE, UnitCategory.Volumetric, Pelvira.Units.Name.Decimeters, "litre"));
                 Items.Add(UnitName.UKPint, new UnitInfo(UnitName.UKPint, null, 0.000568, IfcSIUnitName.CUBIC_METRE, UnitCategory.Volumetric, "брит.пинта", "pt UK", "pint UK"));
                 Items.Add(UnitName.USPint, new UnitInfo(UnitName.USPint, null, 0.000473, IfcSIUnitName.CUBIC_METRE, UnitCategory.Volumetric, "амер.пинта", "pt US", "pint US"));
                 Items.Add(UnitName.UKGallon, new UnitInfo(UnitName.UKGallon, null, 0.004546, IfcSIUnitName.CUBIC_METRE, UnitCategory.Volumetric, "брит.галлон", "gal uk", "gallon UK"));
@@ -653,27 +652,27 @@ namespace LorreVan.Units
             /// </summary>
             public static UnitInfo GetUnitInfo(string unitName)
             {
-                McUnits.Name parsedUnitName;
+                Pelvira.Units.Name parsedUnitName;
                 UnitInfo unitInfo = null;
                 int dimensionality = 1;
 
-                McUnits.MeasureCategory category;
+                Pelvira.Units.MeasureCategory category;
                 // The default Mc name is tried first, because a recognised Mc unit is shown in the
                 // interface.
-                if (McUnits.UnitUtils.FindMeasureUnitByDefaultName(unitName, out category, out parsedUnitName))
+                if (Pelvira.Units.UnitUtils.FindMeasureUnitByDefaultName(unitName, out category, out parsedUnitName))
                 {
                     // Удалось распознать единицу измерения Mc
                     unitInfo = Items.Values.FirstOrDefault(a => a.McUnitName.HasValue && (a.McUnitName.Value == parsedUnitName));
                     if (unitInfo != null)
                         switch (category)
                         {
-                            case McUnits.MeasureCategory.Length:
+                            case Pelvira.Units.MeasureCategory.Length:
                                 dimensionality = 1;
                                 break;
-                            case McUnits.MeasureCategory.Area:
+                            case Pelvira.Units.MeasureCategory.Area:
                                 dimensionality = 2;
                                 break;
-                            case McUnits.MeasureCategory.Volume:
+                            case Pelvira.Units.MeasureCategory.Volume:
                                 dimensionality = 3;
                                 break;
                             default:
@@ -1111,12 +1110,12 @@ namespace LorreVan.Units
                 double convertionFactorToSi,
                 IfcSIUnitName ifcSiUnitName,
                 UnitCategory lorreVanCategory,
-                McUnits.Name mcUnitName,
+                Pelvira.Units.Name mcUnitName,
                 string ifcSchemeUnitName = null)
                     : this(unitName, siPrefix, convertionFactorToSi, ifcSiUnitName, lorreVanCategory, ifcSchemeUnitName)
                 {
                     // Default is not a concrete unit, so it cannot stand in a table row.
-                    if (mcUnitName == McUnits.Name.Default)
+                    if (mcUnitName == Pelvira.Units.Name.Default)
                         throw new ArgumentOutOfRangeException("mcUnitName", "Не допустимо передавать Multicad.Units.Name.Default.");
 
                     this.McUnitName = mcUnitName;
@@ -1237,7 +1236,7 @@ namespace LorreVan.Units
 
                 internal double ConvertionFactorToSiUnit { get; private set; }
 
-                internal McUnits.Name? McUnitName { get; private set; }
+                internal Pelvira.Units.Name? McUnitName { get; private set; }
 
                 public IfcSIUnitName? IfcSiUnitName { get; internal set; }
 
@@ -1254,7 +1253,7 @@ namespace LorreVan.Units
                     // The Mc category comes from GetMcCategory, which throws for categories other
                     // than length, area, volume and angle.
                     if (this.McUnitName != null)
-                        return McUnits.UnitUtils.GetUnitString(GetMcCategory(), McUnitName.Value);
+                        return Pelvira.Units.UnitUtils.GetUnitString(GetMcCategory(), McUnitName.Value);
                     else
                         return this.LorreVanUnitString;
                 }
@@ -1264,22 +1263,22 @@ namespace LorreVan.Units
                 /// Undefined maps to -1, which is not a catalogue category. Every other category
                 /// throws.
                 /// </summary>
-                private McUnits.MeasureCategory GetMcCategory()
+                private Pelvira.Units.MeasureCategory GetMcCategory()
                 {
-                    McUnits.MeasureCategory result;
+                    Pelvira.Units.MeasureCategory result;
                     switch (this.LorreVanUnitCategory)
                     {
                         case UnitCategory.Linear:
                             switch (this.Dimensionality)
                             {
                                 case 1:
-                                    result = McUnits.MeasureCategory.Length;
+                                    result = Pelvira.Units.MeasureCategory.Length;
                                     break;
                                 case 2:
-                                    result = McUnits.MeasureCategory.Area;
+                                    result = Pelvira.Units.MeasureCategory.Area;
                                     break;
                                 case 3:
-                                    result = McUnits.MeasureCategory.Volume;
+                                    result = Pelvira.Units.MeasureCategory.Volume;
                                     break;
                                 default:
                                     // A length unit with a dimensionality outside 1..3 cannot be
@@ -1289,19 +1288,19 @@ namespace LorreVan.Units
                             break;
 
                         case UnitCategory.Areal:
-                            result = McUnits.MeasureCategory.Area;
+                            result = Pelvira.Units.MeasureCategory.Area;
                             break;
                         case UnitCategory.Volumetric:
-                            result = McUnits.MeasureCategory.Volume;
+                            result = Pelvira.Units.MeasureCategory.Volume;
                             break;
                         case UnitCategory.Angular:
-                            result = McUnits.MeasureCategory.Angle;
+                            result = Pelvira.Units.MeasureCategory.Angle;
                             break;
                         case UnitCategory.AngularDif:
-                            result = McUnits.MeasureCategory.AngleSlope;
+                            result = Pelvira.Units.MeasureCategory.AngleSlope;
                             break;
                         case UnitCategory.Undefined:
-                            result = (McUnits.MeasureCategory)(-1);
+                            result = (Pelvira.Units.MeasureCategory)(-1);
                             break;
 
                         default:

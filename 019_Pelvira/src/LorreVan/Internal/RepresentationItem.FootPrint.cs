@@ -1,0 +1,29 @@
+using Pelvira.Geometry;
+using Xbim.Ifc4.Interfaces;
+
+namespace LorreVan.Internal
+{
+    internal partial class RepresentationItem
+    {
+        /// <summary>
+        /// The outline of the item seen along the Z axis of the placement, in the placement's
+        /// coordinates: the profile of an extruded solid (of a clipped one, its solid's), or a
+        /// curve. Null for other items.
+        /// </summary>
+        private Contour GetFootPrint(Location placement)
+        {
+            Contour contour = null;
+            var solid = _item as IIfcExtrudedAreaSolid
+                ?? (_item is IIfcBooleanResult clip ? GetExtrudedAreaSolid(clip) : null);
+            if (solid != null)
+                contour = solid.SweptArea.GetContour()?.TransformBy(solid.Position.ConvertToMc());
+            else if (_item is IIfcCurve curve)
+                contour = new Contour(curve.ConvertToMc());
+            if (contour == null)
+                return null;
+
+            contour = contour.TransformBy(ObjectPosition).TransformBy(placement.Lcs.Inverse());
+            return contour.Project(new Plane3d(Point3d.Origin, Vector3d.ZAxis), Vector3d.ZAxis, new Tolerance(_model.XBimModel.ModelFactors.Precision));
+        }
+    }
+}
