@@ -92,7 +92,7 @@ namespace LorreVanDialogs
 							if (rightObject != null)
 							{
 								foreach (MatchObject<object> leftPropertySet in leftEntity.Properties)
-									foreach (PropertyMapInfo propertyMap in m_currentPropertyMapsClone.GetPropertyMaps(leftPropertySet.GetRoot().Name + '.' + leftPropertySet.AssociatedObject, rightObject))
+									foreach (PropertyMapInfo propertyMap in m_currentPropertyMapsClone.GetPropertyMaps(leftPropertySet.GetRoot().Name, leftPropertySet.AssociatedObject as string, rightObject))
 									{
 										MatchObject<object> rightProperty = rightEntity.FindProperty(propertyMap.PropertyName, propertyMap.PropertySetName);
 										if (rightProperty != null)
@@ -437,8 +437,8 @@ namespace LorreVanDialogs
 					// stored as maps.
 					if (propertyViewModel != null)	// Это свойство, а не PropertySet
 					{
-						PropertyMapInfo map = new PropertyMapInfo(e.MatchedObject.AssociatedObject as SimpleProperty, rootObject, propertyViewModel.UnitOverwrite);
-						m_currentPropertyMapsClone.AddPropertyMap(e.ChangedMatch.CompoundName, map);
+						PropertyMapInfo map = new PropertyMapInfo(e.ChangedMatch.GetRoot().Name, e.ChangedMatch.AssociatedObject as string, e.MatchedObject.AssociatedObject as SimpleProperty, rootObject, propertyViewModel.UnitOverwrite);
+						m_currentPropertyMapsClone.AddPropertyMap(map);
 					}
 				}
 				else
@@ -454,7 +454,7 @@ namespace LorreVanDialogs
 			if (m_reactOnPropertyMatchEvents)
 			{
 				if (!(e.MatchedObject.AssociatedObject is MaterialCollection))
-					m_currentPropertyMapsClone.RemovePropertyMap(e.ChangedMatch.CompoundName, e.MatchedObject.GetRoot().AssociatedObject as BaseObject);
+					m_currentPropertyMapsClone.RemovePropertyMap(e.ChangedMatch.GetRoot().Name, e.ChangedMatch.AssociatedObject as string, e.MatchedObject.GetRoot().AssociatedObject as BaseObject);
 				else
 					m_currentPropertyMapsClone.RemoveMaterialMap(e.ChangedMatch.Name, e.MatchedObject.AssociatedObject as MaterialCollection);
 			}

@@ -128,7 +128,7 @@ namespace LorreVanDialogs
 
 				// Assumes the associated object is a SimpleProperty; any other type makes this
 				// throw.
-				Unit unit = (m_MatchObject.AssociatedObject as SimpleProperty).Unit;
+				LorreVan.Units.UnitOfMeasure unit = (m_MatchObject.AssociatedObject as SimpleProperty).Unit;
 				return unit != null ? unit.ToString() : null;
 			}
 		}
