@@ -22,16 +22,20 @@ namespace Xbim.Ifc2x3
 			var target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
 			if (target.IsEnum)
 				return Enum.GetNames(target).Contains(value.ToString()) ? (T)Enum.Parse(target, value.ToString()) : default;
-			if (value is IExpressValueType v)
-			{
-				var name = value.GetType().Name;
-				var other = value.GetType().Module == Ifc4.Module ? Ifc2x3.ValueType(name) : Ifc4.ValueType(name);
-				if (other == null || !target.IsAssignableFrom(other)) return default;
-				var arg = other.GetConstructors().First(c => c.GetParameters().Length == 1).GetParameters()[0].ParameterType;
-				return (T)Activator.CreateInstance(other, v.Value == null ? null : Convert.ChangeType(v.Value, Nullable.GetUnderlyingType(arg) ?? arg));
-			}
-			if (target == typeof(double) || target == typeof(long)) return (T)Convert.ChangeType(value, target);
-			return default;
+			var raw = value is IExpressValueType v ? v.Value : value;
+			if (target.IsPrimitive || target == typeof(string))
+				return raw == null ? default : (T)Convert.ChangeType(raw, target);
+			// a defined type: the one of the same name in the other schema, or else the target
+			// type itself (IFC4's IfcNonNegativeLengthMeasure for IFC2x3's IfcPositiveLengthMeasure),
+			// made from the same value
+			var other = value is IExpressValueType
+				? (value.GetType().Module == Ifc4.Module ? Ifc2x3.ValueType(value.GetType().Name) : Ifc4.ValueType(value.GetType().Name))
+				: null;
+			if (other == null || !target.IsAssignableFrom(other))
+				other = target.IsValueType && typeof(IExpressValueType).IsAssignableFrom(target) ? target : null;
+			if (other == null) return default;
+			var arg = other.GetConstructors().First(c => c.GetParameters().Length == 1).GetParameters()[0].ParameterType;
+			return (T)Activator.CreateInstance(other, raw == null ? null : Convert.ChangeType(raw, Nullable.GetUnderlyingType(arg) ?? arg));
 		}
 
 		/// <summary>A list attribute seen with the item type of the other schema.</summary>
