@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using LorreVan.Architecture;
+using Pelvira.Geometry;
+using Xbim.Common.Step21;
+using Xbim.Ifc4.Interfaces;
+using Xunit;
+
+namespace LorreVan.Tests
+{
+	/// <summary>
+	/// A model of a storey with walls, an opening and a space, with materials and properties,
+	/// written as IFC and read back.
+	/// </summary>
+	public class ModelTests
+	{
+		static ModelTests()
+		{
+			Data.Init();
+		}
+
+		internal static Model BuildStorey(out LineWall wall)
+		{
+			var model = new Model(XbimSchemaVersion.Ifc2X3);
+			var project = new Project(model, "House");
+			var storey = project.CreateBuilding().CreateStorey();
+			storey.Name = "Ground floor";
+			var brick = new Material(model, "Brick");
+			var plaster = new Material(model, "Plaster");
+			var layers = new MaterialLayerSet(model, new[] { new MaterialLayer(240, brick), new MaterialLayer(20, plaster) }, "Wall 260");
+			wall = new LineWall(storey, layers, 3000, new Point3d(0, 0, 0), new Point3d(6000, 0, 0), MaterialJustify.Center);
+			new LineWall(storey, layers, 3000, new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), MaterialJustify.Center);
+			new Opening(model, wall, 900, 2100, 1500);
+			var footprint = new Contour(new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), new Point3d(0, 4000, 0), new Point3d(0, 0, 0) }.ToList()));
+			var space = new Space(storey, 2700, footprint, new Internal.Location(), "101", "Living room");
+			space.SetSingleValueProperty("Pset_Finishes", "FloorFinish", "Oak");
+			wall.SetSingleValueProperty("Pset_WallCommon", "FireRating", "REI 60");
+			return model;
+		}
+
+		[Fact]
+		public void AStoreyWrittenAsIfcReadsBackWithItsObjectsRelationsAndProperties()
+		{
+			var model = BuildStorey(out _);
+			var file = Data.TempFile("storey.ifc");
+			Assert.True(model.Save(file));
+
+			var read = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.True(read.OpenIfcFile(file));
+
+			Assert.Equal(2, read.Objects<LineWall>().Count());
+			var opening = read.Objects<Opening>().Single();
+			var space = read.Objects<Space>().Single();
+			Assert.Equal("Living room", space.Name);
+			Assert.Equal("Oak", space.GetPropertySingleValue("Pset_Finishes", "FloorFinish")?.ToString());
+			var wall = read.Objects<LineWall>().Single(w => w.GetPropertySingleValue("Pset_WallCommon", "FireRating") != null);
+			Assert.Equal("REI 60", wall.GetPropertySingleValue("Pset_WallCommon", "FireRating").ToString());
+			Assert.Equal(wall.Guid, opening.ModifiedBuildingElement.Guid);
+			Assert.Equal("Ground floor", wall.ParentStorey.Name);
+			Assert.Equal(space.ParentStorey.Guid, wall.ParentStorey.Guid);
+			Assert.Equal(new[] { "Brick", "Plaster" }, ((System.Collections.Generic.IEnumerable<MaterialLayer>)wall.Materials.MaterialLayerSet).Select(l => l.Material.Name));
+
+			// the file the read model writes is the file it read
+			var again = Data.TempFile("storey-again.ifc");
+			Assert.True(read.Save(again));
+			Assert.Equal(Data.Body(file), Data.Body(again));
+		}
+	}
+}
