@@ -1,0 +1,102 @@
+using System.Linq;
+using LorreVan.FileMerge;
+using Pelvira.Geometry;
+using Xbim.Common.Step21;
+using Xunit;
+
+namespace LorreVan.Tests
+{
+	/// <summary>
+	/// An updated copy of a model merged into the model by ModelMerger: objects paired by GlobalId.
+	/// </summary>
+	public class MergeTests
+	{
+		static MergeTests()
+		{
+			Data.Init();
+		}
+
+		private static Model Reopen(Model model, string name)
+		{
+			var file = Data.TempFile(name);
+			Assert.True(model.Save(file));
+			var copy = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.True(copy.OpenIfcFile(file));
+			return copy;
+		}
+
+		[Fact]
+		public void AnUpdatedModelMergesIntoTheCurrentOneByGuid()
+		{
+			var current = ModelTests.BuildStorey(out LineWall wall);
+			var update = Reopen(current, "update.ifc");
+			var updatedSpace = update.Objects<Space>().Single();
+			updatedSpace.Name = "Kitchen";
+			var updatedWall = update.Objects<LineWall>().Single(w => w.Guid == wall.Guid);
+			updatedWall.SetSingleValueProperty("Pset_WallCommon", "FireRating", "REI 90");
+			var storey = update.Objects<Storey>().Single();
+			var added = new LineWall(storey, updatedWall.Materials.MaterialLayerSet, 3000, new Point3d(0, 4000, 0), new Point3d(6000, 4000, 0), MaterialJustify.Center);
+
+			var merger = new ModelMerger();
+			merger.UpdatableProperties.Add(typeof(Space), new[] { "Name", "ObjectPlacement", "Representation" }.ToList());
+			merger.InMerge(current, update);
+
+			var merged = Reopen(current, "merged.ifc");
+			Assert.Equal(3, merged.Objects<LineWall>().Count());
+			Assert.Contains(merged.Objects<LineWall>(), w => w.Guid == added.Guid);
+			Assert.Equal("Kitchen", merged.Objects<Space>().Single().Name);
+			Assert.Equal("REI 90", merged.Objects<LineWall>().Single(w => w.Guid == wall.Guid).GetPropertySingleValue("Pset_WallCommon", "FireRating").ToString());
+			Assert.Single(merged.Objects<Architecture.Opening>());
+		}
+
+		[Fact]
+		public void AnObjectMapPairsObjectsOfOtherGuids()
+		{
+			var current = ModelTests.BuildStorey(out _);
+			var update = Reopen(current, "update2.ifc");
+			var space = update.Objects<Space>().Single();
+			var oldGuid = space.Guid;
+			space.Guid = System.Guid.NewGuid();
+			space.Name = "Hall";
+			var file = Data.TempFile("update2b.ifc");
+			Assert.True(update.Save(file));
+
+			// without a map the space of the new Guid is another object, added beside the old one
+			var unmapped = Reopen(current, "current2.ifc");
+			var copy = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.True(copy.OpenIfcFile(file));
+			new ModelMerger().InMerge(unmapped, copy);
+			Assert.Equal(2, Reopen(unmapped, "unmapped.ifc").Objects<Space>().Count());
+
+			var merger = new ModelMerger();
+			merger.ObjectMaps.Add(space.Guid, oldGuid);
+			merger.UpdatableProperties.Add(typeof(Space), new[] { "Name" }.ToList());
+			merger.InMerge(current, update);
+
+			var merged = Reopen(current, "merged2.ifc").Objects<Space>().Single();
+			Assert.Equal("Hall", merged.Name);
+			Assert.Equal(oldGuid, merged.Guid);
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ARelationOfObjectsTheUpdateLacksGoesOnlyWhenTheirTypeIsDeletable(bool openingsDeletable)
+		{
+			var current = ModelTests.BuildStorey(out LineWall wall);
+			var update = Reopen(current, "update3.ifc");
+			// the opening is moved: deleted, and a new one (of another Guid) made elsewhere in the wall
+			update.Objects<Architecture.Opening>().Single().Delete();
+			new Architecture.Opening(update, update.Objects<LineWall>().Single(w => w.Guid == wall.Guid), 900, 2100, 4000);
+
+			var merger = new ModelMerger();
+			merger.UpdatableProperties.Add(typeof(VerticalExtrusionWall), new[] { "HasOpenings" }.ToList());
+			if (openingsDeletable)
+				merger.DeletableTypes.Add(typeof(Architecture.Opening));
+			merger.InMerge(current, update);
+
+			var voids = current.XBimModel.Instances.OfType<Xbim.Ifc4.Interfaces.IIfcRelVoidsElement>().Count();
+			Assert.Equal(openingsDeletable ? 1 : 2, voids);
+		}
+	}
+}
