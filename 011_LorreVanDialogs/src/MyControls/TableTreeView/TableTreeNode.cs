@@ -424,22 +424,23 @@ namespace MyControls.TableTreeView
             }
             set
             {
-                // Weak listeners let the bound object be collected without this node keeping it
-                // alive; the old listener must go before the field is replaced.
+                // The node listens to the bound object's changes (a plain handler: the weak event
+                // manager of WindowsBase does not run under Mono); the old listener must go before
+                // the field is replaced.
                 if (m_associatedObject != value)
                 {
 
                     INotifyPropertyChanged OldINPC = m_associatedObject as INotifyPropertyChanged;
                     if (OldINPC != null)
                     {
-                        System.ComponentModel.PropertyChangedEventManager.RemoveListener(OldINPC, this, string.Empty);
+                        OldINPC.PropertyChanged -= OnBoundObjectPropertiesChanged;
                     }
                     m_associatedObject = value;
 
                     INotifyPropertyChanged NewINPC = m_associatedObject as INotifyPropertyChanged;
                     if (NewINPC != null)
                     {
-                        System.ComponentModel.PropertyChangedEventManager.AddListener(NewINPC, this, string.Empty);
+                        NewINPC.PropertyChanged += OnBoundObjectPropertiesChanged;
                     }
                 }
                 // Runs even when the same object is assigned again, which forces a refresh of all
