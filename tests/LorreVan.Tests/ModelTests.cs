@@ -66,5 +66,15 @@ namespace LorreVan.Tests
 			Assert.True(read.Save(again));
 			Assert.Equal(Data.Body(file), Data.Body(again));
 		}
+
+		[Fact]
+		public void AFileThatIsNotIfcIsNotOpened()
+		{
+			var file = Data.TempFile("not-ifc.ifc");
+			File.WriteAllText(file, "Walls: 2\nSpaces: 1\n");
+			var model = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.ThrowsAny<Exception>(() => model.OpenIfcFile(file));
+			Assert.Empty(model.Objects<LineWall>());
+		}
 	}
 }
