@@ -1,4 +1,4 @@
-// Stand-in for Xbim.ModelGeometry.Scene and Xbim.Presentation (not served):
+// Stand-in for Xbim.ModelGeometry.Scene, the shape types of Xbim.Common.Geometry and Xbim.Presentation (not served):
 // the shapes of a model belong to the geometry engine, which is not rebuilt here: a context gives
 // no shape instances and no shape geometries, and a mesh reads nothing.
 using System;
@@ -8,13 +8,16 @@ using System.Windows.Media.Media3D;
 using Xbim.Common;
 using Xbim.Common.Geometry;
 
-namespace Xbim.ModelGeometry.Scene
+namespace Xbim.Common.Geometry
 {
 	public enum XbimGeometryRepresentationType { OpeningsAndAdditionsIncluded, OpeningsAndAdditionsExcluded, OpeningsAndAdditionsOnly }
 
 	public class XbimShapeInstance
 	{
 		public int IfcProductLabel { get; set; }
+		public short IfcTypeId { get; set; }
+		public int StyleLabel { get; set; }
+		public bool HasStyle => StyleLabel > 0;
 		public int ShapeGeometryLabel { get; set; }
 		public XbimGeometryRepresentationType RepresentationType { get; set; }
 		public XbimMatrix3D Transformation { get; set; }
@@ -26,7 +29,10 @@ namespace Xbim.ModelGeometry.Scene
 		public byte Format { get; set; }
 		public byte[] ShapeData { get; set; }
 	}
+}
 
+namespace Xbim.ModelGeometry.Scene
+{
 	/// <summary>The geometry of a model: none, since the geometry engine is not here.</summary>
 	public class Xbim3DModelContext
 	{

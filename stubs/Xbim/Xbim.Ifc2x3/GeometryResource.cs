@@ -376,11 +376,14 @@ namespace Xbim.Ifc2x3.GeometryResource
 	}
 
 	[ExpressType("IfcRepresentationItem")]
-	public partial class IfcRepresentationItem : PersistEntity, Xbim.Ifc4.Interfaces.IIfcRepresentationItem
+	public partial class IfcRepresentationItem : PersistEntity, Xbim.Ifc2x3.PresentationOrganizationResource.IfcLayeredItem, Xbim.Ifc4.Interfaces.IIfcRepresentationItem
 	{
 		[EntityAttribute(-1, inverseOf: "Item")]
 		public IEnumerable<Xbim.Ifc2x3.PresentationAppearanceResource.IfcStyledItem> StyledByItem => Inverse<Xbim.Ifc2x3.PresentationAppearanceResource.IfcStyledItem>(r => r.Item == this);
+		[EntityAttribute(-1, inverseOf: "AssignedItems")]
+		public IEnumerable<Xbim.Ifc2x3.PresentationOrganizationResource.IfcPresentationLayerAssignment> LayerAssignment => Inverse<Xbim.Ifc2x3.PresentationOrganizationResource.IfcPresentationLayerAssignment>(r => r.AssignedItems.Contains(this));
 		IEnumerable<IIfcStyledItem> IIfcRepresentationItem.StyledByItem => StyledByItem.OfType<IIfcStyledItem>();
+		IEnumerable<IIfcPresentationLayerAssignment> IIfcRepresentationItem.LayerAssignment => LayerAssignment.OfType<IIfcPresentationLayerAssignment>();
 	}
 
 	[ExpressType("IfcRepresentationMap")]

@@ -88,7 +88,7 @@ namespace Xbim.Ifc2x3.RepresentationResource
 	}
 
 	[ExpressType("IfcRepresentation")]
-	public partial class IfcRepresentation : PersistEntity, Xbim.Ifc4.Interfaces.IIfcRepresentation
+	public partial class IfcRepresentation : PersistEntity, Xbim.Ifc2x3.PresentationOrganizationResource.IfcLayeredItem, Xbim.Ifc4.Interfaces.IIfcRepresentation
 	{
 		private Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext _contextOfItems;
 		[EntityAttribute(1)]
@@ -106,12 +106,15 @@ namespace Xbim.Ifc2x3.RepresentationResource
 		public IEnumerable<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation> OfProductRepresentation => Inverse<Xbim.Ifc2x3.RepresentationResource.IfcProductRepresentation>(r => r.Representations.Contains(this));
 		[EntityAttribute(-1, inverseOf: "MappedRepresentation")]
 		public IEnumerable<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap> RepresentationMap => Inverse<Xbim.Ifc2x3.GeometryResource.IfcRepresentationMap>(r => r.MappedRepresentation == this);
+		[EntityAttribute(-1, inverseOf: "AssignedItems")]
+		public IEnumerable<Xbim.Ifc2x3.PresentationOrganizationResource.IfcPresentationLayerAssignment> LayerAssignments => Inverse<Xbim.Ifc2x3.PresentationOrganizationResource.IfcPresentationLayerAssignment>(r => r.AssignedItems.Contains(this));
 		IIfcRepresentationContext IIfcRepresentation.ContextOfItems { get => Cross.To<IIfcRepresentationContext>(ContextOfItems); set => ContextOfItems = Cross.To<Xbim.Ifc2x3.RepresentationResource.IfcRepresentationContext>(value); }
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcRepresentation.RepresentationIdentifier { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(RepresentationIdentifier); set => RepresentationIdentifier = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		Xbim.Ifc4.MeasureResource.IfcLabel? IIfcRepresentation.RepresentationType { get => Cross.To<Xbim.Ifc4.MeasureResource.IfcLabel?>(RepresentationType); set => RepresentationType = Cross.To<Xbim.Ifc2x3.MeasureResource.IfcLabel?>(value); }
 		IItemSet<IIfcRepresentationItem> IIfcRepresentation.Items => Cross.List<IIfcRepresentationItem>(Items);
 		IEnumerable<IIfcProductRepresentation> IIfcRepresentation.OfProductRepresentation => OfProductRepresentation.OfType<IIfcProductRepresentation>();
 		IEnumerable<IIfcRepresentationMap> IIfcRepresentation.RepresentationMap => RepresentationMap.OfType<IIfcRepresentationMap>();
+		IEnumerable<IIfcPresentationLayerAssignment> IIfcRepresentation.LayerAssignments => LayerAssignments.OfType<IIfcPresentationLayerAssignment>();
 	}
 
 	[ExpressType("IfcRepresentationContext")]

@@ -249,6 +249,8 @@ namespace Xbim.Ifc4.Interfaces
 
 	public partial interface IIfcGridPlacementDirectionSelect : IPersistEntity { }
 
+	public partial interface IIfcLayeredItem : IPersistEntity { }
+
 	public partial interface IIfcMaterialSelect : IPersistEntity { }
 
 	public partial interface IIfcMeasureValue : Xbim.Ifc4.Interfaces.IIfcValue, IExpressValueType { }
@@ -1251,6 +1253,14 @@ namespace Xbim.Ifc4.Interfaces
 	{
 	}
 
+	public partial interface IIfcPresentationLayerAssignment : IPersistEntity
+	{
+		Xbim.Ifc4.MeasureResource.IfcLabel Name { get; set; }
+		Xbim.Ifc4.MeasureResource.IfcText? Description { get; set; }
+		IItemSet<Xbim.Ifc4.Interfaces.IIfcLayeredItem> AssignedItems { get; }
+		Xbim.Ifc4.MeasureResource.IfcIdentifier? Identifier { get; set; }
+	}
+
 	public partial interface IIfcPresentationStyle : IPersistEntity, IIfcStyleAssignmentSelect
 	{
 		Xbim.Ifc4.MeasureResource.IfcLabel? Name { get; set; }
@@ -1640,7 +1650,7 @@ namespace Xbim.Ifc4.Interfaces
 	{
 	}
 
-	public partial interface IIfcRepresentation : IPersistEntity
+	public partial interface IIfcRepresentation : IPersistEntity, IIfcLayeredItem
 	{
 		IIfcRepresentationContext ContextOfItems { get; set; }
 		Xbim.Ifc4.MeasureResource.IfcLabel? RepresentationIdentifier { get; set; }
@@ -1648,6 +1658,7 @@ namespace Xbim.Ifc4.Interfaces
 		IItemSet<IIfcRepresentationItem> Items { get; }
 		IEnumerable<IIfcProductRepresentation> OfProductRepresentation { get; }
 		IEnumerable<IIfcRepresentationMap> RepresentationMap { get; }
+		IEnumerable<IIfcPresentationLayerAssignment> LayerAssignments { get; }
 	}
 
 	public partial interface IIfcRepresentationContext : IPersistEntity
@@ -1656,9 +1667,10 @@ namespace Xbim.Ifc4.Interfaces
 		Xbim.Ifc4.MeasureResource.IfcLabel? ContextType { get; set; }
 	}
 
-	public partial interface IIfcRepresentationItem : IPersistEntity
+	public partial interface IIfcRepresentationItem : IPersistEntity, IIfcLayeredItem
 	{
 		IEnumerable<IIfcStyledItem> StyledByItem { get; }
+		IEnumerable<IIfcPresentationLayerAssignment> LayerAssignment { get; }
 	}
 
 	public partial interface IIfcRepresentationMap : IPersistEntity

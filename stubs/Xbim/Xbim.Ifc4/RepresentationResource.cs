@@ -83,7 +83,7 @@ namespace Xbim.Ifc4.RepresentationResource
 	}
 
 	[ExpressType("IfcRepresentation")]
-	public partial class IfcRepresentation : PersistEntity, IIfcRepresentation
+	public partial class IfcRepresentation : PersistEntity, IIfcRepresentation, Xbim.Ifc4.PresentationOrganizationResource.IfcLayeredItem
 	{
 		private IIfcRepresentationContext _contextOfItems;
 		[EntityAttribute(1)]
@@ -101,6 +101,8 @@ namespace Xbim.Ifc4.RepresentationResource
 		public IEnumerable<IIfcProductRepresentation> OfProductRepresentation => Inverse<IIfcProductRepresentation>(r => r.Representations.Contains(this));
 		[EntityAttribute(-1, inverseOf: "MappedRepresentation")]
 		public IEnumerable<IIfcRepresentationMap> RepresentationMap => Inverse<IIfcRepresentationMap>(r => r.MappedRepresentation == this);
+		[EntityAttribute(-1, inverseOf: "AssignedItems")]
+		public IEnumerable<IIfcPresentationLayerAssignment> LayerAssignments => Inverse<IIfcPresentationLayerAssignment>(r => r.AssignedItems.Contains(this));
 	}
 
 	[ExpressType("IfcRepresentationContext")]
@@ -115,10 +117,12 @@ namespace Xbim.Ifc4.RepresentationResource
 	}
 
 	[ExpressType("IfcRepresentationItem")]
-	public partial class IfcRepresentationItem : PersistEntity, IIfcRepresentationItem
+	public partial class IfcRepresentationItem : PersistEntity, IIfcRepresentationItem, Xbim.Ifc4.PresentationOrganizationResource.IfcLayeredItem
 	{
 		[EntityAttribute(-1, inverseOf: "Item")]
 		public IEnumerable<IIfcStyledItem> StyledByItem => Inverse<IIfcStyledItem>(r => r.Item == this);
+		[EntityAttribute(-1, inverseOf: "AssignedItems")]
+		public IEnumerable<IIfcPresentationLayerAssignment> LayerAssignment => Inverse<IIfcPresentationLayerAssignment>(r => r.AssignedItems.Contains(this));
 	}
 
 	[ExpressType("IfcRepresentationMap")]
