@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Math;
 using LorreVan.Internal;
 using Xbim.Common;
 using Xbim.Ifc4.Interfaces;

@@ -1,6 +1,5 @@
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.Math;
 using LorreVan.Internal;
 using LorreVan.Units;
 using System;
