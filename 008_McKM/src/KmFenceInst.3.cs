@@ -26,21 +26,6 @@ namespace McKM
 {
     public partial class KmFenceInst : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IMcStreamSerializable
     {
-        #region Private Members
-
-        public enum FenceMarkContentType
-        {
-            None,
-            BRANCHES,
-            LEN_N,
-            DescriptionItem_1,
-            DescriptionItem_2,
-            DescriptionItem_3,
-            DescriptionItem_4,
-            DescriptionItem_5,
-            DescriptionItem_6
-        };
-        #endregion
 
         #region Private,Protected Methods
 
@@ -1016,14 +1001,6 @@ namespace McKM
             RebuildMarkNote();
             WriteToRegistry();
         }
-
-        #endregion
-        #region Custom Input Command
-        public enum DrawingMethods
-        {
-            Linear = 1,
-            Arbitrary
-        };
 
         #endregion
 

@@ -9,18 +9,6 @@ using System.Windows.Forms;
 
 namespace McKM
 {
-	public interface IKmGenericObj
-	{
-		IKmGenericMetaObj MetaObj { get; }
-		/// <summary>
-		/// When false the object exists but has no project node behind it.
-		/// </summary>
-		bool IsValid { get; }	//если обьект не может быть добавлен в проект, но существовать хотим - делаем ф-ю метода реф и проставляем ему nothing
-		McPrjNode PrjNode { get; }
-		KmProject Project { get; }
-		IKmGenericObj CreateNewKmObject(McPrjNode prjNode);	//uses for links to 'IKmGenericObj' object
-	}
-
 	public class KmPlate : IKmGenericObj
 	{
 		public enum OrientationType

@@ -82,14 +82,6 @@ namespace McKM
         }
 
 
-        #region ПОЛЯ КЛАССА "ПЛАСТИНА"
-        private enum PlaceStep
-        {
-            step_PointOnView = 0,      //Ввод пересечения с видом
-            step_SelectSide = 1,    //Выбор стороны на виде
-            step_SelectLengthWidth = 2,   //Выбор длины и ширины
-        }
-        #endregion
 
         private bool m__bInInitialEdit;
         private bool m__bInitialLengthIsSet;
@@ -401,7 +393,7 @@ namespace McKM
 
             // During initial placement or editing at the first placing step, this only records
             // that the user has given a length, which HasLength reports.
-            if (m__stepPlace == PlaceStep.step_PointOnView)
+            if (m__stepPlace == PlaceStep.step_Undefined)
             {
                 if (m__bInInitialEdit || m__bInPlaceObject)
                 {
@@ -462,7 +454,7 @@ namespace McKM
 
             // Same rule as in SetLength: at the first placing step it only marks that a width has
             // been given.
-            if (m__stepPlace == PlaceStep.step_PointOnView)
+            if (m__stepPlace == PlaceStep.step_Undefined)
             {
                 if (m__bInInitialEdit || m__bInPlaceObject)
                 {

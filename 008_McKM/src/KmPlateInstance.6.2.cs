@@ -600,7 +600,7 @@ namespace McKM
         void OnJigMouseMove(object _em, InputEventArgs args)
         {
             // Mouse moves outside a placement step are ignored.
-            if (m__stepPlace == PlaceStep.step_none)
+            if (m__stepPlace == PlaceStep.step_Undefined)
                 return;
             double rOldLength = this.Length;
             double rOldWidth = this.Width;

@@ -416,21 +416,6 @@ namespace McKM
             readonly InputJig m_jig = new InputJig();
             readonly Pelvira.Graphics.McTransientGraphics m_transientGraphics = new Pelvira.Graphics.McTransientGraphics();
 
-            /// <summary>
-            /// Values double as jig command IDs. Exit (-1) ends the placement loop.
-            /// </summary>
-            enum CommandMode
-            {
-                Exit = -1,
-                Default = 1,
-                PolylineSelect = 3,
-                ViewSelect = 4,
-                AnalogSelect = 5,
-                ProtectiveLayerSetup = 6,
-                Undo = 7,
-                Distribute = 8,
-                Arc = 9,
-            }
             CommandMode m_currentMode = CommandMode.Default;
 
             public CommonBarPlacementMode(RfBarInstance bar)

@@ -25,9 +25,6 @@ namespace McKM
 			IMcSerializable,
 			IMcStreamSerializable
 		{
-            public readonly RfGridInstance m__grid;
-            public readonly RfGridDistribDirection m__dirEnum;
-
 			private Vector3d m__vDirection = Vector3d.XAxis;
 
 			public string RfStandard => m_sRfStandard;
