@@ -1,5 +1,4 @@
 using Pelvira;
-using Multicad.ObjectInspectorExtLib;
 using Pelvira.Units;
 using System;
 using System.Collections;

@@ -13,7 +13,6 @@ public interface IKmDbBoltedConnectionComponent
 
 namespace McKM
 {
-    using ModelsServices.MetaClasses;
     using System;
     using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using Multicad.ApplicationServices;
 
 namespace McKM
 {

@@ -9,20 +9,14 @@ using System.Drawing;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.Graph;
 using Pelvira.Objects;
-using Multicad.Customization;
 using Pelvira.Services;
-using Multicad.McObjectProperties;
 using Pelvira.AplicationServices;
 using Pelvira.Symbols;
 using Pelvira.Projects;
 using Pelvira.Mc3D;
 
 using McUnits;
-using Multicad.Constraints;
-using Multicad.Application;
-using McNet3dCmnObjects;
 
 using McKM.Resources;
 

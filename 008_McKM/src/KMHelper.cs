@@ -5,17 +5,13 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.Projects;
 using Pelvira.Symbols;
-using Multicad.Database;
-using Pelvira.Symbols.Bim;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.Symbols.Parametric;
 using Pelvira.Objects;
 using Pelvira.Mc3D;
 using Pelvira.Runtime;
 using System.Xml.Linq;
 using Pelvira.Graphics;
 using System.Drawing;
-using KmUnits;
 
 namespace McKM
 {

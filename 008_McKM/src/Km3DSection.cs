@@ -4,7 +4,6 @@ using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Projects;
-using Pelvira.Projects.Core;
 using McKM.Resources;
 using Pelvira.Constants;
 using System;

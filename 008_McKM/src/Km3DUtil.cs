@@ -15,7 +15,6 @@ using Pelvira.Units;
 using Pelvira.DatabaseServices.StandardObjects;
 using System.Windows;
 using Pelvira.Runtime;
-using Pelvira.DatabaseServices.Analysis;
 
 namespace McKM
 {

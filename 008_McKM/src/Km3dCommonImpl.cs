@@ -10,7 +10,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
 using Pelvira.Objects;
-using Pelvira.Objects.CustomObjects;
 
 namespace McKM
 {

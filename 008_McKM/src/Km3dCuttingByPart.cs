@@ -8,7 +8,6 @@ using Pelvira.Mc3D;
 using McKM;
 using McKM.Resources;
 using static Pelvira.HResultExtensions;
-using static Pelvira.McEnvironment;
 
 namespace McKM
 {

@@ -8,8 +8,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Services;
-using Multicad.UI;
-using CommonObjects;
 
 namespace McKM
 {

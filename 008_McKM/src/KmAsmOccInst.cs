@@ -14,9 +14,6 @@ using Pelvira.Text;
 using Pelvira.AplicationServices;
 using Pelvira.Constants;
 using Pelvira.Services;
-using McKM.Utils;
-using HoleSystem;
-using McPart;
 
 namespace McKM
 {

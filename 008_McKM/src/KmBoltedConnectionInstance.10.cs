@@ -5,7 +5,6 @@ using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
-using McKM.Objects.GraphicRepresentation;
 using McKM.Resources;
 using System;
 using System.Collections.Generic;

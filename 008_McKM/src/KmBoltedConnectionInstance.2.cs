@@ -9,10 +9,8 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Runtime;
-using Multicad.ApplicationServices;
 using Pelvira.Objects;
 using Pelvira.Projects;
-using McKM.KmMcUtility;
 
 namespace McKM {
     public partial class KmBoltedConnectionInstance : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IKmSolidBodyFeatureBuiltEventReceiver, I3dQueryable, IKmObjectWithSolidBody, IRfDependedObjectsUpdater {

@@ -7,18 +7,13 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
-using Multicad.UI;
-using Multicad.UI.Tree;
 using System.Reflection;
 using System.Diagnostics.Contracts;
 using Pelvira.Mc3D;
-using Multicad.InteropServices;
-using Multicad.FloatingToolbar;
 using Pelvira.Symbols;
 using Pelvira.Objects;
 using System.Windows.Forms;
 using System.Drawing;
-using Multicad.Customization;
 
 namespace McKM
 {

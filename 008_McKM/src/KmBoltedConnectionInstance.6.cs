@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JetBrains.Annotations;
 using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;

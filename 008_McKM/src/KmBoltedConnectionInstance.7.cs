@@ -8,7 +8,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
-using MathUtil = Multicad.Util;
+using MathUtil = Pelvira.Util;
 
 namespace McKM
 {

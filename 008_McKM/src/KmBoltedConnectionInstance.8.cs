@@ -9,16 +9,9 @@ using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using Pelvira.CustomObjectBase;
 using Pelvira.Objects;
-using Pelvira.DatabaseServices.ModelingObjects;
 using Pelvira.Mc3D;
 using Pelvira.Symbols;
 using Pelvira.Services;
-using McNet3dCmnObjects;
-using Multicad.Mc3DRb;
-using McKM.SchematicProfileSymbols;
-using Multicad.Mc3DExRb;
-using McKM.DataProvider;
-using Pelvira.Symbols.KM;
 using System.Linq;
 
 namespace McKM

@@ -5,22 +5,15 @@ using Pelvira;
 using Pelvira.Objects;
 using Pelvira.Geometry;
 
-using Multicad.AcadServices.Runtime;
-using Multicad.AcadServices.EditorServices;
 
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.MemberExtensions;
-using Multicad.Att;
 
 using Pelvira.CustomObjectBase;
-using Multicad.CustomObjectsBase.MemberExtensions;
 
 using McKM.Resources;
-using RFArmCoreLib.KM;
-using RfUtility;
 
 namespace McKM
 {

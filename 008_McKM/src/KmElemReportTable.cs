@@ -8,8 +8,6 @@ using Pelvira.Objects;
 using Pelvira.Runtime;
 using Pelvira.Symbols.Tables;
 using Pelvira.Symbols;
-using Pelvira.DatabaseServices.Properties;
-using Pelvira.Symbols.Dimensions;
 using McKM.UI.Models;
 using McKM.UI.ViewModels;
 

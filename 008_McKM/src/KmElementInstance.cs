@@ -1,7 +1,3 @@
-using McMenu;
-using McKM.Div;
-using McKM.Div.GrdRes;
-using McKM.UI.DlgParams.InfoSource;
 using McKM.UI.ViewModels;
 using Pelvira;
 using Pelvira.CustomObjectBase;

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using Pelvira;
-using Multicad.AplInterface;
 using Pelvira.Constants;
-using Multicad.Customization;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Pelvira.Geometry.GraphObjects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 using Pelvira.Projects;

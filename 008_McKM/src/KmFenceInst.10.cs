@@ -6,10 +6,6 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
-using MultiCAD.Mapi.MapiObj3d;
-using MultiCAD.Mapi.MapiSolid3d;
-using MultiCAD.Mapi.MapiInputGeom3d;
-using MultiCAD.Mapi.MapiDbObj;
 using Pelvira.Runtime;
 
 namespace McKM

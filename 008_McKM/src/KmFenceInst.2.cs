@@ -10,27 +10,20 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Multicad.Topology;
 
 using MapiBase = Pelvira;
 using Pelvira.Constants;
 using McPresentMode = Pelvira.Constants.ObjectOverlays.OverlayModeEnum;
 using Pelvira.AplicationServices;
-using Pelvira.ComponentModel;
 using Pelvira.Projects;
 using Pelvira.Objects;
 using PresentOptions = Pelvira.Constants.ObjectOverlays.OverlayOptionsEnum;
 using Manager = Pelvira.DatabaseServices.McObjectManager;
 using System.ComponentModel;
-using Multicad.Representation;
-using McKM.Communication;
-using Multicad.Plotting;
-using Multicad.Application;
 using System.Drawing.Drawing2D;
 using Pelvira.Units;
 using ComponentModel = System.ComponentModel;
 using McKM.Resources;
-using Pelvira.DatabaseServices.Annotative;
 
 namespace McKM
 {

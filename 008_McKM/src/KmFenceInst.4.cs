@@ -5,7 +5,6 @@ using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.Services;
 using Pelvira;
-using Multicad.Util;
 
 using System;
 using System.Windows;
@@ -14,12 +13,8 @@ using System.Linq;
 using System.Xml.Linq;
 
 using OrthoBounds = Pelvira.Geometry.BoundBlock;
-using KmObject.KmAr3D;
-using KmMark;
 using System.Reflection.Emit;
 using static McKM.KmFenceInst;
-using KmObject;
-using KmUnits;
 
 namespace McKM
 {

@@ -1,15 +1,9 @@
 using Pelvira;
 using Pelvira.CustomObjectBase;
-using Multicad.CustomRuntime;
 using Pelvira.DatabaseServices;
-using Multicad.Forms;
 using Pelvira.Geometry;
-using Multicad.ObjectModel;
-using Multicad.PlatformExtensions;
-using Multicad.PlatformExtensions.InfoCenter;
 using Pelvira.Runtime;
 using Pelvira.Services;
-using Multicad.Topology;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

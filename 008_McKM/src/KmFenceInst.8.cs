@@ -5,7 +5,6 @@ using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
-using Pelvira.Objects.StandardObjects;
 using Pelvira.Runtime;
 using System.Collections.Generic;
 

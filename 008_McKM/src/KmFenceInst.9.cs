@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
-using McNet3dCmnObjects;
 using Pelvira;
 using Pelvira.Runtime;
 using Strings = McKM.Resources.Strings;

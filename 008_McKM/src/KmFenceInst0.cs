@@ -2,24 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Runtime;
-using MultiCAD.Net3dCmnObjects;
 using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
-using Multicad.Select;
 using Pelvira.DatabaseServices;
-using McObject = Pelvira.DatabaseServices.McObject;
 using Pelvira.Projects;
 using Pelvira.Objects;
 using Pelvira.Services;
 using Pelvira.Graphics;
 using Pelvira.Symbols;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.Filters;
 using McEntity = Pelvira.DatabaseServices.McEntity;
-using MultiCAD.Net3dCmnObjects.CustomObjects;
-using Feature = Multicad.Filters.Feature;
-using Pelvira.Symbols.CodeGeneratedSymbols;
 using static McKM.Resources.Strings;
 
 namespace McKM

@@ -4,7 +4,6 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.Equipment;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
 using Pelvira.Mc3D;

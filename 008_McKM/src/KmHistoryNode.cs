@@ -6,8 +6,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Projects;
 using Pelvira.Runtime;
-using Pelvira.Symbols.McJoint3dLib;
-using Pelvira.Symbols.McJoint3dLib.Common.EditPropertiesUi;
 
 namespace McKM
 {

@@ -4,8 +4,6 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Objects;
-using Pelvira.Symbols.McJoint3dLib;
-using Pelvira.Symbols.McJoint3dLib.Common.EditPropertiesUi;
 
 namespace McKM
 {

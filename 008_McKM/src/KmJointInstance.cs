@@ -1,4 +1,3 @@
-using McKM.Custom_Entities.Plugin;
 using McKM.Resources;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;

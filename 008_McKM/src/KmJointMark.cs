@@ -4,7 +4,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Projects;
 using Pelvira.Runtime;
-using Multicad.SelectionSets;
 using Pelvira.Symbols;
 using System;
 using System.Collections.Generic;

@@ -3,10 +3,7 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.Projects;
 using Pelvira.Symbols;
-using Multicad.Database;
-using Pelvira.Symbols.Bim;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.Symbols.Parametric;
 using Pelvira.Objects;
 
 using System;

@@ -13,7 +13,6 @@ using Pelvira.AplicationServices;
 using Pelvira.Projects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using MultiCAD_Utilits;
 
 using McKM.Resources;
 using System.Linq;

@@ -7,24 +7,13 @@ using System.Reflection;
 using System.Text;
 
 using Pelvira;
-using Multicad.Annotation;
 using Pelvira.AplicationServices;
 using Pelvira.Constants;
-using Multicad.CustomTypes;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.Commands;
-using Pelvira.DatabaseServices.StandardCommands;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.Generic;
-using Multicad.Generic.GeometryNodes;
 using Pelvira.Geometry;
 using Pelvira.Objects;
-using Multicad.PridoctorObjectManager;
 using Pelvira.Projects;
-using Multicad.UndoRedoObjectManager;
-using Multicad.Utility;
-using Multicad.Views;
-using Multicad.Views.ViewSet;
 
 using McKM.UI;
 

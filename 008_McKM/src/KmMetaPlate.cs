@@ -4,24 +4,17 @@ using System.Collections;
 using System.Windows.Interop;
 using System.Windows;
 using Pelvira.Constants;
-using Multicad.Util;
-using Multicad.ResbufService;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Mc = Pelvira.Constants;
-using McMathLib;
 using System.Windows.Media.Media3D;
 using Pelvira;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.AplicationServices;
 using Pelvira.Symbols;
 using System.Windows.Media;
-using Multicad.IO;
 using MudCAD = Pelvira.DatabaseServices;
-using PmUtils = McKM.ParamDbUtils.CommonUtils;
 using Pelvira.Projects;
-using McKM.WpfTools;
-using Multicad.TableStyle;
 using McKM.Resources;
 
 namespace McKM

@@ -9,8 +9,6 @@ using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.Projects;
 using Pelvira.Runtime;
-using Multicad.UI;
-using Multicad.Windows;
 using McKM.Resources;
 
 namespace McKM

@@ -9,11 +9,8 @@ using Pelvira.Geometry;
 using Pelvira.Runtime;
 using Pelvira.CustomObjectBase;
 using Pelvira.Objects;
-using Pelvira.Objects.ParametricElements;
 using Pelvira.Services;
 using Pelvira.Mc3D;
-using Multicad.ExtendedDataFacility;
-using Multicad.Ksf;
 
 namespace McKM
 {

@@ -3,16 +3,10 @@ using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.Runtime;
-using MultiCAD.DataDescriptions;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Mc3D;
-using MultiCAD.DataDescriptions.Units;
-using MultiCAD.CoordsManager;
-using MultiCAD.Util;
-using Mui = MultiCAD.UI;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.ReportService;
 
 namespace McKM
 {

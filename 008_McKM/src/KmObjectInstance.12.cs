@@ -9,10 +9,7 @@ using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Projects;
-using Multicad.Publisher;
 using Pelvira.Symbols;
-using Pelvira.Symbols.DDE;
-using Multicad.Views;
 
 namespace McKM
 {

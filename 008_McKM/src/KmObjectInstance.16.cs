@@ -7,11 +7,9 @@ using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
-using Multicad.ObjectInspectors;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using static Pelvira.DatabaseServices.McEntity;
-using static Pelvira.Projects.McProjectStdPropertiesManager;
 
 namespace McKM
 {

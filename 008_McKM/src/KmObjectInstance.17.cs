@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using MapiBaseTypes;
-using McVarTypes;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;

@@ -9,16 +9,10 @@ using Pelvira.Mc3D;
 using System.Linq;
 using Pelvira.Graphics;
 using Pelvira.Symbols;
-using Pelvira.Mc3D.Meshing;
-using McNet3dCmnObjects;
-using Multicad.TableServices;
 using System.Drawing;
 using Renlelia.Settings;
-using Multicad.Atomic;
 using McKM.UI;
-using Pelvira.Objects.Collections;
 using Pelvira.Objects;
-using UI;
 
 namespace McKM
 {

@@ -4,31 +4,20 @@ using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.CustomObjectBase;
 
-using Multicad.IO;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.DocObjects;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.Runtime.Diagnostics;
 using Pelvira.Geometry;
-using Pelvira.Runtime.McUnits;
-using Pelvira.Runtime.McUnits.UnitsStd;
-using Multicad.ExceptionServices;
 using Pelvira.AplicationServices;
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 
 using Mc3D = Pelvira.Mc3D;
-using Mc3DObjects = Multicad.McMeshSolidObjects;
 
 
 using System.ComponentModel.Design;
 
-using Multicad.Customization;
-using Multicad.Customization.PropertyData;
 using Pelvira.Symbols;
 
-using Multicad.FunctionalityAssemblyWrappers;
 
-using GeoDouble = Multicad.McGeoDouble;
 
 #pragma warning disable CS1591
 

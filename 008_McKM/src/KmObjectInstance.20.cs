@@ -6,18 +6,12 @@ using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.FormatConverter;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.BitFunctions;
-using Pelvira.Mc3D.ModelBuilder;
 using Microsoft.Win32;
-using McObjectManager;
 using McUnits;
-using Multicad.Material;
 
-using McKM.Resources.Strings;
 using static McKM.KmUtils;
 
 namespace McKM

@@ -4,13 +4,9 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using System.Collections.Generic;
-using Multicad.Database;
-using Pelvira.DatabaseServices.Isdk;
 using Pelvira.Objects;
-using Multicad.PlotStyles;
 using Pelvira.CustomObjectBase.Serialization;
 using McObjectManager = Pelvira.DatabaseServices.McObjectManager;
-using McNet3dCmnObjects;
 
 namespace McKM
 {

@@ -5,7 +5,6 @@ using System.Text;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
-using Pelvira.Symbols.StdObjects;
 using Pelvira.Symbols;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
@@ -13,9 +12,6 @@ using Pelvira.Objects;
 using Pelvira.Runtime;
 using Pelvira.Mc3D;
 using Pelvira.Projects;
-using Pelvira.Objects.ParamSection;
-using MetaObjectsDotNet;
-using Multicad.Generic.StdObjects;
 #endregion
 
 namespace McKM

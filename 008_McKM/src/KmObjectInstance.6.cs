@@ -7,43 +7,23 @@ using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Constants;
 using Pelvira.DatabaseServices;
-using Multicad.Application;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Standard;
-using Multicad.Presentations;
-using Multicad.Presentations.Schematic;
 using Pelvira.Text;
 using Doc = Pelvira.DatabaseServices.McDocument;
 
 using Pelvira.AplicationServices;
-using Multicad.ObjectModel;
 
-using McKM.McProjExt;
 using Pelvira.CustomObjectBase;
-using McKM.ModuleEntry;
 using McKM.UI.ViewModels;
-using McKM.Resources.Strings;
-using Pelvira.Symbols.Bim;
-using Multicad.Presentations.Standard;
-using Multicad.FunctionalExtension;
-using McKM.Specification;
 using Pelvira.Objects;
-using Pelvira.Symbols.Standard.FlangedModels;
-using McKM.Services;
-using Multicad.Math;
 using Pelvira.Mc3D;
-using Multicad.Functional;
-using Pelvira.Objects.Blueprint.CommonViews3D;
 using System.Windows;
-using Centre.Common.CustomObjectStandard;
 using System.Windows.Forms;
 using static McKM.Registry.KmRegistry;
 
 using CAG = Pelvira.Geometry;
 using CDBS = Pelvira.DatabaseServices;
 using CASB = Pelvira.AplicationServices;
-using static Services.Services;
-using Pelvira.Mc3D.Services;
 using static McKM.UI.ViewModels.KmParametricSectionViewModel;
 
 namespace McKM

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Microsoft.Win32;
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 
 using Pelvira;
 using Pelvira.AplicationServices;
@@ -11,7 +11,6 @@ using Pelvira.Constants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using McEntity = Pelvira.DatabaseServices.McEntity;
-using McObject = Multicad.McObject;
 using McObjectManager = Pelvira.DatabaseServices.McObjectManager;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;

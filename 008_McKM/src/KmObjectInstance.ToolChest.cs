@@ -1,12 +1,9 @@
 using Pelvira;
-using Multicad.AcadInterop;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
-using Multicad.Core;
-using Multicad.Conversions;
 using Pelvira.DatabaseServices;
 using static Pelvira.Util;
 using McKM.UI.ViewModels;

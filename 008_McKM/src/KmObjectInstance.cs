@@ -8,14 +8,12 @@ using Pelvira.Constants;
 using Pelvira.AplicationServices;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
-using Pelvira.ComponentModel;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
-using Multicad.Xml;
 
 namespace McKM
 {

@@ -9,13 +9,10 @@ using Pelvira.Symbols;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
-using Multicad.Globals;
 using Pelvira.Runtime;
-using Multicad.UserInteraction;
 using Pelvira.CustomObjectBase;
 using McUnits;
 using McKM.Resources;
-using McKmServices.Interfaces.Entities;
 
 namespace McKM
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using Pelvira;
 using Pelvira.Geometry;
-using KmGeometry;
 
 namespace McKM
 {

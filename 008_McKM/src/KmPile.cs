@@ -7,7 +7,6 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 
 using Pelvira.Projects;
-using Multicad.Trees.Input;
 
 
 namespace McKM

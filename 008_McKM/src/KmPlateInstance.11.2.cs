@@ -7,7 +7,6 @@ using DispatcherOperation = System.Windows.Threading.DispatcherOperation;
 using DynamicProperty = System.Windows.DependencyProperty;
 
 
-using Multicad.InteropServices;
 
 using Pelvira;
 using Pelvira.Geometry;
@@ -19,17 +18,7 @@ using Pelvira.CustomObjectBase;
 using Pelvira.Mc3D;
 using Pelvira.Services;
 
-using DBAdapter;
-using DrawStyles;
-using Overlays.Scripting2;
 
-using McKM.Objects.PlateBuilderClasses;
-using McKM.Objects.Joints;
-using McKM.CutAddServices;
-using McKM.Dimensioning;
-using McKM.Grids2D;
-using McKM.Dialogs.Pages.AccountingPage;
-using Creators.CreatePlate;
 
 namespace McKM
 {

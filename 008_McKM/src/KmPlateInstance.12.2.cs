@@ -10,18 +10,13 @@ using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.Projects;
 using Pelvira.Objects;
-using Pelvira.Objects.OdaProperties;
 using Pelvira.Constants;
-using Multicad.Resources;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.Conditional;
 using Pelvira.DataServices;
 using Pelvira.CustomObjectBase;
-using Pelvira.Mc3D.PartInSpecDataServices;
 
 using McKM.UI;
 using McKM.UI.ViewModels;
-using RenleLiaTypes.Geometry;
 using Renlelia.Settings;
 
 namespace McKM

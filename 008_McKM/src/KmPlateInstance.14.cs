@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Geometry;
 using Pelvira.Constants;
-using Multicad.ObjectSnaps;
 
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 
-using Multicad.BRepModeling;
 using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.Projects;

@@ -4,7 +4,6 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.Geometry;
-using Multicad.ConnectorServices;
 using Pelvira.CustomObjectBase;
 
 namespace McKM

@@ -5,19 +5,15 @@ using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
-using Multicad.ApplicationServices;
 using Pelvira.Services;
 using Pelvira.Mc3D;
 using Pelvira.Constants;
-using Multicad.CustomNodes;
 using System.Linq;
 using static McKM.KmPlate;
 using McKM.Resources;
 using Renlelia.GUI.Controls.McsPropertyGrid.Secondary;
 using static McKM.KmObject;
-using static Pelvira.CustomObjectBase.DataFormat;
 using Pelvira;
-using Pelvira.Mc3D.SolidModeling;
 
 namespace McKM
 {

@@ -5,14 +5,11 @@ using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.ObjectBuilders;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using Pelvira.Services;
 using Pelvira.Symbols;
 using Pelvira.Units;
-using Multicad.UrakSI;
-using Multicad.Wrappers;
 
 using System;
 using System.Collections.Generic;

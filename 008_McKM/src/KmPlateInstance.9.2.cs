@@ -8,8 +8,6 @@ using Pelvira.Graphics;
 using Pelvira.Mc3D;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Forms;
-using Pelvira.Symbols.McSymInterfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

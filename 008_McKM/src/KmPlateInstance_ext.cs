@@ -1,5 +1,4 @@
 using System;
-using Renlelia.Extensions;
 using System.Collections.Generic;
 using Pelvira;
 using Pelvira.Runtime;
@@ -13,18 +12,15 @@ using Pelvira.Symbols;
 using Pelvira.AplicationServices;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
-using McKM.UI.ModelViews;
 using System.Xml.Linq;
 using System.Linq;
 using System.Windows;
 using Renlelia.GUI.Controls.McsPropertyGrid.Secondary;
 using System.Windows.Controls;
-using RenleLia;
 using Microsoft.Win32;
 
 namespace McKM
 {
-    using KmDoubleRange = KmObject.KmDoubleRange;
 
     public partial class KmPlateInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IAreaObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
     {

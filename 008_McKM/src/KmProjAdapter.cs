@@ -1,5 +1,4 @@
 using Pelvira;
-using Multicad.AnalysisServices.ExternalEntities;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Projects;
@@ -10,7 +9,6 @@ using System.Linq;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using Multicad.Drawing;
 using Pelvira.AplicationServices;
 
 using Pelvira.Objects;

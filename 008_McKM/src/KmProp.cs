@@ -8,10 +8,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.ObjectInspector;
-using Multicad.ObjectInspector.UITypeEditors;
 using ModelObjects = Pelvira.Objects;
-using Multicad.Customization.McObjectInspector;
 
 namespace McKM
 {

@@ -7,13 +7,11 @@ using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.Projects;
 using Pelvira.Symbols.Tables;
-using Multicad.Util;
 using Pelvira.DatabaseServices;
 using McKM.Resources;
 using McKM.UI.ViewModels;
 using System.Linq;
 using Pelvira.DataServices;
-using Pelvira.Symbols.DbEntities;
  
 namespace McKM
 {

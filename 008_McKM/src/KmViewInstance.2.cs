@@ -9,10 +9,7 @@ using Pelvira.CustomObjectBase;
 using Pelvira.Runtime;
 using Pelvira.Constants;
 using Pelvira.Symbols;
-using Multicad.Annotation;
 using Pelvira.Mc3D;
-using Multicad.Command;
-using Multicad.Output;
 
 namespace McKM
 {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Pelvira.CustomObjectBase;
 using Pelvira.Projects;
 using System.Text;
-using Multicad.Generics;
-using McNet3dCmnObjects;
 using System.Windows.Markup;
 using Pelvira.DataServices;
 using System.Linq;

@@ -9,12 +9,7 @@ using Pelvira.AplicationServices;
 using Pelvira.Symbols;
 using Pelvira.DatabaseServices;
 using Pelvira.Mc3D;
-using Multicad.Algorithms;
 using Pelvira.DatabaseServices.StandardObjects;
-using McNet3dCmnObjects;
-using Pelvira.Symbols.McDrawing;
-using McKM.Resources.Strings;
-using McNet3dCmnObjects.Profiling;
 using System.Linq;
 
 namespace McKM

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Controls;
-using McKM.Dialogs.KmSpecForm.View;
 using System.Drawing;
 using System.Windows.Forms;
 using Pelvira.Symbols;

@@ -1,12 +1,9 @@
 using McKM;
-using McKM.Utility;
 using Pelvira;
 using Pelvira.AplicationServices;
-using Multicad.AutoProperties.Categories;
 using Pelvira.Constants.ObjectOverlays;
 using Pelvira.CustomObjectBase;
 using Pelvira.CustomObjectBase.Serialization;
-using Pelvira.CustomObjectBase.Serialization.AutoSerialization;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.Geometry;

@@ -2,7 +2,6 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.Exceptions;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Pelvira.Symbols.Tables;

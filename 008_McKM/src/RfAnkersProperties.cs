@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Pelvira;
-using KoSimple;
 
 namespace McKM
 {

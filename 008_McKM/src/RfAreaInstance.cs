@@ -21,7 +21,7 @@ using Pelvira.Services;
 using Pelvira.Symbols;
 using Pelvira.AplicationServices;
 
-using Util = Multicad.Util;
+using Util = Pelvira.Util;
 
 using Pelvira.Graphics;
 

@@ -1,10 +1,8 @@
 using Pelvira;
-using Multicad.Annotations;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Pelvira.Symbols.StandardObjects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 

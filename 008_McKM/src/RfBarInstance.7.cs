@@ -1,5 +1,4 @@
 using Renlelia.Settings;
-using McKM.Communication;
 using McKM.Resources;
 using Pelvira;
 using Pelvira.AplicationServices;
@@ -12,9 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using static MapiBaseTypes.AtMapBaseTypes;
-using static MapiBaseTypes.BarBaseTypes;
-using static MapiBaseTypes.McBaseTypes;
 
 namespace McKM
 {

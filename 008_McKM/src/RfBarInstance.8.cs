@@ -4,7 +4,6 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.ReinforcementsObsolete;
 using Pelvira.Runtime;
-using Multicad.Symbology;
 using System;
 using System.Linq;
 using System.Text;

@@ -1,5 +1,4 @@
 using Pelvira;
-using Multicad.AsConstants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;

@@ -5,7 +5,6 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Projects;
 using Pelvira.Runtime;
-using MulticadWpf;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -4,24 +4,10 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Projects;
 using System.Xml.Linq;
-using Multicad.AlgorithmsScripting;
-using Multicad.AlgorithmsScripting.Runtime;
-using Multicad.CustomEntityData;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.DatabaseServices.CustomObjects;
-using Pelvira.DatabaseServices.CustomObjectsRuntime;
 using Pelvira.Geometry;
-using Multicad.PlotWindow;
-using Pelvira.Symbols.Formula;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Math;
-using Pelvira.Symbols.Scripts;
-using Multicad.Types;
-using Multicad.Filering;
-using Pelvira.DatabaseServices.Extensions;
-using Multicad.UI;
-using Multicad.UI.ViewModels;
 
 namespace McKM
 {

@@ -9,7 +9,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
-using Multicad.ApplicationServices;
 using Pelvira.Symbols;
 
 using McKM.Resources;

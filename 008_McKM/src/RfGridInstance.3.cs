@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using McKM.Geometry;
 using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;

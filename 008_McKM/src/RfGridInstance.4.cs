@@ -1,8 +1,4 @@
 using Renlelia;
-using McKM.Aliases;
-using McKM.Forms;
-using McKM.Model;
-using McKM.Settings;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
 using Pelvira;
@@ -11,14 +7,11 @@ using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Multicad.ShortEnums;
 using Pelvira.Symbols;
-using Multicad.TopologyApi;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using CommonControlsLibrary;
 
 namespace McKM
 {

@@ -3,18 +3,11 @@ using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.Readers;
 using Pelvira.Runtime;
 using Pelvira.Services;
 using Pelvira.Dimensions;
-using Pelvira.Runtime.Attributes;
-using MxClass = Multicad.ClassRSF.MxCD.COBJ_CLASS;
-using McMultipartView;
 using System.Collections.Generic;
 using System.Linq;
-using Multicad.FormattedTextServices;
-using RSDB;
-using RebarDSC.Standart;
 using System.Windows.Media;
 
 namespace McKM

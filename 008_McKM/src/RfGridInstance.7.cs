@@ -13,12 +13,8 @@ using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Symbols;
 
-using HRESULT = Multicad.hresult;
-using static Pelvira.Exceptions;
+using HRESULT = Pelvira.hresult;
 
-using LogicDouble;
-using static LogicDouble.Logic;
-using static LogicDouble.UserTransactionLogger;
 using static McKM.Resources.Strings;
 using static McKM.RegStrings;
 

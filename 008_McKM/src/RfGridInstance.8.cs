@@ -7,10 +7,8 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Symbols;
 using Pelvira.Runtime;
-using Multicad.Constraints;
 using McKM.Resources;
 using Pelvira.CustomObjectBase;
-using Multicad.Constraints.FamilyParameters;
 
 namespace McKM {
     #region RfGridGost

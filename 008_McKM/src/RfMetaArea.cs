@@ -4,17 +4,13 @@ using System.Linq;
 using Pelvira;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.TypedValue;
 using Pelvira.Geometry;
 using Pelvira.Projects;
-using Multicad.RadMath;
 using System.Windows.Media.Media3D;
 using McKM.Resources;
 
 #region Псевдонимы типов
 
-using DbAttributeDefinition=Pelvira.DatabaseServices.StandardObjects.McDbAttributeDefinition;
-using DbAttribute=Pelvira.DatabaseServices.StandardObjects.McDbAttribute;
 
 #endregion
 

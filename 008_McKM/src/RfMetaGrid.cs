@@ -7,7 +7,6 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.Projects;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Standard;
 
 namespace McKM
 {

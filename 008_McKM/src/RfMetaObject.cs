@@ -7,7 +7,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Objects;
 using Pelvira.Projects;
 using McKM;
-using Pelvira.DatabaseServices.ParamGeometryTypes;
 
 namespace McKM
 {

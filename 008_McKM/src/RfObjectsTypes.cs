@@ -2,9 +2,7 @@ using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.Wpf;
 using Pelvira.Wpf.Controls;
-using Pelvira.Wpf.Properties;
 using Pelvira.Wpf.ViewModels.Commands;
-using Pelvira.Wpf.ViewModels.Menu;
 using Pelvira.DatabaseServices;
 using McKM;
 

@@ -1,6 +1,5 @@
 using Pelvira;
 using Pelvira.AplicationServices;
-using Multicad.Compatibility;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
@@ -10,7 +9,6 @@ using Pelvira.Projects;
 using Pelvira.ReinforcementsObsolete;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Markup;
 using System;
 using System.Collections.Generic;
 using System.Windows;

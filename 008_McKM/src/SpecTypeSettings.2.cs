@@ -4,7 +4,6 @@ using System.Text;
 using System.Xml;
 using Pelvira;
 using Pelvira.AplicationServices;
-using KmObject;
 using McKM.UI.ViewModels;
 
 

@@ -1,7 +1,6 @@
 using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
-using Pelvira.CustomObjectBase.Graphics;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;

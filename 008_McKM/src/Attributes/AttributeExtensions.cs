@@ -1,4 +1,3 @@
-using Pelvira.Symbols.BaseElementsProperties;
 using System;
 using System.ComponentModel;
 using System.Resources;

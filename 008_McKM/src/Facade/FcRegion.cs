@@ -3,7 +3,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.Architecture;
-using Pelvira.Ifc.IfcViewer;
 using Pelvira.CustomObjectBase;
 using Pelvira.Constants;
 using Pelvira.Runtime;

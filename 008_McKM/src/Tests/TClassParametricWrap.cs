@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Pelvira;
-using Multicad.Ex;
 using Pelvira.Runtime;
 using Pelvira.Units;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
-using Multicad.Functional;
 using Pelvira.Objects;
 
 namespace McKM.Tests

@@ -13,16 +13,14 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Objects;
 using Pelvira.Symbols;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.Restrictions;
 using Pelvira.Symbols.Tables;
-using Multicad.UI;
 using Pelvira.Graphics;
 using Pelvira.Runtime;
 using Pelvira.DataServices;
 using Pelvira.Projects;
 using Pelvira.AplicationServices;
 
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 using mc = Pelvira.Symbols;
 namespace McKM.Tests
 {

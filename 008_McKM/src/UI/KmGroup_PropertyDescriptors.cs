@@ -1,8 +1,6 @@
 using Pelvira;
-using Pelvira.Wpf.Converters;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
-using MCKM.ProjectData;
 using Res = McKM.Resources;
 using McKM.ProjectManager.ViewModels;
 

@@ -1,6 +1,5 @@
 using McKM.ProjectManager.ViewModels;
 using Pelvira;
-using Pelvira.ComponentModel;
 
 
 namespace McKM.UI

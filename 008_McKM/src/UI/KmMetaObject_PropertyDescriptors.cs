@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Collections.Generic;
 using Pelvira;
-using Pelvira.Wpf.Converters;
 using Pelvira.Units;
 using Res = McKM.Resources;
 using McKM.ProjectManager.ViewModels;

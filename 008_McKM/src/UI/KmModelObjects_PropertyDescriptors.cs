@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Pelvira;
-using Pelvira.Wpf.Converters;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
 using Res = McKM.Resources;
 using McKM.ProjectManager.ViewModels;
-using MCKM.ProjectData;
 
 namespace McKM.UI
 {

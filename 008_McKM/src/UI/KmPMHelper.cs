@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 
-using Renlelia.Gate.IMGate;
 
 using McKM.UI;
 using McKM.UI.Views;
@@ -26,7 +25,6 @@ using McObjNode = Pelvira.Projects.McObjNode;
 using McProject = Pelvira.Projects.McProject;
 
 using System.Windows.Interop;
-using MapiBaseTypes;
 using System.Windows;
 using System.Runtime.InteropServices;
 using McUnits;

@@ -1,11 +1,9 @@
 using Pelvira;
-using Pelvira.Wpf.Converters;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
 using McKM.ProjectManager.ViewModels;
 using McKM.UI;
 using Res = McKM.Resources;
-using MCKM.ProjectData;
 
 namespace McKM.UI
 {

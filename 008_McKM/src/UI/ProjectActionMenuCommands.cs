@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using McKM.ProjectManager.ViewModels;
 using McKM.ProjectManager;
-using McKM.ProjectManager.Resources;
 
 namespace McKM.UI
 {

@@ -1,7 +1,6 @@
 using McKM.ProjectManager.ViewModels;
 using Pelvira.Projects;
 using Pelvira;
-using Pelvira.ComponentModel;
 
 namespace McKM.UI
 {

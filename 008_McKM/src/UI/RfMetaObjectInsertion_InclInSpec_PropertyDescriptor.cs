@@ -1,7 +1,6 @@
 using System;
 using McKM.ProjectManager.ViewModels;
 using Pelvira;
-using Pelvira.ComponentModel;
 using Pelvira.Projects;
 
 

@@ -16,7 +16,6 @@ using Pelvira.Wpf.AttachedProperties.TreeViewAssist;
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.ViewModels.Commands;
 
-using McKM.ProjectManager.ViewModels.Commands;
 using McKM.UI;
 using McKM.UI.Interfaces;
 

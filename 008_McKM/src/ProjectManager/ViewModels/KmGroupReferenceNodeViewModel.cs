@@ -7,10 +7,8 @@ using System.Collections.Generic;
 using System.Windows.Media;
 
 using Pelvira;
-using Multicad.Util;
 using Pelvira.Text;
 using Pelvira.DatabaseServices;
-using Pelvira.Text.TextItems;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Text.Rtf;
 using Pelvira.Runtime;

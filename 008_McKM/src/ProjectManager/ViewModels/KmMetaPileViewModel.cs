@@ -5,7 +5,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Text.Rtf;
-using Pelvira.Text.Rtf.Extensions;
 using Pelvira.Wpf.AttachedProperties.TreeViewAssist;
 using Pelvira.Wpf.ViewModels.Commands;
 

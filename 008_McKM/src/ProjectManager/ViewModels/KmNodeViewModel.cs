@@ -13,10 +13,8 @@ using Pelvira.Wpf.ViewModels.Commands;
 using Pelvira.Projects;
 using Pelvira.Wpf.AttachedProperties.TreeViewAssist;
 using Pelvira.Wpf.Controls;
-using Pelvira.Wpf.Controls.TreePathPictureControl;
 
 using McKM.UI;
-using RfElementType;
 using System.Drawing;
 using Pelvira.DatabaseServices;
 using System.Collections.Specialized;

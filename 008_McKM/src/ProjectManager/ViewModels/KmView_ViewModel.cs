@@ -14,8 +14,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Text;
 using Pelvira.Text.Rtf;
-using Pelvira.Text.TextItems;
-using Multicad.Util;
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.ViewModels.Commands;
 using Pelvira.Wpf.AttachedProperties.TreeViewAssist;

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using System.Linq.Expressions;
 using Pelvira;
-using Multicad.Util;
 using Pelvira.DatabaseServices;
 
 using Pelvira.Wpf.ViewModels;

@@ -9,8 +9,6 @@ using Pelvira.DatabaseServices.StandardObjects;
 
 using Pelvira;
 
-using KmPlate;
-using KmObject;
 
 namespace McKM.UI.Controls
 {

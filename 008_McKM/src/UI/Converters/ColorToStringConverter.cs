@@ -1,4 +1,3 @@
-using Renlelia.Gate.IMGate;
 using McKM.UI;
 using Pelvira;
 using Pelvira.AplicationServices;

@@ -1,4 +1,3 @@
-using KmObject;
 using McKM.UI;
 using System;
 using System.Windows;

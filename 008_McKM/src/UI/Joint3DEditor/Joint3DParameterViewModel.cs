@@ -1,6 +1,5 @@
 using Pelvira.Wpf.ViewModels;
 using Pelvira;
-using Multicad.Restrictions;
 
 namespace McKM.UI.Joint3DEditor
 {

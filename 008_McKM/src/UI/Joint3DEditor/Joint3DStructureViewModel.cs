@@ -8,9 +8,6 @@ using Pelvira.Geometry;
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.ViewModels.Commands;
 
-using static Pelvira.JointMetadata;
-using static Pelvira.KompasAutomationService;
-using static Pelvira.KompasModelService;
 
 namespace McKM.UI.Joint3DEditor
 {

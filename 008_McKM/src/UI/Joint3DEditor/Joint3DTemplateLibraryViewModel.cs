@@ -7,8 +7,6 @@ using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.Wpf.ViewModels;
 
-using static Pelvira.KompasAutomationService;
-using static Pelvira.KompasModelService;
 using System.Threading;
 
 namespace McKM.UI.Joint3DEditor

@@ -1,6 +1,5 @@
 using Pelvira.Wpf.ViewModels;
 
-using static Pelvira.KompasModelService;
 
 namespace McKM.UI.Joint3DEditor
 {

@@ -1,7 +1,6 @@
 using Pelvira;
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.ViewModels.Commands;
-using Pelvira.Wpf.ViewModels.Factories;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

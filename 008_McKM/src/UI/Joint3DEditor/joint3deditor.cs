@@ -1,15 +1,11 @@
-using McDocAgent;
 
 using Pelvira;
 using Pelvira.Runtime;
-using Multicad.ApplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.Settings;
 
 using Pelvira.Wpf;
 using Pelvira.Wpf.Controls;
-using Pelvira.Wpf.Commands;
 using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.AttachedProperties;

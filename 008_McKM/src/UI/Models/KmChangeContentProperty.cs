@@ -11,11 +11,8 @@ namespace McKM.UI.Models
     using Pelvira.Geometry;
     using Pelvira.Constants;
     using Pelvira.Symbols;
-    using Pelvira.Symbols.Core;
-    using Pelvira.Symbols.IO;
     using Pelvira.DatabaseServices;
     using Pelvira.Objects;
-    using Multicad.ObjectInteraction;
 
     /// <summary>Свойства для наборки Данных объектов</summary>
     public class KmMultiObjectsProperty

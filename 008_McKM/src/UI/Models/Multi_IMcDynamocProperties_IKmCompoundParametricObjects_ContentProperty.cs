@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Pelvira.Objects;
 using Pelvira;
-using MultiCAD.Collections;
 
 namespace McKM.UI.Models
 {

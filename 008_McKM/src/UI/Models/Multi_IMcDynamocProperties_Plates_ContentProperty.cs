@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Objects;
-using MultiCAD.Collections;
 using Pelvira;
 
 namespace McKM.UI.Models

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Windows.Data;
 using System.Collections.ObjectModel;
 using Pelvira.Wpf.ViewModels;
-using Pelvira.Wpf.Comparators;
 using System.ComponentModel;
 using System;
 using System.Windows;
-using Multicad.UI;
 using System.Windows.Controls;
 
 namespace McKM.UI.ViewModels

@@ -1,5 +1,4 @@
 using Pelvira.Wpf.ViewModels.Commands;
-using MultiCAD.Internal.CollectionExtensions;
 using System;
 using System.Windows;
 

@@ -11,7 +11,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Text;
 using Pelvira.Wpf.Controls;
-using Pelvira.Wpf.Controls.TreePathPictureControl;
 
 namespace McKM.UI.ViewModels;
 

@@ -1,5 +1,4 @@
 using McKM.UI.Interfaces;
-using McKM.UI.ViewModels.CuttingsParams;
 using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.Graphics;

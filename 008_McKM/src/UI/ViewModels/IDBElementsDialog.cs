@@ -1,14 +1,10 @@
 using System.Windows;
 using System.Windows.Forms.Integration;
 
-using KoSimple;
-using McKM.Commands;
 using McKM.UI.Views;
 using McKM.UI.ViewModels;
-using McKPM.Common;
 using Pelvira;
 using Pelvira.AplicationServices;
-using Multicad.CustomEnts;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Runtime;

@@ -1,4 +1,3 @@
-using McKM.UI.Framework.ProjectionsCommon;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using McKM.Objects;
 using Pelvira.Wpf.ViewModels;
 
 namespace McKM.UI.ViewModels

@@ -5,7 +5,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 
-using McKM.Collections;
 
 namespace McKM.UI.ViewModels
 {

@@ -2,10 +2,8 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Pelvira;
 using Pelvira.AplicationServices;
-using Pelvira.Wpf.Interfaces;
 using McKM.UI.Models;
 using McKM.UI.ViewModels;
-using McKM.ModelObjects;
 
 namespace McKM.UI.ViewModels
 {

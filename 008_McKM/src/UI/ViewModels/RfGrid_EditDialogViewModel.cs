@@ -17,7 +17,6 @@ using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.ViewModels.Commands;
 using Pelvira.Wpf;
 using System.Windows;
-using MapiCommonNet;
 
 
 namespace McKM.UI.ViewModels

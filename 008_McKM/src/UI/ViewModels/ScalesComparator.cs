@@ -1,8 +1,5 @@
-using KmDataCash;
-using McKM.McKmShell;
 using McUnits;
 using Pelvira.Wpf.Extensions;
-using Pelvira.Wpf.McWindow;
 using System.Windows.Interop;
 
 namespace McKM.UI.ViewModels

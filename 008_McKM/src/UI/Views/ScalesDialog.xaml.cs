@@ -1,7 +1,6 @@
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
 using Pelvira.Wpf.AttachedProperties;
-using Pelvira.Wpf.McWindow;
 using System;
 using System.Windows;
 using System.Windows.Interop;

@@ -1,7 +1,7 @@
-namespace TalnoLia.UI
+namespace McKM.UI
 {
-	using TalnoLia.ProjectManager.ViewModels;
-	using TalnoLia.Resources;
+	using McKM.ProjectManager.ViewModels;
+	using McKM.Resources;
 	using Pelvira.AplicationServices;
 	using System.Linq.Expressions;
 

@@ -1,16 +1,13 @@
-using Autodesk.Windows;
 using System.Windows;
-using TalnoLia;
-using TalnoLia.UI.Forms;
+using McKM;
 using Menus = Pelvira.Wpf.ViewModels.Commands;
-using TalnoLia.UI.Interfaces;
-using TalnoLia.ProjectManager.ViewModels;
-using Multicad.Forms;
+using McKM.UI.Interfaces;
+using McKM.ProjectManager.ViewModels;
 using Pelvira;
 using Pelvira.Wpf.Controls.PropertyGrid;
 using Pelvira.DatabaseServices;
 
-namespace TalnoLia.UI
+namespace McKM.UI
 {
     /// <summary>
     /// Clears the override of one property in the property grid, only for bolted-connection

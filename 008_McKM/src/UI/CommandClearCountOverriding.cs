@@ -1,13 +1,10 @@
-using Autodesk.Windows;
 using System.Windows;
-using TalnoLia.UI.Forms;
 using Menus = Pelvira.Wpf.ViewModels.Commands;
-using TalnoLia.UI.Interfaces;
-using TalnoLia.ProjectManager.ViewModels;
-using Multicad.Forms;
+using McKM.UI.Interfaces;
+using McKM.ProjectManager.ViewModels;
 using Pelvira;
 
-namespace TalnoLia.UI
+namespace McKM.UI
 {
     /// <summary>
     /// Context-menu command that clears a count override on a project node, reached either from the

@@ -1,12 +1,9 @@
-using TalnoLia.UI.Forms;
-using TalnoLia.ProjectManager.ViewModels;
-using Multicad.Forms;
+using McKM.ProjectManager.ViewModels;
 using Pelvira;
 using Pelvira.Wpf.ViewModels.Commands;
-using TalnoLia.UI.Interfaces;
-using TalnoLia.UI.Messengers;
+using McKM.UI.Interfaces;
 
-namespace TalnoLia.UI
+namespace McKM.UI
 {
     /// <summary>
     /// Creates an assembly occurrence from the selected view; the base is CommandItem, so no icons

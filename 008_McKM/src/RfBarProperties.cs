@@ -4,7 +4,7 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 
-namespace TalnoLia
+namespace McKM
 {
 	/// <summary>
 	/// Builds and owns every property-panel entry for one bar. The panel order follows

@@ -1,14 +1,11 @@
-using Autodesk.Windows;
 using System.Collections.Generic;
 using System.Windows;
-using TalnoLia.UI.Forms;
 using Menus = Pelvira.Wpf.ViewModels.Commands;
-using TalnoLia.UI.Interfaces;
-using TalnoLia.ProjectManager.ViewModels;
-using Multicad.Forms;
+using McKM.UI.Interfaces;
+using McKM.ProjectManager.ViewModels;
 using Pelvira;
 
-namespace TalnoLia.UI
+namespace McKM.UI
 {
     /// <summary>
     /// Highlights the drawing object that an element's length is taken from and brings it into

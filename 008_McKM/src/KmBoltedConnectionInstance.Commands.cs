@@ -9,19 +9,13 @@ using Pelvira.DatabaseServices;
 using Pelvira.Symbols;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
-using Multicad.Visualize;
 using Pelvira.Objects;
-using RfModuleFunctions;
-using TalnoLia.Resources;
-using interop = TalnoLia_MC.TalnoLiaModuleInterop;
+using McKM.Resources;
 using Mc3D = Pelvira.Mc3D;
 
-using static RfFunctions;
-using static RfFunctions.WasherClassO;
-using static RfKmEntitesEncoding;
 
 
-namespace TalnoLia
+namespace McKM
 {
   public partial class KmBoltedConnectionInstance : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst,
     IKmSolidBodyFeatureBuiltEventReceiver, Mc3D.I3dQueryable, IKmObjectWithSolidBody, IRfDependedObjectsUpdater

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace TalnoLia
+namespace McKM
 {
   public class RfDbProduct
   {

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 
-namespace TalnoLia.UI.ViewModels
+namespace McKM.UI.ViewModels
 {
     /// <summary>
     /// Lets property editors show a KmPileInst.ViewType as text and parse the edited text back.

@@ -1,17 +1,12 @@
-using TalnoLia.UI.Forms;
-using TalnoLia.ProjectManager.ViewModels;
-using Multicad.Forms;
+using McKM.ProjectManager.ViewModels;
 using Pelvira.DatabaseServices;
 using Pelvira;
-using TalnoLia.ProjectManager;
+using McKM.ProjectManager;
 
 using System.Windows.Forms;
 using PropertyGrid = Pelvira.Wpf.Controls.PropertyGrid;
-using TalnoLia.UI.Properties;
-using TalnoLia.ProjectManager.Documents;
-using Autodesk.Windows;
 
-namespace TalnoLia.UI
+namespace McKM.UI
 {
     /// <summary>
     /// Opens the reinforcement specification settings, which apply to the whole project and need no

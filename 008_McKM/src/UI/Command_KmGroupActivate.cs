@@ -1,11 +1,8 @@
-using TalnoLia.UI.Forms;
-using TalnoLia.ProjectManager.ViewModels;
-using Multicad.Forms;
+using McKM.ProjectManager.ViewModels;
 using Pelvira;
-using TalnoLia.UI.Interfaces;
-using Autodesk.Windows;
+using McKM.UI.Interfaces;
 
-namespace TalnoLia.UI
+namespace McKM.UI
 {
     /// <summary>
     /// Makes the selected group the active group in the project manager.
