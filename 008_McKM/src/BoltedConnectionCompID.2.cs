@@ -91,25 +91,25 @@ namespace McKM
             stream.PutInt(m_iCompOrder);
 
             stream.WriteVersionBlockEnd();
-            return hresult.McS_OK;
+            return hresult.s_Ok;
         }
 
         public hresult read(McStream stream)
         {
             if (false == stream.GetVersion(out short mainVersion, out short subVersion))
-                return hresult.McS_ReadError;
+                return hresult.e_Fail;
             if ((short)MainVersion.eVersion_1 != mainVersion)
-                return hresult.McS_InvalidMainVersion;
+                return hresult.e_Fail;
 
             if (false == stream.GetId(ref m_BoltedConnId))
-                return hresult.McS_ReadError;
+                return hresult.e_Fail;
             if (false == stream.GetInt(out m_iCompOrder))
-                return hresult.McS_ReadError;
+                return hresult.e_Fail;
 
             if (false == stream.ReadVersionBlockEnd())
-                return hresult.McS_ReadError;
+                return hresult.e_Fail;
 
-            return hresult.McS_OK;
+            return hresult.s_Ok;
         }
 
         public bool SupportMcStreamSerialization()
@@ -126,7 +126,7 @@ namespace McKM
             compId = new BoltedConnectionCompID();
 
             if (null == stream)
-                return hresult.McS_InvalidArguments;
+                return hresult.e_InvalidArg;
 
             return compId.read(stream);
         }

@@ -158,7 +158,7 @@ namespace McKM
             // then handled as a failure so the object is undone.
             if (instKmObj.IsEditDlgClosedByEscape)
             {
-              hr = hresult.rfUserCanceled;
+              hr = hresult.e_Abort;
             }
             if (null != m_cmd_ins_LastKmObj) // для того чтобы подхватывалось с 1-го объекта
             {
@@ -358,7 +358,7 @@ namespace McKM
           sampleView.DbEntity.Update();
 
           //Размещаем 2Д вид
-          if (sampleView.Place2DSimpleProjwithoutParentView(parentView) != hresult.rfSuccess)
+          if (sampleView.Place2DSimpleProjwithoutParentView(parentView) != hresult.s_Ok)
           {
             sampleView.DbEntity.Erase();
             break;
@@ -549,7 +549,7 @@ namespace McKM
               sampleView.DbEntity.Update();
 
               //Размещаем 2Д вид
-              if (sampleView.Place2DSimpleProj(parentViewId != sampleView.ID, selectedProjParamsList) != hresult.rfSuccess)
+              if (sampleView.Place2DSimpleProj(parentViewId != sampleView.ID, selectedProjParamsList) != hresult.s_Ok)
               {
                 sampleView.DbEntity.Erase();
                 break;
@@ -764,7 +764,7 @@ namespace McKM
             boltedConnectionInstance = new KmBoltedConnectionInstance(bIs3d);
           }
 
-          if (boltedConnectionInstance.PlaceObject(flags) != hresult.rfSuccess)
+          if (boltedConnectionInstance.PlaceObject(flags) != hresult.s_Ok)
           {
             undoPoint.Undo();
             break;
@@ -816,7 +816,7 @@ namespace McKM
       {
         undoPoint.Start();
 
-        hresult hr = hresult.rfSuccess;
+        hresult hr = hresult.s_Ok;
         try
         {
           KmJointInstance theJoint = KmProject.GetCurrent().CreateJoint(jointAssist.ActiveGroup, jointAssist.OriginObjIds,
@@ -826,10 +826,10 @@ namespace McKM
         }
         catch (System.Exception)
         {
-          hr = hresult.rfFailure;
+          hr = hresult.e_Fail;
         }
         // rfNoEnd is accepted as success as well, so the joint is kept.
-        if (hr == hresult.rfSuccess || hr == hresult.rfNoEnd)
+        if (hr == hresult.s_Ok || hr == hresult.s_False)
         {
           undoPoint.Stop();
           return;
@@ -914,7 +914,7 @@ namespace McKM
 
             // A placement that fails, including a user cancel, throws and rolls back the current
             // plate only.
-            if (where.PlaceObject(flags) != hresult.rfSuccess) { throw new OperationCanceledException(); }
+            if (where.PlaceObject(flags) != hresult.s_Ok) { throw new OperationCanceledException(); }
             vLastMultiInsertedObjsIds.Add(where.ID);
             KmViewInstance where_ = where.HostViewInst; // Получим другое - начальной вставки не всегда хозяин!
             if (where_ != null) { where_.Redraw(true); }
@@ -1529,7 +1529,7 @@ namespace McKM
 
       var undoPoint = new McUndoPoint(true);
       KmJoint3dInstance boltedJoint = new KmJoint3dInstance();
-      if (boltedJoint.PlaceObject() == hresult.rfSuccess)
+      if (boltedJoint.PlaceObject() == hresult.s_Ok)
       {
         undoPoint.Stop();
 
@@ -1584,14 +1584,14 @@ namespace McKM
         var where = new KmThreadedFasteningInstance();
 
         //Размещение объекта
-        if (where.PlaceObject() != hresult.rfSuccess)
+        if (where.PlaceObject() != hresult.s_Ok)
         {
           undoPoint.Undo();
           return;
         }
 
         //Диалог
-        if (where.OnEdit() != hresult.rfSuccess)
+        if (where.OnEdit() != hresult.s_Ok)
         {
           undoPoint.Undo();
         }
@@ -1615,7 +1615,7 @@ namespace McKM
 
       // Созданный объект сразу вносим в чертеж, чтобы иметь возможность
       // набрать его НСК до вычисления координат точек вставки
-      if (where.PlaceObject() == hresult.rfSuccess)
+      if (where.PlaceObject() == hresult.s_Ok)
       {
         undoPoint.Stop();
 
@@ -1647,7 +1647,7 @@ namespace McKM
       if (selidsTwoSolidsIdsIC.Count == 2)
       {
         tmpWeld.WeldData = tmpWeldData;
-        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.kNone) == hresult.rfFailure)
+        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.kNone) == hresult.e_Fail)
         {
           tmpWeld.DbEntity.Erase();
           return;
@@ -1685,7 +1685,7 @@ namespace McKM
           {
             weldEntitiesList.Last().WeldData = new WeldData(eachPair.Value.mWelds, 1.0);
             if (weldEntitiesList.Last().PlaceObject(McEntity.PlaceFlags.kNone) ==
-                hresult.rfFailure)
+                hresult.e_Fail)
               tmpWeld.DbEntity.Erase();
           }
         }
@@ -1982,7 +1982,7 @@ namespace McKM
             fenceInstance = new KmFenceInst();
           }
 
-          if (fenceInstance.PlaceObject(flags) != hresult.rfSuccess)
+          if (fenceInstance.PlaceObject(flags) != hresult.s_Ok)
           {
             undoPoint.Undo();
             break;
@@ -2087,7 +2087,7 @@ namespace McKM
             pileInstance = new KmPileInst();
           }
 
-          if (pileInstance.PlaceObject(flags) != hresult.rfSuccess)
+          if (pileInstance.PlaceObject(flags) != hresult.s_Ok)
           {
             undoPoint.Undo();
             break;
@@ -2563,14 +2563,14 @@ namespace McKM
                        McEntity.PlaceFlags.kNotSubmitSolid |
                        McEntity.PlaceFlags.kEditor;
 
-              if (_plateInstance.PlaceObject(flags) != hresult.rfSuccess) { throw new OperationCanceledException(); }
+              if (_plateInstance.PlaceObject(flags) != hresult.s_Ok) { throw new OperationCanceledException(); }
 
               _plateDbEntity = _plateInstance.DbEntity;
               // The plate is created hidden (Visibility 0) so it does not show at the origin
               // before a mounting surface is picked.
               _plateDbEntity.Visibility = 0.0;
 
-              if (_plateInstance.initialEdit() == hresult.rfUserCanceled ||
+              if (_plateInstance.initialEdit() == hresult.e_Abort ||
                 _plateInstance.IsEditDlgClosedByEscape)
               {
                 throw new OperationCanceledException();

@@ -118,28 +118,28 @@ namespace McKM
             {
                 short iMajor, iMinor;
                 if (!stream.GetVersion(out iMajor, out iMinor))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 // Новая версия Major
                 if (iMajor != 1)
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 if (!stream.GetDouble(out _rRadiusAdd))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 if (!stream.GetBool(out _enabled))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 // The field order here must match write exactly: radius delta, enabled, shape,
                 // oval length, rotation.
                 if (!stream.GetEnumerable(ref _shape))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 if (!stream.GetDouble(out _ovalLng))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 if (!stream.GetDouble(out _ovalRotAngle))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
-                if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
+                if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
 
-                return hresult.Succeeded;
+                return hresult.s_Ok;
             }
 
             /// <summary>
@@ -157,7 +157,7 @@ namespace McKM
                 stream.PutDouble(_ovalRotAngle);
                 stream.WriteVersionBlockEnd();
 
-                return hresult.Succeeded;
+                return hresult.s_Ok;
             }
 
 
@@ -446,7 +446,7 @@ namespace McKM
             _holeParams.write(stream);
             stream.WriteVersionBlockEnd();
 
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         } // write
 
         /// <summary>
@@ -473,7 +473,7 @@ namespace McKM
 
             short iMajor, iMinor;
             if (!stream.ReadVersionBlockStart(out iMajor, out iMinor))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             if (iMajor == 1)
             {
@@ -483,9 +483,9 @@ namespace McKM
             {
                 // An unknown major version is skipped and reported as SucceededNoOp.
                 if (!stream.ReadVersionBlockEnd())
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
-                hr = hresult.SucceededNoOp;
+                hr = hresult.s_False;
             }
 
             return hr;
@@ -502,16 +502,16 @@ namespace McKM
             ResetBeforeRead();
 
             if (!stream.GetId(ref _cuttingObjectId))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             var h = _holeParams.read(stream);
             if (h.IsFailure())
                 return h;
 
             if (!stream.ReadVersionBlockEnd())
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         } // read1
 
         // Обновление реакторов. Вызывается после каждого изменения какого-либо объекта привязки

@@ -88,17 +88,17 @@ namespace McKM
             stream.PutId(_cuttingObjectId);
             stream.PutDouble(Offset);
             stream.WriteVersionBlockEnd();
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         }
 
         // Вычитывает данные. 
-        // При ошибке - возвращает код ошибки (меньше 0). Либо  hresult.Succeeded либо hresult.SucceededNoOp
+        // При ошибке - возвращает код ошибки (меньше 0). Либо  hresult.s_Ok либо hresult.s_False
         public override hresult read(McStream stream)
         {
             hresult hr = base.read(stream);
             if (hr.IsFailure()) return hr;
             short iMajor, iMinor;
-            if (!stream.ReadVersionBlockStart(out iMajor, out iMinor)) return hresult.E_FAIL;
+            if (!stream.ReadVersionBlockStart(out iMajor, out iMinor)) return hresult.e_Fail;
 
             // An unknown major version only closes the block and reports SucceededNoOp, so the
             // fields keep whatever values they had before the read.
@@ -106,8 +106,8 @@ namespace McKM
                 hr = read2(stream, iMinor);
             else if (iMajor == 3)
                 hr = read3(stream, iMinor);
-            else if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
-            else hr = hresult.SucceededNoOp;
+            else if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
+            else hr = hresult.s_False;
 
             return hr;
         }
@@ -121,18 +121,18 @@ namespace McKM
             // rather than partial data.
             _rOffset = 0;
             if (!stream.GetId(ref _cuttingObjectId))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // Инструмент
             var offsPropCont = new KmExpressionPropertyContainer();
-            var hr = hresult.Succeeded;
+            var hr = hresult.s_Ok;
             if ((hr = offsPropCont.read(stream)).IsFailure()) return hr;
             // Only the numeric value of the stored expression is kept, and the expression itself
             // is dropped on the next write.
             _rOffset = offsPropCont.RealValue;
             //
-            if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
-            return hresult.Succeeded;
+            if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
+            return hresult.s_Ok;
         }
 
         // Чтение версии 2.1.*
@@ -144,11 +144,11 @@ namespace McKM
             // rather than partial data.
             _rOffset = 0;
             if (!stream.GetId(ref _cuttingObjectId))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             // Инструмент
-            if (!stream.GetDouble(out _rOffset)) return hresult.E_FAIL;
-            if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
-            return hresult.Succeeded;
+            if (!stream.GetDouble(out _rOffset)) return hresult.e_Fail;
+            if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
+            return hresult.s_Ok;
         }
 
         public override bool Cut(SolidBody solidBody, SolidBody cuttedFragment)
@@ -426,30 +426,30 @@ namespace McKM
         public override hresult OnMcDeserialization(McSerializationInfo info)
         {
             if (info == null)
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
             if (!info.GetObject(
               "CutToolBase",
               this,
               typeof(Km3dCuttingTool)))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             int iMajor, iMinor;
             if (!info.GetValue("Major", out iMajor))
-                return hresult.SER_E_FIELD_NOT_FOUND;
+                return hresult.e_Fail;
             if (!info.GetValue("Minor", out iMinor))
-                return hresult.SER_E_FIELD_NOT_FOUND;
+                return hresult.e_Fail;
             // Only major version 1 of the serialization-info format is accepted.
             if (iMajor != 1)
-                return hresult.SER_E_FIELD_NOT_FOUND;
+                return hresult.e_Fail;
             //
             if (!info.GetValue("CuttingObjectId", ref _cuttingObjectId))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             KmExpressionPropertyContainer offsetProp = new KmExpressionPropertyContainer();
             if (!info.GetObject("OffsetExpr", offsetProp, typeof(KmExpressionPropertyContainer)))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             // As with the stream read, only the numeric value of the expression is kept.
             _rOffset = offsetProp.RealValue;
             //
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         }
     }
 }

@@ -571,7 +571,7 @@ namespace McKM
 
             stream.WriteVersionBlockEnd();
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         // Чтение
@@ -586,7 +586,7 @@ namespace McKM
             short iMajor = 0, iMinor = 0;
             if (!stream.ReadVersionBlockStart(out iMajor, out iMinor))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             switch (iMajor)
@@ -605,11 +605,11 @@ namespace McKM
                     {
                         if (!stream.ReadVersionBlockEnd())
                         {
-                            return hresult.E_FAIL;
+                            return hresult.e_Fail;
                         }
                         else
                         {
-                            return hresult.S_FALSE;
+                            return hresult.s_False;
                         }
                     }
             }
@@ -626,15 +626,15 @@ namespace McKM
 
             if (!stream.GetId(ref _cuttingObjectId))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out _cutFromEnd))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             // Expression-ы
-            hresult hr = hresult.S_OK;
+            hresult hr = hresult.s_Ok;
             // Version 3 stored each value as an expression container; only its numeric value is
             // kept.
             var prop = new KmExpressionPropertyContainer();
@@ -661,10 +661,10 @@ namespace McKM
 
             if (!stream.ReadVersionBlockEnd())
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         // Чтение
@@ -674,27 +674,27 @@ namespace McKM
 
             if (!stream.GetId(ref _cuttingObjectId))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out _cutFromEnd))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetDouble(out _rDepthOfCut1))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetDouble(out _rDepthOfCut2))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetDouble(out _rOffset))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetDouble(out _rRotationAngle))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             // Minor 1 added the grips flag and minor 2 the tilt and near leg; older data keeps the
             // reset defaults for them.
@@ -702,27 +702,27 @@ namespace McKM
             {
                 if (!stream.GetBool(out _showGrips))
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
             }
             if (iMinor >= 2)
             {
                 if (!stream.GetDouble(out _rCutAngle))
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
                 if (!stream.GetDouble(out _rNearLeg))
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
             }
 
             if (!stream.ReadVersionBlockEnd())
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         // Задаёт значения по умолчанию перед чтением
@@ -1937,68 +1937,68 @@ namespace McKM
         {
             if (info == null)
             {
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
             }
 
             // Читаем базовую запись
             if (!info.GetObject("CutToolBase", this, typeof(Km3dCuttingTool)))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             int iMajor, iMinor;
             if (!info.GetValue("Major", out iMajor))
             {
-                return hresult.MC_S_SAFEARRAY_ID_NOT_FOUND;
+                return hresult.s_False;
             }
             if (!info.GetValue("Minor", out iMinor))
             {
-                return hresult.MC_S_SAFEARRAY_ID_NOT_FOUND;
+                return hresult.s_False;
             }
             // Only format version 1 is accepted here; any other returns a not-found code rather
             // than a failure.
             if (iMajor != 1)
             {
-                return hresult.MC_S_SAFEARRAY_ID_NOT_FOUND;
+                return hresult.s_False;
             }
 
             // Читаем параметры
             _cutFromEnd = false;
             if (!info.GetValue("CuttingObjectId", ref _cuttingObjectId))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!info.GetValue("CutFromEnd", out _cutFromEnd))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             var prop = new KmExpressionPropertyContainer();
             if (!info.GetObject("DepthOfCut1Expr", prop, typeof(KmExpressionPropertyContainer)))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             _rDepthOfCut1 = prop.RealValue;
 
             if (!info.GetObject("DepthOfCut2Expr", prop, typeof(KmExpressionPropertyContainer)))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             _rDepthOfCut2 = prop.RealValue;
 
             if (!info.GetObject("OffsetExpr", prop, typeof(KmExpressionPropertyContainer)))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             _rOffset = prop.RealValue;
 
             if (!info.GetObject("RotationAngleExpr", prop, typeof(KmExpressionPropertyContainer)))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             _rRotationAngle = prop.RealValue;
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         private McObjectId _cuttingObjectId;

@@ -142,7 +142,7 @@ namespace McKM
 			stream.PutDouble(_rDepth);
 
 			stream.WriteVersionBlockEnd();
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 		public override hresult read(McStream stream)
 		{
@@ -152,7 +152,7 @@ namespace McKM
 			short wMajor = 0;
 			short wMinor = 0;
 			if (!stream.ReadVersionBlockStart(out wMajor, out wMinor))
-				return hresult.Fail;
+				return hresult.e_Fail;
 			switch (wMajor)
 			{
 				case 2:
@@ -164,7 +164,7 @@ namespace McKM
 				default:
 					// An unknown major version only closes the block and reports True, leaving
 					// this tool's fields as they were.
-					lRes = !stream.ReadVersionBlockEnd() ?  hresult.Fail : hresult.True;
+					lRes = !stream.ReadVersionBlockEnd() ?  hresult.e_Fail : hresult.s_Ok;
 					break;
 			}
 			return lRes;
@@ -176,17 +176,17 @@ namespace McKM
 		private hresult read2(McStream stream, short iMinor)
 		{
 			ResetBeforeRead();
-			hresult lRes = hresult.Ok;
+			hresult lRes = hresult.s_Ok;
 
 			// v. 2
 			if (!stream.GetId(ref _CSObjectId))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			bool hasSketch = false;
 			if (!stream.GetBool(out hasSketch))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			if (hasSketch)
 			{
@@ -202,26 +202,26 @@ namespace McKM
 
 			if (!stream.ReadVersionBlockEnd())
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 		private hresult read3(McStream stream, short iMinor)
 		{
 			ResetBeforeRead();
-			hresult lRes = hresult.Ok;
+			hresult lRes = hresult.s_Ok;
 
 			// Измерение 3
 
 			if (!stream.GetId(ref _CSObjectId))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			bool hasSketch = false;
 			if (!stream.GetBool(out hasSketch))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			if (hasSketch)
 			{
@@ -232,22 +232,22 @@ namespace McKM
 
 			if (!stream.GetDouble(out _rOffset))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			// Streams with minor 0 carry no Depth; it stays 0 from ResetBeforeRead.
 			if (iMinor >= 1)
 			{
 				if (!stream.GetDouble(out _rDepth))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 			}
 			if (!stream.ReadVersionBlockEnd())
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		public override bool Cut(SolidBody solidBody, SolidBody cuttedFragment)
@@ -663,42 +663,42 @@ namespace McKM
 		{
 			if (info == null)
 			{
-				return hresult.InvalidArgument;
+				return hresult.e_InvalidArg;
 			}
 			if (!info.GetObject("CutToolBase", this, typeof(Km3dCuttingTool))) 
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("Major", out int major))
 			{
-				return hresult.InvalidMfcBlock;
+				return hresult.e_Fail;
 			}
 			else if (!info.GetValue("Minor", out int minor))
 			{
-				return hresult.InvalidMfcBlock;
+				return hresult.e_Fail;
 			}
 			if (major != 1)
 			{
-				return hresult.InvalidMfcBlock;
+				return hresult.e_Fail;
 			}
 			// This format has a single major version, 1; Depth is not part of it and stays at its
 			// default.
 			_sketch = new EntityGeometry();
 			if (!info.GetValue("CSObjectId", ref this._CSObjectId))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			else if (!info.GetObject("Sketch", _sketch, typeof(EntityGeometry)))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			KmExpressionPropertyContainer container = new KmExpressionPropertyContainer();
 			if (!info.GetObject("OffsetExpr", container, typeof(KmExpressionPropertyContainer)))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			this._rOffset = container.RealValue;
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 	}
 }

@@ -61,37 +61,37 @@ namespace McKM
             stream.PutDouble(m_taperDirRotAng);
             stream.WriteVersionBlockEnd();
 
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         }
 
         // Вычитывает данные. 
-        // При ошибке - возвращает код ошибки (меньше 0). Либо  hresult.Succeeded либо hresult.SucceededNoOp
+        // При ошибке - возвращает код ошибки (меньше 0). Либо  hresult.s_Ok либо hresult.s_False
         public override hresult read(McStream stream)
         {
             hresult hr = base.read(stream);
             if (hr.IsFailure()) return hr;
 
             short iMajor, iMinor;
-            if (!stream.ReadVersionBlockStart(out iMajor, out iMinor)) return hresult.E_FAIL;
+            if (!stream.ReadVersionBlockStart(out iMajor, out iMinor)) return hresult.e_Fail;
             // Only major version 2 can be read; any other version reports a missing field.
-            if (iMajor != 2) return hresult.SER_E_FIELD_NOT_FOUND;
+            if (iMajor != 2) return hresult.e_Fail;
 
             m_bCsAtStart = false;
             m_cutOfs = 0.0;
             m_axisTaperAng = 0.0;
             m_taperDirRotAng = 0.0;
 
-            if (!stream.GetBool(out m_bCsAtStart)) return hresult.E_FAIL;
+            if (!stream.GetBool(out m_bCsAtStart)) return hresult.e_Fail;
 
-            if (!stream.GetDouble(out m_cutOfs)) return hresult.E_FAIL;
+            if (!stream.GetDouble(out m_cutOfs)) return hresult.e_Fail;
 
-            if (!stream.GetDouble(out m_axisTaperAng)) return hresult.E_FAIL;
+            if (!stream.GetDouble(out m_axisTaperAng)) return hresult.e_Fail;
 
-            if (!stream.GetDouble(out m_taperDirRotAng)) return hresult.E_FAIL;
+            if (!stream.GetDouble(out m_taperDirRotAng)) return hresult.e_Fail;
 
-            if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
+            if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
 
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         }
 
         // Непосредственно вырезание
@@ -193,40 +193,40 @@ namespace McKM
         // Но ОБЯЗАТЕЛЬНО!!! Сначала для себя
         public override hresult OnMcDeserialization(McSerializationInfo info)
         {
-            if (info == null) return hresult.E_INVALIDARG;
+            if (info == null) return hresult.e_InvalidArg;
 
             // "Родительские" данные
             if (!info.GetObject(
               "CutToolBase",
               this,
               typeof(Km3dCuttingTool)))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             //
 
             int iMajor, iMinor;
             if (!info.GetValue("Major", out iMajor))
-                return hresult.SER_E_FIELD_NOT_FOUND;
+                return hresult.e_Fail;
             if (!info.GetValue("Minor", out iMinor))
-                return hresult.SER_E_FIELD_NOT_FOUND;
+                return hresult.e_Fail;
 
             //Проверка на корректность (старшая>1.5) это уже не несовместимость, а по сути новый объект
             if (iMajor != 1)
-                return hresult.SER_E_FIELD_NOT_FOUND;
+                return hresult.e_Fail;
 
             // Field names must match those written by the serializer; a missing field fails the
             // whole load.
             if (!info.GetValue("Start", out m_bCsAtStart))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             if (!info.GetValue("Ofs", out m_cutOfs))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             if (!info.GetValue("Taper", out m_axisTaperAng))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!info.GetValue("DirRot", out m_taperDirRotAng))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
-            return hresult.Succeeded;
+            return hresult.s_Ok;
         }
     }
 }

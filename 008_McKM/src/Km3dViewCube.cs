@@ -1972,9 +1972,9 @@ namespace McKM {
             short num;
             short version;
             if (!stream.GetVersion(out num, out version))
-                return hresult.e_FileReadError;
+                return hresult.e_Fail;
             if (num != 1)
-                return hresult.e_FileReadError;
+                return hresult.e_Fail;
             // читаем данные
             if (!stream.GetPoint(ref this.m_StartPoint))
                 return hresult.e_Fail;

@@ -514,7 +514,7 @@ namespace McKM
             m_bGeomChanged = false;
             m_3dImpl.Extension3d?.OnUpdate();
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         public override bool GetGripPoints(GripPointsInfo info)
@@ -585,7 +585,7 @@ namespace McKM
                 case Events.MirrorHoriz:
                     {
                         TryModify(true);
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 // Vertical mirroring is handled here only in 3D; in 2D it falls through to the
                 // base class.
@@ -595,12 +595,12 @@ namespace McKM
                             break;
 
                         TryModify(true);
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 case Events.EntityDescendantLoaded:
                     {
                         m__strID = ID.ToString();
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 default: break;
             }
@@ -621,7 +621,7 @@ namespace McKM
                 if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))
                 {
                     KmMain.RegObjectToEnsureErasing(ID);
-                    return hresult.Abort;
+                    return hresult.e_Abort;
                 }
 
                 if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.LoadDWGMode && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
@@ -670,7 +670,7 @@ namespace McKM
                     // this instance.
                     m__strID = ID.ToString();
 
-                    return hresult.Ok;
+                    return hresult.s_Ok;
                 }
             }
 
@@ -931,7 +931,7 @@ namespace McKM
         public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
         {
             if (param.ID != this.ID)
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             McObjectId srcIdOrigObj = McObjectId.Null;
 
@@ -1020,7 +1020,7 @@ namespace McKM
                                 pnt = pointAtParam;
                                 if (null != geom)
                                     geom = geoms[i].Clone() as EntityGeometry;
-                                return hresult.Ok;
+                                return hresult.s_Ok;
                             }
                         }
                     }
@@ -1042,7 +1042,7 @@ namespace McKM
                         pnt = point;
                         if (null != geom)
                             geom = geoms[i].Clone() as EntityGeometry;
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 }
             }
@@ -1062,7 +1062,7 @@ namespace McKM
                     {
                         pnt = centrpnt;
                     }
-                    return hresult.Ok;
+                    return hresult.s_Ok;
                 }
             }
 
@@ -1096,7 +1096,7 @@ namespace McKM
                     McObjectId idObjOrigin = objMarkId.ObjID;
                     var objOrigin = idObjOrigin.GetObjectOfType<McEntity>();
                     if (objOrigin == null)
-                        return hresult.Fail;
+                        return hresult.e_Fail;
 
                     KmObjectInstance kmInstance = objOrigin as KmObjectInstance;
                     if (kmInstance != null)
@@ -1112,7 +1112,7 @@ namespace McKM
                     McObjectId idObjOrigin = objMarkId.ObjID;
                     var objOrigin = idObjOrigin.GetObjectOfType<McEntity>();
                     if (objOrigin == null)
-                        return hresult.Fail;
+                        return hresult.e_Fail;
 
                     KmObjectInstance kmInstance = objOrigin as KmObjectInstance;
                     if (kmInstance != null)
@@ -1123,10 +1123,10 @@ namespace McKM
                     }
                 }
 
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1198,7 +1198,7 @@ namespace McKM
             InputJig jig = new InputJig();
 
             if (m_objIDForOriginPoint.IsNull)
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             m_objIDForOriginPoint.GetObjectOfType<McDbEntity>().Highlight(true);
 
@@ -1211,20 +1211,20 @@ namespace McKM
             //После выбора - начало вставки
             InputResult res = jig.GetPoint(Resources.Strings.AsmOccSelectObj);
             if (res.Result == InputResult.ResultCode.Cancel)
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             m_IdsGeomsForObjOnPt = null;
             m_objIDForOriginPoint.GetObjectOfType<McDbEntity>().Highlight(false);
             if (res.Result != InputResult.ResultCode.Ok)
-                return hresult.Fail;
-            return hresult.Ok;
+                return hresult.e_Fail;
+            return hresult.s_Ok;
         }
 
         //Метод используется при копировании вида
         public hresult PlaceObjectWOMove(KmViewInstance hostViewIns)
         {
             if (m_viewSrcID.IsNull || hostViewIns == null)
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             if (DbEntity.DocumentID.IsNull)
                 DbEntity.AddToCurrentDocument();
@@ -1235,20 +1235,20 @@ namespace McKM
             DbEntity.Update();
 
             if (m_objIds.Count == 0)
-                return hresult.Fail;
+                return hresult.e_Fail;
             if (!TryModify())
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             if (!IsCorrectViewInst(hostViewIns))
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             //Выбор исходного объекта
             if (m_objIds.Count > 1)
             {
-                if (SelectObjForOriginPoint() == hresult.Fail)
+                if (SelectObjForOriginPoint() == hresult.e_Fail)
                 {
                     DbEntity.Erase();
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
             }
             else
@@ -1262,7 +1262,7 @@ namespace McKM
 
             McEntity objForOrigin = m_objIDForOriginPoint.GetObjectOfType<McEntity>();
             if (objForOrigin == null)
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             Matrix3d ist;
             objForOrigin.GetECS(out ist);
@@ -1289,10 +1289,10 @@ namespace McKM
                 var hostProject = hostGrp.PrjNode;
                 var newInNode = hostProject.CreateInsertion();
                 if (newInNode == null)
-                    return hresult.Abort;
+                    return hresult.e_Abort;
 
                 if (!newInNode.SetObject(DbEntity))
-                    return hresult.Abort;
+                    return hresult.e_Abort;
 
                 newInNode.Name = "kmAsmOcc";
 
@@ -1315,7 +1315,7 @@ namespace McKM
             }
             else
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             m_bNeedUpdatesIds = true;
@@ -1323,7 +1323,7 @@ namespace McKM
 
             SetIncludeInSpecification(m__iIncludeInSpec > 0);
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1333,7 +1333,7 @@ namespace McKM
         public override hresult PlaceObject(McEntity.PlaceFlags lInsertType)
         {
             if (m_viewSrcID.IsNull)
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             McObjectId docId = DbEntity.DocumentID;
             if (docId.IsNull)
@@ -1345,9 +1345,9 @@ namespace McKM
             DbEntity.Update();
 
             if (m_objIds.Count == 0)
-                return hresult.Fail;
+                return hresult.e_Fail;
             if (!TryModify())
-                return hresult.Fail;
+                return hresult.e_Fail;
 
             m__bInHostViewSelMode = true;
 
@@ -1370,7 +1370,7 @@ namespace McKM
             {
                 McContext.ShowNotification(Resources.Strings.NotFoundSuitableView);
                 DbEntity.Erase();
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             InputJig jig = new InputJig();
@@ -1379,10 +1379,10 @@ namespace McKM
             {
                 DbEntity.Visibility = 0;
                 DbEntity.Update();
-                if (SelectObjForOriginPoint() == hresult.Fail)
+                if (SelectObjForOriginPoint() == hresult.e_Fail)
                 {
                     DbEntity.Erase();
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 DbEntity.Visibility = 1;
             }
@@ -1411,7 +1411,7 @@ namespace McKM
             if (jigResult.Result != InputResult.ResultCode.Ok)
             {
                 DbEntity.Erase();
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
             if (HostViewInst != null)
                 HostViewInst.DbEntity.Highlight(false);
@@ -1430,10 +1430,10 @@ namespace McKM
                 var hostProject = hostGrp.PrjNode;
                 var newInNode = hostProject.CreateInsertion();
                 if (newInNode == null)
-                    return hresult.Abort;
+                    return hresult.e_Abort;
 
                 if (!newInNode.SetObject(DbEntity))
-                    return hresult.Abort;
+                    return hresult.e_Abort;
 
                 newInNode.Name = "kmAsmOcc";
                 var viewInstDst = m_IdHostView.GetObjectOfType<KmViewInstance>();
@@ -1464,7 +1464,7 @@ namespace McKM
             DbEntity.Update();
             SetIncludeInSpecification(m__iIncludeInSpec > 0);
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1698,10 +1698,10 @@ namespace McKM
         public override hresult OnEdit(Point3d pnt_wcs, McEntity.EditFlags lInsertType)
         {
             if (McNativeGate.IsExternalEditorActive())
-                return hresult.Decline;
+                return hresult.e_Abort;
 
             if (!KmMain.IsKmLicensed(true))
-                return hresult.Decline;
+                return hresult.e_Abort;
 
             McObjectId srcId = GetSrcObjectByPoint(pnt_wcs);
             var srcEnt = srcId.GetObjectOfType<McEntity>();
@@ -1710,7 +1710,7 @@ namespace McKM
                 srcEnt.OnEdit(pnt_wcs, lInsertType);
             }
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -2093,7 +2093,7 @@ namespace McKM
 
             McCutter cutter = new McCutter();
             hresult res = cutter.Cut(geoms, boundaryForPivotPoint);
-            if (res != hresult.Ok)
+            if (res != hresult.s_Ok)
                 return false;
 
             var inners_arr = cutter.GetInnerGeometry();
@@ -4117,7 +4117,7 @@ namespace McKM
         public override hresult OnMcSerialization(McSerializationInfo info)
         {
             if (info == null)
-                return hresult.InvalidArg;
+                return hresult.e_InvalidArg;
 
             info.Add("Major", 1);
             info.Add("Minor", 2);
@@ -4212,7 +4212,7 @@ namespace McKM
                 }
             }
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -4223,52 +4223,52 @@ namespace McKM
         public override hresult OnMcDeserialization(McSerializationInfo info)
         {
             if (info == null)
-                return hresult.InvalidArg;
+                return hresult.e_InvalidArg;
 
             int iMajor;
             if (!info.GetValue("Major", out iMajor))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             int iMinor;
             if (!info.GetValue("Minor", out iMinor))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (iMajor != 1)
-                return hresult.NotSupported;
+                return hresult.e_NotImplemented;
 
             if (!info.GetValue("IdHostView", ref m_IdHostView))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!info.GetValue("objForOnPt", ref m_objIDForOriginPoint))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!info.GetValue("IdGroup", ref m_IdSrcGroup))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             //ID in which object is placed
             if (!info.GetValue("viewID", ref m_viewSrcID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!info.GetValue("tfm", ref m_tfm))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!info.GetValue("strID", out m__strID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             // Same id-string refresh as in the stream readers, limited to the descendant-loaded
@@ -4281,7 +4281,7 @@ namespace McKM
             int iLen = 0;
             if (!info.GetValue("iLen", out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (iLen > 0)
@@ -4292,7 +4292,7 @@ namespace McKM
                     var id1 = "ObjID_" + i.ToString();
                     if (!info.GetValue(id1, ref id))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
                     m_objIds.Add(id);
                 }
@@ -4302,7 +4302,7 @@ namespace McKM
             // count (zero or less), so the table is empty.
             if (iLen > 0 && !info.GetValue("id_gsmLen", out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             m_arrObjIdToLastGsm = new Id_n_Int[iLen];
@@ -4317,19 +4317,19 @@ namespace McKM
                     var id1 = "IdObj_" + i.ToString();
                     if (!info.GetValue(id1, ref id))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
 
                     id1 = "fGsm_" + i.ToString();
                     if (!info.GetValue(id1, out n))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
 
                     id1 = "lGsm_" + i.ToString();
                     if (!info.GetValue(id1, out lgsm))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
 
                     m_arrObjIdToLastGsm[i] = new Id_n_Int(id, n, lgsm);
@@ -4342,7 +4342,7 @@ namespace McKM
             if (iMinor > 0)
                 if (!info.GetValue("is3D", out m_i3d))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
 
             m_isObjMarkNote = false;
@@ -4353,7 +4353,7 @@ namespace McKM
             {
                 if (!info.GetValue("objNoteIDs_Len", out iLen))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (iLen > 0)
                 {
@@ -4368,27 +4368,27 @@ namespace McKM
                         var id1 = "IdOj_" + i.ToString();
                         if (!info.GetValue(id1, ref id))
                         {
-                            return hresult.Fail;
+                            return hresult.e_Fail;
                         }
                         id1 = "noteID_" + i.ToString();
                         if (!info.GetValue(id1, ref id_note))
                         {
-                            return hresult.Fail;
+                            return hresult.e_Fail;
                         }
                         id1 = "inx_" + i.ToString();
                         if (!info.GetValue(id1, ref inx))
                         {
-                            return hresult.Fail;
+                            return hresult.e_Fail;
                         }
                         id1 = "sPnt_" + i.ToString();
                         if (!info.GetValue(id1, ref sPnt))
                         {
-                            return hresult.Fail;
+                            return hresult.e_Fail;
                         }
                         id1 = "ePnt_" + i.ToString();
                         if (!info.GetValue(id1, ref ePnt))
                         {
-                            return hresult.Fail;
+                            return hresult.e_Fail;
                         }
 
                         ObjMarkNoteIDs objMarkId = new ObjMarkNoteIDs(id);
@@ -4405,7 +4405,7 @@ namespace McKM
 
                 if (!info.GetValue("isMkNe", out m_isObjMarkNote))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
             }
 
@@ -4419,11 +4419,11 @@ namespace McKM
             int iContentType = 0;
             if (!info.GetValue("NoteContntType", out iContentType))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
             m_markContentType = (AsmMarkContentType)iContentType;
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         #endregion
@@ -4583,7 +4583,7 @@ namespace McKM
             //Finalize
             S.WriteVersionBlockEnd();
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -4674,7 +4674,7 @@ namespace McKM
             //Finalize
             S.WriteVersionBlockEnd();
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -4688,9 +4688,9 @@ namespace McKM
             short iMinor = 0;
 
             if (!S.ReadVersionBlockStart(out iMajor, out iMinor))
-                return hresult.Fail;
+                return hresult.e_Fail;
 
-            hresult hr = hresult.Ok;
+            hresult hr = hresult.s_Ok;
             switch (iMajor)
             {
                 case 2:
@@ -4699,12 +4699,12 @@ namespace McKM
                 case 4:
                     hr = read_v4(S, iMinor); break;
                 default:
-                    hr = hresult.NotSupported; break;
+                    hr = hresult.e_NotImplemented; break;
             }
 
             if (hr.IsFailure())
                 return hr;
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -4716,32 +4716,32 @@ namespace McKM
         {
             if (!S.GetId(ref m_IdHostView))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetId(ref m_objIDForOriginPoint))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetGUID(ref m_IdSrcGroup))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetId(ref m_viewSrcID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetMatrix(ref m_tfm))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetString(out m__strID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
@@ -4754,7 +4754,7 @@ namespace McKM
             int iLen = 0;
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             McObjectId objId = McObjectId.Null;
@@ -4762,7 +4762,7 @@ namespace McKM
             {
                 if (!S.GetId(ref objId))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 m_objIds.Add(objId);
                 tempIds.Add(objId);
@@ -4770,7 +4770,7 @@ namespace McKM
 
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             // The gsm table is sized from the stream, but reading stops early when the next tag is
@@ -4788,16 +4788,16 @@ namespace McKM
                         break;
                     if (!S.GetId(ref id))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
 
                     if (!S.GetInt(out n))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
                     if (!S.GetInt(out lgsm))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
 
                     m_arrObjIdToLastGsm[i] = new Id_n_Int(id, n, lgsm);
@@ -4807,7 +4807,7 @@ namespace McKM
             m_i3d = 0;
             if (!S.GetInt(out m_i3d))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             #region Note deserializatione
@@ -4815,7 +4815,7 @@ namespace McKM
             m_isObjMarkNote = false;
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             // The content-type int is cast to the enum without a range check, so an out-of-range
@@ -4823,14 +4823,14 @@ namespace McKM
             m_markContentType = (AsmMarkContentType)iLen;
             if (!S.GetBool(out m_isObjMarkNote))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             m_objMarkNoteIDs.Clear();
             m_index_seed = 0;
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             McObjectId noteObjId = McObjectId.Null;
@@ -4842,23 +4842,23 @@ namespace McKM
                 Point3d ePnt = Point3d.Origin;
                 if (!S.GetId(ref noteObjId))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetId(ref id_note))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetI64(out inx))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetPoint(ref sPnt))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetPoint(ref ePnt))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
 
                 ObjMarkNoteIDs objMarkId = new ObjMarkNoteIDs(noteObjId);
@@ -4890,13 +4890,13 @@ namespace McKM
             {
                 if (!S.GetInt(out iLen))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 m_markNoteType = (AsmMarkNoteType)iLen;
 
                 if (!S.GetId(ref m_MarkNoteID))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
             }
             m_mirrorTfm = Matrix3d.Identity;
@@ -4904,7 +4904,7 @@ namespace McKM
             {
                 if (!S.GetMatrix(ref m_mirrorTfm))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
             }
             // Params are read positionally, one per note record in list order. The writer emits
@@ -4916,7 +4916,7 @@ namespace McKM
                 {
                     if (!S.GetDouble(out dVal))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
                     id_noteIds.Param = dVal;
                 }
@@ -4928,7 +4928,7 @@ namespace McKM
                 iLen = 0;
                 if (!S.GetInt(out iLen))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
 
                 Guid uid = Guid.Empty;
@@ -4936,14 +4936,14 @@ namespace McKM
                 {
                     if (!S.GetGUID(ref uid))
                     {
-                        return hresult.Fail;
+                        return hresult.e_Fail;
                     }
                     m_objGuids.Add(uid);
                 }
 
                 if (!S.GetGUID(ref m_objGuidForOriginPoint))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
             }
 
@@ -4951,9 +4951,9 @@ namespace McKM
 
             //Finalize
             if (!S.ReadVersionBlockEnd())
-                return hresult.Fail;
+                return hresult.e_Fail;
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -4966,7 +4966,7 @@ namespace McKM
             bool is3dLoc;
             if (!S.GetBool(out is3dLoc))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             // A 3D flag that differs from the current state is accepted only when the 3D
@@ -4975,39 +4975,39 @@ namespace McKM
             {
                 if (!m_3dImpl.CanChange3dType)
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
             }
 
             if (!S.GetId(ref m_IdHostView))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetId(ref m_objIDForOriginPoint))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetGUID(ref m_IdSrcGroup))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             //ID in which object is placed
             if (!S.GetId(ref m_viewSrcID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetMatrix(ref m_tfm))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             if (!S.GetString(out m__strID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             // While an entity descendant is being loaded, the stored id string is replaced with
@@ -5022,7 +5022,7 @@ namespace McKM
             int iLen = 0;
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             McObjectId objId = McObjectId.Null;
@@ -5030,7 +5030,7 @@ namespace McKM
             {
                 if (!S.GetId(ref objId))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 m_objIds.Add(objId);
                 tempIds.Add(objId);
@@ -5038,7 +5038,7 @@ namespace McKM
 
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             m_arrObjIdToLastGsm = new Id_n_Int[iLen];
@@ -5052,16 +5052,16 @@ namespace McKM
                     break;
                 if (!S.GetId(ref gsmObjId))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
 
                 if (!S.GetInt(out n))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetInt(out lgsm))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
 
                 m_arrObjIdToLastGsm[i] = new Id_n_Int(gsmObjId, n, lgsm);
@@ -5070,7 +5070,7 @@ namespace McKM
             m_i3d = 0;
             if (!S.GetInt(out m_i3d))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             #region Note N deserializatione
@@ -5078,18 +5078,18 @@ namespace McKM
             m_isObjMarkNote = false;
             if (!S.GetEnumerable<AsmMarkContentType>(ref m_markContentType))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
             if (!S.GetBool(out m_isObjMarkNote))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             m_objMarkNoteIDs.Clear();
             m_index_seed = 0;
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             McObjectId noteObjId = McObjectId.Null;
@@ -5101,23 +5101,23 @@ namespace McKM
                 Point3d ePnt = Point3d.Origin;
                 if (!S.GetId(ref noteObjId))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetId(ref id_note))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetI64(out inx))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetPoint(ref sPnt))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 if (!S.GetPoint(ref ePnt))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
 
                 ObjMarkNoteIDs objMarkId = new ObjMarkNoteIDs(noteObjId);
@@ -5143,18 +5143,18 @@ namespace McKM
 
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
             m_markNoteType = (AsmMarkNoteType)iLen;
             if (!S.GetId(ref m_MarkNoteID))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             m_mirrorTfm = Matrix3d.Identity;
             if (!S.GetMatrix(ref m_mirrorTfm))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             double dVal = -1.0;
@@ -5162,7 +5162,7 @@ namespace McKM
             {
                 if (!S.GetDouble(out dVal))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 id_noteIds.Param = dVal;
             }
@@ -5173,7 +5173,7 @@ namespace McKM
             iLen = 0;
             if (!S.GetInt(out iLen))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             Guid uid = Guid.Empty;
@@ -5181,14 +5181,14 @@ namespace McKM
             {
                 if (!S.GetGUID(ref uid))
                 {
-                    return hresult.Fail;
+                    return hresult.e_Fail;
                 }
                 m_objGuids.Add(uid);
             }
 
             if (!S.GetGUID(ref m_objGuidForOriginPoint))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             #endregion
@@ -5196,14 +5196,14 @@ namespace McKM
             //3d Serialization
             if (!m_3dImpl.read(S))
             {
-                return hresult.Fail;
+                return hresult.e_Fail;
             }
 
             //Finalize
             if (!S.ReadVersionBlockEnd())
-                return hresult.Fail;
+                return hresult.e_Fail;
 
-            return hresult.Ok;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()

@@ -457,7 +457,7 @@ namespace McKM {
 
             // New data is taken only when the joint edit succeeded. Any other result falls back to
             // the base edit.
-            if (objEditRes == hresult.e_OK) { 
+            if (objEditRes == hresult.s_Ok) { 
                 if (!TryModify())
                     return hresult.e_Fail;
 
@@ -565,7 +565,7 @@ namespace McKM {
             }
             SetNutSize(numsList.ToArray(), minSizesList.ToArray());
 
-            if (IntitializeMetaObject() != hresult.e_OK)
+            if (IntitializeMetaObject() != hresult.s_Ok)
                 return hresult.e_Fail;
 
             if (!Is3d) {
@@ -580,7 +580,7 @@ namespace McKM {
 
             SetIncludeInSpecification(m__iIncludeInSpec > 0);
 
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public static KmMetaBoltedConnection TryGetMetaobjectWithSameParams(KmGroup group, KmBoltedConnectionInstance bcInst) {
@@ -659,7 +659,7 @@ namespace McKM {
                     return hresult.e_Abort;
             }
             SetHostView(workView);
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public bool IsEqualsByMetaParameters(KmBoltedConnectionInstance other) {
@@ -718,7 +718,7 @@ namespace McKM {
             if (ext3d != null)
                 ext3d.OnUpdate();
 
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEvent(McEntity.Events ev, object param) {
@@ -797,7 +797,7 @@ namespace McKM {
                         }
 
                         m__strID = ID.ToString();
-                        return hresult.e_OK;
+                        return hresult.s_Ok;
                     }
                     break;
 

@@ -587,14 +587,14 @@ namespace McKM
 
 
 			S.WriteVersionBlockEnd();
-			return hresult._S_OK;
+			return hresult.s_Ok;
 		}
 		public override hresult read(McStream S)
 		{
 			if (!S.GetVersion(out short ver, out short subVer))
-				return unchecked((hresult)hresult._E_BADVER);
+				return unchecked((hresult)hresult.e_Fail);
 			if (ver != 1)
-				return unchecked((hresult)hresult._E_BADVER);
+				return unchecked((hresult)hresult.e_Fail);
 
 			//--version 1
 			S.GetUInt32(out uint flags);
@@ -623,7 +623,7 @@ namespace McKM
 			m_3dImpl.read(S);
 			m_bIs2dExactProjection = false;
 			if (!S.GetBool(out m_bIs2dExactProjection))
-				return unchecked((hresult)hresult._E_FAIL);
+				return unchecked((hresult)hresult.e_Fail);
 			if (subVer >= 1)
 			{
 				//--version 1
@@ -648,7 +648,7 @@ namespace McKM
 			Rebuild2dGeometryCache();
 			S.ReadVersionBlockEnd();
 			m_3dImpl.OnEndRead();
-			return hresult._S_OK;
+			return hresult.s_Ok;
 		}
 		public override bool SupportMcStreamSerialization() { return true; }
 		#endregion

@@ -179,7 +179,7 @@ namespace McKM
                 m_dynamicData.write(S);
 
                 S.WriteVersionBlockEnd();
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
 
             public hresult read(McStream S)
@@ -243,7 +243,7 @@ namespace McKM
                 m_dynamicData.read(S);
 
                 S.ReadVersionBlockEnd();
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
 
             public bool SupportMcStreamSerialization()
@@ -508,7 +508,7 @@ namespace McKM
                 S.PutInt((int)m_markFlags);
 
                 S.WriteVersionBlockEnd();
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
 
             public hresult read(McStream S)
@@ -532,7 +532,7 @@ namespace McKM
                 m_markFlags = (KmBoltedConnectionInstance.MarkNoteFlags)iflag;
 
                 S.ReadVersionBlockEnd();
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
 
             public bool SupportMcStreamSerialization()
@@ -896,7 +896,7 @@ namespace McKM
                     if (m__defType == IppDefinitionType.IppDefinitionType_3E)
                     {
                         point = l.EvalPoint(m_param2) + n * m_param1;
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                     else
                         return hresult.e_Fail;
@@ -905,7 +905,7 @@ namespace McKM
                 // Parallel edges have no crossing, so the position fails rather than taking an
                 // arbitrary point.
                 if (l.IntersectWith(l2, ref point, KmUtil.Tol))
-                    return hresult.Ok;
+                    return hresult.s_Ok;
 
                 return hresult.e_Fail;
             }

@@ -229,7 +229,7 @@ namespace McKM
     public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
     {
       if (param == null || param.ID != ID)
-        return hresult.e_InvalidArgument;
+        return hresult.e_InvalidArg;
 
       // The marker must match exactly; the first geometry with that marker is used.
       var cachedGeoms = GetCachedBeforeCutGeometry_dcs();
@@ -255,14 +255,14 @@ namespace McKM
               pnt = bndBlock.Center;
             }
             else
-              return hresult.e_InvalidArgument;
+              return hresult.e_InvalidArg;
           }
 
           return hresult.s_Ok;
         }
       }
 
-      return hresult.e_InvalidArgument;
+      return hresult.e_InvalidArg;
     }
     #endregion overrides
 

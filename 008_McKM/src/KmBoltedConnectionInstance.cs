@@ -1188,7 +1188,7 @@ namespace McKM
             if (Service.RayTest3dEntity(objId, origin, direction, rRadius,
                 out List<Point3d> rayIntPoints,
                 out List<Vector3d> _, // point face normals
-                out List<McObjectId> _) != hresult.S_OK) //point cookies
+                out List<McObjectId> _) != hresult.s_Ok) //point cookies
             {
                 return null;
             }
@@ -1215,7 +1215,7 @@ namespace McKM
                 if (Service.RayTest3dEntity(objIDs[i], origin, direction, rRadius,
                     out List<Point3d> rayIntPoints,
                     out List<Vector3d> _, // point face normals
-                    out List<McObjectId> _) == hresult.S_OK) //point cookies
+                    out List<McObjectId> _) == hresult.s_Ok) //point cookies
                 {
                     dict3dRayIntPoints[objIDs[i]] = rayIntPoints;
                 }

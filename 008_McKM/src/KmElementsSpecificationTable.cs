@@ -257,7 +257,7 @@ namespace McKM
 					hresult ResultPlace = PlaceTableToDocument();
 					// The table is registered with the owner only after it has been placed
 					// successfully, so a failed placement leaves no orphan reference.
-					if( ResultPlace == hresult.S_OK )
+					if( ResultPlace == hresult.s_Ok )
 						AddTableToCurrentObject();
 				}
 			}

@@ -22,7 +22,7 @@ namespace McKM
     // Запись данных в выходной поток
     public virtual hresult write(McStream stream)
     {
-      return hresult.s_ok;
+      return hresult.s_Ok;
     }
     // Чтение данных из входного потока
     public virtual hresult read(McStream stream)
@@ -34,11 +34,11 @@ namespace McKM
       short iMajor = 0;
       short iMinor = 0;
       if (!serializer.ReadVersionBlockStart(out iMajor, out iMinor))
-        return hresult.e_fail;
+        return hresult.e_Fail;
       // Only major version 2 of the stream format is accepted. The minor number is read but not
       // checked.
       if (iMajor != 2)
-        return hresult.e_mc_object_not_version;
+        return hresult.e_Fail;
 
       // Reset first, so a record without an expression never keeps an earlier expression, links or
       // validity flag. If a later read fails, the fields may be left partly filled.
@@ -50,19 +50,19 @@ namespace McKM
       bool needExecution = false;
       // Fields are read in a fixed order: flag, expression, names, ids, validity, value.
       if (!serializer.GetBool(out needExecution))
-        return hresult.e_fail;
+        return hresult.e_Fail;
       if (needExecution)
       {
         if (!serializer.GetString(out _expression))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         string[] array = null;
         if (!serializer.GetStringArr(ref array))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         McObjectId[] objIds = null;
         if (!serializer.GetIdArr(out objIds))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         if (array != null)
         {
@@ -78,39 +78,39 @@ namespace McKM
         }
 
         if (!serializer.GetBool(out _valueIsValid))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
       }
 
       // The value is read in both cases. Without an expression, the validity flag stays true.
       if (!serializer.GetDouble(out _rValue))
-        return hresult.e_fail;
+        return hresult.e_Fail;
 
       if (!serializer.ReadVersionBlockEnd())
-        return hresult.e_fail;
+        return hresult.e_Fail;
 
-      return hresult.s_ok;
+      return hresult.s_Ok;
     }
     #region IMcSerializable implementation
     // Запись данных в поток не поддерживается
     hresult IMcSerializable.OnMcSerialization(McSerializationInfo info)
     {
       // Saving in this format reports not implemented, so this format can only be loaded.
-      return hresult.e_notimpl;
+      return hresult.e_NotImplemented;
     }
     // Чтение данных из потока
     public hresult OnMcDeserialization(McSerializationInfo info)
     {
       int iMajor = -1;
       if (!info.GetValue("Major", out iMajor))
-        return hresult.e_fail;
+        return hresult.e_Fail;
       // This key-value format needs major version 1, while the stream format needs version 2.
       if (iMajor != 1)
-        return hresult.e_mc_object_not_version;
+        return hresult.e_Fail;
 
       int iMinor = -1;
       if (!info.GetValue("Minor", out iMinor))
-        return hresult.e_fail;
+        return hresult.e_Fail;
 
       _expression = null;
       _attachedObjects = null;
@@ -119,19 +119,19 @@ namespace McKM
 
       bool needExecution = false;
       if (!info.GetValue("HasExpression", out needExecution))
-        return hresult.e_fail;
+        return hresult.e_Fail;
       if (needExecution)
       {
         if (!info.GetValue("Expression", out _expression))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         string[] array = null;
         if (!info.GetValue("AttachedObjectNames", ref array))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         McObjectId[] objIds = null;
         if (!info.GetValue("AttachedObjectIds", out objIds))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         if (array != null)
         {
@@ -145,14 +145,14 @@ namespace McKM
         }
 
         if (!info.GetValue("ValueIsValid", out _valueIsValid))
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
       }
 
       if (!info.GetValue("Value", out _rValue))
-        return hresult.e_fail;
+        return hresult.e_Fail;
 
-      return hresult.s_ok;
+      return hresult.s_Ok;
     }
     #endregion
     #region fields

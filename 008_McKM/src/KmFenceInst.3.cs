@@ -620,8 +620,8 @@ namespace McKM
             m__bInInitialEdit = true;
             hresult outCode = OnEdit(Point3d.Origin, (EditFlags)256);
             m__bInInitialEdit = false;
-            if (outCode == hresult.INPUT_USER_DIALOG_CANCEL)
-                outCode = hresult.E_ABORT;
+            if (outCode == hresult.e_Abort)
+                outCode = hresult.e_Abort;
             return outCode;
         }
 
@@ -647,11 +647,11 @@ namespace McKM
 
             if (HG == null)
             {
-                return hresult.E_ABORT;
+                return hresult.e_Abort;
             }
             if (!SetupMetaObjectAndInsertion(HG))
             {
-                return hresult.E_ABORT;
+                return hresult.e_Abort;
             }
             SetHostView(viewInstAddTo);
             InputJig.PropertyInpector.SetSource(this);
@@ -885,7 +885,7 @@ namespace McKM
             }
             else
             {
-                if (PlaceCustomFence() == hresult.E_ABORT)
+                if (PlaceCustomFence() == hresult.e_Abort)
                 {
                     return hresult.e_Fail;
                 }

@@ -358,10 +358,10 @@ namespace McKM {
 		/// </summary>
 		public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lInsertType) {
 			if (McNativeGate.IsExternalEditorActive()) {
-				return hresult.e_accessdenied;
+				return hresult.e_AccessDenied;
 			}
 			if (!KmMain.IsKmLicensed(true)) {
-				return hresult.e_accessdenied;
+				return hresult.e_AccessDenied;
 			}
 			bool DBOK = true;
 			// A new fence needs the profiles folder; an existing one only needs its handrail part
@@ -374,7 +374,7 @@ namespace McKM {
 			}
 
 			if (!DBOK) {
-				return hresult.e_fail;
+				return hresult.e_Fail;
 			}
 
 			using (McUndoPoint jigUndoPoint = new McUndoPoint()) {
@@ -438,7 +438,7 @@ namespace McKM {
 						jigUndoPoint.Undo();
 					}
 
-					return complete ? hresult.s_ok : hresult.s_false;
+					return complete ? hresult.s_Ok : hresult.s_False;
 				}
 			}
 		}
@@ -461,7 +461,7 @@ namespace McKM {
 				// The id before the operation is stored so EexAfter can match the new object to
 				// its source during copy or cut.
 				m__strID = ID.ToString();
-				return hresult.s_ok;
+				return hresult.s_Ok;
 			}
 			return base.OnEvent(ev, param);
 		}
@@ -473,7 +473,7 @@ namespace McKM {
 				// operation is aborted.
 				if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID)) {
 					KmMain.RegObjectToEnsureErasing(this.ID);
-					return hresult.e_abort;
+					return hresult.e_Abort;
 				}
 				if ((McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.OpenEditCommand)
 					|| (DbEntity.Document == McDocumentsManager.GetActiveSheet())) {
@@ -517,7 +517,7 @@ namespace McKM {
 					}
 				}
 				m__strID = ID.ToString();
-				return hresult.s_ok;
+				return hresult.s_Ok;
 			}
 			return base.OnEventEx(evEx, param1, param2);
 		}

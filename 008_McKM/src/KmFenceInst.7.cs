@@ -430,50 +430,50 @@ namespace McKM
 		{
 			if (info == null) return hresult.e_InvalidArg;
 			int Major;
-			if (!info.GetValue("Major", out Major)) return hresult.e_InvalidValue;
+			if (!info.GetValue("Major", out Major)) return hresult.e_InvalidArg;
 			int Minor;
-			if (!info.GetValue("Minor", out Minor)) return hresult.e_InvalidValue;
+			if (!info.GetValue("Minor", out Minor)) return hresult.e_InvalidArg;
 
-			if (Major != 1) return hresult.e_WrongVersion;
+			if (Major != 1) return hresult.e_Fail;
 
-			if (!info.GetValue("BoardTypedByUser", out m_BoardTypedByUser)) return hresult.e_InvalidValue;
-			if (!info.GetValue("board_L", out m_board_L)) return hresult.e_InvalidValue;
-			if (!info.GetValue("FenceMass", out m_FenceMass)) return hresult.e_InvalidValue;
+			if (!info.GetValue("BoardTypedByUser", out m_BoardTypedByUser)) return hresult.e_InvalidArg;
+			if (!info.GetValue("board_L", out m_board_L)) return hresult.e_InvalidArg;
+			if (!info.GetValue("FenceMass", out m_FenceMass)) return hresult.e_InvalidArg;
 
-			if (!info.GetValue("strID", out m__strID)) return hresult.e_InvalidValue;
+			if (!info.GetValue("strID", out m__strID)) return hresult.e_InvalidArg;
 			// During a batch copy the stored identifier is replaced with this object's own id, so
 			// a copy does not keep the source object's identifier.
 			if (Pelvira.DatabaseServices.McObjectManager.AllCurrentCommandModes ==
 			    Pelvira.DatabaseServices.McObjectManager.CommandMode.BatchCopy)
 				if (!this.ID.IsNull) m__strID = this.ID.ToString();
 
-			if (!info.GetValue("iPropSyncVal", out m__iPropSyncVal)) return hresult.e_InvalidValue;
-			if (!info.GetValue("IdHostView", ref m_IdHostView)) return hresult.e_InvalidValue;
-			if (!info.GetValue("tfm", ref m_tfm)) return hresult.e_InvalidValue;
-			if (!info.GetValue("L", out m_L)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l1", out m_l1)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l2", out m_l2)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l3", out m_l3)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l4", out m_l4)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l5", out m_l5)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l6", out m_l6)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l8", out m_l8)) return hresult.e_InvalidValue;
-			if (!info.GetValue("l9", out m_l9)) return hresult.e_InvalidValue;
-			if (!info.GetValue("n", out m_n)) return hresult.e_InvalidValue;
-			if (!info.GetValue("H", out m_H)) return hresult.e_InvalidValue;
-			if (!info.GetValue("h1", out m_h1)) return hresult.e_InvalidValue;
-			if (!info.GetValue("hk", out m_hk)) return hresult.e_InvalidValue;
-			if (!info.GetValue("board_H", out m_board_H)) return hresult.e_InvalidValue;
-			if (!info.GetValue("minLen", out m_minLen)) return hresult.e_InvalidValue;
-			if (!info.GetValue("isBoard", out m_isBoard)) return hresult.e_InvalidValue;
+			if (!info.GetValue("iPropSyncVal", out m__iPropSyncVal)) return hresult.e_InvalidArg;
+			if (!info.GetValue("IdHostView", ref m_IdHostView)) return hresult.e_InvalidArg;
+			if (!info.GetValue("tfm", ref m_tfm)) return hresult.e_InvalidArg;
+			if (!info.GetValue("L", out m_L)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l1", out m_l1)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l2", out m_l2)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l3", out m_l3)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l4", out m_l4)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l5", out m_l5)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l6", out m_l6)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l8", out m_l8)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l9", out m_l9)) return hresult.e_InvalidArg;
+			if (!info.GetValue("n", out m_n)) return hresult.e_InvalidArg;
+			if (!info.GetValue("H", out m_H)) return hresult.e_InvalidArg;
+			if (!info.GetValue("h1", out m_h1)) return hresult.e_InvalidArg;
+			if (!info.GetValue("hk", out m_hk)) return hresult.e_InvalidArg;
+			if (!info.GetValue("board_H", out m_board_H)) return hresult.e_InvalidArg;
+			if (!info.GetValue("minLen", out m_minLen)) return hresult.e_InvalidArg;
+			if (!info.GetValue("isBoard", out m_isBoard)) return hresult.e_InvalidArg;
 			int CurrentView;
-			if (!info.GetValue("CurrentView", out CurrentView)) return hresult.e_InvalidValue;
+			if (!info.GetValue("CurrentView", out CurrentView)) return hresult.e_InvalidArg;
 			this.m_CurrentView = (ViewType)CurrentView;
 
-			if (!info.GetObject("baseLine", this.m_baseLine)) return hresult.e_InvalidValue;
+			if (!info.GetObject("baseLine", this.m_baseLine)) return hresult.e_InvalidArg;
 
 			int nElem = 0;
-			if (!info.GetValue("nElem_count", out nElem)) return hresult.e_InvalidValue;
+			if (!info.GetValue("nElem_count", out nElem)) return hresult.e_InvalidArg;
 			// Stored element values are applied to the elements already in m_PropsElements in
 			// their enumeration order, matched by index; the stored count is not used to size the
 			// collection, and per-element read results are not checked.

@@ -105,7 +105,7 @@ namespace McKM
         {
             if (stream is null)
             {
-                return hresult.COR_E_ARGUMENT;
+                return hresult.e_InvalidArg;
             }
             const short Version = 1;
             stream.WriteVersionBlockStart(Version, 0);
@@ -116,40 +116,40 @@ namespace McKM
                 stream.PutString(entry.Value);
             }
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public hresult read(McStream stream)
         {
             if (stream is null)
             {
-                return hresult.COR_E_ARGUMENT;
+                return hresult.e_InvalidArg;
             }
             const short ReadVersion = 1;
             if (!stream.ReadVersionBlockStart(out short versionNumber, out short _))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             // Any other version is rejected before the current scripts are cleared, so they stay
             // as they were.
             if (versionNumber != ReadVersion)
             {
-                return hresult.E_MC_OldFileVersion;
+                return hresult.e_Fail;
             }
             _scripts.Clear();
             if (!stream.GetInt(out int scriptCount))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             for (int i = 0; i < scriptCount; ++i)
             {
                 if (!stream.GetString(out string propertyName))
                 {
-                    return hresult.E_MC_ReadFailed;
+                    return hresult.e_Fail;
                 }
                 if (!stream.GetString(out string script))
                 {
-                    return hresult.E_MC_ReadFailed;
+                    return hresult.e_Fail;
                 }
                 // Names the component does not support are still read from the stream, which keeps
                 // it aligned, but they are dropped.
@@ -160,9 +160,9 @@ namespace McKM
             }
             if (!stream.ReadVersionBlockEnd())
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         #endregion

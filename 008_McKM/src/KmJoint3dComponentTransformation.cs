@@ -581,7 +581,7 @@ namespace McKM
         public hresult write(McStream stream)
         {
             if (stream == null)
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
 
             stream.WriteVersionBlockStart(1, 0);
             stream.PutStringArr(_relativeTo);
@@ -593,19 +593,19 @@ namespace McKM
             stream.PutMatrix(Matrix);
             stream.WriteVersionBlockEnd();
 
-            return hresult.OK;
+            return hresult.s_Ok;
         }
 
         public hresult read(McStream stream)
         {
             if (stream == null)
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
 
             bool res = stream.ReadVersionBlockStart(out short mainVer, out short buVer);
             if (!res)
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (mainVer != 1)
-                return hresult.MC_UNSUPPORTED_VERSION;
+                return hresult.e_Fail;
 
             // Resets fields to defaults first, so a failed read leaves defaults plus whatever was
             // already read.
@@ -617,24 +617,24 @@ namespace McKM
             _tfm = Matrix3d.Identity;
 
             if (!stream.GetStringArr(ref _relativeTo))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetEnumerable(ref _basePoint))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetDouble(out _rotationAngle))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetVector(ref _translation))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetVector(ref _rotation))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetMatrix(ref _tfm))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // The stored matrix is trusted as-is and not recomputed from the angles.
             _bTfmIsValid = true;
             if (!stream.ReadVersionBlockEnd())
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
-            return hresult.OK;
+            return hresult.s_Ok;
         }
 
         #endregion

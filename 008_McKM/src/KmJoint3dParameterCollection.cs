@@ -195,7 +195,7 @@ namespace McKM
         {
             if (stream is null)
             {
-                return hresult.COR_E_ARGUMENT;
+                return hresult.e_InvalidArg;
             }
             const short Version = 1;
             stream.WriteVersionBlockStart(Version, 0);
@@ -208,25 +208,25 @@ namespace McKM
                 entry.write(stream);
             }
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public hresult read(McStream stream)
         {
             if (stream is null)
             {
-                return hresult.COR_E_ARGUMENT;
+                return hresult.e_InvalidArg;
             }
             const short readVersion = 1;
             if (!stream.ReadVersionBlockStart(out short versionNumber, out short _))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             // Any other version is rejected before clearing, so the existing parameters stay as
             // they were.
             if (versionNumber != readVersion)
             {
-                return hresult.E_MC_OldFileVersion;
+                return hresult.e_Fail;
             }
             // The collection is cleared before the count is read. If a later step fails, only the
             // items read so far remain, and the joint is not flagged.
@@ -235,7 +235,7 @@ namespace McKM
             int count = 0;
             if (!stream.GetInt(out count))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             for (int i = 0; i < count; ++i)
             {
@@ -268,9 +268,9 @@ namespace McKM
             }
             if (!stream.ReadVersionBlockEnd())
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         #endregion

@@ -99,7 +99,7 @@ namespace McKM
 
         public hresult write(McStream stream)
         {
-            if (stream == null) return hresult.e_NullArgument;
+            if (stream == null) return hresult.e_InvalidArg;
             // Block version 1.0; read rejects any other major version, so a format change must
             // bump the major here and in read together.
             stream.WriteVersionBlockStart((Int16)1, 0);
@@ -129,7 +129,7 @@ namespace McKM
 
         public hresult read(McStream stream)
         {
-            if (stream == null) return hresult.e_NullArgument;
+            if (stream == null) return hresult.e_InvalidArg;
             Int16 major = 0, minor = 0;
             if (!stream.ReadVersionBlockStart(out major, out minor)) return hresult.e_Fail;
             // A foreign major version is refused with access denied rather than read with a
@@ -174,7 +174,7 @@ namespace McKM
             // A missing or mismatched block end fails the read even though the name and value may
             // already be overwritten.
             if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
     }
 }

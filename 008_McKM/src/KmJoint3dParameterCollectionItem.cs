@@ -118,7 +118,7 @@ namespace McKM
         {
             if (stream is null)
             {
-                return hresult.COR_E_ARGUMENT;
+                return hresult.e_InvalidArg;
             }
             const short Version = 1;
             stream.WriteVersionBlockStart(Version, 0);
@@ -144,35 +144,35 @@ namespace McKM
                     break;
             }
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public hresult read(McStream stream)
         {
             if (stream is null)
             {
-                return hresult.COR_E_ARGUMENT;
+                return hresult.e_InvalidArg;
             }
             short versionNumber = 0, optionalVersionNumber = 0;
             const short ReadVersion = 1;
             if (!stream.ReadVersionBlockStart(out versionNumber, out optionalVersionNumber))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             if (versionNumber != ReadVersion)
             {
-                return hresult.E_MC_OldFileVersion;
+                return hresult.e_Fail;
             }
             // This bypasses the ParameterName setter, so no duplicate check or rekeying happens
             // here. The collection indexes the item after it has been read.
             if (!stream.GetString(out _parameterName))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             KmJoint3dParameterValueType type = KmJoint3dParameterValueType.Unknown;
             if (!stream.GetEnumerable(ref type))
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
             switch (type)
             {
@@ -221,9 +221,9 @@ namespace McKM
             }
             if (!stream.ReadVersionBlockEnd())
             {
-                return hresult.E_MC_ReadFailed;
+                return hresult.e_Fail;
             }
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         #endregion

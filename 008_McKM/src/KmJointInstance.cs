@@ -876,7 +876,7 @@ namespace McKM
                 info.Add("stdG" + i.ToString(), m_listOriginGraphics[i]);
             }
             info.Add("MarkIds", m_jointMarkIds.ToArray());
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -894,7 +894,7 @@ namespace McKM
             }
             if (iMajor > _MajorVer)
             {
-                return hresult.e_McFileHigherVersion;
+                return hresult.e_Fail;
             }
             if (!info.GetValue("index", out m_index))
             {
@@ -1049,7 +1049,7 @@ namespace McKM
                 }
                 m_jointMarkIds = new HashSet<McObjectId>(ids);
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
             
 
@@ -1114,7 +1114,7 @@ namespace McKM
             S.PutDouble(m_dMeasScale);
             S.PutInt((int)m_breaksType);
             S.WriteVersionBlockEnd();               //  конец блока
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         // загрузка данных экземпляра обЪекта из потока
@@ -1124,11 +1124,11 @@ namespace McKM
             short minorVer = 0;
             if (!S.GetVersion(out majorVer, out minorVer))
             {
-                return hresult.e_McFileHigherVersion;
+                return hresult.e_Fail;
             }
             if (majorVer != 2 && majorVer != 3)	    // проверяем версию формата
             {
-                return hresult.e_McFileHigherVersion;
+                return hresult.e_Fail;
             }
             if (!S.GetInt(out m_index))
             {
@@ -1289,7 +1289,7 @@ namespace McKM
             {
                 return hresult.e_Fail;
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()
@@ -1576,7 +1576,7 @@ namespace McKM
             }
             if (ID.IsNull)
             {
-                return hresult.s_OK;
+                return hresult.s_Ok;
             }
             // Необходимость обновить точки разрывов осей линии соединения
             if (m_bNeedUpdateBreaksPnts
@@ -1630,7 +1630,7 @@ namespace McKM
                     }
                 }
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
@@ -1644,7 +1644,7 @@ namespace McKM
             {
                 return hresult.e_AccessDenied;
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEventEx(McEntity.EventsEx ev, object param1, object param2)
@@ -1714,7 +1714,7 @@ namespace McKM
                         KmMain.RegCutObject(m__strID, ID);
                     }
                     m__strID = ID.ToString();
-                    return hresult.s_OK;
+                    return hresult.s_Ok;
                 }
             }
             return base.OnEventEx(ev, param1, param2);
@@ -1729,7 +1729,7 @@ namespace McKM
                 // and pushed to all clones and appended objects.
                 m_dObjScale = DbEntity.Scale;
                 SetScaleAllObjsIns();
-                return hresult.s_OK;
+                return hresult.s_Ok;
             }
             return base.OnEvent(ev, param);
         }
@@ -2176,7 +2176,7 @@ namespace McKM
             {
                 return;
             }
-            if (copyJointInst.PlaceJointClone() != hresult.s_OK)
+            if (copyJointInst.PlaceJointClone() != hresult.s_Ok)
             {
                 // If the user cancels placing the copy, the copy is erased so no unplaced joint
                 // remains.
@@ -2211,7 +2211,7 @@ namespace McKM
                 var oJMark = new KmJointMark();
                 oJMark.JointInsID = this.ID;
                 // не AutoDisplace
-                if (oJMark.PlaceObject(McEntity.PlaceFlags.kPlace) != hresult.s_OK)
+                if (oJMark.PlaceObject(McEntity.PlaceFlags.kPlace) != hresult.s_Ok)
                 {
                     isMarkerAdded = false;
                 }
@@ -2315,7 +2315,7 @@ namespace McKM
             CreateSpdsNode();
             Matrix3d tfm = Matrix3d.Displacement(m_DefPt_dcs - pntTmp);
             RebuildBreaks(tfm);
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -2457,7 +2457,7 @@ namespace McKM
             CreateSpdsNode();
             Matrix3d tfm = Matrix3d.Displacement(m_DefPt_dcs - pntTmp);
             RebuildBreaks(tfm);
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         // Применение символьного масштаба к внедренным и клонированным объектам
@@ -3234,7 +3234,7 @@ namespace McKM
             }
             int iPrev = listClonedGeom.Count;
             hresult hrCut = cutter.Cut(explodedGeom, new EntityGeometry(contour));
-            if (hrCut >= hresult.s_OK)
+            if (hrCut >= hresult.s_Ok)
             {
                 foreach (var geom in cutter.GetInnerGeometry())
                 {
@@ -3247,7 +3247,7 @@ namespace McKM
             {
                 listClonedGeom.AddRange(explodedGeom);
             }
-            return hrCut >= hresult.s_OK;
+            return hrCut >= hresult.s_Ok;
         }
 
         public bool RebuildClonedObjects_2_0(bool bNeedCutGeoms = true)
@@ -3784,7 +3784,7 @@ namespace McKM
             polygon.Vertices.AddVertex(ptS - vecDirOutOrtho);
             polygon.SetClosed(true);
             McCutter cutter = new McCutter(new CutterParameters() { CreateOutside = false, CreateInside = true });
-            if (cutter.Cut(lstBeforeCutGeoms, new EntityGeometry(polygon)) == hresult.s_OK)
+            if (cutter.Cut(lstBeforeCutGeoms, new EntityGeometry(polygon)) == hresult.s_Ok)
             {
                 // The box of whatever lies in the band is intersected with the side line. Each
                 // movable end snaps to the nearer of the two hits, so the break covers only the

@@ -397,7 +397,7 @@ namespace McKM
 				m__strID = ID.ToString();
 			}
 			UpdateNoteKnotParams(null);
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -451,7 +451,7 @@ namespace McKM
 			{
 				m__strID = ID.ToString();
 
-				return hresult.S_OK;
+				return hresult.s_Ok;
 			}
 
 			return base.OnEvent(ev, param);
@@ -510,10 +510,10 @@ namespace McKM
 					}
 				}
 
-				return hresult.S_OK;
+				return hresult.s_Ok;
 			}
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -525,7 +525,7 @@ namespace McKM
 		{
 			var srcJointIns = SrcJointIns;
 			if (null == srcJointIns)
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 
 			m_basePoint = Point3d.Origin;
 
@@ -541,7 +541,7 @@ namespace McKM
 				if (group == null)
 				{
 					DbEntity.Erase();
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 
 				m__targetViewInstancesCandidates = group.GetViewsInstancesByDoc(null, false);
@@ -550,7 +550,7 @@ namespace McKM
 			if (m__targetViewInstancesCandidates.Count < 1)
 			{
 				DbEntity.Erase();
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			m_hostViewID = m__targetViewInstancesCandidates[0].ID;
@@ -573,7 +573,7 @@ namespace McKM
 			if (iResult.Result != InputResult.ResultCode.Normal)
 			{
 				DbEntity.Erase();
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			//устанавливаем связываение реактором
@@ -592,7 +592,7 @@ namespace McKM
 
             DbEntity.Update();
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		//данные файлового потока	
@@ -612,7 +612,7 @@ namespace McKM
 		{
 			if (info == null)
 			{
-				return hresult.E_INVALIDARG;
+				return hresult.e_InvalidArg;
 			}
 
 			info.Add("Major", infoMajor);
@@ -629,7 +629,7 @@ namespace McKM
 			tmp.IsGuid = true;
 			info.Add("jointID", tmp);
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -641,58 +641,58 @@ namespace McKM
 		{
 			if (info == null)
 			{
-				return hresult.E_POINTER;
+				return hresult.e_InvalidArg;
 			}
 
 			int nMajor;
 			if (!info.GetValue("Major", out nMajor))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			int nMinor;
 			if (!info.GetValue("Minor", out nMinor))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (nMajor != infoMajor)
 			{
-				return hresult.E_BAD_VERSION;
+				return hresult.e_Fail;
 			}
 
 			if (!info.GetValue("m_tfm", ref m_tfm))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("point", ref m_basePoint))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("size_M", out m_sizeMarker))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("text_M", out m_textSize))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("noteID", ref m_noteID))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("jointID", ref m_jointInsID))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("isJN", out m_isJointNote))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("view", ref m_hostViewID))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -722,7 +722,7 @@ namespace McKM
 			//end 
 			S.WriteVersionBlockEnd();
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -733,24 +733,24 @@ namespace McKM
 		public override hresult read(McStream S)
 		{
 			short major, minor;
-			if (!S.GetVersion(out major, out minor)) return hresult.E_BAD_VERSION;
-			if (major != curMajor) return hresult.E_BAD_VERSION;
+			if (!S.GetVersion(out major, out minor)) return hresult.e_Fail;
+			if (major != curMajor) return hresult.e_Fail;
 
-			if (!S.GetMatrix(ref m_tfm)) return hresult.E_FAIL;
-			if (!S.GetPoint(ref m_basePoint)) return hresult.E_FAIL;
-			if (!S.GetDouble(out m_sizeMarker)) return hresult.E_FAIL;
-			if (!S.GetDouble(out m_textSize)) return hresult.E_FAIL;
-			if (!S.GetId(ref m_noteID)) return hresult.E_FAIL;
-			if (!S.GetBool(out m_isJointNote)) return hresult.E_FAIL;
-			if (!S.GetId(ref m_hostViewID)) return hresult.E_FAIL;
-			if (!S.GetId(ref m_jointInsID)) return hresult.E_FAIL;
+			if (!S.GetMatrix(ref m_tfm)) return hresult.e_Fail;
+			if (!S.GetPoint(ref m_basePoint)) return hresult.e_Fail;
+			if (!S.GetDouble(out m_sizeMarker)) return hresult.e_Fail;
+			if (!S.GetDouble(out m_textSize)) return hresult.e_Fail;
+			if (!S.GetId(ref m_noteID)) return hresult.e_Fail;
+			if (!S.GetBool(out m_isJointNote)) return hresult.e_Fail;
+			if (!S.GetId(ref m_hostViewID)) return hresult.e_Fail;
+			if (!S.GetId(ref m_jointInsID)) return hresult.e_Fail;
 
 			m__strID = null;
 			m_JointNodeGuid = System.Guid.Empty;
 			
 			if (minor >= 1)
 			{
-				if (!S.GetString(out m__strID)) return hresult.E_FAIL;
+				if (!S.GetString(out m__strID)) return hresult.e_Fail;
 				if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.CopyPaste)
 				{//save temporary
 					if (!ID.IsNull)
@@ -759,24 +759,24 @@ namespace McKM
 					}
 				}
 
-				if (!S.GetGUID(ref m_JointNodeGuid)) return hresult.E_FAIL;
+				if (!S.GetGUID(ref m_JointNodeGuid)) return hresult.e_Fail;
 			}
 			m_bHideMark = false;
 			if (minor > 1)
 			{
-				if (!S.GetBool(out m_bHideMark)) return hresult.E_FAIL;
+				if (!S.GetBool(out m_bHideMark)) return hresult.e_Fail;
 			}
 			
 
 			//end
-			if (!S.ReadVersionBlockEnd()) return hresult.E_FAIL;
+			if (!S.ReadVersionBlockEnd()) return hresult.e_Fail;
 
 			if (m_JointNodeGuid == System.Guid.Empty)
 			{
 				SetJointNodeGuid();
 			}
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>

@@ -1285,7 +1285,7 @@ namespace McKM
 				stream.PutId(_idSecondary);
 			}
 			stream.WriteVersionBlockEnd();
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 		public Pelvira.hresult read(McStream stream)
 		{
@@ -1293,7 +1293,7 @@ namespace McKM
 			short minorVer = 0;
 			if (!stream.ReadVersionBlockStart(out majorVer, out minorVer))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			// Only major version 2 is accepted here. Any other major version returns
 			// UnsupportedVersionResult before any field is touched, so the object keeps its
@@ -1322,41 +1322,41 @@ namespace McKM
 			bool hasAttachment = false;
 			if (!stream.GetBool(out hasAttachment))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (hasAttachment)
 			{
 				if (!stream.GetId(ref _idAttachTo))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!stream.GetBounds(ref _ownerBounds))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				int val = 0;
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_attachmentType = (KmObjectAttachmentType)val;
 				if (!stream.GetBool(out _bAttachToEnd))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_xAlignment = (KmObjectAlignment)val;
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_yAlignment = (KmObjectAlignment)val;
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_zAlignment = (KmObjectAlignment)val;
 				RotationAnglePropertyContainer.read(stream);
@@ -1374,14 +1374,14 @@ namespace McKM
 			{
 				if (!stream.GetId(ref _idSecondary))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 			}
 			if (!stream.ReadVersionBlockEnd())
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 		#endregion // IMcStreamSerializable Members
 
@@ -1489,7 +1489,7 @@ namespace McKM
 		/// </summary>
 		Pelvira.hresult Pelvira.IMcSerializable.OnMcSerialization(Pelvira.McSerializationInfo info)
 		{
-			return hresult.E_NOTIMPL;
+			return hresult.e_NotImplemented;
 		}
 		public Pelvira.hresult OnMcDeserialization(Pelvira.McSerializationInfo info)
 		{
@@ -1500,11 +1500,11 @@ namespace McKM
 			int minorVer = -1;
 			if (!info.GetValue("Major", out majorVer))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("Minor", out minorVer))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (majorVer != 1)
 			{
@@ -1520,35 +1520,35 @@ namespace McKM
 			if (_planeOffsetPropertyContainer != null) _planeOffsetPropertyContainer.Reset(false);
 			if (!info.GetValue("IdAttachTo", ref _idAttachTo))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!_idAttachTo.IsNull)
 			{
 				int val = 0;
 				if (!info.GetValue("AttachmentType", out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_attachmentType = (KmObjectAttachmentType)val;
 				if (!info.GetValue("AttachToEnd", out _bAttachToEnd))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("RotationAngle", RotationAnglePropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("XOffset", XOffsetPropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("YOffset", YOffsetPropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("PlaneOffset", PlaneOffsetPropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 			}
 			// The bounds, axis rotations and alignments are reset only after the minor-0 fields
@@ -1568,41 +1568,41 @@ namespace McKM
 				// are gated.
 				if (!info.GetObject("OwnerBounds", _ownerBounds, typeof(BoundBlock)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!_idAttachTo.IsNull)
 				{
 					if (!info.GetObject("XRotation", XRotationPropertyContainer, typeof(KmExpressionPropertyContainer)))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					if (!info.GetObject("YRotation", YRotationPropertyContainer, typeof(KmExpressionPropertyContainer)))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					if (!info.GetObject("ZRotation", ZRotationPropertyContainer, typeof(KmExpressionPropertyContainer)))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					int val = 0;
 					if (!info.GetValue("XAlignment", out val))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					_xAlignment = (KmObjectAlignment)val;
 					if (!info.GetValue("YAlignment", out val))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					_yAlignment = (KmObjectAlignment)val;
 					if (!info.GetValue("ZAlignment", out val))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					_zAlignment = (KmObjectAlignment)val;
 				}
 			}
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 	}
 }

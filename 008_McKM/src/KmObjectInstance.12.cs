@@ -794,7 +794,7 @@ namespace McKM
         KmGroup kmGroup = HostGroup;
         // An update fails without both a host view and a group.
         if (hostView == null || kmGroup == null)
-          return hresult.e_fail;
+          return hresult.e_Fail;
 
         m__bDumbObject = false;
 
@@ -808,7 +808,7 @@ namespace McKM
             // While the objects this one depends on are still being modified, the update is
             // deferred and the object stays open.
             TryModify(false);
-            return hresult.e_PendingUpdate;
+            return hresult.e_Pending;
           }
 
 
@@ -984,13 +984,13 @@ namespace McKM
 
         // e_fail here means only that nothing graphical changed. Exceptions return e_failed.
         if (bIsGraphicalPartChanged)
-          return hresult.e_ok;
+          return hresult.s_Ok;
         else
-          return hresult.e_fail;
+          return hresult.e_Fail;
       }
       catch
       {
-        return hresult.e_failed;
+        return hresult.e_Fail;
       }
     }
 

@@ -528,7 +528,7 @@ namespace McKM
                 Point3d secondPtOnAxis_lcs = gripPoints[1];
                 Polyline3d pline = GetCutterFragmentPoly(firstPtOnAxis_lcs, secondPtOnAxis_lcs, dWidthObj);
                 hresult	hr = mcCutter.Cut(geoms, pline);
-                if (hr != hresult.Ok)
+                if (hr != hresult.s_Ok)
                     return resLines;
                 resLines = new List<EntityGeometry>( mcCutter.GetOuterGeometry());
                 AddInvisibleLine(resLines, mcCutter.GetInnerGeometry());
@@ -611,15 +611,15 @@ namespace McKM
                 // Only block version 1 is read. The field order must match write: distance, then
                 // length.
                 if (!stream.GetVersion(out short nVersion, out short nSubVersion))
-                    return hresult.eFail;
-                if (nVersion != 1) return hresult.eFail;		// Upgrade this internal stuff, if needed
+                    return hresult.e_Fail;
+                if (nVersion != 1) return hresult.e_Fail;		// Upgrade this internal stuff, if needed
                 if (!stream.GetDouble(out DistToFragment))
-                    return hresult.eAccessDenied;
+                    return hresult.e_AccessDenied;
                 if (!stream.GetDouble(out LengthFragment))
-                    return hresult.eAccessDenied;
+                    return hresult.e_AccessDenied;
                 if (!stream.ReadVersionBlockEnd())
-                    return hresult.eAccessDenied;
-                return hresult.Ok;
+                    return hresult.e_AccessDenied;
+                return hresult.s_Ok;
             }
             public hresult write(McStream stream)
             {
@@ -628,7 +628,7 @@ namespace McKM
                 stream.PutDouble(DistToFragment);
                 stream.PutDouble(LengthFragment);
                 stream.WriteVersionBlockEnd();
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
             public bool SupportMcStreamSerialization()
             {

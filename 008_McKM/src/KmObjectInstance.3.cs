@@ -117,7 +117,7 @@ namespace McKM
         // Closes the block opened by PutVersion(3, 9).
         S.WriteVersionBlockEnd();
       }
-      return hresult.eOK;
+      return hresult.s_Ok;
     }
 
     public override bool _SupportIdStreamOptimization
@@ -237,7 +237,7 @@ namespace McKM
       S.PutMatrix(m_tfm);
       // Closes the block opened by PutVersion(4, 5).
       S.WriteVersionBlockEnd();
-      return hresult.eOK;
+      return hresult.s_Ok;
     }
 
 
@@ -249,22 +249,22 @@ namespace McKM
       // сбрасывем указатели на объекты в БД, указывающие 
       m__targetViewInstancesCandidates = null;
       if (info == null)
-        return hresult.eInvalidInput;
+        return hresult.e_InvalidArg;
       //-версия
       int dwMajor = 0, dwMinor = 0;
       // Only major version 2 is accepted; keys are then read by name, and most later fields are
       // gated on the minor version.
-      if (!info.GetValue("Major", out dwMajor)) return hresult.eUnexpected;
-      if (!info.GetValue("Minor", out dwMinor)) return hresult.eUnexpected;
+      if (!info.GetValue("Major", out dwMajor)) return hresult.e_Unexpected;
+      if (!info.GetValue("Minor", out dwMinor)) return hresult.e_Unexpected;
       if (dwMajor != 2)
-        return hresult.eUnexpected;
+        return hresult.e_Unexpected;
       //
-      if (!info.GetObject("LinkPrmAxis", m_LinkPrmAxis)) return hresult.eFailed;
-      if (!info.GetValue("CachedLinkedAxisPt_dcs", ref m_CachedLinkedAxisPt_dcs)) return hresult.eFailed;
-      if (!info.GetObject("LinkPrmStart", m_LinkPrmStart)) return hresult.eFailed;
-      if (!info.GetObject("LinkPrmEnd", m_LinkPrmEnd)) return hresult.eFailed;
-      if (!info.GetValue("CachedLinkedStartPt_dcs", ref m_CachedLinkedStartPt_dcs)) return hresult.eFailed;
-      if (!info.GetValue("CachedLinkedEndPt_dcs", ref m_CachedLinkedEndPt_dcs)) return hresult.eFailed;
+      if (!info.GetObject("LinkPrmAxis", m_LinkPrmAxis)) return hresult.e_Fail;
+      if (!info.GetValue("CachedLinkedAxisPt_dcs", ref m_CachedLinkedAxisPt_dcs)) return hresult.e_Fail;
+      if (!info.GetObject("LinkPrmStart", m_LinkPrmStart)) return hresult.e_Fail;
+      if (!info.GetObject("LinkPrmEnd", m_LinkPrmEnd)) return hresult.e_Fail;
+      if (!info.GetValue("CachedLinkedStartPt_dcs", ref m_CachedLinkedStartPt_dcs)) return hresult.e_Fail;
+      if (!info.GetValue("CachedLinkedEndPt_dcs", ref m_CachedLinkedEndPt_dcs)) return hresult.e_Fail;
       //---------------------------------------------
       m__Start_vcs.X = 1e+100;
       m__End_vcs.X = 1e+100;
@@ -273,8 +273,8 @@ namespace McKM
       if (dwMajor == 2 && dwMinor <= 7)
       {
         //-точки для установки
-        if (!info.GetValue("Start_vcs", ref m__Start_vcs)) return hresult.eFailed;
-        if (!info.GetValue("End_vcs", ref m__End_vcs)) return hresult.eFailed;
+        if (!info.GetValue("Start_vcs", ref m__Start_vcs)) return hresult.e_Fail;
+        if (!info.GetValue("End_vcs", ref m__End_vcs)) return hresult.e_Fail;
         // если конвертация - запоминаем СС
         if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.kConvertKmExec)
           KmMain.RegObjectToConvert(this);
@@ -282,19 +282,19 @@ namespace McKM
       // From minor 8 on, points are stored in document space.
       if (dwMajor == 2 && dwMinor > 7)
       {
-        if (!info.GetValue("Start_dcs", ref m_Start_dcs)) return hresult.eFailed;
-        if (!info.GetValue("End_dcs", ref m_End_dcs)) return hresult.eFailed;
+        if (!info.GetValue("Start_dcs", ref m_Start_dcs)) return hresult.e_Fail;
+        if (!info.GetValue("End_dcs", ref m_End_dcs)) return hresult.e_Fail;
       }
 
-      if (!info.GetValue("StrObjType", out m_StrObjTypeID)) return hresult.eFailed;
-      if (!info.GetValue("IdHostView", ref m_IdHostView)) return hresult.eFailed;
+      if (!info.GetValue("StrObjType", out m_StrObjTypeID)) return hresult.e_Fail;
+      if (!info.GetValue("IdHostView", ref m_IdHostView)) return hresult.e_Fail;
       int i3d = 0;
-      if (!info.GetValue("i3d", out i3d)) return hresult.eFailed;
+      if (!info.GetValue("i3d", out i3d)) return hresult.e_Fail;
       // Any stored 3D image count above zero is rejected.
       if (i3d > 0)
-        return hresult.eUnexpected;
+        return hresult.e_Unexpected;
       if (!info.GetValue("_strID", out m__strID))
-        return hresult.eFailed;
+        return hresult.e_Fail;
       // During KM conversion alone the string id is replaced by the database id, when one exists.
       if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kConvertKmExec) // 
       {
@@ -302,7 +302,7 @@ namespace McKM
           m__strID = ID.ToString();
       }
       int dwStdItemsCount = 0;
-      if (!info.GetValue("StdItems_count", out dwStdItemsCount)) return hresult.eFailed;
+      if (!info.GetValue("StdItems_count", out dwStdItemsCount)) return hresult.e_Fail;
       //-элементы спецификации
       if (dwStdItemsCount > 0)
       {
@@ -310,26 +310,26 @@ namespace McKM
         string strItemName = "StdItem_" + (0).ToString();
         if (m_stdItem == null) m_stdItem = new StdItem();
         if (!info.GetObject(strItemName + "_item", m_stdItem))
-          return hresult.eFailed;
+          return hresult.e_Fail;
         m_stdItem.SetParent(this);
       }
       //-поворот для схемы
-      if (!info.GetValue("SchemaTurnAngle", out m_rSchematicProfileTurnAngle)) return hresult.eFailed;
+      if (!info.GetValue("SchemaTurnAngle", out m_rSchematicProfileTurnAngle)) return hresult.e_Fail;
       //- смещения для схемы
-      if (!info.GetValue("SchemaOffsetS", out m_rSchematicOffsetStart)) return hresult.eFailed;
+      if (!info.GetValue("SchemaOffsetS", out m_rSchematicOffsetStart)) return hresult.e_Fail;
       //- смещения для схемы
-      if (!info.GetValue("SchemaOffsetE", out m_rSchematicOffsetEnd)) return hresult.eFailed;
+      if (!info.GetValue("SchemaOffsetE", out m_rSchematicOffsetEnd)) return hresult.e_Fail;
       //-параметры схемы
       m_mapSchematicParams.Clear();
       int iSchematicParamsCount = 0;
-      if (!info.GetValue("SchematicParams_count", out iSchematicParamsCount)) return hresult.eFailed;
+      if (!info.GetValue("SchematicParams_count", out iSchematicParamsCount)) return hresult.e_Fail;
       for (int i = 0; i < iSchematicParamsCount; i++)
       {
         string strName = "SchematicParam_" + i.ToString();
         string strPrmName = "";
-        if (!info.GetValue(strName + "_name", out strPrmName)) return hresult.eFailed;
+        if (!info.GetValue(strName + "_name", out strPrmName)) return hresult.e_Fail;
         double dblVal = (double)0;
-        if (!info.GetValue(strName + "_val", out dblVal)) return hresult.eFailed;
+        if (!info.GetValue(strName + "_val", out dblVal)) return hresult.e_Fail;
         m_mapSchematicParams.Add(strPrmName, dblVal);
       }
       //-тип сечения
@@ -361,7 +361,7 @@ namespace McKM
 
       m_lastCalcTfm = Pelvira.Geometry.Matrix3d.Identity;
       if (!info.GetValue("LastECS", ref m_lastCalcTfm))
-        return hresult.eFailed;
+        return hresult.e_Fail;
 
       m_typeMarkNote = KmObject.KmMarkNoteType.kNone;
       m_typeMarkContent = KmObject.KmMarkContentType.kPosition;
@@ -380,10 +380,10 @@ namespace McKM
         m_MarkNoteID = idMark;
       //-- если объект - колонна, то ориентация по умолчанию - как колонна
       m_bIsColumn = m_StrObjTypeID == KmProject._BuildInTypes.Column;
-      if (dwMinor > 0 && !info.GetValue("IsColumn", out m_bIsColumn)) return hresult.eFailed;
+      if (dwMinor > 0 && !info.GetValue("IsColumn", out m_bIsColumn)) return hresult.e_Fail;
       //-- длина геометрии - выделенная с помощью блоков геометрия - длину можно задавать отличной от определяемой по точкам
       m_geomLen = 0;
-      if (dwMinor > 1 && !info.GetValue("geomLen", out m_geomLen)) return hresult.eFailed;
+      if (dwMinor > 1 && !info.GetValue("geomLen", out m_geomLen)) return hresult.e_Fail;
       // During conversion the catalogue length is forced to the geometry length; a zero geomLen
       // falls back to the start–end distance, e.g. (0,0)–(3000,0) gives 3000.
       if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.kConvertKmExec && m_stdItem != null)
@@ -401,38 +401,38 @@ namespace McKM
 
       //-- режим обрезки скрытых линий выбранный для объекта GetHiddenLghOrVertLinesMode();
       m_bLinesOfHiddenContour = false;
-      if (dwMinor > 2 && !info.GetValue("hiddenContourLines", out m_bLinesOfHiddenContour)) return hresult.eFailed;
+      if (dwMinor > 2 && !info.GetValue("hiddenContourLines", out m_bLinesOfHiddenContour)) return hresult.e_Fail;
 
       //-- вычисленная таблица данных
       m_sDTID_Calculated = string.Empty;
-      if (dwMinor > 3 && !info.GetValue("calcedDTID", out m_sDTID_Calculated)) return hresult.eFailed;
+      if (dwMinor > 3 && !info.GetValue("calcedDTID", out m_sDTID_Calculated)) return hresult.e_Fail;
       //-- кешированное имя для диспетчера
       m_sInfoName_cached = string.Empty;
-      if (dwMinor > 4 && !info.GetValue("cachedName", out m_sInfoName_cached)) return hresult.eFailed;
+      if (dwMinor > 4 && !info.GetValue("cachedName", out m_sInfoName_cached)) return hresult.e_Fail;
 
       //--
       m__cached_start_dcs = s__unkPtVal;
-      if (dwMinor >= 6 && !info.GetValue("cached_spt_dcs", ref m__cached_start_dcs)) return hresult.eFailed;
+      if (dwMinor >= 6 && !info.GetValue("cached_spt_dcs", ref m__cached_start_dcs)) return hresult.e_Fail;
       //---
       m_rSpecialMarkParam = -1;
-      if (dwMinor >= 7 && !info.GetValue("SpecialMarkParam", out m_rSpecialMarkParam)) return hresult.eFailed;
+      if (dwMinor >= 7 && !info.GetValue("SpecialMarkParam", out m_rSpecialMarkParam)) return hresult.e_Fail;
 
       //-горизонтальный объект вверх(центр-ось в верху) или вниз
       m_bMainCentralAxes = false;
-      if (dwMinor >= 9 && !info.GetValue("MainCentralAxes", out m_bMainCentralAxes)) return hresult.eFailed;
+      if (dwMinor >= 9 && !info.GetValue("MainCentralAxes", out m_bMainCentralAxes)) return hresult.e_Fail;
 
       m_3dImpl.Clear();
       m_3dCuttingService = null;
 
       //If a m_stdItem IsMirrored эта на случай если stdItem не нашелся (как правило если при конвертации)
       m_bMirrored = false;
-      if (dwMinor >= 12 && !info.GetValue("mirr", out m_bMirrored)) return hresult.eFailed;
+      if (dwMinor >= 12 && !info.GetValue("mirr", out m_bMirrored)) return hresult.e_Fail;
       //-- горизонтальный и вертикальный зазор
       m_horizClearance = 0; m_vertClearance = 0;
       if (dwMinor >= 13)
       {
-        if (!info.GetValue("H_Clrnc", out m_horizClearance)) return hresult.eFailed;
-        if (!info.GetValue("V_Clrnc", out m_vertClearance)) return hresult.eFailed;
+        if (!info.GetValue("H_Clrnc", out m_horizClearance)) return hresult.e_Fail;
+        if (!info.GetValue("V_Clrnc", out m_vertClearance)) return hresult.e_Fail;
       }
 
       // A restore keeps the geometry as loaded; any other mode, or a missing context, flags
@@ -450,7 +450,7 @@ namespace McKM
       m__bDumbObject = false;
       //данные после парсинга 
       m_3dImpl.OnEndRead(); // Это все ...
-      return hresult.eOK;
+      return hresult.s_Ok;
     }
     /// <summary>чтение из файла - реализация</summary>
     /// <param name="S">описатель потока ввода</param>
@@ -468,7 +468,7 @@ namespace McKM
       int i3d = 0;
       S.GetInt(out i3d);
       if (i3d > 0)
-        return hresult.eUnexpected;
+        return hresult.e_Unexpected;
 
       S.GetString(out m__strID);
       if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kConvertKmExec) // 
@@ -535,15 +535,15 @@ namespace McKM
       // 2D streams carry only empty 3D image blocks; they are skipped, and a nonzero id count is
       // rejected.
       if (!m_3dImpl.skip_read_Image3d(S))
-        return hresult.eFailed;
+        return hresult.e_Fail;
       // чтение Image3dID
       m_3dCuttingService = null;
       int arrSize = 0;
       S.GetInt(out arrSize);
       if (arrSize > 0)
-        return hresult.eUnexpected;
+        return hresult.e_Unexpected;
       if (!m_3dImpl.skip_read_Image3dID(S))
-        return hresult.eFailed;
+        return hresult.e_Fail;
       S.GetBool(out m_bMirrored);
       S.GetDouble(out m_horizClearance);
       S.GetDouble(out m_vertClearance);
@@ -575,27 +575,27 @@ namespace McKM
       // чтение факта отображения штриховки
       m_isShowHatch = false;
       if (minor > 2 && !S.GetBool(out m_isShowHatch))
-        return hresult.eFailed;
+        return hresult.e_Fail;
       // Block insert ids are read and dropped to keep the stream aligned.
       if (minor > 3)
       {
         McObjectId[] arr_block_insert = null;
         if (!S.GetIdArr(out arr_block_insert))
-          return hresult.eFailed;
+          return hresult.e_Fail;
       }
 
       if (i3d > 0)
-        return hresult.eUnexpected;
+        return hresult.e_Unexpected;
       m_dLengthForSync = -1;
       if (minor > 5 && !S.GetDouble(out m_dLengthForSync))
-        return hresult.eFailed;
+        return hresult.e_Fail;
       m_dPerimeterSection = -1;
       // The tag is peeked so a stream without the perimeter double is handled by computing the
       // perimeter instead.
       if (S.GetCurrentTagType() == McStream.TagType.kDouble && minor > 6)
       {
         if (!S.GetDouble(out m_dPerimeterSection))
-          return hresult.eFailed;
+          return hresult.e_Fail;
       }
       else
       {
@@ -608,7 +608,7 @@ namespace McKM
         SetDefaultHatchSettings();
       m_bIs2dExactProjection = false;
       if (minor > 8 && !S.GetBool(out m_bIs2dExactProjection))
-        return hresult.eFailed;
+        return hresult.e_Fail;
 
       // Must follow the last gated field so the version block closes in step with the writer.
       S.ReadVersionBlockEnd();
@@ -630,7 +630,7 @@ namespace McKM
         m_sDTID_Calculated = string.Empty;
       }
 
-      return hresult.eOK;
+      return hresult.s_Ok;
     }
     #endregion
   }

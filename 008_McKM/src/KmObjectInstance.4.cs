@@ -42,23 +42,23 @@ namespace McKM
 			if(nVer == 3)
 				return read_v3_2D( S, nSubVer );
 			bool b3d;
-			if(!S.GetBool( out b3d )) return sC.E_Fail;
+			if(!S.GetBool( out b3d )) return hresult.e_Fail;
 			// A stored 3D flag that differs from the current kind is accepted only when the 3D
 			// implementation allows switching type.
 			if(b3d != Is3d && !m_3dImpl.CanChange3dType) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(m_LinkPrmStart.read(S).IsFailure)
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(m_LinkPrmEnd.read(S).IsFailure)
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(m_LinkPrmAxis.read(S).IsFailure)
-				return sC.E_Fail;
-			if(!S.GetPoint( ref m_CachedLinkedStartPt_dcs )) return sC.E_Fail;
-			if(!S.GetPoint( ref m_CachedLinkedEndPt_dcs )) return sC.E_Fail;
-			if(!S.GetPoint( ref m_CachedLinkedAxisPt_dcs )) return sC.E_Fail;
-			if(!S.GetString( out m_StrObjTypeID )) return sC.E_Fail;
-			if(!S.GetId(ref m_IdHostView)) return sC.E_Fail;
-			if(!S.GetString( out m__strID )) return sC.E_Fail;
+				return hresult.e_Fail;
+			if(!S.GetPoint( ref m_CachedLinkedStartPt_dcs )) return hresult.e_Fail;
+			if(!S.GetPoint( ref m_CachedLinkedEndPt_dcs )) return hresult.e_Fail;
+			if(!S.GetPoint( ref m_CachedLinkedAxisPt_dcs )) return hresult.e_Fail;
+			if(!S.GetString( out m_StrObjTypeID )) return hresult.e_Fail;
+			if(!S.GetId(ref m_IdHostView)) return hresult.e_Fail;
+			if(!S.GetString( out m__strID )) return hresult.e_Fail;
 			// On paste the stored string id would duplicate the source member, so it is replaced
 			// by this object's own id when one is assigned.
 			if(McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.PASTE_COMMAND)
@@ -68,7 +68,7 @@ namespace McKM
 			}
 			//model and std item
 			int exisstdItem;
-			if(!S.GetInt( out exisstdItem )) return sC.E_Fail;
+			if(!S.GetInt( out exisstdItem )) return hresult.e_Fail;
 			if(exisstdItem == 0)
 				m_stdItem = null;
 			else
@@ -77,113 +77,113 @@ namespace McKM
 				// is created just when none exists.
 				if(m_stdItem == null)
 					m_stdItem = new StdItem(this, 0, b3d);
-				if(m_stdItem.read( S ).IsFailure) return sC.E_Fail;
+				if(m_stdItem.read( S ).IsFailure) return hresult.e_Fail;
 			}
 			//профиль для схематик
-			if(!S.GetDouble( out m_rSchematicProfileTurnAngle )) return sC.E_Fail;
-			if(!S.GetDouble( out m_rSchematicOffsetStart )) return sC.E_Fail;
-			if(!S.GetDouble( out m_rSchematicOffsetEnd )) return sC.E_Fail;
+			if(!S.GetDouble( out m_rSchematicProfileTurnAngle )) return hresult.e_Fail;
+			if(!S.GetDouble( out m_rSchematicOffsetStart )) return hresult.e_Fail;
+			if(!S.GetDouble( out m_rSchematicOffsetEnd )) return hresult.e_Fail;
 
 			// Cleared first so a repeated read does not hit duplicate keys; a duplicate name
 			// inside the stream still makes Add throw.
 			m_mapSchematicParams.Clear();
 			int nCountParams;
-			if(!S.GetInt( out nCountParams )) return sC.E_Fail;
+			if(!S.GetInt( out nCountParams )) return hresult.e_Fail;
 			for(int i = 0; i < nCountParams; i++)
 			{
 				String strName;
-				if(!S.GetString( out strName )) return sC.E_Fail;
+				if(!S.GetString( out strName )) return hresult.e_Fail;
 				Double dblValue;
-				if(!S.GetDouble( out dblValue )) return sC.E_Fail;
+				if(!S.GetDouble( out dblValue )) return hresult.e_Fail;
 				m_mapSchematicParams.Add( strName, dblValue );
 			}
 			//поперечное сечение
 			if(!S.GetEnumerable<KmObject.KmCompositeSectionType>(ref m_sectionType)) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			//тип отображения
 			if(!S.GetEnumerable<KmObject.KmPresentType>(ref m_presentType)) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			//сторона просмотра
 			if(!S.GetEnumerable<McParametricObject.ViewType>(ref m_viewSide)) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			//положение сечения
 			if(!S.GetEnumerable<KmObject.KmAlignmentType>(ref m_alignType)) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			//матрица трансформации
 			if(!S.GetMatrix( ref m_lastCalcTfm ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			//тип выноски
 			if(!S.GetEnumerable<KmObject.KmMarkNoteType>(ref m_typeMarkNote))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			//тип содержимого выноски
 			if(!S.GetEnumerable<KmObject.KmMarkContentType>( ref m_typeMarkContent ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetId( ref m_MarkNoteID ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetBool( out m_bIsColumn ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetDouble( out m_geomLen ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetBool( out m_bLinesOfHiddenContour ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetString( out m_sDTID_Calculated )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetString( out m_sInfoName_cached ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetPoint( ref m__cached_start_dcs )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetDouble( out m_rSpecialMarkParam )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetPoint( ref m_Start_dcs )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetPoint( ref m_End_dcs )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetBool( out m_bMainCentralAxes )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetBool( out m_bMirrored )) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetDouble( out m_horizClearance ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetDouble( out m_vertClearance )) 
-				return sC.E_Fail; 
+				return hresult.e_Fail; 
 			if(m_cutterPoly.read( S ).IsFailure)
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			// An empty cutter outline read from the stream is rebuilt from the current geometry so
 			// later cut logic always has points.
 			if(m_cutterPoly.Points.Count < 1)
 				UpdateCutterPolyline();
 			if(!S.GetBool( out m_isCutLength ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 
 			// Cutting fragments are replaced, not merged, with the ones read; a count of zero or
 			// less leaves the list empty.
 			m_2DCuttingFragments.Clear();
 			int nCuts;
 			if(!S.GetInt(out nCuts))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			for(int id = 0; id < nCuts; id++)
 			{
 				ObjInsCutterFragment instCuttingFragment = new ObjInsCutterFragment();
 				if(instCuttingFragment.read(S).IsFailure)
-					return sC.E_Fail;
+					return hresult.e_Fail;
 				m_2DCuttingFragments.Add(instCuttingFragment);
 			}
 
 			if(!S.GetBool( out m_isShowHatch ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			{
 				// This id array is read only to keep the stream position in step; its contents are
 				// discarded.
 				McObjectId[] dummy = null;
 				if(!S.GetIdArr( out dummy ))
-					return sC.E_Fail;
+					return hresult.e_Fail;
 			}
 			if(!S.GetDouble( out m_dLengthForSync ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!S.GetDouble( out m_dPerimeterSection ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			if(!m_3dImpl.read( S ))
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			// The cutting service block exists only for 3D members. It carries its own version
 			// header and end marker, and the trailing data flagged after it is skipped, so only
 			// the service itself is restored.
@@ -192,16 +192,16 @@ namespace McKM
 				short service_step_ver;
 				short service_step_subver;
 				if(!S.GetVersion(out service_step_ver, out service_step_subver))
-					return sC.E_Fail;
+					return hresult.e_Fail;
 				bool doesAnyDataExist;
 				if(!S.GetBool(out doesAnyDataExist))
-					return sC.E_Fail;
+					return hresult.e_Fail;
 				if(CuttingService.read(S).IsFailure)
-					return sC.E_Fail;
-				if(!S.GetBool(out doesAnyDataExist)) return sC.E_Fail;
-				if(doesAnyDataExist && !S.SeekSkipVersionBlock()) return sC.E_Fail;
+					return hresult.e_Fail;
+				if(!S.GetBool(out doesAnyDataExist)) return hresult.e_Fail;
+				if(doesAnyDataExist && !S.SeekSkipVersionBlock()) return hresult.e_Fail;
 				if(!S.ReadVersionBlockEnd())
-					return sC.E_Fail;
+					return hresult.e_Fail;
 			}
 			else
 			{
@@ -215,7 +215,7 @@ namespace McKM
 			// from data already read.
 			if(nSubVer > 0)
 			{
-				if(!S.GetVector( ref m_VecX_dcs )) return sC.E_Fail;
+				if(!S.GetVector( ref m_VecX_dcs )) return hresult.e_Fail;
 			}
 			else
 			{
@@ -227,7 +227,7 @@ namespace McKM
 				m_bendPnt_xy = Point3d.Origin;
 				if(nSubVer > 1) 
 					if(!S.GetPoint(ref m_bendPnt_xy)) 
-						return sC.E_Fail;
+						return hresult.e_Fail;
 
 				// Путь сплошного объекта
 				m_pathForExtrude_lcs = null;
@@ -235,21 +235,21 @@ namespace McKM
 				{
 					int nPoints;
 					if(!S.GetInt( out nPoints )) 
-						return sC.E_Fail;
+						return hresult.e_Fail;
 					// A stored point count of zero means no explicit path; the straight or arc
 					// path from the bend point is used then.
 					if(nPoints > 0)
 					{
 						m_pathForExtrude_lcs = new Polyline3d();
 						if(m_pathForExtrude_lcs.read( S ).IsFailure)
-							return sC.E_Fail;
+							return hresult.e_Fail;
 					}
 				}
 				//поворот профиля вокруг оси объекта
 				if(nSubVer > 3)
 				{
 					if(!S.GetDouble(out m_dCorrRotAngle))
-						return sC.E_Fail;
+						return hresult.e_Fail;
 				}
 				else
 				{
@@ -265,11 +265,11 @@ namespace McKM
 				if ( nSubVer > 4 )
 				{
 					if (!S.GetMatrix(ref m_tfm))     
-						return sC.E_Fail;
+						return hresult.e_Fail;
 				}
 			}
 			if(!S.ReadVersionBlockEnd()) 
-				return sC.E_Fail;
+				return hresult.e_Fail;
 			// Anything other than a copy marks geometry and position as changed so they are
 			// recalculated; a dumb object keeps its flags, and the dumb flag is cleared after one
 			// read.
@@ -282,7 +282,7 @@ namespace McKM
 			m__bDumbObject = false;
 
 			m_3dImpl.OnEndRead();
-			return sC.S_Ok;
+			return hresult.s_Ok;
 		}
 
 		public override bool SupportMcStreamSerialization()

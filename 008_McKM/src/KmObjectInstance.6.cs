@@ -898,8 +898,8 @@ namespace McKM
 
             // Cancel from the first edit is turned into DlgCancel so callers can tell a dismissed
             // dialog.
-            if (ret == hresult.Cancel)
-                ret = hresult.DlgCancel;
+            if (ret == hresult.e_Abort)
+                ret = hresult.e_Abort;
 
             return ret;
         }
@@ -959,7 +959,7 @@ namespace McKM
                 isStdObjInDB = KmUtil.CheckFolderInDB("DB\\Profiles\\", true);
 
             if (!isStdObjInDB)
-                return hresult.Cancel;
+                return hresult.e_Abort;
 
             // метка сноски и ее содержимое до редактирования
             var oldMarkNotationType = MarkNoteType;
@@ -1009,7 +1009,7 @@ namespace McKM
                             SetLayerName();
                             m_kmMetaObj.UpdateByTemplate(this, !m__bInInitialEdit);
                         }
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 }
 
@@ -1131,7 +1131,7 @@ namespace McKM
                         ReattachMarkNote();
                     }
 
-                    return ok ? hresult.Ok : hresult.Cancel;
+                    return ok ? hresult.s_Ok : hresult.e_Abort;
                 }
             }
         }

@@ -472,7 +472,7 @@ namespace McKM
                 if (DbEntity.DocumentID.IsNull)
                 {
                     if (!DbEntity.AddToCurrentDocument())
-                        return hresult.E_ABORT;
+                        return hresult.e_Abort;
                 }
 
                 // создать объекты данных, если их нет
@@ -491,7 +491,7 @@ namespace McKM
             {
                 if (KmProj == null)
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
                 McObjectId docId = DbEntity.DocumentID;
 
@@ -499,7 +499,7 @@ namespace McKM
                 {
                     if (!DbEntity.AddToCurrentDocument())
                     {
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
                     }
                 }
 
@@ -519,7 +519,7 @@ namespace McKM
                 if (m_bCreateByPrimitive && Is3d)
                 {
                     if (!CreateProfileByPrimitive())
-                        return hresult.E_ABORT;
+                        return hresult.e_Abort;
 
                     DbEntity.Visibility = 1.0;
                     McObjectManager.UpdateAll();
@@ -530,7 +530,7 @@ namespace McKM
 
                     WriteToRegistry();
 
-                    return hresult.S_OK;
+                    return hresult.s_Ok;
                 }
 
                 // When placing several beams in a row without a set length, the previous length is
@@ -662,7 +662,7 @@ namespace McKM
                 if (m_sectionType == KmObject.KmCompositeSectionType.k1BentProfile)
                     this.DbEntity.Params.SetParam(KmUtil.IdAssignedStandard, "ГОСТ 14918-2020");
                 MetaObject.UpdateByTemplate(this, true);
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
             catch
             {
@@ -673,7 +673,7 @@ namespace McKM
             m__rPreSetedLength = -1;
 
             DbEntity.Erase();
-            return hresult.E_FAIL;
+            return hresult.e_Fail;
         }
 
 
@@ -896,7 +896,7 @@ namespace McKM
             bool bCut = res != null;
             // When the cut fails, the uncut geometry is returned.
             if (bCut)
-                bCut = cutter.Cut(res, m_cutterPoly) == hresult.S_OK;
+                bCut = cutter.Cut(res, m_cutterPoly) == hresult.s_Ok;
 
             return bCut ? new List<EntityGeometry>(cutter.GetInnerGeometry()) : res;
         }

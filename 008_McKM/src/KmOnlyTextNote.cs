@@ -1049,7 +1049,7 @@ namespace McKM
 				m_bUpdateText = false;
 			}
 			
-			return hresult.e_Ok;
+			return hresult.s_Ok;
 		}
 
 		public override hresult OnEvent(McEntity.Events ev, object param)
@@ -1067,7 +1067,7 @@ namespace McKM
 				default:
 					return base.OnEvent(ev, param);
 			}
-			return hresult.e_Ok;
+			return hresult.s_Ok;
 		}
 		#endregion
 
@@ -1271,7 +1271,7 @@ namespace McKM
 
 			// конец записи
 			S.WriteVersionBlockEnd();
-			return hresult.e_Ok;
+			return hresult.s_Ok;
 		}
 
 		// Прочитать класс из потока "Multicad.McStream"
@@ -1290,29 +1290,29 @@ namespace McKM
 				return hresult.e_Fail;
 			}
 
-			if (!S.GetMatrix(ref m_tfm)) return hresult.e_FAIL;
-			if (!S.GetPoint(ref m_basePoint)) return hresult.e_FAIL;
-			if (!S.GetInt(out m_iSysParams)) return hresult.e_FAIL;
-			if (!S.GetBool(out m_bPosition)) return hresult.e_FAIL;
-			if (!S.GetBool(out m_bScale)) return hresult.e_FAIL;
-			if (!S.GetBool(out m_bDimType)) return hresult.e_FAIL;
-			if (!S.GetBool(out m_bMaterial)) return hresult.e_FAIL;
-			if (!S.GetDouble(out m_sizeUpperText)) return hresult.e_FAIL;
-			if (!S.GetDouble(out m_sizeLowerText)) return hresult.e_FAIL;
-			if (!S.GetString(out m_strTextStyle)) return hresult.e_FAIL;
-			if (!S.GetString(out m_strPosition)) return hresult.e_FAIL;
-			if (!S.GetDouble(out m_dScale)) return hresult.e_FAIL;
-			if (!S.GetString(out m_strDimType)) return hresult.e_FAIL;
-			if (!S.GetString(out m_strMaterial)) return hresult.e_FAIL;
+			if (!S.GetMatrix(ref m_tfm)) return hresult.e_Fail;
+			if (!S.GetPoint(ref m_basePoint)) return hresult.e_Fail;
+			if (!S.GetInt(out m_iSysParams)) return hresult.e_Fail;
+			if (!S.GetBool(out m_bPosition)) return hresult.e_Fail;
+			if (!S.GetBool(out m_bScale)) return hresult.e_Fail;
+			if (!S.GetBool(out m_bDimType)) return hresult.e_Fail;
+			if (!S.GetBool(out m_bMaterial)) return hresult.e_Fail;
+			if (!S.GetDouble(out m_sizeUpperText)) return hresult.e_Fail;
+			if (!S.GetDouble(out m_sizeLowerText)) return hresult.e_Fail;
+			if (!S.GetString(out m_strTextStyle)) return hresult.e_Fail;
+			if (!S.GetString(out m_strPosition)) return hresult.e_Fail;
+			if (!S.GetDouble(out m_dScale)) return hresult.e_Fail;
+			if (!S.GetString(out m_strDimType)) return hresult.e_Fail;
+			if (!S.GetString(out m_strMaterial)) return hresult.e_Fail;
 			// Drawings saved with major version 0 carry no scale type or parent reference, so the
 			// scale type falls back to Symbols and the parent id keeps its default.
 			m_scaleType = ScaleType.Symbols;
 			if (majorVer > 0)
 			{
 				int MType;
-				if (!S.GetInt(out MType)) return hresult.e_FAIL;
+				if (!S.GetInt(out MType)) return hresult.e_Fail;
 				m_scaleType = (ScaleType)MType;
-				if (!S.GetId(ref m_ParrentObjectId)) return hresult.e_FAIL;
+				if (!S.GetId(ref m_ParrentObjectId)) return hresult.e_Fail;
 			}
 
 			// Upper and lower text are stored from major version 2 on; older data leaves them as
@@ -1320,8 +1320,8 @@ namespace McKM
 			// set.
 			if (majorVer > 1)
 			{
-				if (!S.GetString(out m_strUpperText)) return hresult.e_FAIL;
-				if (!S.GetString(out m_strLowerText)) return hresult.e_FAIL;
+				if (!S.GetString(out m_strUpperText)) return hresult.e_Fail;
+				if (!S.GetString(out m_strLowerText)) return hresult.e_Fail;
 			}
 
 			// Major version 3 added the marking type and m_bShowDivid; older drawings get Position
@@ -1330,14 +1330,14 @@ namespace McKM
 			if (majorVer > 2)
 			{
 				int MarkType;
-				if (!S.GetInt(out MarkType)) return hresult.e_FAIL;
+				if (!S.GetInt(out MarkType)) return hresult.e_Fail;
 				m_markPosType = (MarkPosType)MarkType;
-				if (!S.GetBool(out m_bShowDivid)) return hresult.e_FAIL;
+				if (!S.GetBool(out m_bShowDivid)) return hresult.e_Fail;
 			}
 
 			// конец чтения
-			if (!S.ReadVersionBlockEnd()) return hresult.e_FAIL;
-			return hresult.e_Ok;
+			if (!S.ReadVersionBlockEnd()) return hresult.e_Fail;
+			return hresult.s_Ok;
 		}
 
 		// Признак того, что объект поддерживает сериализацию.

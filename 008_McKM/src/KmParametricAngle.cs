@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Pelvira;
 using Pelvira.CustomObjectBase;
 
 namespace McKM
@@ -213,7 +214,7 @@ namespace McKM
             // order.
             stream.PutBool(_hasDifferentLegs);
             stream.WriteVersionBlockEnd();
-            return Pelvira.ResultsCode.eOk;
+            return Pelvira.hresult.s_Ok;
         }
         /// <summary>
         /// New streamed reading a class data from a <c>Multicad.McStream</c> byte storage
@@ -226,21 +227,21 @@ namespace McKM
             short subversion;
             // Fails before any field is touched when the version block header cannot be read.
             if (!stream.ReadVersionBlockStart(out version, out subversion))
-                return Pelvira.ResultsCode.eFail;
+                return Pelvira.hresult.e_Fail;
             // Получить версию записанных данных
             if (version != 1)
-                return Pelvira.ResultsCode.eOutOfDateVersion;            
+                return Pelvira.hresult.e_Fail;            
             // Прочитать унаследованные данные
             if (!base.read(stream).IsSuccess())
-                return Pelvira.ResultsCode.eFail;            
+                return Pelvira.hresult.e_Fail;            
             // Считать признак разных полок
             stream.GetBool(out this._hasDifferentLegs);
 
             // The closing marker has to match the block opened above, or the load is reported as
             // failed.
             if (!stream.ReadVersionBlockEnd())
-                return Pelvira.ResultsCode.eFail;
-            return Pelvira.ResultsCode.eOk;
+                return Pelvira.hresult.e_Fail;
+            return Pelvira.hresult.s_Ok;
         }
     }
 }

@@ -362,7 +362,7 @@ namespace McKM
           KmObjectAttachment.Invalidate();
         }
 
-        return hresult.e_Ok;
+        return hresult.s_Ok;
       }
 
       return base.OnEvent(ev, param);
@@ -419,7 +419,7 @@ namespace McKM
       {
         if (!entity.AddToCurrentDocument())
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
       }
 
@@ -432,7 +432,7 @@ namespace McKM
         UpdateTfm3d();
       }
 
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     #endregion
@@ -646,7 +646,7 @@ namespace McKM
       stream.PutIdArr(m_jointIds.ToArray());
 
       stream.WriteVersionBlockEnd();
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     /// <summary>
@@ -664,12 +664,12 @@ namespace McKM
       if (!stream.ReadVersionBlockStart(out version0,
                                         out version1))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (version0 != 1)
       {
-        return hresult.e_InvalidData;
+        return hresult.e_Fail;
       }
 
       // Fields are reset first, so a read that fails part-way leaves no data from the previous
@@ -684,7 +684,7 @@ namespace McKM
       int flags;
       if (!stream.GetInt(out flags))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       // Read before the Is3d checks below, which use these flags.
@@ -693,7 +693,7 @@ namespace McKM
       bool isObjectRef = false;
       if (!stream.GetBool(out isObjectRef))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (isObjectRef)
@@ -701,23 +701,23 @@ namespace McKM
         _parametricObjectRef = new McParametricObjectRef();
         if (_parametricObjectRef.read(stream).IsFailure())
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
       }
 
       if (!stream.GetString(ref _objectType))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (!stream.GetString(ref _objectSubtype))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (!stream.GetMatrix(ref _tfm))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (Is3d)
@@ -725,7 +725,7 @@ namespace McKM
         bool is3dImage = false;
         if (!stream.GetBool(out is3dImage))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         if (is3dImage)
@@ -733,14 +733,14 @@ namespace McKM
           _3dImage = new McCxImage();
           if (_3dImage.read(stream).IsFailure())
           {
-            return hresult.e_FAIL;
+            return hresult.e_Fail;
           }
         }
 
         bool isAttached = false;
         if (!stream.GetBool(out isAttached))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         if (isAttached)
@@ -749,7 +749,7 @@ namespace McKM
           // the stream data into it.
           if (KmObjectAttachment.read(stream).IsFailure())
           {
-            return hresult.e_FAIL;
+            return hresult.e_Fail;
           }
         }
       }
@@ -766,12 +766,12 @@ namespace McKM
 
         if (!stream.GetString(ref key))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         if (!stream.GetString(ref value))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         _parameterNames.Add(key, value);
@@ -787,7 +787,7 @@ namespace McKM
       _expressionParameterContainers.Clear();
       if (!stream.GetInt(out flags))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       for (; flags > 0; --flags)
@@ -795,7 +795,7 @@ namespace McKM
         string key = string.Empty;
         if (!stream.GetString(ref key))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         // Throws KeyNotFoundException if a container key is missing from the names read just
@@ -803,7 +803,7 @@ namespace McKM
         var expressionParameterContainer = new ExpressionParameterContainer(this, key, _parameterNames[key]);
         if (expressionParameterContainer.read(stream).IsFailure())
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         AddExpressionParameterContainer(expressionParameterContainer);
@@ -818,7 +818,7 @@ namespace McKM
         McObjectId[] jointIds = null;
         if (!stream.GetIdArr(out jointIds))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         m_jointIds.UnionWith(jointIds);
@@ -826,10 +826,10 @@ namespace McKM
 
       if (!stream.ReadVersionBlockEnd())
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     #endregion
@@ -981,7 +981,7 @@ namespace McKM
 
     private hresult OnUpdate2d()
     {
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     private void InvalidateTfm()
@@ -1029,7 +1029,7 @@ namespace McKM
 
       UpdateTfm3d();
 
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     private void UpdateTfm3d()

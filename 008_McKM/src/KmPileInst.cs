@@ -2769,7 +2769,7 @@ namespace McKM
                 SetMarkNoteContent();
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public void GetGrips(GripPointsInfo info)
@@ -2909,7 +2909,7 @@ namespace McKM
             if (McEntity.Events.ddbTransformed == ev)
             {
                 m__strID = ID.ToString();
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             return base.OnEvent(ev, param);
@@ -2991,7 +2991,7 @@ namespace McKM
 
                     m__strID = this.ID.ToString();
 
-                    return hresult.S_OK;
+                    return hresult.s_Ok;
                 }
             }
 
@@ -3136,7 +3136,7 @@ namespace McKM
                 }
             }
             else return unchecked((hresult)0x80004005);
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         private void OnPlace_1stPoint(object _em, InputEventArgs args)
@@ -3191,7 +3191,7 @@ namespace McKM
             m__bInInitialEdit = true;
             hresult result = OnEdit(Point3d.Origin, McEntity.EditFlags.CmdUI);
             m__bInInitialEdit = false;
-            if (result == hresult.S_FALSE)
+            if (result == hresult.s_False)
                 result = unchecked((hresult)0x80004004);
             return result;
         }
@@ -3262,7 +3262,7 @@ namespace McKM
             this.SetPositionNum(newPosNum, false);
 
             // Placement through undo skips the edit dialog.
-            if ((lInsertType != McEntity.PlaceFlags.Undo) && (initialEdit() != hresult.S_OK)) return unchecked((hresult)0x80004005);
+            if ((lInsertType != McEntity.PlaceFlags.Undo) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
 
             if (null != this.HostViewInst)
                 this.HostViewInst.DbEntity.Highlight(true);
@@ -3359,7 +3359,7 @@ namespace McKM
             SetIncludeInSpecification(0 < m__iIncludeInSpec);
             RebuildMarkNote(null);
             WriteToRegistry();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override List<ContextMenuItem> GetContextMenu()
@@ -3391,7 +3391,7 @@ namespace McKM
                 ReadFromRegistry();
                 // If parameter 33207 is off, the registry settings are used and no dialog is
                 // shown.
-                if (!Pelvira.AplicationServices.McParamManager.GetBoolParam(33207)) return hresult.S_OK;
+                if (!Pelvira.AplicationServices.McParamManager.GetBoolParam(33207)) return hresult.s_Ok;
             }
 
             using (Pelvira.DatabaseServices.McUndoPoint undoPoint = new Pelvira.DatabaseServices.McUndoPoint())
@@ -3459,7 +3459,7 @@ namespace McKM
 
                     if (!bKeepChanges) undoPoint.Undo();
 
-                    return bKeepChanges ? hresult.S_OK : hresult.S_FALSE;
+                    return bKeepChanges ? hresult.s_Ok : hresult.s_False;
                 }
             }
         }
@@ -4466,7 +4466,7 @@ namespace McKM
             info.Add("ViewDisplay", (int)m_CurrentViewDisplay);
             info.Add("CrrntTClDisplay", (int)m_CrrntTClDisplay);
             info.Add("baseLine", m_baseLine);
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -4550,7 +4550,7 @@ namespace McKM
 
             if (!info.GetObject("baseLine", m_baseLine)) return unchecked((hresult)0x80004005);
             
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         
         public override hresult write(McStream S)
@@ -4607,7 +4607,7 @@ namespace McKM
             S.PutPoint(m_markTextPnt_dcs);
 
             S.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult read(McStream S)
@@ -4721,7 +4721,7 @@ namespace McKM
             if (!S.ReadVersionBlockEnd())
                 return unchecked((hresult)0x80004005);
             
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()

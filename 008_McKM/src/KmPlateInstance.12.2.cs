@@ -353,7 +353,7 @@ namespace McKM
                     }
                 default: return base.OnEventEx(ev, param1, param2);
             }
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEvent(Events ev, object param)
@@ -421,7 +421,7 @@ namespace McKM
                     }
                 default: return base.OnEvent(ev, param);
             }
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public bool TryModify()

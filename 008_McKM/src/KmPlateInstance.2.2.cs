@@ -236,7 +236,7 @@ namespace McKM
                     // An unknown major version fails before any field is changed after the header.
                     // Note that the version 4 and 5 readers fill fields in place, so a failure
                     // partway through leaves the object partly read.
-                    return hresult.e_FAIL;
+                    return hresult.e_Fail;
             }
 
             if (hr.IsFailure()) return hr;
@@ -342,7 +342,7 @@ namespace McKM
             int iContourStartTag;
             if (!stream.GetInt(out iContourStartTag)) return hresult.e_Fail;
             // Only a tag of zero or less is accepted. A positive tag makes the whole read fail.
-            if (iContourStartTag > 0) return hresult.e_FAIL;
+            if (iContourStartTag > 0) return hresult.e_Fail;
 
             if (!stream.GetInt(out iValue)) return hresult.e_Fail;
             m_contourType = (KmPlate.ContourType)iValue;

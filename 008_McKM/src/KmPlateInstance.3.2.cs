@@ -26,51 +26,51 @@ namespace McKM
             Pelvira.McStream stream, 
             [System.Runtime.InteropServices.In] short iMinor)            
         {
-            Pelvira.hresult hr = Pelvira.hresult.kOk;
+            Pelvira.hresult hr = Pelvira.hresult.s_Ok;
 
             if (!stream.GetI64(out m_uidStdPart))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             
             if (!stream.GetString(out m_sTypeDim))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sDesignation))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sName))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rLength))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rWidth))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rThickness))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rMass))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rArea))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sMaterial))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sStandardM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rDensityM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             bool bIncludeInSpec;
             if (!stream.GetBool(out bIncludeInSpec))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             m__iIncludeInSpec = bIncludeInSpec ? +1 : -1;
             
             if (!stream.GetMatrix(ref m_tfm))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             
             m_polyExternalContour_xy.Vertices.Reset();//Очищаем координаты наружного и внутренних контуров        
             if ((hr = m_polyExternalContour_xy.read(stream)).IsFailure())
@@ -79,7 +79,7 @@ namespace McKM
             m_listPolyIntHoles_xy.Clear();
             int nHoles = 0;
             if (!stream.GetInt(out nHoles))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             for (int index = 0; index < nHoles; ++index)
             {
@@ -99,18 +99,18 @@ namespace McKM
             m_viewSide = KmPlate.OrientationType.Front;
             m_contourType = KmPlate.ContourType.Rect;
             if (!stream.GetEnumerable<KmObject.KmAlignmentType>(ref m_alignType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<KmObject.KmMarkNoteType>(ref m_typeMarkNote))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<KmObject.KmMarkContentType>(ref m_typeMarkContent))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetId(ref m_MarkNoteID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetId(ref m_IdHostView))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetString(out m__strID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             // While a copy command runs, the stored string ID is replaced with this object's own
             // ID whenever the ID is set. A copy must not keep the string ID of its source.
             if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
@@ -119,56 +119,56 @@ namespace McKM
             }
 
             if (!stream.GetInt(out m__iPropSyncVal))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_strCorrugationType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rScriptListNumber))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             m_3dImpl.Clear();
             
             int i3d;
             if (!stream.GetInt(out i3d))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             // A positive 3D flag is refused with kEBadArgType, because this 2D layout has no 3D
             // body data to read after it.
             if (i3d > 0)
-                return hresult.kEBadArgType;
+                return hresult.e_InvalidArg;
 
             if (!stream.GetEnumerable<KmPlate.ContourType>(ref m_contourType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<KmPlate.OrientationType>(ref m_viewSide))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<CurvedType>(ref m_curvedType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             m_3dCuttingService = null;
             // Cutting-service data is still present in a 2D stream, so it has to be skipped to
             // keep the position right for the fields that follow. The service itself is dropped.
             if (!Km3dCuttingService.skip_read_for2D(stream))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetBool(out m_bMainCentralAxes))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             // The ID array is read only to move past it, and its value is thrown away.
             McObjectId[] al;
             if (!stream.GetIdArr(out al))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             // Minor versions above 0 add the geometry-line flag, above 1 the exact-projection
             // flag, and above 2 the hatch and gradient settings. Older minors keep the defaults
             // set here.
             if (iMinor > 0)
                 if (!stream.GetBool(out m_bShowGeomLineOnProj))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
 
             m_bIs2dExactProjection = false;
             if (iMinor > 1)
             {
                 if (!stream.GetBool(out m_bIs2dExactProjection))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
             }
 
             if (iMinor > 2)  // with hatch settings and gradient
@@ -176,10 +176,10 @@ namespace McKM
                 m_hatchSettings.read(stream);
 
                 if (!stream.GetEnumerable<FillingType>(ref m_fillingType))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
 
                 if (!stream.GetEnumerable<TypeGradientFill>(ref m_gradientType))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
             }
             else
                 SetDefaultHatchSettings();
@@ -188,9 +188,9 @@ namespace McKM
             // The version block has to be closed even after every field has been read, or the
             // stream position is wrong for whatever comes after this object.
             if (!stream.ReadVersionBlockEnd())
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
-            return Pelvira.hresult.kOk;
+            return Pelvira.hresult.s_Ok;
         }
 
         /// <summary>
@@ -200,62 +200,62 @@ namespace McKM
             Pelvira.McStream stream, 
             [System.Runtime.InteropServices.In] short iMinor)
         {
-            Pelvira.hresult hr = Pelvira.hresult.kOk;
+            Pelvira.hresult hr = Pelvira.hresult.s_Ok;
 
             bool b3d;
             if (!stream.GetBool(out b3d))
-                return hresult.kEDataRead;
+                return hresult.e_Fail;
             // The stored 3D flag may differ from the current state only when the 3D implementation
             // allows its type to change. Otherwise the read fails.
             if (b3d != Is3d)
             {
                 if (!m_3dImpl.CanChange3dType)
-                    return hresult.kEDataRead;
+                    return hresult.e_Fail;
             }
 
             if (!stream.GetI64(out m_uidStdPart))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sTypeDim))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sDesignation))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sName))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rLength))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rWidth))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rThickness))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rMass))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rArea))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sMaterial))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_sStandardM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rDensityM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             bool bIncludeInSpec;
             if (!stream.GetBool(out bIncludeInSpec))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             m__iIncludeInSpec = bIncludeInSpec ? +1 : -1;
             
             if (!stream.GetMatrix(ref m_tfm))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             
             m_polyExternalContour_xy.Vertices.Reset();//Очищаем координаты наружного и внутренних контуров        
             if ((hr = m_polyExternalContour_xy.read(stream)).IsFailure())
@@ -264,7 +264,7 @@ namespace McKM
             m_listPolyIntHoles_xy.Clear();
             int nHoles = 0;
             if (!stream.GetInt(out nHoles))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             for (int index = 0; index < nHoles; ++index)
             {
@@ -277,45 +277,45 @@ namespace McKM
             }
 
             if (!stream.GetEnumerable<KmObject.KmAlignmentType>(ref m_alignType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<KmObject.KmMarkNoteType>(ref m_typeMarkNote))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<KmObject.KmMarkContentType>(ref m_typeMarkContent))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetId(ref m_MarkNoteID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetId(ref m_IdHostView))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetString(out m__strID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
             {
                 if (!ID.IsNull) m__strID = ID.ToString();
             }
 
             if (!stream.GetInt(out m__iPropSyncVal))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetString(out m_strCorrugationType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetDouble(out m_rScriptListNumber))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
                
             if (!stream.GetEnumerable<KmPlate.ContourType>(ref m_contourType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<KmPlate.OrientationType>(ref m_viewSide))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!stream.GetEnumerable<CurvedType>(ref m_curvedType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             if (!stream.GetBool(out m_bMainCentralAxes))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             McObjectId[] al;
             if (!stream.GetIdArr(out al))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
 
 
@@ -323,7 +323,7 @@ namespace McKM
             // The 3D implementation is read before Is3d is checked, because Is3d decides whether
             // cutting-service data follows in the stream.
             if (!m_3dImpl.read(stream))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             // read cutting service only if plate is 3d, no data otherwise
             if (Is3d)
@@ -332,18 +332,18 @@ namespace McKM
                 // The cutting service sits in its own version block: a version, a created flag,
                 // the service, then a second flag. When that second flag is set, a nested block
                 // follows and is skipped.
-                if (!stream.GetVersion(out sMajor, out sMinor)) return hresult.kEDataRead;
+                if (!stream.GetVersion(out sMajor, out sMinor)) return hresult.e_Fail;
                 bool bCreated = false;
-                if (!stream.GetBool(out bCreated)) return hresult.kEDataRead;
+                if (!stream.GetBool(out bCreated)) return hresult.e_Fail;
 
-                if (CuttingService.read(stream).IsFailure()) return hresult.kEDataRead;
+                if (CuttingService.read(stream).IsFailure()) return hresult.e_Fail;
 
-                if (!stream.GetBool(out bCreated)) return hresult.kEDataRead;
+                if (!stream.GetBool(out bCreated)) return hresult.e_Fail;
                 if (bCreated)
-                    if (!stream.SeekSkipVersionBlock()) return hresult.kEDataRead;
+                    if (!stream.SeekSkipVersionBlock()) return hresult.e_Fail;
 
                 if (!stream.ReadVersionBlockEnd())
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
             }
             else
             {
@@ -356,13 +356,13 @@ namespace McKM
             if (iMinor > 0)
             {
                 if (!stream.GetEnumerable(ref m_alignTypeFor3dRectPlate))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
             }
 
             if (!stream.ReadVersionBlockEnd())
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
-            return Pelvira.hresult.kOk;
+            return Pelvira.hresult.s_Ok;
         }
 
         /// <summary>
@@ -401,29 +401,29 @@ namespace McKM
             [System.Runtime.InteropServices.In] int nMinor)
         {
             if (!info.GetValue("StdPartUID", ref this.m_uidStdPart))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("TypeDim", out this.m_sTypeDim))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Designation", out this.m_sDesignation))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Name", out this.m_sName))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Length", out this.m_rLength))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Width", out this.m_rWidth))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Thickness", out this.m_rThickness))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Mass", out this.m_rMass))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Area", out this.m_rArea))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Material", out this.m_sMaterial))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Standard", out this.m_sStandardM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Density", out this.m_rDensityM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             // From minor 3 on, the "InSpec" key is not read and the include-in-spec state stays 0.
             // Only older minors map the stored bool to +1 or -1.
             this.m__iIncludeInSpec = 0;
@@ -432,26 +432,26 @@ namespace McKM
             {
                 bool b; 
                 if (!info.GetValue("InSpec", out b))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
                 this.m__iIncludeInSpec = b ? +1 : -1;
             }
 
             if (!info.GetValue("tfm", ref this.m_tfm))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             this.m_polyExternalContour_xy.Vertices.Reset();//Очищаем координаты наружного и внутренних контуров
             if (!info.GetObject("contourExt", m_polyExternalContour_xy))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             this.m_listPolyIntHoles_xy.Clear();
             int nHoles = 0;
             if (!info.GetValue("holesCount", out nHoles))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             for (int index = 0; index < nHoles; ++index)
             {
                 Polyline3d poly = new Polyline3d();
                 if (!info.GetObject("contourHole" + index.ToString(), poly))
-                   return Pelvira.hresult.kEDataRead;
+                   return Pelvira.hresult.e_Fail;
 
                 this.m_listPolyIntHoles_xy.Add(poly);
             }
@@ -513,26 +513,26 @@ namespace McKM
             }
 
             if (!info.GetValue("idMark", ref this.m_MarkNoteID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("IdHostView", ref this.m_IdHostView))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("_strID", out this.m__strID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
             {
                 if (!ID.IsNull) this.m__strID = ID.ToString();
             }
             if (!info.GetValue("_PropSyncVal", out this.m__iPropSyncVal))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             // The corrugation type and script list number exist only from minor 2 on.
             if (nMinor >= 2)
             {
                 if (!info.GetValue("CorrugationType", out this.m_strCorrugationType))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
 
                 if (!info.GetValue("ScriptListNumber", out this.m_rScriptListNumber))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
             }
 
             m_3dImpl.Clear();
@@ -542,16 +542,16 @@ namespace McKM
             {
                 int i_not_used;
                 if (!info.GetValue("i3d", out i_not_used))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
                 if (i_not_used > 0)
-                    return hresult.kEBadArgType;
+                    return hresult.e_InvalidArg;
             }
                         
             // OnEndRead runs after the 3D state has been cleared, so it works on an empty 3D
             // implementation.
             m_3dImpl.OnEndRead();
 
-            return Pelvira.hresult.kOk;
+            return Pelvira.hresult.s_Ok;
         }
          
         /// <summary>
@@ -571,64 +571,64 @@ namespace McKM
             int nMajor = -1;
             int nMinor = -1;
             if (!info.GetValue("Major", out nMajor))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Minor", out nMinor))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             // Major version 2 goes to the legacy reader, and major version 3 is read below. Any
             // other major version is refused.
             switch (nMajor)
             {
                 case 2: return OnMcDeserialization_2_x(info, nMinor);
                 case 3: break;
-                default: return hresult.kEBadArgType;
+                default: return hresult.e_InvalidArg;
             }
 
             if (!info.GetValue("StdPartUID", ref this.m_uidStdPart))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("TypeDim", out this.m_sTypeDim))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Designation", out this.m_sDesignation))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Name", out this.m_sName))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Length", out this.m_rLength))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Width", out this.m_rWidth))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Thickness", out this.m_rThickness))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Mass", out this.m_rMass))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Area", out this.m_rArea))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Material", out this.m_sMaterial))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Standard", out this.m_sStandardM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("Density", out this.m_rDensityM))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             bool bIncludeInSpec;
             if (!info.GetValue("InSpec", out bIncludeInSpec))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             this.m__iIncludeInSpec = bIncludeInSpec ? +1 : -1;
 
             if (!info.GetValue("tfm", ref this.m_tfm))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             this.m_polyExternalContour_xy.Vertices.Reset();//Очищаем координаты наружного и внутренних контуров
             if (!info.GetObject("contourExt", m_polyExternalContour_xy))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             this.m_listPolyIntHoles_xy.Clear();            
             int nHoles = 0;
             if (!info.GetValue("holesCount", out nHoles))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             for (int index = 0; index < nHoles; ++index)
             {
                 Polyline3d poly = new Polyline3d();
                 if (!info.GetObject("contourHole" + index.ToString(), poly))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
 
                 this.m_listPolyIntHoles_xy.Add(poly);
             }
@@ -657,21 +657,21 @@ namespace McKM
             }
 
             if (!info.GetValue("idMark", ref this.m_MarkNoteID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("IdHostView", ref this.m_IdHostView))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("_strID", out this.m__strID))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
             {
                 if (!ID.IsNull) this.m__strID = ID.ToString();
             }
             if (!info.GetValue("_PropSyncVal", out this.m__iPropSyncVal))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("CorrugationType", out this.m_strCorrugationType))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
             if (!info.GetValue("ScriptListNumber", out this.m_rScriptListNumber))
-                return Pelvira.hresult.kEDataRead;
+                return Pelvira.hresult.e_Fail;
 
             m_3dImpl.Clear();
             m_3dCuttingService = null;
@@ -679,9 +679,9 @@ namespace McKM
             {
                 int i_not_used;
                 if (!info.GetValue("i3d", out i_not_used))
-                    return Pelvira.hresult.kEDataRead;
+                    return Pelvira.hresult.e_Fail;
                 if (i_not_used > 0)
-                    return hresult.kEBadArgType;
+                    return hresult.e_InvalidArg;
             }
 
             // The contour type and orientation keys are optional in version 3. They override the
@@ -700,7 +700,7 @@ namespace McKM
                 KmMain.RegObjectToConvert(this);                
             }
 
-            return Pelvira.hresult.kOk;
+            return Pelvira.hresult.s_Ok;
         }
 
         public void OnConvert()

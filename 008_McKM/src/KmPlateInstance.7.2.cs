@@ -486,7 +486,7 @@ namespace McKM
 				var selectResult = jig.SelectObject(Strings.SpecifyContour);
 				if (selectResult.Result != InputResult.ResultCode.Done)
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 
 				externalContour = GetCurveFromInputResult(selectResult, out selectedEntity);
@@ -535,7 +535,7 @@ namespace McKM
 			var result = jig.GetPoint(Strings.SelectOffsetOfPrimitive);
 			if (result.Result != InputResult.ResultCode.Done && result.Result != InputResult.ResultCode.None )
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			// Command ids from kOnBase upward are the alignment options, and choosing one needs a
@@ -577,7 +577,7 @@ namespace McKM
 
 					if (!success)
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 
 					// The joined parts are marked closed only to pass as loops. OpenCurvedPlate
@@ -592,7 +592,7 @@ namespace McKM
 				}
 				else
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 			}
 
@@ -611,7 +611,7 @@ namespace McKM
 
 			if (!TryModify(true))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			return (hresult)0;

@@ -157,9 +157,9 @@ namespace McKM
             if (key > 0)
             {
                 _SetContourType((ContourType)key, true);
-                return hresult.kOk;
+                return hresult.s_Ok;
             }
-            return hresult.kFailedCommand;
+            return hresult.e_Fail;
         }
 
         internal hresult initialEdit()
@@ -168,7 +168,7 @@ namespace McKM
 
             ReadFromRegistry();
 
-            hresult res = hresult.kOk;
+            hresult res = hresult.s_Ok;
             // Parameter 33122 decides whether placement starts with the full edit dialog or only
             // with the contour-type prompt. It defaults to the dialog.
             var bEditProfile = RfUtil.GetPMBoolParamOrDefault(33122, true);
@@ -181,8 +181,8 @@ namespace McKM
             m__bInInitialEdit = false;
             // Cancel is reported as a failed command, so callers only need to check for
             // kFailedCommand.
-            if(res == hresult.kCanceled)
-                res = hresult.kFailedCommand;
+            if(res == hresult.e_Abort)
+                res = hresult.e_Fail;
             return res;
         }
 
@@ -203,7 +203,7 @@ namespace McKM
         hresult __PlaceObject(PlaceFlags lInsertType)
         {
             Initialize();
-            hresult hr = hresult.kOk;
+            hresult hr = hresult.s_Ok;
             m__bInitialLengthIsSet = false;
             m__bInitialWidthIsSet = false;
             // The entity has to belong to a document before a project node can be created in
@@ -211,7 +211,7 @@ namespace McKM
             if (DbEntity.DocumentID.IsNull)
             {
                 if (!DbEntity.AddToCurrentDocument())
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
             }
 
             KmProject kmProject = KmProject.GetCurrent();
@@ -226,7 +226,7 @@ namespace McKM
             else if(hostGroup != tvi.HostKmGroup)
             {
                 KmUtil.DbgErrMsg("Plate.PlaceObject: The active group isn't the same as the plate's group that it's bound to");
-                return hresult.kFailedCommand;
+                return hresult.e_Fail;
             }
 
             string pass = "Plate";
@@ -234,13 +234,13 @@ namespace McKM
             if (metaPlate == null)
                 metaPlate = hostGroup.Project.CreateMetaPlate( hostGroup, pass );
             if (null == metaPlate) 
-                return hresult.kFailedCommand;
+                return hresult.e_Fail;
 
             KmPlate plateObj = PlateObj;
             if(plateObj == null)
                 plateObj = hostGroup.Project.CreatePlateInGroup( hostGroup);
             if (null == plateObj) 
-                return hresult.kFailedCommand;
+                return hresult.e_Fail;
 
             string	prjnode = "pri";
             McInsertionNode	prjnodeObject;
@@ -249,18 +249,18 @@ namespace McKM
             {
                 prjnodeObject = plateObj.PrjNode.CreateInsertion( DbEntity.Document, prjnode	);
                 if( prjnodeObject == null ) 
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
                 if( ! prjnodeObject.SetObject(DbEntity) )
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
             }
             // The meta-plate is updated from this instance and bound to the plate only on first
             // placement. A plate that already has a group keeps its existing binding.
             if( ! bHostGroupPresented )
             { 
                 if(!metaPlate.UpdateByTemplate( this, false))
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
                 if(!KmGenericObjects.BindKmObject(metaPlate, plateObj, false))
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
             }
 
             SetHostView(tvi);
@@ -273,10 +273,10 @@ namespace McKM
                 DbEntity.Visibility = 0.0;
                 PropertyInpector.UpdateProperties();
                 hr = initialEdit();
-                if (hr == hresult.kFailedCommand)
+                if (hr == hresult.e_Fail)
                     return hr;
                 if (IsEditDlgClosedByEscape)
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
             }
             // The interactive jig runs only with a UI source, and then only for 3D or when the
             // meta-plate is still the one bound above.
@@ -320,11 +320,11 @@ namespace McKM
 
                     var nodePLJoint = contourBuilder.BuildContour(method);
                     if (nodePLJoint == null) 
-                        return hresult.kFailedCommand;
+                        return hresult.e_Fail;
 
                     var cnt = nodePLJoint.External;
                     if (cnt == null || cnt.Points.Count == 0)
-                        return hresult.kFailedCommand;
+                        return hresult.e_Fail;
 
                     if (Util.FLT(DbEntity.Visibility, 1.0))
                         DbEntity.Visibility = 1.0;
@@ -346,8 +346,8 @@ namespace McKM
                     if (Util.FLT(DbEntity.Visibility, 1.0))
                         DbEntity.Visibility = 1.0;
 
-                    if (Place3dCustomPlate() != hresult.kOk)
-                        return hresult.kFatalError;
+                    if (Place3dCustomPlate() != hresult.s_Ok)
+                        return hresult.e_Fail;
                 }
                 else if ((m__bInitialLengthIsSet && m_contourType == ContourType.Custom) || (m_contourType == ContourType.Rect))
                 {
@@ -358,14 +358,14 @@ namespace McKM
                     // and restored after the call.
                     var ct = m_contourType;
                     if (!MakeContourAsRect(false))
-                        return hresult.kFailedCommand;
+                        return hresult.e_Fail;
                     m_contourType = ct;
                     UpdateDesignation();
                     McGeometry.Plane3d plne = McGeometry.Plane3d.XYPlane;
                     if (Is3d)
                     {
-                        if(GetPlaneFor3dRectanglePlate(out plne) != hresult.kOk)
-                            return hresult.kFatalError;
+                        if(GetPlaneFor3dRectanglePlate(out plne) != hresult.s_Ok)
+                            return hresult.e_Fail;
                         m_platePlane = plne;
                     }
                     McGeometry.Point3d ptBase = default;
@@ -391,7 +391,7 @@ namespace McKM
                             DbEntity.Visibility = 0.0;
                         var res = jig.GetPoint(McKM.Resources.Strings.PlateSpecifyInsertPoint);
                         if (res.Result != InputResult.ResultCode.kOk)
-                            return hresult.kFailedCommand;
+                            return hresult.e_Fail;
 
                         McGeometry.Point3d point2d;
                         GetPointOnPlatePlane(res.Point, out point2d);
@@ -437,7 +437,7 @@ namespace McKM
                             jig.AutoHighlight = false;
                         res = jig.GetPoint( McKM.Resources.Strings.PlateSpecifyDirection, res.Point);
                         if (res.Result != InputResult.ResultCode.kOk)
-                            return hresult.kFailedCommand;
+                            return hresult.e_Fail;
                         
                         // Only when both sizes were dragged and the alignment is not centred: the
                         // two picked corners are turned into a normalised rectangle. Example:
@@ -495,12 +495,12 @@ namespace McKM
                     if (Util.FLT(DbEntity.Visibility, 1.0))
                         DbEntity.Visibility = 1.0;
 
-                    if (PlaceCurvedPlate() != hresult.kOk)
-                        return hresult.kFatalError;
+                    if (PlaceCurvedPlate() != hresult.s_Ok)
+                        return hresult.e_Fail;
                 }
                 else
                 {
-                    return hresult.kFatalError;
+                    return hresult.e_Fail;
                 }
                 // After any interactive placement, the matrix is aligned with the first contour
                 // side.
@@ -518,7 +518,7 @@ namespace McKM
                 m__stepPlace = PlaceStep.step_SelectInsertPoint;
                 var res = jig.GetPoint(McKM.Resources.Strings.PlateSpecifyInsertPoint);
                 if(res.Result != InputResult.ResultCode.kOk)
-                    return hresult.kFailedCommand;
+                    return hresult.e_Fail;
 
                 DbEntity.Update();
                 if(m_contourType == ContourType.Rect)
@@ -526,7 +526,7 @@ namespace McKM
                     m__stepPlace = PlaceStep.step_SelectDirectionAlongLen;
                     res = jig.GetPoint( McKM.Resources.Strings.PlateSpecifyDirection, res.Point);
                     if(res.Result != InputResult.ResultCode.kOk)
-                        return hresult.kFailedCommand;
+                        return hresult.e_Fail;
                     DbEntity.Update();
                 }
             }
@@ -561,7 +561,7 @@ namespace McKM
                 if(MetaPlate == metaPlate)
                 {
                     if(!metaPlate.UpdateByTemplate( this, false))
-                        return hresult.kFailedCommand;
+                        return hresult.e_Fail;
                 }
                 KmJointInstance kmJointInstance = tvi1 as KmJointInstance;
                 if (kmJointInstance != null)
@@ -574,7 +574,7 @@ namespace McKM
             RebuildMarkNote();
             WriteToRegistry();
             m__stepPlace = PlaceStep.step_Undefined;
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -596,11 +596,11 @@ namespace McKM
 
             var nodePLJoint = contourBuilder.BuildContour(ContourBuildMethod.kManual);
             if (nodePLJoint == null)
-                return hresult.kFailedCommand;
+                return hresult.e_Fail;
 
             var cnt = nodePLJoint.External;
             if (cnt == null || cnt.Points.Count == 0)
-                return hresult.kFailedCommand;
+                return hresult.e_Fail;
 
             McGeometry.Vector3d dc = default, ec = default;
             McGeometry.Point3d pt = default;
@@ -624,7 +624,7 @@ namespace McKM
             m_rThickness = -1.0;
             SetThickness(oldThick, true, false);
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace McKM
             if (!bCanDialogOpen)
             {
                 m__IsEditDlgClosedByEscape = true;
-                return hresult.focus;
+                return hresult.e_Abort;
             }
 
             // Mark settings are saved before editing so the mark note is rebuilt only when they
@@ -163,7 +163,7 @@ namespace McKM
                     {
                         mcUndoPoint.Undo();
                     }
-                    return ok ? hresult.s_OK : hresult.focus;
+                    return ok ? hresult.s_Ok : hresult.e_Abort;
                 }
             }
         }
@@ -276,7 +276,7 @@ namespace McKM
             }
             while (bCycle);
 
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override void OnErase()
@@ -374,10 +374,10 @@ namespace McKM
         public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
         {
             if (Is3d)
-                return hresult.e_NotApplicable;
+                return hresult.e_NotImplemented;
 
             if (param.ID != this.ID)
-                return hresult.e_InvalidArgument;
+                return hresult.e_InvalidArg;
 
             Matrix3d ecs3d_to_wcs;
             GetECS(out ecs3d_to_wcs);
@@ -438,7 +438,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>

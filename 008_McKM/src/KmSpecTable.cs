@@ -2370,7 +2370,7 @@ namespace McKM
                 activegroup.GetBillsOfRolledSteel(true, false, sCtxName);
                 m_Table = new McTable();
                 // The table is registered with the group only after it is placed in the document.
-                if (FillSpecificationTable(ctxObject, false) && PlaceTableToDocument() == hresult.S_OK)
+                if (FillSpecificationTable(ctxObject, false) && PlaceTableToDocument() == hresult.s_Ok)
                 {
                     activegroup.AddBillOfRolledSteel(m_Table, sCtxName);
                 }

@@ -290,7 +290,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
             _threadedFasteningModel.Rotation = _rotation;
             _threadedFasteningModel.Offset = new Vector3d(HorizontalOffset, VerticalOffset, PlaneOffset);
             
-            return ResultsCode.eOk;
+            return hresult.s_Ok;
         });
     }
     
@@ -316,7 +316,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
             if (_faceId.IsNull)
             {
                 undo.Undo();
-                return ResultsCode.eFalse;
+                return hresult.s_False;
             }
 
             var result = _consoleMenuFactory.Create().Run();
@@ -324,10 +324,10 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
             if (result.Value)
             {
                 undo.Stop();
-                return ResultsCode.eOk;
+                return hresult.s_Ok;
             }
             undo.Undo();
-            return ResultsCode.eFalse;
+            return hresult.s_False;
         });
     }
 
@@ -338,12 +338,12 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
             // An object that already belongs to a document is not placed again.
             if (!DbEntity.DocumentID.IsNull)
             {
-                return ResultsCode.eFalse;
+                return hresult.s_False;
             }
 
             if (!McObjectManager.Add2Document(DbEntity))
             {
-                return ResultsCode.eFail;
+                return hresult.e_Fail;
             }
 
             // Looking up the default bolt also adds that object to the current document (see
@@ -363,7 +363,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
                 _stepVertical = _diameterBolt * 2;
             }
 
-            return ResultsCode.eOk;
+            return hresult.s_Ok;
         });
     }
 
@@ -395,156 +395,156 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
         // > 0, > 1 and > 2.
         if (!stream.WriteVersionBlockStart((short)1, (short)3))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (base.write(stream).IsFailure())
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutDouble(_rotation)) //Version 0
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutInt(_horizontalQuantity))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutInt(_verticalQuantity))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutDouble(_stepHorizontal))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutDouble(_stepVertical))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutDouble(_horizontalOffset))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutDouble(_verticalOffset))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutEnumerable(_threadedFasteningArrayType))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutId(_faceId))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         // Subversion 1 stored the displacement as a point; a zero point is still written so that
         // the layout stays fixed.
         if (!stream.PutPoint(default(Point3d))) //Version 1 this point is 0,0,0
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutDouble(_planeOffset))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.PutVector(_displacementOrigin))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         // The image is written at the end, so a loaded object can draw without fetching the bolt
         // from the catalogue again.
         if (!stream.PutMatrix(_faceHostEcs))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (_image.write(stream).IsFailure())
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.WriteVersionBlockEnd())
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
-        return ResultsCode.eOk;
+        return hresult.s_Ok;
     }
 
     public override hresult read(McStream stream)
     {
         if (!stream.ReadVersionBlockStart(out var version, out var subversion))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (version != 1)
         {
-            return ResultsCode.eOutOfDateVersion;
+            return hresult.e_Fail;
         }
 
         if (base.read(stream).IsFailure())
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetDouble(out _rotation))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetInt(out _horizontalQuantity))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetInt(out _verticalQuantity))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetDouble(out _stepHorizontal))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetDouble(out _stepVertical))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetDouble(out _horizontalOffset))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetDouble(out _verticalOffset))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetEnumerable(ref _threadedFasteningArrayType))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         if (!stream.GetId(ref _faceId))
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
         // For subversions 1 and 2 the displacement comes from this point. From subversion 3 on it
@@ -554,7 +554,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
         {
             if (!stream.GetPoint(ref displacementPoint))
             {
-                return ResultsCode.eFail;
+                return hresult.e_Fail;
             }
 
             _displacementOrigin = displacementPoint.GetAsVector();
@@ -564,7 +564,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
         {
             if (!stream.GetDouble(out _planeOffset))
             {
-                return ResultsCode.eFail;
+                return hresult.e_Fail;
             }
         }
 
@@ -574,26 +574,26 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
         {
             if (!stream.GetVector(ref _displacementOrigin))
             {
-                return ResultsCode.eFail;
+                return hresult.e_Fail;
             }
 
             if (!stream.GetMatrix(ref _faceHostEcs))
             {
-                return ResultsCode.eFail;
+                return hresult.e_Fail;
             }
 
             if (_image.read(stream).IsFailure())
             {
-                return ResultsCode.eFail;
+                return hresult.e_Fail;
             }
         }
 
         if (!stream.ReadVersionBlockEnd())
         {
-            return ResultsCode.eFail;
+            return hresult.e_Fail;
         }
 
-        return ResultsCode.eOk;
+        return hresult.s_Ok;
     }
 
     /// <summary>

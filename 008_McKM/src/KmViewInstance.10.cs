@@ -397,7 +397,7 @@ public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IM
             if (pl == null)
                 return vExplodeViewFrame;
             hresult hr = vCutter.Cut(vExplodeClonedObjs, pl);
-            if (hr == hresult.e_Success)
+            if (hr == hresult.s_Ok)
                 vExplodeViewFrame.AddRange(vCutter.GetInnerGeometry());
             else
                 vExplodeViewFrame.AddRange(vExplodeClonedObjs);
@@ -539,7 +539,7 @@ public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IM
         DbEntity.Transform(vMatr);
         SetVisibilityView(true);
         RebuildTextNote();
-        return hresult.e_Success;
+        return hresult.s_Ok;
     }
 
     /// <summary>
@@ -693,7 +693,7 @@ public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IM
         SetPresentType(vCurrentSettings.PresentType);
         AutoUpdateProj = vCurrentSettings.AutoUpdate;
         SetVisibilityView(true);
-        return hresult.e_Success;
+        return hresult.s_Ok;
     }
 
     /// <summary>

@@ -410,7 +410,7 @@ namespace McKM
             }
             // Clears the cached drawing so it is rebuilt from the data just read.
             m_drawView = null;
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()

@@ -766,7 +766,7 @@ namespace McKM
             if (gp1.Equals(m_LinkPrm1))
             {
                 if (gp2 == null || gp2.Equals(m_LinkPrm2))
-                    return hresult.s_KM_AlreadyIsTrue;
+                    return hresult.s_False;
             }
 
             if (false == this.TryModify())

@@ -309,7 +309,7 @@ namespace McKM
         public override hresult OnUpdate()
         {
             m__bDumbObject = false;
-            if (ID.IsNull) return hresult.ok;
+            if (ID.IsNull) return hresult.s_Ok;
 
             string msg = ViewType == KmView.KmViewType.k2dJoint ? "Joint" : "";
 
@@ -333,7 +333,7 @@ namespace McKM
                 if (isDependsOnModified())
                 {
                     TryModify();
-                    return hresult.event_stop;
+                    return hresult.s_False;
                 }
             }
 
@@ -389,15 +389,15 @@ namespace McKM
                 //Plane okay
 
                 if (bChanges)
-                    return hresult.ok;
+                    return hresult.s_Ok;
                 else
-                    return hresult.objMadeDirty;
+                    return hresult.s_False;
             }//try
             catch
             { }
 
             m_bErr = true;
-            return hresult.fail;
+            return hresult.e_Fail;
         }//OnUpdate()
 
         public override UpdateLevel OnQueryUpdateLevel()

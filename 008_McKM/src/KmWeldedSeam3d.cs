@@ -756,7 +756,7 @@ namespace McKM
             }
             if (readSchoolVersion != CurrentSchoolVersion)
             {
-                return hresult.gc_E_BAD_SCHOOL_VERSION;
+                return hresult.e_Fail;
             }
 
             hresult result = hresult.s_Ok;

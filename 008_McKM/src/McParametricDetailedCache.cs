@@ -298,7 +298,7 @@ namespace McKM
     public hresult OnMcSerialization(McSerializationInfo info)
     {
       if (null == info)
-        return hresult.e_InvalidArgs;
+        return hresult.e_InvalidArg;
       // Major 2 is the current layout. Minor 1 adds dScale; data with minor 0 reads as scale 1.0.
       info.Add("Mj", 2); //ver_major
       info.Add("Mn", 1); //ver_min

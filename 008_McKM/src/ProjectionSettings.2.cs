@@ -566,7 +566,7 @@ namespace McKM
 
             stream.WriteVersionBlockEnd();
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace McKM
         {
             // считывание заголовка объекта. Проверка версий
             if (!stream.GetVersion(out Int16 major, out Int16 minor))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             // Only the major version must match; a different minor is accepted, and the fields
             // added by minor versions are guarded below.
             if (major != m_Major)
@@ -588,73 +588,73 @@ namespace McKM
 
             if (!stream.GetEnumerable(ref m_Designation))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetEnumerable(ref m_ViewDirection))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetEnumerable(ref m_PresentType))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetEnumerable(ref m_NameType))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetEnumerable(ref m_NameFormat))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetString(out m_strUserName))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out m_bAutoUpdate))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out m_bShowHiddenLines))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetEnumerable(ref m_bHiddenLinesScaleSource))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetString(out m_HiddenLinesScale))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out m_bShowAxisGrid))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out m_bShowWelds))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             // Consumed only to keep the stream position in step with write; the value is not used
             // afterwards.
             if (!stream.GetBool(out bool writeWeldsPresentType))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out m_bShowHeaderText))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetString(out m_strTextStyle))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetDouble(out m_rTextHeight))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!stream.GetBool(out m_bShowScaleInHeaderText))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             // The dictionary is cleared before the count is read, so a failure from here on leaves
@@ -662,7 +662,7 @@ namespace McKM
             m_SpecTypeSettingsDict.Clear();
             if (!stream.GetInt(out Int32 specTypeSettingsCount))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
             for (Int32 i = 0; i < specTypeSettingsCount; i++)
             {
@@ -682,17 +682,17 @@ namespace McKM
             {
                 if (!stream.GetEnumerable(ref m_WeldsPresentType))
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
             }
 
             // проверка достижения версией метки конца версии
             if (!stream.ReadVersionBlockEnd())
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -819,7 +819,7 @@ namespace McKM
 
             parentNode.AppendChild(projectionNode);
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -979,7 +979,7 @@ namespace McKM
                 }
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
     }
 }

@@ -165,32 +165,32 @@ namespace McKM
 			}
 
 			stream.WriteVersionBlockEnd();
-			return hresult.OK;
+			return hresult.s_Ok;
 		}
 		public hresult read(McStream stream)
 		{
 			short major, minor;
 			if (!stream.GetVersion(out major, out minor))
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
 			// Only the major version has to match; any minor version is read.
 			if (major != m_Major)
 			{
-				return hresult.McSerializeVersionNotSupported;
+				return hresult.e_Fail;
 			}
 
 			if (!stream.GetString(out m_strDisplayName))
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
 			if (!stream.GetString(out m_strScale))
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
 			if (!stream.GetEnumerable(ref m_ViewType))
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
 
 			// Collections are cleared before filling, so a read that fails part way leaves the
@@ -199,7 +199,7 @@ namespace McKM
 			int count;
 			if (!stream.GetInt(out count))
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
 			for (int i = 0; i < count; ++i)
 			{
@@ -215,28 +215,28 @@ namespace McKM
 			int isIncludeKeyPairCount;
 			if (!stream.GetInt(out isIncludeKeyPairCount))
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
 			for (int i = 0; i < isIncludeKeyPairCount; ++i)
 			{
 				ViewDirection viewDir = ViewDirection.Default;
 				if (!stream.GetEnumerable(ref viewDir))
 				{
-					return hresult.McSaveFormatCorrupted;
+					return hresult.e_Fail;
 				}
 				bool isIncluded;
 				if (!stream.GetBool(out isIncluded))
 				{
-					return hresult.McSaveFormatCorrupted;
+					return hresult.e_Fail;
 				}
 				m_IsIncluded_Dict[viewDir] = isIncluded;
 			}
 
 			if (!stream.ReadVersionBlockEnd())
 			{
-				return hresult.McSaveFormatCorrupted;
+				return hresult.e_Fail;
 			}
-			return hresult.OK;
+			return hresult.s_Ok;
 		}
 
 		private const string m_DisplayNameXmlAttr = "Name";
@@ -286,7 +286,7 @@ namespace McKM
 			}
 
 			parentNode.AppendChild(templateNode);
-			return hresult.OK;
+			return hresult.s_Ok;
 		}
 		public hresult read(XmlElement node)
 		{
@@ -309,7 +309,7 @@ namespace McKM
 			// Версии не совпали
 			if (major != m_Major)
 			{
-				return hresult.McClassVersionNotSupported;
+				return hresult.e_Fail;
 			}
 
 			// Получаем значение атрибута Name
@@ -351,7 +351,7 @@ namespace McKM
 				// those settings.
 				SetIsIncluded(projSetting.ViewDirection, isIncluded);
 			}
-			return hresult.OK;
+			return hresult.s_Ok;
 		}
 		/// <summary>
 		/// The template is returned even when reading fails; callers must check hRes.

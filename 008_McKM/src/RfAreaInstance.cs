@@ -1207,7 +1207,7 @@ namespace McKM
             if (!info.GetValue("Minor", out minor))
                 return hresult.e_Fail;
             if (major != 2)
-                return hresult.e_NotSupported;
+                return hresult.e_NotImplemented;
 
             uint state;
             if (!info.GetValue("state", out state))
@@ -1307,9 +1307,9 @@ namespace McKM
             // версия
             short Major, Minor;
             if (!S.GetVersion(out Major, out Minor))
-                return hresult.e_NotSupported;
+                return hresult.e_NotImplemented;
             if (Major != 3 && Major != 4)
-                return hresult.e_NotSupported;
+                return hresult.e_NotImplemented;
 
             uint state;
             S.GetUInt32(out state);
@@ -4363,7 +4363,7 @@ namespace McKM
                 if (!info.GetValue("Minor", out minor))
                     return hresult.e_Fail;
                 if (major != 2)
-                    return hresult.e_NotSupported;
+                    return hresult.e_NotImplemented;
 
                 if (!info.GetValue("bEnabled", out m_bEnabled))
                     return hresult.e_Fail;
@@ -4396,11 +4396,11 @@ namespace McKM
             {
                 short major, minor;
                 if (!S.GetVersion(out major, out minor))
-                    return hresult.e_NotSupported;
+                    return hresult.e_NotImplemented;
                 if (major == 3)
                     return _read_3_x(S, minor);
                 if (major != 4)
-                    return hresult.e_NotSupported;
+                    return hresult.e_NotImplemented;
 
                 S.GetBool(out m_bEnabled);
 

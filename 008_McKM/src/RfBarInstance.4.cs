@@ -769,7 +769,7 @@ namespace McKM
                 return cutPlines;
             }
             McCutter cutter = new McCutter();
-            if (cutter.Cut(new EntityGeometry[] { resShapePline }, jointFrame) != hresult.S_OK)
+            if (cutter.Cut(new EntityGeometry[] { resShapePline }, jointFrame) != hresult.s_Ok)
             {
                 return cutPlines;
             }

@@ -316,7 +316,7 @@ namespace McKM
 			m__bInInitialEdit = false;
 			// S_FALSE from the edit means the user cancelled, which is reported to the caller as
 			// an abort.
-			return hres == hresult.S_FALSE ? hresult.E_ABORT : hres;
+			return hres == hresult.s_False ? hresult.e_Abort : hres;
 		}
 
 		private void EditDialog_Closed(object sender, EventArgs e)
@@ -376,7 +376,7 @@ namespace McKM
 		public override hresult OnMcSerialization(McSerializationInfo info)
 		{
 			if (info == null)
-				return hresult.E_INVALIDARG;
+				return hresult.e_InvalidArg;
 
 			info.Add("Major"        , 2);
 			info.Add("Minor"        , 3);
@@ -428,100 +428,100 @@ namespace McKM
 			//Новое в 2.3 - магнит и идентификатор стержня как строка для ссылок с другого стержня
 			info.Add("snapPar"      , m_snapParameter);
 			info.Add("_strID"       , m__strID);
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		public override hresult OnMcDeserialization(McSerializationInfo info)
 		{
 			if (info == null)
-				return hresult.E_INVALIDARG;
+				return hresult.e_InvalidArg;
 
 			// Проверка версии и подверсии и совместимости версии
 			if (!info.GetValue("Major", out int major))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("Minor", out int minor))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 
 			// Only major version 2 is accepted; minor selects which later fields are present, and
 			// a missing field in any accepted version fails the whole load.
 			if (major != 2)
-				return hresult.MC_E_BADVERSION;
+				return hresult.e_Fail;
 
 			// Устанавливаем параметры
 			if (!info.GetValue("state", out uint iState))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			m_StateFlags = (RfStateFlags)iState;
 			if (!info.GetValue("tfm", ref m_tfm))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("rRadius", out m_rRadius))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("bShPrLayer", out m_bShowProtectiveLayer))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetObject("leftAnk", m_leftAnker))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetObject("rightAnk", m_rightAnker))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 
 			// На диске хранится ViewType - независимый параметр
 			if (!info.GetValue("viewType", out int viewType))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			m_viewType = (ViewType)viewType;
 			// Зависящий от него параметр определяется как...
 			if (!info.GetValue("projection", out int projection))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			m_projection = (RfProjectionView)projection;
 
 			if (!info.GetValue("dimsIds", out McObjectId[] arrDimsIds))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			m_listDimensionsIds.Clear();
 			m_listDimensionsIds.AddRange(arrDimsIds);
 			if (!info.GetValue("markNoteId", ref m_markNoteId))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("parentObjId", ref m_parentObjectId))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetObject("plShape", m_plBaseShape))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 
 			RebuildKnots();
 			if (!info.GetValue("knotCount", out int knotCount))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			knotCount = Math.Min(knotCount, m_listKnots.Count);
 			for (int idx = 0; idx < knotCount; idx++)
 				if (!info.GetObject("knot_" + idx, m_listKnots[idx]))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 
 			if (!info.GetValue("nodeBend", out int bend))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			m_nodeBendMode = (NodeBendMode)bend;
 
 			if (!info.GetValue("markType", out int markType))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			m_markType = (RfBarMarkType)markType;
 
 			if (!info.GetValue("standard", out m_sStandard))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("class", out m_sStandardClass))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("massPerUnit", out m_rMassPerUnit))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			if (!info.GetValue("IdHostView", ref m_IdHostView))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 
 			// Minor 0 has no protective layer flag, so the layer is then measured the default way,
 			// not from the center.
 			if (minor > 0)
 			{
 				if (!info.GetValue("PrLFromC", out m_bProtLayerFromCenter))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 			}
 			else
 				m_bProtLayerFromCenter = false;
 			if (minor > 1)
 			{
 				if (!info.GetValue("sPrLayer", out m_sProtectiveLayer))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if (!info.GetValue("sBendFa", out m_sBendFactor))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 			}
 			else
 			{
@@ -533,9 +533,9 @@ namespace McKM
 			{
 				// Параметры магнита
 				if (!info.GetObject("snapPar", m_snapParameter))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if (!info.GetValue("_strID", out m__strID))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				// While creating, a bar read from a stored copy takes its string id from its own
 				// database id, so it is not left sharing the id of the bar it was read from.
 				if (AllCurrentCommandModes == CommandMode.CREATE)
@@ -554,7 +554,7 @@ namespace McKM
 				m_snapParameter = new RfBarSnapParameter();
 				m__strID = null;
 			}
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -563,7 +563,7 @@ namespace McKM
 		public override hresult read(McStream S)
 		{
 			if (!S.GetVersion(out short sMajor, out short sMinor))
-				return hresult.MC_E_BADVERSION;
+				return hresult.e_Fail;
 
 			// Format 3.x is read by its own routine; it lacks hatch settings and placement
 			// version, and before 3.1 has no stored place mode.
@@ -572,7 +572,7 @@ namespace McKM
 
 
 			if (sMajor != 4)
-				return hresult.MC_E_BADVERSION;
+				return hresult.e_Fail;
 
 			S.GetUInt32(out uint iState);
 			m_StateFlags = (RfStateFlags)iState;
@@ -643,7 +643,7 @@ namespace McKM
 			// Closes the version block opened by the writer; fields added after this reader's
 			// minor are skipped by the stream.
 			S.ReadVersionBlockEnd();
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		private hresult _read_3_x(McStream S, int minor)
@@ -741,7 +741,7 @@ namespace McKM
 				}
 			}
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		public override hresult write(McStream S)
@@ -808,7 +808,7 @@ namespace McKM
 			S.PutInt(m_iPlacementVersion);
 
 			S.WriteVersionBlockEnd();
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		#endregion

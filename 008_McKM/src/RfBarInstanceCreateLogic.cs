@@ -64,7 +64,7 @@ namespace McKM
                 // RebuildMarkNote.
                 m_StateFlags &= ~RfStateFlags.GeometryChanged;
             }
-            return hresult.e_Ok;
+            return hresult.s_Ok;
         }
         public override void OnPersistentReactor(McDbObject ent, bool erased)
         {
@@ -296,7 +296,7 @@ namespace McKM
             TryModify();
             m_StateFlags |= RfStateFlags.GeometryChanged;
 
-            return hresult.e_Ok;
+            return hresult.s_Ok;
         }
         #endregion PlaceObject
         #region GripPoints

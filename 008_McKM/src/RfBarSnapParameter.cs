@@ -289,7 +289,7 @@ namespace McKM
 						bool flag4 = num != 1;
 						if (flag4)
 						{
-							result = hresult.e_InvalidData;
+							result = hresult.e_Fail;
 						}
 						else
 						{
@@ -355,7 +355,7 @@ namespace McKM
 			hresult result;
 			if (flag)
 			{
-				result = hresult.e_InvalidData;
+				result = hresult.e_Fail;
 			}
 			else
 			{
@@ -364,7 +364,7 @@ namespace McKM
 				bool flag2 = num != 2 && num != 3;
 				if (flag2)
 				{
-					result = hresult.e_InvalidData;
+					result = hresult.e_Fail;
 				}
 				else
 				{

@@ -126,7 +126,7 @@ namespace McKM
                     RegStorage reg_storage = RfUtil.GetCurrentStorage("DistribPlaceMode");
                     obj.ReadFromRegister(reg_storage);
 
-                    if (obj.PlaceObject() != hresult.S_OK) throw new System.Exception();
+                    if (obj.PlaceObject() != hresult.s_Ok) throw new System.Exception();
                     obj.WriteToRegister(reg_storage);
                     return;
                 }
@@ -200,7 +200,7 @@ namespace McKM
                     RegStorage reg_storage = RfUtil.GetCurrentStorage("AreaPlaceMode");
                     obj.ReadFromRegister(reg_storage);
 
-                    if (obj.PlaceObject() != hresult.S_OK) throw new System.Exception();
+                    if (obj.PlaceObject() != hresult.s_Ok) throw new System.Exception();
                     obj.WriteToRegister(reg_storage);
                     return;
                 }
@@ -234,7 +234,7 @@ namespace McKM
 
                     RfContourInstance obj = new RfContourInstance();
 
-                    if (obj.PlaceObject() != hresult.S_OK) throw new System.Exception();
+                    if (obj.PlaceObject() != hresult.s_Ok) throw new System.Exception();
                     return;
                 }
                 catch
@@ -261,7 +261,7 @@ namespace McKM
                     if (!RfUtil.CheckFolderInDB("DB\\BearingStructures\\ReinforcedConcrete\\", true)) throw new System.Exception();
 
                     RfFrameInstance obj = new RfFrameInstance();
-                    if (obj.PlaceObject() != hresult.S_OK) throw new System.Exception();
+                    if (obj.PlaceObject() != hresult.s_Ok) throw new System.Exception();
                     return;
                 }
                 catch
@@ -425,7 +425,7 @@ namespace McKM
                     KmGroup kMProjGroup = kMProject.GetWorkingGroup(true, kMProject.CorrectProjType(KmProject.PrjType.RF));
                     if (kMProjGroup != null) kMProjGroup.CreateRfObjInsertion(obj.DbEntity);
 
-                    hresult result_init = hresult.S_OK;
+                    hresult result_init = hresult.s_Ok;
                     // In multiple mode the new bar copies every property of the last placed bar
                     // except rotation, base shape and view shape, so the dialog and the stored
                     // settings are skipped and only the geometry is picked again.
@@ -464,14 +464,14 @@ namespace McKM
 
                             // Escape can close the dialog while initialEdit still returns S_OK, so
                             // this flag is checked on its own.
-                            if (obj.IsEditDlgClosedByEscape) result_init = hresult.E_ABORT;
+                            if (obj.IsEditDlgClosedByEscape) result_init = hresult.e_Abort;
                         }
                     }
 
                     // Placement runs only if the dialog succeeded; a dialog closed by Escape
                     // counts as E_ABORT, so it cancels like a failed placement.
-                    if (result_init == hresult.S_OK) result_init = obj.PlaceObject();
-                    if (result_init != hresult.S_OK)
+                    if (result_init == hresult.s_Ok) result_init = obj.PlaceObject();
+                    if (result_init != hresult.s_Ok)
                     {
                         _ = m_cmd_LastBarInst;
 
@@ -543,7 +543,7 @@ namespace McKM
                     KmGroup kMProjGroup = kMProject.GetWorkingGroup(true, kMProject.CorrectProjType(KmProject.PrjType.RF));
                     if (kMProjGroup != null) kMProjGroup.CreateRfObjInsertion(obj.DbEntity);
 
-                    hresult result_init = hresult.S_OK;
+                    hresult result_init = hresult.s_Ok;
                     // A copied grid keeps the length and width of the source grid, so both flags
                     // are marked as set by the user to stop them being recalculated during
                     // placement.
@@ -572,12 +572,12 @@ namespace McKM
                             m_cmd_bCycleMode = obj.IsCycleInsertion;
                             m_cmd_bMultipleMode = obj.IsMultipleInsertion;
 
-                            if (obj.IsEditDlgClosedByEscape) result_init = hresult.E_ABORT;
+                            if (obj.IsEditDlgClosedByEscape) result_init = hresult.e_Abort;
                         }
                     }
 
-                    if (result_init == hresult.S_OK) result_init = obj.PlaceObject();
-                    if (result_init != hresult.S_OK)
+                    if (result_init == hresult.s_Ok) result_init = obj.PlaceObject();
+                    if (result_init != hresult.s_Ok)
                     {
                         throw new System.Exception();
                     }

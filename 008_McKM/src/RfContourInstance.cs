@@ -944,7 +944,7 @@ namespace McKM
                 TryModify();
                 m_StateFlags &= ~(RfStateFlags.GeometryChanged);
             }
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1222,16 +1222,16 @@ namespace McKM
         {
             if (McNativeGate.IsExternalEditorActive())
             {
-                return hresult.kEAlreadyActive;
+                return hresult.e_Abort;
             }
             if (!KmMain.IsRfLicensed(true))
             {
-                return hresult.kEAlreadyActive;
+                return hresult.e_Abort;
             }
 
             ShowHatchDialog();
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1463,11 +1463,11 @@ namespace McKM
             short ver, subver;
             if (!S.GetVersion(out ver, out subver))
             {
-                return hresult.kStreamError;
+                return hresult.e_Fail;
             }
             if (ver != 1)
             {
-                return hresult.kStreamError;
+                return hresult.e_Fail;
             }
 
             S.GetMatrix(ref m_tfm);
@@ -1539,7 +1539,7 @@ namespace McKM
 
             S.ReadVersionBlockEnd();
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1593,7 +1593,7 @@ namespace McKM
 
             S.WriteVersionBlockEnd();
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()
@@ -1619,7 +1619,7 @@ namespace McKM
 
             if (!McObjectManager.Add2Document(DbEntity))
             {
-                return hresult.kFail;
+                return hresult.e_Fail;
             }
             InputJig.PropertyInpector.SetSource(this);
             ContourType = ContourTypes.Rect;
@@ -1629,7 +1629,7 @@ namespace McKM
 
             if (DbEntity.DocumentID.IsNull)
             {
-                return hresult.kFail;
+                return hresult.e_Fail;
             }
 
             // A custom contour left without segments, for example when tracing is cancelled,
@@ -1637,7 +1637,7 @@ namespace McKM
             if (ContourType == ContourTypes.Custom && m_contourPline.Segments.Count == 0)
             {
                 DbEntity.Erase();
-                return hresult.kFail;
+                return hresult.e_Fail;
             }
 
             KmProject prj = KmProject.GetCurrent(); // current km project   
@@ -1665,7 +1665,7 @@ namespace McKM
             var view = RfUtil.OnEndSelectView(Point3d.Origin.TransformBy(ecs));
             SetHostView(view);
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
         public ICollection<McDynamicProperty> GetProperties(out bool exclusive)
         {

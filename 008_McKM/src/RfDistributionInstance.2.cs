@@ -760,44 +760,44 @@ namespace McKM
 				return hresult.e_Fail;
 
 			if (!info.GetValue("Major", out int major))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("Minor", out int minor))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (major != 2)
 			{
 				Debug.Assert(false, "Error: unsupported version");
-				return hresult.e_WrongFormat;
+				return hresult.e_Fail;
 			}
 
 			if (!info.GetValue("state", out uint uint_state))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			m_StateFlags = (RfStateFlags)uint_state;
 
 			if (!info.GetValue("mark", out uint uint_markFlags))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			m_markFlags = (RfDistributionMarkFlags)uint_markFlags;
 
 			if (!info.GetValue("tfm", ref m_tfm))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (!info.GetValue("noteType", out int type))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			m_markNoteType = (RfDistributionMarkType)type;
 
 			if (!info.GetValue("srcObjtId", ref m_sourceObjId))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("bGeomOld", out m_bGeomCacheIsOld))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (!info.GetValue("srcGeomCount", out int valueCount))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			m_listSourceObjectGeometries.Clear();
 			for (int i = 0; i < valueCount; i++)
 			{
 				var eg = new EntityGeometry();
 				if (!info.GetObject("srcGeom_" + i, eg))
-					return hresult.e_outofmemory;
+					return hresult.e_Fail;
 
 				m_listSourceObjectGeometries.Add(eg);
 			}
@@ -805,39 +805,39 @@ namespace McKM
 			// Keys are looked up by name, so this read order may differ from the write order
 			// without harm.
 			if (!info.GetValue("presMode", out int intValue))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			m_presentationMode = (RfPresentationMode)intValue;
 
 			if (!info.GetObject("trajGeom", m_distributionTrajectoryGeom))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (!info.GetValue("trajGeomId", ref m_distributionTrajectoryGeomId))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("bRotPerp", out m_bRotatePerpendicularly))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (!info.GetValue("rAddStep", out m_rAdditionalStep))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("rEndOffs", out m_rEndOffset))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("rStartOffs", out m_rStartOffset))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (!info.GetValue("rVertDispl", out m_rVerticalDisplacement))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("bSchemBords", out m_bShowSchematicBorders))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			if (!info.GetValue("bShowDims", out m_bShowDimensions))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (!info.GetValue("rangesCount", out valueCount))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 			m_listRanges.Clear();
 			for (int i = 0; i < valueCount; i++)
 			{
 				var newRange = new RfRange(this);
 				if (!info.GetObject("range_" + i, newRange))
-					return hresult.e_outofmemory;
+					return hresult.e_Fail;
 				else
 					m_listRanges.Add(newRange);
 			}
@@ -847,16 +847,16 @@ namespace McKM
 			if (minor > 0)
 			{
 				if (!info.GetValue("revTraj", out m_bReverseTrajectory))
-					return hresult.e_outofmemory;
+					return hresult.e_Fail;
 
 				if (!info.GetValue("srcContsCount", out valueCount))
-					return hresult.e_outofmemory;
+					return hresult.e_Fail;
 				m_listSourceObjectsContours.Clear();
 				for (int i = 0; i < valueCount; i++)
 				{
 					var poly = new Polyline3d();
 					if (!info.GetObject("srcCont_" + i, poly))
-						return hresult.e_outofmemory;
+						return hresult.e_Fail;
 
 					m_listSourceObjectsContours.Add(poly);
 				}
@@ -872,10 +872,10 @@ namespace McKM
 		public override hresult read(McStream S)
 		{
 			if (!S.GetVersion(out short major, out short minor))
-				return hresult.e_outofmemory;
+				return hresult.e_Fail;
 
 			if (major != 3 && major != 4)
-				return hresult.e_WrongFormat;
+				return hresult.e_Fail;
 
 			S.GetUInt32(out uint uint_predMode);
 			m_StateFlags = (RfStateFlags)uint_predMode;

@@ -75,7 +75,7 @@ namespace McKM
 				// that version; reading it for version 3 would misalign the stream.
 				if (version == 4)
 					S.ReadVersionBlockEnd();
-				return (hresult.e_OK);
+				return (hresult.s_Ok);
 			}
 
 			/// <summary>
@@ -108,7 +108,7 @@ namespace McKM
 				S.PutIdArr(trueArr);
 				S.PutDoubleArr(m_listOffsetDimensions.ToArray());
 				S.WriteVersionBlockEnd();
-				return (hresult.e_OK);
+				return (hresult.s_Ok);
 			}
 
 			public bool SupportMcStreamSerialization()
@@ -128,7 +128,7 @@ namespace McKM
 				S.PutDouble(m_rStepLength);
 				S.PutDouble(m_rMargin);
 				S.WriteVersionBlockEnd();
-				return (hresult.e_OK);
+				return (hresult.s_Ok);
 			}
 
 			public hresult ReadGeometry(McStream S)
@@ -146,7 +146,7 @@ namespace McKM
 				S.GetDouble(out m_rStepLength);
 				S.GetDouble(out m_rMargin);
 				S.ReadVersionBlockEnd();
-				return (hresult.e_OK);
+				return (hresult.s_Ok);
 			}
 
 			/// <summary>

@@ -695,7 +695,7 @@ namespace McKM {
 
 			public hresult OnMcSerialization(McSerializationInfo info) {
 				if(info == null)
-					return hresult.E_INVALIDARG;
+					return hresult.e_InvalidArg;
 				info.Add("Major", 2);
 				info.Add("Minor", 0);
 
@@ -713,46 +713,46 @@ namespace McKM {
 				info.Add("rngObjId", m_rangeObjectId);
 
 				info.Add("dimsIds", m_listDimensionsIds.ToArray());
-				return hresult.S_OK;
+				return hresult.s_Ok;
 			}
 
 			public hresult OnMcDeserialization(McSerializationInfo info) {
 				if(info == null)
-					return hresult.E_POINTER;
+					return hresult.e_InvalidArg;
 				if(!info.GetValue("Major", out int major))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if(!info.GetValue("Minor", out int minor))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				// Only the major version gates loading. The minor version is read but does not
 				// change anything.
 				if(major != 2)
-					return hresult.MC_E_INCORRECT_VERSION;
+					return hresult.e_Fail;
 
 				if(!info.GetValue("stepCount", out m_iStepsCount))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if(!info.GetValue("stepLng", out m_rStepLength))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if(!info.GetValue("margin", out m_rMargin))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if(!info.GetValue("schBarOff", out m_rSchematicBarOffset))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if(!info.GetValue("rRngObjOffs", out m_rRangeObjectOffset))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 
 				if(!info.GetValue("markNoteId", ref m_markNoteId))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				if(!info.GetValue("rngObjId", ref m_rangeObjectId))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 
 				if(!info.GetValue("dimsIds", out McObjectId[] dimsIds))
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				// Only as many ids as both sides hold are copied. Extra stored ids are dropped,
 				// and missing ones keep their current value.
 				for(int i = 0; i < Math.Min(dimsIds.Length, m_listDimensionsIds.Count); i++) {
 					m_listDimensionsIds[i] = dimsIds[i];
 				}
 
-				return hresult.S_OK;
+				return hresult.s_Ok;
 			}
 		}
 	}

@@ -194,7 +194,7 @@ namespace McKM
     {
       if (!McObjectManager.Add2Document(DbEntity))
       {
-        return hresult.e_AddEntFailure;
+        return hresult.e_Fail;
       }
 
       PropertyInpector.SetSource(this);
@@ -206,7 +206,7 @@ namespace McKM
       // here before it joins a group or view.
       if (DbEntity.DocumentID.IsNull)
       {
-        return hresult.e_AddEntFailure;
+        return hresult.e_Fail;
       }
 
       var prj = KmProject.GetCurrent();
@@ -444,13 +444,13 @@ namespace McKM
         short tmpVer, objVer;
         if (!S.GetVersion(out tmpVer, out objVer))
         {
-          return hresult.e_ReadFailed;
+          return hresult.e_Fail;
         }
 
         // Проверка версии
         if (tmpVer != 1)
         {
-          return hresult.e_ReadFailed;
+          return hresult.e_Fail;
         }
 
         S.GetInt(out m_iStepsCount);
@@ -555,13 +555,13 @@ namespace McKM
       short tmpVer, objVer;
       if (!S.GetVersion(out tmpVer, out objVer))
       {
-        return hresult.e_ReadFailed;
+        return hresult.e_Fail;
       }
 
       // Проверка версии
       if (tmpVer != 1)
       {
-        return hresult.e_ReadFailed;
+        return hresult.e_Fail;
       }
 
       uint flags;

@@ -537,7 +537,7 @@ namespace McKM
 
             hresult res = OnEdit(Point3d.Origin, EditFlags.fInitialPlacement);
             m__bInInitialEdit = false;
-            if (res == hresults.e_UserBreak)
+            if (res == hresult.e_Abort)
                 res = Errors.RX_E_ABORT;
 
             return res;
@@ -571,7 +571,7 @@ namespace McKM
         public override Pelvira.hresult OnMcSerialization(McSerializationInfo info)
         {
             if (info == null)
-                return hresults.e_InvalidArg;
+                return hresult.e_InvalidArg;
 
             int nMajor = 2;
             int nMinor = 2;
@@ -610,64 +610,64 @@ namespace McKM
 
             info.Add("_strID", m__strID);
 
-            return hresults.s_Ok;
+            return hresult.s_Ok;
         }
 
         public override Pelvira.hresult OnMcDeserialization(McSerializationInfo info)
         {
             if (info == null)
-                return hresults.e_InvalidArg;
+                return hresult.e_InvalidArg;
 
             // проверки версий
             if (!info.GetValue("Major", out int nMajor))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             if (!info.GetValue("Minor", out int nMinor))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             if (nMajor != 2)
-                return hresults.e_MD_UnsupportedFileVersion;
+                return hresult.e_Fail;
 
             if (!info.GetValue("tfm", ref m_tfm))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             // значения "общие задания"
             if (!info.GetValue("Standard", out m_sStandard))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             if (!info.GetValue("state", out uint state))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_StateFlags = (RfStateFlags)state;
             
             if (!info.GetValue("gridType", out int nTmp))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_gridType = (RfGridType)nTmp;
 
             if (!info.GetValue("aligment", out nTmp))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_aligment = (RfAlignmentMode)nTmp;
 
             if (!info.GetValue("barView", out nTmp))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_barView = (RfBarInstance.ViewType)nTmp;
 
             if (!info.GetValue("presMode", out nTmp))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_presentationMode = (RfPresentationMode)nTmp;
 
             if (!info.GetValue("rHorDistOffs", out m_rHorizontalDistrGostOffset))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             if (!info.GetValue("bShowDims", out m_bShowDimensions))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             if (!info.GetValue("markType", out nTmp))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_markType = (RfGridMarkType)nTmp;
 
             McObjectId markNoteId = default;
             if (!info.GetValue("markNoteId", ref markNoteId))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             // Minor versions below 2 kept the mark note id on the grid itself; it is moved into
             // the horizontal distribution. From minor 2 on the stored value is always
             // McObjectId.Null and is ignored.
@@ -675,24 +675,24 @@ namespace McKM
                 m_horizontalDistrib.SetMarkNoteId(markNoteId);
 
             if (!info.GetValue("bShCutBords", out m_bShowCutBorders))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             int nCount;
             if (!info.GetValue("cutContsCnt", out nCount))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             m_listCutContours.Clear();
             for (int i = 0; i < nCount; i++)
             {
                 CutContoursData curData = new CutContoursData(this);
                 if (!info.GetObject("cutCont_" + i.ToString(), curData))
-                    return hresults.e_MD_FileDamaged;
+                    return hresult.e_Fail;
                 m_listCutContours.Add(curData);
             }
 
             if (!info.GetObject("vertDistr", m_verticalDistrib))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
             if (!info.GetObject("horDistr", m_horizontalDistrib))
-                return hresults.e_MD_FileDamaged;
+                return hresult.e_Fail;
 
             // Data from before minor 1 uses the cut in the specification by default.
             m_bUseCutInSpec = true;
@@ -701,15 +701,15 @@ namespace McKM
             if (nMinor > 0)
             {
                 if (!info.GetValue("cutInSpec", out m_bUseCutInSpec))
-                    return hresults.e_MD_FileDamaged;
+                    return hresult.e_Fail;
                 if (!info.GetValue("IdHostView", ref m_IdHostView))
-                    return hresults.e_MD_FileDamaged;
+                    return hresult.e_Fail;
                 if (!info.GetValue("proj", out nTmp))
-                    return hresults.e_MD_FileDamaged;
+                    return hresult.e_Fail;
                 m_projection = (RfProjectionView)nTmp;
 
                 if (!info.GetValue("_strID", out m__strID))
-                    return hresults.e_MD_FileDamaged;
+                    return hresult.e_Fail;
 
                 // When an object state is restored, the stored string id is replaced by the
                 // current object ID, so the object keeps a key that matches its ID.
@@ -729,18 +729,18 @@ namespace McKM
             RebuildGridGeometry();
 
             SysFlags |= SysFlag.fDontRedraw;
-            return hresults.s_Ok;
+            return hresult.s_Ok;
         }
 
         public override Pelvira.hresult read(McStream S)
         {
             if (!S.GetVersion(out short major, out short minor))
-                return hresults.e_FileNotLoaded;
+                return hresult.e_Fail;
 
             // Only stream versions 3 and 4 are accepted. Version 4 ends with a version block end
             // marker that must be consumed, and write always emits version 4.1.
             if (major != 3 && major != 4)
-                return hresults.e_FileNotLoaded;
+                return hresult.e_Fail;
 
             S.GetMatrix(ref m_tfm);
 
@@ -817,7 +817,7 @@ namespace McKM
             RebuildGridGeometry();
 
             SysFlags |= SysFlag.fDontRedraw;
-            return hresults.s_Ok;
+            return hresult.s_Ok;
         }
 
         public override Pelvira.hresult write(McStream S)
@@ -861,7 +861,7 @@ namespace McKM
             S.PutString(m__strID);
 
             S.WriteVersionBlockEnd();
-            return hresults.s_Ok;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization() => true;
@@ -916,7 +916,7 @@ namespace McKM
                 m_StateFlags &= ~RfStateFlags.GeometryChanged;
             }
 
-            return hresults.s_Ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>

@@ -519,9 +519,9 @@ namespace McKM
         public override hresult OnEdit(Point3d pnt, EditFlags lFlag)
         {
             if (McNativeGate.IsExternalEditorActive())
-                return hresult.ComponentUINoData; 
+                return hresult.e_Abort; 
             if (!KmMain.IsRfLicensed(true))
-                return hresult.ComponentUINoData;
+                return hresult.e_Abort;
 
             // Everything done while the dialog is open is rolled back through this undo point
             // unless the edit ends in a valid, non-escape result.

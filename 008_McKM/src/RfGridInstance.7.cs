@@ -275,7 +275,7 @@ namespace McKM
             public HRESULT OnMcSerialization(McSerializationInfo info)
             {
                 if (info == null)
-                    return HRESULT.E_INVALIDARG;
+                    return hresult.e_InvalidArg;
 
                 info.Add("Major", 2);
                 info.Add("Minor", 0);
@@ -303,7 +303,7 @@ namespace McKM
 
                 info.Add("DimsIds", dimIds);
 
-                return HRESULT.SOK;
+                return hresult.s_Ok;
             }
 
             /// <summary>
@@ -313,39 +313,39 @@ namespace McKM
             public HRESULT OnMcDeserialization(McSerializationInfo info)
             {
                 if (info == null)
-                    return HRESULT.E_INVALIDARG;
+                    return hresult.e_InvalidArg;
 
                 if (!info.GetValue("Major", out int major))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("Minor", out int minor))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
 
                 if (major != 2)
-                    return HRESULT.E_OBJSERIALVERSION;
+                    return hresult.e_Fail;
 
                 if (!info.GetValue("Standard", out m_sRfStandard))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("Class", out m_sRfClass))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("rDiameter", out m_rDiameter))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("rMassPU", out m_rMassPerUnit))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("StartOffs", out m_rStartOffset))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("EndOffs", out m_rEndOffset))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("rAddStep", out m_rAdditionalStep))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("iStepsCnt", out m_iStepsCount))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("rStep", out m_rStep))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("rVertDisp", out m_rVerticalDisplacement))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
 
                 if (!info.GetValue("DimsIds", out McObjectId[] dimIds))
-                    return HRESULT.E_FAIL;
+                    return hresult.e_Fail;
 
                 // This form carries no offsets, so each dimension gets a zero offset to keep both
                 // lists the same length.
@@ -357,7 +357,7 @@ namespace McKM
                     m_listOffsetDimensions.Add(0);
                 }
 
-                return HRESULT.SOK;
+                return hresult.s_Ok;
             }
 
             /// <summary>
@@ -368,10 +368,10 @@ namespace McKM
             public HRESULT read(McStream S)
             {
                 if (!S.GetVersion(out short major, out short minor))
-                    return HRESULT.E_OBJSERIALVERSION;
+                    return hresult.e_Fail;
 
                 if (major != 3 && major != 4)
-                    return HRESULT.E_OBJSERIALVERSION;
+                    return hresult.e_Fail;
 
                 S.GetString(out m_sRfStandard);
                 S.GetString(out m_sRfClass);
@@ -421,7 +421,7 @@ namespace McKM
                 if (major >= 4)
                     S.ReadVersionBlockEnd();
 
-                return HRESULT.SOK;
+                return hresult.s_Ok;
             }
 
             public HRESULT write(McStream S)
@@ -462,7 +462,7 @@ namespace McKM
 
                 S.WriteVersionBlockEnd();
 
-                return HRESULT.SOK;
+                return hresult.s_Ok;
             }
 
             public bool SupportMcStreamSerialization()

@@ -439,7 +439,7 @@ namespace McKM {
             #region IMcSerializable Members
             public hresult OnMcSerialization(McSerializationInfo info) {
                 if (info == null)
-                    return hresult.E_INVALIDARG;
+                    return hresult.e_InvalidArg;
                 // Major version 2 is what OnMcDeserialization requires; a different major is
                 // rejected with E_UNSUPPORTED_DATA_VERSION, so bump it only together with the
                 // reader. Minor is written but never checked on read.
@@ -451,36 +451,36 @@ namespace McKM {
                 info.Add("bInside", m_bInside);
                 info.Add("rOverhang", m_rOverhang);
 
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             public hresult OnMcDeserialization(McSerializationInfo info) {
                 if (info == null)
-                    return hresult.E_INVALIDARG;
+                    return hresult.e_InvalidArg;
                 if (!info.GetValue("Major", out int major))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("Minor", out int _))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 if (major != 2)
                     return E_UNSUPPORTED_DATA_VERSION;
 
                 if (!info.GetValue("cutContsCnt", out int contsCnt))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 // The list is cleared before reading, so a failure part way through leaves only
                 // the contours read so far.
                 m_cutContours.Clear();
                 for (int i = 0; i < contsCnt; ++i) {
                     Polyline3d p = new Polyline3d();
                     if (!info.GetObject("cutCont_" + i.ToString(), p))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
                     m_cutContours.Add(p);
                 }
                 if (!info.GetValue("bInside", out m_bInside))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 if (!info.GetValue("rOverhang", out m_rOverhang))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
             #endregion
 
@@ -505,7 +505,7 @@ namespace McKM {
                 if (iMajor == 4)
                     S.ReadVersionBlockEnd();
 
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             public hresult write(McStream S) {
@@ -521,7 +521,7 @@ namespace McKM {
                 // The block end must be the last thing written, after all fields, so read() can
                 // consume it after the overhang value.
                 S.WriteVersionBlockEnd(); // Обязательно! В конце writе.
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             public bool SupportMcStreamSerialization() {

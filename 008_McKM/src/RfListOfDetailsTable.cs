@@ -41,8 +41,8 @@ namespace McKM
 
         protected override Pelvira.hresult FillSpecTable(KmGroup rootGroup, object ctxObject)
         {
-            if (m_Table == null) return Pelvira.hresult.E_FAIL;            
-            if (rootGroup == null) return Pelvira.hresult.E_FAIL;
+            if (m_Table == null) return Pelvira.hresult.e_Fail;            
+            if (rootGroup == null) return Pelvira.hresult.e_Fail;
 
             //чистка таблицы
             ClearTable(m_Table);
@@ -52,11 +52,11 @@ namespace McKM
             // A stored value of zero means no template was chosen, so the built-in template id is
             // used.
             if (basePID == 0) basePID = TEMPLATE_DB_ID;
-            if (!m_Table.LoadFromBase(basePID)) return Pelvira.hresult.E_FAIL;
+            if (!m_Table.LoadFromBase(basePID)) return Pelvira.hresult.e_Fail;
 
             // The code writes to columns 0 and 1 and to rows from index 5 onward. A template
             // smaller than 2x2 cannot hold this layout, so it is rejected.
-            if (m_Table.Columns.Count < 2 || m_Table.Rows.Count < 2) return Pelvira.hresult.E_FAIL;
+            if (m_Table.Columns.Count < 2 || m_Table.Rows.Count < 2) return Pelvira.hresult.e_Fail;
 
             var allElementElements = new List<RfDetailElement>();
             ICollection<KmGroup> allGroups = GetAllSubGroups(rootGroup, true);
@@ -164,7 +164,7 @@ namespace McKM
 
             UpdateTitleCell(rootGroup);
 
-            return Pelvira.hresult.S_OK;
+            return Pelvira.hresult.s_Ok;
         }
 
 

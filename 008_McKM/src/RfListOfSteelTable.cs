@@ -243,7 +243,7 @@ namespace McKM
 
             UpdateTitleCell(rootGroup);
 
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         /// <inheritdoc />

@@ -291,7 +291,7 @@ namespace McKM
 
         public override hresult OnMcSerialization(McSerializationInfo info)
         {
-            if (info == null) return hresult.e_invalidarg;
+            if (info == null) return hresult.e_InvalidArg;
             info.Add("Major", MAJOR_VERSION);
             info.Add("Minor", MINOR_VERSION);
             info.Add("state", (uint)m_StateFlags);
@@ -299,7 +299,7 @@ namespace McKM
             info.Add("sMark", m_sMark);
             info.Add("listContentsObjectsIds", m_listContentsObjectsIds.ToArray());
             info.Add("tfmMat", m_tfm);
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -308,23 +308,23 @@ namespace McKM
         /// </summary>
         public override hresult OnMcDeserialization(McSerializationInfo info)
         {
-            if (info == null) return hresult.e_invalidarg;
-            if (!info.GetValue("Major", out int major)) return hresult.e_fail;
-            if (!info.GetValue("Minor", out int minor)) return hresult.e_fail;
+            if (info == null) return hresult.e_InvalidArg;
+            if (!info.GetValue("Major", out int major)) return hresult.e_Fail;
+            if (!info.GetValue("Minor", out int minor)) return hresult.e_Fail;
             // проверка версии
-            if (major > MAJOR_VERSION) return hresult.t_mc_newerfileversion;
+            if (major > MAJOR_VERSION) return hresult.e_Fail;
             // (!) (2016.11.25) Added new member (m_tfm) to store transformation matrix.
-            if (!info.GetValue("tfmMat", out m_tfm)) return hresult.e_fail;
-            if (!info.GetValue("sDenomination", out m_sDenomination)) return hresult.e_fail;
-            if (!info.GetValue("sMark", out m_sMark)) return hresult.e_fail;
+            if (!info.GetValue("tfmMat", out m_tfm)) return hresult.e_Fail;
+            if (!info.GetValue("sDenomination", out m_sDenomination)) return hresult.e_Fail;
+            if (!info.GetValue("sMark", out m_sMark)) return hresult.e_Fail;
             uint stateU;
-            if (!info.GetValue("state", out stateU)) return hresult.e_fail;
+            if (!info.GetValue("state", out stateU)) return hresult.e_Fail;
             m_StateFlags = (RfStateFlags)stateU;
             McObjectId[] ids;
-            if (!info.GetValue("listContentsObjectsIds", out ids)) return hresult.e_fail;
+            if (!info.GetValue("listContentsObjectsIds", out ids)) return hresult.e_Fail;
             m_listContentsObjectsIds.Clear();
             m_listContentsObjectsIds.AddRange(ids);
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         protected bool InitTfmByPoint(Point3d pt)
@@ -499,7 +499,7 @@ namespace McKM
                 TryModify();
                 m_StateFlags &= ~(RfStateFlags.GeometryChanged);
             }
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>

@@ -30,29 +30,29 @@ namespace McKM
             stream.PutString(m_strTypeRef);
             stream.PutString(m_strSubtypeRef);
             stream.WriteVersionBlockEnd();
-            return Pelvira.hresult.McS_OK;
+            return Pelvira.hresult.s_Ok;
         }
 
         public Pelvira.hresult read(Pelvira.McStream stream)
         {
             if (false == stream.GetVersion(out short mainVersion, out short subVersion))
-                return Pelvira.hresult.McS_ReadError;
+                return Pelvira.hresult.e_Fail;
             // Only the main version is checked, so a newer sub-version with the same layout still
             // loads.
             if ((short)MainVersion.eVersion_1 != mainVersion)
-                return Pelvira.hresult.McS_InvalidMainVersion;
+                return Pelvira.hresult.e_Fail;
 
             // On failure the fields may already be overwritten, so a failed read can leave this
             // object partly loaded.
             if (false == stream.GetString(out m_strTypeRef))
-                return Pelvira.hresult.McS_ReadError;
+                return Pelvira.hresult.e_Fail;
             if (false == stream.GetString(out m_strSubtypeRef))
-                return Pelvira.hresult.McS_ReadError;
+                return Pelvira.hresult.e_Fail;
 
             if (false == stream.ReadVersionBlockEnd())
-                return Pelvira.hresult.McS_ReadError;
+                return Pelvira.hresult.e_Fail;
 
-            return Pelvira.hresult.McS_OK;
+            return Pelvira.hresult.s_Ok;
         }
 
         public bool SupportMcStreamSerialization()

@@ -1826,7 +1826,7 @@ namespace McKM
             // Closes the version block opened by PutVersion. read checks it with
             // ReadVersionBlockEnd.
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1854,7 +1854,7 @@ namespace McKM
             Int16 readMinor = new Int16();
 
             if (!stream.GetVersion(out readMajor, out readMinor))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // Only a matching major is accepted. A higher minor is still read, because read skips
             // to ReadVersionBlockEnd after the known blocks.
@@ -1871,7 +1871,7 @@ namespace McKM
 
             Int32 numisIncluded_Dict = new Int32();
             if (!stream.GetInt(out numisIncluded_Dict))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // m_IsIncluded_Dict entries
 
@@ -1879,11 +1879,11 @@ namespace McKM
             {
                 McObjectId id = new McObjectId();
                 if (!stream.GetId(ref id))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 Boolean isInclude = false;
                 if (!stream.GetBool(out isInclude))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 // A duplicate key is only logged. The later value wins through the indexer, where
                 // Add would throw.
@@ -1897,7 +1897,7 @@ namespace McKM
 
             Int32 numPresentType_Dict = new Int32();
             if (!stream.GetInt(out numPresentType_Dict))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // m_PresentType_Dict entries
 
@@ -1905,11 +1905,11 @@ namespace McKM
             {
                 McObjectId id = new McObjectId();
                 if (!stream.GetId(ref id))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 KmObject.KmPresentType pt = new KmObject.KmPresentType();
                 if (!stream.GetEnumerable(ref pt))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 if (m_PresentType_Dict.ContainsKey(id))
                     McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_PresentType_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -1921,7 +1921,7 @@ namespace McKM
 
             Int32 numShowSectionHatch_Dict = new Int32();
             if (!stream.GetInt(out numShowSectionHatch_Dict))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // m_ShowSectionHatch_Dict entries
 
@@ -1929,11 +1929,11 @@ namespace McKM
             {
                 McObjectId id = new McObjectId();
                 if (!stream.GetId(ref id))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 Boolean showSectionHatch = false;
                 if (!stream.GetBool(out showSectionHatch))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 if (m_ShowSectionHatch_Dict.ContainsKey(id))
                     McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_ShowSectionHatch_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -1945,7 +1945,7 @@ namespace McKM
 
             Int32 numShowHoles_Dict = new Int32();
             if (!stream.GetInt(out numShowHoles_Dict))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // m_ShowHoles_Dict entries
 
@@ -1953,11 +1953,11 @@ namespace McKM
             {
                 McObjectId id = new McObjectId();
                 if (!stream.GetId(ref id))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 Boolean showHoles = false;
                 if (!stream.GetBool(out showHoles))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 if (m_ShowHoles_Dict.ContainsKey(id))
                     McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_ShowSectionHatch_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -1973,7 +1973,7 @@ namespace McKM
 
                 Int32 numMarkNoteType_Dict = new Int32();
                 if (!stream.GetInt(out numMarkNoteType_Dict))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 // m_MarkNoteType_Dict entries
 
@@ -1981,11 +1981,11 @@ namespace McKM
                 {
                     McObjectId id = new McObjectId();
                     if (!stream.GetId(ref id))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     KmObject.KmMarkNoteType markNoteType = new KmObject.KmMarkNoteType();
                     if (!stream.GetEnumerable(ref markNoteType))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     if (m_MarkNoteType_Dict.ContainsKey(id))
                         McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_MarkNoteType_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -1997,7 +1997,7 @@ namespace McKM
 
                 Int32 numMarkContentType_Dict = new Int32();
                 if (!stream.GetInt(out numMarkContentType_Dict))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 // m_MarkContentType_Dict entries
 
@@ -2005,11 +2005,11 @@ namespace McKM
                 {
                     McObjectId id = new McObjectId();
                     if (!stream.GetId(ref id))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     KmObject.KmMarkContentType markContentType = new KmObject.KmMarkContentType();
                     if (!stream.GetEnumerable(ref markContentType))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     if (m_MarkContentType_Dict.ContainsKey(id))
                         McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_MarkContentType_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -2025,7 +2025,7 @@ namespace McKM
                 {
                     Int32 numBoltedConnMarkNoteType_Dict = 0;
                     if (!stream.GetInt(out numBoltedConnMarkNoteType_Dict))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     // m_BoltedConnMarkNoteType_Dict entries
 
@@ -2033,11 +2033,11 @@ namespace McKM
                     {
                         McObjectId id = new McObjectId();
                         if (!stream.GetId(ref id))
-                            return hresult.E_FAIL;
+                            return hresult.e_Fail;
 
                         KmBoltedConnectionInstance.MarkNoteType markNoteType = new KmBoltedConnectionInstance.MarkNoteType();
                         if (!stream.GetEnumerable(ref markNoteType))
-                            return hresult.E_FAIL;
+                            return hresult.e_Fail;
 
                         if (m_BoltedConnMarkNoteType_Dict.ContainsKey(id))
                             McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_BoltedConnMarkNoteType_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -2052,7 +2052,7 @@ namespace McKM
                     Int32 numBoltedConnMarkContentType_Dict = 0;
 
                     if (!stream.GetInt(out numBoltedConnMarkContentType_Dict))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     // m_BoltedConnMarkContentType_Dict entries
 
@@ -2068,7 +2068,7 @@ namespace McKM
 
                         Int32 markContentType = 0;
                         if (!stream.GetInt(out markContentType))
-                            return hresult.E_FAIL;
+                            return hresult.e_Fail;
 
                         if (m_BoltedConnMarkContentType_Dict.ContainsKey(compID))
                             McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_BoltedConnMarkNoteType_Dict already contains key \"").Append(compID.ToString()).Append("\".").ToString());
@@ -2088,7 +2088,7 @@ namespace McKM
                 {
                     Int32 numBoltedConnPresentType_Dict = 0;
                     if (!stream.GetInt(out numBoltedConnPresentType_Dict))
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
 
                     // m_BoltedConnPresentType_Dict entries
 
@@ -2096,11 +2096,11 @@ namespace McKM
                     {
                         McObjectId id = new McObjectId();
                         if (!stream.GetId(ref id))
-                            return hresult.E_FAIL;
+                            return hresult.e_Fail;
 
                         KmBoltedConnectionInstance.ViewType2D presentType = new KmBoltedConnectionInstance.ViewType2D();
                         if (!stream.GetEnumerable(ref presentType))
-                            return hresult.E_FAIL;
+                            return hresult.e_Fail;
 
                         if (m_BoltedConnPresentType_Dict.ContainsKey(id))
                             McContext.DebugOutputMessage(new StringBuilder("McKM.SpecTypeSettings.read() : m_BoltedConnPresentType_Dict already contains key \"").Append(id.ToString()).Append("\".").ToString());
@@ -2112,9 +2112,9 @@ namespace McKM
 
             // we have to have read everything!
             if (!stream.ReadVersionBlockEnd())
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         #endregion
 
@@ -2262,7 +2262,7 @@ namespace McKM
 
 			parentNode.AppendChild(eSpecType);
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -2320,7 +2320,7 @@ namespace McKM
 			// Both parts of the ID are required. An element without them is rejected before any
 			// default is stored.
 			if (String.IsNullOrEmpty(typeRef) || String.IsNullOrEmpty(subtypeRef))
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 
 			SpecTypeID id = new SpecTypeID(typeRef, subtypeRef);
 			m_ID = id;
@@ -2410,7 +2410,7 @@ namespace McKM
 					m_BoltedConnMarkContentType_Dict[BoltedConnectionCompID.ObjTypeID] = (KmBoltedConnectionInstance.MarkNoteFlags)Enum.Parse(typeof(KmBoltedConnectionInstance.MarkNoteFlags), nodeMarkContentType.Value);
 			}
 
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -2428,7 +2428,7 @@ namespace McKM
 			// Check for empty stream
 			if (null == stream)
 			{
-				return hresult.E_INVALIDARG;
+				return hresult.e_InvalidArg;
 			}
 
 			// Converting

@@ -91,7 +91,7 @@ namespace McKM
         {
             if (info == null)
             {
-                return hresult.e_InvalidArgument;
+                return hresult.e_InvalidArg;
             }
 
             // Keyed format is version 2.0. OnMcDeserialization also accepts major 1 through
@@ -231,7 +231,7 @@ namespace McKM
         {
             if (info == null)
             {
-                return hresult.e_InvalidArgument;
+                return hresult.e_InvalidArg;
             }
 
             // Loading clears the modified flag and detaches the parent; the owner must call

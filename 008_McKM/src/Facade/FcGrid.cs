@@ -28,7 +28,7 @@ namespace McKM.Facade
         {
             // Returns E_NOTIMPL for every insert type, so callers that require S_OK treat the
             // placement as failed.
-            return hresult.E_NOTIMPL;
+            return hresult.e_NotImplemented;
         }
 
         public override void OnDraw(GeometryBuilder dc)
@@ -84,17 +84,17 @@ namespace McKM.Facade
             // nothing between them.
             stream.WriteVersionBlockStart(1, 0);
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult read(McStream stream)
         {
             short mj = 0, mn = 0;
-            if (!stream.ReadVersionBlockStart(out mj, out mn)) return hresult.E_FAIL;
+            if (!stream.ReadVersionBlockStart(out mj, out mn)) return hresult.e_Fail;
             // Only major version 1 is accepted; the minor version is read but not checked.
-            if (mj != 1) return hresult.E_MC_BADDATAVERSION;
-            if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
-            return hresult.S_OK;
+            if (mj != 1) return hresult.e_Fail;
+            if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
+            return hresult.s_Ok;
         }
     }
 }

@@ -39,7 +39,7 @@ namespace McKM.Facade
         public override hresult PlaceObject(PlaceFlags lInsertType)
         {
             // Returns E_NOTIMPL, so the object cannot be inserted through placement.
-            return hresult.E_NOTIMPL;
+            return hresult.e_NotImplemented;
         }
 
         public override void OnDraw(GeometryBuilder dc)
@@ -128,17 +128,17 @@ namespace McKM.Facade
             // Writes an empty version 1.0 block that read expects back in the same shape.
             stream.WriteVersionBlockStart(1, 0);
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult read(McStream stream)
         {
             short mj = 0, mn = 0;
-            if (!stream.ReadVersionBlockStart(out mj, out mn)) return hresult.E_FAIL;
+            if (!stream.ReadVersionBlockStart(out mj, out mn)) return hresult.e_Fail;
             // Only major version 1 is accepted; any minor version is read the same way.
-            if (mj != 1) return hresult.E_MC_BADDATAVERSION;
-            if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
-            return hresult.S_OK;
+            if (mj != 1) return hresult.e_Fail;
+            if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
+            return hresult.s_Ok;
         }
     }
 }

@@ -53,7 +53,7 @@ namespace McKM.Facade
             ICollection<McObjectId>? sel_objs = jig.SelectObjects("Выберите область");
             // A cancelled or empty selection fails before anything is added to the document.
             if (sel_objs == null || sel_objs.Count < 1)
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             bool bIfc = false;
 
@@ -84,12 +84,12 @@ namespace McKM.Facade
             }
             // If no usable contour was found, the object is not added to the document.
             if (contours.Count < 1)
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // The region is added to the document before its contours are assigned, so a failure
             // after this point leaves it in the document.
             if (!McObjectManager.Add2Document(this.DbEntity))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             List<BoundBlock> arrBBlocks = new();
             foreach (Polyline3d pline in contours)
@@ -124,7 +124,7 @@ namespace McKM.Facade
                 contours.RemoveAt(iEnvelopeRgn);
             }
             else
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             if (m_internalContours != null)
                 foreach (Polyline3d pline in contours)
@@ -140,7 +140,7 @@ namespace McKM.Facade
                     dbent.Erase();
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override void OnDraw(GeometryBuilder dc)
@@ -258,15 +258,15 @@ namespace McKM.Facade
                 }
             }
             stream.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult read(McStream stream)
         {
             short mj = 0, mn = 0;
-            if (!stream.ReadVersionBlockStart(out mj, out mn)) return hresult.E_FAIL;
-            if (mj != 1) return hresult.E_MC_BADDATAVERSION;
-            hresult res = hresult.S_OK;
+            if (!stream.ReadVersionBlockStart(out mj, out mn)) return hresult.e_Fail;
+            if (mj != 1) return hresult.e_Fail;
+            hresult res = hresult.s_Ok;
             {
                 // The outer contour's vertices are reset before reading so old points are not
                 // kept.
@@ -275,7 +275,7 @@ namespace McKM.Facade
                 // Holes are cleared before loading so a repeated read does not append to old data.
                 m_internalContours.Clear();
                 int sz = 0;
-                if (!stream.GetInt(out sz)) return hresult.E_FAIL;
+                if (!stream.GetInt(out sz)) return hresult.e_Fail;
                 for (int i = 0; i < sz; i++)
                 {
                     Polyline3d pl = new Polyline3d();
@@ -284,22 +284,22 @@ namespace McKM.Facade
                 }
                 // A read that fails partway returns early and leaves the earlier fields already
                 // overwritten.
-                if (!stream.GetMatrix(ref m_tfm)) return hresult.E_FAIL;
-                if (!stream.GetString(out m_strRegionName)) return hresult.E_FAIL;
+                if (!stream.GetMatrix(ref m_tfm)) return hresult.e_Fail;
+                if (!stream.GetString(out m_strRegionName)) return hresult.e_Fail;
 
                 m_gridGuids.Clear();
-                if (!stream.GetInt(out sz)) return hresult.E_FAIL;
+                if (!stream.GetInt(out sz)) return hresult.e_Fail;
                 // A Guid is a value type, so each Add stores a copy and reusing one variable is
                 // fine.
                 Guid guid = new();
                 for (int i = 0; i < sz; i++)
                 {
-                    if (!stream.GetGUID(ref guid)) return hresult.E_FAIL;
+                    if (!stream.GetGUID(ref guid)) return hresult.e_Fail;
                     m_gridGuids.Add(guid);
                 }
             }
-            if (!stream.ReadVersionBlockEnd()) return hresult.E_FAIL;
-            return hresult.S_OK;
+            if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
+            return hresult.s_Ok;
         }
     }
 }

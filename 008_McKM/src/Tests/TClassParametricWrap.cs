@@ -106,7 +106,7 @@ namespace McKM.Tests
     /// </summary>
     public override hresult OnUpdate()
     {
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
     #endregion
 
@@ -130,7 +130,7 @@ namespace McKM.Tests
       s.PutId(m_idRefObj, (McObjectId.TypeModifier)8);
       s.PutMatrix(m_tfm);
       s.WriteVersionBlockEnd();
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
 
     /// <summary>
@@ -139,16 +139,16 @@ namespace McKM.Tests
     public override hresult read(McStream s)
     {
       if (!s.ReadVersionBlockStart(out short mainVer, out short _))
-        return hresult.E_FAIL;
+        return hresult.e_Fail;
       //проверяем номер версии блока
       if (mainVer != 1)
-        return hresult.Mc_E_VersionError; //ошибка номера версии
+        return hresult.e_Fail; //ошибка номера версии
                                           //читаем данные
       s.GetId(ref m_idRefObj);
       s.GetMatrix(ref m_tfm);
 
       s.ReadVersionBlockEnd();
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
     #endregion
 

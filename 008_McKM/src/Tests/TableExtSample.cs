@@ -58,7 +58,7 @@ namespace McKM.Tests
         {
             // A null stream is rejected before anything is written, so no partial version block is
             // left behind.
-            if (stream == null) return hresult.E_INVALIDARG;
+            if (stream == null) return hresult.e_InvalidArg;
 
             // данные
 
@@ -70,13 +70,13 @@ namespace McKM.Tests
 
             // конец сериализации
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         // десериализация
         public override hresult read(McStream stream)
         {
             if (stream == null)
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
 
             short mj, mn;
 
@@ -84,24 +84,24 @@ namespace McKM.Tests
             // версия класса
 
             if (!stream.GetVersion(out mj, out mn))
-                return hresult.E_MC_BADDATAVERSION;
+                return hresult.e_Fail;
 
             // Only major version 1 is accepted; any minor version is read the same way, so new
             // fields need a major bump or a minor-aware branch.
             if (mj != 1)
-                return hresult.E_MC_BADDATAVERSION;
+                return hresult.e_Fail;
 
             // A failure inside the base data is reported as a bad data version rather than passed
             // through.
             if (base.read(stream).IsFailure())   // данные базового примитива
-                return hresult.E_MC_BADDATAVERSION;
+                return hresult.e_Fail;
 
             // A missing block end means the stream was not consumed exactly as written, so the
             // object is refused.
             if (!stream.ReadVersionBlockEnd())
-                return hresult.E_FAIL;         // объект не может быть считан
+                return hresult.e_Fail;         // объект не может быть считан
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         //-----------------------------------------------------------------------------------------------
         // С помощью этого метода можно предотвратить добавление примитива в базу данных
@@ -112,7 +112,7 @@ namespace McKM.Tests
             // An entity that already belongs to a document is not placed again; S_FALSE signals
             // that nothing was done.
             if (!this.DbEntity.DocumentID.IsNull)
-                return hresult.S_FALSE;
+                return hresult.s_False;
 
             return base.PlaceObject(PlaceFlags.None);
         }
@@ -137,7 +137,7 @@ namespace McKM.Tests
         /// </summary>
         private hresult read_ext_table(McStream s)
         {
-            hresult res = hresult.E_FAIL;
+            hresult res = hresult.e_Fail;
             // If the lock cannot be taken, nothing is read and E_FAIL is returned.
             if (m_NativeExtEnt.LockMethodInExtention("onRead"))
                 try
@@ -148,7 +148,7 @@ namespace McKM.Tests
                 }
                 catch
                 {
-                    res = hresult.E_FAIL;
+                    res = hresult.e_Fail;
                 }
                 finally
                 {
@@ -221,17 +221,17 @@ namespace McKM.Tests
         {
             // A null context is refused; otherwise nothing is read, so the object has no persisted
             // state.
-            if (info == null) return hresult.E_INVALIDARG;
+            if (info == null) return hresult.e_InvalidArg;
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         /// <summary>Сериализация</summary>
         /// <param name="info">информация о сериализованном контексте</param>
         public override hresult OnMcSerialization(McSerializationInfo info)
         {
-            if (info == null) return hresult.E_INVALIDARG;
+            if (info == null) return hresult.e_InvalidArg;
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         /// <summary>Преобразование системы координат</summary>
         /// <param name="tfm">матрица преобразования</param>

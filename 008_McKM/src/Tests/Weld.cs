@@ -437,7 +437,7 @@ namespace McKM.Tests
 
       S.WriteVersionBlockEnd();
 
-      return hresult.e_OK;
+      return hresult.s_Ok;
     }
 
     public hresult read( McStream S )
@@ -445,36 +445,36 @@ namespace McKM.Tests
       short majorVersion, minorVersion;
 
       if( !S.GetVersion( out majorVersion, out minorVersion ) )
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
 
       if( majorVersion != 1 )
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
 
       EntityGeometry savedGeom;
 
       if( !S.GetGeomEnt( out savedGeom ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       // Geometry that is not a NURBS curve is read back as null.
       mWeldGeom = savedGeom.AsCurve() as NurbCurve3d;
 
       if( !S.GetDouble( out mWidth ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       if( !S.GetInt( out int type ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       mType = (WeldType)type;
 
       if( !S.GetInt( out mId ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       double Lower, Upper;
       if( !S.GetDouble( out Lower ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       if( !S.GetDouble( out Upper ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       if( Lower > Upper ) 
         mTempInterval = null;
@@ -483,30 +483,30 @@ namespace McKM.Tests
 
       McObjectId id = new McObjectId();
       if( !S.GetId( ref id ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       mSurfEnt1 = Mc3D.Service.GetFEVGeometry( id );
 
       if( !S.GetId( ref id ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       mSurfEnt2 = Mc3D.Service.GetFEVGeometry( id );
 
       if( !S.GetId( ref id ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       mCurvEnt1 = Mc3D.Service.GetFEVGeometry( id );
 
 
       if( !S.GetId( ref id ) )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
       mCurvEnt2 = Mc3D.Service.GetFEVGeometry( id );
 
       if( !S.ReadVersionBlockEnd() )
-        return hresult.e_HANDLE;
+        return hresult.e_InvalidArg;
 
-      return hresult.e_OK;
+      return hresult.s_Ok;
     }
 
     public bool SupportMcStreamSerialization()

@@ -3058,7 +3058,7 @@ namespace McKM.UI
                     var kmView = prj.CreateView(groupOfCreatedView, Command_ViewType, Plane3d.XYPlane, null, activeObjectGroupProjType);
                     if (kmView != null)
                     {
-                        if (kmView.PlaceObject() == hresult.e_ok)
+                        if (kmView.PlaceObject() == hresult.s_Ok)
                         {
                             Group_SetActive();
                         }

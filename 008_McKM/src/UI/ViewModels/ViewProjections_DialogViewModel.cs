@@ -938,7 +938,7 @@ namespace McKM.UI.ViewModels {
     /// Returns the template's write result, or E_FAIL when there is no template.
     /// </summary>
     private hresult write(Pelvira.McStream stream) {
-      var hResMain = hresult.E_FAIL;
+      var hResMain = hresult.e_Fail;
 
       if (m_ProjectionSetupTemplate != null) {
         hResMain = m_ProjectionSetupTemplate.write(stream);
@@ -953,7 +953,7 @@ namespace McKM.UI.ViewModels {
     /// the properties.
     /// </summary>
     private hresult read(Pelvira.McStream stream) {
-      var hResMain = hresult.E_FAIL;
+      var hResMain = hresult.e_Fail;
 
       if (m_ProjectionSetupTemplate != null) {
         hResMain = m_ProjectionSetupTemplate.read(stream);
@@ -961,7 +961,7 @@ namespace McKM.UI.ViewModels {
           return hResMain;
         }
       }
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
 
     #endregion ProjectionsSetupTemplate
