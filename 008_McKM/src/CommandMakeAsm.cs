@@ -534,9 +534,9 @@ namespace McKM
 			InputResult res = jig.GetPoint("Выберите вид из активной сбоки");
 			// The "N" command keeps bCreateSubGroup true. A click selects the highlighted view,
 			// and any other result cancels.
-			if (res.Result == InputResult.ResultCode.UserCommand)
+			if (res.Result == InputResult.ResultCode.Command)
 				bCreateSubGroup = true;
-			else if (res.Result == InputResult.ResultCode.MouseClick || res.Result == InputResult.ResultCode.Point)
+			else if (res.Result == InputResult.ResultCode.Normal || res.Result == InputResult.ResultCode.Normal)
 			{
 				view = selView;
 				group = activeGroup;
@@ -657,12 +657,12 @@ namespace McKM
 			{
 				InputResult pt = jig.GetPoint(sQueryCaption);
 				// A keyword result cancels placement and the method returns false.
-				if (pt.Result == InputResult.ResultCode.KeyWord)
+				if (pt.Result == InputResult.ResultCode.Command)
 				{
 					TG.HideAll();
 					return false;
 				}
-				if (pt.Result == InputResult.ResultCode.UserCommand)
+				if (pt.Result == InputResult.ResultCode.Command)
 				{
 					bool bMove = true;
 					var cmd = jig.GetCommand();

@@ -500,7 +500,7 @@ namespace McKM
                     }
 
                     // вращение вокруг начальной системы в начале координат
-                    Matrix3d rot = Matrix3d.Rotation(Util.A2R(partSettings.m_rRotation), Vector3d.ZAxis, Point3d.Origin);
+                    Matrix3d rot = Matrix3d.Rotation(Util.AtoR(partSettings.m_rRotation), Vector3d.ZAxis, Point3d.Origin);
                     // смещения выполняются без учета уже заныслванного вращения
                     Matrix3d moveX = Matrix3d.Displacement(Vector3d.XAxis * partSettings.m_rOffsetX);
                     Matrix3d moveY = Matrix3d.Displacement(Vector3d.YAxis * partSettings.m_rOffsetY);
@@ -539,9 +539,9 @@ namespace McKM
                 {
                     apt1 = bbox.GetMinimumPoint();
                     apt2 = bbox.GetMaximumPoint();
-                    double maxx = Util.max(Math.Abs(apt1.X), Math.Abs(apt2.X));
-                    double maxy = Util.max(Math.Abs(apt1.Y), Math.Abs(apt2.Y));
-                    double max = Util.max(maxx, maxy);
+                    double maxx = Util.Max(Math.Abs(apt1.X), Math.Abs(apt2.X));
+                    double maxy = Util.Max(Math.Abs(apt1.Y), Math.Abs(apt2.Y));
+                    double max = Util.Max(maxx, maxy);
                     // The axis half-length is the largest absolute extent plus 25%, kept equal on
                     // X and Y so the axes cross at the origin and frame the whole section.
                     // Example: a box from (-20,-5) to (40,10) gives max 40, so both axes run from

@@ -445,11 +445,11 @@ namespace McKM
           entInfo = inputJig.GetPoint();
         }
         while ((int)entInfo.Result != (int)InputResult.ResultCode.Cancel
-                && ((int)entInfo.Result != (int)InputResult.ResultCode.Keyword
-                && (int)entInfo.Result != (int)InputResult.ResultCode.Last));
+                && ((int)entInfo.Result != (int)InputResult.ResultCode.Command
+                && (int)entInfo.Result != (int)InputResult.ResultCode.Enter));
 
         // Closing the dialog without Enter counts as cancel unless the prompt ended with Last.
-        bool dialogWasCanceled = !view.IsClosedOnEnter && !((int)entInfo.Result == (int)InputResult.ResultCode.Last);
+        bool dialogWasCanceled = !view.IsClosedOnEnter && !((int)entInfo.Result == (int)InputResult.ResultCode.Enter);
         if (!isEditDialogClosed)
         {
           view.Close();
@@ -1241,9 +1241,9 @@ namespace McKM
           if (inputJigFace == null)
           {
             inputJigFace = new InputJig { For3d = true };
-            inputJigFace.AutoSnap = AutoSnapMode.None;
+            inputJigFace.AutoSnap = AutoSnapMode.Off;
             inputJigFace.SnapMode = OsnapModeMask.None;
-            inputJigFace.SnapOverrideMode = InputJig.OsnapOverrideMode.Supplement;
+            inputJigFace.SnapOverrideMode = InputJig.OsnapOverrideMode.Add;
             inputJigFace.SnapMode3D = Osnap3dModeMask.None;
             inputJigFace.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.ObjectCenter;
             inputJigFace.ExcludeObjects(profIDs);
@@ -1429,7 +1429,7 @@ namespace McKM
           iOption = optCanceled;
           break;
         }
-        else if (input.Result == InputResult.ResultCode.Keyword)
+        else if (input.Result == InputResult.ResultCode.Command)
         { //Биться до корректного ввода!
           // Changing the option resets point entry.
           iOption = inputJig.GetCommand().CommandID;
@@ -2719,9 +2719,9 @@ namespace McKM
         //якорная точка на плоскости вычисляется не по центру исходного профиля с осью, занкнутой по X,
         //а соответственно опоре плиты - конца или габарита по X/Y сечения профиля в зависимости от того как он построен
         //снапы
-        inputJig.AutoSnap = Pelvira.DatabaseServices.AutoSnapMode.None;
+        inputJig.AutoSnap = Pelvira.DatabaseServices.AutoSnapMode.Off;
         inputJig.SnapMode = OsnapModeMask.None;
-        inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Supplement;
+        inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Add;
         inputJig.SnapMode3D = Osnap3dModeMask.None;
         inputJig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.ObjectCenter;
         inputJig.MouseMove +=
@@ -3163,11 +3163,11 @@ namespace McKM
               {
                 throw new OperationCanceledException();
               }
-              else if (nRes == InputResult.ResultCode.Last)
+              else if (nRes == InputResult.ResultCode.Enter)
               {
                 break;
               }
-              else if (nRes == InputResult.ResultCode.Keyword)
+              else if (nRes == InputResult.ResultCode.Command)
               {
                 int nOption = inputJig.GetCommand().CommandID;
                 // A level-1 keyword leaves the Location loop and switches the outer menu. Any
@@ -3316,7 +3316,7 @@ namespace McKM
 
           if (bUseHotkeys)
           {
-            inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Supplement;
+            inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Add;
             inputJig.SnapMode = OsnapModeMask.Perpendicular;
             inputJig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.ObjectCenter;
             inputJig.SnapMode3D = Osnap3dModeMask.None;
@@ -3329,7 +3329,7 @@ namespace McKM
           {
             throw new OperationCanceledException();
           }
-          else if (cmdOption == InputResult.ResultCode.Keyword)//Биться до корректного ввода!
+          else if (cmdOption == InputResult.ResultCode.Command)//Биться до корректного ввода!
           {
             iOption = inputJig.GetCommand().CommandID;
             bUseHotkeys = true;

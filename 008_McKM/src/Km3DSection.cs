@@ -911,7 +911,7 @@ namespace McKM
             Point3d intersPt = default(Point3d);
             // When the ray runs parallel to the plane, the end is left unchanged for this mouse
             // move.
-            if (!((PlaneEnt3d)plane).IntersectWith((LineEnt3d)new Line3d(args.Point, lookDir), ref intersPt))
+            if (!((PlaneEnt3d)plane).IntersectWith((LineEnt3d)new Line3d(args.Point, lookDir), out intersPt))
                 return;
             TransformEndPnt(intersPt, ucs);
         }
@@ -1211,7 +1211,7 @@ namespace McKM
                 return hresult.e_Fail;
             if (!stream.GetId(ref m_srcViewID_guid))
                 return hresult.e_Fail;
-            if (!stream.GetString(ref m__strID))
+            if (!stream.GetString(out m__strID))
                 return hresult.e_Fail;
             // During undo the stored copy-source id is replaced by this object's own id, so a
             // later AfterCopy does not resolve to a stale source.
@@ -1223,7 +1223,7 @@ namespace McKM
             // Minor version 0 streams end before the presentation type, so m_presentType keeps its
             // field default of Exact when reading them.
             if (minor > 0)
-                stream.GetEnumerable<SectionPresentType>(ref m_presentType);
+                stream.GetEnumerable<SectionPresentType>(out m_presentType);
             if (!stream.ReadVersionBlockEnd())
                 return hresult.e_Fail;
             return hresult.s_Ok;

@@ -87,7 +87,7 @@ namespace McKM
                 {
                     pt = e.RawPoint;
                     if (axis != null)
-                        new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, ref pt, KmUtil.Tol);
+                        new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, out pt, KmUtil.Tol);
                 }
 
                 Vector3d vectDir = pt - ptStart;
@@ -106,7 +106,7 @@ namespace McKM
                 input.MouseMove = mouseMove;
                 inputResult = input.GetDistance(string.Format("{0} ({1})", prompt, defValue), ptStart);
                 input.MouseMove = oldMouseMove;
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
@@ -120,14 +120,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -200,7 +200,7 @@ namespace McKM
                 input.MouseMove = oldMouseMove;
                 tg.Clear();
 
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     // Cделали чего-то в меню
                     string cmd = input.GetCommand().UserInput;
@@ -225,14 +225,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -292,7 +292,7 @@ namespace McKM
                 if (snapedToObject)
                     pt = axis.ClosestPointTo(e.Point);
                 else
-                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, ref pt, KmUtil.Tol);
+                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, out pt, KmUtil.Tol);
 
                 Vector3d vectDir1st = pt - ptStart;
                 // The distance from ptStart is positive past ptStart toward ptEnd. The distance
@@ -325,9 +325,9 @@ namespace McKM
 
             if (inputResult.Result == InputResult.ResultCode.Cancel)
                 return InputCancel;
-            else if (inputResult.Result != InputResult.ResultCode.EmptyValue)
+            else if (inputResult.Result != InputResult.ResultCode.Enter)
             {
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
@@ -335,7 +335,7 @@ namespace McKM
                     else
                         KmUtil.ObjectToDouble(cmd, out distance);
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     return input.GetCommand().CommandID; // Unknown command (trak jig hook)
             }
 
@@ -405,7 +405,7 @@ namespace McKM
 
                 Point3d pt = ptStart, pt2d = e.RawPoint;
                 if (bCalcDistances)
-                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, ref pt, KmUtil.Tol);
+                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, out pt, KmUtil.Tol);
 
                 double rDistance1st = 0.0, rDistance2nd = 0.0;
                 if (bCalcDistances)
@@ -441,7 +441,7 @@ namespace McKM
                 inputResult = input.GetPoint(prompt + " (" + defValue + ")");
                 input.MouseMove = oldMouseMove;
 
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
@@ -455,14 +455,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -520,7 +520,7 @@ namespace McKM
                     Vector3d normalVector = localVector1.CrossProduct(localVector2);
                     normalVector = normalVector.GetNormal();
 
-                    rAngle = Util.R2A(localVector1.GetAngleTo(localVector2, normalVector));
+                    rAngle = Util.RtoA(localVector1.GetAngleTo(localVector2, normalVector));
 
                     if (callback != null)
                         callback(rAngle);
@@ -549,7 +549,7 @@ namespace McKM
 
                 tg.Clear();
 
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (!string.IsNullOrEmpty(cmd))
@@ -575,14 +575,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -988,7 +988,7 @@ namespace McKM
 
                 if (inputResult.Result == InputResult.ResultCode.Cancel)
                     ret = InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     EntityGeometry topoSolid = Mc3D.Service.GetFEVGeometry(inputResult.ObjectId);
                     // A pick with no face-edge-vertex geometry is ignored and the prompt repeats.
@@ -998,7 +998,7 @@ namespace McKM
                     geometry = topoSolid;
                     ret = InputOK;
                 }
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     // Checking [Enter] and [Shift]+[Enter] keys
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
@@ -1008,7 +1008,7 @@ namespace McKM
                     else
                         continue;
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     ret = input.GetCommand().CommandID; // Unknown command (trak jig hook)
                 // Every branch except the two continues ends the loop. Other result codes leave
                 // ret at 0.
@@ -1120,7 +1120,7 @@ namespace McKM
                         {
                             input.AutoSnap = AutoSnapMode.Off;
                             input.SnapMode = OsnapModeMask.None;
-                            input.SnapOverrideMode = InputJig.OsnapOverrideMode.Snap;
+                            input.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
                             input.SnapMode3D = Osnap3dModeMask.None;
                             // Face mode turns off 2D snaps and allows only 3D face snapping, so
                             // picks land on planar faces.
@@ -1161,7 +1161,7 @@ namespace McKM
                             sPrompt = McKM.Resources.Strings.Specify3rdPointOfThePlain_Prompt;
 
                         inputResult = input.GetPoint(sPrompt);
-                        if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                        if (inputResult.Result == InputResult.ResultCode.Command)
                         {
                             points[iPoint] = inputResult.Point;
                             if (iCommand == 2)
@@ -1204,14 +1204,14 @@ namespace McKM
                         }
                         else if (inputResult.Result == InputResult.ResultCode.Cancel)
                             iCommand = InputCancel;
-                        else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                        else if (inputResult.Result == InputResult.ResultCode.Enter)
                         {
                             if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                                 iCommand = InputDone;
                             else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                                 iCommand = InputOK;
                         }
-                        else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                        else if (inputResult.Result == InputResult.ResultCode.Command)
                             iCommand = input.GetCommand().CommandID;
                     }
                     break;
@@ -1417,11 +1417,11 @@ namespace McKM
             do
             {
                 inputResult = input.GetPoint(prompt);
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                     ret = InputOK;
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     ret = InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     // Checking [Enter] and [Shift]+[Enter] keys
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)

@@ -186,7 +186,7 @@ namespace McKM
 
             if (subver >= 1)
             {
-                if (!S.GetId(out m_modelID))
+                if (!S.GetId(ref m_modelID))
                     return false;
             }
 

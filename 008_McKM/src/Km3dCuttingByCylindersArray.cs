@@ -130,7 +130,7 @@ namespace McKM
                     return hresult.e_Fail;
                 // The field order here must match write exactly: radius delta, enabled, shape,
                 // oval length, rotation.
-                if (!stream.GetEnumerable(ref _shape))
+                if (!stream.GetEnumerable(out _shape))
                     return hresult.e_Fail;
                 if (!stream.GetDouble(out _ovalLng))
                     return hresult.e_Fail;
@@ -372,11 +372,11 @@ namespace McKM
             polyline.Points.Add(c + r);
             polyline.Points.Add(polyline.Points.FirstPoint);
             //
-            var bulge = Math.Tan(Util.A2R(45));
+            var bulge = Math.Tan(Util.AtoR(45));
             polyline.Segments.SetBulgeAt(1, bulge);
             polyline.Segments.SetBulgeAt(3, bulge);
             if (!Util.FEQ(rRotation, 0))
-                polyline.TransformBy(Matrix3d.Rotation(Util.A2R(rRotation), Vector3d.ZAxis, Point3d.Origin));
+                polyline.TransformBy(Matrix3d.Rotation(Util.AtoR(rRotation), Vector3d.ZAxis, Point3d.Origin));
 
             return polyline;
         }

@@ -268,7 +268,7 @@ namespace McKM
                 if (result.Result == InputResult.ResultCode.Cancel)
                     return false;
 
-                if (result.Result == InputResult.ResultCode.Input)
+                if (result.Result == InputResult.ResultCode.Normal)
                 {
                     Offset = result.Value;
                     cutObject.Update();
@@ -441,7 +441,7 @@ namespace McKM
             if (iMajor != 1)
                 return hresult.e_Fail;
             //
-            if (!info.GetValue("CuttingObjectId", ref _cuttingObjectId))
+            if (!info.GetValue("CuttingObjectId", out _cuttingObjectId))
                 return hresult.e_Fail;
             KmExpressionPropertyContainer offsetProp = new KmExpressionPropertyContainer();
             if (!info.GetObject("OffsetExpr", offsetProp, typeof(KmExpressionPropertyContainer)))

@@ -128,8 +128,8 @@ namespace McKM
         // Угол наклона плоскости (относительно секущей оси, в радианах)
         public double CutAngleInRadians
         {
-            get { return Util.A2R(CutAngle); }
-            set { CutAngle = Util.R2A(value); }
+            get { return Util.AtoR(CutAngle); }
+            set { CutAngle = Util.RtoA(value); }
         }
 
         // Смещение
@@ -168,8 +168,8 @@ namespace McKM
         // Угол поворота плоскости вокруг секущей оси (в радианах)
         public double RotationAngleInRadians
         {
-            get { return Util.A2R(RotationAngle); }
-            set { RotationAngle = Util.R2A(value); }
+            get { return Util.AtoR(RotationAngle); }
+            set { RotationAngle = Util.RtoA(value); }
         }
 
         // Показывать grip-ы
@@ -244,13 +244,13 @@ namespace McKM
         // Переводит градусы в радианы
         public static double DegreesToRadians(double rAngle)
         {
-            return Util.A2R(NormalizeDegrees(rAngle));
+            return Util.AtoR(NormalizeDegrees(rAngle));
         }
 
         // Переводит радианы в градусы
         public static double RadiansToDegrees(double rAngle)
         {
-            return Util.R2A(NormalizeRadians(rAngle));
+            return Util.RtoA(NormalizeRadians(rAngle));
         }
 
         // Возвращает секущую плоскость
@@ -394,7 +394,7 @@ namespace McKM
 
             // The plane is intersected with the element axis through the section centre; no
             // intersection means the plane runs along the element.
-            if (!newPlane.IntersectWith(new Line3d(ptBase, Vector3d.ZAxis), ref ptIntersect))
+            if (!newPlane.IntersectWith(new Line3d(ptBase, Vector3d.ZAxis), out ptIntersect))
             {
                 if (useAddParams)
                 {
@@ -466,7 +466,7 @@ namespace McKM
 
             // The high-Y edge depth is found first because the extra tilt below is applied about
             // that point, so only the low-Y depth changes with it.
-            if (!new Line3d(maxPt, Vector3d.ZAxis).IntersectWith(newPlane, ref maxPt))
+            if (!new Line3d(maxPt, Vector3d.ZAxis).IntersectWith(newPlane, out maxPt))
             {
                 return false;
             }
@@ -478,7 +478,7 @@ namespace McKM
                 newPlane.TransformBy(Matrix3d.Rotation(cutFromEnd ? -rAngle : rAngle, -Vector3d.XAxis, maxPt));
             }
 
-            if (!new Line3d(minPt, Vector3d.ZAxis).IntersectWith(newPlane, ref minPt))
+            if (!new Line3d(minPt, Vector3d.ZAxis).IntersectWith(newPlane, out minPt))
             {
                 return false;
             }
@@ -1069,7 +1069,7 @@ namespace McKM
                                 DepthOfCut2 = dDepth;
                                 if (bReset2Depth)
                                 {
-                                    if (inputResult == null || inputResult.Result == InputResult.ResultCode.resultClear)
+                                    if (inputResult == null || inputResult.Result == InputResult.ResultCode.Enter)
                                     {
                                         DepthOfCut2 = Double.NaN;
                                     }
@@ -1220,7 +1220,7 @@ namespace McKM
                                 CutAngle = dAngle;
                                 if (bReset2Depth)
                                 {
-                                    if (inputResult == null || inputResult.Result == InputResult.ResultCode.resultClear)
+                                    if (inputResult == null || inputResult.Result == InputResult.ResultCode.Enter)
                                     {
                                         DepthOfCut2 = Double.NaN;
                                     }
@@ -1243,13 +1243,13 @@ namespace McKM
 
                         InputResult inputResult = input.GetPoint(Cutting3dStrings.Cut_WaitForMouseClickOrEnter_Prompt);
 
-                        if (inputResult.Result == InputResult.ResultCode.resultCancel)
+                        if (inputResult.Result == InputResult.ResultCode.Cancel)
                         {
                             // -3 ends the outer loop as a cancel, so the method returns false; a
                             // plain click or Enter finishes with true.
                             iEditOption = -3;
                         }
-                        else if (inputResult.Result == InputResult.ResultCode.resultCommand)
+                        else if (inputResult.Result == InputResult.ResultCode.Command)
                         {
                             iEditOption = input.GetCommand().CommandID;
                         }
@@ -1297,11 +1297,11 @@ namespace McKM
             while (true)
             {
                 inputResult = input.SelectObject(McKM.Resources.Cutting3dStrings.Cut_SelectCuttingObject_Prompt);
-                if (inputResult.Result == InputResult.ResultCode.resultCancel)
+                if (inputResult.Result == InputResult.ResultCode.Cancel)
                 {
                     return false;
                 }
-                else if (inputResult.Result == InputResult.ResultCode.resultOk)
+                else if (inputResult.Result == InputResult.ResultCode.Normal)
                 {
                     break;
                 }
@@ -1330,11 +1330,11 @@ namespace McKM
             // Запрашиваем смещение
             double dOffset = 0;
             inputResult = input.GetDistance(McKM.Resources.Cutting3dStrings.Cut_SpecifyOffsetFromPlane_Prompt);
-            if (inputResult.Result == InputResult.ResultCode.resultCancel)
+            if (inputResult.Result == InputResult.ResultCode.Cancel)
             {
                 return false;
             }
-            else if (inputResult.Result != InputResult.ResultCode.resultClear)
+            else if (inputResult.Result != InputResult.ResultCode.Enter)
             {
                 dOffset = inputResult.Value;
             }
@@ -1423,13 +1423,13 @@ namespace McKM
                 }
 
                 InputResult result = input.GetPoint(prompt);
-                if (result.Result == InputResult.ResultCode.resultCancel)
+                if (result.Result == InputResult.ResultCode.Cancel)
                 {
                     tg.HideAll();
 
                     return false;
                 }
-                else if (result.Result == InputResult.ResultCode.resultOk)
+                else if (result.Result == InputResult.ResultCode.Normal)
                 {
                     pts[i] = result.Point;
                     ++i;
@@ -1458,7 +1458,7 @@ namespace McKM
                         break;
                     }
                 }
-                else if (result.Result == InputResult.ResultCode.resultCommand)
+                else if (result.Result == InputResult.ResultCode.Command)
                 {
                     mode = input.GetCommand().CommandID;
                     commands.State(-1, mode);
@@ -1964,7 +1964,7 @@ namespace McKM
 
             // Читаем параметры
             _cutFromEnd = false;
-            if (!info.GetValue("CuttingObjectId", ref _cuttingObjectId))
+            if (!info.GetValue("CuttingObjectId", out _cuttingObjectId))
             {
                 return hresult.e_Fail;
             }
@@ -2186,7 +2186,7 @@ namespace McKM
                     arc.TransformBy(inversedRotTransform);
                     arc.TransformBy(_objectInfo.Tfm);
                     _ig.Show("RotationAngleArc", new EntityGeometry(arc) { Color = color1, Weight = iSize1 });
-                    _ig.ShowText("RotationAngleText", Util.ObjectToString(Math.Round(Util.R2A(rRotAngleRad), 2)), arc.MidPoint, viewDirection);
+                    _ig.ShowText("RotationAngleText", Util.ObjectToString(Math.Round(Util.RtoA(rRotAngleRad), 2)), arc.MidPoint, viewDirection);
                 }
                 else
                 {
@@ -2228,7 +2228,7 @@ namespace McKM
                     arc.TransformBy(_objectInfo.Tfm);
                     _ig.Show("CutAngleArc", new EntityGeometry(arc) { Color = color, Weight = iSize });
 
-                    _ig.ShowText("CutAngleText", Util.ObjectToString(Math.Round(Util.R2A(rCutAngleRad), 2)), arc.MidPoint, viewDirection);
+                    _ig.ShowText("CutAngleText", Util.ObjectToString(Math.Round(Util.RtoA(rCutAngleRad), 2)), arc.MidPoint, viewDirection);
                 }
                 else
                 {

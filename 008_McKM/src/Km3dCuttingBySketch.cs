@@ -410,7 +410,7 @@ namespace McKM
 				{
 					return false;
 				}
-				else if (result.Result == InputResult.ResultCode.Ok &&
+				else if (result.Result == InputResult.ResultCode.Normal &&
 					result.ObjectId != objToCutId)
 				{
 					CSObjectId = result.ObjectId;
@@ -441,7 +441,7 @@ namespace McKM
 
 					comand.Complete();
 					result = jig.GetDistance($"{Cutting3dStrings.Cut_SpecifyOffsetFromSketch_Prompt}({Offset})");
-					if (result.Result == InputResult.ResultCode.Ok)
+					if (result.Result == InputResult.ResultCode.Normal)
 					{
 						Offset = result.Value;
 						dbEnt?.Update();
@@ -451,11 +451,11 @@ namespace McKM
 					{
 						return false;
 					}
-					else if (result.Result == InputResult.ResultCode.Done)
+					else if (result.Result == InputResult.ResultCode.Normal)
 					{
 						break;
 					}
-					else if (result.Result == InputResult.ResultCode.Other)
+					else if (result.Result == InputResult.ResultCode.Cancel)
 					{
 						comand.Reset();
 						comand.Complete();
@@ -464,7 +464,7 @@ namespace McKM
 						{
 							return false;
 						}
-						else if (result.Result == InputResult.ResultCode.Ok)
+						else if (result.Result == InputResult.ResultCode.Normal)
 						{
 							Depth = result.Value;
 							dbEnt?.Update();
@@ -684,7 +684,7 @@ namespace McKM
 			// This format has a single major version, 1; Depth is not part of it and stays at its
 			// default.
 			_sketch = new EntityGeometry();
-			if (!info.GetValue("CSObjectId", ref this._CSObjectId))
+			if (!info.GetValue("CSObjectId", out this._CSObjectId))
 			{
 				return hresult.e_Fail;
 			}

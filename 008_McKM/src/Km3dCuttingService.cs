@@ -537,7 +537,7 @@ namespace McKM
 				for (i = 0; i < count; i++)
 				{
 					// считываем тип вырезания
-					stream.GetEnumerable(ref curKMCutType);
+					stream.GetEnumerable(out curKMCutType);
 
 					// создаем вырезание
 					Km3dCuttingTool tool = Km3dCuttingTool.CreateByType(curKMCutType);

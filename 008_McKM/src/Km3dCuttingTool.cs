@@ -319,7 +319,7 @@ namespace McKM
 					inputResult = jig.SelectObject(prompt);
 					if (inputResult.Result == InputResult.ResultCode.Cancel)
 						return false;
-				} while (inputResult.Result != InputResult.ResultCode.Ok);
+				} while (inputResult.Result != InputResult.ResultCode.Normal);
 				objectToCutId = inputResult.ObjectId;
 
 				jig.SelectionAddFilter = null;
@@ -444,7 +444,7 @@ namespace McKM
 			}
 
 			// идентификатор вырезания
-			if (!info.GetValue("ID", ref m_ID))
+			if (!info.GetValue("ID", out m_ID))
 			{
 				return CmtErrorCode.E_UNEXPECTED;
 			}
@@ -454,7 +454,7 @@ namespace McKM
 				return CmtErrorCode.E_UNEXPECTED;
 			}
 			// идентификатор объединения по которому создано вырезание
-			if (!info.GetValue("JointID", ref m_IdJoint3d))
+			if (!info.GetValue("JointID", out m_IdJoint3d))
 			{
 				return CmtErrorCode.E_UNEXPECTED;
 			}

@@ -579,7 +579,7 @@ namespace McKM {
                 var p__o = grip.Position;
                 Line3d axisLightDir = new Line3d(p__o, Vector3d.YAxis.TransformBy(tfm));
                 Point3d intersecPt = default;
-                ((Curve3d)new Line3d(grip.Position + offset, normal)).ClosestPointTo((Curve3d)axisLightDir, ref intersecPt, KmUtil.Tol);
+                ((Curve3d)new Line3d(grip.Position + offset, normal)).ClosestPointTo((Curve3d)axisLightDir, out intersecPt, KmUtil.Tol);
                 offset = intersecPt - grip.Position;
                 // преобразовываем в lcs
                 var offsetInLcs = offset.TransformBy(invTfm);
@@ -687,7 +687,7 @@ namespace McKM {
             Point3d tmpPnt = default;
             // The cursor ray along the look direction is cut with the cube's horizontal plane. If
             // the ray misses the plane, the drag is ignored.
-            if (!plane.IntersectWith(new Line3d(p__o, dirProj), ref tmpPnt)) {
+            if (!plane.IntersectWith(new Line3d(p__o, dirProj), out tmpPnt)) {
                 return;
             }
             Point3d resultPoint = ((Curve3d)axisLightDir).ClosestPointTo(tmpPnt, KmUtil.Tol);
@@ -1040,7 +1040,7 @@ namespace McKM {
                     // через выбранные объекты.
                     List<McObjectId> selIds = new List<McObjectId>();
                     InputResult.ResultCode rc = jig.SelectObjects(Resources.Strings.SelectObjects, ref selIds);
-                    if (rc == InputResult.ResultCode.KeyWord) {
+                    if (rc == InputResult.ResultCode.Command) {
                         // выбираем другой способ.
                         iCommand = jig.GetCommand().CommandID;
                         continue;
@@ -1098,7 +1098,7 @@ namespace McKM {
                 res = jig.GetPoint(Resources.Strings.SpecifyFirstPoint);
                 // Only a keyword switches the input mode; any other result leaves the loop and is
                 // checked below.
-                if (res.Result != InputResult.ResultCode.KeyWord)
+                if (res.Result != InputResult.ResultCode.Command)
                     break;
                 // обработка меню справа.
                 iCommand = jig.GetCommand().CommandID;
@@ -1422,7 +1422,7 @@ namespace McKM {
             Point3d intersecPnt = default;
             foreach (var p in GetPnts4RayTest(objIns)) {
                 //// для каждой точки (по 3-м из 3-х формата) выбираем её на грани у экрана.
-                if (planeVC.IntersectWith(new Line3d(p, viewCubeDir), ref intersecPnt)) {
+                if (planeVC.IntersectWith(new Line3d(p, viewCubeDir), out intersecPnt)) {
                     // A distance of zero can't be beaten, so testing stops.
                     if (KmUtil.Equ(dDZo, 0)) // если минимал найден, все.
                         break;
@@ -1455,7 +1455,7 @@ namespace McKM {
             Line3d lineThroughBndBlock = new Line3d(bnd.Center, viewCubeDir);
             var plane = (Plane3d)Plane3d.XYPlane.TransformBy(viewCubeTfm);
             Point3d intersecPnt = default;
-            if (plane.IntersectWith(lineThroughBndBlock, ref intersecPnt))
+            if (plane.IntersectWith(lineThroughBndBlock, out intersecPnt))
                 dRes = bnd.DistanceTo(intersecPnt);
             // Returns 0 when the line misses the plane or geom is null.
             return Math.Abs(dRes);
@@ -1474,7 +1474,7 @@ namespace McKM {
             Line3d lineThroughBndBlock = new Line3d(bnd.Center, viewCubeDir);
             var plane = (Plane3d)Plane3d.XYPlane.TransformBy(viewCubeTfm);
             Point3d intersecPnt = default;
-            if (plane.IntersectWith(lineThroughBndBlock, ref intersecPnt))
+            if (plane.IntersectWith(lineThroughBndBlock, out intersecPnt))
                 dRes = bnd.DistanceTo(intersecPnt);
             return Math.Abs(dRes);
         }
@@ -2021,12 +2021,12 @@ namespace McKM {
             // Data of older versions lacks these trailing fields, so they keep their defaults:
             // present type Exact from onCreate, name from the field initializer, cube type
             // Section.
-            if (version >= 1)  if (!stream.GetEnumerable(ref m_presentType)) return hresult.e_Fail;
+            if (version >= 1)  if (!stream.GetEnumerable(out m_presentType)) return hresult.e_Fail;
             if (version >= 2)  if (!stream.GetString(out m_viewCubeName)) return hresult.e_Fail;
             // Reset before the guarded read so that objects from version 2 and earlier load as
             // Section even when this instance was reused.
             m_viewCubeType = eViewCubeType.Section;
-            if (version >= 3)  if (!stream.GetEnumerable(ref m_viewCubeType)) return hresult.e_Fail;
+            if (version >= 3)  if (!stream.GetEnumerable(out m_viewCubeType)) return hresult.e_Fail;
             #endregion
             // завершаем чтение данных объекта
             if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;

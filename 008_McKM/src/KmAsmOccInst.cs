@@ -1215,7 +1215,7 @@ namespace McKM
 
             m_IdsGeomsForObjOnPt = null;
             m_objIDForOriginPoint.GetObjectOfType<McDbEntity>().Highlight(false);
-            if (res.Result != InputResult.ResultCode.Ok)
+            if (res.Result != InputResult.ResultCode.Normal)
                 return hresult.e_Fail;
             return hresult.s_Ok;
         }
@@ -1408,7 +1408,7 @@ namespace McKM
             jig.ForceInputNumbers = true;
 
             InputResult jigResult = jig.GetPoint(Resources.Strings.Rf_SelectViewType);
-            if (jigResult.Result != InputResult.ResultCode.Ok)
+            if (jigResult.Result != InputResult.ResultCode.Normal)
             {
                 DbEntity.Erase();
                 return hresult.e_Fail;
@@ -4240,28 +4240,28 @@ namespace McKM
             if (iMajor != 1)
                 return hresult.e_NotImplemented;
 
-            if (!info.GetValue("IdHostView", ref m_IdHostView))
+            if (!info.GetValue("IdHostView", out m_IdHostView))
             {
                 return hresult.e_Fail;
             }
 
-            if (!info.GetValue("objForOnPt", ref m_objIDForOriginPoint))
+            if (!info.GetValue("objForOnPt", out m_objIDForOriginPoint))
             {
                 return hresult.e_Fail;
             }
 
-            if (!info.GetValue("IdGroup", ref m_IdSrcGroup))
+            if (!info.GetValue("IdGroup", out m_IdSrcGroup))
             {
                 return hresult.e_Fail;
             }
 
             //ID in which object is placed
-            if (!info.GetValue("viewID", ref m_viewSrcID))
+            if (!info.GetValue("viewID", out m_viewSrcID))
             {
                 return hresult.e_Fail;
             }
 
-            if (!info.GetValue("tfm", ref m_tfm))
+            if (!info.GetValue("tfm", out m_tfm))
             {
                 return hresult.e_Fail;
             }
@@ -4290,7 +4290,7 @@ namespace McKM
                 for (var i = 0; i < iLen; i++)
                 {
                     var id1 = "ObjID_" + i.ToString();
-                    if (!info.GetValue(id1, ref id))
+                    if (!info.GetValue(id1, out id))
                     {
                         return hresult.e_Fail;
                     }
@@ -4315,7 +4315,7 @@ namespace McKM
                     n = -1;
                     lgsm = -1;
                     var id1 = "IdObj_" + i.ToString();
-                    if (!info.GetValue(id1, ref id))
+                    if (!info.GetValue(id1, out id))
                     {
                         return hresult.e_Fail;
                     }
@@ -4366,27 +4366,27 @@ namespace McKM
                         Point3d ePnt = Point3d.Origin;
 
                         var id1 = "IdOj_" + i.ToString();
-                        if (!info.GetValue(id1, ref id))
+                        if (!info.GetValue(id1, out id))
                         {
                             return hresult.e_Fail;
                         }
                         id1 = "noteID_" + i.ToString();
-                        if (!info.GetValue(id1, ref id_note))
+                        if (!info.GetValue(id1, out id_note))
                         {
                             return hresult.e_Fail;
                         }
                         id1 = "inx_" + i.ToString();
-                        if (!info.GetValue(id1, ref inx))
+                        if (!info.GetValue(id1, out inx))
                         {
                             return hresult.e_Fail;
                         }
                         id1 = "sPnt_" + i.ToString();
-                        if (!info.GetValue(id1, ref sPnt))
+                        if (!info.GetValue(id1, out sPnt))
                         {
                             return hresult.e_Fail;
                         }
                         id1 = "ePnt_" + i.ToString();
-                        if (!info.GetValue(id1, ref ePnt))
+                        if (!info.GetValue(id1, out ePnt))
                         {
                             return hresult.e_Fail;
                         }
@@ -5076,7 +5076,7 @@ namespace McKM
             #region Note N deserializatione
             m_markContentType = AsmMarkContentType.SrcObjDesignation;
             m_isObjMarkNote = false;
-            if (!S.GetEnumerable<AsmMarkContentType>(ref m_markContentType))
+            if (!S.GetEnumerable<AsmMarkContentType>(out m_markContentType))
             {
                 return hresult.e_Fail;
             }

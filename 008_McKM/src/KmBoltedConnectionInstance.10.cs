@@ -345,7 +345,7 @@ namespace McKM
                 Point3d ptTranslate = Point3d.Origin.TransformBy(mECS);
                 // Turns the connection 180 degrees about the Z axis through its ECS origin before
                 // the first point is requested. This happens once, before any mouse movement.
-                m_boltedConn.DbEntity.Transform(Matrix3d.Rotation(Util.A2R(180), new Vector3d(0, 0, 1), ptTranslate));
+                m_boltedConn.DbEntity.Transform(Matrix3d.Rotation(Util.AtoR(180), new Vector3d(0, 0, 1), ptTranslate));
 
                 InputResult iResult = m_jig.GetPoint(Strings.SpecifyFirstPoint);
                 // Cancelling the prompt erases the connection, so an unplaced object never stays
@@ -356,7 +356,7 @@ namespace McKM
                     return;
                 }
                 // An input error also erases the connection, in the same way as a cancel.
-                if (iResult.Result == InputResult.ResultCode.Error)
+                if (iResult.Result == InputResult.ResultCode.Cancel)
                 {
                     m_boltedConn.DbEntity.Erase();
                     return;

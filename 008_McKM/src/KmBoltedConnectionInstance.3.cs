@@ -600,9 +600,9 @@ namespace McKM
 			S.GetUInt32(out uint flags);
 			m_StateFlags = (RfStateFlags)flags;
 			S.GetMatrix(ref this.m_tfm);
-			S.GetEnumerable(ref m_viewType3d); ;
+			S.GetEnumerable(out m_viewType3d); ;
 			IppDefinitionType defType = default;
-			S.GetEnumerable(ref defType);
+			S.GetEnumerable(out defType);
 			m_ippDefData = IppDefinitionData.Create(defType, this);
 			m_ippDefData.read(S);
 			S.GetMatrix(ref this.m_localPartMatrix);
@@ -611,7 +611,7 @@ namespace McKM
 			m_holeCuttersIds.AddRange(ids);
 			S.GetStream(ref m_jointSetStream);
 			S.GetBool(out m_bEnableHoles);
-			S.GetEnumerable(ref m_viewSide);
+			S.GetEnumerable(out m_viewSide);
 			S.GetString(out m__strID);
 			// A pure new-object read, as in copying, takes the new object's ID as its string ID
 			// instead of the stored one.
@@ -628,11 +628,11 @@ namespace McKM
 			{
 				//--version 1
 				S.GetMatrix(ref m_assocOffsetMatrix);
-				S.GetEnumerable(ref m_viewType2d);
+				S.GetEnumerable(out m_viewType2d);
 				S.GetInt(out var markType);
 				m_markType = (MarkNoteType)markType;
 				m_holeParams.read(S);
-				S.GetEnumerable(ref m_targetOvalHoles);
+				S.GetEnumerable(out m_targetOvalHoles);
 			}
 			else
 			{

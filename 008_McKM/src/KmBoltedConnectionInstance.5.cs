@@ -722,7 +722,7 @@ namespace McKM
             Point3d tempPt = Point3d.Origin;
             foreach (KeyValuePair<McObjectId, LineSeg3d> kvp in edges)
             {
-                if (plane.IntersectWith(kvp.Value, ref tempPt, KmUtil.Tol))
+                if (plane.IntersectWith(kvp.Value, out tempPt, KmUtil.Tol))
                 {
                     Vector3d v = tempPt - ptStart;
                     if (v.DotProduct(vDir) < 0)

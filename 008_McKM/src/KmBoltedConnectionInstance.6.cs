@@ -243,7 +243,7 @@ namespace McKM
                             // matches the oval, which CreateOval has already built rotated.
                             if (!Util.FEQ(sHoleParam.OvalRotAngle, 0))
                             {
-                                var m = Matrix3d.Rotation(Util.A2R(sHoleParam.OvalRotAngle), Vector3d.ZAxis, Point3d.Origin);
+                                var m = Matrix3d.Rotation(Util.AtoR(sHoleParam.OvalRotAngle), Vector3d.ZAxis, Point3d.Origin);
                                 e1.TransformBy(m);
                                 e2.TransformBy(m);
                             }
@@ -882,7 +882,7 @@ namespace McKM
                 S.GetString(out m_sObjDescription);
                 S.GetDouble(out m_rThreadPitchC);
                 S.GetI64(out m_iElementId);
-                S.GetEnumerable(ref m_type);
+                S.GetEnumerable(out m_type);
                 // A default struct or one read for the first time has no dynamic data object, so
                 // one is created before reading into it.
                 if (m_dynamicData == null)

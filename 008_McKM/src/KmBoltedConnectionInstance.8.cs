@@ -904,7 +904,7 @@ namespace McKM
 
                 // Parallel edges have no crossing, so the position fails rather than taking an
                 // arbitrary point.
-                if (l.IntersectWith(l2, ref point, KmUtil.Tol))
+                if (l.IntersectWith(l2, out point, KmUtil.Tol))
                     return hresult.s_Ok;
 
                 return hresult.e_Fail;

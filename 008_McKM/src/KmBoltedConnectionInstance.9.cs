@@ -576,7 +576,7 @@ namespace McKM
                 // A missing second direction is taken as the first one turned 90 degrees about
                 // local Z.
                 if (m_direction2.IsZeroLength())
-                    m_direction2 = m_direction1.RotateBy(Util.A2R(90.0), Vector3d.ZAxis);
+                    m_direction2 = m_direction1.RotateBy(Util.AtoR(90.0), Vector3d.ZAxis);
                 m_bIsDir2Reversed = rectArrDef.IsDir2Reversed;
                 m_step1 = rectArrDef.Step1;
                 m_step2 = rectArrDef.Step2;

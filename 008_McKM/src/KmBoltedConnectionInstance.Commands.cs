@@ -241,7 +241,7 @@ namespace McKM
           if (geom != null)
             geom = (EntityGeometry)oGeom.Clone();
 
-          if (oGeom.GetPointAtParam(param.Param, out pntLocal))
+          if (oGeom.GetPointAtParam(param.Param, ref pntLocal))
           {
             pnt = pntLocal;
           }
@@ -367,7 +367,7 @@ namespace McKM
                     sbClone.TransformBy(Matrix3d.Displacement(v));
                   }
                 }
-                sbClone.TransformBy(Matrix3d.Rotation(Pelvira.Util.A2R(90.0), Vector3d.YAxis, Point3d.Origin));
+                sbClone.TransformBy(Matrix3d.Rotation(Pelvira.Util.AtoR(90.0), Vector3d.YAxis, Point3d.Origin));
 
                 m__parametricBodyCache[po2Copy.ElementID] = sbClone;
               }
@@ -470,7 +470,7 @@ namespace McKM
       var pl3d = new Polyline3d();
       var vec = new Vector3d(0, rRadius, 0);
       const int iVerticesN = 6;
-      double rAngle = Pelvira.Util.A2R(360.0 / (double)iVerticesN);
+      double rAngle = Pelvira.Util.AtoR(360.0 / (double)iVerticesN);
       // Seven points are added so that the seventh, after a full 360 degrees of rotation, closes
       // the hexagon at its first vertex. The shape is centred on Z from -h/2 to +h/2.
       for (int i = 0; i < iVerticesN + 1; ++i)
@@ -502,7 +502,7 @@ namespace McKM
       chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.BoolAdd);
       // The second extrusion is tapered at the given angle and subtracted, leaving a ring-shaped
       // cone that cuts a 45 degree chamfer.
-      chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.BoolSubtract, Pelvira.Util.A2R(rAngleDeg));
+      chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.BoolSubtract, Pelvira.Util.AtoR(rAngleDeg));
       return chamferForm;
     }
 

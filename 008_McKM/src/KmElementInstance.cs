@@ -757,12 +757,12 @@ namespace McKM
 
                     // Получим типы и подтипы
                     if (name == "strTheType" &&
-                        type == ExValueType.VT_BSTR)
+                        type == Pelvira.Services.ValTps.STR)
                     {
                         _objectType = (string)param.Value;
                     }
                     else if (name == "strTheSubType" &&
-                             type == ExValueType.VT_BSTR) // Динамические параметры в виде строковых значений были помечены как VT_BSTR (а анализировалось VT_BSTRBLOB)
+                             type == Pelvira.Services.ValTps.STR) // Динамические параметры в виде строковых значений были помечены как VT_BSTR (а анализировалось VT_BSTRBLOB)
                     {
                         _objectSubtype = (string)param.Value; // Динамические параметры в виде строковых значений были помечены как VT_BSTR (а анализировалось VT_BSTRBLOB)
                     }
@@ -772,8 +772,8 @@ namespace McKM
                     {
                         // Only numeric and string parameters are kept; others listed in
                         // parameterNames are ignored. A repeated name would throw from Add.
-                        if (type == ExValueType.VT_R8 ||
-                            type == ExValueType.VT_BSTR) // Динамические параметры в виде строковых значений были помечены как VT_BSTR (а анализировалось VT_BSTRBLOB)
+                        if (type == Pelvira.Services.ValTps.NUM ||
+                            type == Pelvira.Services.ValTps.STR) // Динамические параметры в виде строковых значений были помечены как VT_BSTR (а анализировалось VT_BSTRBLOB)
                         {
                             _parameterNames.Add(name, parameterNames[name]);
                         }
@@ -1597,7 +1597,7 @@ namespace McKM
 
             _parameterNames.Clear();
 
-            if (!stream.GetEnumerable(ref _flags))
+            if (!stream.GetEnumerable(out _flags))
             {
                 return hresult.e_Fail;
             }
@@ -1639,7 +1639,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            if (!stream.GetEnumerable(ref _sectionType))
+            if (!stream.GetEnumerable(out _sectionType))
             {
                 return hresult.e_Fail;
             }

@@ -126,7 +126,7 @@ namespace McKM
           return hresult.e_Fail;
 
         string[] array = null;
-        if (!info.GetValue("AttachedObjectNames", ref array))
+        if (!info.GetValue("AttachedObjectNames", out array))
           return hresult.e_Fail;
 
         McObjectId[] objIds = null;

@@ -405,9 +405,9 @@ namespace McKM {
 					InputResult prResult;
 					do {
 						prResult = m_jig.GetPoint();
-					} while ((prResult.Result != InputResult.ResultCode.Ok)
+					} while ((prResult.Result != InputResult.ResultCode.Normal)
 							&& (prResult.Result != InputResult.ResultCode.Cancel)
-							&& (prResult.Result != InputResult.ResultCode.MouseRightClick));
+							&& (prResult.Result != InputResult.ResultCode.Enter));
 					// Closing the dialog ends the jig through EditDialog_Closed, so Close is
 					// called only if the user has not already closed it.
 					if (!m_IsEditDialogClosed) {
@@ -419,7 +419,7 @@ namespace McKM {
 
 					// Changes are kept only for valid data confirmed with Enter or a right click;
 					// otherwise everything since the undo point is rolled back.
-					bool complete = viewModel.DataIsValid && (editDlg.IsClosedOnEnter || prResult.Result == InputResult.ResultCode.MouseRightClick);
+					bool complete = viewModel.DataIsValid && (editDlg.IsClosedOnEnter || prResult.Result == InputResult.ResultCode.Enter);
 					KmMetaFence curMetaFence = this.MetaFence;
 
 					if (curMetaFence != null) {

@@ -448,8 +448,8 @@ namespace McKM
 				if (!this.ID.IsNull) m__strID = this.ID.ToString();
 
 			if (!info.GetValue("iPropSyncVal", out m__iPropSyncVal)) return hresult.e_InvalidArg;
-			if (!info.GetValue("IdHostView", ref m_IdHostView)) return hresult.e_InvalidArg;
-			if (!info.GetValue("tfm", ref m_tfm)) return hresult.e_InvalidArg;
+			if (!info.GetValue("IdHostView", out m_IdHostView)) return hresult.e_InvalidArg;
+			if (!info.GetValue("tfm", out m_tfm)) return hresult.e_InvalidArg;
 			if (!info.GetValue("L", out m_L)) return hresult.e_InvalidArg;
 			if (!info.GetValue("l1", out m_l1)) return hresult.e_InvalidArg;
 			if (!info.GetValue("l2", out m_l2)) return hresult.e_InvalidArg;
@@ -494,7 +494,7 @@ namespace McKM
 					info.GetValue($"{key}_material", out tmpStr);
 					kvp.Value.Material = tmpStr;
 					long tmpUid = 0;
-					info.GetValue($"{key}_uid", ref tmpUid);
+					info.GetValue($"{key}_uid", out tmpUid);
 					kvp.Value.UidStdPart = tmpUid;
 					info.GetValue($"{key}_parCode", out tmpStr);
 					kvp.Value.ParCode = tmpStr;

@@ -211,7 +211,7 @@ namespace McKM
       if (nMinor > 2)
       {
         // если не удалось считать объект
-        if (!S.GetEnumerable(ref m_standType))
+        if (!S.GetEnumerable(out m_standType))
           return hresult.e_Fail;
       }
 
@@ -222,7 +222,7 @@ namespace McKM
       {
         m_drawingMethod = DrawingMethods.Linear;
         // если не удалось считать объект
-        if (!S.GetEnumerable(ref m_drawingMethod))
+        if (!S.GetEnumerable(out m_drawingMethod))
           return hresult.e_Fail;
 
         // The flag records whether a polyline was written; when it is false the polyline stays
@@ -246,7 +246,7 @@ namespace McKM
       m_FenceMarkId = McObjectId.Null;
       if (nMinor > 5)
       {
-        if (!S.GetEnumerable(ref m_fenceMarkContentType))
+        if (!S.GetEnumerable(out m_fenceMarkContentType))
           return hresult.e_Fail;
 
         if (!S.GetId(ref m_FenceMarkId))

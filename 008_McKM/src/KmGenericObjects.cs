@@ -662,7 +662,7 @@ namespace McKM
 					turnAng += 2 * Math.PI;
 				}
 				dCorrRotAng += turnAng;
-				Util.R2A(dCorrRotAng);
+				Util.RtoA(dCorrRotAng);
 				if (Util.FGE(dCorrRotAng, 2 * Math.PI, KmUtil.dTol))
 				{
 					dCorrRotAng -= 2 * Math.PI;

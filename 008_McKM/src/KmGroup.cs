@@ -1916,7 +1916,7 @@ namespace McKM
                 .Add(1, "Создать новый вид", "C")
                 .Complete();
 
-            if (j.GetPoint(Strings.Rf_SelectViewType).Result == InputResult.ResultCode.Id)
+            if (j.GetPoint(Strings.Rf_SelectViewType).Result == InputResult.ResultCode.Normal)
             {
                 currView.DbEntity.Highlight(false);
                 bIsNewView = true;
@@ -3511,7 +3511,7 @@ namespace McKM
                 if (inpRes.Result == InputResult.ResultCode.Cancel)
                     return false;
 
-                else if (inpRes.Result == InputResult.ResultCode.Id)
+                else if (inpRes.Result == InputResult.ResultCode.Normal)
                 {
                     var resComm = j.GetCommand();
                     bIsViews = resComm.CommandID == 1;

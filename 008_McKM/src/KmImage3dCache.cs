@@ -311,7 +311,7 @@ namespace McKM
 										break;
 									}
 									CacheItem cacheItem = new CacheItem();
-									mcStream.GetI64(ref cacheItem.m_time);
+									mcStream.GetI64(out cacheItem.m_time);
 									cacheItem.m_image = new McCxImage();
 									if (!cacheItem.m_image.Read(mcStream))
 									{

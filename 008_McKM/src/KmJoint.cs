@@ -791,7 +791,7 @@ public class KmJoint
         if (allObjs.Count > 1)
             strCommandPrompt = Resources.Strings.PlaceJointsInDraw;
         // Only cancel gives e_Fail; the instances stay wherever the last mouse move put them.
-        if (jig.GetPoint(strCommandPrompt).Result == InputResult.ResultCode.Canceled)
+        if (jig.GetPoint(strCommandPrompt).Result == InputResult.ResultCode.Cancel)
             return hresult.e_Fail;
 
         return hresult.s_Ok;

@@ -128,8 +128,8 @@ namespace McKM
         public double RotationAngle
         {
             // The public value is in degrees, stored in radians; for example 90 is stored as π/2.
-            get { return Util.R2A(RotationAngleInRadians); }
-            set { RotationAngleInRadians = Util.A2R(value); }
+            get { return Util.RtoA(RotationAngleInRadians); }
+            set { RotationAngleInRadians = Util.AtoR(value); }
         }
 
         public double RotationAngleInRadians
@@ -192,8 +192,8 @@ namespace McKM
 
         public double XRotation
         {
-            get { return Util.R2A(XRotationInRadians); }
-            set { XRotationInRadians = Util.A2R(value); }
+            get { return Util.RtoA(XRotationInRadians); }
+            set { XRotationInRadians = Util.AtoR(value); }
         }
 
         public double XRotationInRadians
@@ -213,8 +213,8 @@ namespace McKM
 
         public double YRotation
         {
-            get { return Util.R2A(YRotationInRadians); }
-            set { YRotationInRadians = Util.A2R(value); }
+            get { return Util.RtoA(YRotationInRadians); }
+            set { YRotationInRadians = Util.AtoR(value); }
         }
 
         public double YRotationInRadians
@@ -234,8 +234,8 @@ namespace McKM
 
         public double ZRotation
         {
-            get { return Util.R2A(ZRotationInRadians); }
-            set { ZRotationInRadians = Util.A2R(value); }
+            get { return Util.RtoA(ZRotationInRadians); }
+            set { ZRotationInRadians = Util.AtoR(value); }
         }
 
         public double ZRotationInRadians
@@ -616,9 +616,9 @@ namespace McKM
             _rotation = Vector3d.Identity;
             _tfm = Matrix3d.Identity;
 
-            if (!stream.GetStringArr(ref _relativeTo))
+            if (!stream.GetStringArr(out _relativeTo))
                 return hresult.e_Fail;
-            if (!stream.GetEnumerable(ref _basePoint))
+            if (!stream.GetEnumerable(out _basePoint))
                 return hresult.e_Fail;
             if (!stream.GetDouble(out _rotationAngle))
                 return hresult.e_Fail;

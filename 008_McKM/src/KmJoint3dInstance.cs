@@ -415,8 +415,8 @@ namespace McKM
                     return true;
                 }
 
-                seg1.ClosestPointTo(seg2, ref ptSeg1, KmUtil.Tol);
-                seg2.ClosestPointTo(seg1, ref ptSeg2, KmUtil.Tol);
+                seg1.ClosestPointTo(seg2, out ptSeg1, KmUtil.Tol);
+                seg2.ClosestPointTo(seg1, out ptSeg2, KmUtil.Tol);
 
                 // Is there any gap between the points?
                 linkingSeg = new LineSeg3d(ptSeg1, ptSeg2);
@@ -687,7 +687,7 @@ namespace McKM
                         }
                     }
 
-                    if (result.Result == InputResult.ResultCode.OK)
+                    if (result.Result == InputResult.ResultCode.Normal)
                     {
                         McObjectId selectedJointId = result.ObjectId;
                         if (selectedJointId.IdentifiesObjectOfTypeID(KmJoint3dInstance.TypeID))
@@ -871,9 +871,8 @@ namespace McKM
                                 KmJoint3dPartParamInfo paramInfo = null;
                                 switch (pub.ValueType)
                                 {
-                                    case  ExValueType.Integer:
-                                    case ExValueType.Number:
-                                    case ExValueType.String:
+                                    case Pelvira.Services.ValTps.NUM:
+                                    case Pelvira.Services.ValTps.STR:
                                         paramInfo = new KmJoint3dPartParamInfo(pub.Name, paramObj.GetParamLocalName(pub.Name), pub.Value);
                                         break;
                                 }
@@ -1351,7 +1350,7 @@ namespace McKM
                     return 0;
                 }
 
-                if (result.Result == InputResult.ResultCode.Complete)
+                if (result.Result == InputResult.ResultCode.Normal)
                 {
                     int iCopiesCount = copyJointIds.Count;
                     if (outputJointCopyIds != null)
@@ -1364,7 +1363,7 @@ namespace McKM
                     return iCopiesCount;
                 }
 
-                if (result.Result == InputResult.ResultCode.OK)
+                if (result.Result == InputResult.ResultCode.Normal)
                 {
                     // Ctrl with a click cycles through configurations instead of placing. The
                     // index wraps around, for example with 3 configurations: 0 → 1 → 2 → 0.
@@ -2332,7 +2331,7 @@ namespace McKM
                 {
                     InputJig jig = new InputJig { For3d = true };
                     var result = jig.GetPoint(SpecifyProfileEnd);
-                    if (result.Result != InputResult.ResultCode.OK)
+                    if (result.Result != InputResult.ResultCode.Normal)
                     {
                         return hresult.e_Abort;
                     }
@@ -3151,7 +3150,7 @@ namespace McKM
                         int iPoints = 0;
                         Point3d pt1 = Point3d.Origin;
                         Point3d pt2 = Point3d.Origin;
-                        if (!arc.IntersectWith(line, ref iPoints, ref pt1, ref pt2, KmUtil.Tol))
+                        if (!arc.IntersectWith(line, out iPoints, out pt1, out pt2, KmUtil.Tol))
                         {
                             continue;
                         }
@@ -3197,7 +3196,7 @@ namespace McKM
                     if (testPlane != null)
                     {
                         Point3d ptIntersect = Point3d.Origin;
-                        if (testPlane.IntersectWith(rSearchRay, ref ptIntersect))
+                        if (testPlane.IntersectWith(rSearchRay, out ptIntersect))
                         {
                             if (i == 0)
                             {
@@ -3288,7 +3287,7 @@ namespace McKM
                     Plane3d candidatePlane = candidatePlanes[i];
                     Point3d ptInter = Point3d.Origin;
 
-                    if (candidatePlane.IntersectWith(rSearchRay, ref ptInter))
+                    if (candidatePlane.IntersectWith(rSearchRay, out ptInter))
                     {
                         bool xl = Util.FGE(ptInter.X, xMin, KmUtil.dTol) && Util.FLE(ptInter.X, xMax, KmUtil.dTol);
                         bool yl = Util.FGE(ptInter.Y, yMin, KmUtil.dTol) && Util.FLE(ptInter.Y, yMax, KmUtil.dTol);
@@ -3389,7 +3388,7 @@ namespace McKM
             Line3d rVectorLine = new Line3d(ptFrom, vNegativeDirection);
 
             Point3d ptPlane = Point3d.Origin;
-            if (!planeTo.IntersectWith(rVectorLine, ref ptPlane, KmUtil.Tol))
+            if (!planeTo.IntersectWith(rVectorLine, out ptPlane, KmUtil.Tol))
             {
                 return false;
             }
@@ -3897,7 +3896,7 @@ namespace McKM
                                          {
                                              // Get cut type
                                              Km3dCuttingTool.CutType cutType = Km3dCuttingTool.CutType.Undefined;
-                                             if (!jointTemplateDataStream.GetEnumerable(ref cutType))
+                                             if (!jointTemplateDataStream.GetEnumerable(out cutType))
                                              {
                                                  return false;
                                              }
@@ -4954,7 +4953,7 @@ namespace McKM
                     for (int i = 0; i < nExtensions; i++)
                     {
                         ComponentExtensionId extId = default(ComponentExtensionId);
-                        if (!stream.GetEnumerable(ref extId))
+                        if (!stream.GetEnumerable(out extId))
                         {
                             return (hresult)hresult.e_Fail;
                         }

@@ -135,7 +135,7 @@ namespace McKM
             // A foreign major version is refused with access denied rather than read with a
             // guessed layout.
             if (major != 1) return hresult.e_AccessDenied;
-            if (!stream.GetString(ref _parameterName)) return hresult.e_Fail;
+            if (!stream.GetString(out _parameterName)) return hresult.e_Fail;
             KmJoint3dParameterValueType vt = KmJoint3dParameterValueType.Unknown;
             if (!stream.GetEnumerable(ref vt)) return hresult.e_Fail;
             switch (vt)
@@ -151,7 +151,7 @@ namespace McKM
                 case KmJoint3dParameterValueType.String:
                     {
                         String v = null;
-                        if (stream.GetString(ref v)) _parameterValue = v;
+                        if (stream.GetString(out v)) _parameterValue = v;
                         break;
                     }
                 case KmJoint3dParameterValueType.Point:

@@ -900,11 +900,11 @@ namespace McKM
             {
                 m_index = 0;
             }
-            if (!info.GetValue("tfm", ref m_Tfm))
+            if (!info.GetValue("tfm", out m_Tfm))
             {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("DefPt", ref m_DefPt_dcs))
+            if (!info.GetValue("DefPt", out m_DefPt_dcs))
             {
                 return hresult.e_Fail;
             }
@@ -928,7 +928,7 @@ namespace McKM
                     return hresult.e_Fail;
                 }
                 string[] arrOrigInstSIds = null;
-                if (!info.GetValue("origInstSIds", ref arrOrigInstSIds))
+                if (!info.GetValue("origInstSIds", out arrOrigInstSIds))
                 {
                     return hresult.e_Fail;
                 }
@@ -947,7 +947,7 @@ namespace McKM
             {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("origBasePt", ref m_ptOriginBasePoint_vcs))
+            if (!info.GetValue("origBasePt", out m_ptOriginBasePoint_vcs))
             {
                 return hresult.e_Fail;
             }
@@ -1011,7 +1011,7 @@ namespace McKM
                 {
                     int iSegIdx = 0;
                     McObjectId id = new McObjectId();
-                    if (!info.GetValue("breakID" + i.ToString(), ref id))
+                    if (!info.GetValue("breakID" + i.ToString(), out id))
                     {
                         return hresult.e_Fail;
                     }
@@ -2390,7 +2390,7 @@ namespace McKM
                     var strMeasScaleName = McObjectManager.CurrentStyle.MeasureScaleToName(dMeasScale);
                     string prompt = Strings.SpecifyJointPosition + System.String.Format(McContext.GetCulture(), " {0} <{1}> и {2} <{3}>", Strings.SymbolsScale, strScale, Strings.MeasurementScale, strMeasScaleName);
                     result = jig.GetPoint(prompt);
-                    if (result.Result != InputResult.ResultCode.Menu)
+                    if (result.Result != InputResult.ResultCode.Command)
                     {
                         break;
                     }

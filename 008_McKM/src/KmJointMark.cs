@@ -659,11 +659,11 @@ namespace McKM
 				return hresult.e_Fail;
 			}
 
-			if (!info.GetValue("m_tfm", ref m_tfm))
+			if (!info.GetValue("m_tfm", out m_tfm))
 			{
 				return hresult.e_Fail;
 			}
-			if (!info.GetValue("point", ref m_basePoint))
+			if (!info.GetValue("point", out m_basePoint))
 			{
 				return hresult.e_Fail;
 			}
@@ -675,11 +675,11 @@ namespace McKM
 			{
 				return hresult.e_Fail;
 			}
-			if (!info.GetValue("noteID", ref m_noteID))
+			if (!info.GetValue("noteID", out m_noteID))
 			{
 				return hresult.e_Fail;
 			}
-			if (!info.GetValue("jointID", ref m_jointInsID))
+			if (!info.GetValue("jointID", out m_jointInsID))
 			{
 				return hresult.e_Fail;
 			}
@@ -687,7 +687,7 @@ namespace McKM
 			{
 				return hresult.e_Fail;
 			}
-			if (!info.GetValue("view", ref m_hostViewID))
+			if (!info.GetValue("view", out m_hostViewID))
 			{
 				return hresult.e_Fail;
 			}

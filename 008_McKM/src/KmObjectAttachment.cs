@@ -525,7 +525,7 @@ namespace McKM
 						do
 						{
 							firstProfile = g.SelectObject(Resources.Strings.PlateSpecifyFirstProfile_Prompt);
-							if (firstProfile.Result != InputResult.ResultCode.Ok)
+							if (firstProfile.Result != InputResult.ResultCode.Normal)
 								return false;
                             fisrtProfileId = firstProfile.ObjectId;
 						}
@@ -537,7 +537,7 @@ namespace McKM
 						do
 						{
 							secondProfile = g.SelectObject(Resources.Strings.PlateSpecifySecondProfile_Prompt);
-							if (secondProfile.Result != InputResult.ResultCode.Ok)
+							if (secondProfile.Result != InputResult.ResultCode.Normal)
 								return false;
                             secondProfileId = secondProfile.ObjectId;
                         }
@@ -554,7 +554,7 @@ namespace McKM
 						e.Accept = e.SnapedObjectId.IdentifiesObjectOfTypeID(KmObjectInstance.TypeID);
 					};
 					InputResult profileEnd = g.GetEntity(Resources.Strings.PlateSpecifyProfileEnd_Prompt, 8388355u);
-					if (profileEnd.Result != InputResult.ResultCode.Ok)
+					if (profileEnd.Result != InputResult.ResultCode.Normal)
 						return false;
                     McObjectId profileEndId = profileEnd.SnapedObjectId;
                     KmObjectInstance profileEndObj = profileEndId.GetObjectOfType <KmObjectInstance>();
@@ -702,7 +702,7 @@ namespace McKM
 								// crossing point and angle stays 0. When they are skew, the point
 								// on the second beam nearest the first axis is used. The angle
 								// then points from that point back toward the first axis.
-								if (!struts[0].IntersectWith(struts[1], ref plateMovePoint))
+								if (!struts[0].IntersectWith(struts[1], out plateMovePoint))
 								{
 									struts[1].ClosestPointTo(struts[0], ref plateMovePoint);
 									Point3d otherProfileClPt = Point3d.Origin;
@@ -751,7 +751,7 @@ namespace McKM
 							if (Util.FLE(curAngle, minAngle))
 							{
 								Point3d projPoint = Point3d.Origin;
-								bool bProj = facePlane.IntersectWith(line, ref projPoint);
+								bool bProj = facePlane.IntersectWith(line, out projPoint);
 								if (bProj)
 								{
 									Vector3d vec = projPoint - plateMovePoint;
@@ -1518,7 +1518,7 @@ namespace McKM
 			if (_xOffsetPropertyContainer != null) _xOffsetPropertyContainer.Reset(false);
 			if (_yOffsetPropertyContainer != null) _yOffsetPropertyContainer.Reset(false);
 			if (_planeOffsetPropertyContainer != null) _planeOffsetPropertyContainer.Reset(false);
-			if (!info.GetValue("IdAttachTo", ref _idAttachTo))
+			if (!info.GetValue("IdAttachTo", out _idAttachTo))
 			{
 				return hresult.e_Fail;
 			}

@@ -63,7 +63,7 @@ namespace McKM
 						double rRotation = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprRotation, (McParametricObject)part);
 						double rOffsetX = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprOffsetX, (McParametricObject)part);
 						double rOffsetY = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprOffsetY, (McParametricObject)part);
-						Matrix3d m1 = Matrix3d.Rotation(Util.A2R(rRotation), Vector3d.ZAxis, Point3d.Origin);
+						Matrix3d m1 = Matrix3d.Rotation(Util.AtoR(rRotation), Vector3d.ZAxis, Point3d.Origin);
 						Matrix3d m2 = Matrix3d.Displacement(Vector3d.XAxis * rOffsetX);
 						Matrix3d m3 = Matrix3d.Displacement(Vector3d.YAxis * rOffsetY);
 						// The offsets are applied after the rotation, so each part is turned about

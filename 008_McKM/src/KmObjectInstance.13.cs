@@ -269,7 +269,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 
 		// At least one grid step away, so a zero-width profile still gets an arrow clear of the
 		// start point.
-		var pnt1 = prj_spt_dcs + curHView * Util.max(hShift, info.GripGridStep);
+		var pnt1 = prj_spt_dcs + curHView * Util.Max(hShift, info.GripGridStep);
 
 		var color = Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen;
 		var gripRotate = new McSmartGrip<KmObjectInstance>(pnt1, McBaseGrip.GripAppearance.Arrow, 0.0, "", color)
@@ -281,10 +281,10 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		gripRotate.MoveGrip += TurnGripHandler;
 		info.AppendGrip(gripRotate);
 
-		var maxSize = Util.max(width, height);
+		var maxSize = Util.Max(width, height);
 		// The 90-degree command grip sits diagonally, 1.25 of the larger side out, again no closer
 		// than one grid step.
-		maxSize = Util.max(maxSize * 1.25, info.GripGridStep);
+		maxSize = Util.Max(maxSize * 1.25, info.GripGridStep);
 		var pnt2 = prj_spt_dcs + hView * maxSize + vView * maxSize;
 		var gripRotate90 = new McSmartGrip<KmObjectInstance>(pnt2, McBaseGrip.GripAppearance.WedgeArrow, Math.PI, "", color)
 		{
@@ -412,7 +412,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		{
 			if (Util.ToDoubleEx(jig.GetCommand().UserInput, out double jigCorrection))
 			{
-				jigCorrection = Util.A2R(jigCorrection);
+				jigCorrection = Util.AtoR(jigCorrection);
 				dAngle = dCurrCorrRotAng + jigCorrection;
 
 				// When the cursor pointed past π, a typed angle is reflected as 2π minus the
@@ -422,7 +422,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			}
 
 			// The stored angle is in degrees; the jig works in radians.
-			bResult = SetCorrRotAng(Util.R2A(dAngle));
+			bResult = SetCorrRotAng(Util.RtoA(dAngle));
 		}
 		else
 		{

@@ -54,7 +54,7 @@ namespace McKM
 
 			// точка пересечения плоскости кусочка и нормали к оси стержня
 			Point3d pCutPerp = new Point3d();
-			if (!cutting.GetCuttingPlane().IntersectWith(axLine, ref pCutPerp))
+			if (!cutting.GetCuttingPlane().IntersectWith(axLine, out pCutPerp))
 			{
 				return;
 			}
@@ -242,7 +242,7 @@ namespace McKM
 
 			// точка пересечения плоскости кусочка и нормали к оси стержня
 			Point3d pCutPerp = new Point3d();
-			if (!cutting.GetCuttingPlane().IntersectWith(axLine, ref pCutPerp))
+			if (!cutting.GetCuttingPlane().IntersectWith(axLine, out pCutPerp))
 			{
 				return;
 			}
@@ -316,7 +316,7 @@ namespace McKM
 
 			Line3d oAxisLine = new Line3d(pStart, pEnd - pStart);
 			Point3d ptCutPoint = new Point3d();
-			if (!plCS.IntersectWith(oAxisLine, ref ptCutPoint))
+			if (!plCS.IntersectWith(oAxisLine, out ptCutPoint))
 			{
 				return;
 			}
@@ -349,20 +349,20 @@ namespace McKM
 			}
 
 			// та же точка оси
-			plCS.IntersectWith(new Line3d(pnt, z), ref pnt);
+			plCS.IntersectWith(new Line3d(pnt, z), out pnt);
 
 			Plane3d plYRot = new Plane3d(cutGrip.AltPosition, ZYAxisRotation);
 			// перемещение курсора должно быть = перемещению грипа
 			Point3d ptCurGrip = cutGrip.AltPosition + offset;
 			Point3d ptCurProjYGrip = new Point3d();
 			Vector3d vLookDir = doc.ActiveView.GetCameraLookDir();
-			if (!plYRot.IntersectWith(new Line3d(ptCurGrip, vLookDir), ref ptCurProjYGrip))
+			if (!plYRot.IntersectWith(new Line3d(ptCurGrip, vLookDir), out ptCurProjYGrip))
 			{
 				return;
 			}
 
 			Point3d ptProjYOrg = new Point3d();
-			if (!plYRot.IntersectWith(new Line3d(pnt, ZYAxisRotation), ref ptProjYOrg))
+			if (!plYRot.IntersectWith(new Line3d(pnt, ZYAxisRotation), out ptProjYOrg))
 			{
 				return;
 			}
@@ -416,7 +416,7 @@ namespace McKM
 				dAngleFormula -= 2 * Math.PI;
 			}
 
-			string strText = Math.Abs(Math.Round(Util.R2A(dAngleFormula), 0)).ToString();
+			string strText = Math.Abs(Math.Round(Util.RtoA(dAngleFormula), 0)).ToString();
 			McStringBuilder sb = new McStringBuilder();
 			sb.Append(strText);
 			sb.Append('°');
@@ -511,7 +511,7 @@ namespace McKM
 				l.EvalPoint(
 					i.Lower,
 					2,
-					out uu
+					ref uu
 				);
 				if (uu != null)
 				{
@@ -530,7 +530,7 @@ namespace McKM
 				l.EvalPoint(
 					i.Upper,
 					2,
-					out uu
+					ref uu
 				);
 				if (uu != null)
 				{

@@ -291,7 +291,7 @@ namespace McKM
             BoundBlock bl2d = KmUtil.GetOrthoBounds(obj2d, false);
             // The grip is pushed past the larger 2D section size plus 150 so it lies clear of the
             // profile outline.
-            y = Util.max(bl2d.SizeByX, bl2d.SizeByY);
+            y = Util.Max(bl2d.SizeByX, bl2d.SizeByY);
             Point3d gripPnt = mid + perpendicular * (y + 150.0);
             return gripPnt;
         }

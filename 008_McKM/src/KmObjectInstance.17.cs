@@ -629,7 +629,7 @@ namespace McKM
             BoundBlock bbInstance = KmUtil.GetOrthoBounds(MakeInstance2DGeometry(m_presentType, m_viewSide,
                                                 m_sectionType, false, out objDrawInstDataTmp), false);
 
-            double dHeight = Util.min(bbInstance.SizeByX, bbInstance.SizeByY);
+            double dHeight = Util.Min(bbInstance.SizeByX, bbInstance.SizeByY);
             Vector3d vecOffset = new Vector3d();
 
             vecOffset = bbInstance.Direction2 / 2.0;

@@ -384,7 +384,7 @@ namespace McKM
                     );
                 var input = jig.GetPoint(McKM.Resources.Strings.SpecifyFirstPoint);
                 if (input.Result != InputResult.ResultCode.Normal
-                    && input.Result != InputResult.ResultCode.Input)
+                    && input.Result != InputResult.ResultCode.Normal)
                 {
                     TG.HideAll();
                     return false;
@@ -435,7 +435,7 @@ namespace McKM
                     );
                 input = jig.GetPoint(McKM.Resources.Strings.SpecifySecondPoint);
                 if (input.Result != InputResult.ResultCode.Normal
-                    && input.Result != InputResult.ResultCode.Input)
+                    && input.Result != InputResult.ResultCode.Normal)
                 {
                     TG.HideAll();
                     return false;

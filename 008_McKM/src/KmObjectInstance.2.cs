@@ -603,7 +603,7 @@ namespace McKM
                             {
                                 // Input is in degrees and the value is stored in radians, so 90
                                 // becomes about 1.5708. The stored value is radians as well.
-                                double newAngleRad = Pelvira.Util.A2R(Convert.ToDouble(propValue));
+                                double newAngleRad = Pelvira.Util.AtoR(Convert.ToDouble(propValue));
                                 if (KmUtil.Equ(m_rSchematicProfileTurnAngle, newAngleRad))
                                 { 
                                     return true;
@@ -1114,7 +1114,7 @@ namespace McKM
 
                                                 // The stored value is the corrected angle converted
                                                 // back to degrees, not the raw input.
-                                                extStoredVal = Pelvira.Util.R2A(CorrRotAng);
+                                                extStoredVal = Pelvira.Util.RtoA(CorrRotAng);
                                                 return true;
                                             }
                                         default:

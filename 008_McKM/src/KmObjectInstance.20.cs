@@ -51,7 +51,7 @@ namespace McKM
 				// The cursor is projected along the view normal onto the rotation plane; if the
 				// ray is parallel to the plane there is no point and the preview is left
 				// unchanged.
-				if (!((PlaneEnt3d)this.plane).IntersectWith(new Line3d(e.Point, vector3d), ref point3d))
+				if (!((PlaneEnt3d)this.plane).IntersectWith(new Line3d(e.Point, vector3d), out point3d))
 				{
 					return;
 				}

@@ -260,11 +260,11 @@ namespace McKM
         return hresult.e_Unexpected;
       //
       if (!info.GetObject("LinkPrmAxis", m_LinkPrmAxis)) return hresult.e_Fail;
-      if (!info.GetValue("CachedLinkedAxisPt_dcs", ref m_CachedLinkedAxisPt_dcs)) return hresult.e_Fail;
+      if (!info.GetValue("CachedLinkedAxisPt_dcs", out m_CachedLinkedAxisPt_dcs)) return hresult.e_Fail;
       if (!info.GetObject("LinkPrmStart", m_LinkPrmStart)) return hresult.e_Fail;
       if (!info.GetObject("LinkPrmEnd", m_LinkPrmEnd)) return hresult.e_Fail;
-      if (!info.GetValue("CachedLinkedStartPt_dcs", ref m_CachedLinkedStartPt_dcs)) return hresult.e_Fail;
-      if (!info.GetValue("CachedLinkedEndPt_dcs", ref m_CachedLinkedEndPt_dcs)) return hresult.e_Fail;
+      if (!info.GetValue("CachedLinkedStartPt_dcs", out m_CachedLinkedStartPt_dcs)) return hresult.e_Fail;
+      if (!info.GetValue("CachedLinkedEndPt_dcs", out m_CachedLinkedEndPt_dcs)) return hresult.e_Fail;
       //---------------------------------------------
       m__Start_vcs.X = 1e+100;
       m__End_vcs.X = 1e+100;
@@ -273,8 +273,8 @@ namespace McKM
       if (dwMajor == 2 && dwMinor <= 7)
       {
         //-точки для установки
-        if (!info.GetValue("Start_vcs", ref m__Start_vcs)) return hresult.e_Fail;
-        if (!info.GetValue("End_vcs", ref m__End_vcs)) return hresult.e_Fail;
+        if (!info.GetValue("Start_vcs", out m__Start_vcs)) return hresult.e_Fail;
+        if (!info.GetValue("End_vcs", out m__End_vcs)) return hresult.e_Fail;
         // если конвертация - запоминаем СС
         if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.kConvertKmExec)
           KmMain.RegObjectToConvert(this);
@@ -282,12 +282,12 @@ namespace McKM
       // From minor 8 on, points are stored in document space.
       if (dwMajor == 2 && dwMinor > 7)
       {
-        if (!info.GetValue("Start_dcs", ref m_Start_dcs)) return hresult.e_Fail;
-        if (!info.GetValue("End_dcs", ref m_End_dcs)) return hresult.e_Fail;
+        if (!info.GetValue("Start_dcs", out m_Start_dcs)) return hresult.e_Fail;
+        if (!info.GetValue("End_dcs", out m_End_dcs)) return hresult.e_Fail;
       }
 
       if (!info.GetValue("StrObjType", out m_StrObjTypeID)) return hresult.e_Fail;
-      if (!info.GetValue("IdHostView", ref m_IdHostView)) return hresult.e_Fail;
+      if (!info.GetValue("IdHostView", out m_IdHostView)) return hresult.e_Fail;
       int i3d = 0;
       if (!info.GetValue("i3d", out i3d)) return hresult.e_Fail;
       // Any stored 3D image count above zero is rejected.
@@ -360,7 +360,7 @@ namespace McKM
         m_alignType = (KmObject.KmAlignmentType)nAlignType;
 
       m_lastCalcTfm = Pelvira.Geometry.Matrix3d.Identity;
-      if (!info.GetValue("LastECS", ref m_lastCalcTfm))
+      if (!info.GetValue("LastECS", out m_lastCalcTfm))
         return hresult.e_Fail;
 
       m_typeMarkNote = KmObject.KmMarkNoteType.kNone;
@@ -376,7 +376,7 @@ namespace McKM
 
       m_MarkNoteID = McObjectId.Null;
       McObjectId idMark = McObjectId.Null;
-      if (info.GetValue("idMark", ref idMark))
+      if (info.GetValue("idMark", out idMark))
         m_MarkNoteID = idMark;
       //-- если объект - колонна, то ориентация по умолчанию - как колонна
       m_bIsColumn = m_StrObjTypeID == KmProject._BuildInTypes.Column;
@@ -412,7 +412,7 @@ namespace McKM
 
       //--
       m__cached_start_dcs = s__unkPtVal;
-      if (dwMinor >= 6 && !info.GetValue("cached_spt_dcs", ref m__cached_start_dcs)) return hresult.e_Fail;
+      if (dwMinor >= 6 && !info.GetValue("cached_spt_dcs", out m__cached_start_dcs)) return hresult.e_Fail;
       //---
       m_rSpecialMarkParam = -1;
       if (dwMinor >= 7 && !info.GetValue("SpecialMarkParam", out m_rSpecialMarkParam)) return hresult.e_Fail;

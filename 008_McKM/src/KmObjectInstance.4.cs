@@ -98,25 +98,25 @@ namespace McKM
 				m_mapSchematicParams.Add( strName, dblValue );
 			}
 			//поперечное сечение
-			if(!S.GetEnumerable<KmObject.KmCompositeSectionType>(ref m_sectionType)) 
+			if(!S.GetEnumerable<KmObject.KmCompositeSectionType>(out m_sectionType)) 
 				return hresult.e_Fail;
 			//тип отображения
-			if(!S.GetEnumerable<KmObject.KmPresentType>(ref m_presentType)) 
+			if(!S.GetEnumerable<KmObject.KmPresentType>(out m_presentType)) 
 				return hresult.e_Fail;
 			//сторона просмотра
-			if(!S.GetEnumerable<McParametricObject.ViewType>(ref m_viewSide)) 
+			if(!S.GetEnumerable<McParametricObject.ViewType>(out m_viewSide)) 
 				return hresult.e_Fail;
 			//положение сечения
-			if(!S.GetEnumerable<KmObject.KmAlignmentType>(ref m_alignType)) 
+			if(!S.GetEnumerable<KmObject.KmAlignmentType>(out m_alignType)) 
 				return hresult.e_Fail;
 			//матрица трансформации
 			if(!S.GetMatrix( ref m_lastCalcTfm ))
 				return hresult.e_Fail;
 			//тип выноски
-			if(!S.GetEnumerable<KmObject.KmMarkNoteType>(ref m_typeMarkNote))
+			if(!S.GetEnumerable<KmObject.KmMarkNoteType>(out m_typeMarkNote))
 				return hresult.e_Fail;
 			//тип содержимого выноски
-			if(!S.GetEnumerable<KmObject.KmMarkContentType>( ref m_typeMarkContent ))
+			if(!S.GetEnumerable<KmObject.KmMarkContentType>( out m_typeMarkContent ))
 				return hresult.e_Fail;
 			if(!S.GetId( ref m_MarkNoteID ))
 				return hresult.e_Fail;

@@ -454,7 +454,7 @@ namespace McKM
 
             // The angle arrives in degrees and is stored in radians. A value over 2π is reduced by
             // 2π once only, so 400° becomes 40° but 800° stays above 2π.
-            double dAngRad = Pelvira.Util.A2R(dNewAng);
+            double dAngRad = Pelvira.Util.AtoR(dNewAng);
 
             if (Pelvira.Util.FGT(dAngRad, 2 * Math.PI, KmUtil.dTol))
                 dAngRad -= 2 * Math.PI;
@@ -1044,12 +1044,12 @@ namespace McKM
                     {
                         jigResult = m_jig.GetPoint();
                     }
-                    while (jigResult.Result != InputResult.ResultCode.Ok &&
+                    while (jigResult.Result != InputResult.ResultCode.Normal &&
                         jigResult.Result != InputResult.ResultCode.Cancel &&
-                        jigResult.Result != InputResult.ResultCode.Exception);
+                        jigResult.Result != InputResult.ResultCode.Cancel);
 
                     // Any close other than Enter counts as Escape, unless the jig failed.
-                    m_IsEditDlgClosedByEscape = !form.IsClosedOnEnter && jigResult.Result != InputResult.ResultCode.Exception;
+                    m_IsEditDlgClosedByEscape = !form.IsClosedOnEnter && jigResult.Result != InputResult.ResultCode.Cancel;
 
                     if (m__bInInitialEdit && !IsColumn)
                     {

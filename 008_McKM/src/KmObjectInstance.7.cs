@@ -156,7 +156,7 @@ namespace McKM
                             // end-on in that view.
                             Plane3d the2dPlaneOfView = new Plane3d(HostViewInst.DbEntity.BoundingBox.Center, lookDir);
                             Line3d lineWithDirectionOfViewLookAndPassingThroughPickedPnt = new Line3d(tmp.Point, lookDir);
-                            the2dPlaneOfView.IntersectWith(lineWithDirectionOfViewLookAndPassingThroughPickedPnt, ref ptEnd);
+                            the2dPlaneOfView.IntersectWith(lineWithDirectionOfViewLookAndPassingThroughPickedPnt, out ptEnd);
                             var ptEnd2 = ptEnd + lookDir * 1.0;
 
                             SetStartEnd(ptEnd2, ptEnd);
@@ -192,7 +192,7 @@ namespace McKM
                     }
                 }
 
-                else if (tmp.Result == InputResult.ResultCode.Ok)
+                else if (tmp.Result == InputResult.ResultCode.Normal)
                 {
                     if (iCmdIdx == 2) //2-ой точки вставки
                     {
@@ -405,7 +405,7 @@ namespace McKM
             jig.MouseMove = delegate (object s, InputEventArgs e)
             {
                 var normal = e.ViewPlane.Normal;
-                plane4BasePoint.IntersectWith(new Line3d(e.Point, normal), ref pntOnPlane);
+                plane4BasePoint.IntersectWith(new Line3d(e.Point, normal), out pntOnPlane);
             };
 
             InputResult pointResult;
@@ -420,7 +420,7 @@ namespace McKM
                 cmb.Complete();
             }
 
-            if (pointResult.Result != InputResult.ResultCode.Ok)
+            if (pointResult.Result != InputResult.ResultCode.Normal)
             {
                 return false;
             }                
@@ -437,7 +437,7 @@ namespace McKM
             }
 
             var attachmentNormal = pointResult.ViewPlane.Normal;
-            if (!plane4BasePoint.IntersectWith(new Line3d(pointResult.Point, attachmentNormal), ref pntOnPlane))
+            if (!plane4BasePoint.IntersectWith(new Line3d(pointResult.Point, attachmentNormal), out pntOnPlane))
             {
                 return false;
             }
@@ -482,7 +482,7 @@ namespace McKM
                     var vec = (e.Point - pline4FirstPnts.StartPoint).GetNormal();
                     var normalPlane12 = (pline4FirstPnts.GetCentroid() - pline4FirstPnts.MidPoint).GetNormal();
 
-                    if (!vec.IsCodirectionalTo(normalPlane12, Util.FLAT_EPS))
+                    if (!vec.IsCodirectionalTo(normalPlane12, Tolerance.Global))
                     {
                         bReversePlineByMousePos = true;
                     }
@@ -544,7 +544,7 @@ namespace McKM
                         workPlane = Plane3d.XYPlane;
                     }
                 }
-                else if (point0.Result == InputResult.ResultCode.Ok)
+                else if (point0.Result == InputResult.ResultCode.Normal)
                 {
                     nPnt++;
                     tg.HideAll();
@@ -612,7 +612,7 @@ namespace McKM
                             break;
                     }
                 }
-                else if (selectionResult == InputResult.ResultCode.Error)
+                else if (selectionResult == InputResult.ResultCode.Cancel)
                 {
                     return false;
                 }

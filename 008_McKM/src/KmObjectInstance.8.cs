@@ -297,7 +297,7 @@ namespace McKM
 
                     Plane3d zeroPlane = new Plane3d(GetStart(), Vector3d.ZAxis);
                     Point3d pOnLine = new Point3d();
-                    if (zeroPlane.IntersectWith(lineOnPoint, ref pOnLine))
+                    if (zeroPlane.IntersectWith(lineOnPoint, out pOnLine))
                         locPt = pOnLine;
                 }
 
@@ -546,8 +546,8 @@ namespace McKM
                 InputJig inputJig = new InputJig();
                 inputJig.For3d = Is3d;
                 inputJig.AutoHighlight = false;
-                inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.kGrid |
-                                            InputJig.OsnapOverrideMode.kOrtho;
+                inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override |
+                                            InputJig.OsnapOverrideMode.Override;
 
                 // Views and this instance itself are excluded from snapping so that the cursor
                 // does not snap to them.
@@ -593,7 +593,7 @@ namespace McKM
 
                 // A cancelled or failed input goes to the catch below, which erases the entity and
                 // returns E_FAIL.
-                if (res.Result != InputResult.ResultCode.kOk)
+                if (res.Result != InputResult.ResultCode.Normal)
                 {
                     throw ex;
                 }
@@ -630,7 +630,7 @@ namespace McKM
                     inputJig.MouseMove = OnPlace_2ndPoint;
 
                     res = inputJig.GetPoint(Strings.Spec2ndObjPt, res.Point);
-                    if (res.Result != InputResult.ResultCode.kOk)
+                    if (res.Result != InputResult.ResultCode.Normal)
                     {
                         throw ex;
                     }
@@ -781,10 +781,10 @@ namespace McKM
             var ind0 = !CutFromEnd ? 1 : 0;
             var ind2 = CutFromEnd ? 3 : 2;
 
-            if (planeCut.IntersectWith(line1, ref pnt1, KmUtil.Tol))
+            if (planeCut.IntersectWith(line1, out pnt1, KmUtil.Tol))
                 m_cutterPoly.Points[ind0] = pnt1;
 
-            if (planeCut.IntersectWith(line2, ref pnt2, KmUtil.Tol))
+            if (planeCut.IntersectWith(line2, out pnt2, KmUtil.Tol))
                 m_cutterPoly.Points[ind2] = pnt2;
         }
 

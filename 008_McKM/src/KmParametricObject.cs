@@ -157,14 +157,14 @@ namespace McKM
           switch (name)
           {
             case "strTheType":
-              if (exType == ExValueType.kCharStar)
+              if (exType == Pelvira.Services.ValTps.STR)
               {
                 _objectType = (string)exValue.Value;
               }
               break;
 
             case "strTheSubType":
-              if (exType == ExValueType.kCharStar)
+              if (exType == Pelvira.Services.ValTps.STR)
               {
                 _objectSubtype = (string)exValue.Value;
               }
@@ -172,9 +172,9 @@ namespace McKM
           }
 
           if (parameterNames.ContainsKey(name) &&
-              (exType == ExValueType.kExpression || exType == ExValueType.kCharStar))
+              (exType == Pelvira.Services.ValTps.NUM || exType == Pelvira.Services.ValTps.STR))
           {
-            if (exType == ExValueType.kExpression)
+            if (exType == Pelvira.Services.ValTps.NUM)
             {
               AddExpressionParameterContainer(name, parameterNames[name]);
             }
@@ -705,12 +705,12 @@ namespace McKM
         }
       }
 
-      if (!stream.GetString(ref _objectType))
+      if (!stream.GetString(out _objectType))
       {
         return hresult.e_Fail;
       }
 
-      if (!stream.GetString(ref _objectSubtype))
+      if (!stream.GetString(out _objectSubtype))
       {
         return hresult.e_Fail;
       }
@@ -764,12 +764,12 @@ namespace McKM
         string key = string.Empty;
         string value = string.Empty;
 
-        if (!stream.GetString(ref key))
+        if (!stream.GetString(out key))
         {
           return hresult.e_Fail;
         }
 
-        if (!stream.GetString(ref value))
+        if (!stream.GetString(out value))
         {
           return hresult.e_Fail;
         }
@@ -793,7 +793,7 @@ namespace McKM
       for (; flags > 0; --flags)
       {
         string key = string.Empty;
-        if (!stream.GetString(ref key))
+        if (!stream.GetString(out key))
         {
           return hresult.e_Fail;
         }

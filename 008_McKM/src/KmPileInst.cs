@@ -3270,7 +3270,7 @@ namespace McKM
             InputJig jig = new InputJig();
 
             jig.MouseMove = OnPlace_1stPoint;
-            jig.SnapOverrideMode = InputJig.OsnapOverrideMode.vCenterOnly;
+            jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
 
             m__targetViewInstancesCandidates = this.HostGroup.GetViewsInstancesByDoc(null, true, true);
 
@@ -3421,7 +3421,7 @@ namespace McKM
                     do
                     {
                         result = m_jig.GetPoint();
-                    } while ((result.Result != InputResult.ResultCode.Keyword) &&
+                    } while ((result.Result != InputResult.ResultCode.Command) &&
                              (result.Result != InputResult.ResultCode.Cancel) &&
                              (result.Result != InputResult.ResultCode.Normal));
 
@@ -4513,16 +4513,16 @@ namespace McKM
             if (!info.GetValue("pileName", out m_pileName)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("material", out m_material)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("typeDim", out m_typeDim)) return unchecked((hresult)0x80004005);
-            if (!info.GetValue("tfm", ref m_tfm)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("tfm", out m_tfm)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("standard", out m_standard)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("Length", out m_Length)) return unchecked((hresult)0x80004005);
 
-            if (!info.GetValue("MarkNoteID", ref m_MarkNoteID)) return unchecked((hresult)0x80004005);
-            if (!info.GetValue("MarkTextID", ref m_MarkTextID)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("MarkNoteID", out m_MarkNoteID)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("MarkTextID", out m_MarkTextID)) return unchecked((hresult)0x80004005);
 
             if (!info.GetValue("iPropSyncVal", out m__iPropSyncVal)) return unchecked((hresult)0x80004005);
 
-            if (!info.GetValue("IdHostView", ref m_IdHostView)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("IdHostView", out m_IdHostView)) return unchecked((hresult)0x80004005);
 
 
             int iVal;

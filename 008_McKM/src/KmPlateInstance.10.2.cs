@@ -56,7 +56,7 @@ namespace McKM
         m_TG.Show(squareVal);
       };
 
-      if (jig.GetPoint(Resources.Strings.SelectVertex).Result != InputResult.ResultCode.Ok)
+      if (jig.GetPoint(Resources.Strings.SelectVertex).Result != InputResult.ResultCode.Normal)
       {
         m_TG.HideAll();
         return false;
@@ -126,7 +126,7 @@ namespace McKM
 
         // запрос на ввод расстояния
         InputResult jigRes = jig.GetDistance(prompt_str, seg1.EndPoint );
-        if (jigRes.Result == InputResult.ResultCode.Keyword)
+        if (jigRes.Result == InputResult.ResultCode.Command)
         {
           nKeyIndex = jig.GetCommand().CommandID;
           keyWordsCommand.State(-1, nKeyIndex);
@@ -137,7 +137,7 @@ namespace McKM
           continue;
         }
 
-        if (jigRes.Result != InputResult.ResultCode.Ok)
+        if (jigRes.Result != InputResult.ResultCode.Normal)
         {
           m_TG.HideAll();
           // Cancelling clears m_TG, so the next call to CreateChamfer creates a fresh

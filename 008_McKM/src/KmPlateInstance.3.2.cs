@@ -98,11 +98,11 @@ namespace McKM
             m_typeMarkContent = KmObject.KmMarkContentType.kPosition;
             m_viewSide = KmPlate.OrientationType.Front;
             m_contourType = KmPlate.ContourType.Rect;
-            if (!stream.GetEnumerable<KmObject.KmAlignmentType>(ref m_alignType))
+            if (!stream.GetEnumerable<KmObject.KmAlignmentType>(out m_alignType))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<KmObject.KmMarkNoteType>(ref m_typeMarkNote))
+            if (!stream.GetEnumerable<KmObject.KmMarkNoteType>(out m_typeMarkNote))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<KmObject.KmMarkContentType>(ref m_typeMarkContent))
+            if (!stream.GetEnumerable<KmObject.KmMarkContentType>(out m_typeMarkContent))
                 return Pelvira.hresult.e_Fail;
 
             if (!stream.GetId(ref m_MarkNoteID))
@@ -137,11 +137,11 @@ namespace McKM
             if (i3d > 0)
                 return hresult.e_InvalidArg;
 
-            if (!stream.GetEnumerable<KmPlate.ContourType>(ref m_contourType))
+            if (!stream.GetEnumerable<KmPlate.ContourType>(out m_contourType))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<KmPlate.OrientationType>(ref m_viewSide))
+            if (!stream.GetEnumerable<KmPlate.OrientationType>(out m_viewSide))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<CurvedType>(ref m_curvedType))
+            if (!stream.GetEnumerable<CurvedType>(out m_curvedType))
                 return Pelvira.hresult.e_Fail;
 
             m_3dCuttingService = null;
@@ -175,10 +175,10 @@ namespace McKM
             {
                 m_hatchSettings.read(stream);
 
-                if (!stream.GetEnumerable<FillingType>(ref m_fillingType))
+                if (!stream.GetEnumerable<FillingType>(out m_fillingType))
                     return Pelvira.hresult.e_Fail;
 
-                if (!stream.GetEnumerable<TypeGradientFill>(ref m_gradientType))
+                if (!stream.GetEnumerable<TypeGradientFill>(out m_gradientType))
                     return Pelvira.hresult.e_Fail;
             }
             else
@@ -276,11 +276,11 @@ namespace McKM
                 m_listPolyIntHoles_xy.Add(poly);
             }
 
-            if (!stream.GetEnumerable<KmObject.KmAlignmentType>(ref m_alignType))
+            if (!stream.GetEnumerable<KmObject.KmAlignmentType>(out m_alignType))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<KmObject.KmMarkNoteType>(ref m_typeMarkNote))
+            if (!stream.GetEnumerable<KmObject.KmMarkNoteType>(out m_typeMarkNote))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<KmObject.KmMarkContentType>(ref m_typeMarkContent))
+            if (!stream.GetEnumerable<KmObject.KmMarkContentType>(out m_typeMarkContent))
                 return Pelvira.hresult.e_Fail;
 
             if (!stream.GetId(ref m_MarkNoteID))
@@ -303,11 +303,11 @@ namespace McKM
             if (!stream.GetDouble(out m_rScriptListNumber))
                 return Pelvira.hresult.e_Fail;
                
-            if (!stream.GetEnumerable<KmPlate.ContourType>(ref m_contourType))
+            if (!stream.GetEnumerable<KmPlate.ContourType>(out m_contourType))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<KmPlate.OrientationType>(ref m_viewSide))
+            if (!stream.GetEnumerable<KmPlate.OrientationType>(out m_viewSide))
                 return Pelvira.hresult.e_Fail;
-            if (!stream.GetEnumerable<CurvedType>(ref m_curvedType))
+            if (!stream.GetEnumerable<CurvedType>(out m_curvedType))
                 return Pelvira.hresult.e_Fail;
 
             if (!stream.GetBool(out m_bMainCentralAxes))
@@ -355,7 +355,7 @@ namespace McKM
             m_alignTypeFor3dRectPlate = KmObject.KmAlignmentType.kLeftBottom;
             if (iMinor > 0)
             {
-                if (!stream.GetEnumerable(ref m_alignTypeFor3dRectPlate))
+                if (!stream.GetEnumerable(out m_alignTypeFor3dRectPlate))
                     return Pelvira.hresult.e_Fail;
             }
 
@@ -400,7 +400,7 @@ namespace McKM
             Pelvira.McSerializationInfo info, 
             [System.Runtime.InteropServices.In] int nMinor)
         {
-            if (!info.GetValue("StdPartUID", ref this.m_uidStdPart))
+            if (!info.GetValue("StdPartUID", out this.m_uidStdPart))
                 return Pelvira.hresult.e_Fail;
             if (!info.GetValue("TypeDim", out this.m_sTypeDim))
                 return Pelvira.hresult.e_Fail;
@@ -436,7 +436,7 @@ namespace McKM
                 this.m__iIncludeInSpec = b ? +1 : -1;
             }
 
-            if (!info.GetValue("tfm", ref this.m_tfm))
+            if (!info.GetValue("tfm", out this.m_tfm))
                 return Pelvira.hresult.e_Fail;
 
             this.m_polyExternalContour_xy.Vertices.Reset();//Очищаем координаты наружного и внутренних контуров
@@ -512,9 +512,9 @@ namespace McKM
                 this.m_typeMarkContent = (KmObject.KmMarkContentType)markContent;
             }
 
-            if (!info.GetValue("idMark", ref this.m_MarkNoteID))
+            if (!info.GetValue("idMark", out this.m_MarkNoteID))
                 return Pelvira.hresult.e_Fail;
-            if (!info.GetValue("IdHostView", ref this.m_IdHostView))
+            if (!info.GetValue("IdHostView", out this.m_IdHostView))
                 return Pelvira.hresult.e_Fail;
             if (!info.GetValue("_strID", out this.m__strID))
                 return Pelvira.hresult.e_Fail;
@@ -583,7 +583,7 @@ namespace McKM
                 default: return hresult.e_InvalidArg;
             }
 
-            if (!info.GetValue("StdPartUID", ref this.m_uidStdPart))
+            if (!info.GetValue("StdPartUID", out this.m_uidStdPart))
                 return Pelvira.hresult.e_Fail;
             if (!info.GetValue("TypeDim", out this.m_sTypeDim))
                 return Pelvira.hresult.e_Fail;
@@ -613,7 +613,7 @@ namespace McKM
                 return Pelvira.hresult.e_Fail;
             this.m__iIncludeInSpec = bIncludeInSpec ? +1 : -1;
 
-            if (!info.GetValue("tfm", ref this.m_tfm))
+            if (!info.GetValue("tfm", out this.m_tfm))
                 return Pelvira.hresult.e_Fail;
 
             this.m_polyExternalContour_xy.Vertices.Reset();//Очищаем координаты наружного и внутренних контуров
@@ -656,9 +656,9 @@ namespace McKM
                 this.m_typeMarkContent = (KmObject.KmMarkContentType)markContent;
             }
 
-            if (!info.GetValue("idMark", ref this.m_MarkNoteID))
+            if (!info.GetValue("idMark", out this.m_MarkNoteID))
                 return Pelvira.hresult.e_Fail;
-            if (!info.GetValue("IdHostView", ref this.m_IdHostView))
+            if (!info.GetValue("IdHostView", out this.m_IdHostView))
                 return Pelvira.hresult.e_Fail;
             if (!info.GetValue("_strID", out this.m__strID))
                 return Pelvira.hresult.e_Fail;

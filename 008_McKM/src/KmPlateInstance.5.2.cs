@@ -441,7 +441,7 @@ namespace McKM
                     GeEntityId geId = new GeEntityId();
                     // A degenerate arc is left out, so the contour loses that segment. A valid arc
                     // that crosses the contour cancels the edit.
-                    if (!CirlceArcClone.IsDegenerate(ref geId, KmUtil.Tol))
+                    if (!CirlceArcClone.IsDegenerate(out geId, KmUtil.Tol))
                     {
                         newPoly.Segments.AddSegment(CirlceArcClone);
 
@@ -514,7 +514,7 @@ namespace McKM
 
                 if(crv is CircArc3d)
                 {
-                    if ((crv as CircArc3d).IntersectWith(intrsct, ref intNumber, ref firstIntPoint, ref lastIntPoint, KmUtil.Tol))
+                    if ((crv as CircArc3d).IntersectWith(intrsct, out intNumber, out firstIntPoint, out lastIntPoint, KmUtil.Tol))
                     {
                         return true;
                     }
@@ -523,7 +523,7 @@ namespace McKM
                 if(crv is LineSeg3d)
                 {
                     LineSeg3d seg = crv as LineSeg3d;
-                    if(intrsct.IntersectWith(seg, ref intNumber, ref firstIntPoint, ref lastIntPoint, KmUtil.Tol))
+                    if(intrsct.IntersectWith(seg, out intNumber, out firstIntPoint, out lastIntPoint, KmUtil.Tol))
                     {
                         return true;
                     }
@@ -559,7 +559,7 @@ namespace McKM
                 crv = pi;
                 if (crv is CircArc3d)
                 {
-                    if (!(crv as CircArc3d).IntersectWith(intrsct, ref intNumber, ref firstIntPoint, ref lastIntPoint, KmUtil.Tol))
+                    if (!(crv as CircArc3d).IntersectWith(intrsct, out intNumber, out firstIntPoint, out lastIntPoint, KmUtil.Tol))
                     {
                         continue;
                     }
@@ -577,7 +577,7 @@ namespace McKM
                 if (crv is LineSeg3d)
                 {
                     LineSeg3d seg = crv as LineSeg3d;
-                    if (seg.IntersectWith(intrsct, ref firstIntPoint, KmUtil.Tol))
+                    if (seg.IntersectWith(intrsct, out firstIntPoint, KmUtil.Tol))
                     {
                         return true;
                     }
@@ -609,7 +609,7 @@ namespace McKM
             Vector3d dir = KmUtil.GetLookDir(this.DbEntity);
 
             pointOnPlane = new Point3d();
-            return platePlane.IntersectWith(new Line3d(pnt, dir), ref pointOnPlane);
+            return platePlane.IntersectWith(new Line3d(pnt, dir), out pointOnPlane);
         }
 
         /// <summary>

@@ -620,7 +620,7 @@ namespace McKM
             Point3d pointInPlane = default;
             // The cursor is cast along the camera direction onto the plane; a ray parallel to the
             // plane yields no point and the move is ignored.
-            if (!plane.IntersectWith(new Line3d(args.Point, camera_dir), ref pointInPlane))
+            if (!plane.IntersectWith(new Line3d(args.Point, camera_dir), out pointInPlane))
                 return;
             if (PlaceStep.step_SelectInsertPoint == m__stepPlace)
             {

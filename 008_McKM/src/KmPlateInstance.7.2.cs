@@ -253,7 +253,7 @@ namespace McKM
 				{
 					intPoint = (lastPoint + centerLine.GetAsVector()) / 2;
 				}
-				else if (!lineToIntersect.IntersectWith(lineInsert, ref intPoint, KmUtil.Tol))//если не пересекаются
+				else if (!lineToIntersect.IntersectWith(lineInsert, out intPoint, KmUtil.Tol))//если не пересекаются
 				{
 					if (bAddCurveAfter && afterCurve != null)
 					{
@@ -484,7 +484,7 @@ namespace McKM
 			while (!check)
 			{
 				var selectResult = jig.SelectObject(Strings.SpecifyContour);
-				if (selectResult.Result != InputResult.ResultCode.Done)
+				if (selectResult.Result != InputResult.ResultCode.Normal)
 				{
 					return hresult.e_Fail;
 				}
@@ -533,7 +533,7 @@ namespace McKM
 
 
 			var result = jig.GetPoint(Strings.SelectOffsetOfPrimitive);
-			if (result.Result != InputResult.ResultCode.Done && result.Result != InputResult.ResultCode.None )
+			if (result.Result != InputResult.ResultCode.Normal && result.Result != InputResult.ResultCode.Cancel )
 			{
 				return hresult.e_Fail;
 			}
@@ -549,7 +549,7 @@ namespace McKM
 			{
 				m_commandID = (int)CommandTypes.kSplitPlate;
 				result = jig.GetPoint(Strings.SelectBreakPoint);
-				if (result.Result == InputResult.ResultCode.Done)
+				if (result.Result == InputResult.ResultCode.Normal)
 				{
 					m_curvedType = CurvedType.PrimitiveClosed;
 					var lclPoint = result.Point.TransformBy(tfm.Inverse());

@@ -285,7 +285,7 @@ namespace McKM
             m__targetViewInstancesCandidates = HostGroup.GetViewsInstancesByDoc(null, true, true);
             InputJig jig = new InputJig();
             PropertyInpector.UpdateProperties();
-            jig.SnapOverrideMode = OsnapOverrideMode.kOsnapImmidiate;
+            jig.SnapOverrideMode = OsnapOverrideMode.Override;
 
 
             List<McObjectId> lTmp = new List<McObjectId>();
@@ -316,7 +316,7 @@ namespace McKM
                     contourBuilder.SetEnabledBuildModes(enabledMethods, recommendedMethods);
                     contourBuilder.FirstPointSelecting += OnCntBuilder1stPtSelecting;
                     contourBuilder.FirstPointSelected += OnCntBuilder1stPtSelected;
-                    contourBuilder.SnapOverrideMode = OsnapOverrideMode.kOsnapImmidiate;
+                    contourBuilder.SnapOverrideMode = OsnapOverrideMode.Override;
 
                     var nodePLJoint = contourBuilder.BuildContour(method);
                     if (nodePLJoint == null) 
@@ -390,7 +390,7 @@ namespace McKM
                         if(!m__bInitialLengthIsSet && !m__bInitialWidthIsSet)
                             DbEntity.Visibility = 0.0;
                         var res = jig.GetPoint(McKM.Resources.Strings.PlateSpecifyInsertPoint);
-                        if (res.Result != InputResult.ResultCode.kOk)
+                        if (res.Result != InputResult.ResultCode.Normal)
                             return hresult.e_Fail;
 
                         McGeometry.Point3d point2d;
@@ -436,7 +436,7 @@ namespace McKM
                         }
                             jig.AutoHighlight = false;
                         res = jig.GetPoint( McKM.Resources.Strings.PlateSpecifyDirection, res.Point);
-                        if (res.Result != InputResult.ResultCode.kOk)
+                        if (res.Result != InputResult.ResultCode.Normal)
                             return hresult.e_Fail;
                         
                         // Only when both sizes were dragged and the alignment is not centred: the
@@ -517,7 +517,7 @@ namespace McKM
 
                 m__stepPlace = PlaceStep.step_SelectInsertPoint;
                 var res = jig.GetPoint(McKM.Resources.Strings.PlateSpecifyInsertPoint);
-                if(res.Result != InputResult.ResultCode.kOk)
+                if(res.Result != InputResult.ResultCode.Normal)
                     return hresult.e_Fail;
 
                 DbEntity.Update();
@@ -525,7 +525,7 @@ namespace McKM
                 {
                     m__stepPlace = PlaceStep.step_SelectDirectionAlongLen;
                     res = jig.GetPoint( McKM.Resources.Strings.PlateSpecifyDirection, res.Point);
-                    if(res.Result != InputResult.ResultCode.kOk)
+                    if(res.Result != InputResult.ResultCode.Normal)
                         return hresult.e_Fail;
                     DbEntity.Update();
                 }
@@ -592,7 +592,7 @@ namespace McKM
             contourBuilder.SetEnabledBuildModes(enabledMethods, recommendedMethods);
             contourBuilder.FirstPointSelecting += OnCntBuilder1stPtSelecting;
             contourBuilder.FirstPointSelected += OnCntBuilder1stPtSelected;
-            contourBuilder.SnapOverrideMode = OsnapOverrideMode.kOsnapImmidiate;
+            contourBuilder.SnapOverrideMode = OsnapOverrideMode.Override;
 
             var nodePLJoint = contourBuilder.BuildContour(ContourBuildMethod.kManual);
             if (nodePLJoint == null)

@@ -52,7 +52,7 @@ namespace McKM
                 string prompt = McKM.Resources.Strings.SpecifyFirstPoint;
                 if (command_ID == 1)
                 {
-                    jig.SnapOverrideMode = InputJig.OsnapOverrideMode.All;
+                    jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Current;
                     jig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.All;
                     if (nPnt == 1)
                         prompt = McKM.Resources.Strings.SpecifySecondPoint;
@@ -61,8 +61,8 @@ namespace McKM
                 }
                 else
                 {
-                    jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Node;
-                    jig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.McKernelSnap;
+                    jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
+                    jig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.All;
                     prompt = McKM.Resources.Strings.SpecifyPlanarFace_Prompt;
                 }
 
@@ -79,7 +79,7 @@ namespace McKM
                     ir = jig.GetEntity(prompt, 65537u);
                 }
 
-                if (ir.Result == InputResult.ResultCode.Keyword)
+                if (ir.Result == InputResult.ResultCode.Command)
                 {
                     command_ID = jig.GetCommand().CommandID;
                     commands.State(-1, command_ID);
@@ -140,7 +140,7 @@ namespace McKM
                     DbEntity.Erase();
                     return hresult.e_Fail;
                 }
-                else if (ir.Result == InputResult.ResultCode.OK)
+                else if (ir.Result == InputResult.ResultCode.Normal)
                 {
                     if (command_ID == 1)
                     {
@@ -212,7 +212,7 @@ namespace McKM
             jig.OnCommand += OnCommand;
             jig.MouseMove += OnJigMouseMove;
             jig.AutoHighlight = false;
-            jig.SnapOverrideMode = InputJig.OsnapOverrideMode.NoSnap;
+            jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
 
             InputJig.PropertyInpector.UpdateProperties();
             jig.BuildCommand(-1, -1)
@@ -224,7 +224,7 @@ namespace McKM
             var result = jig.GetPoint(McKM.Resources.Strings.SpecifyFirstPoint);
             // A keyword at the first point (for example the polyline option) is accepted and
             // handled by OnCommand through m_commandID.
-            if (result.Result != InputResult.ResultCode.OK && result.Result != InputResult.ResultCode.Keyword)
+            if (result.Result != InputResult.ResultCode.Normal && result.Result != InputResult.ResultCode.Command)
                 return hresult.e_Abort;
 
             m__stepPlace = PlaceStep.step_curvedPlate;
@@ -251,11 +251,11 @@ namespace McKM
                     result = jig.GetPoint(McKM.Resources.Strings.Rf_SpecNextNode, prompt);
 
                     m_TG.HideAll();
-                    if (result.Result != InputResult.ResultCode.OK && result.Result != InputResult.ResultCode.Keyword)
+                    if (result.Result != InputResult.ResultCode.Normal && result.Result != InputResult.ResultCode.Command)
                         stop = false;
                     else
                     {
-                        if (result.Result != InputResult.ResultCode.Keyword)
+                        if (result.Result != InputResult.ResultCode.Command)
                         {
                             // Command 8 (remove previous point) undoes a segment itself, so only
                             // other commands count a new committed segment and reset the user
@@ -274,7 +274,7 @@ namespace McKM
                         }
 
                         // Bug CC_MK-9599 [MCC Plates] - The "Dynamic Modification Points" and "Change Segment" commands don't work correctly
-                        if (m_commandID == 1 && result.Result == InputResult.ResultCode.Keyword  && m_polyExternalContour_xy.Points.Count == 2 && m_segmentCount == 0)
+                        if (m_commandID == 1 && result.Result == InputResult.ResultCode.Command  && m_polyExternalContour_xy.Points.Count == 2 && m_segmentCount == 0)
                         {
                             Polyline3d cropped = new Polyline3d(m_polyExternalContour_xy);
                             if (cropped.Segments.Count > m_segmentCount)
@@ -509,7 +509,7 @@ namespace McKM
                 commands.Add(1, McKM.Resources.Strings.RemoveAll, "A");
                 commands.Complete();
 
-                jig.SnapOverrideMode = InputJig.OsnapOverrideMode.NoSnap;
+                jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
                 int iNearest = -1;
                 var hlClr = McParamManager.GetColorParam(4);
 
@@ -547,7 +547,7 @@ namespace McKM
 
                 var jigRes = jig.GetPoint(McKM.Resources.Strings.SelectHole);
                 // The keyword is "remove all", so every hole is cleared.
-                if (jigRes.Result == InputResult.ResultCode.Keyword)
+                if (jigRes.Result == InputResult.ResultCode.Command)
                     holes.Clear();
                 else if (jigRes.Result != InputResult.ResultCode.Cancel && iNearest >= 0)
                     holes.RemoveAt(iNearest);
@@ -670,7 +670,7 @@ namespace McKM
 
             InputResult jigRes = jig.GetPoint(McKM.Resources.Strings.SelectVertex);
             m_TG.HideAll();
-            if (jigRes.Result != InputResult.ResultCode.OK)
+            if (jigRes.Result != InputResult.ResultCode.Normal)
                 return false;
 
             m_TG.HideAll();
@@ -721,7 +721,7 @@ namespace McKM
             };
 
             InputResult jigRadiusRes = jig.GetDistance(McKM.Resources.Strings.SetFilletRadius, nearestVerticesPoint);
-            if (jigRadiusRes.Result != InputResult.ResultCode.OK)
+            if (jigRadiusRes.Result != InputResult.ResultCode.Normal)
             {
                 m_TG.HideAll();
                 m_TG = null!;

@@ -97,7 +97,7 @@ namespace McKM
                         jigres = jigEdl.GetPoint();
                     }
                     while (jigres.Result != InputResult.ResultCode.Enter &&
-                           jigres.Result != InputResult.ResultCode.Other &&
+                           jigres.Result != InputResult.ResultCode.Cancel &&
                            jigres.Result != InputResult.ResultCode.Cancel);
                     // Escape means the dialog did not close on Enter and the jig was not cancelled
                     // from the command line; a jig Cancel alone does not count as escape.
@@ -410,7 +410,7 @@ namespace McKM
                     return hresult.e_Fail;
 
                 Point3d p1;
-                if (!geometries[ind].GetPointAtParam(param.Param, out p1))
+                if (!geometries[ind].GetPointAtParam(param.Param, ref p1))
                     return hresult.e_Fail;
                 pnt = p1.TransformBy(ecs3d_to_wcs);
 
@@ -454,7 +454,7 @@ namespace McKM
             {
                 Point3d origin;
                 Vector3d vectorX, vectorY, vectorZ;
-                this.m_tfm.GetCoordinateSystem(out origin, out vectorX, out vectorY, out vectorZ);
+                this.m_tfm.GetCoordinateSystem(ref origin, ref vectorX, ref vectorY, ref vectorZ);
                 var scaleT = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
                 tfm = tfm.PreMultiplyBy(scaleT);
             }
@@ -599,7 +599,7 @@ namespace McKM
                 CircArc3d arc = seg as CircArc3d;
                 double pr = seg.ParamOf(arc.EndPoint, KmUtil.Tol);
                 List<Vector3d> listVect;
-                seg.EvalPoint(pr, 1, out listVect);
+                seg.EvalPoint(pr, 1, ref listVect);
                 dir = listVect[0];
             }
             return dir;

@@ -2193,12 +2193,12 @@ namespace McKM
 			Point3d pt3;
 			if ((curve != null) && !curve.IsNull)
 			{
-				if (curve.HasStartPoint(out pt2))
+				if (curve.HasStartPoint(ref pt2))
 				{
 					pts.Add(pt2);
 				}
 
-				if (curve.HasEndPoint(out pt3))
+				if (curve.HasEndPoint(ref pt3))
 				{
 					pts.Add(pt3);
 				}
@@ -2559,7 +2559,7 @@ namespace McKM
 			Vector3d ay;
 			Vector3d az;
 
-			tfm.GetCoordinateSystem(out b, out ax, out ay, out az);
+			tfm.GetCoordinateSystem(ref b, ref ax, ref ay, ref az);
 
 			bool bPerformRemoval = false;
 
@@ -2615,10 +2615,10 @@ namespace McKM
 
 			Point3d toLocation;
 			Vector3d toX, toY, toN, frX, frY, frN;
-			tfmTo.GetCoordinateSystem(out toLocation, out toX, out toY, out toN);
+			tfmTo.GetCoordinateSystem(ref toLocation, ref toX, ref toY, ref toN);
 			
 			Point3d frLoc;
-			tfmFrom.GetCoordinateSystem(out frLoc, out frX, out frY, out frN);
+			tfmFrom.GetCoordinateSystem(ref frLoc, ref frX, ref frY, ref frN);
 			Matrix3d res = Matrix3d.AlignCoordinateSystem(frLoc, frX, frY, frN,
 								toLocation, toX, toY, toN);
 
@@ -2633,10 +2633,10 @@ namespace McKM
 
 			Point3d toLocation;
 			Vector3d toX, toY, toN, frX, frY, frN;
-			tfmTo_.GetCoordinateSystem(out toLocation, out toX, out toY, out toN);
+			tfmTo_.GetCoordinateSystem(ref toLocation, ref toX, ref toY, ref toN);
 			
 			Point3d fr_loc;
-			tfmFrom_.GetCoordinateSystem(out fr_loc, out frX, out frY, out frN);
+			tfmFrom_.GetCoordinateSystem(ref fr_loc, ref frX, ref frY, ref frN);
 			Matrix3d res = Matrix3d.AlignCoordinateSystem(fr_loc, frX, frY, frN,
 													toLocation, toX, toY, toN);
 

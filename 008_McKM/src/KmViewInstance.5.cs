@@ -390,8 +390,8 @@ namespace McKM
                         do
                         {
                             pickerResult = inputJig.GetPoint();
-                        } while (pickerResult.Result != InputResult.ResultCode.Error &&
-                                 pickerResult.Result != InputResult.ResultCode.OnEnter &&
+                        } while (pickerResult.Result != InputResult.ResultCode.Cancel &&
+                                 pickerResult.Result != InputResult.ResultCode.Enter &&
                                  pickerResult.Result != InputResult.ResultCode.Cancel);
 
 
@@ -518,7 +518,7 @@ namespace McKM
                             LineSeg3d lseg = new LineSeg3d(pnt_s, pnt_e);
                             Point3d ipnt = Point3d.Origin;
 
-                            if (!view_pnt.IntersectWith(lseg, ref ipnt))
+                            if (!view_pnt.IntersectWith(lseg, out ipnt))
                                 continue;
 
                             if (!lseg.Direction.IsParallelTo(view_pnt.Normal, KmUtil.Tol))
@@ -588,11 +588,11 @@ namespace McKM
                     }
                     // Enter with a known orientation command turns the view and asks for the
                     // origin again. Enter without one aborts.
-                    while (pickerResult.Result == InputResult.ResultCode.OnEnter &&
+                    while (pickerResult.Result == InputResult.ResultCode.Enter &&
                            _OnSelDirDuringPlace(em));
 
-                    if (pickerResult.Result == InputResult.ResultCode.Error ||
-                        pickerResult.Result == InputResult.ResultCode.OnEnter)
+                    if (pickerResult.Result == InputResult.ResultCode.Cancel ||
+                        pickerResult.Result == InputResult.ResultCode.Enter)
                     {
                         throw cex;
                     }
@@ -605,7 +605,7 @@ namespace McKM
                     em.MouseMove = OnPlace_Dir;
                     pickerResult = em.GetPoint(McKM.Resources.Strings.SpecViewXDir);
 
-                    if (pickerResult.Result != InputResult.ResultCode.Error)
+                    if (pickerResult.Result != InputResult.ResultCode.Cancel)
                         OnPlace_Dir(null, pickerResult);
                 }
 
@@ -624,11 +624,11 @@ namespace McKM
                     {
                         pickerResult = em.GetPoint(McKM.Resources.Strings.SpecViewPosition);
                     }
-                    while (IsSchematic && pickerResult.Result == InputResult.ResultCode.OnEnter && 
+                    while (IsSchematic && pickerResult.Result == InputResult.ResultCode.Enter && 
                            _OnSelDirDuringPlace(em));  //На схеме тоже можно менять ориентацию вида 
 
-                    if (pickerResult.Result == InputResult.ResultCode.Error ||
-                        pickerResult.Result == InputResult.ResultCode.OnEnter)
+                    if (pickerResult.Result == InputResult.ResultCode.Cancel ||
+                        pickerResult.Result == InputResult.ResultCode.Enter)
                     {
                         throw cex;
                     }

@@ -948,12 +948,12 @@ namespace McKM
             Get3dViewCubeDir4SimpleProj(out dirProj, out viewCubeTfm);
             Point3d origin;
             Vector3d dirX, dirY, dirZ;
-            viewCubeTfm.GetCoordinateSystem(out origin, out dirX, out dirY, out dirZ);
+            viewCubeTfm.GetCoordinateSystem(ref origin, ref dirX, ref dirY, ref dirZ);
             Plane3d projCube = new Plane3d(origin, dirX, dirY);
 
             Matrix3d ecs;
             GetECS(out ecs);
-            ecs.GetCoordinateSystem(out origin, out dirX, out dirY, out dirZ);
+            ecs.GetCoordinateSystem(ref origin, ref dirX, ref dirY, ref dirZ);
             Plane3d viewPlane = new Plane3d(origin, dirX, dirY);
 
             foreach (McObjectId id in withouHid)

@@ -308,16 +308,16 @@ namespace McKM {
             if (!info.GetObject("LinkPrm2", this.m_LinkPrm2)) {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("HostViewId", ref this.m_HostViewId)) {
+            if (!info.GetValue("HostViewId", out this.m_HostViewId)) {
                 return hresult.e_Fail;
             }
             if (!info.GetValue("_OthrIntIdSeed", out this.m__OthrIntIdSeed)) {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("Tfm", ref this.m_Tfm)) {
+            if (!info.GetValue("Tfm", out this.m_Tfm)) {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("DefPt_dcs", ref this.m_DefPt_dcs)) {
+            if (!info.GetValue("DefPt_dcs", out this.m_DefPt_dcs)) {
                 return hresult.e_Fail;
             }
             int viewType;
@@ -351,7 +351,7 @@ namespace McKM {
                 String strLocPrn = "OthrIdsToInfo_" + i.ToString();
 
                 McObjectId othrId = new McObjectId();
-                if (!info.GetValue(strLocPrn + "_id", ref othrId)) {
+                if (!info.GetValue(strLocPrn + "_id", out othrId)) {
                     return hresult.e_Fail;
                 }
                 DesignObjInfo dopInf = new DesignObjInfo();
@@ -454,16 +454,16 @@ namespace McKM {
             if (!info.GetObject("LinkPrm2", this.m_LinkPrm2)) {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("HostViewId", ref this.m_HostViewId)) {
+            if (!info.GetValue("HostViewId", out this.m_HostViewId)) {
                 return hresult.e_Fail;
             }
             if (!info.GetValue("_OthrIntIdSeed", out this.m__OthrIntIdSeed)) {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("Tfm", ref this.m_Tfm)) {
+            if (!info.GetValue("Tfm", out this.m_Tfm)) {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("DefPt_dcs", ref this.m_DefPt_dcs)) {
+            if (!info.GetValue("DefPt_dcs", out this.m_DefPt_dcs)) {
                 return hresult.e_Fail;
             }
             int viewType;
@@ -497,7 +497,7 @@ namespace McKM {
                 String strLocPrn = "OthrIdsToInfo_" + i.ToString();
 
                 McObjectId othrId = new McObjectId();
-                if (!info.GetValue(strLocPrn + "_id", ref othrId)) {
+                if (!info.GetValue(strLocPrn + "_id", out othrId)) {
                     return hresult.e_Fail;
                 }
                 DesignObjInfo dopInf = new DesignObjInfo();

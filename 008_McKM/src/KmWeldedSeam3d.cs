@@ -295,11 +295,11 @@ namespace McKM
                                 ? "Укажите первую группу свариваемых деталей"
                                 : "Укажите вторую группу свариваемых деталей";
                             inputResult = inputJig.SelectObject(message);
-                            if (inputResult.Result == InputResult.ResultCode.istrCancel)
+                            if (inputResult.Result == InputResult.ResultCode.Cancel)
                             {
                                 return hresult.e_Abort;
                             }
-                            if (inputResult.Result == InputResult.ResultCode.istrButton)
+                            if (inputResult.Result == InputResult.ResultCode.Command)
                             {
                                 break;
                             }
@@ -366,11 +366,11 @@ namespace McKM
                         while (true)
                         {
                             var result = inputJig.GetEntity(message, (uint)allowedGeometryType);
-                            if (result.Result == InputResult.ResultCode.istrCancel)
+                            if (result.Result == InputResult.ResultCode.Cancel)
                             {
                                 return hresult.e_Abort;
                             }
-                            if (result.Result == InputResult.ResultCode.istrButton)
+                            if (result.Result == InputResult.ResultCode.Command)
                             {
                                 break;
                             }
@@ -456,7 +456,7 @@ namespace McKM
                     var vectorList = (List<Vector3d>)null;
                     // Same circle as in the face build: radius 3, centred on the start point and
                     // facing along the first derivative there.
-                    var circArc = new CircArc3d(curve.EvalPoint(interval.Lower, 1, out vectorList), vectorList[0], 1.5 * 2);
+                    var circArc = new CircArc3d(curve.EvalPoint(interval.Lower, 1, ref vectorList), vectorList[0], 1.5 * 2);
 
                     var arcEntityGeometryCollection = new List<EntityGeometry>() { new EntityGeometry(circArc) };
                     if (!solidBody.ExtrudeAlongPath(arcEntityGeometryCollection, curve, BoolOperType.eOpUnite))
@@ -542,7 +542,7 @@ namespace McKM
                                             {
                                                 // This cast relies on the intersection curve of this
                                                 // type being a line.
-                                                if (edgeEntityGeometry.LineSeg.IntersectWith((LineEnt3d)intersectionCurve1, ref edgeIntersectionPoint))
+                                                if (edgeEntityGeometry.LineSeg.IntersectWith((LineEnt3d)intersectionCurve1, out edgeIntersectionPoint))
                                                 {
                                                     edgePoints.Add(edgeIntersectionPoint);
                                                 }
@@ -555,7 +555,7 @@ namespace McKM
                                                 var point2 = Point3d.Origin;
                                                 int pointsCount = 0;
                                                 var result = edgeEntityGeometry.GeometryType == EntityGeomType.gkmtCircArc ?
-                                                    edgeEntityGeometry.CircArc.IntersectWith((LineEnt3d)intersectionCurve1, ref pointsCount, ref point1, ref point2) :
+                                                    edgeEntityGeometry.CircArc.IntersectWith((LineEnt3d)intersectionCurve1, out pointsCount, out point1, out point2) :
                                                     edgeEntityGeometry.EllipArc.IntersectWith((LineEnt3d)intersectionCurve1, ref pointsCount, ref point1, ref point2);
                                                 if (result)
                                                 {
@@ -672,7 +672,7 @@ namespace McKM
                     var interval = weldPath.path.GetInterval();
                     var vectorList = (List<Vector3d>)null;
 
-                    var startPoint = weldPath.path.EvalPoint(interval.Lower, 1, out vectorList);
+                    var startPoint = weldPath.path.EvalPoint(interval.Lower, 1, ref vectorList);
                     // The cross-section is a circle at the start of the path, normal to the
                     // tangent there, with radius 1.5 * 2 = 3.
                     var crossSection = new CircArc3d(startPoint, vectorList[0], 1.5 * 2);

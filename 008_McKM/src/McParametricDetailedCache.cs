@@ -338,7 +338,7 @@ namespace McKM
     {
       if (!info.GetValue("3d", out m_Is3d))
         return hresult.e_Fail;
-      if (!info.GetValue("EID", ref m_ElementID))
+      if (!info.GetValue("EID", out m_ElementID))
         return hresult.e_Fail;
       if (!info.GetValue("PCs", out m_ParamCodes))
         return hresult.e_Fail;
@@ -392,7 +392,7 @@ namespace McKM
       }
       if (!info.GetValue("3d", out m_Is3d))
         return hresult.e_Fail;
-      if (!info.GetValue("EID", ref m_ElementID))
+      if (!info.GetValue("EID", out m_ElementID))
         return hresult.e_Fail;
       if (!info.GetValue("PCs", out m_ParamCodes))
         return hresult.e_Fail;

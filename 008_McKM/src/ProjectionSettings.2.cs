@@ -586,23 +586,23 @@ namespace McKM
                 return (hresult)m_VersionMismatchError; // major не совпадает с текущей версией
             // считывание данных объекта
 
-            if (!stream.GetEnumerable(ref m_Designation))
+            if (!stream.GetEnumerable(out m_Designation))
             {
                 return hresult.e_Fail;
             }
-            if (!stream.GetEnumerable(ref m_ViewDirection))
+            if (!stream.GetEnumerable(out m_ViewDirection))
             {
                 return hresult.e_Fail;
             }
-            if (!stream.GetEnumerable(ref m_PresentType))
+            if (!stream.GetEnumerable(out m_PresentType))
             {
                 return hresult.e_Fail;
             }
-            if (!stream.GetEnumerable(ref m_NameType))
+            if (!stream.GetEnumerable(out m_NameType))
             {
                 return hresult.e_Fail;
             }
-            if (!stream.GetEnumerable(ref m_NameFormat))
+            if (!stream.GetEnumerable(out m_NameFormat))
             {
                 return hresult.e_Fail;
             }
@@ -618,7 +618,7 @@ namespace McKM
             {
                 return hresult.e_Fail;
             }
-            if (!stream.GetEnumerable(ref m_bHiddenLinesScaleSource))
+            if (!stream.GetEnumerable(out m_bHiddenLinesScaleSource))
             {
                 return hresult.e_Fail;
             }
@@ -680,7 +680,7 @@ namespace McKM
             // value for them.
             if (minor >= 1)
             {
-                if (!stream.GetEnumerable(ref m_WeldsPresentType))
+                if (!stream.GetEnumerable(out m_WeldsPresentType))
                 {
                     return hresult.e_Fail;
                 }

@@ -188,7 +188,7 @@ namespace McKM
 			{
 				return hresult.e_Fail;
 			}
-			if (!stream.GetEnumerable(ref m_ViewType))
+			if (!stream.GetEnumerable(out m_ViewType))
 			{
 				return hresult.e_Fail;
 			}
@@ -220,7 +220,7 @@ namespace McKM
 			for (int i = 0; i < isIncludeKeyPairCount; ++i)
 			{
 				ViewDirection viewDir = ViewDirection.Default;
-				if (!stream.GetEnumerable(ref viewDir))
+				if (!stream.GetEnumerable(out viewDir))
 				{
 					return hresult.e_Fail;
 				}

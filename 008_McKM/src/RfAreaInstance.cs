@@ -1213,7 +1213,7 @@ namespace McKM
             if (!info.GetValue("state", out state))
                 return hresult.e_Fail;
             m_StateFlags = (RfStateFlags)state;
-            if (!info.GetValue("tfm", ref m_tfm))
+            if (!info.GetValue("tfm", out m_tfm))
                 return hresult.e_Fail;
             if (!info.GetObject("horDistr", m_horizontalDistrib))
                 return hresult.e_Fail;
@@ -1237,7 +1237,7 @@ namespace McKM
             m_barViewType = (RfBarInstance.ViewType)viewType;
             if (!info.GetValue("rReinfRot", out m_rReinfRotation))
                 return hresult.e_Fail;
-            if (!info.GetValue("ptDistStart", ref m_ptDistribStart))
+            if (!info.GetValue("ptDistStart", out m_ptDistribStart))
                 return hresult.e_Fail;
 
             // The contour count is read here but only used after the mark fields. The keys are
@@ -1265,7 +1265,7 @@ namespace McKM
                 m_listContrours.Add(pl);
             }
 
-            if (!info.GetValue("IdHostView", ref m_IdHostView))
+            if (!info.GetValue("IdHostView", out m_IdHostView))
                 return hresult.e_Fail;
 
             if (!info.GetValue("proj", out tmpInt))
@@ -3751,7 +3751,7 @@ namespace McKM
                 foreach (var ls in m__listCutLines)
                 {
                     Point3d pt = new Point3d();
-                    if (!longLineLine.IntersectWith(ls, ref pt, KmUtil.Tol))
+                    if (!longLineLine.IntersectWith(ls, out pt, KmUtil.Tol))
                     {
                         return false;
                     }
@@ -4377,13 +4377,13 @@ namespace McKM
                 if (!info.GetValue("DistrStep", out m_rDistrStep))
                     return hresult.e_Fail;
 
-                if (!info.GetValue("ptSketchBar", ref m_ptSketchBarPosition))
+                if (!info.GetValue("ptSketchBar", out m_ptSketchBarPosition))
                     return hresult.e_Fail;
 
-                if (!info.GetValue("rangeObjId", ref m_rangeObjectId))
+                if (!info.GetValue("rangeObjId", out m_rangeObjectId))
                     return hresult.e_Fail;
 
-                if (!info.GetValue("markNoteId", ref m_markNoteId))
+                if (!info.GetValue("markNoteId", out m_markNoteId))
                     return hresult.e_Fail;
 
                 // Mass per unit is not in this format, so it is recalculated from the standard
@@ -4820,14 +4820,14 @@ namespace McKM
                          .Complete();
 
                     var result = m_jig.GetPoint(Resources.Strings.Options);
-                    if (result.Result == InputResult.ResultCode.Result || result.Result == InputResult.ResultCode.Cancelled)
+                    if (result.Result == InputResult.ResultCode.Normal || result.Result == InputResult.ResultCode.Cancel)
                     {
                         return;
                     }
 
                     // Result None means the input ended with nothing chosen, and the object is
                     // erased. _PlaceObject then finds no document ID and fails.
-                    if (result.Result == InputResult.ResultCode.None)
+                    if (result.Result == InputResult.ResultCode.Cancel)
                     {
                         m_area.DbEntity.Erase();
                         return;
@@ -4844,7 +4844,7 @@ namespace McKM
                         {
                             m_jig.SetCommands("");
                             result = m_jig.GetPoint(Resources.Strings.SpecifyStartPoint);
-                            if (result.Result == InputResult.ResultCode.Result)
+                            if (result.Result == InputResult.ResultCode.Normal)
                             {
                                 m_area.SetStartDistribPoint(result.Point);
                             }

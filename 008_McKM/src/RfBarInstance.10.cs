@@ -297,7 +297,7 @@ namespace McKM
                 else inp = m_jig.GetPoint(Resources.Strings.SelectPosition);
 
                 // если захват завершен с помощью команды
-                if (inp.Result == InputResult.ResultCode.IR_Command)
+                if (inp.Result == InputResult.ResultCode.Command)
                 {
                     var cmdArgs = m_jig.GetCommand();
                     // если была выбрана команда - распределение, то вызывается обработчик распределения данного арматурного сечения
@@ -324,7 +324,7 @@ namespace McKM
                 }
 
                 // если ввод не завершен успешно, то удалить объект
-                if (inp.Result != InputResult.ResultCode.IR_OK)
+                if (inp.Result != InputResult.ResultCode.Normal)
                 {
                     // A bar whose distance was set through dynamic input is kept even though the
                     // final input was not confirmed.
@@ -449,7 +449,7 @@ namespace McKM
                 // считать расстояние между сечениями
                 var result = m_jig.GetPoint(Resources.Strings.SpecifyStep, m_rfBar.GetSectionCenter());
 
-                if (result.Result == InputResult.ResultCode.IR_Command)
+                if (result.Result == InputResult.ResultCode.Command)
                 {
                     var cmdArgs = m_jig.GetCommand();
 
@@ -465,7 +465,7 @@ namespace McKM
                     }
                 }
                 // если захват завершен по ESC
-                else if (result.Result == InputResult.ResultCode.IR_Exit)
+                else if (result.Result == InputResult.ResultCode.Cancel)
                 {
                     // удалить объект распределения
                     m_rfDistr.DbEntity.Erase();
@@ -831,11 +831,11 @@ namespace McKM
                     }
 
                     // если ввод завершился по ESC
-                    if (inp == null || inp.Result == InputResult.ResultCode.IR_Exit || inp.Result == InputResult.ResultCode.IR_Silence)
+                    if (inp == null || inp.Result == InputResult.ResultCode.Cancel || inp.Result == InputResult.ResultCode.IR_Silence)
                         return;
 
                     // если ввод закончился успешно
-                    if (inp.Result == InputResult.ResultCode.IR_OK)
+                    if (inp.Result == InputResult.ResultCode.Normal)
                     {
                         Point3d point = inp.Point;
                         double radius = 0;
@@ -859,7 +859,7 @@ namespace McKM
                     }
 
                     // если ввод закончился с помощью ввода команды ( кнопка "назад" или кнопка - выделения полилинии)
-                    else if (inp.Result == InputResult.ResultCode.IR_Command)
+                    else if (inp.Result == InputResult.ResultCode.Command)
                     {
                         var cmdArgs = m_jig.GetCommand();
                         if (cmdArgs.CommandID == UNDO_CMD_ID)
@@ -899,7 +899,7 @@ namespace McKM
                 // запросить объект выбора
                 var inp = m_jig.SelectObject(Resources.Strings.Rf_SpecifyBarContour);
                 // если выбор не завершен успешно
-                if (inp.Result != InputResult.ResultCode.IR_OK)
+                if (inp.Result != InputResult.ResultCode.Normal)
                     return false;
 
                 var curve = GetCurveFromInputResult(inp, out McDbEntity entity);

@@ -32,7 +32,7 @@ namespace McKM
                 bool bResult = TryCreateSingleWeldedClamp(sections, out ir);
                 // After the welded pair, ResultCode.Other ends the command by erasing the bar
                 // being placed. No other variant is tried.
-                if (ir != null && ir.Result == InputResult.ResultCode.Other)
+                if (ir != null && ir.Result == InputResult.ResultCode.Cancel)
                 {
                     m_rfBar.DbEntity.Erase();
                     return true;
@@ -202,7 +202,7 @@ namespace McKM
 
                     ir = m_jig.GetPoint(Resources.Strings.SpecifyDirection);
 
-                    if (ir.Result != InputResult.ResultCode.Keyword)
+                    if (ir.Result != InputResult.ResultCode.Command)
                         break;
                     var cea = m_jig.GetCommand();
                     if (cea.CommandID > 0)
@@ -405,7 +405,7 @@ namespace McKM
                     ir = m_jig.GetPoint(Resources.Strings.SpecifyDirection);
                     // Any input other than a keyword ends the loop, and its result is returned
                     // through ir.
-                    if (ir.Result != InputResult.ResultCode.Keyword)
+                    if (ir.Result != InputResult.ResultCode.Command)
                         break;
 
                     var ca = m_jig.GetCommand();

@@ -180,7 +180,7 @@ namespace McKM
 					Point3d ptEnd = arc.EndPoint;
 					Vector3d agStart = (ptStart - ptCenter).GetNormal();
 					Vector3d agEnd = (ptEnd - ptCenter).GetNormal();
-					double arcAngle = Util.R2A(agStart.GetAngleTo(agEnd, arc.Normal));
+					double arcAngle = Util.RtoA(agStart.GetAngleTo(agEnd, arc.Normal));
 
 					// Bends of 179 degrees or more get no angular dimension, as the angle between
 					// the ends no longer sets a usable vertex.
@@ -451,7 +451,7 @@ namespace McKM
 			if (!info.GetValue("state", out uint iState))
 				return hresult.e_Fail;
 			m_StateFlags = (RfStateFlags)iState;
-			if (!info.GetValue("tfm", ref m_tfm))
+			if (!info.GetValue("tfm", out m_tfm))
 				return hresult.e_Fail;
 			if (!info.GetValue("rRadius", out m_rRadius))
 				return hresult.e_Fail;
@@ -475,9 +475,9 @@ namespace McKM
 				return hresult.e_Fail;
 			m_listDimensionsIds.Clear();
 			m_listDimensionsIds.AddRange(arrDimsIds);
-			if (!info.GetValue("markNoteId", ref m_markNoteId))
+			if (!info.GetValue("markNoteId", out m_markNoteId))
 				return hresult.e_Fail;
-			if (!info.GetValue("parentObjId", ref m_parentObjectId))
+			if (!info.GetValue("parentObjId", out m_parentObjectId))
 				return hresult.e_Fail;
 			if (!info.GetObject("plShape", m_plBaseShape))
 				return hresult.e_Fail;
@@ -504,7 +504,7 @@ namespace McKM
 				return hresult.e_Fail;
 			if (!info.GetValue("massPerUnit", out m_rMassPerUnit))
 				return hresult.e_Fail;
-			if (!info.GetValue("IdHostView", ref m_IdHostView))
+			if (!info.GetValue("IdHostView", out m_IdHostView))
 				return hresult.e_Fail;
 
 			// Minor 0 has no protective layer flag, so the layer is then measured the default way,

@@ -449,7 +449,7 @@ namespace McKM
 
                 // The edit counts as cancelled unless the dialog was closed with Enter or the jig
                 // returned OK.
-                m_IsEditDlgClosedByEscape = !wndBarEdit.IsClosedOnEnter && result.Result != InputResult.ResultCode.eOK;
+                m_IsEditDlgClosedByEscape = !wndBarEdit.IsClosedOnEnter && result.Result != InputResult.ResultCode.Normal;
 
                 // EditDialog_Closed sets this flag, which stops the window from being closed a
                 // second time.

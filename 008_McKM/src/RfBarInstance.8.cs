@@ -819,7 +819,7 @@ namespace McKM
                     if (!info.GetValue("sUsrBend", out m_sUserBendValue))
                         return hresult.e_Fail;
                 if (minor > 1)
-                    if (!info.GetValue("snBarId", ref m_snapBarId))
+                    if (!info.GetValue("snBarId", out m_snapBarId))
                         return hresult.e_Fail;
 
                 return hresult.s_Ok;

@@ -173,7 +173,7 @@ namespace McKM
                 double param = fromEnd ? plInterval.Upper : plInterval.Lower;
 
                 List<Vector3d> derivs;
-                Point3d point = pline.EvalPoint(param, 1, out derivs);
+                Point3d point = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
                 Vector3d tangent = derivs[0];
@@ -196,7 +196,7 @@ namespace McKM
                 Point3d endPoint = point + arcRadiusVec;
                 arcRadiusVec = -arcRadiusVec;
 
-                double arcAngleRad = Util.A2R(arcAngle);
+                double arcAngleRad = Util.AtoR(arcAngle);
                 Vector3d endPointVec = arcRadiusVec.RotateBy(arcAngleRad, normal);
                 Point3d ankerEndPoint = endPoint + endPointVec;
                 // Bulge is tan(sweep/4), for example 0.414 for a 90-degree hook and 1 for a
@@ -300,7 +300,7 @@ namespace McKM
                     return false;
 
                 List<Vector3d> derivs;
-                Point3d pt = pline.EvalPoint(param, 1, out derivs);
+                Point3d pt = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
                 Vector3d dir = derivs[0];
@@ -396,7 +396,7 @@ namespace McKM
                 Vector3d anchorRadius = ((grip.Position + offset).TransformBy(ecsInv) - attachPoint).GetNormal();
                 Vector3d crossedVector = anchorRadius.CrossProduct(tangent);
                 double sign = (double)Math.Sign(crossedVector.DotProduct(-normal));
-                double angle = Util.R2A(anchorRadius.GetAngleTo(tangent));
+                double angle = Util.RtoA(anchorRadius.GetAngleTo(tangent));
                 AnkerAngle = ArcAngleToStandardAnkerAngle(angle * sign);
 
                 m_parentBar.DbEntity.Update();

@@ -620,7 +620,7 @@ namespace McKM
                             {
                                 m_jig.MouseMove = OnSelectFirstPointMouseMove;
                                 ir = m_jig.GetPoint(prompt);
-                                if (ir.Result == InputResult.ResultCode.ResultOk)
+                                if (ir.Result == InputResult.ResultCode.Normal)
                                 {
                                     var pnt = ir.Point;
 
@@ -652,7 +652,7 @@ namespace McKM
                             {
                                 m_jig.MouseMove = OnSelectSecondPointMouseMove;
                                 ir = m_jig.GetPoint(prompt, m_line.StartPoint);
-                                if (ir.Result == InputResult.ResultCode.ResultOk)
+                                if (ir.Result == InputResult.ResultCode.Normal)
                                 {
                                     SetSecondPoint(ir);
                                     m_currrMode = CmdMode.AnkersDirection;
@@ -668,12 +668,12 @@ namespace McKM
                                 // erases the bar and OK keeps it.
                                 if (m_rfBar.PlaceMode == BarPlaceMode.Pin)
                                 {
-                                    if (ir.Result == InputResult.ResultCode.ResultOk || ir.Result == InputResult.ResultCode.Cancel)
+                                    if (ir.Result == InputResult.ResultCode.Normal || ir.Result == InputResult.ResultCode.Cancel)
                                         return;
                                 }
                                 else
                                 {
-                                    if (ir.Result == InputResult.ResultCode.ResultOk)
+                                    if (ir.Result == InputResult.ResultCode.Normal)
                                         return;
 
                                     if (ir.Result == InputResult.ResultCode.Cancel)
@@ -692,7 +692,7 @@ namespace McKM
                                 m_jig.SetCommands("");
                                 ir = m_jig.SelectObject(Rf_SpecifyBarContour);
 
-                                if (ir.Result != InputResult.ResultCode.ResultOk)
+                                if (ir.Result != InputResult.ResultCode.Normal)
                                     return;
 
                                 var curv = GetCurveFromInputResult(ir, out _);

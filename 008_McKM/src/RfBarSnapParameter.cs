@@ -120,7 +120,7 @@ namespace McKM
 				}
 				double parameter = curve.ParamAtLength(interval.Lower, num2);
 				List<Vector3d> list;
-				point = curve.EvalPoint(parameter, 1, out list);
+				point = curve.EvalPoint(parameter, 1, ref list);
 				// The Y axis is the fallback tangent when no derivative comes back.
 				tangent = ((list != null && list.Count > 0) ? list[0] : Vector3d.YAxis);
 				result = true;
@@ -293,7 +293,7 @@ namespace McKM
 						}
 						else
 						{
-							bool flag5 = !info.GetValue("brId", ref this.m_barId);
+							bool flag5 = !info.GetValue("brId", out this.m_barId);
 							if (flag5)
 							{
 								result = hresult.e_Fail;

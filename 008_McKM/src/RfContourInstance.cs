@@ -498,7 +498,7 @@ namespace McKM
             Point3d oldOrigin;
             Vector3d oldBasisX, oldBasisY, oldBasisZ;
             m_tfm.GetCoordinateSystem(
-              out oldOrigin, out oldBasisX, out oldBasisY, out oldBasisZ);
+              ref oldOrigin, ref oldBasisX, ref oldBasisY, ref oldBasisZ);
 
             m_tfm = Matrix3d.SetCoordinateSystem(
               pt, oldBasisX, oldBasisY, oldBasisZ);
@@ -1260,7 +1260,7 @@ namespace McKM
 
             Point3d origin;
             Vector3d vx, vy, vz;
-            m_tfm.GetCoordinateSystem(out origin, out vx, out vy, out vz);
+            m_tfm.GetCoordinateSystem(ref origin, ref vx, ref vy, ref vz);
             // DScale is the divisor here. A DScale of zero would make the scale factor infinite.
             Matrix3d scaleMat = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
             tfm = tfm.PreMultiplyBy(scaleMat);
@@ -2156,7 +2156,7 @@ namespace McKM
                         case CmdMode.FirstPoint:
                             m_jig.SetCommands("");
                             result = m_jig.GetPoint(Strings.SpecifyStartPoint);
-                            if (result.Result != InputResult.ResultCode.KPROMPT_OK)
+                            if (result.Result != InputResult.ResultCode.Normal)
                             {
                                 break;
                             }
@@ -2176,7 +2176,7 @@ namespace McKM
                               .Add(1, Strings.Dimensions, "S")
                               .Complete();
                             result = m_jig.GetPoint(Strings.SpecifySecondPoint);
-                            if (result.Result != InputResult.ResultCode.KPROMPT_OK)
+                            if (result.Result != InputResult.ResultCode.Normal)
                             {
                                 break;
                             }
@@ -2188,7 +2188,7 @@ namespace McKM
                             m_jig.SetCommands("");
                             // length
                             result = m_jig.GetDistance(Strings.Length);
-                            if (result.Result == InputResult.ResultCode.KPROMPT_OK)
+                            if (result.Result == InputResult.ResultCode.Normal)
                             {
                                 m_contour.SetLength(result.Value);
                                 s_bLengthInitByUser = true;
@@ -2196,7 +2196,7 @@ namespace McKM
                                 InputJig.PropertyInpector.UpdateProperties();
                                 // width
                                 result = m_jig.GetDistance(Strings.Width);
-                                if (result.Result == InputResult.ResultCode.KPROMPT_OK)
+                                if (result.Result == InputResult.ResultCode.Normal)
                                 {
                                     m_contour.SetWidth(result.Value);
                                     s_bWidthInitByUser = true;
@@ -2208,7 +2208,7 @@ namespace McKM
                             // goes back to the second-point prompt instead of ending.
                             if (result.Result == InputResult.ResultCode.KPROMPT_NULLINPUT)
                             {
-                                result.Result = InputResult.ResultCode.KPROMPT_OK;
+                                result.Result = InputResult.ResultCode.Normal;
                             }
                             m_currentMode = CmdMode.SecondPoint;
                             break;

@@ -778,14 +778,14 @@ namespace McKM
 				return hresult.e_Fail;
 			m_markFlags = (RfDistributionMarkFlags)uint_markFlags;
 
-			if (!info.GetValue("tfm", ref m_tfm))
+			if (!info.GetValue("tfm", out m_tfm))
 				return hresult.e_Fail;
 
 			if (!info.GetValue("noteType", out int type))
 				return hresult.e_Fail;
 			m_markNoteType = (RfDistributionMarkType)type;
 
-			if (!info.GetValue("srcObjtId", ref m_sourceObjId))
+			if (!info.GetValue("srcObjtId", out m_sourceObjId))
 				return hresult.e_Fail;
 			if (!info.GetValue("bGeomOld", out m_bGeomCacheIsOld))
 				return hresult.e_Fail;
@@ -811,7 +811,7 @@ namespace McKM
 			if (!info.GetObject("trajGeom", m_distributionTrajectoryGeom))
 				return hresult.e_Fail;
 
-			if (!info.GetValue("trajGeomId", ref m_distributionTrajectoryGeomId))
+			if (!info.GetValue("trajGeomId", out m_distributionTrajectoryGeomId))
 				return hresult.e_Fail;
 			if (!info.GetValue("bRotPerp", out m_bRotatePerpendicularly))
 				return hresult.e_Fail;

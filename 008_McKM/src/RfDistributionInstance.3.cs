@@ -705,10 +705,10 @@ namespace McKM
             List<Vector3d> vects;
             // The start tangent is taken at each curve's lower parameter, with the Y axis used
             // when no derivative is returned.
-            Point3d pnt = newCurve.EvalPoint(interv.Lower, 1, out vects);
+            Point3d pnt = newCurve.EvalPoint(interv.Lower, 1, ref vects);
             Vector3d lVec = vects.Count > 0 ? vects[0] : Vector3d.YAxis;
             interv = oldCurve.GetInterval();
-            Point3d bPnt = oldCurve.EvalPoint(interv.Lower, 1, out vects);
+            Point3d bPnt = oldCurve.EvalPoint(interv.Lower, 1, ref vects);
             Vector3d bVec = vects.Count > 0 ? vects[0] : Vector3d.YAxis;
 
             Matrix3d matrix = Matrix3d.Identity;

@@ -739,14 +739,14 @@ namespace McKM
             }
             else if (Util.FGT(distance, totalLength))
             {
-                Point3d ptEnd = curve.EvalPoint(range.Upper, 1, out derivatives);
+                Point3d ptEnd = curve.EvalPoint(range.Upper, 1, ref derivatives);
                 tangent = derivatives.Count > 0 ? derivatives[0].GetNormal() : vYAxis;
                 endPt = ptEnd + tangent * (distance - totalLength);
             }
             else
             {
                 double parameter = curve.ParamAtLength(range.Lower, distance);
-                endPt = curve.EvalPoint(parameter, 1, out derivatives);
+                endPt = curve.EvalPoint(parameter, 1, ref derivatives);
                 tangent = derivatives.Count > 0 ? derivatives[0].GetNormal() : vYAxis;
             }
 

@@ -406,7 +406,7 @@ namespace McKM
 						case InputResult.ResultCode.EnterPressed:
 							break;
 						case InputResult.ResultCode.Cancel:
-						case InputResult.ResultCode.RightMouseClicked:
+						case InputResult.ResultCode.Enter:
 							m_distribution.DbEntity.Erase();
 							return;
 						default:
@@ -577,13 +577,13 @@ namespace McKM
 					{
 						case BuildMode.Line:
 							inputResult = m_jig.GetPoint(SpecifyNextPoint, m_plActualTrajectory.Points.LastPoint);
-							if (inputResult.Result == InputResult.ResultCode.OK)
+							if (inputResult.Result == InputResult.ResultCode.Normal)
 								m_plActualTrajectory.Points.Add(inputResult.Point);
 							break;
 
 						case BuildMode.Arc:
 							inputResult = m_jig.GetPoint(SpecifyNextPoint, m_plActualTrajectory.Points.LastPoint);
-							if (inputResult.Result == InputResult.ResultCode.OK)
+							if (inputResult.Result == InputResult.ResultCode.Normal)
 								AddArcSegmentToPolyline(m_plActualTrajectory, inputResult.Point);
 							break;
 
@@ -597,7 +597,7 @@ namespace McKM
 							m_distribution.UpdateWithProperties("DiapStepsCount" + index);
 							// инициируем Jig
 							inputResult = m_jig.SelectObject(SpecifyContour);
-							if (inputResult.Result == InputResult.ResultCode.OK &&
+							if (inputResult.Result == InputResult.ResultCode.Normal &&
 								inputResult.SnapedObjectId.IdentifiesObjectOfType<DbGeometry>())
 							{
 								var crv3d = inputResult.SnapedObjectId.GetObjectOfType<DbGeometry>().Geometry.AsCurve();
@@ -629,7 +629,7 @@ namespace McKM
 											m_distribution.DbEntity.Erase();
 											return;
 										}
-										if (inputResult.Result == InputResult.ResultCode.OK)
+										if (inputResult.Result == InputResult.ResultCode.Normal)
 											m_plActualTrajectory.TransformBy
 												(Matrix3d.Displacement(inputResult.Point - m_plActualTrajectory.Points.FirstPoint));
 									}
@@ -648,7 +648,7 @@ namespace McKM
 				// The loop ends on Cancel or right click. Failed or non-OK point inputs keep the
 				// loop running.
 				while (inputResult.Result != InputResult.ResultCode.Cancel &&
-					inputResult.Result != InputResult.ResultCode.RightMouseClicked);
+					inputResult.Result != InputResult.ResultCode.Enter);
 				// вычисляем количество шагов
 				ResetPolyline();
 			}

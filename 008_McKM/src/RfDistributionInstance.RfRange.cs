@@ -739,9 +739,9 @@ namespace McKM {
 				if(!info.GetValue("rRngObjOffs", out m_rRangeObjectOffset))
 					return hresult.e_Fail;
 
-				if(!info.GetValue("markNoteId", ref m_markNoteId))
+				if(!info.GetValue("markNoteId", out m_markNoteId))
 					return hresult.e_Fail;
-				if(!info.GetValue("rngObjId", ref m_rangeObjectId))
+				if(!info.GetValue("rngObjId", out m_rangeObjectId))
 					return hresult.e_Fail;
 
 				if(!info.GetValue("dimsIds", out McObjectId[] dimsIds))

@@ -474,7 +474,7 @@ namespace McKM
             ptOrigin = Point3d.Origin;
 
          List<Vector3d> deriv;
-         curve.EvalPoint(curve.GetInterval().Lower, 1, out deriv);
+         curve.EvalPoint(curve.GetInterval().Lower, 1, ref deriv);
 
          Vector3d vZ = Vector3d.YAxis;
          // The first derivative at the start of the interval becomes the Z axis of the local

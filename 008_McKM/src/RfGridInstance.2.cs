@@ -628,7 +628,7 @@ namespace McKM
             if (nMajor != 2)
                 return hresult.e_Fail;
 
-            if (!info.GetValue("tfm", ref m_tfm))
+            if (!info.GetValue("tfm", out m_tfm))
                 return hresult.e_Fail;
 
             // значения "общие задания"
@@ -666,7 +666,7 @@ namespace McKM
             m_markType = (RfGridMarkType)nTmp;
 
             McObjectId markNoteId = default;
-            if (!info.GetValue("markNoteId", ref markNoteId))
+            if (!info.GetValue("markNoteId", out markNoteId))
                 return hresult.e_Fail;
             // Minor versions below 2 kept the mark note id on the grid itself; it is moved into
             // the horizontal distribution. From minor 2 on the stored value is always
@@ -702,7 +702,7 @@ namespace McKM
             {
                 if (!info.GetValue("cutInSpec", out m_bUseCutInSpec))
                     return hresult.e_Fail;
-                if (!info.GetValue("IdHostView", ref m_IdHostView))
+                if (!info.GetValue("IdHostView", out m_IdHostView))
                     return hresult.e_Fail;
                 if (!info.GetValue("proj", out nTmp))
                     return hresult.e_Fail;

@@ -556,14 +556,14 @@ namespace McKM
                 {
                     inRes = m_jig.GetPoint();
                 }
-                while (inRes.Result != (InputResult.ResultCode.None)
+                while (inRes.Result != (InputResult.ResultCode.Cancel)
                     && inRes.Result != (InputResult.ResultCode.Cancel)
-                    && inRes.Result != (InputResult.ResultCode.Point));
+                    && inRes.Result != (InputResult.ResultCode.Normal));
 
                 // Finishing counts as an escape unless the dialog closed on Enter or a point was
                 // picked.
                 m_IsEditDlgClosedByEscape = !editDlg.IsClosedOnEnter
-                    && (inRes.Result != (InputResult.ResultCode.Point)); //завершение по OK, Apply, Enter.
+                    && (inRes.Result != (InputResult.ResultCode.Normal)); //завершение по OK, Apply, Enter.
 
                 // The dialog may already have closed itself, which EditDialog_Closed records.
                 // Closing it again is avoided.

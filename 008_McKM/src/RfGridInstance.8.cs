@@ -626,7 +626,7 @@ namespace McKM {
                             // Esc while entering sizes only cancels that input and returns to the
                             // second point; converting it to Normal keeps the outer check from
                             // erasing the grid.
-                            if (result.Result == InputResult.ResultCode.Esc) {
+                            if (result.Result == InputResult.ResultCode.Cancel) {
                                 result.Result = InputResult.ResultCode.Normal;
                             }
                             m_currentMode = CmdMode.SecondPoint;
@@ -640,7 +640,7 @@ namespace McKM {
 
                     // Esc or right click on a point prompt cancels placement and deletes the grid
                     // that was being placed.
-                    if (result.Result == InputResult.ResultCode.Esc) {
+                    if (result.Result == InputResult.ResultCode.Cancel) {
                         m_grid.DbEntity.Erase();
                         return;
                     }

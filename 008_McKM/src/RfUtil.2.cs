@@ -364,7 +364,7 @@ namespace McKM
             var makeInput = jig.GetPoint(Resources.Strings.Rf_SelectViewType);
             // Any result other than a picked point, such as a cancel, leaves the object where it
             // was.
-            if (makeInput.Result != InputResult.ResultCode.Point)
+            if (makeInput.Result != InputResult.ResultCode.Normal)
                 return false;
 
             // newView holds the last view found under the cursor during the jig; if the mouse

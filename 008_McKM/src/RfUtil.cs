@@ -89,7 +89,7 @@ namespace McKM{
       Matrix3d ecsTf = asmOcc.DbEntity.GetEcsTransform();
       Point3d ecsOrg;
       Vector3d vX, vY, vZ;
-      ecsTf.GetCoordinateSystem(out ecsOrg, out vX, out vY, out vZ);
+      ecsTf.GetCoordinateSystem(ref ecsOrg, ref vX, ref vY, ref vZ);
 
       // The result maps the world axes at the base point's origin onto the occurrence's ECS, so
       // only the base point's origin is used and its orientation is ignored.
@@ -448,8 +448,8 @@ namespace McKM{
       var poly = curve as Polyline3d;
       if(poly != null && poly.IsClosed()) return poly;
 
-      var p1 = new Point3d(); curve.HasStartPoint(out p1);
-      var p2 = new Point3d(); curve.HasEndPoint(out p2);
+      var p1 = new Point3d(); curve.HasStartPoint(ref p1);
+      var p2 = new Point3d(); curve.HasEndPoint(ref p2);
 
       // Ends that already meet are only wrapped as a polyline and no arc is added; whether the
       // result is marked closed depends on Polyline3d.

@@ -332,7 +332,7 @@ namespace McKM
             if (!TryModify()) return false;
             Point3d oldPt;
             Vector3d oldVX, oldVY, oldVZ;
-            m_tfm.GetCoordinateSystem(out oldPt, out oldVX, out oldVY, out oldVZ);
+            m_tfm.GetCoordinateSystem(ref oldPt, ref oldVX, ref oldVY, ref oldVZ);
             m_tfm = Matrix3d.SetCoordinateSystem(pt, oldVX, oldVY, oldVZ);
             return true;
         }
@@ -358,7 +358,7 @@ namespace McKM
             // то в новом объекте экс ставется на точку  m_tfm 
             Point3d pt;
             Vector3d vx, vy, vz;
-            m_tfm.GetCoordinateSystem(out pt, out vx, out vy, out vz);
+            m_tfm.GetCoordinateSystem(ref pt, ref vx, ref vy, ref vz);
             Matrix3d transformByScale = Matrix3d.Scaling(1 / DbEntity.DScale, pt);
             tfm = tfm.PreMultiplyBy(transformByScale);
             return true;
@@ -512,7 +512,7 @@ namespace McKM
             Matrix3d tfm;
             Vector3d xAxis, yAxis, zAxis;
             GetECS(out tfm);
-            tfm.GetCoordinateSystem(out ptOrigin, out xAxis, out yAxis, out zAxis);
+            tfm.GetCoordinateSystem(ref ptOrigin, ref xAxis, ref yAxis, ref zAxis);
             var grip = new McSmartGrip<RfZoneInstance>(ptOrigin);
             grip.MoveGrip = (obj, g, offset) => { obj.OnTransform(Matrix3d.Displacement(offset)); };
             info.AppendGrip(grip);

@@ -59,14 +59,14 @@ namespace McKM
 
             foreach (Pelvira.ExValue pp in m_PublicParams)
             {
-                if (Pelvira.ExValueType.typeDouble == pp.ValueType)
+                if (Pelvira.Services.ValTps.NUM == pp.ValueType)
                 {
                     sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
                 }
             }
             foreach (Pelvira.ExValue pp in m_ProtectedParams)
             {
-                if (Pelvira.ExValueType.typeDouble == pp.ValueType)
+                if (Pelvira.Services.ValTps.NUM == pp.ValueType)
                 {
                     sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
                 }

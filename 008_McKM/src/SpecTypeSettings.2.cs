@@ -1908,7 +1908,7 @@ namespace McKM
                     return hresult.e_Fail;
 
                 KmObject.KmPresentType pt = new KmObject.KmPresentType();
-                if (!stream.GetEnumerable(ref pt))
+                if (!stream.GetEnumerable(out pt))
                     return hresult.e_Fail;
 
                 if (m_PresentType_Dict.ContainsKey(id))
@@ -1984,7 +1984,7 @@ namespace McKM
                         return hresult.e_Fail;
 
                     KmObject.KmMarkNoteType markNoteType = new KmObject.KmMarkNoteType();
-                    if (!stream.GetEnumerable(ref markNoteType))
+                    if (!stream.GetEnumerable(out markNoteType))
                         return hresult.e_Fail;
 
                     if (m_MarkNoteType_Dict.ContainsKey(id))
@@ -2008,7 +2008,7 @@ namespace McKM
                         return hresult.e_Fail;
 
                     KmObject.KmMarkContentType markContentType = new KmObject.KmMarkContentType();
-                    if (!stream.GetEnumerable(ref markContentType))
+                    if (!stream.GetEnumerable(out markContentType))
                         return hresult.e_Fail;
 
                     if (m_MarkContentType_Dict.ContainsKey(id))
@@ -2036,7 +2036,7 @@ namespace McKM
                             return hresult.e_Fail;
 
                         KmBoltedConnectionInstance.MarkNoteType markNoteType = new KmBoltedConnectionInstance.MarkNoteType();
-                        if (!stream.GetEnumerable(ref markNoteType))
+                        if (!stream.GetEnumerable(out markNoteType))
                             return hresult.e_Fail;
 
                         if (m_BoltedConnMarkNoteType_Dict.ContainsKey(id))
@@ -2099,7 +2099,7 @@ namespace McKM
                             return hresult.e_Fail;
 
                         KmBoltedConnectionInstance.ViewType2D presentType = new KmBoltedConnectionInstance.ViewType2D();
-                        if (!stream.GetEnumerable(ref presentType))
+                        if (!stream.GetEnumerable(out presentType))
                             return hresult.e_Fail;
 
                         if (m_BoltedConnPresentType_Dict.ContainsKey(id))

@@ -124,7 +124,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            if (!info.GetValue("TfmToParent3D", ref m_TfmToParent3D))
+            if (!info.GetValue("TfmToParent3D", out m_TfmToParent3D))
             {
                 return hresult.e_Fail;
             }
@@ -259,7 +259,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            if (!info.GetValue("TfmToParent3D", ref m_TfmToParent3D))
+            if (!info.GetValue("TfmToParent3D", out m_TfmToParent3D))
             {
                 return hresult.e_Fail;
             }
@@ -419,23 +419,23 @@ namespace McKM
         {
             // Integer, number, text and both string-list kinds are accepted; any other value type
             // is rejected.
-            if(ev.ValueType == ExValueType.Eval_integer)
+            if(ev.ValueType == Pelvira.Services.ValTps.NUM)
             {
                 return true;
             }
-            else if(ev.ValueType == ExValueType.Eval_number)
+            else if(ev.ValueType == Pelvira.Services.ValTps.NUM)
             {
                 return true;
             }
-            else if (ev.ValueType == ExValueType.Eval_text)
+            else if (ev.ValueType == Pelvira.Services.ValTps.STR)
             {
                 return true;
             }
-            else if (ev.ValueType == ExValueType.Eval_stringlist)
+            else if (ev.ValueType == Pelvira.Services.ValTps.STR)
             {
                 return true;
             }
-            else if (ev.ValueType == ExValueType.Eval_StringList)
+            else if (ev.ValueType == Pelvira.Services.ValTps.STR)
             {
                 return true;
             }

@@ -557,6 +557,12 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
             return retVal;
         }
 
+        /// <summary>Adds a point at the end, as a straight segment, within the global tolerance.</summary>
+        public bool AddVertex(Point3d point)
+        {
+            return AddVertex(new Pline3dVertex(point), false, Tolerance.Global);
+        }
+
         /// <summary>
         /// Вставляет вершины в полилинию.
         /// </summary>

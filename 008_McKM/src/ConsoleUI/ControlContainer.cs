@@ -22,7 +22,7 @@ namespace McKM.ConsoleUI
             var res = InputJig.GetPoint();
 
             // A keyword choice comes back as kReturn, and its id is then read through GetCommand.
-            if (res.Result == InputResult.ResultCode.kReturn)
+            if (res.Result == InputResult.ResultCode.Enter)
             {
                 var commandId = InputJig.GetCommand().CommandID;
 

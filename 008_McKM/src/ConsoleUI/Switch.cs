@@ -31,7 +31,7 @@ namespace McKM.ConsoleUI
 
             var res = InputJig.GetPoint();
 
-            if (res.Result == InputResult.ResultCode.kReturn)
+            if (res.Result == InputResult.ResultCode.Enter)
             {
                 var commandId = InputJig.GetCommand().CommandID;
 

@@ -42,13 +42,13 @@ namespace McKM.Selectors
                 do
                 {
                     result = _jig.GetEntity(Title, (uint)GeometryType);
-                    if (result.Result == InputResult.ResultCode.kOk)
+                    if (result.Result == InputResult.ResultCode.Normal)
                     {   
                         // Select is raised once, and then the loop ends.
                         OnSelect(result.ObjectId, result.Point);
                         break;
                     }
-                    else if (result.Result == InputResult.ResultCode.kReturn)
+                    else if (result.Result == InputResult.ResultCode.Enter)
                     {
                         Stop();
                         break;

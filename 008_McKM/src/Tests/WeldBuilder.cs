@@ -741,7 +741,7 @@ namespace McKM.Tests
                 markDim = 15 * MadeWelds.mWidth * Pelvira.DatabaseServices.McDocumentsManager.GetActiveSheet().ActiveView.GetPixelSize(upper);
                 // The first derivative gives the tangent. The cone and cylinder are pushed outward
                 // beyond the seam end along it, reversed at the start end.
-                weld.WeldGeom.EvalPoint(inter.Upper, 1, out vectors);
+                weld.WeldGeom.EvalPoint(inter.Upper, 1, ref vectors);
                 if (vectors == null) return;
                 vectors[0] = vectors[0].GetNormal();
                 markArr = new Cone(upper + 3 * vectors[0] * markDim / 2, vectors[0], markDim / 6, 0, markDim);
@@ -751,7 +751,7 @@ namespace McKM.Tests
             else
             {
                 markDim = 15 * MadeWelds.mWidth * Pelvira.DatabaseServices.McDocumentsManager.GetActiveSheet().ActiveView.GetPixelSize(lower);
-                weld.WeldGeom.EvalPoint(inter.Lower, 1, out vectors);
+                weld.WeldGeom.EvalPoint(inter.Lower, 1, ref vectors);
                 if (vectors == null) return;
                 vectors[0] = vectors[0].GetNormal();
                 markArr = new Cone(lower - 3 * vectors[0] * markDim / 2, -vectors[0], markDim / 6, 0, markDim);

@@ -99,7 +99,7 @@ namespace McKM.Tests
             // The loop repeats while the user keeps picking, and any other input result ends it.
             // The prompt is only a viewing pause; the picks themselves are ignored.
             while (ij.GetEntity("Look at the extruded contour along path",
-                                InputFlags.Allow3D | InputFlags.Hidden) .Result == InputResult.ResultCode.InputValue && bContinue != false)
+                                InputFlags.Allow3D | InputFlags.Hidden) .Result == InputResult.ResultCode.Normal && bContinue != false)
                 ;
             tg.HideAll();
         }
@@ -387,7 +387,7 @@ namespace McKM.Tests
                         inputJig.AutoHighlight = true;
                         var r = inputJig.GetEntity("Выберите цилиндрическую поверхность для построения резьбы:",
                             InputFlags.Object | InputFlags.Allow3D);
-                        if (r.Result == InputResult.ResultCode.Canceled)
+                        if (r.Result == InputResult.ResultCode.Cancel)
                             return;
                         McObjectId id = r.ObjectId;
                         if (id.IsNull)
@@ -490,7 +490,7 @@ namespace McKM.Tests
                                 inputJig.GetEntity(
                                     "Выберите поверхность тела с которого нужно взять контуры:",
                                     InputFlags.Object | InputFlags.WorldDraw | InputFlags.Allow3D);
-                            if (r.Result == InputResult.ResultCode.Canceled)
+                            if (r.Result == InputResult.ResultCode.Cancel)
                                 break;
                             McObjectId idBody = r.ObjectId;
                             if (idBody.IsNull) continue;
@@ -527,7 +527,7 @@ namespace McKM.Tests
                             r = inputJig.GetEntity("Для завершения нажмите ESC / Enter", InputFlags.None);
                             // Both cancel codes are checked. Any other input goes on to the next
                             // face pick.
-                            if (r.Result == InputResult.ResultCode.Canceled || r.Result == InputResult.ResultCode.Cancelled)
+                            if (r.Result == InputResult.ResultCode.Cancel || r.Result == InputResult.ResultCode.Cancel)
                             {
                                 break;
                             }
@@ -547,7 +547,7 @@ namespace McKM.Tests
                     do
                     {
                         r = inputJig.SelectObject("Select solid");
-                        if (r.Result == InputResult.ResultCode.Canceled)
+                        if (r.Result == InputResult.ResultCode.Cancel)
                             return;
                         id = r.ObjectId;
                     } while (!id.IdentifiesObjectOfType <Mc3dSolid>());
@@ -563,7 +563,7 @@ namespace McKM.Tests
                         string cmds = "1;1;1\nSet EOP\nSet EOP;2\nMove part\nMove part;3\nSet null id\nSet null id;";
                         inputJig.SetCommands(cmds);
                         r = inputJig.GetPoint("");
-                        if(r.Result == InputResult.ResultCode.Canceled)
+                        if(r.Result == InputResult.ResultCode.Cancel)
                             return;
                         if (r.Result == InputResult.ResultCode.Command)
                         {
@@ -605,7 +605,7 @@ namespace McKM.Tests
                                 }
                                 inputJig.SetCommands("");
                                 r = inputJig.GetEntity("Select part idx", InputFlags.Hidden);
-                                if (r.Result == InputResult.ResultCode.Canceled)
+                                if (r.Result == InputResult.ResultCode.Cancel)
                                     return;
                                 int idx = 0;
                                 // The index is parsed from typed text and used only if it lies
@@ -628,7 +628,7 @@ namespace McKM.Tests
                             {
                                 inputJig.SetCommands("");
                                 r = inputJig.GetEntity("Select a part to move", InputFlags.Anything);
-                                if (r.Result == InputResult.ResultCode.Canceled)
+                                if (r.Result == InputResult.ResultCode.Cancel)
                                     return;
                                 if(par.Contains(r.SnapedObjectId))
                                 {
@@ -638,7 +638,7 @@ namespace McKM.Tests
                                     {
                                         inputJig.SetCommands("");
                                         r = inputJig.GetEntity("Select a part before to place", InputFlags.Anything);
-                                        if (r.Result == InputResult.ResultCode.Canceled)
+                                        if (r.Result == InputResult.ResultCode.Cancel)
                                             return;
                                         id = r.SnapedObjectId;
                                         Mc3dAlienSolid altSolid = id.GetObjectOfType<Mc3dAlienSolid>();
@@ -671,7 +671,7 @@ namespace McKM.Tests
                             {
                                 inputJig.SetCommands("");
                                 r = inputJig.GetEntity("Select a part to reset the before id", InputFlags.Anything);
-                                if (r.Result == InputResult.ResultCode.Canceled)
+                                if (r.Result == InputResult.ResultCode.Cancel)
                                     return;
                                 if (par.Contains(r.SnapedObjectId))
                                 {
@@ -806,7 +806,7 @@ namespace McKM.Tests
                                 List<Vector3d> der = null;
                                 Curve3d cu = geom.AsCurve();
                                 Interval interv = cu.GetInterval();
-                                Point3d p0 = cu.EvalPoint(interv.Lower, 1, out der);
+                                Point3d p0 = cu.EvalPoint(interv.Lower, 1, ref der);
                                 CircArc3d arc = new CircArc3d(p0, der[0], 10);
                                 List<EntityGeometry> geoms = new List<EntityGeometry>(1)
                                                                  {
@@ -887,7 +887,7 @@ namespace McKM.Tests
                     {
                         r = inputJig.GetEntity("Point to Face/Edge of KM object",
                                                InputFlags.WorldDraw | InputFlags.Allow3D);
-                        if (r.Result == InputResult.ResultCode.Canceled)
+                        if (r.Result == InputResult.ResultCode.Cancel)
                             break;
                         McObjectId idCur = r.ObjectId;
                         if (!idCur.IsNull)
@@ -1537,7 +1537,7 @@ namespace McKM.Tests
 
 				if (cuttings.Count > 1)
 				{
-					if(ij.GetPoint("Specify a number of a cutting to work with (1.." + cuttings.Count +") <1>").Result ==InputResult.ResultCode.Canceled)
+					if(ij.GetPoint("Specify a number of a cutting to work with (1.." + cuttings.Count +") <1>").Result ==InputResult.ResultCode.Cancel)
 						return;
 
 					if(!Int32.TryParse(ij.GetCommand().UserInput,out iCut))
@@ -1663,7 +1663,7 @@ namespace McKM.Tests
 				var ir = ij.GetEntity("Select the ending of the object to attach a cutting to",
                     InputFlags.Hidden | InputFlags.From3dSysPlane);
 				gr.HideAll();
-				if (ir.Result == InputResult.ResultCode.Canceled)
+				if (ir.Result == InputResult.ResultCode.Cancel)
 					return;
 				Km3dCuttingTest km3dCut = Km3dCuttingTool.CreateByType(Km3dCuttingTool.CutType.Test) as Km3dCuttingTest;
 
@@ -1773,7 +1773,7 @@ namespace McKM.Tests
 					else
 						iCurCutting = iCmd;
 				}
-				else if (r.Result != InputResult.ResultCode.InputValue)
+				else if (r.Result != InputResult.ResultCode.Normal)
 					break;
 			}
 

@@ -2135,7 +2135,7 @@ namespace McKM.UI
                     HighlightInclInCalcInstances(objIDToInstDict.Values.ToList(), includedInCalcSet);
                     List<McObjectId> objIDsList = new List<McObjectId>();
                     InputResult.ResultCode resultCode = input.SelectObjects(McKM.Resources.Strings.InclInSpecCommandPrompt, ref objIDsList);
-                    if (resultCode == InputResult.ResultCode.kTransitCommand)
+                    if (resultCode == InputResult.ResultCode.Command)
                     {
                         int command_Id = input.GetCommand().CommandID;
                         foreach (IKmGenericObjInst lo_objInst in objIDToInstDict.Values.ToList())
@@ -2171,7 +2171,7 @@ namespace McKM.UI
 
                         }
                     }
-                    else if (resultCode == InputResult.ResultCode.kSelectionChanged || resultCode == InputResult.ResultCode.kOk)
+                    else if (resultCode == InputResult.ResultCode.Normal || resultCode == InputResult.ResultCode.Normal)
                     {
 
                         foreach (McObjectId objID in objIDsList)
@@ -2196,7 +2196,7 @@ namespace McKM.UI
                         }
                         break;
                     }
-                    else if (resultCode == InputResult.ResultCode.kCancel)
+                    else if (resultCode == InputResult.ResultCode.Cancel)
                     {
                         break;
                     }
@@ -2314,7 +2314,7 @@ namespace McKM.UI
                         HighlightInclInCalcInstances(boundEntMap, inclInCalcSet);
                         List<McObjectId> objIDsList = new List<McObjectId>();
                         InputResult.ResultCode resultCode = input.SelectObjects(McKM.Resources.Strings.InclInSpecCommandPrompt, ref objIDsList);
-                        if (resultCode == InputResult.ResultCode.kTransitCommand)
+                        if (resultCode == InputResult.ResultCode.Command)
                         {
                             int command_Id = input.GetCommand().CommandID;
                             foreach (McDbEntity dbEnt in boundEntMap.Values.ToList())
@@ -2349,7 +2349,7 @@ namespace McKM.UI
                                 }
                             }
                         }
-                        else if (resultCode == InputResult.ResultCode.kSelectionChanged || resultCode == InputResult.ResultCode.kOk)
+                        else if (resultCode == InputResult.ResultCode.Normal || resultCode == InputResult.ResultCode.Normal)
                         {
 
                             foreach (McObjectId objID in objIDsList)
@@ -2374,7 +2374,7 @@ namespace McKM.UI
                             }
                             break;
                         }
-                        else if (resultCode == InputResult.ResultCode.kCancel)
+                        else if (resultCode == InputResult.ResultCode.Cancel)
                         {
                             break;
                         }
@@ -2477,7 +2477,7 @@ namespace McKM.UI
                         HighlightInclInCalcInstances(asmOccMap, inclInCalcSet);
                         List<McObjectId> objIDsList = new List<McObjectId>();
                         InputResult.ResultCode resultCode = input.SelectObjects(McKM.Resources.Strings.InclInSpecCommandPrompt, ref objIDsList);
-                        if (resultCode == InputResult.ResultCode.kTransitCommand)
+                        if (resultCode == InputResult.ResultCode.Command)
                         {
                             int command_Id = input.GetCommand().CommandID;
                             foreach (KmAsmOccInst asmOccInst in asmOccMap.Values.ToList())
@@ -2512,7 +2512,7 @@ namespace McKM.UI
                                 }
                             }
                         }
-                        else if (resultCode == InputResult.ResultCode.kSelectionChanged || resultCode == InputResult.ResultCode.kOk)
+                        else if (resultCode == InputResult.ResultCode.Normal || resultCode == InputResult.ResultCode.Normal)
                         {
 
                             foreach (McObjectId objID in objIDsList)
@@ -2537,7 +2537,7 @@ namespace McKM.UI
                             }
                             break;
                         }
-                        else if (resultCode == InputResult.ResultCode.kCancel)
+                        else if (resultCode == InputResult.ResultCode.Cancel)
                         {
                             break;
                         }
@@ -4867,7 +4867,7 @@ namespace McKM.UI
                         {
                             InputResult result = input.GetPoint(McKM.Resources.Strings.SelectObjToGetLenFrom);
 
-                            if (result.Result == InputResult.ResultCode.kTransitCommand)
+                            if (result.Result == InputResult.ResultCode.Command)
                             {
                                 McDocument actualDoc = McDocumentsManager.GetActiveSheet();
 
@@ -4881,7 +4881,7 @@ namespace McKM.UI
                             }
                             else
                             {
-                                if (result.Result != InputResult.ResultCode.kCancel)
+                                if (result.Result != InputResult.ResultCode.Cancel)
                                 {
                                     if (iNearest >= 0)
                                     {

@@ -23,7 +23,7 @@ namespace McKM.UI
                 if (desValue == null)
                     desValue = po.Protected.FirstOrDefault(x => string.Compare(x.Name, DESIGNATION) == 0);
 
-                if (desValue != null && desValue.ValueType == ExValueType.STRING)
+                if (desValue != null && desValue.ValueType == Pelvira.Services.ValTps.STR)
                     return desValue.AsString;
             }
             return string.Empty;
@@ -41,7 +41,7 @@ namespace McKM.UI
                 if (thickness == null)
                     thickness = po.Protected.FirstOrDefault(x => string.Compare(x.Name, PLATE_THICKNESS) == 0);
 
-                if (thickness != null && thickness.ValueType == ExValueType.DOUBLE)
+                if (thickness != null && thickness.ValueType == Pelvira.Services.ValTps.NUM)
                     return thickness.AsNumber.ToString();
             }
             return string.Empty;

@@ -9,7 +9,7 @@ namespace Pelvira.Wpf.ViewModels.Commands
     /// </summary>
     public class DelegateCommand : ICommand
     {
-        private readonly ExecuteCallback _execute;
+        private ExecuteCallback _execute;
         private readonly CanExecuteCallback _canExecute;
         private InputGestureCollection _inputGestures;
         private EventHandler _canExecuteChanged;
@@ -30,6 +30,13 @@ namespace Pelvira.Wpf.ViewModels.Commands
         }
 
         public virtual string Name { get; set; }
+
+        /// <summary>What Execute calls.</summary>
+        public ExecuteCallback ExecuteCallback
+        {
+            get { return _execute; }
+            set { _execute = value; }
+        }
 
         public InputGestureCollection InputGestures
         {

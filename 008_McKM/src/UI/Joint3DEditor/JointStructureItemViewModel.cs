@@ -402,7 +402,7 @@ namespace McKM.UI.Joint3DEditor
                                 if (prop_exValue.IsUndefined)
                                     continue;
 
-                                if (prop_exValue.ValueType == ExValueType.DOUBLE)
+                                if (prop_exValue.ValueType == Pelvira.Services.ValTps.NUM)
                                 {
                                     double val = prop_exValue.AsNumber;
                                     PropertyDescriptor propertyDescriptor = new PropertyDescriptor(prop_exValue.Name,

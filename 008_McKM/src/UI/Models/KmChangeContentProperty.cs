@@ -641,7 +641,7 @@ namespace McKM.UI.Models
                     ExValue Exv = NewRef.Public.FirstOrDefault(x => string.Compare(x.Name, strTypeDimColumnName) == 0);
                     if (Exv == null)
                         Exv = NewRef.Protected.FirstOrDefault(x => string.Compare(x.Name, strTypeDimColumnName) == 0);
-                    if (Exv != null && Exv.ValueType == ExValueType.McEvtStr)
+                    if (Exv != null && Exv.ValueType == Pelvira.Services.ValTps.STR)
                         strTypeDim = Exv.AsString;
                 }
             }

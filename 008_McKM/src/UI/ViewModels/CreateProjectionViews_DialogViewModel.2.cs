@@ -1392,7 +1392,7 @@ namespace McKM.UI.ViewModels
             if (!stream.GetBool(out bNodeIsSelected))
                 return HR_FAIL;
             Pelvira.Mc3D.ViewDirection projectionDir = default(Pelvira.Mc3D.ViewDirection);
-            if (!stream.GetEnumerable<Pelvira.Mc3D.ViewDirection>(ref projectionDir))
+            if (!stream.GetEnumerable<Pelvira.Mc3D.ViewDirection>(out projectionDir))
                 return HR_FAIL;
             SpecTypeID typeId = new SpecTypeID(string.Empty, string.Empty);
             hr = typeId.read(stream);

@@ -16,7 +16,7 @@ namespace Pelvira.AplicationServices
     /// <summary>
     /// Интерфейс представления.
     /// </summary>
-    public class NativeView : McObject
+    public partial class NativeView : McObject
     {
         [NonSerialized]
         internal unsafe IMcsNativeView* m_pClass;

@@ -50,6 +50,12 @@ namespace Pelvira.DatabaseServices
       m_pPtr = (IMcObject*)native;
     }
 
+    /// <summary>The view of the document in the host's window.</summary>
+    public Pelvira.AplicationServices.NativeView ActiveView
+    {
+      get { return new Pelvira.AplicationServices.NativeView(); }
+    }
+
     /// <summary>The one wrapper of a document.</summary>
     internal static McDocument Of(Drawing drawing)
     {
@@ -151,6 +157,112 @@ namespace Pelvira.DatabaseServices
       }
     }
 
+    /// <summary>The managed entity (custom object) of this database entity.</summary>
+    public McEntity Entity
+    {
+      get
+      {
+        DrawingObject native = Native;
+        return native == null ? null : native.Managed as McEntity;
+      }
+    }
+
+    internal object Get(string name, object byDefault)
+    {
+      object value;
+      DrawingObject native = Native;
+      return native != null && native.Properties(0).TryGetValue(name, out value) ? value : byDefault;
+    }
+
+    internal void Set(string name, object value)
+    {
+      DrawingObject native = Native;
+      if (native != null)
+        native.Properties(0)[name] = value;
+    }
+
+    /// <summary>Whether the entity was changed since it was last updated.</summary>
+    public bool IsModified
+    {
+      get { return (bool)Get("IsModified", false); }
+    }
+
+    internal void SetModified(bool modified)
+    {
+      Set("IsModified", modified);
+    }
+
+    /// <summary>
+    /// Updates the entity: a custom object rebuilds itself (OnUpdate), is no longer modified and
+    /// has no changes pending; its reactors are told.
+    /// </summary>
+    public bool Update()
+    {
+      McCustomBase custom = Entity as McCustomBase;
+      if (custom != null)
+        custom.OnUpdate();
+      SetModified(false);
+      Set("ChangesMask", 0u);
+      Changed();
+      return true;
+    }
+
+    /// <summary>Tells the world of a change: the object-changed event and the persistent reactors.</summary>
+    internal void Changed()
+    {
+      McObjectId id = ID;
+      if (id.IsNull)
+        return;
+      GlobalEvents.FireObjectChanged(id);
+      NotifyReactors(Native, this, false);
+    }
+
+    /// <summary>Calls OnPersistentReactor on the custom objects that react to an object.</summary>
+    internal static void NotifyReactors(DrawingObject native, McDbObject changed, bool erased)
+    {
+      if (native == null)
+        return;
+      foreach (Guid reactor in native.Reactors.ToArray())
+      {
+        McCustomBase custom = McObjectManager.GetObject(new McObjectId(reactor)) as McCustomBase;
+        if (custom != null)
+          custom.OnPersistentReactor(changed, erased);
+      }
+    }
+
+    /// <summary>The changes (McDbObject.ObjChangesType bits) made since the last update.</summary>
+    public uint ChangesMask
+    {
+      get { return (uint)Get("ChangesMask", 0u); }
+      set { Set("ChangesMask", value); }
+    }
+
+    public void AddChangesFlags(uint flags)
+    {
+      ChangesMask = ChangesMask | flags;
+    }
+
+    /// <summary>Makes an object a reactor of this entity: it is told of the entity's changes and erasure.</summary>
+    public bool AddReactor(McObjectId reactor, bool persistent)
+    {
+      DrawingObject native = Native;
+      if (native == null || reactor.IsNull || native.Reactors.Contains(reactor.m_id))
+        return false;
+      native.Reactors.Add(reactor.m_id);
+      return true;
+    }
+
+    public bool AddReactor(McObjectId reactor)
+    {
+      return AddReactor(reactor, true);
+    }
+
+    public bool RemoveReactor(McObjectId reactor)
+    {
+      DrawingObject native = Native;
+      return native != null && native.Reactors.Remove(reactor.m_id);
+    }
+
     /// <summary>Erases the object from its document.</summary>
     public bool Erase()
     {
@@ -197,30 +309,6 @@ namespace Pelvira.DatabaseServices
     internal static new McObject CastFrom(IntPtr native)
     {
       return native == IntPtr.Zero ? null : new McDbEntity(native);
-    }
-
-    /// <summary>The managed entity (custom object) of this database entity.</summary>
-    public McEntity Entity
-    {
-      get
-      {
-        DrawingObject native = Native;
-        return native == null ? null : native.Managed as McEntity;
-      }
-    }
-
-    private object Get(string name, object byDefault)
-    {
-      object value;
-      DrawingObject native = Native;
-      return native != null && native.Properties(0).TryGetValue(name, out value) ? value : byDefault;
-    }
-
-    private void Set(string name, object value)
-    {
-      DrawingObject native = Native;
-      if (native != null)
-        native.Properties(0)[name] = value;
     }
 
     /// <summary>The layer of the entity; a layer set that the document lacks is added to it.</summary>
@@ -309,71 +397,17 @@ namespace Pelvira.DatabaseServices
       set { Set("Visibility", value); }
     }
 
-    public bool Highlight
+    /// <summary>Highlights the entity, or takes its highlight off; true when done.</summary>
+    public bool Highlight(bool highlight)
     {
-      get { return (bool)Get("Highlight", false); }
-      set { Set("Highlight", value); }
-    }
-
-    /// <summary>Whether the entity was changed since it was last updated.</summary>
-    public bool IsModified
-    {
-      get { return (bool)Get("IsModified", false); }
-    }
-
-    internal void SetModified(bool modified)
-    {
-      Set("IsModified", modified);
-    }
-
-    /// <summary>
-    /// Updates the entity: a custom object rebuilds itself (OnUpdate), is no longer modified and
-    /// has no changes pending; its reactors are told.
-    /// </summary>
-    public bool Update()
-    {
-      McCustomBase custom = Entity as McCustomBase;
-      if (custom != null)
-        custom.OnUpdate();
-      SetModified(false);
-      Set("ChangesMask", 0u);
-      Changed();
+      Set("Highlight", highlight);
       return true;
     }
 
-    /// <summary>Tells the world of a change: the object-changed event and the persistent reactors.</summary>
-    internal void Changed()
+    /// <summary>Highlights the entity in a colour (the console host shows none), or takes its highlight off.</summary>
+    public bool Highlight(bool highlight, Color color)
     {
-      McObjectId id = ID;
-      if (id.IsNull)
-        return;
-      GlobalEvents.FireObjectChanged(id);
-      NotifyReactors(Native, this, false);
-    }
-
-    /// <summary>Calls OnPersistentReactor on the custom objects that react to an object.</summary>
-    internal static void NotifyReactors(DrawingObject native, McDbObject changed, bool erased)
-    {
-      if (native == null)
-        return;
-      foreach (Guid reactor in native.Reactors.ToArray())
-      {
-        McCustomBase custom = McObjectManager.GetObject(new McObjectId(reactor)) as McCustomBase;
-        if (custom != null)
-          custom.OnPersistentReactor(changed, erased);
-      }
-    }
-
-    /// <summary>The changes (McDbObject.ObjChangesType bits) made since the last update.</summary>
-    public uint ChangesMask
-    {
-      get { return (uint)Get("ChangesMask", 0u); }
-      set { Set("ChangesMask", value); }
-    }
-
-    public void AddChangesFlags(uint flags)
-    {
-      ChangesMask = ChangesMask | flags;
+      return Highlight(highlight);
     }
 
     /// <summary>Transforms the entity (a custom object transforms itself); false for an entity that cannot be transformed.</summary>
@@ -445,27 +479,6 @@ namespace Pelvira.DatabaseServices
         }
         return children;
       }
-    }
-
-    /// <summary>Makes an object a reactor of this entity: it is told of the entity's changes and erasure.</summary>
-    public bool AddReactor(McObjectId reactor, bool persistent)
-    {
-      DrawingObject native = Native;
-      if (native == null || reactor.IsNull || native.Reactors.Contains(reactor.m_id))
-        return false;
-      native.Reactors.Add(reactor.m_id);
-      return true;
-    }
-
-    public bool AddReactor(McObjectId reactor)
-    {
-      return AddReactor(reactor, true);
-    }
-
-    public bool RemoveReactor(McObjectId reactor)
-    {
-      DrawingObject native = Native;
-      return native != null && native.Reactors.Remove(reactor.m_id);
     }
 
     public List<McObjectId> GetReactors()

@@ -449,6 +449,21 @@ namespace Pelvira.DatabaseServices
                 this.m_builder.AppendFormat("{0}/{1}/{2};", id, displayName, Name);
                 return this;
             }
+            /// <summary>Puts an option at a place among those added so far (0 before the first).</summary>
+            public CommandBuilder Insert(int index, int id, String displayName, String Name)
+            {
+                string text = this.m_builder.ToString();
+                int pos = 0;
+                for (int i = 0; i < index; i++)
+                {
+                    int next = text.IndexOf(';', pos);
+                    if (next < 0)
+                        break;
+                    pos = next + 1;
+                }
+                this.m_builder.Insert(pos, String.Format("{0}/{1}/{2};", id, displayName, Name));
+                return this;
+            }
             public void Complete()
             {
                 // The header goes in front only here, for example State(1, 2) gives "2;1;2;"

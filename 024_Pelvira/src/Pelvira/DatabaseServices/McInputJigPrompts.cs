@@ -35,6 +35,13 @@ namespace Pelvira.DatabaseServices
     }
   }
 
+  /// <summary>Whether a jig's cursor snaps by itself.</summary>
+  public enum AutoSnapMode
+  {
+    Off,
+    On
+  }
+
   // The prompts of the input jig, on the host's command line: each reads the next line of input.
   // An empty line is Enter, the end of input is Cancel, and a keyword of the jig's commands
   // (SetCommands / BuildCommand) is a Command.
@@ -59,6 +66,36 @@ namespace Pelvira.DatabaseServices
     public bool AutoHighlight { get; set; }
 
     public OsnapOverrideMode SnapOverrideMode { get; set; }
+
+    /// <summary>Whether points are asked in space rather than on the view's plane (the console host reads all three coordinates either way).</summary>
+    public bool For3d { get; set; }
+
+    /// <summary>The object snaps to 2D geometry while the jig asks (the console host snaps to nothing).</summary>
+    public OsnapModeMask SnapMode { get; set; }
+
+    /// <summary>The object snaps to 3D bodies while the jig asks.</summary>
+    public Osnap3dModeMask SnapMode3D { get; set; }
+
+    /// <summary>How the jig's 3D snaps replace the user's.</summary>
+    public Osnap3dOverrideMode Snap3dOverrideMode { get; set; }
+
+    /// <summary>Whether the cursor snaps by itself while the jig asks.</summary>
+    public AutoSnapMode AutoSnap { get; set; }
+
+    /// <summary>Whether a key (a virtual key code) is held down: the console host has no keyboard, so none is.</summary>
+    public bool IsKeyPressed(int key)
+    {
+      return false;
+    }
+
+    /// <summary>How a jig's 3D snaps replace the user's: none, to faces, to the centres of objects, or all.</summary>
+    public enum Osnap3dOverrideMode
+    {
+      None,
+      Face,
+      ObjectCenter,
+      All
+    }
 
     private unsafe void Release()
     {

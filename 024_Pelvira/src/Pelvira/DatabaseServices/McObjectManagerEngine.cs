@@ -245,7 +245,7 @@ namespace Pelvira.DatabaseServices
       {
         McDbEntity entity = id.GetObjectOfType<McDbEntity>();
         if (entity != null)
-          entity.Highlight = true;
+          entity.Highlight(true);
       }
     }
 
@@ -255,7 +255,7 @@ namespace Pelvira.DatabaseServices
       if (Database.Active == null)
         return;
       foreach (DrawingObject obj in Database.Active.Objects)
-        new McDbEntity(obj.Native).Highlight = false;
+        new McDbEntity(obj.Native).Highlight(false);
     }
 
     /// <summary>

@@ -180,5 +180,23 @@ namespace Pelvira
     {
       get { return Value == null; }
     }
+
+    /// <summary>The kind of the value (a number, a string, a point ...).</summary>
+    public Pelvira.Services.ValTps ValueType
+    {
+      get { return ParserVl.TypeValue; }
+    }
+
+    /// <summary>The value as a number.</summary>
+    public double AsNumber
+    {
+      get { return ParserVl.Num; }
+    }
+
+    /// <summary>The value as a string.</summary>
+    public string AsString
+    {
+      get { return ParserVl.Str; }
+    }
   }
 }
