@@ -670,7 +670,7 @@ namespace McKM
                     .Add(ViewTypeToCommandId(ViewType.AxisContour), ContourWithAxis, "C")
                     .Add(ViewTypeToCommandId(ViewType.Sketch), Outline, "O")
                     .Add(ViewTypeToCommandId(ViewType.SimpleContour), Rf_ContourWithoutAxis, "CWA")
-                    .Add(ViewTypeToCommandId(ViewType.Hatch), Hatch, "H")
+                    .Add(ViewTypeToCommandId(ViewType.Hatch), Resources.Strings.Hatch, "H")
                     .Complete();
 
                 if (!m_jig.GetTextInput(Rf_SelectViewType))

@@ -10,8 +10,8 @@ namespace McKM.UI.Joint3DEditor
 			: base("ApplyScript")
 		{
 			_owner = owner;
-			Header = McKM.UI.Resources.CmdName_ApplyScript;
-			Description = McKM.UI.Resources.CmdName_ApplyScript;
+			Header = McKM.UI.Joint3DEditor.Resources.CmdName_ApplyScript;
+			Description = McKM.UI.Joint3DEditor.Resources.CmdName_ApplyScript;
 		}
 
 		/// <summary>

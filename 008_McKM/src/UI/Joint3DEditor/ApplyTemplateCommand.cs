@@ -8,8 +8,8 @@ internal class ApplyTemplateCommand : UICommandBase
 	public ApplyTemplateCommand(Joint3DEditorViewModel owner)
 		: base("ApplyTemplate", owner)
 	{
-		Header = McKM.UI.Resources.CmdName_ApplyTemplate;
-		Description = McKM.UI.Resources.CmdName_ApplyTemplate;
+		Header = McKM.UI.Joint3DEditor.Resources.CmdName_ApplyTemplate;
+		Description = McKM.UI.Joint3DEditor.Resources.CmdName_ApplyTemplate;
 		CommonImageIdentifier = 433;
 	}
 

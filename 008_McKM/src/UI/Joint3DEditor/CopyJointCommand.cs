@@ -8,8 +8,8 @@ internal class CopyJointCommand : UICommandBase
 	public CopyJointCommand(Joint3DEditorViewModel owner) 
 		: base("CopyJoint", owner)
 	{
-		Header = McKM.UI.Resources.CmdName_CopyJoint;
-		Description = McKM.UI.Resources.CmdName_CopyJoint;
+		Header = McKM.UI.Joint3DEditor.Resources.CmdName_CopyJoint;
+		Description = McKM.UI.Joint3DEditor.Resources.CmdName_CopyJoint;
 		CommonImageIdentifier = 231;
 	}
 

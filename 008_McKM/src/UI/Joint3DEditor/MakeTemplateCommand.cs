@@ -8,8 +8,8 @@ internal class MakeTemplateCommand : UICommandBase
 	public MakeTemplateCommand(Joint3DEditorViewModel owner) 
 		: base("ApplyTemplate", owner)
 	{
-		Header = McKM.UI.Resources.CmdName_MakeTemplate;
-		Description = McKM.UI.Resources.CmdName_MakeTemplate;
+		Header = McKM.UI.Joint3DEditor.Resources.CmdName_MakeTemplate;
+		Description = McKM.UI.Joint3DEditor.Resources.CmdName_MakeTemplate;
 		CommonImageIdentifier = 434;
 	}
 

@@ -37,7 +37,7 @@ internal static class SingletonCommands
 			{
 				_toggleScriptEditorCommand = new UICommand("ToggleScriptEditor")
 				{
-					Description = McKM.UI.Resources.CmdName_ToggleScriptEditor,
+					Description = McKM.UI.Joint3DEditor.Resources.CmdName_ToggleScriptEditor,
 					CommonImageIdentifier = 16
 				};
 			}
@@ -52,7 +52,7 @@ internal static class SingletonCommands
 		{
 			if (_toggleScriptEditorRoutedCommand == null)
 			{
-				_toggleScriptEditorRoutedCommand = new RoutedUICommand(McKM.UI.Resources.CmdName_ToggleScriptEditor, "ToggleScriptEditor", typeof(SingletonCommands));
+				_toggleScriptEditorRoutedCommand = new RoutedUICommand(McKM.UI.Joint3DEditor.Resources.CmdName_ToggleScriptEditor, "ToggleScriptEditor", typeof(SingletonCommands));
 				// The last argument is the gesture text shown next to menu items.
 				_toggleScriptEditorRoutedCommand.InputGestures.Add(new KeyGesture(Key.E, ModifierKeys.Control, "Ctrl+E"));
 			}
@@ -73,7 +73,7 @@ internal static class SingletonCommands
 			{
 				_toggleTemplateLibraryCommand = new UICommand("ToggleTemplateLibrary")
 				{
-					Description = McKM.UI.Resources.CmdName_ToggleTemplateLibrary,
+					Description = McKM.UI.Joint3DEditor.Resources.CmdName_ToggleTemplateLibrary,
 					CommonImageIdentifier = 400
                 };
 			}
@@ -91,7 +91,7 @@ internal static class SingletonCommands
 			{
 				// Unlike ChangeQualifier, the text comes from resources and the name is the fixed
 				// identifier.
-				_toggleTemplateLibraryRoutedCommand = new RoutedUICommand(McKM.UI.Resources.CmdName_ToggleTemplateLibrary, "ToggleTemplateLibrary", typeof(SingletonCommands));
+				_toggleTemplateLibraryRoutedCommand = new RoutedUICommand(McKM.UI.Joint3DEditor.Resources.CmdName_ToggleTemplateLibrary, "ToggleTemplateLibrary", typeof(SingletonCommands));
 				_toggleTemplateLibraryRoutedCommand.InputGestures.Add(new KeyGesture(Key.L, ModifierKeys.Control, "Ctrl+L"));
 			}
 			return _toggleTemplateLibraryRoutedCommand;

@@ -1,0 +1,12 @@
+namespace McKM
+{
+    /// <summary>The ids of the items of a plate's context menu.</summary>
+    public enum KmContextCodeBlock
+    {
+        OnOffCodeView,
+        CreateAsmBasedOnPlate,
+        RemoveHoleBlock,
+        CreateChamferBlock,
+        CreateFillets,
+    }
+}

@@ -1,0 +1,13 @@
+namespace McKM
+{
+    /// <summary>What the note of a bar shows.</summary>
+    public enum RfBarMarkType
+    {
+        None,
+        NoNote,
+        NotePosition,
+        NotePositionDiameterClass,
+        NoteDiameterClass,
+        NoteDiameterClassLength,
+    }
+}
