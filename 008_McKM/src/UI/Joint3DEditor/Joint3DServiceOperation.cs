@@ -1,0 +1,49 @@
+namespace McKM.UI.Joint3DEditor
+{
+    /// <summary>An operation of the joint service on a 3D joint; those that ask the user in the drawing hide the joint editor while they run (HideWindow).</summary>
+    public enum Joint3DServiceOperation
+    {
+        [HideWindow]
+        AddConnectionPlate,
+        [HideWindow]
+        AddCoverPlate,
+        [HideWindow]
+        AddCuttingByAngle,
+        [HideWindow]
+        AddCuttingByObject,
+        [HideWindow]
+        AddCuttingByPart,
+        [HideWindow]
+        AddCuttingByPlane,
+        [HideWindow]
+        AddCuttingByPoints,
+        [HideWindow]
+        AddCuttingBySketch,
+        [HideWindow]
+        AddEndAngle,
+        [HideWindow]
+        AddEndPlate,
+        [HideWindow]
+        AddObjects,
+        AddParameter,
+        [HideWindow]
+        AddRibPlate,
+        [HideWindow]
+        AddSideAngle,
+        ApplyScript,
+        ApplyTemplate,
+        CopyComponent,
+        CopyJoint,
+        [HideWindow]
+        InsertBeam,
+        [HideWindow]
+        InsertColumn,
+        MakeTemplate,
+        RemoveComponent,
+        RemoveParameter,
+        SetComponentQualifier,
+        SetParameterName,
+        SetParameterValue,
+        SetPropertyValue,
+    }
+}
