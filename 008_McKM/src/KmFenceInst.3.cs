@@ -5,20 +5,12 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
-using Multicad.Drawing;
 using Pelvira.Geometry;
 using Pelvira.Projects;
 using Pelvira.Services;
 using Pelvira.Symbols;
 using Pelvira.Objects;
-using Multicad.Serialization;
 using Pelvira.CustomObjectBase;
-using Multicad.Modeling;
-using Multicad.InteropServices;
-using Multicad.Application;
-using Multicad.Reference;
-using Multicad.UserSocket;
-using McNet3dCmnObjects;
 using McKM;
 using static McKM.KmFenceInst;
 
@@ -26,21 +18,6 @@ namespace McKM
 {
     public partial class KmFenceInst : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IMcStreamSerializable
     {
-        #region Private Members
-
-        public enum FenceMarkContentType
-        {
-            None,
-            BRANCHES,
-            LEN_N,
-            DescriptionItem_1,
-            DescriptionItem_2,
-            DescriptionItem_3,
-            DescriptionItem_4,
-            DescriptionItem_5,
-            DescriptionItem_6
-        };
-        #endregion
 
         #region Private,Protected Methods
 
@@ -643,8 +620,8 @@ namespace McKM
             m__bInInitialEdit = true;
             hresult outCode = OnEdit(Point3d.Origin, (EditFlags)256);
             m__bInInitialEdit = false;
-            if (outCode == hresult.INPUT_USER_DIALOG_CANCEL)
-                outCode = hresult.E_ABORT;
+            if (outCode == hresult.e_Abort)
+                outCode = hresult.e_Abort;
             return outCode;
         }
 
@@ -670,11 +647,11 @@ namespace McKM
 
             if (HG == null)
             {
-                return hresult.E_ABORT;
+                return hresult.e_Abort;
             }
             if (!SetupMetaObjectAndInsertion(HG))
             {
-                return hresult.E_ABORT;
+                return hresult.e_Abort;
             }
             SetHostView(viewInstAddTo);
             InputJig.PropertyInpector.SetSource(this);
@@ -908,7 +885,7 @@ namespace McKM
             }
             else
             {
-                if (PlaceCustomFence() == hresult.E_ABORT)
+                if (PlaceCustomFence() == hresult.e_Abort)
                 {
                     return hresult.e_Fail;
                 }
@@ -1016,14 +993,6 @@ namespace McKM
             RebuildMarkNote();
             WriteToRegistry();
         }
-
-        #endregion
-        #region Custom Input Command
-        public enum DrawingMethods
-        {
-            Linear = 1,
-            Arbitrary
-        };
 
         #endregion
 

@@ -7,43 +7,23 @@ using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Constants;
 using Pelvira.DatabaseServices;
-using Multicad.Application;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Standard;
-using Multicad.Presentations;
-using Multicad.Presentations.Schematic;
 using Pelvira.Text;
 using Doc = Pelvira.DatabaseServices.McDocument;
 
 using Pelvira.AplicationServices;
-using Multicad.ObjectModel;
 
-using McKM.McProjExt;
 using Pelvira.CustomObjectBase;
-using McKM.ModuleEntry;
 using McKM.UI.ViewModels;
-using McKM.Resources.Strings;
-using Pelvira.Symbols.Bim;
-using Multicad.Presentations.Standard;
-using Multicad.FunctionalExtension;
-using McKM.Specification;
 using Pelvira.Objects;
-using Pelvira.Symbols.Standard.FlangedModels;
-using McKM.Services;
-using Multicad.Math;
 using Pelvira.Mc3D;
-using Multicad.Functional;
-using Pelvira.Objects.Blueprint.CommonViews3D;
 using System.Windows;
-using Centre.Common.CustomObjectStandard;
 using System.Windows.Forms;
 using static McKM.Registry.KmRegistry;
 
 using CAG = Pelvira.Geometry;
 using CDBS = Pelvira.DatabaseServices;
 using CASB = Pelvira.AplicationServices;
-using static Services.Services;
-using Pelvira.Mc3D.Services;
 using static McKM.UI.ViewModels.KmParametricSectionViewModel;
 
 namespace McKM
@@ -918,8 +898,8 @@ namespace McKM
 
             // Cancel from the first edit is turned into DlgCancel so callers can tell a dismissed
             // dialog.
-            if (ret == hresult.Cancel)
-                ret = hresult.DlgCancel;
+            if (ret == hresult.e_Abort)
+                ret = hresult.e_Abort;
 
             return ret;
         }
@@ -979,7 +959,7 @@ namespace McKM
                 isStdObjInDB = KmUtil.CheckFolderInDB("DB\\Profiles\\", true);
 
             if (!isStdObjInDB)
-                return hresult.Cancel;
+                return hresult.e_Abort;
 
             // метка сноски и ее содержимое до редактирования
             var oldMarkNotationType = MarkNoteType;
@@ -1029,7 +1009,7 @@ namespace McKM
                             SetLayerName();
                             m_kmMetaObj.UpdateByTemplate(this, !m__bInInitialEdit);
                         }
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 }
 
@@ -1151,7 +1131,7 @@ namespace McKM
                         ReattachMarkNote();
                     }
 
-                    return ok ? hresult.Ok : hresult.Cancel;
+                    return ok ? hresult.s_Ok : hresult.e_Abort;
                 }
             }
         }

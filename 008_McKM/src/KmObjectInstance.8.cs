@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Microsoft.Win32;
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 
 using Pelvira;
 using Pelvira.AplicationServices;
@@ -11,7 +11,6 @@ using Pelvira.Constants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using McEntity = Pelvira.DatabaseServices.McEntity;
-using McObject = Multicad.McObject;
 using McObjectManager = Pelvira.DatabaseServices.McObjectManager;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
@@ -473,7 +472,7 @@ namespace McKM
                 if (DbEntity.DocumentID.IsNull)
                 {
                     if (!DbEntity.AddToCurrentDocument())
-                        return hresult.E_ABORT;
+                        return hresult.e_Abort;
                 }
 
                 // создать объекты данных, если их нет
@@ -492,7 +491,7 @@ namespace McKM
             {
                 if (KmProj == null)
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
                 McObjectId docId = DbEntity.DocumentID;
 
@@ -500,7 +499,7 @@ namespace McKM
                 {
                     if (!DbEntity.AddToCurrentDocument())
                     {
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
                     }
                 }
 
@@ -520,7 +519,7 @@ namespace McKM
                 if (m_bCreateByPrimitive && Is3d)
                 {
                     if (!CreateProfileByPrimitive())
-                        return hresult.E_ABORT;
+                        return hresult.e_Abort;
 
                     DbEntity.Visibility = 1.0;
                     McObjectManager.UpdateAll();
@@ -531,7 +530,7 @@ namespace McKM
 
                     WriteToRegistry();
 
-                    return hresult.S_OK;
+                    return hresult.s_Ok;
                 }
 
                 // When placing several beams in a row without a set length, the previous length is
@@ -663,7 +662,7 @@ namespace McKM
                 if (m_sectionType == KmObject.KmCompositeSectionType.k1BentProfile)
                     this.DbEntity.Params.SetParam(KmUtil.IdAssignedStandard, "ГОСТ 14918-2020");
                 MetaObject.UpdateByTemplate(this, true);
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
             catch
             {
@@ -674,7 +673,7 @@ namespace McKM
             m__rPreSetedLength = -1;
 
             DbEntity.Erase();
-            return hresult.E_FAIL;
+            return hresult.e_Fail;
         }
 
 
@@ -897,7 +896,7 @@ namespace McKM
             bool bCut = res != null;
             // When the cut fails, the uncut geometry is returned.
             if (bCut)
-                bCut = cutter.Cut(res, m_cutterPoly) == hresult.S_OK;
+                bCut = cutter.Cut(res, m_cutterPoly) == hresult.s_Ok;
 
             return bCut ? new List<EntityGeometry>(cutter.GetInnerGeometry()) : res;
         }

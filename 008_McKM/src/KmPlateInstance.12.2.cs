@@ -10,18 +10,13 @@ using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.Projects;
 using Pelvira.Objects;
-using Pelvira.Objects.OdaProperties;
 using Pelvira.Constants;
-using Multicad.Resources;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.Conditional;
 using Pelvira.DataServices;
 using Pelvira.CustomObjectBase;
-using Pelvira.Mc3D.PartInSpecDataServices;
 
 using McKM.UI;
 using McKM.UI.ViewModels;
-using RenleLiaTypes.Geometry;
 using Renlelia.Settings;
 
 namespace McKM
@@ -358,7 +353,7 @@ namespace McKM
                     }
                 default: return base.OnEventEx(ev, param1, param2);
             }
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEvent(Events ev, object param)
@@ -426,7 +421,7 @@ namespace McKM
                     }
                 default: return base.OnEvent(ev, param);
             }
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public bool TryModify()

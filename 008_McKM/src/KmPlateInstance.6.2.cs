@@ -5,14 +5,11 @@ using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.ObjectBuilders;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using Pelvira.Services;
 using Pelvira.Symbols;
 using Pelvira.Units;
-using Multicad.UrakSI;
-using Multicad.Wrappers;
 
 using System;
 using System.Collections.Generic;
@@ -600,7 +597,7 @@ namespace McKM
         void OnJigMouseMove(object _em, InputEventArgs args)
         {
             // Mouse moves outside a placement step are ignored.
-            if (m__stepPlace == PlaceStep.step_none)
+            if (m__stepPlace == PlaceStep.step_Undefined)
                 return;
             double rOldLength = this.Length;
             double rOldWidth = this.Width;

@@ -7,13 +7,11 @@ using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.Projects;
 using Pelvira.Symbols.Tables;
-using Multicad.Util;
 using Pelvira.DatabaseServices;
 using McKM.Resources;
 using McKM.UI.ViewModels;
 using System.Linq;
 using Pelvira.DataServices;
-using Pelvira.Symbols.DbEntities;
  
 namespace McKM
 {
@@ -2372,7 +2370,7 @@ namespace McKM
                 activegroup.GetBillsOfRolledSteel(true, false, sCtxName);
                 m_Table = new McTable();
                 // The table is registered with the group only after it is placed in the document.
-                if (FillSpecificationTable(ctxObject, false) && PlaceTableToDocument() == hresult.S_OK)
+                if (FillSpecificationTable(ctxObject, false) && PlaceTableToDocument() == hresult.s_Ok)
                 {
                     activegroup.AddBillOfRolledSteel(m_Table, sCtxName);
                 }

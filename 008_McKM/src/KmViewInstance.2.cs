@@ -9,10 +9,7 @@ using Pelvira.CustomObjectBase;
 using Pelvira.Runtime;
 using Pelvira.Constants;
 using Pelvira.Symbols;
-using Multicad.Annotation;
 using Pelvira.Mc3D;
-using Multicad.Command;
-using Multicad.Output;
 
 namespace McKM
 {
@@ -413,7 +410,7 @@ namespace McKM
             }
             // Clears the cached drawing so it is rebuilt from the data just read.
             m_drawView = null;
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()

@@ -9,19 +9,13 @@ using Pelvira.DatabaseServices;
 using Pelvira.Symbols;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
-using Multicad.Visualize;
 using Pelvira.Objects;
-using RfModuleFunctions;
-using TalnoLia.Resources;
-using interop = TalnoLia_MC.TalnoLiaModuleInterop;
+using McKM.Resources;
 using Mc3D = Pelvira.Mc3D;
 
-using static RfFunctions;
-using static RfFunctions.WasherClassO;
-using static RfKmEntitesEncoding;
 
 
-namespace TalnoLia
+namespace McKM
 {
   public partial class KmBoltedConnectionInstance : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst,
     IKmSolidBodyFeatureBuiltEventReceiver, Mc3D.I3dQueryable, IKmObjectWithSolidBody, IRfDependedObjectsUpdater
@@ -235,7 +229,7 @@ namespace TalnoLia
     public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
     {
       if (param == null || param.ID != ID)
-        return hresult.e_InvalidArgument;
+        return hresult.e_InvalidArg;
 
       // The marker must match exactly; the first geometry with that marker is used.
       var cachedGeoms = GetCachedBeforeCutGeometry_dcs();
@@ -261,14 +255,14 @@ namespace TalnoLia
               pnt = bndBlock.Center;
             }
             else
-              return hresult.e_InvalidArgument;
+              return hresult.e_InvalidArg;
           }
 
           return hresult.s_Ok;
         }
       }
 
-      return hresult.e_InvalidArgument;
+      return hresult.e_InvalidArg;
     }
     #endregion overrides
 
