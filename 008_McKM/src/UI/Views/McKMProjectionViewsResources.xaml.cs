@@ -7,7 +7,7 @@ namespace McKM.UI.Views
 	/// <summary>
 	/// Ignores clicks unless the button is bound to a KmProjectionPropertyViewModel.
 	/// </summary>
-	public class McKMProjectionViewsResources : ResourceDictionary
+	public partial class McKMProjectionViewsResources : ResourceDictionary
 	{
 		private void ResetOverrideTreeButton_Click(object sender, RoutedEventArgs e)
 		{
