@@ -27,7 +27,22 @@ namespace McKM
 		/// <summary>
 		/// Section view
 		/// </summary>
-		Section = 1
+		Section = 1,
+		/// <summary>
+		/// The views of the other reinforcement objects (grids, distributions, areas, contours) and of a bar drawn in them
+		/// </summary>
+		None = -1,
+		Front = 2,
+		Back = 3,
+		Left = 4,
+		Right = 5,
+		Above = 6,
+		Below = 7,
+		Plan = 8,
+		Side = 9,
+		Line = 10,
+		Frontal = 11,
+		Axonometry = 12
 	};
 
 	[CustomEntity("{002F954E-2040-4161-A272-C04F02FF9D51}",
