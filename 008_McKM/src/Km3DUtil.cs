@@ -15,6 +15,7 @@ using Pelvira.Units;
 using Pelvira.DatabaseServices.StandardObjects;
 using System.Windows;
 using Pelvira.Runtime;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM
 {

@@ -14,6 +14,7 @@ using Pelvira.Mc3D;
 using Pelvira.CustomObjectBase;
 
 using McKM.Resources;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM
 {

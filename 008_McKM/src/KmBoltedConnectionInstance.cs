@@ -13,6 +13,7 @@ using Pelvira.Objects;
 using Pelvira.Projects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

@@ -11,6 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Constants = Pelvira.Constants;
+using DatabaseServices = Pelvira.DatabaseServices;
 
 namespace McKM
 {

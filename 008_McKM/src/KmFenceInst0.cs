@@ -14,6 +14,7 @@ using Pelvira.Symbols;
 using Pelvira.DatabaseServices.StandardObjects;
 using McEntity = Pelvira.DatabaseServices.McEntity;
 using static McKM.Resources.Strings;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {

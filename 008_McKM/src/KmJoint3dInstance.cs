@@ -16,6 +16,7 @@ using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using static McKM.Resources.Strings;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {

@@ -1,9 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Pelvira;
+using Pelvira.CustomObjectBase;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+
 namespace McKM;
 
 
 public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
 {
-	public override bool OnGetOsnapPoints(OsnapMode osnapMode, McPoint3d pickPoint, McPoint3d lastPoint, List<McPoint3d> osnapPoints)
+	public override bool OnGetOsnapPoints(OsnapMode osnapMode, Point3d pickPoint, Point3d lastPoint, List<Point3d> osnapPoints)
 	{
 		// While binding a profile axis, points collected by earlier modes are dropped so only this
 		// profile's points remain.
@@ -42,7 +49,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			}
 		}
 
-		var axisSeg = new McLineSeg3d(GetStart(), GetEnd());
+		var axisSeg = new LineSeg3d(GetStart(), GetEnd());
 
 		switch (osnapMode)
 		{
@@ -71,7 +78,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 					// In 3D the pick ray along the view direction is compared with both ends, and
 					// the closer end wins instead of a point along the axis.
 					var lookDir = KmUtil.GetLookDir(DbEntity);
-					var lookLine = new McLine3d(pickPoint, lookDir);
+					var lookLine = new Line3d(pickPoint, lookDir);
 					var distToStart = lookLine.DistanceTo(GetStart());
 					var distToEnd = lookLine.DistanceTo(GetEnd());
 
@@ -91,7 +98,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		}
 	}
 
-	public override List<McPoint3d> OnGetGripPoints()
+	public override List<Point3d> OnGetGripPoints()
 	{
 		// Profiles that cannot move and exact 2D projections get no grips; otherwise only
 		// schematic line profiles expose their two ends.
@@ -106,14 +113,14 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			{
 				var start = GetStart();
 				var end = GetEnd();
-				return new List<McPoint3d> { start, end };
+				return new List<Point3d> { start, end };
 			}
 		}
 
 		return null;
 	}
 
-	public override void OnMoveGripPoints(List<int> indexes, McVector3d offset, bool bStretch)
+	public override void OnMoveGripPoints(List<int> indexes, Vector3d offset, bool bStretch)
 	{
 		if (!bStretch)
 			return;
@@ -173,13 +180,13 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		DbEntity.Update();
 	}
 
-	private void MoveTrimGripHandler(KmObjectInstance obj, McBaseGrip grip, McVector3d offset)
+	private void MoveTrimGripHandler(KmObjectInstance obj, McBaseGrip grip, Vector3d offset)
 	{
 		obj.GetECS(out var ecs);
 		// Offset and grip position are taken into the object's ECS so they compare with the cutter
 		// polyline, which is stored in that system.
 		offset = offset.TransformBy(ecs.Inverse());
-		var cutterPoly = obj.m_cutterPoly.Clone() as McPolyline3d;
+		var cutterPoly = obj.m_cutterPoly.Clone() as Polyline3d;
 		cutterPoly.Points.GetGripPoints(out var allGrips);
 		var gridInd = grip.Id;
 		var posInObjCS = grip.Position.TransformBy(ecs.Inverse()) + offset;
@@ -194,8 +201,8 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			return;
 
 		cutterPoly.Points.MoveGripPointsAt(new[] { gridInd }, projMove);
-		var origin = segToMove as McLineSeg3d;
-		var changedSeg = cutterPoly.Segments.GetSegAt(curveInd, false) as McLineSeg3d;
+		var origin = segToMove as LineSeg3d;
+		var changedSeg = cutterPoly.Segments.GetSegAt(curveInd, false) as LineSeg3d;
 		
 		if (origin is null || changedSeg is null)
 			return;
@@ -208,14 +215,14 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		if ((originDir.DotProduct(changedDir) < 0) || changedSeg.StartPoint.IsEqualTo(changedSeg.EndPoint, KmUtil.Tol))
 			// dir was changed - seg mirrored or become length of zero
 			// so cannot move
-			cutterPoly = obj.m_cutterPoly.Clone() as McPolyline3d;
+			cutterPoly = obj.m_cutterPoly.Clone() as Polyline3d;
 		
 		obj.TryModify();
-		obj.m_cutterPoly = cutterPoly.Clone() as McPolyline3d;
+		obj.m_cutterPoly = cutterPoly.Clone() as Polyline3d;
 		obj.DbEntity.Update();
 	}
 
-	private void Set2dTurnGrips(GripPointsInfo info, McPoint3d prj_spt_dcs)
+	private void Set2dTurnGrips(GripPointsInfo info, Point3d prj_spt_dcs)
 	{
 		if (info is null)
 			return;
@@ -295,7 +302,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		info.AppendGrip(gripRotate90);
 	}
 
-	private void TurnGripHandler(KmObjectInstance obj, McBaseGrip grip, McVector3d offset)
+	private void TurnGripHandler(KmObjectInstance obj, McBaseGrip grip, Vector3d offset)
 	{
 		if (offset.IsZeroLength())
 			return;
@@ -323,10 +330,10 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			if (obj.ID.IsNull)
 			{
 				obj.GetECS(out var ecs);
-				var pln1 = McPlane3d.XYPlane;
+				var pln1 = Plane3d.XYPlane;
 				pln1.TransformBy(ecs);
 				var pBeg = GetStart();
-				var mt = McMatrix3d.Rotation(ang1 - m_rSchematicProfileTurnAngle, pln1.Normal, pBeg);
+				var mt = Matrix3d.Rotation(ang1 - m_rSchematicProfileTurnAngle, pln1.Normal, pBeg);
 				obj.DbEntity.Transform(mt);
 			}
 
@@ -356,12 +363,12 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		var dAngle = dCurrCorrRotAng;
 		var stPnt = GetStart();
 		this.GetECS(out var mtEcs);
-		McPoint3d pos1 = default;
-		McVector3d dirX = default;
-		McVector3d tmpDir = default;
-		McVector3d dirZ = default;
+		Point3d pos1 = default;
+		Vector3d dirX = default;
+		Vector3d tmpDir = default;
+		Vector3d dirZ = default;
 		mtEcs.GetCoordinateSystem(ref pos1, ref dirX, ref tmpDir, ref dirZ);
-		var pln1 = new McPlane3d(pos1, dirX, tmpDir);
+		var pln1 = new Plane3d(pos1, dirX, tmpDir);
 		var dSelectDirection = 0.0;
 		var previewSrcGeoms = KmGenericObjects.GetKmObjectGeoms(this, true);
 		var bResult = true;
@@ -373,8 +380,8 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		jig.MouseMove = (s, e) =>
 		{
 			var viewDir = e.ViewPlane!.Normal;
-			McPoint3d pntPlnInt = default;
-			if (!pln1.IntersectWith(new McLine3d(e.Point, viewDir), ref pntPlnInt))
+			Point3d pntPlnInt = default;
+			if (!pln1.IntersectWith(new Line3d(e.Point, viewDir), ref pntPlnInt))
 				return;
 			dAngle = dCurrCorrRotAng;
 			var vec1 = pntPlnInt - stPnt;
@@ -382,7 +389,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			// т.к. в плоскости мира мы считаем направление курсора относ. начальной точки,
 			var ang = dirX.GetAngleTo(vec1, dirZ);
 			this.GetECS(out mtEcs);
-			var mtRot = McMatrix3d.Rotation(ang, dirZ, stPnt);
+			var mtRot = Matrix3d.Rotation(ang, dirZ, stPnt);
 			mtEcs = mtEcs.PreMultiplyBy(mtRot);
 			var vwGeoms = new List<EntityGeometry>();
 			foreach (var srcGeom in previewSrcGeoms)
@@ -442,9 +449,9 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		if (m_cutterPoly.Points.Count < 1)
 			UpdateCutterPolyline();
 
-		var cutterPoly = m_cutterPoly.Clone() as McPolyline3d;
+		var cutterPoly = m_cutterPoly.Clone() as Polyline3d;
 		this.GetECS(out var mt);
-		var mtRotate180 = McMatrix3d.Rotation(Math.PI * 2, McVector3d.ZAxis, McPoint3d.Origin);
+		var mtRotate180 = Matrix3d.Rotation(Math.PI * 2, Vector3d.ZAxis, Point3d.Origin);
 		var mtTemp = mt.PreMultiplyBy(mtRotate180);
 		cutterPoly.Points.GetGripPoints(out var gripPoints);
 
@@ -453,7 +460,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		var startInECSprojLast = start.TransformBy(m_lastCalcTfm.Inverse());
 		var endInECSprojLast = end.TransformBy(m_lastCalcTfm.Inverse());
 		var tol = new McTolerance(0.1);
-		var shift = new McVector3d(info.GripGridStep * 3.5, 0, 0);
+		var shift = new Vector3d(info.GripGridStep * 3.5, 0, 0);
 
 		for (int i = 0; i < gripPoints.Count; i++)
 		{
@@ -471,7 +478,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		}
 	}
 
-	private void MoveCutFragmentsGrip(KmObjectInstance obj, McBaseGrip grip, McVector3d offset)
+	private void MoveCutFragmentsGrip(KmObjectInstance obj, McBaseGrip grip, Vector3d offset)
 	{
 		if (obj.m_2DCuttingFragments.Count < 1)
 			return;
@@ -564,13 +571,13 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 
 			var gripOnStart = new McSmartGrip<KmObjectInstance>(j, ptOnStart, MoveCutFragmentsGrip);
 			var gripOnEnd = new McSmartGrip<KmObjectInstance>(j, ptOnEnd, MoveCutFragmentsGrip);
-			var normZ = McVector3d.ZAxis.TransformBy(objEcs);
+			var normZ = Vector3d.ZAxis.TransformBy(objEcs);
 			gripOnStart.Appearance = McBaseGrip.GripAppearance.GripMiddle;
 			// The start and end arrows point along ECS Y turned by π and 2π around Z, in opposite
 			// directions.
-			gripOnStart.Direction = McVector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI, normZ);
+			gripOnStart.Direction = Vector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI, normZ);
 			gripOnEnd.Appearance = McBaseGrip.GripAppearance.GripMiddle;
-			gripOnEnd.Direction = McVector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI * 2, normZ);
+			gripOnEnd.Direction = Vector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI * 2, normZ);
 
 			info.AppendGrip(gripOnStart);
 			info.AppendGrip(gripOnEnd);
@@ -593,7 +600,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			CuttingService.RemoveCuttingTool(id);
 	}
 
-	private void BendGripHandler(KmObjectInstance obj, McBaseGrip grip, McVector3d offset)
+	private void BendGripHandler(KmObjectInstance obj, McBaseGrip grip, Vector3d offset)
 	{
 		// Прекращаем перетаскивать ручку для изгиба, если
 		// бросаем что-то на область меню
@@ -604,12 +611,12 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 
 		// The drag is projected along the view direction onto the plane through the grip normal to
 		// the axis; with no intersection the bend is left unchanged.
-		var plane = new McPlane3d(grip.Position, vecUcs);
+		var plane = new Plane3d(grip.Position, vecUcs);
 		var ucsBendPointPos_dcs = grip.Position + offset;
 		var vecUcsAligned = KmUtil.GetLookDir(DbEntity);
 
-		McPoint3d intersectionPoint = default;
-		if (!plane.IntersectWith(new McLine3d(ucsBendPointPos_dcs, vecUcsAligned), ref intersectionPoint))
+		Point3d intersectionPoint = default;
+		if (!plane.IntersectWith(new Line3d(ucsBendPointPos_dcs, vecUcsAligned), ref intersectionPoint))
 			return;
 
 		obj.GetECS(out var ecs);
@@ -696,11 +703,11 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			allCuttings.Add(endCutting);
 		}
 	}
-	private McVector3d GetAlignOffset_lcs_4Grips(KmObject.KmAlignmentType alignType, McBoundBlock bound_lcs = null)
+	private Vector3d GetAlignOffset_lcs_4Grips(KmObject.KmAlignmentType alignType, BoundBlock bound_lcs = null)
 	{
-		// With no bound the returned vector is McVector3d.Identity; the cases shift by half a
+		// With no bound the returned vector is Vector3d.Identity; the cases shift by half a
 		// bound direction toward the chosen side, and kCenter gets no case.
-		var ret = McVector3d.Identity;
+		var ret = Vector3d.Identity;
 
 		if (bound_lcs == null)
 			return ret;

@@ -20,6 +20,7 @@ namespace McKM
   using uint8 = System.Byte;
   using int32 = System.Int32;
   using double32 = System.Double;
+using Constants = Pelvira.Constants;
 
   [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0868}", "KmObjectInstance", "McKM.Resources.Strings.resources/ObjInstClsName")]
   public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions

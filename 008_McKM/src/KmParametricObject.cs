@@ -11,6 +11,7 @@ using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using McKM.Resources;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

@@ -16,6 +16,7 @@ namespace McKM
     using Pelvira.Services;
     using Pelvira.Symbols;
     using Pelvira.Text;
+using Constants = Pelvira.Constants;
     
     [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0FFF}", "KmPile", "McKM.Resources.Strings.resources/PileClsName")]
     public class KmPileInst : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IMcStreamSerializable

@@ -12,6 +12,8 @@ using Pelvira.Runtime;
 using Pelvira.AplicationServices;
 using System.Drawing;
 using Pelvira.Graphics;
+using DataServices = Pelvira.DataServices;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM
 {

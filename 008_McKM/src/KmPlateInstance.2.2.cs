@@ -11,6 +11,7 @@ using Pelvira.AplicationServices;
 using Pelvira.Constants;
 using Pelvira.CustomObjectBase;
 using Pelvira.Runtime;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

@@ -42,35 +42,35 @@ namespace McKM
                 return false;
             // The check and the new axes work on a world-space copy, so the stored local contour
             // is not changed unless the adjustment is applied.
-            var pnc = m_polyExternalContour_xy.Clone() as McGeometry.Polyline3d;
+            var pnc = m_polyExternalContour_xy.Clone() as Pelvira.Geometry.Polyline3d;
             if (pnc == null)
                 return false;
             pnc.TransformBy(m_tfm);
-            McGeometry.Plane3d p;
+            Pelvira.Geometry.Plane3d p;
             if (!pnc.IsPlanar(out p, KmUtil.Tol))
                 return false;
-            McGeometry.Point3d ptNew = default;
-            McGeometry.Vector3d dcNew = default, ecNew = default;
+            Pelvira.Geometry.Point3d ptNew = default;
+            Pelvira.Geometry.Vector3d dcNew = default, ecNew = default;
             p.GetCoordSystem(ref ptNew, ref dcNew, ref ecNew);
-            McGeometry.Vector3d normNew = dcNew.CrossProduct(ecNew);
+            Pelvira.Geometry.Vector3d normNew = dcNew.CrossProduct(ecNew);
             bool adjustBase = true;
             // A custom outline that already lies parallel to world XY keeps the world axes and
             // only moves its origin to the first point. Its base side is not rotated onto the
             // first segment.
-            if (m_contourType == ContourType.Custom && p.IsParallelTo(McGeometry.Plane3d.XYPlane))
+            if (m_contourType == ContourType.Custom && p.IsParallelTo(Pelvira.Geometry.Plane3d.XYPlane))
             {
                 adjustBase = false;
                 ptNew = pnc.Points[0];
-                dcNew = McGeometry.Vector3d.XAxis;
-                ecNew = McGeometry.Vector3d.YAxis;
-                normNew = McGeometry.Vector3d.ZAxis;
+                dcNew = Pelvira.Geometry.Vector3d.XAxis;
+                ecNew = Pelvira.Geometry.Vector3d.YAxis;
+                normNew = Pelvira.Geometry.Vector3d.ZAxis;
             }
             if (adjustBase)
             {
                 // The X axis follows the first segment of the transformed contour. When the first
                 // two points coincide, the plane's own axes from GetCoordSystem are kept, which
                 // keeps the direction from being built out of a zero vector.
-                McGeometry.Vector3d dca = pnc.Points[1] - pnc.Points[0];
+                Pelvira.Geometry.Vector3d dca = pnc.Points[1] - pnc.Points[0];
                 if (!dca.IsZeroLength())
                 {
                     ptNew = pnc.Points[0];
@@ -80,7 +80,7 @@ namespace McKM
                     ecNew = normNew.CrossProduct(dcNew);
                 }
             }
-            var newTfm = McGeometry.Matrix3d.RecalcFromLocalToGlobalCoordinateSystem(ptNew, dcNew, ecNew, normNew);
+            var newTfm = Pelvira.Geometry.Matrix3d.RecalcFromLocalToGlobalCoordinateSystem(ptNew, dcNew, ecNew, normNew);
             // Nothing changes when the recalculated frame matches the current one within
             // tolerance. This also keeps TryModify from being called when there is no change.
             if (newTfm.IsEqualTo(m_tfm, KmUtil.Tol))
@@ -103,10 +103,10 @@ namespace McKM
             // external contour. Holes that fail to clone are dropped from the list.
             if (m_listPolyIntHoles_xy.Count > 0)
             {
-                List<McGeometry.Polyline3d> lres = new List<McGeometry.Polyline3d>();
+                List<Pelvira.Geometry.Polyline3d> lres = new List<Pelvira.Geometry.Polyline3d>();
                 foreach (var pl in m_listPolyIntHoles_xy)
                 {
-                    var pnh = pl.Clone() as McGeometry.Polyline3d;
+                    var pnh = pl.Clone() as Pelvira.Geometry.Polyline3d;
                     if (pnh != null)
                     {
                         pnh.TransformBy(deltaTfm);
@@ -120,13 +120,13 @@ namespace McKM
         /// <summary>
         /// Задание начальной точки вставки. Меняет матрицу tfm.
         /// </summary>
-        public bool _InitTfmByPoint(McGeometry.Point3d pt)
+        public bool _InitTfmByPoint(Pelvira.Geometry.Point3d pt)
         {
             if (!TryModify(false))
                 return false;
             // The matrix becomes a pure translation to pt: the local axes stay parallel to world
             // and any earlier rotation is discarded.
-            m_tfm = McGeometry.Matrix3d.Displacement(pt.GetAsVector());
+            m_tfm = Pelvira.Geometry.Matrix3d.Displacement(pt.GetAsVector());
             return true;
         }
 
@@ -173,7 +173,7 @@ namespace McKM
             // with the contour-type prompt. It defaults to the dialog.
             var bEditProfile = RfUtil.GetPMBoolParamOrDefault(33122, true);
             if(bEditProfile)
-                res = OnEdit(McGeometry.Point3d.Origin, EditFlags.kPickEntitySelect );
+                res = OnEdit(Pelvira.Geometry.Point3d.Origin, EditFlags.kPickEntitySelect );
             else
                 res = SelectContourType();
             // The initial-edit flag is cleared on every path after the edit returns, whatever the
@@ -215,7 +215,7 @@ namespace McKM
             }
 
             KmProject kmProject = KmProject.GetCurrent();
-            var tvi = kmProject.GetOrCreateWorkingViewInstance(null , McGeometry.Point3d.Origin, kmProject.Is3dMode, true, null, kmProject.CorrectProjType(KmProject.PrjType.KM));
+            var tvi = kmProject.GetOrCreateWorkingViewInstance(null , Pelvira.Geometry.Point3d.Origin, kmProject.Is3dMode, true, null, kmProject.CorrectProjType(KmProject.PrjType.KM));
 
             KmGroup hostGroup = HostGroup;
             bool bHostGroupPresented = hostGroup != null;
@@ -361,15 +361,15 @@ namespace McKM
                         return hresult.e_Fail;
                     m_contourType = ct;
                     UpdateDesignation();
-                    McGeometry.Plane3d plne = McGeometry.Plane3d.XYPlane;
+                    Pelvira.Geometry.Plane3d plne = Pelvira.Geometry.Plane3d.XYPlane;
                     if (Is3d)
                     {
                         if(GetPlaneFor3dRectanglePlate(out plne) != hresult.s_Ok)
                             return hresult.e_Fail;
                         m_platePlane = plne;
                     }
-                    McGeometry.Point3d ptBase = default;
-                    McGeometry.Vector3d vecAlongLen = default, vecAlongWidth = default;
+                    Pelvira.Geometry.Point3d ptBase = default;
+                    Pelvira.Geometry.Vector3d vecAlongLen = default, vecAlongWidth = default;
                     plne.GetCoordSystem(ref ptBase, ref vecAlongLen, ref vecAlongWidth);
                     var pNormal = plne.Normal;
                     // The plate's X and Y axes are any perpendicular pair in the plane (vec1 =
@@ -377,7 +377,7 @@ namespace McKM
                     var vec0 = pNormal.GetPerpendicularVector();
                     var vec1 = plne.Normal.CrossProduct(vec0);
                     if (Is3d)
-                        m_tfm = McGeometry.Matrix3d.SetCoordinateSystem(ptBase, vec0, vec1, plne.Normal);
+                        m_tfm = Pelvira.Geometry.Matrix3d.SetCoordinateSystem(ptBase, vec0, vec1, plne.Normal);
 
                     {
                         jig.AutoHighlight = false;
@@ -393,11 +393,11 @@ namespace McKM
                         if (res.Result != InputResult.ResultCode.Normal)
                             return hresult.e_Fail;
 
-                        McGeometry.Point3d point2d;
+                        Pelvira.Geometry.Point3d point2d;
                         GetPointOnPlatePlane(res.Point, out point2d);
                         if (Is3d)
                         {
-                            m_tfm = McGeometry.Matrix3d.SetCoordinateSystem(point2d, vec0, vec1, plne.Normal);
+                            m_tfm = Pelvira.Geometry.Matrix3d.SetCoordinateSystem(point2d, vec0, vec1, plne.Normal);
 
                         }
                         OnPlate1stPointSelected(point2d);
@@ -446,8 +446,8 @@ namespace McKM
                         {
                             Matrix3d ecs;
                             GetECS(out ecs);
-                            var ptFixJig1 = McGeometry.Point3d.Origin.TransformBy(ecs);
-                            McGeometry.Point3d ptFixJig;
+                            var ptFixJig1 = Pelvira.Geometry.Point3d.Origin.TransformBy(ecs);
+                            Pelvira.Geometry.Point3d ptFixJig;
                             GetPointOnPlatePlane(res.Point, out ptFixJig);
                             if (!KmUtil.Equ(ptFixJig1, ptFixJig))
                             {
@@ -476,7 +476,7 @@ namespace McKM
                                 if(Util.FLT(vecAlongLengthDelta.DotProduct(vec0), 0.0, KmUtil.dTol))
                                     vec0 = vec0.Negate();
                                 if (Is3d)
-                                    m_tfm = McGeometry.Matrix3d.SetCoordinateSystem(ptFrom, vec0, vec1, plne.Normal);
+                                    m_tfm = Pelvira.Geometry.Matrix3d.SetCoordinateSystem(ptFrom, vec0, vec1, plne.Normal);
                                 else
                                     _InitTfmByPoint(ptFrom);
                                 Matrix3d ecs1;
@@ -484,7 +484,7 @@ namespace McKM
                                 var ptSecondPoint1 = ptTo.TransformBy(ecs1.Inverse());
                                 // The new outline runs from the local origin to the far corner, in
                                 // the matrix that has just been set.
-                                LocationLoops ll = new LocationLoops(McGeometry.Polyline3d.CreateRectangle(Point3d.Origin, ptSecondPoint1));
+                                LocationLoops ll = new LocationLoops(Pelvira.Geometry.Polyline3d.CreateRectangle(Point3d.Origin, ptSecondPoint1));
                                 _SetLoops_xy(ll, true, m_contourType);
                             }
                         }
@@ -543,8 +543,8 @@ namespace McKM
             {
                 // в случае, когда мы устанавливаем плиту после выбора опорного контура
                 // из коллекции через DuplicateBaseContourJigFactory.
-                McGeometry.Point3d ptFindWV = new McGeometry.Point3d(0.0,0.0,0.0);
-                McGeometry.Matrix3d ecs;
+                Pelvira.Geometry.Point3d ptFindWV = new Pelvira.Geometry.Point3d(0.0,0.0,0.0);
+                Pelvira.Geometry.Matrix3d ecs;
                 GetECS(out ecs);
                 ptFindWV = ptFindWV.TransformBy(ecs);
                 KmProject project = KmProject.GetCurrent();
@@ -602,14 +602,14 @@ namespace McKM
             if (cnt == null || cnt.Points.Count == 0)
                 return hresult.e_Fail;
 
-            McGeometry.Vector3d dc = default, ec = default;
-            McGeometry.Point3d pt = default;
+            Pelvira.Geometry.Vector3d dc = default, ec = default;
+            Pelvira.Geometry.Point3d pt = default;
             var plne = contourBuilder.WorkPlane;
             plne.GetCoordSystem(ref pt, ref dc, ref ec);
             // The local frame starts at the first contour point and lies in the builder's work
             // plane. The contour is then moved into that frame, so the stored loops are planar in
             // local XY.
-            m_tfm = McGeometry.Matrix3d.SetCoordinateSystem(nodePLJoint.External.StartPoint, dc, ec, plne.Normal);
+            m_tfm = Pelvira.Geometry.Matrix3d.SetCoordinateSystem(nodePLJoint.External.StartPoint, dc, ec, plne.Normal);
             nodePLJoint = nodePLJoint.TransformBy(m_tfm.Inverse());
 
             if (Util.FLT(DbEntity.Visibility, 1.0))

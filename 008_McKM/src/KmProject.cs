@@ -12,6 +12,7 @@ using Pelvira.Symbols;
 using Pelvira.AplicationServices;
 using System.Windows.Forms;
 using Pelvira.Runtime;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

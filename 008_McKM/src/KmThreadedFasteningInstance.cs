@@ -14,6 +14,7 @@ using McKM.Extensions;
 using McKM.Selectors;
 using McKM.Utilities;
 using ICommand = McKM.ConsoleUI.ICommand;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM;
 

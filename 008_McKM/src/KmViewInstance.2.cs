@@ -10,6 +10,7 @@ using Pelvira.Runtime;
 using Pelvira.Constants;
 using Pelvira.Symbols;
 using Pelvira.Mc3D;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

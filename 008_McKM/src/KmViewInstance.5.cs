@@ -11,6 +11,7 @@ using Pelvira.AplicationServices;
 
 using McKM.UI.Views;
 using McKM.UI.ViewModels;
+using DataServices = Pelvira.DataServices;
 
 namespace McKM
 { 

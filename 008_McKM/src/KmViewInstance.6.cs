@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Markup;
 using Pelvira.DataServices;
 using System.Linq;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {

@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using Mc3D = Pelvira.Mc3D;
 
 
 namespace McKM

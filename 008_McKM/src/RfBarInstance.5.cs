@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Interop;
 using static Pelvira.DatabaseServices.McEntity;
 using static Pelvira.DatabaseServices.McObjectManager;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {

@@ -12,6 +12,7 @@ using McKM.Resources;
 using Pelvira.Constants;
 using Pelvira.Dimensions;
 using Pelvira.Projects;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

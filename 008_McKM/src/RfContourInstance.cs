@@ -17,6 +17,7 @@ using System.ComponentModel;
 using System.Xml.Linq;
 using Pelvira.Constants;
 using System.Linq;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

@@ -10,6 +10,7 @@ using Pelvira.Geometry;
 using Pelvira.Runtime;
 
 using McKM.Resources;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

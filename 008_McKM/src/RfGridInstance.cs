@@ -10,6 +10,7 @@ using Pelvira.Text;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {

@@ -19,6 +19,7 @@ using Pelvira.Projects;
 using Pelvira.Services;
 using Pelvira.Symbols;
 using static McKM.KmProject;
+using Constants = Pelvira.Constants;
 
 namespace McKM{
   /// <summary>

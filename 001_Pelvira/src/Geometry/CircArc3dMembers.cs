@@ -93,11 +93,13 @@ namespace Pelvira.Geometry
         public double StartAng
         {
             get { return Arc.StartAng; }
+            set { Arc.StartAng = value; }
         }
 
         public double EndAng
         {
             get { return Arc.EndAng; }
+            set { Arc.EndAng = value; }
         }
 
         public Point3d StartPoint

@@ -56,11 +56,13 @@ namespace Pelvira.Geometry
         public double Lower
         {
             get { return Ivl.Lower; }
+            set { Ivl.Lower = value; }
         }
 
         public double Upper
         {
             get { return Ivl.Upper; }
+            set { Ivl.Upper = value; }
         }
 
         public double Length

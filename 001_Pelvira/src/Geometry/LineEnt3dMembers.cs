@@ -124,11 +124,13 @@ namespace Pelvira.Geometry
         public Point3d StartPoint
         {
             get { return ((GeLineSeg)Crv).P0; }
+            set { ((GeLineSeg)Crv).P0 = value; }
         }
 
         public Point3d EndPoint
         {
             get { return ((GeLineSeg)Crv).P1; }
+            set { ((GeLineSeg)Crv).P1 = value; }
         }
 
         public Point3d MidPoint

@@ -6,6 +6,7 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 
 using System.Collections.Generic;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM.Facade
 {

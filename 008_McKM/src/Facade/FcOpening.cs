@@ -6,6 +6,7 @@ using Pelvira.Constants;
 using Pelvira.Runtime;
 
 using System.Collections.Generic;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM.Facade
 {

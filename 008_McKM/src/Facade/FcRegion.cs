@@ -11,6 +11,7 @@ using System.Linq;
 using System.Text;
 using System.Collections.Generic;
 using System;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM.Facade
 {

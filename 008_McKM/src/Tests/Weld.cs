@@ -3,6 +3,7 @@ using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Runtime;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM.Tests
 {

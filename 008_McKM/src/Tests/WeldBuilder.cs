@@ -6,6 +6,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
 using Pelvira.Mc3D;
+using Mc3D = Pelvira.Mc3D;
 namespace McKM.Tests
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Pelvira;
+using AplicationServices = Pelvira.AplicationServices;
 
 namespace McKM.UI.Models
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel;
 using Pelvira;
+using AplicationServices = Pelvira.AplicationServices;
 
 namespace McKM.UI.Models
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Pelvira.Objects;
 using Pelvira;
+using AplicationServices = Pelvira.AplicationServices;
 
 namespace McKM.UI.Models
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Objects;
 using Pelvira;
+using AplicationServices = Pelvira.AplicationServices;
 
 namespace McKM.UI.Models
 {

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Pelvira.Engine;
+
+namespace Pelvira.Geometry
+{
+    // Going along a curve by distance, its tangent at a point, its intersections with another
+    // curve, the turn of a closed polyline; merging and reading bound blocks; setting arcs and
+    // planes anew. Computed by the kernel.
+    public partial class Curve3d
+    {
+        /// <summary>The length of the curve.</summary>
+        public double LengthOfCurve
+        {
+            get { return GetLength(); }
+        }
+
+        /// <summary>The parameter at a length along the curve from a parameter.</summary>
+        public double ParamAtLength(double fromParam, double length)
+        {
+            GeCurve crv = Crv;
+            double lo = fromParam, hi = crv.Upper;
+            if (length <= 0)
+                return fromParam;
+            if (crv.LengthBetween(fromParam, hi) <= length)
+                return hi;
+            for (int i = 0; i < 100 && hi - lo > 1e-12; i++)
+            {
+                double mid = (lo + hi) / 2;
+                if (crv.LengthBetween(fromParam, mid) < length)
+                    lo = mid;
+                else
+                    hi = mid;
+            }
+            return (lo + hi) / 2;
+        }
+
+        /// <summary>The parameter at a distance from the start; false when the curve is shorter.</summary>
+        public bool GetParamAtDist(double dist, out double param, Tolerance tol)
+        {
+            param = ParamAtLength(Crv.Lower, dist);
+            return dist >= -tol.EqualPoint && dist <= GetLength() + tol.EqualPoint;
+        }
+
+        public bool GetParamAtDist(double dist, out double param)
+        {
+            return GetParamAtDist(dist, out param, Tolerance.Global);
+        }
+
+        /// <summary>The point at a distance from the start; false when the curve is shorter.</summary>
+        public bool GetPointAtDist(double dist, ref Point3d point)
+        {
+            double param;
+            bool on = GetParamAtDist(dist, out param);
+            point = EvalPoint(param);
+            return on;
+        }
+
+        /// <summary>The parameter of a point; false when the point is not on the curve.</summary>
+        public bool GetParamAtPoint(Point3d point, out double param)
+        {
+            param = Crv.ParamOf(point);
+            return Crv.IsOn(point, Tolerance.Global.EqualPoint);
+        }
+
+        /// <summary>The first derivative (the tangent) at the point of the curve nearest to a point.</summary>
+        public bool GetFirstDeriv(Point3d point, ref Vector3d deriv)
+        {
+            double param;
+            bool on = GetParamAtPoint(point, out param);
+            deriv = Crv.Deriv(param);
+            return on;
+        }
+    }
+
+    public partial class Polyline3d
+    {
+        /// <summary>
+        /// Whether the closed polyline turns clockwise seen from its normal; the normal of its area
+        /// (the side from which it turns anticlockwise).
+        /// </summary>
+        public bool IsClockWise(out Vector3d areaNormal)
+        {
+            GeCurve crv = Crv;
+            int n = 16 * Math.Max(1, (int)Math.Ceiling(crv.Upper - crv.Lower));
+            List<Point3d> pts = new List<Point3d>();
+            for (int i = 0; i < n; i++)
+                pts.Add(crv.Eval(crv.Lower + (crv.Upper - crv.Lower) * i / n));
+            Vector3d area = new Vector3d();
+            for (int i = 0; i < pts.Count; i++)
+                area += (pts[i] - Point3d.Origin).CrossProduct(pts[(i + 1) % pts.Count] - Point3d.Origin);
+            areaNormal = area.IsZeroLength() ? Pline.Normal : area.GetNormal();
+            return area.DotProduct(Pline.Normal) < 0;
+        }
+
+        /// <summary>Runs the polyline the other way: the last vertex first.</summary>
+        public void ReverseParam()
+        {
+            GePline pl = Pline;
+            List<GeCurve> segments = new List<GeCurve>();
+            for (int i = pl.SegmentCount - 1; i >= 0; i--)
+                segments.Add(GePline.Reverse(pl.Segment(i)));
+            bool closed = pl.Closed;
+            pl.Vertices.Clear();
+            foreach (GeCurve seg in segments)
+                pl.AddSegment(seg, 0, 0, 1e-10);
+            pl.Closed = closed;
+        }
+
+        /// <summary>The points where the polyline meets a curve (in the polyline's plane).</summary>
+        public bool IntersectWith(Curve3d curve, out List<Point3d> points, Tolerance tol)
+        {
+            points = new GeCurveCurveInt(Crv, curve.Crv, Pline.Normal, tol.EqualPoint).Hits.Select(h => h.Point).ToList();
+            return points.Count > 0;
+        }
+    }
+
+    public partial class BoundBlock
+    {
+        /// <summary>The box holding all the boxes (made orthogonal when asked).</summary>
+        public static BoundBlock Merge(BoundBlock[] blocks, bool orthogonal)
+        {
+            BoundBlock merged = new BoundBlock();
+            foreach (BoundBlock block in blocks)
+                if ((object)block != null && block.IsValid)
+                {
+                    if (!merged.IsValid)
+                        merged = new BoundBlock(block);
+                    else
+                        merged.MergeWith(block);
+                }
+            return orthogonal && merged.IsValid ? merged.MakeOrthogonal() : merged;
+        }
+
+        /// <summary>An orthogonal copy of the box.</summary>
+        public BoundBlock GetOrthogonal()
+        {
+            return new BoundBlock(this).MakeOrthogonal();
+        }
+
+        /// <summary>The four corners of the box's base in the XY plane, round from the smallest corner.</summary>
+        public Point3d[] Get2dCorners()
+        {
+            Point3d min = GetMinimumPoint(), max = GetMaximumPoint();
+            return new[] { new Point3d(min.X, min.Y, min.Z), new Point3d(max.X, min.Y, min.Z), new Point3d(max.X, max.Y, min.Z), new Point3d(min.X, max.Y, min.Z) };
+        }
+    }
+
+    public partial class CircArc3d
+    {
+        /// <summary>Sets where the arc starts and ends (angles from its reference vector).</summary>
+        public void SetAngles(double startAng, double endAng)
+        {
+            Arc.StartAng = startAng;
+            Arc.EndAng = endAng;
+        }
+    }
+
+    public partial class LineSeg3d
+    {
+        /// <summary>The unbounded line of the segment.</summary>
+        public Line3d Line
+        {
+            get { return new Line3d(StartPoint, EndPoint); }
+        }
+    }
+
+    public partial class Plane3d
+    {
+        /// <summary>Makes the plane the one through a point with a normal.</summary>
+        public void Set(Point3d origin, Vector3d normal)
+        {
+            Attach(new GePlane(origin, normal));
+        }
+
+        /// <summary>Makes the plane the one through a point spanned by two axes.</summary>
+        public void Set(Point3d origin, Vector3d uAxis, Vector3d vAxis)
+        {
+            Attach(new GePlane(origin, uAxis, vAxis));
+        }
+    }
+}
