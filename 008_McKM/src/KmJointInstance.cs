@@ -747,7 +747,7 @@ namespace McKM
 
         public KmJointInstance() : base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.kFirstInteresting)
         {
-            onCreate(CreateObjectFlags.cfNone);
+            onCreate(CreateObjectFlags.None);
         }
 
         public KmJointInstance(CreateObjectFlags flags) : base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.kFirstInteresting)
@@ -776,7 +776,7 @@ namespace McKM
             m_ptOriginBasePoint_vcs = Point3d.Origin;
             m_polyFrame = new Polyline3d();
             // Loaded objects skip the style defaults; their values come from the stream.
-            if (((CreateObjectFlags)flags & CreateObjectFlags.cfIsSerialized) == 0)
+            if (((CreateObjectFlags)flags & CreateObjectFlags.Loading) == 0)
             {
                 DbEntity.Scale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.MeasureScale;

@@ -162,7 +162,7 @@ using Constants = Pelvira.Constants;
       m_bIsColumn = bColumn;
 
       // отображаемые слои, цвет и прочее -- только для 2D объекта
-      if ((flags & CreateObjectFlags.NoDocument) == 0)
+      if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
       {
         // Scale and measure scale are copied from the current style only when the object is
         // created inside a document.

@@ -1742,7 +1742,7 @@ using Constants = Pelvira.Constants;
 
             // Defaults apply only to newly created piles. Objects created for reading get their
             // fields from deserialization.
-            if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.ForRead) == 0)
+            if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.Loading) == 0)
             {
                 m_standard = "Серия 1.011.1-10 Выпуск 1";
                 m_typeDim = "С30.20-1";
@@ -1777,7 +1777,7 @@ using Constants = Pelvira.Constants;
                 InitParamObjRef(4926373832101357053L);
                 this.SetParamCodes("0:5", false);
 
-                if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.ForRead) == 0)
+                if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.Loading) == 0)
                 {
                     DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                     DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

@@ -1085,7 +1085,7 @@ namespace McKM
 
             // Database-based defaults (scale, layer, colour, line weight) are skipped for objects
             // created with NoDatabase.
-            if ((flags & CreateObjectFlags.NoDatabase) == 0)
+            if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
                 this.DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 this.DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

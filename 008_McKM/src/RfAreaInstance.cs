@@ -168,7 +168,7 @@ namespace McKM
 
             SysFlags |= SysFlag.Regeneration;
 
-            if ((flags & CreateObjectFlags.NoDefaultStyle) == 0)
+            if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
                 this.DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 this.DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

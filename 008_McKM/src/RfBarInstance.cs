@@ -519,7 +519,7 @@ namespace McKM
 
 			// Style, layer and pen defaults come from the current style and parameters only for
 			// interactive creation, not when the object is being built.
-			if ( ( flags & CreateObjectFlags.Build ) == 0 ) {
+			if ( ( flags & CreateObjectFlags.FlagCreateNonDefault ) == 0 ) {
 				DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
 				DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
 				DbEntity.Layer = RfUtil.GetPMStringParamOrDefault( 30020, "" );

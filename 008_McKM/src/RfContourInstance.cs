@@ -25,7 +25,7 @@ namespace McKM
     public class RfContourInstance : McOverlappedBase, IMcDynamicProperties
     {
         public RfContourInstance()
-          : this(CreateObjectFlags.BY_DEFAULT)
+          : this(CreateObjectFlags.None)
         {
         }
         public RfContourInstance(CreateObjectFlags flags)
@@ -46,7 +46,7 @@ namespace McKM
                 m_hatchGeomsForProj[i] = new EntityGeometry(new Hatch());
                 m_hatchGeomsForProj[i].Visible = false;
             }
-            if ((flags & CreateObjectFlags.NO_APPLY_DEFAULT_STYLE) == 0)
+            if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
                 DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

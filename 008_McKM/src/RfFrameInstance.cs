@@ -57,14 +57,14 @@ namespace McKM
     public RfFrameInstance(CreateObjectFlags flags) : this(flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlapped2D) { }
     public RfFrameInstance(CreateObjectFlags flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum mode) : base(mode)
     {
-      m_rfBarTemplate = new RfBarInstance(CreateObjectFlags.ReadOnly, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Direct);
+      m_rfBarTemplate = new RfBarInstance(CreateObjectFlags.FlagCreateNonDefault, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Direct);
       // Every frame starts with exactly one range. A stream read later replaces it with the stored
       // list.
       SetRangesCount(1);
 
       // Read-only instances keep their default scales; only editable ones take the current style's
       // scale and measure scale.
-      if ((flags & CreateObjectFlags.ReadOnly) == 0)
+      if ((flags & CreateObjectFlags.FlagCreateNonDefault) == 0)
       {
         DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
         DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

@@ -196,7 +196,7 @@ namespace McKM
         private McObjectId m_IdHostView = McObjectId.Null;  // идентификатор дочернего объекта внутри документа
         internal Guid m__guidMO = Guid.Empty;               // идентификатор объекта проекта, к которомй осуществляется over-clip объекта сетки
         public RfGridInstance()
-            : this(CreateObjectFlags.ForEntity)
+            : this(CreateObjectFlags.None)
         { }
         public RfGridInstance(CreateObjectFlags flags)
             : this(flags, ObjectOverlays.OverlayModeEnum.Standard)
@@ -223,7 +223,7 @@ namespace McKM
             SysFlags |= SysFlag.IsDrawInPlotterOnly;           //  объект чертится только в Layout и НЕ чертится в Model    
 
             // Cursor preview objects skip the style and layer defaults.
-            if ((flags & CreateObjectFlags.ForCursor) != CreateObjectFlags.ForCursor)
+            if ((flags & CreateObjectFlags.FlagCreateNonDefault) != CreateObjectFlags.FlagCreateNonDefault)
             {
                 DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

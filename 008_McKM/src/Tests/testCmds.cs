@@ -1446,7 +1446,7 @@ namespace McKM.Tests
 			/// </summary>
 			public KmTestAdapter()
 			{
-				onCreate(CreateObjectFlags.Default);
+				onCreate(CreateObjectFlags.None);
 			}
 
 			/// <summary>

@@ -559,7 +559,7 @@ namespace McKM.ProjectManager.ViewModels
         {
             // No custom last line is used; returning false tells the caller to use the standard
             // one.
-            childNodePathLine = eTreePathLine.Standard;
+            childNodePathLine = eTreePathLine.eNone;
 
             return false;
         }

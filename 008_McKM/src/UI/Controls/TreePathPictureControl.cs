@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Pelvira;
 using McKM.ProjectManager.ViewModels;
+using Pelvira.Wpf.Controls;
 
 namespace McKM.UI.Controls
 {

@@ -30,7 +30,7 @@ namespace McKM.UI.ViewModels
         private bool m_bIsSelected;
         private ListCollectionView m_ChildNodesCollView;
         protected ObservableCollection<CuttingViewModel> m_ChildNodesColl = new ObservableCollection<CuttingViewModel>();
-        private ObservableCollection<TreePathPictureControl.eTreePathLine> m_TreePathLinesColl = new ObservableCollection<Pelvira.Wpf.Controls.TreePathPictureControl.eTreePathLine>();
+        private ObservableCollection<eTreePathLine> m_TreePathLinesColl = new ObservableCollection<eTreePathLine>();
 
         #endregion
 
@@ -133,7 +133,7 @@ namespace McKM.UI.ViewModels
             }
         }
 
-        public ObservableCollection<TreePathPictureControl.eTreePathLine> TreePathLinesCollection
+        public ObservableCollection<eTreePathLine> TreePathLinesCollection
         {
             get
             {
@@ -173,9 +173,9 @@ namespace McKM.UI.ViewModels
         /// <summary>
         /// Never supplies a custom line, so the control always draws its default path line.
         /// </summary>
-        public bool GetCustomLastPathLine(IPathLinesTreeNode childNode, out TreePathPictureControl.eTreePathLine childNodePathLine)
+        public bool GetCustomLastPathLine(IPathLinesTreeNode childNode, out eTreePathLine childNodePathLine)
         {
-            childNodePathLine = TreePathPictureControl.eTreePathLine.Unknown;
+            childNodePathLine = eTreePathLine.eNone;
             return false;
         }
 

@@ -12,7 +12,7 @@ namespace McKM.UI.ViewModels
     /// </summary>
     public abstract class ElSpecBaseNodeViewModel : ViewModelBase, IPathLinesTreeNode
     {
-        protected ObservableCollection<TreePathPictureControl.eTreePathLine> m_TreePathLinesColl = new ObservableCollection<TreePathPictureControl.eTreePathLine>();
+        protected ObservableCollection<eTreePathLine> m_TreePathLinesColl = new ObservableCollection<eTreePathLine>();
         protected ElSpecBaseNodeViewModel m_Parent;
 
         protected string m_ParentTypeLocalName;
@@ -118,7 +118,7 @@ namespace McKM.UI.ViewModels
             get { return m_Parent; }
         }
 
-        public ObservableCollection<TreePathPictureControl.eTreePathLine> TreePathLinesCollection
+        public ObservableCollection<eTreePathLine> TreePathLinesCollection
         {
             get { return m_TreePathLinesColl; }
         }
@@ -138,9 +138,9 @@ namespace McKM.UI.ViewModels
             return -1;
         }
 
-        public bool GetCustomLastPathLine(IPathLinesTreeNode childNode, out TreePathPictureControl.eTreePathLine childNodePathLine)
+        public bool GetCustomLastPathLine(IPathLinesTreeNode childNode, out eTreePathLine childNodePathLine)
         {
-            childNodePathLine = new TreePathPictureControl.eTreePathLine();
+            childNodePathLine = new eTreePathLine();
             // Returns true only for the placeholder child, letting the tree draw a custom last
             // path line for it.
             return (childNode is ElSpecNewNodeViewModel);

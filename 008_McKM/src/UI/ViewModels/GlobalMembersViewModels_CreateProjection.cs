@@ -211,7 +211,7 @@ public abstract class ViewProjectionTreeNodeBase : Pelvira.Wpf.ViewModels.ViewMo
     /// Returns false, so the default last path line is used and the out value is ignored.
     /// </summary>
     public bool GetCustomLastPathLine( IPathLinesTreeNode childNode, out eTreePathLine childNodePathLine ) {
-        childNodePathLine = eTreePathLine.Connector_LeftUp;
+        childNodePathLine = eTreePathLine.eHalfVerticalHalfHorizontalLines_W;
         return false;
     }
 

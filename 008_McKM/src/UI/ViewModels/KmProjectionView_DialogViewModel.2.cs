@@ -1032,7 +1032,7 @@ namespace McKM.UI.ViewModels
 
             #region IPathLinesTreeNode
             // коллекция линий отсечки отступов для дочерних элементов в дереве
-            private ObservableCollection<TreePathPictureControl.eTreePathLine> m_TreePathLinesColl = new ObservableCollection<TreePathPictureControl.eTreePathLine>();
+            private ObservableCollection<eTreePathLine> m_TreePathLinesColl = new ObservableCollection<eTreePathLine>();
             #endregion
 
             public TreeNodeBase(KmProjectionView_DialogViewModel dialogVM, TreeNodeBase parentNode, SpecTypeID typeID)
@@ -1201,7 +1201,7 @@ namespace McKM.UI.ViewModels
             // Базовый родительский узел
             public IPathLinesTreeNode PathLinesParentNode { get { return m_ParentNode; } }
             // Линии отсечки отступов для дочерних элементов в дереве
-            public ObservableCollection<TreePathPictureControl.eTreePathLine> TreePathLinesCollection { get { return m_TreePathLinesColl; } }
+            public ObservableCollection<eTreePathLine> TreePathLinesCollection { get { return m_TreePathLinesColl; } }
             // проверить индекс дочернего объекта в представлении
             public int GetLastChildViewIndex()
             {
@@ -1231,9 +1231,9 @@ namespace McKM.UI.ViewModels
                 return -1;
             }
             // поиск переопределенного метода для формирования дочерней линии представления
-            public bool GetCustomLastPathLine(IPathLinesTreeNode childNode, out TreePathPictureControl.eTreePathLine childNodePathLine)
+            public bool GetCustomLastPathLine(IPathLinesTreeNode childNode, out eTreePathLine childNodePathLine)
             {
-                childNodePathLine = default(TreePathPictureControl.eTreePathLine);
+                childNodePathLine = default(eTreePathLine);
                 return false;
             }
             // поиск всех дочерних объектов базового класса
