@@ -1,15 +1,15 @@
 namespace McKM
 {
     /// <summary>
-    /// The application parameters of steel structures (McParamManager) that the sending elements
-    /// specification reads: the percentages of the weld and cutting mass it adds, how it calculates
-    /// areas and whether it goes by subgroups. KM's parameters are in the 30000 range.
+    /// The application parameters (McParamManager) that the sending elements specification reads:
+    /// the percentages of the weld and cutting mass it adds (33103, 33104, as the sending elements
+    /// report reads them), how it calculates the area of plates and whether it goes by subgroups.
     /// </summary>
     public enum KmParams
     {
-        km_dEnableSpecPercentWeldMass = 30048,
-        km_dEnableSpecPercentCuttingMass = 30049,
-        km_nSes_AreaCalulationType = 30050,
-        km_sesBySubGroups = 30051,
+        km_dEnableSpecPercentWeldMass = 33103,
+        km_dEnableSpecPercentCuttingMass = 33104,
+        km_nSes_AreaCalulationType = 33105,
+        km_sesBySubGroups = 33106,
     }
 }
