@@ -97,6 +97,9 @@ namespace McKM.ProjectManager.ViewModels
 
         public static MultipleNodesOperationInfo sMultipleNodesForDelete = new MultipleNodesOperationInfo();
 
+        /// <summary>The node cut or copied in a project tree, to paste in any of them.</summary>
+        public static CutCopyNode CutCopyNode { get; set; }
+
 
         private ImageSource m_EraserImageSource;
 
