@@ -188,6 +188,8 @@ namespace Pelvira
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool PutId(McObjectId value) { return Put(TagType.Id, (Guid)value); }
+        /// <summary>Writes an id held as the modifier says (the engine's streams hold every id by its Guid).</summary>
+        public bool PutId(McObjectId value, McObjectId.TypeModifier modifier) { return PutId(value); }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetId(ref McObjectId value)

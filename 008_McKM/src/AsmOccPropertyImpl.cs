@@ -185,7 +185,7 @@ namespace McKM
             {
                 // Visible properties always get DisableEditing added to their attributes.
                 if (IsBrowsable)
-                    return m_exAttr | ExAttributesProperties.DisableEditing;
+                    return m_exAttr | ExAttributesProperties.ReadOnly;
                 else
                     return m_exAttr;
             }

@@ -928,7 +928,7 @@ namespace McKM
 				// Browsable properties are marked not serializable, so the names are not saved
 				// with the drawing.
 				if (IsBrowsable)
-					return (m_exAttr | ExAttributesProperties.XATTR_NOT_SERIALIZABLE);
+					return (m_exAttr | ExAttributesProperties.CommandTimeProperty);
 				return m_exAttr;
 			}
 		}

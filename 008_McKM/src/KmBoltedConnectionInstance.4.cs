@@ -33,7 +33,7 @@ namespace McKM
 			case "MarkNoteType":
 			{
 				RfExclusiveLocalizedCollectionProperty<MarkNoteType> rfExclusiveLocalizedCollectionProperty = new RfExclusiveLocalizedCollectionProperty<MarkNoteType>("MarkNoteType", Strings.NoteType, Strings.Requisites, GetLocalizedMarkNoteTypes(), () => TypeOfMarkNote, SetMarkNoteType);
-				rfExclusiveLocalizedCollectionProperty.AddExtendedAttribute(ExAttributesProperties.mcsReadOnly);
+				rfExclusiveLocalizedCollectionProperty.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				return rfExclusiveLocalizedCollectionProperty;
 			}
 			case "EnableHoles":
@@ -78,7 +78,7 @@ namespace McKM
 			case "objInsViewSide":
 			{
 				RfExclusiveLocalizedCollectionProperty<McParametricObject.ViewType> rfExclusiveLocalizedCollectionProperty4 = new RfExclusiveLocalizedCollectionProperty<McParametricObject.ViewType>("objInsViewSide", Strings.Projection, Strings.View, GetLocalizedParametricViewTypes(), () => ViewSide, SetViewSide);
-				rfExclusiveLocalizedCollectionProperty4.AddExtendedAttribute(ExAttributesProperties.mcsReadOnly);
+				rfExclusiveLocalizedCollectionProperty4.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				if (Is3d)
 				{
 					rfExclusiveLocalizedCollectionProperty4.SetBrowsable(bParamBrowseable: false);
@@ -98,7 +98,7 @@ namespace McKM
 			case "TargetOvalHoles":
 			{
 				RfExclusiveLocalizedCollectionProperty<TargetParts> rfExclusiveLocalizedCollectionProperty3 = new RfExclusiveLocalizedCollectionProperty<TargetParts>("TargetOvalHoles", Strings.OvalHoles, Strings.BoltedConnection, GetLocalizedTargetParts(), () => TargetOvalHoles, SetTargetOvalHoles);
-				rfExclusiveLocalizedCollectionProperty3.AddExtendedAttribute(ExAttributesProperties.mcsReadOnly);
+				rfExclusiveLocalizedCollectionProperty3.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				return rfExclusiveLocalizedCollectionProperty3;
 			}
 			case "HoleOvalLng":
@@ -125,7 +125,7 @@ namespace McKM
 						List<string> groupSubTypePositions = metaBoltedConnection.GetGroupSubTypePositions();
 						groupSubTypePositions.Add(Strings.NewMark);
 						RfExclusiveCollectionProperty<string> rfExclusiveCollectionProperty = new RfExclusiveCollectionProperty<string>("prtpos", Strings.Mark, Strings.BoltedConnection, groupSubTypePositions, () => metaBoltedConnection.PartPosition, SetPartPosition);
-						rfExclusiveCollectionProperty.SetExtendedAtributes(ExAttributesProperties.mcsReadOnly);
+						rfExclusiveCollectionProperty.SetExtendedAtributes(ExAttributesProperties.ReadOnly);
 						return rfExclusiveCollectionProperty;
 					}
 					case "rfDenomin":

@@ -792,7 +792,7 @@ namespace McKM
                 // Browsable is added to the stored attributes rather than kept in them, so it
                 // always follows IsBrowsable.
                 if (this.IsBrowsable)
-                    return m_exAttr | ExAttributesProperties.Browsable;
+                    return m_exAttr | ExAttributesProperties.None;
                 else
                     return m_exAttr;
             }

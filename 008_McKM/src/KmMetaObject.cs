@@ -2056,7 +2056,7 @@ namespace McKM
                         kmp.SetCategory(Resources.Strings.Requisites);
                         kmp.SetReadOnly(-1);
 
-                        kmp.SetExAttributes(ExAttributesProperties.Editor);
+                        kmp.SetExAttributes(ExAttributesProperties.EDIT);
                         List<string> lst = new List<string>();
                         lst.Add(Resources.Strings.BySeparatePosition);
                         lst.Add(Resources.Strings.ByRunningMeters);

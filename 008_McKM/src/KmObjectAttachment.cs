@@ -939,7 +939,7 @@ namespace McKM
 			{
 				var mcdp = new KmProp(_owner, propertyName, Resources.Strings.AttachmentType, KmObject.AttachmentTypeToString(AttachmentType));
 				mcdp.SetCategory(Resources.Strings.Location);
-				mcdp.SetExAttributes(ExAttributesProperties.ReadOnlyEarly);
+				mcdp.SetExAttributes(ExAttributesProperties.ReadOnly);
 				// The attachment type is shown as a choice list. ObjectEnd and ObjectSide are
 				// always offered; AxesIntersection only when a second profile is set.
 				mcdp.SetReadOnly(-1);

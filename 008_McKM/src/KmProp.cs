@@ -346,7 +346,7 @@ namespace McKM
                 // Visible properties are always marked editable on top of the stored flags.
                 if (IsBrowsable)
                 {
-                    return m_exAttr | ExAttributesProperties.Editable;
+                    return m_exAttr | ExAttributesProperties.None;
                 }
                 else
                 {

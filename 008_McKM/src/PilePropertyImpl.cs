@@ -155,7 +155,7 @@ namespace McKM
                 // Browsable entries always carry the ExplicitBrowsable flag on top of the
                 // attributes set through SetExAttributes.
                 if (this.IsBrowsable)
-                    return m_exAttr | ExAttributesProperties.ExplicitBrowsable;
+                    return m_exAttr | ExAttributesProperties.None;
                 return m_exAttr;
             }
         }

@@ -726,7 +726,7 @@ namespace McKM
                                                                  getter: rfBar.GetSpecCalcLength,
                                                             setter: rfBar.SetSpecLength);
                     // The I_X_V attribute is removed only from the specification length property.
-                    spectcLenProperty.RemoveExtendedAttribute(ExAttributesProperties.I_X_V);
+                    spectcLenProperty.RemoveExtendedAttribute(ExAttributesProperties.ReadOnly);
                     if (rfMeta != null)
                     {
                         // The unit suffix is shown only when the bar is calculated by running

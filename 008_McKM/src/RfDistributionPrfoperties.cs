@@ -673,7 +673,7 @@ namespace McKM
                         owner.SetSpecLength
                     );
                 // BomModified is taken off the specification length property.
-                m_specLengthProperty.RemoveExtendedAttribute(ExAttributesProperties.BomModified);
+                m_specLengthProperty.RemoveExtendedAttribute(ExAttributesProperties.ReadOnly);
 
                 UpdateDependedProperties();
             }

@@ -111,6 +111,12 @@ namespace Pelvira.Geometry
             Attach(new GeLineSeg(pnt1, pnt2));
         }
 
+        /// <summary>The segment from a point along a vector (its length the vector's).</summary>
+        public LineSeg3d(Point3d pnt, Vector3d vec)
+            : this(pnt, pnt + vec)
+        {
+        }
+
         public LineSeg3d()
             : this(Point3d.Origin, new Point3d(1.0, 0.0, 0.0))
         {

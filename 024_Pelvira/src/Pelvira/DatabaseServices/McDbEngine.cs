@@ -391,9 +391,10 @@ namespace Pelvira.DatabaseServices
       return native != null && native.Drawing != null && native.Drawing.ChangeId(native, guid);
     }
 
-    public bool Visibility
+    /// <summary>How visible the entity is: 1 shown, 0 hidden (between them, shown faded).</summary>
+    public double Visibility
     {
-      get { return (bool)Get("Visibility", true); }
+      get { return Convert.ToDouble(Get("Visibility", 1.0)); }
       set { Set("Visibility", value); }
     }
 
