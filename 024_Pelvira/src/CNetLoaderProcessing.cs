@@ -70,6 +70,7 @@ internal sealed partial class CNetLoader {
         Pelvira.DatabaseServices.McObjectManager.RegisterImplementation(type);
       }
     }
+    bool namesCommandClasses = commandClasses.Count > 0;
     int result = 0;
     foreach (Type type in types) {
       if (type == null) {
@@ -90,7 +91,8 @@ internal sealed partial class CNetLoader {
           result = E_FAIL;
         }
       }
-      if (!commandClasses.Contains(type) && type.IsDefined(typeof(ContainsCommandsAttribute), false)) {
+      // An assembly that names no command classes has its commands searched in every class.
+      if (!commandClasses.Contains(type) && (!namesCommandClasses || type.IsDefined(typeof(ContainsCommandsAttribute), false))) {
         commandClasses.Add(type);
       }
     }
@@ -100,7 +102,10 @@ internal sealed partial class CNetLoader {
       }
       catch (Exception e) {
         // A class whose methods name types that cannot load here keeps its commands out; the
-        // other classes still register theirs.
+        // other classes still register theirs (a class searched only because the assembly names
+        // none is left out silently).
+        if (!namesCommandClasses && !type.IsDefined(typeof(ContainsCommandsAttribute), false))
+          continue;
         NativeHost.WriteMessage(type.FullName + ": " + e.Message);
         result = E_FAIL;
       }

@@ -41,6 +41,12 @@ namespace Pelvira.Engine
 		public object Object;
 		/// <summary>The documents of the element (a script, a description ...).</summary>
 		public readonly List<DataDocument> Documents = new List<DataDocument>();
+		/// <summary>When the element or one of its documents was last written.</summary>
+		public DateTime Modified = DateTime.Now;
+		/// <summary>Whether the user has the element checked out (to change it).</summary>
+		public bool CheckedOut;
+		/// <summary>The picture that shows the element (a template's preview), or null.</summary>
+		public object Preview;
 	}
 
 	/// <summary>A document of an element: its system name and its text.</summary>
@@ -48,6 +54,11 @@ namespace Pelvira.Engine
 	{
 		public string SysName;
 		public string Text;
+		/// <summary>Its kind (Pelvira.DataServices.Document.DocType), its name as the user sees it, its binary content and its element.</summary>
+		public int Type;
+		public string LocalizedName;
+		public byte[] BinaryData;
+		public DataElement Element;
 	}
 
 	/// <summary>The data-service tree: one root folder, folders and elements numbered as they are made.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.Serialization;
 
@@ -133,6 +134,43 @@ namespace Pelvira.Geometry
         public Polyline3d Polyline
         {
             get { return AsCurve() as Polyline3d; }
+        }
+
+        public EllipArc3d EllipArc
+        {
+            get { return AsCurve() as EllipArc3d; }
+        }
+
+        /// <summary>The arrow held: the kernel's entity geometry holds no arrows (its type is never kArrow), so none.</summary>
+        public Arrow ArrowGeom
+        {
+            get { return null; }
+        }
+
+        /// <summary>The direction of the geometry: a curve's tangent at its start (unit), else the X axis.</summary>
+        public Vector3d GetDirection()
+        {
+            Curve3d curve = AsCurve();
+            if ((object)curve == null)
+                return Vector3d.XAxis;
+            Vector3d dir = curve.Crv.Deriv(curve.Crv.Lower);
+            return dir.IsZeroLength() ? Vector3d.XAxis : dir.GetNormal();
+        }
+
+        /// <summary>Adds the points where the curves of both geometries cross (in the plane of the first) to points; false when they do not.</summary>
+        public bool IntersectBy(EntityGeometry other, ref List<Point3d> points, Tolerance tol)
+        {
+            Curve3d c1 = AsCurve(), c2 = (object)other == null ? null : other.AsCurve();
+            if ((object)c1 == null || (object)c2 == null)
+                return false;
+            Plane3d plane;
+            Vector3d normal = c1.IsPlanar(out plane, tol) && (object)plane != null ? plane.Normal : Vector3d.ZAxis;
+            List<Engine.GeIntersect.Hit> hits = Engine.GeIntersect.Curves(c1.Crv, c2.Crv, normal, tol.EqualPoint);
+            if (points == null)
+                points = new List<Point3d>();
+            foreach (Engine.GeIntersect.Hit hit in hits)
+                points.Add(hit.Point);
+            return hits.Count > 0;
         }
 
         /// <summary>The plane held (a view: changes to it change this geometry), or null.</summary>

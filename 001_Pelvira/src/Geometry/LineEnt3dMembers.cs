@@ -13,6 +13,12 @@ namespace Pelvira.Geometry
             get { return Crv.Deriv(Crv.Bounded ? Crv.Lower : 0.0).GetNormal(); }
         }
 
+        /// <summary>The unbounded line through this one.</summary>
+        public Line3d Line
+        {
+            get { return new Line3d(PointOnLine, Direction); }
+        }
+
         public Point3d PointOnLine
         {
             get { return Crv.Bounded ? Crv.StartPoint : ((GeLine)Crv).Origin; }

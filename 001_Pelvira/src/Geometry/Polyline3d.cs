@@ -957,7 +957,7 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
     /// <summary>
     /// Собрание сегментов полилиний.
     /// </summary>
-    public class SegmentDataOfPolyline : IDisposable, System.Collections.Generic.IEnumerable<Curve3d>
+    public partial class SegmentDataOfPolyline : IDisposable, System.Collections.Generic.IEnumerable<Curve3d>
     {
         internal Polyline3d owner;
         internal SegmentDataOfPolyline(Polyline3d own)

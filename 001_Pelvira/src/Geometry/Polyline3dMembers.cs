@@ -146,6 +146,68 @@ namespace Pelvira.Geometry
             return pline;
         }
 
+        /// <summary>The trimmed offsets of the polyline by a distance in its plane; none when no geometry extension makes one.</summary>
+        public List<Polyline3d> GetTrimmedOffset(double distance)
+        {
+            PolylineOffsetData data = new PolylineOffsetData();
+            data.Distance = distance;
+            data.Normal = Pline.Normal;
+            return GetTrimmedOffset(data) ? data.m_Result : new List<Polyline3d>();
+        }
+
+        // The short forms of the vertex and segment calls: no automatic NURBS links, no widths,
+        // the global tolerance.
+        public partial class VertexDataOfPolyline
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            public bool AddVertex(Point3d point)
+            {
+                return AddVertex(new Pline3dVertex(point), false, Tolerance.Global);
+            }
+
+            public List<Pline3dVertex> GetVertices()
+            {
+                return new List<Pline3dVertex>(this);
+            }
+        }
+
+        public partial class SegmentDataOfPolyline
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            public bool AddSegment(LineSeg3d line)
+            {
+                return AddSegment(line, 0.0, 0.0, Tolerance.Global);
+            }
+
+            [return: MarshalAs(UnmanagedType.U1)]
+            public bool AddSegment(CircArc3d arc)
+            {
+                return AddSegment(arc, 0.0, 0.0, Tolerance.Global);
+            }
+
+            [return: MarshalAs(UnmanagedType.U1)]
+            public bool AddCurve(Curve3d curve)
+            {
+                return AddCurve(curve, 0.0, 0.0, false, false, false, Tolerance.Global);
+            }
+
+            public SegPlType SegType(uint index)
+            {
+                return SegType(index, Tolerance.Global);
+            }
+
+            /// <summary>The segment at an index when it is a line (an arc), else null.</summary>
+            public LineSeg3d GetLineSegAt(uint index)
+            {
+                return GetSegAt(index, false) as LineSeg3d;
+            }
+
+            public CircArc3d GetArcSegAt(uint index)
+            {
+                return GetSegAt(index, false) as CircArc3d;
+            }
+        }
+
         public partial class PolylineOffsetData
         {
             public PolylineOffsetData()

@@ -63,8 +63,11 @@ namespace Pelvira {
             _Start(name);
             try {
                 MethodInfo mi = _GetMethod(objS, nameMethod, typeObject);
+                // A type of an object of the core whose method is only McObject's keeps nothing of
+                // its own (calling the object's own method here would recurse).
                 object result = null != mi
                     ? _InvokeNotOverride(mi, objS, new object[] { this })
+                    : objS is McObject ? hresult.e_NotImplemented
                     : (nameMethod == "OnMcSerialization" ? objS.OnMcSerialization(this) : objS.OnMcDeserialization(this));
                 return result is hresult ? (hresult)result : hresult.e_Fail;
             }

@@ -7,12 +7,12 @@ namespace Pelvira
   /// geometry's marker (-1 for none) and the object's own data for the place.
   /// </summary>
   [Serializable]
-  public class McGeomParam
+  public class McGeomParam : IMcSerializable
   {
     public McObjectId ID;
     public double Param;
     public int GSMarker = -1;
-    public int Data;
+    public long Data;
     public string Name;
 
     public McGeomParam()
@@ -49,7 +49,42 @@ namespace Pelvira
 
     public override int GetHashCode()
     {
-      return ID.GetHashCode() ^ Param.GetHashCode() ^ GSMarker ^ Data;
+      return ID.GetHashCode() ^ Param.GetHashCode() ^ GSMarker ^ Data.GetHashCode();
+    }
+
+    /// <summary>
+    /// The geometry of the object at the place: the piece a custom object gives with the point
+    /// of the place, else the geometry the engine holds for the object; null without an object.
+    /// </summary>
+    public Geometry.EntityGeometry GetGeometry()
+    {
+      DatabaseServices.McEntity entity = ID.IsNull ? null : ID.GetObject() as DatabaseServices.McEntity;
+      if (entity == null)
+        return null;
+      CustomObjectBase.McCustomBase custom = entity as CustomObjectBase.McCustomBase;
+      Geometry.Point3d point = Geometry.Point3d.Origin;
+      Geometry.EntityGeometry geometry = null;
+      if (custom != null && custom.OnGetPointAtParam(ref point, this, ref geometry) >= 0 && (object)geometry != null)
+        return geometry;
+      return entity.DbEntity.HeldGeometry;
+    }
+
+    public hresult OnMcSerialization(McSerializationInfo info)
+    {
+      info.Add("ID", ID);
+      info.Add("Param", Param);
+      info.Add("GSMarker", GSMarker);
+      info.Add("Data", Data);
+      info.Add("Name", Name ?? string.Empty);
+      return hresult.s_Ok;
+    }
+
+    public hresult OnMcDeserialization(McSerializationInfo info)
+    {
+      if (!info.GetValue("ID", out ID) || !info.GetValue("Param", out Param) || !info.GetValue("GSMarker", out GSMarker)
+          || !info.GetValue("Data", out Data) || !info.GetValue("Name", out Name))
+        return hresult.e_InvalidArg;
+      return hresult.s_Ok;
     }
   }
 }

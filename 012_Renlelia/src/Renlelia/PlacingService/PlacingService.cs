@@ -22,6 +22,16 @@ namespace Renlelia.PlacingService
         private const int iterationLimit = 1000;
 
         /// <summary>
+        /// Tells the service the classes of a plug-in whose objects host markers (002's ports,
+        /// equipment and traces): the placing rules find those classes by name among the loaded
+        /// assemblies when they are made, so they are made now, with the classes loaded.
+        /// </summary>
+        public static void InitializeExternalTypesForRules(Type[] types)
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(JointRules).TypeHandle);
+        }
+
+        /// <summary>
         /// Joints are built for each unordered pair. The reversed order is tried only when the
         /// forward order matched no rule.
         /// </summary>

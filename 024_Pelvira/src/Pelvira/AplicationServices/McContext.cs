@@ -925,6 +925,8 @@ namespace Pelvira.AplicationServices
       System = 132,
       defFixedData = 133,
       HadRegPath = 134,
+      // the host's folder of temporary data (002 keeps the last placed objects there)
+      TEMPORARY = 135,
     }
 
     /// <summary>

@@ -89,10 +89,17 @@ namespace Pelvira.AplicationServices
 
     /// <summary>
     /// A data folder or file of the host, under the Data folder beside the host program: a
-    /// DATA_FILE_name_ext kind names the file name.ext, any other kind a folder of its own name.
+    /// DATA_FILE_name_ext kind names the file name.ext, any other kind a folder of its own name
+    /// (the user's data folder is made when missing, as the host made it for each user); the
+    /// temporary data are in the system's folder of temporary files, and DATA_REG_PATH is the
+    /// host's key in the user's registry.
     /// </summary>
     public static string GetDataPath(DataPathType type)
     {
+      if (type == DataPathType.TEMPORARY)
+        return Path.GetTempPath();
+      if (type == DataPathType.DATA_REG_PATH)
+        return @"Software\Pelvira";
       string root = Path.Combine(Path.GetDirectoryName(typeof(McContext).Assembly.Location), "Data");
       string name = type.ToString();
       const string filePrefix = "DATA_FILE_";
@@ -103,6 +110,8 @@ namespace Pelvira.AplicationServices
         if (dot > 0)
           name = name.Substring(0, dot) + "." + name.Substring(dot + 1);
       }
+      if (type == DataPathType.DATA_USER)
+        Directory.CreateDirectory(Path.Combine(root, name));
       return Path.Combine(root, name);
     }
 

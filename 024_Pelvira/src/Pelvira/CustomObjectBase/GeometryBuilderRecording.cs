@@ -69,7 +69,60 @@ namespace Pelvira.CustomObjectBase
 
     public void DrawPolyline(Polyline3d polyline)
     {
-      Add(polyline, -1, 0);
+      DrawPolyline(polyline, -1);
+    }
+
+    public void DrawPolyline(Polyline3d polyline, int gsMarker)
+    {
+      Add(polyline, gsMarker, 0);
+    }
+
+    /// <summary>Draws a point that is shown but not plotted.</summary>
+    public void PointNotPrinted(Point3d point, int gsMarker)
+    {
+      Add(point, gsMarker, 0);
+    }
+
+    /// <summary>Draws the hatch of a closed contour (its pattern's angle and spacing, crossed when patternDouble).</summary>
+    public void Hatch(Polyline3d contour, double angle, double spacing, bool patternDouble, int gsMarker)
+    {
+      Add(new Hatch(contour, angle, spacing, patternDouble), gsMarker, 0);
+    }
+
+    public void DrawArrow(Point3d point, Vector3d direction, Arrows type, double size, int gsMarker)
+    {
+      Add(new Arrow(point, direction, type, size, 0.0), gsMarker, 0);
+    }
+
+    /// <summary>
+    /// What was drawn as entity geometry (geometry, curves, hatches, points and lines), each with
+    /// its marker, colour, line weight and line type; arrows and images are left out.
+    /// </summary>
+    public List<EntityGeometry> GetContainer()
+    {
+      List<EntityGeometry> container = new List<EntityGeometry>();
+      foreach (Primitive drawn in m_drawn)
+      {
+        EntityGeometry geom = drawn.Geometry as EntityGeometry;
+        if (drawn.Geometry is Curve3d)
+          geom = new EntityGeometry((Curve3d)drawn.Geometry);
+        else if (drawn.Geometry is Hatch)
+          geom = new EntityGeometry((Hatch)drawn.Geometry);
+        else if (drawn.Geometry is Point3d)
+          geom = new EntityGeometry((Point3d)drawn.Geometry);
+        else if (drawn.Geometry is Point3d[])
+          geom = new EntityGeometry(new LineSeg3d(((Point3d[])drawn.Geometry)[0], ((Point3d[])drawn.Geometry)[1]));
+        else if (geom != null)
+          geom = new EntityGeometry(geom);
+        if (geom == null)
+          continue;
+        geom.GSMarker = drawn.GSMarker;
+        geom.Color = drawn.Color;
+        geom.Weight = drawn.LineWidth;
+        geom.LineType = drawn.LineType;
+        container.Add(geom);
+      }
+      return container;
     }
 
     public void DrawArc(CircArc3d arc)

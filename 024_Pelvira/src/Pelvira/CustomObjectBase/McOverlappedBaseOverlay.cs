@@ -17,10 +17,11 @@ namespace Pelvira.CustomObjectBase
       SetOverlay("OverlayMode", mode);
     }
 
-    /// <summary>The overlay mode the object was made with.</summary>
+    /// <summary>The overlay mode of the object (the one it was made with unless set since).</summary>
     public OverlayModeEnum OverlayMode
     {
       get { return (OverlayModeEnum)GetOverlay("OverlayMode", OverlayModeEnum.kNone); }
+      set { SetOverlay("OverlayMode", value); }
     }
 
     private object GetOverlay(string name, object byDefault)

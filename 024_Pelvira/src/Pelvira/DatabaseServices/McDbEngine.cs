@@ -50,6 +50,16 @@ namespace Pelvira.DatabaseServices
       m_pPtr = (IMcObject*)native;
     }
 
+    /// <summary>The view that shows the document: the console host has one for each document (its native view is the document's own).</summary>
+    public unsafe NativeView ActiveView
+    {
+      get
+      {
+        Drawing drawing = DrawingOf(this);
+        return drawing == null ? null : new NativeView((IMcsNativeView*)drawing.Native);
+      }
+    }
+
     /// <summary>The one wrapper of a document.</summary>
     internal static McDocument Of(Drawing drawing)
     {

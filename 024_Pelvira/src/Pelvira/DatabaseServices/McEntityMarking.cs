@@ -34,7 +34,7 @@ namespace Pelvira.DatabaseServices
   public partial class McDbEntity
   {
     /// <summary>The geometry that the engine holds for the entity: a standard object's own, a custom object's primitive; null for none.</summary>
-    private EntityGeometry HeldGeometry
+    internal EntityGeometry HeldGeometry
     {
       get
       {

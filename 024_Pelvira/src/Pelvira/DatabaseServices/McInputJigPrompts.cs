@@ -40,6 +40,9 @@ namespace Pelvira.DatabaseServices
   // (SetCommands / BuildCommand) is a Command.
   public partial class InputJig
   {
+    /// <summary>Whether points are taken in space rather than in the plane of the current coordinate system.</summary>
+    public bool For3d { get; set; }
+
     internal const int S_ENTER = 1;
     internal const int S_COMMAND = 309761;
     internal const int E_CANCEL = -1;
@@ -176,6 +179,7 @@ namespace Pelvira.DatabaseServices
         Point3d point;
         if (TryParsePoint(answer, basePoint, out point))
         {
+          MoveTo(point);
           result = new InputResult(0.0, this, 0);
           result.Point = point;
           result.RawPoint = point;
@@ -183,6 +187,31 @@ namespace Pelvira.DatabaseServices
         }
         NativeHost.WriteMessage("A point is x,y[,z].");
       }
+    }
+
+    /// <summary>
+    /// The cursor goes to the point typed: the jig's handler hears of the move, as the host's
+    /// monitor told it of the last move before a click, with the object there (the first one of
+    /// the active drawing, not excluded, whose geometry passes through the point) in the XY plane.
+    /// </summary>
+    private void MoveTo(Point3d point)
+    {
+      if (MouseMove == null)
+        return;
+      InputEventArgs args = new InputEventArgs(0.0, this) { Point = point, RawPoint = point, ViewPlane = new Plane3d() };
+      Drawing drawing = Database.Active;
+      foreach (DrawingObject obj in drawing == null ? new DrawingObject[0] : drawing.Objects)
+      {
+        McEntity entity = obj.Managed as McEntity;
+        EntityGeometry geometry = entity == null || m_excluded.Contains(entity.ID) ? null : entity.DbEntity.HeldGeometry;
+        if ((object)geometry != null && geometry.DistanceTo(point) <= Tolerance.Global.EqualPoint)
+        {
+          args.ObjectId = entity.ID;
+          args.Geometry = geometry;
+          break;
+        }
+      }
+      MouseMove(this, args);
     }
 
     private InputResult GetNumber(string prompt, string kind)

@@ -333,17 +333,30 @@ namespace Pelvira.DatabaseServices
     /// <summary>Asks for objects: the answer names their handles (hexadecimal, "0x" allowed), separated by commas or spaces.</summary>
     public static McObjectId[] SelectObjects(string prompt)
     {
-      List<McObjectId> result = new List<McObjectId>();
+      return ObjectsNamed(NativeHost.ReadInput((prompt ?? "Select objects") + ": ")).ToArray();
+    }
+
+    /// <summary>Asks for objects and adds them to the list; false when the prompt is cancelled (the end of input).</summary>
+    public static bool SelectObjects(string prompt, List<McObjectId> ids)
+    {
       string answer = NativeHost.ReadInput((prompt ?? "Select objects") + ": ");
+      ids.AddRange(ObjectsNamed(answer));
+      return answer != null;
+    }
+
+    /// <summary>The objects whose handles an answer names.</summary>
+    private static List<McObjectId> ObjectsNamed(string answer)
+    {
+      List<McObjectId> result = new List<McObjectId>();
       if (answer == null)
-        return result.ToArray();
+        return result;
       foreach (string item in answer.Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries))
       {
         McObjectId id = McObjectId.FromHandle(ParseHandle(item));
         if (!id.IsNull && !result.Contains(id))
           result.Add(id);
       }
-      return result.ToArray();
+      return result;
     }
 
     /// <summary>

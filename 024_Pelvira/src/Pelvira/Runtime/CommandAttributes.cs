@@ -72,6 +72,15 @@ namespace Pelvira.Runtime
 	{
 	}
 
+	/// <summary>
+	/// An obsolete object that turns itself into the object of the current version as it is read;
+	/// null when it cannot.
+	/// </summary>
+	public interface IMcConvertableToNewVersion
+	{
+		Pelvira.DatabaseServices.McEntity ConvertToNewVersion();
+	}
+
 	public delegate void CommandDelegate();
 
 	public delegate bool IsCmdEnabledDelegate();

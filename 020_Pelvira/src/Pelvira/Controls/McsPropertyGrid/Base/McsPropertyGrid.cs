@@ -17,7 +17,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 	/// <summary>
 	/// Property grid control.
 	/// </summary>
-	public class McsPropertyGrid : UserControl {
+	public partial class McsPropertyGrid : UserControl {
 		#region Fields
 
 		private bool _ignoreBrowsableAttribute;
@@ -712,6 +712,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 			if (PropertyValueChanged != null) {
 				PropertyValueChanged(this, e);
 			}
+			OnPropertiesValueChanged(row, oldValue);
 		}
 
 		/// <summary>
@@ -1232,7 +1233,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 					// nestedLevel is below MandatoryNestedLevel. With the default of 1, top-level
 					// properties expand but their level-1 children do not. With 0, nothing
 					// expands.
-					if (nestedLevel < MandatoryNestedLevel) {
+					if (NotNestedPropertiesTypes.Contains(McsTypeConverterManager.GetType((properties[editorIndex]), owner))) {
+						newEditor = new StringMcsPropertyEditor();
+					} else if (nestedLevel < MandatoryNestedLevel) {
 						InitializeNested(ref propertyOwners, ref properties, categoryName, nestedLevel, parentRow, editorIndex);
 					}
 					break;
@@ -1422,6 +1425,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 			if (row != null) {
 				RedrawGrid(true);
 				DescriptionOut(row);
+				OnPropertyMouseClick(row, e);
 			}
 			// Opening or closing rows changes the total height, so the panel is resized after
 			// every click.
@@ -1439,11 +1443,13 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 			_splitPanel.Visible = false;
 			RedrawGrid(true);
 			_splitStarted = false;
+			OnPropertyMouseUp(e);
 		}
 
 		// this functions works on mouse down when we clicked on an active row
 		private void RowMouseDown(object sender, EventArgs e) {
 			McsVirtualControlsGridRow row = (McsVirtualControlsGridRow)sender;
+			_selectedRow = row;
 			// set new active row
 			if (_categories != null) {
 				if (_categories.Count > 0) {

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using Pelvira.DatabaseServices;
+
+namespace Pelvira.AplicationServices
+{
+  /// <summary>
+  /// The editing of an entity that the host asks for: a handler that edits it sets EditComplete,
+  /// and the host leaves it to the entity's own editor otherwise.
+  /// </summary>
+  public sealed class EditObjectArgs : EventArgs
+  {
+    internal EditObjectArgs(McEntity entity)
+    {
+      Entity = entity;
+    }
+
+    /// <summary>The managed object of the entity being edited.</summary>
+    public McEntity Entity { get; private set; }
+
+    public bool EditComplete { get; set; }
+  }
+
+  /// <summary>The editing of several selected objects together; EditComplete as for EditObjectArgs.</summary>
+  public sealed class EditObjectsArgs : EventArgs
+  {
+    private readonly List<McObjectId> m_objects;
+
+    internal EditObjectsArgs(IEnumerable<McObjectId> objects)
+    {
+      m_objects = new List<McObjectId>(objects);
+    }
+
+    /// <summary>The objects edited whose class id is typeId.</summary>
+    public List<McObjectId> GetObjectsByType(Guid typeId)
+    {
+      return m_objects.FindAll(id => McObjectManager.QueryObjectTypeID(id) == typeId);
+    }
+
+    public bool EditComplete { get; set; }
+  }
+
+  /// <summary>An event of the host that is not one of the others, named by its kind.</summary>
+  public sealed class CustomEventEventArgs : EventArgs
+  {
+    public enum CustomEventEnum
+    {
+      /// <summary>The host builds its project side bar: plug-ins add their tabs to it.</summary>
+      BuildProjectBar = 1,
+    }
+
+    internal CustomEventEventArgs(CustomEventEnum customEvent)
+    {
+      Event = customEvent;
+    }
+
+    public CustomEventEnum Event { get; private set; }
+  }
+}
