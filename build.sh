@@ -19,7 +19,7 @@ build() {
 }
 
 # The plug-ins that the host stand-in loads: every plug-in assembly that builds.
-PLUGINS=(NetGeomExt.dll)
+PLUGINS=(NetGeomExt.dll CalvoNia.dll)
 
 case "$1" in
 test)

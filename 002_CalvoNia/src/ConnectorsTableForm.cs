@@ -809,7 +809,7 @@ namespace CalvoNia
         #region help
         private void toolStripButtonHelp_Click(object sender, EventArgs e)
         {
-            McContext.CallHelp("MCS_HELP_ENGINEER_NETS_CONNECT_TABLE");
+            McContext.CallHelp("MCS_HELP_ENGINEER_NETS_CONNECT_TABLE", IntPtr.Zero);
         }
         private void ConnectorsTableForm_HelpRequested(object sender, HelpEventArgs hlpevent)
         {
@@ -1520,7 +1520,7 @@ namespace CalvoNia
             if (e.IsSelected)
             {
                 // Selected rows show the edit-state image; the image is cleared on deselect.
-                e.Item.ImageIndex = (int)BaseShell.ElementImageListIndex.IL_DB_STATE_EDIT;
+                e.Item.ImageIndex = (int)McContext.Images.IMG_EDIT;
             }
             else
             {

@@ -173,7 +173,7 @@ namespace CalvoNia
 					foreach (String s in arrItems)
 					{
 						tD = -1;
-                        if (Util.ToDoubleEx(s, out tD))
+                        if (!double.IsNaN(tD = Util.ToDoubleEx(s, double.NaN)))
 							(m_items as List<double>).Add(tD);
 					}
 				}
@@ -189,7 +189,7 @@ namespace CalvoNia
 
 		private void toolStripButtonHelp_Click(object sender, EventArgs e)
 		{
-			McContext.CallHelp("MCS_HELP_ENGINEER_NETS_DYNLIST_STRINGS");
+			McContext.CallHelp("MCS_HELP_ENGINEER_NETS_DYNLIST_STRINGS", IntPtr.Zero);
 		}
 
 		#region FormHelp

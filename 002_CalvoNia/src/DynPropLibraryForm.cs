@@ -54,7 +54,7 @@ namespace CalvoNia
     private ToolStripButton toolStripButtonHelp;
     private SplitContainer splitContainer1;
     private McTreeViewEx treeViewLibrary;
-    private McsPropertyGrid propertyGridAttributes;
+    private Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid propertyGridAttributes;
     private Label labelFoundResult;
     private TextBox textBoxFindTemplate;
     private Label labelFind;
@@ -224,7 +224,7 @@ namespace CalvoNia
 
     private void toolStripButtonHelp_Click(object sender, EventArgs e)
     {
-      McContext.CallHelp("MCS_HELP_ENGINEER_NETS_EDIT_ATTRIBUTES");
+      McContext.CallHelp("MCS_HELP_ENGINEER_NETS_EDIT_ATTRIBUTES", IntPtr.Zero);
     }
 
     private void DynPropLibraryForm_HelpRequested(object sender, HelpEventArgs hlpevent)
@@ -2581,7 +2581,7 @@ namespace CalvoNia
       this.textBoxFindTemplate = new TextBox();
       this.labelFind = new Label();
       this.treeViewLibrary = new McTreeViewEx();
-      this.propertyGridAttributes = new McsPropertyGrid();
+      this.propertyGridAttributes = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
       this.timerLibrary = new Timer(this.components);
       this.timerOnDrop = new Timer(this.components);
       this.toolStripBottom.SuspendLayout();
@@ -2829,7 +2829,7 @@ namespace CalvoNia
       this.textBoxFindTemplate = new TextBox();
       this.labelFind = new Label();
       this.treeViewLibrary = new McTreeViewEx();
-      this.propertyGridAttributes = new McsPropertyGrid();
+      this.propertyGridAttributes = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
       this.timerLibrary = new Timer(this.components);
       this.timerOnDrop = new Timer(this.components);
       this.toolStripBottom.SuspendLayout();

@@ -29,4 +29,25 @@ namespace CalvoNia
         Start = 1,
         End = 2,
     }
+
+    /// <summary>
+    /// The events of a network that its top manager records in the network's state; an object
+    /// added to the network is appended to it.
+    /// </summary>
+    public enum NetEvents
+    {
+        ObjectAppended = 1,
+        ObjectAdded = ObjectAppended,
+        ObjectRemoved = 2,
+        ObjectNetGeomChanged = 3,
+        ObjectNetDataChanged = 4,
+    }
+
+    /// <summary>How an object is attached to a trace: not at all, to its axis or to its edge.</summary>
+    public enum AttachToTraceTypes
+    {
+        None = 0,
+        Axis = 1,
+        Edge = 2,
+    }
 }

@@ -12,15 +12,11 @@ using Pelvira.DatabaseServices;
 using Pelvira.DataServices; 
 using Microsoft.Win32;
 using System.Windows.Forms;
-using Renlelia.CodeRules;
-using Multicad.ReferenceObjects;
 using System.Runtime.InteropServices;
 using Renlelia.PlacingService;
-using Renlelia.Constructions;
 
 using CalvoNia.Properties;
 using System.Drawing;
-using Renlelia.GUI.Controls.McsPropertyGrid.Example;
 
 using Pelvira.Painter;
 
@@ -39,10 +35,10 @@ namespace CalvoNia
         //---
         public static Dictionary<uint, HashSet<uint>> RemovedNetObjects = new Dictionary<uint, HashSet<uint>>();
         //---
-        public static readonly Color ColorGreen = Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen;
-        public static Color ColorHL = Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen;
+        public static readonly Color ColorGreen = Color.FromArgb(255, 0, 255, 0);
+        public static Color ColorHL = Color.FromArgb(255, 0, 255, 0);
         public static Color ColorGripSimple = Color.Blue;
-        public static Color ColorGripIntel = Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen;
+        public static Color ColorGripIntel = Color.FromArgb(255, 0, 255, 0);
         public static Color ColorLinkGood = Color.Green;
         //---
         public static readonly Tolerance tol = new Tolerance(0.0001);
@@ -191,7 +187,7 @@ namespace CalvoNia
                     m_docIdPainter = McObjectId.Null;
                 }
                 m_painter = new McPainter();
-                m_painter.Init(doc.ActiveView, OverlayTypes.Normal, DrawingModes.Default);
+                m_painter.Init(doc.ActiveView, OverlayTypes.Auto, DrawingModes.Auto);
                 m_docIdPainter = doc.ID;
                 return m_painter;
             }
@@ -309,8 +305,8 @@ namespace CalvoNia
             if (RemovedNetObjects.Count > 0)
             {
                 McDocument doc = McDocumentsManager.GetActiveDoc();
-                McProject project = Pelvira.Projects.McProjectManager.GetProject(doc,
-                    Pelvira.Projects.McProjectManager.GetPrjType.Document, "Connection", null);
+                Pelvira.Projects.McProject project = Pelvira.Projects.McProjectManager.GetProject(doc,
+                    Pelvira.Projects.McProjectManager.GetPrjType.Auto, "Connection", null);
                 var managers = NetSwitcher.FindManagers4Project(project.ID);
                 foreach (McTopManager mgr_t in managers)
                 {
@@ -501,7 +497,7 @@ namespace CalvoNia
             // A trace whose end parameter is set is fixed at its end and cannot be extended.
             if (!trace.ParamEnd.IsNull)
             {
-                McContext.PopupWarning(Resources.IDS_UNABLE_TO_EXTEND_FIXED_TRACE);
+                McContext.ShowNotification(Resources.IDS_UNABLE_TO_EXTEND_FIXED_TRACE);
                 return;
             }
             trace.ExtendObject();
@@ -1067,7 +1063,7 @@ namespace CalvoNia
         //---
         public static string RegGetModulePath()
         {
-            string pathRu = McContext.GetDataPath(McContext.DataPathType.MACROS_DATA);
+            string pathRu = McContext.GetDataPath(McContext.DataPathType.DATA_REG_PATH);
             string path = pathRu + @"\CalvoNia";
             return path;
         }
@@ -1186,7 +1182,7 @@ namespace CalvoNia
         }
         public static void ErrorDebugMessage(string sMessage)
         {
-            McContext.DebugOutputMessage(sMessage, McContext.DebugMessageTypeEnum.MessageError);
+            McContext.DebugOutputMessage(sMessage, McContext.DebugMessageTypeEnum.Error);
         }
         public static bool IsNumeric(TypeCode code)
         {
@@ -1215,7 +1211,8 @@ namespace CalvoNia
             Parallel_Forward = 1,
             Parallel_Backward = 2,
             Perpendicular_Forward = 3,
-            Perpendicular_Backward = 4
+            Perpendicular_Backward = 4,
+            FromEquipment = 5
         }
         public static Vector3d GetGeomParamDirection(EntityGeometry geom,
             Point3d pointTo, GeomDirectionModes mode)
@@ -1230,14 +1227,14 @@ namespace CalvoNia
             // keep it as is.
             switch (id)
             {
-                case EntityGeomType.Line3d://0x100
-                case EntityGeomType.Arrow3d://0x8000000:
+                case EntityGeomType.kLine://0x100
+                case EntityGeomType.kArrow://0x8000000:
                     {
-                        if (EntityGeomType.Line3d == id)
+                        if (EntityGeomType.kLine == id)
                         {
                             dir = geom.LineSeg.Direction;
                         }
-                        else if (EntityGeomType.Arrow3d == id)
+                        else if (EntityGeomType.kArrow == id)
                         {
                             dir = geom.ArrowGeom.Direction;
                         }
@@ -1255,17 +1252,17 @@ namespace CalvoNia
                         }
                         break;
                     }
-                case EntityGeomType.Circ3d://0x200:
-                case EntityGeomType.Ellipse3d://0x400:
+                case EntityGeomType.kCircArc://0x200:
+                case EntityGeomType.kEllipticArc://0x400:
                     {
                         Point3d cntr = Point3d.Origin;
                         Vector3d norm = Vector3d.Identity;
-                        if (EntityGeomType.Circ3d == id)
+                        if (EntityGeomType.kCircArc == id)
                         {
                             cntr = geom.CircArc.Center;
                             norm = geom.CircArc.Normal;
                         }
-                        else if (EntityGeomType.Ellipse3d == id)
+                        else if (EntityGeomType.kEllipticArc == id)
                         {
                             cntr = geom.EllipArc.Center;
                             norm = geom.EllipArc.Normal;
@@ -1363,7 +1360,7 @@ namespace CalvoNia
             }
             else
             {
-                DbEntity.Highlight(bHighlight, ColorHL);
+                DbEntity.Highlight = bHighlight;
             }
             return true;
         }
@@ -1404,7 +1401,7 @@ namespace CalvoNia
                 ptStart - Vector3d.XAxis * dDeltaLen));
             pline.SetClosed(true);
             listGeoms.Add(pline);
-            Hatch hat = new Hatch(pline);
+            Hatch hat = new Hatch(pline, 0, 0, false);
             listGeoms.Add(hat);
             //---
             if (!vStart.IsZeroLength(tol))
@@ -1414,8 +1411,8 @@ namespace CalvoNia
                 Vector3d vArrowTmp = -vStart;
                 // The arrowhead lines are the reversed direction turned by ±15° about Z, drawn
                 // from the arrow's far end.
-                Vector3d vArrowFrom1 = vArrowTmp.RotateBy(Util.A2R(15), Vector3d.ZAxis);
-                Vector3d vArrowFrom2 = (-vStart).RotateBy(Util.A2R(-15), Vector3d.ZAxis);
+                Vector3d vArrowFrom1 = vArrowTmp.RotateBy(Util.AtoR(15), Vector3d.ZAxis);
+                Vector3d vArrowFrom2 = (-vStart).RotateBy(Util.AtoR(-15), Vector3d.ZAxis);
                 listGeoms.Add(new LineSeg3d(ptArrowTo, ptArrowFrom));
                 listGeoms.Add(new LineSeg3d(ptArrowFrom, ptArrowFrom + vArrowFrom1 * dArrowSize));
                 listGeoms.Add(new LineSeg3d(ptArrowFrom, ptArrowFrom + vArrowFrom2 * dArrowSize));
@@ -1532,7 +1529,7 @@ namespace CalvoNia
             string dir = McContext.GetDataPath( McContext.DataPathType.TEMPORARY );
             //---
             string name = String.Format(McContext.GetCulture(), "db{0}.dat", DbType);
-            string path = dir + name;
+            string path = Path.Combine(dir, name);
             return path;
         }
         internal static bool SaveBinaryDataToFile(string sPath, byte[] data)

@@ -41,7 +41,7 @@ namespace CalvoNia
    		/// overwrites them on load.
    		/// </summary>
    		public McConnectorObj()
-			: base(OverlayModeEnum.ovAssociatedModel)
+			: base(OverlayModeEnum.Overlayed)
 	    {
 	        ZOrder                  = 5001;
 			m_ucsOrigin				= Point3d.Origin;

@@ -8,16 +8,13 @@ using System.Windows.Forms;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.DatabaseServices.StandardObjectsWizards;
 using Pelvira.Constants;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
 using Pelvira.CustomObjectBase;
 using Pelvira.AplicationServices;
 using Pelvira.DataServices;
-using Multicad.Copy;
 using Pelvira.Objects;
-using Multicad.PersistentReactors;
 
 namespace CalvoNia
 {
@@ -237,13 +234,13 @@ namespace CalvoNia
         }
 
     	public McConnectorObj2()
-    		: base(McObjectManager.OverlayMode)
+    		: base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.kNone)
     	{
     		this.onCreate(0);
     	}
     	
     	public McConnectorObj2(Pelvira.DatabaseServices.CreateObjectFlags flags)
-    		: base(McObjectManager.OverlayMode)
+    		: base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.kNone)
     
     	{
     		this.onCreate(flags);
@@ -293,7 +290,7 @@ namespace CalvoNia
             for (int i = 0; i < m_arrGraphics.Count; i++)
                 info.Add("geom" + i.ToString(), m_arrGraphics[i]);
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(Pelvira.McSerializationInfo info)        
@@ -303,41 +300,41 @@ namespace CalvoNia
             bool bRes = info.GetObject("DynPropObject", this, typeof(McConnectorObj2).BaseType);
             int iMajor = -1;
             int iMinor = -1;
-            if (false == info.GetValue("Major", out iMajor)) return hresult.E_INVALIDARG;
-            if (false == info.GetValue("Minor", out iMinor)) return hresult.E_INVALIDARG;
+            if (false == info.GetValue("Major", out iMajor)) return hresult.e_InvalidArg;
+            if (false == info.GetValue("Minor", out iMinor)) return hresult.e_InvalidArg;
             // Newer major versions are rejected; older majors than 2 fall through to E_INVALIDARG
             // below.
-            if (iMajor > _MajorVer) return hresult.E_VERSION_NOT_SUPPORTED;
+            if (iMajor > _MajorVer) return REFERENCED_DATA_IS_TOO_NEW;
 
             if (iMajor == 2)
             {
-                if (false == info.GetValue("ucsO", ref m_ucsOrigin)) return hresult.E_INVALIDARG;
-                if (false == info.GetValue("ucsX", ref m_ucsX)) return hresult.E_INVALIDARG;
-                if (false == info.GetValue("ucsY", ref m_ucsY)) return hresult.E_INVALIDARG;
-                if (false == info.GetValue("Insert", ref m_ptInsert)) return hresult.E_INVALIDARG;
-                if (false == info.GetObject("param", m_geomParam)) return hresult.E_INVALIDARG;
+                if (false == info.GetValue("ucsO", out m_ucsOrigin)) return hresult.e_InvalidArg;
+                if (false == info.GetValue("ucsX", out m_ucsX)) return hresult.e_InvalidArg;
+                if (false == info.GetValue("ucsY", out m_ucsY)) return hresult.e_InvalidArg;
+                if (false == info.GetValue("Insert", out m_ptInsert)) return hresult.e_InvalidArg;
+                if (false == info.GetObject("param", m_geomParam)) return hresult.e_InvalidArg;
 
-                if (false == info.GetValue("AssocXAngle", ref m_AssocFreeXAngle)) return hresult.E_INVALIDARG;
-                if (false == info.GetValue("AssocNAngle", ref m_AssocFreeNormalAngle)) return hresult.E_INVALIDARG;
-                if (false == info.GetValue("uidTT", ref m_uidTraceTemplate)) return hresult.E_INVALIDARG;
-                if (false == info.GetValue("sTTName", ref m_sTraceTemplateName)) return hresult.E_INVALIDARG;
+                if (false == info.GetValue("AssocXAngle", out m_AssocFreeXAngle)) return hresult.e_InvalidArg;
+                if (false == info.GetValue("AssocNAngle", out m_AssocFreeNormalAngle)) return hresult.e_InvalidArg;
+                if (false == info.GetValue("uidTT", out m_uidTraceTemplate)) return hresult.e_InvalidArg;
+                if (false == info.GetValue("sTTName", out m_sTraceTemplateName)) return hresult.e_InvalidArg;
 
                 // The list is cleared before reading, so a failure midway leaves only the figures
                 // read so far.
                 m_arrGraphics.Clear();
                 int iGCount = 0;
-                if (false == info.GetValue("GCount", out iGCount)) return hresult.E_INVALIDARG;
+                if (false == info.GetValue("GCount", out iGCount)) return hresult.e_InvalidArg;
                 for (int i = 0; i < iGCount; i++)
                 {
                     EntityGeometry geom = new EntityGeometry();
-                    if (false == info.GetObject("geom" + i.ToString(), geom)) return hresult.E_INVALIDARG;
+                    if (false == info.GetObject("geom" + i.ToString(), geom)) return hresult.e_InvalidArg;
                     m_arrGraphics.Add(geom);
                 }
 
-                return hresult.S_OK;
+                return hresult.s_Ok;
                 
             }
-            return hresult.E_INVALIDARG;
+            return hresult.e_InvalidArg;
         }
 
         public double GetRadius()
@@ -419,7 +416,7 @@ namespace CalvoNia
 
         public override hresult OnEvent(McEntity.Events ev, object param)
         {
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override void OnDraw(GeometryBuilder Builder)
@@ -487,7 +484,7 @@ namespace CalvoNia
                     // applied.
                     Point3d pnt = Point3d.Origin + dbLenght * Vector3d.XAxis;
                     Builder.DrawLine(Point3d.Origin + dbRadius * Vector3d.XAxis, pnt);
-                    Builder.DrawArrow(pnt, -Vector3d.XAxis, Arrows.End, arrowSize, iLabel++);
+                    Builder.DrawArrow(pnt, -Vector3d.XAxis, Arrows.Arrow, arrowSize, iLabel++);
                 }
             }
         }
@@ -549,7 +546,7 @@ namespace CalvoNia
             GetECS(out ecsTfm);
 
             McSmartGrip<McConnectorObj2> gripIns = new McSmartGrip<McConnectorObj2>(m_ptInsert.TransformBy(ecsTfm),
-                                                                        McBaseGrip.GripAppearance.Enhanced,
+                                                                        McBaseGrip.GripAppearance.BigSquare,
                                                                         0.0,
                                                                         CalvoNia.Properties.Resources.IDS_INSERT_POINT,
                                                                         Main.ColorGripSimple);
@@ -581,7 +578,7 @@ namespace CalvoNia
                 // The direction grip sits along ucsX at an offset based on the grid step, with the
                 // origin as pivot for the rubber band.
                 McSmartGrip<McConnectorObj2> grip = new McSmartGrip<McConnectorObj2>(m_ucsOrigin + m_ucsX * offsetDir,
-                                                                        McBaseGrip.GripAppearance.SquarePlus,
+                                                                        McBaseGrip.GripAppearance.Rotate,
                                                                         0.0,
                                                                         CalvoNia.Properties.Resources.IDS_DIRECTION_VECTOR,
                                                                         Main.ColorGripIntel);
@@ -622,14 +619,14 @@ namespace CalvoNia
             osnapPoints.Clear();
             switch (osnapMode)
             {
-                case OsnapMode.knEnd:
-                case OsnapMode.knInt:
-                case OsnapMode.knWiz:
+                case OsnapMode.EndPoint:
+                case OsnapMode.Node:
+                case OsnapMode.Insertion:
                     {
                         osnapPoints.Add(this.ucsOrigin);
                     }
                     break;
-                case OsnapMode.knCustom:
+                case OsnapMode.Near:
                     {
                         osnapPoints.Add(this.ucsOrigin);
                         if (this.HasDirection)
@@ -656,7 +653,7 @@ namespace CalvoNia
             hresult res = placer.PlaceObject(lInsertType);
             // Only E_FAIL erases the new entity; other non-OK results still register the object
             // with the physical manager.
-            if (hresult.E_FAIL == res)
+            if (hresult.e_Fail == res)
             {
                 DbEntity.Erase();
                 return res;
@@ -665,19 +662,19 @@ namespace CalvoNia
             Main.NetSwitcher.ActiveManager.MgrPhys.AddObject(this);
             Main.Objects4RebuildMarkers.Add(this.ID);
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lInsertType)
         {
             UniversalObjectTemplateForm wnd = new UniversalObjectTemplateForm();
             if (!wnd.InitTask(UniversalObjectTemplateForm.TaskModes.EditObjects, new[] { this.ID } ))
-                return hresult.S_FALSE;
+                return hresult.s_False;
             var res = wnd.ShowDialog(McContext.MainWindow());
             if (DialogResult.OK != res)
-                return hresult.S_FALSE;
+                return hresult.s_False;
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override void OnPersistentReactor(McDbObject ent, bool Erased)
@@ -728,7 +725,7 @@ namespace CalvoNia
                             // The plane through the origin, dir and the equipment normal gives an
                             // axis perpendicular to both, so the second rotation tilts dir out of
                             // the equipment plane.
-                            Plane3d pl = new Plane3d(ucsOrigin, ucsOrigin + dir, ucsOrigin + nrm);
+                            Plane3d pl = new Plane3d(ucsOrigin, dir, nrm);
                             dir = dir.RotateBy(AssocFreeNormalAngle, pl.Normal);
                         }
                     }
@@ -770,7 +767,7 @@ namespace CalvoNia
                         ucsX = dir.GetNormal();
                         // ucsY is rebuilt by turning the new ucsX 90 degrees about the old normal,
                         // keeping the frame orthogonal and on the same side.
-                        ucsY = ucsX.RotateBy(Util.A2R(90.0), normal);
+                        ucsY = ucsX.RotateBy(Util.AtoR(90.0), normal);
                         bModif = true;
                     }
                 }
@@ -882,7 +879,7 @@ namespace CalvoNia
             // plane.
             Vector3d normal = this.m_ucsX.CrossProduct(this.m_ucsY);
             this.m_ucsX = vDir.GetNormal();
-            this.m_ucsY = this.m_ucsX.RotateBy(Util.A2R(90.0), normal);
+            this.m_ucsY = this.m_ucsX.RotateBy(Util.AtoR(90.0), normal);
 
             return true;
         }

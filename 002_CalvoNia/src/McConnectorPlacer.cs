@@ -54,15 +54,15 @@ namespace CalvoNia
             Curve3d curveRoute = args.Geometry.AsCurve();
             if (null == (GeEntity3d)curveRoute)
                 return false;
-            Point3d ptStart;
-            if (!curveRoute.HasStartPoint(out ptStart))
+            Point3d ptStart = Point3d.Origin;
+            if (!curveRoute.HasStartPoint(ref ptStart))
                 return false;
 
             Plane3d vPlaneProject = new Plane3d(ptStart, vNormal);
             GeEntity3d cProject = curveRoute.Project(vPlaneProject, vNormal, Main.tol);
             if (null == cProject)
                 return false;
-            if (!cProject.IsKindOf(GeEntityId.Curve3d))
+            if (!cProject.IsKindOf(GeEntityId.geCurve3d))
                 return false;
             Curve3d cRoute = cProject as Curve3d;
             if (null == (GeEntity3d)cRoute)
@@ -99,8 +99,8 @@ namespace CalvoNia
                 m_object.ucsOrigin = args.Point;
                 // Placement adds the object with Visibility 0, so it is shown only once the cursor
                 // first moves.
-                if ((m_object as McEntity).DbEntity.Visibility == 0.0d)
-                    (m_object as McEntity).DbEntity.Visibility = 1.0d;
+                if ((m_object as McEntity).DbEntity.Visibility == false)
+                    (m_object as McEntity).DbEntity.Visibility = true;
 
                 bool isTraceAttach = false;
                 McTraceObj2 traceObj = null;
@@ -122,7 +122,7 @@ namespace CalvoNia
                             m_object.Param.Purge();
 
                         if (!m_object.Param.ID.IsNull)
-                            ent.Highlight(true, Main.ColorHL);
+                            ent.Highlight = true;
 
                         if (null != (ent.Entity as McTraceObj2))
                         {
@@ -152,7 +152,7 @@ namespace CalvoNia
                     EntityGeometry geometry = m_object.Param.GetGeometry();
                     // Fall back to the geometry under the cursor when the bound parameter gives
                     // none.
-                    if (null == geometry || geometry.GeometryType == EntityGeomType.Undefined)
+                    if (null == geometry || geometry.GeometryType == EntityGeomType.kNull)
                         geometry = args.Geometry;
                     Vector3d vd = Main.GetGeomParamDirection(geometry, m_object.ucsOrigin, (Main.GeomDirectionModes)((int)(long)m_object.Param.Data));
                     if (!isTraceAttach &&
@@ -176,7 +176,7 @@ namespace CalvoNia
                         // X about the old normal.
                         Vector3d zAxis = m_object.ucsX.CrossProduct(m_object.ucsY);
                         m_object.ucsX = vd.GetNormal();
-                        m_object.ucsY = m_object.ucsX.RotateBy(Util.A2R(90), zAxis);
+                        m_object.ucsY = m_object.ucsX.RotateBy(Util.AtoR(90), zAxis);
                     }
                     if (isTraceAttach)
                     {
@@ -225,7 +225,7 @@ namespace CalvoNia
                         m_object.HasDirection = true;
                     Vector3d zAxis = m_object.ucsX.CrossProduct(m_object.ucsY);
                     m_object.ucsX = vd.GetNormal();
-                    m_object.ucsY = m_object.ucsX.RotateBy(Util.A2R(90), zAxis);
+                    m_object.ucsY = m_object.ucsX.RotateBy(Util.AtoR(90), zAxis);
                 }
             }
             m_object.DbEntity.Update();
@@ -279,7 +279,7 @@ namespace CalvoNia
             if (m_object.DbEntity.DocumentID.IsNull)
             {
                 m_object.DbEntity.Layer = McParamManager.GetProfiledLayerName(m_object.DbEntity.Layer);
-                m_object.DbEntity.Visibility = 0.0d;
+                m_object.DbEntity.Visibility = false;
                 m_object.DbEntity.AddToCurrentDocument();
             }
             // Excluded so the cursor never picks the connector being placed.
@@ -296,7 +296,7 @@ namespace CalvoNia
             {
                 m_bStopByCommand = false;
                 res = m_jig.GetPoint(CalvoNia.Properties.Resources.IDS_SELECT_BASE_POINT);
-                if (InputResult.ResultCode.Keyword == res.Result || m_bStopByCommand)
+                if (InputResult.ResultCode.Command == res.Result || m_bStopByCommand)
                 {
                     var arg2 = m_jig.GetCommand();
                     if (100 == arg2.CommandID)
@@ -305,8 +305,8 @@ namespace CalvoNia
                     }
                 }
             }
-            while (InputResult.ResultCode.Keyword == res.Result || m_bStopByCommand);
-            if (InputResult.ResultCode.Cancel == res.Result || InputResult.ResultCode.None == res.Result)
+            while (InputResult.ResultCode.Command == res.Result || m_bStopByCommand);
+            if (InputResult.ResultCode.Cancel == res.Result || InputResult.ResultCode.Enter == res.Result)
                 return hresult.e_Fail;
 
             if (!m_object.Param.ID.IsNull)
@@ -323,7 +323,7 @@ namespace CalvoNia
                 do
                 {
                     res = m_jig.GetPoint(CalvoNia.Properties.Resources.IDS_SELECT_DIRECTION, m_object.ucsOrigin);
-                    if (InputResult.ResultCode.Keyword == res.Result)
+                    if (InputResult.ResultCode.Command == res.Result)
                     {
                         var arg2 = m_jig.GetCommand();
                         if (100 == arg2.CommandID)
@@ -332,11 +332,11 @@ namespace CalvoNia
                         }
                     }
                 }
-                while (InputResult.ResultCode.Keyword == res.Result);
+                while (InputResult.ResultCode.Command == res.Result);
                 if (InputResult.ResultCode.Cancel == res.Result)
                     return hresult.e_Fail;
                 // Pressing Enter at the direction prompt leaves the connector without a direction.
-                if (InputResult.ResultCode.None == res.Result)
+                if (InputResult.ResultCode.Enter == res.Result)
                     m_object.HasDirection = false;
             }
 
@@ -353,11 +353,11 @@ namespace CalvoNia
 
                         // Connectors on equipment are re-added as children of the equipment, which
                         // needs removal and re-adding.
-                        McObjectManager.RemoveFromDocument(m_object);
+                        McObjectManager.RemoveFromDocument(m_object.ID);
                         m_object.DbEntity.ParentId = m_object.Param.ID;
                         m_object.DbEntity.AddToCurrentDocument();
                     }
-                    dbEnt.Entity.TryModify();
+                    (dbEnt.Entity as McCustomBase)?.TryModify();
                     // The bound object gets a reactor on the connector, so each change to it
                     // reaches the connector.
                     dbEnt.AddReactor(m_object.ID, true);

@@ -26,6 +26,9 @@ namespace CalvoNia;
 
 public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
 {
+    // the results of a load that met wrong data or a newer version than this one reads
+    internal const hresult ILLEGAL_INPUT_DATA = hresult.e_InvalidArg;
+    internal const hresult REFERENCED_DATA_IS_TOO_NEW = unchecked((hresult)(int)0x8004BA10);
     public enum McPropOperation
     {
         op_undefined,
@@ -355,7 +358,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                 nCount3++;
             }
         }
-        return hresult.s_ok;
+        return hresult.s_Ok;
     }
 
 
@@ -370,39 +373,39 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         Int32 nMinor = -1;
         if (!info.GetValue("MajorObj", out nMajor))
         {
-            return hresult.e_fail;
+            return hresult.e_Fail;
         }
         if (!info.GetValue("MinorObj", out nMinor))
         {
-            return hresult.e_fail;
+            return hresult.e_Fail;
         }
         if (nMajor > _MajorObj)
         {
-            return hresult.e_version;
+            return REFERENCED_DATA_IS_TOO_NEW;
         }
 
         #region current version
         if (_MajorObj == nMajor)
         {
-            if (!info.GetValue("ObjNetId", ref m_ObjectNetId))
+            if (!info.GetValue("ObjNetId", out m_ObjectNetId))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
-            if (!info.GetValue("NetNetId", ref m_NetNetId))
+            if (!info.GetValue("NetNetId", out m_NetNetId))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
-            if (!info.GetValue("ObjNetState", ref m_ObjectNetState))
+            if (!info.GetValue("ObjNetState", out m_ObjectNetState))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
-            if (!info.GetValue("TemplateName", ref m_sTemplateName))
+            if (!info.GetValue("TemplateName", out m_sTemplateName))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
-            if (!info.GetValue("uidTemplate", ref m_uidTemplate))
+            if (!info.GetValue("uidTemplate", out m_uidTemplate))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
             if (m_mapDynProperties is null)
             {
@@ -415,27 +418,27 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             int nCountDP = 0;
             if (!info.GetValue("DPCount", out nCountDP))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
             for (int nCount0 = 0; nCount0 < nCountDP; nCount0++)
             {
                 string p = "p" + nCount0.ToString() + ".";
                 string Cat = null;
-                if (!info.GetValue(p + "Cat", ref Cat)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "Cat", out Cat)) { return hresult.e_Fail; }
                 string SsNm = null;
-                if (!info.GetValue(p + "SsNm", ref SsNm)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "SsNm", out SsNm)) { return hresult.e_Fail; }
                 string UsNm = null;
-                if (!info.GetValue(p + "UsNm", ref UsNm)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "UsNm", out UsNm)) { return hresult.e_Fail; }
                 Object Va = null;
-                if (!info.GetValue(p + "Va", ref Va)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "Va", out Va)) { return hresult.e_Fail; }
                 Boolean RO = false;
-                if (!info.GetValue(p + "RO", ref RO)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "RO", out RO)) { return hresult.e_Fail; }
                 McDynPropertyImpl2 vprop = new McDynPropertyImpl2(this, Cat, SsNm, UsNm, Va, RO);
                 Boolean FL = false;
-                if (!info.GetValue(p + "FL", ref FL)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "FL", out FL)) { return hresult.e_Fail; }
                 vprop.IsFixedList = FL;
                 Int32 nListCount = 0;
-                if (!info.GetValue(p + "SVC", out nListCount)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "SVC", out nListCount)) { return hresult.e_Fail; }
                 if (0 < nListCount)
                 {
                     vprop.SubValuesList = new List<Object>();
@@ -443,21 +446,21 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                     {
                         Object o = null;
                         string s = "SV." + nLoop.ToString();
-                        if (!info.GetValue(p + s, ref o)) { return hresult.e_fail; }
+                        if (!info.GetValue(p + s, out o)) { return hresult.e_Fail; }
                         vprop.SubValuesList.Add(o);
                     }
                 }
                 Int32 unitcat;
                 Int32 unitname;
                 Int32 nDepend;
-                if (!info.GetValue(p + "UnCt", out unitcat)) { return hresult.e_fail; }
-                if (!info.GetValue(p + "UnNm", out unitname)) { return hresult.e_fail; }
-                if (!info.GetValue(p + "Dpnd", out nDepend)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "UnCt", out unitcat)) { return hresult.e_Fail; }
+                if (!info.GetValue(p + "UnNm", out unitname)) { return hresult.e_Fail; }
+                if (!info.GetValue(p + "Dpnd", out nDepend)) { return hresult.e_Fail; }
                 vprop.Depend = (McDynPropertyImpl2.DependTypes)nDepend;
                 vprop.SetUnitCategory((MeasureCategory)unitcat);
                 vprop.SetUnitName((Pelvira.Units.Name)unitname);
                 Object o1 = null;
-                if (!info.GetValue(p + "MinV", ref o1)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "MinV", out o1)) { return hresult.e_Fail; }
                 if (o1 is not null)
                 {
                     if (o1 is not bool)
@@ -466,7 +469,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                     }
                 }
                 Object o2 = null;
-                if (!info.GetValue(p + "MaxV", ref o2)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "MaxV", out o2)) { return hresult.e_Fail; }
                 if (o2 is not null)
                 {
                     if (o2 is not bool)
@@ -475,7 +478,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                     }
                 }
                 Object o3 = null;
-                if (!info.GetValue(p + "DDC", ref o3)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "DDC", out o3)) { return hresult.e_Fail; }
                 if (o3 is not null)
                 {
                     if (o3 is not bool)
@@ -484,7 +487,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                     }
                 }
                 Object o4 = null;
-                if (!info.GetValue(p + "SVMC", ref o4)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "SVMC", out o4)) { return hresult.e_Fail; }
                 if (o4 is not null)
                 {
                     if (o4 is not bool)
@@ -505,15 +508,15 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             int nCountMk = 0;
             if (!info.GetValue("Markers.Count", out nCountMk))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
             for (int i = 0; i < nCountMk; i++)
             {
                 string p = "marker" + i.ToString() + ".";
                 Int64 keyid = 0;
-                if (!info.GetValue(p + "Key", ref keyid)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "Key", out keyid)) { return hresult.e_Fail; }
                 McObjectId valueid = McObjectId.Null;
-                if (!info.GetValue(p + "Value", ref valueid)) { return hresult.e_fail; }
+                if (!info.GetValue(p + "Value", out valueid)) { return hresult.e_Fail; }
                 m_mapMarkers[keyid] = valueid;
             }
 
@@ -536,34 +539,34 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             int nCountTaker = 0;
             if (!info.GetValue("Take.Count", out nCountTaker))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
             for (int i = 0; i < nCountTaker; i++)
             {
                 string p = "take" + i.ToString() + ".";
                 string srcName = null;
-                if (!info.GetValue(p + "srcName", ref srcName))
+                if (!info.GetValue(p + "srcName", out srcName))
                 {
-                    return hresult.e_fail;
+                    return hresult.e_Fail;
                 }
                 Object srcValue = null;
-                if (!info.GetValue(p + "srcVal", ref srcValue))
+                if (!info.GetValue(p + "srcVal", out srcValue))
                 {
-                    return hresult.e_fail;
+                    return hresult.e_Fail;
                 }
 
                 McTakeClientData takeData = new McTakeClientData(srcValue);
                 Int32 nClientCount = 0;
                 if (!info.GetValue(p + "clientCount", out nClientCount))
                 {
-                    return hresult.e_fail;
+                    return hresult.e_Fail;
                 }
                 for (int j = 0; j < nClientCount; j++)
                 {
                     string clnName = null;
-                    if (!info.GetValue(p + "clientName." + j.ToString(), ref clnName))
+                    if (!info.GetValue(p + "clientName." + j.ToString(), out clnName))
                     {
-                        return hresult.e_fail;
+                        return hresult.e_Fail;
                     }
                     takeData.ClientNames.Add(clnName);
                     m_mapTakeClient2Source[clnName] = srcName;
@@ -590,35 +593,35 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             int nTableCount = 0;
             if (!info.GetValue("SyncTab.Count", out nTableCount))
             {
-                return hresult.e_fail;
+                return hresult.e_Fail;
             }
             for (int nTC0 = 0; nTC0 < nTableCount; nTC0++)
             {
                 string prf = "table" + nTC0.ToString() + ".";
                 var tablesync = new McTableColumnSyncData();
                 string tblnm = null;
-                if (!info.GetValue(prf + "name", ref tblnm))
+                if (!info.GetValue(prf + "name", out tblnm))
                 {
-                    return hresult.e_fail;
+                    return hresult.e_Fail;
                 }
                 tablesync.NameTable = tblnm;
                 Int32 nAssociatorCount = 0;
                 if (!info.GetValue(prf + "syncIdx", out nAssociatorCount))
                 {
-                    return hresult.e_fail;
+                    return hresult.e_Fail;
                 }
                 tablesync.SyncIndex = nAssociatorCount;
                 Int32 nColCount = 0;
                 if (!info.GetValue(prf + "colCount", out nColCount))
                 {
-                    return hresult.e_fail;
+                    return hresult.e_Fail;
                 }
                 for (int iCol = 0; iCol < nColCount; iCol++)
                 {
                     string colname = null;
-                    if (!info.GetValue(prf + "colName." + iCol.ToString(), ref colname))
+                    if (!info.GetValue(prf + "colName." + iCol.ToString(), out colname))
                     {
-                        return hresult.e_fail;
+                        return hresult.e_Fail;
                     }
                     tablesync.ColumnNames.Add(colname);
                     m_mapSyncColumn2Table[colname] = tablesync.NameTable;
@@ -628,7 +631,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         }
         else
         {
-            return hresult.e_fail;
+            return hresult.e_Fail;
         }
         #endregion
 
@@ -655,7 +658,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             }
         }
         /*All is OK*/
-        return hresult.s_ok;
+        return hresult.s_Ok;
     }
 
     #endregion
@@ -831,8 +834,8 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         m_mapKeySys2User.Add("measureUnit", Resources.IDS_MEASURE_UNITS);
         m_mapKeySys2User.Add(MeasureCategory.Undefined.ToString(), Resources.IDS_UNITSLESS_VALUE);
         m_mapKeySys2User.Add(MeasureCategory.Linear.ToString(), Resources.IDS_LINEAR_VALUE);
-        m_mapKeySys2User.Add(MeasureCategory.Area.ToString(), Resources.IDS_AREA_VALUE);
-        m_mapKeySys2User.Add(MeasureCategory.Volume.ToString(), Resources.IDS_VOLUME_VALUE);
+        m_mapKeySys2User.Add(MeasureCategory.Areal.ToString(), Resources.IDS_AREA_VALUE);
+        m_mapKeySys2User.Add(MeasureCategory.Volumetric.ToString(), Resources.IDS_VOLUME_VALUE);
         m_mapKeySys2User.Add(MeasureCategory.Angular.ToString(), Resources.IDS_ANGULAR_VALUE);
 
         var eVal = m_mapKeySys2User.GetEnumerator();
@@ -1365,17 +1368,17 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                     string sSysParamName = objTrace.Assist.GetParamSystemName(param.typeParam);
                     string sUsrParamName = objTrace.Assist.GetParamLocalName(param.typeParam);
                     McDynPropertyImpl2 propPrm = new McDynPropertyImpl2(this, category, sSysParamName, sUsrParamName, param.Value, false);
-                    if (MeasureParameterTypes.MeasureColor == param.typeMeasure)
+                    if (MeasureParameterTypes.Color == param.typeMeasure)
                     {
                         propPrm.IsFixedList = true;
                         propPrm.SetConverter(new Pelvira.ComponentModel.ColorConverter());
                     }
-                    else if (MeasureParameterTypes.MeasureWeight == param.typeMeasure)
+                    else if (MeasureParameterTypes.LineWeight == param.typeMeasure)
                     {
                         propPrm.IsFixedList = true;
                         propPrm.SetConverter(new Pelvira.ComponentModel.LineWeightConverter());
                     }
-                    else if (MeasureParameterTypes.MeasureStyle == param.typeMeasure)
+                    else if (MeasureParameterTypes.TextStyle == param.typeMeasure)
                     {
                         propPrm.SubValuesList = new List<object>();
                         List<string> stylesnames = McObjectManager.CurrentStyle.GetTextStyles();
@@ -1385,7 +1388,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                         }
                         propPrm.IsFixedList = true;
                     }
-                    else if (MeasureParameterTypes.MeasureVert == param.typeMeasure)
+                    else if (MeasureParameterTypes.TextVertAlign == param.typeMeasure)
                     {
                         var converter = new McVertTextAlignTypeConverter();
                         propPrm.Value = converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, param.Value, typeof(string));
@@ -1396,7 +1399,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                         propPrm.SetConverter(converter);
                         propPrm.IsFixedList = true;
                     }
-                    else if (MeasureParameterTypes.MeasureHorz == param.typeMeasure)
+                    else if (MeasureParameterTypes.TextHorzAlign == param.typeMeasure)
                     {
                         var converter = new McHorzTextAlignTypeConverter();
                         propPrm.Value = converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, param.Value, typeof(string));
@@ -1407,7 +1410,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                         propPrm.SetConverter(converter);
                         propPrm.IsFixedList = true;
                     }
-                    else if (MeasureParameterTypes.MeasureScale == param.typeMeasure)
+                    else if (MeasureParameterTypes.Linear_Measure == param.typeMeasure)
                     {
                         propPrm.Value = (double)propPrm.Value / DbEntity.DScale;
                         if (sLenUnit != string.Empty)
@@ -1421,7 +1424,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             //length
             McDynPropertyImpl2 propLen = new McDynPropertyImpl2(this, objGroup, "Length", Resources.IDS_LENGTH, 0.0, true);
             propLen.SetUnitCategory(MeasureCategory.Linear);
-            propLen.SetUnitName(Pelvira.Units.Name.Last);
+            propLen.SetUnitName(Pelvira.Units.Name.Default);
             array.Add(propLen);
             //offset
             string offsetUnit = Resources.IDS_OFFSET_STEP;
@@ -1623,17 +1626,17 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                     string sSysParamName = objTrace.Assist.GetParamSystemName(param.typeParam);
                     if (prop.Name == sSysParamName)
                     {
-                        if (MeasureParameterTypes.MeasureVert == param.typeMeasure)
+                        if (MeasureParameterTypes.TextVertAlign == param.typeMeasure)
                         {
                             var converter = new McVertTextAlignTypeConverter();
                             return converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, param.Value, typeof(string));
                         }
-                        if (MeasureParameterTypes.MeasureHorz == param.typeMeasure)
+                        if (MeasureParameterTypes.TextHorzAlign == param.typeMeasure)
                         {
                             var converter = new McHorzTextAlignTypeConverter();
                             return converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, param.Value, typeof(string));
                         }
-                        if (MeasureParameterTypes.MeasureScale == param.typeMeasure)
+                        if (MeasureParameterTypes.Linear_Measure == param.typeMeasure)
                         {
                             return (double)param.Value / DbEntity.DScale;
                         }
@@ -2047,7 +2050,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             return false;
         }
         if (prop.Converter is not null ||
-            McDynamicProperty.StandardValueTypeEnum.NotStandard == prop.GetStandardValueType()
+            McDynamicProperty.StandardValueTypeEnum.None == prop.GetStandardValueType()
             )
         {
             return false;
@@ -2429,12 +2432,12 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                                 }
                                 else
                                 {
-                                    if (MeasureParameterTypes.MeasureVert == lpParam.typeMeasure)
+                                    if (MeasureParameterTypes.TextVertAlign == lpParam.typeMeasure)
                                     {
                                         var converter = new McVertTextAlignTypeConverter();
                                         lpParam.Value = converter.ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, newProp.Value);
                                     }
-                                    else if (MeasureParameterTypes.MeasureHorz == lpParam.typeMeasure)
+                                    else if (MeasureParameterTypes.TextHorzAlign == lpParam.typeMeasure)
                                     {
                                         var converter = new McHorzTextAlignTypeConverter();
                                         lpParam.Value = converter.ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, newProp.Value);
@@ -2749,7 +2752,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             Document docTemplate = _SelectTemplateDocument(elemTemplate);
             if (docTemplate is null)
             {
-                docTemplate = elemTemplate.CreateDocument("Template", Document.DocType.XmlText);
+                docTemplate = elemTemplate.CreateDocument("Template", Document.DocType.Text);
             }
             if (docTemplate is null)
             {
@@ -2803,7 +2806,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         {
             McContext.DebugOutputMessage(e);
         }
-        if (connection.GetUserRole() != Connection.UserRoleType.Supervisor)
+        if (connection.GetUserRole() != Connection.UserRoleType.SysAdmin)
         {
             elemTemplate.CheckIn();
         }
@@ -3104,17 +3107,17 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                         string sSysParamName = trace.Assist.GetParamSystemName(param.typeParam);
                         string sUsrParamName = trace.Assist.GetParamLocalName(param.typeParam);
                         McDynPropertyImpl2 propPrm = new McDynPropertyImpl2(this, category, sSysParamName, sUsrParamName, param.Value, false);
-                        if (MeasureParameterTypes.MeasureVert == param.typeMeasure)
+                        if (MeasureParameterTypes.TextVertAlign == param.typeMeasure)
                         {
                             var converter = new McVertTextAlignTypeConverter();
                             propPrm.Value = converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, param.Value, typeof(string));
                         }
-                        else if (MeasureParameterTypes.MeasureHorz == param.typeMeasure)
+                        else if (MeasureParameterTypes.TextHorzAlign == param.typeMeasure)
                         {
                             var converter = new McHorzTextAlignTypeConverter();
                             propPrm.Value = converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, param.Value, typeof(string));
                         }
-                        else if (MeasureParameterTypes.MeasureScale == param.typeMeasure)
+                        else if (MeasureParameterTypes.Linear_Measure == param.typeMeasure)
                         {
                             propPrm.Value = (double)propPrm.Value / DbEntity.DScale;
                         }
@@ -3924,7 +3927,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             }
             if (e.Name == NameTemplate)
             {
-                if (DialogResult.Yes == MessageBox.Show(Resources.IDS_OVERWRITE_EXISTING_ELEMENT, McContext.ApplicationName(McContext.AppNameType.LongName), MessageBoxButtons.YesNo))
+                if (DialogResult.Yes == MessageBox.Show(Resources.IDS_OVERWRITE_EXISTING_ELEMENT, McContext.ApplicationName(), MessageBoxButtons.YesNo))
                 {
                     elemExisted = e; break;
                 }
@@ -3943,7 +3946,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                 eNew.DataType = DbType;
             }
             eNew.Update();
-            Document d = eNew.CreateDocument("Template", Document.DocType.XmlText);
+            Document d = eNew.CreateDocument("Template", Document.DocType.Text);
             d.Update();
             eNew.Update();
             return eNew;
@@ -3992,7 +3995,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
     protected Document _SelectTemplateDocument(Element elemTemplate)
     {
         if (elemTemplate is null) { return null; }
-        var eDocs = elemTemplate.GetDocuments(Document.DocType.XmlText, 0);
+        var eDocs = elemTemplate.GetDocuments(Document.DocType.Text, 0);
         foreach (Document d in eDocs)
         {
             var sName = d.SysName;
@@ -4099,9 +4102,9 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         int nCountUpss = UpdateInteractObjects();
         if (0 < nCountUpss)
         {
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
-        return hresult.e_notimpl;
+        return hresult.e_NotImplemented;
     }
 
     public int UpdateInteractObjects()
@@ -4337,7 +4340,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         {
             vecAlign = vecMax;
         }
-        double rOffset = Util.max(vecAlign.Length * 1.5, rScreenScaleOffset);
+        double rOffset = Util.Max(vecAlign.Length * 1.5, rScreenScaleOffset);
         if (vecAlign.IsZeroLength(Main.tol))
         {
             if (!vecMin.IsZeroLength(Main.tol))
@@ -4348,7 +4351,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             {
                 vecAlign = vecMax;
             }
-            rOffset = Util.max(vecAlign.Length * 0.5, rScreenScaleOffset);
+            rOffset = Util.Max(vecAlign.Length * 0.5, rScreenScaleOffset);
         }
         return rOffset;
     }
@@ -4366,7 +4369,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             if (paramMove is null)
             {
                 objTraceCur.TryModify();
-                objTraceCur.DbEntity.RemoveReactor(ID, true);
+                objTraceCur.DbEntity.RemoveReactor(ID);
                 paramAlign.Purge();
             }
             else
@@ -4502,7 +4505,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             var paramList = objTrace.Assist.Parameters;
             foreach (LinetypeParameter lp in paramList)
             {
-                if (lp.typeMeasure == MeasureParameterTypes.MeasureHorz)
+                if (lp.typeMeasure == MeasureParameterTypes.TextHorzAlign)
                 {
                     nType0 = (int)lp.Value;
                     break;
@@ -4606,7 +4609,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         try
         {
             Document docProp = null;
-            var docs = elemTemplate.GetDocuments(Document.DocType.XmlText, 0);
+            var docs = elemTemplate.GetDocuments(Document.DocType.Text, 0);
             foreach (Document d in docs)
             {
                 var sName = d.SysName;
@@ -4663,11 +4666,11 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
 
     public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
     {
-        if (param is null) return hresult.e_invalidarg;
+        if (param is null) return hresult.e_InvalidArg;
         if (param.GSMarker == 29999)
         {
-            if (this is McConnectorObj2) { pnt = (this as McConnectorObj2).ucsOrigin; return hresult.s_ok; } else if (this is McEquipmentObj2) { pnt = (this as McEquipmentObj2).ucsOrigin; return hresult.s_ok; }
+            if (this is McConnectorObj2) { pnt = (this as McConnectorObj2).ucsOrigin; return hresult.s_Ok; } else if (this is McEquipmentObj2) { pnt = (this as McEquipmentObj2).ucsOrigin; return hresult.s_Ok; }
         };
-        return hresult.e_notimpl;
+        return hresult.e_NotImplemented;
     }
 }

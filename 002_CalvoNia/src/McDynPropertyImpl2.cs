@@ -1,14 +1,12 @@
 using System;
 using Pelvira;
-using Multicad.Py;
+using Units = Pelvira.Units;
 using Pelvira.DatabaseServices.StandardObjects;    // McFileManager
 using Pelvira.AplicationServices;                  // McContext
 using Pelvira.Geometry;
 using Renlelia.Gate;
-using Renlelia.Gate.IMGate;
 using System.ComponentModel;
 
-using Multicad.Netwk;
 
 namespace CalvoNia
 {
@@ -447,7 +445,7 @@ namespace CalvoNia
         m_Owner.OnSetNewPropertyValue(this);		// устанавливаем для табличек, временно - здесь
 		m_Owner.OnUpdatePropertyTakeSource(this);	// анализуем если ссылочное св-во
 		m_Owner.OnUpdatePropertySyncColumn(this);	// анализуем если колоночное связанное св-во, можно ведь через Tag реализовать тоже, но не в этом смысле
-        m_Owner.ObjNetState |= (UInt32)McNetStateEnum.PropertyIsChanged;    // вроде вызывать принудительно нужно там где изменения будут важны, например для свойств от св-на
+        m_Owner.ObjNetState |= (UInt32)NetStates.ChangedData;    // вроде вызывать принудительно нужно там где изменения будут важны, например для свойств от св-на
         return true;
     }   // SetValue
 
@@ -492,7 +490,7 @@ namespace CalvoNia
                     return (ExAttributesProperties.AsComponentOfAutoDraw | ExAttributesProperties.IsPropertyTakeSource);
                 }
             }
-            return (ExAttributesProperties)(ExAttributesProperties.Normal);
+            return (ExAttributesProperties)(ExAttributesProperties.None);
         }  // get
     }   // ExtendedAtributes
     public override Units.MeasureCategory UnitCategory
@@ -566,7 +564,7 @@ namespace CalvoNia
         if ("TemplateTrace" == m_sSystemName)
         {
             DbTypeTemplates dbTempl = null;
-            if (Main.mapDbTemplates.TryGetValue((Int32)McNetObjectType.DirectTrace, out dbTempl))
+            if (Main.mapDbTemplates.TryGetValue(821, out dbTempl))
             {
                 return dbTempl.ListTemplateNames;
             }
@@ -602,19 +600,19 @@ namespace CalvoNia
     {
         if ("CustomLT" == m_sSystemName)
         {
-            return (StandardValueTypeEnum.Fixed);
+            return (StandardValueTypeEnum.Exclusive);
         }
         if ("TemplateCmd" == m_sSystemName || "TemplateTrace" == m_sSystemName)
         {
-            return (StandardValueTypeEnum.Fixed);
+            return (StandardValueTypeEnum.Exclusive);
         }
         if ("ConnectType" == m_sSystemName)
         {   // Тут типа ссылочный лист (мы выбираем только уже существующие типы типов колодцев)
-            return (StandardValueTypeEnum.Fixed);
+            return (StandardValueTypeEnum.Exclusive);
         }
         if ("SystemComboBox_layer" == m_sSystemName)
         {
-            return (StandardValueTypeEnum.Suggested);
+            return (StandardValueTypeEnum.NonExclusive);
         }
         // For the properties handled above, the list type is decided by name before the null
         // check.
@@ -624,11 +622,11 @@ namespace CalvoNia
         }
         else if (m_bIsFixedList)
         {
-            return (StandardValueTypeEnum.Fixed);
+            return (StandardValueTypeEnum.Exclusive);
         }
         else    // не обязательно из списка (это значит что значения, типа "запоминает" заданные, и может добавлять новые значения
         {
-            return (StandardValueTypeEnum.Suggested);
+            return (StandardValueTypeEnum.NonExclusive);
         }
     }   // GetStandardValueType
 

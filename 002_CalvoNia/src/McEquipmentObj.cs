@@ -45,7 +45,7 @@ namespace CalvoNia
 		/// </summary>
 		public McEquipmentObj()
 
-			: base(OverlayModeEnum.ovModelOverlay)
+			: base(OverlayModeEnum.Overlapped)
 		{
 		    ZOrder              = 5001;
 			m_ucsOrigin			= Point3d.Origin;

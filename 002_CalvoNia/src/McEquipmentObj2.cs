@@ -50,7 +50,7 @@ namespace CalvoNia
 				if (!TryModify()) return;
 				m_ucsOrigin = value;
 				m_ObjectNetState |= (uint)
-					EnumObjectState.NetStateTransform;
+					NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -63,7 +63,7 @@ namespace CalvoNia
 				if (!TryModify()) return;
 				m_ucsX = value;
 				m_ObjectNetState |= (uint)
-					EnumObjectState.NetStateTransform;
+					NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -76,7 +76,7 @@ namespace CalvoNia
 				if (!TryModify()) return;
 				m_ucsY = value;
 				m_ObjectNetState |= (uint)
-					EnumObjectState.NetStateTransform;
+					NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -101,7 +101,7 @@ namespace CalvoNia
 				// affect this object.
 				m_arrGraphics = value;
 				m_ObjectNetState |= (uint)
-					EnumObjectState.NetStateTransform;
+					NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -135,7 +135,7 @@ namespace CalvoNia
 				if (!TryModify()) return;
 				m_uidTraceTemplate = value;
 				m_ObjectNetState |=
-					(uint)EnumObjectState.NetStateAppearance;
+					(uint)NetStates.ChangedData;
 			}
 		}
 		public List<Polyline3d> GetArea()
@@ -158,12 +158,12 @@ namespace CalvoNia
 		public Point3d GetEntityPoint() { return m_ucsOrigin; }
 		public McEquipmentObj2() :
 			base(
-				OverlayModeEnum.OverlayHide
+				OverlayModeEnum.Off
 				)
 		{ onCreate(0); }
 		public McEquipmentObj2(CreateObjectFlags flags) :
 			base(
-				OverlayModeEnum.OverlayHide
+				OverlayModeEnum.Off
 				)
 		{ onCreate(flags); }
 		private void onCreate(CreateObjectFlags flags)
@@ -210,7 +210,7 @@ namespace CalvoNia
 			{
 				info.Add("geom" + idx.ToString(), m_arrGraphics[idx]);
 			}
-			return hresult.eOk;
+			return hresult.s_Ok;
 		}
 		public override hresult OnMcDeserialization(McSerializationInfo info)
 		{
@@ -228,19 +228,19 @@ namespace CalvoNia
 				return REFERENCED_DATA_IS_TOO_NEW;
 			if (_MajorVer == iMajorVer)
 			{
-				if (false == info.GetValue("ucsO", ref m_ucsOrigin))
+				if (false == info.GetValue("ucsO", out m_ucsOrigin))
 					return ILLEGAL_INPUT_DATA;
-				if (false == info.GetValue("ucsX", ref m_ucsX))
+				if (false == info.GetValue("ucsX", out m_ucsX))
 					return ILLEGAL_INPUT_DATA;
-				if (false == info.GetValue("ucsY", ref m_ucsY))
+				if (false == info.GetValue("ucsY", out m_ucsY))
 					return ILLEGAL_INPUT_DATA;
-				if (false == info.GetValue("Insert", ref m_ptInsert))
+				if (false == info.GetValue("Insert", out m_ptInsert))
 					return ILLEGAL_INPUT_DATA;
 				if (false == info.GetObject("param", m_geomParam))
 					return ILLEGAL_INPUT_DATA;
-				if (false == info.GetValue("uidTT", ref m_uidTraceTemplate))
+				if (false == info.GetValue("uidTT", out m_uidTraceTemplate))
 					return ILLEGAL_INPUT_DATA;
-				if (false == info.GetValue("sTTName", ref m_sTraceTemplateName))
+				if (false == info.GetValue("sTTName", out m_sTraceTemplateName))
 					return ILLEGAL_INPUT_DATA;
 				// The list is cleared before it is read, so loading the same object again does not
 				// duplicate its graphics.
@@ -255,7 +255,7 @@ namespace CalvoNia
 						return ILLEGAL_INPUT_DATA;
 					m_arrGraphics.Add(geometry);
 				}
-				return hresult.eOk;
+				return hresult.s_Ok;
 			}
 			else
 				return ILLEGAL_INPUT_DATA;
@@ -321,7 +321,7 @@ namespace CalvoNia
 		}
 		public override hresult OnEvent(McEntity.Events ev, object param)
 		{
-			return hresult.eOk;
+			return hresult.s_Ok;
 		}
 		public override void OnDraw(GeometryBuilder Builder)
 		{
@@ -356,8 +356,7 @@ namespace CalvoNia
 					+ Vector3d.YAxis * dbSqHalf);
 				plar.SetClosed(true);
 				Builder.DrawPolyline(plar,
-					(int)(m_Appearance.Color >= 0 ?
-					m_Appearance.Color : iColor++));
+					iColor++);
 				m_arrGraphics.AddRange(Builder.GetContainer());
 				Contours.Add(plar);
 				m_ptInsert = Point3d.Origin
@@ -381,7 +380,7 @@ namespace CalvoNia
 				Curve3d curve = geometry.AsCurve();
 				if (null == curve)
 					continue;
-				if (curve.IsKindOf(Entity3d.PolycurveTypeId))
+				if (curve.IsKindOf(GeEntityId.geMcPolyline))
 				{
 					int[] pnIdx = null;
 					List<Curve3d> arr = curve.Explode(ref pnIdx);
@@ -439,7 +438,7 @@ namespace CalvoNia
 			// stored moves alone.
 			if (!DbEntity.ID.IsNull)
 			{
-				m_ObjectNetState |= (uint)EnumObjectState.NetStateTransform;
+				m_ObjectNetState |= (uint)NetStates.ChangedGeometry;
 				foreach (McObjectId idChild in DbEntity.ChildrenIds)
 				{
 					McDynPropObject2 obj = idChild.GetObject()
@@ -448,7 +447,7 @@ namespace CalvoNia
 					{
 						obj.TryModify();
 						obj.OnTransform(tfm);
-						obj.ObjNetState |= (uint)EnumObjectState.NetStateTransform;
+						obj.ObjNetState |= (uint)NetStates.ChangedGeometry;
 					}
 				}
 			}
@@ -481,7 +480,7 @@ namespace CalvoNia
 			McSmartGrip<McEquipmentObj2> gripIns =
 				new McSmartGrip<McEquipmentObj2>(
 					m_ptInsert.TransformBy(tfm),
-					McBaseGrip.GripAppearance.Insert,
+					McBaseGrip.GripAppearance.Square,
 					0.0,
 					Properties.Resources.IDS_INSERT_POINT,
 					Main.ColorGripSimple);
@@ -511,7 +510,7 @@ namespace CalvoNia
 			McSmartGrip<McEquipmentObj2> gripDir =
 				new McSmartGrip<McEquipmentObj2>(
 					pntGrip,
-					McBaseGrip.GripAppearance.ArrowVertLeft,
+					McBaseGrip.GripAppearance.Rotate,
 					0.0,
 					Properties.Resources.IDS_DIRECTION_VECTOR,
 					Main.ColorGripIntel);
@@ -554,7 +553,7 @@ namespace CalvoNia
 		{
 			// Only insertion snap is answered, offering the origin of each child connector. The
 			// list passed in is cleared only when there are children to report.
-			if (osnapMode != OsnapMode.INS)
+			if (osnapMode != OsnapMode.Insertion)
 				return false;
 			List<McObjectId> arrIds = DbEntity.ChildrenIds;
 			if (0 == arrIds.Count)
@@ -586,7 +585,7 @@ namespace CalvoNia
 			{
 				Main.NetSwitcher.ActiveManager.MgrPhys.AddObject(this);
 				Main.Objects4RebuildMarkers.Add(ID);
-				return hresult.eOk;
+				return hresult.s_Ok;
 			}
 		}
 		public override hresult OnEdit(Point3d pnt,
@@ -598,12 +597,12 @@ namespace CalvoNia
 				UniversalObjectTemplateForm.TaskModes.EditObjects,
 				new McObjectId[] { ID })
 				)
-				return hresult.eError;
+				return hresult.e_Fail;
 			DialogResult res = form.ShowDialog(
 				McContext.MainWindow());
 			if (DialogResult.OK != res)
-				return hresult.eError;
-			return hresult.eOk;
+				return hresult.e_Fail;
+			return hresult.s_Ok;
 		}
 		public override HashSet<string> GetUntemplatedProperties()
 		{
@@ -712,7 +711,7 @@ namespace CalvoNia
 					Vector3d normal = ucsX.CrossProduct(ucsY);
 					ucsX = dir.GetNormal();
 					ucsY = ucsX.RotateBy(
-						Util.A2R(90.0),
+						Util.AtoR(90.0),
 						normal);
 					bUpdate = true;
 				}

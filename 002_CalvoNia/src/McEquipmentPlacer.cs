@@ -6,7 +6,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
-using Multicad.McCustomObject;
 using Pelvira.Runtime;
 using System.Drawing;
 using System.Drawing.Design;
@@ -80,8 +79,8 @@ namespace CalvoNia
         m_object.ucsOrigin = args.Point;
         // The object was added hidden when placement began. It becomes visible on the first mouse
         // move so it does not flash at the origin before the cursor is over the drawing.
-        if (m_object.DbEntity.Visibility == 0)
-          m_object.DbEntity.Visibility = Math.Max(m_object.DbEntity.Visibility, 1);
+        if (m_object.DbEntity.Visibility == false)
+          m_object.DbEntity.Visibility = true;
 
         McTraceObj2 pTrace = null;
         Polyline3d curve = null;
@@ -94,7 +93,7 @@ namespace CalvoNia
             //Подсвечиваем найденный объект
             m_object.Param.Purge();
             if (!m_object.Param.ID.IsNull)
-              dbObj.Highlight(true, Main.ColorHL);
+              dbObj.Highlight = true;
             //Проверка трассы на подачу оборудования
             if (dbObj.Entity is McTraceObj2)
             {
@@ -119,7 +118,7 @@ namespace CalvoNia
         if (!m_object.Param.ID.IsNull || (!objId.IsNull && args.Geometry != null))
         {
           EntityGeometry geom = m_object.Param.GetGeometry();
-          if (geom == null || geom.GeometryType == EntityGeomType.kNone)
+          if (geom == null || geom.GeometryType == EntityGeomType.kNull)
           {
             geom = args.Geometry;
             // The geometry comes from the object under the cursor rather than from a route
@@ -177,7 +176,7 @@ namespace CalvoNia
           m_object.ucsX = xNew.GetNormal();
           // Y is rebuilt as X rotated 90 degrees about the old Z. This keeps the axes
           // perpendicular and preserves the object's plane.
-          m_object.ucsY = m_object.ucsX.RotateBy(Util.A2R(90), z);
+          m_object.ucsY = m_object.ucsX.RotateBy(Util.AtoR(90), z);
         }
       }
 
@@ -225,7 +224,7 @@ namespace CalvoNia
         //Добавление объекта в документ на профильном слое
         m_object.DbEntity.Layer = McParamManager.GetProfiledLayerName(m_object.DbEntity.Layer);
         // The object is hidden until the jig places it at the cursor.
-        m_object.DbEntity.Visibility = 0; // Скрываем объект
+        m_object.DbEntity.Visibility = false; // Скрываем объект
         m_object.DbEntity.AddToCurrentDocument();
       }
       m_object.RebuildSubObjects();
@@ -252,7 +251,7 @@ namespace CalvoNia
         }
       } while (InputResult.ResultCode.Command == input.Result || m_bStopByCommand);
 
-      if (InputResult.ResultCode.Error == input.Result || InputResult.ResultCode.UserExit == input.Result)
+      if (InputResult.ResultCode.Cancel == input.Result || InputResult.ResultCode.Cancel == input.Result)
         return hresult.e_Fail;
 
       // Снятие подсветки и обновление свойств связей по параметрическому объекту
@@ -264,7 +263,7 @@ namespace CalvoNia
 
       // Указание направления "явным" образом
       m_jig.AutoHighlight = true;
-      if (InputResult.ResultCode.Ok == input.Result)
+      if (InputResult.ResultCode.Normal == input.Result)
       {
         // A direction is asked for only when the object is neither bound to a route nor given a
         // direction by the geometry under the cursor.
@@ -284,7 +283,7 @@ namespace CalvoNia
 
           // Cancelling the direction step is not treated as failure; the orientation from the
           // base-point step is kept.
-          if (InputResult.ResultCode.Error == input.Result)
+          if (InputResult.ResultCode.Cancel == input.Result)
             return hresult.e_Fail;
         }
       }
@@ -295,7 +294,7 @@ namespace CalvoNia
         McDbEntity dbEntity = Main.Id2DbEnity(m_object.Param.ID);
         if (dbEntity != null)
         {
-          dbEntity.Entity.TryModify();
+          (dbEntity.Entity as McCustomBase)?.TryModify();
           // The reactor on the bound object makes it notify this equipment when it changes.
           dbEntity.AddReactor(m_object.ID, true);
         }
@@ -315,7 +314,7 @@ namespace CalvoNia
       }
 
       McObjectManager.UpdateAll();
-      return hresult.s_OK;
+      return hresult.s_Ok;
     }
     #endregion
   }

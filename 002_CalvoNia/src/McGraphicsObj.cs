@@ -66,7 +66,7 @@ namespace CalvoNia
             // record.
             if (null == m_listGraphics)
             {
-                return (hresult)McConsts.E_FAIL;
+                return hresult.e_Fail;
             }
 
             info.Add("Major", 1);
@@ -79,7 +79,7 @@ namespace CalvoNia
                 info.Add("G" + i.ToString(), m_listGraphics[i]);
             }
 
-            return (hresult) McConsts.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -108,7 +108,7 @@ namespace CalvoNia
                 // list.
                 if (!info.GetValue("GCount", out count))
                 {
-                    return (hresult)McConsts.E_FAIL;
+                    return hresult.e_Fail;
                 }
 
                 for (int i = 0; i < count; i++)
@@ -117,16 +117,16 @@ namespace CalvoNia
 
                     if (false == info.GetObject("G" + i.ToString(), geom))
                     {
-                        return (hresult)McConsts.E_FAIL;
+                        return hresult.e_Fail;
                     }
 
                     m_listGraphics.Add(geom);
                 }
 
-                return (hresult)McConsts.S_OK;
+                return hresult.s_Ok;
             }
 
-            return (hresult)McConsts.E_FAIL;
+            return hresult.e_Fail;
         }
 
 		#endregion

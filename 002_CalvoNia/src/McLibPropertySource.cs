@@ -30,7 +30,7 @@ namespace CalvoNia
 
         //----------------------------------------------------------------------------
         public McLibPropertySource()
-            : base(ObjectOverlays.OverlayModeEnum.OM_USING_DEFS)
+            : base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.OM_USING_DEFS)
         {
 
         }

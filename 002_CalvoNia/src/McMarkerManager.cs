@@ -7,7 +7,6 @@ using Pelvira.Symbols;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.AplicationServices;
-using Multicad.Common;
 using Pelvira;
 
 namespace CalvoNia
@@ -102,11 +101,7 @@ namespace CalvoNia
             if (e.DataType == 647) //из Тип 647
             {
                 //Здесь сам объектный контейнер и динамические классы подцепляются автоматом
-                ObjectContainerManager cm = new ObjectContainerManager();
-                if (!cm.Init(e))
-                    return null;
-
-                McDbEntity dbObj = cm.GetObject();
+                McDbEntity dbObj = (ObjectContainerManager.GetObject(e) as McEntity)?.DbEntity;
                 if(dbObj != null)
                     return dbObj.Entity;
             }
@@ -138,7 +133,7 @@ namespace CalvoNia
 
             // The preview geometry is the exploded database entity. A null object yields null.
             if (obj != null)
-                return obj.DbEntity.Explode();
+                return obj.DbEntity.ExplodeGeometry();
 
             return null;
         }

@@ -42,7 +42,7 @@ namespace CalvoNia
             bool Res = true; // считаем что что-то работает не так, и пытаемся сделать.
 
             // Если текущего проекта нету в Платформе, выходим - все настройки берем из данных объекта.
-            McProject Project = McProjectManager.GetProject(McProjectManager.GetPrjType.Current, "Connection");
+            McProject Project = McProjectManager.GetProject(McProjectManager.GetPrjType.GetCurrent, "Connection");
             // Res is true when the active network manager belongs to a different project, so it
             // has to be rebuilt or reread.
             if (Project != null)
@@ -98,7 +98,7 @@ namespace CalvoNia
                 return false;
 
             // проверяем, наш ли объект?
-            if (DbObject.Entity is McDynPropObject2 NetObj)
+            if ((DbObject as McDbEntity)?.Entity is McDynPropObject2 NetObj)
             {
                 // The active project is checked again before writing, since the node may come from
                 // a project that is not yet active.

@@ -150,12 +150,12 @@ namespace CalvoNia
         public McProjectHeader GetProjectHeader()
         {
             // НОВОЕ ПРОЕКТНОЕ РЕШЕНИЕ
-            McProject project = McProjectManager.GetProject(McProjectManager.GetPrjType.GP_DRAWING, "Connection");
+            McProject project = McProjectManager.GetProject(McProjectManager.GetPrjType.Auto, "Connection");
             // The drawing project is tried first, then the older data store; null when neither
             // exists.
             if (project == null)
             {
-                project = McProjectManager.GetProject(McProjectManager.GetPrjType.GP_2007_ARXDATA, "Connection");
+                project = McProjectManager.GetProject(McProjectManager.GetPrjType.GetCurrent, "Connection");
                 if (project == null)
                     return null;
             }

@@ -1154,7 +1154,7 @@ namespace CalvoNia
 			McDocument currentDoc = McDocumentsManager.GetActiveDoc();
 			if (currentDoc is null)
 				return false;
-			McDocument activeSheet = currentDoc.GetActiveSheet();
+			McDocument activeSheet = McDocumentsManager.GetActiveSheet();
 			if (activeSheet is null)
 				return false;
 			// Links are built only when the object lies on the active sheet of the active

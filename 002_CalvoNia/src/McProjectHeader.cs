@@ -34,7 +34,7 @@ namespace CalvoNia
         {
             get
             {
-                McProject project = McProjectManager.GetProject(McProjectManager.GetPrjType.GP_BY_NAME, "Connection");
+                McProject project = McProjectManager.GetProject(McProjectManager.GetPrjType.GetCurrent, "Connection");
                 if (project != null)
                 {
                     if (this.m_idProject.IsNull)

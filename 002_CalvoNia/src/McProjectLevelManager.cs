@@ -252,8 +252,8 @@ namespace CalvoNia
       nodeInserion.SetObject(objNet.DbEntity);
 
       // Выпилить флаг о необходимости добавлять объект в проект
-      if ((objNet.ObjNetState & (uint)McNetObjStateEnum.TO_UPDATE_ADD) != 0)
-        objNet.ObjNetState &= ~(uint)McNetObjStateEnum.TO_UPDATE_ADD;
+      if ((objNet.ObjNetState & NetStates.ObjectAdded) != 0)
+        objNet.ObjNetState &= ~NetStates.ObjectAdded;
       return true;
     }
 
@@ -264,7 +264,7 @@ namespace CalvoNia
         return false;
 
       // Запись свойств
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
         nodeObj.CustomProperties["ObjNetId"] = obj.ObjNetId;
         nodeObj.CustomProperties["CustomId"] = obj.CustomId;
@@ -274,7 +274,7 @@ namespace CalvoNia
       }
 
       // Запись геометрических данных
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedGeometry) != 0)
       {
         nodeObj.CustomProperties["ucsOrigin"] = obj.ucsOrigin;
         nodeObj.CustomProperties["ucsX"] = obj.ucsX;
@@ -283,7 +283,7 @@ namespace CalvoNia
       }
 
       // Запись пользовательских dynamic-свойств
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
         ICollection<McDynamicProperty> arrProps = obj.GetProperties();
         if (arrProps != null)
@@ -307,14 +307,14 @@ namespace CalvoNia
 
       // The flags are cleared only after both the fixed fields and the dynamic properties have
       // been written. Each flag that was set raises its change event once.
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
-        obj.ObjNetState &= ~(uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED;
+        obj.ObjNetState &= ~NetStates.ChangedData;
         m_TopMgr.OnEvent(NetEvents.ObjectNetDataChanged);      // Сгенерить событие об изменении данных (сбросить флаг необходимости записи в проект в false...)
       }
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedGeometry) != 0)
       {
-        obj.ObjNetState &= ~(uint)McNetObjStateEnum.GEOM_CHANGED;
+        obj.ObjNetState &= ~NetStates.ChangedGeometry;
         m_TopMgr.OnEvent(NetEvents.ObjectNetGeomChanged);       // Сгенерить событие об изменении геометрии (сбросить флаг необходимости записи в проект в false...)
       }
       return true;
@@ -335,7 +335,7 @@ namespace CalvoNia
         return false;
 
       // Запись свойств и настроек вставки
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
         nodeObj.CustomProperties["ObjNetId"] = obj.ObjNetId;
         nodeObj.CustomProperties["CustomId"] = obj.CustomId;
@@ -360,7 +360,7 @@ namespace CalvoNia
       }
 
       // Запись пользовательских dynamic-свойств
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
         ICollection<McDynamicProperty> arrProps = obj.GetProperties();
         if (arrProps != null)
@@ -380,7 +380,7 @@ namespace CalvoNia
         }
       }
       // Запись геометрии трассы
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedGeometry) != 0)
       {
         // Old Segment nodes are erased and rewritten from scratch each time, so a trace that lost
         // segments leaves no stale ones behind. "Count" is written before the loop and holds every
@@ -422,13 +422,13 @@ namespace CalvoNia
             nodeSeg.CustomProperties["SegType"] = spLines;
             switch (spLines)
             {
-              case SegPlType.Line:
+              case SegPlType.sgLine:
                 {
                   LineSeg3d line = plineTrace.GetLineSegAt(nSeg);
                   nodeSeg.CustomProperties["Start"] = line.StartPoint;
                   nodeSeg.CustomProperties["End"] = line.EndPoint;
                 } break;
-              case SegPlType.Arc:
+              case SegPlType.sgArc:
                 {
                   CircArc3d arc = plineTrace.GetArcSegAt(nSeg);
                   nodeSeg.CustomProperties["Start"] = arc.StartPoint;
@@ -440,12 +440,12 @@ namespace CalvoNia
                   // start point, and takes radius times this value as its length.
                   nodeSeg.CustomProperties["ArcAngle"] = (arc.EndAng - arc.StartAng);
                 } break;
-              case SegPlType.Ellipse:
+              case SegPlType.sgEllipse:
                 {
                   McContext.DebugOutputMessage("Unsupported Polyline segment type", 
                                                McContext.DebugMessageTypeEnum.Warning);
                 } continue;
-              case SegPlType.Spline:
+              case SegPlType.sgNurb:
                 {
                   McContext.DebugOutputMessage("Unsupported Polyline segment type",
                                                McContext.DebugMessageTypeEnum.Warning);
@@ -454,14 +454,14 @@ namespace CalvoNia
           }
         }
       }
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
-        obj.ObjNetState &= ~(uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED;
+        obj.ObjNetState &= ~NetStates.ChangedData;
         m_TopMgr.OnEvent(NetEvents.ObjectNetDataChanged);      // Сгенерить событие об изменении данных (сбросить флаг необходимости записи в проект в false...)
       }
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedGeometry) != 0)
       {
-        obj.ObjNetState &= ~(uint)McNetObjStateEnum.GEOM_CHANGED;
+        obj.ObjNetState &= ~NetStates.ChangedGeometry;
         m_TopMgr.OnEvent(NetEvents.ObjectNetGeomChanged);       // Сгенерить событие о необходимости обновления привязанной геометрии линий связи (сбросить флаг необходимости записи в проект в false...)
       }
       return true;
@@ -474,7 +474,7 @@ namespace CalvoNia
         return false;
 
       // Запись свойств
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
         nodeObj.CustomProperties["ObjNetId"] = obj.ObjNetId;
         nodeObj.CustomProperties["CustomId"] = obj.CustomId;
@@ -484,7 +484,7 @@ namespace CalvoNia
       }
 
       // Запись геометрических данных
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedGeometry) != 0)
       {
         nodeObj.CustomProperties["ucsOrigin"] = obj.ucsOrigin;
         nodeObj.CustomProperties["ucsX"] = obj.ucsX;
@@ -493,11 +493,11 @@ namespace CalvoNia
 
       // ChildrenCount is refreshed on either kind of change. GetSchemeEquipment relies on it to
       // leave out composite equipment.
-      if((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0 || (obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if((obj.ObjNetState & NetStates.ChangedGeometry) != 0 || (obj.ObjNetState & NetStates.ChangedData) != 0)
         nodeObj.CustomProperties["ChildrenCount"] = obj.DbEntity.ChildrenIds.Count;
 
       // Запись пользовательских dynamic-свойств
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
         ICollection<McDynamicProperty> arrProps = obj.GetProperties();
         if (arrProps != null)
@@ -517,14 +517,14 @@ namespace CalvoNia
         }
       }
 
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedData) != 0)
       {
-        obj.ObjNetState &= ~(uint)McNetObjStateEnum.PROPERTY_VALUE_CHANGED;
+        obj.ObjNetState &= ~NetStates.ChangedData;
         m_TopMgr.OnEvent(NetEvents.ObjectNetDataChanged);      // Сгенерить событие об изменении данных (сбросить флаг необходимости записи в проект в false...)
       }
-      if ((obj.ObjNetState & (uint)McNetObjStateEnum.GEOM_CHANGED) != 0)
+      if ((obj.ObjNetState & NetStates.ChangedGeometry) != 0)
       {
-        obj.ObjNetState &= ~(uint)McNetObjStateEnum.GEOM_CHANGED;
+        obj.ObjNetState &= ~NetStates.ChangedGeometry;
         m_TopMgr.OnEvent(NetEvents.ObjectNetGeomChanged);       // Сгенерить событие об изменении геометрии (сбросить флаг необходимости записи в проект в false...)
       }
       return true;
@@ -1020,15 +1020,15 @@ namespace CalvoNia
               segCur.EndNetId = nEnd;
 
             SegPlType spLines = (SegPlType)nodeSeg.CustomProperties["SegType"];
-            if (spLines == SegPlType.Line)
+            if (spLines == SegPlType.sgLine)
             {
               segCur.ptStart = (Point3d)nodeSeg.CustomProperties["Start"];
               segCur.ptEnd = (Point3d)nodeSeg.CustomProperties["End"];
-              segCur.gType = EntityGeomType.Line;
+              segCur.gType = EntityGeomType.kLine;
               segCur.box = new LineSeg3d(segCur.ptStart, segCur.ptEnd).boundBlock();
               segCur.rLength = (segCur.ptStart - segCur.ptEnd).Length;
             }
-            else if (spLines == SegPlType.Arc)
+            else if (spLines == SegPlType.sgArc)
             {
               segCur.ptStart = (Point3d)nodeSeg.CustomProperties["Start"];
               segCur.ptEnd = (Point3d)nodeSeg.CustomProperties["End"];
@@ -1042,7 +1042,7 @@ namespace CalvoNia
               Vector3d vecD = (Vector3d)(segCur.ptStart - ptCenter);
 
               segCur.geom = new CircArc3d(ptCenter, vecNormal, vecD, vecD.Length, 0, dbAngle);
-              segCur.gType = EntityGeomType.CircArc;
+              segCur.gType = EntityGeomType.kCircArc;
               segCur.box = segCur.geom.BndBlock;
               segCur.rLength = segCur.geom.CircArc.Radius * dbAngle;    // Длина дуги
             }
@@ -1158,16 +1158,16 @@ namespace CalvoNia
         McObjNode nodeObj = entity.ProjectNode;
         if (null != nodeObj)
         {
-          McInsertionNode insertNode = nodeObj.Parent;
+          McInsertionNode insertNode = (McInsertionNode)nodeObj.Parent;
           if (null != insertNode)
           {
-            McPrjNode nodeSublist = insertNode.Parent;
+            McPrjNode nodeSublist = (McPrjNode)insertNode.Parent;
             if (null != nodeSublist)
             {
-              McPrjNode nodeList = nodeSublist.Parent;
+              McPrjNode nodeList = (McPrjNode)nodeSublist.Parent;
               if (null != nodeList)
               {
-                McPrjNode nodeRoot = nodeList.Parent;
+                McPrjNode nodeRoot = (McPrjNode)nodeList.Parent;
                 if (null != nodeRoot)
                 {
                   try
@@ -1195,10 +1195,10 @@ namespace CalvoNia
         McObjNode nodeObj = entity.ProjectNode;
         if (null != nodeObj)
         {
-          McInsertionNode insertNode = nodeObj.Parent;
+          McInsertionNode insertNode = (McInsertionNode)nodeObj.Parent;
           if (null != insertNode)
           {
-            McPrjNode nodeSublist = insertNode.Parent;
+            McPrjNode nodeSublist = (McPrjNode)insertNode.Parent;
             if (null != nodeSublist)
             {
               project = nodeSublist.Project;
@@ -1270,7 +1270,7 @@ namespace CalvoNia
       if (null == node)
         return null;
       
-      Object obj = node.CustomProperties.GetValueEx(sPropName, null);
+      Object obj = node.CustomProperties.GetValueEx<Object>(sPropName, null);
       return obj;
     }
 

@@ -130,8 +130,8 @@ namespace CalvoNia
                 // Подсветка линии
                 Pelvira.Painter.McPainter painter = new Pelvira.Painter.McPainter();
 
-                painter.Init(McDocumentsManager.GetActiveDoc().ActiveView, Pelvira.Painter.OverlayTypes.Temp,
-                             Pelvira.Painter.DrawingModes.Screen);
+                painter.Init(McDocumentsManager.GetActiveDoc().ActiveView, Pelvira.Painter.OverlayTypes.OverDCNonBuf,
+                             Pelvira.Painter.DrawingModes.GDI);
 
                 Pelvira.DatabaseServices.InputJig entInputJig = new Pelvira.DatabaseServices.InputJig();
 
@@ -161,7 +161,7 @@ namespace CalvoNia
                     // remaining paths.
                     var resInput = entInputJig.GetPoint(strCursor);
 
-                    if (InputResult.ResultCode.CancelInput == resInput.Result)
+                    if (InputResult.ResultCode.Cancel == resInput.Result)
                     {
                         break;
                     }

@@ -146,7 +146,7 @@ namespace CalvoNia
                 }
             }
 
-            return (hresult)McConsts.S_OK;
+            return hresult.s_Ok;
         }
 
         #endregion
@@ -162,24 +162,24 @@ namespace CalvoNia
 
             if (!info.GetValue("Major", out MajorVer))
             {
-                return (hresult)McConsts.E_FAIL;
+                return hresult.e_Fail;
             }
             if (!info.GetValue("Minor", out MinorVer))
             {
-                return (hresult)McConsts.E_FAIL;
+                return hresult.e_Fail;
             }
 
             // Наша проверка на версию сериализации объекта
             if (MinorVer > _MinorVer)
             {
-                return (hresult)McConsts.ERR_NEW_VERSION;
+                return McDynPropObject2.REFERENCED_DATA_IS_TOO_NEW;
             }
 
             if (2 == MajorVer)
             {
-                if (!info.GetValue("NetId", ref m_NetNetId))
+                if (!info.GetValue("NetId", out m_NetNetId))
                 {
-                    return (hresult)McConsts.E_FAIL;
+                    return hresult.e_Fail;
                 }
 
                 m_mapLinks.Clear();
@@ -188,7 +188,7 @@ namespace CalvoNia
 
                 if (!info.GetValue("LCount", out LinksCount))
                 {
-                    return (hresult)McConsts.E_FAIL;
+                    return hresult.e_Fail;
                 }
 
                 // Создаем элементы карты
@@ -200,19 +200,19 @@ namespace CalvoNia
                     Point3d posFrom = new Point3d();
                     Point3d posTo = new Point3d();
 
-                    if (!info.GetValue("K" + strNumItem, ref keyLink))
+                    if (!info.GetValue("K" + strNumItem, out keyLink))
                     {
-                        return (hresult)McConsts.E_FAIL;
+                        return hresult.e_Fail;
                     }
 
-                    if (!info.GetValue("pF" + strNumItem, ref posFrom))
+                    if (!info.GetValue("pF" + strNumItem, out posFrom))
                     {
-                        return (hresult)McConsts.E_FAIL;
+                        return hresult.e_Fail;
                     }
 
-                    if (!info.GetValue("pT" + strNumItem, ref posTo))
+                    if (!info.GetValue("pT" + strNumItem, out posTo))
                     {
-                        return (hresult)McConsts.E_FAIL;
+                        return hresult.e_Fail;
                     }
 
                     var link = new McLinkGeomInfo2();
@@ -225,11 +225,11 @@ namespace CalvoNia
                     m_mapLinks[keyLink] = link;
                 }
 
-                return (hresult)McConsts.S_OK;
+                return hresult.s_Ok;
             }
 
             // Пока не может обработать
-            return (hresult)McConsts.E_FAIL;
+            return hresult.e_Fail;
         }
 
         #endregion
@@ -521,7 +521,7 @@ namespace CalvoNia
             // Режим таблицы подбора прибора
             if (Main.IsConnectorsTableFormVisible)
             {
-                return (hresult)McConsts.S_FALSE;
+                return hresult.s_False;
             }
 
             // Проверяем спроектированность проекта, который владеет данным объектом
@@ -531,7 +531,7 @@ namespace CalvoNia
             if (null == netId || !(netId is int))
             {
                 // Ошибка получения ИД сети
-                return (hresult)McConsts.S_FALSE;
+                return hresult.s_False;
             }
 
             // The network property arrives as a boxed int and is cast to uint, so negative values
@@ -548,7 +548,7 @@ namespace CalvoNia
 
                 if (null == activeProject)
                 {
-                    return (hresult)McConsts.S_FALSE;
+                    return hresult.s_False;
                 }
 
                 // The owner's network is made active and the tab is rebuilt before the table
@@ -567,7 +567,7 @@ namespace CalvoNia
             // every later OnEdit returns S_FALSE.
             Main.IsConnectorsTableFormVisible = true;
 
-            return (hresult)McConsts.S_OK;
+            return hresult.s_Ok;
         }
 
         #endregion

@@ -4,8 +4,6 @@ using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
-using Pelvira.Constants.McObjectOverlays;
-using Pelvira.Constants.NativeLineTypesConstants;
 using Pelvira.NativeLineTypes;
 using Pelvira.CustomObjectBase;
 

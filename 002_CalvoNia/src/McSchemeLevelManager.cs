@@ -10,7 +10,6 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using Multicad.DocumentServices;
 
 namespace CalvoNia
 {
@@ -567,7 +566,7 @@ namespace CalvoNia
 					// Только отрезки, бывшие в схеме до соединения
 					if (seg.SchemeId > idSchemeLimit) continue;
 					// Только линии
-					if (seg.gType != EntityGeomType.gLinearEnt) continue;
+					if (seg.gType != EntityGeomType.kLine) continue;
 
 					McNetNearSegPlace placeNear = new McNetNearSegPlace();
 					placeNear.bHasDirection = bHasDirection;
@@ -609,7 +608,7 @@ namespace CalvoNia
                             var vec1 = ptNearInLine - pnt.pos;
                             var vec2 = ptNearInSeg - pnt.pos;
 							var ang = vec1.GetAngleTo(vec2);
-                            if (Util.FGT(ang, Util.A2R(5.0)))
+                            if (Util.FGT(ang, Util.AtoR(5.0)))
                             {
 								pntDirection = ptNearInLine;
 								placeNear.bHasDirection = true;
@@ -667,7 +666,7 @@ namespace CalvoNia
 					seg1.ptEnd = placeNearMin.ptDirection;
 					seg1.StartSchemeId = pnt.SchemeId;
 					seg1.EndSchemeId = pnt1.SchemeId;
-					seg1.gType = EntityGeomType.gLinearEnt;
+					seg1.gType = EntityGeomType.kLine;
 					seg1.box = (new LineSeg3d(pnt.pos, placeNearMin.ptDirection)).boundBlock();
 					seg1.rLength = (pnt.pos - placeNearMin.ptDirection).Length;
 					listNewSegments.Add(seg1);
@@ -699,7 +698,7 @@ namespace CalvoNia
 					seg2.ptEnd = placeNearMin.ptNear;
 					seg2.StartSchemeId = pnt1.SchemeId;
 					seg2.EndSchemeId = pnt2.SchemeId;
-					seg2.gType = EntityGeomType.gLinearEnt;
+					seg2.gType = EntityGeomType.kLine;
 					seg2.box = (new LineSeg3d(placeNearMin.ptDirection, placeNearMin.ptNear)).boundBlock();
 					seg2.rLength = (placeNearMin.ptDirection - placeNearMin.ptNear).Length;
 					listNewSegments.Add(seg2);
@@ -725,7 +724,7 @@ namespace CalvoNia
 					seg2.ptEnd = placeNearMin.ptNear;
 					seg2.StartSchemeId = pnt.SchemeId;
 					seg2.EndSchemeId = pnt2.SchemeId;
-					seg2.gType = EntityGeomType.gLinearEnt;
+					seg2.gType = EntityGeomType.kLine;
 					seg2.box = (new LineSeg3d(pnt.pos, placeNearMin.ptNear)).boundBlock();
 					seg2.rLength = (pnt.pos - placeNearMin.ptNear).Length;
 					listNewSegments.Add(seg2);
@@ -775,14 +774,14 @@ namespace CalvoNia
 							mapSchemeIdCrosses.Add(seg1.SchemeId, listCross2);
 						}
 						// Соседние отрезки одной линии не пересекаем
-						if ((EntityGeomType.gLinearEnt == seg0.gType && EntityGeomType.gLinearEnt == seg1.gType)
+						if ((EntityGeomType.kLine == seg0.gType && EntityGeomType.kLine == seg1.gType)
 							&& seg0.NetId == seg1.NetId
 							&& 1 + seg0.NetOrder == seg1.NetOrder)
 						{
 							continue;
 						}
 						// Отрезки с общей точкой схемы не пересекаем, если второй определён с обоих концов
-						if (EntityGeomType.gLinearEnt == seg0.gType && EntityGeomType.gLinearEnt == seg1.gType)
+						if (EntityGeomType.kLine == seg0.gType && EntityGeomType.kLine == seg1.gType)
 						{
 							bool bShared = seg0.StartSchemeId == seg1.StartSchemeId
 								|| seg0.StartSchemeId == seg1.EndSchemeId
@@ -871,13 +870,13 @@ namespace CalvoNia
 										cross0.SchemePointId = uidPoint;
 										cross0.SchemeSegId2 = seg1.SchemeId;
 										cross0.ptCross = pt;
-										geo1.GetParamAtPoint(cross0.ptCross, ref cross0.rParam);
+										geo1.GetParamAtPoint(cross0.ptCross, out cross0.rParam);
 										listCross.Add(cross0);
 										McSchemeCrossPlace cross1 = new McSchemeCrossPlace();
 										cross1.SchemePointId = uidPoint;
 										cross1.SchemeSegId2 = seg0.SchemeId;
 										cross1.ptCross = pt;
-										geo2.GetParamAtPoint(cross1.ptCross, ref cross1.rParam);
+										geo2.GetParamAtPoint(cross1.ptCross, out cross1.rParam);
 										listCross2.Add(cross1);
 									}
 								}                                       
@@ -1000,12 +999,12 @@ namespace CalvoNia
 											
 											seg.ptEnd = pnt.pos;
 											seg.EndSchemeId = pnt.SchemeId;
-                                            if (EntityGeomType.gLinearEnt == seg.gType)
+                                            if (EntityGeomType.kLine == seg.gType)
 											{
 												seg.box = (new LineSeg3d(seg.ptStart, seg.ptEnd)).boundBlock();
 											    seg.rLength = (seg.ptStart - seg.ptEnd).Length;
 											}
-											else if (EntityGeomType.gCircularEnt == seg.gType)
+											else if (EntityGeomType.kCircArc == seg.gType)
 											{
 												CircArc3d arc = seg.geom.CircArc;
 												var vecSrtOld = seg.ptStart - arc.Center;
@@ -1027,12 +1026,12 @@ namespace CalvoNia
 											// Новый сегмент - от точки пересечения до прежнего конца
 											segt.ptStart = pnt.pos;
 											segt.StartSchemeId = pnt.SchemeId;
-											if (EntityGeomType.gLinearEnt == segt.gType)
+											if (EntityGeomType.kLine == segt.gType)
 											{
 												segt.box = (new LineSeg3d(segt.ptStart, segt.ptEnd)).boundBlock();
 											    segt.rLength = (segt.ptStart - segt.ptEnd).Length;
 											}
-											else if (EntityGeomType.gCircularEnt == segt.gType)
+											else if (EntityGeomType.kCircArc == segt.gType)
 											{
 												CircArc3d arc = segt.geom.CircArc;
 												var vecSrtOld = segt.ptStart - arc.Center;
@@ -1348,7 +1347,7 @@ namespace CalvoNia
                     // Разные шаблоны трасс - предупреждение
                     if (templateFrom != templateTo)
                     {
-                         McContext.PopupNotification(
+                         McContext.ShowNotification(
                             string.Format(McContext.GetCulture(),
                                  Properties.Resources.IDS_CONNECT_TYPES_OF_OBJECTS_ARE_DIFFERENT,
                                  objsendfrom.CustomId, objsendto.CustomId));
@@ -1366,7 +1365,7 @@ namespace CalvoNia
 					}
 					if (sConTypeFrom != sConTypeTo)
 					{
-						McContext.PopupNotification(
+						McContext.ShowNotification(
 							string.Format(McContext.GetCulture(),
 								 Properties.Resources.IDS_TRACE_TEMPLATES_OF_OBJECTS_ARE_DIFFERENT,
 								 objsendfrom.CustomId, objsendto.CustomId));

@@ -5,7 +5,6 @@ using Pelvira.Symbols;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.AplicationServices;
-using Multicad.Common;
 using Pelvira;
 
 namespace CalvoNia

@@ -375,7 +375,7 @@ namespace CalvoNia
                 McEntity objAttach = this.m_paramStart.ID.GetObject() as McEntity;
                 if (objAttach != null)
                 {
-                    objAttach.TryModify();
+                    (objAttach as Pelvira.CustomObjectBase.McCustomBase)?.TryModify();
                     // The route is added as a reactor of the attached object, presumably so it can
                     // follow changes to that object.
                     objAttach.DbEntity.AddReactor(this.m_object.ID, true);
@@ -402,7 +402,7 @@ namespace CalvoNia
                 item = this.m_paramEnd.ID.GetObject() as McEntity;
                 if (item != null)
                 {
-                    item.TryModify();
+                    (item as Pelvira.CustomObjectBase.McCustomBase)?.TryModify();
                     item.DbEntity.AddReactor(this.m_object.ID, true);
                     this.m_object.ParamEnd = this.m_paramEnd;
                     num = -1.0;
@@ -462,7 +462,7 @@ namespace CalvoNia
                     return false;
                 }
                 Interval interval = geom.GetInterval();
-                interval.GetBounds(ref num4, ref num5);
+                num4 = interval.Lower; num5 = interval.Upper;
                 double num6 = geom.Length(num4, num5);
                 rAttachDistance = num6 * num3;
                 List<Vector3d> pvector = new List<Vector3d>();

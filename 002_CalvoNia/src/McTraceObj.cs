@@ -7,10 +7,7 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.NativeLineTypes;
 using Pelvira.Constants.ObjectOverlays;
-using Pelvira.Constants.NativeLineTypesConstants;
-using Pelvira.Constants.McObjectOverlays;
 using Pelvira.DataServices;
-using Multicad.Serialization;
 using System.Runtime.Serialization;
 using Pelvira.CustomObjectBase;
 
@@ -56,14 +53,14 @@ namespace CalvoNia
 		/// Конструктор
 		/// </summary>
 		public McTraceObj(bool bDirectional)
-			: base(OverlayModeEnum.ovCommonModel)
+			: base(OverlayModeEnum.Normal)
 		{
 		    ZOrder              = 5001;
 			m_assist = new McLongObjectAssistant();
 			// The assistant must be bound to its owning entity before its maker is read, and the
 			// maker may be null.
 			m_assist.SetLongObject(this.Cast<McCdEntity>());
-			m_assist.Linetype = Pelvira.NativeLineTypes.LineTypes.ntSimpleLine;
+			m_assist.Linetype = Pelvira.NativeLineTypes.LineTypes.BYOBJECT;
 			if (m_assist.Maker != null)
 				m_assist.Maker.ChamferAngle	= McTraceObj2.ChamferAngle;
 			m_paramStart		= new McGeomParam();

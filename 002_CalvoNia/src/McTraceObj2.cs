@@ -238,8 +238,8 @@ namespace CalvoNia
                 switch (m_assist.Linetype)
                 {
                     // размерные линиетипы
-                    case LineTypes.MTraceDimms:
-                    case LineTypes.MTraceDimmsBlocks:
+                    case LineTypes.ENGINEER_WIDTH_LINE:
+                    case LineTypes.ENGINEER_WIDTH_ROUND_LINE:
                         return true;
                 }
             }
@@ -420,11 +420,11 @@ namespace CalvoNia
                 if (!info.GetObject("Assist", this.m_assist)) return hresult.e_Fail;
                 if (!info.GetObject("paramStart", this.m_paramStart)) return hresult.e_Fail;
                 if (!info.GetObject("paramEnd", this.m_paramEnd)) return hresult.e_Fail;
-                if (!info.GetValue("AttachAS", ref this.m_rAttachAngleStart)) return hresult.e_Fail;
-                if (!info.GetValue("AttachAE", ref this.m_rAttachAngleEnd)) return hresult.e_Fail;
-                if (!info.GetValue("AttachDS", ref this.m_rAttachDistanceStart)) return hresult.e_Fail;
-                if (!info.GetValue("AttachDE", ref this.m_rAttachDistanceEnd)) return hresult.e_Fail;
-                if (!info.GetValue("OffsetStep", ref this.m_rOffsetStep)) return hresult.e_Fail;
+                if (!info.GetValue("AttachAS", out this.m_rAttachAngleStart)) return hresult.e_Fail;
+                if (!info.GetValue("AttachAE", out this.m_rAttachAngleEnd)) return hresult.e_Fail;
+                if (!info.GetValue("AttachDS", out this.m_rAttachDistanceStart)) return hresult.e_Fail;
+                if (!info.GetValue("AttachDE", out this.m_rAttachDistanceEnd)) return hresult.e_Fail;
+                if (!info.GetValue("OffsetStep", out this.m_rOffsetStep)) return hresult.e_Fail;
 
                 if (null == this.m_listSegmentOffsetCount)
                 {
@@ -436,11 +436,11 @@ namespace CalvoNia
                 }
                 int[] arrInt = null;
                 // The list is cleared again here and refilled from the saved array.
-                if (!info.GetValue("OffsetArr", ref arrInt)) return hresult.e_Fail;
+                if (!info.GetValue("OffsetArr", out arrInt)) return hresult.e_Fail;
                 this.m_listSegmentOffsetCount.Clear();
                 this.m_listSegmentOffsetCount.AddRange(arrInt);
 
-                if (!info.GetValue("Direct", ref this.m_bDirectional)) return hresult.e_Fail;
+                if (!info.GetValue("Direct", out this.m_bDirectional)) return hresult.e_Fail;
 
 
                 return hresult.s_Ok;
@@ -489,7 +489,7 @@ namespace CalvoNia
                 else if (propSeted.Value is string)
                 {
                     this.DbEntity.LineTypeName = (string)propSeted.Value;
-                    propSeted.Value = this.Assist.Linetype = LineTypes.All_Continuous;
+                    propSeted.Value = this.Assist.Linetype = LineTypes.BYOBJECT;
                 }
 
             }
@@ -526,19 +526,19 @@ namespace CalvoNia
                         string name = this.Assist.GetParamSystemName(itemParam.typeParam);
                         if (name == propSeted.Name)
                         {
-                            if (MeasureParameterTypes.VertTextAlignMeasure == itemParam.typeMeasure &&
+                            if (MeasureParameterTypes.TextVertAlign == itemParam.typeMeasure &&
                                 propSeted.Value is string
                                 )
                             {
                                 itemParam.Value = new McVertTextAlignTypeConverter().ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, propSeted.Value);
                             }
-                            else if (MeasureParameterTypes.HorzTextAlignMeasure == itemParam.typeMeasure &&
+                            else if (MeasureParameterTypes.TextHorzAlign == itemParam.typeMeasure &&
                                 propSeted.Value is string
                                 )
                             {
                                 itemParam.Value = new McHorzTextAlignTypeConverter().ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, propSeted.Value);
                             }
-                            else if (MeasureParameterTypes.DistanceMeasure == itemParam.typeMeasure)
+                            else if (MeasureParameterTypes.Linear_Measure == itemParam.typeMeasure)
                             {
                                 // Distance parameters are stored multiplied by the measure scale
                                 // DScale.
@@ -603,8 +603,8 @@ namespace CalvoNia
                 McTraceObj2.m_mapLt2Name.Clear();
                 McTraceObj2.m_mapName2Lt.Clear();
                 McLongObjectAssistant assist = new McLongObjectAssistant();
-                McTraceObj2._AddLinetypes(assist, LineTypes.ByLayer, LineTypes.ByLayer);
-                McTraceObj2._AddLinetypes(assist, LineTypes.Hvost_RED, LineTypes.MTraceDimmsBlocks);
+                McTraceObj2._AddLinetypes(assist, LineTypes.BYOBJECT, LineTypes.BYOBJECT);
+                McTraceObj2._AddLinetypes(assist, LineTypes.ENGINEER_TEXT_LINE, LineTypes.ENGINEER_WIDTH_ROUND_LINE);
             }
         }
 
@@ -642,14 +642,14 @@ namespace CalvoNia
         public static LineTypes GetLinetypeByName(string s)
         {
             McTraceObj2.InitLinetypes();
-            LineTypes t = LineTypes.ByLayer;
+            LineTypes t = LineTypes.BYOBJECT;
             if (McTraceObj2.m_mapName2Lt.TryGetValue(s, out t))
             {
                 return t;
             }
 
             // Unknown names map to All_Continuous.
-            return LineTypes.All_Continuous;
+            return LineTypes.BYOBJECT;
         }
 
 
@@ -664,7 +664,7 @@ namespace CalvoNia
             if (poly.Segments.Count < 1)
                 return false;
             Plane3d pl = null;
-            bool bIsPolyline2d = !poly.IsPlanar(ref pl, Main.tol);
+            bool bIsPolyline2d = !poly.IsPlanar(out pl, Main.tol);
             if (!bIsPolyline2d && null != pl)
             {
                 if (Util.FNE(0.0, pl.Origin.Z) || !pl.Normal.IsCodirectionalTo(Vector3d.ZAxis, Main.tol))
@@ -813,7 +813,7 @@ namespace CalvoNia
             McBaseGrip gripEnd = null;
             for (int i = info.Grips.Count - 1; i >= 0; --i)
             {
-                if (McBaseGrip.GripAppearance.CrossPointer == info.Grips[i].Appearance)
+                if (McBaseGrip.GripAppearance.Standard == info.Grips[i].Appearance)
                 {
                     gripEnd = info.Grips[i];
                     break;
@@ -827,7 +827,7 @@ namespace CalvoNia
             ///
             var objPoly = this.Assist.Polyline;
             Plane3d pl = null;
-            bool isPolyline2d = !objPoly.IsPlanar(ref pl, Main.tol);
+            bool isPolyline2d = !objPoly.IsPlanar(out pl, Main.tol);
             if (!isPolyline2d && null != pl)
             {
                 if (Util.FNE(0.0, pl.Origin.Z) || !pl.Normal.IsCodirectionalTo(Vector3d.ZAxis, Main.tol))
@@ -1040,7 +1040,7 @@ namespace CalvoNia
                         Point3d pt = Point3d.Origin;
                         // Two non-parallel lines are cut back or extended to their common point,
                         // so the previous line is replaced and the next one starts at that point.
-                        if (linePrev.Line.IntersectWith(lineNext.Line, ref pt, Main.tol))
+                        if (linePrev.Line.IntersectWith(lineNext.Line, out pt, Main.tol))
                         {
                             polyOffset.Segments.RemoveLastSegment();
                             polyOffset.Segments.AddSegment(new LineSeg3d(linePrev.StartPoint, pt));
@@ -1054,7 +1054,7 @@ namespace CalvoNia
                     int numInt2 = 0;
                     Point3d p1 = Point3d.Origin, p2 = Point3d.Origin, res = Point3d.Origin;
                     var circArc = new CircArc3d(arcNext.Center, arcNext.Normal, arcNext.Radius);
-                    if (circArc.IntersectWith(linePrev.Line, ref numInt2, ref p1, ref p2, Main.tol))
+                    if (circArc.IntersectWith(linePrev.Line, out numInt2, out p1, out p2, Main.tol))
                     {
                         bool isFound = true;
                         if (1 == numInt2)
@@ -1100,7 +1100,7 @@ namespace CalvoNia
                     int numInt = 0;
                     Point3d p1 = Point3d.Origin, p2 = Point3d.Origin, res = Point3d.Origin;
                     var circArc = new CircArc3d(arcPrev.Center, arcPrev.Normal, arcPrev.Radius);
-                    if (circArc.IntersectWith(lineNext.Line, ref numInt, ref p1, ref p2, Main.tol))
+                    if (circArc.IntersectWith(lineNext.Line, out numInt, out p1, out p2, Main.tol))
                     {
                         bool isFound = true;
                         if (1 == numInt)
@@ -1145,7 +1145,7 @@ namespace CalvoNia
                     Point3d p1 = Point3d.Origin, p2 = Point3d.Origin, res = Point3d.Origin;
                     var circArc1 = new CircArc3d(arcPrev.Center, arcPrev.Normal, arcPrev.Radius);
                     var circArc2 = new CircArc3d(arcNext.Center, arcNext.Normal, arcNext.Radius);
-                    if (circArc1.IntersectWith(circArc2, ref num2, ref p1, ref p2, Main.tol))
+                    if (circArc1.IntersectWith(circArc2, out num2, out p1, out p2, Main.tol))
                     {
                         bool isFound = true;
                         if (1 == num2)
@@ -1266,7 +1266,7 @@ namespace CalvoNia
                     var interval = curSeg.GetInterval();
                     double a = 0.0;
                     double b = 0.0;
-                    interval.GetBounds(ref a, ref b);
+                    a = interval.Lower; b = interval.Upper;
                     List<Vector3d> samplesDer1 = null;
                     // The grip base point sits at a quarter of the segment parameter range, and
                     // the first derivative there gives the tangent.
@@ -1284,7 +1284,7 @@ namespace CalvoNia
                             var intervalOff = offsetSeg.GetInterval();
                             double aOff = 0.0;
                             double bOff = 0.0;
-                            intervalOff.GetBounds(ref aOff, ref bOff);
+                            aOff = intervalOff.Lower; bOff = intervalOff.Upper;
                             ptOffset = offsetSeg.EvalPoint(aOff + 0.25 * (bOff - aOff));
 
                             // create new gripOffset
@@ -1297,7 +1297,7 @@ namespace CalvoNia
                                 // The plane through the segment ends and the probe offset point
                                 // gives the normal to turn the tangent by 90 degrees; the side
                                 // nearer the probe offset becomes the positive offset direction.
-                                Plane3d pl = new Plane3d(p1, ptOffset, p2);
+                                Plane3d pl = new Plane3d(p1, ptOffset - p1, p2 - p1);
                                 Vector3d v1 = v.RotateBy(Math.PI * 0.5, pl.Normal).GetNormal();
                                 Vector3d v2 = -v1;
 
@@ -1323,9 +1323,9 @@ namespace CalvoNia
                                 newGrip.Position = p + vOffsetPlus * this.OffsetStep * iStep;
                                 newGrip.ToolTip = string.Empty;
                                 newGrip.Direction = vOffsetPlus;
-                                newGrip.Appearance = McBaseGrip.GripAppearance.BoxPointer;
+                                newGrip.Appearance = McBaseGrip.GripAppearance.Arrow;
                                 newGrip.Color = Main.ColorGripIntel;
-                                newGrip.Type = McBaseGrip.GripType.Moveable;
+                                newGrip.Type = McBaseGrip.GripType.Simple;
                                 newGrip.AltPosition = p;
                                 newGrip.DrawRubber = true;
                                 newGrip.IsMovable = false;
@@ -1367,7 +1367,7 @@ namespace CalvoNia
                 if (null == newParamAlign)
                 {
                     objTraceAlign.TryModify();
-                    objTraceAlign.DbEntity.RemoveReactor(this.ID, true);
+                    objTraceAlign.DbEntity.RemoveReactor(this.ID);
                     paramAlign.Purge(); // ссылки на объект - не осталось
                 }
                 else
@@ -1377,8 +1377,8 @@ namespace CalvoNia
             }
             else if (entAlign is McConnectorObj2 || entAlign is McEquipmentObj2)
             {
-                entAlign.TryModify();
-                entAlign.DbEntity.RemoveReactor(this.ID, true);
+                (entAlign as McCustomBase)?.TryModify();
+                entAlign.DbEntity.RemoveReactor(this.ID);
                 paramAlign.Purge();
             }
             // With no link left, objects in the box that spans this trace and the dropped point
@@ -1498,7 +1498,7 @@ namespace CalvoNia
 
             var placer = new McTraceCustomPlacer(this);
             hresult res = this.Assist.PlaceObject(
-                PlaceFlags.EvalUCS | PlaceFlags.FollowUCSbyCursor | PlaceFlags.TryAutoOrtho,
+                PlaceFlags.Normal,
                 curExValue,
                 placer.m_jig);
             placer.FinalizePlaceObject(false, true);// состыковать, в том числе с оборудованием
@@ -1793,7 +1793,7 @@ namespace CalvoNia
         protected bool Correct2LastPoints(Polyline3d polyTrace, Point3d ptNew, Vector3d vNew, double rMinOffset, bool bCorrectStart)
         {
             List<Point3d> pts = null;
-            polyTrace.Points.GetGripPoints(ref pts);
+            polyTrace.Points.GetGripPoints(out pts);
             if (null == pts) return false;
             uint iSeg = 0;
             int indexEndPoint = 0;
@@ -1805,7 +1805,7 @@ namespace CalvoNia
                 indexOtherPoint = pts.Count - 2;
             }
             var type = polyTrace.Segments.SegType(iSeg);
-            if (type != SegPlType.Line) return false;
+            if (type != SegPlType.sgLine) return false;
             Point3d ptTraceEnd = pts[indexEndPoint];
             Point3d ptTraceOther = pts[indexOtherPoint];
             double distPrevSeg = ptTraceOther.DistanceTo(ptTraceEnd);
@@ -1836,7 +1836,7 @@ namespace CalvoNia
             if (null == segAttach) return false;
             Interval interval = segAttach.GetInterval();
             double a = 0.0, b = 0.0;
-            interval.GetBounds(ref a, ref b);
+            a = interval.Lower; b = interval.Upper;
             double rLenghSegAttach = segAttach.Length(a, b);
             List<Vector3d> samplesDer1 = new List<Vector3d>();
             double newDistance = Math.Min(rAttachDistance, rLenghSegAttach);
@@ -1902,7 +1902,7 @@ namespace CalvoNia
             {
                 Interval interval2 = segTrace.GetInterval();
                 double a2 = 0.0, b2 = 0.0;
-                interval2.GetBounds(ref a2, ref b2);
+                a2 = interval2.Lower; b2 = interval2.Upper;
                 rLenghSegTrace = segTrace.Length(a2, b2);
             }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Pelvira.AplicationServices;
-using Multicad.ObjectModel.DatabaseServices;
 
 namespace CalvoNia
 {

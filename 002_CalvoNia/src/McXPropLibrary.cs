@@ -5,7 +5,6 @@ using System.Xml;
 using System.Windows.Forms;
 using System.Linq;
 using Pelvira.AplicationServices;
-using Multicad.ObjectModel.DatabaseServices;
 
 namespace CalvoNia
 {

@@ -5,7 +5,6 @@ using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Units;
-using MapiBaseTypes;
 
 namespace CalvoNia
 {
@@ -66,7 +65,7 @@ namespace CalvoNia
         public uint SchemeId;                     // Уникальный идентификатор схемы для отрезка на схеме
         public uint NetId;                        // Уникальный идентификатор пути для отрезка на схеме
         public uint NetOrder;                     // Порядок трассы в пути
-        public EntityGeomType gType;              // Геометрический тип отрезка - EntityGeomType.Line или EntityGeomType.Arc
+        public EntityGeomType gType;              // Геометрический тип отрезка - EntityGeomType.kLine или EntityGeomType.Arc
         public Point3d ptStart;                   // Координаты начала
         public Point3d ptEnd;                     // Координаты конца
         public EntityGeometry geom;               // Геометрия отрезка

@@ -13,14 +13,8 @@ using Pelvira.DataServices;
 using Pelvira.DatabaseServices;
 using Pelvira.Constants;
 using Pelvira.AplicationServices;
-using Pelvira.AplicationServices.Toolbars;
-using Multicad.ObjectBaseNet;
-using Multicad.UserInterface;
-using Multicad.Equipment;
 using Pelvira.Projects;
-using Multicad.PlaneFigures;
 using Pelvira.Geometry;
-using Multicad.Drawing;
 
 namespace CalvoNia
 {
@@ -295,7 +289,7 @@ namespace CalvoNia
             }
 
             bool bNetworkSystemsExist = false;
-            McProject AcProject = McProjectManager.GetProject(AcDoc, McProjectManager.GetPrjType.kProjectGetExist, "Connection", null);
+            McProject AcProject = McProjectManager.GetProject(AcDoc, McProjectManager.GetPrjType.GetCurrent, "Connection", null);
             if (AcProject != null)
             {
                 McPrjNode prjRoot = AcProject.GetRootNode("Connection", false);
@@ -319,7 +313,7 @@ namespace CalvoNia
                 Main.NetSwitcher.ReadActiveProjectNetworks(McNetSwitcher.ReadNetworkModes.Command);
                 if(AcProject == null)
                 {
-                    AcProject = McProjectManager.GetProject(AcDoc, McProjectManager.GetPrjType.kProjectGetExist, "Connection", null);
+                    AcProject = McProjectManager.GetProject(AcDoc, McProjectManager.GetPrjType.GetCurrent, "Connection", null);
                 }
             }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Pelvira;
-using Multicad.TypedData;
 using Pelvira.Symbols;
 using Pelvira.Runtime;
 

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Reflection;
 
-using MapinfoBaseTypes;
-using Mapinfo;
 using Pelvira;
 using Pelvira.Geometry;
 using Pelvira.DataServices;
@@ -14,15 +12,12 @@ using Pelvira.DatabaseServices;
 using Pelvira.Constants;
 using Pelvira.AplicationServices;
 using McObjectManager = Pelvira.DatabaseServices.McObjectManager;
-using Multicad.UiServices;
 
 using McUnits;
 
 using Renlelia;
-using Renlelia.Controls;
 using Renlelia.GUI.Controls.McsPropertyGrid;
 using Renlelia.GUI.Controls.McsPropertyGrid.Base;
-using Renlelia.GUI.Controls.McsPropertyGrid.PropVars;
 
 namespace CalvoNia
 {
@@ -409,13 +404,13 @@ namespace CalvoNia
 		private void toolStripButtonHelp_Click(object sender, EventArgs e)
 		{
 			if (TaskModes.CreateTemplate == m_TaskMode) {
-				McContext.CallHelp("MCS_HELP_ENGINEER_NETS_CREATE_TEMPLATE");
+				McContext.CallHelp("MCS_HELP_ENGINEER_NETS_CREATE_TEMPLATE", IntPtr.Zero);
 			} else if (TaskModes.EditObjects == m_TaskMode) {
-				McContext.CallHelp("MCS_HELP_ENGINEER_NETS_EDIT_OBJECTS");
+				McContext.CallHelp("MCS_HELP_ENGINEER_NETS_EDIT_OBJECTS", IntPtr.Zero);
 			} else if (TaskModes.EditTemplates == m_TaskMode) {
-				McContext.CallHelp("MCS_HELP_ENGINEER_NETS_EDIT_TEMPLATES");
+				McContext.CallHelp("MCS_HELP_ENGINEER_NETS_EDIT_TEMPLATES", IntPtr.Zero);
 			} else {
-				McContext.CallHelp(string.Empty);
+				McContext.CallHelp(string.Empty, IntPtr.Zero);
 			}
 		}
 

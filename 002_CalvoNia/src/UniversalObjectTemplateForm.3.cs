@@ -5,26 +5,14 @@ using Renlelia.GUI.Controls.McsPropertyGrid.Base;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Drawing;
-using MapiHelper;
-using RenleliaUtility;
-using Renlelia.GUI.Controls.McsActiveTree;
 using System.Resources;
 using System.Security;
-using Renlelia.GUI.Controls.McsListing;
-using Renlelia.GUI.Controls.ObjectsEditor;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.DataServices;
 using Pelvira.AplicationServices;
 using Renlelia.GUI.Controls.McsPropertyGrid;
-using Renlelia.GUI.Controls.McsInterfaces;
-using RenleliaUtility.Net;
 using Pelvira;
-using RenleliaUtility.Physics;
-using RenleliaUtility.ActiveTree;
-using RenleliaUtility.Objects;
-using Renlelia.GUI.Controls.McsActiveTree.McGraphic;
-using Renlelia.GUI.Dialogs;
 using CalvoNia.Properties;
 
 namespace CalvoNia

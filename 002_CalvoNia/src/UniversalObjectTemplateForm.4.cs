@@ -239,7 +239,7 @@ namespace CalvoNia
                 McDbEntity dbEnt = obj.Cast<McDbEntity>();
                 if (dbEnt != null)
                 {   // Разложить объект на элементы графики.
-                    listTemplateEnts.AddRange(dbEnt.Explode());
+                    listTemplateEnts.AddRange(dbEnt.ExplodeGeometry());
                 }
             }
 
@@ -305,7 +305,7 @@ namespace CalvoNia
                                         // stored as well.
                                         if (Pelvira.Util.FNE(angle, Math.PI / 2, 0.0001))
                                         {   // Вектор не перпендикулярен нормали родителя.
-                                            Plane3d plane3d = new Plane3d(vConnector.ucsOrigin, vConnector.ucsOrigin + vConnector.ucsX, vConnector.ucsOrigin + crossAB);
+                                            Plane3d plane3d = new Plane3d(vConnector.ucsOrigin, vConnector.ucsX, crossAB);
                                             vConnector.AssocFreeNormalAngle = objEdit.ucsX.GetAngleTo(vConnector.ucsX, plane3d.Normal);
                                         }
                                     }
@@ -548,7 +548,7 @@ namespace CalvoNia
             m_painterTemplate = new McPainter();
             // The preview draws over the label control. If initialisation fails, the painter
             // object is still kept in the field.
-            if (!m_painterTemplate.Init(labelTemplateGeometry, OverlayTypes.OLE_OVERLAY, DrawingModes.GDI_DRAW_MODE))
+            if (!m_painterTemplate.Init(labelTemplateGeometry, OverlayTypes.Exclusive, DrawingModes.GDI))
             {
                 return false;
             }
@@ -619,7 +619,7 @@ namespace CalvoNia
         private bool InitPainterLabel()
         {
             m_painterMarker = new McPainter();
-            if (!m_painterMarker.Init(labelMarkerGeometry, OverlayTypes.OLE_OVERLAY, DrawingModes.GDI_DRAW_MODE))
+            if (!m_painterMarker.Init(labelMarkerGeometry, OverlayTypes.Exclusive, DrawingModes.GDI))
             {
                 return false;
             }

@@ -8,15 +8,9 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
-using Pelvira.DataServices.Connection;
-using Multicad.DynamicProperties;
-using Multicad.DynamicProperties.Stdobj;
-using Multicad.DynamicProperties.Dbtemplate;
+using static Pelvira.DataServices.Connection;
 using Pelvira.Geometry;
-using Multicad.Symbols3d;
-using Multicad.Gps;
 using Pelvira.Units;
-using Multicad.XDataSystem;
 using System.Drawing;
 
 namespace CalvoNia
@@ -431,15 +425,15 @@ namespace CalvoNia
                     // A node whose ancestors have no Int32 tag gets 0 and is counted in the total
                     // only, not in any section.
                     int nParent = GetParentTagInt32(node);
-                    if ((int)DataSpecType.SpecObjectsConstruct == nParent)
+                    if (820 == nParent)
                     {
                         nConCheckedCount++;
                     }
-                    else if ((int)DataSpecType.SpecObjectsEquipment == nParent)
+                    else if (822 == nParent)
                     {
                         nEquipCheckedCount++;
                     }
-                    else if ((int)DataSpecType.SpecObjectsIndust == nParent)
+                    else if (821 == nParent)
                     {
                         nTraceCheckedCount++;
                     }
@@ -786,7 +780,7 @@ namespace CalvoNia
                     }
                     // With no connection or no known role, editability is not enforced and the
                     // check is left in place.
-                    if (UserRoleType.Disconnected == userRole || -1 == (int)userRole)
+                    if (UserRoleType.OFF == userRole || -1 == (int)userRole)
                     {
                         return;
                     }
@@ -833,7 +827,7 @@ namespace CalvoNia
             {
                 userRole = m_MgrDbTemplates.Connection.GetUserRole();
             }
-            if (UserRoleType.Disconnected == userRole || -1 == (int)userRole)
+            if (UserRoleType.OFF == userRole || -1 == (int)userRole)
             {
                 return 0;
             }

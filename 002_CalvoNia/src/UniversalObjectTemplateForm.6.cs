@@ -12,24 +12,13 @@ using Pelvira.Geometry;
 using Pelvira.AplicationServices;
 using Pelvira.Symbols;
 
-using Multicad.Netwk;
-using Multicad.Netwk.DatabaseServices;
 
 using Renlelia.Gate;
-using Renlelia.Gate.IMGate;
 
 namespace CalvoNia
 {
     public partial class UniversalObjectTemplateForm : System.Windows.Forms.Form
     {
-        public enum TaskModes
-        {
-            Unknown = 0,
-            CreateTemplate  = 1,        // Должны появиться все кнопки для создания
-            EditObjects     = 2,        // В TreeView отображаются объекты, а так же появиться кнопка удалить
-            EditTemplates   = 3
-        };
-
         /// <summary>
         /// Resource manager that first looks resources up in the culture from
         /// McContext.GetCulture(), and falls back to the neutral lookup when that throws.

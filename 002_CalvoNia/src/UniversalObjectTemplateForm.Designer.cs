@@ -38,11 +38,11 @@ namespace CalvoNia
             this.labelMarkerGeometry = new System.Windows.Forms.Label();
             this.tabControlObjects = new System.Windows.Forms.TabControl();
             this.tabPageConnectors = new System.Windows.Forms.TabPage();
-            this.propertyGridConnector = new Renlelia.GUI.Controls.McsPropertyGrid.Base.McsPropertyGrid();
+            this.propertyGridConnector = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
             this.tabPageTraces = new System.Windows.Forms.TabPage();
-            this.propertyGridTrace = new Renlelia.GUI.Controls.McsPropertyGrid.Base.McsPropertyGrid();
+            this.propertyGridTrace = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
             this.tabPageEquipment = new System.Windows.Forms.TabPage();
-            this.propertyGridEquipment = new Renlelia.GUI.Controls.McsPropertyGrid.Base.McsPropertyGrid();
+            this.propertyGridEquipment = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
             this.toolStripFind = new Renlelia.GUI.Controls.McToolStrip();
             this.toolStripButtonBackResult = new System.Windows.Forms.ToolStripButton();
             this.toolStripButtonNextResult = new System.Windows.Forms.ToolStripButton();

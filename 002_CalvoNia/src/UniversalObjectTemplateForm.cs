@@ -10,11 +10,9 @@ using Pelvira.Constants;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.PropertyInspector;
 using Pelvira.DataServices;
 using Renlelia.GUI.Controls.McsPropertyGrid.Base;
 
-using CalvoNia.Utility;
 using CalvoNia.Properties;
 
 #endregion

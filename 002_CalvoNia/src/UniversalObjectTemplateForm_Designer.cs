@@ -7,9 +7,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Painter;
 using Pelvira.WinForms;
-using Multicad.Symbol;
 using McUnits;
-using McParameters;
 
 namespace CalvoNia
 {
@@ -20,7 +18,7 @@ namespace CalvoNia
 		private Button buttonOk;
 		private Button buttonCancel;
 		private SplitContainer splitContainerProp;
-		private McsPropertyGrid propertyGridConnector;
+		private Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid propertyGridConnector;
 		private McToolStrip toolStripBottom;
 		private ToolStripButton toolStripButtonHelp;
 		private ToolStripButton toolStripButtonOptions;
@@ -38,8 +36,8 @@ namespace CalvoNia
 		private TabPage tabPageConnectors;
 		private TabPage tabPageTraces;
 		private TabPage tabPageEquipment;
-		private McsPropertyGrid propertyGridTrace;
-		private McsPropertyGrid propertyGridEquipment;
+		private Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid propertyGridTrace;
+		private Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid propertyGridEquipment;
 		private TabControl tabControlTemplatesMarkers;
 		private TabPage tabPageTemplates;
 		private TabPage tabPageMarkers;
@@ -69,25 +67,15 @@ namespace CalvoNia
 		private Label labelFind;
 		private ToolStripButton toolStripButtonEraseObject;
 
-		protected TaskModes m_TaskMode;
 		protected int m_nTotalPropCount;
-		protected McNetObjectsSet m_ObjSetActive;
-		protected McTemplateManager m_MgrDbTemplates;
-		protected McMarkerManager m_MgrDbMarkers;
 		protected McPainter m_painterTemplate;
 		protected McPainter m_painterMarker;
-		/// <summary>
-		/// Set while a tab page is being switched after a selection so the resulting select handler
-		/// does not re-enter; must be cleared afterwards or later selections are ignored.
-		/// </summary>
-		protected bool m_bLockTabPageAfterSelectHandler;
 		/// <summary>
 		/// Suppresses the marker after-check handler while checks are changed in code, so
 		/// programmatic checking does not trigger user-driven logic.
 		/// </summary>
 		protected bool m_bLockMarkerAfterCheckHandler;
 		protected bool m_bEnableSimulateCheckAfterSelect;
-		protected RealModify m_FormRegSaver;
 
 		/// <summary>
 		/// Releases designer-owned components only when disposing explicitly, then lets the base

@@ -50,7 +50,7 @@ namespace CalvoNia
     }
 
     /// <summary>Получить путь к файлу библиотки</summary>
-    public static string GetDefaultLibraryPath() => McContext.GetDataPath(McContext.DataPathType.McUser) + "CalvoNia.xml";
+    public static string GetDefaultLibraryPath() => Path.Combine(McContext.GetDataPath(McContext.DataPathType.DATA_USER), "CalvoNia.xml");
 
     /// <summary>Получить источник данных библиотеки</summary>
     /// <param name="connection">Источник данных [out]</param>
@@ -97,7 +97,7 @@ namespace CalvoNia
                 // created under another language will not be found.
                 if (!(element.Name != librarySourceName))
                 {
-                  ICollection<Pelvira.DataServices.Document> documents = element.GetDocuments(Pelvira.DataServices.Document.DocType.DogObj, 0);
+                  ICollection<Pelvira.DataServices.Document> documents = element.GetDocuments(Pelvira.DataServices.Document.DocType.Binary, 0);
                   if (documents != null && documents.Count != 0)
                   {
                     foreach (Pelvira.DataServices.Document document in (IEnumerable<Pelvira.DataServices.Document>) documents)
@@ -156,7 +156,7 @@ namespace CalvoNia
           {
             // The library is created under the first valid root only. It fails without trying
             // later roots if creation there fails.
-            if ((elemLib = root.CreateElement(librarySourceName)) == null || (docLib = elemLib.CreateDocument("Library", Pelvira.DataServices.Document.DocType.DogObj)) == null)
+            if ((elemLib = root.CreateElement(librarySourceName)) == null || (docLib = elemLib.CreateDocument("Library", Pelvira.DataServices.Document.DocType.Binary)) == null)
               return false;
             docLib.LocalizedName = librarySourceName;
             docLib.Update();
@@ -196,7 +196,7 @@ namespace CalvoNia
       docLib.Update();
       elemLib.Update();
       // Consultants do not check the element in, so it stays checked out by them.
-      if (connection.GetUserRole() != Connection.UserRoleType.Consultant)
+      if (connection.GetUserRole() != Connection.UserRoleType.Guest)
         elemLib.CheckIn();
       // The sync data records the database path and the element's modified time, so later checks
       // can tell whether the database copy has changed.
@@ -263,7 +263,7 @@ namespace CalvoNia
       fileStream?.Close();
       docLib.Update();
       elemLib.Update();
-      if (connection.GetUserRole() != Connection.UserRoleType.Consultant)
+      if (connection.GetUserRole() != Connection.UserRoleType.Guest)
         elemLib.CheckIn();
       return true;
     }
@@ -1104,9 +1104,9 @@ namespace CalvoNia
     public static MeasureCategory[] GetSupportedMeasureCategories() => new MeasureCategory[4]
     {
       MeasureCategory.Undefined,
-      MeasureCategory.Length,
-      MeasureCategory.Area,
-      MeasureCategory.Volume
+      MeasureCategory.Linear,
+      MeasureCategory.Areal,
+      MeasureCategory.Volumetric
     };
 
     /// <summary>Получить категорию единиц измерения по имени категории</summary>
@@ -1137,25 +1137,25 @@ namespace CalvoNia
         case MeasureCategory.Undefined:
           categoryUnitsList.Add(Pelvira.Units.Name.Undefined);
           break;
-        case MeasureCategory.Length:
-        case MeasureCategory.Area:
+        case MeasureCategory.Linear:
+        case MeasureCategory.Areal:
           // Length and Area share one unit list. For Russian it is metric units; for other
           // languages it is inches and feet only.
           if (McContext.LanguageID == LanguageID.ruRus)
           {
-            categoryUnitsList.Add(Pelvira.Units.Name.Mm);
-            categoryUnitsList.Add(Pelvira.Units.Name.Cm);
-            categoryUnitsList.Add(Pelvira.Units.Name.Dm);
-            categoryUnitsList.Add(Pelvira.Units.Name.M);
-            categoryUnitsList.Add(Pelvira.Units.Name.Km);
+            categoryUnitsList.Add(Pelvira.Units.Name.Millimeters);
+            categoryUnitsList.Add(Pelvira.Units.Name.Centimeters);
+            categoryUnitsList.Add(Pelvira.Units.Name.Decimeters);
+            categoryUnitsList.Add(Pelvira.Units.Name.Meters);
+            categoryUnitsList.Add(Pelvira.Units.Name.LinearLarge);
             break;
           }
-          categoryUnitsList.Add(Pelvira.Units.Name.In);
-          categoryUnitsList.Add(Pelvira.Units.Name.Ft);
+          categoryUnitsList.Add(Pelvira.Units.Name.Inches);
+          categoryUnitsList.Add(Pelvira.Units.Name.Feet);
           break;
-        case MeasureCategory.Volume:
-          categoryUnitsList.Add(Pelvira.Units.Name.Liter);
-          categoryUnitsList.Add(Pelvira.Units.Name.CbM);
+        case MeasureCategory.Volumetric:
+          categoryUnitsList.Add(Pelvira.Units.Name.Decimeters);
+          categoryUnitsList.Add(Pelvira.Units.Name.Meters);
           break;
       }
       return categoryUnitsList;

@@ -436,7 +436,7 @@ namespace CalvoNia.CustomControl
                         {
                             switch (hdr.hdr.code)
                             {
-                                case (int)W32_HDM.HDN_FILTERBTNCLICK:
+                                case (int)W32_HDN.HDN_FILTERBTNCLICK:
                                     NMHDFILTERBTNCLICK nmbtn = (NMHDFILTERBTNCLICK)msg.GetLParam(typeof(NMHDFILTERBTNCLICK));
                                     m_idxFilterBtnColumn = nmbtn.iItem;
                                     m_menuButtonPoint.X = nmbtn.rc.right;
@@ -480,7 +480,7 @@ namespace CalvoNia.CustomControl
 
                 // Runs once per button click: the timer is killed first so it does not repeat.
                 // This case uses m_ctrlHeader without a null check.
-                case (int)McMessage.Timer:
+                case (int)W32_WM.TIMER:
                     if (msg.WParam == (IntPtr)m_nTimerPopupMenuID)
                     {
                         KillTimer(this.Handle, (UIntPtr)m_nTimerPopupMenuID);
@@ -835,7 +835,7 @@ namespace CalvoNia.CustomControl
                             // so without a small image list the button has no icon.
                             if (this.SmallImageList != null)
                             {
-                                this.SmallImageList.Draw(g, rcButton.Left, rcButton.Top, (int)LVFImageIndex.Filter);
+                                this.SmallImageList.Draw(g, rcButton.Left, rcButton.Top, (int)Pelvira.AplicationServices.McContext.Images.IMG_FILTER);
                             }
                         }
 
@@ -869,8 +869,8 @@ namespace CalvoNia.CustomControl
             switch (hdr.hdr.code)
             {
                 // toggle sort order
-                case (int)W32_HDM.HDN_ITEMCLICKW:
-                case (int)W32_HDM.HDN_ITEMCLICKA:
+                case (int)W32_HDN.HDN_ITEMCLICKW:
+                case (int)W32_HDN.HDN_ITEMCLICKA:
                     // first sort click draws images
                     if (!m_bDrawSortImage)
                         m_bDrawSortImage = true;
@@ -884,7 +884,7 @@ namespace CalvoNia.CustomControl
                     break;
 
                 // test for new text
-                case (int)W32_HDM.HDN_FILTERCHANGE:
+                case (int)W32_HDN.HDN_FILTERCHANGE:
                     // A negative column index means all header filters changed, so every filter is
                     // dropped.
                     if (hdr.iItem < 0)

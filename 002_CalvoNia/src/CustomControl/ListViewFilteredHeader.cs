@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
 using CalvoNia.Windows;
+using Renlelia.Native.Windows;
 
 namespace CalvoNia.CustomControl
 {

@@ -331,4 +331,50 @@ namespace CalvoNia.Windows
         TVGN_LASTVISIBLE = 10,
         TVGN_NEXTSELECTED = 11,
     }
+
+    /// <summary>
+    /// Stages of a custom draw notification (dwDrawStage); CUSTOMDRAW is the notification code
+    /// NM_CUSTOMDRAW that carries it.
+    /// </summary>
+    public enum W32_CDDS
+    {
+        CUSTOMDRAW = -12,
+        CDDS_PREPAINT = 1,
+        CDDS_POSTPAINT = 2,
+        CDDS_ITEM = 65536,
+        CDDS_ITEMPREPAINT = 65537,
+        CDDS_SUBITEM = 131072,
+    }
+
+    /// <summary>
+    /// Answers to a custom draw notification (flags).
+    /// </summary>
+    public enum W32_CDRF
+    {
+        CDRF_DODEFAULT = 0,
+        CDRF_NEWFONT = 2,
+        CDRF_SKIPDEFAULT = 4,
+        CDRF_NOTIFYPOSTPAINT = 16,
+        CDRF_NOTIFYITEMDRAW = 32,
+    }
+
+    /// <summary>
+    /// List-view message codes, equal to LVM_FIRST plus an offset.
+    /// </summary>
+    public enum W32_LVM
+    {
+        LVM_FIRST = 4096,
+    }
+
+    /// <summary>
+    /// Window messages; REFLECT is added to a notification that a control gets back from its
+    /// parent.
+    /// </summary>
+    public enum W32_WM
+    {
+        ERASEBKGND = 20,
+        NOTIFY = 78,
+        TIMER = 275,
+        REFLECT = 8192,
+    }
 }
