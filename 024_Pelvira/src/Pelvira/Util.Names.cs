@@ -13,11 +13,5 @@ namespace Pelvira
         body = unary.Operand;
       return ((MemberExpression)body).Member.Name;
     }
-
-    /// <summary>Whether a string is null or empty.</summary>
-    public static bool IsEmpty(string value)
-    {
-      return string.IsNullOrEmpty(value);
-    }
   }
 }

@@ -5,7 +5,6 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
-using Multicad.DesignTools;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
@@ -21,6 +20,16 @@ namespace Renlelia.PlacingService
     public static class PlacingService
     {
         private const int iterationLimit = 1000;
+
+        /// <summary>
+        /// Tells the service the classes of a plug-in whose objects host markers (002's ports,
+        /// equipment and traces): the placing rules find those classes by name among the loaded
+        /// assemblies when they are made, so they are made now, with the classes loaded.
+        /// </summary>
+        public static void InitializeExternalTypesForRules(Type[] types)
+        {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(JointRules).TypeHandle);
+        }
 
         /// <summary>
         /// Joints are built for each unordered pair. The reversed order is tried only when the
@@ -107,7 +116,7 @@ namespace Renlelia.PlacingService
                     var markElement = connection.GetElement(templateId);
                     if (markElement == null) continue;
 
-                    entity = markElement.ElementToEntity();
+                    entity = McsDbElementProvider.ElementToEntity(markElement);
                     if (entity == null) continue;
 
                     markers[loadedMarkers.Count - 1] = entity.ID;
@@ -195,7 +204,7 @@ namespace Renlelia.PlacingService
                         var markElement = connection.GetElement(markKvp.Key);
                         if (markElement == null) continue;
 
-                        m_old = markElement.ElementToEntity();
+                        m_old = McsDbElementProvider.ElementToEntity(markElement);
                         if (m_old == null) continue;
                     }
                     // The result is recorded before joints are built, so a marker with no matching

@@ -17,7 +17,7 @@ namespace Pelvira.CustomObjectBase
       SetOverlay("OverlayMode", mode);
     }
 
-    /// <summary>The overlay mode of the object (the one it was made with, until it is set).</summary>
+    /// <summary>The overlay mode of the object (the one it was made with unless set since).</summary>
     public OverlayModeEnum OverlayMode
     {
       get { return (OverlayModeEnum)GetOverlay("OverlayMode", OverlayModeEnum.kNone); }
