@@ -30,65 +30,65 @@ public static partial class Util
 		if (FLE(r1, r2)) return r1; 
 		else return r2;
 	}
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FEQ(this double a, double b)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FEQ(double a, double b)
 	{
 		return FEQ(a, b, 0.0001);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FEQ(this double a, double b, double tol)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FEQ(double a, double b, double tol)
 	{
 		// Inclusive band: FEQ(1, 1.0001) is true, FEQ(1, 1.0002) is false.
 		return a - tol <= b && b <= a + tol  ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FNE(this double a, double b)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FNE(double a, double b)
 	{
 		return !FEQ(a, b) ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FNE(this double a, double b, double tol)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FNE(double a, double b, double tol)
 	{
 		return !FEQ(a, b, tol) ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FGT(this double a, double b)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FGT(double a, double b)
 	{
 		// Strictly beyond the band: FGT(1.0001, 1) is false, FGT(1.0002, 1) is true.
 		return a - 0.0001 > b ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FGT(this double a, double b, double tol)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FGT(double a, double b, double tol)
 	{
 		return a - tol > b ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FGE(this double a, double b)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FGE(double a, double b)
 	{
 		return a >= b - 0.0001 ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FGE(this double a, double b, double tol)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FGE(double a, double b, double tol)
 	{
 		return a >= b - tol ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FLT(this double a, double b)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FLT(double a, double b)
 	{
 		// Defined as the complement of FGE, so FLT and FGE never both hold for one pair.
 		return !FGE(a, b) ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FLT(this double a, double b, double tol)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FLT(double a, double b, double tol)
 	{
 		return !FGE(a, b, tol) ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FLE(this double a, double b)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FLE(double a, double b)
 	{
 		return !FGT(a, b) ? true: false;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)] public static bool FLE(this double a, double b, double tol)
+	[return: MarshalAs(UnmanagedType.U1)] public static bool FLE(double a, double b, double tol)
 	{
 		return !FGT(a, b, tol) ? true: false;
 	}
