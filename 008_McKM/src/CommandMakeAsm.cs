@@ -933,7 +933,7 @@ namespace McKM
 			}
 		}
 
-		public override Pelvira.Units.MeasureCategory UnitCategory { get { return Pelvira.Units.MeasureCategory.None; } }
+		public override Pelvira.Units.MeasureCategory UnitCategory { get { return Pelvira.Units.MeasureCategory.Undefined; } }
 		public override Pelvira.Units.Name UnitName { get { return 0; } }
 
 		public override string Description { get { return string.Empty; } }

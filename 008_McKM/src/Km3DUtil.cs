@@ -67,7 +67,7 @@ namespace McKM
                 defValue = "0";
             else
                 if (!UnitUtils.Lin2Str(defaultValue, out defValue,
-                                       Name.Millimeter, Name.Millimeter, LinearMode.Decimal, 2, LinearSuppressZero.Trailing, DisplayFormat.Short))
+                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.Short))
                 defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             Line3d axis = vDirection.HasValue ? new Line3d(ptStart, vDirection.Value) : null;
@@ -317,7 +317,7 @@ namespace McKM
                 defValue = "0";
             else
                 if (!UnitUtils.Lin2Str(defaultValue, out defValue, 
-                                       Name.Millimeter, Name.Millimeter, LinearMode.Decimal, 2, LinearSuppressZero.Trailing, DisplayFormat.Short))
+                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.Short))
                 defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             InputResult inputResult = input.GetPoint(prompt + " (" + defValue + ")");
@@ -433,7 +433,7 @@ namespace McKM
             if (Util.FEQ(defaultValue, 0.0, KmUtil.dTol))
                 defValue = "0";
             else
-                if (!UnitUtils.Ang2Str(defaultValue, out defValue, 0.0, 0, AngularMode.DecimalDegrees, Name.Degree, 2, AngularSuppressZero.Trailing, DisplayFormat.Short))
+                if (!UnitUtils.Ang2Str(defaultValue, out defValue, 0.0, 0, AngularMode.DecimalDegrees, Name.Degrees, 2, AngularSuppressZero.SuppTrail, DisplayFormat.Short))
                     defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             for(; ; )

@@ -348,7 +348,7 @@ namespace McKM
                             crv,
                             -kdir,
                             length,
-                            BoolOperType.Difference);
+                            BoolOperType.kCut);
                         ++numFeatures;
                     
                 }

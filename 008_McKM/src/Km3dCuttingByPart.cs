@@ -211,7 +211,7 @@ namespace McKM
                 cuttedFragment.TransformBy(cuttedEntityEcsInv);
             }
             solidBody.NextFeatureID = ID; // обязательно - этот ИД будет у фичи где будет первый raw боди из cuttingBody
-            return solidBody.BooleanOperation(cuttingBody, PartFeatureOperation.Cutout);
+            return solidBody.BooleanOperation(cuttingBody, PartFeatureOperation.Cut);
         }
 
         public override bool Edit()

@@ -374,12 +374,12 @@ namespace McKM
 			{
 				cuttedFragment.Clear();
 				cuttedFragment.AppendModelFrom(solidBody);
-				cuttedFragment.Extrude(extrudebales, vect, depth, BoolOperType.Intersect);
+				cuttedFragment.Extrude(extrudebales, vect, depth, BoolOperType.kIntersect);
 			}
 			// The feature ID is set before the subtraction so the new faces are tagged with this
 			// tool.
 			solidBody.NextFeatureID = ID;
-			solidBody.Extrude(extrudebales, vect, depth, BoolOperType.Subtract);
+			solidBody.Extrude(extrudebales, vect, depth, BoolOperType.kCut);
 			solidBody.TransformBy(invEntityTfm.Inverse());
 			return true;
 

@@ -143,7 +143,7 @@ namespace McKM
 
             // Material is removed toward the chosen end: -Z when measuring from the start, +Z when
             // measuring from the end.
-            ParentBody.Extrude(contours, (m_bCsAtStart) ? (-Vector3d.ZAxis) : (Vector3d.ZAxis), len, BoolOperType.Difference);
+            ParentBody.Extrude(contours, (m_bCsAtStart) ? (-Vector3d.ZAxis) : (Vector3d.ZAxis), len, BoolOperType.kCut);
 
             return true;
         }

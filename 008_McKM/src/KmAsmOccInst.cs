@@ -696,8 +696,8 @@ namespace McKM
                     var geoms = obj.Explode();
                     foreach (var geom in geoms)
                     {
-                        geom.TransformBy(localTfm);
-                        geom.TransformBy(stretchTfm);
+                        geom.Transform(localTfm);
+                        geom.Transform(stretchTfm);
                     }
                     explodedGeom.AddRange(geoms);
                 }
@@ -900,7 +900,7 @@ namespace McKM
                 var geomsPntAtObjs = ent.Explode();
                 foreach (var geom in geomsPntAtObjs)
                 {
-                    geom.TransformBy(ecs);
+                    geom.Transform(ecs);
                 }
 
                 for (int i = 0; i < geomsPntAtObjs.Count; ++i)
@@ -1009,7 +1009,7 @@ namespace McKM
 
                         foreach (var gp in geoms)
                         {
-                            gp.TransformBy(ecs);
+                            gp.Transform(ecs);
                         }
 
                         Point3d pointAtParam = Point3d.Origin;
@@ -1651,7 +1651,7 @@ namespace McKM
 
                     foreach (var geom in explGeoms)
                     {
-                        geom.TransformBy(ecs);
+                        geom.Transform(ecs);
 
                         var geomCenter = geom.BndBlock.Center;
 
@@ -1735,7 +1735,7 @@ namespace McKM
                     var entGeoms = ent.Explode();
                     foreach (var geom in entGeoms)
                     {
-                        geom.TransformBy(offset);
+                        geom.Transform(offset);
                     }
                     geoms.AddRange(entGeoms);
                 }
@@ -2088,7 +2088,7 @@ namespace McKM
             if (id != this.ID)
                 foreach (var geom in geoms)
                 {
-                    geom.TransformBy(toDcs);
+                    geom.Transform(toDcs);
                 }
 
             McCutter cutter = new McCutter();
@@ -2250,7 +2250,7 @@ namespace McKM
                 if (!McObjectManager.Add2Document(mnp.DbEntity))
                     return;
 
-                mnp.Arrow = Arrows.NoArrows;
+                mnp.Arrow = Arrows.None;
 
                 noteEnt = mnp;
             }
@@ -2520,7 +2520,7 @@ namespace McKM
                                     srcNote.Leader.AddSegment(origPntObj, targetTextPnt);
                                 }
 
-                                srcNote.Arrow = Arrows.NoArrows;
+                                srcNote.Arrow = Arrows.None;
 
                                 if (!McObjectManager.Add2Document(srcNote.DbEntity))
                                 {

@@ -571,7 +571,7 @@ namespace McKM
 					origin = DbEntity.GetPointAtParam(mcGeomParam);
 				}
 				Point3d end = origin + new Vector3d(0.0, 10.0 * scale, 0.0);
-				resNote.Arrow = Arrows.AE_NO_ARROW;
+				resNote.Arrow = Arrows.None;
 				resNote.DbEntity.Scale = scale;
 				resNote.End = end;
 				resNote.Start = origin;
@@ -603,7 +603,7 @@ namespace McKM
 			}
 			double scale = McObjectManager.CurrentStyle.Scale;
 			McNotePosition mcNotePosition = new McNotePosition();
-			mcNotePosition.Arrow = Arrows.AE_NO_ARROW;
+			mcNotePosition.Arrow = Arrows.None;
 			mcNotePosition.DbEntity.Scale = scale;
 			string propertyName = "String1";
 			new RichText(mcNotePosition.DbEntity.ObjectProperties.GetValueEx(propertyName, "").ToString()).InsertReference(this, strPropName, propertyName, mcNotePosition);

@@ -482,7 +482,7 @@ namespace McKM
       }
 
       var hex = new Mc3D.SolidBody(true);
-      hex.Extrude(pl3d, -Vector3d.ZAxis, rHeight, BoolOperType.BoolAdd);
+      hex.Extrude(pl3d, -Vector3d.ZAxis, rHeight, BoolOperType.kJoin);
 
       return hex;
     }
@@ -491,7 +491,7 @@ namespace McKM
     {
       var originalBody = new Mc3D.SolidBody(true);
       var arc = new CircArc3d(new Point3d(0, 0, rHeight * 0.5), Vector3d.ZAxis, rRadius);
-      originalBody.Extrude(arc, -Vector3d.ZAxis, rHeight, BoolOperType.BoolAdd);
+      originalBody.Extrude(arc, -Vector3d.ZAxis, rHeight, BoolOperType.kJoin);
       return originalBody;
     }
 
@@ -499,10 +499,10 @@ namespace McKM
     {
       var arc = new CircArc3d(ptOrigin, Vector3d.ZAxis, rRadius);
       var chamferForm = new Mc3D.SolidBody(true);
-      chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.BoolAdd);
+      chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.kJoin);
       // The second extrusion is tapered at the given angle and subtracted, leaving a ring-shaped
       // cone that cuts a 45 degree chamfer.
-      chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.BoolSubtract, Pelvira.Util.AtoR(rAngleDeg));
+      chamferForm.Extrude(arc, Vector3d.ZAxis, rHeight, BoolOperType.kCut, Pelvira.Util.AtoR(rAngleDeg));
       return chamferForm;
     }
 
@@ -512,7 +512,7 @@ namespace McKM
       // The hole is clamped to the outer radius so the subtraction never exceeds the washer.
       rInnerRadius = Math.Min(rInnerRadius, rOuterRadius);
       var arc = new CircArc3d(new Point3d(0, 0, rHeight * 0.5), Vector3d.ZAxis, rInnerRadius);
-      washer.Extrude(arc, -Vector3d.ZAxis, rHeight, BoolOperType.BoolSubtract);
+      washer.Extrude(arc, -Vector3d.ZAxis, rHeight, BoolOperType.kCut);
       return washer;
     }
 
@@ -527,19 +527,19 @@ namespace McKM
       rInnerRadius = Math.Min(rInnerRadius, rInscribeRadius);
       double h2 = rHeight * 0.5;
       var arc = new CircArc3d(new Point3d(0, 0, h2), Vector3d.ZAxis, rInnerRadius);
-      nut.Extrude(arc, -Vector3d.ZAxis, rHeight, BoolOperType.BoolSubtract);
+      nut.Extrude(arc, -Vector3d.ZAxis, rHeight, BoolOperType.kCut);
 
       if (rTopChamfer.FGT(0.0))
       {
         var chamfer = CreateRoundChamferForm(new Point3d(0, 0, h2 - rTopChamfer), rOuterRadius, rTopChamfer, 45.0);
-        nut.BooleanOperation(chamfer, PartFeatureOperation.BoolSubtract);
+        nut.BooleanOperation(chamfer, PartFeatureOperation.Cut);
       }
 
       if (rBottomChamfer.FGT(0.0))
       {
         // A negative height extrudes the bottom chamfer downward, mirroring the top one.
         var chamfer = CreateRoundChamferForm(new Point3d(0, 0, -(h2 - rBottomChamfer)), rOuterRadius, -rBottomChamfer, 45.0);
-        nut.BooleanOperation(chamfer, PartFeatureOperation.BoolSubtract);
+        nut.BooleanOperation(chamfer, PartFeatureOperation.Cut);
       }
 
       return nut;
@@ -587,13 +587,13 @@ namespace McKM
       if (rHeadChamfer.FGT(0.0))
       {
         var chamfer = CreateRoundChamferForm(new Point3d(0, 0, rHeadHeight - rHeadChamfer), rHeadRadius, rHeadChamfer, 45.0);
-        head.BooleanOperation(chamfer, PartFeatureOperation.BoolSubtract);
+        head.BooleanOperation(chamfer, PartFeatureOperation.Cut);
       }
 
       if (rThreadChamfer.FGT(0.0))
       {
         var chamfer = CreateRoundChamferForm(new Point3d(0, 0, -(rThreadHeight - rThreadChamfer)), rThreadRadius, -rThreadChamfer, 45.0);
-        head.BooleanOperation(chamfer, PartFeatureOperation.BoolSubtract);
+        head.BooleanOperation(chamfer, PartFeatureOperation.Cut);
       }
 
       return head;

@@ -47,14 +47,14 @@ namespace McKM
 			if (num < table.Rows.Count && num > 0 && table.Columns.Count > 0)
 			{
 				Cell cell = table[num, 0];
-				int borderLineweight = cell.GetBorderLineweight(BorderTypesEnum.cBorderLeft);
-				int borderLineweight2 = cell.GetBorderLineweight(BorderTypesEnum.cBorderRight);
-				int borderLineweight3 = cell.GetBorderLineweight(BorderTypesEnum.cBorderBottom);
-				int borderLineweight4 = cell.GetBorderLineweight(BorderTypesEnum.cBorderTop);
-				maBorders.Add(BorderTypesEnum.cBorderLeft, borderLineweight);
-				maBorders.Add(BorderTypesEnum.cBorderRight, borderLineweight2);
-				maBorders.Add(BorderTypesEnum.cBorderBottom, borderLineweight3);
-				maBorders.Add(BorderTypesEnum.cBorderTop, borderLineweight4);
+				int borderLineweight = cell.GetBorderLineweight(BorderTypesEnum.Left);
+				int borderLineweight2 = cell.GetBorderLineweight(BorderTypesEnum.Right);
+				int borderLineweight3 = cell.GetBorderLineweight(BorderTypesEnum.Bottom);
+				int borderLineweight4 = cell.GetBorderLineweight(BorderTypesEnum.Top);
+				maBorders.Add(BorderTypesEnum.Left, borderLineweight);
+				maBorders.Add(BorderTypesEnum.Right, borderLineweight2);
+				maBorders.Add(BorderTypesEnum.Bottom, borderLineweight3);
+				maBorders.Add(BorderTypesEnum.Top, borderLineweight4);
 			}
 		}
 
@@ -259,25 +259,25 @@ namespace McKM
 					BorderTypesEnum borderTypesEnum = BorderTypesEnum.cBorderNone;
 					if (i == 0)
 					{
-						borderTypesEnum |= BorderTypesEnum.cBorderBottom;
+						borderTypesEnum |= BorderTypesEnum.Bottom;
 					}
 					if (i != 1)
 					{
 						if (i >= 2)
 						{
-							borderTypesEnum |= BorderTypesEnum.cBorderRight | BorderTypesEnum.cBorderLeft;
+							borderTypesEnum |= BorderTypesEnum.Right | BorderTypesEnum.Left;
 						}
 						if (i >= 2 && i < nSizeCaption)
 						{
-							borderTypesEnum |= BorderTypesEnum.cBorderBottom | BorderTypesEnum.cBorderTop;
+							borderTypesEnum |= BorderTypesEnum.Bottom | BorderTypesEnum.Top;
 						}
 						if (i == nSizeCaption)
 						{
-							borderTypesEnum |= BorderTypesEnum.cBorderTop;
+							borderTypesEnum |= BorderTypesEnum.Top;
 						}
 						if (i == count - 1)
 						{
-							borderTypesEnum |= BorderTypesEnum.cBorderBottom;
+							borderTypesEnum |= BorderTypesEnum.Bottom;
 						}
 						int num2 = count2 - 1;
 						for (int j = 0; j <= num2; j++)
@@ -299,7 +299,7 @@ namespace McKM
 			int count = m_Table.Rows.Count;
 			int count2 = m_Table.Columns.Count;
 			BorderTypesEnum borderTypesEnum2 = BorderTypesEnum.cBorderNone;
-			borderTypesEnum2 |= BorderTypesEnum.cBorderRight | BorderTypesEnum.cBorderLeft | BorderTypesEnum.cBorderTop | BorderTypesEnum.cBorderBottom;
+			borderTypesEnum2 |= BorderTypesEnum.Right | BorderTypesEnum.Left | BorderTypesEnum.Top | BorderTypesEnum.Bottom;
 			checked
 			{
 				int num = count - 1;
@@ -311,7 +311,7 @@ namespace McKM
 						if (i == 0)
 						{
 							borderType = BorderTypesEnum.cBorderNone;
-							borderType |= BorderTypesEnum.cBorderBottom;
+							borderType |= BorderTypesEnum.Bottom;
 						}
 						else
 						{

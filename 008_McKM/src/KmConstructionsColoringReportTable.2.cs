@@ -562,8 +562,8 @@ namespace McKM
 						// элементы центруются по горизонтали и по вертикали
 						for (int i = 0; i < nColumns; i++)
 						{
-							m_Table[nRow, i].VerticalTextAlign = VertTextAlign.vtaCenter;
-							m_Table[nRow, i].HorizontalTextAlign = HorizTextAlign.htaCenter;
+							m_Table[nRow, i].VerticalTextAlign = VertTextAlign.Center;
+							m_Table[nRow, i].HorizontalTextAlign = HorizTextAlign.Center;
 						}
 						m_Table[nRow, 2].Value = elem.msElementType;
 						m_Table[nRow, 3].Value = elem.msSectionType.ToString();
@@ -586,8 +586,8 @@ namespace McKM
 				m_Table.Merge(rectTotal);
 
 				m_Table[nRow, 0].Value = McKM.Resources.Strings.Tbl_InTotal;
-				m_Table[nRow, 0].HorizontalTextAlign = HorizTextAlign.htaRight;
-				m_Table[nRow, 0].VerticalTextAlign = VertTextAlign.vtaCenter;
+				m_Table[nRow, 0].HorizontalTextAlign = HorizTextAlign.Right;
+				m_Table[nRow, 0].VerticalTextAlign = VertTextAlign.Center;
 
 				dTotalArea = Math.Round(dTotalArea, mnCountValuesAfterPoint);
 

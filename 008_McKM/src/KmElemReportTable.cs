@@ -437,7 +437,7 @@ namespace McKM
 					}
 
 					m_Table.DefaultCell.HorizontalTextAlign = HorizTextAlign.Center;
-					m_Table.DefaultCell.VerticalTextAlign = VertTextAlign.Middle;
+					m_Table.DefaultCell.VerticalTextAlign = VertTextAlign.Center;
 					m_Table.DefaultCell.HorzFits = HorizontalFitsEnum.FitBest;
 				}
 				SetTitleCell(m_Table,activegroup.StatementName);

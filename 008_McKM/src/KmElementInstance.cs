@@ -1434,7 +1434,7 @@ namespace McKM
                 if (stdPartSolidBody != null)
                 {
                     stdPartSolidBody = stdPartSolidBody.CloneAndPurgeHistory();
-                    solidBody.BooleanOperation(stdPartSolidBody, PartFeatureOperation.Unite);
+                    solidBody.BooleanOperation(stdPartSolidBody, PartFeatureOperation.Join);
 
                     return true;
                 }

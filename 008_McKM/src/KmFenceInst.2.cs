@@ -1099,11 +1099,11 @@ namespace McKM
             //Плотность стали равно 7850 кг/м3
             double m_density = 7850;
             DocumentDefaults unitsInfo = new DocumentDefaultsImpl();
-            var documentLengthUnits = unitsInfo.getUnitName(MeasureCategory.LENGTH);
+            var documentLengthUnits = unitsInfo.getUnitName(MeasureCategory.Linear);
             // This is the factor from the document length unit to metres. With millimetre
             // documents it is 0.001, so a 3000 × 140 board gives 3 × 0.14 × 7850 = 3297 before the
             // thickness is applied.
-            var lengthConv = UnitUtils.GetUnitFactor(MeasureCategory.LENGTH, documentLengthUnits, Name.METER);
+            var lengthConv = UnitUtils.GetUnitFactor(MeasureCategory.Linear, documentLengthUnits, Name.Meters);
             dRes = u_Height * lengthConv * (u_Width * lengthConv) * m_density;
 
             // в случае плиты есть особенность с массой (MAVG-734)

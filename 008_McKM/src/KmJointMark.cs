@@ -951,10 +951,10 @@ namespace McKM
 			//area for note area
 			TextGeom numberDraw = new TextGeom();
 			numberDraw.Text = DesignationJoint;
-			numberDraw.VertAlign = VertTextAlign.Middle;
+			numberDraw.VertAlign = VertTextAlign.Center;
 			numberDraw.Origin = basePt;
 			numberDraw.Height = m_textSize * DbEntity.Scale;
-			numberDraw.HorizAlign = HorizTextAlign.Middle;
+			numberDraw.HorizAlign = HorizTextAlign.Center;
 
 			dc.DrawText(numberDraw);
 		}

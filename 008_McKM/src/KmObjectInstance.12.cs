@@ -926,7 +926,7 @@ namespace McKM
             if (sb != null)
               BuildSolidBody(sb);
             else
-              McContext.DebugOutputMessage("ObjIst.OnEdit, lost SolidBody", McContext.DebugMessageTypeEnum.kError);
+              McContext.DebugOutputMessage("ObjIst.OnEdit, lost SolidBody", McContext.DebugMessageTypeEnum.Error);
           }
 
           bIsGraphicalPartChanged = true;

@@ -16,7 +16,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		// profile's points remain.
 		if (KMCommands.IsAssocBindAxisOfProfileCommand)
 			osnapPoints.Clear();
-		else if (osnapMode == OsnapMode.Nearest && Is3d)
+		else if (osnapMode == OsnapMode.Near && Is3d)
 			return false;
 
 		var vi = HostViewInst;
@@ -29,7 +29,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 				case OsnapMode.Insertion:
 					osnapPoints.Add(GetStart());
 					return true;
-				case OsnapMode.Endpoint:
+				case OsnapMode.EndPoint:
 					if (this.GetSchematicInstanceDrawType() != KmObject.KmSchematicDrawType.kLine)
 						return false;
 
@@ -53,7 +53,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 
 		switch (osnapMode)
 		{
-			case OsnapMode.Endpoint:
+			case OsnapMode.EndPoint:
 			case OsnapMode.Node:
 				osnapPoints.Add(GetStart());
 
@@ -63,12 +63,12 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 					osnapPoints.Add(GetEnd());
 
 				return true;
-			case OsnapMode.Midpoint:
+			case OsnapMode.MiddlePoint:
 				if (!(isPerpToView() && !Is3d))
 					osnapPoints.Add((GetStart() + GetEnd().GetAsVector()) / 2.0);
 
 				return true;
-			case OsnapMode.Nearest:
+			case OsnapMode.Near:
 				if (!Is3d && isPerpToView())
 				{
 					osnapPoints.Add(GetStart());

@@ -179,7 +179,7 @@ namespace McKM
 				// Text height is a number of screen pixels, converted to model units at the graph
 				// point, so the label keeps the same on-screen size at any zoom.
 				node.Height = 10 * dSizeAtPoint;
-				node.HorizAlign = HorizTextAlign.Centered;
+				node.HorizAlign = HorizTextAlign.Center;
 				node.MaskBackground = true;
 				node.AlignedToCamera = true;
 				// HideAll clears the previous drag feedback first, so only the newest label and
@@ -431,7 +431,7 @@ namespace McKM
 
 			node.Height = 15 * dSizeAtPoint;
 			node.Origin = ptMid;
-			node.HorizAlign = HorizTextAlign.Centered;
+			node.HorizAlign = HorizTextAlign.Center;
 			node.MaskBackground = true;
 			node.AlignedToCamera = true;
 

@@ -121,9 +121,9 @@ namespace McKM
                     // along the path.
                     if ((pathForExtrude.Segments.Count == 1) && !pathForExtrude.Segments.HasSplines() && !ProfileWithBendByXOrY)
                         sbInput.Extrude(secGeomPart, Vector3d.ZAxis, (rLength + rLengthExtend),
-                            BoolOperType.Join);
+                            BoolOperType.kJoin);
                     else
-                        sbInput.ExtrudeAlongPath(secGeomPart, pathForExtrude, BoolOperType.Join);
+                        sbInput.ExtrudeAlongPath(secGeomPart, pathForExtrude, BoolOperType.kJoin);
                     Matrix3d tfmFinal		= tfm;
                     // The schematic turn angle is applied after the extrusion, around Z through
                     // the origin, on top of tfm.

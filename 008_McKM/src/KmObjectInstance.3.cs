@@ -592,7 +592,7 @@ namespace McKM
       m_dPerimeterSection = -1;
       // The tag is peeked so a stream without the perimeter double is handled by computing the
       // perimeter instead.
-      if (S.GetCurrentTagType() == McStream.TagType.kDouble && minor > 6)
+      if (S.GetCurrentTagType() == McStream.TagType.Double && minor > 6)
       {
         if (!S.GetDouble(out m_dPerimeterSection))
           return hresult.e_Fail;

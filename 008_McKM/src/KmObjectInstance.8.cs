@@ -986,7 +986,7 @@ namespace McKM
             pline1.SetClosed(true);
 
             Hatch hatch = new Hatch(new List<Polyline3d>() { pline1 }, "SOLID"
-                , 0, 0, false, HatchStyle.kNormal, PatternType.kUserDefined, 1);
+                , 0, 0, false, HatchStyle.Normal, PatternType.UserDefined, 1);
             EntityGeometry pnt1Geom = hatch;
             pnt1Geom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
             return pnt1Geom;

@@ -1076,7 +1076,7 @@ namespace McKM
           // A clone with history purged is used, so the union does not change the source element's
           // body.
           sb = sb.CloneAndPurgeHistory();
-          solidBody.BooleanOperation(sb, PartFeatureOperation.kUnion);
+          solidBody.BooleanOperation(sb, PartFeatureOperation.Join);
           return true;
         }
       }

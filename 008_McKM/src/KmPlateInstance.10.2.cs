@@ -308,7 +308,7 @@ namespace McKM
       // The height is given in screen pixels converted to model units, so the label keeps the same
       // size on screen at any zoom.
       text.Height = 10 * dPixSz;
-      text.HorizAlign = HorizTextAlign.TextAlignCenter;
+      text.HorizAlign = HorizTextAlign.Center;
       text.MaskBackground = true;
       text.AlignedToCamera = true;
       m_TG.Show(text);

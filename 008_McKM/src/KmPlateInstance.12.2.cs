@@ -491,7 +491,7 @@ namespace McKM
             solidBody.NextFeatureID = m_3dImpl.ModelID;
             // Curved plates are extruded by Width, and flat plates by Thickness.
             double height = (m_contourType == KmPlate.ContourType.Curved) ? Width : Thickness;
-            bool res = solidBody.Extrude(geoCountour, Vector3d.ZAxis, height, BoolOperType.Union);
+            bool res = solidBody.Extrude(geoCountour, Vector3d.ZAxis, height, BoolOperType.kJoin);
             
             // Cuts are applied after the extrusion, because they act on the finished solid.
             if (m_3dCuttingService != null)

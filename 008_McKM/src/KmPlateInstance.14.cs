@@ -517,10 +517,10 @@ namespace McKM
                     //рассчитываем исходя из плотности и размеров пластины (в стандартных единицах)
                     //Настройки единиц измерения документа
                     DocumentDefaults documentDefaults = new DocumentDefaultsImpl();
-                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Length);
+                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Linear);
                     // Factor from document length units to metres, so that with a density in kg/m3
                     // the mass comes out in kg.
-                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Length, unitName, Pelvira.Units.Name.Meter);
+                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Linear, unitName, Pelvira.Units.Name.Meters);
 
                     m_rMass = Length * fLenFactor * Width * fLenFactor * m_rDensityM;
                     // For these two standards the thickness is not multiplied in, so the mass is
@@ -576,10 +576,10 @@ namespace McKM
 
                     //Настройки единиц измерения документа
                     DocumentDefaults documentDefaults = new DocumentDefaultsImpl();
-                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Area);
+                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Areal);
                     // Conversion uses the Area category, so the factor already applies to square
                     // units.
-                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Area, unitName, Pelvira.Units.Name.Meter);
+                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Areal, unitName, Pelvira.Units.Name.Meters);
 
                     m_rArea *= fLenFactor;
                 }

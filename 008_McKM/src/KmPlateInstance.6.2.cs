@@ -312,10 +312,10 @@ namespace McKM
         {
             //Calc area
             double dArea = CalculateArea();
-            Name unitName = new DocumentDefaultsImpl().getUnitName(MeasureCategory.kMcTypeArea);
+            Name unitName = new DocumentDefaultsImpl().getUnitName(MeasureCategory.Areal);
             // Converts the area from the document's area unit to a fixed target unit so it can be
             // compared with the stored area.
-            double dFactor = UnitUtils.GetUnitFactor(MeasureCategory.kMcTypeArea, unitName, (Name)6);
+            double dFactor = UnitUtils.GetUnitFactor(MeasureCategory.Areal, unitName, (Name)6);
             dArea = dArea * dFactor;
             // A change of the stored area clears the cached area and mass; for a rectangular
             // contour the method stops here and length, width and designation are left as they

@@ -713,7 +713,7 @@ namespace McKM
                     tg.Text = Math.Round(dRadius, 2).ToString();
                     tg.Origin = lineSeg.MidPoint;
                     tg.Height = 10 * px;
-                    tg.HorizAlign = HorizTextAlign.matCenter;
+                    tg.HorizAlign = HorizTextAlign.Center;
                     tg.MaskBackground = true;
                     tg.AlignedToCamera = true;
                     m_TG.Show(tg);

@@ -1718,7 +1718,7 @@ namespace McKM
 			catch
 			{
 				McContext.DebugOutputMessage("Crash in KmUtil.ObjToDouble",
-										   McContext.DebugMessageTypeEnum.kCritical);
+										   McContext.DebugMessageTypeEnum.Error);
 			}
 
 			return (false);
@@ -1856,13 +1856,13 @@ namespace McKM
 		//--------
         public static void DbgMsg(string message)
         {
-            McContext.DebugOutputMessage(message, McContext.DebugMessageTypeEnum.kInformation, true);
+            McContext.DebugOutputMessage(message, McContext.DebugMessageTypeEnum.Simple, true);
         }
 
 		//--------
 		public static void DbgMsgSeparator()
 		{
-			McContext.DebugOutputMessage("_IDB_SEPARATOR", McContext.DebugMessageTypeEnum.kInformation, true);		//для вывода разделителей в сообщениях
+			McContext.DebugOutputMessage("_IDB_SEPARATOR", McContext.DebugMessageTypeEnum.Simple, true);		//для вывода разделителей в сообщениях
 		}
 
 		/// <summary>
@@ -1959,7 +1959,7 @@ namespace McKM
 		{
 			string callerMethod = GetFormattedCallerMethodName(1 /*!*/);
 
-			McContext.DebugOutputMessage("[ERR]: " + callerMethod + message, McContext.DebugMessageTypeEnum.kCritical, true);
+			McContext.DebugOutputMessage("[ERR]: " + callerMethod + message, McContext.DebugMessageTypeEnum.Error, true);
 		}
 
 		//---------
@@ -1967,7 +1967,7 @@ namespace McKM
 		{
 			string callerMethod = GetFormattedCallerMethodName(1 /*!*/);
 
-			McContext.DebugOutputMessage("[WARN]: " + callerMethod + message, McContext.DebugMessageTypeEnum.kWarning, true);
+			McContext.DebugOutputMessage("[WARN]: " + callerMethod + message, McContext.DebugMessageTypeEnum.Warning, true);
 		}
 		#endregion
 

@@ -94,13 +94,13 @@ namespace McKM
                 strDirType = Resources.Strings.ViewDirTop;
             else if (viewDir == ViewDirection.Down)
                 strDirType = Resources.Strings.ViewDirBottom;
-            else if (viewDir == ViewDirection.TopLeftIsometric)
+            else if (viewDir == ViewDirection.IsoTopLeft)
                 strDirType = Resources.Strings.PVTopLeftIsometric;
-            else if (viewDir == ViewDirection.BottomLeftIsometric)
+            else if (viewDir == ViewDirection.IsoBottomLeft)
                 strDirType = Resources.Strings.PVBottomLeftIsometric;
-            else if (viewDir == ViewDirection.TopRightIsometric)
+            else if (viewDir == ViewDirection.IsoTopRight)
                 strDirType = Resources.Strings.PVTopRightIsometric;
-            else if (viewDir == ViewDirection.BottomRightIsometric)
+            else if (viewDir == ViewDirection.IsoBottomRight)
                 strDirType = Resources.Strings.PVBottomRightIsometric;
             else
                 return false;

@@ -170,7 +170,7 @@ namespace McKM
             // The int just read is the size of the epilogue; seeking from the end by that amount
             // jumps past any fields this reader does not know, so later fields are read from a
             // fixed position regardless of what precedes them.
-            S.Seek(McStream.SeekMode.eEnd, nType);
+            S.Seek(McStream.SeekMode.End, nType);
             // Далее: идут другие параметры. Можно пропускать их чтение. Выше был считан Эпилог - состоящий из размера всех фрагментов
             // этого объекта
             // 29.08.2012

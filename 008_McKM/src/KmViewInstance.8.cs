@@ -555,8 +555,8 @@ namespace McKM
 			Matrix3d translateMatrix = Matrix3d.Displacement(destinationBasePoint - sourceBasePoint);
 			grid.DbEntity.Transform(translateMatrix);
 
-			var xGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKindX);
-			var yGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKindY);
+			var xGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_X);
+			var yGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_Y);
 			xGrMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
 			yGrMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
 			Matrix3d rotaateMatrix1 = Matrix3d.Identity;
@@ -602,9 +602,9 @@ namespace McKM
 			// Axes running along the view direction collapse to points in the projection, so that
 			// whole family is removed.
 			if (ocsYAxis.IsParallelTo(viewCubeDir))
-				remMethods = grid.getAxisMethods(AxisGridKind.AxisGridKindY);
+				remMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_Y);
 			else if (ocsXAxis.IsParallelTo(viewCubeDir))
-				remMethods = grid.getAxisMethods(AxisGridKind.AxisGridKindX);
+				remMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_X);
 			if (remMethods != null)
 			{
 				remMethods.RemoveAll();
@@ -619,8 +619,8 @@ namespace McKM
 			var clonePolyLine = contour_lcs.Clone() as Polyline3d;
 			BoundBlock lcsBoundBlockOfContour =
 				((clonePolyLine.TransformBy(lcsTransformation)) as Polyline3d).boundBlock();
-			var xMethods = grid.getAxisMethods(AxisGridKind.AxisGridKindX);
-			var yMethods = grid.getAxisMethods(AxisGridKind.AxisGridKindY);
+			var xMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_X);
+			var yMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_Y);
 			List<string> delKeys = new List<string>();
 			List<McBasicAxis> lst = new List<McBasicAxis>();
 			for (uint i = 0; i < xMethods.Count; i++)

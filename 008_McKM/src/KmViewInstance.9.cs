@@ -748,12 +748,12 @@ namespace McKM
             {
                 case ViewDirection.Front:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Front;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewFront;
                         break;
                     }
                 case ViewDirection.Back:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Back;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewBack;
                         break;
                     }
                 // The view directions are paired with their mirrored drawing directions: Left goes
@@ -761,12 +761,12 @@ namespace McKM
                 // not listed maps to Undefined.
                 case ViewDirection.Left:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Right;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewRight;
                         break;
                     }
                 case ViewDirection.Right:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Left;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewLeft;
                         break;
                     }
                 case ViewDirection.LeftAxonometic:
@@ -776,12 +776,12 @@ namespace McKM
                     }
                 case ViewDirection.Top:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Bottom;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewBottom;
                         break;
                     }
                 case ViewDirection.Bottom:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Top;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewTop;
                         break;
                     }
                 case ViewDirection.RightAxonometic:

@@ -136,7 +136,7 @@ namespace McKM {
                     obj.GetType().FullName;
 
                 McContext.DebugOutputMessage("Unable to get CM-view: Wrong object type \"" + clsName + "\"",
-                    McContext.DebugMessageTypeEnum.Other);
+                    McContext.DebugMessageTypeEnum.Simple);
 
                 return null;
             }

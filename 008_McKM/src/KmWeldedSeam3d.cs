@@ -459,7 +459,7 @@ namespace McKM
                     var circArc = new CircArc3d(curve.EvalPoint(interval.Lower, 1, ref vectorList), vectorList[0], 1.5 * 2);
 
                     var arcEntityGeometryCollection = new List<EntityGeometry>() { new EntityGeometry(circArc) };
-                    if (!solidBody.ExtrudeAlongPath(arcEntityGeometryCollection, curve, BoolOperType.eOpUnite))
+                    if (!solidBody.ExtrudeAlongPath(arcEntityGeometryCollection, curve, BoolOperType.kJoin))
                     {
                         return false;
                     }
@@ -679,7 +679,7 @@ namespace McKM
 
                     var crossSectionEntityGeometry = new List<EntityGeometry>() { new EntityGeometry(crossSection) };
 
-                    if (!solidBody.ExtrudeAlongPath(crossSectionEntityGeometry, weldPath.path, BoolOperType.eOpUnite))
+                    if (!solidBody.ExtrudeAlongPath(crossSectionEntityGeometry, weldPath.path, BoolOperType.kJoin))
                     {
                         return false;
                     }

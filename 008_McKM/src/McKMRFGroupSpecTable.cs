@@ -193,7 +193,7 @@ namespace McKM
       {
         m_Table.Rows.Copy(m_Table.Rows.Count - 1);
         foreach (var cell in m_Table.Rows.Last().Cells)
-          cell.SetBorderLineweight(BorderTypesEnum.Horiz, 1);
+          cell.SetBorderLineweight(BorderTypesEnum.Horizontal, 1);
       }
 
       double massLetter = 0;
@@ -210,7 +210,7 @@ namespace McKM
         // Zero or negative unit mass is shown as a dash and left out of the mark total.
         if (Util.FLE(element.m_massDetail, 0))
         {
-          m_Table[iRow, 4].Type = CellFormatEnum.Text;
+          m_Table[iRow, 4].Type = CellFormatEnum.String;
           m_Table[iRow, 4].Value = "-";
         }
         else

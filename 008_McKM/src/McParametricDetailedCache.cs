@@ -527,7 +527,7 @@ namespace McKM
           var curType = S.GetCurrentTagType();
           switch (curType)
           {
-            case McStream.TagType.Float64:
+            case McStream.TagType.Double:
               {
                 double varValue;
                 S.GetDouble(out varValue);
@@ -542,7 +542,7 @@ namespace McKM
                 m_params.Add(varName, varValue);
               }
               break;
-            case McStream.TagType.I32:
+            case McStream.TagType.Int:
               {
                 S.GetInt(out rescode);
                 m_params.Add(varName, rescode);

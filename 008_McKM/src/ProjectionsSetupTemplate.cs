@@ -219,7 +219,7 @@ namespace McKM
 			}
 			for (int i = 0; i < isIncludeKeyPairCount; ++i)
 			{
-				ViewDirection viewDir = ViewDirection.Default;
+				ViewDirection viewDir = ViewDirection.Current;
 				if (!stream.GetEnumerable(out viewDir))
 				{
 					return hresult.e_Fail;

@@ -1108,7 +1108,7 @@ namespace McKM
             SetContours(oldArea.AreaContours);
             SetStartDistribPoint(oldArea.StartPoint);
 
-            var calcMode = oldArea.CalculationMode == CalculationModes.ByRunningMetres ?
+            var calcMode = oldArea.CalculationMode == CalculationModes.byRunningMeters ?
                 RfCalculationMode.ByRunningMeters : RfCalculationMode.BySeparatePosition;
 
             SetShowReinfBorder(oldArea.IsContourShown);

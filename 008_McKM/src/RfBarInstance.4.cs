@@ -663,7 +663,7 @@ namespace McKM
 
             double scale = DbEntity.Scale;
             McNotePosition note = new McNotePosition();
-            note.Arrow = Arrows.NoArrow;
+            note.Arrow = Arrows.None;
             note.DbEntity.Scale = scale;
             Matrix3d ecs;
             GetECS(out ecs);

@@ -57,8 +57,8 @@ namespace McKM
 				McLinearDimension linearDimension = new McLinearDimension();
 				// Arrows, extension and dimension lines are hidden so only the length text remains
 				// near the segment.
-				linearDimension.DimensionStyle.SetArrowType(0, Arrows.Empty);
-				linearDimension.DimensionStyle.SetArrowType(1, Arrows.Empty);
+				linearDimension.DimensionStyle.SetArrowType(0, Arrows.None);
+				linearDimension.DimensionStyle.SetArrowType(1, Arrows.None);
 				linearDimension.DimensionStyle.SetExtensionLineVisible(0, false);
 				linearDimension.DimensionStyle.SetExtensionLineVisible(1, false);
 				linearDimension.DimensionStyle.SetDimensionLineVisible(0, false);

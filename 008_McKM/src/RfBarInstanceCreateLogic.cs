@@ -550,7 +550,7 @@ namespace McKM
         }
         public override bool OnGetOsnapPoints(OsnapMode osnapMode, Point3d pickPoint, Point3d lastPoint, List<Point3d> osnapPoints)
         {
-            if (osnapMode == OsnapMode.End)
+            if (osnapMode == OsnapMode.EndPoint)
             {
                 if (Projection == RfProjectionView.Front)
                 {

@@ -252,7 +252,7 @@ namespace McKM {
 					return;
 
 				McRange range = new McRange();
-				range.ArrowType = Arrows.Empty;
+				range.ArrowType = Arrows.None;
 				m_distribution.DbEntity.Document.AddObject(range.DbEntity);
 				m_rangeObjectId = range.ID;
 				range.DbEntity.AddReactor(m_distribution.ID, true);

@@ -18,7 +18,7 @@ namespace McKM
         private readonly string m_name;
         private readonly string m_category;
         private string          m_displayName;
-        private MeasureCategory m_unitCategory = MeasureCategory.none;
+        private MeasureCategory m_unitCategory = MeasureCategory.Undefined;
         private Name            m_unitName = Pelvira.Units.Name.empty;
         private ExAttributesProperties m_extAttributes = ExAttributesProperties.visibleInDclAndPsObject;
         private bool m_isReadOnly = false;

@@ -780,12 +780,12 @@ namespace McKM
 				// this reason.
 				if (Util.FLE(elem.m_mass, 0.0))
 				{
-					m_Table[iRow, 4].Type = CellFormatEnum.Text;
+					m_Table[iRow, 4].Type = CellFormatEnum.String;
 					m_Table[iRow, 4].Value = "-";
 				}
 				else
 				{
-					m_Table[iRow, 4].Precision = CellPrecisionEnum.CELL_PRECISION_AUTO;
+					m_Table[iRow, 4].Precision = CellPrecisionEnum.Auto;
 					m_Table[iRow, 4].Value = elem.m_mass.ToString();
 				}
 

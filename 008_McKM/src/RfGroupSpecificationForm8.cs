@@ -392,9 +392,9 @@ namespace McKM
 
         var desc = entry.m_eltDescriptions[0];
         m_Table[iRow, 0].Value = desc.m_position;
-        m_Table[iRow, 0].HorizontalTextAlign = HorizTextAlign.HorizTextCenter;
+        m_Table[iRow, 0].HorizontalTextAlign = HorizTextAlign.Center;
         m_Table[iRow, 1].Value = desc.m_designation;
-        m_Table[iRow, 1].HorizontalTextAlign = HorizTextAlign.HorizTextCenter;
+        m_Table[iRow, 1].HorizontalTextAlign = HorizTextAlign.Center;
         m_Table[iRow, 2].Value = desc.m_denomination;
 
         double totalGroupCount = 0;
@@ -407,7 +407,7 @@ namespace McKM
 
           var cell = m_Table[iRow, 3 + i];
           cell.Value = count.ToString();
-          cell.HorizontalTextAlign = HorizTextAlign.HorizTextCenter;
+          cell.HorizontalTextAlign = HorizTextAlign.Center;
 
           // The total is the per-group count times the group multiplier. For example, 2 in a group
           // of 4 plus 1 in a group of 1 gives 9.
@@ -415,15 +415,15 @@ namespace McKM
         }
 
         var cell2 = m_Table[iRow, 3 + groups.Count];
-        cell2.HorizontalTextAlign = HorizTextAlign.HorizTextCenter;
+        cell2.HorizontalTextAlign = HorizTextAlign.Center;
         cell2.Value = RfUtil.RoundToMaxDecimals(totalGroupCount, 2, 4).ToString();
 
         var cell3 = m_Table[iRow, 4 + groups.Count];
-        cell3.HorizontalTextAlign = HorizTextAlign.HorizTextCenter;
+        cell3.HorizontalTextAlign = HorizTextAlign.Center;
         cell3.Value = Util.FLE(desc.m_mass, 0) ? "-" : desc.m_mass.ToString();
 
         var cell4 = m_Table[iRow, 5 + groups.Count];
-        cell4.HorizontalTextAlign = HorizTextAlign.HorizTextCenter;
+        cell4.HorizontalTextAlign = HorizTextAlign.Center;
         cell4.Value = desc.m_annotation;
 
         iRow++;

@@ -768,36 +768,36 @@ namespace McKM
         {
             switch (markTypes)
             {
-                case DistributionMarkTypes.NONE:
+                case DistributionMarkTypes.None:
                     return RfDistributionMarkFlags.None;
-                case DistributionMarkTypes.DIAMETER_CLASS:
+                case DistributionMarkTypes.NoteDiameterClass:
                     return RfDistributionMarkFlags.DiameterClass;
-                case DistributionMarkTypes.DIAMETER_CLASS_QUANTITY:
+                case DistributionMarkTypes.NoteDiameterClassAmount:
                     return RfDistributionMarkFlags.DiameterClass 
                         |  RfDistributionMarkFlags.Count;
-                case DistributionMarkTypes.DIAMETER_CLASS_QUANTITY_BETWEEN_STEP:
+                case DistributionMarkTypes.NoteDiameterClassAmountStep:
                     return RfDistributionMarkFlags.DiameterClass
                         | RfDistributionMarkFlags.Count 
                         | RfDistributionMarkFlags.SecondLineStep;
-                case DistributionMarkTypes.DIAMETER_CLASS_LENGHT:
+                case DistributionMarkTypes.NoteDiameterClassLength:
                     return RfDistributionMarkFlags.DiameterClass
                         | RfDistributionMarkFlags.Length;
-                case DistributionMarkTypes.DIAMETER_CLASS_LENGHT_BETWEEN_STEP:
+                case DistributionMarkTypes.NoteDiameterClassLengthStep:
                     return RfDistributionMarkFlags.DiameterClass
                         | RfDistributionMarkFlags.Length
                         | RfDistributionMarkFlags.SecondLineStep;
-                case DistributionMarkTypes.DIAMETER_CLASS_BETWEEN_STEP:
+                case DistributionMarkTypes.NoteDiameterClassStep:
                     return RfDistributionMarkFlags.DiameterClass
                         | RfDistributionMarkFlags.SecondLineStep;
-                case DistributionMarkTypes.POSITION:
+                case DistributionMarkTypes.NotePosition:
                     return RfDistributionMarkFlags.Position;
-                case DistributionMarkTypes.POSITION_QUANTITY:
+                case DistributionMarkTypes.NotePositionAmount:
                     return RfDistributionMarkFlags.Position | RfDistributionMarkFlags.Count;
-                case DistributionMarkTypes.POSITION_QUANTITY_BETWEEN_STEP:
+                case DistributionMarkTypes.NotePositionAmountStep:
                     return RfDistributionMarkFlags.Position 
                         | RfDistributionMarkFlags.Count 
                         | RfDistributionMarkFlags.SecondLineStep;
-                case DistributionMarkTypes.POSITION_BETWEEN_STEP:
+                case DistributionMarkTypes.NotePositionStep:
                     return RfDistributionMarkFlags.Position
                         | RfDistributionMarkFlags.SecondLineStep;
             }
@@ -809,11 +809,11 @@ namespace McKM
         {
             switch (noteTypes)
             {
-                case DistributionNoteTypes.COMMON:
+                case DistributionNoteTypes.Simple:
                     return RfDistributionMarkType.Common;
-                case DistributionNoteTypes.CHAIN:
+                case DistributionNoteTypes.Chain:
                     return RfDistributionMarkType.Chain;
-                case DistributionNoteTypes.COMB:
+                case DistributionNoteTypes.Comb:
                     return RfDistributionMarkType.Comb;
             }
 
@@ -845,21 +845,21 @@ namespace McKM
         {
             switch (oldAngle)
             {
-                case RodAnkers._45:
+                case RodAnkers.A45:
                     return RfBarInstance.StandardAnkerAngle.r45;
-                case RodAnkers._90:
+                case RodAnkers.A90:
                     return RfBarInstance.StandardAnkerAngle.r90;
-                case RodAnkers._135:
+                case RodAnkers.A135:
                     return RfBarInstance.StandardAnkerAngle.r135;
-                case RodAnkers._180:
+                case RodAnkers.A180:
                     return RfBarInstance.StandardAnkerAngle.r180;
-                case RodAnkers._M45:
+                case RodAnkers.AM45:
                     return RfBarInstance.StandardAnkerAngle.rM45;
-                case RodAnkers._M90:
+                case RodAnkers.AM90:
                     return RfBarInstance.StandardAnkerAngle.rM90;
-                case RodAnkers._M135:
+                case RodAnkers.AM135:
                     return RfBarInstance.StandardAnkerAngle.rM135;
-                case RodAnkers._M180:
+                case RodAnkers.AM180:
                     return RfBarInstance.StandardAnkerAngle.rM180;
             }
             return RfBarInstance.StandardAnkerAngle.None;
@@ -869,13 +869,13 @@ namespace McKM
         {
             switch (oldType)
             {
-                case RodMarkTypes.NONE:
+                case RodMarkTypes.None:
                     return RfBarMarkType.None;
-                case RodMarkTypes.DIAMETER_CLASS:
+                case RodMarkTypes.NoteDiameterClass:
                     return RfBarMarkType.NoteDiameterClass;
-                case RodMarkTypes.DIAMETER_CLASS_LENGHT:
+                case RodMarkTypes.NoteDiameterClassLength:
                     return RfBarMarkType.NoteDiameterClassLength;
-                case RodMarkTypes.POSITION:
+                case RodMarkTypes.NotePosition:
                     return RfBarMarkType.NotePosition;
             }
             return RfBarMarkType.None;
@@ -889,11 +889,11 @@ namespace McKM
                     return RfBarInstance.ViewType.Line;
                 case RodViews.AXIS:
                     return RfBarInstance.ViewType.AxisContour;
-                case RodViews.CONTOURED:
+                case RodViews.Outline:
                     return RfBarInstance.ViewType.SimpleContour;
-                case RodViews.SKETCH:
+                case RodViews.Sketch:
                     return RfBarInstance.ViewType.Sketch;
-                case RodViews.FILLED:
+                case RodViews.Filled:
                     return RfBarInstance.ViewType.Fill;
             }
             // Unknown old view types fall back to the axis contour view.

@@ -399,7 +399,7 @@ namespace McKM
                 TextGeom dnt = new TextGeom(m_sDenomination,
                                               cp + Vector3d.YAxis * textOffset,
                                               Vector3d.XAxis,
-                                              HorizTextAlign.Center, VertTextAlign.Middle);
+                                              HorizTextAlign.Center, VertTextAlign.Center);
                 dnt.Height = textHeight;
                 dnt.Width = 0d;
                 geomColl.Add(new EntityGeometry(dnt));
@@ -409,7 +409,7 @@ namespace McKM
             TextGeom frontTxt = new TextGeom("Фронтальный *",
                                               basePt + Vector3d.YAxis * textOffset,
                                               Vector3d.XAxis,
-                                              HorizTextAlign.Right, VertTextAlign.Middle);
+                                              HorizTextAlign.Right, VertTextAlign.Center);
             frontTxt.Height = textHeight;
             frontTxt.Width = 0d;
             geomColl.Add(new EntityGeometry(frontTxt));

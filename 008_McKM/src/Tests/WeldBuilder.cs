@@ -362,7 +362,7 @@ namespace McKM.Tests
                     arcPoints.AddRange(GetList(overlap1.Lower, overlap1.Upper, additionalDivision));
                     prms.AddRange(GetPrms(overlap1.Lower, overlap1.Upper, additionalDivision));
                     break;
-                case GeEntityId.CircArc3d:
+                case GeEntityId.geCircArc3d:
                     // Arcs get one extra division and elliptic arcs two, for denser sampling of
                     // curved geometry. A line with the default of 1 gets no points because of the
                     // countDivision < 2 rule.
@@ -370,12 +370,12 @@ namespace McKM.Tests
                     arcPoints.AddRange(GetList(overlap1.Lower, overlap1.Upper, additionalDivision));
                     prms.AddRange(GetPrms(overlap1.Lower, overlap1.Upper, additionalDivision));
                     break;
-                case GeEntityId.EllipArc3d:
+                case GeEntityId.geEllipArc3d:
                     additionalDivision += 2;
                     arcPoints.AddRange(GetList(overlap1.Lower, overlap1.Upper, additionalDivision));
                     prms.AddRange(GetPrms(overlap1.Lower, overlap1.Upper, additionalDivision));
                     break;
-                case GeEntityId.NurbCurve3d:
+                case GeEntityId.geNurbCurve3d:
                     GeomKnotVector prmKnots = (crv as NurbCurve3d).Knots;
                     // Each knot span is sampled on its own. Adjacent spans repeat their shared
                     // knot, and zero-length spans from repeated knots give several copies of the
@@ -418,14 +418,14 @@ namespace McKM.Tests
                     arcPoints.Add(seg.EvalPoint(ivl.Lower));
                     arcPoints.Add(seg.EvalPoint(ivl.Upper));
                     break;
-                case GeEntityId.CircArc3d:
+                case GeEntityId.geCircArc3d:
                     var arc = crv as CircArc3d;
                     ivl = arc.GetInterval();
                     arcPoints.Add(arc.EvalPoint(ivl.Lower));
                     arcPoints.Add(arc.EvalPoint((ivl.Lower + ivl.Upper) / 2));
                     arcPoints.Add(arc.EvalPoint(ivl.Upper));
                     break;
-                case GeEntityId.EllipArc3d:
+                case GeEntityId.geEllipArc3d:
                     var elarc = crv as EllipArc3d;
                     ivl = elarc.GetInterval();
                     arcPoints.Add(elarc.EvalPoint(ivl.Lower));
@@ -433,7 +433,7 @@ namespace McKM.Tests
                     arcPoints.Add(elarc.EvalPoint((ivl.Lower + ivl.Upper * 2) / 3));
                     arcPoints.Add(elarc.EvalPoint(ivl.Upper));
                     break;
-                case GeEntityId.NurbCurve3d:
+                case GeEntityId.geNurbCurve3d:
                     var nurb = crv as NurbCurve3d;
                     int count = nurb.NumFitPoints;
                     for (int i = 0; i < count; i++)
@@ -782,7 +782,7 @@ namespace McKM.Tests
             // NURBS are hard trimmed; other curves only get their interval set. Both work on a
             // clone, so the stored seam keeps its full geometry. mTempInterval must not be null
             // here.
-            if (crv.Type == GeEntityId.NurbCurve3d)
+            if (crv.Type == GeEntityId.geNurbCurve3d)
             {
                 (crv as NurbCurve3d).HardTrimByParams(weld.mTempInterval.Lower, weld.mTempInterval.Upper);
             }
@@ -994,7 +994,7 @@ namespace McKM.Tests
                 iter -= 1;
             for (int i = 0; i < iter; i++)
             {
-                if (curves[i].Type == GeEntityId.NurbCurve3d)
+                if (curves[i].Type == GeEntityId.geNurbCurve3d)
                 {
                     ivl = curves[i].GetInterval();
                     Point3d crvFirst = curves[i].EvalPoint(ivl.Lower);

@@ -511,7 +511,7 @@ namespace McKM.Tests
                                     // Line and arc segments are shown one by one in red. For any
                                     // other segment type the whole polyline is shown in yellow,
                                     // once per such segment.
-                                    if(segments.SegType((uint)i) == SegPlType.Arc || segments.SegType((uint)i) == SegPlType.Line)
+                                    if(segments.SegType((uint)i) == SegPlType.sgArc || segments.SegType((uint)i) == SegPlType.sgLine)
                                     {
                                         eg = segments.GetSegAt((uint)i, false);
                                         eg.Color = Color.Red;
@@ -699,7 +699,7 @@ namespace McKM.Tests
                                                               new Point3d(0, 0, 50),
                                                               new Point3d(50, 0, 100)
                                                           });
-                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.Cut);
+                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.kCut);
                     //Offset исходного тела
                     SolidBody clone = (SolidBody)bim.Clone();
                     // Offset works on a clone, so bim keeps its shape.
@@ -813,7 +813,7 @@ namespace McKM.Tests
                                                                      new EntityGeometry(arc)
                                                                  };
                                 SolidBody bim = new SolidBody(false);
-                                bim.ExtrudeAlongPath(geoms, geom, BoolOperType.Cut);
+                                bim.ExtrudeAlongPath(geoms, geom, BoolOperType.kCut);
                                 ViewSolidBody(new [] {bim},null,null);
                             }
                         }
@@ -831,7 +831,7 @@ namespace McKM.Tests
                                                               new Point3d(0, 0, 50),
                                                               new Point3d(50, 0, 100)
                                                           });
-                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.Cut);
+                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.kCut);
                     ViewSolidBody(new[] {bim},null,null);
                     return;
                 }

@@ -22,7 +22,7 @@ namespace McKM.UI
                 return false;
             if (vm.IsInCommand)
                 return false;
-            KmMetaObjectViewModel obj = vm.TreeView_SelectedKmNodeVM as KmMetaObjectViewModel;
+            KmMetaObjectViewModel obj = vm.SingleSelectedKmNodeVM as KmMetaObjectViewModel;
             if (obj != null)
             {
                 // Enabled if the length is overridden directly or is taken from another object;
@@ -38,7 +38,7 @@ namespace McKM.UI
             KmProjectManagerViewModel vm = parameter as KmProjectManagerViewModel;
             if (vm != null)
             {
-                KmMetaObjectViewModel obj = vm.TreeView_SelectedKmNodeVM as KmMetaObjectViewModel;
+                KmMetaObjectViewModel obj = vm.SingleSelectedKmNodeVM as KmMetaObjectViewModel;
                 if (obj != null)
                 {
                     // Checks again because the selection or state may have changed since
@@ -84,7 +84,7 @@ namespace McKM.UI
                 return false;
             if (vm.IsInCommand)
                 return false;
-            RfMetaObjectViewModel obj = vm.TreeView_SelectedKmNodeVM as RfMetaObjectViewModel;
+            RfMetaObjectViewModel obj = vm.SingleSelectedKmNodeVM as RfMetaObjectViewModel;
             if (obj != null)
             {
                 return obj.IsLengthOverriden || !obj.LengthObjectID.IsNull;
@@ -97,7 +97,7 @@ namespace McKM.UI
             KmProjectManagerViewModel vm = parameter as KmProjectManagerViewModel;
             if (vm == null)
                 return;
-            RfMetaObjectViewModel obj = vm.TreeView_SelectedKmNodeVM as RfMetaObjectViewModel;
+            RfMetaObjectViewModel obj = vm.SingleSelectedKmNodeVM as RfMetaObjectViewModel;
             if (obj == null)
                 return;
             // The same condition as CanExecute, checked again at run time.

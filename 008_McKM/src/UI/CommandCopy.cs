@@ -26,17 +26,17 @@ namespace McKM.UI
             return false;
 
          //Нельзя копировать ссылку на группу
-         if (vm.TreeView_SelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
             return false;
 
-         if (vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmMetaObjectViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmPlateViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmMetaPileViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel
+             || vm.SingleSelectedKmNodeVM is KmMetaObjectViewModel
+             || vm.SingleSelectedKmNodeVM is KmPlateViewModel
+             || vm.SingleSelectedKmNodeVM is KmMetaPileViewModel)
             return true;
 
          // Views count only when they are not joints; joint views can never be copied.
-         var viewNode = vm.TreeView_SelectedKmNodeVM as KmView_ViewModel;
+         var viewNode = vm.SingleSelectedKmNodeVM as KmView_ViewModel;
          if (viewNode != null)
          {
             if (viewNode.IsJoint == false)
@@ -56,28 +56,28 @@ namespace McKM.UI
             var doc = McDocumentsManager.GetActiveDoc();
             if (doc != null)
             {
-               if (vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel)
+               if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel)
                {
                   // The false argument marks the entry as a copy, not a cut.
-                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kGroup);
+                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kGroup);
                }
-               else if (vm.TreeView_SelectedKmNodeVM is KmView_ViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmView_ViewModel)
                {
-                  KmView_ViewModel viewNode = vm.TreeView_SelectedKmNodeVM as KmView_ViewModel;
+                  KmView_ViewModel viewNode = vm.SingleSelectedKmNodeVM as KmView_ViewModel;
                   if (viewNode != null && viewNode.IsJoint == false)
-                     KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kView);
+                     KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kView);
                }
-               else if (vm.TreeView_SelectedKmNodeVM is KmMetaObjectViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmMetaObjectViewModel)
                {
-                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kMetaObject);
+                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kMetaObject);
                }
-               else if (vm.TreeView_SelectedKmNodeVM is KmPlateViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmPlateViewModel)
                {
-                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kMetaPlate);
+                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kMetaPlate);
                }
-               else if (vm.TreeView_SelectedKmNodeVM is KmMetaPileViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmMetaPileViewModel)
                {
-                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kMetaPile);
+                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, false, CutCopyNode.KmNodeType.kMetaPile);
                }
             }
          }

@@ -56,7 +56,7 @@ namespace McKM.UI
             if (projManagerVM.IsInCommand)
                 return false;
 
-            var treeView_SelectedNodeVM = (KmNodeViewModel)projManagerVM.TreeView_SelectedKmNodeVM;
+            var treeView_SelectedNodeVM = (KmNodeViewModel)projManagerVM.SingleSelectedKmNodeVM;
             if (treeView_SelectedNodeVM == null)
                 return true;
 
@@ -76,7 +76,7 @@ namespace McKM.UI
             if (projManagerVM != null)
             {
                 var projNodeID = McObjectId.Null;
-                var treeView_SelectedNode = projManagerVM.TreeView_SelectedKmNodeVM as KmGroupNodeViewModel;
+                var treeView_SelectedNode = projManagerVM.SingleSelectedKmNodeVM as KmGroupNodeViewModel;
                 if (treeView_SelectedNode != null)
                 {
                     projNodeID = treeView_SelectedNode.ProjectNodeID;
@@ -91,7 +91,7 @@ namespace McKM.UI
                         // Defaults to the KM project type unless a root node is selected, in which
                         // case its type chooses the working group.
                         KmProject.PrjType thePrjType = KmProject.PrjType.KM;
-                        var theKMNode = projManagerVM.TreeView_SelectedKmNodeVM as KmRootNodeViewModel;
+                        var theKMNode = projManagerVM.SingleSelectedKmNodeVM as KmRootNodeViewModel;
                         if (theKMNode != null) thePrjType = theKMNode.PrjType;
 
                         var workingGroup = prj.GetWorkingGroup(true, thePrjType);

@@ -26,17 +26,17 @@ namespace McKM.UI
             return false;
 
          //Нельзя вырезать ссылку на группу
-         if (vm.TreeView_SelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
             return false;
 
-         if (vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmMetaObjectViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmPlateViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmMetaPileViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel
+             || vm.SingleSelectedKmNodeVM is KmMetaObjectViewModel
+             || vm.SingleSelectedKmNodeVM is KmPlateViewModel
+             || vm.SingleSelectedKmNodeVM is KmMetaPileViewModel)
             return true;
 
          // Joint views are never cut; other views are.
-         var viewNode = vm.TreeView_SelectedKmNodeVM as KmView_ViewModel;
+         var viewNode = vm.SingleSelectedKmNodeVM as KmView_ViewModel;
          if (viewNode != null)
          {
             if (viewNode.IsJoint == false)
@@ -57,29 +57,29 @@ namespace McKM.UI
             if (doc == null)
                return;
             
-            if (vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel)
+            if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel)
             {
                // The true argument flags the entry as a cut; CanPaste then refuses a target in
                // another project.
-               KmProjectManagerViewModel.CutCopyNode =  new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kGroup); 
+               KmProjectManagerViewModel.CutCopyNode =  new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kGroup); 
             }
-            else if (vm.TreeView_SelectedKmNodeVM is KmView_ViewModel)
+            else if (vm.SingleSelectedKmNodeVM is KmView_ViewModel)
             {
-               KmView_ViewModel viewNode = vm.TreeView_SelectedKmNodeVM as KmView_ViewModel;
+               KmView_ViewModel viewNode = vm.SingleSelectedKmNodeVM as KmView_ViewModel;
                if(viewNode != null && viewNode.IsJoint == false)
-                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kView);
+                  KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kView);
             }
-            else if (vm.TreeView_SelectedKmNodeVM is KmMetaObjectViewModel)
+            else if (vm.SingleSelectedKmNodeVM is KmMetaObjectViewModel)
             {
-               KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kMetaObject);
+               KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kMetaObject);
             }
-            else if (vm.TreeView_SelectedKmNodeVM is KmPlateViewModel)
+            else if (vm.SingleSelectedKmNodeVM is KmPlateViewModel)
             {
-               KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kMetaPlate);
+               KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kMetaPlate);
             }
-            else if (vm.TreeView_SelectedKmNodeVM is KmMetaPileViewModel)
+            else if (vm.SingleSelectedKmNodeVM is KmMetaPileViewModel)
             {
-               KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.TreeView_SelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kMetaPile);
+               KmProjectManagerViewModel.CutCopyNode = new CutCopyNode(doc.ID, vm.SingleSelectedKmNodeVM.ProjectNodeID, true, CutCopyNode.KmNodeType.kMetaPile);
             }
          }
       }

@@ -29,12 +29,12 @@ namespace McKM.UI
 
          // These must stay in step with the branches in Execute, otherwise the menu item would be
          // enabled but do nothing.
-         if (vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmView_ViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmMetaObjectViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmPlateViewModel
-             || vm.TreeView_SelectedKmNodeVM is RfMetaObjectViewModel
-             || vm.TreeView_SelectedKmNodeVM is KmMetaPileViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel
+             || vm.SingleSelectedKmNodeVM is KmView_ViewModel
+             || vm.SingleSelectedKmNodeVM is KmMetaObjectViewModel
+             || vm.SingleSelectedKmNodeVM is KmPlateViewModel
+             || vm.SingleSelectedKmNodeVM is RfMetaObjectViewModel
+             || vm.SingleSelectedKmNodeVM is KmMetaPileViewModel)
             return true;
 
          return false;
@@ -48,12 +48,12 @@ namespace McKM.UI
             // Starts as Null so that a missing selection or a node without a project ID skips
             // every branch.
             Pelvira.McObjectId idObject = Pelvira.McObjectId.Null;
-            if (vm.TreeView_SelectedKmNodeVM != null)
-               idObject = vm.TreeView_SelectedKmNodeVM.ProjectNodeID;
+            if (vm.SingleSelectedKmNodeVM != null)
+               idObject = vm.SingleSelectedKmNodeVM.ProjectNodeID;
             if (!idObject.IsNull)
             {
                //Удаление группы
-               if (vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel)
+               if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel)
                {
                   // Each branch sets all of its fields before RunCommand, which reads them;
                   // setting RunCommand earlier would run with stale values from the last command.
@@ -63,18 +63,18 @@ namespace McKM.UI
 
                   // A group reference also passes the KmGroupNodeViewModel test, so it takes this
                   // branch; its parent ID is passed as the second ID.
-                  if (vm.TreeView_SelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+                  if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
                   {
                      // With no parent, Command_ProjectNodeID_02 is left as the previous command
                      // set it.
-                     if (vm.TreeView_SelectedKmNodeVM.Parent != null)
-                        KmPMHelper.Command_ProjectNodeID_02 = vm.TreeView_SelectedKmNodeVM.Parent.ProjectNodeID;
+                     if (vm.SingleSelectedKmNodeVM.Parent != null)
+                        KmPMHelper.Command_ProjectNodeID_02 = vm.SingleSelectedKmNodeVM.Parent.ProjectNodeID;
                   }
 
                   KmPMHelper.RunCommand();
                }
                //Удаление объекта
-               else if (vm.TreeView_SelectedKmNodeVM is KmMetaObjectViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmMetaObjectViewModel)
                {
                   KmPMHelper.Command_DontSynchronizeViewModel = true;
                   KmPMHelper.Command = KmProjectManagerCommand.kDelete_MetaObject;
@@ -83,7 +83,7 @@ namespace McKM.UI
                   KmPMHelper.RunCommand();
                }
                //Удаление вида
-               else if (vm.TreeView_SelectedKmNodeVM is KmView_ViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmView_ViewModel)
                {
                   KmPMHelper.Command_DontSynchronizeViewModel = true;
                   KmPMHelper.Command = KmProjectManagerCommand.kDelete_View;
@@ -92,7 +92,7 @@ namespace McKM.UI
                   KmPMHelper.RunCommand();
                }
                //Удаление пластины
-               else if (vm.TreeView_SelectedKmNodeVM is KmPlateViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmPlateViewModel)
                {
                   KmPMHelper.Command_DontSynchronizeViewModel = true;
                   KmPMHelper.Command = KmProjectManagerCommand.kDelete_Plate;
@@ -101,7 +101,7 @@ namespace McKM.UI
                   KmPMHelper.RunCommand();
                }
                //Удаление РФ объекта
-               else if (vm.TreeView_SelectedKmNodeVM is RfMetaObjectViewModel)
+               else if (vm.SingleSelectedKmNodeVM is RfMetaObjectViewModel)
                {
                   KmPMHelper.Command_DontSynchronizeViewModel = true;
                   KmPMHelper.Command = KmProjectManagerCommand.kDelete_RfMetaObject;
@@ -110,7 +110,7 @@ namespace McKM.UI
                   KmPMHelper.RunCommand();
                }
                //Удаление сваи 
-               else if (vm.TreeView_SelectedKmNodeVM is KmMetaPileViewModel)
+               else if (vm.SingleSelectedKmNodeVM is KmMetaPileViewModel)
                {
                   KmPMHelper.Command_DontSynchronizeViewModel = true;
                   KmPMHelper.Command = KmProjectManagerCommand.kDelete_Pile;

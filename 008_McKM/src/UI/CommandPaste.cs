@@ -158,7 +158,7 @@ namespace McKM.UI
          // The clipboard is static, so a node cut or copied in one tree can be pasted from any
          // project manager view model.
          CutCopyNode ccNode = KmProjectManagerViewModel.CutCopyNode;
-         return ccNode != null && CanPaste(ccNode, vm.TreeView_SelectedKmNodeVM);
+         return ccNode != null && CanPaste(ccNode, vm.SingleSelectedKmNodeVM);
       }
 
       public override void Execute(object parameter)
@@ -169,17 +169,17 @@ namespace McKM.UI
 
          // A group reference also passes this test. CanExecute has already refused it, so it never
          // gets here.
-         if(vm.TreeView_SelectedKmNodeVM is KmGroupNodeViewModel)
+         if(vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel)
          {
             KmPMHelper.Command_DontSynchronizeViewModel = true;
             KmPMHelper.Command = KmProjectManagerCommand.kPaste;
-            KmPMHelper.Command_ProjectNodeID = vm.TreeView_SelectedKmNodeVM.ProjectNodeID;
+            KmPMHelper.Command_ProjectNodeID = vm.SingleSelectedKmNodeVM.ProjectNodeID;
 
             KmPMHelper.RunCommand();
          }
-         else if (vm.TreeView_SelectedKmNodeVM is KmRootNodeViewModel)
+         else if (vm.SingleSelectedKmNodeVM is KmRootNodeViewModel)
          {
-            KmRootNodeViewModel root = vm.TreeView_SelectedKmNodeVM as KmRootNodeViewModel;
+            KmRootNodeViewModel root = vm.SingleSelectedKmNodeVM as KmRootNodeViewModel;
             if (root != null)
             {
                KmPMHelper.Command_DontSynchronizeViewModel = true;

@@ -26,9 +26,9 @@ namespace McKM.UI
     public override void Execute(object parameter)
     {
       KmProjectManagerViewModel vm = parameter as KmProjectManagerViewModel;
-      if (vm != null && vm.TreeView_SelectedKmNodeVM != null) 
+      if (vm != null && vm.SingleSelectedKmNodeVM != null) 
       {
-        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateSpecification, vm.TreeView_SelectedKmNodeVM.ProjectNodeID);
+        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateSpecification, vm.SingleSelectedKmNodeVM.ProjectNodeID);
       }
     }
   }
@@ -48,9 +48,9 @@ namespace McKM.UI
     public override void Execute(object parameter)
     {
       KmProjectManagerViewModel vm = parameter as KmProjectManagerViewModel;
-      if (vm != null && vm.TreeView_SelectedKmNodeVM != null) 
+      if (vm != null && vm.SingleSelectedKmNodeVM != null) 
       {
-        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateStatement, vm.TreeView_SelectedKmNodeVM.ProjectNodeID);
+        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateStatement, vm.SingleSelectedKmNodeVM.ProjectNodeID);
       }
     }
   }

@@ -16,29 +16,29 @@ namespace McKM.Utilities
         /// </summary>
         public void LogError(Exception e, string format, params object[] args)
         {
-            Log(McContext.DebugMessageTypeEnum.kFailure, e, format, args);
+            Log(McContext.DebugMessageTypeEnum.Error, e, format, args);
         }
 
         public void LogError(Exception e)
         {
             // An empty format skips the message line, so only the stack info and the exception are
             // written.
-            Log(McContext.DebugMessageTypeEnum.kFailure, e, string.Empty, Array.Empty<object>());
+            Log(McContext.DebugMessageTypeEnum.Error, e, string.Empty, Array.Empty<object>());
         }
 
         public void LogError(string format, params object[] args)
         {
-            Log(McContext.DebugMessageTypeEnum.kFailure, null, format, args);
+            Log(McContext.DebugMessageTypeEnum.Error, null, format, args);
         }
 
         public void LogWarning(string format, params object[] args)
         {
-            Log(McContext.DebugMessageTypeEnum.kWarning, null, format, args);
+            Log(McContext.DebugMessageTypeEnum.Warning, null, format, args);
         }
 
         public void LogInformation(string format, params object[] args)
         {
-            Log(McContext.DebugMessageTypeEnum.kInformation, null, format, args);
+            Log(McContext.DebugMessageTypeEnum.Simple, null, format, args);
         }
 
         /// <summary>
@@ -53,15 +53,15 @@ namespace McKM.Utilities
             var spacesCount = 1;
             switch (logLevel)
             {
-                case McContext.DebugMessageTypeEnum.kInformation:
+                case McContext.DebugMessageTypeEnum.Simple:
                     type = "INFO";
                     spacesCount = 4;
                     break;
-                case McContext.DebugMessageTypeEnum.kFailure:
+                case McContext.DebugMessageTypeEnum.Error:
                     type = "FAIL";
                     spacesCount = 5;
                     break;
-                case McContext.DebugMessageTypeEnum.kWarning:
+                case McContext.DebugMessageTypeEnum.Warning:
                     type = "WARN";
                     break;
             }

@@ -69,6 +69,28 @@ namespace Pelvira
       return entity.DbEntity.HeldGeometry;
     }
 
+    /// <summary>The point of the place on its object's geometry; false when the object tells none.</summary>
+    public bool CalculatePoint(ref Geometry.Point3d point)
+    {
+      CustomObjectBase.McCustomBase custom = ID.IsNull ? null : ID.GetObject() as CustomObjectBase.McCustomBase;
+      Geometry.EntityGeometry geometry = null;
+      return custom != null && custom.OnGetPointAtParam(ref point, this, ref geometry) >= 0;
+    }
+
+    /// <summary>Writes the place to a stream.</summary>
+    public hresult write(McStream stream)
+    {
+      bool ok = stream.PutId(ID) && stream.PutDouble(Param) && stream.PutInt(GSMarker) && stream.PutI64(Data) && stream.PutString(Name ?? string.Empty);
+      return ok ? hresult.s_Ok : hresult.e_Fail;
+    }
+
+    /// <summary>Reads the place from a stream.</summary>
+    public hresult read(McStream stream)
+    {
+      bool ok = stream.GetId(ref ID) && stream.GetDouble(out Param) && stream.GetInt(out GSMarker) && stream.GetI64(out Data) && stream.GetString(out Name);
+      return ok ? hresult.s_Ok : hresult.e_Fail;
+    }
+
     public hresult OnMcSerialization(McSerializationInfo info)
     {
       info.Add("ID", ID);

@@ -233,13 +233,13 @@ namespace McKM.UI.ViewModels {
       // All nine projections share the PartKM element. The directions here must match those in
       // GetDefaultProjectionSetupTemplate, or CheckedProjParamsList drops the unmatched ones.
       RfElementType elementPartKm = KmProject.GetCurrent().GetRfElement("PartKM");
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kFront, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kRight, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kLeft, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kRear, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kBottom, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kSEIsometric, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kSWIsometric, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Front, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Right, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Left, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Back, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Bottom, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementInfo: elementPartKm));
       m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kNEIsometric, elementInfo: elementPartKm));
       m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kNWIsometric, elementInfo: elementPartKm));
       // Each projection reports its check changes so that IsAnyProjectionChecked is re-notified
@@ -921,13 +921,13 @@ namespace McKM.UI.ViewModels {
       var projSetupTmpl = new ProjectionsSetupTemplate();
       projSetupTmpl.ViewType = KmView.KmViewType.k2dSimpleProj;
 
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kFront));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kRight));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kLeft));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kRear));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kBottom));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kSEIsometric));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kSWIsometric));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Front));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Right));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Left));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Back));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Bottom));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft));
       projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kNEIsometric));
       projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kNWIsometric));
 

@@ -39,6 +39,13 @@ namespace Pelvira.Mc3D
     IsoTopRight = 7,
     IsoTopLeft = 8,
     IsoBottomRight = 9,
-    IsoBottomLeft = 10
+    IsoBottomLeft = 10,
+    /// <summary>
+    /// The faces of a view cube above and below its main face, and its isometric corner (008's
+    /// view cube tells them from Top, Bottom and the isometric views).
+    /// </summary>
+    Up = 11,
+    Down = 12,
+    Iso = 13
   }
 }
