@@ -16,6 +16,7 @@ namespace McKM
     using Pelvira.Services;
     using Pelvira.Symbols;
     using Pelvira.Text;
+using Constants = Pelvira.Constants;
     
     [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0FFF}", "KmPile", "McKM.Resources.Strings.resources/PileClsName")]
     public class KmPileInst : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IMcStreamSerializable
@@ -1741,7 +1742,7 @@ namespace McKM
 
             // Defaults apply only to newly created piles. Objects created for reading get their
             // fields from deserialization.
-            if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.ForRead) == 0)
+            if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.Loading) == 0)
             {
                 m_standard = "Серия 1.011.1-10 Выпуск 1";
                 m_typeDim = "С30.20-1";
@@ -1776,7 +1777,7 @@ namespace McKM
                 InitParamObjRef(4926373832101357053L);
                 this.SetParamCodes("0:5", false);
 
-                if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.ForRead) == 0)
+                if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.Loading) == 0)
                 {
                     DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                     DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;

@@ -17,6 +17,7 @@ using System.ComponentModel;
 using System.Xml.Linq;
 using Pelvira.Constants;
 using System.Linq;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {
@@ -24,7 +25,7 @@ namespace McKM
     public class RfContourInstance : McOverlappedBase, IMcDynamicProperties
     {
         public RfContourInstance()
-          : this(CreateObjectFlags.BY_DEFAULT)
+          : this(CreateObjectFlags.None)
         {
         }
         public RfContourInstance(CreateObjectFlags flags)
@@ -45,7 +46,7 @@ namespace McKM
                 m_hatchGeomsForProj[i] = new EntityGeometry(new Hatch());
                 m_hatchGeomsForProj[i].Visible = false;
             }
-            if ((flags & CreateObjectFlags.NO_APPLY_DEFAULT_STYLE) == 0)
+            if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
                 DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
