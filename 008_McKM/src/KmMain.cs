@@ -376,9 +376,14 @@ namespace McKM
             return true;
         }
 
+        /// <summary>
+        /// Processes the registries in turn, each as it stands when its turn comes (an object erased
+        /// here registers its instance in time for the clean-up of elements that follows); what is
+        /// registered into one already processed is dropped with the rest when the command ends.
+        /// </summary>
         private static void ProcessRegisteredObjects()
         {
-            foreach (McObjectId id in s_toConvert)
+            foreach (McObjectId id in s_toConvert.ToArray())
             {
                 object obj = id.GetObject();
                 if (obj is KmObjectInstance profile)
@@ -388,30 +393,30 @@ namespace McKM
                 else if (obj is KmViewInstance view)
                     view.OnConvert();
             }
-            foreach (McObjectId id in s_channelsToConvert)
+            foreach (McObjectId id in s_channelsToConvert.ToArray())
                 id.GetObjectOfType<KmObjectInstance>()?.DbEntity.Update();
 
-            foreach (AddRfBarsToProjectTask task in s_rfBarsTasks)
+            foreach (AddRfBarsToProjectTask task in s_rfBarsTasks.ToArray())
                 AddRfBarsToProject(task);
 
-            foreach (McObjectId id in s_toUpdateAllDepended)
+            foreach (McObjectId id in s_toUpdateAllDepended.ToArray())
                 (id.GetObject() as IRfDependedObjectsUpdater)?.UpdateAllDependedObjects();
-            foreach (KeyValuePair<McObjectId, HashSet<McObjectId>> pair in s_toUpdateDepended)
+            foreach (KeyValuePair<McObjectId, HashSet<McObjectId>> pair in s_toUpdateDepended.ToArray())
                 (pair.Key.GetObject() as IRfDependedObjectsUpdater)?.UpdateDependedObjects(pair.Value);
 
-            foreach (McObjectId id in s_projViewsToUpdate)
+            foreach (McObjectId id in s_projViewsToUpdate.ToArray())
                 id.GetObjectOfType<KmViewInstance>()?.UpdateObjForProjView();
 
-            foreach (McObjectId id in s_toErase)
+            foreach (McObjectId id in s_toErase.ToArray())
                 id.GetObjectOfType<McDbEntity>()?.Erase();
 
-            foreach (IKmGenericMetaObj meta in s_erasedKmMetaObjects)
+            foreach (IKmGenericMetaObj meta in s_erasedKmMetaObjects.ToArray())
                 if (meta.PrjNode != null && !meta.DeletionProhibited && meta.GetGenericInstances(false).Count == 0)
                     meta.Delete();
-            foreach (RfMetaObject meta in s_erasedRfMetaObjects)
+            foreach (RfMetaObject meta in s_erasedRfMetaObjects.ToArray())
                 if (meta.PrjNode != null && meta.GetGenericInstances(false, false).Count == 0)
                     meta.Delete();
-            foreach (KmJoint joint in s_erasedJoints)
+            foreach (KmJoint joint in s_erasedJoints.ToArray())
                 if (joint.PrjNode != null && joint.CountJointsIns == 0)
                     joint.Delete();
         }
