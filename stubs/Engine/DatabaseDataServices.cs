@@ -37,6 +37,28 @@ namespace Pelvira.Engine
 		public string Name;
 		public int DataType;
 		public DataFolder Folder;
+		/// <summary>The object that an object container element holds (a template, a marker: an entity not in any drawing), or null.</summary>
+		public object Object;
+		/// <summary>The documents of the element (a script, a description ...).</summary>
+		public readonly List<DataDocument> Documents = new List<DataDocument>();
+		/// <summary>When the element or one of its documents was last written.</summary>
+		public DateTime Modified = DateTime.Now;
+		/// <summary>Whether the user has the element checked out (to change it).</summary>
+		public bool CheckedOut;
+		/// <summary>The picture that shows the element (a template's preview), or null.</summary>
+		public object Preview;
+	}
+
+	/// <summary>A document of an element: its system name and its text.</summary>
+	public sealed class DataDocument
+	{
+		public string SysName;
+		public string Text;
+		/// <summary>Its kind (Pelvira.DataServices.Document.DocType), its name as the user sees it, its binary content and its element.</summary>
+		public int Type;
+		public string LocalizedName;
+		public byte[] BinaryData;
+		public DataElement Element;
 	}
 
 	/// <summary>The data-service tree: one root folder, folders and elements numbered as they are made.</summary>
@@ -161,10 +183,11 @@ internal static unsafe partial class NativeMethods
 		Pelvira.Engine.NativeObjects.Release(table);
 	}
 
-	/// <summary>Elements of this stand-in hold records, not object containers.</summary>
+	/// <summary>An element is an object container when it holds an object.</summary>
 	public static bool IsObjectContainer(IDBElement* element)
 	{
-		return false;
+		Pelvira.Engine.DataElement native = Pelvira.Engine.NativeObjects.Get(element) as Pelvira.Engine.DataElement;
+		return native != null && native.Object != null;
 	}
 }
 

@@ -16,24 +16,10 @@ namespace Pelvira.Geometry
             get { return GetLength(); }
         }
 
-        /// <summary>The parameter at a length along the curve from a parameter.</summary>
+        /// <summary>The parameter at a length along the curve forward from a parameter.</summary>
         public double ParamAtLength(double fromParam, double length)
         {
-            GeCurve crv = Crv;
-            double lo = fromParam, hi = crv.Upper;
-            if (length <= 0)
-                return fromParam;
-            if (crv.LengthBetween(fromParam, hi) <= length)
-                return hi;
-            for (int i = 0; i < 100 && hi - lo > 1e-12; i++)
-            {
-                double mid = (lo + hi) / 2;
-                if (crv.LengthBetween(fromParam, mid) < length)
-                    lo = mid;
-                else
-                    hi = mid;
-            }
-            return (lo + hi) / 2;
+            return ParamAtLength(fromParam, length, true);
         }
 
         /// <summary>The parameter at a distance from the start; false when the curve is shorter.</summary>
@@ -62,15 +48,6 @@ namespace Pelvira.Geometry
         {
             param = Crv.ParamOf(point);
             return Crv.IsOn(point, Tolerance.Global.EqualPoint);
-        }
-
-        /// <summary>The first derivative (the tangent) at the point of the curve nearest to a point.</summary>
-        public bool GetFirstDeriv(Point3d point, ref Vector3d deriv)
-        {
-            double param;
-            bool on = GetParamAtPoint(point, out param);
-            deriv = Crv.Deriv(param);
-            return on;
         }
     }
 
@@ -131,12 +108,6 @@ namespace Pelvira.Geometry
                         merged.MergeWith(block);
                 }
             return orthogonal && merged.IsValid ? merged.MakeOrthogonal() : merged;
-        }
-
-        /// <summary>An orthogonal copy of the box.</summary>
-        public BoundBlock GetOrthogonal()
-        {
-            return new BoundBlock(this).MakeOrthogonal();
         }
 
         /// <summary>The four corners of the box's base in the XY plane, round from the smallest corner.</summary>

@@ -13,6 +13,12 @@ namespace Pelvira.Geometry
             get { return Crv.Deriv(Crv.Bounded ? Crv.Lower : 0.0).GetNormal(); }
         }
 
+        /// <summary>The unbounded line through this one.</summary>
+        public Line3d Line
+        {
+            get { return new Line3d(PointOnLine, Direction); }
+        }
+
         public Point3d PointOnLine
         {
             get { return Crv.Bounded ? Crv.StartPoint : ((GeLine)Crv).Origin; }
@@ -109,6 +115,12 @@ namespace Pelvira.Geometry
             : base(GeEntityDelFlag.kOwnIt)
         {
             Attach(new GeLineSeg(pnt1, pnt2));
+        }
+
+        /// <summary>The segment from a point along a vector (its length the vector's).</summary>
+        public LineSeg3d(Point3d pnt, Vector3d vec)
+            : this(pnt, pnt + vec)
+        {
         }
 
         public LineSeg3d()

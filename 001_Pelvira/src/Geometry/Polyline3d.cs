@@ -557,12 +557,6 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
             return retVal;
         }
 
-        /// <summary>Adds a point at the end, as a straight segment, within the global tolerance.</summary>
-        public bool AddVertex(Point3d point)
-        {
-            return AddVertex(new Pline3dVertex(point), false, Tolerance.Global);
-        }
-
         /// <summary>
         /// Вставляет вершины в полилинию.
         /// </summary>
@@ -963,7 +957,7 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
     /// <summary>
     /// Собрание сегментов полилиний.
     /// </summary>
-    public class SegmentDataOfPolyline : IDisposable, System.Collections.Generic.IEnumerable<Curve3d>
+    public partial class SegmentDataOfPolyline : IDisposable, System.Collections.Generic.IEnumerable<Curve3d>
     {
         internal Polyline3d owner;
         internal SegmentDataOfPolyline(Polyline3d own)

@@ -21,10 +21,6 @@ namespace Pelvira.AplicationServices
       }
     }
 
-    internal NativeView()
-    {
-    }
-
     public ViewCamera Camera
     {
       get { return new ViewCamera { Eye = new Point3d(0, 0, 1), Target = Point3d.Origin, UpDir = Vector3d.YAxis }; }

@@ -50,10 +50,14 @@ namespace Pelvira.DatabaseServices
       m_pPtr = (IMcObject*)native;
     }
 
-    /// <summary>The view of the document in the host's window.</summary>
-    public Pelvira.AplicationServices.NativeView ActiveView
+    /// <summary>The view that shows the document: the console host has one for each document (its native view is the document's own).</summary>
+    public unsafe NativeView ActiveView
     {
-      get { return new Pelvira.AplicationServices.NativeView(); }
+      get
+      {
+        Drawing drawing = DrawingOf(this);
+        return drawing == null ? null : new NativeView((IMcsNativeView*)drawing.Native);
+      }
     }
 
     /// <summary>The one wrapper of a document.</summary>
@@ -391,9 +395,10 @@ namespace Pelvira.DatabaseServices
       return native != null && native.Drawing != null && native.Drawing.ChangeId(native, guid);
     }
 
-    public bool Visibility
+    /// <summary>How visible the entity is: 1 shown, 0 hidden (between them, shown faded).</summary>
+    public double Visibility
     {
-      get { return (bool)Get("Visibility", true); }
+      get { return Convert.ToDouble(Get("Visibility", 1.0)); }
       set { Set("Visibility", value); }
     }
 
@@ -436,13 +441,16 @@ namespace Pelvira.DatabaseServices
       return custom == null ? null : custom.OnGetParamAtPoint(pnt);
     }
 
-    /// <summary>The bounds of the entity (null when it tells none).</summary>
+    /// <summary>The bounds of the entity: a custom object's own, the box of a standard object's geometry (null when it tells none).</summary>
     public BoundBlock BoundingBox
     {
       get
       {
         McCustomBase custom = Entity as McCustomBase;
-        return custom == null ? null : custom.GetBound();
+        if (custom != null)
+          return custom.GetBound();
+        EntityGeometry geometry = HeldGeometry;
+        return (object)geometry == null ? null : geometry.BndBlock;
       }
     }
 
