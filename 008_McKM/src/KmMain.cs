@@ -271,7 +271,6 @@ namespace McKM
         private static readonly List<McObjectId> s_channelsToConvert = new List<McObjectId>();
         private static readonly List<McObjectId> s_projViewsToUpdate = new List<McObjectId>();
         private static readonly List<AddRfBarsToProjectTask> s_rfBarsTasks = new List<AddRfBarsToProjectTask>();
-        private static readonly Dictionary<McObjectId, HashSet<McObjectId>> s_solidBodyReceivers = new Dictionary<McObjectId, HashSet<McObjectId>>();
 
         /// <summary>An object to erase when the command ends (a copy that may not stay).</summary>
         public static void RegObjectToEnsureErasing(McObjectId id)
@@ -346,15 +345,11 @@ namespace McKM
 
         /// <summary>
         /// An object to tell (IKmSolidBodyFeatureBuiltEventReceiver) when the solid body of a part is
-        /// built. The host's modeller raised that event; the console host's builds bodies at once and
-        /// raises none, so the registration lasts the command.
+        /// built later by the host's modeller. The modeller of the console host builds a body at once
+        /// and raises no such event, so there is nothing to wait for.
         /// </summary>
         public static void RegEventWhenSolidBodyFeatureIsBuilt(McObjectId partId, McObjectId receiverId)
         {
-            HashSet<McObjectId> set;
-            if (!s_solidBodyReceivers.TryGetValue(partId, out set))
-                s_solidBodyReceivers[partId] = set = new HashSet<McObjectId>();
-            set.Add(receiverId);
         }
 
         /// <summary>An assembly group of reinforcement left without embedded objects is deleted.</summary>
@@ -456,7 +451,6 @@ namespace McKM
             s_channelsToConvert.Clear();
             s_projViewsToUpdate.Clear();
             s_rfBarsTasks.Clear();
-            s_solidBodyReceivers.Clear();
         }
 
         #endregion

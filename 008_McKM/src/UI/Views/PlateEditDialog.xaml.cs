@@ -1,36 +1,16 @@
 using System;
-using System.Windows;
-using System.Windows.Interop;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
-using Pelvira.Wpf;
 
 namespace McKM.UI.Views
 {
-    /// <summary>The edit dialog of plates, over the host's main window.</summary>
-    public partial class PlateEditDialog : KMWindow, IDisposable
+    /// <summary>The edit dialog of plates.</summary>
+    public partial class PlateEditDialog : KmEditDialog
     {
         public PlateEditDialog(IntPtr parentHandle, PlateEditDialog_ViewModel vm)
         {
             InitializeComponent();
-            new WindowInteropHelper(this).Owner = parentHandle;
-            DataContext = vm;
-            Loaded += McWindow.CommonWindow_Loaded;
-        }
-
-        private void ButtonOK_Click(object sender, RoutedEventArgs e)
-        {
-            IsClosedOnEnter = true;
-            // DialogResult may be set only on a window shown with ShowDialog.
-            if (ComponentDispatcher.IsThreadModal)
-                DialogResult = true;
-            else
-                Close();
-        }
-
-        public void Dispose()
-        {
-            DataContext = null;
+            Init(parentHandle, vm);
         }
     }
 }
