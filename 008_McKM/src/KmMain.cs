@@ -73,7 +73,18 @@ namespace McKM
             }
             foreach (Type type in types)
             {
-                foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                MethodInfo[] methods;
+                try
+                {
+                    methods = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                }
+                catch (TypeLoadException)
+                {
+                    // A class whose members name types that cannot load here (WPF under Mono)
+                    // holds no command.
+                    continue;
+                }
+                foreach (MethodInfo method in methods)
                 {
                     if (!method.Name.StartsWith("cmd_", StringComparison.Ordinal) || method.ReturnType != typeof(void) || method.GetParameters().Length != 0)
                         continue;
