@@ -73,7 +73,18 @@ namespace McKM
             }
             foreach (Type type in types)
             {
-                foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                MethodInfo[] methods;
+                try
+                {
+                    methods = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                }
+                catch (TypeLoadException)
+                {
+                    // A class whose members name types that cannot load here (WPF under Mono)
+                    // holds no command.
+                    continue;
+                }
+                foreach (MethodInfo method in methods)
                 {
                     if (!method.Name.StartsWith("cmd_", StringComparison.Ordinal) || method.ReturnType != typeof(void) || method.GetParameters().Length != 0)
                         continue;
@@ -271,7 +282,6 @@ namespace McKM
         private static readonly List<McObjectId> s_channelsToConvert = new List<McObjectId>();
         private static readonly List<McObjectId> s_projViewsToUpdate = new List<McObjectId>();
         private static readonly List<AddRfBarsToProjectTask> s_rfBarsTasks = new List<AddRfBarsToProjectTask>();
-        private static readonly Dictionary<McObjectId, HashSet<McObjectId>> s_solidBodyReceivers = new Dictionary<McObjectId, HashSet<McObjectId>>();
 
         /// <summary>An object to erase when the command ends (a copy that may not stay).</summary>
         public static void RegObjectToEnsureErasing(McObjectId id)
@@ -346,15 +356,11 @@ namespace McKM
 
         /// <summary>
         /// An object to tell (IKmSolidBodyFeatureBuiltEventReceiver) when the solid body of a part is
-        /// built. The host's modeller raised that event; the console host's builds bodies at once and
-        /// raises none, so the registration lasts the command.
+        /// built later by the host's modeller. The modeller of the console host builds a body at once
+        /// and raises no such event, so there is nothing to wait for.
         /// </summary>
         public static void RegEventWhenSolidBodyFeatureIsBuilt(McObjectId partId, McObjectId receiverId)
         {
-            HashSet<McObjectId> set;
-            if (!s_solidBodyReceivers.TryGetValue(partId, out set))
-                s_solidBodyReceivers[partId] = set = new HashSet<McObjectId>();
-            set.Add(receiverId);
         }
 
         /// <summary>An assembly group of reinforcement left without embedded objects is deleted.</summary>
@@ -376,9 +382,14 @@ namespace McKM
             return true;
         }
 
+        /// <summary>
+        /// Processes the registries in turn, each as it stands when its turn comes (an object erased
+        /// here registers its instance in time for the clean-up of elements that follows); what is
+        /// registered into one already processed is dropped with the rest when the command ends.
+        /// </summary>
         private static void ProcessRegisteredObjects()
         {
-            foreach (McObjectId id in s_toConvert)
+            foreach (McObjectId id in s_toConvert.ToArray())
             {
                 object obj = id.GetObject();
                 if (obj is KmObjectInstance profile)
@@ -388,30 +399,30 @@ namespace McKM
                 else if (obj is KmViewInstance view)
                     view.OnConvert();
             }
-            foreach (McObjectId id in s_channelsToConvert)
+            foreach (McObjectId id in s_channelsToConvert.ToArray())
                 id.GetObjectOfType<KmObjectInstance>()?.DbEntity.Update();
 
-            foreach (AddRfBarsToProjectTask task in s_rfBarsTasks)
+            foreach (AddRfBarsToProjectTask task in s_rfBarsTasks.ToArray())
                 AddRfBarsToProject(task);
 
-            foreach (McObjectId id in s_toUpdateAllDepended)
+            foreach (McObjectId id in s_toUpdateAllDepended.ToArray())
                 (id.GetObject() as IRfDependedObjectsUpdater)?.UpdateAllDependedObjects();
-            foreach (KeyValuePair<McObjectId, HashSet<McObjectId>> pair in s_toUpdateDepended)
+            foreach (KeyValuePair<McObjectId, HashSet<McObjectId>> pair in s_toUpdateDepended.ToArray())
                 (pair.Key.GetObject() as IRfDependedObjectsUpdater)?.UpdateDependedObjects(pair.Value);
 
-            foreach (McObjectId id in s_projViewsToUpdate)
+            foreach (McObjectId id in s_projViewsToUpdate.ToArray())
                 id.GetObjectOfType<KmViewInstance>()?.UpdateObjForProjView();
 
-            foreach (McObjectId id in s_toErase)
+            foreach (McObjectId id in s_toErase.ToArray())
                 id.GetObjectOfType<McDbEntity>()?.Erase();
 
-            foreach (IKmGenericMetaObj meta in s_erasedKmMetaObjects)
+            foreach (IKmGenericMetaObj meta in s_erasedKmMetaObjects.ToArray())
                 if (meta.PrjNode != null && !meta.DeletionProhibited && meta.GetGenericInstances(false).Count == 0)
                     meta.Delete();
-            foreach (RfMetaObject meta in s_erasedRfMetaObjects)
+            foreach (RfMetaObject meta in s_erasedRfMetaObjects.ToArray())
                 if (meta.PrjNode != null && meta.GetGenericInstances(false, false).Count == 0)
                     meta.Delete();
-            foreach (KmJoint joint in s_erasedJoints)
+            foreach (KmJoint joint in s_erasedJoints.ToArray())
                 if (joint.PrjNode != null && joint.CountJointsIns == 0)
                     joint.Delete();
         }
@@ -451,7 +462,6 @@ namespace McKM
             s_channelsToConvert.Clear();
             s_projViewsToUpdate.Clear();
             s_rfBarsTasks.Clear();
-            s_solidBodyReceivers.Clear();
         }
 
         #endregion
