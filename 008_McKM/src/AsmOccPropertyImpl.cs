@@ -1,5 +1,4 @@
 using Pelvira;
-using Multicad.ObjectInspectorExtLib;
 using Pelvira.Units;
 using System;
 using System.Collections;
@@ -186,7 +185,7 @@ namespace McKM
             {
                 // Visible properties always get DisableEditing added to their attributes.
                 if (IsBrowsable)
-                    return m_exAttr | ExAttributesProperties.DisableEditing;
+                    return m_exAttr | ExAttributesProperties.ReadOnly;
                 else
                     return m_exAttr;
             }

@@ -534,9 +534,9 @@ namespace McKM
 			InputResult res = jig.GetPoint("Выберите вид из активной сбоки");
 			// The "N" command keeps bCreateSubGroup true. A click selects the highlighted view,
 			// and any other result cancels.
-			if (res.Result == InputResult.ResultCode.UserCommand)
+			if (res.Result == InputResult.ResultCode.Command)
 				bCreateSubGroup = true;
-			else if (res.Result == InputResult.ResultCode.MouseClick || res.Result == InputResult.ResultCode.Point)
+			else if (res.Result == InputResult.ResultCode.Normal || res.Result == InputResult.ResultCode.Normal)
 			{
 				view = selView;
 				group = activeGroup;
@@ -657,12 +657,12 @@ namespace McKM
 			{
 				InputResult pt = jig.GetPoint(sQueryCaption);
 				// A keyword result cancels placement and the method returns false.
-				if (pt.Result == InputResult.ResultCode.KeyWord)
+				if (pt.Result == InputResult.ResultCode.Command)
 				{
 					TG.HideAll();
 					return false;
 				}
-				if (pt.Result == InputResult.ResultCode.UserCommand)
+				if (pt.Result == InputResult.ResultCode.Command)
 				{
 					bool bMove = true;
 					var cmd = jig.GetCommand();
@@ -928,12 +928,12 @@ namespace McKM
 				// Browsable properties are marked not serializable, so the names are not saved
 				// with the drawing.
 				if (IsBrowsable)
-					return (m_exAttr | ExAttributesProperties.XATTR_NOT_SERIALIZABLE);
+					return (m_exAttr | ExAttributesProperties.CommandTimeProperty);
 				return m_exAttr;
 			}
 		}
 
-		public override Pelvira.Units.MeasureCategory UnitCategory { get { return Pelvira.Units.MeasureCategory.None; } }
+		public override Pelvira.Units.MeasureCategory UnitCategory { get { return Pelvira.Units.MeasureCategory.Undefined; } }
 		public override Pelvira.Units.Name UnitName { get { return 0; } }
 
 		public override string Description { get { return string.Empty; } }

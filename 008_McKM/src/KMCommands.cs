@@ -9,20 +9,14 @@ using System.Drawing;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.Graph;
 using Pelvira.Objects;
-using Multicad.Customization;
 using Pelvira.Services;
-using Multicad.McObjectProperties;
 using Pelvira.AplicationServices;
 using Pelvira.Symbols;
 using Pelvira.Projects;
 using Pelvira.Mc3D;
 
 using McUnits;
-using Multicad.Constraints;
-using Multicad.Application;
-using McNet3dCmnObjects;
 
 using McKM.Resources;
 
@@ -164,7 +158,7 @@ namespace McKM
             // then handled as a failure so the object is undone.
             if (instKmObj.IsEditDlgClosedByEscape)
             {
-              hr = hresult.rfUserCanceled;
+              hr = hresult.e_Abort;
             }
             if (null != m_cmd_ins_LastKmObj) // для того чтобы подхватывалось с 1-го объекта
             {
@@ -364,7 +358,7 @@ namespace McKM
           sampleView.DbEntity.Update();
 
           //Размещаем 2Д вид
-          if (sampleView.Place2DSimpleProjwithoutParentView(parentView) != hresult.rfSuccess)
+          if (sampleView.Place2DSimpleProjwithoutParentView(parentView) != hresult.s_Ok)
           {
             sampleView.DbEntity.Erase();
             break;
@@ -451,11 +445,11 @@ namespace McKM
           entInfo = inputJig.GetPoint();
         }
         while ((int)entInfo.Result != (int)InputResult.ResultCode.Cancel
-                && ((int)entInfo.Result != (int)InputResult.ResultCode.Keyword
-                && (int)entInfo.Result != (int)InputResult.ResultCode.Last));
+                && ((int)entInfo.Result != (int)InputResult.ResultCode.Command
+                && (int)entInfo.Result != (int)InputResult.ResultCode.Enter));
 
         // Closing the dialog without Enter counts as cancel unless the prompt ended with Last.
-        bool dialogWasCanceled = !view.IsClosedOnEnter && !((int)entInfo.Result == (int)InputResult.ResultCode.Last);
+        bool dialogWasCanceled = !view.IsClosedOnEnter && !((int)entInfo.Result == (int)InputResult.ResultCode.Enter);
         if (!isEditDialogClosed)
         {
           view.Close();
@@ -555,7 +549,7 @@ namespace McKM
               sampleView.DbEntity.Update();
 
               //Размещаем 2Д вид
-              if (sampleView.Place2DSimpleProj(parentViewId != sampleView.ID, selectedProjParamsList) != hresult.rfSuccess)
+              if (sampleView.Place2DSimpleProj(parentViewId != sampleView.ID, selectedProjParamsList) != hresult.s_Ok)
               {
                 sampleView.DbEntity.Erase();
                 break;
@@ -770,7 +764,7 @@ namespace McKM
             boltedConnectionInstance = new KmBoltedConnectionInstance(bIs3d);
           }
 
-          if (boltedConnectionInstance.PlaceObject(flags) != hresult.rfSuccess)
+          if (boltedConnectionInstance.PlaceObject(flags) != hresult.s_Ok)
           {
             undoPoint.Undo();
             break;
@@ -822,7 +816,7 @@ namespace McKM
       {
         undoPoint.Start();
 
-        hresult hr = hresult.rfSuccess;
+        hresult hr = hresult.s_Ok;
         try
         {
           KmJointInstance theJoint = KmProject.GetCurrent().CreateJoint(jointAssist.ActiveGroup, jointAssist.OriginObjIds,
@@ -832,10 +826,10 @@ namespace McKM
         }
         catch (System.Exception)
         {
-          hr = hresult.rfFailure;
+          hr = hresult.e_Fail;
         }
         // rfNoEnd is accepted as success as well, so the joint is kept.
-        if (hr == hresult.rfSuccess || hr == hresult.rfNoEnd)
+        if (hr == hresult.s_Ok || hr == hresult.s_False)
         {
           undoPoint.Stop();
           return;
@@ -920,7 +914,7 @@ namespace McKM
 
             // A placement that fails, including a user cancel, throws and rolls back the current
             // plate only.
-            if (where.PlaceObject(flags) != hresult.rfSuccess) { throw new OperationCanceledException(); }
+            if (where.PlaceObject(flags) != hresult.s_Ok) { throw new OperationCanceledException(); }
             vLastMultiInsertedObjsIds.Add(where.ID);
             KmViewInstance where_ = where.HostViewInst; // Получим другое - начальной вставки не всегда хозяин!
             if (where_ != null) { where_.Redraw(true); }
@@ -1247,9 +1241,9 @@ namespace McKM
           if (inputJigFace == null)
           {
             inputJigFace = new InputJig { For3d = true };
-            inputJigFace.AutoSnap = AutoSnapMode.None;
+            inputJigFace.AutoSnap = AutoSnapMode.Off;
             inputJigFace.SnapMode = OsnapModeMask.None;
-            inputJigFace.SnapOverrideMode = InputJig.OsnapOverrideMode.Supplement;
+            inputJigFace.SnapOverrideMode = InputJig.OsnapOverrideMode.Add;
             inputJigFace.SnapMode3D = Osnap3dModeMask.None;
             inputJigFace.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.ObjectCenter;
             inputJigFace.ExcludeObjects(profIDs);
@@ -1435,7 +1429,7 @@ namespace McKM
           iOption = optCanceled;
           break;
         }
-        else if (input.Result == InputResult.ResultCode.Keyword)
+        else if (input.Result == InputResult.ResultCode.Command)
         { //Биться до корректного ввода!
           // Changing the option resets point entry.
           iOption = inputJig.GetCommand().CommandID;
@@ -1535,7 +1529,7 @@ namespace McKM
 
       var undoPoint = new McUndoPoint(true);
       KmJoint3dInstance boltedJoint = new KmJoint3dInstance();
-      if (boltedJoint.PlaceObject() == hresult.rfSuccess)
+      if (boltedJoint.PlaceObject() == hresult.s_Ok)
       {
         undoPoint.Stop();
 
@@ -1590,14 +1584,14 @@ namespace McKM
         var where = new KmThreadedFasteningInstance();
 
         //Размещение объекта
-        if (where.PlaceObject() != hresult.rfSuccess)
+        if (where.PlaceObject() != hresult.s_Ok)
         {
           undoPoint.Undo();
           return;
         }
 
         //Диалог
-        if (where.OnEdit() != hresult.rfSuccess)
+        if (where.OnEdit() != hresult.s_Ok)
         {
           undoPoint.Undo();
         }
@@ -1621,7 +1615,7 @@ namespace McKM
 
       // Созданный объект сразу вносим в чертеж, чтобы иметь возможность
       // набрать его НСК до вычисления координат точек вставки
-      if (where.PlaceObject() == hresult.rfSuccess)
+      if (where.PlaceObject() == hresult.s_Ok)
       {
         undoPoint.Stop();
 
@@ -1653,7 +1647,7 @@ namespace McKM
       if (selidsTwoSolidsIdsIC.Count == 2)
       {
         tmpWeld.WeldData = tmpWeldData;
-        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.kNone) == hresult.rfFailure)
+        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.kNone) == hresult.e_Fail)
         {
           tmpWeld.DbEntity.Erase();
           return;
@@ -1691,7 +1685,7 @@ namespace McKM
           {
             weldEntitiesList.Last().WeldData = new WeldData(eachPair.Value.mWelds, 1.0);
             if (weldEntitiesList.Last().PlaceObject(McEntity.PlaceFlags.kNone) ==
-                hresult.rfFailure)
+                hresult.e_Fail)
               tmpWeld.DbEntity.Erase();
           }
         }
@@ -1988,7 +1982,7 @@ namespace McKM
             fenceInstance = new KmFenceInst();
           }
 
-          if (fenceInstance.PlaceObject(flags) != hresult.rfSuccess)
+          if (fenceInstance.PlaceObject(flags) != hresult.s_Ok)
           {
             undoPoint.Undo();
             break;
@@ -2093,7 +2087,7 @@ namespace McKM
             pileInstance = new KmPileInst();
           }
 
-          if (pileInstance.PlaceObject(flags) != hresult.rfSuccess)
+          if (pileInstance.PlaceObject(flags) != hresult.s_Ok)
           {
             undoPoint.Undo();
             break;
@@ -2569,14 +2563,14 @@ namespace McKM
                        McEntity.PlaceFlags.kNotSubmitSolid |
                        McEntity.PlaceFlags.kEditor;
 
-              if (_plateInstance.PlaceObject(flags) != hresult.rfSuccess) { throw new OperationCanceledException(); }
+              if (_plateInstance.PlaceObject(flags) != hresult.s_Ok) { throw new OperationCanceledException(); }
 
               _plateDbEntity = _plateInstance.DbEntity;
               // The plate is created hidden (Visibility 0) so it does not show at the origin
               // before a mounting surface is picked.
               _plateDbEntity.Visibility = 0.0;
 
-              if (_plateInstance.initialEdit() == hresult.rfUserCanceled ||
+              if (_plateInstance.initialEdit() == hresult.e_Abort ||
                 _plateInstance.IsEditDlgClosedByEscape)
               {
                 throw new OperationCanceledException();
@@ -2725,9 +2719,9 @@ namespace McKM
         //якорная точка на плоскости вычисляется не по центру исходного профиля с осью, занкнутой по X,
         //а соответственно опоре плиты - конца или габарита по X/Y сечения профиля в зависимости от того как он построен
         //снапы
-        inputJig.AutoSnap = Pelvira.DatabaseServices.AutoSnapMode.None;
+        inputJig.AutoSnap = Pelvira.DatabaseServices.AutoSnapMode.Off;
         inputJig.SnapMode = OsnapModeMask.None;
-        inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Supplement;
+        inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Add;
         inputJig.SnapMode3D = Osnap3dModeMask.None;
         inputJig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.ObjectCenter;
         inputJig.MouseMove +=
@@ -3169,11 +3163,11 @@ namespace McKM
               {
                 throw new OperationCanceledException();
               }
-              else if (nRes == InputResult.ResultCode.Last)
+              else if (nRes == InputResult.ResultCode.Enter)
               {
                 break;
               }
-              else if (nRes == InputResult.ResultCode.Keyword)
+              else if (nRes == InputResult.ResultCode.Command)
               {
                 int nOption = inputJig.GetCommand().CommandID;
                 // A level-1 keyword leaves the Location loop and switches the outer menu. Any
@@ -3322,7 +3316,7 @@ namespace McKM
 
           if (bUseHotkeys)
           {
-            inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Supplement;
+            inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Add;
             inputJig.SnapMode = OsnapModeMask.Perpendicular;
             inputJig.Snap3dOverrideMode = InputJig.Osnap3dOverrideMode.ObjectCenter;
             inputJig.SnapMode3D = Osnap3dModeMask.None;
@@ -3335,7 +3329,7 @@ namespace McKM
           {
             throw new OperationCanceledException();
           }
-          else if (cmdOption == InputResult.ResultCode.Keyword)//Биться до корректного ввода!
+          else if (cmdOption == InputResult.ResultCode.Command)//Биться до корректного ввода!
           {
             iOption = inputJig.GetCommand().CommandID;
             bUseHotkeys = true;

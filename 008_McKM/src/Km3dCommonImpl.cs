@@ -10,7 +10,6 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
 using Pelvira.Objects;
-using Pelvira.Objects.CustomObjects;
 
 namespace McKM
 {
@@ -187,7 +186,7 @@ namespace McKM
 
             if (subver >= 1)
             {
-                if (!S.GetId(out m_modelID))
+                if (!S.GetId(ref m_modelID))
                     return false;
             }
 

@@ -5,7 +5,6 @@ using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
-using McKM.Objects.GraphicRepresentation;
 using McKM.Resources;
 using System;
 using System.Collections.Generic;
@@ -265,7 +264,7 @@ namespace McKM
                     // Transform all objs to align with root
                     Matrix3d matAlign = Matrix3d.Displacement(-ptCenter.GetAsVector());
                     foreach (var g in tempGeoms)
-                        g.TransformBy(matAlign);
+                        g.Transform(matAlign);
 
                     ViewGeometry2D geom2D = new ViewGeometry2D(eltId, viewType, tempGeoms);
                     toRet.Add(geom2D);
@@ -346,7 +345,7 @@ namespace McKM
                 Point3d ptTranslate = Point3d.Origin.TransformBy(mECS);
                 // Turns the connection 180 degrees about the Z axis through its ECS origin before
                 // the first point is requested. This happens once, before any mouse movement.
-                m_boltedConn.DbEntity.Transform(Matrix3d.Rotation(Util.A2R(180), new Vector3d(0, 0, 1), ptTranslate));
+                m_boltedConn.DbEntity.Transform(Matrix3d.Rotation(Util.AtoR(180), new Vector3d(0, 0, 1), ptTranslate));
 
                 InputResult iResult = m_jig.GetPoint(Strings.SpecifyFirstPoint);
                 // Cancelling the prompt erases the connection, so an unplaced object never stays
@@ -357,7 +356,7 @@ namespace McKM
                     return;
                 }
                 // An input error also erases the connection, in the same way as a cancel.
-                if (iResult.Result == InputResult.ResultCode.Error)
+                if (iResult.Result == InputResult.ResultCode.Cancel)
                 {
                     m_boltedConn.DbEntity.Erase();
                     return;

@@ -6,10 +6,6 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
-using MultiCAD.Mapi.MapiObj3d;
-using MultiCAD.Mapi.MapiSolid3d;
-using MultiCAD.Mapi.MapiInputGeom3d;
-using MultiCAD.Mapi.MapiDbObj;
 using Pelvira.Runtime;
 
 namespace McKM
@@ -796,7 +792,7 @@ namespace McKM
                 // Browsable is added to the stored attributes rather than kept in them, so it
                 // always follows IsBrowsable.
                 if (this.IsBrowsable)
-                    return m_exAttr | ExAttributesProperties.Browsable;
+                    return m_exAttr | ExAttributesProperties.None;
                 else
                     return m_exAttr;
             }

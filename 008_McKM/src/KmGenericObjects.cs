@@ -4,7 +4,6 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.Equipment;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
 using Pelvira.Mc3D;
@@ -663,7 +662,7 @@ namespace McKM
 					turnAng += 2 * Math.PI;
 				}
 				dCorrRotAng += turnAng;
-				Util.R2A(dCorrRotAng);
+				Util.RtoA(dCorrRotAng);
 				if (Util.FGE(dCorrRotAng, 2 * Math.PI, KmUtil.dTol))
 				{
 					dCorrRotAng -= 2 * Math.PI;

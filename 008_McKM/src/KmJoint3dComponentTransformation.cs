@@ -4,8 +4,6 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Objects;
-using Pelvira.Symbols.McJoint3dLib;
-using Pelvira.Symbols.McJoint3dLib.Common.EditPropertiesUi;
 
 namespace McKM
 {
@@ -130,8 +128,8 @@ namespace McKM
         public double RotationAngle
         {
             // The public value is in degrees, stored in radians; for example 90 is stored as π/2.
-            get { return Util.R2A(RotationAngleInRadians); }
-            set { RotationAngleInRadians = Util.A2R(value); }
+            get { return Util.RtoA(RotationAngleInRadians); }
+            set { RotationAngleInRadians = Util.AtoR(value); }
         }
 
         public double RotationAngleInRadians
@@ -194,8 +192,8 @@ namespace McKM
 
         public double XRotation
         {
-            get { return Util.R2A(XRotationInRadians); }
-            set { XRotationInRadians = Util.A2R(value); }
+            get { return Util.RtoA(XRotationInRadians); }
+            set { XRotationInRadians = Util.AtoR(value); }
         }
 
         public double XRotationInRadians
@@ -215,8 +213,8 @@ namespace McKM
 
         public double YRotation
         {
-            get { return Util.R2A(YRotationInRadians); }
-            set { YRotationInRadians = Util.A2R(value); }
+            get { return Util.RtoA(YRotationInRadians); }
+            set { YRotationInRadians = Util.AtoR(value); }
         }
 
         public double YRotationInRadians
@@ -236,8 +234,8 @@ namespace McKM
 
         public double ZRotation
         {
-            get { return Util.R2A(ZRotationInRadians); }
-            set { ZRotationInRadians = Util.A2R(value); }
+            get { return Util.RtoA(ZRotationInRadians); }
+            set { ZRotationInRadians = Util.AtoR(value); }
         }
 
         public double ZRotationInRadians
@@ -583,7 +581,7 @@ namespace McKM
         public hresult write(McStream stream)
         {
             if (stream == null)
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
 
             stream.WriteVersionBlockStart(1, 0);
             stream.PutStringArr(_relativeTo);
@@ -595,19 +593,19 @@ namespace McKM
             stream.PutMatrix(Matrix);
             stream.WriteVersionBlockEnd();
 
-            return hresult.OK;
+            return hresult.s_Ok;
         }
 
         public hresult read(McStream stream)
         {
             if (stream == null)
-                return hresult.E_INVALIDARG;
+                return hresult.e_InvalidArg;
 
             bool res = stream.ReadVersionBlockStart(out short mainVer, out short buVer);
             if (!res)
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (mainVer != 1)
-                return hresult.MC_UNSUPPORTED_VERSION;
+                return hresult.e_Fail;
 
             // Resets fields to defaults first, so a failed read leaves defaults plus whatever was
             // already read.
@@ -618,25 +616,25 @@ namespace McKM
             _rotation = Vector3d.Identity;
             _tfm = Matrix3d.Identity;
 
-            if (!stream.GetStringArr(ref _relativeTo))
-                return hresult.E_FAIL;
-            if (!stream.GetEnumerable(ref _basePoint))
-                return hresult.E_FAIL;
+            if (!stream.GetStringArr(out _relativeTo))
+                return hresult.e_Fail;
+            if (!stream.GetEnumerable(out _basePoint))
+                return hresult.e_Fail;
             if (!stream.GetDouble(out _rotationAngle))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetVector(ref _translation))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetVector(ref _rotation))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             if (!stream.GetMatrix(ref _tfm))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // The stored matrix is trusted as-is and not recomputed from the angles.
             _bTfmIsValid = true;
             if (!stream.ReadVersionBlockEnd())
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
-            return hresult.OK;
+            return hresult.s_Ok;
         }
 
         #endregion

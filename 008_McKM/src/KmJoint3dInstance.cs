@@ -16,6 +16,7 @@ using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using static McKM.Resources.Strings;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {
@@ -415,8 +416,8 @@ namespace McKM
                     return true;
                 }
 
-                seg1.ClosestPointTo(seg2, ref ptSeg1, KmUtil.Tol);
-                seg2.ClosestPointTo(seg1, ref ptSeg2, KmUtil.Tol);
+                seg1.ClosestPointTo(seg2, out ptSeg1, KmUtil.Tol);
+                seg2.ClosestPointTo(seg1, out ptSeg2, KmUtil.Tol);
 
                 // Is there any gap between the points?
                 linkingSeg = new LineSeg3d(ptSeg1, ptSeg2);
@@ -687,7 +688,7 @@ namespace McKM
                         }
                     }
 
-                    if (result.Result == InputResult.ResultCode.OK)
+                    if (result.Result == InputResult.ResultCode.Normal)
                     {
                         McObjectId selectedJointId = result.ObjectId;
                         if (selectedJointId.IdentifiesObjectOfTypeID(KmJoint3dInstance.TypeID))
@@ -871,9 +872,8 @@ namespace McKM
                                 KmJoint3dPartParamInfo paramInfo = null;
                                 switch (pub.ValueType)
                                 {
-                                    case  ExValueType.Integer:
-                                    case ExValueType.Number:
-                                    case ExValueType.String:
+                                    case Pelvira.Services.ValTps.NUM:
+                                    case Pelvira.Services.ValTps.STR:
                                         paramInfo = new KmJoint3dPartParamInfo(pub.Name, paramObj.GetParamLocalName(pub.Name), pub.Value);
                                         break;
                                 }
@@ -1351,7 +1351,7 @@ namespace McKM
                     return 0;
                 }
 
-                if (result.Result == InputResult.ResultCode.Complete)
+                if (result.Result == InputResult.ResultCode.Normal)
                 {
                     int iCopiesCount = copyJointIds.Count;
                     if (outputJointCopyIds != null)
@@ -1364,7 +1364,7 @@ namespace McKM
                     return iCopiesCount;
                 }
 
-                if (result.Result == InputResult.ResultCode.OK)
+                if (result.Result == InputResult.ResultCode.Normal)
                 {
                     // Ctrl with a click cycles through configurations instead of placing. The
                     // index wraps around, for example with 3 configurations: 0 → 1 → 2 → 0.
@@ -1982,12 +1982,12 @@ namespace McKM
             // Block starts.
             if (!stream.ReadVersionBlockStart(out iClassVersion, out iActionVersion))
             {
-                return (hresult)hresult.E_FAIL;
+                return (hresult)hresult.e_Fail;
             }
 
             if (iClassVersion != 1)
             {
-                return (hresult) hresult.E_FORMAT;
+                return (hresult) hresult.e_Fail;
             }
 
             // Set defaults.
@@ -1998,7 +1998,7 @@ namespace McKM
             // Data.
             if (!stream.GetMatrix(ref _tfm))
             {
-                return (hresult)hresult.E_FAIL;
+                return (hresult)hresult.e_Fail;
             }
 
             hresult hr = _componentTree.read(stream);
@@ -2014,7 +2014,7 @@ namespace McKM
                 KmJoint3dLocation location = KmJoint3dLocation.KmObjectEnd;
                 if (!stream.GetEnumerable(ref location))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
                 LocationProperty.Value = location;
             }
@@ -2028,14 +2028,14 @@ namespace McKM
 
                 if (!stream.GetString(out strTemp))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 CategoryProperty.Value = strTemp;
 
                 if (!stream.GetString(out strTemp))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 NameProperty.Value = strTemp;
@@ -2053,14 +2053,14 @@ namespace McKM
 
                 if (!stream.GetString(out _script))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
             }
 
             // End.
             if (!stream.ReadVersionBlockEnd())
             {
-                return (hresult)hresult.E_FAIL;
+                return (hresult)hresult.e_Fail;
             }
 
             return 0;
@@ -2176,7 +2176,7 @@ namespace McKM
         {
             if (!KmMain.IsKmLicensed(true))
             {
-                return HResult.Init(0x80070005);
+                return hresult.e_AccessDenied;
             }
 
             // On the last edit step all joints within 50 units of this origin are edited together
@@ -2202,20 +2202,20 @@ namespace McKM
                     // Multiple joint editor.
                     if (Joint3DEditor.EditJoints(jointIds) == null)
                     {
-                        return HResult.Init(0x80004005);
+                        return hresult.e_Fail;
                     }
 
-                    return HResult.Init(0);
+                    return hresult.s_Ok;
                 }
             }
 
             // Single joint editor.
             if (Joint3DEditor.EditJoint(ID) == null)
             {
-                return HResult.Init(0x80004005);
+                return hresult.e_Fail;
             }
 
-            return HResult.Init(0);
+            return hresult.s_Ok;
         }
 
         public override void OnErase()
@@ -2323,7 +2323,7 @@ namespace McKM
                     // document.
                     if (jig.SelectObjects(SelectProfiles, ref profileIds) == InputResult.ResultCode.Cancel || profileIds.Count == 0)
                     {
-                        return HResult.Init(0x80004004);
+                        return hresult.e_Abort;
                     }
                 }
 
@@ -2332,15 +2332,15 @@ namespace McKM
                 {
                     InputJig jig = new InputJig { For3d = true };
                     var result = jig.GetPoint(SpecifyProfileEnd);
-                    if (result.Result != InputResult.ResultCode.OK)
+                    if (result.Result != InputResult.ResultCode.Normal)
                     {
-                        return HResult.Init(0x80004004);
+                        return hresult.e_Abort;
                     }
 
                     KmObjectInstance profile = profileIds[0].GetObjectOfType<KmObjectInstance>();
                     if (profile == null)
                     {
-                        return HResult.Init(0x80004005);
+                        return hresult.e_Fail;
                     }
 
                     Point3d ptStart = profile.GetStart();
@@ -2372,7 +2372,7 @@ namespace McKM
             {
                 if (!dbEntity.AddToCurrentDocument())
                 {
-                    return HResult.Init(0x80004005);
+                    return hresult.e_Fail;
                 }
             }
 
@@ -3151,7 +3151,7 @@ namespace McKM
                         int iPoints = 0;
                         Point3d pt1 = Point3d.Origin;
                         Point3d pt2 = Point3d.Origin;
-                        if (!arc.IntersectWith(line, ref iPoints, ref pt1, ref pt2, KmUtil.Tol))
+                        if (!arc.IntersectWith(line, out iPoints, out pt1, out pt2, KmUtil.Tol))
                         {
                             continue;
                         }
@@ -3197,7 +3197,7 @@ namespace McKM
                     if (testPlane != null)
                     {
                         Point3d ptIntersect = Point3d.Origin;
-                        if (testPlane.IntersectWith(rSearchRay, ref ptIntersect))
+                        if (testPlane.IntersectWith(rSearchRay, out ptIntersect))
                         {
                             if (i == 0)
                             {
@@ -3288,7 +3288,7 @@ namespace McKM
                     Plane3d candidatePlane = candidatePlanes[i];
                     Point3d ptInter = Point3d.Origin;
 
-                    if (candidatePlane.IntersectWith(rSearchRay, ref ptInter))
+                    if (candidatePlane.IntersectWith(rSearchRay, out ptInter))
                     {
                         bool xl = Util.FGE(ptInter.X, xMin, KmUtil.dTol) && Util.FLE(ptInter.X, xMax, KmUtil.dTol);
                         bool yl = Util.FGE(ptInter.Y, yMin, KmUtil.dTol) && Util.FLE(ptInter.Y, yMax, KmUtil.dTol);
@@ -3389,7 +3389,7 @@ namespace McKM
             Line3d rVectorLine = new Line3d(ptFrom, vNegativeDirection);
 
             Point3d ptPlane = Point3d.Origin;
-            if (!planeTo.IntersectWith(rVectorLine, ref ptPlane, KmUtil.Tol))
+            if (!planeTo.IntersectWith(rVectorLine, out ptPlane, KmUtil.Tol))
             {
                 return false;
             }
@@ -3897,7 +3897,7 @@ namespace McKM
                                          {
                                              // Get cut type
                                              Km3dCuttingTool.CutType cutType = Km3dCuttingTool.CutType.Undefined;
-                                             if (!jointTemplateDataStream.GetEnumerable(ref cutType))
+                                             if (!jointTemplateDataStream.GetEnumerable(out cutType))
                                              {
                                                  return false;
                                              }
@@ -4907,12 +4907,12 @@ namespace McKM
 
                 if (!stream.ReadVersionBlockStart(out iClassVersion, out iActionVersion))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 if (iClassVersion != 1)
                 {
-                    return (hresult)hresult.E_FORMAT;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 // Defaults.
@@ -4926,19 +4926,19 @@ namespace McKM
                 // Data.
                 if (!stream.GetString(out _qualifier))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 if (!stream.GetId(ref _objectId))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 if (iActionVersion >= 1)
                 {
                     if (!stream.GetString(out _script))
                     {
-                        return (hresult)hresult.E_FAIL;
+                        return (hresult)hresult.e_Fail;
                     }
                 }
 
@@ -4948,15 +4948,15 @@ namespace McKM
                     int nExtensions = 0;
                     if (!stream.GetInt(out nExtensions))
                     {
-                        return (hresult)hresult.E_FAIL;
+                        return (hresult)hresult.e_Fail;
                     }
 
                     for (int i = 0; i < nExtensions; i++)
                     {
                         ComponentExtensionId extId = default(ComponentExtensionId);
-                        if (!stream.GetEnumerable(ref extId))
+                        if (!stream.GetEnumerable(out extId))
                         {
-                            return (hresult)hresult.E_FAIL;
+                            return (hresult)hresult.e_Fail;
                         }
 
                         object ext;
@@ -4965,7 +4965,7 @@ namespace McKM
                             McStream extStream = null;
                             if (!stream.GetStream(ref extStream))
                             {
-                                return (hresult)hresult.E_FAIL;                                
+                                return (hresult)hresult.e_Fail;                                
                             }
 
                             hresult hr = ((IMcStreamSerializable)ext).read(extStream);
@@ -4986,21 +4986,21 @@ namespace McKM
                 // End.
                 if (!stream.ReadVersionBlockEnd())
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 // Children.
                 int iChildCount = 0;
                 if (!stream.GetInt(out iChildCount))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
                 for (int i = 0; i < iChildCount; i++)
                 {
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
                     if (!stream.GetEnumerable(ref componentType))
                     {
-                        return (hresult)hresult.E_FAIL;
+                        return (hresult)hresult.e_Fail;
                     }
 
                     ComponentBase childComponent = CreateComponent(componentType);
@@ -5012,7 +5012,7 @@ namespace McKM
 
                     if (!_children.Add(childComponent))
                     {
-                        return (hresult)hresult.E_FAIL;
+                        return (hresult)hresult.e_Fail;
                     }
                 }
 
@@ -5316,12 +5316,12 @@ namespace McKM
 
                 if (!stream.ReadVersionBlockStart(out iClassVersion, out iActionVersion))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 if (iClassVersion != 1)
                 {
-                    return (hresult)hresult.E_FORMAT;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 _rootComponents.Clear();
@@ -5329,7 +5329,7 @@ namespace McKM
                 int iComponentCount = 0;
                 if (!stream.GetInt(out iComponentCount))
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 for (int i = 0; i < iComponentCount; i++)
@@ -5337,7 +5337,7 @@ namespace McKM
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
                     if (!stream.GetEnumerable(ref componentType))
                     {
-                        return (hresult)hresult.E_FAIL;
+                        return (hresult)hresult.e_Fail;
                     }
 
                     ComponentBase component = CreateComponent(componentType);
@@ -5349,13 +5349,13 @@ namespace McKM
 
                     if (!_rootComponents.Add(component))
                     {
-                        return (hresult)hresult.E_FAIL;
+                        return (hresult)hresult.e_Fail;
                     }
                 }
 
                 if (!stream.ReadVersionBlockEnd())
                 {
-                    return (hresult)hresult.E_FAIL;
+                    return (hresult)hresult.e_Fail;
                 }
 
                 return 0;

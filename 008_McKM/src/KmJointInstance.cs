@@ -1,4 +1,3 @@
-using McKM.Custom_Entities.Plugin;
 using McKM.Resources;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
@@ -748,7 +747,7 @@ namespace McKM
 
         public KmJointInstance() : base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.kFirstInteresting)
         {
-            onCreate(CreateObjectFlags.cfNone);
+            onCreate(CreateObjectFlags.None);
         }
 
         public KmJointInstance(CreateObjectFlags flags) : base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.kFirstInteresting)
@@ -777,7 +776,7 @@ namespace McKM
             m_ptOriginBasePoint_vcs = Point3d.Origin;
             m_polyFrame = new Polyline3d();
             // Loaded objects skip the style defaults; their values come from the stream.
-            if (((CreateObjectFlags)flags & CreateObjectFlags.cfIsSerialized) == 0)
+            if (((CreateObjectFlags)flags & CreateObjectFlags.Loading) == 0)
             {
                 DbEntity.Scale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.MeasureScale;
@@ -877,7 +876,7 @@ namespace McKM
                 info.Add("stdG" + i.ToString(), m_listOriginGraphics[i]);
             }
             info.Add("MarkIds", m_jointMarkIds.ToArray());
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -895,17 +894,17 @@ namespace McKM
             }
             if (iMajor > _MajorVer)
             {
-                return hresult.e_McFileHigherVersion;
+                return hresult.e_Fail;
             }
             if (!info.GetValue("index", out m_index))
             {
                 m_index = 0;
             }
-            if (!info.GetValue("tfm", ref m_Tfm))
+            if (!info.GetValue("tfm", out m_Tfm))
             {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("DefPt", ref m_DefPt_dcs))
+            if (!info.GetValue("DefPt", out m_DefPt_dcs))
             {
                 return hresult.e_Fail;
             }
@@ -929,7 +928,7 @@ namespace McKM
                     return hresult.e_Fail;
                 }
                 string[] arrOrigInstSIds = null;
-                if (!info.GetValue("origInstSIds", ref arrOrigInstSIds))
+                if (!info.GetValue("origInstSIds", out arrOrigInstSIds))
                 {
                     return hresult.e_Fail;
                 }
@@ -948,7 +947,7 @@ namespace McKM
             {
                 return hresult.e_Fail;
             }
-            if (!info.GetValue("origBasePt", ref m_ptOriginBasePoint_vcs))
+            if (!info.GetValue("origBasePt", out m_ptOriginBasePoint_vcs))
             {
                 return hresult.e_Fail;
             }
@@ -1012,7 +1011,7 @@ namespace McKM
                 {
                     int iSegIdx = 0;
                     McObjectId id = new McObjectId();
-                    if (!info.GetValue("breakID" + i.ToString(), ref id))
+                    if (!info.GetValue("breakID" + i.ToString(), out id))
                     {
                         return hresult.e_Fail;
                     }
@@ -1050,7 +1049,7 @@ namespace McKM
                 }
                 m_jointMarkIds = new HashSet<McObjectId>(ids);
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
             
 
@@ -1115,7 +1114,7 @@ namespace McKM
             S.PutDouble(m_dMeasScale);
             S.PutInt((int)m_breaksType);
             S.WriteVersionBlockEnd();               //  конец блока
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         // загрузка данных экземпляра обЪекта из потока
@@ -1125,11 +1124,11 @@ namespace McKM
             short minorVer = 0;
             if (!S.GetVersion(out majorVer, out minorVer))
             {
-                return hresult.e_McFileHigherVersion;
+                return hresult.e_Fail;
             }
             if (majorVer != 2 && majorVer != 3)	    // проверяем версию формата
             {
-                return hresult.e_McFileHigherVersion;
+                return hresult.e_Fail;
             }
             if (!S.GetInt(out m_index))
             {
@@ -1290,7 +1289,7 @@ namespace McKM
             {
                 return hresult.e_Fail;
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()
@@ -1577,7 +1576,7 @@ namespace McKM
             }
             if (ID.IsNull)
             {
-                return hresult.s_OK;
+                return hresult.s_Ok;
             }
             // Необходимость обновить точки разрывов осей линии соединения
             if (m_bNeedUpdateBreaksPnts
@@ -1631,7 +1630,7 @@ namespace McKM
                     }
                 }
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
@@ -1645,7 +1644,7 @@ namespace McKM
             {
                 return hresult.e_AccessDenied;
             }
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEventEx(McEntity.EventsEx ev, object param1, object param2)
@@ -1715,7 +1714,7 @@ namespace McKM
                         KmMain.RegCutObject(m__strID, ID);
                     }
                     m__strID = ID.ToString();
-                    return hresult.s_OK;
+                    return hresult.s_Ok;
                 }
             }
             return base.OnEventEx(ev, param1, param2);
@@ -1730,7 +1729,7 @@ namespace McKM
                 // and pushed to all clones and appended objects.
                 m_dObjScale = DbEntity.Scale;
                 SetScaleAllObjsIns();
-                return hresult.s_OK;
+                return hresult.s_Ok;
             }
             return base.OnEvent(ev, param);
         }
@@ -2177,7 +2176,7 @@ namespace McKM
             {
                 return;
             }
-            if (copyJointInst.PlaceJointClone() != hresult.s_OK)
+            if (copyJointInst.PlaceJointClone() != hresult.s_Ok)
             {
                 // If the user cancels placing the copy, the copy is erased so no unplaced joint
                 // remains.
@@ -2212,7 +2211,7 @@ namespace McKM
                 var oJMark = new KmJointMark();
                 oJMark.JointInsID = this.ID;
                 // не AutoDisplace
-                if (oJMark.PlaceObject(McEntity.PlaceFlags.kPlace) != hresult.s_OK)
+                if (oJMark.PlaceObject(McEntity.PlaceFlags.kPlace) != hresult.s_Ok)
                 {
                     isMarkerAdded = false;
                 }
@@ -2316,7 +2315,7 @@ namespace McKM
             CreateSpdsNode();
             Matrix3d tfm = Matrix3d.Displacement(m_DefPt_dcs - pntTmp);
             RebuildBreaks(tfm);
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -2391,7 +2390,7 @@ namespace McKM
                     var strMeasScaleName = McObjectManager.CurrentStyle.MeasureScaleToName(dMeasScale);
                     string prompt = Strings.SpecifyJointPosition + System.String.Format(McContext.GetCulture(), " {0} <{1}> и {2} <{3}>", Strings.SymbolsScale, strScale, Strings.MeasurementScale, strMeasScaleName);
                     result = jig.GetPoint(prompt);
-                    if (result.Result != InputResult.ResultCode.Menu)
+                    if (result.Result != InputResult.ResultCode.Command)
                     {
                         break;
                     }
@@ -2458,7 +2457,7 @@ namespace McKM
             CreateSpdsNode();
             Matrix3d tfm = Matrix3d.Displacement(m_DefPt_dcs - pntTmp);
             RebuildBreaks(tfm);
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         // Применение символьного масштаба к внедренным и клонированным объектам
@@ -3235,7 +3234,7 @@ namespace McKM
             }
             int iPrev = listClonedGeom.Count;
             hresult hrCut = cutter.Cut(explodedGeom, new EntityGeometry(contour));
-            if (hrCut >= hresult.s_OK)
+            if (hrCut >= hresult.s_Ok)
             {
                 foreach (var geom in cutter.GetInnerGeometry())
                 {
@@ -3248,7 +3247,7 @@ namespace McKM
             {
                 listClonedGeom.AddRange(explodedGeom);
             }
-            return hrCut >= hresult.s_OK;
+            return hrCut >= hresult.s_Ok;
         }
 
         public bool RebuildClonedObjects_2_0(bool bNeedCutGeoms = true)
@@ -3785,7 +3784,7 @@ namespace McKM
             polygon.Vertices.AddVertex(ptS - vecDirOutOrtho);
             polygon.SetClosed(true);
             McCutter cutter = new McCutter(new CutterParameters() { CreateOutside = false, CreateInside = true });
-            if (cutter.Cut(lstBeforeCutGeoms, new EntityGeometry(polygon)) == hresult.s_OK)
+            if (cutter.Cut(lstBeforeCutGeoms, new EntityGeometry(polygon)) == hresult.s_Ok)
             {
                 // The box of whatever lies in the band is intersected with the side line. Each
                 // movable end snaps to the nearer of the two hits, so the break covers only the

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Microsoft.Win32;
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 
 using Pelvira;
 using Pelvira.AplicationServices;
@@ -11,7 +11,6 @@ using Pelvira.Constants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using McEntity = Pelvira.DatabaseServices.McEntity;
-using McObject = Multicad.McObject;
 using McObjectManager = Pelvira.DatabaseServices.McObjectManager;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
@@ -298,7 +297,7 @@ namespace McKM
 
                     Plane3d zeroPlane = new Plane3d(GetStart(), Vector3d.ZAxis);
                     Point3d pOnLine = new Point3d();
-                    if (zeroPlane.IntersectWith(lineOnPoint, ref pOnLine))
+                    if (zeroPlane.IntersectWith(lineOnPoint, out pOnLine))
                         locPt = pOnLine;
                 }
 
@@ -473,7 +472,7 @@ namespace McKM
                 if (DbEntity.DocumentID.IsNull)
                 {
                     if (!DbEntity.AddToCurrentDocument())
-                        return hresult.E_ABORT;
+                        return hresult.e_Abort;
                 }
 
                 // создать объекты данных, если их нет
@@ -492,7 +491,7 @@ namespace McKM
             {
                 if (KmProj == null)
                 {
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
                 }
                 McObjectId docId = DbEntity.DocumentID;
 
@@ -500,7 +499,7 @@ namespace McKM
                 {
                     if (!DbEntity.AddToCurrentDocument())
                     {
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
                     }
                 }
 
@@ -520,7 +519,7 @@ namespace McKM
                 if (m_bCreateByPrimitive && Is3d)
                 {
                     if (!CreateProfileByPrimitive())
-                        return hresult.E_ABORT;
+                        return hresult.e_Abort;
 
                     DbEntity.Visibility = 1.0;
                     McObjectManager.UpdateAll();
@@ -531,7 +530,7 @@ namespace McKM
 
                     WriteToRegistry();
 
-                    return hresult.S_OK;
+                    return hresult.s_Ok;
                 }
 
                 // When placing several beams in a row without a set length, the previous length is
@@ -547,8 +546,8 @@ namespace McKM
                 InputJig inputJig = new InputJig();
                 inputJig.For3d = Is3d;
                 inputJig.AutoHighlight = false;
-                inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.kGrid |
-                                            InputJig.OsnapOverrideMode.kOrtho;
+                inputJig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override |
+                                            InputJig.OsnapOverrideMode.Override;
 
                 // Views and this instance itself are excluded from snapping so that the cursor
                 // does not snap to them.
@@ -594,7 +593,7 @@ namespace McKM
 
                 // A cancelled or failed input goes to the catch below, which erases the entity and
                 // returns E_FAIL.
-                if (res.Result != InputResult.ResultCode.kOk)
+                if (res.Result != InputResult.ResultCode.Normal)
                 {
                     throw ex;
                 }
@@ -631,7 +630,7 @@ namespace McKM
                     inputJig.MouseMove = OnPlace_2ndPoint;
 
                     res = inputJig.GetPoint(Strings.Spec2ndObjPt, res.Point);
-                    if (res.Result != InputResult.ResultCode.kOk)
+                    if (res.Result != InputResult.ResultCode.Normal)
                     {
                         throw ex;
                     }
@@ -663,7 +662,7 @@ namespace McKM
                 if (m_sectionType == KmObject.KmCompositeSectionType.k1BentProfile)
                     this.DbEntity.Params.SetParam(KmUtil.IdAssignedStandard, "ГОСТ 14918-2020");
                 MetaObject.UpdateByTemplate(this, true);
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
             catch
             {
@@ -674,7 +673,7 @@ namespace McKM
             m__rPreSetedLength = -1;
 
             DbEntity.Erase();
-            return hresult.E_FAIL;
+            return hresult.e_Fail;
         }
 
 
@@ -782,10 +781,10 @@ namespace McKM
             var ind0 = !CutFromEnd ? 1 : 0;
             var ind2 = CutFromEnd ? 3 : 2;
 
-            if (planeCut.IntersectWith(line1, ref pnt1, KmUtil.Tol))
+            if (planeCut.IntersectWith(line1, out pnt1, KmUtil.Tol))
                 m_cutterPoly.Points[ind0] = pnt1;
 
-            if (planeCut.IntersectWith(line2, ref pnt2, KmUtil.Tol))
+            if (planeCut.IntersectWith(line2, out pnt2, KmUtil.Tol))
                 m_cutterPoly.Points[ind2] = pnt2;
         }
 
@@ -897,7 +896,7 @@ namespace McKM
             bool bCut = res != null;
             // When the cut fails, the uncut geometry is returned.
             if (bCut)
-                bCut = cutter.Cut(res, m_cutterPoly) == hresult.S_OK;
+                bCut = cutter.Cut(res, m_cutterPoly) == hresult.s_Ok;
 
             return bCut ? new List<EntityGeometry>(cutter.GetInnerGeometry()) : res;
         }
@@ -987,7 +986,7 @@ namespace McKM
             pline1.SetClosed(true);
 
             Hatch hatch = new Hatch(new List<Polyline3d>() { pline1 }, "SOLID"
-                , 0, 0, false, HatchStyle.kNormal, PatternType.kUserDefined, 1);
+                , 0, 0, false, HatchStyle.Normal, PatternType.UserDefined, 1);
             EntityGeometry pnt1Geom = hatch;
             pnt1Geom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
             return pnt1Geom;

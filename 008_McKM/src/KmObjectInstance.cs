@@ -8,20 +8,19 @@ using Pelvira.Constants;
 using Pelvira.AplicationServices;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
-using Pelvira.ComponentModel;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
-using Multicad.Xml;
 
 namespace McKM
 {
   using uint8 = System.Byte;
   using int32 = System.Int32;
   using double32 = System.Double;
+using Constants = Pelvira.Constants;
 
   [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0868}", "KmObjectInstance", "McKM.Resources.Strings.resources/ObjInstClsName")]
   public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
@@ -163,7 +162,7 @@ namespace McKM
       m_bIsColumn = bColumn;
 
       // отображаемые слои, цвет и прочее -- только для 2D объекта
-      if ((flags & CreateObjectFlags.NoDocument) == 0)
+      if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
       {
         // Scale and measure scale are copied from the current style only when the object is
         // created inside a document.

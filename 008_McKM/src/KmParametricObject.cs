@@ -11,6 +11,7 @@ using Pelvira.Mc3D;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using McKM.Resources;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {
@@ -157,14 +158,14 @@ namespace McKM
           switch (name)
           {
             case "strTheType":
-              if (exType == ExValueType.kCharStar)
+              if (exType == Pelvira.Services.ValTps.STR)
               {
                 _objectType = (string)exValue.Value;
               }
               break;
 
             case "strTheSubType":
-              if (exType == ExValueType.kCharStar)
+              if (exType == Pelvira.Services.ValTps.STR)
               {
                 _objectSubtype = (string)exValue.Value;
               }
@@ -172,9 +173,9 @@ namespace McKM
           }
 
           if (parameterNames.ContainsKey(name) &&
-              (exType == ExValueType.kExpression || exType == ExValueType.kCharStar))
+              (exType == Pelvira.Services.ValTps.NUM || exType == Pelvira.Services.ValTps.STR))
           {
-            if (exType == ExValueType.kExpression)
+            if (exType == Pelvira.Services.ValTps.NUM)
             {
               AddExpressionParameterContainer(name, parameterNames[name]);
             }
@@ -362,7 +363,7 @@ namespace McKM
           KmObjectAttachment.Invalidate();
         }
 
-        return hresult.e_Ok;
+        return hresult.s_Ok;
       }
 
       return base.OnEvent(ev, param);
@@ -419,7 +420,7 @@ namespace McKM
       {
         if (!entity.AddToCurrentDocument())
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
       }
 
@@ -432,7 +433,7 @@ namespace McKM
         UpdateTfm3d();
       }
 
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     #endregion
@@ -646,7 +647,7 @@ namespace McKM
       stream.PutIdArr(m_jointIds.ToArray());
 
       stream.WriteVersionBlockEnd();
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     /// <summary>
@@ -664,12 +665,12 @@ namespace McKM
       if (!stream.ReadVersionBlockStart(out version0,
                                         out version1))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (version0 != 1)
       {
-        return hresult.e_InvalidData;
+        return hresult.e_Fail;
       }
 
       // Fields are reset first, so a read that fails part-way leaves no data from the previous
@@ -684,7 +685,7 @@ namespace McKM
       int flags;
       if (!stream.GetInt(out flags))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       // Read before the Is3d checks below, which use these flags.
@@ -693,7 +694,7 @@ namespace McKM
       bool isObjectRef = false;
       if (!stream.GetBool(out isObjectRef))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (isObjectRef)
@@ -701,23 +702,23 @@ namespace McKM
         _parametricObjectRef = new McParametricObjectRef();
         if (_parametricObjectRef.read(stream).IsFailure())
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
       }
 
-      if (!stream.GetString(ref _objectType))
+      if (!stream.GetString(out _objectType))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
-      if (!stream.GetString(ref _objectSubtype))
+      if (!stream.GetString(out _objectSubtype))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (!stream.GetMatrix(ref _tfm))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       if (Is3d)
@@ -725,7 +726,7 @@ namespace McKM
         bool is3dImage = false;
         if (!stream.GetBool(out is3dImage))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         if (is3dImage)
@@ -733,14 +734,14 @@ namespace McKM
           _3dImage = new McCxImage();
           if (_3dImage.read(stream).IsFailure())
           {
-            return hresult.e_FAIL;
+            return hresult.e_Fail;
           }
         }
 
         bool isAttached = false;
         if (!stream.GetBool(out isAttached))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         if (isAttached)
@@ -749,7 +750,7 @@ namespace McKM
           // the stream data into it.
           if (KmObjectAttachment.read(stream).IsFailure())
           {
-            return hresult.e_FAIL;
+            return hresult.e_Fail;
           }
         }
       }
@@ -764,14 +765,14 @@ namespace McKM
         string key = string.Empty;
         string value = string.Empty;
 
-        if (!stream.GetString(ref key))
+        if (!stream.GetString(out key))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
-        if (!stream.GetString(ref value))
+        if (!stream.GetString(out value))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         _parameterNames.Add(key, value);
@@ -787,15 +788,15 @@ namespace McKM
       _expressionParameterContainers.Clear();
       if (!stream.GetInt(out flags))
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
       for (; flags > 0; --flags)
       {
         string key = string.Empty;
-        if (!stream.GetString(ref key))
+        if (!stream.GetString(out key))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         // Throws KeyNotFoundException if a container key is missing from the names read just
@@ -803,7 +804,7 @@ namespace McKM
         var expressionParameterContainer = new ExpressionParameterContainer(this, key, _parameterNames[key]);
         if (expressionParameterContainer.read(stream).IsFailure())
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         AddExpressionParameterContainer(expressionParameterContainer);
@@ -818,7 +819,7 @@ namespace McKM
         McObjectId[] jointIds = null;
         if (!stream.GetIdArr(out jointIds))
         {
-          return hresult.e_FAIL;
+          return hresult.e_Fail;
         }
 
         m_jointIds.UnionWith(jointIds);
@@ -826,10 +827,10 @@ namespace McKM
 
       if (!stream.ReadVersionBlockEnd())
       {
-        return hresult.e_FAIL;
+        return hresult.e_Fail;
       }
 
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     #endregion
@@ -981,7 +982,7 @@ namespace McKM
 
     private hresult OnUpdate2d()
     {
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     private void InvalidateTfm()
@@ -1029,7 +1030,7 @@ namespace McKM
 
       UpdateTfm3d();
 
-      return hresult.e_Ok;
+      return hresult.s_Ok;
     }
 
     private void UpdateTfm3d()
@@ -1075,7 +1076,7 @@ namespace McKM
           // A clone with history purged is used, so the union does not change the source element's
           // body.
           sb = sb.CloneAndPurgeHistory();
-          solidBody.BooleanOperation(sb, PartFeatureOperation.kUnion);
+          solidBody.BooleanOperation(sb, PartFeatureOperation.Join);
           return true;
         }
       }

@@ -10,18 +10,13 @@ using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira.Projects;
 using Pelvira.Objects;
-using Pelvira.Objects.OdaProperties;
 using Pelvira.Constants;
-using Multicad.Resources;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.Conditional;
 using Pelvira.DataServices;
 using Pelvira.CustomObjectBase;
-using Pelvira.Mc3D.PartInSpecDataServices;
 
 using McKM.UI;
 using McKM.UI.ViewModels;
-using RenleLiaTypes.Geometry;
 using Renlelia.Settings;
 
 namespace McKM
@@ -358,7 +353,7 @@ namespace McKM
                     }
                 default: return base.OnEventEx(ev, param1, param2);
             }
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnEvent(Events ev, object param)
@@ -426,7 +421,7 @@ namespace McKM
                     }
                 default: return base.OnEvent(ev, param);
             }
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public bool TryModify()
@@ -496,7 +491,7 @@ namespace McKM
             solidBody.NextFeatureID = m_3dImpl.ModelID;
             // Curved plates are extruded by Width, and flat plates by Thickness.
             double height = (m_contourType == KmPlate.ContourType.Curved) ? Width : Thickness;
-            bool res = solidBody.Extrude(geoCountour, Vector3d.ZAxis, height, BoolOperType.Union);
+            bool res = solidBody.Extrude(geoCountour, Vector3d.ZAxis, height, BoolOperType.kJoin);
             
             // Cuts are applied after the extrusion, because they act on the finished solid.
             if (m_3dCuttingService != null)

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Geometry;
 using Pelvira.Constants;
-using Multicad.ObjectSnaps;
 
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 
-using Multicad.BRepModeling;
 using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.Projects;
@@ -82,14 +80,6 @@ namespace McKM
         }
 
 
-        #region ПОЛЯ КЛАССА "ПЛАСТИНА"
-        private enum PlaceStep
-        {
-            step_PointOnView = 0,      //Ввод пересечения с видом
-            step_SelectSide = 1,    //Выбор стороны на виде
-            step_SelectLengthWidth = 2,   //Выбор длины и ширины
-        }
-        #endregion
 
         private bool m__bInInitialEdit;
         private bool m__bInitialLengthIsSet;
@@ -401,7 +391,7 @@ namespace McKM
 
             // During initial placement or editing at the first placing step, this only records
             // that the user has given a length, which HasLength reports.
-            if (m__stepPlace == PlaceStep.step_PointOnView)
+            if (m__stepPlace == PlaceStep.step_Undefined)
             {
                 if (m__bInInitialEdit || m__bInPlaceObject)
                 {
@@ -462,7 +452,7 @@ namespace McKM
 
             // Same rule as in SetLength: at the first placing step it only marks that a width has
             // been given.
-            if (m__stepPlace == PlaceStep.step_PointOnView)
+            if (m__stepPlace == PlaceStep.step_Undefined)
             {
                 if (m__bInInitialEdit || m__bInPlaceObject)
                 {
@@ -527,10 +517,10 @@ namespace McKM
                     //рассчитываем исходя из плотности и размеров пластины (в стандартных единицах)
                     //Настройки единиц измерения документа
                     DocumentDefaults documentDefaults = new DocumentDefaultsImpl();
-                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Length);
+                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Linear);
                     // Factor from document length units to metres, so that with a density in kg/m3
                     // the mass comes out in kg.
-                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Length, unitName, Pelvira.Units.Name.Meter);
+                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Linear, unitName, Pelvira.Units.Name.Meters);
 
                     m_rMass = Length * fLenFactor * Width * fLenFactor * m_rDensityM;
                     // For these two standards the thickness is not multiplied in, so the mass is
@@ -586,10 +576,10 @@ namespace McKM
 
                     //Настройки единиц измерения документа
                     DocumentDefaults documentDefaults = new DocumentDefaultsImpl();
-                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Area);
+                    Pelvira.Units.Name unitName = documentDefaults.getUnitName(Pelvira.Units.MeasureCategory.Areal);
                     // Conversion uses the Area category, so the factor already applies to square
                     // units.
-                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Area, unitName, Pelvira.Units.Name.Meter);
+                    double fLenFactor = Pelvira.Units.UnitUtils.GetUnitFactor(Pelvira.Units.MeasureCategory.Areal, unitName, Pelvira.Units.Name.Meters);
 
                     m_rArea *= fLenFactor;
                 }

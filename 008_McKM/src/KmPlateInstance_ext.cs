@@ -1,5 +1,4 @@
 using System;
-using Renlelia.Extensions;
 using System.Collections.Generic;
 using Pelvira;
 using Pelvira.Runtime;
@@ -13,18 +12,15 @@ using Pelvira.Symbols;
 using Pelvira.AplicationServices;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
-using McKM.UI.ModelViews;
 using System.Xml.Linq;
 using System.Linq;
 using System.Windows;
 using Renlelia.GUI.Controls.McsPropertyGrid.Secondary;
 using System.Windows.Controls;
-using RenleLia;
 using Microsoft.Win32;
 
 namespace McKM
 {
-    using KmDoubleRange = KmObject.KmDoubleRange;
 
     public partial class KmPlateInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IAreaObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
     {
@@ -49,7 +45,7 @@ namespace McKM
             if (!bCanDialogOpen)
             {
                 m__IsEditDlgClosedByEscape = true;
-                return hresult.focus;
+                return hresult.e_Abort;
             }
 
             // Mark settings are saved before editing so the mark note is rebuilt only when they
@@ -101,7 +97,7 @@ namespace McKM
                         jigres = jigEdl.GetPoint();
                     }
                     while (jigres.Result != InputResult.ResultCode.Enter &&
-                           jigres.Result != InputResult.ResultCode.Other &&
+                           jigres.Result != InputResult.ResultCode.Cancel &&
                            jigres.Result != InputResult.ResultCode.Cancel);
                     // Escape means the dialog did not close on Enter and the jig was not cancelled
                     // from the command line; a jig Cancel alone does not count as escape.
@@ -167,7 +163,7 @@ namespace McKM
                     {
                         mcUndoPoint.Undo();
                     }
-                    return ok ? hresult.s_OK : hresult.focus;
+                    return ok ? hresult.s_Ok : hresult.e_Abort;
                 }
             }
         }
@@ -280,7 +276,7 @@ namespace McKM
             }
             while (bCycle);
 
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         public override void OnErase()
@@ -378,10 +374,10 @@ namespace McKM
         public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
         {
             if (Is3d)
-                return hresult.e_NotApplicable;
+                return hresult.e_NotImplemented;
 
             if (param.ID != this.ID)
-                return hresult.e_InvalidArgument;
+                return hresult.e_InvalidArg;
 
             Matrix3d ecs3d_to_wcs;
             GetECS(out ecs3d_to_wcs);
@@ -414,7 +410,7 @@ namespace McKM
                     return hresult.e_Fail;
 
                 Point3d p1;
-                if (!geometries[ind].GetPointAtParam(param.Param, out p1))
+                if (!geometries[ind].GetPointAtParam(param.Param, ref p1))
                     return hresult.e_Fail;
                 pnt = p1.TransformBy(ecs3d_to_wcs);
 
@@ -442,7 +438,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -458,7 +454,7 @@ namespace McKM
             {
                 Point3d origin;
                 Vector3d vectorX, vectorY, vectorZ;
-                this.m_tfm.GetCoordinateSystem(out origin, out vectorX, out vectorY, out vectorZ);
+                this.m_tfm.GetCoordinateSystem(ref origin, ref vectorX, ref vectorY, ref vectorZ);
                 var scaleT = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
                 tfm = tfm.PreMultiplyBy(scaleT);
             }
@@ -603,7 +599,7 @@ namespace McKM
                 CircArc3d arc = seg as CircArc3d;
                 double pr = seg.ParamOf(arc.EndPoint, KmUtil.Tol);
                 List<Vector3d> listVect;
-                seg.EvalPoint(pr, 1, out listVect);
+                seg.EvalPoint(pr, 1, ref listVect);
                 dir = listVect[0];
             }
             return dir;

@@ -8,10 +8,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.ObjectInspector;
-using Multicad.ObjectInspector.UITypeEditors;
 using ModelObjects = Pelvira.Objects;
-using Multicad.Customization.McObjectInspector;
 
 namespace McKM
 {
@@ -349,7 +346,7 @@ namespace McKM
                 // Visible properties are always marked editable on top of the stored flags.
                 if (IsBrowsable)
                 {
-                    return m_exAttr | ExAttributesProperties.Editable;
+                    return m_exAttr | ExAttributesProperties.None;
                 }
                 else
                 {

@@ -3,21 +3,16 @@ namespace McKM
     using System.Windows;
     using System.Collections.Generic;
     using System.Windows.Media;
-    using Multicad.AutoCAD.Interop;
-    using Multicad.AutoCAD.Interop.Common;
     using Pelvira.DatabaseServices;
     using Pelvira.DatabaseServices.StandardObjects;
     using Pelvira.Geometry;
     using Pelvira.Runtime;
     using Pelvira;
-    using KmView;
     using AcGe = Pelvira.Geometry;
     using System.Xml.Linq;
     using Pelvira.CustomObjectBase;
-    using McNet3dCmnObjects;
     using Pelvira.Mc3D;
     using Pelvira.Controls;
-    using Pelvira.CustomObjectBase.Interface;
     using Pelvira.Services;
     using System.Windows.Documents;
     using static System.Windows.MessageBoxImage;
@@ -99,13 +94,13 @@ namespace McKM
                 strDirType = Resources.Strings.ViewDirTop;
             else if (viewDir == ViewDirection.Down)
                 strDirType = Resources.Strings.ViewDirBottom;
-            else if (viewDir == ViewDirection.TopLeftIsometric)
+            else if (viewDir == ViewDirection.IsoTopLeft)
                 strDirType = Resources.Strings.PVTopLeftIsometric;
-            else if (viewDir == ViewDirection.BottomLeftIsometric)
+            else if (viewDir == ViewDirection.IsoBottomLeft)
                 strDirType = Resources.Strings.PVBottomLeftIsometric;
-            else if (viewDir == ViewDirection.TopRightIsometric)
+            else if (viewDir == ViewDirection.IsoTopRight)
                 strDirType = Resources.Strings.PVTopRightIsometric;
-            else if (viewDir == ViewDirection.BottomRightIsometric)
+            else if (viewDir == ViewDirection.IsoBottomRight)
                 strDirType = Resources.Strings.PVBottomRightIsometric;
             else
                 return false;

@@ -5,11 +5,10 @@ using System.Collections.Generic;
 using Pelvira.CustomObjectBase;
 using Pelvira.Projects;
 using System.Text;
-using Multicad.Generics;
-using McNet3dCmnObjects;
 using System.Windows.Markup;
 using Pelvira.DataServices;
 using System.Linq;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {

@@ -4,12 +4,9 @@ using System.Text;
 using Pelvira;
 using Pelvira.Constants;
 using Pelvira.Geometry;
-using Multicad.Symbology;
 using Pelvira.DatabaseServices;
-using McNet3dCmnObjects;
 using Pelvira.CustomObjectBase;
 using Pelvira.Mc3D;
-using Multicad.KnowledgeTypes;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.DataServices;
 using System.Linq;
@@ -751,12 +748,12 @@ namespace McKM
             {
                 case ViewDirection.Front:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Front;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewFront;
                         break;
                     }
                 case ViewDirection.Back:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Back;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewBack;
                         break;
                     }
                 // The view directions are paired with their mirrored drawing directions: Left goes
@@ -764,12 +761,12 @@ namespace McKM
                 // not listed maps to Undefined.
                 case ViewDirection.Left:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Right;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewRight;
                         break;
                     }
                 case ViewDirection.Right:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Left;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewLeft;
                         break;
                     }
                 case ViewDirection.LeftAxonometic:
@@ -779,12 +776,12 @@ namespace McKM
                     }
                 case ViewDirection.Top:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Bottom;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewBottom;
                         break;
                     }
                 case ViewDirection.Bottom:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.Top;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewTop;
                         break;
                     }
                 case ViewDirection.RightAxonometic:
@@ -951,12 +948,12 @@ namespace McKM
             Get3dViewCubeDir4SimpleProj(out dirProj, out viewCubeTfm);
             Point3d origin;
             Vector3d dirX, dirY, dirZ;
-            viewCubeTfm.GetCoordinateSystem(out origin, out dirX, out dirY, out dirZ);
+            viewCubeTfm.GetCoordinateSystem(ref origin, ref dirX, ref dirY, ref dirZ);
             Plane3d projCube = new Plane3d(origin, dirX, dirY);
 
             Matrix3d ecs;
             GetECS(out ecs);
-            ecs.GetCoordinateSystem(out origin, out dirX, out dirY, out dirZ);
+            ecs.GetCoordinateSystem(ref origin, ref dirX, ref dirY, ref dirZ);
             Plane3d viewPlane = new Plane3d(origin, dirX, dirY);
 
             foreach (McObjectId id in withouHid)

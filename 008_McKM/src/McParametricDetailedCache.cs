@@ -298,7 +298,7 @@ namespace McKM
     public hresult OnMcSerialization(McSerializationInfo info)
     {
       if (null == info)
-        return hresult.e_InvalidArgs;
+        return hresult.e_InvalidArg;
       // Major 2 is the current layout. Minor 1 adds dScale; data with minor 0 reads as scale 1.0.
       info.Add("Mj", 2); //ver_major
       info.Add("Mn", 1); //ver_min
@@ -338,7 +338,7 @@ namespace McKM
     {
       if (!info.GetValue("3d", out m_Is3d))
         return hresult.e_Fail;
-      if (!info.GetValue("EID", ref m_ElementID))
+      if (!info.GetValue("EID", out m_ElementID))
         return hresult.e_Fail;
       if (!info.GetValue("PCs", out m_ParamCodes))
         return hresult.e_Fail;
@@ -392,7 +392,7 @@ namespace McKM
       }
       if (!info.GetValue("3d", out m_Is3d))
         return hresult.e_Fail;
-      if (!info.GetValue("EID", ref m_ElementID))
+      if (!info.GetValue("EID", out m_ElementID))
         return hresult.e_Fail;
       if (!info.GetValue("PCs", out m_ParamCodes))
         return hresult.e_Fail;
@@ -527,7 +527,7 @@ namespace McKM
           var curType = S.GetCurrentTagType();
           switch (curType)
           {
-            case McStream.TagType.Float64:
+            case McStream.TagType.Double:
               {
                 double varValue;
                 S.GetDouble(out varValue);
@@ -542,7 +542,7 @@ namespace McKM
                 m_params.Add(varName, varValue);
               }
               break;
-            case McStream.TagType.I32:
+            case McStream.TagType.Int:
               {
                 S.GetInt(out rescode);
                 m_params.Add(varName, rescode);

@@ -663,7 +663,7 @@ namespace McKM
 
             double scale = DbEntity.Scale;
             McNotePosition note = new McNotePosition();
-            note.Arrow = Arrows.NoArrow;
+            note.Arrow = Arrows.None;
             note.DbEntity.Scale = scale;
             Matrix3d ecs;
             GetECS(out ecs);
@@ -769,7 +769,7 @@ namespace McKM
                 return cutPlines;
             }
             McCutter cutter = new McCutter();
-            if (cutter.Cut(new EntityGeometry[] { resShapePline }, jointFrame) != hresult.S_OK)
+            if (cutter.Cut(new EntityGeometry[] { resShapePline }, jointFrame) != hresult.s_Ok)
             {
                 return cutPlines;
             }

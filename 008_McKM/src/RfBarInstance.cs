@@ -12,6 +12,7 @@ using McKM.Resources;
 using Pelvira.Constants;
 using Pelvira.Dimensions;
 using Pelvira.Projects;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {
@@ -27,7 +28,22 @@ namespace McKM
 		/// <summary>
 		/// Section view
 		/// </summary>
-		Section = 1
+		Section = 1,
+		/// <summary>
+		/// The views of the other reinforcement objects (grids, distributions, areas, contours) and of a bar drawn in them
+		/// </summary>
+		None = -1,
+		Front = 2,
+		Back = 3,
+		Left = 4,
+		Right = 5,
+		Above = 6,
+		Below = 7,
+		Plan = 8,
+		Side = 9,
+		Line = 10,
+		Frontal = 11,
+		Axonometry = 12
 	};
 
 	[CustomEntity("{002F954E-2040-4161-A272-C04F02FF9D51}",
@@ -503,7 +519,7 @@ namespace McKM
 
 			// Style, layer and pen defaults come from the current style and parameters only for
 			// interactive creation, not when the object is being built.
-			if ( ( flags & CreateObjectFlags.Build ) == 0 ) {
+			if ( ( flags & CreateObjectFlags.FlagCreateNonDefault ) == 0 ) {
 				DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
 				DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
 				DbEntity.Layer = RfUtil.GetPMStringParamOrDefault( 30020, "" );

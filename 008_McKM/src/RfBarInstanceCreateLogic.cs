@@ -2,12 +2,8 @@ using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.InputJig;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Pelvira.Symbols.Oak.DataSourceData.Projections;
-using Pelvira.Symbols.Oak.DataSourceData.ProjectionsEver;
-using Pelvira.Symbols.Oak.DataSourceData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,7 +64,7 @@ namespace McKM
                 // RebuildMarkNote.
                 m_StateFlags &= ~RfStateFlags.GeometryChanged;
             }
-            return hresult.e_Ok;
+            return hresult.s_Ok;
         }
         public override void OnPersistentReactor(McDbObject ent, bool erased)
         {
@@ -300,7 +296,7 @@ namespace McKM
             TryModify();
             m_StateFlags |= RfStateFlags.GeometryChanged;
 
-            return hresult.e_Ok;
+            return hresult.s_Ok;
         }
         #endregion PlaceObject
         #region GripPoints
@@ -554,7 +550,7 @@ namespace McKM
         }
         public override bool OnGetOsnapPoints(OsnapMode osnapMode, Point3d pickPoint, Point3d lastPoint, List<Point3d> osnapPoints)
         {
-            if (osnapMode == OsnapMode.End)
+            if (osnapMode == OsnapMode.EndPoint)
             {
                 if (Projection == RfProjectionView.Front)
                 {

@@ -120,7 +120,7 @@ namespace McKM
 				}
 				double parameter = curve.ParamAtLength(interval.Lower, num2);
 				List<Vector3d> list;
-				point = curve.EvalPoint(parameter, 1, out list);
+				point = curve.EvalPoint(parameter, 1, ref list);
 				// The Y axis is the fallback tangent when no derivative comes back.
 				tangent = ((list != null && list.Count > 0) ? list[0] : Vector3d.YAxis);
 				result = true;
@@ -289,11 +289,11 @@ namespace McKM
 						bool flag4 = num != 1;
 						if (flag4)
 						{
-							result = hresult.e_InvalidData;
+							result = hresult.e_Fail;
 						}
 						else
 						{
-							bool flag5 = !info.GetValue("brId", ref this.m_barId);
+							bool flag5 = !info.GetValue("brId", out this.m_barId);
 							if (flag5)
 							{
 								result = hresult.e_Fail;
@@ -355,7 +355,7 @@ namespace McKM
 			hresult result;
 			if (flag)
 			{
-				result = hresult.e_InvalidData;
+				result = hresult.e_Fail;
 			}
 			else
 			{
@@ -364,7 +364,7 @@ namespace McKM
 				bool flag2 = num != 2 && num != 3;
 				if (flag2)
 				{
-					result = hresult.e_InvalidData;
+					result = hresult.e_Fail;
 				}
 				else
 				{

@@ -9,18 +9,15 @@ using Pelvira.Geometry.UI;
 using Pelvira.Projects;
 using Pelvira.Runtime;
 using Pelvira.Services;
-using Multicad.SmartEntities;
 using Pelvira.Symbols;
-using Multicad.System;
 using Pelvira.Text;
-using Multicad.ViewWindow;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.ComponentModel.DataAnnotations;
 using System.Xml.Linq;
 using Pelvira.Constants;
 using System.Linq;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {
@@ -28,7 +25,7 @@ namespace McKM
     public class RfContourInstance : McOverlappedBase, IMcDynamicProperties
     {
         public RfContourInstance()
-          : this(CreateObjectFlags.BY_DEFAULT)
+          : this(CreateObjectFlags.None)
         {
         }
         public RfContourInstance(CreateObjectFlags flags)
@@ -49,7 +46,7 @@ namespace McKM
                 m_hatchGeomsForProj[i] = new EntityGeometry(new Hatch());
                 m_hatchGeomsForProj[i].Visible = false;
             }
-            if ((flags & CreateObjectFlags.NO_APPLY_DEFAULT_STYLE) == 0)
+            if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
                 DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
@@ -502,7 +499,7 @@ namespace McKM
             Point3d oldOrigin;
             Vector3d oldBasisX, oldBasisY, oldBasisZ;
             m_tfm.GetCoordinateSystem(
-              out oldOrigin, out oldBasisX, out oldBasisY, out oldBasisZ);
+              ref oldOrigin, ref oldBasisX, ref oldBasisY, ref oldBasisZ);
 
             m_tfm = Matrix3d.SetCoordinateSystem(
               pt, oldBasisX, oldBasisY, oldBasisZ);
@@ -948,7 +945,7 @@ namespace McKM
                 TryModify();
                 m_StateFlags &= ~(RfStateFlags.GeometryChanged);
             }
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1226,16 +1223,16 @@ namespace McKM
         {
             if (McNativeGate.IsExternalEditorActive())
             {
-                return hresult.kEAlreadyActive;
+                return hresult.e_Abort;
             }
             if (!KmMain.IsRfLicensed(true))
             {
-                return hresult.kEAlreadyActive;
+                return hresult.e_Abort;
             }
 
             ShowHatchDialog();
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1264,7 +1261,7 @@ namespace McKM
 
             Point3d origin;
             Vector3d vx, vy, vz;
-            m_tfm.GetCoordinateSystem(out origin, out vx, out vy, out vz);
+            m_tfm.GetCoordinateSystem(ref origin, ref vx, ref vy, ref vz);
             // DScale is the divisor here. A DScale of zero would make the scale factor infinite.
             Matrix3d scaleMat = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
             tfm = tfm.PreMultiplyBy(scaleMat);
@@ -1467,11 +1464,11 @@ namespace McKM
             short ver, subver;
             if (!S.GetVersion(out ver, out subver))
             {
-                return hresult.kStreamError;
+                return hresult.e_Fail;
             }
             if (ver != 1)
             {
-                return hresult.kStreamError;
+                return hresult.e_Fail;
             }
 
             S.GetMatrix(ref m_tfm);
@@ -1543,7 +1540,7 @@ namespace McKM
 
             S.ReadVersionBlockEnd();
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -1597,7 +1594,7 @@ namespace McKM
 
             S.WriteVersionBlockEnd();
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()
@@ -1623,7 +1620,7 @@ namespace McKM
 
             if (!McObjectManager.Add2Document(DbEntity))
             {
-                return hresult.kFail;
+                return hresult.e_Fail;
             }
             InputJig.PropertyInpector.SetSource(this);
             ContourType = ContourTypes.Rect;
@@ -1633,7 +1630,7 @@ namespace McKM
 
             if (DbEntity.DocumentID.IsNull)
             {
-                return hresult.kFail;
+                return hresult.e_Fail;
             }
 
             // A custom contour left without segments, for example when tracing is cancelled,
@@ -1641,7 +1638,7 @@ namespace McKM
             if (ContourType == ContourTypes.Custom && m_contourPline.Segments.Count == 0)
             {
                 DbEntity.Erase();
-                return hresult.kFail;
+                return hresult.e_Fail;
             }
 
             KmProject prj = KmProject.GetCurrent(); // current km project   
@@ -1669,7 +1666,7 @@ namespace McKM
             var view = RfUtil.OnEndSelectView(Point3d.Origin.TransformBy(ecs));
             SetHostView(view);
 
-            return hresult.kOk;
+            return hresult.s_Ok;
         }
         public ICollection<McDynamicProperty> GetProperties(out bool exclusive)
         {
@@ -2160,7 +2157,7 @@ namespace McKM
                         case CmdMode.FirstPoint:
                             m_jig.SetCommands("");
                             result = m_jig.GetPoint(Strings.SpecifyStartPoint);
-                            if (result.Result != InputResult.ResultCode.KPROMPT_OK)
+                            if (result.Result != InputResult.ResultCode.Normal)
                             {
                                 break;
                             }
@@ -2180,7 +2177,7 @@ namespace McKM
                               .Add(1, Strings.Dimensions, "S")
                               .Complete();
                             result = m_jig.GetPoint(Strings.SpecifySecondPoint);
-                            if (result.Result != InputResult.ResultCode.KPROMPT_OK)
+                            if (result.Result != InputResult.ResultCode.Normal)
                             {
                                 break;
                             }
@@ -2192,7 +2189,7 @@ namespace McKM
                             m_jig.SetCommands("");
                             // length
                             result = m_jig.GetDistance(Strings.Length);
-                            if (result.Result == InputResult.ResultCode.KPROMPT_OK)
+                            if (result.Result == InputResult.ResultCode.Normal)
                             {
                                 m_contour.SetLength(result.Value);
                                 s_bLengthInitByUser = true;
@@ -2200,7 +2197,7 @@ namespace McKM
                                 InputJig.PropertyInpector.UpdateProperties();
                                 // width
                                 result = m_jig.GetDistance(Strings.Width);
-                                if (result.Result == InputResult.ResultCode.KPROMPT_OK)
+                                if (result.Result == InputResult.ResultCode.Normal)
                                 {
                                     m_contour.SetWidth(result.Value);
                                     s_bWidthInitByUser = true;
@@ -2212,7 +2209,7 @@ namespace McKM
                             // goes back to the second-point prompt instead of ending.
                             if (result.Result == InputResult.ResultCode.KPROMPT_NULLINPUT)
                             {
-                                result.Result = InputResult.ResultCode.KPROMPT_OK;
+                                result.Result = InputResult.ResultCode.Normal;
                             }
                             m_currentMode = CmdMode.SecondPoint;
                             break;

@@ -57,14 +57,14 @@ namespace McKM
     public RfFrameInstance(CreateObjectFlags flags) : this(flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlapped2D) { }
     public RfFrameInstance(CreateObjectFlags flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum mode) : base(mode)
     {
-      m_rfBarTemplate = new RfBarInstance(CreateObjectFlags.ReadOnly, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Direct);
+      m_rfBarTemplate = new RfBarInstance(CreateObjectFlags.FlagCreateNonDefault, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Direct);
       // Every frame starts with exactly one range. A stream read later replaces it with the stored
       // list.
       SetRangesCount(1);
 
       // Read-only instances keep their default scales; only editable ones take the current style's
       // scale and measure scale.
-      if ((flags & CreateObjectFlags.ReadOnly) == 0)
+      if ((flags & CreateObjectFlags.FlagCreateNonDefault) == 0)
       {
         DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
         DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
@@ -194,7 +194,7 @@ namespace McKM
     {
       if (!McObjectManager.Add2Document(DbEntity))
       {
-        return hresult.e_AddEntFailure;
+        return hresult.e_Fail;
       }
 
       PropertyInpector.SetSource(this);
@@ -206,7 +206,7 @@ namespace McKM
       // here before it joins a group or view.
       if (DbEntity.DocumentID.IsNull)
       {
-        return hresult.e_AddEntFailure;
+        return hresult.e_Fail;
       }
 
       var prj = KmProject.GetCurrent();
@@ -444,13 +444,13 @@ namespace McKM
         short tmpVer, objVer;
         if (!S.GetVersion(out tmpVer, out objVer))
         {
-          return hresult.e_ReadFailed;
+          return hresult.e_Fail;
         }
 
         // Проверка версии
         if (tmpVer != 1)
         {
-          return hresult.e_ReadFailed;
+          return hresult.e_Fail;
         }
 
         S.GetInt(out m_iStepsCount);
@@ -555,13 +555,13 @@ namespace McKM
       short tmpVer, objVer;
       if (!S.GetVersion(out tmpVer, out objVer))
       {
-        return hresult.e_ReadFailed;
+        return hresult.e_Fail;
       }
 
       // Проверка версии
       if (tmpVer != 1)
       {
-        return hresult.e_ReadFailed;
+        return hresult.e_Fail;
       }
 
       uint flags;

@@ -1,8 +1,4 @@
 using Renlelia;
-using McKM.Aliases;
-using McKM.Forms;
-using McKM.Model;
-using McKM.Settings;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
 using Pelvira;
@@ -11,14 +7,12 @@ using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
-using Multicad.ShortEnums;
 using Pelvira.Symbols;
-using Multicad.TopologyApi;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using CommonControlsLibrary;
+using Constants = Pelvira.Constants;
 
 namespace McKM
 {
@@ -526,9 +520,9 @@ namespace McKM
         public override hresult OnEdit(Point3d pnt, EditFlags lFlag)
         {
             if (McNativeGate.IsExternalEditorActive())
-                return hresult.ComponentUINoData; 
+                return hresult.e_Abort; 
             if (!KmMain.IsRfLicensed(true))
-                return hresult.ComponentUINoData;
+                return hresult.e_Abort;
 
             // Everything done while the dialog is open is rolled back through this undo point
             // unless the edit ends in a valid, non-escape result.
@@ -563,14 +557,14 @@ namespace McKM
                 {
                     inRes = m_jig.GetPoint();
                 }
-                while (inRes.Result != (InputResult.ResultCode.None)
+                while (inRes.Result != (InputResult.ResultCode.Cancel)
                     && inRes.Result != (InputResult.ResultCode.Cancel)
-                    && inRes.Result != (InputResult.ResultCode.Point));
+                    && inRes.Result != (InputResult.ResultCode.Normal));
 
                 // Finishing counts as an escape unless the dialog closed on Enter or a point was
                 // picked.
                 m_IsEditDlgClosedByEscape = !editDlg.IsClosedOnEnter
-                    && (inRes.Result != (InputResult.ResultCode.Point)); //завершение по OK, Apply, Enter.
+                    && (inRes.Result != (InputResult.ResultCode.Normal)); //завершение по OK, Apply, Enter.
 
                 // The dialog may already have closed itself, which EditDialog_Closed records.
                 // Closing it again is avoided.

@@ -93,6 +93,7 @@ namespace Pelvira.Geometry
         public double StartAng
         {
             get { return Arc.StartAng; }
+            set { Arc.StartAng = value; }
         }
 
         public double EndAng

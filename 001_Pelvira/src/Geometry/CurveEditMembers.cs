@@ -7,7 +7,7 @@ namespace Pelvira.Geometry
 {
     /// <summary>
     /// The curve members that 019's IFC object model (LorreVan) calls: moving, points at a
-    /// distance, first derivatives, feet of normals, intersections of curves, orientation of a
+    /// distance, feet of normals, intersections of curves, orientation of a
     /// polyline, short forms of the polyline builders, arcs with new angles and reversed.
     /// </summary>
     public partial class GeEntity3d
@@ -42,13 +42,6 @@ namespace Pelvira.Geometry
             }
             point = c.Eval((lo + hi) / 2.0);
             return true;
-        }
-
-        /// <summary>The first derivative of the curve at its point nearest to the given one.</summary>
-        public bool GetFirstDeriv(Point3d point, out Vector3d derivative)
-        {
-            derivative = Crv.Deriv(Crv.ParamOf(point));
-            return !derivative.IsZeroLength();
         }
 
         /// <summary>The foot of the normal from the point to the curve.</summary>
@@ -113,16 +106,6 @@ namespace Pelvira.Geometry
 
         public partial class SegmentDataOfPolyline
         {
-            public bool AddCurve(Curve3d curve)
-            {
-                return AddCurve(curve, 0.0, 0.0, false, false, false, new Tolerance(1e-6));
-            }
-
-            public bool AddSegment(LineSeg3d line)
-            {
-                return AddSegment(line, 0.0, 0.0, new Tolerance(1e-6));
-            }
-
             public bool AddSegment(EllipArc3d arc)
             {
                 return AddSegment(arc, 0.0, 0.0, new Tolerance(1e-6));
@@ -218,15 +201,6 @@ namespace Pelvira.Geometry
         public bool IsCoplanarTo(Plane3d plane)
         {
             return IsCoplanarTo(plane, Tolerance.Global);
-        }
-    }
-
-    public partial class BoundBlock
-    {
-        /// <summary>The eight corners of the block.</summary>
-        public List<Point3d> GetCorners()
-        {
-            return Box.Corners().ToList();
         }
     }
 

@@ -3,9 +3,7 @@ using Pelvira;
 using Pelvira.Constants;
 using Pelvira.AplicationServices;
 using Pelvira.Wpf;
-using Pelvira.Wpf.Properties;
 using Pelvira.Wpf.ViewModels.Commands;
-using Pelvira.Wpf.ViewModels.Menu;
 using McKM;
 using McKM.UI;
 using McKM.ProjectManager.ViewModels;
@@ -28,9 +26,9 @@ namespace McKM.UI
     public override void Execute(object parameter)
     {
       KmProjectManagerViewModel vm = parameter as KmProjectManagerViewModel;
-      if (vm != null && vm.TreeView_SelectedKmNodeVM != null) 
+      if (vm != null && vm.SingleSelectedKmNodeVM != null) 
       {
-        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateSpecification, vm.TreeView_SelectedKmNodeVM.ProjectNodeID);
+        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateSpecification, vm.SingleSelectedKmNodeVM.ProjectNodeID);
       }
     }
   }
@@ -50,9 +48,9 @@ namespace McKM.UI
     public override void Execute(object parameter)
     {
       KmProjectManagerViewModel vm = parameter as KmProjectManagerViewModel;
-      if (vm != null && vm.TreeView_SelectedKmNodeVM != null) 
+      if (vm != null && vm.SingleSelectedKmNodeVM != null) 
       {
-        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateStatement, vm.TreeView_SelectedKmNodeVM.ProjectNodeID);
+        KmPMHelper.ExecuteCommand(KmProjectManagerCommand.kGroup_UpdateStatement, vm.SingleSelectedKmNodeVM.ProjectNodeID);
       }
     }
   }

@@ -827,7 +827,7 @@ namespace DalmeDex.IfcWpf
                     var mcDbEntity = m_aDocRep.IfcFileReps[ifcFileRepKey].IfcProjectMcDbEntity;
                     if (mcDbEntity != null)
                     {
-                        mcDbEntity.Highlight = false;
+                        mcDbEntity.Highlight(false);
                     }
                 }
             }
@@ -854,7 +854,7 @@ namespace DalmeDex.IfcWpf
                         var mcDbEntity = m_aDocRep.IfcFileReps[ifcFileRepKey].IfcProjectMcDbEntity;
                         if (mcDbEntity != null)
                         {
-                            mcDbEntity.Highlight = true;
+                            mcDbEntity.Highlight(true);
                         }
                     }
                 }

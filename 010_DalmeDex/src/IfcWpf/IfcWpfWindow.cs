@@ -384,10 +384,10 @@ namespace DalmeDex.IfcWpf
 									// The highlight is always cleared first and reapplied only
 									// when it is requested. Calling with false therefore removes
 									// any hover highlight.
-									mcDbEntity.Highlight = false;
+									mcDbEntity.Highlight(false);
 									if (highlightState)
 									{
-										mcDbEntity.Highlight = highlightState;
+										mcDbEntity.Highlight(highlightState);
 									}
 								}
 							}

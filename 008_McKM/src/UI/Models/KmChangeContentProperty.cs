@@ -11,11 +11,8 @@ namespace McKM.UI.Models
     using Pelvira.Geometry;
     using Pelvira.Constants;
     using Pelvira.Symbols;
-    using Pelvira.Symbols.Core;
-    using Pelvira.Symbols.IO;
     using Pelvira.DatabaseServices;
     using Pelvira.Objects;
-    using Multicad.ObjectInteraction;
 
     /// <summary>Свойства для наборки Данных объектов</summary>
     public class KmMultiObjectsProperty
@@ -644,7 +641,7 @@ namespace McKM.UI.Models
                     ExValue Exv = NewRef.Public.FirstOrDefault(x => string.Compare(x.Name, strTypeDimColumnName) == 0);
                     if (Exv == null)
                         Exv = NewRef.Protected.FirstOrDefault(x => string.Compare(x.Name, strTypeDimColumnName) == 0);
-                    if (Exv != null && Exv.ValueType == ExValueType.McEvtStr)
+                    if (Exv != null && Exv.ValueType == Pelvira.Services.ValTps.STR)
                         strTypeDim = Exv.AsString;
                 }
             }

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Objects;
-using MultiCAD.Collections;
 using Pelvira;
+using AplicationServices = Pelvira.AplicationServices;
 
 namespace McKM.UI.Models
 {

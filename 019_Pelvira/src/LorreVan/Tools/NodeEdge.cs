@@ -55,16 +55,16 @@ namespace LorreVan.Tools
             // constructor are accepted.
             if (node == _startNode)
             {
-                Vector3d vector;
-                if (!nonLine.GetFirstDeriv(node.Point, out vector))
+                Vector3d vector = new Vector3d();
+                if (!nonLine.GetFirstDeriv(node.Point, ref vector))
                     throw new InvalidOperationException("Failed to get edge direction.");
 
                 angle = Math.Atan2(vector.Y, vector.X);
             }
             else if (node == _endNode)
             {
-                Vector3d vector;
-                if (!nonLine.GetFirstDeriv(node.Point, out vector))
+                Vector3d vector = new Vector3d();
+                if (!nonLine.GetFirstDeriv(node.Point, ref vector))
                     throw new InvalidOperationException("Failed to get edge direction.");
 
                 // At the end node the tangent points into the node, so it is reversed to point

@@ -46,7 +46,7 @@ namespace Pelvira.AplicationServices
 
   public partial class NativeView
   {
-    private unsafe ViewCamera Camera { get { return (ViewCamera)NativeObjects.Get((void*)GetIntPtr()); } }
+    private unsafe Engine.ViewCamera EngineCamera { get { return (Engine.ViewCamera)NativeObjects.Get((void*)GetIntPtr()); } }
 
     public bool GetCamera(ref CameraData camera)
     {
@@ -55,7 +55,7 @@ namespace Pelvira.AplicationServices
 
     public bool GetCamera(ref Point3d eye, ref Point3d target, ref Vector3d upDir, ref bool isPerspective, ref double scaleOrAngle)
     {
-      ViewCamera view = Camera;
+      Engine.ViewCamera view = EngineCamera;
       eye = new Point3d(view.Eye[0], view.Eye[1], view.Eye[2]);
       target = new Point3d(view.Target[0], view.Target[1], view.Target[2]);
       upDir = new Vector3d(view.Up[0], view.Up[1], view.Up[2]);
@@ -66,7 +66,7 @@ namespace Pelvira.AplicationServices
 
     public void SetCamera(Point3d eye, Point3d target, Vector3d upDir, bool isPerspective, double scaleOrAngle)
     {
-      ViewCamera view = Camera;
+      Engine.ViewCamera view = EngineCamera;
       view.Eye = new[] { eye.X, eye.Y, eye.Z };
       view.Target = new[] { target.X, target.Y, target.Z };
       view.Up = new[] { upDir.X, upDir.Y, upDir.Z };
@@ -77,7 +77,7 @@ namespace Pelvira.AplicationServices
     /// <summary>Turns the camera to the centre of a bound, keeping its direction and distance.</summary>
     public void MakeBoundVisible(BoundBlock bound)
     {
-      ViewCamera view = Camera;
+      Engine.ViewCamera view = EngineCamera;
       Point3d min = bound.GetMinimumPoint(), max = bound.GetMaximumPoint();
       double[] center = { (min.X + max.X) / 2, (min.Y + max.Y) / 2, (min.Z + max.Z) / 2 };
       for (int i = 0; i < 3; i++)

@@ -35,11 +35,21 @@ namespace Pelvira.DatabaseServices
     }
   }
 
+  /// <summary>Whether a jig's cursor snaps by itself.</summary>
+  public enum AutoSnapMode
+  {
+    Off,
+    On
+  }
+
   // The prompts of the input jig, on the host's command line: each reads the next line of input.
   // An empty line is Enter, the end of input is Cancel, and a keyword of the jig's commands
   // (SetCommands / BuildCommand) is a Command.
   public partial class InputJig
   {
+    /// <summary>Whether points are taken in space rather than in the plane of the current coordinate system.</summary>
+    public bool For3d { get; set; }
+
     internal const int S_ENTER = 1;
     internal const int S_COMMAND = 309761;
     internal const int E_CANCEL = -1;
@@ -59,6 +69,33 @@ namespace Pelvira.DatabaseServices
     public bool AutoHighlight { get; set; }
 
     public OsnapOverrideMode SnapOverrideMode { get; set; }
+
+    /// <summary>The object snaps to 2D geometry while the jig asks (the console host snaps to nothing).</summary>
+    public OsnapModeMask SnapMode { get; set; }
+
+    /// <summary>The object snaps to 3D bodies while the jig asks.</summary>
+    public Osnap3dModeMask SnapMode3D { get; set; }
+
+    /// <summary>How the jig's 3D snaps replace the user's.</summary>
+    public Osnap3dOverrideMode Snap3dOverrideMode { get; set; }
+
+    /// <summary>Whether the cursor snaps by itself while the jig asks.</summary>
+    public AutoSnapMode AutoSnap { get; set; }
+
+    /// <summary>Whether a key (a virtual key code) is held down: the console host has no keyboard, so none is.</summary>
+    public bool IsKeyPressed(int key)
+    {
+      return false;
+    }
+
+    /// <summary>How a jig's 3D snaps replace the user's: none, to faces, to the centres of objects, or all.</summary>
+    public enum Osnap3dOverrideMode
+    {
+      None,
+      Face,
+      ObjectCenter,
+      All
+    }
 
     private unsafe void Release()
     {
@@ -176,6 +213,7 @@ namespace Pelvira.DatabaseServices
         Point3d point;
         if (TryParsePoint(answer, basePoint, out point))
         {
+          MoveTo(point);
           result = new InputResult(0.0, this, 0);
           result.Point = point;
           result.RawPoint = point;
@@ -183,6 +221,31 @@ namespace Pelvira.DatabaseServices
         }
         NativeHost.WriteMessage("A point is x,y[,z].");
       }
+    }
+
+    /// <summary>
+    /// The cursor goes to the point typed: the jig's handler hears of the move, as the host's
+    /// monitor told it of the last move before a click, with the object there (the first one of
+    /// the active drawing, not excluded, whose geometry passes through the point) in the XY plane.
+    /// </summary>
+    private void MoveTo(Point3d point)
+    {
+      if (MouseMove == null)
+        return;
+      InputEventArgs args = new InputEventArgs(0.0, this) { Point = point, RawPoint = point, ViewPlane = new Plane3d() };
+      Drawing drawing = Database.Active;
+      foreach (DrawingObject obj in drawing == null ? new DrawingObject[0] : drawing.Objects)
+      {
+        McEntity entity = obj.Managed as McEntity;
+        EntityGeometry geometry = entity == null || m_excluded.Contains(entity.ID) ? null : entity.DbEntity.HeldGeometry;
+        if ((object)geometry != null && geometry.DistanceTo(point) <= Tolerance.Global.EqualPoint)
+        {
+          args.ObjectId = entity.ID;
+          args.Geometry = geometry;
+          break;
+        }
+      }
+      MouseMove(this, args);
     }
 
     private InputResult GetNumber(string prompt, string kind)

@@ -118,10 +118,11 @@ namespace Pelvira.Objects
     }
 
     /// <summary>Makes the object in another implementation and rebuilds it.</summary>
-    public void SetImplementationAndProcess(string implementation)
+    public bool SetImplementationAndProcess(string implementation)
     {
       NativeSet("Implementation", implementation);
       InvalidateView();
+      return true;
     }
 
     /// <summary>Whether the object is shown in section.</summary>
@@ -132,11 +133,12 @@ namespace Pelvira.Objects
     }
 
     /// <summary>Sets a public parameter (added when the object has none of its name); with process, the object is rebuilt.</summary>
-    public void Change(ExValue value, bool process)
+    public bool Change(ExValue value, bool process)
     {
       Public.GetOrCreate(value.Name).Value = value.Value;
       if (process)
         InvalidateView();
+      return true;
     }
 
     /// <summary>Rebuilds the object's view (once it is in a document).</summary>
@@ -234,6 +236,24 @@ namespace Pelvira
     public bool IsUndefined
     {
       get { return Value == null; }
+    }
+
+    /// <summary>The kind of the value (a number, a string, a point ...).</summary>
+    public Pelvira.Services.ValTps ValueType
+    {
+      get { return ParserVl.TypeValue; }
+    }
+
+    /// <summary>The value as a number.</summary>
+    public double AsNumber
+    {
+      get { return ParserVl.Num; }
+    }
+
+    /// <summary>The value as a string.</summary>
+    public string AsString
+    {
+      get { return ParserVl.Str; }
     }
   }
 }
