@@ -8,9 +8,7 @@ using Xbim.Ifc;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.GeometricConstraintResource;
 using Xbim.Ifc4.PropertyResource;
-using LorreVan.Util;
 using Pelvira;
-using Multicad.Math.LA;
 
 namespace LorreVan
 {

@@ -5,7 +5,6 @@ using Xbim.Common;
 using Xbim.Ifc4;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.MeasureResource;
-using LorreVan.MepSystems;
 using LorreVan.Internal;
 using LorreVan.Units;
 

@@ -7,7 +7,6 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.MeasureResource;
 using LorreVan.Internal;
-using LorreVan.MepSystems;
 using LorreVan.Units;
 
 namespace LorreVan.IfcAccess
