@@ -388,11 +388,14 @@ namespace Pelvira.DatabaseServices
       return true;
     }
 
-    /// <summary>The entities the entity breaks into (empty when it does not explode).</summary>
-    public List<McDbEntity> Explode()
+    /// <summary>The geometry the entity breaks into: a custom object's exploded geometry, a standard object's own (empty when it has none).</summary>
+    public List<EntityGeometry> Explode()
     {
       McCustomBase custom = Entity as McCustomBase;
-      return (custom == null ? null : custom.OnExplode()) ?? new List<McDbEntity>();
+      if (custom != null)
+        return custom.OnGetExplodedGeometry() ?? new List<EntityGeometry>();
+      EntityGeometry geometry = HeldGeometry;
+      return (object)geometry == null ? new List<EntityGeometry>() : new List<EntityGeometry> { geometry };
     }
 
     /// <summary>The place on the entity's geometry at a point (null when the entity tells none).</summary>
@@ -402,13 +405,16 @@ namespace Pelvira.DatabaseServices
       return custom == null ? null : custom.OnGetParamAtPoint(pnt);
     }
 
-    /// <summary>The bounds of the entity (null when it tells none).</summary>
+    /// <summary>The bounds of the entity: a custom object's own, the box of a standard object's geometry (null when it tells none).</summary>
     public BoundBlock BoundingBox
     {
       get
       {
         McCustomBase custom = Entity as McCustomBase;
-        return custom == null ? null : custom.GetBound();
+        if (custom != null)
+          return custom.GetBound();
+        EntityGeometry geometry = HeldGeometry;
+        return (object)geometry == null ? null : geometry.BndBlock;
       }
     }
 
