@@ -221,15 +221,6 @@ namespace Pelvira.Geometry
         }
     }
 
-    public partial class BoundBlock
-    {
-        /// <summary>The eight corners of the block.</summary>
-        public List<Point3d> GetCorners()
-        {
-            return Box.Corners().ToList();
-        }
-    }
-
     public partial class Point3dOnCurve
     {
         /// <summary>The point itself.</summary>
