@@ -37,16 +37,6 @@ namespace Pelvira.Architecture
         ICustomTypeDescriptor Properties{get;}
     }
 
-    /// <summary>
-    /// T is covariant, so a provider of a derived node type can be used as a provider of
-    /// ArchNodeBase.
-    /// </summary>
-    internal interface IArchNodesProvider<out T>
-        where T: ArchNodeBase
-    {
-        IEnumerable<T> ProvideNodes();
-    }
-
     internal interface IBuildingCollection: IEnumerable<BuildingNode>
     {
         BuildingNode Create(string name);
@@ -94,11 +84,6 @@ namespace Pelvira.Architecture
         Object GetObjProperty(string propertyName);
     }
 
-    internal interface IDbEntityProvider
-    {
-        McDbEntity GetDbEntity();
-    }
-
     internal interface IEntityTypeNameProvider
     {
         string GetLocalizedTypeName(Type mcEntityType);
@@ -109,11 +94,6 @@ namespace Pelvira.Architecture
     {
         bool PersistDataFromFile(string fullFileName, Guid key);
         bool ReadDataToFile(string fullFileName, Guid key);
-    }
-
-    internal interface IHighlight
-    {
-        void Highlight(IEnumerable<StoreyObjectNode> storeyObjects);
     }
 
     internal interface ILongNameOwner
@@ -159,17 +139,6 @@ namespace Pelvira.Architecture
     }
 
     /// <summary>
-    /// The work can be given as an action taking the transaction, a plain action, or the name of a
-    /// platform command.
-    /// </summary>
-    internal interface IPlatformCommandExecutor
-    {
-        void ExecuteCommand(Action<RepositoryTransaction> commandAction);
-        void ExecuteCommand(Action commandAction);
-        void ExecuteCommand(string commandName);
-    }
-
-    /// <summary>
     /// Disposable, so a using block ends the listener even when the work fails.
     /// </summary>
     internal interface IProgressListener : IDisposable
@@ -178,24 +147,10 @@ namespace Pelvira.Architecture
         void SetMessage(String progressMessage);
     }
 
-    internal interface IProjectEventMediator
-    {
-        void MaterialLayerCollectionChanged(StyleManagerStoreNode interestedGroup,
-            IMaterialLayerCollectionNode eventSource);
-    }
-
     internal interface IPropertyNameLocalizer
     {
         void SetPropertyDisplayName(string propertyName, string displayName);
         string GetPropertyDisplayName(string propertyName);
-    }
-
-    /// <summary>
-    /// Используется для получения списка свойств для выполнения заполнения справочника свойств.
-    /// </summary>
-    internal interface IProvideProperties
-    {
-        IEnumerable<PropertySelectorViewModel> ProvideProperties();
     }
 
     internal interface ISiteCollection : IEnumerable<SiteNode>

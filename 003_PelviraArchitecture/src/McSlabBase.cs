@@ -7,19 +7,15 @@ using System.Linq;
 
 using McUnits;
 
-using MapiBaseTypes;
 
 using Renlelia.Settings;
 
 using Pelvira;
-using Multicad.AecPropDB.DataServices;
-using Multicad.Ap;
 using Pelvira.Architecture.DynamicProperties;
 using Pelvira.Architecture.Materials;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Properties;
 using Pelvira.Architecture.Tools;
-using Multicad.ComponentServices;
 using Pelvira.Constants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
@@ -27,7 +23,6 @@ using Pelvira.DataServices;
 using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.Services;
-using Pelvira.Services.FilterEq;
 using Pelvira.Symbols;
 using Pelvira.Units;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Pelvira.Architecture.Persistance.History.Common;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Tools;
 using Bim = Pelvira.Bim;

@@ -4,26 +4,15 @@ using System.Linq;
 using Pelvira.Architecture.Models;
 using Pelvira.Objects;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.Reactors;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.AplicationServices;
-using Pelvira.Readers;
-using Pelvira.Plugin.Properties;
-using Pelvira.Library.Attributes;
-using Pelvira.Objects.NormalObjects;
 using Pelvira.Symbols;
 using Pelvira.Architecture.Controls;
-using Pelvira.Architecture.Controls.RuleObjectsTable;
-using Pelvira.Architecture.Generating;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Properties;
-using Pelvira.Architecture.ViewModels.Messages;
-using Pelvira.Architecture.Wpf;
-using Pelvira.Architecture.Wpf.Controls.ViewModels.Messages;
 using Pelvira.Projects;
-using Pelvira.Readers.DataBase;
 
 namespace Pelvira.Architecture
 {

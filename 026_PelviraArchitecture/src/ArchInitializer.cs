@@ -2,27 +2,18 @@ using System;
 using System.Linq;
 using Pelvira.Architecture.Commands;
 using Pelvira.Architecture.Controls;
-using Pelvira.Architecture.Controls.PositionsTable;
 using Pelvira.Architecture.Ifc;
-using Pelvira.Architecture.Ifc.Import;
-using Pelvira.Architecture.Ifc.Viewer;
 using Pelvira.Architecture.Persistance;
-using Pelvira.Architecture.Plugin.Commands;
 using Pelvira.Architecture.Properties;
 using Pelvira.Architecture.Tools;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.InputJig;
 using Pelvira.DataServices;
 using Pelvira.Geometry;
 using Pelvira.Ifc;
 using Pelvira.Ifc.IfcViewer;
-using Pelvira.Readers;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using Pelvira.Symbols.McHeating;
-using Pelvira.Wpf.Helpers;
-using Pelvira.Architecture.Generating;
 
 namespace Pelvira.Architecture
 {

@@ -87,14 +87,14 @@ namespace Pelvira.Architecture
         {
             switch (Type)
             {
-                case Axis_type.AT_Arc:
+                case Axis_type.Axis_type_arc:
                     // The arc lies in the XY plane and its angles are measured from the X axis, in
                     // radians.
                     return new CircArc3d(CenterPoint, Vector3d.ZAxis, Vector3d.XAxis, Radius,
                         StartRadianAngle, EndRadianAngle);
-                case Axis_type.AT_Circ:
+                case Axis_type.Axis_type_circ:
                     return new CircArc3d(CenterPoint, Vector3d.ZAxis, Radius);
-                case Axis_type.AT_Line:
+                case Axis_type.Axis_type_linear:
                     return new LineSeg3d(StartPoint, EndPoint);
                 default:
                     return null;
@@ -111,7 +111,7 @@ namespace Pelvira.Architecture
             StartPoint = startPoint;
             EndPoint = endPoint;
 
-            Type = Axis_type.AT_Line;
+            Type = Axis_type.Axis_type_linear;
             IsInitializedByObjectProperties = true;
         }
 
@@ -124,7 +124,7 @@ namespace Pelvira.Architecture
             EndRadianAngle = endRadianAngle;
             Radius = radius;
 
-            Type = Axis_type.AT_Arc;
+            Type = Axis_type.Axis_type_arc;
             IsInitializedByObjectProperties = true;
         }
 
@@ -134,7 +134,7 @@ namespace Pelvira.Architecture
             CenterPoint = centerPoint;
             Radius = radius;
 
-            Type = Axis_type.AT_Circ;
+            Type = Axis_type.Axis_type_circ;
             IsInitializedByObjectProperties = true;
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelvira.ObjectsData;
 
 using Pelvira.Geometry;
 using Pelvira.Architecture.Ifc;

@@ -7,7 +7,6 @@ using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
-using Pelvira.Runtime.Diagnostics;
 
 using Pelvira.Architecture.Properties;
 

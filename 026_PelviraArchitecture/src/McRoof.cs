@@ -147,7 +147,7 @@ namespace Pelvira.Architecture
 
 			info.AddVersion(MajorVersion, MinorVersion);
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -162,20 +162,20 @@ namespace Pelvira.Architecture
 			int majorVersion, minorVersion;
 			if (!info.GetVersion(out majorVersion, out minorVersion))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			// Newer major versions are NotSupported; only major version 1 loads, and any other
 			// major version fails.
 			if (majorVersion > MajorVersion)
 			{
-				return hresult.NotSupported;
+				return hresult.e_NotImplemented;
 			}
 
 			if (majorVersion == 1)
 			{
-				return hresult.Ok;
+				return hresult.s_Ok;
 			}
-			return hresult.Fail;
+			return hresult.e_Fail;
 		}
 	}
 }

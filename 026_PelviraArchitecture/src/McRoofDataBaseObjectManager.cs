@@ -43,7 +43,7 @@ namespace Pelvira.Architecture
 		{
 			// New catalogue templates made by this manager are typed as roof objects.
 			element.DataType = DbDataTypes.ObjRoof;
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 	}
 }

@@ -239,12 +239,12 @@ namespace Pelvira.Architecture
 			int majorVersion, minorVersion;
 			if (!info.GetVersion(out majorVersion, out minorVersion))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			// Files from a newer major version are rejected as NotSupported rather than Fail.
 			if (majorVersion > MajorVersion)
 			{
-				return hresult.NotSupported;
+				return hresult.e_NotImplemented;
 			}
 
 			if (majorVersion == 1)
@@ -252,16 +252,16 @@ namespace Pelvira.Architecture
 				object type;
 				if (!info.GetValue("SlabType", out type))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 				// The cast assumes the stored value is a boxed SlabType, as OnMcSerialization
 				// writes it.
 				_type = (SlabType)type;
 
-				return hresult.Ok;
+				return hresult.s_Ok;
 			}
 			// Only major version 1 is known; any older major version also fails.
-			return hresult.Fail;
+			return hresult.e_Fail;
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace Pelvira.Architecture
 			info.AddVersion(MajorVersion, MinorVersion);
 			info.Add("SlabType", Type);
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 	}
 }

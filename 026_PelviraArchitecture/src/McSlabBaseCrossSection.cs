@@ -450,7 +450,7 @@ namespace Pelvira.Architecture
 					break;
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -464,11 +464,11 @@ namespace Pelvira.Architecture
 			var slab = Slab;
 			if (slab == null)
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			if (!TryModify())
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			// Editing a section opens the slab's own editor; the changes are made to the slab.
 			return slab.OnEdit();
@@ -484,14 +484,14 @@ namespace Pelvira.Architecture
 			int majorVersion, minorVersion;
 			if(!info.GetVersion(out majorVersion, out minorVersion))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 			if (majorVersion == 1)
 			{
 				McObjectId slabId;
 				if (!info.GetValue("SlabId", out slabId))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 				// If the stored id no longer resolves to a slab, _slabId keeps its default and the
 				// section is loaded without a slab.
@@ -503,27 +503,27 @@ namespace Pelvira.Architecture
 
 				if (!info.GetValue("StartPoint", out _startPoint))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 				if (!info.GetValue("EndPoint", out _endPoint))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 
 				object repr;
 				if (!info.GetValue("RepresentationType", out repr))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 				// The cast assumes the stored value is a boxed SlabCrossSectionRepresentation.
 				_representation = (SlabCrossSectionRepresentation)repr;
 			}
 			else
 			{
-				return hresult.NotSupported;
+				return hresult.e_NotImplemented;
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -541,7 +541,7 @@ namespace Pelvira.Architecture
 			info.Add("EndPoint", _endPoint);
 			info.Add("RepresentationType", _representation);
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -620,7 +620,7 @@ namespace Pelvira.Architecture
 					var result = inputJig.GetPoint("Select first point:");
 					if (result.Result != InputResult.ResultCode.Normal)
 					{
-						return hresult.Fail;
+						return hresult.e_Fail;
 					}
 
 					StartPoint = result.Point;
@@ -647,7 +647,7 @@ namespace Pelvira.Architecture
 						// Cancelling the second point erases the object already added, so no
 						// half-placed section is left behind.
 						DbEntity.Erase();
-						return hresult.Fail;
+						return hresult.e_Fail;
 					}
 
 					EndPoint = result.Point;
@@ -655,12 +655,12 @@ namespace Pelvira.Architecture
 					// The property panel is detached once placement succeeds.
 					InputJig.PropertyInpector.SetSource(null);
 
-					return hresult.Ok;
+					return hresult.s_Ok;
 				}
 			}
 
 			// Only the Default place flag is handled; all other flags fail.
-			return hresult.Fail;
+			return hresult.e_Fail;
 		}
 
 		/// <summary>

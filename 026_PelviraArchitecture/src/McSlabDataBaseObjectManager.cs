@@ -42,7 +42,7 @@ namespace Pelvira.Architecture
 		{
 			// New catalogue templates made by this manager are typed as slab objects.
 			element.DataType = DbDataTypes.ObjSlab;
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using Pelvira.Architecture.Persistance;
 using Pelvira.DatabaseServices;
-using Pelvira.ObjectsData;
 
 namespace Pelvira.Architecture
 {

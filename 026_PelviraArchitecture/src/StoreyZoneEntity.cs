@@ -141,7 +141,7 @@ namespace Pelvira.Architecture
 			info.Add( "StoreyPlanName", _storeyPlanName );
 			info.Add( "StoreyName", _storeyName );
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		//-----------------------------------------------------------------------------
@@ -155,11 +155,11 @@ namespace Pelvira.Architecture
 			// Версия пользовательского объекта
 			int lMajor = 0;
 			int lMinor = 0;
-			if( !info.GetValue( "Major", out lMajor ) ) return hresult.Fail;
-			if( !info.GetValue( "Minor", out lMinor ) ) return hresult.Fail;
+			if( !info.GetValue( "Major", out lMajor ) ) return hresult.e_Fail;
+			if( !info.GetValue( "Minor", out lMinor ) ) return hresult.e_Fail;
 
 			// Версия новее, чем используемая, и не может быть прочитана.
-			if( lMajor > _MajorVersion ) return hresult.InvalidOperation;
+			if( lMajor > _MajorVersion ) return hresult.e_Fail;
 
 			// Первая версия пользовательского объекта
 			if( lMajor == 1 )
@@ -174,7 +174,7 @@ namespace Pelvira.Architecture
 				info.GetValue( "StoreyName", out _storeyName );
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		//-----------------------------------------------------------------------------
@@ -277,7 +277,7 @@ namespace Pelvira.Architecture
 			if( inpRes.Result != InputResult.ResultCode.Ok )
 			{
 				DbEntity.Erase();
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 
 			jig.MouseMove = delegate( object s, InputEventArgs a )
@@ -291,10 +291,10 @@ namespace Pelvira.Architecture
 			if( inpRes.Result != InputResult.ResultCode.Ok )
 			{
 				DbEntity.Erase();
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		//-----------------------------------------------------------------------------
@@ -303,7 +303,7 @@ namespace Pelvira.Architecture
 		{
 
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		private void onCreate( CreateObjectFlags flags )

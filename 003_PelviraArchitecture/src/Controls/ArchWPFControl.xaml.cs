@@ -4,10 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Linq;
 
-using Pelvira.Architecture.Globals;
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Architecture.ViewModels.Commands;
-using Pelvira.Wpf.Controls.Core.Utilities;
 using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.Controls;
 using Pelvira.Wpf.Controls.PropertyGrid;

@@ -1,5 +1,4 @@
 using Renlelia.GUI.Controls;
-using Renlelia.GUI.WinForms;
 using Renlelia.Settings;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture.Properties;

@@ -1869,5 +1869,167 @@ namespace Pelvira.Architecture.Properties {
                 return ResourceManager.GetString("UnsupportedProjectVersion_ErrorMessage", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Create copy....
+        /// </summary>
+        public static string CreateCopy_WithEllipsis {
+            get {
+                return ResourceManager.GetString("CreateCopy_WithEllipsis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Create floor plan.
+        /// </summary>
+        public static string CreateFloorPlanDialogCaption {
+            get {
+                return ResourceManager.GetString("CreateFloorPlanDialogCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The table template has no markers of its rows.
+        /// </summary>
+        public static string ErrorReportCreated1 {
+            get {
+                return ResourceManager.GetString("ErrorReportCreated1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The table was not made.
+        /// </summary>
+        public static string ErrorReportCreated2 {
+            get {
+                return ResourceManager.GetString("ErrorReportCreated2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Floor plan.
+        /// </summary>
+        public static string FloorPlan {
+            get {
+                return ResourceManager.GetString("FloorPlan", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you want to delete floor plan {0}? This operation is irreversible..
+        /// </summary>
+        public static string FloorPlanEraseNotification {
+            get {
+                return ResourceManager.GetString("FloorPlanEraseNotification", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The floor plan {0} and the floor plans that depend on it will be deleted permanently..
+        /// </summary>
+        public static string FloorPlanEraseNotification2 {
+            get {
+                return ResourceManager.GetString("FloorPlanEraseNotification2", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select objects of one floor plan.
+        /// </summary>
+        public static string FloorPlanOcurrence_SelectProducts_UserPrompt {
+            get {
+                return ResourceManager.GetString("FloorPlanOcurrence_SelectProducts_UserPrompt", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An object was not exported to IFC.
+        /// </summary>
+        public static string IfcExport_ProductExport_ErrorNotification {
+            get {
+                return ResourceManager.GetString("IfcExport_ProductExport_ErrorNotification", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Materials.
+        /// </summary>
+        public static string MaterialsRootCaption {
+            get {
+                return ResourceManager.GetString("MaterialsRootCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Names of rooms.
+        /// </summary>
+        public static string NamesOfRooms {
+            get {
+                return ResourceManager.GetString("NamesOfRooms", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Floor plan.
+        /// </summary>
+        public static string NewFloorPlanName {
+            get {
+                return ResourceManager.GetString("NewFloorPlanName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Numbers of rooms.
+        /// </summary>
+        public static string NumbersOfRooms {
+            get {
+                return ResourceManager.GetString("NumbersOfRooms", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Level.
+        /// </summary>
+        public static string ProductLevelProperty_DisplayName {
+            get {
+                return ResourceManager.GetString("ProductLevelProperty_DisplayName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select objects to convert to rooms.
+        /// </summary>
+        public static string SelectObjectsToConvert_Prompt {
+            get {
+                return ResourceManager.GetString("SelectObjectsToConvert_Prompt", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add style.
+        /// </summary>
+        public static string StyleGroupViewModel_Commands_Add_Style {
+            get {
+                return ResourceManager.GetString("StyleGroupViewModel_Commands_Add_Style", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Types of rooms.
+        /// </summary>
+        public static string TypesOfRooms {
+            get {
+                return ResourceManager.GetString("TypesOfRooms", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Warning.
+        /// </summary>
+        public static string Warning {
+            get {
+                return ResourceManager.GetString("Warning", resourceCulture);
+            }
+        }
     }
 }

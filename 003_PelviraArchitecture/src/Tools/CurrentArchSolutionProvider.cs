@@ -2,7 +2,6 @@ using System;
 using Pelvira.Architecture.Persistance;
 using Pelvira.DatabaseServices;
 using Pelvira.Projects;
-using Pelvira.Architecture.Ifc.Persistance;
 using Pelvira.Architecture.Ifc;
 
 namespace Pelvira.Architecture.Tools

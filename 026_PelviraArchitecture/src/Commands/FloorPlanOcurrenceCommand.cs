@@ -5,7 +5,6 @@ using Pelvira.Architecture.Controls;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Properties;
 using Pelvira.Architecture.Tools;
-using Pelvira.Architecture.Tools.AppliedObjects;
 using Pelvira.Architecture.ViewModels;
 
 namespace Pelvira.Architecture.Commands

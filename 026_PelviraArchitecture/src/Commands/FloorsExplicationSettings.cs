@@ -10,13 +10,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
-using Pelvira.Symbols.ParametricObjects;
-using Pelvira.Symbols.ParametrLink;
-using Pelvira.Symbols.ParameterSet;
-using Multicad.Standards;
-using Multicad.Standards.Settings;
 
-using Multicad.Extensions.Math3d;
 
 #endregion
 

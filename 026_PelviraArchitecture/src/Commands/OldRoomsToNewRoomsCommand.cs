@@ -1,12 +1,8 @@
 using System.Collections.Generic;
-using Pelvira.Architecture.Controls.RuleObjectsTable;
 using Pelvira.Architecture.Properties;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Objects;
-using Pelvira.Objects.NormalObjects;
-using Pelvira.Readers;
-using Pelvira.Readers.DataBase;
 
 namespace Pelvira.Architecture.Commands
 {

@@ -2,15 +2,12 @@ using System;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
-using Multicad.Arch;
-using Multicad.Arch.SubSites;
 using Pelvira.Runtime;
 using Pelvira.Geometry;
 using System.Windows.Forms;
 using Pelvira.Architecture;
 using System.Security.Authentication.ExtendedProtection;
 using Pelvira.Architecture.Controls;
-using Multicad.Arch.Members;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Pelvira.Architecture.Commands

@@ -1,4 +1,3 @@
-using Pelvira.Architecture.Wpf;
 
 using Pelvira.Projects;
 

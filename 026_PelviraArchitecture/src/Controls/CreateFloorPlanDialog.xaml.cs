@@ -7,16 +7,7 @@ using System.Windows.Controls;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.Plot;
 using Pelvira.Symbols;
-using Pelvira.Symbols.ParametricObjects;
-using Pelvira.Symbols.ParametricObjects.ParametricElements;
-using Pelvira.Symbols.ParameterSet;
-using Multicad.Settings;
-using Multicad.Standards;
-using Multicad.Standards.Drawings;
-using Multicad.Assembler;
-using Multicad.MG3DApi;
 using Pelvira.Wpf;
 using Pelvira.Wpf.Extensions;
 

@@ -10,7 +10,6 @@ using Pelvira.Symbols;
 using Pelvira.DataServices;
 using Pelvira.DatabaseServices;
 using Pelvira.Runtime;
-using Pelvira.DataServices.CodedProperties;
 using Pelvira.Architecture;
 using Pelvira.Architecture.Controls;
 

@@ -17,7 +17,6 @@ using Pelvira.Geometry;
 using Pelvira.Painter;
 using Pelvira.Services;
 using Pelvira.Symbols;
-using Pelvira.Symbols.StandardSymbols;
 using Pelvira.WinForms;
 using Renlelia.GUI.Controls;
 using Renlelia.Settings;

@@ -17,10 +17,8 @@ using Pelvira.Symbols.Tables;
 using Pelvira.Text.RTF;
 
 using Pelvira.Architecture;
-using Pelvira.Architecture.Extensions;
 using Pelvira.Architecture.Controls;
 
-using Pelvira.FormService;
 using Pelvira.WinForms;
 
 using System.Xml;

@@ -5,7 +5,6 @@ using Pelvira;
 
 using Pelvira.Wpf;
 using Pelvira.Wpf.Extensions;
-using Pelvira.Wpf.UI;
 
 namespace Pelvira.Architecture.Controls
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using Pelvira.Architecture;
-using Multicad.Common.Dictionary;
 
 using Pelvira.Geometry;
 

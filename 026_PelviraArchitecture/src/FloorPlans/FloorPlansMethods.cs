@@ -316,7 +316,7 @@ namespace Pelvira.Architecture.FloorPlans
         {
             var axis = new McAxisEntity();
             var polyAxis = axis.Axis;
-            polyAxis.TypeAxis = Axis_type.Linear;
+            polyAxis.TypeAxis = Axis_type.Axis_type_linear;
             polyAxis.Methods.Markers.First.Value = markerText;
 
             SetObjectProperty(axis.DbEntity, "Axis start", startPoint, null, null);
@@ -1193,7 +1193,7 @@ namespace Pelvira.Architecture.FloorPlans
             {
                 var basicAxis = axis.Axis;
                 var axisType = basicAxis.TypeAxis;
-                if (axisType == Axis_type.Circle)
+                if (axisType == Axis_type.Axis_type_circ)
                 {
                     var circleAxis = (McBasicAxis.McAxisSpecificCirc)basicAxis;
                     switch (propertyName)
@@ -1221,7 +1221,7 @@ namespace Pelvira.Architecture.FloorPlans
                             }
                     }
                 }
-                else if (axisType == Axis_type.Arced)
+                else if (axisType == Axis_type.Axis_type_arc)
                 {
                     var arcAxis = (McBasicAxis.McAxisSpecificArc)basicAxis;
                     switch (propertyName)
@@ -1258,7 +1258,7 @@ namespace Pelvira.Architecture.FloorPlans
                             }
                     }
                 }
-                else if (axisType == Axis_type.Linear)
+                else if (axisType == Axis_type.Axis_type_linear)
                 {
                     var linearAxis = (McBasicAxis.McAxisSpecificLinear)basicAxis;
                     switch (propertyName)

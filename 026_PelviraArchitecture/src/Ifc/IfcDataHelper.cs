@@ -3,7 +3,6 @@ using Pelvira.Architecture.Materials;
 using Pelvira.Architecture.Tools;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using McPTWall;
 using LorreVan;
 using System;
 using Xbim.Ifc4.Interfaces;

@@ -6,7 +6,6 @@ using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.Kernel;
 using Xbim.Ifc4.ProductExtension;
 using Xbim.IO.Memory;
-using Pelvira.Ifc.Conveter;
 using Pelvira.Ifc.IfcViewer;
 
 namespace Pelvira.Architecture.Ifc

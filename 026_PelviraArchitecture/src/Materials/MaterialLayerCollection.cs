@@ -159,7 +159,7 @@ namespace Pelvira.Architecture.Materials
 				SerializeLayer(info, i);
 			}
 
-			return hresult.Ok;
+			return hresult.s_Ok;
 		}
 
 		/// <summary>
@@ -172,7 +172,7 @@ namespace Pelvira.Architecture.Materials
 			int minor;
 			if (!info.GetValue("Major", out major) || !info.GetValue("Minor", out minor))
 			{
-				return hresult.Fail;
+				return hresult.e_Fail;
 			}
 
 			if (major == MajorVersion)
@@ -180,7 +180,7 @@ namespace Pelvira.Architecture.Materials
 				int layerCount;
 				if (!info.GetValue("LayerCount", out layerCount))
 				{
-					return hresult.Fail;
+					return hresult.e_Fail;
 				}
 
 				// Layers go straight into the list without TrySet or change events; if one layer
@@ -190,15 +190,15 @@ namespace Pelvira.Architecture.Materials
 					var layer = DeserializeLayer(info, i);
 					if (layer == null)
 					{
-						return hresult.Fail;
+						return hresult.e_Fail;
 					}
 
 					_items.Add(layer);
 				}
 
-				return hresult.Ok;
+				return hresult.s_Ok;
 			}
-			return hresult.Fail;
+			return hresult.e_Fail;
 		}
 		#endregion
 

@@ -4,7 +4,6 @@ using Pelvira.Architecture.Materials;
 using Pelvira.Architecture.Properties;
 
 using Pelvira.Architecture.Ifc;
-using Pelvira.Architecture.IfcBuilder;
 
 namespace Pelvira.Architecture.Models
 {

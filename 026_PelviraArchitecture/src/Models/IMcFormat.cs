@@ -1,5 +1,4 @@
 using Pelvira.Geometry;
-using Pelvira.Symbols.McFormat;
 using System.Collections.Generic;
 
 namespace Pelvira.Architecture.Models

@@ -96,11 +96,11 @@ namespace Pelvira.Architecture.Persistance
             // and changes nothing.
             switch (basicAxis.TypeAxis)
             {
-                case Axis_type.Arc:
+                case Axis_type.Axis_type_arc:
                     return SetObjectProperty((McBasicAxis.McAxisSpecificArc)basicAxis, propertyName, nodeValue);
-                case Axis_type.Circle:
+                case Axis_type.Axis_type_circ:
                     return SetObjectProperty((McBasicAxis.McAxisSpecificCirc)basicAxis, propertyName, nodeValue);
-                case Axis_type.Linear:
+                case Axis_type.Axis_type_linear:
                     return SetObjectProperty((McBasicAxis.McAxisSpecificLinear)basicAxis, propertyName, nodeValue);
                 default:
                     return true;
@@ -112,11 +112,11 @@ namespace Pelvira.Architecture.Persistance
             objectValue = null;
             switch (basicAxis.TypeAxis)
             {
-                case Axis_type.Arc:
+                case Axis_type.Axis_type_arc:
                     return GetObjectProperty((McBasicAxis.McAxisSpecificArc)basicAxis, propertyName, out objectValue);
-                case Axis_type.Circle:
+                case Axis_type.Axis_type_circ:
                     return GetObjectProperty((McBasicAxis.McAxisSpecificCirc)basicAxis, propertyName, out objectValue);
-                case Axis_type.Linear:
+                case Axis_type.Axis_type_linear:
                     return GetObjectProperty((McBasicAxis.McAxisSpecificLinear)basicAxis, propertyName, out objectValue);
                 // An unknown axis type returns true with a null value, which hides every other
                 // property from the base adapter.

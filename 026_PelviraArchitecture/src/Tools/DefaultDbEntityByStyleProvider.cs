@@ -1,5 +1,4 @@
 using System;
-using Pelvira.Architecture.StyleProperties;
 using Pelvira.DatabaseServices;
 
 namespace Pelvira.Architecture.Tools

@@ -8,10 +8,7 @@ using System.IO;
 using System.Windows.Forms;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
-using Multicad.ExceptionServices;
 using Pelvira.Geometry;
-using Pelvira.Symbols.StandardObjects;
-using Pelvira.Symbols.StandardObjects.Styles;
 using Pelvira.Ifc.IfcViewer;
 
 namespace Pelvira.Architecture.Tools

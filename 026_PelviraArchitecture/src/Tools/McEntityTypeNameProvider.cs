@@ -1,5 +1,4 @@
 using System;
-using Pelvira.Architecture.McPrj;
 using Pelvira.Ifc.IfcViewer;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;

@@ -4,7 +4,6 @@ using Pelvira.Wpf.ViewModels.Commands;
 using System.Collections.Generic;
 using Pelvira.Architecture.Ifc.ViewModels.Commands;
 using Pelvira.Architecture.Properties;
-using Pelvira.Platform;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
 

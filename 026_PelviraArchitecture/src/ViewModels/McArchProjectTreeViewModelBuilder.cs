@@ -9,7 +9,6 @@ namespace Pelvira.Architecture.ViewModels
     using Pelvira.Architecture.Ifc.Tools;
     using Pelvira.Architecture.Models;
     using Pelvira.Architecture.Persistance;
-    using Pelvira.Architecture.Proxies;
     using Pelvira.Architecture.Tools;
     using Pelvira.Symbols;
     using Pelvira.Wpf.Media;
@@ -841,10 +840,10 @@ namespace Pelvira.Architecture.ViewModels
                 // Axis images are loaded once on first use and shared by all instances.
                 g_axisImages = new Dictionary<Axis_type, ImageSource>
                     {
-                        { Axis_type.axisXY_Schema, McImageService.GetCommonImage((int)KnownImageIndices.AxisXYPlane) },
-                        { Axis_type.axisX_Schema, McImageService.GetCommonImage((int)KnownImageIndices.AxisXPlane) },
-                        { Axis_type.axisY_Schema, McImageService.GetCommonImage((int)KnownImageIndices.AxisYPlane) },
-                        { Axis_type.axisREAL_Schema, McImageService.GetCommonImage((int)KnownImageIndices.AxisXYPlane) }
+                        { Axis_type.Axis_type_unknown, McImageService.GetCommonImage((int)KnownImageIndices.AxisXYPlane) },
+                        { Axis_type.Axis_type_linear, McImageService.GetCommonImage((int)KnownImageIndices.AxisXPlane) },
+                        { Axis_type.Axis_type_arc, McImageService.GetCommonImage((int)KnownImageIndices.AxisYPlane) },
+                        { Axis_type.Axis_type_circ, McImageService.GetCommonImage((int)KnownImageIndices.AxisXYPlane) }
                      };
             }
 

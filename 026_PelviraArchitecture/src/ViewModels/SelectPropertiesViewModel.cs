@@ -5,7 +5,6 @@ using System.Windows;
 
 using System.Linq;
 using System.ComponentModel;
-using Multicad.Design;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Architecture.Persistance;

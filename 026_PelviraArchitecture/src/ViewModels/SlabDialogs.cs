@@ -1,10 +1,8 @@
 using Pelvira.AplicationServices;
 using Pelvira.Architecture.ComponentModel;
-using Pelvira.Architecture.Dialogs;
 using Pelvira.Architecture.DynamicProperties;
 using Pelvira.Architecture.Materials;
 using Pelvira.DatabaseServices;
-using Multicad.Design;
 using Pelvira.Geometry.UI;
 using Pelvira.Geometry;
 using Pelvira.Wpf.Extensions;

@@ -1,4 +1,3 @@
-using McPTWall;
 using Pelvira.Architecture.Materials;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
@@ -32,14 +31,14 @@ namespace Pelvira.Architecture.Ifc.Tools
             if (direction)
             {
                 if (Util.FEQ(offsetFromBaseline, materialsThickness / 2))
-                    wallAxisJustify = McPTWall.WallJusttify.CENTER;
+                    wallAxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_CENTER;
                 else if (Util.FEQ(offsetFromBaseline, 0))
-                    wallAxisJustify = McPTWall.WallJusttify.LEFT;
+                    wallAxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_LEFT;
                 else if (Util.FEQ(offsetFromBaseline, materialsThickness))
-                    wallAxisJustify = McPTWall.WallJusttify.RIGHT;
+                    wallAxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_RIGHT;
                 else
                 {
-                    wallAxisJustify = McPTWall.WallJusttify.ARBITRARY;
+                    wallAxisJustify = McPTWall.WallJusttify.MC_WallInsertGLUEPOS;
                     // Stores the offset measured from the wall centre. For example, thickness 300
                     // and offset 200 give 50.
                     offsetFromCenter = -materialsThickness / 2 + ifcMaterials.OffsetFromBaseline;
@@ -48,14 +47,14 @@ namespace Pelvira.Architecture.Ifc.Tools
             else
             {
                 if (Util.FEQ(offsetFromBaseline, -materialsThickness / 2))
-                    wallAxisJustify = McPTWall.WallJusttify.CENTER;
+                    wallAxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_CENTER;
                 else if (Util.FEQ(offsetFromBaseline, 0))
-                    wallAxisJustify = McPTWall.WallJusttify.RIGHT;
+                    wallAxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_RIGHT;
                 else if (Util.FEQ(offsetFromBaseline, -materialsThickness))
-                    wallAxisJustify = McPTWall.WallJusttify.LEFT;
+                    wallAxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_LEFT;
                 else
                 {
-                    wallAxisJustify = McPTWall.WallJusttify.ARBITRARY;
+                    wallAxisJustify = McPTWall.WallJusttify.MC_WallInsertGLUEPOS;
                     // With thickness 300 and offset -100, this gives 50.
                     offsetFromCenter = materialsThickness / 2 + ifcMaterials.OffsetFromBaseline;
                 }
@@ -97,16 +96,16 @@ namespace Pelvira.Architecture.Ifc.Tools
             {
                 switch (wallAxisJustify)
                 {
-                    case (McPTWall.WallJusttify.CENTER):
+                    case (McPTWall.WallJusttify.WALL_JUSTIFY_CENTER):
                         offsetFromBaseline = materialsThickness / 2;
                         break;
-                    case (McPTWall.WallJusttify.LEFT):
+                    case (McPTWall.WallJusttify.WALL_JUSTIFY_LEFT):
                         offsetFromBaseline = 0;
                         break;
-                    case (McPTWall.WallJusttify.RIGHT):
+                    case (McPTWall.WallJusttify.WALL_JUSTIFY_RIGHT):
                         offsetFromBaseline = materialsThickness;
                         break;
-                    case (McPTWall.WallJusttify.ARBITRARY):
+                    case (McPTWall.WallJusttify.MC_WallInsertGLUEPOS):
                         offsetFromBaseline = offsetFromCenter + materialsThickness / 2;
                         break;
                     default:
@@ -117,16 +116,16 @@ namespace Pelvira.Architecture.Ifc.Tools
             {
                 switch (wallAxisJustify)
                 {
-                    case (McPTWall.WallJusttify.CENTER):
+                    case (McPTWall.WallJusttify.WALL_JUSTIFY_CENTER):
                         offsetFromBaseline = -materialsThickness / 2;
                         break;
-                    case (McPTWall.WallJusttify.LEFT):
+                    case (McPTWall.WallJusttify.WALL_JUSTIFY_LEFT):
                         offsetFromBaseline = -materialsThickness;
                         break;
-                    case (McPTWall.WallJusttify.RIGHT):
+                    case (McPTWall.WallJusttify.WALL_JUSTIFY_RIGHT):
                         offsetFromBaseline = 0;
                         break;
-                    case (McPTWall.WallJusttify.ARBITRARY):
+                    case (McPTWall.WallJusttify.MC_WallInsertGLUEPOS):
                         offsetFromBaseline = offsetFromCenter - materialsThickness / 2;
                         break;
                     default:

@@ -6,7 +6,6 @@ using Pelvira.Wpf.Controls;
 using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Wpf.ViewModels;
-using Pelvira.Wpf.Controls.Core.Utilities;
 
 namespace Pelvira.Architecture.Controls
 {

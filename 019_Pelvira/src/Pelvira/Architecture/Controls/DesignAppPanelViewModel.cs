@@ -1,6 +1,5 @@
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.ViewModels.Commands;
-using Pelvira.Wpf.ViewModels.Properties;
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Architecture.ViewModels.Commands;
 

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Pelvira.AplicationServices;
-using Pelvira.Architecture.Forms;
 using Pelvira.Architecture.Models;
 using Pelvira.Architecture.Tools;
 using Pelvira.Architecture.ViewModels.Commands;

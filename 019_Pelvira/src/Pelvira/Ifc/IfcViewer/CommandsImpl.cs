@@ -3,7 +3,6 @@ using Pelvira.Ifc.IfcViewer.Tools;
 using Pelvira.Architecture;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
-using Pelvira.Ifc.IfcViewer.Properties;
 
 namespace Pelvira.Ifc.IfcViewer
 {

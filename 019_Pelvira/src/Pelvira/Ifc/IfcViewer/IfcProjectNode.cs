@@ -3,7 +3,6 @@ using Pelvira.Architecture;
 using Pelvira.Architecture.Models;
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Wpf.Controls.TreeDataGrid;
-using Pelvira.Wpf.Controls.TreeDataGrid.Helpers;
 using Xbim.Common;
 using Xbim.Common.Geometry;
 using Xbim.Common.Step21;

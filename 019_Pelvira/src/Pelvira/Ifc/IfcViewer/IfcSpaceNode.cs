@@ -1,6 +1,5 @@
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Wpf.Controls.TreeDataGrid;
-using Pelvira.Wpf.Controls.TreeDataGrid.Helpers;
 using Xbim.Common;
 using Xbim.Common.Step21;
 using Xbim.Ifc4.ProductExtension;

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Linq;
 using Xbim.Common.Geometry;
 using Xbim.Common.Metadata;
-using Xbim.Common.Model;
-using Xbim.Common.XbimExtensions;
 using Pelvira.Bim;
 using Pelvira.Ifc.IfcViewer.Tools;
 using LorreVan;
@@ -102,7 +100,7 @@ namespace Pelvira.Ifc.IfcViewer
 			{
 				Log.ErrorMessage($"LorreVan::DeferredConvert Generation ShapeData for object [ IfcType='{ifcType.Name}', IfcName='{itemName}', IfcId='{sbimObject.IfcId}' ] FAILED!");
 				Log.ErrorMessage(ex.Message);
-				item.Errors |= (uint)IfcConvertErrorFlags.GeneratingShapeDataErrors;
+				item.Errors |= IfcItem.eShapeFailed;
 			}
 			if (shapeInstances == null || shapeInstances.Count() == 0)
 				return;
@@ -149,7 +147,7 @@ namespace Pelvira.Ifc.IfcViewer
                 System.Windows.Media.Media3D.MeshGeometry3D meshData = _geometryAccessor.GetInstanceMesh(part, trans);
                 if (meshData == null)
                 {
-					item.Errors |= (uint)IfcConvertErrorFlags.GeneratingMeshErrors;
+					item.Errors |= IfcItem.eInvalidMesh;
 					continue;
 				}
 
@@ -223,9 +221,9 @@ namespace Pelvira.Ifc.IfcViewer
                 item.Meshes.Add(meshItem);
 			}
 			// RepresentationErrors is set only when mesh errors left the item with no mesh at all.
-			if (item.Meshes.Count == 0 && (item.Errors & (uint) IfcConvertErrorFlags.GeneratingMeshErrors) != 0 )
+			if (item.Meshes.Count == 0 && (item.Errors & IfcItem.eInvalidMesh) != 0 )
 			{
-				item.Errors |= (uint) IfcConvertErrorFlags.RepresentationErrors;
+				item.Errors |= IfcItem.eNoRepresentation;
 			}
 		}
 

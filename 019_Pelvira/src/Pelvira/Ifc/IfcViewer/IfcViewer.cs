@@ -14,10 +14,7 @@ using Xbim.Common;
 using Xbim.Common.Metadata;
 using System.ComponentModel;
 using Pelvira.DatabaseServices;
-using Pelvira.Bim.DataProviders;
 using LorreVan.IfcAccess;
-using Pelvira.Ifc.Tools;
-using McBimManaged;
 
 namespace Pelvira.Ifc.IfcViewer
 {

@@ -4,7 +4,6 @@ using Pelvira.Architecture;
 using Pelvira.Architecture.Models;
 using Pelvira.Architecture.Tools;
 using Pelvira.Architecture.ViewModels;
-using Pelvira.Ifc.IfcViewer.Properties;
 using Pelvira.Ifc.IfcViewer.Tools;
 using Pelvira.Ifc.IfcViewer.ViewModels;
 using Pelvira.Ifc.IfcViewer.ViewModels.Commands;

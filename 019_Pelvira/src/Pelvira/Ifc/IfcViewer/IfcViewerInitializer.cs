@@ -2,7 +2,6 @@ using log4net;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
 using Pelvira.Ifc.IfcViewer.Controls;
-using Pelvira.Ifc.IfcViewer.Properties;
 using Pelvira.Ifc.IfcViewer.ViewModels;
 using Pelvira.Ifc.IfcViewer.ViewModels.Commands;
 using Pelvira.Runtime;

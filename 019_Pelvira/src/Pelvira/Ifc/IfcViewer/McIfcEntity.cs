@@ -6,7 +6,6 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Architecture;
 using Pelvira.Architecture.DynamicProperties;
-using Pelvira.Ifc.IfcViewer.OptimizeGeometry;
 using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Ifc.IfcViewer.Tools;
@@ -239,7 +238,7 @@ namespace Pelvira.Ifc.IfcViewer
                 info.Add(Keys.Child + i, id);
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -253,13 +252,13 @@ namespace Pelvira.Ifc.IfcViewer
             if (!info.GetValue(Keys.MajorVersion, out majorVersion) ||
                 !info.GetValue(Keys.MinorVersion, out minorVersion)
                 )
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // A different major version means the stored layout is unknown, so the object is
             // reported as an external class instead of being read.
             if (majorVersion != MajorVersion)
             {
-                return hresult.S_OBJECT_EXTERNAL_CLASS;
+                return hresult.s_False;
             }
 
             // Version 1.0 data may lack the parent key, which then falls back to Null. For every
@@ -273,12 +272,12 @@ namespace Pelvira.Ifc.IfcViewer
             }
             else if (!info.GetValue(Keys.ParentId, out _parentId))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             int shapeCount;
             if (!info.GetValue(Keys.ShapeCount, out shapeCount))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             if (_shapes.Count != shapeCount)
             {
@@ -287,26 +286,26 @@ namespace Pelvira.Ifc.IfcViewer
                 {
                     var shapeItem = DeserializeShape(info, i);
                     if (shapeItem == null)
-                        return hresult.E_FAIL;
+                        return hresult.e_Fail;
                     _shapes.Add(shapeItem);
                 }
             }
 
             if (!info.GetValue(Keys.Tfm, out _tfm))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             if (!info.GetValue(Keys.IfcType, out _ifcType))
             {
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
             }
 
             if (!info.GetValue(Keys.IfcId, out _ifcId))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             // properties
             int propertyCount;
             if (!info.GetValue(Keys.PropertyCount, out propertyCount))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             _properties.Clear();
             // Dropping the panel wrappers makes GetProperties rebuild them from the properties
@@ -319,7 +318,7 @@ namespace Pelvira.Ifc.IfcViewer
             {
                 var property = DeserializeIfcProperty(info, i, hasCategoryIndex);
                 if (property == null)
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 _properties.Add(property);
             }
@@ -327,19 +326,19 @@ namespace Pelvira.Ifc.IfcViewer
             // children
             int childCount;
             if (!info.GetValue(Keys.ChildCount, out childCount))
-                return hresult.E_FAIL;
+                return hresult.e_Fail;
 
             _childIds.Clear();
             for (int i = 0; i < childCount; i++)
             {
                 McObjectId childId;
                 if (!info.GetValue(Keys.Child + i, out childId))
-                    return hresult.E_FAIL;
+                    return hresult.e_Fail;
 
                 _childIds.Add(childId);
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -506,7 +505,7 @@ namespace Pelvira.Ifc.IfcViewer
 
         public override hresult OnUpdate()
         {
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         void IMcIfcEntity.AddMesh(Mesh mesh, Matrix3d tfm, Color color, double transparency)

@@ -208,7 +208,7 @@ namespace Pelvira.Ifc.IfcViewer
     {
         // Nothing is written, so this entity is never saved in its own format; only loading old
         // data is supported.
-        return hresult.S_Ok;
+        return hresult.s_Ok;
     }
 
     public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -217,13 +217,13 @@ namespace Pelvira.Ifc.IfcViewer
       int majorVersion, minorVersion;
       if (!info.GetValue(Keys.MajorVersion, out majorVersion) || !info.GetValue(Keys.MinorVersion, out minorVersion))
       {
-          return hresult.E_Fail;
+          return hresult.e_Fail;
         }
 
       // Only major version 1 is accepted; any other major version is rejected as an invalid file
       // before any field is read.
       if (majorVersion != 1)
-        return hresult.MC_E_INVALIDFILE;
+        return hresult.e_Fail;
 
       // Data written as 1.0 may lack a parent id, so a missing one becomes a null parent; from 1.1
       // on the parent id is required.
@@ -236,13 +236,13 @@ namespace Pelvira.Ifc.IfcViewer
       else
       {
         if (!info.GetValue(Keys.ParentId, out _parentId))
-          return hresult.E_Fail;
+          return hresult.e_Fail;
 
       }
 
       int shapeCount;
       if (!info.GetValue(Keys.ShapeCount, out shapeCount))
-        return hresult.E_Fail;
+        return hresult.e_Fail;
       // Shapes are re-read only when the stored count differs from what is already held; an entity
       // already holding the same number of shapes keeps its in-memory meshes.
       if (_shapes.Count != shapeCount)
@@ -252,22 +252,22 @@ namespace Pelvira.Ifc.IfcViewer
         {
           var shapeData = DeserializeShape(info, i);
           if (shapeData == null)
-            return hresult.E_Fail;
+            return hresult.e_Fail;
 
           _shapes.Add(shapeData);
         }
       }
 
       if (!info.GetValue(Keys.Tfm, out _tfm))
-        return hresult.E_Fail;
+        return hresult.e_Fail;
       if (!info.GetValue(Keys.IfcType, out _ifcType))
-        return hresult.E_Fail;
+        return hresult.e_Fail;
       if (!info.GetValue(Keys.IfcId, out _ifcId))
-        return hresult.E_Fail;
+        return hresult.e_Fail;
 
       int propertyCount;
       if (!info.GetValue(Keys.PropertyCount, out propertyCount))
-        return hresult.E_Fail;
+        return hresult.e_Fail;
       // Dropping the cache makes the IfcId and IfcType properties be rebuilt on next access.
       _dynamicProperties = null;
       // Category indices exist only in data from 1.2 on; older properties get -1 as their category
@@ -283,11 +283,11 @@ namespace Pelvira.Ifc.IfcViewer
         var suffix = i.ToString();
         string propertyName;
         if (!info.GetValue(Keys.PropertyName + suffix, out propertyName))
-          return hresult.E_Fail;
+          return hresult.e_Fail;
         propertyNames.Add(propertyName);
         string propertyCategory;
         if (!info.GetValue(Keys.PropertyCategory + suffix, out propertyCategory))
-          return hresult.E_Fail;
+          return hresult.e_Fail;
         // The localized attributes category name is stored as an empty category, so the converter
         // receives no UI-language text as a category.
         if (propertyCategory == IfcViewerResources.McIfcEntity_Attributes_PropertyCategoryName)
@@ -295,28 +295,28 @@ namespace Pelvira.Ifc.IfcViewer
         propertyCategories.Add(propertyCategory);
         object propertyValue;
         if (!info.GetValue(Keys.PropertyValue + suffix, out propertyValue))
-          return hresult.E_Fail;
+          return hresult.e_Fail;
         propertyValues.Add(propertyValue);
 
         int categoryIndex;
         if (!deserializeCategories)
             categoryIndex = -1;
         else if (!info.GetValue(Keys.PropertyCategoryIndex + suffix, out categoryIndex))
-            return hresult.E_Fail;
+            return hresult.e_Fail;
 
         propertyCategoryIndices.Add(categoryIndex);
       }
 
       int childCount;
       if (!info.GetValue(Keys.ChildCount, out childCount))
-        return hresult.E_Fail;
+        return hresult.e_Fail;
 
       _childIds.Clear();
       for (int i = 0; i < childCount; ++i)
       {
         McObjectId childId;
         if (!info.GetValue(Keys.Child + i.ToString(), out childId))
-          return hresult.E_Fail;
+          return hresult.e_Fail;
 
         _childIds.Add(childId);
       }
@@ -326,7 +326,7 @@ namespace Pelvira.Ifc.IfcViewer
       bool result = McContext.ConvertIfcObject(DbEntity, _tfm, _ifcType, _ifcId, _parentId, propertyNames,
                                                propertyCategories, propertyValues, propertyCategoryIndices, _childIds);
 
-      return result ? hresult.S_Ok : hresult.E_Fail;
+      return result ? hresult.s_Ok : hresult.e_Fail;
     }
 
       private class IfcTypeDynamicProperty : TypedDynamicProperty<McIfcOldEntity, string>
@@ -512,7 +512,7 @@ namespace Pelvira.Ifc.IfcViewer
 
     public override hresult OnUpdate()
     {
-      return hresult.S_Ok;
+      return hresult.s_Ok;
     }
 
     void IMcIfcEntity.AddMesh(Mesh mesh, Color color, double transparency)

@@ -1,7 +1,6 @@
 using System.Windows;
 using Pelvira.Wpf;
 using Pelvira.Wpf.Extensions;
-using Pelvira.Ifc.IfcViewer.Extensions;
 using Xbim.Ifc4.Interfaces;
 
 namespace Pelvira.Ifc.IfcViewer.Controls

@@ -4,9 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using Pelvira.Architecture;
-using Pelvira.Attributes;
-using Pelvira.Ifc.IfcViewer.Commands;
-using Pelvira.Placemarks;
 using Xbim.Common.Metadata;
 using Xbim.Ifc4.Interfaces;
 using LorreVan;
@@ -15,7 +12,6 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices;
 using Pelvira.AplicationServices;
 using Pelvira;
-using Pelvira.Common.Wpf;
 
 namespace Pelvira.Ifc.IfcViewer.Tools
 {

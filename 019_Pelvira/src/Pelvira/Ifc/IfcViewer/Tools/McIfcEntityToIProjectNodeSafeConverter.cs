@@ -1,5 +1,4 @@
 using Pelvira.Architecture;
-using Multicad.CustomEntities;
 
 namespace Pelvira.Ifc.IfcViewer.Tools
 {

@@ -4,7 +4,6 @@ using Pelvira.Architecture.ViewModels;
 using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.Ifc.IfcViewer.ViewModels.Commands;
 using Pelvira.Wpf.ViewModels.Commands;
-using Pelvira.Wpf.ViewModels.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
