@@ -9,6 +9,7 @@ namespace LorreVan
     public interface ISiteOwner
     {
         IEnumerable<Site> Sites { get; }
+        Site CreateSite();
     }
 
     /// <summary>
@@ -17,6 +18,7 @@ namespace LorreVan
     public interface IBuildingOwner
     {
         IEnumerable<Building> Buildings { get; }
+        Building CreateBuilding();
     }
 
     /// <summary>
@@ -25,6 +27,7 @@ namespace LorreVan
     public interface IStoreyOwner
     {
         IEnumerable<Storey> Storeys { get; }
+        Storey CreateStorey();
     }
 
     /// <summary>
