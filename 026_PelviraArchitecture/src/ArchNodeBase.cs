@@ -114,7 +114,7 @@ namespace Pelvira.Architecture
 
 		#region Navigation methods
 
-		protected IEnumerable<T> GetChildren<T>(bool bDeep) where T : ArchNodeBase
+		protected IEnumerable<T> GetChildren<T>(bool bDeep = false) where T : ArchNodeBase
 		{
 			return _nodeStorage.GetChildren<T>(bDeep);
 		}

@@ -144,7 +144,7 @@ namespace Pelvira.Architecture.Ifc
             return ifcProject;
         }
 
-        private Site Create(ISiteOwner ifcOwner, SiteNode siteNode)
+        private Site Create(LorreVan.ISiteOwner ifcOwner, SiteNode siteNode)
         {
             var ifcSite = ifcOwner.Sites.FirstOrDefault(_site => _site.Guid == siteNode.GetIfcGuid());
             if (ifcSite == null)
@@ -171,7 +171,7 @@ namespace Pelvira.Architecture.Ifc
             return ifcSite;
         }
 
-        private Building Create(IBuildingOwner ifcOwner, BuildingNode buildingNode)
+        private Building Create(LorreVan.IBuildingOwner ifcOwner, BuildingNode buildingNode)
         {
             var ifcBuilding = ifcOwner.Buildings.FirstOrDefault(_building => _building.Guid == buildingNode.GetIfcGuid());
             if (ifcBuilding == null)
@@ -199,7 +199,7 @@ namespace Pelvira.Architecture.Ifc
             return ifcBuilding;
         }
 
-        private void Create(StandardStoreyNode storeyNode, IStoreyOwner ifcStoreyOwner)
+        private void Create(StandardStoreyNode storeyNode, LorreVan.IStoreyOwner ifcStoreyOwner)
         {
             bool isFirstStorey = true;
             foreach (LevelNode levelNode in storeyNode.GetLevels())

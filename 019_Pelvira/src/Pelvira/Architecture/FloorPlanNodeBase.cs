@@ -36,12 +36,12 @@ namespace Pelvira.Architecture
 
         public IEnumerable<ProductNodeBase> GetProducts()
         {
-            return GetChildren<ProductNodeBase>(includeCloned: false);
+            return GetChildren<ProductNodeBase>(false);
         }
 
         public IEnumerable<T> GetProducts<T>() where T : ProductNodeBase
         {
-            return GetChildren<T>(includeCloned: false);
+            return GetChildren<T>(false);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Pelvira.Architecture
         public FloorBorderNode FloorBorder
         {
             // Only the first non-cloned border counts when several exist.
-            get { return NodeStorage.GetChildren<FloorBorderNode>(includeCloned: false).FirstOrDefault(); }
+            get { return NodeStorage.GetChildren<FloorBorderNode>(false).FirstOrDefault(); }
         }
 
         public abstract IEnumerable<FloorPlanNodeBase> GetDependentFloorPlans();

@@ -129,7 +129,7 @@ namespace Pelvira.Architecture
 
             public IEnumerator<FloorPlanNode> GetEnumerator()
             {
-                return _owner.GetChildren<FloorPlanNode>(includeCloned: false).GetEnumerator();
+                return _owner.GetChildren<FloorPlanNode>(false).GetEnumerator();
             }
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Pelvira.DataServices;
+using Pelvira.DatabaseServices;
+using Brilelio.Interfaces;
 
 namespace Pelvira.Architecture.Persistance
 {
@@ -70,5 +72,23 @@ namespace Pelvira.Architecture.Persistance
         /// True for the default storage.
         /// </summary>
         bool IsDefault { get; }
+
+        NodeStorageTransaction Transaction { get; }
+
+        string NodeType { get; set; }
+
+        bool TryActivate(NodeStorageTransaction transaction);
+
+        void Deactivate(bool isCommit);
+
+        IMcProperty GetPrjPropertyDescriptor(string propertyName);
+
+        void SetObject(McDbEntity dbEntity, int iIdx, string insertionName, string namedNodeId);
+
+        void UpdateObject(McDbEntity dbEntity, ProductNodeBase mainProduct, string namedNodeId);
+
+        ArchNodeBase GetNodeOf(McDbEntity dbEntity, string namedNodeId);
+
+        bool HasAnyDbEntity(bool bDeep);
     }
 }
