@@ -7,7 +7,7 @@ namespace Pelvira
     /// stay a distinct bit.
     /// </summary>
     [Flags]
-    public enum ExAttributesProperties
+    public enum ExAttributesProperties : long
     {
         None = 0,
         RefreshListAfterChange = 0x10,
@@ -43,6 +43,12 @@ namespace Pelvira
         HasSecondDisplayValue = 0x8000000,
         McIgnoreInSearchAndReplace = 0x10000000,
         kWantChooseItems = 0x20000000,
-        visibleInDclAndPsObject = 0x40000000
+        visibleInDclAndPsObject = 0x40000000,
+        // the attributes that the architecture plug-in (026, 003) gives its properties (beyond
+        // 32 bits: the bits below are taken)
+        Writeable = 0x100000000,
+        Length = 0x200000000,
+        Multiply = 0x400000000,
+        ChangeDoNotMove = 0x800000000
     }
 }

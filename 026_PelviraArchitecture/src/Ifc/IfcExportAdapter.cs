@@ -6,12 +6,8 @@ using System.Windows.Media.Media3D;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture.Ifc.Tools;
 using Pelvira.Architecture.Tools;
-using Multicad.ArxEntities;
-using Multicad.ArxEntities.PluginDef;
-using Multicad.Commands;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.DotNetCore;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using LorreVan;
@@ -148,7 +144,7 @@ namespace Pelvira.Architecture.Ifc
             return ifcProject;
         }
 
-        private Site Create(ISiteOwner ifcOwner, SiteNode siteNode)
+        private Site Create(LorreVan.ISiteOwner ifcOwner, SiteNode siteNode)
         {
             var ifcSite = ifcOwner.Sites.FirstOrDefault(_site => _site.Guid == siteNode.GetIfcGuid());
             if (ifcSite == null)
@@ -175,7 +171,7 @@ namespace Pelvira.Architecture.Ifc
             return ifcSite;
         }
 
-        private Building Create(IBuildingOwner ifcOwner, BuildingNode buildingNode)
+        private Building Create(LorreVan.IBuildingOwner ifcOwner, BuildingNode buildingNode)
         {
             var ifcBuilding = ifcOwner.Buildings.FirstOrDefault(_building => _building.Guid == buildingNode.GetIfcGuid());
             if (ifcBuilding == null)
@@ -203,7 +199,7 @@ namespace Pelvira.Architecture.Ifc
             return ifcBuilding;
         }
 
-        private void Create(StandardStoreyNode storeyNode, IStoreyOwner ifcStoreyOwner)
+        private void Create(StandardStoreyNode storeyNode, LorreVan.IStoreyOwner ifcStoreyOwner)
         {
             bool isFirstStorey = true;
             foreach (LevelNode levelNode in storeyNode.GetLevels())

@@ -15,5 +15,15 @@ namespace Pelvira.DatabaseServices
     FlagCreateNonDefault = 4,
     /// <summary>Its entity's attributes (layer, colour ...) are not set up.</summary>
     NotInitDbEntity = 8,
+    /// <summary>Brought back by undo.</summary>
+    Undo = 16,
+    /// <summary>Opened only to be serialized.</summary>
+    OpenedForSerialization = 32,
+    /// <summary>Made without its geometry.</summary>
+    kNoCreateGeometry = 64,
+    // the names that the architecture plug-in (026, 003) gives the flags above
+    kDefault = None,
+    eLoading = Loading,
+    ReadingFromDataBase = Loading,
   }
 }
