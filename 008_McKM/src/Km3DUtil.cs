@@ -15,7 +15,7 @@ using Pelvira.Units;
 using Pelvira.DatabaseServices.StandardObjects;
 using System.Windows;
 using Pelvira.Runtime;
-using Pelvira.DatabaseServices.Analysis;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM
 {
@@ -67,7 +67,7 @@ namespace McKM
                 defValue = "0";
             else
                 if (!UnitUtils.Lin2Str(defaultValue, out defValue,
-                                       Name.Millimeter, Name.Millimeter, LinearMode.Decimal, 2, LinearSuppressZero.Trailing, DisplayFormat.Short))
+                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.Short))
                 defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             Line3d axis = vDirection.HasValue ? new Line3d(ptStart, vDirection.Value) : null;
@@ -88,7 +88,7 @@ namespace McKM
                 {
                     pt = e.RawPoint;
                     if (axis != null)
-                        new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, ref pt, KmUtil.Tol);
+                        new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, out pt, KmUtil.Tol);
                 }
 
                 Vector3d vectDir = pt - ptStart;
@@ -107,7 +107,7 @@ namespace McKM
                 input.MouseMove = mouseMove;
                 inputResult = input.GetDistance(string.Format("{0} ({1})", prompt, defValue), ptStart);
                 input.MouseMove = oldMouseMove;
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
@@ -121,14 +121,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -201,7 +201,7 @@ namespace McKM
                 input.MouseMove = oldMouseMove;
                 tg.Clear();
 
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     // Cделали чего-то в меню
                     string cmd = input.GetCommand().UserInput;
@@ -226,14 +226,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -293,7 +293,7 @@ namespace McKM
                 if (snapedToObject)
                     pt = axis.ClosestPointTo(e.Point);
                 else
-                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, ref pt, KmUtil.Tol);
+                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, out pt, KmUtil.Tol);
 
                 Vector3d vectDir1st = pt - ptStart;
                 // The distance from ptStart is positive past ptStart toward ptEnd. The distance
@@ -317,7 +317,7 @@ namespace McKM
                 defValue = "0";
             else
                 if (!UnitUtils.Lin2Str(defaultValue, out defValue, 
-                                       Name.Millimeter, Name.Millimeter, LinearMode.Decimal, 2, LinearSuppressZero.Trailing, DisplayFormat.Short))
+                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.Short))
                 defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             InputResult inputResult = input.GetPoint(prompt + " (" + defValue + ")");
@@ -326,9 +326,9 @@ namespace McKM
 
             if (inputResult.Result == InputResult.ResultCode.Cancel)
                 return InputCancel;
-            else if (inputResult.Result != InputResult.ResultCode.EmptyValue)
+            else if (inputResult.Result != InputResult.ResultCode.Enter)
             {
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
@@ -336,7 +336,7 @@ namespace McKM
                     else
                         KmUtil.ObjectToDouble(cmd, out distance);
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     return input.GetCommand().CommandID; // Unknown command (trak jig hook)
             }
 
@@ -406,7 +406,7 @@ namespace McKM
 
                 Point3d pt = ptStart, pt2d = e.RawPoint;
                 if (bCalcDistances)
-                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, ref pt, KmUtil.Tol);
+                    new Line3d(e.RawPoint, e.ViewPlane.Normal).ClosestPointTo(axis, out pt, KmUtil.Tol);
 
                 double rDistance1st = 0.0, rDistance2nd = 0.0;
                 if (bCalcDistances)
@@ -433,7 +433,7 @@ namespace McKM
             if (Util.FEQ(defaultValue, 0.0, KmUtil.dTol))
                 defValue = "0";
             else
-                if (!UnitUtils.Ang2Str(defaultValue, out defValue, 0.0, 0, AngularMode.DecimalDegrees, Name.Degree, 2, AngularSuppressZero.Trailing, DisplayFormat.Short))
+                if (!UnitUtils.Ang2Str(defaultValue, out defValue, 0.0, 0, AngularMode.DecimalDegrees, Name.Degrees, 2, AngularSuppressZero.SuppTrail, DisplayFormat.Short))
                     defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             for(; ; )
@@ -442,7 +442,7 @@ namespace McKM
                 inputResult = input.GetPoint(prompt + " (" + defValue + ")");
                 input.MouseMove = oldMouseMove;
 
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
@@ -456,14 +456,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -521,7 +521,7 @@ namespace McKM
                     Vector3d normalVector = localVector1.CrossProduct(localVector2);
                     normalVector = normalVector.GetNormal();
 
-                    rAngle = Util.R2A(localVector1.GetAngleTo(localVector2, normalVector));
+                    rAngle = Util.RtoA(localVector1.GetAngleTo(localVector2, normalVector));
 
                     if (callback != null)
                         callback(rAngle);
@@ -550,7 +550,7 @@ namespace McKM
 
                 tg.Clear();
 
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     string cmd = input.GetCommand().UserInput;
                     if (!string.IsNullOrEmpty(cmd))
@@ -576,14 +576,14 @@ namespace McKM
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     return InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                         return InputDone; // For [Shift]+[Enter] key
                     else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                         return InputOK; // [Enter] key
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     break;
             }
 
@@ -989,7 +989,7 @@ namespace McKM
 
                 if (inputResult.Result == InputResult.ResultCode.Cancel)
                     ret = InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                 {
                     EntityGeometry topoSolid = Mc3D.Service.GetFEVGeometry(inputResult.ObjectId);
                     // A pick with no face-edge-vertex geometry is ignored and the prompt repeats.
@@ -999,7 +999,7 @@ namespace McKM
                     geometry = topoSolid;
                     ret = InputOK;
                 }
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     // Checking [Enter] and [Shift]+[Enter] keys
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
@@ -1009,7 +1009,7 @@ namespace McKM
                     else
                         continue;
                 }
-                else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                else if (inputResult.Result == InputResult.ResultCode.Command)
                     ret = input.GetCommand().CommandID; // Unknown command (trak jig hook)
                 // Every branch except the two continues ends the loop. Other result codes leave
                 // ret at 0.
@@ -1121,7 +1121,7 @@ namespace McKM
                         {
                             input.AutoSnap = AutoSnapMode.Off;
                             input.SnapMode = OsnapModeMask.None;
-                            input.SnapOverrideMode = InputJig.OsnapOverrideMode.Snap;
+                            input.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
                             input.SnapMode3D = Osnap3dModeMask.None;
                             // Face mode turns off 2D snaps and allows only 3D face snapping, so
                             // picks land on planar faces.
@@ -1162,7 +1162,7 @@ namespace McKM
                             sPrompt = McKM.Resources.Strings.Specify3rdPointOfThePlain_Prompt;
 
                         inputResult = input.GetPoint(sPrompt);
-                        if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                        if (inputResult.Result == InputResult.ResultCode.Command)
                         {
                             points[iPoint] = inputResult.Point;
                             if (iCommand == 2)
@@ -1205,14 +1205,14 @@ namespace McKM
                         }
                         else if (inputResult.Result == InputResult.ResultCode.Cancel)
                             iCommand = InputCancel;
-                        else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                        else if (inputResult.Result == InputResult.ResultCode.Enter)
                         {
                             if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)
                                 iCommand = InputDone;
                             else if ((inputOptions & Input3dOptions.AllowEnter) != 0)
                                 iCommand = InputOK;
                         }
-                        else if (inputResult.Result == InputResult.ResultCode.MenuReturn)
+                        else if (inputResult.Result == InputResult.ResultCode.Command)
                             iCommand = input.GetCommand().CommandID;
                     }
                     break;
@@ -1418,11 +1418,11 @@ namespace McKM
             do
             {
                 inputResult = input.GetPoint(prompt);
-                if (inputResult.Result == InputResult.ResultCode.SelectionMenu)
+                if (inputResult.Result == InputResult.ResultCode.Command)
                     ret = InputOK;
                 else if (inputResult.Result == InputResult.ResultCode.Cancel)
                     ret = InputCancel;
-                else if (inputResult.Result == InputResult.ResultCode.EmptyValue)
+                else if (inputResult.Result == InputResult.ResultCode.Enter)
                 {
                     // Checking [Enter] and [Shift]+[Enter] keys
                     if (input.IsKeyPressed((int)System.Windows.Forms.Keys.ShiftKey) && (inputOptions & Input3dOptions.AllowShiftEnter) != 0)

@@ -7,18 +7,13 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.CustomObjectBase;
-using Multicad.UI;
-using Multicad.UI.Tree;
 using System.Reflection;
 using System.Diagnostics.Contracts;
 using Pelvira.Mc3D;
-using Multicad.InteropServices;
-using Multicad.FloatingToolbar;
 using Pelvira.Symbols;
 using Pelvira.Objects;
 using System.Windows.Forms;
 using System.Drawing;
-using Multicad.Customization;
 
 namespace McKM
 {
@@ -592,22 +587,22 @@ namespace McKM
 
 
 			S.WriteVersionBlockEnd();
-			return hresult._S_OK;
+			return hresult.s_Ok;
 		}
 		public override hresult read(McStream S)
 		{
 			if (!S.GetVersion(out short ver, out short subVer))
-				return unchecked((hresult)hresult._E_BADVER);
+				return unchecked((hresult)hresult.e_Fail);
 			if (ver != 1)
-				return unchecked((hresult)hresult._E_BADVER);
+				return unchecked((hresult)hresult.e_Fail);
 
 			//--version 1
 			S.GetUInt32(out uint flags);
 			m_StateFlags = (RfStateFlags)flags;
 			S.GetMatrix(ref this.m_tfm);
-			S.GetEnumerable(ref m_viewType3d); ;
+			S.GetEnumerable(out m_viewType3d); ;
 			IppDefinitionType defType = default;
-			S.GetEnumerable(ref defType);
+			S.GetEnumerable(out defType);
 			m_ippDefData = IppDefinitionData.Create(defType, this);
 			m_ippDefData.read(S);
 			S.GetMatrix(ref this.m_localPartMatrix);
@@ -616,7 +611,7 @@ namespace McKM
 			m_holeCuttersIds.AddRange(ids);
 			S.GetStream(ref m_jointSetStream);
 			S.GetBool(out m_bEnableHoles);
-			S.GetEnumerable(ref m_viewSide);
+			S.GetEnumerable(out m_viewSide);
 			S.GetString(out m__strID);
 			// A pure new-object read, as in copying, takes the new object's ID as its string ID
 			// instead of the stored one.
@@ -628,16 +623,16 @@ namespace McKM
 			m_3dImpl.read(S);
 			m_bIs2dExactProjection = false;
 			if (!S.GetBool(out m_bIs2dExactProjection))
-				return unchecked((hresult)hresult._E_FAIL);
+				return unchecked((hresult)hresult.e_Fail);
 			if (subVer >= 1)
 			{
 				//--version 1
 				S.GetMatrix(ref m_assocOffsetMatrix);
-				S.GetEnumerable(ref m_viewType2d);
+				S.GetEnumerable(out m_viewType2d);
 				S.GetInt(out var markType);
 				m_markType = (MarkNoteType)markType;
 				m_holeParams.read(S);
-				S.GetEnumerable(ref m_targetOvalHoles);
+				S.GetEnumerable(out m_targetOvalHoles);
 			}
 			else
 			{
@@ -653,7 +648,7 @@ namespace McKM
 			Rebuild2dGeometryCache();
 			S.ReadVersionBlockEnd();
 			m_3dImpl.OnEndRead();
-			return hresult._S_OK;
+			return hresult.s_Ok;
 		}
 		public override bool SupportMcStreamSerialization() { return true; }
 		#endregion

@@ -33,7 +33,7 @@ namespace McKM
 			case "MarkNoteType":
 			{
 				RfExclusiveLocalizedCollectionProperty<MarkNoteType> rfExclusiveLocalizedCollectionProperty = new RfExclusiveLocalizedCollectionProperty<MarkNoteType>("MarkNoteType", Strings.NoteType, Strings.Requisites, GetLocalizedMarkNoteTypes(), () => TypeOfMarkNote, SetMarkNoteType);
-				rfExclusiveLocalizedCollectionProperty.AddExtendedAttribute(ExAttributesProperties.mcsReadOnly);
+				rfExclusiveLocalizedCollectionProperty.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				return rfExclusiveLocalizedCollectionProperty;
 			}
 			case "EnableHoles":
@@ -78,7 +78,7 @@ namespace McKM
 			case "objInsViewSide":
 			{
 				RfExclusiveLocalizedCollectionProperty<McParametricObject.ViewType> rfExclusiveLocalizedCollectionProperty4 = new RfExclusiveLocalizedCollectionProperty<McParametricObject.ViewType>("objInsViewSide", Strings.Projection, Strings.View, GetLocalizedParametricViewTypes(), () => ViewSide, SetViewSide);
-				rfExclusiveLocalizedCollectionProperty4.AddExtendedAttribute(ExAttributesProperties.mcsReadOnly);
+				rfExclusiveLocalizedCollectionProperty4.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				if (Is3d)
 				{
 					rfExclusiveLocalizedCollectionProperty4.SetBrowsable(bParamBrowseable: false);
@@ -98,7 +98,7 @@ namespace McKM
 			case "TargetOvalHoles":
 			{
 				RfExclusiveLocalizedCollectionProperty<TargetParts> rfExclusiveLocalizedCollectionProperty3 = new RfExclusiveLocalizedCollectionProperty<TargetParts>("TargetOvalHoles", Strings.OvalHoles, Strings.BoltedConnection, GetLocalizedTargetParts(), () => TargetOvalHoles, SetTargetOvalHoles);
-				rfExclusiveLocalizedCollectionProperty3.AddExtendedAttribute(ExAttributesProperties.mcsReadOnly);
+				rfExclusiveLocalizedCollectionProperty3.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				return rfExclusiveLocalizedCollectionProperty3;
 			}
 			case "HoleOvalLng":
@@ -125,7 +125,7 @@ namespace McKM
 						List<string> groupSubTypePositions = metaBoltedConnection.GetGroupSubTypePositions();
 						groupSubTypePositions.Add(Strings.NewMark);
 						RfExclusiveCollectionProperty<string> rfExclusiveCollectionProperty = new RfExclusiveCollectionProperty<string>("prtpos", Strings.Mark, Strings.BoltedConnection, groupSubTypePositions, () => metaBoltedConnection.PartPosition, SetPartPosition);
-						rfExclusiveCollectionProperty.SetExtendedAtributes(ExAttributesProperties.mcsReadOnly);
+						rfExclusiveCollectionProperty.SetExtendedAtributes(ExAttributesProperties.ReadOnly);
 						return rfExclusiveCollectionProperty;
 					}
 					case "rfDenomin":
@@ -571,7 +571,7 @@ namespace McKM
 					origin = DbEntity.GetPointAtParam(mcGeomParam);
 				}
 				Point3d end = origin + new Vector3d(0.0, 10.0 * scale, 0.0);
-				resNote.Arrow = Arrows.AE_NO_ARROW;
+				resNote.Arrow = Arrows.None;
 				resNote.DbEntity.Scale = scale;
 				resNote.End = end;
 				resNote.Start = origin;
@@ -603,7 +603,7 @@ namespace McKM
 			}
 			double scale = McObjectManager.CurrentStyle.Scale;
 			McNotePosition mcNotePosition = new McNotePosition();
-			mcNotePosition.Arrow = Arrows.AE_NO_ARROW;
+			mcNotePosition.Arrow = Arrows.None;
 			mcNotePosition.DbEntity.Scale = scale;
 			string propertyName = "String1";
 			new RichText(mcNotePosition.DbEntity.ObjectProperties.GetValueEx(propertyName, "").ToString()).InsertReference(this, strPropName, propertyName, mcNotePosition);

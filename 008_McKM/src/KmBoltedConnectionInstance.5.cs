@@ -5,34 +5,19 @@ using System.Collections.Generic;
 namespace McKM
 {
     using System.Linq;
-    using McDocument = Multicad.McDocument;
     using McObjectManager = Pelvira.DatabaseServices.McObjectManager;
-    using McObjectId = Multicad.McObjectId;
-    using McGeomParam = Pelvira.DatabaseServices.McGeomParam;
-    using DMark = Pelvira.DatabaseServices.Common.Marks.DMark;
-    using DMarkCount = Pelvira.DatabaseServices.Common.Marks.DMarkCount;
-    using DMarkNote = Pelvira.DatabaseServices.Common.Marks.DMarkNote;
-    using DPoint = Pelvira.DatabaseServices.Common.DPoint;
-    using IMarkInformationProvider = Pelvira.DatabaseServices.Common.Marks.IMarkInformationProvider;
+    using McObjectId = Pelvira.McObjectId;
+    using McGeomParam = Pelvira.McGeomParam;
     using Mc3D = Pelvira.Mc3D;
-    using McCfg = Pelvira.DatabaseServices.McCfg;
     using Plane3d = Pelvira.Geometry.Plane3d;
     using Point3d = Pelvira.Geometry.Point3d;
-    using Point2d = Pelvira.Geometry.Point2d;
-    using Arc2d = Pelvira.Geometry.Arc2d;
     using BoltedConnectionData = KmBoltedConnectionInstance.BoltedConnectionData;
-    using BoltedConnectionComponent = KmBoltedConnectionInstance.BoltedConnectionComponent;
     using IBoltedConnectionComponent = KmBoltedConnectionInstance.IBoltedConnectionComponent;
     using ConnectorData = KmBoltedConnectionInstance.ConnectorData;
     using NutData = KmBoltedConnectionInstance.NutData;
     using WasherData = KmBoltedConnectionInstance.WasherData;
     using HoleData = KmBoltedConnectionInstance.HoleData;
-    using StructHelper = RFBaseUtility.StructHelper;
-    using BoltConnectionCalculator = KmBoltedConnectionInstance.Calculator;
-    using McWrapperCmd = Multicad.McWrapperCmd;
-    using UnitsService = Multicad.UnitsService;
     using Pelvira.Geometry;
-    using Multicad.PublicInterface;
     using Pelvira.Runtime;
     using Pelvira.CustomObjectBase;
     using Pelvira.DatabaseServices;
@@ -737,7 +722,7 @@ namespace McKM
             Point3d tempPt = Point3d.Origin;
             foreach (KeyValuePair<McObjectId, LineSeg3d> kvp in edges)
             {
-                if (plane.IntersectWith(kvp.Value, ref tempPt, KmUtil.Tol))
+                if (plane.IntersectWith(kvp.Value, out tempPt, KmUtil.Tol))
                 {
                     Vector3d v = tempPt - ptStart;
                     if (v.DotProduct(vDir) < 0)

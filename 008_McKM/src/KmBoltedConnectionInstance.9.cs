@@ -5,22 +5,16 @@ using Pelvira;
 using Pelvira.Objects;
 using Pelvira.Geometry;
 
-using Multicad.AcadServices.Runtime;
-using Multicad.AcadServices.EditorServices;
 
 using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.MemberExtensions;
-using Multicad.Att;
 
 using Pelvira.CustomObjectBase;
-using Multicad.CustomObjectsBase.MemberExtensions;
 
 using McKM.Resources;
-using RFArmCoreLib.KM;
-using RfUtility;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM
 {
@@ -583,7 +577,7 @@ namespace McKM
                 // A missing second direction is taken as the first one turned 90 degrees about
                 // local Z.
                 if (m_direction2.IsZeroLength())
-                    m_direction2 = m_direction1.RotateBy(Util.A2R(90.0), Vector3d.ZAxis);
+                    m_direction2 = m_direction1.RotateBy(Util.AtoR(90.0), Vector3d.ZAxis);
                 m_bIsDir2Reversed = rectArrDef.IsDir2Reversed;
                 m_step1 = rectArrDef.Step1;
                 m_step2 = rectArrDef.Step2;

@@ -8,8 +8,6 @@ using Pelvira.Objects;
 using Pelvira.Runtime;
 using Pelvira.Symbols.Tables;
 using Pelvira.Symbols;
-using Pelvira.DatabaseServices.Properties;
-using Pelvira.Symbols.Dimensions;
 using McKM.UI.Models;
 using McKM.UI.ViewModels;
 
@@ -439,7 +437,7 @@ namespace McKM
 					}
 
 					m_Table.DefaultCell.HorizontalTextAlign = HorizTextAlign.Center;
-					m_Table.DefaultCell.VerticalTextAlign = VertTextAlign.Middle;
+					m_Table.DefaultCell.VerticalTextAlign = VertTextAlign.Center;
 					m_Table.DefaultCell.HorzFits = HorizontalFitsEnum.FitBest;
 				}
 				SetTitleCell(m_Table,activegroup.StatementName);

@@ -99,7 +99,7 @@ namespace McKM
 
         public hresult write(McStream stream)
         {
-            if (stream == null) return hresult.e_NullArgument;
+            if (stream == null) return hresult.e_InvalidArg;
             // Block version 1.0; read rejects any other major version, so a format change must
             // bump the major here and in read together.
             stream.WriteVersionBlockStart((Int16)1, 0);
@@ -129,13 +129,13 @@ namespace McKM
 
         public hresult read(McStream stream)
         {
-            if (stream == null) return hresult.e_NullArgument;
+            if (stream == null) return hresult.e_InvalidArg;
             Int16 major = 0, minor = 0;
             if (!stream.ReadVersionBlockStart(out major, out minor)) return hresult.e_Fail;
             // A foreign major version is refused with access denied rather than read with a
             // guessed layout.
             if (major != 1) return hresult.e_AccessDenied;
-            if (!stream.GetString(ref _parameterName)) return hresult.e_Fail;
+            if (!stream.GetString(out _parameterName)) return hresult.e_Fail;
             KmJoint3dParameterValueType vt = KmJoint3dParameterValueType.Unknown;
             if (!stream.GetEnumerable(ref vt)) return hresult.e_Fail;
             switch (vt)
@@ -151,7 +151,7 @@ namespace McKM
                 case KmJoint3dParameterValueType.String:
                     {
                         String v = null;
-                        if (stream.GetString(ref v)) _parameterValue = v;
+                        if (stream.GetString(out v)) _parameterValue = v;
                         break;
                     }
                 case KmJoint3dParameterValueType.Point:
@@ -174,7 +174,7 @@ namespace McKM
             // A missing or mismatched block end fails the read even though the name and value may
             // already be overwritten.
             if (!stream.ReadVersionBlockEnd()) return hresult.e_Fail;
-            return hresult.s_OK;
+            return hresult.s_Ok;
         }
     }
 }

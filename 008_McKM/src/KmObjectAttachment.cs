@@ -6,11 +6,8 @@ using Pelvira.Geometry;
 using Pelvira.Mc3D;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.UI.Custom;
 using Pelvira.Interop;
-using Multicad.IO;
 using Pelvira.AplicationServices;
-using Mc17DatabaseAccess;
 using System.Drawing;
 using Pelvira.Graphics;
 using System.Windows.Forms;
@@ -528,7 +525,7 @@ namespace McKM
 						do
 						{
 							firstProfile = g.SelectObject(Resources.Strings.PlateSpecifyFirstProfile_Prompt);
-							if (firstProfile.Result != InputResult.ResultCode.Ok)
+							if (firstProfile.Result != InputResult.ResultCode.Normal)
 								return false;
                             fisrtProfileId = firstProfile.ObjectId;
 						}
@@ -540,7 +537,7 @@ namespace McKM
 						do
 						{
 							secondProfile = g.SelectObject(Resources.Strings.PlateSpecifySecondProfile_Prompt);
-							if (secondProfile.Result != InputResult.ResultCode.Ok)
+							if (secondProfile.Result != InputResult.ResultCode.Normal)
 								return false;
                             secondProfileId = secondProfile.ObjectId;
                         }
@@ -557,7 +554,7 @@ namespace McKM
 						e.Accept = e.SnapedObjectId.IdentifiesObjectOfTypeID(KmObjectInstance.TypeID);
 					};
 					InputResult profileEnd = g.GetEntity(Resources.Strings.PlateSpecifyProfileEnd_Prompt, 8388355u);
-					if (profileEnd.Result != InputResult.ResultCode.Ok)
+					if (profileEnd.Result != InputResult.ResultCode.Normal)
 						return false;
                     McObjectId profileEndId = profileEnd.SnapedObjectId;
                     KmObjectInstance profileEndObj = profileEndId.GetObjectOfType <KmObjectInstance>();
@@ -705,7 +702,7 @@ namespace McKM
 								// crossing point and angle stays 0. When they are skew, the point
 								// on the second beam nearest the first axis is used. The angle
 								// then points from that point back toward the first axis.
-								if (!struts[0].IntersectWith(struts[1], ref plateMovePoint))
+								if (!struts[0].IntersectWith(struts[1], out plateMovePoint))
 								{
 									struts[1].ClosestPointTo(struts[0], ref plateMovePoint);
 									Point3d otherProfileClPt = Point3d.Origin;
@@ -754,7 +751,7 @@ namespace McKM
 							if (Util.FLE(curAngle, minAngle))
 							{
 								Point3d projPoint = Point3d.Origin;
-								bool bProj = facePlane.IntersectWith(line, ref projPoint);
+								bool bProj = facePlane.IntersectWith(line, out projPoint);
 								if (bProj)
 								{
 									Vector3d vec = projPoint - plateMovePoint;
@@ -942,7 +939,7 @@ namespace McKM
 			{
 				var mcdp = new KmProp(_owner, propertyName, Resources.Strings.AttachmentType, KmObject.AttachmentTypeToString(AttachmentType));
 				mcdp.SetCategory(Resources.Strings.Location);
-				mcdp.SetExAttributes(ExAttributesProperties.ReadOnlyEarly);
+				mcdp.SetExAttributes(ExAttributesProperties.ReadOnly);
 				// The attachment type is shown as a choice list. ObjectEnd and ObjectSide are
 				// always offered; AxesIntersection only when a second profile is set.
 				mcdp.SetReadOnly(-1);
@@ -1288,7 +1285,7 @@ namespace McKM
 				stream.PutId(_idSecondary);
 			}
 			stream.WriteVersionBlockEnd();
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 		public Pelvira.hresult read(McStream stream)
 		{
@@ -1296,7 +1293,7 @@ namespace McKM
 			short minorVer = 0;
 			if (!stream.ReadVersionBlockStart(out majorVer, out minorVer))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			// Only major version 2 is accepted here. Any other major version returns
 			// UnsupportedVersionResult before any field is touched, so the object keeps its
@@ -1325,41 +1322,41 @@ namespace McKM
 			bool hasAttachment = false;
 			if (!stream.GetBool(out hasAttachment))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (hasAttachment)
 			{
 				if (!stream.GetId(ref _idAttachTo))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!stream.GetBounds(ref _ownerBounds))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				int val = 0;
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_attachmentType = (KmObjectAttachmentType)val;
 				if (!stream.GetBool(out _bAttachToEnd))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_xAlignment = (KmObjectAlignment)val;
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_yAlignment = (KmObjectAlignment)val;
 				if (!stream.GetInt(out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_zAlignment = (KmObjectAlignment)val;
 				RotationAnglePropertyContainer.read(stream);
@@ -1377,14 +1374,14 @@ namespace McKM
 			{
 				if (!stream.GetId(ref _idSecondary))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 			}
 			if (!stream.ReadVersionBlockEnd())
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 		#endregion // IMcStreamSerializable Members
 
@@ -1492,7 +1489,7 @@ namespace McKM
 		/// </summary>
 		Pelvira.hresult Pelvira.IMcSerializable.OnMcSerialization(Pelvira.McSerializationInfo info)
 		{
-			return hresult.E_NOTIMPL;
+			return hresult.e_NotImplemented;
 		}
 		public Pelvira.hresult OnMcDeserialization(Pelvira.McSerializationInfo info)
 		{
@@ -1503,11 +1500,11 @@ namespace McKM
 			int minorVer = -1;
 			if (!info.GetValue("Major", out majorVer))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!info.GetValue("Minor", out minorVer))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (majorVer != 1)
 			{
@@ -1521,37 +1518,37 @@ namespace McKM
 			if (_xOffsetPropertyContainer != null) _xOffsetPropertyContainer.Reset(false);
 			if (_yOffsetPropertyContainer != null) _yOffsetPropertyContainer.Reset(false);
 			if (_planeOffsetPropertyContainer != null) _planeOffsetPropertyContainer.Reset(false);
-			if (!info.GetValue("IdAttachTo", ref _idAttachTo))
+			if (!info.GetValue("IdAttachTo", out _idAttachTo))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (!_idAttachTo.IsNull)
 			{
 				int val = 0;
 				if (!info.GetValue("AttachmentType", out val))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				_attachmentType = (KmObjectAttachmentType)val;
 				if (!info.GetValue("AttachToEnd", out _bAttachToEnd))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("RotationAngle", RotationAnglePropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("XOffset", XOffsetPropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("YOffset", YOffsetPropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!info.GetObject("PlaneOffset", PlaneOffsetPropertyContainer, typeof(KmExpressionPropertyContainer)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 			}
 			// The bounds, axis rotations and alignments are reset only after the minor-0 fields
@@ -1571,41 +1568,41 @@ namespace McKM
 				// are gated.
 				if (!info.GetObject("OwnerBounds", _ownerBounds, typeof(BoundBlock)))
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 				if (!_idAttachTo.IsNull)
 				{
 					if (!info.GetObject("XRotation", XRotationPropertyContainer, typeof(KmExpressionPropertyContainer)))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					if (!info.GetObject("YRotation", YRotationPropertyContainer, typeof(KmExpressionPropertyContainer)))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					if (!info.GetObject("ZRotation", ZRotationPropertyContainer, typeof(KmExpressionPropertyContainer)))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					int val = 0;
 					if (!info.GetValue("XAlignment", out val))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					_xAlignment = (KmObjectAlignment)val;
 					if (!info.GetValue("YAlignment", out val))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					_yAlignment = (KmObjectAlignment)val;
 					if (!info.GetValue("ZAlignment", out val))
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 					_zAlignment = (KmObjectAlignment)val;
 				}
 			}
-			return hresult.S_OK;
+			return hresult.s_Ok;
 		}
 	}
 }

@@ -7,19 +7,13 @@ using System.Linq;
 
 using Renlelia.GUI.Controls.McsPropertyGrid.Secondary;
 using Pelvira;
-using Multicad.Arrays;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.CustomObjects;
-using Pelvira.DatabaseServices.NrxTypes;
-using Multicad.Exceptions;
 using McKM.Resources;
-using Multicad.Filters;
 using Pelvira.Geometry;
 using Pelvira.Objects;
 using Pelvira.CustomObjectBase;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.NrxTypes;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Symbols;
 using Pelvira.Constants;
@@ -297,7 +291,7 @@ namespace McKM
             BoundBlock bl2d = KmUtil.GetOrthoBounds(obj2d, false);
             // The grip is pushed past the larger 2D section size plus 150 so it lies clear of the
             // profile outline.
-            y = Util.max(bl2d.SizeByX, bl2d.SizeByY);
+            y = Util.Max(bl2d.SizeByX, bl2d.SizeByY);
             Point3d gripPnt = mid + perpendicular * (y + 150.0);
             return gripPnt;
         }

@@ -9,16 +9,10 @@ using Pelvira.Mc3D;
 using System.Linq;
 using Pelvira.Graphics;
 using Pelvira.Symbols;
-using Pelvira.Mc3D.Meshing;
-using McNet3dCmnObjects;
-using Multicad.TableServices;
 using System.Drawing;
 using Renlelia.Settings;
-using Multicad.Atomic;
 using McKM.UI;
-using Pelvira.Objects.Collections;
 using Pelvira.Objects;
-using UI;
 
 namespace McKM
 {
@@ -127,9 +121,9 @@ namespace McKM
                     // along the path.
                     if ((pathForExtrude.Segments.Count == 1) && !pathForExtrude.Segments.HasSplines() && !ProfileWithBendByXOrY)
                         sbInput.Extrude(secGeomPart, Vector3d.ZAxis, (rLength + rLengthExtend),
-                            BoolOperType.Join);
+                            BoolOperType.kJoin);
                     else
-                        sbInput.ExtrudeAlongPath(secGeomPart, pathForExtrude, BoolOperType.Join);
+                        sbInput.ExtrudeAlongPath(secGeomPart, pathForExtrude, BoolOperType.kJoin);
                     Matrix3d tfmFinal		= tfm;
                     // The schematic turn angle is applied after the extrusion, around Z through
                     // the origin, on top of tfm.
@@ -390,7 +384,7 @@ namespace McKM
                     );
                 var input = jig.GetPoint(McKM.Resources.Strings.SpecifyFirstPoint);
                 if (input.Result != InputResult.ResultCode.Normal
-                    && input.Result != InputResult.ResultCode.Input)
+                    && input.Result != InputResult.ResultCode.Normal)
                 {
                     TG.HideAll();
                     return false;
@@ -441,7 +435,7 @@ namespace McKM
                     );
                 input = jig.GetPoint(McKM.Resources.Strings.SpecifySecondPoint);
                 if (input.Result != InputResult.ResultCode.Normal
-                    && input.Result != InputResult.ResultCode.Input)
+                    && input.Result != InputResult.ResultCode.Normal)
                 {
                     TG.HideAll();
                     return false;
@@ -534,7 +528,7 @@ namespace McKM
                 Point3d secondPtOnAxis_lcs = gripPoints[1];
                 Polyline3d pline = GetCutterFragmentPoly(firstPtOnAxis_lcs, secondPtOnAxis_lcs, dWidthObj);
                 hresult	hr = mcCutter.Cut(geoms, pline);
-                if (hr != hresult.Ok)
+                if (hr != hresult.s_Ok)
                     return resLines;
                 resLines = new List<EntityGeometry>( mcCutter.GetOuterGeometry());
                 AddInvisibleLine(resLines, mcCutter.GetInnerGeometry());
@@ -617,15 +611,15 @@ namespace McKM
                 // Only block version 1 is read. The field order must match write: distance, then
                 // length.
                 if (!stream.GetVersion(out short nVersion, out short nSubVersion))
-                    return hresult.eFail;
-                if (nVersion != 1) return hresult.eFail;		// Upgrade this internal stuff, if needed
+                    return hresult.e_Fail;
+                if (nVersion != 1) return hresult.e_Fail;		// Upgrade this internal stuff, if needed
                 if (!stream.GetDouble(out DistToFragment))
-                    return hresult.eAccessDenied;
+                    return hresult.e_AccessDenied;
                 if (!stream.GetDouble(out LengthFragment))
-                    return hresult.eAccessDenied;
+                    return hresult.e_AccessDenied;
                 if (!stream.ReadVersionBlockEnd())
-                    return hresult.eAccessDenied;
-                return hresult.Ok;
+                    return hresult.e_AccessDenied;
+                return hresult.s_Ok;
             }
             public hresult write(McStream stream)
             {
@@ -634,7 +628,7 @@ namespace McKM
                 stream.PutDouble(DistToFragment);
                 stream.PutDouble(LengthFragment);
                 stream.WriteVersionBlockEnd();
-                return hresult.Ok;
+                return hresult.s_Ok;
             }
             public bool SupportMcStreamSerialization()
             {

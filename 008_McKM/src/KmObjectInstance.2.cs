@@ -4,31 +4,20 @@ using Pelvira;
 using Pelvira.Runtime;
 using Pelvira.CustomObjectBase;
 
-using Multicad.IO;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.DocObjects;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.Runtime.Diagnostics;
 using Pelvira.Geometry;
-using Pelvira.Runtime.McUnits;
-using Pelvira.Runtime.McUnits.UnitsStd;
-using Multicad.ExceptionServices;
 using Pelvira.AplicationServices;
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 
 using Mc3D = Pelvira.Mc3D;
-using Mc3DObjects = Multicad.McMeshSolidObjects;
 
 
 using System.ComponentModel.Design;
 
-using Multicad.Customization;
-using Multicad.Customization.PropertyData;
 using Pelvira.Symbols;
 
-using Multicad.FunctionalityAssemblyWrappers;
 
-using GeoDouble = Multicad.McGeoDouble;
 
 #pragma warning disable CS1591
 
@@ -614,7 +603,7 @@ namespace McKM
                             {
                                 // Input is in degrees and the value is stored in radians, so 90
                                 // becomes about 1.5708. The stored value is radians as well.
-                                double newAngleRad = Pelvira.Util.A2R(Convert.ToDouble(propValue));
+                                double newAngleRad = Pelvira.Util.AtoR(Convert.ToDouble(propValue));
                                 if (KmUtil.Equ(m_rSchematicProfileTurnAngle, newAngleRad))
                                 { 
                                     return true;
@@ -1125,7 +1114,7 @@ namespace McKM
 
                                                 // The stored value is the corrected angle converted
                                                 // back to degrees, not the raw input.
-                                                extStoredVal = Pelvira.Util.R2A(CorrRotAng);
+                                                extStoredVal = Pelvira.Util.RtoA(CorrRotAng);
                                                 return true;
                                             }
                                         default:

@@ -6,18 +6,12 @@ using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
-using Multicad.FormatConverter;
 using Pelvira.Geometry;
 using Pelvira.Graphics;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.BitFunctions;
-using Pelvira.Mc3D.ModelBuilder;
 using Microsoft.Win32;
-using McObjectManager;
 using McUnits;
-using Multicad.Material;
 
-using McKM.Resources.Strings;
 using static McKM.KmUtils;
 
 namespace McKM
@@ -57,7 +51,7 @@ namespace McKM
 				// The cursor is projected along the view normal onto the rotation plane; if the
 				// ray is parallel to the plane there is no point and the preview is left
 				// unchanged.
-				if (!((PlaneEnt3d)this.plane).IntersectWith(new Line3d(e.Point, vector3d), ref point3d))
+				if (!((PlaneEnt3d)this.plane).IntersectWith(new Line3d(e.Point, vector3d), out point3d))
 				{
 					return;
 				}

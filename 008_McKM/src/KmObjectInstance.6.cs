@@ -7,43 +7,23 @@ using Pelvira.Runtime;
 using Pelvira.Geometry;
 using Pelvira.Constants;
 using Pelvira.DatabaseServices;
-using Multicad.Application;
 using Pelvira.Symbols;
-using Pelvira.Symbols.Standard;
-using Multicad.Presentations;
-using Multicad.Presentations.Schematic;
 using Pelvira.Text;
 using Doc = Pelvira.DatabaseServices.McDocument;
 
 using Pelvira.AplicationServices;
-using Multicad.ObjectModel;
 
-using McKM.McProjExt;
 using Pelvira.CustomObjectBase;
-using McKM.ModuleEntry;
 using McKM.UI.ViewModels;
-using McKM.Resources.Strings;
-using Pelvira.Symbols.Bim;
-using Multicad.Presentations.Standard;
-using Multicad.FunctionalExtension;
-using McKM.Specification;
 using Pelvira.Objects;
-using Pelvira.Symbols.Standard.FlangedModels;
-using McKM.Services;
-using Multicad.Math;
 using Pelvira.Mc3D;
-using Multicad.Functional;
-using Pelvira.Objects.Blueprint.CommonViews3D;
 using System.Windows;
-using Centre.Common.CustomObjectStandard;
 using System.Windows.Forms;
 using static McKM.Registry.KmRegistry;
 
 using CAG = Pelvira.Geometry;
 using CDBS = Pelvira.DatabaseServices;
 using CASB = Pelvira.AplicationServices;
-using static Services.Services;
-using Pelvira.Mc3D.Services;
 using static McKM.UI.ViewModels.KmParametricSectionViewModel;
 
 namespace McKM
@@ -474,7 +454,7 @@ namespace McKM
 
             // The angle arrives in degrees and is stored in radians. A value over 2π is reduced by
             // 2π once only, so 400° becomes 40° but 800° stays above 2π.
-            double dAngRad = Pelvira.Util.A2R(dNewAng);
+            double dAngRad = Pelvira.Util.AtoR(dNewAng);
 
             if (Pelvira.Util.FGT(dAngRad, 2 * Math.PI, KmUtil.dTol))
                 dAngRad -= 2 * Math.PI;
@@ -918,8 +898,8 @@ namespace McKM
 
             // Cancel from the first edit is turned into DlgCancel so callers can tell a dismissed
             // dialog.
-            if (ret == hresult.Cancel)
-                ret = hresult.DlgCancel;
+            if (ret == hresult.e_Abort)
+                ret = hresult.e_Abort;
 
             return ret;
         }
@@ -979,7 +959,7 @@ namespace McKM
                 isStdObjInDB = KmUtil.CheckFolderInDB("DB\\Profiles\\", true);
 
             if (!isStdObjInDB)
-                return hresult.Cancel;
+                return hresult.e_Abort;
 
             // метка сноски и ее содержимое до редактирования
             var oldMarkNotationType = MarkNoteType;
@@ -1029,7 +1009,7 @@ namespace McKM
                             SetLayerName();
                             m_kmMetaObj.UpdateByTemplate(this, !m__bInInitialEdit);
                         }
-                        return hresult.Ok;
+                        return hresult.s_Ok;
                     }
                 }
 
@@ -1064,12 +1044,12 @@ namespace McKM
                     {
                         jigResult = m_jig.GetPoint();
                     }
-                    while (jigResult.Result != InputResult.ResultCode.Ok &&
+                    while (jigResult.Result != InputResult.ResultCode.Normal &&
                         jigResult.Result != InputResult.ResultCode.Cancel &&
-                        jigResult.Result != InputResult.ResultCode.Exception);
+                        jigResult.Result != InputResult.ResultCode.Cancel);
 
                     // Any close other than Enter counts as Escape, unless the jig failed.
-                    m_IsEditDlgClosedByEscape = !form.IsClosedOnEnter && jigResult.Result != InputResult.ResultCode.Exception;
+                    m_IsEditDlgClosedByEscape = !form.IsClosedOnEnter && jigResult.Result != InputResult.ResultCode.Cancel;
 
                     if (m__bInInitialEdit && !IsColumn)
                     {
@@ -1151,7 +1131,7 @@ namespace McKM
                         ReattachMarkNote();
                     }
 
-                    return ok ? hresult.Ok : hresult.Cancel;
+                    return ok ? hresult.s_Ok : hresult.e_Abort;
                 }
             }
         }

@@ -16,6 +16,7 @@ namespace McKM
     using Pelvira.Services;
     using Pelvira.Symbols;
     using Pelvira.Text;
+using Constants = Pelvira.Constants;
     
     [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0FFF}", "KmPile", "McKM.Resources.Strings.resources/PileClsName")]
     public class KmPileInst : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IMcStreamSerializable
@@ -1741,7 +1742,7 @@ namespace McKM
 
             // Defaults apply only to newly created piles. Objects created for reading get their
             // fields from deserialization.
-            if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.ForRead) == 0)
+            if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.Loading) == 0)
             {
                 m_standard = "Серия 1.011.1-10 Выпуск 1";
                 m_typeDim = "С30.20-1";
@@ -1776,7 +1777,7 @@ namespace McKM
                 InitParamObjRef(4926373832101357053L);
                 this.SetParamCodes("0:5", false);
 
-                if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.ForRead) == 0)
+                if ((flags & Pelvira.DatabaseServices.CreateObjectFlags.Loading) == 0)
                 {
                     DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                     DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
@@ -2471,7 +2472,7 @@ namespace McKM
                     baseCont.Vertices.AddVertex(pnt2);
                     baseCont.Vertices.AddVertex(pnt3);
                     baseCont.SetClosed(true);
-                    Hatch newHatch = new Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.Predefined, 1.0);
+                    Hatch newHatch = new Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.PreDefined, 1.0);
                     entGeom = new EntityGeometry();
                     entGeom = newHatch;
                     entGeom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
@@ -2541,7 +2542,7 @@ namespace McKM
             baseCont.Vertices.AddVertex(pnt1);
             baseCont.Vertices.AddVertex(pnt2);
             baseCont.SetClosed(true);
-            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.Predefined, 1.0);
+            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.PreDefined, 1.0);
             EntityGeometry entGeom = new EntityGeometry();
             entGeom = newHatch;
             entGeom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
@@ -2553,7 +2554,7 @@ namespace McKM
             Polyline3d contPoly = new Polyline3d();
             contPoly.AddGeometry(new CircArc3d(this.m_baseLine.StartPoint, Vector3d.ZAxis, vector, c_CirckleRadius, 0, Math.PI));
             contPoly.SetClosed(true);
-            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { contPoly }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.Predefined, 1.0);
+            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { contPoly }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.PreDefined, 1.0);
             EntityGeometry entGeom = new EntityGeometry();
             entGeom = newHatch;
             entGeom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
@@ -2769,7 +2770,7 @@ namespace McKM
                 SetMarkNoteContent();
             }
 
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public void GetGrips(GripPointsInfo info)
@@ -2909,7 +2910,7 @@ namespace McKM
             if (McEntity.Events.ddbTransformed == ev)
             {
                 m__strID = ID.ToString();
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             return base.OnEvent(ev, param);
@@ -2991,7 +2992,7 @@ namespace McKM
 
                     m__strID = this.ID.ToString();
 
-                    return hresult.S_OK;
+                    return hresult.s_Ok;
                 }
             }
 
@@ -3136,7 +3137,7 @@ namespace McKM
                 }
             }
             else return unchecked((hresult)0x80004005);
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         private void OnPlace_1stPoint(object _em, InputEventArgs args)
@@ -3191,7 +3192,7 @@ namespace McKM
             m__bInInitialEdit = true;
             hresult result = OnEdit(Point3d.Origin, McEntity.EditFlags.CmdUI);
             m__bInInitialEdit = false;
-            if (result == hresult.S_FALSE)
+            if (result == hresult.s_False)
                 result = unchecked((hresult)0x80004004);
             return result;
         }
@@ -3262,7 +3263,7 @@ namespace McKM
             this.SetPositionNum(newPosNum, false);
 
             // Placement through undo skips the edit dialog.
-            if ((lInsertType != McEntity.PlaceFlags.Undo) && (initialEdit() != hresult.S_OK)) return unchecked((hresult)0x80004005);
+            if ((lInsertType != McEntity.PlaceFlags.Undo) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
 
             if (null != this.HostViewInst)
                 this.HostViewInst.DbEntity.Highlight(true);
@@ -3270,7 +3271,7 @@ namespace McKM
             InputJig jig = new InputJig();
 
             jig.MouseMove = OnPlace_1stPoint;
-            jig.SnapOverrideMode = InputJig.OsnapOverrideMode.vCenterOnly;
+            jig.SnapOverrideMode = InputJig.OsnapOverrideMode.Override;
 
             m__targetViewInstancesCandidates = this.HostGroup.GetViewsInstancesByDoc(null, true, true);
 
@@ -3359,7 +3360,7 @@ namespace McKM
             SetIncludeInSpecification(0 < m__iIncludeInSpec);
             RebuildMarkNote(null);
             WriteToRegistry();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override List<ContextMenuItem> GetContextMenu()
@@ -3391,7 +3392,7 @@ namespace McKM
                 ReadFromRegistry();
                 // If parameter 33207 is off, the registry settings are used and no dialog is
                 // shown.
-                if (!Pelvira.AplicationServices.McParamManager.GetBoolParam(33207)) return hresult.S_OK;
+                if (!Pelvira.AplicationServices.McParamManager.GetBoolParam(33207)) return hresult.s_Ok;
             }
 
             using (Pelvira.DatabaseServices.McUndoPoint undoPoint = new Pelvira.DatabaseServices.McUndoPoint())
@@ -3421,7 +3422,7 @@ namespace McKM
                     do
                     {
                         result = m_jig.GetPoint();
-                    } while ((result.Result != InputResult.ResultCode.Keyword) &&
+                    } while ((result.Result != InputResult.ResultCode.Command) &&
                              (result.Result != InputResult.ResultCode.Cancel) &&
                              (result.Result != InputResult.ResultCode.Normal));
 
@@ -3459,7 +3460,7 @@ namespace McKM
 
                     if (!bKeepChanges) undoPoint.Undo();
 
-                    return bKeepChanges ? hresult.S_OK : hresult.S_FALSE;
+                    return bKeepChanges ? hresult.s_Ok : hresult.s_False;
                 }
             }
         }
@@ -4466,7 +4467,7 @@ namespace McKM
             info.Add("ViewDisplay", (int)m_CurrentViewDisplay);
             info.Add("CrrntTClDisplay", (int)m_CrrntTClDisplay);
             info.Add("baseLine", m_baseLine);
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult OnMcDeserialization(McSerializationInfo info)
@@ -4513,16 +4514,16 @@ namespace McKM
             if (!info.GetValue("pileName", out m_pileName)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("material", out m_material)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("typeDim", out m_typeDim)) return unchecked((hresult)0x80004005);
-            if (!info.GetValue("tfm", ref m_tfm)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("tfm", out m_tfm)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("standard", out m_standard)) return unchecked((hresult)0x80004005);
             if (!info.GetValue("Length", out m_Length)) return unchecked((hresult)0x80004005);
 
-            if (!info.GetValue("MarkNoteID", ref m_MarkNoteID)) return unchecked((hresult)0x80004005);
-            if (!info.GetValue("MarkTextID", ref m_MarkTextID)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("MarkNoteID", out m_MarkNoteID)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("MarkTextID", out m_MarkTextID)) return unchecked((hresult)0x80004005);
 
             if (!info.GetValue("iPropSyncVal", out m__iPropSyncVal)) return unchecked((hresult)0x80004005);
 
-            if (!info.GetValue("IdHostView", ref m_IdHostView)) return unchecked((hresult)0x80004005);
+            if (!info.GetValue("IdHostView", out m_IdHostView)) return unchecked((hresult)0x80004005);
 
 
             int iVal;
@@ -4550,7 +4551,7 @@ namespace McKM
 
             if (!info.GetObject("baseLine", m_baseLine)) return unchecked((hresult)0x80004005);
             
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
         
         public override hresult write(McStream S)
@@ -4607,7 +4608,7 @@ namespace McKM
             S.PutPoint(m_markTextPnt_dcs);
 
             S.WriteVersionBlockEnd();
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override hresult read(McStream S)
@@ -4721,7 +4722,7 @@ namespace McKM
             if (!S.ReadVersionBlockEnd())
                 return unchecked((hresult)0x80004005);
             
-            return hresult.S_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()

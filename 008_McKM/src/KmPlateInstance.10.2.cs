@@ -12,6 +12,8 @@ using Pelvira.Runtime;
 using Pelvira.AplicationServices;
 using System.Drawing;
 using Pelvira.Graphics;
+using DataServices = Pelvira.DataServices;
+using Mc3D = Pelvira.Mc3D;
 
 namespace McKM
 {
@@ -56,7 +58,7 @@ namespace McKM
         m_TG.Show(squareVal);
       };
 
-      if (jig.GetPoint(Resources.Strings.SelectVertex).Result != InputResult.ResultCode.Ok)
+      if (jig.GetPoint(Resources.Strings.SelectVertex).Result != InputResult.ResultCode.Normal)
       {
         m_TG.HideAll();
         return false;
@@ -126,7 +128,7 @@ namespace McKM
 
         // запрос на ввод расстояния
         InputResult jigRes = jig.GetDistance(prompt_str, seg1.EndPoint );
-        if (jigRes.Result == InputResult.ResultCode.Keyword)
+        if (jigRes.Result == InputResult.ResultCode.Command)
         {
           nKeyIndex = jig.GetCommand().CommandID;
           keyWordsCommand.State(-1, nKeyIndex);
@@ -137,7 +139,7 @@ namespace McKM
           continue;
         }
 
-        if (jigRes.Result != InputResult.ResultCode.Ok)
+        if (jigRes.Result != InputResult.ResultCode.Normal)
         {
           m_TG.HideAll();
           // Cancelling clears m_TG, so the next call to CreateChamfer creates a fresh
@@ -306,7 +308,7 @@ namespace McKM
       // The height is given in screen pixels converted to model units, so the label keeps the same
       // size on screen at any zoom.
       text.Height = 10 * dPixSz;
-      text.HorizAlign = HorizTextAlign.TextAlignCenter;
+      text.HorizAlign = HorizTextAlign.Center;
       text.MaskBackground = true;
       text.AlignedToCamera = true;
       m_TG.Show(text);

@@ -5,14 +5,11 @@ using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using Multicad.ObjectBuilders;
 using Pelvira.Objects;
 using Pelvira.Runtime;
 using Pelvira.Services;
 using Pelvira.Symbols;
 using Pelvira.Units;
-using Multicad.UrakSI;
-using Multicad.Wrappers;
 
 using System;
 using System.Collections.Generic;
@@ -315,10 +312,10 @@ namespace McKM
         {
             //Calc area
             double dArea = CalculateArea();
-            Name unitName = new DocumentDefaultsImpl().getUnitName(MeasureCategory.kMcTypeArea);
+            Name unitName = new DocumentDefaultsImpl().getUnitName(MeasureCategory.Areal);
             // Converts the area from the document's area unit to a fixed target unit so it can be
             // compared with the stored area.
-            double dFactor = UnitUtils.GetUnitFactor(MeasureCategory.kMcTypeArea, unitName, (Name)6);
+            double dFactor = UnitUtils.GetUnitFactor(MeasureCategory.Areal, unitName, (Name)6);
             dArea = dArea * dFactor;
             // A change of the stored area clears the cached area and mass; for a rectangular
             // contour the method stops here and length, width and designation are left as they
@@ -600,7 +597,7 @@ namespace McKM
         void OnJigMouseMove(object _em, InputEventArgs args)
         {
             // Mouse moves outside a placement step are ignored.
-            if (m__stepPlace == PlaceStep.step_none)
+            if (m__stepPlace == PlaceStep.step_Undefined)
                 return;
             double rOldLength = this.Length;
             double rOldWidth = this.Width;
@@ -623,7 +620,7 @@ namespace McKM
             Point3d pointInPlane = default;
             // The cursor is cast along the camera direction onto the plane; a ray parallel to the
             // plane yields no point and the move is ignored.
-            if (!plane.IntersectWith(new Line3d(args.Point, camera_dir), ref pointInPlane))
+            if (!plane.IntersectWith(new Line3d(args.Point, camera_dir), out pointInPlane))
                 return;
             if (PlaceStep.step_SelectInsertPoint == m__stepPlace)
             {

@@ -253,7 +253,7 @@ namespace McKM
 				{
 					intPoint = (lastPoint + centerLine.GetAsVector()) / 2;
 				}
-				else if (!lineToIntersect.IntersectWith(lineInsert, ref intPoint, KmUtil.Tol))//если не пересекаются
+				else if (!lineToIntersect.IntersectWith(lineInsert, out intPoint, KmUtil.Tol))//если не пересекаются
 				{
 					if (bAddCurveAfter && afterCurve != null)
 					{
@@ -484,9 +484,9 @@ namespace McKM
 			while (!check)
 			{
 				var selectResult = jig.SelectObject(Strings.SpecifyContour);
-				if (selectResult.Result != InputResult.ResultCode.Done)
+				if (selectResult.Result != InputResult.ResultCode.Normal)
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 
 				externalContour = GetCurveFromInputResult(selectResult, out selectedEntity);
@@ -533,9 +533,9 @@ namespace McKM
 
 
 			var result = jig.GetPoint(Strings.SelectOffsetOfPrimitive);
-			if (result.Result != InputResult.ResultCode.Done && result.Result != InputResult.ResultCode.None )
+			if (result.Result != InputResult.ResultCode.Normal && result.Result != InputResult.ResultCode.Cancel )
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			// Command ids from kOnBase upward are the alignment options, and choosing one needs a
@@ -549,7 +549,7 @@ namespace McKM
 			{
 				m_commandID = (int)CommandTypes.kSplitPlate;
 				result = jig.GetPoint(Strings.SelectBreakPoint);
-				if (result.Result == InputResult.ResultCode.Done)
+				if (result.Result == InputResult.ResultCode.Normal)
 				{
 					m_curvedType = CurvedType.PrimitiveClosed;
 					var lclPoint = result.Point.TransformBy(tfm.Inverse());
@@ -577,7 +577,7 @@ namespace McKM
 
 					if (!success)
 					{
-						return hresult.E_FAIL;
+						return hresult.e_Fail;
 					}
 
 					// The joined parts are marked closed only to pass as loops. OpenCurvedPlate
@@ -592,7 +592,7 @@ namespace McKM
 				}
 				else
 				{
-					return hresult.E_FAIL;
+					return hresult.e_Fail;
 				}
 			}
 
@@ -611,7 +611,7 @@ namespace McKM
 
 			if (!TryModify(true))
 			{
-				return hresult.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			return (hresult)0;

@@ -9,10 +9,8 @@ using Pelvira.CustomObjectBase;
 using Pelvira.Runtime;
 using Pelvira.Constants;
 using Pelvira.Symbols;
-using Multicad.Annotation;
 using Pelvira.Mc3D;
-using Multicad.Command;
-using Multicad.Output;
+using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {
@@ -172,7 +170,7 @@ namespace McKM
             // The int just read is the size of the epilogue; seeking from the end by that amount
             // jumps past any fields this reader does not know, so later fields are read from a
             // fixed position regardless of what precedes them.
-            S.Seek(McStream.SeekMode.eEnd, nType);
+            S.Seek(McStream.SeekMode.End, nType);
             // Далее: идут другие параметры. Можно пропускать их чтение. Выше был считан Эпилог - состоящий из размера всех фрагментов
             // этого объекта
             // 29.08.2012
@@ -413,7 +411,7 @@ namespace McKM
             }
             // Clears the cached drawing so it is rebuilt from the data just read.
             m_drawView = null;
-            return hresult.e_OK;
+            return hresult.s_Ok;
         }
 
         public override bool SupportMcStreamSerialization()

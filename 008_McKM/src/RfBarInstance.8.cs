@@ -4,7 +4,6 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Pelvira.ReinforcementsObsolete;
 using Pelvira.Runtime;
-using Multicad.Symbology;
 using System;
 using System.Linq;
 using System.Text;
@@ -820,7 +819,7 @@ namespace McKM
                     if (!info.GetValue("sUsrBend", out m_sUserBendValue))
                         return hresult.e_Fail;
                 if (minor > 1)
-                    if (!info.GetValue("snBarId", ref m_snapBarId))
+                    if (!info.GetValue("snBarId", out m_snapBarId))
                         return hresult.e_Fail;
 
                 return hresult.s_Ok;

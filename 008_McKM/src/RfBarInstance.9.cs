@@ -1,5 +1,4 @@
 using Pelvira;
-using Multicad.AsConstants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
@@ -174,7 +173,7 @@ namespace McKM
                 double param = fromEnd ? plInterval.Upper : plInterval.Lower;
 
                 List<Vector3d> derivs;
-                Point3d point = pline.EvalPoint(param, 1, out derivs);
+                Point3d point = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
                 Vector3d tangent = derivs[0];
@@ -197,7 +196,7 @@ namespace McKM
                 Point3d endPoint = point + arcRadiusVec;
                 arcRadiusVec = -arcRadiusVec;
 
-                double arcAngleRad = Util.A2R(arcAngle);
+                double arcAngleRad = Util.AtoR(arcAngle);
                 Vector3d endPointVec = arcRadiusVec.RotateBy(arcAngleRad, normal);
                 Point3d ankerEndPoint = endPoint + endPointVec;
                 // Bulge is tan(sweep/4), for example 0.414 for a 90-degree hook and 1 for a
@@ -301,7 +300,7 @@ namespace McKM
                     return false;
 
                 List<Vector3d> derivs;
-                Point3d pt = pline.EvalPoint(param, 1, out derivs);
+                Point3d pt = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
                 Vector3d dir = derivs[0];
@@ -397,7 +396,7 @@ namespace McKM
                 Vector3d anchorRadius = ((grip.Position + offset).TransformBy(ecsInv) - attachPoint).GetNormal();
                 Vector3d crossedVector = anchorRadius.CrossProduct(tangent);
                 double sign = (double)Math.Sign(crossedVector.DotProduct(-normal));
-                double angle = Util.R2A(anchorRadius.GetAngleTo(tangent));
+                double angle = Util.RtoA(anchorRadius.GetAngleTo(tangent));
                 AnkerAngle = ArcAngleToStandardAnkerAngle(angle * sign);
 
                 m_parentBar.DbEntity.Update();
@@ -416,21 +415,6 @@ namespace McKM
             readonly InputJig m_jig = new InputJig();
             readonly Pelvira.Graphics.McTransientGraphics m_transientGraphics = new Pelvira.Graphics.McTransientGraphics();
 
-            /// <summary>
-            /// Values double as jig command IDs. Exit (-1) ends the placement loop.
-            /// </summary>
-            enum CommandMode
-            {
-                Exit = -1,
-                Default = 1,
-                PolylineSelect = 3,
-                ViewSelect = 4,
-                AnalogSelect = 5,
-                ProtectiveLayerSetup = 6,
-                Undo = 7,
-                Distribute = 8,
-                Arc = 9,
-            }
             CommandMode m_currentMode = CommandMode.Default;
 
             public CommonBarPlacementMode(RfBarInstance bar)
@@ -670,7 +654,7 @@ namespace McKM
                     .Add(ViewTypeToCommandId(ViewType.AxisContour), ContourWithAxis, "C")
                     .Add(ViewTypeToCommandId(ViewType.Sketch), Outline, "O")
                     .Add(ViewTypeToCommandId(ViewType.SimpleContour), Rf_ContourWithoutAxis, "CWA")
-                    .Add(ViewTypeToCommandId(ViewType.Hatch), Hatch, "H")
+                    .Add(ViewTypeToCommandId(ViewType.Hatch), Resources.Strings.Hatch, "H")
                     .Complete();
 
                 if (!m_jig.GetTextInput(Rf_SelectViewType))

@@ -4,12 +4,7 @@ using Pelvira.Constants;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
-using McKM.Coloring;
 using McKM.Resources;
-using McKM.Views;
-using McMaterials.Objects;
-using McMaterials.Reinforcement;
-using McMaterials.VisualControls;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -744,14 +739,14 @@ namespace McKM
             }
             else if (Util.FGT(distance, totalLength))
             {
-                Point3d ptEnd = curve.EvalPoint(range.Upper, 1, out derivatives);
+                Point3d ptEnd = curve.EvalPoint(range.Upper, 1, ref derivatives);
                 tangent = derivatives.Count > 0 ? derivatives[0].GetNormal() : vYAxis;
                 endPt = ptEnd + tangent * (distance - totalLength);
             }
             else
             {
                 double parameter = curve.ParamAtLength(range.Lower, distance);
-                endPt = curve.EvalPoint(parameter, 1, out derivatives);
+                endPt = curve.EvalPoint(parameter, 1, ref derivatives);
                 tangent = derivatives.Count > 0 ? derivatives[0].GetNormal() : vYAxis;
             }
 

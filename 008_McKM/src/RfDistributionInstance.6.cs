@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Pelvira.DatabaseServices.InputJig;
 using Pelvira.Geometry;
-using KMDocument;
 using Pelvira.Symbols;
 using Pelvira.Dimensions;
 using System.Collections.Generic;
@@ -728,7 +726,7 @@ namespace McKM
                                                                  getter: rfBar.GetSpecCalcLength,
                                                             setter: rfBar.SetSpecLength);
                     // The I_X_V attribute is removed only from the specification length property.
-                    spectcLenProperty.RemoveExtendedAttribute(ExAttributesProperties.I_X_V);
+                    spectcLenProperty.RemoveExtendedAttribute(ExAttributesProperties.ReadOnly);
                     if (rfMeta != null)
                     {
                         // The unit suffix is shown only when the bar is calculated by running

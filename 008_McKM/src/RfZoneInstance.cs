@@ -291,7 +291,7 @@ namespace McKM
 
         public override hresult OnMcSerialization(McSerializationInfo info)
         {
-            if (info == null) return hresult.e_invalidarg;
+            if (info == null) return hresult.e_InvalidArg;
             info.Add("Major", MAJOR_VERSION);
             info.Add("Minor", MINOR_VERSION);
             info.Add("state", (uint)m_StateFlags);
@@ -299,7 +299,7 @@ namespace McKM
             info.Add("sMark", m_sMark);
             info.Add("listContentsObjectsIds", m_listContentsObjectsIds.ToArray());
             info.Add("tfmMat", m_tfm);
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -308,23 +308,23 @@ namespace McKM
         /// </summary>
         public override hresult OnMcDeserialization(McSerializationInfo info)
         {
-            if (info == null) return hresult.e_invalidarg;
-            if (!info.GetValue("Major", out int major)) return hresult.e_fail;
-            if (!info.GetValue("Minor", out int minor)) return hresult.e_fail;
+            if (info == null) return hresult.e_InvalidArg;
+            if (!info.GetValue("Major", out int major)) return hresult.e_Fail;
+            if (!info.GetValue("Minor", out int minor)) return hresult.e_Fail;
             // проверка версии
-            if (major > MAJOR_VERSION) return hresult.t_mc_newerfileversion;
+            if (major > MAJOR_VERSION) return hresult.e_Fail;
             // (!) (2016.11.25) Added new member (m_tfm) to store transformation matrix.
-            if (!info.GetValue("tfmMat", out m_tfm)) return hresult.e_fail;
-            if (!info.GetValue("sDenomination", out m_sDenomination)) return hresult.e_fail;
-            if (!info.GetValue("sMark", out m_sMark)) return hresult.e_fail;
+            if (!info.GetValue("tfmMat", out m_tfm)) return hresult.e_Fail;
+            if (!info.GetValue("sDenomination", out m_sDenomination)) return hresult.e_Fail;
+            if (!info.GetValue("sMark", out m_sMark)) return hresult.e_Fail;
             uint stateU;
-            if (!info.GetValue("state", out stateU)) return hresult.e_fail;
+            if (!info.GetValue("state", out stateU)) return hresult.e_Fail;
             m_StateFlags = (RfStateFlags)stateU;
             McObjectId[] ids;
-            if (!info.GetValue("listContentsObjectsIds", out ids)) return hresult.e_fail;
+            if (!info.GetValue("listContentsObjectsIds", out ids)) return hresult.e_Fail;
             m_listContentsObjectsIds.Clear();
             m_listContentsObjectsIds.AddRange(ids);
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         protected bool InitTfmByPoint(Point3d pt)
@@ -332,7 +332,7 @@ namespace McKM
             if (!TryModify()) return false;
             Point3d oldPt;
             Vector3d oldVX, oldVY, oldVZ;
-            m_tfm.GetCoordinateSystem(out oldPt, out oldVX, out oldVY, out oldVZ);
+            m_tfm.GetCoordinateSystem(ref oldPt, ref oldVX, ref oldVY, ref oldVZ);
             m_tfm = Matrix3d.SetCoordinateSystem(pt, oldVX, oldVY, oldVZ);
             return true;
         }
@@ -358,7 +358,7 @@ namespace McKM
             // то в новом объекте экс ставется на точку  m_tfm 
             Point3d pt;
             Vector3d vx, vy, vz;
-            m_tfm.GetCoordinateSystem(out pt, out vx, out vy, out vz);
+            m_tfm.GetCoordinateSystem(ref pt, ref vx, ref vy, ref vz);
             Matrix3d transformByScale = Matrix3d.Scaling(1 / DbEntity.DScale, pt);
             tfm = tfm.PreMultiplyBy(transformByScale);
             return true;
@@ -399,7 +399,7 @@ namespace McKM
                 TextGeom dnt = new TextGeom(m_sDenomination,
                                               cp + Vector3d.YAxis * textOffset,
                                               Vector3d.XAxis,
-                                              HorizTextAlign.Center, VertTextAlign.Middle);
+                                              HorizTextAlign.Center, VertTextAlign.Center);
                 dnt.Height = textHeight;
                 dnt.Width = 0d;
                 geomColl.Add(new EntityGeometry(dnt));
@@ -409,7 +409,7 @@ namespace McKM
             TextGeom frontTxt = new TextGeom("Фронтальный *",
                                               basePt + Vector3d.YAxis * textOffset,
                                               Vector3d.XAxis,
-                                              HorizTextAlign.Right, VertTextAlign.Middle);
+                                              HorizTextAlign.Right, VertTextAlign.Center);
             frontTxt.Height = textHeight;
             frontTxt.Width = 0d;
             geomColl.Add(new EntityGeometry(frontTxt));
@@ -499,7 +499,7 @@ namespace McKM
                 TryModify();
                 m_StateFlags &= ~(RfStateFlags.GeometryChanged);
             }
-            return hresult.s_ok;
+            return hresult.s_Ok;
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ namespace McKM
             Matrix3d tfm;
             Vector3d xAxis, yAxis, zAxis;
             GetECS(out tfm);
-            tfm.GetCoordinateSystem(out ptOrigin, out xAxis, out yAxis, out zAxis);
+            tfm.GetCoordinateSystem(ref ptOrigin, ref xAxis, ref yAxis, ref zAxis);
             var grip = new McSmartGrip<RfZoneInstance>(ptOrigin);
             grip.MoveGrip = (obj, g, offset) => { obj.OnTransform(Matrix3d.Displacement(offset)); };
             info.AppendGrip(grip);

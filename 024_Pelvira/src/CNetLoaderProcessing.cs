@@ -102,7 +102,10 @@ internal sealed partial class CNetLoader {
       }
       catch (Exception e) {
         // A class whose methods name types that cannot load here keeps its commands out; the
-        // other classes still register theirs.
+        // other classes still register theirs (a class searched only because the assembly names
+        // none is left out silently).
+        if (anyClass && !type.IsDefined(typeof(ContainsCommandsAttribute), false))
+          continue;
         NativeHost.WriteMessage(type.FullName + ": " + e.Message);
         result = E_FAIL;
       }

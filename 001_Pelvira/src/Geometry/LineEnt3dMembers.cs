@@ -13,6 +13,12 @@ namespace Pelvira.Geometry
             get { return Crv.Deriv(Crv.Bounded ? Crv.Lower : 0.0).GetNormal(); }
         }
 
+        /// <summary>The unbounded line through this one.</summary>
+        public Line3d Line
+        {
+            get { return new Line3d(PointOnLine, Direction); }
+        }
+
         public Point3d PointOnLine
         {
             get { return Crv.Bounded ? Crv.StartPoint : ((GeLine)Crv).Origin; }
@@ -111,6 +117,12 @@ namespace Pelvira.Geometry
             Attach(new GeLineSeg(pnt1, pnt2));
         }
 
+        /// <summary>The segment from a point along a vector (its length the vector's).</summary>
+        public LineSeg3d(Point3d pnt, Vector3d vec)
+            : this(pnt, pnt + vec)
+        {
+        }
+
         public LineSeg3d()
             : this(Point3d.Origin, new Point3d(1.0, 0.0, 0.0))
         {
@@ -124,11 +136,13 @@ namespace Pelvira.Geometry
         public Point3d StartPoint
         {
             get { return ((GeLineSeg)Crv).P0; }
+            set { ((GeLineSeg)Crv).P0 = value; }
         }
 
         public Point3d EndPoint
         {
             get { return ((GeLineSeg)Crv).P1; }
+            set { ((GeLineSeg)Crv).P1 = value; }
         }
 
         public Point3d MidPoint

@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Pelvira;
-using Multicad.Ex;
 using Pelvira.Runtime;
 using Pelvira.Units;
 using Pelvira.DatabaseServices;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
-using Multicad.Functional;
 using Pelvira.Objects;
 
 namespace McKM.Tests
@@ -108,7 +106,7 @@ namespace McKM.Tests
     /// </summary>
     public override hresult OnUpdate()
     {
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
     #endregion
 
@@ -132,7 +130,7 @@ namespace McKM.Tests
       s.PutId(m_idRefObj, (McObjectId.TypeModifier)8);
       s.PutMatrix(m_tfm);
       s.WriteVersionBlockEnd();
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
 
     /// <summary>
@@ -141,16 +139,16 @@ namespace McKM.Tests
     public override hresult read(McStream s)
     {
       if (!s.ReadVersionBlockStart(out short mainVer, out short _))
-        return hresult.E_FAIL;
+        return hresult.e_Fail;
       //проверяем номер версии блока
       if (mainVer != 1)
-        return hresult.Mc_E_VersionError; //ошибка номера версии
+        return hresult.e_Fail; //ошибка номера версии
                                           //читаем данные
       s.GetId(ref m_idRefObj);
       s.GetMatrix(ref m_tfm);
 
       s.ReadVersionBlockEnd();
-      return hresult.S_OK;
+      return hresult.s_Ok;
     }
     #endregion
 

@@ -13,16 +13,14 @@ using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Objects;
 using Pelvira.Symbols;
 using Pelvira.Mc3D;
-using Pelvira.Mc3D.Restrictions;
 using Pelvira.Symbols.Tables;
-using Multicad.UI;
 using Pelvira.Graphics;
 using Pelvira.Runtime;
 using Pelvira.DataServices;
 using Pelvira.Projects;
 using Pelvira.AplicationServices;
 
-using McObjectId = Multicad.McObjectId;
+using McObjectId = Pelvira.McObjectId;
 using mc = Pelvira.Symbols;
 namespace McKM.Tests
 {
@@ -101,7 +99,7 @@ namespace McKM.Tests
             // The loop repeats while the user keeps picking, and any other input result ends it.
             // The prompt is only a viewing pause; the picks themselves are ignored.
             while (ij.GetEntity("Look at the extruded contour along path",
-                                InputFlags.Allow3D | InputFlags.Hidden) .Result == InputResult.ResultCode.InputValue && bContinue != false)
+                                InputFlags.Allow3D | InputFlags.Hidden) .Result == InputResult.ResultCode.Normal && bContinue != false)
                 ;
             tg.HideAll();
         }
@@ -389,7 +387,7 @@ namespace McKM.Tests
                         inputJig.AutoHighlight = true;
                         var r = inputJig.GetEntity("Выберите цилиндрическую поверхность для построения резьбы:",
                             InputFlags.Object | InputFlags.Allow3D);
-                        if (r.Result == InputResult.ResultCode.Canceled)
+                        if (r.Result == InputResult.ResultCode.Cancel)
                             return;
                         McObjectId id = r.ObjectId;
                         if (id.IsNull)
@@ -492,7 +490,7 @@ namespace McKM.Tests
                                 inputJig.GetEntity(
                                     "Выберите поверхность тела с которого нужно взять контуры:",
                                     InputFlags.Object | InputFlags.WorldDraw | InputFlags.Allow3D);
-                            if (r.Result == InputResult.ResultCode.Canceled)
+                            if (r.Result == InputResult.ResultCode.Cancel)
                                 break;
                             McObjectId idBody = r.ObjectId;
                             if (idBody.IsNull) continue;
@@ -513,7 +511,7 @@ namespace McKM.Tests
                                     // Line and arc segments are shown one by one in red. For any
                                     // other segment type the whole polyline is shown in yellow,
                                     // once per such segment.
-                                    if(segments.SegType((uint)i) == SegPlType.Arc || segments.SegType((uint)i) == SegPlType.Line)
+                                    if(segments.SegType((uint)i) == SegPlType.sgArc || segments.SegType((uint)i) == SegPlType.sgLine)
                                     {
                                         eg = segments.GetSegAt((uint)i, false);
                                         eg.Color = Color.Red;
@@ -529,7 +527,7 @@ namespace McKM.Tests
                             r = inputJig.GetEntity("Для завершения нажмите ESC / Enter", InputFlags.None);
                             // Both cancel codes are checked. Any other input goes on to the next
                             // face pick.
-                            if (r.Result == InputResult.ResultCode.Canceled || r.Result == InputResult.ResultCode.Cancelled)
+                            if (r.Result == InputResult.ResultCode.Cancel || r.Result == InputResult.ResultCode.Cancel)
                             {
                                 break;
                             }
@@ -549,7 +547,7 @@ namespace McKM.Tests
                     do
                     {
                         r = inputJig.SelectObject("Select solid");
-                        if (r.Result == InputResult.ResultCode.Canceled)
+                        if (r.Result == InputResult.ResultCode.Cancel)
                             return;
                         id = r.ObjectId;
                     } while (!id.IdentifiesObjectOfType <Mc3dSolid>());
@@ -565,7 +563,7 @@ namespace McKM.Tests
                         string cmds = "1;1;1\nSet EOP\nSet EOP;2\nMove part\nMove part;3\nSet null id\nSet null id;";
                         inputJig.SetCommands(cmds);
                         r = inputJig.GetPoint("");
-                        if(r.Result == InputResult.ResultCode.Canceled)
+                        if(r.Result == InputResult.ResultCode.Cancel)
                             return;
                         if (r.Result == InputResult.ResultCode.Command)
                         {
@@ -607,7 +605,7 @@ namespace McKM.Tests
                                 }
                                 inputJig.SetCommands("");
                                 r = inputJig.GetEntity("Select part idx", InputFlags.Hidden);
-                                if (r.Result == InputResult.ResultCode.Canceled)
+                                if (r.Result == InputResult.ResultCode.Cancel)
                                     return;
                                 int idx = 0;
                                 // The index is parsed from typed text and used only if it lies
@@ -630,7 +628,7 @@ namespace McKM.Tests
                             {
                                 inputJig.SetCommands("");
                                 r = inputJig.GetEntity("Select a part to move", InputFlags.Anything);
-                                if (r.Result == InputResult.ResultCode.Canceled)
+                                if (r.Result == InputResult.ResultCode.Cancel)
                                     return;
                                 if(par.Contains(r.SnapedObjectId))
                                 {
@@ -640,7 +638,7 @@ namespace McKM.Tests
                                     {
                                         inputJig.SetCommands("");
                                         r = inputJig.GetEntity("Select a part before to place", InputFlags.Anything);
-                                        if (r.Result == InputResult.ResultCode.Canceled)
+                                        if (r.Result == InputResult.ResultCode.Cancel)
                                             return;
                                         id = r.SnapedObjectId;
                                         Mc3dAlienSolid altSolid = id.GetObjectOfType<Mc3dAlienSolid>();
@@ -673,7 +671,7 @@ namespace McKM.Tests
                             {
                                 inputJig.SetCommands("");
                                 r = inputJig.GetEntity("Select a part to reset the before id", InputFlags.Anything);
-                                if (r.Result == InputResult.ResultCode.Canceled)
+                                if (r.Result == InputResult.ResultCode.Cancel)
                                     return;
                                 if (par.Contains(r.SnapedObjectId))
                                 {
@@ -701,7 +699,7 @@ namespace McKM.Tests
                                                               new Point3d(0, 0, 50),
                                                               new Point3d(50, 0, 100)
                                                           });
-                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.Cut);
+                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.kCut);
                     //Offset исходного тела
                     SolidBody clone = (SolidBody)bim.Clone();
                     // Offset works on a clone, so bim keeps its shape.
@@ -808,14 +806,14 @@ namespace McKM.Tests
                                 List<Vector3d> der = null;
                                 Curve3d cu = geom.AsCurve();
                                 Interval interv = cu.GetInterval();
-                                Point3d p0 = cu.EvalPoint(interv.Lower, 1, out der);
+                                Point3d p0 = cu.EvalPoint(interv.Lower, 1, ref der);
                                 CircArc3d arc = new CircArc3d(p0, der[0], 10);
                                 List<EntityGeometry> geoms = new List<EntityGeometry>(1)
                                                                  {
                                                                      new EntityGeometry(arc)
                                                                  };
                                 SolidBody bim = new SolidBody(false);
-                                bim.ExtrudeAlongPath(geoms, geom, BoolOperType.Cut);
+                                bim.ExtrudeAlongPath(geoms, geom, BoolOperType.kCut);
                                 ViewSolidBody(new [] {bim},null,null);
                             }
                         }
@@ -833,7 +831,7 @@ namespace McKM.Tests
                                                               new Point3d(0, 0, 50),
                                                               new Point3d(50, 0, 100)
                                                           });
-                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.Cut);
+                    bim.ExtrudeAlongPath(new List<EntityGeometry> {arc, arc2}, path, BoolOperType.kCut);
                     ViewSolidBody(new[] {bim},null,null);
                     return;
                 }
@@ -889,7 +887,7 @@ namespace McKM.Tests
                     {
                         r = inputJig.GetEntity("Point to Face/Edge of KM object",
                                                InputFlags.WorldDraw | InputFlags.Allow3D);
-                        if (r.Result == InputResult.ResultCode.Canceled)
+                        if (r.Result == InputResult.ResultCode.Cancel)
                             break;
                         McObjectId idCur = r.ObjectId;
                         if (!idCur.IsNull)
@@ -1448,7 +1446,7 @@ namespace McKM.Tests
 			/// </summary>
 			public KmTestAdapter()
 			{
-				onCreate(CreateObjectFlags.Default);
+				onCreate(CreateObjectFlags.None);
 			}
 
 			/// <summary>
@@ -1539,7 +1537,7 @@ namespace McKM.Tests
 
 				if (cuttings.Count > 1)
 				{
-					if(ij.GetPoint("Specify a number of a cutting to work with (1.." + cuttings.Count +") <1>").Result ==InputResult.ResultCode.Canceled)
+					if(ij.GetPoint("Specify a number of a cutting to work with (1.." + cuttings.Count +") <1>").Result ==InputResult.ResultCode.Cancel)
 						return;
 
 					if(!Int32.TryParse(ij.GetCommand().UserInput,out iCut))
@@ -1665,7 +1663,7 @@ namespace McKM.Tests
 				var ir = ij.GetEntity("Select the ending of the object to attach a cutting to",
                     InputFlags.Hidden | InputFlags.From3dSysPlane);
 				gr.HideAll();
-				if (ir.Result == InputResult.ResultCode.Canceled)
+				if (ir.Result == InputResult.ResultCode.Cancel)
 					return;
 				Km3dCuttingTest km3dCut = Km3dCuttingTool.CreateByType(Km3dCuttingTool.CutType.Test) as Km3dCuttingTest;
 
@@ -1775,7 +1773,7 @@ namespace McKM.Tests
 					else
 						iCurCutting = iCmd;
 				}
-				else if (r.Result != InputResult.ResultCode.InputValue)
+				else if (r.Result != InputResult.ResultCode.Normal)
 					break;
 			}
 

@@ -1,7 +1,5 @@
-using McCore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PropertySetsRepresentation;
 using LorreVan.IfcAccess;
 using LorreVan.Units;
 using System;

@@ -18,12 +18,12 @@ namespace LorreVan.Tools
 
         public NodeEdge(Curve3d curve, GraphNode startNode, GraphNode endNode, Tolerance tol)
         {
-            Point3d startPoint;
-            if (!curve.HasStartPoint(out startPoint))
+            Point3d startPoint = new Point3d();
+            if (!curve.HasStartPoint(ref startPoint))
                 throw new ArgumentException("Edge curve should have a start point.", "curve");
 
-            Point3d endPoint;
-            if (!curve.HasEndPoint(out endPoint))
+            Point3d endPoint = new Point3d();
+            if (!curve.HasEndPoint(ref endPoint))
                 throw new ArgumentException("Edge curve should have an end point.", "curve");
 
             if (!startPoint.IsEqualTo(startNode.Point, tol)) 
@@ -55,16 +55,16 @@ namespace LorreVan.Tools
             // constructor are accepted.
             if (node == _startNode)
             {
-                Vector3d vector;
-                if (!nonLine.GetFirstDeriv(node.Point, out vector))
+                Vector3d vector = new Vector3d();
+                if (!nonLine.GetFirstDeriv(node.Point, ref vector))
                     throw new InvalidOperationException("Failed to get edge direction.");
 
                 angle = Math.Atan2(vector.Y, vector.X);
             }
             else if (node == _endNode)
             {
-                Vector3d vector;
-                if (!nonLine.GetFirstDeriv(node.Point, out vector))
+                Vector3d vector = new Vector3d();
+                if (!nonLine.GetFirstDeriv(node.Point, ref vector))
                     throw new InvalidOperationException("Failed to get edge direction.");
 
                 // At the end node the tangent points into the node, so it is reversed to point

@@ -34,12 +34,6 @@ namespace Pelvira.DatabaseServices
 {
     public partial class McDocument
     {
-        /// <summary>The view of the document (in the engine stand-in, the document's own pointer).</summary>
-        public unsafe Pelvira.AplicationServices.NativeView ActiveView
-        {
-            get { return new Pelvira.AplicationServices.NativeView((IMcsNativeView*)GetIntPtr()); }
-        }
-
         /// <summary>
         /// Saves the document as a file, which it then stands for. The engine stand-in has no
         /// drawing format: the file lists the objects of the drawing (handle, class id, layer), one
