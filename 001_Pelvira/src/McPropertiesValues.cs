@@ -50,7 +50,7 @@ namespace Pelvira
     }
 
     /// <summary>The value of a property; null if the source has no such property.</summary>
-    public object this[string name]
+    public unsafe object this[string name]
     {
       get
       {
@@ -81,6 +81,9 @@ namespace Pelvira
         if (value is uint)
           value = unchecked((int)(uint)value);
         store[name] = value;
+        EngineObject owner = m_pPtr == null ? null : EngineObject.FromNative(m_pPtr.GetIntPtr());
+        if (owner != null)
+          owner.OnPropertySet((int)m_iPropType, name, value);
         m_hr = hresult.s_Ok;
       }
     }

@@ -222,7 +222,7 @@ namespace Pelvira.Engine
 	}
 
 	/// <summary>A set of properties of its own (a property source that is no object of a drawing).</summary>
-	public sealed class PropertySet : EngineObject
+	public sealed partial class PropertySet : EngineObject
 	{
 	}
 

@@ -2,10 +2,16 @@
 // dialogs show) and the native operator new/delete of the core's small native blocks. Compiled
 // into the core.
 
-/// <summary>The native EMF output parameters: whether the text keeps its colour.</summary>
+/// <summary>
+/// The native EMF output parameters: whether the text keeps its colour, the background colour
+/// (as 0x00BBGGRR), whether the picture is square and whether lines keep their weights.
+/// </summary>
 internal struct mcsEmfParams
 {
     public bool bUseColor;
+    public int bgrColor;
+    public bool bSquare;
+    public bool bUseWidth;
 }
 
 internal unsafe partial class Module1

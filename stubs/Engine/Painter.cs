@@ -12,7 +12,7 @@ using Pelvira.Graphics;
 
 namespace Pelvira.Painter
 {
-	public class McPainter : IDisposable
+	public partial class McPainter : IDisposable
 	{
 		private readonly List<EntityGeometry> m_custom = new List<EntityGeometry>();
 		private readonly List<McObjectId> m_objects = new List<McObjectId>();

@@ -29,5 +29,15 @@ namespace Pelvira.Geometry
             }
             return (low + high) / 2;
         }
+
+        public partial class SegmentDataOfPolyline
+        {
+            /// <summary>The length of the segment at an index; 0 where there is none.</summary>
+            public double GetSegmentLenght(int index)
+            {
+                Curve3d segment = index >= 0 ? this[index] : null;
+                return segment == null ? 0.0 : segment.GetLength();
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Pelvira.Architecture.Controls;
 
 namespace Renlelia
 {
@@ -466,7 +467,7 @@ namespace Renlelia
         private System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<LoopIndex>> m_groups =
             new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<LoopIndex>>();
         // список контуров
-        private System.Collections.Generic.List<Pelvira.Symbols.LocationLoops> m_loops;
+        private System.Collections.Generic.List<Pelvira.Geometry.LocationLoops> m_loops;
         // Масштаб чертежа
         private double m_dimScale = 1;
         #endregion implementation data
@@ -514,7 +515,7 @@ namespace Renlelia
                 return String.Empty;
             // сначала количество контуров
             string Index = Convert.ToString(m_loops.Count);
-            foreach (Pelvira.Symbols.LocationLoops item in m_loops)
+            foreach (Pelvira.Geometry.LocationLoops item in m_loops)
             {
                 int contours = 1;
                 if (item.Internal != null)
@@ -558,7 +559,7 @@ namespace Renlelia
             if (room != null && room.Loops.Count > 0)
             {
                 m_dimScale = room.DbEntity.DScale;
-                m_loops = new System.Collections.Generic.List<Pelvira.Symbols.LocationLoops>();
+                m_loops = new System.Collections.Generic.List<Pelvira.Geometry.LocationLoops>();
                 // Получим информацию о том, какие стены образуют помещение
                 // Для этого создадим внешний и внутренние офсеттные контуры по всем сегментам для 
                 // вычисления минимального контура
@@ -616,7 +617,7 @@ namespace Renlelia
                     Pelvira.Geometry.Polyline3d externalContour = room.Loops[i].External;
                     if (externalContour != null)
                     {
-                        Pelvira.Symbols.LocationLoops locLoop = new Pelvira.Symbols.LocationLoops();
+                        Pelvira.Geometry.LocationLoops locLoop = new Pelvira.Geometry.LocationLoops();
                         Pelvira.Geometry.Vector3d normal = new Pelvira.Geometry.Vector3d();
                         // Clockwise => внешний слой
                         if (externalContour.IsClockWise(ref normal))
@@ -871,7 +872,7 @@ namespace Renlelia
         /// <summary>
         /// Контуры помещения
         /// </summary>
-        public System.Collections.Generic.List<Pelvira.Symbols.LocationLoops> Contours
+        public System.Collections.Generic.List<Pelvira.Geometry.LocationLoops> Contours
         {
             get { return m_loops; }
         }
@@ -1007,7 +1008,7 @@ namespace Renlelia
             if (m_loops != null)
             {
                 double area = 0;
-                foreach (Pelvira.Symbols.LocationLoops item in m_loops)
+                foreach (Pelvira.Geometry.LocationLoops item in m_loops)
                 {
                     area += item.GetArea();
                 }

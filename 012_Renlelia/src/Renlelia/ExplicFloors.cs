@@ -7,15 +7,13 @@ using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Symbols.Tables;
 using Pelvira.Architecture;
+using Pelvira.Architecture.Controls;
 using System.Xml;
-using Multicad.McProperties;
-using mapiwpf;
 using Pelvira.AplicationServices;
 using Renlelia.Properties;
 using System.ComponentModel;
 using Pelvira.Runtime;
 using Renlelia.GUI.Controls;
-using Multicad.CopyObjects;
 
 namespace Renlelia
 {
@@ -164,7 +162,7 @@ namespace Renlelia
                     McPropertySource charact = obj.DbEntity;
                     if (charact == null) { continue; }
                     ObjectCharacter objCharact = new ObjectCharacter();
-                    objCharact.prs = charact.GetProperties(McProperties.PropertyType.Hatch);
+                    objCharact.prs = charact.GetProperties(McProperties.PropertyType.All);
                     objCharact.IDObj = obj.ID;
 
                     List<string> lstLayers = new List<string>();

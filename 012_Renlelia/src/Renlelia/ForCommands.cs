@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Pelvira.DatabaseServices.StandardObjects;
 using System.Windows.Forms;
 using Renlelia.TechnologyReports;
-using Renlelia.Systems;
 
 namespace Renlelia
 {
@@ -38,7 +37,7 @@ namespace Renlelia
       RegisterForm form = new RegisterForm();
       List<McObjectId> objs = new List<McObjectId>(objects);
       form.SetObjects(objs);
-      if (DialogResult.OK == form.ShowDialog(AplicationServices.McContext.MainWindow()))// форма выбора параметров
+      if (DialogResult.OK == form.ShowDialog(Pelvira.AplicationServices.McContext.MainWindow()))// форма выбора параметров
       {
         // The table is placed only after OK and only when the form returns one.
         McTable table = form.GetTable(); // получение таблицы
@@ -57,7 +56,7 @@ namespace Renlelia
         return;
       ExplicForm form = new ExplicForm();
       form.SetObjects(objects);
-      if (DialogResult.OK == form.ShowDialog(AplicationServices.McContext.MainWindow()))// форма выбора параметров
+      if (DialogResult.OK == form.ShowDialog(Pelvira.AplicationServices.McContext.MainWindow()))// форма выбора параметров
       {
         McTable table = form.GetTable(); // получение таблицы
         if (table != null)
@@ -74,7 +73,7 @@ namespace Renlelia
         return;
       ExplicFloors form = new ExplicFloors();
       form.SetObjects(objects);
-      if (DialogResult.OK == form.ShowDialog(AplicationServices.McContext.MainWindow()))// форма выбора параметров
+      if (DialogResult.OK == form.ShowDialog(Pelvira.AplicationServices.McContext.MainWindow()))// форма выбора параметров
       {
         McTable table = form.GetTable(); // получение таблицы
         if (table != null)

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 using Pelvira;
 using Pelvira.AplicationServices;
-using Multicad.CustomEntities;
+using Pelvira.Architecture.Controls;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.DatabaseServices.StandardObjects;
@@ -558,7 +558,7 @@ namespace Renlelia
             {
                 GarnitureInfo currentGarniture = m_objectsSource.Current as GarnitureInfo;
 
-                (dataGridView1.CurrentCell as DataGridViewMultilineComboBox.DataGridViewMultilineComboBoxCell).ListDataSource = ObjectInfo.CommonGarnitureSource.GetList(currentGarniture.ElementType, currentGarniture.TypeCalculateBy);
+                (dataGridView1.CurrentCell as Renlelia.GUI.Controls.DataGridViewMultilineComboBox.DataGridViewMultilineComboBoxCell).ListDataSource = ObjectInfo.CommonGarnitureSource.GetList(currentGarniture.ElementType, currentGarniture.TypeCalculateBy);
             }
 
             //не очень красиво, но нет другого способа
@@ -746,7 +746,9 @@ namespace Renlelia
                 McEntity entity = (m_objectInfoList[0].source as McObject).Cast<McEntity>();
                 if (entity != null)
                 {
-                    entity.OnEvent(McEntity.Events.SaveStandarts, null);
+                    // The room's own event for saved standards is in no file: the custom event
+                    // of entities stands for it.
+                    entity.OnEvent(McEntity.Events.Custom, null);
                 }
             }
         }

@@ -4,6 +4,7 @@ using Pelvira.DataServices;
 using System.Collections.Generic;
 using Pelvira.Geometry;
 using Pelvira.Architecture;
+using Pelvira.Architecture.Controls;
 using System.ComponentModel;
 using Renlelia.Properties;
 

@@ -6,13 +6,10 @@ using Pelvira.Runtime;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Pelvira.Symbols.SymbolDefinitions;
-using Multicad.Attributes;
 using Pelvira.Architecture;
 
 using Pelvira.AplicationServices;
 
-using Renlelia.Data;
 using Pelvira.Text.Embedding;
 using System.Windows.Forms;
 

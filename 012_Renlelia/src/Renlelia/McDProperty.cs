@@ -109,7 +109,7 @@ namespace Renlelia
         public override StandardValueTypeEnum GetStandardValueType()
         {
             // Only breakType is shown as a fixed list; gapBetweenLine is typed in freely.
-            if (m_SystemName == "breakType") return StandardValueTypeEnum.Values;
+            if (m_SystemName == "breakType") return StandardValueTypeEnum.Exclusive;
             return StandardValueTypeEnum.None;
         }
 
@@ -138,7 +138,7 @@ namespace Renlelia
 
         public override MeasureCategory UnitCategory
         {
-            get { return MeasureCategory.NonPhysicallMeasure; }
+            get { return MeasureCategory.Undefined; }
         }
 
         public override object GetValue()

@@ -6,7 +6,7 @@ namespace Renlelia {
 
 		private System.Windows.Forms.SplitContainer splitContainer_Main;
 		private System.Windows.Forms.SplitContainer splitContainer_PropAndOther;
-		private Renlelia.GUI.Controls.McsPropertyGrid.Base.McsPropertyGrid propertyGrid_FilterMain;
+		private Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid propertyGrid_FilterMain;
 		private System.Windows.Forms.ToolStripButton toolStripButton_MainFielter;
 		private System.Windows.Forms.ToolStripButton toolStripButton_Pic;
 		private System.Windows.Forms.ToolStripButton toolStripButton_Desc;
@@ -42,7 +42,7 @@ namespace Renlelia {
 			this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
 			this.weightParamCtrl = new Renlelia.McsDbFilterCtr.WeightParamCtrl();
 			this.splitContainer_PropAndOther = new System.Windows.Forms.SplitContainer();
-			this.propertyGrid_FilterMain = new Renlelia.GUI.Controls.McsPropertyGrid.Base.McsPropertyGrid();
+			this.propertyGrid_FilterMain = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
 			this.splitContainer_DescImg = new System.Windows.Forms.SplitContainer();
 			this.pictureBox_Preview = new System.Windows.Forms.PictureBox();
 			this.webBrowser_Desc = new System.Windows.Forms.WebBrowser();

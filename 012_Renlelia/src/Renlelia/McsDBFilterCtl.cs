@@ -95,7 +95,7 @@ namespace Renlelia {
 			this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
 			this.weightParamCtrl = new WeightParamCtrl();
 			this.splitContainer_PropAndOther = new System.Windows.Forms.SplitContainer();
-			this.propertyGrid_FilterMain = new Renlelia.GUI.Controls.McsPropertyGrid.Base.McsPropertyGrid();
+			this.propertyGrid_FilterMain = new Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid();
 			this.splitContainer_DescImg = new System.Windows.Forms.SplitContainer();
 			this.pictureBox_Preview = new System.Windows.Forms.PictureBox();
 			this.webBrowser_Desc = new System.Windows.Forms.WebBrowser();

@@ -6,7 +6,6 @@ namespace Renlelia {
 	using Pelvira.AplicationServices;
 	using Pelvira.ComponentModel;
 	using Pelvira.DataServices;
-	using Multicad.Endpoints;
 	using Pelvira.Projects;
 	using System;
 	using System.ComponentModel;

@@ -15,6 +15,7 @@ using Pelvira.Text.RTF;
 using Pelvira.Symbols;
 using Renlelia.GUI.Controls;
 using Pelvira.Architecture;
+using Pelvira.Architecture.Controls;
 using RTFNode = Pelvira.Text.RTF.Node;
 
 namespace Renlelia
@@ -129,7 +130,7 @@ namespace Renlelia
             // Only "WIdTable" has an effect: it places the built table. The return value is always
             // null.
             if (name == "WIdTable" && generalTable != null) {
-                generalTable.PlaceObject(McEntity.PlaceFlags.introspection);
+                generalTable.PlaceObject(McEntity.PlaceFlags.Normal);
             }
             return null;
         }
@@ -1908,7 +1909,7 @@ namespace Renlelia
                 {
                     int rowIndex = generalTable.Rows.Count - 1;
 
-                    generalTable[rowIndex, beginCol].VertFits = VerticalFitsEnum.Middle;
+                    generalTable[rowIndex, beginCol].VerticalTextAlign = Pelvira.Geometry.VertTextAlign.Center;
 
                     switch (byNumbers) {
                         case ChoiceByNumbers.none_number:

@@ -9,12 +9,14 @@ using System.Xml;
 using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
+using Pelvira.Architecture.Controls;
 using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Renlelia.GUI.Controls;
 using Renlelia.GUI.Controls.McsPropertyGrid.Base;
+using Pelvira.Controls.McsPropertyGrid.Base;
 using Renlelia.Properties;
 
 namespace Renlelia
@@ -515,6 +517,30 @@ namespace Renlelia
             return markers;
         }
 
+        /// <summary>
+        /// The annotation that a marker element of the data service holds, put into the active
+        /// drawing (the caller places or erases it); null when the element holds no annotation,
+        /// and then nothing is left in the drawing.
+        /// </summary>
+        private static McAnnotation ConvertElementToAnnotation(Element element)
+        {
+            McObject obj = element == null ? null : ObjectContainerManager.GetObject(element);
+            if (obj == null)
+            {
+                return null;
+            }
+            McAnnotation annotation = obj.Cast<McAnnotation>();
+            if (annotation == null)
+            {
+                McDbEntity entity = obj.Cast<McDbEntity>();
+                if (entity != null)
+                {
+                    entity.Erase();
+                }
+            }
+            return annotation;
+        }
+
         private void AddAndLayoutMarkers(McRoom room, IList<McRoomDrawType> standardMarkerTypes, IList<McAnnotation> customMarkerAnnotations, IList<long> customMarkerUids)
         {
             if (room == null)
@@ -927,7 +953,8 @@ namespace Renlelia
             splitContainer1_Panel2_SizeChanged_1(this, null);
             propertyGrid1.Focus();
             propertyGrid1.SetSelectedRow("number");
-            RichTextBox numberBox = propertyGrid1.GetSelectedRow().Control as RichTextBox;
+            McsVirtualControlsGridRow numberRow = propertyGrid1.GetSelectedRow();
+            RichTextBox numberBox = numberRow == null ? null : numberRow.GetControl() as RichTextBox;
             if (numberBox != null)
             {
                 numberBox.SelectAll();

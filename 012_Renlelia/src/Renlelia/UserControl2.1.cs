@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
-using static Renlelia.McsDbFilterCtr;
+using Renlelia.McsDbFilterCtr;
 namespace Renlelia
 {
     internal class ItemInfo
@@ -195,12 +195,59 @@ namespace Renlelia
         public static extern int GetSystemMetrics(int nIndex);
 
         //EnableWindow
-        [DllImport("user32.dll")]
-        public static extern bool EnableWindow(IntPtr hwnd, bool bEnable);
+        [DllImport("user32.dll", EntryPoint = "EnableWindow")]
+        private static extern bool _EnableWindow(IntPtr hwnd, bool bEnable);
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool EnableWindowCaller(IntPtr hwnd, bool bEnable)
+        {
+            return _EnableWindow(hwnd, bEnable);
+        }
+        /// <summary>
+        /// As the DWM calls above: where user32 is missing (a host without Windows), the window
+        /// is left as it is (false).
+        /// </summary>
+        public static bool EnableWindow(IntPtr hwnd, bool bEnable)
+        {
+            try
+            {
+                return EnableWindowCaller(hwnd, bEnable);
+            }
+            catch (DllNotFoundException)
+            {
+                return false;
+            }
+            catch (EntryPointNotFoundException)
+            {
+                return false;
+            }
+        }
 
         //SetFocus
-        [DllImport("user32.dll")]
-        public static extern IntPtr SetFocus(IntPtr hWnd);
+        [DllImport("user32.dll", EntryPoint = "SetFocus")]
+        private static extern IntPtr _SetFocus(IntPtr hWnd);
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static IntPtr SetFocusCaller(IntPtr hWnd)
+        {
+            return _SetFocus(hWnd);
+        }
+        /// <summary>Where user32 is missing, the focus moves through WinForms (IntPtr.Zero: no previous window known).</summary>
+        public static IntPtr SetFocus(IntPtr hWnd)
+        {
+            try
+            {
+                return SetFocusCaller(hWnd);
+            }
+            catch (DllNotFoundException)
+            {
+            }
+            catch (EntryPointNotFoundException)
+            {
+            }
+            Control control = Control.FromHandle(hWnd);
+            if (control != null)
+                control.Focus();
+            return IntPtr.Zero;
+        }
 
         [DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Auto, EntryPoint = "SetCapture")]
         internal static extern IntPtr SetCapture(IntPtr hWnd);

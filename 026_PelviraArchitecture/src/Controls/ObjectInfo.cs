@@ -6,6 +6,7 @@ using System.Linq;
 using System.Xml;
 using System.IO;
 using Pelvira.AplicationServices;
+using Renlelia;
 
 namespace Pelvira.Architecture.Controls
 {
@@ -381,8 +382,8 @@ namespace Pelvira.Architecture.Controls
                     garniture = CommonGarnitureSource.GetList(name, typeCalculateBy).FirstOrDefault();
                 }
 
-                if (garniture.IsEmpty())
-                    garniture = Properties.Resources.NotSpecified;
+                if (string.IsNullOrEmpty(garniture))
+                    garniture = Renlelia.Properties.Resources.NotSpecified;
 
                 return garniture;
             }

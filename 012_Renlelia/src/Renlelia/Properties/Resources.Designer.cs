@@ -684,6 +684,48 @@ namespace Renlelia.Properties {
             }
         }
         
+        public static string ExplicRooms_Area {
+            get {
+                return ResourceManager.GetString("ExplicRooms_Area", resourceCulture);
+            }
+        }
+        
+        public static string ExplicRooms_Cancel {
+            get {
+                return ResourceManager.GetString("ExplicRooms_Cancel", resourceCulture);
+            }
+        }
+        
+        public static string ExplicRooms_Name {
+            get {
+                return ResourceManager.GetString("ExplicRooms_Name", resourceCulture);
+            }
+        }
+        
+        public static string ExplicRooms_Number {
+            get {
+                return ResourceManager.GetString("ExplicRooms_Number", resourceCulture);
+            }
+        }
+        
+        public static string ExplicRooms_Ok {
+            get {
+                return ResourceManager.GetString("ExplicRooms_Ok", resourceCulture);
+            }
+        }
+        
+        public static string ExplicRooms_Title {
+            get {
+                return ResourceManager.GetString("ExplicRooms_Title", resourceCulture);
+            }
+        }
+        
+        public static string NotSpecified {
+            get {
+                return ResourceManager.GetString("NotSpecified", resourceCulture);
+            }
+        }
+        
         public static string NumbersOfRooms {
             get {
                 return ResourceManager.GetString("NumbersOfRooms", resourceCulture);

@@ -347,7 +347,7 @@ namespace Renlelia.TechnologyReports
             // The table layout is loaded from the template database by dbTableId and placed in
             // model space; its ID becomes the current table.
             table.LoadFromBase(this.dbTableId);
-            table.PlaceObject(McEntity.PlaceFlags.PlaceModel); /// Вставка в Model Base
+            table.PlaceObject(McEntity.PlaceFlags.Normal); /// Вставка в Model Base
             this.EquipmentTableId = table.ID;
 
             return table;

@@ -92,14 +92,15 @@ namespace Pelvira.AplicationServices
     /// A data folder or file of the host, under the Data folder beside the host program: a
     /// DATA_FILE_name_ext kind names the file name.ext, any other kind a folder of its own name
     /// (the user's data folder is made when missing, as the host made it for each user); the
-    /// temporary data are in the system's folder of temporary files, and DATA_REG_PATH is the
-    /// host's key in the user's registry.
+    /// temporary data are in the system's folder of temporary files, and DATA_REG_PATH (with
+    /// defFixedData and HadRegPath, the keys of the host's settings that 012 keeps) is the host's
+    /// key in the user's registry.
     /// </summary>
     public static string GetDataPath(DataPathType type)
     {
       if (type == DataPathType.TEMPORARY)
         return Path.GetTempPath();
-      if (type == DataPathType.DATA_REG_PATH)
+      if (type == DataPathType.DATA_REG_PATH || type == DataPathType.defFixedData || type == DataPathType.HadRegPath)
         return @"Software\Pelvira";
       string root = Path.Combine(Path.GetDirectoryName(typeof(McContext).Assembly.Location), "Data");
       string name = type.ToString();

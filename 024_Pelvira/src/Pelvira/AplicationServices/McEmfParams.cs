@@ -7,7 +7,7 @@ namespace Pelvira.AplicationServices
     /// <summary>
     /// Класс McEmfParams предназначен для доступа к параметрам команды "Вывод текста EMF" (для вывода условных обозначений элементов)
     /// </summary>
-    public class McEmfParams : IDisposable
+    public partial class McEmfParams : IDisposable
     {
         internal unsafe mcsEmfParams* m_pUmObj;
         internal unsafe mcsEmfParams* op_Implicit(mcsEmfParams* a)

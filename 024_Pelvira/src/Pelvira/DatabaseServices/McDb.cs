@@ -525,7 +525,7 @@ namespace Pelvira.DatabaseServices
     /// Класс, описывающий связь для поиска в базе данных.
     /// Связь не подразумевает возможность связанного объекта непосредственно получить объект, с которым связан.
     /// </summary>
-    public class McReferenceItem : McObject
+    public partial class McReferenceItem : McObject
     {
         [NonSerialized]
         internal unsafe IMcReferenceItem* m_pClass;

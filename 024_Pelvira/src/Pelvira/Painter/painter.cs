@@ -6,6 +6,8 @@ namespace Pelvira.Painter
 	/// </summary>
 	public enum DrawingModes
 	{
+		/// <summary>A depth-buffered 3D scene (the previews of the room forms ask for it).</summary>
+		ZBuffer = 8,
 		for3d = 6,
 		D3D = 4,
 		OpenGL = 2,
@@ -21,6 +23,8 @@ namespace Pelvira.Painter
 	/// </summary>
 	public enum OverlayTypes
 	{
+		/// <summary>A 3D scene of its own in the control (the previews of the room forms ask for it).</summary>
+		Scene3D = 4,
 		Exclusive = 3,
 		OverDCBuffered = 2,
 		OverDCNonBuf = 1,

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
+using Pelvira;
 
 namespace Renlelia.GUI.Controls
 {

@@ -969,6 +969,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 		}
 
 		private bool IsPropertyMustBeUsed(PropertyDescriptor property, int nestedLevel) {
+			if (IsPropertyInvisible(property, nestedLevel)) {
+				return false;
+			}
 			// Design-time-only properties are never shown, even when IgnoreBrowsableAttribute is
 			// set.
 			if (property.DesignTimeOnly == false) {
