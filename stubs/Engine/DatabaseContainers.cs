@@ -47,7 +47,16 @@ internal partial class Module1
 			McDbEntity copy = template.DbEntity.Clone(true) as McDbEntity;
 			return copy == null ? null : copy.Entity;
 		}
-		McEntity entity = Activator.CreateInstance(type, true) as McEntity;
+		return CopyEngineObject(template);
+	}
+
+	/// <summary>
+	/// A copy of a standard entity (one that the engine keeps as properties, not a custom
+	/// object that serializes itself): a new one of its class with its properties.
+	/// </summary>
+	internal static unsafe McEntity CopyEngineObject(McEntity template)
+	{
+		McEntity entity = Activator.CreateInstance(template.GetType(), true) as McEntity;
 		Pelvira.Engine.EngineObject source = Pelvira.Engine.EngineObject.FromNative(template.GetIntPtr());
 		Pelvira.Engine.EngineObject target = entity == null ? null : Pelvira.Engine.EngineObject.FromNative(entity.GetIntPtr());
 		if (source == null || target == null)

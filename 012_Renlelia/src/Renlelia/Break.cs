@@ -6,7 +6,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Mc3D;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
-using Multicad.Plot;
+
 
 using Renlelia;
 

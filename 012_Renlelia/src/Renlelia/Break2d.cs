@@ -8,20 +8,50 @@ using Pelvira.Mc3D;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Renlelia.Properties;
-using Pelvira.CustomObjectBase.Jigs;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Constants;
 using System.Drawing;
 using Pelvira.Services;
-using MapiBaseTypes;
-using static Multicad.Mc3D.Service;
+using static Pelvira.Mc3D.Service;
 
 namespace Renlelia
 {
 	[CustomEntity("{B1667CD2-2245-44F2-A9F5-A861417A0285}", "2dBreak", "Renlelia.Properties.Resources.resources/Break2d")]
-	public class Break2d : McCustomBase, IMcStreamSerializable, IMcDynamicProperties, Multicad.Mc3D.IDrawingViewBreak
+	public class Break2d : McCustomBase, IMcStreamSerializable, IMcDynamicProperties, Pelvira.Mc3D.IDrawingViewBreak
 	{
+		/// <summary>
+		/// The results that the break returns, by the names it gives them: the core's results
+		/// have no kinds of their own for a stream that cannot be read, which are failures.
+		/// </summary>
+		private static class hresults
+		{
+			internal const hresult s_OK = hresult.s_Ok;
+			internal const hresult s_False = hresult.s_False;
+			internal const hresult e_Fail = hresult.e_Fail;
+			internal const hresult e_InvalidArg = hresult.e_InvalidArg;
+			internal const hresult e_FileBadFormat = hresult.e_Fail;
+			internal const hresult e_FileUnknownVersion = hresult.e_Fail;
+			internal const hresult e_FileReadFailed = hresult.e_Fail;
+		}
+
+		/// <summary>The points where the curves of two geometries cross (the core's IntersectBy fills a list passed by reference).</summary>
+		private static bool IntersectBy(EntityGeometry geometry, EntityGeometry other, out List<Point3d> points)
+		{
+			points = null;
+			bool crossed = geometry.IntersectBy(other, ref points, Tol3d);
+			if (points == null)
+				points = new List<Point3d>();
+			return crossed;
+		}
+
+		/// <summary>Sets every element of an array to one value (Array.Fill, which net48 lacks).</summary>
+		private static void Fill<T>(T[] array, T value)
+		{
+			for (int i = 0; i < array.Length; i++)
+				array[i] = value;
+		}
+
 		public enum BreakTypes
 		{
 			/// <summary>Тип разрыва - прямой.</summary>
@@ -221,7 +251,7 @@ namespace Renlelia
 			// with line 0 gives the perpendicular distance between the two lines.
 			Plane3d plane3D = new Plane3d(m_cuttingPoints[2], vect.GetPerpendicularVector(), Vector3d.ZAxis);
 			Point3d pnt = new Point3d();
-			if (ln0.IntersectWith(plane3D, ref pnt, Tol3d))
+			if (plane3D.IntersectWith(ln0, out pnt, Tol3d))
 				dist = pnt.DistanceTo(m_cuttingPoints[2]);
 			return dist;
 		}
@@ -256,7 +286,7 @@ namespace Renlelia
 			Point3d interPnt = (m_cuttingPoints[3] + m_cuttingPoints[2].GetAsVector()) * 0.5;
 
 			Point3d pntIntersectWithBreakLine = new Point3d();
-			_ = new Line3d(interPnt, m_vectSkew).IntersectWith(lnForIntersect, ref pntIntersectWithBreakLine, Tol3d);
+			_ = new Line3d(interPnt, m_vectSkew).IntersectWith(lnForIntersect, out pntIntersectWithBreakLine, Tol3d);
 			//Рассчитываем матрицу сдвига
 			Vector3d vectMove = (pntIntersectWithBreakLine - interPnt) / 2;
 			matrixShift = Matrix3d.Displacement(vectMove);
@@ -301,7 +331,7 @@ namespace Renlelia
 		{
 			// Reactor calls do not mark the view modified, so view and break do not keep
 			// re-triggering each other.
-			if(!CallIsFromReactor) TargetDrawingView?.TryModify(2);
+			if(!CallIsFromReactor) TargetDrawingView?.TryModify();
 			base.TryModify(changesMask);
 			if (m_originalViewGeometry != null)
 				//Очищаем закэшированную геометрию, т.к. до обновления объекта, нам нужна геометрия после состоявшихся разрывов
@@ -312,10 +342,10 @@ namespace Renlelia
 			TryModify(changesMask, false);
 		}
 
-		public override void OnPersistentReactorEx(McDbObject entFrom, McEntity.ReactorsType RectionType)
+		public override void OnPersistentReactor(McDbObject entFrom, bool erased)
 		{
 			//Удаляем линии разрыва, если удален вид
-			if (entFrom.ID == m_drawingViewId && RectionType == McEntity.ReactorsType.Erased)
+			if (entFrom.ID == m_drawingViewId && erased)
 				this.DbEntity.Erase();
 		}
 
@@ -328,10 +358,10 @@ namespace Renlelia
 			// CreateCurvedBreak then replaces a slot only when its break line exists, so a slot
 			// that is not replaced stays empty (AsCurve() is null) and other code reads it as "no
 			// line on this side".
-			Array.Fill(m_geomCurves, new EntityGeometry());
+			Fill(m_geomCurves, new EntityGeometry());
 			//Если объект первый раз вставлен в чертеж, то зануляем, чтобы точки в Jig-е перемещались корректно
 			if (!ID.IsNull) 
-				Array.Fill(m_pointsBreakCurves, Point3d.Unknown);
+				Fill(m_pointsBreakCurves, Point3d.Unknown);
 			if (m_cuttingPoints == null || m_cuttingPoints.All(pnt => pnt.IsUnknown))
 				return hresults.e_Fail;
 			m_originalViewGeometry = TargetDrawingView?.GetViewGeometry(false, 0);
@@ -345,7 +375,7 @@ namespace Renlelia
 
 			//Точки для создания линий разрыва
 			Point3d[] pointsForCurves = new Point3d[4];
-			Array.Fill(pointsForCurves, Point3d.Unknown);
+			Fill(pointsForCurves, Point3d.Unknown);
 			
 			if (isNotTangerent)
 			{
@@ -353,7 +383,7 @@ namespace Renlelia
 				Array.Copy(cuttingPointsForIntersect, m_cuttingPoints, m_cuttingPoints.Length);  
 				Point3d[] pntsFirstBreakLine = FindPointsForBreakLines(m_cuttingPoints[0], m_cuttingPoints[1], null);
 				Point3d[] pntsSecondBreakLine = FindPointsForBreakLines(m_cuttingPoints[3], m_cuttingPoints[2], null);
-				pointsForCurves = pntsFirstBreakLine.Concat(pntsSecondBreakLine.Reverse()).ToArray();
+				pointsForCurves = pntsFirstBreakLine.Concat(Enumerable.Reverse(pntsSecondBreakLine)).ToArray();
 			}
 
 			bool breakLinesNotIntersectView = true;
@@ -384,7 +414,7 @@ namespace Renlelia
 					return hresults.e_Fail;
 				}
 			}
-			Color clr = Multicad.Constants.Colors.ByLineType;
+			Color clr = McDbEntity.ByLineType;
 			for (int i = 0; i < m_geomCurves.Length; i++)
 			{
 				m_geomCurves[i].Color = clr;
@@ -419,7 +449,7 @@ namespace Renlelia
 			TargetDrawingView?.Detach2dBreak(ID);
 		}
 
-		public override List<McObjectId> GetDependsOn(bool AutoReplaceSubentIdByParentId, bool RigidGeomDependsOnly)
+		public override List<McObjectId> GetDependsOn(bool AutoReplaceSubentIdByParentId)
 		{
 			List<McObjectId> mcObjectIds = new List<McObjectId>();
 			if (!m_drawingViewId.IsNull)
@@ -456,7 +486,7 @@ namespace Renlelia
 						Matrix3d viewTfm = GetViewTfm();
 						Plane3d plnView = TargetDrawingView?.ViewPlane;
 						Point3d[] cuttingPoints = new Point3d[4];
-						Array.Fill(cuttingPoints, Point3d.Unknown);
+						Fill(cuttingPoints, Point3d.Unknown);
 
 						InputJig jig = new InputJig();
 						jig.ExcludeObject(DbEntity.ID);
@@ -631,7 +661,7 @@ namespace Renlelia
 			for (int i = 0; i < m_cuttingPoints.Length; i += 2)
 			{
 				Line3d ln = new Line3d(m_cuttingPoints[i], m_cuttingPoints[i] - m_cuttingPoints[i + 1]);
-				if (polyline3D.IntersectWith(ln, ref intersectPnts, Tol3d))
+				if (polyline3D.IntersectWith(ln, out intersectPnts, Tol3d))
 					viewIntersected = true;
 			}
 				
@@ -733,7 +763,7 @@ namespace Renlelia
 			FromTheLeftSide = false;
 			List<Point3d> intersectPnts;
 			//Если есть пересечения геометрии с линией разрыва, то интересность выполнена
-			if (geomForCheck.IntersectBy(breakLine, out intersectPnts, Tol3d))
+			if (IntersectBy(geomForCheck, breakLine, out intersectPnts))
 				return true;
 			//Если пересечений нет, то считаем, насколько рядом геометрия и линия разрыва друг с друга
 			
@@ -857,7 +887,7 @@ namespace Renlelia
 			{
 				foreach (EntityGeometry item in m_originalViewGeometry)
 				{
-					if (item.GeometryType != GeometryType.Hatch)
+					if (item.GeometryType != EntityGeomType.kHatch)
 					{
 						bndBlocks.Add(item.BndBlock);
 					}
@@ -913,7 +943,7 @@ namespace Renlelia
 			List<Point3d> intersectPnts = null;
 			for (int i = 0; i < linesToCheckIntersectWithView.Count; i++)
 			{
-				intersectionEists[i] = polyline3D.IntersectWith(linesToCheckIntersectWithView[i], ref intersectPnts, Tol3d);
+				intersectionEists[i] = polyline3D.IntersectWith(linesToCheckIntersectWithView[i], out intersectPnts, Tol3d);
 				// Ends are taken only when the contour is crossed exactly twice. Any other count
 				// leaves the input points as they are.
 				if (intersectionEists[i] && intersectPnts.Count == 2)
@@ -937,8 +967,8 @@ namespace Renlelia
 					int geomIndex = ptsAxisLines.Length - 2 - i * 2;
 					Line3d vectPerpLine = new Line3d(ptsAxisLines[geomIndex], vectPerp);
 					Line3d vectPerpLineSec = new Line3d(ptsAxisLines[geomIndex + 1], vectPerp);
-					vectPerpLine.IntersectWith(linesToCheckIntersectWithView[i], ref ptsAxisLines[i * 2], Tol3d);
-					vectPerpLineSec.IntersectWith(linesToCheckIntersectWithView[i], ref ptsAxisLines[i * 2 + 1], Tol3d);
+					vectPerpLine.IntersectWith(linesToCheckIntersectWithView[i], out ptsAxisLines[i * 2], Tol3d);
+					vectPerpLineSec.IntersectWith(linesToCheckIntersectWithView[i], out ptsAxisLines[i * 2 + 1], Tol3d);
 				}
 			}
 
@@ -983,7 +1013,7 @@ namespace Renlelia
 				return null;
 			//Формируем массив для дальнейшей рабоыт с точками
 			Point3d[] ptForCuttingCurve = new Point3d[2];
-			Array.Fill(ptForCuttingCurve, Point3d.Unknown);
+			Fill(ptForCuttingCurve, Point3d.Unknown);
 
 			//Смотрим, попадают ли точки ввода разрыва внутрь вида
 			Vector3d vect = m_cuttingPoints[0] - m_cuttingPoints[1];
@@ -995,10 +1025,10 @@ namespace Renlelia
 				for (int i = 0; i < m_originalViewGeometry.Count; i++)
 				{
 					//Исключаем из рассчета разрыва вида из-за невозможности пересечения с ним самого себя
-					if (m_originalViewGeometry[i].GeometryType == GeometryType.Hatch || m_originalViewGeometry[i].AsCurve() == null)
+					if (m_originalViewGeometry[i].GeometryType == EntityGeomType.kHatch || m_originalViewGeometry[i].AsCurve() == null)
 						continue;
 					//Пересекли с ВИДОВЫМ геометрию построенного разрыва
-					if (m_originalViewGeometry[i].IntersectBy(geometry, out List<Point3d> intersects, Tol3d))
+					if (IntersectBy(m_originalViewGeometry[i], geometry, out List<Point3d> intersects))
 						interPoints.AddRange(intersects);
 				}
 			}
@@ -1012,7 +1042,7 @@ namespace Renlelia
 				for (int i = 0; i < m_originalViewGeometry.Count; i++)
 				{
 					//Исключаем из рассчета разрыва вида из-за невозможности пересечения с ним самого себя
-					if (m_originalViewGeometry[i].GeometryType == GeometryType.Hatch || m_originalViewGeometry[i].AsCurve() == null)
+					if (m_originalViewGeometry[i].GeometryType == EntityGeomType.kHatch || m_originalViewGeometry[i].AsCurve() == null)
 						continue;
 					//Пересекли с ВЫДЕЛЕННЫМ геометрию видового экрана
 					if (plnToIntersect.Mcs_intersectWithCurve(m_originalViewGeometry[i].AsCurve(), ref intersects, Tol3d))
@@ -1242,7 +1272,7 @@ namespace Renlelia
 				Point3d pointForTranslationPoly = new Point3d();
 				// The second wave is slid along the skew direction until its end lies on the
 				// opposite cutting line.
-				_ = lnVectEndPoly.IntersectWith(vectPlrLine, ref pointForTranslationPoly, Tol3d);
+				_ = lnVectEndPoly.IntersectWith(vectPlrLine, out pointForTranslationPoly, Tol3d);
 				vectorLenCross = pointForTranslationPoly - polyFinal.EndPoint;
 				polyFinal.TranslateBy(vectorLenCross);
 
@@ -1259,7 +1289,7 @@ namespace Renlelia
 					while (Util.FGE(maxLength, polyLength, Tol3d.EqualPoint))
 					{
 						//Находим пересечения с видом
-						polyFinal.IntersectWith(boundContour, ref intersectPnts, Tol3d);
+						polyFinal.IntersectWith(boundContour, out intersectPnts, Tol3d);
 						if (intersectPnts.Count >= 2)
 							break;
 						//Добавляем к линии разрыва по части линии с каждого конца
@@ -1296,7 +1326,7 @@ namespace Renlelia
 							vector.TranslateBy(vectCheckPerp);
 							// Exactly one hit is needed per shifted perpendicular; otherwise the
 							// trimming is abandoned.
-							if (!polyFinal.IntersectWith(vector, ref intPnts, Tol3d) || intPnts.Count != 1)
+							if (!polyFinal.IntersectWith(vector, out intPnts, Tol3d) || intPnts.Count != 1)
 								return;
 							intersectPntsArray[i] = intPnts[0];
 							vectCheckPerp = -vectCheckPerp;
@@ -1323,7 +1353,7 @@ namespace Renlelia
 								break;
 							}
 							double param = geomLine[i].ParamOf(intersectPntsArray[count], Tolerance.Global);
-							geomLine[i].GetSplitCurves(param, ref geomLine[i], ref geomLine[i + 1]);
+							geomLine[i].GetSplitCurves(param, out geomLine[i], out geomLine[i + 1]);
 							count++;
 						}
 						else
@@ -1374,7 +1404,7 @@ namespace Renlelia
 				int otherIndex = cutPntCopy.Length - 1 - i;
 				LineSeg3d lineSeg = new LineSeg3d(cutPntCopy[i], cutPntCopy[otherIndex]);
 				double deviationLine = McParamManager.GetDoubleParam(8004);
-				while (poly3d.IntersectWith(lineSeg, ref inresecPnts, Tol3d))
+				while (poly3d.IntersectWith(lineSeg, out inresecPnts, Tol3d))
 				{
 					// Steps outward one unit at a time until the segment clears the view contour,
 					// so the cutter reaches past the geometry.
@@ -1492,7 +1522,7 @@ namespace Renlelia
 				for (int i = 0; i < geomViewCopy.Count; i++)
 				{
 					EntityGeometry geom_i = geomViewCopy[i];
-					if (geom_i.GeometryType == GeometryType.Hatch)
+					if (geom_i.GeometryType == EntityGeomType.kHatch)
 					{
 						List<Polyline3d> contours = geom_i.HatchGeom.Contours;
 						// Multi-contour hatches are split into one hatch per contour, each of
@@ -1522,11 +1552,11 @@ namespace Renlelia
 				{
 					// The sign of the distance from the centre plane decides which side a piece is
 					// on. That side gets the shift; the other side gets its inverse.
-					double cos_geom_around = lnBreak.SignedDistanceTo(geomViewCopy[i].GetClosestPointTo(deltaCenterDistPnts[j]));
+					double cos_geom_around = lnBreak.SignedDistanceTo(geomViewCopy[i].GetClosestPointTo(deltaCenterDistPnts[j], Tol3d));
 					//Делаем матрицу обратной, если точка лежит за пределами плоскости
 					Matrix3d deleteMatrix = inverseMatrix;
 
-					if (geomViewCopy[i].GeometryType == GeometryType.Hatch)
+					if (geomViewCopy[i].GeometryType == EntityGeomType.kHatch)
 					{
 						List<Polyline3d> contours = geomViewCopy[i].HatchGeom.Contours;
 						if (contours.Count > 0)
@@ -1536,7 +1566,7 @@ namespace Renlelia
 					if (!Util.FGE(cos_geom_around, 0, Tol3d.EqualPoint))
 						deleteMatrix = deleteMatrix.Inverse();
 
-					if (geomViewCopy[i].GeometryType == GeometryType.Hatch)
+					if (geomViewCopy[i].GeometryType == EntityGeomType.kHatch)
 					{
 						List<Polyline3d> contours = geomViewCopy[i].HatchGeom.Contours;
 						if (contours.Count > 0)
@@ -1589,7 +1619,7 @@ namespace Renlelia
 				{
 					if (shiftedGeom[j].AsCurve() == null) //Если нет призвука геометриии - пропускаем действия в данной итерации
 						continue;
-					Plane3d pln = new Plane3d(shiftedGeom[j].GetClosestPointTo(pt_dcs), vect, Vector3d.ZAxis);
+					Plane3d pln = new Plane3d(shiftedGeom[j].GetClosestPointTo(pt_dcs, Tol3d), vect, Vector3d.ZAxis);
 					double cos_geom_around = pln.SignedDistanceTo(pt_dcs);
 					if (Util.FGE(cos_geom_around, 0, Tol3d.EqualPoint))
 						curPntInAbove = true;
@@ -1613,7 +1643,7 @@ namespace Renlelia
 			vectDir = new Vector3d();
 			//В массиве: 0,1 - стрелки, 2,3 - сдвиг линий, 4 - скос, 5,6 - перелом ЛР
 			pntPosition = new Point3d[7];
-			Array.Fill(pntPosition, Point3d.Unknown);
+			Fill(pntPosition, Point3d.Unknown);
 			if (TargetDrawingView == null || m_geomCurves.All(geom => geom.AsCurve() == null))
 				return false;
 
@@ -1641,7 +1671,7 @@ namespace Renlelia
 				pntPosition[i + 5] = geom.MidPoint;
 				//Вычисляем точки пересечения с ЛР
 				Line3d ln = new Line3d((geom.StartPoint + geom.EndPoint.GetAsVector()) * 0.5, vectPerp);
-				if (!geomArr[i].IntersectBy(ln, out List<Point3d> interPoints, Tol3d))
+				if (!IntersectBy(geomArr[i], ln, out List<Point3d> interPoints))
 					return false;
 				pntPosition[i] = interPoints.First() - vectPerp.Normal * pixelSize * 20;
 				//Если один из крепежей не доступен, то верхний крепеж двигаем к линии разрыва
@@ -1679,14 +1709,14 @@ namespace Renlelia
 
 			//Грипы левой стрелки ЛР
 			McSmartGrip<Break2d> gripLeft = new McSmartGrip<Break2d>(gripPnts[0]);
-			gripLeft.Appearance = McBaseGrip.GripAppearance.Square | McBaseGrip.GripAppearance.Horizontal;
+			gripLeft.Appearance = McBaseGrip.GripAppearance.Square;
 			gripLeft.Direction = -vectDir;
 			gripLeft.Normal = plnView.Normal;
 			gripLeft.MoveGrip = MoveLeftGripArrow;
 			info.AppendGrip(gripLeft);
 			//Грипы правой стрелки ЛР
 			McSmartGrip<Break2d> gripRight = new McSmartGrip<Break2d>(gripPnts[1]);
-			gripRight.Appearance = McBaseGrip.GripAppearance.Square | McBaseGrip.GripAppearance.Horizontal;
+			gripRight.Appearance = McBaseGrip.GripAppearance.Square;
 			gripRight.Direction = vectDir;
 			gripRight.Normal = plnView.Normal;
 			gripRight.MoveGrip = MoveRightGripArrow;
@@ -1809,7 +1839,7 @@ namespace Renlelia
 
 			Line3d vectLine = new Line3d(centerFirstBreakLine + offset, vectPerp);
 			//Если создано пересечение перпендикуляра с линией разрыва вида, то проверяем эту косую границу для понимания стрелки на грипе
-			if (geom.IntersectBy(vectLine, out List<Point3d> intPoint, Tol3d))
+			if (IntersectBy(geom, vectLine, out List<Point3d> intPoint))
 			{
 				double distToLeftPointBreakLine = m_pointsBreakCurves[indexCurve * 2].DistanceTo(intPoint[0]);
 				double distToRightPointBreakLine = m_pointsBreakCurves[indexCurve * 2 + 1].DistanceTo(intPoint[0]);
@@ -1882,13 +1912,13 @@ namespace Renlelia
 			if (mj != 1)
 				return hresults.e_FileUnknownVersion;
 
-			if (!S.GetEnumerable(ref m_breakType))
+			if (!S.GetEnumerable(out m_breakType))
 				return hresults.e_FileReadFailed;
 
-			if (!S.GetDouble(ref m_gapBetweenLines))
+			if (!S.GetDouble(out m_gapBetweenLines))
 				return hresults.e_FileReadFailed;
 
-			if (!S.GetDouble(ref m_percentMidPntForLinearType))
+			if (!S.GetDouble(out m_percentMidPntForLinearType))
 				return hresults.e_FileReadFailed;
 			if (!S.GetVector(ref m_vectMidPntForLinearType))
 				return hresults.e_FileReadFailed;

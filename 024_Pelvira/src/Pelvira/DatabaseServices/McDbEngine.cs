@@ -263,7 +263,11 @@ namespace Pelvira.DatabaseServices
       return McObjectManager.Erase(ID);
     }
 
-    /// <summary>A copy of the object (of its managed object, deep when asked), not in any document.</summary>
+    /// <summary>
+    /// A copy of the object (of its managed object, deep when asked), not in any document: a
+    /// custom object copies itself through its serialization, a standard one (which has no
+    /// class of its own to make from its class id) is copied with its properties.
+    /// </summary>
     public virtual object Clone(bool deep)
     {
       DrawingObject native = Native;
@@ -272,6 +276,11 @@ namespace Pelvira.DatabaseServices
         return null;
       byte[] data = ((McDbEntity)this).SerializeToBytes(deep);
       McDbEntity copy = McDbEntity.DeserializeNewFromBytes(data);
+      if (copy == null)
+      {
+        McEntity standard = Module1.CopyEngineObject(entity);
+        copy = standard == null ? null : standard.DbEntity;
+      }
       return copy;
     }
 

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Pelvira;
+using Pelvira.Architecture;
+using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Symbols.Tables;
+using Xunit;
+
+namespace Renlelia.Tests
+{
+	/// <summary>The room commands, the break of views and the catalogue filter, run by name in the host.</summary>
+	[Collection("host")]
+	public class RoomTests
+	{
+		public RoomTests()
+		{
+			Host.Start();
+		}
+
+		/// <summary>A closed contour of the drawing: a rectangle of the given size at the origin.</summary>
+		private static McObjectId Contour(double width, double height)
+		{
+			Polyline3d outline = new Polyline3d(new[] { Point3d.Origin, new Point3d(width, 0, 0), new Point3d(width, height, 0), new Point3d(0, height, 0) });
+			outline.SetClosed(true);
+			DbPolyline contour = outline;
+			Assert.True(contour.DbEntity.AddToCurrentDocument());
+			return contour.ID;
+		}
+
+		/// <summary>A room of the drawing, made from a contour by convertToRooms.</summary>
+		private static McRoom Room(string number, string name)
+		{
+			McObjectId contour = Contour(4000, 2500);
+			Host.Run("convertToRooms", Host.Handle(contour) + "\n");
+			McRoom room = Database.Active.Objects.Select(o => o.Managed).OfType<McRoom>().Last();
+			room.Number = number;
+			room.Description = name;
+			return room;
+		}
+
+		[Fact]
+		public void TheFourteenCommandsOfRenleliaAreRegistered()
+		{
+			string[] commands = { "tablerooms", "explrooms", "explfloors", "convertToRooms", "EquipmentList", "expbuildspec", "setexpbuildspec", "NMTABLE", "TEXTEDIT", "showProperties", "2dbreak", "markob", "loadjs", "showtechFilter" };
+			Assert.All(commands, name => Assert.Null(Record.Exception(() => NativeHost.GetFlags(name))));
+		}
+
+		[Fact]
+		public void ConvertToRoomsReplacesAClosedContourByARoomOfItsArea()
+		{
+			McObjectId contour = Contour(4000, 2500);
+			string printed = Host.Run("convertToRooms", Host.Handle(contour) + "\n");
+			Assert.DoesNotContain("Exception", printed);
+			McRoom room = Database.Active.Objects.Select(o => o.Managed).OfType<McRoom>().Single();
+			Assert.Equal(4000 * 2500, room.Area, 6);
+			Assert.Null(contour.GetObject());
+		}
+
+		[Fact]
+		public void ExplroomsListsTheChosenRoomsAndPlacesTheirTable()
+		{
+			McRoom room = Room("101", "Office");
+			int rows = 0;
+			string printed = Host.Run("explrooms", Host.Handle(room.ID) + "\n5,5\n", form =>
+			{
+				Assert.IsType<ExplicForm>(form);
+				DataGridView grid = form.Controls.OfType<DataGridView>().Single();
+				rows = grid.Rows.Count;
+				Assert.Equal("101", grid.Rows[0].Cells[0].Value);
+				Assert.Equal("Office", grid.Rows[0].Cells[1].Value);
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.DoesNotContain("Exception", printed);
+			Assert.Equal(1, rows);
+			McTable table = Database.Active.Objects.Select(o => o.Managed).OfType<McTable>().Single();
+			Assert.Equal(2, table.Rows.Count);
+			Assert.Equal("101", table[1, 0].Value);
+			Assert.Equal("10.00", table[1, 2].Value.Replace(',', '.'));
+			Assert.Equal(new Point3d(5, 5, 0), table.Origin);
+		}
+
+		[Fact]
+		public void TableroomsAndExplfloorsOpenTheirFormsOnTheChosenRooms()
+		{
+			McRoom room = Room("102", "Hall");
+			List<Form> opened = new List<Form>();
+			string printed = Host.Run("tablerooms", Host.Handle(room.ID) + "\n", opened.Add);
+			printed += Host.Run("explfloors", Host.Handle(room.ID) + "\n", opened.Add);
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			Assert.IsType<RegisterForm>(opened[0]);
+			Assert.IsType<ExplicFloors>(opened[1]);
+		}
+
+		[Fact]
+		public void TableroomsWithNothingChosenOpensNoForm()
+		{
+			List<Form> opened = new List<Form>();
+			Host.Run("tablerooms", "\n", opened.Add);
+			Assert.Empty(opened);
+		}
+
+		[Fact]
+		public void TwoDBreakOnALineOfTheDrawingIsRefusedAsNoView()
+		{
+			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(100, 0, 0));
+			line.DbEntity.AddToCurrentDocument();
+			string printed = Host.Run("2dbreak", Host.Handle(line.ID) + "\n");
+			Assert.Contains("Select views", printed);
+			Assert.DoesNotContain("Exception", printed);
+			// the break that was put in to be placed is taken out again: the line alone is left
+			Assert.Equal(new[] { line.ID.ToString() }, Database.Active.Objects.Where(o => !o.Erased).Select(o => new McObjectId(o.Id).ToString()).ToArray());
+		}
+
+		[Fact]
+		public void EquipmentListFillsTheTemplateTableWithTheDrawingsPositionMarkers()
+		{
+			// the template of the list in the data service: a heading row and the "$row" row of 9 columns
+			McTable template = new McTable();
+			template.Columns.AddRange(0, 9);
+			template.Rows.AddRange(0, 2);
+			template[0, 0].Value = "Pos.";
+			template[1, 0].Value = "$row";
+			DataElement stored = DataService.CreateElement(DataService.Root, "Equipment", 0);
+			stored.Id = 5524759105234443126L;
+			stored.Object = template;
+			foreach (string[] position in new[] { new[] { "1", "Pump", "2" }, new[] { "2", "Tank", "1" }, new[] { "1", "Pump", "3" } })
+			{
+				Pelvira.Symbols.McUMarker marker = new Pelvira.Symbols.McUMarker();
+				Assert.True(marker.DbEntity.AddToCurrentDocument());
+				marker.DbEntity.ObjectProperties["Name"] = "ТХ_Позиция";
+				marker.DbEntity.ObjectProperties["sPosition"] = position[0];
+				marker.DbEntity.ObjectProperties["sName"] = position[1];
+				marker.DbEntity.ObjectProperties["sQuantity"] = position[2];
+				marker.DbEntity.ObjectProperties["sCategory"] = "Equipment";
+			}
+
+			string printed = Host.Run("EquipmentList", "0,0\n");
+
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McTable table = Database.Active.Objects.Select(o => o.Managed).OfType<McTable>().Single();
+			// the template rows, the category's heading, then the two positions (the pumps summed)
+			Assert.Equal(5, table.Rows.Count);
+			Assert.Equal("%%uEquipment", table[2, 1].Value);
+			Assert.Equal("1", table[3, 0].Value);
+			Assert.Equal("5", table[3, 6].Value);
+			Assert.Equal("2", table[4, 0].Value);
+			Assert.StartsWith("Tank", table[4, 1].Value);
+		}
+
+		[Fact]
+		public void MarkobMarksTheObjectsPickedInTheDrawingWithTheMarkerChosen()
+		{
+			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0));
+			line.DbEntity.AddToCurrentDocument();
+			Pelvira.Symbols.McNotePosition template = new Pelvira.Symbols.McNotePosition { FirstLine = "P7" };
+			template.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
+			Pelvira.DataServices.Element element = new Pelvira.DataServices.Connection().GetRoot("Markers", true).CreateElement("P7", Pelvira.DataServices.DbDataTypes.Markers);
+			DataService.FindElement(element.ID).Object = template;
+
+			// the dialog stays open after the command (it is modeless): it is driven as the user would
+			Host.Run("markob", "");
+			Form dialog = Application.OpenForms.OfType<McsObjectsMarking.McsMarkingDialog>().Single();
+			try
+			{
+				NativeHost.Input = new System.IO.StringReader(Host.Handle(line.ID) + "\n");
+				Host.Find<Button>(dialog, "buttonSelectFromDrawing").PerformClick();
+				TreeView tree = Host.Find<TreeView>(dialog, "treeViewMarkingType");
+				tree.SelectedNode = tree.Nodes[0].Nodes[0];
+				Host.Find<RadioButton>(dialog, "radioButtonDefault").Checked = true;
+				Host.Find<Button>(dialog, "buttonOk").PerformClick();
+			}
+			finally
+			{
+				dialog.Close();
+			}
+
+			// the marker placed by the line, its leader starting on it (the data service's template,
+			// at the origin, is put in the drawing when it is read, as ObjectContainerManager.GetObject does)
+			Pelvira.Symbols.McNotePosition marker = Database.Active.Objects.Select(o => o.Managed).OfType<Pelvira.Symbols.McNotePosition>()
+				.Single(m => m.Origin != Point3d.Origin);
+			Point3d start = marker.Leader.Childs[0].Start;
+			Assert.Equal(0, start.Y, 6);
+			Assert.InRange(start.X, 0, 20);
+			Assert.Equal("P7", marker.FirstLine);
+		}
+
+		[Fact]
+		public void ShowtechFilterMakesTheCatalogueFilterControl()
+		{
+			string printed = Host.Run("showtechFilter", "");
+			Assert.Equal(string.Empty, printed.Trim());
+		}
+	}
+}
