@@ -66,6 +66,12 @@ namespace Pelvira.Wpf {
 
 		virtual protected WindowPersistedParameters PersistedParameters { get { return WindowPersistedParameters.None; } }
 
+		/// <summary>Raised when the window closes, after its placement is saved: more values to save with it.</summary>
+		public event EventHandler<RegistryStorageOperationEventArgs> SaveToRegistryStorage;
+
+		/// <summary>Raised when the window is initialised, after its placement is loaded: more values to load.</summary>
+		public event EventHandler<RegistryStorageOperationEventArgs> LoadFromRegistryStorage;
+
 		virtual protected wmHostKeepFocus HostKeepFocusMessage { get { return wmHostKeepFocus.Ignore; } }
 
 		public Nullable<Boolean> ShowDialog(IntPtr hWndOwner) {
@@ -82,6 +88,7 @@ namespace Pelvira.Wpf {
 			// Size and position are saved after the base handlers run, including when a handler
 			// cancelled the close.
 			WindowExtensions.SaveParameters(this, PersistedParameters);
+			SaveToRegistryStorage?.Invoke(this, new RegistryStorageOperationEventArgs(WindowExtensions.GetStorage(this)));
 		}
 
 		protected override void OnInitialized(EventArgs e) {
@@ -93,6 +100,7 @@ namespace Pelvira.Wpf {
 			// Saved values are applied during initialization, before the window is first shown.
 			// Derived classes choose which values through PersistedParameters.
 			WindowExtensions.LoadParameters(this, PersistedParameters);
+			LoadFromRegistryStorage?.Invoke(this, new RegistryStorageOperationEventArgs(WindowExtensions.GetStorage(this)));
 		}
 
 		protected override void OnSourceInitialized(EventArgs e) {

@@ -36,6 +36,27 @@ namespace Pelvira.Wpf.ViewModels
             get { return _selectedItems; }
         }
 
+        /// <summary>Shows the child items of every item of the tree.</summary>
+        public void ExpandAll()
+        {
+            SetExpanded(_items, true);
+        }
+
+        /// <summary>Hides the child items of every item of the tree.</summary>
+        public void CollapseAll()
+        {
+            SetExpanded(_items, false);
+        }
+
+        private static void SetExpanded(IItemsCollection items, bool isExpanded)
+        {
+            foreach (ITreeItemViewModel item in items.OfType<ITreeItemViewModel>())
+            {
+                item.IsExpanded = isExpanded;
+                SetExpanded(item.Items, isExpanded);
+            }
+        }
+
         private void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.OldItems != null)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Pelvira;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
+using Pelvira.Wpf.Converters;
 using Res = McKM.Resources;
 using McKM.ProjectManager.ViewModels;
 

@@ -1,6 +1,7 @@
 using Pelvira;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
+using Pelvira.Wpf.Converters;
 using McKM.ProjectManager.ViewModels;
 using McKM.UI;
 using Res = McKM.Resources;

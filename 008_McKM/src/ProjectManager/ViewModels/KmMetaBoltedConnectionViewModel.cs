@@ -27,7 +27,7 @@ namespace McKM.ProjectManager.ViewModels
 
         private static List<ICommandItem> m_ContextMenuCommands;
 
-        public KmMetaBoltedConnectionViewModel(KmMetaBoltedConnection metaBoltedConnection, KmNodeViewModel parentVM, TreeViewAssist.ITreeViewMultiselectionViewModel treeViewMultiselectionVM) :
+        public KmMetaBoltedConnectionViewModel(KmMetaBoltedConnection metaBoltedConnection, KmNodeViewModel parentVM, Pelvira.Wpf.AttachedProperties.TreeViewAssist.ITreeViewMultiselectionViewModel treeViewMultiselectionVM) :
             base(metaBoltedConnection.PrjNode, parentVM, treeViewMultiselectionVM)
         {
             // The image is fixed for this node type. It is set before synchronizing, and the

@@ -1,6 +1,7 @@
 
 using Pelvira;
 using Pelvira.Runtime;
+using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 
@@ -199,7 +200,7 @@ namespace McKM.UI.Joint3DEditor
             new TextRange(doc.ContentStart, doc.ContentEnd).Text = str;
         }
 
-        [AttachedPropertyBrowsableFor(typeof(RichTextBox))]
+        [AttachedPropertyBrowsableForType(typeof(RichTextBox))]
         public static string GetText(RichTextBox rtb)
         {
             if (rtb == null)
