@@ -1,9 +1,3 @@
-<<<<<<< HEAD
-namespace Pelvira.Wpf.ViewModels
-{
-    /// <summary>An item of a tree view model: its child items and whether they are shown.</summary>
-    public abstract class TreeItemViewModelBase : ItemViewModelBase, IItemsSourceViewModel
-=======
 using System.Collections.Specialized;
 
 namespace Pelvira.Wpf.ViewModels
@@ -13,13 +7,10 @@ namespace Pelvira.Wpf.ViewModels
     /// the child items has this item as its Parent until it is removed.
     /// </summary>
     public abstract class TreeItemViewModelBase : ItemViewModelBase, ITreeItemViewModel
->>>>>>> p008c
     {
         private readonly ItemsCollection _items = new ItemsCollection();
         private bool _isExpanded;
 
-<<<<<<< HEAD
-=======
         protected TreeItemViewModelBase()
         {
             CanHaveItems = true;
@@ -32,7 +23,6 @@ namespace Pelvira.Wpf.ViewModels
         /// <summary>Whether the item takes child items (a leaf such as a cutting does not).</summary>
         public bool CanHaveItems { get; protected set; }
 
->>>>>>> p008c
         public IItemsCollection Items
         {
             get { return _items; }
@@ -54,8 +44,6 @@ namespace Pelvira.Wpf.ViewModels
                 NotifyPropertyChanged("IsExpanded");
             }
         }
-<<<<<<< HEAD
-=======
 
         private void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -68,6 +56,5 @@ namespace Pelvira.Wpf.ViewModels
                     if (item is TreeItemViewModelBase child)
                         child.Parent = this;
         }
->>>>>>> p008c
     }
 }
