@@ -42,7 +42,7 @@ namespace McKM
             // Triangle and plus appearances keep their own rotation; other shapes subtract the
             // in-plane angle of the transformed X axis so they still line up after the assembly
             // rotates.
-            if (srcGrip.Appearance != McBaseGrip.GripAppearance.LeftTriangle && srcGrip.Appearance != McBaseGrip.GripAppearance.RightTriangle && srcGrip.Appearance != McBaseGrip.GripAppearance.SquarePlus)
+            if (srcGrip.Appearance != McBaseGrip.GripAppearance.SpinTriangle && srcGrip.Appearance != McBaseGrip.GripAppearance.Triangle && srcGrip.Appearance != McBaseGrip.GripAppearance.Plus)
             {
                 angle = Vector3d.XAxis.GetAngleTo(dir, Vector3d.ZAxis);
             }
@@ -60,12 +60,12 @@ namespace McKM
                 grip = new AsmOccGripAssist(pos, srcGrip.Appearance, rot, srcGrip.ToolTip, srcGrip.Color);
                 grip.OnCommand = grip.ButtonGripHandler;
             }
-            else if (srcGrip.Type == McBaseGrip.GripType.Mouse)
+            else if (srcGrip.Type == McBaseGrip.GripType.Interactive)
             {
                 grip = new AsmOccGripAssist(pos, srcGrip.Appearance, rot, srcGrip.ToolTip, srcGrip.Color);
                 grip.MouseMove = grip.MouseMoveGripHandler;
             }
-            else if (srcGrip.Type == McBaseGrip.GripType.Menu)
+            else if (srcGrip.Type == McBaseGrip.GripType.PopupMenu)
             {
                 grip = new AsmOccGripAssist(pos, srcGrip.Appearance, rot, srcGrip.ToolTip, srcGrip.Color);
                 grip.GetContextMenu = grip.GetContextMenuGripHandler;

@@ -21,7 +21,7 @@ namespace McKM
 
         ICollection m_SValuesList = null;
         ExAttributesProperties m_exAttr;
-        StandardValueTypeEnum m_ValType = StandardValueTypeEnum.Standard;
+        StandardValueTypeEnum m_ValType = StandardValueTypeEnum.Exclusive;
 
         int m_iBrowsable = 0;
         int m_iRO = 0;
@@ -94,15 +94,15 @@ namespace McKM
         /// </summary>
         public override StandardValueTypeEnum GetStandardValueType()
         {
-            if (m_ValType != StandardValueTypeEnum.Standard)
+            if (m_ValType != StandardValueTypeEnum.Exclusive)
                 return m_ValType;
 
             if (m_SValuesList != null)
             {
-                return StandardValueTypeEnum.List;
+                return StandardValueTypeEnum.Exclusive;
             }
 
-            return StandardValueTypeEnum.Standard;
+            return StandardValueTypeEnum.Exclusive;
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace McKM
         }
 
         public override string Name { get { return m_SystemName; } }
-        public override MeasureCategory UnitCategory { get { return MeasureCategory.Text; } } // строка 
+        public override MeasureCategory UnitCategory { get { return MeasureCategory.Undefined; } } // строка 
         public override Pelvira.Units.Name UnitName { get { return 0; } }
         public override string Description { get { return string.Empty; } }
         public override string DisplayName { get { return m_DisplayName; } }

@@ -846,7 +846,7 @@ namespace McKM
 		private ExAttributesProperties m_exAttr;
 		private int m_iBrowsable = 0;
 		private int m_iRO = 0;
-		private StandardValueTypeEnum m_ValType = StandardValueTypeEnum.StandardValuesNone;
+		private StandardValueTypeEnum m_ValType = StandardValueTypeEnum.None;
 
 		public MakeAsmProperty(MakeAsmNames owner, string CategoryName, string SystemName, string DisplayName, object Value)
 		{
@@ -917,7 +917,7 @@ namespace McKM
 
 		public override StandardValueTypeEnum GetStandardValueType()
 		{
-			return StandardValueTypeEnum.StandardValuesNone;
+			return StandardValueTypeEnum.None;
 		}
 
 		public override string Name { get { return m_SystemName; } }

@@ -70,7 +70,7 @@ namespace McKM
 
         public static bool IsMutiObjectSection(KmObject.KmCompositeSectionType typeSection)
         {
-            if(KmObject.KmCompositeSectionType.kSectionFarmRakeAssy <= typeSection && typeSection <= KmObject.KmCompositeSectionType.kSectionCornHarvesterAssy) 
+            if(KmObject.KmCompositeSectionType.k2SolidClosedChannels <= typeSection && typeSection <= KmObject.KmCompositeSectionType.k2CrossEqualAngles) 
             {
                 return true;
             }
@@ -90,7 +90,7 @@ namespace McKM
         {
             get 
             {
-                return Pelvira.AplicationServices.McContext.GetDataPath(Pelvira.AplicationServices.McContext.DataPathType.Multicad);
+                return Pelvira.AplicationServices.McContext.GetDataPath(Pelvira.AplicationServices.McContext.DataPathType.DATA_FILE_KmCSections_xml);
             }
         }
         #endregion
@@ -100,19 +100,19 @@ namespace McKM
         {
             switch (viewType)
             {
-                case Pelvira.Objects.McParametricObject.ViewType.FRONT:
+                case Pelvira.Objects.McParametricObject.ViewType.Front:
                     return "FRONT";
-                case Pelvira.Objects.McParametricObject.ViewType.BACK:
+                case Pelvira.Objects.McParametricObject.ViewType.Back:
                     return "BACK";
 
-                case Pelvira.Objects.McParametricObject.ViewType.TOP:
+                case Pelvira.Objects.McParametricObject.ViewType.Top:
                     return "TOP";
-                case Pelvira.Objects.McParametricObject.ViewType.BOTTOM:
+                case Pelvira.Objects.McParametricObject.ViewType.Bottom:
                     return "BOTTOM";
 
-                case Pelvira.Objects.McParametricObject.ViewType.LEFT:
+                case Pelvira.Objects.McParametricObject.ViewType.Left:
                     return "LEFT";
-                case Pelvira.Objects.McParametricObject.ViewType.RIGHT:
+                case Pelvira.Objects.McParametricObject.ViewType.Right:
                     return "RIGHT";
             }
 
@@ -126,22 +126,22 @@ namespace McKM
             switch (sViewTypeName)
             {
                 case "FRONT":
-                    return Pelvira.Objects.McParametricObject.ViewType.FRONT;
+                    return Pelvira.Objects.McParametricObject.ViewType.Front;
                 case "BACK":
-                    return Pelvira.Objects.McParametricObject.ViewType.BACK;
+                    return Pelvira.Objects.McParametricObject.ViewType.Back;
 
                 case "TOP":
-                    return Pelvira.Objects.McParametricObject.ViewType.TOP;
+                    return Pelvira.Objects.McParametricObject.ViewType.Top;
                 case "BOTTOM":
-                    return Pelvira.Objects.McParametricObject.ViewType.BOTTOM;
+                    return Pelvira.Objects.McParametricObject.ViewType.Bottom;
 
                 case "LEFT":
-                    return Pelvira.Objects.McParametricObject.ViewType.LEFT;
+                    return Pelvira.Objects.McParametricObject.ViewType.Left;
                 case "RIGHT":
-                    return Pelvira.Objects.McParametricObject.ViewType.RIGHT;
+                    return Pelvira.Objects.McParametricObject.ViewType.Right;
             }
 
-            return Pelvira.Objects.McParametricObject.ViewType.FRONT;
+            return Pelvira.Objects.McParametricObject.ViewType.Front;
         }
         #endregion
 
@@ -428,7 +428,7 @@ namespace McKM
 
                                     XmlNode xNode = xSettingsNode.SelectSingleNode(SEKeys.ViewType);
                                     partSettings.m_viewType = GetParametricViewType(xNode.InnerText);
-                                    if ((Pelvira.Objects.McParametricObject.ViewType.FRONT == svViewType) && (partSettings.m_viewType != svViewType) && (part.m_StdPart.ViewInXY != partSettings.m_viewType))
+                                    if ((Pelvira.Objects.McParametricObject.ViewType.Front == svViewType) && (partSettings.m_viewType != svViewType) && (part.m_StdPart.ViewInXY != partSettings.m_viewType))
                                     {
                                         part.m_StdPart.ViewInXY = partSettings.m_viewType;
                                         if (KmObject.KmCompositeSectionType.kUndefMax == typeSection)

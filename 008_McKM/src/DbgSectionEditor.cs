@@ -65,7 +65,7 @@ namespace McKM
 
             m_painter = new McPainter();
             // The background is set only when the painter initialised on the label.
-            if (m_painter.Init(labelPainter, OverlayTypes.FLAT, DrawingModes.PARALLEL))
+            if (m_painter.Init(labelPainter, OverlayTypes.Auto, DrawingModes.Auto))
             {
                 m_painter.SetBkColor(Color.Silver);
             }

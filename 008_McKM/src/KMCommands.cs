@@ -139,7 +139,7 @@ namespace McKM
             // Property matching is wrapped in the initial-edit flag, which the object presumably
             // checks while its properties change.
             instKmObj.m__bInInitialEdit = true;
-            instKmObj.DbEntity.MatchProperties(m_cmd_ins_LastKmObj.DbEntity, (MatchPropEnum.kMatchColor | MatchPropEnum.kMatchLayer | MatchPropEnum.kMatchLineType | MatchPropEnum.kMatchLineTypeScale | MatchPropEnum.kMatchLinewight | MatchPropEnum.kMatchAssgnMat));
+            instKmObj.DbEntity.MatchProperties(m_cmd_ins_LastKmObj.DbEntity, (MatchPropEnum.Color | MatchPropEnum.Layer | MatchPropEnum.LineType | MatchPropEnum.LineTypeScale | MatchPropEnum.Lineweight | MatchPropEnum.Values));
             instKmObj.m__bInInitialEdit = false;
             // И плюс к тому загнать свойства предыдущего объекта из m_cmd_ins_LastKmObj
             instKmObj.IsLengthSet = m_cmd_ins_bIsLengthSet;
@@ -372,7 +372,7 @@ namespace McKM
           sampleView.Redraw(true);
 
           // The SE isometric view becomes the parent of the views placed after it.
-          if (sampleView.ViewDir == ViewDirection.Iso_SEU)
+          if (sampleView.ViewDir == ViewDirection.IsoBottomRight)
           {
             parentView = sampleView;
           }
@@ -693,7 +693,7 @@ namespace McKM
         using (McUndoPoint undoPoint = new McUndoPoint())
         {
           undoPoint.Start();
-          var flags = McEntity.PlaceFlags.kNone;
+          var flags = McEntity.PlaceFlags.Normal;
           KmBoltedConnectionInstance boltedConnectionInstance = null;
 
 
@@ -736,7 +736,7 @@ namespace McKM
                       prevBoltedConnectionInstance.MarkNoteID = McObjectId.Null;
                       // The kMultipleInsertion flag marks copies. Only the first placement reads
                       // the cycle and multiple modes.
-                      flags = McEntity.PlaceFlags.kMultipleInsertion;
+                      flags = McEntity.PlaceFlags.Normal;
                       tempUndo.Stop();
                       isBoltedConnectionInstanceCreated = true;
                     }
@@ -775,7 +775,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.kMultipleInsertion)
+          if (flags != McEntity.PlaceFlags.Normal)
           {
             bool isCycleInsertion = boltedConnectionInstance.IsCycleInsertion;
             isMultipleInsertion = boltedConnectionInstance.IsMultipleInsertion;
@@ -822,7 +822,7 @@ namespace McKM
           KmJointInstance theJoint = KmProject.GetCurrent().CreateJoint(jointAssist.ActiveGroup, jointAssist.OriginObjIds,
                          jointAssist.BasePoint_dcs, jointAssist.BoundSize, jointAssist.Scale, null, null);
           if (theJoint != null)
-            hr = theJoint.PlaceObject(McEntity.PlaceFlags.kNone);
+            hr = theJoint.PlaceObject(McEntity.PlaceFlags.Normal);
         }
         catch (System.Exception)
         {
@@ -867,7 +867,7 @@ namespace McKM
             undoPoint.Start();
 
             KmPlateInstance where = null;
-            var flags = McEntity.PlaceFlags.kNone;
+            var flags = McEntity.PlaceFlags.Normal;
 
             // Copies are made the same way as bolted connections. Here any failure throws, which
             // rolls back the current plate and ends the command.
@@ -897,7 +897,7 @@ namespace McKM
                     KmGenericObjects.BindKmObject(metaPlate, portion, false);
                     where.SetIncludeInSpecification(prevPlateInstance.IncludeInSpecification);
                     where.MarkNoteID = McObjectId.Null;
-                    flags |= McEntity.PlaceFlags.kMultipleInsertion;
+                    flags |= McEntity.PlaceFlags.Normal;
                     bSuccess = true;
                   }
                 }
@@ -919,7 +919,7 @@ namespace McKM
             KmViewInstance where_ = where.HostViewInst; // Получим другое - начальной вставки не всегда хозяин!
             if (where_ != null) { where_.Redraw(true); }
 
-            if (((int)flags & (int)McEntity.PlaceFlags.kMultipleInsertion) == 0)
+            if (((int)flags & (int)McEntity.PlaceFlags.Normal) == 0)
             {//если первоначальная вставка
               bool isCycleInsertion = where.IsCycleInsertion;
               isMultipleInsertion = where.IsMultipleInsertion;
@@ -1267,7 +1267,7 @@ namespace McKM
           InputResult inputFace;
           EntityGeometry entGeom;
           iOption = Km3dUtil.SelectGeometry(inputJigFace, Resources.Strings.SpecifyPlanarFace_Prompt,
-            null, EntityGeomType.Plane, Input3dOptions.None, out entGeom, out inputFace);
+            null, EntityGeomType.kPlaneSegment, Input3dOptions.None, out entGeom, out inputFace);
           // A value of 0 or more is an option keyword and restarts the loop in that mode. -1 is an
           // accepted face, and anything else ends input without a plane.
           if (iOption >= 0)
@@ -1554,7 +1554,7 @@ namespace McKM
       // without changes.
       if (selectedObjectsInput.GetObjectOfType<KmJoint3dInstance>() == null)
       {
-        if (new KmJoint3dInstance().PlaceObject(McEntity.PlaceFlags.kMultipleInsertion).IsFailure())
+        if (new KmJoint3dInstance().PlaceObject(McEntity.PlaceFlags.Normal).IsFailure())
         {
           undoPoint.Undo();
           return;
@@ -1647,7 +1647,7 @@ namespace McKM
       if (selidsTwoSolidsIdsIC.Count == 2)
       {
         tmpWeld.WeldData = tmpWeldData;
-        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.kNone) == hresult.e_Fail)
+        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.Normal) == hresult.e_Fail)
         {
           tmpWeld.DbEntity.Erase();
           return;
@@ -1684,7 +1684,7 @@ namespace McKM
           if (eachPair.Value.mWelds.Count != 0)
           {
             weldEntitiesList.Last().WeldData = new WeldData(eachPair.Value.mWelds, 1.0);
-            if (weldEntitiesList.Last().PlaceObject(McEntity.PlaceFlags.kNone) ==
+            if (weldEntitiesList.Last().PlaceObject(McEntity.PlaceFlags.Normal) ==
                 hresult.e_Fail)
               tmpWeld.DbEntity.Erase();
           }
@@ -1919,7 +1919,7 @@ namespace McKM
         {
           undoPoint.Start();
 
-          McEntity.PlaceFlags flags = McEntity.PlaceFlags.kNone;
+          McEntity.PlaceFlags flags = McEntity.PlaceFlags.Normal;
           KmFenceInst fenceInstance = null;
           Matrix3d tfmToWorld = Matrix3d.Identity;
 
@@ -1960,7 +1960,7 @@ namespace McKM
                       KmGenericObjects.BindKmObject(metaFence, portion, false);
                       fenceInstance.SetIncludeInSpecification(prevFenceInstance.IncludeInSpecification);
                       prevFenceInstance.MarkNoteID = McObjectId.Null;
-                      flags = McEntity.PlaceFlags.kMultipleInsertion;
+                      flags = McEntity.PlaceFlags.Normal;
                       tempUndo.Stop();
                       isFenceCreated = true;
                     }
@@ -1992,7 +1992,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.kMultipleInsertion)
+          if (flags != McEntity.PlaceFlags.Normal)
           {
             bool isCycleInsertion = fenceInstance.IsCycleInsertion;
             isMultipleInsertion = fenceInstance.IsMultipleInsertion;
@@ -2031,7 +2031,7 @@ namespace McKM
         {
           undoPoint.Start();
 
-          McEntity.PlaceFlags flags = McEntity.PlaceFlags.kNone;
+          McEntity.PlaceFlags flags = McEntity.PlaceFlags.Normal;
           KmPileInst pileInstance = null;
 
           if (prevPileInstance != null && isMultipleInsertion)
@@ -2065,7 +2065,7 @@ namespace McKM
                       KmGenericObjects.BindKmObject(metaPile, portion, false);
                       pileInstance.SetIncludeInSpecification(prevPileInstance.IncludeInSpecification);
                       pileInstance.MarkNoteID = McObjectId.Null;
-                      flags = McEntity.PlaceFlags.kMultipleInsertion;
+                      flags = McEntity.PlaceFlags.Normal;
                       tempUndo.Stop();
                       isPileCreated = true;
                     }
@@ -2097,7 +2097,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.kMultipleInsertion)
+          if (flags != McEntity.PlaceFlags.Normal)
           {
             bool isCycleInsertion = pileInstance.IsCycleInsertion;
             isMultipleInsertion = pileInstance.IsMultipleInsertion;
@@ -2558,10 +2558,10 @@ namespace McKM
                 _plateInstance = new KmPlateInstance(where_vi.Is3d);
               }
 
-              McEntity.PlaceFlags flags = McEntity.PlaceFlags.kNone;
-              flags |= McEntity.PlaceFlags.kSelect_3D_Solid |
-                       McEntity.PlaceFlags.kNotSubmitSolid |
-                       McEntity.PlaceFlags.kEditor;
+              McEntity.PlaceFlags flags = McEntity.PlaceFlags.Normal;
+              flags |= McEntity.PlaceFlags.Normal |
+                       McEntity.PlaceFlags.Normal |
+                       McEntity.PlaceFlags.Normal;
 
               if (_plateInstance.PlaceObject(flags) != hresult.s_Ok) { throw new OperationCanceledException(); }
 
@@ -2605,10 +2605,10 @@ namespace McKM
               }
               switch (inputArgs.Geometry.GeometryType)
               {
-                case Pelvira.Geometry.EntityGeomType.Plane:
+                case Pelvira.Geometry.EntityGeomType.kPlaneSegment:
                   workingPlane = geometry.Plane;
                   break;
-                case Pelvira.Geometry.EntityGeomType.Cylinder:
+                case Pelvira.Geometry.EntityGeomType.kCylinderSegment:
                   workingPlane = GetWorkingPlane(geometry.CylinderSurf);
                   break;
                 default:
@@ -2670,7 +2670,7 @@ namespace McKM
 
               // Only the first placement reads the cycle or multiple flags from the object. Later
               // copies keep looping with the mode captured then.
-              if (((int)flags & (int)McEntity.PlaceFlags.kMultipleInsertion) == 0)   // если первоначальная вставка
+              if (((int)flags & (int)McEntity.PlaceFlags.Normal) == 0)   // если первоначальная вставка
               {
                 bool isCycleInsertion = _plateInstance.IsCycleInsertion;
                 isMultipleInsertion = _plateInstance.IsMultipleInsertion;
@@ -2776,7 +2776,7 @@ namespace McKM
                 Matrix3d wcsToProfileOcs = _tfmObjectOcsToWcs.Inverse();
                 Point3d ptInputOcs = wcsToProfileOcs * ptInput;
 
-                if (e.Geometry.GeometryType == Pelvira.Geometry.EntityGeomType.Plane)
+                if (e.Geometry.GeometryType == Pelvira.Geometry.EntityGeomType.kPlaneSegment)
                 {
                   KmObjectInstance.KmDrawInstData drawData;
                   profile.MakeInstance2DGeometry(profile.PresentType, McParametricObject.ViewType.Right, profile.SectionType,
@@ -2821,7 +2821,7 @@ namespace McKM
                     overridedPlane = new Plane3d(ptInputOcs, vector, workingPlaneNormal);
                   }
                 }
-                else if (e.Geometry.GeometryType == Pelvira.Geometry.EntityGeomType.Cylinder)
+                else if (e.Geometry.GeometryType == Pelvira.Geometry.EntityGeomType.kCylinderSegment)
                 {
                   if (profile.SectionType == KmObject.KmCompositeSectionType.k1Circular)
                   {
@@ -2884,7 +2884,7 @@ namespace McKM
         InputJig.PropertyInpector.SetSource(_plateInstance);
         InputJig.PropertyInpector.UpdateProperties();
 
-        EntityGeomType geomType = EntityGeomType.Plane | EntityGeomType.Cylinder;
+        EntityGeomType geomType = EntityGeomType.kPlaneSegment | EntityGeomType.kCylinderSegment;
         InputResult input;
         EntityGeometry entGeom;
         var cmdOption = Km3dUtil.SelectGeometry(inputJig, Resources.Strings.SpecifyMountingSurface_Prompt,

@@ -291,7 +291,7 @@ namespace McKM
             // Each face is a vertex count followed by corner indices. The two triangles 0-1-2 and
             // 2-3-0 together cover the square.
             int[] face = { 3, 0, 1, 2, 3, 2, 3, 0 };
-            planeMesh.InitAsShell(cornerPts, cornerNormal, face, Mesh.ShellInternalEdgesHideMethod.Auto);
+            planeMesh.InitAsShell(cornerPts, cornerNormal, face, Mesh.ShellInternalEdgesHideMethod.HideEdgesByNormals);
             EntityGeometry geomPlaneUp = new EntityGeometry(planeMesh);
             geomPlaneUp.Transparency = 0.8;
             return ShowClones(s_TG, geomPlaneUp, Vector3d.Identity, Color.Green);

@@ -659,7 +659,7 @@ namespace McKM
             // Two triangles in the shell list format, count then indices: (0,1,2) and (2,3,0) make
             // up the quad.
             int[] faces = new int[] { 3, 0, 1, 2, 3, 2, 3, 0 };
-            mesh.InitAsShell(vertices, normals, faces, Mesh.ShellInternalEdgesHideMethod.HideAll);
+            mesh.InitAsShell(vertices, normals, faces, Mesh.ShellInternalEdgesHideMethod.HideEdgesByCounting);
             EntityGeometry geom = new EntityGeometry(mesh);
             // The direction plane is drawn 80% transparent so the box edges stay visible through
             // it.
@@ -736,7 +736,7 @@ namespace McKM
         {
             // The source id is stashed before copying so the copy can look up the original in
             // AfterCopy and take over its host view.
-            if (ev == McEntity.Events.BeforeCopy)
+            if (ev == McEntity.Events.Duplicated)
             {
                 m__strID = ID.ToString();
                 return hresult.s_Ok;
@@ -767,7 +767,7 @@ namespace McKM
 
         public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2)
         {
-            if (evEx == McEntity.EventsEx.AfterCopy)
+            if (evEx == McEntity.EventsEx.Transfered)
             {
                 // m__strID still holds the source object's id here, written by BeforeCopy; it is
                 // overwritten with this copy's own id once the view is re-linked.

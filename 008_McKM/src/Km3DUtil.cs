@@ -67,7 +67,7 @@ namespace McKM
                 defValue = "0";
             else
                 if (!UnitUtils.Lin2Str(defaultValue, out defValue,
-                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.Short))
+                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.WithoutSpaces))
                 defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             Line3d axis = vDirection.HasValue ? new Line3d(ptStart, vDirection.Value) : null;
@@ -317,7 +317,7 @@ namespace McKM
                 defValue = "0";
             else
                 if (!UnitUtils.Lin2Str(defaultValue, out defValue, 
-                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.Short))
+                                       Name.Millimeters, Name.Millimeters, LinearMode.Decimal, 2, LinearSuppressZero.SuppTrail, DisplayFormat.WithoutSpaces))
                 defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             InputResult inputResult = input.GetPoint(prompt + " (" + defValue + ")");
@@ -433,7 +433,7 @@ namespace McKM
             if (Util.FEQ(defaultValue, 0.0, KmUtil.dTol))
                 defValue = "0";
             else
-                if (!UnitUtils.Ang2Str(defaultValue, out defValue, 0.0, 0, AngularMode.DecimalDegrees, Name.Degrees, 2, AngularSuppressZero.SuppTrail, DisplayFormat.Short))
+                if (!UnitUtils.Ang2Str(defaultValue, out defValue, 0.0, 0, AngularMode.DecimalDegrees, Name.Degrees, 2, AngularSuppressZero.SuppTrail, DisplayFormat.WithoutSpaces))
                     defValue = Util.ObjectToString(Math.Round(defaultValue, 2));
 
             for(; ; )
@@ -1130,7 +1130,7 @@ namespace McKM
                         }
                         // The result of SelectGeometry becomes the next command. A menu pick of 2
                         // or 3 switches mode, and a negative code ends the loop.
-                        iCommand = SelectGeometry(input, prompt, objectIds, EntityGeomType.ePlanarFace, inputOptions, out EntityGeometry geometry, out inputResult);
+                        iCommand = SelectGeometry(input, prompt, objectIds, EntityGeomType.kPlaneSegment, inputOptions, out EntityGeometry geometry, out inputResult);
                         if (iCommand == InputOK && geometry != null)
                         {
                             plane = geometry.Plane;
@@ -1286,7 +1286,7 @@ namespace McKM
 
                     KmObject.KmCompositeSectionType sectionComposite = obj.SectionType;
                     KmObjectInstance.KmDrawInstData objData;
-                    instData.GeometryList = obj.MakeInstance2DGeometry(obj.PresentType, McParametricObject.ViewType.ViewRewolve, sectionComposite, false, out objData, null, null);
+                    instData.GeometryList = obj.MakeInstance2DGeometry(obj.PresentType, McParametricObject.ViewType.Section, sectionComposite, false, out objData, null, null);
                     if (instData.GeometryList == null || instData.GeometryList.Count == 0)
                         return null;
 

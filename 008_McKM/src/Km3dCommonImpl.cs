@@ -250,7 +250,7 @@ namespace McKM
                 if (ParentCustomBase.DbObject.DocumentID.IsNull)
                     return true;
 
-                if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.Normal)
+                if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None)
                     return true;
 
                 return false;

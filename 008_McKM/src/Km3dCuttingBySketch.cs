@@ -293,7 +293,7 @@ namespace McKM
 				var localToGlobalTfm = Matrix3d.RecalcFromGlobalToLocalCoordinateSystem(center, xAxis, yAxis, zAxis);
 				curveToCut.TransformBy(localToGlobalTfm);
 				zAxis = zAxis.TransformBy(localToGlobalTfm);
-				var trimmedOffset = curveToCut.GetTrimmedOffset(offset, zAxis, GeOffsetCrvExtType.extended, Pelvira.Mc3D.Service.Tol3d);
+				var trimmedOffset = curveToCut.GetTrimmedOffset(offset, zAxis, GeOffsetCrvExtType.Extend, Pelvira.Mc3D.Service.Tol3d);
 				if (trimmedOffset == null
 					|| trimmedOffset.Count == 0)
 				{
@@ -631,12 +631,12 @@ namespace McKM
 		{
 			List<ContourBuildMethod> buildMethods = new List<ContourBuildMethod>()
 			{
-				ContourBuildMethod.ByCurveInside,
-				ContourBuildMethod.ByCurveInsideNatural,
-				ContourBuildMethod.Crossing,
-				ContourBuildMethod.Fence,
-				ContourBuildMethod.Window,
-				ContourBuildMethod.WindowPolyline,
+				ContourBuildMethod.Magnet,
+				ContourBuildMethod.Full,
+				ContourBuildMethod.Magnet,
+				ContourBuildMethod.Polyline,
+				ContourBuildMethod.Rectangle,
+				ContourBuildMethod.Polyline,
 			};
 			List<string> buildModesDescription = new List<string>()
 			{
@@ -649,12 +649,12 @@ namespace McKM
 			};
 
 			var builder = new McContourBuilder();
-			var flag = ContourBuildFlag.BuildExternalContour | ContourBuildFlag.FreePointAddByDeferredClick |
-				ContourBuildFlag.FirstPointAddByClick | ContourBuildFlag.PointAddByClick | ContourBuildFlag.PointAddByEnter |
-				ContourBuildFlag.ProjectingDrowEnable | ContourBuildFlag.SnapPointCheck;
+			var flag = ContourBuildFlag.Default | ContourBuildFlag.Default |
+				ContourBuildFlag.Default | ContourBuildFlag.Default | ContourBuildFlag.Default |
+				ContourBuildFlag.Default | ContourBuildFlag.UsingGrid;
 			builder.InitFlags(flag);
 			builder.SetEnabledBuildModes(buildMethods, buildModesDescription);
-			var result = builder.BuildContour(ContourBuildMethod.Fence);
+			var result = builder.BuildContour(ContourBuildMethod.Polyline);
 			return result?.External;
 
 		}

@@ -444,7 +444,7 @@ namespace McKM {
             var normalForDirProj = Vector3d.ZAxis.TransformBy(tfm);
             #region grip ширины слева
             var grWidth = new McSmartGrip<Km3dViewCube>(2, startPoint, MoveStartEndGrip) {
-                Appearance = McBaseGrip.GripAppearance.RubberStretchDisplay,
+                Appearance = McBaseGrip.GripAppearance.Standard,
                 Direction = normalForDirProj,
                 Normal = normal,
                 Color = gripColor
@@ -454,7 +454,7 @@ namespace McKM {
 
             #region grip ширины справа
             grWidth = new McSmartGrip<Km3dViewCube>(3, endPoint, MoveStartEndGrip) {
-                Appearance = McBaseGrip.GripAppearance.RubberStretchDisplay,
+                Appearance = McBaseGrip.GripAppearance.Standard,
                 Direction = -normalForDirProj,
                 Normal = normal,
                 Color = gripColor
@@ -467,7 +467,7 @@ namespace McKM {
             if (this.m_presentType == ViewCubePresentType.Exact) {
                 #region grip высоты верхний
                 var grHighUp = new McSmartGrip<Km3dViewCube>(0, topPoint, MoveGrip) {
-                    Appearance = McBaseGrip.GripAppearance.RubberStretchDisplay,
+                    Appearance = McBaseGrip.GripAppearance.Standard,
                     Direction = gotFromTop,
                     Normal = normalForDirProj,
                     Color = gripColor
@@ -477,7 +477,7 @@ namespace McKM {
 
                 #region grip высоты нижний
                 var grHighDown = new McSmartGrip<Km3dViewCube>(0, bottomPoint, MoveGrip) {
-                    Appearance = McBaseGrip.GripAppearance.RubberStretchDisplay,
+                    Appearance = McBaseGrip.GripAppearance.Standard,
                     Direction = -gotFromTop,
                     Normal = normalForDirProj,
                     Color = gripColor
@@ -503,7 +503,7 @@ namespace McKM {
                 }
                 #region grip глубины внешний
                 var grDepth = new McSmartGrip<Km3dViewCube>(4, tmp, MoveGrip) {
-                    Appearance = McBaseGrip.GripAppearance.RubberStretchDisplay,
+                    Appearance = McBaseGrip.GripAppearance.Standard,
                     Direction = gotFromRight,
                     Normal = normal,
                     Color = gripColor
@@ -513,7 +513,7 @@ namespace McKM {
 
                 #region grip глубины внутренний
                 grDepth = new McSmartGrip<Km3dViewCube>(4, tmp2, MoveGrip) {
-                    Appearance = McBaseGrip.GripAppearance.RubberStretchDisplay,
+                    Appearance = McBaseGrip.GripAppearance.Standard,
                     Direction = -gotFromRight,
                     Normal = normal,
                     Color = gripColor
@@ -529,8 +529,8 @@ namespace McKM {
             var pointOfFrontView = this.EndPoint_lcs.TransformBy(tfm) + topHigth + (ucsYAxis * (5.0 * info.GripGridStep));
 
             var grSelectFrontView = new McSmartGrip<Km3dViewCube>(5, pointOfFrontView, MoveGrip) {
-                Appearance = McBaseGrip.GripAppearance.PointAndCircleOnLine,
-                Type = McBaseGrip.GripType.ToolTip,
+                Appearance = McBaseGrip.GripAppearance.Circle,
+                Type = McBaseGrip.GripType.Simple,
                 Color = gripColor,
                 Direction = gotFromRight,
                 Normal = normal,
@@ -799,7 +799,7 @@ namespace McKM {
                 3, 2,
                 3, 0
              };
-            mesh.InitAsShell(listPoints, listNormalDir, indexPoints, Mesh.ShellInternalEdgesHideMethod.NotHideEdges);
+            mesh.InitAsShell(listPoints, listNormalDir, indexPoints, Mesh.ShellInternalEdgesHideMethod.HideEdgesNone);
 
             EntityGeometry geom = new EntityGeometry(mesh);
             geom.Transparency = 0.8;
@@ -930,7 +930,7 @@ namespace McKM {
 
         public override hresult OnEvent(McEntity.Events ev, object param) {
 
-            if (ev == McEntity.Events.PreCopy) {
+            if (ev == McEntity.Events.Duplicated) {
                 // Before copying, the source id is stored as a string; the copy receives it
                 // through serialization and uses it in PostCopy to find the original cube.
                 this.m__strID = this.ID.ToString();
@@ -959,7 +959,7 @@ namespace McKM {
         }
 
         public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2) {
-            if (evEx == McEntity.EventsEx.PostCopy) {
+            if (evEx == McEntity.EventsEx.Transfered) {
                 // m__strID still holds the source id here because PreCopy stored it and the stream
                 // carried it into the copy.
                 McObjectId originalId = McObjectId.Parse(this.m__strID);
@@ -2012,7 +2012,7 @@ namespace McKM {
                 return hresult.e_Fail;
 
             // #10562
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.AcadInsert) {
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open) {
                 if (!ID.IsNull) {
                     this.m__strID = ID + "";
                 }

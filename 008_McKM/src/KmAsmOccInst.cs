@@ -270,7 +270,7 @@ namespace McKM
                 // During undo only, the id list is refreshed on the next update. Outside undo, an
                 // erased source object is checked against the view's current contents, and this
                 // object is erased once the view holds nothing.
-                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.UndoMode) != 0)
+                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
                 {
                     if (m_objIds.Contains(ent.ID))
                     {
@@ -560,7 +560,7 @@ namespace McKM
             info.AppendGrip(
                  new McSmartGrip<KmAsmOccInst>(
                      pnt_wcs,
-                     McBaseGrip.GripAppearance.Shaped,
+                     McBaseGrip.GripAppearance.Standard,
                      0.0,  // Угол поворота маркера
                      Resources.Strings.PileMoving, // текст-подсказка маркера
                      System.Drawing.Color.Cyan,
@@ -582,14 +582,14 @@ namespace McKM
         {
             switch (ev)
             {
-                case Events.MirrorHoriz:
+                case Events.Rebuild:
                     {
                         TryModify(true);
                         return hresult.s_Ok;
                     }
                 // Vertical mirroring is handled here only in 3D; in 2D it falls through to the
                 // base class.
-                case Events.MirrorVert:
+                case Events.Regenerate:
                     {
                         if (!Is3d)
                             break;
@@ -597,7 +597,7 @@ namespace McKM
                         TryModify(true);
                         return hresult.s_Ok;
                     }
-                case Events.EntityDescendantLoaded:
+                case Events.Duplicated:
                     {
                         m__strID = ID.ToString();
                         return hresult.s_Ok;
@@ -616,7 +616,7 @@ namespace McKM
         /// </summary>
         public override hresult OnEventEx(EventsEx evEx, object param1, object param2)
         {
-            if (evEx == EventsEx.AfterRead)
+            if (evEx == EventsEx.Transfered)
             {
                 if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))
                 {
@@ -624,7 +624,7 @@ namespace McKM
                     return hresult.e_Abort;
                 }
 
-                if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.LoadDWGMode && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
+                if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Open && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
                 { }
                 else
                 {
@@ -724,7 +724,7 @@ namespace McKM
 
             if (!m__bInHostViewSelMode)
             {
-                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.UndoMode) == 0)
+                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) == 0)
                 {
                     foreach (ObjMarkNoteIDs objNoteId in m_objMarkNoteIDs)
                     {
@@ -1203,7 +1203,7 @@ namespace McKM
             m_objIDForOriginPoint.GetObjectOfType<McDbEntity>().Highlight(true);
 
             jig.ExcludeObject(this.ID);
-            jig.SetInputOptions(InputJig.InputReturnMode.IgnoreGrips);
+            jig.SetInputOptions(InputJig.InputReturnMode.Other);
 
             jig.For3d = true;
             jig.MouseMove = new EventHandler<InputEventArgs>(OnPlace_SelectObj);
@@ -4273,7 +4273,7 @@ namespace McKM
 
             // Same id-string refresh as in the stream readers, limited to the descendant-loaded
             // command mode.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
                 if (!ID.IsNull)
                     m__strID = ID.ToString();
             m_objIds.Clear();
@@ -4744,7 +4744,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
                 if (!ID.IsNull)
                     m__strID = ID.ToString();
             m_objIds.Clear();
@@ -5012,7 +5012,7 @@ namespace McKM
 
             // While an entity descendant is being loaded, the stored id string is replaced with
             // this object's own id so that later project checks refer to the loaded copy.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
                 if (!ID.IsNull)
                     m__strID = ID.ToString();
 

@@ -195,12 +195,12 @@ namespace McKM
                 bool BoltType = (bcData.m_connector.m_type != ConnectorType.TieStud);
 
                 // Need rebuild cache
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInFront, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInBottom, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInLeft, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInRear, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInRight, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInTop, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Front, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Bottom, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Left, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Back, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Right, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Top, EltIds, BoltType));
                 return toRet;
             }
 

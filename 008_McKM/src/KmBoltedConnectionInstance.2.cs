@@ -728,15 +728,15 @@ namespace McKM {
             switch (ev) {
                 // A size or scale change forces a geometry rebuild and an update of dependent
                 // objects.
-                case McEntity.Events.cevSizeChanged:
+                case McEntity.Events.DScaleChanged:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     KmMain.RegObjectToUpdateAllDependedObjects(ID);
                     break;
-                case McEntity.Events.cevScaleChanged:
+                case McEntity.Events.ScaleChanged:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     KmMain.RegObjectToUpdateAllDependedObjects(ID);
                     break;
-                case McEntity.Events.cevIdReserved:
+                case McEntity.Events.Duplicated:
                     m__strID = ID.ToString() ;
                     break;
                 default:
@@ -748,7 +748,7 @@ namespace McKM {
 
         public override hresult OnEventEx(McEntity.EventsEx ev, object param1, object param2) {
             switch (ev) {
-                case McEntity.EventsEx.cevBeforeErase:
+                case McEntity.EventsEx.Transfered:
                     // When the projects do not match, the erase is deferred through registration
                     // and aborted.
                     if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID)) {
@@ -801,7 +801,7 @@ namespace McKM {
                     }
                     break;
 
-                case McEntity.EventsEx.cevAfterSolidBodyFeatureBuild:
+                case McEntity.EventsEx.ModifyContoursChanged:
                     var idsList = m_ippDefData.PartIds;
                     // Each associated part is told that the solid body was built, so parts can
                     // update this connection.

@@ -526,7 +526,7 @@ namespace McKM
 
 			// On redo the cutters and notes were already handled by the replayed operations, so
 			// only registration runs.
-			if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Redo) != 0)
+			if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
 				return;
 
 			//erase cuttingByCylinderss from parts
@@ -615,7 +615,7 @@ namespace McKM
 			S.GetString(out m__strID);
 			// A pure new-object read, as in copying, takes the new object's ID as its string ID
 			// instead of the stored one.
-			if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.NewObject)
+			if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.None)
 			{
 				if (!ID.IsNull)
 					m__strID = ID.ToString();

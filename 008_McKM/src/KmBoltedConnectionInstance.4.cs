@@ -104,13 +104,13 @@ namespace McKM
 			case "HoleOvalLng":
 			{
 				RfDoubleProperty rfDoubleProperty2 = new RfDoubleProperty("HoleOvalLng", Strings.OvalLength, Strings.BoltedConnection, () => m_holeParams.OvalLng, SetHoleOvalLength);
-				rfDoubleProperty2.SetBrowsable(m_targetOvalHoles != TargetParts.none);
+				rfDoubleProperty2.SetBrowsable(m_targetOvalHoles != TargetParts.None);
 				return rfDoubleProperty2;
 			}
 			case "HoleOvalRotAnge":
 			{
 				RfDoubleProperty rfDoubleProperty = new RfDoubleProperty("HoleOvalRotAnge", Strings.OvalRotationAngle, Strings.BoltedConnection, () => m_holeParams.OvalRotAngle, SetHoleOvalAngle);
-				rfDoubleProperty.SetBrowsable(m_targetOvalHoles != TargetParts.none);
+				rfDoubleProperty.SetBrowsable(m_targetOvalHoles != TargetParts.None);
 				return rfDoubleProperty;
 			}
 			default:
@@ -406,7 +406,7 @@ namespace McKM
 		/// </summary>
 		private static McStream SaveBFObjectsSet(List<McParametricObject> jointSet)
 		{
-			McStream mcStream = new McStream(McStream.ContentType.mcctAllMemoryStream);
+			McStream mcStream = new McStream(McStream.ContentType.PlatformIndependent);
 			mcStream.PutVersion(1, 0);
 			mcStream.PutInt(jointSet.Count);
 			foreach (McParametricObject item in jointSet)

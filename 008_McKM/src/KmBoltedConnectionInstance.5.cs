@@ -616,8 +616,8 @@ namespace McKM
             ippDef.GetPosition(out posMat);
             switch (ippDef.DefType)
             {
-                case Mc3D.IppDefinitionType.Parallel:
-                case Mc3D.IppDefinitionType.Annular:
+                case Mc3D.IppDefinitionType.TwoEdges:
+                case Mc3D.IppDefinitionType.Concentric:
                     List<McGeomParam> geomParams = ippDef.GetAssocParams();
                     if (geomParams.Count >= 2)
                     {
@@ -680,11 +680,11 @@ namespace McKM
             ippDef.TargetPlaneId = ippTargetId;
 
             // пересчет положения торца плоскости
-            if (ippDef.DefType == Mc3D.IppDefinitionType.Parallel || ippDef.DefType == Mc3D.IppDefinitionType.Annular)
+            if (ippDef.DefType == Mc3D.IppDefinitionType.TwoEdges || ippDef.DefType == Mc3D.IppDefinitionType.Concentric)
             {                
                 // получаем торцы 'плоскости'
                 Dictionary<McObjectId, LineSeg3d> edges = new();
-                List<McObjectId> linkedFEV = Mc3D.Service.GetLinkedFEVsToObject(ippTargetId, EntityGeomType.kLineSegEnt3dType, false);
+                List<McObjectId> linkedFEV = Mc3D.Service.GetLinkedFEVsToObject(ippTargetId, EntityGeomType.kLine, false);
                 foreach (McObjectId id in linkedFEV)
                 {
                     LineSeg3d lineSeg = Mc3D.Service.GetFEVGeometry(id).LineSeg;

@@ -714,7 +714,7 @@ namespace McKM
             {
                 // если плоскость сдвинется - то и ассоц. параметры бессмысленны
                 if (Service.GetFEVGeometry(m_targetPlaneId,
-                    FEVGeometryQueryMode.FEVGQM_AddAllPossibilitiesInSectorIndex) == null)
+                    FEVGeometryQueryMode.AnyPossible) == null)
                     return false;
 
                 foreach (McGeomParam par in m_assocParams)
@@ -728,7 +728,7 @@ namespace McKM
 
             public bool RecalcAssocParamsByPosition()
             {
-                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.FEVGQM_AddAllPossibilitiesInSectorIndex);
+                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.AnyPossible);
                 if (plane_geom == null)
                     return false;
 
@@ -745,8 +745,8 @@ namespace McKM
                 bool succeeded = false;
                 switch (m__defType)
                 {
-                    case IppDefinitionType.IppDefinitionType_1:                      //2E
-                    case IppDefinitionType.IppDefinitionType_3E:
+                    case IppDefinitionType.TwoEdges:                      //2E
+                    case IppDefinitionType.Fixed:
                         RecalculateAssocParams2E(plane, curOrigin); break;
                 }
 
@@ -757,7 +757,7 @@ namespace McKM
             public bool GetAssocTransform(out Matrix3d resTfm)
             {
                 resTfm = Matrix3d.Identity;
-                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.FEVGQM_AddAllPossibilitiesInSectorIndex);
+                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.AnyPossible);
                 if (plane_geom == null)
                     return false;
 
@@ -770,8 +770,8 @@ namespace McKM
                 hresult res = hresult.e_Fail;
                 switch (m__defType)
                 {
-                    case IppDefinitionType.IppDefinitionType_1:                      //2E
-                    case IppDefinitionType.IppDefinitionType_3E:
+                    case IppDefinitionType.TwoEdges:                      //2E
+                    case IppDefinitionType.Fixed:
                         res = CalculatePosition2E(plane, out p); break;
                 }
 
@@ -893,7 +893,7 @@ namespace McKM
                 {
                     // A single edge gives a position only for the 3E type; IppDefinitionType_1
                     // needs two edges and fails here.
-                    if (m__defType == IppDefinitionType.IppDefinitionType_3E)
+                    if (m__defType == IppDefinitionType.Fixed)
                     {
                         point = l.EvalPoint(m_param2) + n * m_param1;
                         return hresult.s_Ok;

@@ -341,13 +341,13 @@ namespace McKM
                 // associative parameter is a point.
                 switch (m__defType)
                 {
-                    case IppDefinitionType.IppByFace:
-                    case IppDefinitionType.RectArr:
-                        if (HasParam(0, EntityGeomType.ePointGeomType))
+                    case IppDefinitionType.TwoVertices:
+                    case IppDefinitionType.Arr_Rect:
+                        if (HasParam(0, EntityGeomType.kPoint))
                         {
                             resList.Add(GetProperty("offset_param1"));
                         }
-                        if (HasParam(1, EntityGeomType.ePointGeomType))
+                        if (HasParam(1, EntityGeomType.kPoint))
                         {
                             resList.Add(GetProperty("offset_param2"));
                         }
@@ -391,10 +391,10 @@ namespace McKM
                 IppDefinitionData resData = null;
                 switch (type)
                 {
-                    case IppDefinitionType.CData:
+                    case IppDefinitionType.Arr_Circ:
                         resData = new CircArcIppData(parent);
                         break;
-                    case IppDefinitionType.RectArr:
+                    case IppDefinitionType.Arr_Rect:
                         resData = new RectArrIppData(parent);
                         break;
                     default:
@@ -470,7 +470,7 @@ namespace McKM
             #endregion
 
             public RectArrIppData(KmBoltedConnectionInstance parent)
-                : base(parent, IppDefinitionType.RectArr)
+                : base(parent, IppDefinitionType.Arr_Rect)
             {
                 // The defaults are overwritten by SetIppDefinition or read(). Axis 1 runs along Y.
                 m_direction1 = Vector3d.YAxis;
@@ -643,8 +643,8 @@ namespace McKM
 
                 switch (projection)
                 {
-                    case McParametricObject.ViewType.ePreviewTop:
-                    case McParametricObject.ViewType.ePreviewBottom:
+                    case McParametricObject.ViewType.Top:
+                    case McParametricObject.ViewType.Bottom:
                         {
                             int length = GetNumPositions(0);
                             for (int i = 0; i < length; i++)
@@ -653,8 +653,8 @@ namespace McKM
                             }
                         }
                         break;
-                    case McParametricObject.ViewType.ePreviewLeft:
-                    case McParametricObject.ViewType.ePreviewRight:
+                    case McParametricObject.ViewType.Left:
+                    case McParametricObject.ViewType.Right:
                         {
                             int length = GetNumPositions(1);
                             for (int i = 0; i < length; i++)
@@ -663,8 +663,8 @@ namespace McKM
                             }
                         }
                         break;
-                    case McParametricObject.ViewType.ePreviewFront:
-                    case McParametricObject.ViewType.ePreviewBack:
+                    case McParametricObject.ViewType.Front:
+                    case McParametricObject.ViewType.Back:
                         // Front and back views show the full grid. A failed GetPosition adds the
                         // identity matrix.
                         int xCount = GetNumPositions(0);
@@ -819,7 +819,7 @@ namespace McKM
             Vector3d m_vStartAxis = Vector3d.Identity;
 
             public CircArcIppData(KmBoltedConnectionInstance parent)
-                : base(parent, IppDefinitionType.CData)
+                : base(parent, IppDefinitionType.Arr_Circ)
             { }
 
             public bool SetStepAngle(double value)

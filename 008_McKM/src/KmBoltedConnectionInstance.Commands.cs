@@ -338,7 +338,7 @@ namespace McKM
           var inParObj = new McParametricObject(true);
           if (inParObj.Initialize(po2Copy.ElementID))
           {
-            inParObj.OnMatchProperties(po2Copy, MatchPropEnum.Mc_MatchAll);
+            inParObj.OnMatchProperties(po2Copy, MatchPropEnum.All);
             doc.AddObject(inParObj.DbEntity);
             inParObj.DbEntity.Update();
 
@@ -688,12 +688,12 @@ namespace McKM
     {
       return new SortedDictionary<McParametricObject.ViewType, string>
             {
-                {McParametricObject.ViewType.Axial, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Axial)},
+                {McParametricObject.ViewType.Section, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Section)},
                 {McParametricObject.ViewType.Front, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Front)},
-                {McParametricObject.ViewType.Plan, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Plan)},
-                {McParametricObject.ViewType.AxialTop, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.AxialTop)},
-                {McParametricObject.ViewType.PlanBottom, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.PlanBottom)},
-                {McParametricObject.ViewType.FrontRight, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.FrontRight)}
+                {McParametricObject.ViewType.Top, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Top)},
+                {McParametricObject.ViewType.Right, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Right)},
+                {McParametricObject.ViewType.Bottom, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Bottom)},
+                {McParametricObject.ViewType.Back, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Back)}
             };
     }
     #endregion

@@ -50,7 +50,7 @@ namespace McKM
         private Matrix3d m_localPartMatrix = Matrix3d.Identity;
         private Matrix3d m_assocOffsetMatrix = Matrix3d.Identity;
 
-        private McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Assembling;
+        private McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Front;
 
         private Dictionary<long, SolidBody> m__parametricBodyCache = new Dictionary<long, SolidBody>();
         private Dictionary<long, SolidBody> m__simpleBodyCache = new Dictionary<long, SolidBody>();
@@ -1006,7 +1006,7 @@ namespace McKM
             if (HostViewInst.IsProjectionView)
             {
                 //для вооьбщутвида режим холостого болтового соединения игнорируем
-                if (m_viewType2d != ViewType2D.BoltedConnection)
+                if (m_viewType2d != ViewType2D.Full)
                 {
                     // In a projection view every mode other than BoltedConnection raises the Z
                     // order and turns holes off. Only BoltedConnection mode turns them back on.

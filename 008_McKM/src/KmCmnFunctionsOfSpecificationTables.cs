@@ -121,8 +121,8 @@ namespace McKM
 				{
 					// Columns beyond the template's width get right-horizontal and center-vertical
 					// alignment.
-					HorizontalFitsEnum horzFits = HorizontalFitsEnum.cHFitsRight;
-					VerticalFitsEnum vertFits = VerticalFitsEnum.cVFitsCenter;
+					HorizontalFitsEnum horzFits = HorizontalFitsEnum.None;
+					VerticalFitsEnum vertFits = VerticalFitsEnum.None;
 					if (maHorizontalFits != null && i < maHorizontalFits.Length)
 					{
 						horzFits = maHorizontalFits[i];
@@ -256,7 +256,7 @@ namespace McKM
 				int num = count - 1;
 				for (int i = 0; i <= num; i++)
 				{
-					BorderTypesEnum borderTypesEnum = BorderTypesEnum.cBorderNone;
+					BorderTypesEnum borderTypesEnum = BorderTypesEnum.None;
 					if (i == 0)
 					{
 						borderTypesEnum |= BorderTypesEnum.Bottom;
@@ -298,7 +298,7 @@ namespace McKM
 		{
 			int count = m_Table.Rows.Count;
 			int count2 = m_Table.Columns.Count;
-			BorderTypesEnum borderTypesEnum2 = BorderTypesEnum.cBorderNone;
+			BorderTypesEnum borderTypesEnum2 = BorderTypesEnum.None;
 			borderTypesEnum2 |= BorderTypesEnum.Right | BorderTypesEnum.Left | BorderTypesEnum.Top | BorderTypesEnum.Bottom;
 			checked
 			{
@@ -310,7 +310,7 @@ namespace McKM
 						BorderTypesEnum borderType;
 						if (i == 0)
 						{
-							borderType = BorderTypesEnum.cBorderNone;
+							borderType = BorderTypesEnum.None;
 							borderType |= BorderTypesEnum.Bottom;
 						}
 						else
@@ -344,7 +344,7 @@ namespace McKM
 				for (int i = 0; i <= count; i++)
 				{
 					SectionTypeEnum sectionType = table.Rows[i].SectionType;
-					if (sectionType != 0 && sectionType != SectionTypeEnum.cSectionDelete1)
+					if (sectionType != 0 && sectionType != SectionTypeEnum.HeaderFirst)
 					{
 						break;
 					}
@@ -374,7 +374,7 @@ namespace McKM
 			{
 				for (int num2 = m_Table.Rows.Count - 1; num2 > 0; num2--)
 				{
-					if (m_Table.Rows[num2].SectionType == SectionTypeEnum.cSectionDelete3)
+					if (m_Table.Rows[num2].SectionType == SectionTypeEnum.Footer)
 					{
 						break;
 					}

@@ -203,10 +203,10 @@ namespace McKM
 			if (null == prmObj)
 				return 0;
 
-			if (prmObj.RealView != Pelvira.Objects.McParametricObject.ViewType.profileXZ)
+			if (prmObj.RealView != Pelvira.Objects.McParametricObject.ViewType.Top)
 			{
-				prmObj.RealView = Pelvira.Objects.McParametricObject.ViewType.profileXZ;
-				prmObj.ViewInXY = Pelvira.Objects.McParametricObject.ViewType.profileXZ;
+				prmObj.RealView = Pelvira.Objects.McParametricObject.ViewType.Top;
+				prmObj.ViewInXY = Pelvira.Objects.McParametricObject.ViewType.Top;
 			}
 
 			prmObj.DbEntity.Update();
@@ -476,11 +476,11 @@ namespace McKM
 						// rest a single one.
 						if (i == 3)
 						{
-							maVerticalFits[i] = VerticalFitsEnum.Double;
+							maVerticalFits[i] = VerticalFitsEnum.Expand;
 						}
 						else
 						{
-							maVerticalFits[i] = VerticalFitsEnum.Single;
+							maVerticalFits[i] = VerticalFitsEnum.None;
 						}
 					}
 				}

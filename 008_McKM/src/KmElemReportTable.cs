@@ -438,7 +438,7 @@ namespace McKM
 
 					m_Table.DefaultCell.HorizontalTextAlign = HorizTextAlign.Center;
 					m_Table.DefaultCell.VerticalTextAlign = VertTextAlign.Center;
-					m_Table.DefaultCell.HorzFits = HorizontalFitsEnum.FitBest;
+					m_Table.DefaultCell.HorzFits = HorizontalFitsEnum.Shrink;
 				}
 				SetTitleCell(m_Table,activegroup.StatementName);
 			
@@ -773,7 +773,7 @@ namespace McKM
 				int beginOfTheTable;
 				for (i = 0; i < table.Rows.Count; i++)
 				{
-                    if (table.Rows[i].SectionType != Pelvira.Symbols.Tables.SectionTypeEnum.Row)
+                    if (table.Rows[i].SectionType != Pelvira.Symbols.Tables.SectionTypeEnum.ReportData)
                         break;
                 }
 				// The header ends at the first row whose SectionType is not Row; two more rows are

@@ -594,7 +594,7 @@ namespace McKM
 
                             // Walks the enum from kUndef through kNonApplicable, so the list
                             // assumes those two members bound a contiguous range of values.
-                            for (KmObject.KmCompositeSectionType type = KmObject.KmCompositeSectionType.kUndef; type <= KmObject.KmCompositeSectionType.kNonApplicable; type++)
+                            for (KmObject.KmCompositeSectionType type = KmObject.KmCompositeSectionType.kUndef; type <= KmObject.KmCompositeSectionType.k1BentProfile; type++)
                             {
                                 sections.Add(KmObject.SectionTypeToString(type));
                             }
@@ -950,7 +950,7 @@ namespace McKM
 
             // переносим в вариант из каталога данные текущего содержимого и делаем его содержимым объекта
             po1.SetImplementationAndProcess(po2.Implementation);
-            po1.OnMatchProperties(po2, MatchPropEnum.SolidAndForms);
+            po1.OnMatchProperties(po2, MatchPropEnum.Object);
             po1.DbEntity.Update();
 
             bool r = false;
@@ -1070,17 +1070,17 @@ namespace McKM
         {
             switch (ev)
             {
-                case McEntity.Events.Copied:
+                case McEntity.Events.Duplicated:
                     // A copy, whether source or target, is marked as a geometry change so that its
                     // 3D solid is rebuilt.
                     TryModify(true);
                     return hresult.s_Ok;
 
-                case McEntity.Events.CopyFrom:
+                case McEntity.Events.ConvertedFrom:
                     TryModify(true);
                     return hresult.s_Ok;
 
-                case McEntity.Events.ModifiedSaved:
+                case McEntity.Events.Rebuild:
                     // The id is saved once changes are committed, so a later copy still carries
                     // the source id and Project can reach the source object's project through it.
                     _strID = this.ID.ToString();

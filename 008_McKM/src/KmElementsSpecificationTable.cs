@@ -75,7 +75,7 @@ namespace McKM
         ///<summary>Возвращает значение поля "Составные части" для спецификации</summary>
         public static string GetComponentParts(KmObject.KmCompositeSectionType type)
 		{
-            if (type == KmObject.KmCompositeSectionType.kNone)
+            if (type == KmObject.KmCompositeSectionType.kUndef)
 				return "";
             if (type == KmObject.KmCompositeSectionType.k1DoubleTee)
 				return "Двутавр";
@@ -932,7 +932,7 @@ namespace McKM
 				// Установка свойств по умолчанию
 				m_Table.DefaultCell.HorizontalTextAlign = Pelvira.Geometry.HorizTextAlign.Center;
 				m_Table.DefaultCell.VerticalTextAlign = Pelvira.Geometry.VertTextAlign.Center;
-				m_Table.DefaultCell.HorzFits = Pelvira.Symbols.Tables.HorizontalFitsEnum.Both;
+				m_Table.DefaultCell.HorzFits = Pelvira.Symbols.Tables.HorizontalFitsEnum.Wrap;
 
 				if( mnTableType == KmElementsSpecificationTableType.kSpecificationTableWithCompositeProfiles )
 				{

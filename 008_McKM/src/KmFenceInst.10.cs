@@ -638,7 +638,7 @@ namespace McKM
         private int m_IdSubObj = -1;
 
         private McProperty m_ExtProp;
-        private McDynamicProperty.StandardValueTypeEnum m_ValType = McDynamicProperty.StandardValueTypeEnum.AllowNone;
+        private McDynamicProperty.StandardValueTypeEnum m_ValType = McDynamicProperty.StandardValueTypeEnum.None;
 
         public FenceDynamicPropertyImpl(KmFenceInst owner, string CategoryName,
             string SystemName, string DisplayName, object Value)
@@ -772,12 +772,12 @@ namespace McKM
         public override McDynamicProperty.StandardValueTypeEnum GetStandardValueType()
         {
             // An explicitly set value type wins over the list-based default.
-            if (m_ValType != McDynamicProperty.StandardValueTypeEnum.AllowNone)
+            if (m_ValType != McDynamicProperty.StandardValueTypeEnum.None)
                 return m_ValType;
             if (m_SValuesList != null)
-                return StandardValueTypeEnum.AllowedValues;
+                return StandardValueTypeEnum.Exclusive;
 
-            return StandardValueTypeEnum.AllowNone;
+            return StandardValueTypeEnum.None;
         }
 
         public override string Name

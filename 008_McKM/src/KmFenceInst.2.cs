@@ -425,11 +425,11 @@ namespace McKM
         }
 
         public KmFenceInst() :
-            this(CreateObjectFlags.None, McPresentMode.Schematic)
+            this(CreateObjectFlags.None, McPresentMode.Single)
         { }
 
         public KmFenceInst(CreateObjectFlags flags) :
-            this(flags, McPresentMode.Schematic)
+            this(flags, McPresentMode.Single)
         {
         }
 
@@ -525,7 +525,7 @@ namespace McKM
 
             InitializeDbEntityProperties();
 
-            OverlayOptions = PresentOptions.LowTextQuality;
+            OverlayOptions = PresentOptions.None;
         }
 
         void InitializeDbEntityProperties()

@@ -657,7 +657,7 @@ namespace McKM
             InputJig.PropertyInpector.SetSource(this);
 
             // start jigging	
-            if (lInsertType != PlaceFlags.Repeat)
+            if (lInsertType != PlaceFlags.Normal)
             {
                 InputJig.PropertyInpector.UpdateProperties();
                 if (initialEdit() != hresult.s_Ok)
@@ -816,7 +816,7 @@ namespace McKM
             InputJig.PropertyInpector.UpdateProperties();
 
             jig.MouseMove = OnPlace_1stPoint;
-            jig.SetInputOptions(InputJig.InputReturnMode.ProcessCommand);
+            jig.SetInputOptions(InputJig.InputReturnMode.Other);
             jig.ForceInputNumbers = true;
 
             m__targetViewInstancesCandidates = HostGroup.GetViewsInstancesByDoc(null, true, true);
@@ -875,7 +875,7 @@ namespace McKM
         {
             // A repeat insert of an arbitrary outline needs only one point, the new position. A
             // failed input or cancel erases the unfinished entity.
-            if (IsMultipleInsertion && lInsertType == PlaceFlags.Repeat)
+            if (IsMultipleInsertion && lInsertType == PlaceFlags.Normal)
             {
                 if (jig.GetPoint().Result != InputResult.ResultCode.Normal)
                 {
@@ -952,7 +952,7 @@ namespace McKM
             // Until a count is set by hand, the length left over after m_l1 and n spans of m_l2 is
             // passed to _Stretch. For example, with length 5000, l1 = 200, n = 4 and l2 = 1000, it
             // gets 800.
-            if (lInsertType != PlaceFlags.Repeat && !m__bInitial_nCount_IsSet)
+            if (lInsertType != PlaceFlags.Normal && !m__bInitial_nCount_IsSet)
             {
                 _Stretch(hLength - m_l1 - (m_n * m_l2));
             }

@@ -79,7 +79,7 @@ namespace McKM
             // для случа¤ с W-ограждением производим дополнительный сдвиг ручек перил
             if (istWFence)
             {
-                var handRail = GetParametricObject(McParametricObject.ViewType.Para, Resources.Strings.FenceHandRail);
+                var handRail = GetParametricObject(McParametricObject.ViewType.Section, Resources.Strings.FenceHandRail);
                 var sparameter = 0.0;
                 if (handRail != null)
                 {
@@ -390,13 +390,13 @@ namespace McKM
         {
             Vector3d dir = Vector3d.YAxis;
 
-            if (m_standType == StandTypes.Vertical && m_CurrentView == ViewType.front)
+            if (m_standType == StandTypes.Vertical && m_CurrentView == ViewType.Front)
             {
                 // ¬ычисл¤ем помскол¤рное преобразование
                 Matrix3d mcs_wcs_tfm = Matrix3d.MakeRelative(_GetTfm(), Matrix3d.Identity);
                 dir = dir.TransformBy(mcs_wcs_tfm);
             }
-            else if (m_CurrentView == ViewType.front && IsFenceMirrored())
+            else if (m_CurrentView == ViewType.Front && IsFenceMirrored())
             {
                 // A mirrored fence flips the up direction so the drawing is not upside down.
                 dir = -dir;
@@ -423,7 +423,7 @@ namespace McKM
             // Adjust lengths for the front view with vertical stands.
             double k = 1;
             // Only the front view with vertical stands is scaled; every other case keeps k = 1.
-            if (m_CurrentView == ViewType.front && m_standType == StandTypes.Vertical)
+            if (m_CurrentView == ViewType.Front && m_standType == StandTypes.Vertical)
             {
                 Vector3d dir = GetYAxisForFrontView();
                 // Lengths are divided by |cos| of the tilt between dir and Y, so at 30 degrees (k
@@ -494,7 +494,7 @@ namespace McKM
             // для случа¤ с W-ограждением производим дополнительный сдвиг ручек перил
             if (istWFence)
             {
-                var handRail = GetParametricObject(McParametricObject.ViewType.Para, Resources.Strings.FenceHandRail);
+                var handRail = GetParametricObject(McParametricObject.ViewType.Section, Resources.Strings.FenceHandRail);
                 var sparameter = 0.0;
                 if (handRail != null)
                 {

@@ -489,8 +489,8 @@ namespace McKM
                 double.TryParse(name, NumberStyles.Any,CultureInfo.InvariantCulture, out dim);
             }        
             var poly = new Pelvira.Geometry.Polyline3d(curve);
-            var list = poly.GetTrimmedOffset(dim / 2, Pelvira.Geometry.GeOffsetCrvExtType.kArc, Vector3d.ZAxis, KmUtil.Tol);
-            list.AddRange(poly.GetTrimmedOffset(-dim / 2, Pelvira.Geometry.GeOffsetCrvExtType.kArc
+            var list = poly.GetTrimmedOffset(dim / 2, Pelvira.Geometry.GeOffsetCrvExtType.Fillet, Vector3d.ZAxis, KmUtil.Tol);
+            list.AddRange(poly.GetTrimmedOffset(-dim / 2, Pelvira.Geometry.GeOffsetCrvExtType.Fillet
                 , Vector3d.ZAxis, KmUtil.Tol));
             var poly2=new Pelvira.Geometry.Polyline3d();
             // A closed outline is built only when each side gives exactly one offset curve;

@@ -457,7 +457,7 @@ namespace McKM {
 
 
 		public override hresult OnEvent(McEntity.Events ev, object param) {
-			if (ev == McEntity.Events.EvGet) {
+			if (ev == McEntity.Events.Duplicated) {
 				// The id before the operation is stored so EexAfter can match the new object to
 				// its source during copy or cut.
 				m__strID = ID.ToString();
@@ -468,14 +468,14 @@ namespace McKM {
 
 		public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2) {
 			//call after all
-			if (evEx == McEntity.EventsEx.EexAfter) {
+			if (evEx == McEntity.EventsEx.Transfered) {
 				// Objects moved between incompatible projects are registered for erasing and the
 				// operation is aborted.
 				if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID)) {
 					KmMain.RegObjectToEnsureErasing(this.ID);
 					return hresult.e_Abort;
 				}
-				if ((McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.OpenEditCommand)
+				if ((McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.Open)
 					|| (DbEntity.Document == McDocumentsManager.GetActiveSheet())) {
 
 					_ = ((Dictionary<McObjectId, McObjectId>)param1);
@@ -631,7 +631,7 @@ namespace McKM {
 				FenceLengths fenceLengths = CalculateLengthsForVerticalStands();
 				point = m_baseLine.StartPoint + Vector3d.XAxis * (fenceLengths.l1 + (m_n * fenceLengths.l2));
 			}
-			McSmartGrip<KmFenceInst> gripN = new McSmartGrip<KmFenceInst>(point.TransformBy(ecs), McBaseGrip.GripAppearance.GrippingStandBy05, 0, McKM.Resources.Strings.FenceCount_l2, System.Drawing.Color.Cyan);
+			McSmartGrip<KmFenceInst> gripN = new McSmartGrip<KmFenceInst>(point.TransformBy(ecs), McBaseGrip.GripAppearance.Standard, 0, McKM.Resources.Strings.FenceCount_l2, System.Drawing.Color.Cyan);
 			gripN.MoveGrip = HandleGripOperation_Count_n;
 			gripN.Normal = normal;
 			gripN.Direction = refDir;

@@ -49,7 +49,7 @@ namespace McKM
 				gripPos = m_baseLine.StartPoint + Vector3d.XAxis * (lengths.l1 + (this.m_n * lengths.l2) + lengths.l3);
 			}
 
-			var grip = new McSmartGrip<KmFenceInst>(gripPos.TransformBy(ecs), McBaseGrip.GripAppearance.DARKGREENDIAMOND, 0, Resources.Strings.FenceWidth_l3, Color.Cyan)
+			var grip = new McSmartGrip<KmFenceInst>(gripPos.TransformBy(ecs), McBaseGrip.GripAppearance.Rhombus, 0, Resources.Strings.FenceWidth_l3, Color.Cyan)
 			{
 				MoveGrip = this.HandleGripOperation_L3,
 				Normal = normal,
@@ -68,7 +68,7 @@ namespace McKM
 			var direction = this.m_baseLine.Direction.TransformBy(ecs).RotateBy(Math.PI / 2, normal);
 			var gripPos = this.m_baseLine.StartPoint + Vector3d.XAxis * this.CalculateLengthsForVerticalStands().l1;
 			gripPos = gripPos.TransformBy(ecs);
-			var grip = new McSmartGrip<KmFenceInst>(gripPos, McBaseGrip.GripAppearance.DARKGREENDIAMOND, 0, Resources.Strings.FenceWidth_l1, Color.Cyan)
+			var grip = new McSmartGrip<KmFenceInst>(gripPos, McBaseGrip.GripAppearance.Rhombus, 0, Resources.Strings.FenceWidth_l1, Color.Cyan)
 			{
 				MoveGrip = this.HandleGripOperation_L1,
 				Normal = normal,
@@ -201,7 +201,7 @@ namespace McKM
 			// line.
 			var offset = Vector3d.XAxis * (this.CalculateLengthsForVerticalStands().len + 200d);
 			offset = offset.TransformBy(ecs);
-			var grip = new McSmartGrip<KmFenceInst>(pos + offset, McBaseGrip.GripAppearance.BYLAYER_HUGEN_ROUND_XSHAPE, 0, "", color, this.ModifyDirectionGrip)
+			var grip = new McSmartGrip<KmFenceInst>(pos + offset, McBaseGrip.GripAppearance.Circle, 0, "", color, this.ModifyDirectionGrip)
 			{
 				AltPosition = this.m_baseLine.StartPoint.TransformBy(ecs),
 				DrawRubber = true,
@@ -248,7 +248,7 @@ namespace McKM
 			var pos = this.m_baseLine.StartPoint.TransformBy(ecs);
 			info.AppendGrip(new McSmartGrip<KmFenceInst>(
 				pos,
-				McBaseGrip.GripAppearance.WHITE_STAYHOT_XSHAPE,
+				McBaseGrip.GripAppearance.Plus,
 				0,
 				Resources.Strings.FenceDragAnObject,
 				Color.Cyan, (obj, grip, offset_wcs) =>
@@ -287,7 +287,7 @@ namespace McKM
 			var gripPos = this.m_baseLine.StartPoint + (yAxis * this.m_H);
 			gripPos = gripPos.TransformBy(ecs);
 
-			var grip = new McSmartGrip<KmFenceInst>(gripPos, McBaseGrip.GripAppearance.DARKGREENDIAMOND, 0,
+			var grip = new McSmartGrip<KmFenceInst>(gripPos, McBaseGrip.GripAppearance.Rhombus, 0,
 				Resources.Strings.FenceHeight_H, Color.Cyan,
 				(obj, grip, offset) =>
 				{
@@ -298,7 +298,7 @@ namespace McKM
 						var verticalOffset = transformedOffset.Y;
 						// In the front view a mirrored fence has its Y axis reversed, so the drag
 						// is negated to keep the height change following the cursor.
-						if (m_CurrentView == ViewType.FrontView && this.IsFenceMirrored()) verticalOffset = -verticalOffset;
+						if (m_CurrentView == ViewType.Front && this.IsFenceMirrored()) verticalOffset = -verticalOffset;
 						newLen += verticalOffset;
 						// H may not go below h1 plus the minimum length, plus the board height
 						// when a board is present.
@@ -330,7 +330,7 @@ namespace McKM
 			gripPos = (this.m_baseLine.StartPoint + (yAxis * (this.Len_H - this.Len_h1)));
 			gripPos = gripPos.TransformBy(ecs);
 
-			var grip = new McSmartGrip<KmFenceInst>(gripPos, McBaseGrip.GripAppearance.DARKGREENDIAMOND, 0,
+			var grip = new McSmartGrip<KmFenceInst>(gripPos, McBaseGrip.GripAppearance.Rhombus, 0,
 				Resources.Strings.FenceHeight_h1, Color.Cyan,
 				(obj, grip, offset) =>
 				{
@@ -339,7 +339,7 @@ namespace McKM
 						var newLinLen = obj.Len_h1;
 						var transformedOffset = offset.TransformBy(invTfm);
 						var verticalOffset = transformedOffset.Y;
-						if (m_CurrentView == ViewType.FrontView && this.IsFenceMirrored()) verticalOffset = -verticalOffset;
+						if (m_CurrentView == ViewType.Front && this.IsFenceMirrored()) verticalOffset = -verticalOffset;
 						// Dragging up reduces h1 because h1 is measured from the top.
 						newLinLen -= verticalOffset;
 						// h1 is kept between m_minLen and H - m_minLen, less the board height when
@@ -444,7 +444,7 @@ namespace McKM
 			// During a batch copy the stored identifier is replaced with this object's own id, so
 			// a copy does not keep the source object's identifier.
 			if (Pelvira.DatabaseServices.McObjectManager.AllCurrentCommandModes ==
-			    Pelvira.DatabaseServices.McObjectManager.CommandMode.BatchCopy)
+			    Pelvira.DatabaseServices.McObjectManager.CommandMode.MoveCopy)
 				if (!this.ID.IsNull) m__strID = this.ID.ToString();
 
 			if (!info.GetValue("iPropSyncVal", out m__iPropSyncVal)) return hresult.e_InvalidArg;

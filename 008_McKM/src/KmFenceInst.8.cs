@@ -46,7 +46,7 @@ namespace McKM
       // When a drawing is being loaded, the stored identifier is replaced by the object's current
       // database ID, so the string always names the live object rather than the one it was saved
       // from.
-      if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kDwgIn)
+      if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
         if (!ID.IsNull)
           m__strID = ID.ToString();
 

@@ -660,7 +660,7 @@ namespace McKM
             // X is perpendicular to Y within the XY plane, so the symbol stays flat in plan.
             Vector3d xAxis = yAxis.CrossProduct(Vector3d.ZAxis);
 
-            if (m_typeCondDisplay == KmPileInst.TypeConditionalDisplay.type_0)
+            if (m_typeCondDisplay == KmPileInst.TypeConditionalDisplay.type_1)
             {
                 //в виде квадрата
                 double newLen = dLen / 2;
@@ -721,22 +721,22 @@ namespace McKM
             if (strElementName == FenceHandRail)
             {
                 if (fenceViewType == ViewType.Side)
-                    return Pelvira.Objects.McParametricObject.ViewType.BothX;
-                return Pelvira.Objects.McParametricObject.ViewType.BothY;
+                    return Pelvira.Objects.McParametricObject.ViewType.Section;
+                return Pelvira.Objects.McParametricObject.ViewType.Front;
             }
             else if (strElementName == FenceStand)
             {
                 if (fenceViewType == ViewType.Top)
-                    return Pelvira.Objects.McParametricObject.ViewType.BothX;
-                return Pelvira.Objects.McParametricObject.ViewType.BothZ;
+                    return Pelvira.Objects.McParametricObject.ViewType.Section;
+                return Pelvira.Objects.McParametricObject.ViewType.Top;
             }
             else if (strElementName == FenceIntermediateElement)
             {
                 if (fenceViewType == ViewType.Side)
-                    return Pelvira.Objects.McParametricObject.ViewType.BothX;
-                return Pelvira.Objects.McParametricObject.ViewType.BothY;
+                    return Pelvira.Objects.McParametricObject.ViewType.Section;
+                return Pelvira.Objects.McParametricObject.ViewType.Front;
             }
-            return Pelvira.Objects.McParametricObject.ViewType.BothY;
+            return Pelvira.Objects.McParametricObject.ViewType.Front;
         }
         /// <summary>
         /// Метод получения графики для элемента стойки заграждения по умолчанию (для случая схематичного вида заграждения или в условных обозначениях)

@@ -680,27 +680,27 @@ namespace McKM
 					{
 						clonedObj00.m_rSchematicProfileTurnAngle = dCorrRotAng;
 					}
-					clonedObj00.ViewSide = McParametricObject.ViewType.ViewTop;
+					clonedObj00.ViewSide = McParametricObject.ViewType.Top;
 				}
 				else
 					if (Util.FGE(dCorrRotAng, Math.PI / 4, KmUtil.dTol) && Util.FLE(dCorrRotAng, Math.PI * 3 / 4, KmUtil.dTol))
 				{
-					clonedObj00.ViewSide = McParametricObject.ViewType.ViewLeft;
+					clonedObj00.ViewSide = McParametricObject.ViewType.Left;
 				}
 				else
 					if (Util.FGE(dCorrRotAng, Math.PI * 3 / 4, KmUtil.dTol) && Util.FLE(dCorrRotAng, Math.PI * 5 / 4, KmUtil.dTol))
 				{
-					clonedObj00.ViewSide = McParametricObject.ViewType.ViewBack;
+					clonedObj00.ViewSide = McParametricObject.ViewType.Back;
 				}
 				else
 					if (Util.FGE(dCorrRotAng, Math.PI * 5 / 4, KmUtil.dTol) && Util.FLE(dCorrRotAng, Math.PI * 7 / 4, KmUtil.dTol))
 				{
-					clonedObj00.ViewSide = McParametricObject.ViewType.ViewRight;
+					clonedObj00.ViewSide = McParametricObject.ViewType.Right;
 				}
 				else
 					if (Util.FLT(dCorrRotAng, Math.PI / 4, KmUtil.dTol) || Util.FGT(dCorrRotAng, Math.PI * 7 / 4, KmUtil.dTol))
 				{
-					clonedObj00.ViewSide = McParametricObject.ViewType.ViewFront;
+					clonedObj00.ViewSide = McParametricObject.ViewType.Front;
 				}
 
 				((clonedObj00 as McEntity).DbEntity as McDbObject).Update();
@@ -884,7 +884,7 @@ namespace McKM
 				}
 
 				double turnAng = -normPlane.GetAngleTo(axWidDst, axThickDst);
-				McParametricObject.ViewType viewSide = McParametricObject.ViewType.ViewTop;
+				McParametricObject.ViewType viewSide = McParametricObject.ViewType.Top;
 				// Looking along the joint's plane normal shows the bolt pattern flat: the joint
 				// axes are aligned to the section axes and no extra turn is used; the sign of the
 				// direction picks top or bottom.
@@ -896,11 +896,11 @@ namespace McKM
 						Point3d.Origin, axLenDst, axWidDst, axThickDst).PreMultiplyBy(displAtSecWnd);
 					if (Util.FLT(projDir.DotProduct(axLenPlaneComp), 0))
 					{
-						viewSide = McParametricObject.ViewType.ViewTop;
+						viewSide = McParametricObject.ViewType.Top;
 					}
 					else
 					{
-						viewSide = McParametricObject.ViewType.ViewBottom;
+						viewSide = McParametricObject.ViewType.Bottom;
 					}
 				}
 				else
@@ -913,7 +913,7 @@ namespace McKM
 
 					if (KmUtil.IsRoughParallelTo(projDir, axBoltMainArrayScr))
 					{
-						viewSide = McParametricObject.ViewType.ViewRight;
+						viewSide = McParametricObject.ViewType.Right;
 						if (Util.FLT(projDir.DotProduct(axBoltMainArrayScr), 0))
 						{
 							displAtSecWnd = displAtSecWnd.PreMultiplyBy(Matrix3d.Rotation(Math.PI, Vector3d.YAxis, pImgOrigin));
@@ -921,7 +921,7 @@ namespace McKM
 					}
 					else
 					{
-						viewSide = McParametricObject.ViewType.ViewFront;
+						viewSide = McParametricObject.ViewType.Front;
 					}
 				}
 				if (Util.FGE(turnAng, 2 * Math.PI, KmUtil.dTol))

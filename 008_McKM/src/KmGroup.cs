@@ -722,7 +722,7 @@ namespace McKM
                 if (prjNode == null)
                 {
                     // No child node is created during undo or redo. The caller gets null instead.
-                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.ModifyUndoRedo)
+                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Undo)
                         return null;    // Do not create new node in undo operation! 
 
                     prjNode = m_McPrjNode.GetOrCreateChild(strDirType);
@@ -1485,7 +1485,7 @@ namespace McKM
                 if (value && mps.Count > 0)
                 {
                     bToDo = false;
-                    var sRes = System.Windows.Forms.MessageBox.Show(Strings.PlatePosSyncWarning, McContext.ApplicationName(McContext.AppNameType.RealApp), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                    var sRes = System.Windows.Forms.MessageBox.Show(Strings.PlatePosSyncWarning, McContext.ApplicationName(McContext.AppNameType.Main), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
                     if (sRes == System.Windows.Forms.DialogResult.Yes)
                         bToDo = true;
                 }
@@ -2815,7 +2815,7 @@ namespace McKM
                         // and takes the free number iPos.
                         if (kmGenObj.AsmPosition > 0 && kmGenObj.AsmPosition != iPos)
                         {
-                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, kmGenObj.AsmPosition, typeName, iPos), McContext.ApplicationName(McContext.AppNameType.RealApp), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, kmGenObj.AsmPosition, typeName, iPos), McContext.ApplicationName(McContext.AppNameType.Main), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
                             if (dlgRes == System.Windows.Forms.DialogResult.Yes)
                             {
                                 curNode.ObjectProperties["_pos"] = iPos;
@@ -2847,7 +2847,7 @@ namespace McKM
                     {
                         if (rfMeta.AsmPosition > 0 && rfMeta.AsmPosition != iPos)
                         {
-                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, rfMeta.AsmPosition, rfMeta.GetObjectType(), iPos), McContext.ApplicationName(McContext.AppNameType.RealApp), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, rfMeta.AsmPosition, rfMeta.GetObjectType(), iPos), McContext.ApplicationName(McContext.AppNameType.Main), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
                             if (dlgRes == System.Windows.Forms.DialogResult.Yes)
                             {
                                 curNode.ObjectProperties["_pos"] = iPos;

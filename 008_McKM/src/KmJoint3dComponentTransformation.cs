@@ -443,7 +443,7 @@ namespace McKM
                             }
 
                             KmObjectInstance.KmDrawInstData dataPrivate;
-                            profile.MakeInstance2DGeometry(profile.PresentType, McParametricObject.ViewType.VT_NORTH,
+                            profile.MakeInstance2DGeometry(profile.PresentType, McParametricObject.ViewType.Section,
                                                            profile.SectionType, false, out dataPrivate, null, null);
                             // Corrects for the profile's section alignment, using the offsets from
                             // the north-view 2D geometry.

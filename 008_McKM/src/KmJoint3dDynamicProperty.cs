@@ -185,8 +185,8 @@ namespace McKM
         public override StandardValueTypeEnum GetStandardValueType()
         {
             return (_stdValues == null)
-                ? StandardValueTypeEnum.SVT_Default
-                : StandardValueTypeEnum.SVT_Standard;
+                ? StandardValueTypeEnum.None
+                : StandardValueTypeEnum.Exclusive;
         }
 
         public override object GetValue()

@@ -860,7 +860,7 @@ namespace McKM
                 {
                     // Get the parametersRO from the related multicad object.
                     McParametricObjectRef paramObjRef = McParametricObjectRef.Make2dFrom(kmObject.GetContainedStdItemRef());
-                    paramObjRef.m_ViewInXY = McParametricObject.ViewType.PP_3DOBJECT_FORCE_3D;
+                    paramObjRef.m_ViewInXY = McParametricObject.ViewType.View3d;
 
                     McParametricObject paramObj = McParametricDetailedCache.Get(paramObjRef, false);
                     if (paramObj != null)
@@ -1111,7 +1111,7 @@ namespace McKM
 
                     KmJoint3dInstance newJoint = new KmJoint3dInstance();
 
-                    if (!newJoint.PlaceObject(McEntity.PlaceFlags.NO_PARAM | McEntity.PlaceFlags.NO_EDIT).IsFailure())
+                    if (!newJoint.PlaceObject(McEntity.PlaceFlags.Wout_Params | McEntity.PlaceFlags.Wout_Params).IsFailure())
                     {
                         bool bProfilesIncluded = true;
                         foreach (McObjectId profileId in profileIds)
@@ -1430,7 +1430,7 @@ namespace McKM
                     return false;
                 }
 
-                McStream stream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+                McStream stream = new McStream(McStream.ContentType.PlatformIndependent);
                 if (cuttingTool.write(stream).IsFailure())
                 {
                     return false;
@@ -1476,7 +1476,7 @@ namespace McKM
                     return false;
                 }
 
-                McStream stream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+                McStream stream = new McStream(McStream.ContentType.PlatformIndependent);
                 if (mcObject.write(stream).IsFailure())
                 {
                     return false;
@@ -2181,7 +2181,7 @@ namespace McKM
 
             // On the last edit step all joints within 50 units of this origin are edited together
             // in the multiple-joint editor.
-            if ((lFlag & EditFlags.LAST) != 0)
+            if ((lFlag & EditFlags.None) != 0)
             {
                 Matrix3d tfm;
                 GetECS(out tfm);
@@ -2232,7 +2232,7 @@ namespace McKM
 
         public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2)
         {
-            if (evEx == McEntity.EventsEx.FINISH_COPY)
+            if (evEx == McEntity.EventsEx.Transfered)
             {
                 // Delete useless links.
                 _componentTree.Clean(c => c.ObjectId.IsNull);
@@ -2267,7 +2267,7 @@ namespace McKM
         {
             // The joint follows transforms only in move and copy commands. Otherwise its placement
             // comes only from UpdatePosition.
-            if (KmMain.CurrentCommandMode == McObjectManager.CommandMode.MOVE || KmMain.CurrentCommandMode == McObjectManager.CommandMode.COPY)
+            if (KmMain.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy || KmMain.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy)
             {
                 if (tfm.IsIdentity())
                 {
@@ -2310,7 +2310,7 @@ namespace McKM
             List<McObjectId> profileIds = new List<McObjectId>();
 
             // Place joint along profile.
-            if ((placeFlags & McEntity.PlaceFlags.NO_PARAM) == 0)
+            if ((placeFlags & McEntity.PlaceFlags.Wout_Params) == 0)
             {
                 using (InputJig jig = new InputJig { For3d = true })
                 {
@@ -2385,7 +2385,7 @@ namespace McKM
             dbEntity.Update();
 
             // Edit joint.
-            if ((placeFlags & McEntity.PlaceFlags.NO_EDIT) == 0)
+            if ((placeFlags & McEntity.PlaceFlags.Wout_Params) == 0)
             {
                 Joint3DEditor.EditJoint(ID);
                 return 0;
@@ -3104,7 +3104,7 @@ namespace McKM
             KmObject.KmCompositeSectionType compositeType = kmObject.SectionType;
 
             KmObjectInstance.KmDrawInstData instData;
-            List<EntityGeometry> egContour = kmObject.MakeInstance2DGeometry(kmObject.PresentType, McParametricObject.ViewType.PP_FRONTVIEW, compositeType, false, out instData);
+            List<EntityGeometry> egContour = kmObject.MakeInstance2DGeometry(kmObject.PresentType, McParametricObject.ViewType.Front, compositeType, false, out instData);
             if (egContour == null || egContour.Count == 0)
             {
                 return false;
@@ -3728,7 +3728,7 @@ namespace McKM
                                                                            }
                                                                            else
                                                                            {
-                                                                               return entity.PlaceObject(McEntity.PlaceFlags.NO_EDIT).IsSuccess();
+                                                                               return entity.PlaceObject(McEntity.PlaceFlags.Wout_Params).IsSuccess();
                                                                            }
                                                                        }
 
@@ -4139,7 +4139,7 @@ namespace McKM
         private KmJoint3dTemplate MakeTemplatePrivate()
         {
             // Make joint stream from the template.
-            McStream jointDataStream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+            McStream jointDataStream = new McStream(McStream.ContentType.PlatformIndependent);
 
             // Template stream begin.
             if (!jointDataStream.WriteVersionBlockStart(1, 0))
@@ -4468,7 +4468,7 @@ namespace McKM
                     {
                         CircArc3d arc = new CircArc3d(pntCut, vDirection, rBoundRadius);
                         SolidBody body = new SolidBody(false);
-                        if (!body.Extrude(new EntityGeometry(arc), vDirection, profileSegment.Length * 2, BoolOperType.NEW_BODY))
+                        if (!body.Extrude(new EntityGeometry(arc), vDirection, profileSegment.Length * 2, BoolOperType.kJoin))
                         {
                             return null;
                         }
@@ -4489,7 +4489,7 @@ namespace McKM
             foreach (SolidBody solidBody in solidBodies)
             {
                 solidBody.TransformBy(trRotate);
-                var smp = solidBody.GetModelPreview(SolidBody.PreviewType.WireframeAndSimpleShading);
+                var smp = solidBody.GetModelPreview(SolidBody.PreviewType.FE);
 
                 List<Image3d> image3d = smp.Get3dImages();
                 if (image3d != null)
@@ -4869,7 +4869,7 @@ namespace McKM
                     {
                         stream.PutEnumerable(extId);
 
-                        McStream extStream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+                        McStream extStream = new McStream(McStream.ContentType.PlatformIndependent);
                         hresult hr = ext.write(extStream);
                         if (hr.IsFailure())
                         {

@@ -268,10 +268,10 @@ namespace McKM
             // instead of adding a second document with the same name.
             Document documentDescription = dbElement.GetDocumentBySysName(DescriptionDocumentName);
             if (documentDescription == null)
-                documentDescription = dbElement.CreateDocument(DescriptionDocumentName, Document.DocType.BlobDoc);
+                documentDescription = dbElement.CreateDocument(DescriptionDocumentName, Document.DocType.Binary);
             if (documentDescription == null)
                 return false;
-            using (McStream stream = new McStream(McStream.ContentType.RandomAccess))
+            using (McStream stream = new McStream(McStream.ContentType.PlatformDependent))
             {
                 if (!_description.Write(stream))
                     return false;
@@ -282,7 +282,7 @@ namespace McKM
 
             Document documentData = dbElement.GetDocumentBySysName(DataDocumentName);
             if (documentData == null)
-                documentData = dbElement.CreateDocument(DataDocumentName, Document.DocType.BlobDoc);
+                documentData = dbElement.CreateDocument(DataDocumentName, Document.DocType.Binary);
             if (documentData == null)
                 return false;
             documentData.BinaryData = _data;

@@ -1649,11 +1649,11 @@ namespace McKM
 
         public override hresult OnEventEx(McEntity.EventsEx ev, object param1, object param2)
         {
-            if (ev == McEntity.EventsEx.CreateCloneComplete)
+            if (ev == McEntity.EventsEx.Transfered)
             {
                 // Clone-complete handling runs except during a transform operation on a sheet
                 // other than the active one.
-                if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.CmdModeTransformOperation
+                if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy
                 || DbEntity.Document == McDocumentsManager.GetActiveSheet())
                 {
                     Dictionary<McObjectId, McObjectId> hshMap = (Dictionary<McObjectId, McObjectId>)param1;
@@ -1722,7 +1722,7 @@ namespace McKM
 
         public override hresult OnEvent(McEntity.Events ev, object param)
         {
-            if (ev == McEntity.Events.Scale)
+            if (ev == McEntity.Events.ScaleChanged)
             {
                 TryModify();
                 // The scale chosen with the platform's Scale command is taken as the symbol scale
@@ -1779,8 +1779,8 @@ namespace McKM
                     m_DefPt_dcs = m_DefPt_dcs.TransformBy(tfm);
                     // During serialization and copy the contents are handled by those operations,
                     // so they are not moved here.
-                    if (!ID.IsNull && KmMain.CurrentCommandMode != McObjectManager.CommandMode.CmdModeSerialization
-                    && McObjectManager.CommandMode.CmdModeCopy != KmMain.CurrentCommandMode)
+                    if (!ID.IsNull && KmMain.CurrentCommandMode != McObjectManager.CommandMode.Save
+                    && McObjectManager.CommandMode.MoveCopy != KmMain.CurrentCommandMode)
                     {
                         // обновить содержащиеся объекты
                         var contentObjIds = GetContentObjIds(true);
@@ -1949,10 +1949,10 @@ namespace McKM
                 // The move grip sits five grip-grid steps below frame corner 0, outside the frame,
                 // so it is not confused with vertex grips.
                 McSmartGrip<McEntity> moveGrip = new McSmartGrip<McEntity>(
-                                            McBaseGrip.GripType.Move,
+                                            McBaseGrip.GripType.Simple,
                                             1,
                                             ptBase - axY * info.GripGridStep * 5.0,
-                                            McBaseGrip.GripAppearance.Cross,
+                                            McBaseGrip.GripAppearance.Plus,
                                             0.0,
                                             Strings.PileMoving,
                                             System.Drawing.Color.Blue);
@@ -1964,10 +1964,10 @@ namespace McKM
                 var ptBase = plGrips.Points[0].TransformBy(eMx);
                 Point3d pt = ptBase - axX * info.GripGridStep * 5.0;
                 var grip = new McSmartGrip<KmJointInstance>(
-                                McBaseGrip.GripType.Command,
+                                McBaseGrip.GripType.Button,
                                 1,
                                 pt,
-                                McBaseGrip.GripAppearance.LookAround,
+                                McBaseGrip.GripAppearance.Rotate,
                                 0.0,
                                 Strings.RebuildJointContent,
                                 Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen);
@@ -1984,11 +1984,11 @@ namespace McKM
                 var pt = ptBase + axX * info.GripGridStep * 5.0;
                 var grip = new McSmartGrip<KmJointInstance>(
                                 pt,
-                                McBaseGrip.GripAppearance.Copy,
+                                McBaseGrip.GripAppearance.Plus,
                                 0.0,
                                 Strings.CreateCopyJoint,
                                 Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen);
-                grip.Type = McBaseGrip.GripType.Command;
+                grip.Type = McBaseGrip.GripType.Button;
                 grip.OnCommand = (jointInst, commandId, cmdGrip) =>
                 {
                     s_curJointInsIDForCmd = jointInst.ID;
@@ -2041,7 +2041,7 @@ namespace McKM
                             ptS = line.StartPoint;
                             ptE = line.EndPoint;
                             ptCenter = (ptS + ((ptE - ptS) * 0.5)).TransformBy(eMx);
-                            var lineGrip = new McSmartGrip<KmJointInstance>(i, ptCenter, McBaseGrip.GripAppearance.Midpoint, 0.0, Strings.AddVertex, AddFrameGrip);
+                            var lineGrip = new McSmartGrip<KmJointInstance>(i, ptCenter, McBaseGrip.GripAppearance.Standard, 0.0, Strings.AddVertex, AddFrameGrip);
                             lineGrip.Direction = ptE - ptS;
                             info.AppendGrip(lineGrip);
                         }
@@ -2101,7 +2101,7 @@ namespace McKM
             // While locked, PlaceObject keeps the existing designation instead of drawing a new
             // one from the project.
             m__bLockIndex = true;
-            PlaceObject(PlaceFlags.kAutoDisplace);
+            PlaceObject(PlaceFlags.Wout_Position);
             m__bLockIndex = false;
 
             Matrix3d mxEcsNew;
@@ -2136,7 +2136,7 @@ namespace McKM
             // recreated.
             RebuildClonedObjects_2_0(false);
             m__bLockIndex = true;
-            PlaceObject(PlaceFlags.kAutoDisplace);
+            PlaceObject(PlaceFlags.Wout_Position);
             m__bLockIndex = false;
 
             Matrix3d mxEcsNew;
@@ -2211,7 +2211,7 @@ namespace McKM
                 var oJMark = new KmJointMark();
                 oJMark.JointInsID = this.ID;
                 // не AutoDisplace
-                if (oJMark.PlaceObject(McEntity.PlaceFlags.kPlace) != hresult.s_Ok)
+                if (oJMark.PlaceObject(McEntity.PlaceFlags.Normal) != hresult.s_Ok)
                 {
                     isMarkerAdded = false;
                 }
@@ -2333,7 +2333,7 @@ namespace McKM
                 }
             }
             Point3d pntTmp = m_DefPt_dcs;
-            if (PlaceFlags.kPlace == lInsertType)
+            if (PlaceFlags.Normal == lInsertType)
             {
                 InputJig jig = new InputJig();
                 jig.ExcludeObject(ID);
@@ -2442,7 +2442,7 @@ namespace McKM
             {
                 DesignationJointIns = ExtractNewDesignation();
             }
-            if (lInsertType == PlaceFlags.kPlace)
+            if (lInsertType == PlaceFlags.Normal)
             {
                 var oJMark = new KmJointMark();
                 oJMark.JointInsID = this.ID;

@@ -410,7 +410,7 @@ namespace McKM
 		{
 			if (!IsProjectOk) return;
 			//удалить только маркер отметки - если удаляем всю группу или выноску отдельно - не нужно подвязывать маркер - все равно бы тогда видны они не были
-			if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.GroupOperation) != 0)
+			if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.BlockOp) != 0)
 			{
 				return;
 			}
@@ -466,7 +466,7 @@ namespace McKM
 		/// <returns></returns>
 		public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2)
 		{
-			if (evEx == McEntity.EventsEx.IdSet)
+			if (evEx == McEntity.EventsEx.Transfered)
 			{
 				if (m__strID != null)
 				{
@@ -567,7 +567,7 @@ namespace McKM
 			// С указанием характеристической точки
 			InputJig jig = new InputJig();
 			jig.ExcludeObject(ID);    // исключить данный объект из объектов касания
-			jig.SetInputOptions(InputJig.InputReturnMode.OverrideCursor);
+			jig.SetInputOptions(InputJig.InputReturnMode.Other);
 			jig.MouseMove += OnMoveMarker;
 			InputResult iResult = jig.GetPoint(Resources.Strings.JMSpecifyLocationMarker);
 			if (iResult.Result != InputResult.ResultCode.Normal)
@@ -751,7 +751,7 @@ namespace McKM
 			if (minor >= 1)
 			{
 				if (!S.GetString(out m__strID)) return hresult.e_Fail;
-				if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.CopyPaste)
+				if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
 				{//save temporary
 					if (!ID.IsNull)
 					{

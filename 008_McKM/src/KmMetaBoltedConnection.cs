@@ -992,12 +992,12 @@ namespace McKM
             // returns false only after the copy path has run.
             if (!m_bNeedUpdateObjects)
             {
-                if (typeUpd == KmGenericObjects.TypeObjUpdate.UpdateEntity)
+                if (typeUpd == KmGenericObjects.TypeObjUpdate.Regenerate)
                 {
                     List<KmBoltedConnectionInstance> insts = GetInstances(false);
                     foreach (KmBoltedConnectionInstance inst in insts)
                     {
-                        inst.OnEvent(Pelvira.DatabaseServices.McEntity.Events.UpdateStatusOpen, null);
+                        inst.OnEvent(Pelvira.DatabaseServices.McEntity.Events.Rebuild, null);
                     }
                 }
                 else if (typeUpd == KmGenericObjects.TypeObjUpdate.TryModify)

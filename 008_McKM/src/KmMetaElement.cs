@@ -91,7 +91,7 @@ namespace McKM
                     List<KmElementInstance> instances = GetInstances(false);
                     foreach (KmElementInstance inst in instances)
                     {
-                        inst.OnEvent(McEntity.Events.ObjectModified, null);
+                        inst.OnEvent(McEntity.Events.Rebuild, null);
                     }
                     return true;
                 }

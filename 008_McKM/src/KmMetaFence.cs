@@ -730,7 +730,7 @@ public class KmMetaFence : Pelvira.IMcDynamicProperties, IKmGenericMetaObj, IGen
                 List<KmFenceInst> fenceInstances = this.GetInstances(false);
                 foreach (KmFenceInst fenceInst in fenceInstances)
                 {
-                    fenceInst.OnEvent(Pelvira.DatabaseServices.McEntity.Events.Update, null);
+                    fenceInst.OnEvent(Pelvira.DatabaseServices.McEntity.Events.Rebuild, null);
                 }
             }
             else

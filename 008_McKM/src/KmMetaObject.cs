@@ -935,10 +935,10 @@ namespace McKM
                 return dRet;
             // The contour is read in side XY view; the parametric object is switched to that view
             // first so that Contours yields the section outline.
-            if (parmtrObj.RealView != McParametricObject.ViewType.kSideViewXY)
+            if (parmtrObj.RealView != McParametricObject.ViewType.Front)
             {
-                parmtrObj.RealView = McParametricObject.ViewType.kSideViewXY;
-                parmtrObj.ViewInXY = McParametricObject.ViewType.kSideViewXY;
+                parmtrObj.RealView = McParametricObject.ViewType.Front;
+                parmtrObj.ViewInXY = McParametricObject.ViewType.Front;
             }
 
             Pelvira.Geometry.Polyline3d axis = null;
@@ -2269,7 +2269,7 @@ namespace McKM
                 {
                     foreach (KmObjectInstance kmoi in GetInstances(false))
                     {
-                        kmoi.OnEvent(McEntity.Events.kGeometryChanged, null);
+                        kmoi.OnEvent(McEntity.Events.Rebuild, null);
                     }
                 }
                 else if (typeUpd == KmGenericObjects.TypeObjUpdate.TryModify)

@@ -1315,7 +1315,7 @@ namespace McKM
         {
           foreach (KmPlateInstance item in this.GetInstances(false))
           {
-            item.OnEvent(McEntity.Events.BuildGraphicsData, null);
+            item.OnEvent(McEntity.Events.Regenerate, null);
           }
         }
         else if (typeUpd == KmGenericObjects.TypeObjUpdate.TryModify)

@@ -87,7 +87,7 @@ namespace McKM
 
 
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Front] = Strings.ViewOrientName_Front;//"Спереди";
-            _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Rear] = Strings.ViewOrientName_Rear;//"Сзади";
+            _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Back] = Strings.ViewOrientName_Rear;//"Сзади";
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Section] = Strings.Section;//"Сечение";
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Top] = Strings.ViewOrientName_Top;//"Cверху";
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Bottom] = Strings.ViewOrientName_Bottom;//"Снизу";
@@ -2000,7 +2000,7 @@ namespace McKM
         {
             KmAlignmentType calcAlign = KmAlignmentType.kUndef;
             //Если представление фасадное, то
-            if ((viewType == McParametricObject.ViewType.Front) || (viewType == McParametricObject.ViewType.Rear))
+            if ((viewType == McParametricObject.ViewType.Front) || (viewType == McParametricObject.ViewType.Back))
             {
                 //варианты привязки в модификаторе
                 switch (alignInstance)

@@ -738,7 +738,7 @@ namespace McKM
 						// tilted than the current best.
 						double minAngle = Math.PI / 2;
 						double minDist = Double.PositiveInfinity;
-						IList<long> faceIds = body.GetSubentsByMask(EntityGeomType.Plane);
+						IList<long> faceIds = body.GetSubentsByMask(EntityGeomType.kPlaneSegment);
 						foreach (long ent in faceIds)
 						{
 							EntityGeometry faceGeometry = body.GetSubentGeometry(ent);

@@ -87,8 +87,8 @@ namespace McKM
 						// Only these two section and view pairs swap the clearance index, so part
 						// 0 takes the clearance meant for part 1 and part 1 takes the one for part
 						// 0; every other part keeps its own index.
-						if (	(SectionType == KmObject.KmCompositeSectionType.k2CrossEqualAngles && viewType == McParametricObject.ViewType.vt90 ) || 
-								(SectionType == KmObject.KmCompositeSectionType.k2SolidClosedAngles && viewType != McParametricObject.ViewType.vt90) )
+						if (	(SectionType == KmObject.KmCompositeSectionType.k2CrossEqualAngles && viewType == McParametricObject.ViewType.Section ) || 
+								(SectionType == KmObject.KmCompositeSectionType.k2SolidClosedAngles && viewType != McParametricObject.ViewType.Section) )
 						{
 							if (iPart == 0)								
 								part_num = 1;							
@@ -175,7 +175,7 @@ namespace McKM
 								numGeomsPerObject.Add(explodedPart2.Count);
 
 							Matrix3d m4diagonal = Matrix3d.Identity;
-							if (viewType == McParametricObject.ViewType.vtIzometric)
+							if (viewType == McParametricObject.ViewType.Back)
 							{
 								// In the isometric view the section is turned half a turn about
 								// its own normal and then pushed along Direction by its "L" value
@@ -202,7 +202,7 @@ namespace McKM
 									Polyline3d transPline = pline.TransformBy(ecs) as Polyline3d;
 									if (null == transPline)
 										continue;
-									if (viewType == McParametricObject.ViewType.vtIzometric)
+									if (viewType == McParametricObject.ViewType.Back)
 									{
 										Polyline3d reversedpline = transPline.TransformBy(m4diagonal) as Polyline3d;
 										if (null == reversedpline)
@@ -308,7 +308,7 @@ namespace McKM
 							data.m_vFinalAlignOffset = KmObject.GetAlignmentProfileOffset(viewType, stdItemAlignment, m_alignType, data.m_rSizeX, data.m_rSizeY);
 							// The 270 view mirrors the alignment offset, so the offset computed
 							// for the unmirrored view is negated here.
-							if (viewType == McParametricObject.ViewType.vt270)
+							if (viewType == McParametricObject.ViewType.Right)
 								data.m_vFinalAlignOffset = -data.m_vFinalAlignOffset;
 						}
 						GetCenterMassOffset(data, bb3c, m_alignType, KmObject.KmPresentType.kExact, viewType, sectionType);
@@ -338,8 +338,8 @@ namespace McKM
 							Vector3d vCenterMassOffsetAlign = Vector3d.Identity;
 							switch (viewType)
 							{
-								case McParametricObject.ViewType.vtFront:
-								case McParametricObject.ViewType.vtIzometric:
+								case McParametricObject.ViewType.Front:
+								case McParametricObject.ViewType.Back:
 									if (!Util.FEQ(data.m_rCenterMassOffsetY, 0))
 									{
 										switch (stdItemAlignment)
@@ -361,14 +361,14 @@ namespace McKM
 
 									}
 									break;
-								case McParametricObject.ViewType.vt180:
+								case McParametricObject.ViewType.Bottom:
 									if (Util.FNE(data.m_rCenterMassOffsetX, 0))
 									{
 										vCenterMassOffsetAlign = new Vector3d(0, data.m_rSizeY * 0.5 - data.m_rCenterMassOffsetX, 0);
 									}
 									break;
 
-								case McParametricObject.ViewType.vt0:
+								case McParametricObject.ViewType.Top:
 									if (Util.FNE(data.m_rCenterMassOffsetX, 0))
 									{
 										vCenterMassOffsetAlign = new Vector3d(0, data.m_rCenterMassOffsetX - data.m_rSizeY * 0.5, 0);
@@ -386,7 +386,7 @@ namespace McKM
 					view2D = viewType;
 
 					if (schematicType == KmObject.KmSchematicDrawType.kLine)
-						view2D = McParametricObject.ViewType.vt90;
+						view2D = McParametricObject.ViewType.Section;
 					// Asymmetry data is returned only for the three-angle compound section types;
 					// for every other type it is null and the Y correction below is skipped.
 					data.m_dataOnePart = CalcOnePartAsymDrawData(outDrawGeometry, KmObject.KmPresentType.kExact, view2D, sectionType);
@@ -400,8 +400,8 @@ namespace McKM
 							case KmObject.KmAlignmentType.kRightMiddle:
 								if (schematicType == KmObject.KmSchematicDrawType.kProfile 
 									|| 	(schematicType == KmObject.KmSchematicDrawType.kLine 
-										&& (viewType == McParametricObject.ViewType.vtFront 
-											|| viewType == McParametricObject.ViewType.vtIzometric)))
+										&& (viewType == McParametricObject.ViewType.Front 
+											|| viewType == McParametricObject.ViewType.Back)))
 								{
 									data.m_vFinalAlignOffset.Y = data.m_vFinalAlignOffset.Y + (data.m_dataOnePart.m_vCenterMassOffset.Y);
 								}
@@ -426,7 +426,7 @@ namespace McKM
 							// Cut profiles replace the collected contours in every view except 90.
 							// Cut contours are built from the bounds that were already shifted, so
 							// they must not be shifted a second time.
-							if (IsCutProfile() && m_viewSide != McParametricObject.ViewType.vt90 && GetContours4CutProfile(multiSectionsBounds, out cut_contours))
+							if (IsCutProfile() && m_viewSide != McParametricObject.ViewType.Section && GetContours4CutProfile(multiSectionsBounds, out cut_contours))
 							{
 								outContours = cut_contours;
 								bTransformContours = false;
@@ -446,7 +446,7 @@ namespace McKM
 						if (bEnableAddContours)
 						{
 							List<Polyline3d> cut_contours;
-							if (IsCutProfile() && m_viewSide != McParametricObject.ViewType.vt90 && GetContours4CutProfile(multiSectionsBounds, out cut_contours))
+							if (IsCutProfile() && m_viewSide != McParametricObject.ViewType.Section && GetContours4CutProfile(multiSectionsBounds, out cut_contours))
 							{
 								outContours = cut_contours;
 							}
@@ -546,7 +546,7 @@ namespace McKM
 		{
 			if (arrOnePartGeoms == null || arrOnePartGeoms.Count == 0)
 				return null;
-			if ((sectionType >= KmObject.KmCompositeSectionType.k3EqualAngles) && (sectionType <= KmObject.KmCompositeSectionType.k3SolidClosedAngles))
+			if ((sectionType >= KmObject.KmCompositeSectionType.k2SolidClosedAngles) && (sectionType <= KmObject.KmCompositeSectionType.k2CrossEqualAngles))
 			{
 				BoundBlock bb3c = KmUtil.GetOrthoBounds(arrOnePartGeoms, false);
 				KmDrawInstData parData = new KmDrawInstData() {};

@@ -717,7 +717,7 @@ namespace McKM
 
       // Without private properties in the flags, this returns false with no changes, although
       // TryModify has already been called.
-      if ((matchPropFlags & MatchPropEnum.kPrivateProperties) == 0)
+      if ((matchPropFlags & MatchPropEnum.Values) == 0)
         return bMatched;
 
       // 1. связать себя с тем KmObject-ом, с которым связан from:

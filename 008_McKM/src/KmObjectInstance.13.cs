@@ -293,9 +293,9 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		// than one grid step.
 		maxSize = Util.Max(maxSize * 1.25, info.GripGridStep);
 		var pnt2 = prj_spt_dcs + hView * maxSize + vView * maxSize;
-		var gripRotate90 = new McSmartGrip<KmObjectInstance>(pnt2, McBaseGrip.GripAppearance.WedgeArrow, Math.PI, "", color)
+		var gripRotate90 = new McSmartGrip<KmObjectInstance>(pnt2, McBaseGrip.GripAppearance.Arrow, Math.PI, "", color)
 		{
-			Type = McBaseGrip.GripType.Command,
+			Type = McBaseGrip.GripType.Button,
 			AlignCamera = true
 		};
 		gripRotate90.OnCommand += Grip90TurnHandler;
@@ -572,11 +572,11 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			var gripOnStart = new McSmartGrip<KmObjectInstance>(j, ptOnStart, MoveCutFragmentsGrip);
 			var gripOnEnd = new McSmartGrip<KmObjectInstance>(j, ptOnEnd, MoveCutFragmentsGrip);
 			var normZ = Vector3d.ZAxis.TransformBy(objEcs);
-			gripOnStart.Appearance = McBaseGrip.GripAppearance.GripMiddle;
+			gripOnStart.Appearance = McBaseGrip.GripAppearance.Standard;
 			// The start and end arrows point along ECS Y turned by π and 2π around Z, in opposite
 			// directions.
 			gripOnStart.Direction = Vector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI, normZ);
-			gripOnEnd.Appearance = McBaseGrip.GripAppearance.GripMiddle;
+			gripOnEnd.Appearance = McBaseGrip.GripAppearance.Standard;
 			gripOnEnd.Direction = Vector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI * 2, normZ);
 
 			info.AppendGrip(gripOnStart);

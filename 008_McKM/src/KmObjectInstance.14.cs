@@ -77,7 +77,7 @@ namespace McKM
 			// грип
 			ProfileCuttingGrip grip = new ProfileCuttingGrip(
 				pCutPerp,
-				McBaseGrip.GripAppearance.Cross,
+				McBaseGrip.GripAppearance.Plus,
 				0,
 				"",
 				CutingPlanePerpProfileAxisHandler
@@ -262,7 +262,7 @@ namespace McKM
 			// грип
 			ProfileCuttingGrip grip = new ProfileCuttingGrip(
 				pCutPerp,
-				McBaseGrip.GripAppearance.Diamond,
+				McBaseGrip.GripAppearance.Rhombus,
 				0,
 				"",
 				RotateCuttingPlaneGripHandler

@@ -140,10 +140,10 @@ namespace McKM
                     // StretchGripHandler instead of moving freely.
                     grip3 = new McSmartGrip<KmObjectInstance>(1, grip1, McBaseGrip.GripAppearance.Arrow, Math.PI, "", Colors.ByObject);
                     grip3.MouseMove += StretchGripHandler;
-                    grip3.Type = McBaseGrip.GripType.Stretch;
+                    grip3.Type = McBaseGrip.GripType.Simple;
                     grip4 = new McSmartGrip<KmObjectInstance>(2, grip2, McBaseGrip.GripAppearance.Arrow, Math.PI, "", Colors.ByObject);
                     grip4.MouseMove += StretchGripHandler;
-                    grip4.Type = McBaseGrip.GripType.Stretch;
+                    grip4.Type = McBaseGrip.GripType.Simple;
                 }
 
                 // AltPosition keeps the real end point. The stretch handler measures the offset
@@ -205,8 +205,8 @@ namespace McKM
                     Point3d gripXShape = pntPbox1 + gripOffsetDirection * (10 * info.GripGridStep);
                     // Id 5000 keeps this rotation grip apart from the numbered end grips; clicking
                     // it only runs the rotate-profile command.
-                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.OptionalRotation, 1, gripXShape,
-                        McBaseGrip.GripAppearance.hollow, 0,
+                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.Interactive, 1, gripXShape,
+                        McBaseGrip.GripAppearance.Square, 0,
                         Strings.RotationAroundAxis,
                         McEntityComboBox.ColorGreen)
                     {
@@ -251,8 +251,8 @@ namespace McKM
                     Vector3d gripOffsetDirection = Vector3d.XAxis.TransformBy(ecs);
                     Vector3d gripOffsetDirectionY = Vector3d.YAxis.TransformBy(ecs);
                     Point3d gripXShape = pntPbox2 + gripOffsetDirection * (10 * info.GripGridStep) + gripOffsetDirectionY * (10 * info.GripGridStep);
-                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.Retract, 1, gripXShape,
-                        McBaseGrip.GripAppearance.Cross, 0,
+                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.Simple, 1, gripXShape,
+                        McBaseGrip.GripAppearance.Plus, 0,
                         Strings.RemoveCutting,
                         McEntityComboBox.ColorGreen)
                     {

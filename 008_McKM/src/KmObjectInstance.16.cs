@@ -242,14 +242,14 @@ namespace McKM
         {
             switch (ev)
             {
-                case Pelvira.DatabaseServices.McEntity.EventsEx.kPreTransform:
+                case Pelvira.DatabaseServices.McEntity.EventsEx.ModifyContoursChanged:
                     {
                         // The object is marked modified before the platform applies the transform.
                         TryModify();
                         return KmResult.S_OK;
                     }
 
-                case Pelvira.DatabaseServices.McEntity.EventsEx.kPostClone:
+                case Pelvira.DatabaseServices.McEntity.EventsEx.Transfered:
                     {
                         // A copy made across non-matching projects is queued for erasing, and the
                         // clone is aborted.
@@ -360,7 +360,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case Events.kOnMove:
+                case Events.Rebuild:
                     {
                         UpdateStdItemsLength_ForGraphics();
                         TryModify();
@@ -383,7 +383,7 @@ namespace McKM
                         return KmResult.S_OK;
                     }
 
-                case Events.kViewResize:
+                case Events.Regenerate:
                     {
                         KmViewInstance hostView = HostViewInst;
                         if (hostView is not null)
@@ -394,7 +394,7 @@ namespace McKM
                         return KmResult.S_OK;
                     }
 
-                case Events.kOnScale:
+                case Events.ScaleChanged:
                     {
                         TryModify();
                         // The command name is compared in lower case. Only "pr" and "mcpr" push
@@ -411,7 +411,7 @@ namespace McKM
 
                         return KmResult.S_OK;
                     }
-                case Events.kOnLoad:
+                case Events.AfterAdd:
                     {
                         // The object type id is cached from KmObj on load.
                         m_StrObjTypeID = KmObj.ObjType;
@@ -420,7 +420,7 @@ namespace McKM
                     }
 
 
-                case Events.kAfterMove:
+                case Events.DScaleChanged:
                     {
                         var hostView = HostViewInst;
                         if (hostView is not null
@@ -445,7 +445,7 @@ namespace McKM
                         return KmResult.S_OK;
                     }
 
-                case Events.kAfterClone:
+                case Events.Duplicated:
                     // The handle string is refreshed so later events refer to the clone, not the
                     // source.
                     m__strID = this.ID.ToString();
@@ -599,7 +599,7 @@ namespace McKM
             ContextMenuItem createAsmItem = new(Resources.Strings.CreateAssemblyOccurrence, "stMakeAsmOccFromObjs", 1);
             MenuItems.Add(createAsmItem);
 
-            if ((m_viewSide != McParametricObject.ViewType.kLeft &&
+            if ((m_viewSide != McParametricObject.ViewType.Left &&
                 !Is2dExactProjection) || Is3d)
             {
                 if (!Is3d)

@@ -178,7 +178,7 @@ namespace McKM
             // Except for symmetric rear views and schematics, the geometry is taken in the entity
             // system and moved into the view with the ECS. Exact projections use the cached
             // geometry, other cases use the cutter outline.
-            if (m_viewSide != McParametricObject.ViewType.RearViewSymmetric &&
+            if (m_viewSide != McParametricObject.ViewType.Back &&
                 m_presentType != KmObject.KmPresentType.kSchematic)
             {
                 if (Is2dExactProjection)
@@ -229,7 +229,7 @@ namespace McKM
             McCutter objCutter = new McCutter();
             EntityGeometry cutterGeometry = null;
             ICollection<EntityGeometry> geometries = null;
-            if (m_viewSide != McParametricObject.ViewType.RearViewSymmetric &&
+            if (m_viewSide != McParametricObject.ViewType.Back &&
                 m_presentType != KmObject.KmPresentType.kSchematic)
             {
                 if (m_cutterPoly.Points.Count == 0)
@@ -678,8 +678,8 @@ namespace McKM
             Vector3d vecHoriz = Vector3d.XAxis;
             Vector3d vecVert = Vector3d.YAxis;
 
-            if (viewType == McParametricObject.ViewType.FrontViewSymmetric ||
-                viewType == McParametricObject.ViewType.RearViewMirrow)
+            if (viewType == McParametricObject.ViewType.Front ||
+                viewType == McParametricObject.ViewType.Back)
             {
                 vecHoriz = Vector3d.YAxis;
             }
@@ -687,14 +687,14 @@ namespace McKM
             double hDist = m_horizClearance / 2.0;
             double vDist = m_vertClearance / 2.0;
 
-            if (viewType == McParametricObject.ViewType.TopView ||
-                viewType == McParametricObject.ViewType.BottomView)
+            if (viewType == McParametricObject.ViewType.Top ||
+                viewType == McParametricObject.ViewType.Bottom)
             {
                 hDist = 0;
             }
 
-            if (viewType == McParametricObject.ViewType.FrontViewSymmetric ||
-                viewType == McParametricObject.ViewType.RearViewMirrow)
+            if (viewType == McParametricObject.ViewType.Front ||
+                viewType == McParametricObject.ViewType.Back)
             {
                 vDist = 0;
             }
@@ -702,8 +702,8 @@ namespace McKM
 
             // The part that gets the negative shift is index 1, except in symmetric rear views,
             // where it is index 0.
-            if (iNumObj == 1 && viewType != McParametricObject.ViewType.RearViewSymmetric ||
-                iNumObj == 0 && viewType == McParametricObject.ViewType.RearViewSymmetric)
+            if (iNumObj == 1 && viewType != McParametricObject.ViewType.Back ||
+                iNumObj == 0 && viewType == McParametricObject.ViewType.Back)
             {
                 hDist = -hDist;
                 vDist = -vDist;
@@ -718,7 +718,7 @@ namespace McKM
             // For two solid closed angles outside symmetric rear views, an extra downward shift is
             // added. It is the sum of the part Y offset expressions plus both half clearances.
             if (SectionType == KmObject.KmCompositeSectionType.k2SolidClosedAngles &&
-                viewType != McParametricObject.ViewType.RearViewSymmetric && 
+                viewType != McParametricObject.ViewType.Back && 
                 m_stdItem != null)
             {
                 McParametricObject secsaport = m_stdItem.StdPart_RO;

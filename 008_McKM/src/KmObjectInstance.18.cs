@@ -113,7 +113,7 @@ namespace McKM {
             KmDrawInstData drawInstData;
             v.geoms = v.objInst.MakeInstance2DGeometry(
                 v.objInst.PresentType,
-                McParametricObject.ViewType.kPlan,
+                McParametricObject.ViewType.Top,
                 v.objInst.SectionType, false, out drawInstData);
             if (v.geoms == null)
                 return;
@@ -195,7 +195,7 @@ namespace McKM {
                         else if (v.bSpecifyLength) {
                             // While a length is being entered, Undo goes back to picking a point
                             // and restores the last chosen side as the active option.
-                            if (res.Result == InputResult.ResultCode.Undo) {
+                            if (res.Result == InputResult.ResultCode.Cancel) {
                                 v.bSpecifyLength = false;
                                 commandId = v.iWhere2CutFrom;
                                 continue;
@@ -211,7 +211,7 @@ namespace McKM {
                     // Anything other than a picked point, a typed value or a center cut, such as
                     // Escape, throws. The catch then hides the preview and rolls back the undo
                     // point.
-                    if (!bCutCenter && InputResult.ResultCode.Coordinates != res.Result && InputResult.ResultCode.Value != res.Result) {
+                    if (!bCutCenter && InputResult.ResultCode.Normal != res.Result && InputResult.ResultCode.Normal != res.Result) {
                         throw new OperationCanceledException();
                     }
                     v.TG.HideAll();
@@ -733,9 +733,9 @@ namespace McKM {
                 break;
 
             case "objInsViewSide": {
-                    strDefPropValue = KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kPlan);
+                    strDefPropValue = KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Top);
                     if (!IsColumn)
-                        strDefPropValue = KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kRight);
+                        strDefPropValue = KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Right);
                 }
                 break;
 

@@ -69,7 +69,7 @@ namespace McKM
                 double rLength;
                 if (k == 0)
                 {
-                    secGeom				= MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.v3DNat, m_sectionType, false,
+                    secGeom				= MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.View3d, m_sectionType, false,
                         out KmDrawInstData data, idxDivIntervals,
                         null);
                     rLength				= GetLengthOfThisInstance();
@@ -208,7 +208,7 @@ namespace McKM
                     SetContainedStdItemRef(parObjRef);
                     // A newly placed item without a section type gets the double-tee type, so
                     // geometry can be made from it.
-                    if (SectionType == KmObject.KmCompositeSectionType.kNone)
+                    if (SectionType == KmObject.KmCompositeSectionType.kUndef)
                         SetSectionType(KmObject.KmCompositeSectionType.k1DoubleTee, false);
                     object value		= null;
                     // Designation and standard are copied from the newly contained item so the

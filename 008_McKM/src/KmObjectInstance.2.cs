@@ -312,7 +312,7 @@ namespace McKM
                             }
                         case "objInsViewSide":
                             {
-                                Pelvira.Objects.McParametricObject.ViewType newView = Pelvira.Objects.McParametricObject.ViewType.kFrontView;
+                                Pelvira.Objects.McParametricObject.ViewType newView = Pelvira.Objects.McParametricObject.ViewType.Front;
                                 if (propValue is string)
                                 {
                                     newView = KmObject.StringToParametricViewType((string)propValue);
@@ -327,12 +327,12 @@ namespace McKM
                                     // default, kFrontView, and does not reject the edit.
                                     switch ((Pelvira.Objects.McParametricObject.ViewType)(int)propValue)
                                     {
-                                        case Pelvira.Objects.McParametricObject.ViewType.kFrontView:
-                                        case Pelvira.Objects.McParametricObject.ViewType.kSideView:
-                                        case Pelvira.Objects.McParametricObject.ViewType.kTopView:
-                                        case Pelvira.Objects.McParametricObject.ViewType.kBackView:
-                                        case Pelvira.Objects.McParametricObject.ViewType.kLeftView:
-                                        case Pelvira.Objects.McParametricObject.ViewType.kBottomView:
+                                        case Pelvira.Objects.McParametricObject.ViewType.Front:
+                                        case Pelvira.Objects.McParametricObject.ViewType.Right:
+                                        case Pelvira.Objects.McParametricObject.ViewType.Top:
+                                        case Pelvira.Objects.McParametricObject.ViewType.Back:
+                                        case Pelvira.Objects.McParametricObject.ViewType.Left:
+                                        case Pelvira.Objects.McParametricObject.ViewType.Bottom:
                                             newView = (Pelvira.Objects.McParametricObject.ViewType)propValue;
                                             break;
                                         default:
@@ -367,7 +367,7 @@ namespace McKM
                                 // edits, not during property sync.
                                 if (MarkNoteTypeDependOnStateObj != KmObject.KmMarkNoteType.kNone &&
                                     !KmProjAdapter.IsSyncPropsNow &&
-                                    m_viewSide == Pelvira.Objects.McParametricObject.ViewType.kSideView &&
+                                    m_viewSide == Pelvira.Objects.McParametricObject.ViewType.Right &&
                                     MarkNoteType == KmObject.KmMarkNoteType.kLinearMarkNote)
                                 {
                                     MarkNoteType = KmObject.KmMarkNoteType.kPositionNote;

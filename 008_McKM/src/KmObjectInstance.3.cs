@@ -65,7 +65,7 @@ namespace McKM
       S.PutMatrix(m_lastCalcTfm);
       // On save during file open, the mark type derived from the object state is stored instead of
       // the raw field.
-      if (S.Mode == SerializationMode.kSave && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.COpen)
+      if (S.Mode == SerializationMode.File && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Open)
         S.PutInt((int)MarkNoteTypeDependOnStateObj);
       else S.PutInt((int)m_typeMarkNote);
       S.PutInt((int)m_typeMarkContent);
@@ -85,7 +85,7 @@ namespace McKM
         long cmdMode = (long)McObjectManager.CurrentCommandMode;
         // On copy outside a block definition the cached start point is refreshed from the current
         // geometry before writing, so the copy carries its real start.
-        if ((cmdMode & (long)McObjectManager.CommandMode.kBlockDefinition) == 0 && S.Mode == SerializationMode.kCopy)
+        if ((cmdMode & (long)McObjectManager.CommandMode.BlockOp) == 0 && S.Mode == SerializationMode.Cloning)
           m__cached_start_dcs = GetStart();
         S.PutPoint(m__cached_start_dcs);
         S.PutDouble(m_rSpecialMarkParam);
@@ -174,7 +174,7 @@ namespace McKM
       S.PutEnumerable<McParametricObject.ViewType>(m_viewSide);
       S.PutEnumerable<KmObject.KmAlignmentType>(m_alignType);
       S.PutMatrix(m_lastCalcTfm);
-      if (S.Mode == SerializationMode.kSave && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.COpen)
+      if (S.Mode == SerializationMode.File && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Open)
         S.PutEnumerable<KmObject.KmMarkNoteType>(MarkNoteTypeDependOnStateObj);
       else S.PutEnumerable<KmObject.KmMarkNoteType>(m_typeMarkNote);
       S.PutEnumerable<KmObject.KmMarkContentType>(m_typeMarkContent);
@@ -190,7 +190,7 @@ namespace McKM
 
       long cmdMode = (long)McObjectManager.CurrentCommandMode;
       // Same copy refresh of the cached start point as in write_v3_2D.
-      if ((cmdMode & (long)McObjectManager.CommandMode.kBlockDefinition) == 0 && S.Mode == SerializationMode.kCopy)
+      if ((cmdMode & (long)McObjectManager.CommandMode.BlockOp) == 0 && S.Mode == SerializationMode.Cloning)
         m__cached_start_dcs = GetStart();
       S.PutPoint(m__cached_start_dcs);
       S.PutDouble(m_rSpecialMarkParam);
@@ -351,7 +351,7 @@ namespace McKM
       if (info.GetValue("viewSide", out nViewDir))
         m_viewSide = (McParametricObject.ViewType)nViewDir;
       else
-        m_viewSide = McParametricObject.ViewType.kPlanDown; // план;
+        m_viewSide = McParametricObject.ViewType.Top; // план;
 
       //-привязка
       m_alignType = KmObject.KmAlignmentType.kCenter;
@@ -440,7 +440,7 @@ namespace McKM
       bool bNeedRecalcCuttingParams = true;
       McSerializationContext context = info.Context as McSerializationContext;
       if (context != null)
-        bNeedRecalcCuttingParams = context.Mode != SerializationMode.kRestore;
+        bNeedRecalcCuttingParams = context.Mode != SerializationMode.Undo;
       // A dumb object skips the change flags once, then the flag is cleared.
       if (!m__bDumbObject)
       {
@@ -614,7 +614,7 @@ namespace McKM
       S.ReadVersionBlockEnd();
 
       // need to reInit
-      bool bNeedRecalcCuttingParams = S.Mode != SerializationMode.kRestore;
+      bool bNeedRecalcCuttingParams = S.Mode != SerializationMode.Undo;
       if (!m__bDumbObject)
       {
         m_bGeomChanged = bNeedRecalcCuttingParams;

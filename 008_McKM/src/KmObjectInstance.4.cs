@@ -61,7 +61,7 @@ namespace McKM
 			if(!S.GetString( out m__strID )) return hresult.e_Fail;
 			// On paste the stored string id would duplicate the source member, so it is replaced
 			// by this object's own id when one is assigned.
-			if(McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.PASTE_COMMAND)
+			if(McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Paste)
 			{
 				if(!this.ID.IsNull)
 					m__strID = this.ID.ToString();
@@ -273,7 +273,7 @@ namespace McKM
 			// Anything other than a copy marks geometry and position as changed so they are
 			// recalculated; a dumb object keeps its flags, and the dumb flag is cleared after one
 			// read.
-			bool bModified = S.Mode != SerializationMode.Copy;
+			bool bModified = S.Mode != SerializationMode.Cloning;
 			if (!m__bDumbObject)
 			{
 				m_bGeomChanged = bModified;
@@ -456,8 +456,8 @@ namespace McKM
 			// cross-section outline.
 			McParametricObject prmObj = (McParametricObject) McParametricDetailedCache.Get( new McParametricObjectRef( m_stdItem.StdPartRef ) { m_Is3d = false }, true);
 			if ( prmObj == null ) return dPerimeter;
-			prmObj.RealView = McParametricObject.ViewType.HOR_XZ;
-			prmObj.ViewInXY = McParametricObject.ViewType.HOR_XZ;
+			prmObj.RealView = McParametricObject.ViewType.Top;
+			prmObj.ViewInXY = McParametricObject.ViewType.Top;
 			prmObj.DbEntity.Update();
 			Polyline3d polyline = null;
 			foreach ( Polyline3d poly in prmObj.Contours )

@@ -520,7 +520,7 @@ namespace McKM
                 return retVal;
             // The standard part is forced to the XY view and updated before exploding, so the
             // bounds are measured in that plane.
-            schemProf.ViewInXY = McParametricObject.ViewType.pldfXY;
+            schemProf.ViewInXY = McParametricObject.ViewType.Front;
             schemProf.DbEntity.Update();
 
             List<EntityGeometry> geom = schemProf.DbEntity.Explode();

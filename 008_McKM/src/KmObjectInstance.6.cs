@@ -410,7 +410,7 @@ namespace McKM
         {
             // Hatching shows only on a 2D plan (XY) view that is not schematic, whatever the
             // stored flag says.
-            get { return !Is3d && m_viewSide == McParametricObject.ViewType.vtXY && m_presentType != KmObject.KmPresentType.kSchematic && m_isShowHatch; }
+            get { return !Is3d && m_viewSide == McParametricObject.ViewType.Front && m_presentType != KmObject.KmPresentType.kSchematic && m_isShowHatch; }
             set
             {
                 if (m_isShowHatch == value)
@@ -893,7 +893,7 @@ namespace McKM
             // The entity is hidden while the first edit runs.
             DbEntity.Visibility = 0;
             m__bInInitialEdit = true;
-            hresult ret = OnEdit(Point3d.Origin, McEntity.EditFlags.ToolInitial);
+            hresult ret = OnEdit(Point3d.Origin, McEntity.EditFlags.None);
             m__bInInitialEdit = false;
 
             // Cancel from the first edit is turned into DlgCancel so callers can tell a dismissed

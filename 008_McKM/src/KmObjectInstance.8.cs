@@ -467,7 +467,7 @@ namespace McKM
             // way.
             m__bInPlaceObject = true;
 
-            if (lInsertType == McEntity.PlaceFlags.kInsert)
+            if (lInsertType == McEntity.PlaceFlags.Normal)
             {
                 if (DbEntity.DocumentID.IsNull)
                 {
@@ -805,7 +805,7 @@ namespace McKM
             if (Is2dExactProjection)
                 return;
 
-            if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.kGrips)
+            if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.GripStretch)
                 return;
 
             // An existing cutter keeps its shape but its corners are pulled back onto the current

@@ -141,7 +141,7 @@ namespace McKM
                   lv = new List<string>();
                   // Lists every section type strictly between kUndef and kMaxValue, which
                   // therefore act as sentinels rather than choices.
-                  for (CCT key = CCT.kUndef + 1; key < CCT.kMaxValue; key++)
+                  for (CCT key = CCT.kUndef + 1; key < CCT.kUndefMax; key++)
                   {
                      lv.Add(KmObject.SectionTypeToString(key));
                   }
@@ -153,7 +153,7 @@ namespace McKM
                res.SetCategory(McKM.Resources.Strings.View);
                // Hatching is offered only on a 2D front view that is not schematic. In any other
                // view the entry still exists but is hidden.
-               if (!Is3d && m_viewSide == McParametricObject.ViewType.kViewOrientationFront && m_presentType != PresType.kSchematic)
+               if (!Is3d && m_viewSide == McParametricObject.ViewType.Front && m_presentType != PresType.kSchematic)
                   res.SetBrowsable(1);
                else
                   res.SetBrowsable(-1);
@@ -224,11 +224,11 @@ namespace McKM
                   lv = new List<string>();
                   // The offered projections are bottom, front, left, back and right; top is not in
                   // the list.
-                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kViewOrientationBottom));
-                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kViewOrientationFront));
-                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kViewOrientationLeft));
-                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kViewOrientationBack));
-                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.kViewOrientationRight));
+                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Bottom));
+                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Front));
+                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Left));
+                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Back));
+                  lv.Add(KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Right));
                   res.SetValues(lv);
                }
                return res;
@@ -425,7 +425,7 @@ namespace McKM
                   lv.Add(KmObject.MarkNoteTypeToString(KmObject.KmMarkNoteType.kPositionNote));
                   lv.Add(KmObject.MarkNoteTypeToString(KmObject.KmMarkNoteType.kOnlyTextNote));
                   // A linear mark is offered on every view except the front view.
-                  if (m_viewSide != McParametricObject.ViewType.kViewOrientationFront)
+                  if (m_viewSide != McParametricObject.ViewType.Front)
                   {
                      lv.Add(KmObject.MarkNoteTypeToString(KmObject.KmMarkNoteType.kLinearMarkNote));
                   }

@@ -35,7 +35,7 @@ using Constants = Pelvira.Constants;
 
 
         // ---
-    McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.kPerpendicular; // Y V для схематичного поворачивать в проекции или перпендикулярно плоскости
+    McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Section; // Y V для схематичного поворачивать в проекции или перпендикулярно плоскости
 
     // ---
     KmObject.KmAlignmentType m_alignType = KmObject.KmAlignmentType.kCenter; // Y V вычисляется сдвиг для выравнивания оси к краям

@@ -1056,11 +1056,11 @@ namespace McKM
 		{
 			switch (ev)
 			{
-				case McEntity.Events.evChange_Style:
-				case McEntity.Events.evChange_Scale:
+				case McEntity.Events.Regenerate:
+				case McEntity.Events.ScaleChanged:
 					UpdateScale();
 					break;
-				case McEntity.Events.evChange_ID:
+				case McEntity.Events.Duplicated:
 					this.m__strID = ID.ToString();
 					break;
 

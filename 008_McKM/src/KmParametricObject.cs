@@ -351,7 +351,7 @@ namespace McKM
     {
       // Update marks every expression, and the attachment if there is one, for re-evaluation; it
       // does not pass the event on to the base class.
-      if (ev == McEntity.Events.KUpdate)
+      if (ev == McEntity.Events.Rebuild)
       {
         foreach (var expressionParameterContainer in _expressionParameterContainers.Values)
         {
@@ -999,7 +999,7 @@ namespace McKM
         if (_solidBody != null)
         {
           TryModify();
-          _3dImage = _solidBody.GetModelPreview(SolidBody.PreviewType.kModel, -1);
+          _3dImage = _solidBody.GetModelPreview(SolidBody.PreviewType.FE, -1);
         }
       }
 

@@ -2015,12 +2015,12 @@ using Constants = Pelvira.Constants;
         private McParametricObject GetParamObj(McParametricObjectRef stdRef, bool bCopy)
         {
             // Top view is rendered from the catalog's XZ projection, every other view from XY.
-            stdRef.m_RealView = McParametricObject.ViewType.XY_Type;
-            stdRef.m_ViewInXY = McParametricObject.ViewType.XY_Type;
+            stdRef.m_RealView = McParametricObject.ViewType.Front;
+            stdRef.m_ViewInXY = McParametricObject.ViewType.Front;
             if (m_CurrentViewType == ViewType.Top)
             {
-                stdRef.m_RealView = McParametricObject.ViewType.XZ_Type;
-                stdRef.m_ViewInXY = McParametricObject.ViewType.XZ_Type;
+                stdRef.m_RealView = McParametricObject.ViewType.Top;
+                stdRef.m_ViewInXY = McParametricObject.ViewType.Top;
             }
             stdRef.m_IsSimpleView = false;
             stdRef.m_HideHiddenLines = true;
@@ -2472,7 +2472,7 @@ using Constants = Pelvira.Constants;
                     baseCont.Vertices.AddVertex(pnt2);
                     baseCont.Vertices.AddVertex(pnt3);
                     baseCont.SetClosed(true);
-                    Hatch newHatch = new Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.PreDefined, 1.0);
+                    Hatch newHatch = new Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Normal, PatternType.PreDefined, 1.0);
                     entGeom = new EntityGeometry();
                     entGeom = newHatch;
                     entGeom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
@@ -2542,7 +2542,7 @@ using Constants = Pelvira.Constants;
             baseCont.Vertices.AddVertex(pnt1);
             baseCont.Vertices.AddVertex(pnt2);
             baseCont.SetClosed(true);
-            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.PreDefined, 1.0);
+            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { baseCont }, "SOLID", 0.0, 0.0, false, HatchStyle.Normal, PatternType.PreDefined, 1.0);
             EntityGeometry entGeom = new EntityGeometry();
             entGeom = newHatch;
             entGeom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
@@ -2554,7 +2554,7 @@ using Constants = Pelvira.Constants;
             Polyline3d contPoly = new Polyline3d();
             contPoly.AddGeometry(new CircArc3d(this.m_baseLine.StartPoint, Vector3d.ZAxis, vector, c_CirckleRadius, 0, Math.PI));
             contPoly.SetClosed(true);
-            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { contPoly }, "SOLID", 0.0, 0.0, false, HatchStyle.Odd, PatternType.PreDefined, 1.0);
+            Hatch newHatch = new Pelvira.Geometry.Hatch(new List<Polyline3d>() { contPoly }, "SOLID", 0.0, 0.0, false, HatchStyle.Normal, PatternType.PreDefined, 1.0);
             EntityGeometry entGeom = new EntityGeometry();
             entGeom = newHatch;
             entGeom.Color = System.Drawing.Color.FromArgb(0, 0, 0);
@@ -2834,7 +2834,7 @@ using Constants = Pelvira.Constants;
             vec = vec.TransformBy(turnMat);
             pointStart += vec;
 
-            McSmartGrip<KmPileInst> gripArrowPoint = new McSmartGrip<KmPileInst>(pointStart, McBaseGrip.GripAppearance.Cross2, 0, "", colorTurnGrip, (KmPileInst obj, McBaseGrip grp, Vector3d offset) =>
+            McSmartGrip<KmPileInst> gripArrowPoint = new McSmartGrip<KmPileInst>(pointStart, McBaseGrip.GripAppearance.Plus, 0, "", colorTurnGrip, (KmPileInst obj, McBaseGrip grp, Vector3d offset) =>
             {
                 ModifyDirectionGrip(obj, grp, offset);
             });
@@ -2867,7 +2867,7 @@ using Constants = Pelvira.Constants;
             Point3d transPointForLen = pointForLen.TransformBy(m_tfm);
             double dNewLen = 0.0;
             Matrix3d invTfm = m_tfm.Inverse();
-            McSmartGrip<KmPileInst> fromChangeLengtGrip = new McSmartGrip<KmPileInst>(transPointForLen, McBaseGrip.GripAppearance.Cross, 0, McKM.Resources.Strings.PileLength, System.Drawing.Color.Cyan,
+            McSmartGrip<KmPileInst> fromChangeLengtGrip = new McSmartGrip<KmPileInst>(transPointForLen, McBaseGrip.GripAppearance.Plus, 0, McKM.Resources.Strings.PileLength, System.Drawing.Color.Cyan,
                 (KmPileInst obj, McBaseGrip grip, Vector3d offset) =>
                 {
 
@@ -2907,7 +2907,7 @@ using Constants = Pelvira.Constants;
 
         public override hresult OnEvent(McEntity.Events ev, object param)
         {
-            if (McEntity.Events.ddbTransformed == ev)
+            if (McEntity.Events.Rebuild == ev)
             {
                 m__strID = ID.ToString();
                 return hresult.s_Ok;
@@ -2918,7 +2918,7 @@ using Constants = Pelvira.Constants;
 
         public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2)
         {
-            if (McEntity.EventsEx.ddbTransformedEx == evEx)
+            if (McEntity.EventsEx.ModifyContoursChanged == evEx)
             {
                 // If the source object's project differs from the current one, the copy is queued
                 // for erasing and the transform is aborted.
@@ -2928,7 +2928,7 @@ using Constants = Pelvira.Constants;
                     return unchecked((hresult)0x80004004);
                 }
 
-                if ((McObjectManager.CommandMode.UI_CopyToSheetsClipboard != McObjectManager.CurrentCommandMode) ||
+                if ((McObjectManager.CommandMode.CopyCut != McObjectManager.CurrentCommandMode) ||
                     (McDocumentsManager.GetActiveSheet() == this.DbEntity.Document))
                 {
                     // param1 maps source IDs to copy IDs. A mark ID that is not among the copied
@@ -3190,7 +3190,7 @@ using Constants = Pelvira.Constants;
         internal hresult initialEdit()
         {
             m__bInInitialEdit = true;
-            hresult result = OnEdit(Point3d.Origin, McEntity.EditFlags.CmdUI);
+            hresult result = OnEdit(Point3d.Origin, McEntity.EditFlags.EditByDialog);
             m__bInInitialEdit = false;
             if (result == hresult.s_False)
                 result = unchecked((hresult)0x80004004);
@@ -3263,7 +3263,7 @@ using Constants = Pelvira.Constants;
             this.SetPositionNum(newPosNum, false);
 
             // Placement through undo skips the edit dialog.
-            if ((lInsertType != McEntity.PlaceFlags.Undo) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
+            if ((lInsertType != McEntity.PlaceFlags.Normal) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
 
             if (null != this.HostViewInst)
                 this.HostViewInst.DbEntity.Highlight(true);
@@ -3967,7 +3967,7 @@ using Constants = Pelvira.Constants;
                             // During sync or template updates the list is skipped, since it is
                             // only needed for the UI.
                             if (KmProjAdapter.IsSyncPropsNow || KmMetaPile.IsUpdateByTemplatePile) return mainProp;
-                            mainProp.SetStdValType(Pelvira.McDynamicProperty.StandardValueTypeEnum.Editable);
+                            mainProp.SetStdValType(Pelvira.McDynamicProperty.StandardValueTypeEnum.NonExclusive);
                             var metaPilesList = metaObj.HostGroup.GetContainingKmMetaObjects("metapiles", "metapile", this.ObjTypeID);
 
                             strList = new List<string>();
@@ -4506,7 +4506,7 @@ using Constants = Pelvira.Constants;
 
             // On a plain copy or move, the stored source ID is replaced by this object's own ID,
             // so copied piles do not keep pointing at the original.
-            if ((McObjectManager.CommandMode.UI_Copy | McObjectManager.CommandMode.UI_Move) == McObjectManager.AllCurrentCommandModes)
+            if ((McObjectManager.CommandMode.MoveCopy | McObjectManager.CommandMode.MoveCopy) == McObjectManager.AllCurrentCommandModes)
             {
                 if (!ID.IsNull) m__strID = ID.ToString();
             }
@@ -4641,7 +4641,7 @@ using Constants = Pelvira.Constants;
 
             // This is the same rule as in the serialization reader: on a copy or move, the cached
             // ID is rebound to this object.
-            if ((McObjectManager.CommandMode.UI_Copy | McObjectManager.CommandMode.UI_Move) == McObjectManager.AllCurrentCommandModes)
+            if ((McObjectManager.CommandMode.MoveCopy | McObjectManager.CommandMode.MoveCopy) == McObjectManager.AllCurrentCommandModes)
             {
                 if (!ID.IsNull) m__strID = ID.ToString();
             }

@@ -284,7 +284,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case EventsEx.AfterCopyEx:
+                case EventsEx.Transfered:
                     {
                         // A copy made across incompatible projects is aborted, and the new object
                         // is queued for erasing.
@@ -360,7 +360,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case Events.AfterCopy:
+                case Events.Duplicated:
                     {
                         // Every copy is flagged with a geometry change.
                         TryModify(true);
@@ -385,17 +385,17 @@ namespace McKM
                         }
                         break;
                     }
-                case Events.BeforeScaleStandartSheet:
+                case Events.ScaleChanged:
                     {
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
                         break;
                     }
-                case Events.AfterScaleStandartSheet:
+                case Events.DScaleChanged:
                     {
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
                         break;
                     }
-                case Events.AfterProjectSynchronize:
+                case Events.ProjectChanged:
                     {
                         TryModify(true);
                         // The comparison ignores case. The meta plate is refreshed from this
@@ -412,7 +412,7 @@ namespace McKM
                         }
                         break;
                     }
-                case Events.AfterLoad:
+                case Events.AfterAdd:
                     {
                         // After loading, m__strID is reset to the current id so that copy checks
                         // compare against this object.

@@ -1044,7 +1044,7 @@ namespace McKM
 
             // Default contour type keeps the current type, except that a non-rectangular outline
             // becomes Custom unless the plate is curved.
-            if (contourType == KmPlate.ContourType.Default)
+            if (contourType == KmPlate.ContourType._Auto)
             {
                 if (!IsRectangle() && m_contourType != KmPlate.ContourType.Curved)
                     contourType = KmPlate.ContourType.Custom;

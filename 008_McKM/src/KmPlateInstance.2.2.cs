@@ -67,7 +67,7 @@ namespace McKM
             // During a full copy, the mark-note type is written through
             // MarkNoteTypeDependOnStateObj. A copied plate that is not being placed or edited then
             // gets kNone, unless its note id already points to an object.
-            if (stream.Mode == SerializationMode.Full && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Copy)
+            if (stream.Mode == SerializationMode.File && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy)
             {
                 stream.PutEnumerable(MarkNoteTypeDependOnStateObj);
             }
@@ -160,7 +160,7 @@ namespace McKM
                 pl.write(stream);
 
             stream.PutEnumerable(m_alignType);
-            if (stream.Mode == SerializationMode.Full && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Copy)
+            if (stream.Mode == SerializationMode.File && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy)
             {
                 stream.PutEnumerable(MarkNoteTypeDependOnStateObj);
             }
@@ -649,7 +649,7 @@ namespace McKM
 
                 // Only these three note types are stored. Any other value, kNone included, is
                 // ignored without error, yet TryModify has already run.
-                if (value == KmObject.KmMarkNoteType.kLeaderNotation ||
+                if (value == KmObject.KmMarkNoteType.kPositionNote ||
                    value == KmObject.KmMarkNoteType.kPositionNote ||
                         value == KmObject.KmMarkNoteType.kOnlyTextNote)
                 {

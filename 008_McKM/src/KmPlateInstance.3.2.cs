@@ -113,7 +113,7 @@ namespace McKM
                 return Pelvira.hresult.e_Fail;
             // While a copy command runs, the stored string ID is replaced with this object's own
             // ID whenever the ID is set. A copy must not keep the string ID of its source.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
             {
                 if (!ID.IsNull) m__strID = ID.ToString();
             }
@@ -289,7 +289,7 @@ namespace McKM
                 return Pelvira.hresult.e_Fail;
             if (!stream.GetString(out m__strID))
                 return Pelvira.hresult.e_Fail;
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
             {
                 if (!ID.IsNull) m__strID = ID.ToString();
             }
@@ -518,7 +518,7 @@ namespace McKM
                 return Pelvira.hresult.e_Fail;
             if (!info.GetValue("_strID", out this.m__strID))
                 return Pelvira.hresult.e_Fail;
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
             {
                 if (!ID.IsNull) this.m__strID = ID.ToString();
             }
@@ -662,7 +662,7 @@ namespace McKM
                 return Pelvira.hresult.e_Fail;
             if (!info.GetValue("_strID", out this.m__strID))
                 return Pelvira.hresult.e_Fail;
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kCopy)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
             {
                 if (!ID.IsNull) this.m__strID = ID.ToString();
             }
@@ -695,7 +695,7 @@ namespace McKM
 
             // Objects created by a copy are registered for conversion, so that OnConvert later
             // reconciles their material standard.
-            if (Pelvira.DatabaseServices.McObjectManager.CurrentCommandMode == Pelvira.DatabaseServices.McObjectManager.CommandMode.kCopy)
+            if (Pelvira.DatabaseServices.McObjectManager.CurrentCommandMode == Pelvira.DatabaseServices.McObjectManager.CommandMode.MoveCopy)
             {
                 KmMain.RegObjectToConvert(this);                
             }
@@ -831,7 +831,7 @@ namespace McKM
                     break;
             }
             KmObject.KmAlignmentType initialAlign = KmObject.KmAlignmentType.kLeftBottom;
-            vec = KmObject.GetAlignmentProfileOffset(Pelvira.Objects.McParametricObject.ViewType.kTop, initialAlign, m_alignType, dImgDistance, dBoolDistance);
+            vec = KmObject.GetAlignmentProfileOffset(Pelvira.Objects.McParametricObject.ViewType.Top, initialAlign, m_alignType, dImgDistance, dBoolDistance);
             return vec;
         }
 

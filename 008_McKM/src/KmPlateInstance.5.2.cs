@@ -129,7 +129,7 @@ namespace McKM
                 if (m_viewSide == KmPlate.OrientationType.Front)
                 {
                     gripStart = new McSmartGrip<KmPlateInstance>(startPos,
-                        McBaseGrip.GripAppearance.D_Arrow, 0, "",
+                        McBaseGrip.GripAppearance.Arrow, 0, "",
                         appearColor, new McSmartGrip<KmPlateInstance>.MoveGripDelegate(ModifyDirectionGrip));
                     // AltPosition is the ECS origin. The handlers treat it as the fixed anchor
                     // that drags are measured from.
@@ -169,7 +169,7 @@ namespace McKM
                         moveFunc = new McSmartGrip<KmPlateInstance>.MoveGripDelegate(ModifyWidthLengthGripFor3dRectPlate);
                     }
                     McSmartGrip<KmPlateInstance> gripEnd = new McSmartGrip<KmPlateInstance>(endPos,
-                        McBaseGrip.GripAppearance.D_Triangle, 0, "",
+                        McBaseGrip.GripAppearance.Triangle, 0, "",
                         appearColor, moveFunc);
                     gripEnd.AltPosition = ecsOrigin;
                     gripEnd.AlignCamera = true;
@@ -177,7 +177,7 @@ namespace McKM
                 }
                 else if (m_viewSide == KmPlate.OrientationType.Top || m_viewSide == KmPlate.OrientationType.Bottom)
                 {
-                    gripStart = new McSmartGrip<KmPlateInstance>(startPos, McBaseGrip.GripAppearance.D_Triangle, 0, "",
+                    gripStart = new McSmartGrip<KmPlateInstance>(startPos, McBaseGrip.GripAppearance.Triangle, 0, "",
                         appearColor, new McSmartGrip<KmPlateInstance>.MoveGripDelegate(ModifyDirectionLengthGrip));
                     gripStart.AltPosition = ecsOrigin;
                     gripStart.DrawRubber = true;
@@ -215,7 +215,7 @@ namespace McKM
                     }
                     endPos = endPos.TransformBy(ecsMat);
 
-                    gripStart = new McSmartGrip<KmPlateInstance>(endPos, McBaseGrip.GripAppearance.D_Triangle, 0, "",
+                    gripStart = new McSmartGrip<KmPlateInstance>(endPos, McBaseGrip.GripAppearance.Triangle, 0, "",
                         appearColor, new McSmartGrip<KmPlateInstance>.MoveGripDelegate(ModifyDirectionWidthGrip));
                     gripStart.AltPosition = ecsOrigin;
                     gripStart.DrawRubber = true;

@@ -28,11 +28,11 @@ namespace McKM
             listEnabledModes = new List<ContourBuildMethod>();
 
             // Enable contour build methods 
-            listEnabledModes.Add(ContourBuildMethod.EditablePolyline);  //editable polyline
-            listEnabledModes.Add(ContourBuildMethod.SpecifyCenterPointOfRectangle); // rectangle with 2 sides
-            listEnabledModes.Add(ContourBuildMethod.SpecifyCenterPointOfRectangleAndRotation); // rectangle with 3 sides
-            listEnabledModes.Add(ContourBuildMethod.SpecifyMassCenterOfPolylineBasedProfile); // polyline-based profile - rectangle with one midpoint
-            listEnabledModes.Add(ContourBuildMethod.AutoMode);  //2Point
+            listEnabledModes.Add(ContourBuildMethod.Vertecies);  //editable polyline
+            listEnabledModes.Add(ContourBuildMethod.RectangleBy2Points); // rectangle with 2 sides
+            listEnabledModes.Add(ContourBuildMethod.RectangleBy3Points); // rectangle with 3 sides
+            listEnabledModes.Add(ContourBuildMethod.Polyline); // polyline-based profile - rectangle with one midpoint
+            listEnabledModes.Add(ContourBuildMethod.Full);  //2Point
 
             //Override names fot contour building mode named kAutoMode
             listOverridedNames = new List<string>();
@@ -572,8 +572,8 @@ namespace McKM
             double lengthDist = ptPrev.DistanceTo(closestPoint) / scale;
             //Выравнивание по центру, значит смещение будет вдвое, но только при смещении длины
             if (plateInst.AlignType == KmObject.KmAlignmentType.kCenter ||
-                plateInst.AlignType == KmObject.KmAlignmentType.kCenterLeft ||
-                plateInst.AlignType == KmObject.KmAlignmentType.kCenterRight)
+                plateInst.AlignType == KmObject.KmAlignmentType.kLeftMiddle ||
+                plateInst.AlignType == KmObject.KmAlignmentType.kRightMiddle)
                 lengthDist *= 2;
             plateInst.SetLength(lengthDist, false);
             //Ширина
@@ -688,8 +688,8 @@ namespace McKM
                     // Center alignment along the length doubles the length, because the cursor
                     // marks half of it.
                     if (m_alignType == KmObject.KmAlignmentType.kCenter ||
-                        m_alignType == KmObject.KmAlignmentType.kCenterLeft ||
-                        m_alignType == KmObject.KmAlignmentType.kCenterRight)
+                        m_alignType == KmObject.KmAlignmentType.kLeftMiddle ||
+                        m_alignType == KmObject.KmAlignmentType.kRightMiddle)
                         rOldLength *= 2;
                 }
 
@@ -722,7 +722,7 @@ namespace McKM
                     var alignSrc = KmAlignmentType.kLeftBottom;
                     // The rectangle is shifted so that the chosen alignment point, not the
                     // bottom-left corner, sits at the insert point.
-                    Vector3d ptOffset = GetAlignmentProfileOffset(ViewType.kView3d, alignSrc, m_alignType, Math.Abs(offset_p1.X), Math.Abs(offset_p1.Y));
+                    Vector3d ptOffset = GetAlignmentProfileOffset(ViewType.View3d, alignSrc, m_alignType, Math.Abs(offset_p1.X), Math.Abs(offset_p1.Y));
                     LocationLoops locationLoops = new LocationLoops(polyRef.TransformBy(Matrix3d.Displacement(-ptOffset)) as Polyline3d);
                     _SetLoops_xy(locationLoops, true, this.m_contourType);
                 }
@@ -780,8 +780,8 @@ namespace McKM
                     rOldLength = pointInPlane.DistanceTo(origin) / scale;
                     // Для специального выравнивания, устанавливаемого курсором делим размеры пополам
                     if (m_alignType == KmObject.KmAlignmentType.kCenter ||
-                        m_alignType == KmObject.KmAlignmentType.kCenterLeft ||
-                        m_alignType == KmObject.KmAlignmentType.kCenterRight)
+                        m_alignType == KmObject.KmAlignmentType.kLeftMiddle ||
+                        m_alignType == KmObject.KmAlignmentType.kRightMiddle)
                     {
                         rOldLength *= 2;
                     }

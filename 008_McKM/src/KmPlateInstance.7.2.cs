@@ -787,7 +787,7 @@ namespace McKM
 			
 			// An arc primitive is rebuilt from its first segment with new angles instead of simply
 			// being opened.
-			if ((int)m_geomType == (int)Pelvira.Geometry.EntityGeomType.Arc)
+			if ((int)m_geomType == (int)Pelvira.Geometry.EntityGeomType.kCircArc)
 			{
 				var arcTemp = (polyTemp.Segments[0].Clone() as CircArc3d);
 				var pi = 6.283185307179586;

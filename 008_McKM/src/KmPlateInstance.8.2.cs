@@ -173,7 +173,7 @@ namespace McKM
             // with the contour-type prompt. It defaults to the dialog.
             var bEditProfile = RfUtil.GetPMBoolParamOrDefault(33122, true);
             if(bEditProfile)
-                res = OnEdit(Pelvira.Geometry.Point3d.Origin, EditFlags.kPickEntitySelect );
+                res = OnEdit(Pelvira.Geometry.Point3d.Origin, EditFlags.EditByPoint );
             else
                 res = SelectContourType();
             // The initial-edit flag is cleared on every path after the edit returns, whatever the
@@ -266,7 +266,7 @@ namespace McKM
             SetHostView(tvi);
 
             PropertyInpector.SetSource(this);
-            if ((lInsertType & PlaceFlags.kNoUISource) != PlaceFlags.kNoUISource)
+            if ((lInsertType & PlaceFlags.Silent) != PlaceFlags.Silent)
             {
                 // The entity stays invisible during initial editing, so no half-configured plate
                 // is drawn.
@@ -280,7 +280,7 @@ namespace McKM
             }
             // The interactive jig runs only with a UI source, and then only for 3D or when the
             // meta-plate is still the one bound above.
-            bool bJigActive = (lInsertType & PlaceFlags.kNoUISource) != PlaceFlags.kNoUISource && (Is3d || MetaPlate == metaPlate);
+            bool bJigActive = (lInsertType & PlaceFlags.Silent) != PlaceFlags.Silent && (Is3d || MetaPlate == metaPlate);
 
             m__targetViewInstancesCandidates = HostGroup.GetViewsInstancesByDoc(null, true, true);
             InputJig jig = new InputJig();
@@ -302,7 +302,7 @@ namespace McKM
                 // ask to select view and plate's insertion point
                 if (!m__bInitialLengthIsSet && m_contourType == ContourType.Custom && m_viewSide == OrientationType.Front && !Is3d)
                 {
-                    var method = ContourBuildMethod.kManual;
+                    var method = ContourBuildMethod.Polyline;
                     object val = KmUtil.RegGetValue("plateobj", "ContourBuilderLastMethod");
                     if (val is int)
                         method = (ContourBuildMethod)(int)val;
@@ -311,7 +311,7 @@ namespace McKM
                     List<string> recommendedMethods;
                     GetContourBuildModes(out enabledMethods, out recommendedMethods);
                     var contourBuilder = new McContourBuilder();
-                    var fl = ContourBuildFlag.kAltChangOffsSide | ContourBuildFlag.kShiftCloseContour | ContourBuildFlag.kCtrlAsOsnapOff;
+                    var fl = ContourBuildFlag.Default | ContourBuildFlag.Default | ContourBuildFlag.Default;
                     contourBuilder.InitFlags(fl);
                     contourBuilder.SetEnabledBuildModes(enabledMethods, recommendedMethods);
                     contourBuilder.FirstPointSelecting += OnCntBuilder1stPtSelecting;
@@ -506,7 +506,7 @@ namespace McKM
                 // side.
                 _AdjustTfmByContour();
             }
-            else if ((lInsertType & PlaceFlags.kNoJig) != PlaceFlags.kNoJig)
+            else if ((lInsertType & PlaceFlags.Silent) != PlaceFlags.Silent)
             {
                 // only add to KmGroup. Don't change position
                 if (Util.FLT(DbEntity.Visibility, 1.0))
@@ -539,7 +539,7 @@ namespace McKM
             var tvi1 = tviOld;
             // The host view is looked up again at the plate's origin when a view was targeted
             // during the jig, or when placing without a UI source.
-            if (tvi1 != null || ((lInsertType & PlaceFlags.kNoUISource) == PlaceFlags.kNoUISource))
+            if (tvi1 != null || ((lInsertType & PlaceFlags.Silent) == PlaceFlags.Silent))
             {
                 // в случае, когда мы устанавливаем плиту после выбора опорного контура
                 // из коллекции через DuplicateBaseContourJigFactory.
@@ -586,15 +586,15 @@ namespace McKM
             List<string> recommendedMethods;
             GetContourBuildModes(out enabledMethods, out recommendedMethods);
             var contourBuilder = new McContourBuilder();
-            var fl = ContourBuildFlag.kAltChangOffsSide | ContourBuildFlag.kShiftCloseContour | ContourBuildFlag.kCtrlAsOsnapOff
-                | ContourBuildFlag.k3dContour | ContourBuildFlag.kPlaneByFirstPolygon | ContourBuildFlag.kClosedOnly;
+            var fl = ContourBuildFlag.Default | ContourBuildFlag.Default | ContourBuildFlag.Default
+                | ContourBuildFlag.Default | ContourBuildFlag.Default | ContourBuildFlag.Default;
             contourBuilder.InitFlags(fl);
             contourBuilder.SetEnabledBuildModes(enabledMethods, recommendedMethods);
             contourBuilder.FirstPointSelecting += OnCntBuilder1stPtSelecting;
             contourBuilder.FirstPointSelected += OnCntBuilder1stPtSelected;
             contourBuilder.SnapOverrideMode = OsnapOverrideMode.Override;
 
-            var nodePLJoint = contourBuilder.BuildContour(ContourBuildMethod.kManual);
+            var nodePLJoint = contourBuilder.BuildContour(ContourBuildMethod.Polyline);
             if (nodePLJoint == null)
                 return hresult.e_Fail;
 

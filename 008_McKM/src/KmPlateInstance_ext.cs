@@ -180,7 +180,7 @@ namespace McKM
             // each failed step leaves the loop with the last good contour kept.
             do
             {
-                ContourBuildMethod def_Method = ContourBuildMethod.Menu;
+                ContourBuildMethod def_Method = ContourBuildMethod.Clean;
                 // The last build method is stored in the registry so the next build starts with
                 // the method the user chose before.
                 object bldr_Method = KmUtil.RegGetValue("plateobj", "ContourBuilderLastMethod");
@@ -195,9 +195,9 @@ namespace McKM
                 //создаем построитель контура
                 var bcontourBilder = new McContourBuilder();
 
-                ContourBuildFlag cbFlags = ContourBuildFlag.D3_Contour;
+                ContourBuildFlag cbFlags = ContourBuildFlag.Default;
                 if (Is3d)
-                    cbFlags |= ContourBuildFlag.FilledModesFor3d;
+                    cbFlags |= ContourBuildFlag.Default;
                 bcontourBilder.InitFlags(cbFlags);
 
                 bcontourBilder.SetEnabledBuildModes(enabledModes, disabledModes);
@@ -639,7 +639,7 @@ namespace McKM
                 else
                 {
                     List<Point3d> pts;
-                    m_polyExternalContour_xy.Points.GetGripPoints(out pts, Pelvira.Geometry.Polyline3d.GripPointsMode.PolylineVertices);
+                    m_polyExternalContour_xy.Points.GetGripPoints(out pts, Pelvira.Geometry.Polyline3d.GripPointsMode.StartEnd_AllowTwoPoints);
                     var count = pts.Count;
                     // An open primitive whose first and last vertices coincide gets a single end
                     // grip instead of two grips on the same spot.

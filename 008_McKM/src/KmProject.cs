@@ -187,9 +187,9 @@ namespace McKM
                     if (!_s_verMsgIsShown.Contains(prj.ID))
                     {
                         _s_verMsgIsShown.Add(prj.ID);
-                        string warning = String.Format(McKM.Resources.Strings.UnsuppKmPrjVer, prj.Path, m_verMajor, m_verMinor, McContext.ApplicationName(McContext.AppNameType.SingleBusinessOrFullName),
+                        string warning = String.Format(McKM.Resources.Strings.UnsuppKmPrjVer, prj.Path, m_verMajor, m_verMinor, McContext.ApplicationName(McContext.AppNameType.Full),
                             s_curVerMajor, s_curVerMinor);
-                        MessageBox.Show(McContext.MainWindow(), warning, McContext.ApplicationName(McContext.AppNameType.SingleBusinessOrFullName), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show(McContext.MainWindow(), warning, McContext.ApplicationName(McContext.AppNameType.Full), MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     // A project saved by a newer major version is treated as unusable: clearing
                     // the root node makes IsValid false, and no upgrade runs. The warning is shown
@@ -316,7 +316,7 @@ namespace McKM
                         // first bound object insertion that has both a section type and a part
                         // reference id. If none has them, the meta object is skipped for the
                         // checks that follow.
-                        if (compositeType == KmObject.KmCompositeSectionType.Undefined)
+                        if (compositeType == KmObject.KmCompositeSectionType.kUndef)
                         {
                             nErrsFound++;
                             bool bWasErasedPile = false;
@@ -341,7 +341,7 @@ namespace McKM
                                                         // marker, so a missing property and an empty
                                                         // reference are rejected the same way.
                                                         object vStrChk = objInsertion.ObjectProperties.GetValueEx("prtdtid", "0!0+0:0+nil");
-                                                        if (compositeType != KmObject.KmCompositeSectionType.Undefined
+                                                        if (compositeType != KmObject.KmCompositeSectionType.kUndef
                                                             && vStrChk is string && (string)vStrChk != "0!0+0:0+nil")
                                                         {
                                                             nErrsFixed++;
@@ -599,7 +599,7 @@ namespace McKM
             McProject curPrj = McProjectManager.GetProject("TCM");
             if (curPrj == null && curPrj == null)
             {
-                curPrj = McProjectManager.GetProject(McProjectManager.GetPrjType.GetPrjType_CreateProject, "TCM");
+                curPrj = McProjectManager.GetProject(McProjectManager.GetPrjType.CreateNew, "TCM");
                 if (curPrj != null && curPrj.GetRootNode("TCM", false) == null)
                 {
                     McPrjNode rootNode = curPrj.GetRootNode("TCM", true);
@@ -931,7 +931,7 @@ namespace McKM
                 if (doc == null)
                     return null;
                 KmGroup workGroup = GetWorkingGroup(true, prjTypes[0]);
-                KmView.KmViewType viewType = b3d ? KmView.KmViewType.k3dView : KmView.KmViewType.k2dView;
+                KmView.KmViewType viewType = b3d ? KmView.KmViewType.k3d : KmView.KmViewType.k2dSchematic;
                 return CreateView(workGroup, viewType, Plane3d.XYPlane, doc, prjTypes[0]);
             }
             return null;
@@ -1048,7 +1048,7 @@ namespace McKM
 
             if (viewClosestToPt == null)
             {
-                KmView.KmViewType viewType = b3d ? KmView.KmViewType.k3dView : KmView.KmViewType.k2dView;
+                KmView.KmViewType viewType = b3d ? KmView.KmViewType.k3d : KmView.KmViewType.k2dSchematic;
                 viewClosestToPt = CreateView(workGroup, viewType, Plane3d.XYPlane, docCurrent, prjType);
             }
             return viewClosestToPt;

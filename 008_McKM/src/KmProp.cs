@@ -36,7 +36,7 @@ namespace McKM
 
         private string m_CategoryName = string.Empty;   // Category name
 
-        private Pelvira.McDynamicProperty.StandardValueTypeEnum m_ValType = Pelvira.McDynamicProperty.StandardValueTypeEnum.kNoStandardValue;      //тип выпадающего списка
+        private Pelvira.McDynamicProperty.StandardValueTypeEnum m_ValType = Pelvira.McDynamicProperty.StandardValueTypeEnum.None;      //тип выпадающего списка
 
         // Constructors ---------------------------------------------------
 
@@ -326,13 +326,13 @@ namespace McKM
         {   // Get value type: set, list or numeric list
             // An explicitly set list type wins; otherwise having any list means a plain set of
             // values.
-            if (m_ValType != Pelvira.McDynamicProperty.StandardValueTypeEnum.kNoStandardValue)
+            if (m_ValType != Pelvira.McDynamicProperty.StandardValueTypeEnum.None)
                 return m_ValType;
 
             if (m_standardValues != null)
-                return Pelvira.McDynamicProperty.StandardValueTypeEnum.kStandardValue;
+                return Pelvira.McDynamicProperty.StandardValueTypeEnum.Exclusive;
 
-            return Pelvira.McDynamicProperty.StandardValueTypeEnum.kNoStandardValue;
+            return Pelvira.McDynamicProperty.StandardValueTypeEnum.None;
         }
 
         public void SetExAttributes(Pelvira.ExAttributesProperties exAttr)

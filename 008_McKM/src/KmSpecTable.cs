@@ -414,11 +414,11 @@ namespace McKM
                 //Set specification table header
                 m_Table.DefaultCell.HorizontalTextAlign = HorizTextAlign.Center;
                 m_Table.DefaultCell.VerticalTextAlign = VertTextAlign.Center;
-                m_Table.DefaultCell.HorzFits = HorizontalFitsEnum.Text;
+                m_Table.DefaultCell.HorzFits = HorizontalFitsEnum.None;
                 m_Table.Columns.AddRange(0, 5 + nColNum);
                 // Three extra rows cover the header lines.
                 m_Table.Rows.AddRange(0, nReserveForElements + 3);
-                m_Table.Rows.InsertSection(SectionTypeEnum.Caption, 0);
+                m_Table.Rows.InsertSection(SectionTypeEnum.Header, 0);
                 McTable.RectRange range = new McTable.RectRange(0, 0, 4 + nColNum, 0);
                 m_Table.Merge(range);
                 m_Table[0, 0].TextHeight = 3.5;
@@ -1290,7 +1290,7 @@ namespace McKM
         private string getComment4Element(long elementID)
         {
             var sectionType = KmMain.ParametricCache.GetSectionType(elementID);
-            if (sectionType != KmObject.KmCompositeSectionType.InvalidSection)
+            if (sectionType != KmObject.KmCompositeSectionType.kUndef)
                 return getComment4Element(sectionType, elementID);
             var dict = KmMain.ParametricCache.GetElements4Section(KmPlateInstance.TechFilterIndex, false);
             if (dict.ContainsKey(elementID))

@@ -75,7 +75,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
     /// The parameterless constructor chains here with flags 0, so both creation paths build the
     /// same helper objects.
     /// </summary>
-    public KmThreadedFasteningInstance(CreateObjectFlags flags) : base(OverlayModeEnum._3d)
+    public KmThreadedFasteningInstance(CreateObjectFlags flags) : base(OverlayModeEnum.Overlayed)
     {
         _logger = new Logger();
         _exceptionHandler = new ExceptionHandler(_logger);
@@ -163,7 +163,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
         var selector = new ObjectSelector
         {
             Title = "Укажите точку на плоскости для вставки",
-            GeometryType = EntityGeomType.kFace
+            GeometryType = EntityGeomType.kSurfaceEntities
         };
 
         // While the mouse moves, only the face and the offset of the cursor from the plane origin

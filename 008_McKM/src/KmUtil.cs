@@ -1347,7 +1347,7 @@ namespace McKM
 				}
 
 				return (bool)(object)(
-					((McPropertySource)cs).GetProperties(McProperties.PropertyType.Filled)
+					((McPropertySource)cs).GetProperties(McProperties.PropertyType.All)
 					.GetValueEx(PropName, bDefVal));
 			}
 			catch
@@ -1375,7 +1375,7 @@ namespace McKM
 				}
 
 				return (double)(object)(
-					((McPropertySource)cs).GetProperties(McProperties.PropertyType.Filled)
+					((McPropertySource)cs).GetProperties(McProperties.PropertyType.All)
 					.GetValueEx(PropName, dblDefVal));
 			}
 			catch
@@ -1402,7 +1402,7 @@ namespace McKM
 					return (ptDefVal);
 				}
 
-				McProperties props = ((McPropertySource)cs).GetProperties(McProperties.PropertyType.Filled);
+				McProperties props = ((McPropertySource)cs).GetProperties(McProperties.PropertyType.All);
 
 				return (Point3d)(object)props.GetValueEx(PropName, ptDefVal);
 			}
@@ -1431,7 +1431,7 @@ namespace McKM
 				}
 
 				return (Vector3d)(object)(
-					((McPropertySource)cs).GetProperties(McProperties.PropertyType.Filled)
+					((McPropertySource)cs).GetProperties(McProperties.PropertyType.All)
 					.GetValueEx(PropName, vecDefVal));
 			}
 			catch
@@ -1974,7 +1974,7 @@ namespace McKM
 		#region --- registry functions
 		public static string RegGetModulePath()
 		{
-			return(McContext.GetDataPath(McContext.DataPathType.kApplication) + @"\McKM");
+			return(McContext.GetDataPath(McContext.DataPathType.DATA_REG_PATH) + @"\McKM");
 		}
 
 		//-------
@@ -2667,7 +2667,7 @@ namespace McKM
 					}
 
 					System.Windows.Forms.MessageBox.Show(msg.Text,
-										  McContext.ApplicationName(McContext.AppNameType.kMultiCAD),
+										  McContext.ApplicationName(McContext.AppNameType.Main),
 										  System.Windows.Forms.MessageBoxButtons.OK,
 										  System.Windows.Forms.MessageBoxIcon.Warning);
 
@@ -2694,7 +2694,7 @@ namespace McKM
 				if (bShowMessage)
 				{
 					System.Windows.Forms.MessageBox.Show(McKM.Resources.Strings.NoRequiredDataInDB,
-										  McContext.ApplicationName(McContext.AppNameType.kMultiCAD),
+										  McContext.ApplicationName(McContext.AppNameType.Main),
 										  System.Windows.Forms.MessageBoxButtons.OK,
 										  System.Windows.Forms.MessageBoxIcon.Warning);
 

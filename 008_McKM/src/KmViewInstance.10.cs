@@ -317,9 +317,9 @@ public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IM
 
         Mc3D.ViewDirection viewDir = ViewDir;
 
-        if (viewDir == Mc3D.ViewDirection.LeftIso || viewDir == Mc3D.ViewDirection.RightIso)
+        if (viewDir == Mc3D.ViewDirection.IsoTopLeft || viewDir == Mc3D.ViewDirection.IsoTopRight)
             viewDir = Mc3D.ViewDirection.Left;
-        else if (viewDir == Mc3D.ViewDirection.FrontIso || viewDir == Mc3D.ViewDirection.BackIso)
+        else if (viewDir == Mc3D.ViewDirection.IsoBottomRight || viewDir == Mc3D.ViewDirection.IsoBottomLeft)
             viewDir = Mc3D.ViewDirection.Right;
                 
             
@@ -729,9 +729,9 @@ public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IM
         Km3dViewCube vViewCube = ViewCube;
         if (vViewCube == null)
             return;
-        if (viewDir == Mc3D.ViewDirection.LeftIso || viewDir == Mc3D.ViewDirection.RightIso)
+        if (viewDir == Mc3D.ViewDirection.IsoTopLeft || viewDir == Mc3D.ViewDirection.IsoTopRight)
             viewDir = Mc3D.ViewDirection.Left;
-        else if (viewDir == Mc3D.ViewDirection.FrontIso || viewDir == Mc3D.ViewDirection.BackIso)
+        else if (viewDir == Mc3D.ViewDirection.IsoBottomRight || viewDir == Mc3D.ViewDirection.IsoBottomLeft)
             viewDir = Mc3D.ViewDirection.Right;
         viewCubeTfm = vViewCube.GetMatrixByViewDirection(viewDir, out viewCubeDir);
     }

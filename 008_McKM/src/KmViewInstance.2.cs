@@ -92,7 +92,7 @@ namespace McKM
             }
             // When opening a DXF file the stored identifier string is replaced by the current
             // object ID, since IDs from the file do not carry over.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.kDxfFileOpen)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
             {
                 if (!ID.IsNull)
                 {
@@ -153,7 +153,7 @@ namespace McKM
             bool bChangeId = true;
             // Undo and XCopy restore an existing state, so a changed plane in those modes must not
             // mark the object modified; only a regular read with a real plane change does.
-            bChangeId = S.Mode != SerializationMode.kUndo && McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.kXCopy;
+            bChangeId = S.Mode != SerializationMode.Undo && McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy;
             // The first read of a freshly created object (m__bDumbObject) also skips the
             // modification, then the flag is cleared so later reads are treated as real changes.
             if (!m__bDumbObject && bChangeId && bPlaneChanged)
@@ -404,7 +404,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
             // Projection views loaded from a file are shown without overlay.
-            if (IsProjectionView && S.Mode == SerializationMode.kRead)
+            if (IsProjectionView && S.Mode == SerializationMode.File)
             {
                 this.OverlayMode = ObjectOverlays.OverlayModeEnum.kNone;
 

@@ -57,7 +57,7 @@ namespace McKM
                 // The command mode is switched to TransmitDWG for the whole copy and set back once
                 // the try block ends, whether the copy succeeded or not.
                 McObjectManager.CommandMode oldMode = McObjectManager.CurrentCommandMode;
-                McObjectManager.CurrentCommandMode = McObjectManager.CommandMode.TransmitDWG;
+                McObjectManager.CurrentCommandMode = McObjectManager.CommandMode.CopyCut;
 
                 try
                 {
@@ -828,12 +828,12 @@ namespace McKM
         /// </summary>
         public hresult Regenerate(bool UpdateNow)
         {
-            this.OnEvent(McEntity.Events.Regen, null);
+            this.OnEvent(McEntity.Events.Regenerate, null);
             foreach (var mInst in this.KmV.GetKmObjectsInstances())
             {
                 try
                 {
-                    mInst.OnEvent(McEntity.Events.Regen, null);
+                    mInst.OnEvent(McEntity.Events.Regenerate, null);
                     if (UpdateNow)
                         mInst.DbEntity.Update();
                 }

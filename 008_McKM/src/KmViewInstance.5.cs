@@ -59,7 +59,7 @@ namespace McKM
         {
             // Only in transform commands: each contained object that explodes into plain geometry
             // is then erased.
-            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Transform) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.MoveCopy) != 0)
                 foreach (var idEntity in GetAllContainedObjIds())
                 {
                     McDbEntity dbEntity = idEntity.GetObjectOfType<McDbEntity>();
@@ -76,7 +76,7 @@ namespace McKM
                 return;
 
             // Перемещение? Тогда абрамс...
-            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Transform) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.MoveCopy) != 0)
                 return;
 
             #region Определяем объекты, которые должны быть стерты при стирании объекта
@@ -279,8 +279,8 @@ namespace McKM
                                 // During copy and group commands only the view's own transform
                                 // changes here; the contained objects and the text note are not
                                 // moved.
-                                if (KmMain.CurrentCommandMode != McObjectManager.CommandMode.Copy &&
-                                    KmMain.CurrentCommandMode != McObjectManager.CommandMode.Group)
+                                if (KmMain.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy &&
+                                    KmMain.CurrentCommandMode != McObjectManager.CommandMode.BlockOp)
                                 {
 
                                     List<McObjectId> objSet = GetAllContainedObjIds();
@@ -736,10 +736,10 @@ namespace McKM
                 // The refresh grip sits five grid steps back along the view's X axis, so it does
                 // not cover the move grip.
                 Point3d p = pntBase - vi * (info.GripGridStep * 5);
-                var gripProjUpd = new McSmartGrip<KmViewInstance>(McBaseGrip.GripType.Once,
+                var gripProjUpd = new McSmartGrip<KmViewInstance>(McBaseGrip.GripType.Button,
                                           1,
                                           p,
-                                          McBaseGrip.GripAppearance.DiamondPlusX,
+                                          McBaseGrip.GripAppearance.Rhombus,
                                           0.0,
                                           McKM.Resources.Strings.ViewProjUpd,
                                           Renlelia.GUI.Controls.McsPropertyGrid.Secondary.McEntityComboBox.ColorGreen);
@@ -777,10 +777,10 @@ namespace McKM
             }
 
             McSmartGrip<KmViewInstance> isEditableGrip = new McSmartGrip<KmViewInstance>(
-                                                              McBaseGrip.GripType.Once,
+                                                              McBaseGrip.GripType.Button,
                                                               2,
                                                               pnt,
-                                                              McBaseGrip.GripAppearance.Lock1,
+                                                              McBaseGrip.GripAppearance.Standard,
                                                               0.0,
                                                               isLocked ? McKM.Resources.Strings.ViewUnlock : McKM.Resources.Strings.ViewLock,
                                                               clrIcon);
@@ -801,7 +801,7 @@ namespace McKM
         { 
             // Corner segments are switched only when setting 30047 is on, and the view is redrawn
             // right away.
-            if(ev == McEntity.EventsEx.ShowisionObject && RfUtil.GetPMBoolParamOrDefault(30047, false))
+            if(ev == McEntity.EventsEx.ModifyContoursChanged && RfUtil.GetPMBoolParamOrDefault(30047, false))
             {
                 m_bShowCornerSeg = (bool) param1;
 
@@ -809,7 +809,7 @@ namespace McKM
                 this.OnDraw(dbGeo);
                 return (hresult)Win32Error.S_OK;
             }
-            else if (ev == McEntity.EventsEx.WblockCloned)
+            else if (ev == McEntity.EventsEx.Transfered)
             {
                 // A copy from a different project is queued for erasing, and the standard abort
                 // code is returned.
@@ -819,7 +819,7 @@ namespace McKM
                     return unchecked ((hresult) 0x80004004);                
                 }
 
-                if(McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveToNewDocument ||
+                if(McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.ChangeSpace ||
                    McDocumentsManager.GetActiveSheet() == DbEntity.Document)
                 {
                     var dict = (Dictionary<McObjectId, McObjectId>)param1;
@@ -865,14 +865,14 @@ namespace McKM
         {
             switch (ev)
             {
-                case McEntity.Events.Modified:
+                case McEntity.Events.Rebuild:
                     // Only associative definitions flag the plane as changed.
                     if (TryModify() && HasAssocDefinition)
                         m_bPlaneChanged = true;
 
                     return (hresult)Win32Error.S_OK;
 
-                case McEntity.Events.DynamicPropertyChanged:
+                case McEntity.Events.Regenerate:
                     if (IsProjectionView)
                     {
                         Redraw(true);
@@ -881,7 +881,7 @@ namespace McKM
                     }
                     return (hresult)Win32Error.S_OK;
 
-                case McEntity.Events.Loaded:
+                case McEntity.Events.AfterAdd:
                     m__strID = ID.ToString();
                     return (hresult)Win32Error.S_OK;
             }

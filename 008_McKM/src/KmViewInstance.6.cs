@@ -422,7 +422,7 @@ namespace McKM
             }
 
             var style = RfUtil.GetPMStringParamOrDefault((int)RfPropPage.PageView.lableStyle, "");
-            var text = new TextGeom(name.ToString(), ptLabelPos, Vector3d.XAxis, HorizTextAlign.Left, VertTextAlign.Baseline);
+            var text = new TextGeom(name.ToString(), ptLabelPos, Vector3d.XAxis, HorizTextAlign.Left, VertTextAlign.Bottom);
             text.Height = charHeight * DbEntity.Scale;
             text.TextStyle = style;
 
@@ -793,7 +793,7 @@ namespace McKM
             // the first free symbol from an empty set is used, and nothing is reserved.
             if (
                 projSettings.NameType != ProjectionSettings.eNameType.eViewCube
-                && projSettings.NameFormat != ProjectionSettings.eNameFormat.eNone
+                && projSettings.NameFormat != ProjectionSettings.eNameFormat.eNoFormat
                 )
             {
                 if (string.IsNullOrEmpty(strSavedDesFullName))
@@ -817,7 +817,7 @@ namespace McKM
                 }
             }
 
-            if (projSettings.NameType == ProjectionSettings.eNameType.eDesignationOnly)
+            if (projSettings.NameType == ProjectionSettings.eNameType.eAuto)
             {
                 strNamePostfix = strDes.ToUpper();
                 strNameBody = projSettings.UserName;
@@ -842,7 +842,7 @@ namespace McKM
             {
                 strNamePostfix = strDes.ToUpper();
                 strNameBody = projSettings.UserName;
-                if (projSettings.NameFormat == ProjectionSettings.eNameFormat.eNone)
+                if (projSettings.NameFormat == ProjectionSettings.eNameFormat.eNoFormat)
                 {
                     strFullName = strNameBody;
                 }
@@ -1022,7 +1022,7 @@ namespace McKM
                     KmPlateInstance plateInst = kmObj as KmPlateInstance;
                     // For plates, hatching on means load filling and hatching off means
                     // user-defined filling.
-                    KmPlateInstance.FillingType newType = bShowHatch ? KmPlateInstance.FillingType.eLoad : KmPlateInstance.FillingType.eUserDefined;
+                    KmPlateInstance.FillingType newType = bShowHatch ? KmPlateInstance.FillingType.Hatch : KmPlateInstance.FillingType.None;
                     plateInst.SetFillingType(newType);
                 }
             }

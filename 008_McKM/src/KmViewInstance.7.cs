@@ -403,7 +403,7 @@ namespace McKM
 
         public override UpdateLevel OnQueryUpdateLevel()
         {
-            return UpdateLevel.all;
+            return UpdateLevel.kComplexGrouping;
         }
 
         public bool IsInRebuildMode { get { return m__bInRebuldMode; } }

@@ -79,7 +79,7 @@ namespace McKM
 		{
 			// Relies on the enum order: every direction declared after Curve3dDirection counts as
 			// isometric.
-			if ((int)m_viewDir > (int)ViewDirection.Curve3dDirection)
+			if ((int)m_viewDir > (int)ViewDirection.Back)
 				return true;
 			else
 				return false;
@@ -557,8 +557,8 @@ namespace McKM
 
 			var xGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_X);
 			var yGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_Y);
-			xGrMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
-			yGrMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
+			xGrMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
+			yGrMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
 			Matrix3d rotaateMatrix1 = Matrix3d.Identity;
 			// An X axis along the view direction but pointing against it is flipped half a turn
 			// about Y.
@@ -655,8 +655,8 @@ namespace McKM
 			}
 			// Custom marker naming is set before removal so remaining axes keep their labels
 			// instead of being renumbered.
-			xMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
-			yMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
+			xMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
+			yMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
 			foreach (var s in delKeys)
 				if (!RemoveAxisFromSpdsGrid(xMethods, s))
 					RemoveAxisFromSpdsGrid(yMethods, s);

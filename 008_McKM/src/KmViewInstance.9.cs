@@ -743,7 +743,7 @@ namespace McKM
         /// </summary>
         private DrawingView.ViewDirectionType GetDrawingViewDirByKmViewDir(ViewDirection viewDir)
         {
-            var viewDir2d = DrawingView.ViewDirectionType.Undefined;
+            var viewDir2d = DrawingView.ViewDirectionType.kViewNone;
             switch (viewDir)
             {
                 case ViewDirection.Front:
@@ -769,9 +769,9 @@ namespace McKM
                         viewDir2d = DrawingView.ViewDirectionType.kViewLeft;
                         break;
                     }
-                case ViewDirection.LeftAxonometic:
+                case ViewDirection.IsoTopLeft:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.RightAxonometric;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewIsoTopRight;
                         break;
                     }
                 case ViewDirection.Top:
@@ -784,9 +784,9 @@ namespace McKM
                         viewDir2d = DrawingView.ViewDirectionType.kViewTop;
                         break;
                     }
-                case ViewDirection.RightAxonometic:
+                case ViewDirection.IsoTopRight:
                     {
-                        viewDir2d = DrawingView.ViewDirectionType.LeftAxonometric;
+                        viewDir2d = DrawingView.ViewDirectionType.kViewIsoTopLeft;
                         break;
                     }
                 default:
@@ -824,7 +824,7 @@ namespace McKM
                 return Plane3d.XYPlane;
             }
 
-            if (viewDir == ViewDirection.Undefined)
+            if (viewDir == ViewDirection.Current)
             {
                 return m_drawView.ProjPlane;
             }

@@ -17,7 +17,7 @@ namespace McKM {
     [CustomEntity("{5F8B3973-CD79-4cb3-9C9F-9F74BC96EEC8}", "KmView", "McKM.Resources.Strings.resources/ViewClsLocalName")]
     public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IMcStreamSerializable, IAreaObject {
 
-        public KmViewInstance() : base(OverlayModeEnum.DefaultMode) {
+        public KmViewInstance() : base(OverlayModeEnum.Normal) {
             OnCreate(CreateObjectFlags.None);
         }
 
@@ -25,7 +25,7 @@ namespace McKM {
             OnCreate(CreateObjectFlags.None);
         }
 
-        public KmViewInstance(CreateObjectFlags flags) : base(OverlayModeEnum.DefaultMode) {
+        public KmViewInstance(CreateObjectFlags flags) : base(OverlayModeEnum.Normal) {
             OnCreate(flags);
         }
 
@@ -332,7 +332,7 @@ namespace McKM {
 
             // Same cloning rule as in the current reader: the copy takes its own id as its string
             // id.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.CloneObjects) {
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Cloning) {
 
                 // сохраняем новый ид.в принципе и до клонирования м.б.другой - ничего страшного - его все равно менять
                 if (!ID.IsNull) {
@@ -379,7 +379,7 @@ namespace McKM {
             var ctx = info.Context as McSerializationContext;
             if (ctx != null) {
                 bModifyCntData = ctx.Mode != SerializationMode.MemberwiseClone && !(
-                    McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.OutDumpObjects
+                    McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Save
                     );
              
             }
@@ -478,7 +478,7 @@ namespace McKM {
 
             // During cloning the stored string id is replaced by this object's own id, so the copy
             // does not share the source's id string.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.CloneObjects) {
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Cloning) {
 
                 // сохраняем новый ид.в принципе и до клонирования м.б.другой - ничего страшного - его все равно менять
                 if (!ID.IsNull) {
@@ -546,7 +546,7 @@ namespace McKM {
             var ctx = info.Context as McSerializationContext;
             if(ctx != null) {
                 bModifyCntData = ctx.Mode != SerializationMode.MemberwiseClone && !(
-                    McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.OutDumpObjects
+                    McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Save
                     );
             }
             // The first read of an object only clears m__bDumbObject; later reads rebuild the view

@@ -184,7 +184,7 @@ namespace McKM
 
         public override hresult OnEvent(McEntity.Events ev, object param)
         {
-            if (ev == McEntity.Events.eevChangedGeometry)
+            if (ev == McEntity.Events.Rebuild)
             {
                 // A change in linked geometry marks this object with bit 2, so OnUpdate rebuilds
                 // the seam.
@@ -214,7 +214,7 @@ namespace McKM
             _3dImage = null;
             if (Build3dBody(solidBody))
             {
-                _3dImage = solidBody.GetModelPreview(SolidBody.PreviewType.ptRealistic);
+                _3dImage = solidBody.GetModelPreview(SolidBody.PreviewType.Faces);
             }
             return hresult.s_Ok;
         }
@@ -224,7 +224,7 @@ namespace McKM
         /// </summary>
         public override hresult PlaceObject()
         {
-            return PlaceObject(McEntity.PlaceFlags.eplfFreePlace);
+            return PlaceObject(McEntity.PlaceFlags.Normal);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace McKM
 
             // With point sets supplied, no input is asked and the id lists stay empty after the
             // clear above.
-            if ((lInsertType & McEntity.PlaceFlags.eplfUsePointSets) == 0)
+            if ((lInsertType & McEntity.PlaceFlags.Normal) == 0)
             {
                 using (var inputJig = new InputJig())
                 {
@@ -355,7 +355,7 @@ namespace McKM
                             // The first part may use edges or faces; after the first pick the
                             // allowed type narrows to that kind, and the second part uses the same
                             // narrowed set.
-                            allowedGeometryType = EntityGeomType.gkmtCurve | EntityGeomType.gkmtHalfEndlessSurface | EntityGeomType.gkmtSurface;
+                            allowedGeometryType = EntityGeomType.kCurveEntities | EntityGeomType.kSurfaceEntities | EntityGeomType.kSurfaceEntities;
                             message = "Укажите расположение основного шва на первой детали";
                         }
                         else
@@ -380,14 +380,14 @@ namespace McKM
                                 // picks on either part must match it.
                                 if (!isCountrolFlags)
                                 {
-                                    if ((lastSelectedGeometryType & EntityGeomType.gkmtCurve) != 0)
+                                    if ((lastSelectedGeometryType & EntityGeomType.kCurveEntities) != 0)
                                     {
-                                        allowedGeometryType = EntityGeomType.gkmtCurve;
+                                        allowedGeometryType = EntityGeomType.kCurveEntities;
                                         _connectionKind = ConnectionKind.EdgeToEdge;
                                     }
-                                    else if ((lastSelectedGeometryType & (EntityGeomType.gkmtHalfEndlessSurface | EntityGeomType.gkmtSurface)) != 0)
+                                    else if ((lastSelectedGeometryType & (EntityGeomType.kSurfaceEntities | EntityGeomType.kSurfaceEntities)) != 0)
                                     {
-                                        allowedGeometryType = EntityGeomType.gkmtHalfEndlessSurface | EntityGeomType.gkmtSurface;
+                                        allowedGeometryType = EntityGeomType.kSurfaceEntities | EntityGeomType.kSurfaceEntities;
                                         _connectionKind = ConnectionKind.SurfaceToSurface;
                                     }
                                     isCountrolFlags = true;
@@ -430,7 +430,7 @@ namespace McKM
                     var edgeCurveEntityGeom = Service.GetFEVGeometry(weldableId);
                     // Any selected id that no longer gives a curve makes the build fail rather
                     // than skip that edge.
-                    if (edgeCurveEntityGeom == null || ((edgeCurveEntityGeom.GeometryType & EntityGeomType.gkmtCurve) == 0))
+                    if (edgeCurveEntityGeom == null || ((edgeCurveEntityGeom.GeometryType & EntityGeomType.kCurveEntities) == 0))
                     {
                         return false;
                     }
@@ -504,12 +504,12 @@ namespace McKM
                     if (Service.IntersectSurfaces(groupEntityGeometry1, groupEntityGeometry2, out intersectionCurves1, out intersectionPoints1, Service.Tol3d) > 0)
                     {
                         // Получаем кромки свариваемых поверхностей
-                        var edgeObjectIds1 = Service.GetLinkedFEVsToObject(groupObjectId1, EntityGeomType.gkmtCurve);
+                        var edgeObjectIds1 = Service.GetLinkedFEVsToObject(groupObjectId1, EntityGeomType.kCurveEntities);
                         if (edgeObjectIds1 == null || edgeObjectIds1.Count == 0)
                         {
                             return false;
                         }
-                        var edgeObjectIds2 = Service.GetLinkedFEVsToObject(groupObjectId2, EntityGeomType.gkmtCurve);
+                        var edgeObjectIds2 = Service.GetLinkedFEVsToObject(groupObjectId2, EntityGeomType.kCurveEntities);
                         if (edgeObjectIds2 == null || edgeObjectIds2.Count == 0)
                         {
                             return false;
@@ -538,7 +538,7 @@ namespace McKM
                                         }
                                         switch (edgeEntityGeometry.GeometryType)
                                         {
-                                            case EntityGeomType.gkmtLineSeg:
+                                            case EntityGeomType.kLine:
                                             {
                                                 // This cast relies on the intersection curve of this
                                                 // type being a line.
@@ -548,13 +548,13 @@ namespace McKM
                                                 }
                                                 break;
                                             }
-                                            case EntityGeomType.gkmtCircArc:
-                                            case EntityGeomType.gkmtEllipArc:
+                                            case EntityGeomType.kCircArc:
+                                            case EntityGeomType.kEllipticArc:
                                             {
                                                 var point1 = Point3d.Origin;
                                                 var point2 = Point3d.Origin;
                                                 int pointsCount = 0;
-                                                var result = edgeEntityGeometry.GeometryType == EntityGeomType.gkmtCircArc ?
+                                                var result = edgeEntityGeometry.GeometryType == EntityGeomType.kCircArc ?
                                                     edgeEntityGeometry.CircArc.IntersectWith((LineEnt3d)intersectionCurve1, out pointsCount, out point1, out point2) :
                                                     edgeEntityGeometry.EllipArc.IntersectWith((LineEnt3d)intersectionCurve1, ref pointsCount, ref point1, ref point2);
                                                 if (result)

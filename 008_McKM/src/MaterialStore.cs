@@ -22,7 +22,7 @@ namespace McKM
         {
             get
             {
-                return McContext.GetDataPath(McContext.DataPathType.Materials);
+                return McContext.GetDataPath(McContext.DataPathType.DATA_FILE_KmMaterials_xml);
             }
         }
 

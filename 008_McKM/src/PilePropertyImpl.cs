@@ -12,7 +12,7 @@ namespace McKM
     /// </summary>
     public class PilePropertyImpl : McDynamicProperty
     {
-        StandardValueTypeEnum m_ValType = StandardValueTypeEnum.NotStandard;
+        StandardValueTypeEnum m_ValType = StandardValueTypeEnum.None;
         protected string m_SystemName;
         protected string m_DisplayName;
         protected string m_CategoryName;
@@ -89,12 +89,12 @@ namespace McKM
         /// </summary>
         public override StandardValueTypeEnum GetStandardValueType()
         {
-            if (m_ValType != StandardValueTypeEnum.NotStandard)
+            if (m_ValType != StandardValueTypeEnum.None)
                 return m_ValType;
             if (m_SValuesList != null)
-                return StandardValueTypeEnum.Standard;
+                return StandardValueTypeEnum.Exclusive;
             else
-                return StandardValueTypeEnum.NotStandard;
+                return StandardValueTypeEnum.None;
         }
 
         public override bool IsBrowsable

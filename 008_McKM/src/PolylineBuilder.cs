@@ -233,9 +233,9 @@ namespace McKM
             {
                 ProcessNormalResult(((InputEventArgs)res).Point);
             }
-            else if (res.Result == InputResult.ResultCode.InputType)
+            else if (res.Result == InputResult.ResultCode.Normal)
                 return false;
-            else if (res.Result == InputResult.ResultCode.UserCancel)
+            else if (res.Result == InputResult.ResultCode.Cancel)
             {
                 // On cancel the result is dropped and Polyline becomes null, so callers must check
                 // for null.

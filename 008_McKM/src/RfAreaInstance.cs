@@ -166,7 +166,7 @@ namespace McKM
                 m_verticalDistrib.SetRfGost(RfBarGost.DefaultGostSizes, false);
             }
 
-            SysFlags |= SysFlag.Regeneration;
+            SysFlags |= SysFlag.NoGraphicsCache;
 
             if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
@@ -1115,11 +1115,11 @@ namespace McKM
             SetShowFormworkBorder(oldArea.IsFormworkShown);
             SetBarOverhang(oldArea.Extension);
             SetBarViewType(oldArea.RodsView.ToNewViewType());
-            if (oldArea.ViewMode == ViewAreaModes.ClassicView)
+            if (oldArea.ViewMode == ViewAreaModes.Full)
             {
                 SetPresentationMode(RfPresentationMode.FullView);
             }
-            else if (oldArea.ViewMode == ViewAreaModes.SchematicView)
+            else if (oldArea.ViewMode == ViewAreaModes.Sketch)
             {
                 SetPresentationMode(RfPresentationMode.Schematic);
             }
@@ -1279,7 +1279,7 @@ namespace McKM
             // While a jig is adding the object, m__strID is reset to the object's own ID, so
             // PlaceObject and AfterCopying do not treat it as a copy of the object it was read
             // from.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.AddJig)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.None)
             {
                 if (!((McObject)this).ID.IsNull)
                 {
@@ -1292,7 +1292,7 @@ namespace McKM
             m__bUpdateCutLines = true;
             UpdateCutLines();
 
-            SysFlags |= SysFlag.Regeneration;
+            SysFlags |= SysFlag.NoGraphicsCache;
             return hresult.s_Ok;
         }
 
@@ -1364,7 +1364,7 @@ namespace McKM
                 S.ReadVersionBlockEnd();
             }
 
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.AddJig)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.None)
             {
                 if (!((McObject)this).ID.IsNull)
                 {
@@ -1375,7 +1375,7 @@ namespace McKM
             m__bUpdateCutLines = true;
             UpdateCutLines();
 
-            SysFlags |= SysFlag.Regeneration;
+            SysFlags |= SysFlag.NoGraphicsCache;
 
             return hresult.s_Ok;
         }
@@ -2246,7 +2246,7 @@ namespace McKM
             vRotDir = vRotDir.TransformBy(tfm);
             vRotDir = vRotDir.GetNormal();
             var rotGrip = new McSmartGrip<RfAreaInstance>(ptStart + vRotDir * info.GripGridStep * 7);
-            rotGrip.Appearance = McBaseGrip.GripAppearance.ComplexGrip;
+            rotGrip.Appearance = McBaseGrip.GripAppearance.PopupMenu;
             rotGrip.AltPosition = ptStart;
             rotGrip.Color = Color.Red;
             rotGrip.MoveGrip = (RfAreaInstance obj, McBaseGrip grip, Vector3d offset) =>
@@ -2413,7 +2413,7 @@ namespace McKM
 
             switch (ev)
             {
-                case Events.McUndoPostWrite:
+                case Events.Rebuild:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     break;
                 case Events.ScaleChanged:
@@ -2421,10 +2421,10 @@ namespace McKM
                     m_horizontalDistrib.OnScaleChanged();
                     m_verticalDistrib.OnScaleChanged();
                     break;
-                case Events.KmAfterCopied:
+                case Events.Duplicated:
                     m__strID = this.ID.ToString();
                     break;
-                case Events.DProperty:
+                case Events.Regenerate:
                     TryRebuildProjectionCache();
                     break;
                 default:
@@ -2458,7 +2458,7 @@ namespace McKM
                 // After a copy, a node whose project differs from the source's gets the object
                 // erased. Otherwise the object is either re-registered as a new copy (no node, or
                 // a host view in another document) or kept as a cut-and-paste move.
-                case EventsEx.AfterCopying:
+                case EventsEx.Transfered:
                     if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))
                     {
                         KmMain.RegObjectToEnsureErasing(this.ID);
@@ -2467,7 +2467,7 @@ namespace McKM
 
                     // A clipboard paste into a sheet that is not active is left for that sheet's
                     // own event.
-                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.CfPaste && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
+                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Paste && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
                     {
                         break;
                     }
@@ -2590,7 +2590,7 @@ namespace McKM
         public override void OnErase()
         {
             KmMain.RegErasedRfMetaObject(this.RfMetaObj);
-            if ((((int)(McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Copy)) != 0))
+            if ((((int)(McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.MoveCopy)) != 0))
             {
                 return;
             }
@@ -3096,7 +3096,7 @@ namespace McKM
                     return;
                 }
 
-                var rangeObj = new McRange() { ArrowType = Arrows.Filled };
+                var rangeObj = new McRange() { ArrowType = Arrows.Arrow };
                 ((McEntity)m_area).DbEntity.Document.AddObject(rangeObj.DbEntity);
                 m_rangeObjectId = rangeObj.ID;
 
@@ -3573,13 +3573,13 @@ namespace McKM
                 {
                     case RfDistributionMarkType.Common:
                         {
-                            mnEntity = new McNotePosition() { Arrow = Arrows.Filled };
+                            mnEntity = new McNotePosition() { Arrow = Arrows.Arrow };
                             KmMain.RegObjectToUpdateDependedObject(m_area.ID, mnEntity.ID);
                             break;
                         }
                     case RfDistributionMarkType.Chain:
                         {
-                            var note = new McNoteChain() { Arrow = Arrows.Row, Origin = Point3d.Origin };
+                            var note = new McNoteChain() { Arrow = Arrows.Arrow, Origin = Point3d.Origin };
                             note.Leader.AddSegment(Point3d.Origin, new Point3d(0, -1, 0));
                             note.Leader.AddSegment(new Point3d(0, -1, 0), Point3d.Origin);
                             mnEntity = note;
@@ -4757,7 +4757,7 @@ namespace McKM
             private readonly RfAreaInstance m_area;
             private readonly McTransientGraphics m_transientGraphics;
 
-            private static ContourBuildMethod s_buldMethod = ContourBuildMethod.Undefined;
+            private static ContourBuildMethod s_buldMethod = ContourBuildMethod.Clean;
 
             public AreaPlacementMode(RfAreaInstance area)
             {
@@ -4782,7 +4782,7 @@ namespace McKM
                 while (true)
                 {
                     var service = new McContourBuilder();
-                    service.InitFlags(ContourBuildFlag.ClosestPoint | ContourBuildFlag.Selection | ContourBuildFlag.KeyBord);
+                    service.InitFlags(ContourBuildFlag.Default | ContourBuildFlag.Default | ContourBuildFlag.Default);
                     service.SetExcludedCLSIDs(new[] { KmUtil.RfGridInstanceClassTypeID, KmUtil.KmViewInstClassTypeID });
                     service.FirstPointSelecting += OnFirstPointSelecting;
 
@@ -4833,7 +4833,7 @@ namespace McKM
                         return;
                     }
 
-                    if (result.Result == InputResult.ResultCode.MenuCommand)
+                    if (result.Result == InputResult.ResultCode.Command)
                     {
                         var cmdId = m_jig.GetCommand().CommandID;
                         if (cmdId == ADD_CONTOUR_CMD_ID)

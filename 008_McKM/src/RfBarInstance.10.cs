@@ -272,7 +272,7 @@ namespace McKM
                 if (m_rfBar.SegmentsCount == 0)
                     m_rfBar.SetBaseShape(new LineSeg3d(Point3d.Origin, new Point3d(300, 0, 0)));
 
-                m_jig.SetInputOptions(InputJig.InputReturnMode.IRM_Command);
+                m_jig.SetInputOptions(InputJig.InputReturnMode.Other);
                 m_jig.ForceInputNumbers = true;
                 m_jig.MouseMove = OnSectionMouseMove;
                 m_jig.GetDynamicDimensionContainer = OnGetDDContainer;
@@ -651,7 +651,7 @@ namespace McKM
                 // Nothing is hidden until dimensions have first been created.
                 if (m_dims == null) return;
                 foreach (var id in ids)
-                    m_dims.AddStyle(id, DynamicDimensionMode.Disabled);
+                    m_dims.AddStyle(id, DynamicDimensionMode.Normal);
             }
 
             /// <summary>
@@ -704,13 +704,13 @@ namespace McKM
                     if (bActive) m_dims.AddStyle(dimId, DynamicDimensionMode.Active);
                     // Removing the disabled style shows a dimension hidden earlier in the same
                     // mouse move.
-                    m_dims.RemoveStyle(dimId, DynamicDimensionMode.Disabled);
+                    m_dims.RemoveStyle(dimId, DynamicDimensionMode.Normal);
                 }
                 else if (curve is LineSeg3d)
                 {
                     m_dims.SetLinear(dimId, pt1, pt2, Resources.Strings.Offset, 10, DynamicLinearDimensionType.Aligned, Vector3d.ZAxis);
                     if (bActive) m_dims.AddStyle(dimId, DynamicDimensionMode.Active);
-                    m_dims.RemoveStyle(dimId, DynamicDimensionMode.Disabled);
+                    m_dims.RemoveStyle(dimId, DynamicDimensionMode.Normal);
                 }
             }
         }
@@ -831,7 +831,7 @@ namespace McKM
                     }
 
                     // если ввод завершился по ESC
-                    if (inp == null || inp.Result == InputResult.ResultCode.Cancel || inp.Result == InputResult.ResultCode.IR_Silence)
+                    if (inp == null || inp.Result == InputResult.ResultCode.Cancel || inp.Result == InputResult.ResultCode.Normal)
                         return;
 
                     // если ввод закончился успешно
@@ -1007,7 +1007,7 @@ namespace McKM
                 // The turn at the first bend sets the left anchor type and whether the first knot
                 // is inverted.
                 bool isAngle = IsAngleInversed(plBase, 0, 1, 2);
-                clamp.LeftAnker.AnkerAngle = (isAngle ? RfBarInstance.StandardAnkerAngle.Dimetric : RfBarInstance.StandardAnkerAngle.Isometric);
+                clamp.LeftAnker.AnkerAngle = (isAngle ? RfBarInstance.StandardAnkerAngle.r135 : RfBarInstance.StandardAnkerAngle.r90);
                 clamp.GetKnot(0).SetInvert(isAngle);
                 var end = plBase.Points.Count - 1;
                 var nextToEnd = plBase.Points.Count - 2;
@@ -1022,7 +1022,7 @@ namespace McKM
                 // earlier, shorter contour.
                 preLastKnot.SetInvert(false); 
 
-                clamp.RightAnker.AnkerAngle = (isEndAngle ? RfBarInstance.StandardAnkerAngle.Dimetric : RfBarInstance.StandardAnkerAngle.Isometric);
+                clamp.RightAnker.AnkerAngle = (isEndAngle ? RfBarInstance.StandardAnkerAngle.r135 : RfBarInstance.StandardAnkerAngle.r90);
                 lastKnot.SetInvert(!isEndAngle);
             }
 

@@ -643,7 +643,7 @@ namespace McKM
 
                 BendPolylineInVertex(resultPolyline, m_listKnots);
             }
-            else if(m_nodeBendMode == NodeBendMode.Chamber)
+            else if(m_nodeBendMode == NodeBendMode.Offset)
             {
                 BendPolylineAroundVertex(m_plBaseShape, m_listKnots, m_rRadius, out resultPolyline, tol);
             }

@@ -591,7 +591,7 @@ public partial class RfBarInstance : global::Pelvira.CustomObjectBase.McOverlapp
 		curve.GetFirstDeriv(point3d, ref path, tol);
 		path = path.GetPerpendicularVector();
 		int x = System.Math.Sign(path.DotProduct(point - point3d));
-		rfBarSnapParameter.m_side = ((x > 0) ? RfBarSnapParameter.ShapSide.Outside : RfBarSnapParameter.ShapSide.Inside);
+		rfBarSnapParameter.m_side = ((x > 0) ? RfBarSnapParameter.ShapSide.Left : RfBarSnapParameter.ShapSide.Right);
 		// The base shape is checked before the anchors, so a point where an anchor meets the base
 		// snaps to the base. If no part matches, only the side is set.
 		if (overhangingResultShapePolyline.IsOn(point3d))

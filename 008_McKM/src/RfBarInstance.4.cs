@@ -46,7 +46,7 @@ namespace McKM
             }
             shapePolyline.Optimize();
             Polyline3d shapePline = shapePolyline;
-            if(param.m_segmType != RfBarSnapParameter.SegmentType.ShapeBody)
+            if(param.m_segmType != RfBarSnapParameter.SegmentType.Base)
             {
                 // The parameter is cloned because the fallback below rewrites its segment index
                 // and distance; the caller's object must stay unchanged.
@@ -420,7 +420,7 @@ namespace McKM
             Polyline3d.PolylineOffsetData polylineOffsetData = new Polyline3d.PolylineOffsetData
             {
                 Distance = offsetDistance,
-                ExtensionType = GeOffsetCrvExtType.gctArc,
+                ExtensionType = GeOffsetCrvExtType.Fillet,
                 Tolerance = tol,
                 Normal = plane.Normal
             };

@@ -313,7 +313,7 @@ namespace McKM
 		public hresult initialEdit()
 		{
 			m__bInInitialEdit = true;
-			hresult hres = this.OnEdit(Pelvira.Geometry.Point3d.Origin, EditFlags.eOnCreated);
+			hresult hres = this.OnEdit(Pelvira.Geometry.Point3d.Origin, EditFlags.None);
 			m__bInInitialEdit = false;
 			// S_FALSE from the edit means the user cancelled, which is reported to the caller as
 			// an abort.
@@ -539,7 +539,7 @@ namespace McKM
 					return hresult.e_Fail;
 				// While creating, a bar read from a stored copy takes its string id from its own
 				// database id, so it is not left sharing the id of the bar it was read from.
-				if (AllCurrentCommandModes == CommandMode.CREATE)
+				if (AllCurrentCommandModes == CommandMode.None)
 				{
 					// Новый экземпляр объекта! При создании бар он у нас один с одним идентификатором, но прочитан он
 					// может быть только из чертежа через клеймо ID или из резервной копии ID. Если ID установлен, то
@@ -624,7 +624,7 @@ namespace McKM
 			S.GetString(out m_sBendFactor);
 			m_snapParameter.read(S);
 			S.GetString(out m__strID);
-			if (AllCurrentCommandModes == CommandMode.CREATE)
+			if (AllCurrentCommandModes == CommandMode.None)
 			{
 				// Новый экземпляр объекта! При создании бар он у нас один с одним идентификатором, но прочитан он
 				// может быть только из чертежа через клеймо ID или из резервной копии ID. Если ID установлен, то
@@ -699,7 +699,7 @@ namespace McKM
 			S.GetString(out m_sBendFactor);
 			m_snapParameter.read(S);
 			S.GetString(out m__strID);
-			if (AllCurrentCommandModes == CommandMode.CREATE)
+			if (AllCurrentCommandModes == CommandMode.None)
 			{
 				// Новый экземпляр объекта! При создании бар он у нас один с одним идентификатором, но прочитан он
 				// может быть только из чертежа через клеймо ID или из резервной копии ID. Если ID установлен, то

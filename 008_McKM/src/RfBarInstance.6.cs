@@ -61,11 +61,11 @@ namespace McKM
 
             switch (ev)
             {
-                case Events.eMirrored:
+                case Events.Rebuild:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     KmMain.RegObjectToUpdateAllDependedObjects(ID); //регистрируем объект для обновления привязанных объектов
                     return 0;
-                case Events.eScaled:
+                case Events.ScaleChanged:
                     {
                         m_StateFlags |= RfStateFlags.GeometryChanged;
                         KmMain.RegObjectToUpdateAllDependedObjects(ID);
@@ -76,13 +76,13 @@ namespace McKM
                             note.DbEntity.Scale = DbEntity.Scale;
                     }
                     return 0;
-                case Events.eAfterECS:
-                case Events.eAfterObjectManagerState:
+                case Events.Duplicated:
+                case Events.ConvertedFrom:
                     // Keeps the cached ID string in step with the current ID. OnEventEx compares
                     // it against the current project and uses it to match copies to their source.
                     m__strID = ID.ToString();
                     return 0;
-                case Events.eAfterOpen:
+                case Events.AfterAdd:
                     // Only an opened object with no project node is re-attached to the nearest
                     // view of the current project. In every other case the base handler runs.
                     if (DbEntity.ProjectNode == null)
@@ -106,7 +106,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case EventsEx.eAfterStreamInOut:
+                case EventsEx.Transfered:
                     // An object whose stored ID string points to a different project than the
                     // current one is queued for erasure, and the stream operation is aborted.
                     if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))  // копирование в другой проект при копировании в спецификацию
@@ -445,7 +445,7 @@ namespace McKM
                 do
                 {
                     result = m_jig.GetPoint();
-                } while (result.Result != ResultCode.eKey && (result.Result != ResultCode.eOK && result.Result != ResultCode.eCancel));
+                } while (result.Result != ResultCode.Command && (result.Result != ResultCode.Normal && result.Result != ResultCode.Cancel));
 
                 // The edit counts as cancelled unless the dialog was closed with Enter or the jig
                 // returned OK.
@@ -544,7 +544,7 @@ namespace McKM
                 return false;
             // Properties are copied only when the meta object flag is set. Otherwise the match
             // reports failure.
-            if ((matchPropFlags & MatchPropEnum.eRfMatchMetaObject) == 0)
+            if ((matchPropFlags & MatchPropEnum.ObjectType) == 0)
                 return false;
 
             var metaFrom = barInstFrom.RfMetaObj;

@@ -315,10 +315,10 @@ namespace McKM
                                     // rebar modes keep it.
                                     switch (PlaceMode)
                                     {
-                                        case BarPlaceMode.Rebar:
-                                        case BarPlaceMode.RebarSkeleton:
-                                            break;
+                                        case BarPlaceMode.Common:
                                         case BarPlaceMode.Clamp:
+                                            break;
+                                        case BarPlaceMode.Section:
                                         case BarPlaceMode.Pin:
                                         case BarPlaceMode.Staple:
                                             exclusive.RemoveExtendedAttribute(ExAttributesProperties.EDIT);
@@ -511,7 +511,7 @@ namespace McKM
             }
             else
             {
-                if (ir.Geometry == null || ir.Geometry.GeometryType == EntityGeomType.EntNone) return false;
+                if (ir.Geometry == null || ir.Geometry.GeometryType == EntityGeomType.kNull) return false;
                 circ = ir.Geometry.CircArc;
             }
 
@@ -679,7 +679,7 @@ namespace McKM
 
             // Section bars default to the circle-and-cross view and all other bars to a segment
             // view. The same default is used if the stored value cannot be read.
-            var defViewType = PlaceMode == BarPlaceMode.Section ? ViewType.CircleAndCross : ViewType.Segment;
+            var defViewType = PlaceMode == BarPlaceMode.Section ? ViewType.CircleAndCross : ViewType.Line;
 
             try
             {   
@@ -692,7 +692,7 @@ namespace McKM
             }
 
             // Rebar and section bars default to cut mode 1, and every other mode defaults to 2.
-            int otysc = (PlaceMode == BarPlaceMode.Rebar || PlaceMode == BarPlaceMode.Section) ? 1 : 2;
+            int otysc = (PlaceMode == BarPlaceMode.Common || PlaceMode == BarPlaceMode.Section) ? 1 : 2;
 
             try
             {
@@ -724,9 +724,8 @@ namespace McKM
                 case BarPlaceMode.Staple:
                     spt = "Claw";
                     break;
-                case BarPlaceMode.Rebar:
+                case BarPlaceMode.Common:
                 case BarPlaceMode.Section:
-                case BarPlaceMode.RebarSkeleton:
                 default:
                     break;
             }

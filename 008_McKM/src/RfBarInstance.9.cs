@@ -480,7 +480,7 @@ namespace McKM
                     }
 
                     if (ir.Result == InputResult.ResultCode.Cancel ||
-                        ir.Result == InputResult.ResultCode.Empty)
+                        ir.Result == InputResult.ResultCode.Enter)
                     {
                         break;
                     }
@@ -751,7 +751,7 @@ namespace McKM
                 // The cover is saved so Esc can restore it after the mouse preview has changed it.
                 m_savedProtectiveLayer = m_bar.ProtectiveLayer;
 
-                m_jig.SetInputOptions(InputJig.InputReturnMode.AcceptOtherInputString);
+                m_jig.SetInputOptions(InputJig.InputReturnMode.Other);
                 m_jig.ForceInputNumbers = true;
                 m_jig.OnCommand = null;
                 m_jig.MouseMove = OnProtectiveLayerSetupMouseMove;
@@ -763,7 +763,7 @@ namespace McKM
                     m_bar.ProtectiveLayer = m_savedProtectiveLayer;
                     m_bar.UpdateWithProperties();
                 }
-                else if (jir.Result == InputResult.ResultCode.String)
+                else if (jir.Result == InputResult.ResultCode.Normal)
                 {
                     CommandEventArgs cea = m_jig.GetCommand();
                     cea.Continue = false;

@@ -1068,7 +1068,7 @@ namespace McKM
 			}
 
 			// With no bend offset the protective layer is no longer drawn.
-			if ( value == NodeBendMode.NoOffset ) {
+			if ( value == NodeBendMode.Rounding ) {
 				ShowProtectiveLayer = false;
 			}
 

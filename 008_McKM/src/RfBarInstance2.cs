@@ -713,7 +713,7 @@ namespace McKM
                                 break;
                             }
                     }
-                } while (ir != null && ir.Result != InputResult.ResultCode.Cancel && ir.Result != InputResult.ResultCode.Abort);
+                } while (ir != null && ir.Result != InputResult.ResultCode.Cancel && ir.Result != InputResult.ResultCode.Cancel);
 
                 m_rfBar.DbEntity.Erase();
             }

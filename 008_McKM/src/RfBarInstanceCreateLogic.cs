@@ -164,7 +164,7 @@ namespace McKM
                     return hresult.e_Fail;
                 if (Projection == RfProjectionView.Section)
                     SetPlaceMode(BarPlaceMode.Section);
-                else if (NodeBend == NodeBendMode.None)
+                else if (NodeBend == NodeBendMode.Rounding)
                 {
                     // With no metadata the bar is treated as a clamp; "Claw" maps to a staple and
                     // "Stud" to a pin.
@@ -351,7 +351,7 @@ namespace McKM
             var idx = (bFromStart ? 1 : 0);
             var discLengthGrip = new McSmartGrip<RfBarInstance>(pline.Points[idx]);
             discLengthGrip.AltPosition = pline.Points[idx];
-            discLengthGrip.Type = McBaseGrip.GripType.Stretch;
+            discLengthGrip.Type = McBaseGrip.GripType.Simple;
             discLengthGrip.MouseMove = (obj, ea, grip, offset) =>
             {
                 var pline = obj.GetBaseShapeECSPolyline();
@@ -380,7 +380,7 @@ namespace McKM
 
         private bool GetRoundingDirectionGripPoints(GripPointsInfo info, Polyline3d baseScaledPline)
         {
-            if (m_nodeBendMode != NodeBendMode.None)
+            if (m_nodeBendMode != NodeBendMode.Rounding)
                 return false;
             if (baseScaledPline.Segments.Count == 0)
                 return false;
@@ -389,7 +389,7 @@ namespace McKM
                 var gripPoint = new McSmartGrip<RfBarInstance>(
                     baseScaledPline.Points[i] + new Vector3d(-1, -1, 0) * 3 * info.GripGridStep);
                 gripPoint.Appearance = McBaseGrip.GripAppearance.Circle;
-                gripPoint.Type = McBaseGrip.GripType.Cold;
+                gripPoint.Type = McBaseGrip.GripType.Simple;
                 int idxVertex = i;
                 gripPoint.OnCommand = (obj, commandId, grip) =>
                 {
@@ -426,9 +426,9 @@ namespace McKM
                 (GetProtectiveLayerOffsetValue() * (1 / DbEntity.DScale));
 
             var plGrip = new McSmartGrip<RfBarInstance>(point);
-            plGrip.Appearance = McBaseGrip.GripAppearance.Ball;
+            plGrip.Appearance = McBaseGrip.GripAppearance.Circle;
             plGrip.Direction = dirNorm;
-            plGrip.Type = McBaseGrip.GripType.Stretch;
+            plGrip.Type = McBaseGrip.GripType.Simple;
             plGrip.MouseMove = (obj, ea, grip, offset) =>
             {
                 obj.GetInversedECS(out Matrix3d ecs);
@@ -450,9 +450,9 @@ namespace McKM
             var offsetDistribution = dirNorm.GetPerpendicularVector();
             var distGrip = new McSmartGrip<RfBarInstance>(
                 point - crossNormal * 7 * info.GripGridStep);
-            distGrip.Appearance = McBaseGrip.GripAppearance.Match;
+            distGrip.Appearance = McBaseGrip.GripAppearance.Congruence;
             distGrip.Direction = offsetDistribution;
-            distGrip.Type = McBaseGrip.GripType.Cold;
+            distGrip.Type = McBaseGrip.GripType.Simple;
             distGrip.Color = System.Drawing.Color.Green;
             distGrip.OnCommand = (obj, commandId, grip) =>
             {
@@ -520,9 +520,9 @@ namespace McKM
         {
             var gripDir = tangent.CrossProduct(normal).GetNormal();
             var gripPoint = new McSmartGrip<RfBarInstance>(point);
-            gripPoint.Appearance = McBaseGrip.GripAppearance.Ball;
+            gripPoint.Appearance = McBaseGrip.GripAppearance.Circle;
             gripPoint.Direction = -gripDir;
-            gripPoint.Type = McBaseGrip.GripType.Stretch;
+            gripPoint.Type = McBaseGrip.GripType.Simple;
             return gripPoint;
         }
         private void MoveKnotOrDetachFromObject(Knot? knot, McBaseGrip grip, Vector3d offset)

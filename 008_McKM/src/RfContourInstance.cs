@@ -1373,8 +1373,8 @@ namespace McKM
                 Vector3d vOffs = Vector3d.XAxis * m_rLength * 0.5;
                 vOffs = vOffs.TransformBy(ecs);
                 McSmartGrip<RfContourInstance> gripDim = new McSmartGrip<RfContourInstance>(basePt + vOffs);
-                gripDim.Appearance = McBaseGrip.GripAppearance.NO_APPEAR_NO_SYNC
-                                       | McBaseGrip.GripAppearance.SHOW_ALTER;
+                gripDim.Appearance = McBaseGrip.GripAppearance.Standard
+                                       | McBaseGrip.GripAppearance.PopupMenu;
                 gripDim.AltPosition = basePt;
                 gripDim.Color = System.Drawing.Color.Green;
 
@@ -2065,9 +2065,9 @@ namespace McKM
             private void RunCustomContourMode()
             {
                 var bld = new McContourBuilder();
-                bld.InitFlags(ContourBuildFlag.BY_BOBJECT3D
-                              | ContourBuildFlag.NO_PROMPT
-                              | ContourBuildFlag.USE_CONTOUR_PAUSE);
+                bld.InitFlags(ContourBuildFlag.Default
+                              | ContourBuildFlag.Default
+                              | ContourBuildFlag.Default);
 
                 bld.SetExcludedCLSIDs(new Guid[] { KmUtil.RfContourInstanceClassTypeID });
                 bld.FirstPointSelecting += this.OnFirstPointSelecting;
@@ -2207,19 +2207,19 @@ namespace McKM
                             }
                             // An empty answer on length or width is treated as OK, so the loop
                             // goes back to the second-point prompt instead of ending.
-                            if (result.Result == InputResult.ResultCode.KPROMPT_NULLINPUT)
+                            if (result.Result == InputResult.ResultCode.Enter)
                             {
                                 result.Result = InputResult.ResultCode.Normal;
                             }
                             m_currentMode = CmdMode.SecondPoint;
                             break;
                     }
-                    if (result.Result == InputResult.ResultCode.KPROMPT_CANCEL)
+                    if (result.Result == InputResult.ResultCode.Cancel)
                     {
                         m_contour.DbEntity.Erase();
                         return;
                     }
-                    if (result.Result == InputResult.ResultCode.KPROMPT_KEYWORD)
+                    if (result.Result == InputResult.ResultCode.Command)
                     {
                         if (m_jig.GetCommand().CommandID == 1)
                         {
@@ -2255,9 +2255,9 @@ namespace McKM
 
                     var hole = new McContourBuilder();
                     hole.InitFlags(
-                      ContourBuildFlag.BY_BOBJECT3D
-                      | ContourBuildFlag.NO_PROMPT
-                      | ContourBuildFlag.USE_CONTOUR_PAUSE);
+                      ContourBuildFlag.Default
+                      | ContourBuildFlag.Default
+                      | ContourBuildFlag.Default);
                     hole.SetExcludedCLSIDs(new Guid[] { KmUtil.RfContourInstanceClassTypeID });
                     var loop = hole.BuildContour(s_holeBuldMethod);
                     if (loop == null)
@@ -2279,8 +2279,8 @@ namespace McKM
                 SetSizes = 2,
             }
 
-            private static ContourBuildMethod s_contourBuldMethod = ContourBuildMethod.BYPOLYGON;
-            private static ContourBuildMethod s_holeBuldMethod = ContourBuildMethod.BYCALLOUT;
+            private static ContourBuildMethod s_contourBuldMethod = ContourBuildMethod.Polyline;
+            private static ContourBuildMethod s_holeBuldMethod = ContourBuildMethod.Full;
         }
 
         public String Standard

@@ -972,7 +972,7 @@ namespace McKM
 
 			// During a transform command the stored string ID is replaced with the current object
 			// ID, so a copy does not keep the ID of the object it was read from.
-			if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Transform)
+			if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
 			{
 				if (!ID.IsNull)
 				{

@@ -131,7 +131,7 @@ namespace McKM
 
             // While a copy command is running, the identifier read from the stream belongs to the
             // source object, so it is replaced with this object's own ID once that ID is assigned.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Copy)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.MoveCopy)
                 if (!this.ID.IsNull)
                     m__strID = this.ID.ToString();
 
@@ -383,13 +383,13 @@ namespace McKM
                             it.OnScaleChanged();
                         break;
                     }
-                case McEntity.Events.NeedRegen:
+                case McEntity.Events.Regenerate:
                     {
                         this.GeomCacheIsOld = true;
                         this.m_StateFlags |= RfStateFlags.GeometryChanged;
                         break;
                     }
-                case McEntity.Events.FiledChanged:
+                case McEntity.Events.Rebuild:
                     {
                         // Keeps the string identifier in step with the current object ID.
                         m__strID = ID.ToString();
@@ -403,7 +403,7 @@ namespace McKM
         public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2)
         {
             // после Copy
-            if (evEx == McEntity.EventsEx.ObjectCopyBegin)
+            if (evEx == McEntity.EventsEx.Transfered)
             {
                 // Flags for a new object node after a copy and clears centre projection on the
                 // copy.

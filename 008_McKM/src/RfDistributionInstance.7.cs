@@ -175,7 +175,7 @@ namespace McKM
 					var pt1 = pntCenter + Vector3d.XAxis * rStepGripOffsetX;
 					var gp1 = new McSmartGrip<RfDistributionInstance>(pt1.TransformBy(tfm1))
 					{
-						Type = McBaseGrip.GripType.DragContext,
+						Type = McBaseGrip.GripType.Interactive,
 						MouseMove = (RfDistributionInstance obj, InputEventArgs ea, McBaseGrip grip, Vector3d offset) =>
 						{
 							// грузим рендж
@@ -203,7 +203,7 @@ namespace McKM
 				var pt2 = pntCenter - Vector3d.XAxis * rStepGripOffsetX;
 				var gp2 = new McSmartGrip<RfDistributionInstance>(pt2.TransformBy(tfm2))
 				{
-					Appearance = McBaseGrip.GripAppearance.Pickbox,
+					Appearance = McBaseGrip.GripAppearance.Square,
 					Direction = Vector3d.YAxis.TransformBy(tfm2),
 					MoveGrip = (RfDistributionInstance obj, McBaseGrip grip, Vector3d offset) =>
 					{
@@ -226,7 +226,7 @@ namespace McKM
 					var pt3 = (pntCenter + Vector3d.YAxis * (rDistFirstDiap + SchematicBarOffset)).TransformBy(tfm);
 					var gp3 = new McSmartGrip<RfDistributionInstance>(pt3)
 					{
-						Appearance = McBaseGrip.GripAppearance.Pickbox,
+						Appearance = McBaseGrip.GripAppearance.Square,
 						Direction = Vector3d.YAxis.TransformBy(tfm),
 						MoveGrip = (RfDistributionInstance obj, McBaseGrip grip, Vector3d offset) =>
 						{
@@ -384,7 +384,7 @@ namespace McKM
 				// Enter, or on a valid count.
 				while (true)
 				{
-					m_jig.SetInputOptions(InputJig.InputReturnMode.IRM_INTEGER);
+					m_jig.SetInputOptions(InputJig.InputReturnMode.NotNull);
 					m_jig.ForceInputNumbers = true;
 					BuildActualCommands();
 
@@ -403,7 +403,7 @@ namespace McKM
 					var inputResult = m_jig.GetPoint(message, nearestPoint);
 					switch (inputResult.Result)
 					{
-						case InputResult.ResultCode.EnterPressed:
+						case InputResult.ResultCode.Normal:
 							break;
 						case InputResult.ResultCode.Cancel:
 						case InputResult.ResultCode.Enter:

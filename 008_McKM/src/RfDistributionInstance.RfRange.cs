@@ -383,7 +383,7 @@ namespace McKM {
 						break;
 					case RfDistributionMarkType.Chain:
 						var chainMarkNote = new McNoteChain();
-						chainMarkNote.Arrow = Arrows.OpenedDot;
+						chainMarkNote.Arrow = Arrows.DotBlank;
 						chainMarkNote.Origin = Point3d.Origin;
 						chainMarkNote.Leader.AddSegment(Point3d.Origin, new Point3d(0, -1, 0));
 						chainMarkNote.Leader.AddSegment(new Point3d(0, -1, 0), Point3d.Origin);

@@ -19,11 +19,11 @@ namespace McKM
         private readonly string m_category;
         private string          m_displayName;
         private MeasureCategory m_unitCategory = MeasureCategory.Undefined;
-        private Name            m_unitName = Pelvira.Units.Name.empty;
+        private Name            m_unitName = Pelvira.Units.Name.None;
         private ExAttributesProperties m_extAttributes = ExAttributesProperties.visibleInDclAndPsObject;
         private bool m_isReadOnly = false;
         private bool m_isBrowsable = true;
-        private StandardValueTypeEnum m_standardValueType = StandardValueTypeEnum.nonStandard;
+        private StandardValueTypeEnum m_standardValueType = StandardValueTypeEnum.None;
 
         protected RfPropertiesListeners m_listeners;
 
@@ -364,7 +364,7 @@ namespace McKM
                 m_dicLocalizedValues = localizedValues;
 
             //Задание стандартного значения
-            SetStandardValueType(StandardValueTypeEnum.standard);
+            SetStandardValueType(StandardValueTypeEnum.Exclusive);
         }
 
         /// <summary>
@@ -473,7 +473,7 @@ namespace McKM
                 m_listValues.AddRange(values);
             // standardAndEditable lets the user pick from the list or type a value that is not in
             // it.
-            SetStandardValueType(StandardValueTypeEnum.standardAndEditable);
+            SetStandardValueType(StandardValueTypeEnum.NonExclusive);
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace McKM
         public override ICollection GetStandardValues()
         {
             //Если нестандартное значение, то не возвращаем список допустимых значений
-            if (GetStandardValueType() == StandardValueTypeEnum.nonStandard)
+            if (GetStandardValueType() == StandardValueTypeEnum.None)
                 return null;
 
             // Returns the internal list itself, not a copy.
@@ -561,7 +561,7 @@ namespace McKM
             var listVal = m_originProp.GetStandardStringValues();
             // A non-empty string list switches to index-to-text mapping in GetValue and SetValue.
             if (listVal != null && listVal.Count > 0)
-                SetStandardValueType(StandardValueTypeEnum.standard);
+                SetStandardValueType(StandardValueTypeEnum.Exclusive);
         }
  
         public override ICollection GetStandardValues()
@@ -581,7 +581,7 @@ namespace McKM
 
             // The origin stores an index; it is turned into its display string. If the conversion
             // fails or the index is out of range, the raw value is returned instead.
-            if (GetStandardValueType() == StandardValueTypeEnum.standard)
+            if (GetStandardValueType() == StandardValueTypeEnum.Exclusive)
             {
                 try
                 {
@@ -602,7 +602,7 @@ namespace McKM
             if (val == null)
                 return false;
 
-            if (GetStandardValueType() == StandardValueTypeEnum.standard)
+            if (GetStandardValueType() == StandardValueTypeEnum.Exclusive)
             {
                 var standValues = m_originProp.GetStandardStringValues();
                 // Refuses the change rather than indexing an empty list.

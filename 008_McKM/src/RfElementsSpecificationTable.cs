@@ -769,7 +769,7 @@ namespace McKM
 
 				m_Table[iRow, 0].Value = elem.m_position;
 				m_Table[iRow, 1].Value = elem.m_designation;
-				m_Table[iRow, 1].HorzFits = HorizontalFitsEnum.Fits;
+				m_Table[iRow, 1].HorzFits = HorizontalFitsEnum.Shrink;
 
 				m_Table[iRow, 2].Value = elem.m_denomination;
 				m_Table[iRow, 2].HorizontalTextAlign = HorizTextAlign.Left;
@@ -792,12 +792,12 @@ namespace McKM
 				m_Table[iRow, 5].Value = elem.m_annotation;
 
 				var cDenom = m_Table[iRow, 2];
-				cDenom.HorzFits = HorizontalFitsEnum.Fits;
-				cDenom.VertFits = VerticalFitsEnum.WordWrap;
+				cDenom.HorzFits = HorizontalFitsEnum.Shrink;
+				cDenom.VertFits = VerticalFitsEnum.AddRows;
 
 				var cAnn = m_Table[iRow, 5];
-				cAnn.HorzFits = HorizontalFitsEnum.WordWrap;
-				cAnn.VertFits = VerticalFitsEnum.Fits;
+				cAnn.HorzFits = HorizontalFitsEnum.Wrap;
+				cAnn.VertFits = VerticalFitsEnum.Shrink;
 				cAnn.HorizontalTextAlign = HorizTextAlign.Center;
 
 				iRow++;
@@ -2066,7 +2066,7 @@ namespace McKM
 		/// <returns></returns>
 		static string GetKmComponentName(KmObject.KmCompositeSectionType type)
 		{
-            if (type == KmObject.KmCompositeSectionType.k0Undefined)
+            if (type == KmObject.KmCompositeSectionType.kUndef)
             {
                 return "";
             }

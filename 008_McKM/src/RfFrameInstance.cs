@@ -53,8 +53,8 @@ namespace McKM
       }
     }
 
-    public RfFrameInstance() : this(CreateObjectFlags.None, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlapped2D) { }
-    public RfFrameInstance(CreateObjectFlags flags) : this(flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlapped2D) { }
+    public RfFrameInstance() : this(CreateObjectFlags.None, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlayed2D) { }
+    public RfFrameInstance(CreateObjectFlags flags) : this(flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlayed2D) { }
     public RfFrameInstance(CreateObjectFlags flags, Pelvira.Constants.ObjectOverlays.OverlayModeEnum mode) : base(mode)
     {
       m_rfBarTemplate = new RfBarInstance(CreateObjectFlags.FlagCreateNonDefault, Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Direct);
@@ -522,7 +522,7 @@ namespace McKM
           m_frame.DbEntity.Erase();
           return;
         }
-        else if (res.Result == InputResult.ResultCode.Transition)
+        else if (res.Result == InputResult.ResultCode.Normal)
         {
           // По каким то причинам не был скопирован поток ввода, будем вручную удалять объект
           m_frame.DbEntity.Erase();

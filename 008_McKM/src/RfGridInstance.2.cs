@@ -535,7 +535,7 @@ namespace McKM
             DbEntity.Visibility = 0;
             DbEntity.Update();
 
-            hresult res = OnEdit(Point3d.Origin, EditFlags.fInitialPlacement);
+            hresult res = OnEdit(Point3d.Origin, EditFlags.None);
             m__bInInitialEdit = false;
             if (res == hresult.e_Abort)
                 res = Errors.RX_E_ABORT;
@@ -713,7 +713,7 @@ namespace McKM
 
                 // When an object state is restored, the stored string id is replaced by the
                 // current object ID, so the object keeps a key that matches its ID.
-                if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.cmd_fRestoreObjectState)
+                if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Undo)
                 {
                     if (!ID.IsNull)
                     {
@@ -728,7 +728,7 @@ namespace McKM
 
             RebuildGridGeometry();
 
-            SysFlags |= SysFlag.fDontRedraw;
+            SysFlags |= SysFlag.NoGraphicsCache;
             return hresult.s_Ok;
         }
 
@@ -804,7 +804,7 @@ namespace McKM
                 S.ReadVersionBlockEnd();
             }
 
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.cmd_fRestoreObjectState)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Undo)
             {
                 if (!ID.IsNull)
                 {
@@ -816,7 +816,7 @@ namespace McKM
             m__bRebuildGeometry = true;
             RebuildGridGeometry();
 
-            SysFlags |= SysFlag.fDontRedraw;
+            SysFlags |= SysFlag.NoGraphicsCache;
             return hresult.s_Ok;
         }
 

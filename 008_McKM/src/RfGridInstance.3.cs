@@ -388,7 +388,7 @@ namespace McKM
                 return hresult.e_Fail;
             switch (ev)
             {
-                case Pelvira.DatabaseServices.McEntity.Events.eOnPostTransformBy:
+                case Pelvira.DatabaseServices.McEntity.Events.Rebuild:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     //после того, как объект заведен в модель, надо вызвать всякие перевсчисления 
                     KmMain.RegObjectToUpdateAllDependedObjects(ID);
@@ -396,22 +396,22 @@ namespace McKM
                     m_verticalDistrib.OnScaleChanged();
                     break;
 
-                case Pelvira.DatabaseServices.McEntity.Events.eTextFontChanged:
+                case Pelvira.DatabaseServices.McEntity.Events.Regenerate:
                    m_StateFlags |= RfStateFlags.GeometryChanged;
                    //после того, как объект заведен в модель, надо вызвать всякие перевсчисления
                    KmMain.RegObjectToUpdateAllDependedObjects(ID);
                    break;
                    
-                case Pelvira.DatabaseServices.McEntity.Events.eCRefObjectDHandle:
+                case Pelvira.DatabaseServices.McEntity.Events.HandOverTo:
                     // m__strID follows the current handle, so a later copy can find its source.
                     m__strID = ID.ToString();
                     break;
                     
-                case Pelvira.DatabaseServices.McEntity.Events.eClose://чтобы запоминалась проекция
+                case Pelvira.DatabaseServices.McEntity.Events.InPlace_End://чтобы запоминалась проекция
                     TryRebuildProjectionCache();
                     break;
                     
-                case Pelvira.DatabaseServices.McEntity.Events.eErase:
+                case Pelvira.DatabaseServices.McEntity.Events.BeforeDelete:
                     // The vertical distribution's dimension side flag is cleared when the grid is
                     // erased.
                     m_verticalDistrib.SetDimensionSide(false);
@@ -443,7 +443,7 @@ namespace McKM
 
         public override Pelvira.hresult OnEventEx(Pelvira.DatabaseServices.McEntity.EventsEx ev, object param1, object param2)
         {
-            if (ev == Pelvira.DatabaseServices.McEntity.EventsEx.eEndOperation)//эвент вызывается довольно часто
+            if (ev == Pelvira.DatabaseServices.McEntity.EventsEx.ModifyContoursChanged)//эвент вызывается довольно часто
             {
                 // A mismatch between the current project and the one recorded for this object ends
                 // with the object queued for erasing and the operation aborted.
@@ -645,7 +645,7 @@ namespace McKM
             var gripAngle = new McSmartGrip<RfGridInstance>(ptOrigin + vX.GetNormal() * info.GripGridStep * 10)
             {
                 Color = Color.Green,
-                Appearance = McBaseGrip.GripAppearance.gaFrame,
+                Appearance = McBaseGrip.GripAppearance.Rectangle,
                 AltPosition = ptOrigin,
 
                 // метод осуществляющий поворот объект
@@ -673,8 +673,8 @@ namespace McKM
                 var pt = Point3d.Origin + sizeVector + new Vector3d(offset, -offset, 0);
                 var presetnationModeGrip = new McSmartGrip<RfGridInstance>(pt.TransformBy(mxAlign))
                 {
-                    Type = McBaseGrip.GripType.gtPrimitive,
-                    Appearance = McBaseGrip.GripAppearance.gaPlus,
+                    Type = McBaseGrip.GripType.Simple,
+                    Appearance = McBaseGrip.GripAppearance.Plus,
 
                     GetContextMenu = (obj, grip, itemsList) =>
                     {

@@ -32,7 +32,7 @@ namespace McKM
                 sMirror = -1;
             var grip = new McSmartGrip<RfGridInstance>(pos.TransformBy(tfm))
             {
-                Appearance = McBaseGrip.GripAppearance.Toggle,
+                Appearance = McBaseGrip.GripAppearance.SwitchOn,
                 Color = Color.Green,
                 Direction = dir.GetPerpendicularVector().TransformBy(tfm) * sMirror
             };
@@ -435,7 +435,7 @@ namespace McKM
                 GridType = (RfGridType)rs.GetIntOrDefault("m_gridType", (int)defaultGType);
                 SetUseInSpecification(rs.GetBoolOrDefault("UseInSpec", true));
                 PresentationMode = (RfPresentationMode)rs.GetIntOrDefault("m_presentationMode", (int)RfPresentationMode.FiniteBarsWithSource);
-                BarViewType = (RfBarInstance.ViewType)rs.GetIntOrDefault("m_barView", (int)RfBarInstance.ViewType.Axis);
+                BarViewType = (RfBarInstance.ViewType)rs.GetIntOrDefault("m_barView", (int)RfBarInstance.ViewType.AxisContour);
                 MarkType = (RfGridMarkType)rs.GetIntOrDefault("m_markType", (int)RfGridMarkType.None);
                 m_rHorizontalDistrGostOffset = rs.GetDoubleOrDefault("m_rHrzDistOffs", 0);
                 // The distributions are read before the alignment because SetAligment may depend
@@ -612,7 +612,7 @@ namespace McKM
                 return false;
             // Only text-type matching copies mesh settings. A request without the text flag is
             // rejected.
-            if (0 == (matchPropFlags & MatchPropEnum.matchText))
+            if (0 == (matchPropFlags & MatchPropEnum.Text))
                 return false;
             var meta = other.RfMetaObj;
             if (meta == null)

@@ -687,7 +687,7 @@ namespace McKM
 
 				// Создаем новую выноску
 				McNotePosition mnAdd = new McNotePosition();
-				mnAdd.Arrow = Arrows.Point;
+				mnAdd.Arrow = Arrows.Dotsmall;
 				mnAdd.DbEntity.Scale = scale;
 
 				Matrix3d tfmDcs2Lcs;

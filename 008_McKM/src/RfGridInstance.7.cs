@@ -141,8 +141,8 @@ namespace McKM
                         p6.SetReadOnly(availableSteps != null && availableSteps.Length == 1);
                         p6.SetValuesList(availableSteps);
                         p6.SetStandardValueType((availableSteps == null || availableSteps.Length == 0)
-                            ? McDynamicProperty.StandardValueTypeEnum.ManualInput
-                            : McDynamicProperty.StandardValueTypeEnum.StrictList);
+                            ? McDynamicProperty.StandardValueTypeEnum.NonExclusive
+                            : McDynamicProperty.StandardValueTypeEnum.Exclusive);
 
                         return p6;
 
@@ -227,8 +227,8 @@ namespace McKM
                             var offsets = m__grid.Restrictions.GetAvailableOffsets(oppoDir);
                             bool readOnly = offsets != null && offsets.Length == 1;
                             var tipMode = offsets == null || offsets.Length == 0
-                                ? McDynamicProperty.StandardValueTypeEnum.ManualInput
-                                : McDynamicProperty.StandardValueTypeEnum.StrictList;
+                                ? McDynamicProperty.StandardValueTypeEnum.NonExclusive
+                                : McDynamicProperty.StandardValueTypeEnum.Exclusive;
                             switch (name)
                             {
                                 case "rfLOverh":
@@ -570,7 +570,7 @@ namespace McKM
                 var tfmInv = tfm.Inverse();
 
                 var grip = new McSmartGrip<RfGridInstance>(pos);
-                grip.Appearance = McBaseGrip.GripAppearance.Triangle | McBaseGrip.GripAppearance.SquareFilled;
+                grip.Appearance = McBaseGrip.GripAppearance.Triangle | McBaseGrip.GripAppearance.BigSquare;
                 grip.Direction = localDir.TransformBy(tfm);
                 grip.Color = Color.Green;
                 grip.MoveGrip = (obj, gr, offs) =>
@@ -621,7 +621,7 @@ namespace McKM
                     mirr = -1;
 
                 var grip = new McSmartGrip<RfGridInstance>(pos);
-                grip.Appearance = McBaseGrip.GripAppearance.Arrow45 | McBaseGrip.GripAppearance.Vector;
+                grip.Appearance = McBaseGrip.GripAppearance.Arrow | McBaseGrip.GripAppearance.Arrow;
                 grip.Direction = vLocalDir.TransformBy(tfm) * mirr;
                 grip.MoveGrip = (obj, gr, offs) =>
                 {
@@ -750,7 +750,7 @@ namespace McKM
                 var polyOffsetData = new Polyline3d.PolylineOffsetData()
                 {
                     Distance = rOffset,
-                    ExtensionType = GeOffsetCrvExtType.Circle,
+                    ExtensionType = GeOffsetCrvExtType.Fillet,
                     Tolerance = KmUtil.Tol,
                 };
                 var gridBlock = m__grid.GetGridLocalBound();

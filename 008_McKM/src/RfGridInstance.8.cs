@@ -644,11 +644,11 @@ namespace McKM {
                         m_grid.DbEntity.Erase();
                         return;
                     }
-                    else if (result.Result == InputResult.ResultCode.RightClick) {
+                    else if (result.Result == InputResult.ResultCode.Enter) {
                         m_grid.DbEntity.Erase();
                         return;
                     }
-                    else if (result.Result == InputResult.ResultCode.CmdReturn) {
+                    else if (result.Result == InputResult.ResultCode.Command) {
                         switch (m_jig.GetCommand().CommandID) {
                             case NORMAL_VIEW_CMD_ID:
                                 m_grid.PresentationMode = RfPresentationMode.FullView;

@@ -220,7 +220,7 @@ namespace McKM
             }
 
             InitGridRestrictions();
-            SysFlags |= SysFlag.IsDrawInPlotterOnly;           //  объект чертится только в Layout и НЕ чертится в Model    
+            SysFlags |= SysFlag.ViewDraw;           //  объект чертится только в Layout и НЕ чертится в Model    
 
             // Cursor preview objects skip the style and layer defaults.
             if ((flags & CreateObjectFlags.FlagCreateNonDefault) != CreateObjectFlags.FlagCreateNonDefault)

@@ -166,7 +166,7 @@ namespace McKM
         m_rightOverhang.SetValuesList(avoffs);
         // A null or empty list means no restriction, so the user may type any value. Otherwise the
         // value must be picked from the list.
-        McDynamicProperty.StandardValueTypeEnum stdValType = avoffs == null || avoffs.Length == 0 ? McDynamicProperty.StandardValueTypeEnum.hasUserValues : McDynamicProperty.StandardValueTypeEnum.hasStandardValuesList;
+        McDynamicProperty.StandardValueTypeEnum stdValType = avoffs == null || avoffs.Length == 0 ? McDynamicProperty.StandardValueTypeEnum.NonExclusive : McDynamicProperty.StandardValueTypeEnum.Exclusive;
         m_leftOverhang.SetStandardValueType(stdValType);
         m_rightOverhang.SetStandardValueType(stdValType);
 
@@ -180,7 +180,7 @@ namespace McKM
         // free input.
         m_step.SetReadOnly(steps != null && steps.Length == 1);
         m_step.SetValuesList(steps);
-        m_step.SetStandardValueType(steps == null || steps.Length == 0 ? McDynamicProperty.StandardValueTypeEnum.hasUserValues : McDynamicProperty.StandardValueTypeEnum.hasStandardValuesList);
+        m_step.SetStandardValueType(steps == null || steps.Length == 0 ? McDynamicProperty.StandardValueTypeEnum.NonExclusive : McDynamicProperty.StandardValueTypeEnum.Exclusive);
         // Вертикальный сдвиг сетки 2 уровня доступен только для облегченных сеток
         bool isLightOffset = m_distr.m__dirEnum == RfGridDistribDirection.Vertical && m_grid.GridType == RfGridType.LightOffset;
         m_verticalOffset.SetBrowsable(isLightOffset);

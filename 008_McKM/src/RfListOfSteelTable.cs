@@ -638,7 +638,7 @@ namespace McKM
                     SectionTypeEnum sectionType = table.Rows[iRow].SectionType;
                     // The scan stops at the first row whose section type is none of title, header,
                     // body or footer. That row and everything below it are not searched.
-                    if (sectionType != SectionTypeEnum.Title && sectionType != SectionTypeEnum.Header && sectionType != SectionTypeEnum.Body && sectionType != SectionTypeEnum.Footer)
+                    if (sectionType != SectionTypeEnum.ReportHeader && sectionType != SectionTypeEnum.Header && sectionType != SectionTypeEnum.ReportData && sectionType != SectionTypeEnum.Footer)
                         return null;
 
                     Cell cell = table[iRow, iCol];

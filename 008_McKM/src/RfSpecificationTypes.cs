@@ -70,7 +70,7 @@ namespace McKM
         public static RfSpecificationTypes GetTypesFromProjectXML()
         {
             var resTypes = new RfSpecificationTypes();
-            string sProjectFileName = McContext.GetDataPath(McContext.DataPathType.ProjectConfig);
+            string sProjectFileName = McContext.GetDataPath(McContext.DataPathType.DATA_FILE_RFSpecification_xml);
             // A missing config file is not an error. An empty instance comes back, with no setup
             // loaded.
             if (!File.Exists(sProjectFileName)) return resTypes;

@@ -824,13 +824,13 @@ namespace McKM
         {
             switch (view)
             {
-                case DistributionViews.FullyView:
+                case DistributionViews.Full:
                     return RfPresentationMode.FullView;
-                case DistributionViews.FinitelView:
+                case DistributionViews.Edges:
                     return RfPresentationMode.FiniteBars;
-                case DistributionViews.ScheamaticView:
+                case DistributionViews.Sketch:
                     return RfPresentationMode.Schematic;
-                case DistributionViews.SourceView:
+                case DistributionViews.Editing:
                     return RfPresentationMode.SourceObject;
             }
 
@@ -885,9 +885,9 @@ namespace McKM
         {
             switch (oldView)
             {
-                case RodViews.LINE:
+                case RodViews.Simple:
                     return RfBarInstance.ViewType.Line;
-                case RodViews.AXIS:
+                case RodViews.OutlineWithoutAxis:
                     return RfBarInstance.ViewType.AxisContour;
                 case RodViews.Outline:
                     return RfBarInstance.ViewType.SimpleContour;

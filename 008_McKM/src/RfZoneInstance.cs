@@ -518,7 +518,7 @@ namespace McKM
             info.AppendGrip(grip);
             // ставим хантл грипп для поворота зоны отн. нази
             var singleRotGrip = new McSmartGrip<RfZoneInstance>(ptOrigin + xAxis.GetNormal() * info.GripGridStep * 10);
-            singleRotGrip.Appearance = McBaseGrip.GripAppearance.RotationAndScale;
+            singleRotGrip.Appearance = McBaseGrip.GripAppearance.Rotate;
             singleRotGrip.MoveGrip = (obj, g, offset) =>
             {
                 Point3d newPoint = g.Position + offset;

@@ -13,7 +13,7 @@ namespace McKM
     {
         internal SectionStdPart() 
         {
-            Pelvira.Objects.McParametricObject.ViewType[] mapViewType = { Pelvira.Objects.McParametricObject.ViewType.FRONT, Pelvira.Objects.McParametricObject.ViewType.BACK, Pelvira.Objects.McParametricObject.ViewType.TOP, Pelvira.Objects.McParametricObject.ViewType.BOTTOM, Pelvira.Objects.McParametricObject.ViewType.LEFT, Pelvira.Objects.McParametricObject.ViewType.RIGHT };
+            Pelvira.Objects.McParametricObject.ViewType[] mapViewType = { Pelvira.Objects.McParametricObject.ViewType.Front, Pelvira.Objects.McParametricObject.ViewType.Back, Pelvira.Objects.McParametricObject.ViewType.Top, Pelvira.Objects.McParametricObject.ViewType.Bottom, Pelvira.Objects.McParametricObject.ViewType.Left, Pelvira.Objects.McParametricObject.ViewType.Right };
             foreach (Pelvira.Objects.McParametricObject.ViewType viewType in mapViewType)
             {
                 m_mapViewSettings[viewType] = new StdPartSettings(viewType);

@@ -175,7 +175,7 @@ namespace McKM
                 KmDrawInstData oTmpDataDraw;
                 // The Z-plus view is built only to read its mass-centre offset; the geometry it
                 // returns is not used.
-                MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.vtZPlus, m_sectionType, false, out oTmpDataDraw, null, null);
+                MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.Section, m_sectionType, false, out oTmpDataDraw, null, null);
                 double deltaY = oTmpDataDraw.m_vCenterMassOffset.Y;
                 double deltaX = oTmpDataDraw.m_vCenterMassOffset.X;
                 if (oTmpDataDraw.m_dataOnePart != null)
@@ -188,14 +188,14 @@ namespace McKM
                 }
                 switch (m_viewSide)
                 {
-                    case McParametricObject.ViewType.vtXPlus:
-                    case McParametricObject.ViewType.vtYPlus:
+                    case McParametricObject.ViewType.Right:
+                    case McParametricObject.ViewType.Front:
                         ptM.Y += deltaY;
                         break;
-                    case McParametricObject.ViewType.vtYMinus:
+                    case McParametricObject.ViewType.Back:
                         ptM.Y -= deltaX;
                         break;
-                    case McParametricObject.ViewType.vtXMinus:
+                    case McParametricObject.ViewType.Left:
                         ptM.Y += deltaX;
                         break;
                     default:
@@ -362,7 +362,7 @@ namespace McKM
 
                 // Cutting and the cutting line apply only to 2D views other than the in-top view,
                 // not to schematic presentation, and not to in-place objects.
-                if (!Is3d && m_viewSide != McParametricObject.ViewType.vtInTopView && m_presentType != KmObject.KmPresentType.kSchematic && !m__bInPlaceObject)
+                if (!Is3d && m_viewSide != McParametricObject.ViewType.Top && m_presentType != KmObject.KmPresentType.kSchematic && !m__bInPlaceObject)
                 {
                     // An object not yet in the database first gets its uncut geometry drawn in
                     // gray as a preview, under the cut result drawn later.
@@ -520,7 +520,7 @@ namespace McKM
                         } else if (schDrawType == KmObject.KmSchematicDrawType.kLine)
                         {
                             KmDrawInstData oTmpDataDraw;
-                            MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.vtZPlus, m_sectionType, false, out oTmpDataDraw, null, null);
+                            MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.Section, m_sectionType, false, out oTmpDataDraw, null, null);
                             double deltaY = oTmpDataDraw.m_vCenterMassOffset.Y;
                             double deltaX = oTmpDataDraw.m_vCenterMassOffset.X;
                             if (oTmpDataDraw.m_dataOnePart != null)
@@ -531,14 +531,14 @@ namespace McKM
                             }
                             switch (m_viewSide)
                             {
-                            case McParametricObject.ViewType.vtXPlus:
-                            case McParametricObject.ViewType.vtYPlus:
+                            case McParametricObject.ViewType.Right:
+                            case McParametricObject.ViewType.Front:
                                 ptM.Y += deltaY;
                                 break;
-                            case McParametricObject.ViewType.vtYMinus:
+                            case McParametricObject.ViewType.Back:
                                 ptM.Y -= deltaX;
                                 break;
-                            case McParametricObject.ViewType.vtXMinus:
+                            case McParametricObject.ViewType.Left:
                                 ptM.Y += deltaX;
                                 break;
                             default:
@@ -584,11 +584,11 @@ namespace McKM
                                     // In the Y-minus view the start is moved by Direction2 and the
                                     // X offset is used with its sign reversed; the X-minus view
                                     // uses the X offset as is.
-                                    if (m_viewSide == McParametricObject.ViewType.vtYMinus)
+                                    if (m_viewSide == McParametricObject.ViewType.Back)
                                     {
                                         ptTemp0 += bbBounds.Direction2;
                                         vTemp2 = new Vector3d(0, -dataDraw.m_rCenterMassOffsetX, 0);
-                                    } else if (m_viewSide == McParametricObject.ViewType.vtXMinus)
+                                    } else if (m_viewSide == McParametricObject.ViewType.Left)
                                     {
                                         vTemp2 = new Vector3d(0, dataDraw.m_rCenterMassOffsetX, 0);
                                     }
@@ -848,7 +848,7 @@ namespace McKM
             }
 
             // In-place columns get the base level square in every view except the in-top view.
-            if (m__bInPlaceObject && IsColumn && m_viewSide != McParametricObject.ViewType.vtInTopView)
+            if (m__bInPlaceObject && IsColumn && m_viewSide != McParametricObject.ViewType.Top)
             {
                 DrawBaseLevelSquare(dc);
             }
@@ -875,8 +875,8 @@ namespace McKM
         {
             // Only the in-top and in-bottom views draw the section as a profile; every other view
             // draws it as a line.
-            if (viewType == McParametricObject.ViewType.vtInTopView ||
-                viewType == McParametricObject.ViewType.vtInBottomView)
+            if (viewType == McParametricObject.ViewType.Top ||
+                viewType == McParametricObject.ViewType.Bottom)
             {
                 return KmObject.KmSchematicDrawType.kProfile;
             }

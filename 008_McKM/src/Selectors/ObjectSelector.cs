@@ -21,7 +21,7 @@ namespace McKM.Selectors
         public ObjectSelector()
         {
             // By default every geometry type can be picked.
-            GeometryType = EntityGeomType.kAll;
+            GeometryType = EntityGeomType.kAllEntities;
         }
 
         public EntityGeomType GeometryType { get; set; }
@@ -54,7 +54,7 @@ namespace McKM.Selectors
                         break;
                     }
                 }
-                while (result.Result != InputResult.ResultCode.kEntityOut);             
+                while (result.Result != InputResult.ResultCode.Normal);             
             }
             finally
             {

@@ -68,7 +68,7 @@ namespace McKM.Tests {
         public BoundedSurface(McObjectId id) {
             List<EntityGeometry> crvs = new List<EntityGeometry>();
             // Only curves linked to the object as a 3D surface are collected as bounding curves.
-            foreach(var v in Service.GetLinkedFEVsToObject(id, EntityGeomType.SURFACE_3D, false)) {
+            foreach(var v in Service.GetLinkedFEVsToObject(id, EntityGeomType.kSurfaceEntities, false)) {
                 crvs.Add(new EntityGeometry(Service.GetFEVGeometry(v)));
             }
             EntityGeometry srf = Service.GetFEVGeometry(id);

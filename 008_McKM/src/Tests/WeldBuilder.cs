@@ -358,7 +358,7 @@ namespace McKM.Tests
             Interval overlap1 = crv.GetInterval();
             switch (crv.Type)
             {
-                case GeEntityId.LineSeg3dLR:
+                case GeEntityId.geLineSeg3d:
                     arcPoints.AddRange(GetList(overlap1.Lower, overlap1.Upper, additionalDivision));
                     prms.AddRange(GetPrms(overlap1.Lower, overlap1.Upper, additionalDivision));
                     break;
@@ -413,7 +413,7 @@ namespace McKM.Tests
             {
                 // Only lines use the passed interval; arcs and elliptic arcs replace it with their
                 // own full interval.
-                case GeEntityId.LineSeg3dLR:
+                case GeEntityId.geLineSeg3d:
                     var seg = crv as LineSeg3d;
                     arcPoints.Add(seg.EvalPoint(ivl.Lower));
                     arcPoints.Add(seg.EvalPoint(ivl.Upper));
@@ -696,7 +696,7 @@ namespace McKM.Tests
                     if (overlap1 && overlap2)
                     {
                         Curve3d tmp;
-                        if (crv.IsKindOf(GeEntityId.LinearEnt3d))
+                        if (crv.IsKindOf(GeEntityId.geLinearEnt3d))
                         {
                             // Linear pieces become a LineSeg3d between the piece ends; other
                             // curves are cloned and trimmed to the piece's interval.
@@ -945,8 +945,8 @@ namespace McKM.Tests
             for (int i = 0; i < objIds.Count; i++)
             {
                 var id = mSolidIds[i];
-                var ids = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.Vector, true);
-                var faes = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.AllPl, true);
+                var ids = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.kLine, true);
+                var faes = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.kAllEntities, true);
                 foreach (var idi in ids)
                 {
                     var crv = Mc3D.Service.GetFEVGeometry(idi);
@@ -957,7 +957,7 @@ namespace McKM.Tests
                 foreach (var faeId in faes)
                 {
                     List<EntityGeometry> linearIds = new List<EntityGeometry>();
-                    foreach (var idi in Mc3D.Service.GetLinkedFEVsToObject(faeId, EntityGeomType.Vector, false))
+                    foreach (var idi in Mc3D.Service.GetLinkedFEVsToObject(faeId, EntityGeomType.kLine, false))
                     {
                         linearIds.Add(new EntityGeometry(Mc3D.Service.GetFEVGeometry(idi)));
                         linearIds[linearIds.Count - 1].SubentId = idi;

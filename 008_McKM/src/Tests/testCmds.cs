@@ -45,7 +45,7 @@ namespace McKM.Tests
                 List<EntityGeometry> entityGeometryList;
                 // -1 is passed through as the second preview argument. A null geometry list skips
                 // that body.
-                sb.GetModelPreview(SolidBody.PreviewType.BothLods, -1).ToGeomEntArray(out entityGeometryList);
+                sb.GetModelPreview(SolidBody.PreviewType.DetailedFE, -1).ToGeomEntArray(out entityGeometryList);
                 if (entityGeometryList != null)
                 {
                     Color? color = null;
@@ -154,7 +154,7 @@ namespace McKM.Tests
         /// </summary>
         private static McStream SaveBFObjectsSet(List<McParametricObject> jointSet)
         {
-            McStream stream = new McStream(McStream.ContentType.Binary);
+            McStream stream = new McStream(McStream.ContentType.PlatformDependent);
             stream.PutVersion(1, 0);
             stream.PutInt(jointSet.Count);
             foreach (McParametricObject obj in jointSet)
@@ -733,7 +733,7 @@ namespace McKM.Tests
                         if (!id.IsNull)
                         {
                             EntityGeometry geom = Service.GetFEVGeometry(r.ObjectId);
-                            List<McObjectId> ids = Service.GetLinkedFEVsToObject(r.ObjectId, EntityGeomType.Surface, false);
+                            List<McObjectId> ids = Service.GetLinkedFEVsToObject(r.ObjectId, EntityGeomType.kSurfaceEntities, false);
                             bool flag = geom.IsNull();
                         }
                     }
@@ -842,7 +842,7 @@ namespace McKM.Tests
                     InputResult r = null;
                     Pelvira.Graphics.McTransientGraphics TG = new McTransientGraphics();
                     McObjectId idPrevHL = McObjectId.Null;
-                    uint curvesAndSurfacesMask = (uint) (EntityGeomType.Curve | EntityGeomType.Surface);
+                    uint curvesAndSurfacesMask = (uint) (EntityGeomType.kCurveEntities | EntityGeomType.kSurfaceEntities);
                     int linkedEntsWeight = 200;
                     // The mouse handler reacts only when the hovered id changes. For a hovered
                     // curve it highlights the linked surfaces, and for a surface the linked
@@ -862,11 +862,11 @@ namespace McKM.Tests
                                                      return;
                                                  fevGeom.SubentId = feaId;
                                                  fevGeom.Color = Color.LightGoldenrodYellow;
-                                                 EntityGeomType returnGeomType = EntityGeomType.Empty;
-                                                 if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.Curve) != 0)
-                                                     returnGeomType = EntityGeomType.Surface;
-                                                 else if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.Surface) != 0)
-                                                     returnGeomType = EntityGeomType.Curve;
+                                                 EntityGeomType returnGeomType = EntityGeomType.kNull;
+                                                 if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.kCurveEntities) != 0)
+                                                     returnGeomType = EntityGeomType.kSurfaceEntities;
+                                                 else if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.kSurfaceEntities) != 0)
+                                                     returnGeomType = EntityGeomType.kCurveEntities;
                                                  List<McObjectId> ids = Service.GetLinkedFEVsToObject(feaId, returnGeomType);
                                                  foreach (McObjectId fevId in ids)
                                                  {
@@ -986,9 +986,9 @@ namespace McKM.Tests
                         SolidBody csb = clonedSakObj.GetSolidBody();
                         SolidBody s2 = sb.CloneAndPurgeHistory();
                         SolidBody s3 = csb.CloneAndPurgeHistory();
-                        sb.GetModelPreview(SolidBody.PreviewType.BothLods);
-                        s2.GetModelPreview(SolidBody.PreviewType.BothLods);
-                        s2.GetModelPreview(SolidBody.PreviewType.BothLods);
+                        sb.GetModelPreview(SolidBody.PreviewType.DetailedFE);
+                        s2.GetModelPreview(SolidBody.PreviewType.DetailedFE);
+                        s2.GetModelPreview(SolidBody.PreviewType.DetailedFE);
                     }
                     return;
                 }

@@ -184,7 +184,7 @@ namespace McKM.UI
                 return false;
             if (nodesOperationInfo == null)
                 return false;
-            if (nodesOperationInfo.m_Operation == MultipleNodesOperationInfo.eOperation.eUnknown)
+            if (nodesOperationInfo.m_Operation == MultipleNodesOperationInfo.eOperation.eUndefined)
                 return false;
             if (nodesOperationInfo.m_NodesSet == null)
                 return false;

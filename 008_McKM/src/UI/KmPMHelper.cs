@@ -125,7 +125,7 @@ namespace McKM.UI
                 {
                     // Views are looked up in the project of type "TCM", not through KmProject as
                     // the other lookups do.
-                    McProject prj = McProjectManager.GetProject(doc, McProjectManager.GetPrjType.glblInstantly, "TCM", null);
+                    McProject prj = McProjectManager.GetProject(doc, McProjectManager.GetPrjType.GetCurrent, "TCM", null);
 
                     if (null != prj)
                     {
@@ -3222,7 +3222,7 @@ namespace McKM.UI
                 return;
             }
 
-            if (MultipleNodesOperationInfo.eOperation.eNone == McKM.UI.Views.KmProjectManagerTab.sSelectedNodesDragDropInfo.m_Operation)
+            if (MultipleNodesOperationInfo.eOperation.eUndefined == McKM.UI.Views.KmProjectManagerTab.sSelectedNodesDragDropInfo.m_Operation)
             {
                 return;
             }

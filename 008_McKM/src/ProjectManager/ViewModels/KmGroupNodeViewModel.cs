@@ -601,7 +601,7 @@ namespace McKM.ProjectManager.ViewModels
         var newName = g.Name;
         // RTF markup is stripped to plain text. Null and empty names are kept as they are.
         if (!string.IsNullOrEmpty(newName))
-          newName = RtfFilter.Filter(newName, RtfFormat.Text, 
+          newName = RtfFilter.Filter(newName, RtfFormat.TT, 
             RtfFeatures.None, RtfReaderFlags.HyperlinksToString);
         if (string.Compare(m_strName, newName) != 0)
         {
@@ -633,7 +633,7 @@ namespace McKM.ProjectManager.ViewModels
       {
         var newDesignation = g.Designation;
         if (!string.IsNullOrEmpty(newDesignation))
-          newDesignation = RtfFilter.Filter(newDesignation, RtfFormat.Text,
+          newDesignation = RtfFilter.Filter(newDesignation, RtfFormat.TT,
             RtfFeatures.None, RtfReaderFlags.HyperlinksToString);
         if (string.Compare(newDesignation, Designation) != 0)
         {

@@ -304,7 +304,7 @@ namespace McKM.ProjectManager.ViewModels
                 if (!string.IsNullOrEmpty(strName))
                 {
                     // Part numbers may hold RTF markup; only the plain text goes to the tree.
-                    strName = strName.Filter(RtfFormat.PlainTextFormat);
+                    strName = strName.Filter(RtfFormat.TT);
                 }
 
                 bool isRfLinear = mo.IsLinearMeters;
@@ -372,7 +372,7 @@ namespace McKM.ProjectManager.ViewModels
                 string strDesignation = mo.PartDesignation;
                 if (!string.IsNullOrEmpty(strDesignation))
                 {
-                    strDesignation = strDesignation.Filter(RtfFormat.PlainTextFormat);
+                    strDesignation = strDesignation.Filter(RtfFormat.TT);
                 }
 
                 if (string.Compare(strDesignation, Designation) != 0)

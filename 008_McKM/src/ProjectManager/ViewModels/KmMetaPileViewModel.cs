@@ -162,7 +162,7 @@ namespace McKM.ProjectManager.ViewModels
                     // The text may be stored as RTF; filtering reduces it to plain text with
                     // collapsed whitespace, so the tree never shows markup and repeated spaces do
                     // not cause spurious differences.
-                    name = RtfFilter.Filter(name, RtfFormat.Simple, RtfFeatures.None, RtfReaderFlags.TrimMultipleWhitespaces);
+                    name = RtfFilter.Filter(name, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.TrimMultipleWhitespaces);
                 }
 
                 // An ordinal-insensitive culture comparison is used here; a name that was
@@ -196,7 +196,7 @@ namespace McKM.ProjectManager.ViewModels
 
                 if (!string.IsNullOrEmpty(designation))
                 {
-                    designation = RtfFilter.Filter(designation, RtfFormat.Simple, RtfFeatures.None, RtfReaderFlags.TrimMultipleWhitespaces);
+                    designation = RtfFilter.Filter(designation, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.TrimMultipleWhitespaces);
                 }
 
                 if (string.Compare(designation, Designation) != 0)

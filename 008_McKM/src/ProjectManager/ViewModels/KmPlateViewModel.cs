@@ -183,7 +183,7 @@ namespace McKM.ProjectManager.ViewModels
 
                     if (!string.IsNullOrEmpty(strName))
                     {
-                        strName = strName.Filter(RtfFormat.PlainTextFormat);
+                        strName = strName.Filter(RtfFormat.TT);
                     }
 
                     if (string.Compare(strName, m_strName) != 0)
@@ -215,7 +215,7 @@ namespace McKM.ProjectManager.ViewModels
 
                     if (!string.IsNullOrEmpty(strDesignation))
                     {
-                        strDesignation = strDesignation.Filter(RtfFormat.PlainTextFormat);
+                        strDesignation = strDesignation.Filter(RtfFormat.TT);
                     }
 
                     if (string.Compare(strDesignation, Designation) != 0)

@@ -112,7 +112,7 @@ namespace McKM.ProjectManager.ViewModels
                     KmRootNodeViewModel projRootNVM = nodeViewModel as KmRootNodeViewModel;
                     // Only project roots of a known type other than Pd are expanded; for Unk or Pd
                     // a picked root adds nothing to the set.
-                    if (projRootNVM != null && KmProject.PrjType.Unk != projRootNVM.PrjType && KmProject.PrjType.Pd != projRootNVM.PrjType)
+                    if (projRootNVM != null && KmProject.PrjType.Unk != projRootNVM.PrjType && KmProject.PrjType.ByContext != projRootNVM.PrjType)
                     {
                         KmProject prj = KmProject.TryGetCurrent();
                         // Without a current project the root cannot be expanded, so it is skipped
@@ -259,7 +259,7 @@ namespace McKM.ProjectManager.ViewModels
             {
                 if (ni is null) continue;
                 if (ni.NodeID.IsNull) continue;
-                if (KmNodeInfo.KmNodeType.kUnknown == ni.NodeType) continue;
+                if (KmNodeInfo.KmNodeType.kUndef == ni.NodeType) continue;
 
 
                 if (KmNodeInfo.KmNodeType.kGroupRef == ni.NodeType)
@@ -291,7 +291,7 @@ namespace McKM.ProjectManager.ViewModels
             {
                 if (ni is null) continue;
                 if (ni.NodeID.IsNull) continue;
-                if (KmNodeInfo.KmNodeType.kUnknown == ni.NodeType) continue;
+                if (KmNodeInfo.KmNodeType.kUndef == ni.NodeType) continue;
 
                 if (KmNodeInfo.KmNodeType.kGroupRef == ni.NodeType)
                 {

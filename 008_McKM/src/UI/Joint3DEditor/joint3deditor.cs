@@ -170,7 +170,7 @@ namespace McKM.UI.Joint3DEditor
 
         #region Параметры окна оболочки
 
-        protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Default;
+        protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.SizeAndLocation;
 
         #endregion
 

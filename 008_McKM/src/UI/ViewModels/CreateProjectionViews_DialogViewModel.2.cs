@@ -265,10 +265,10 @@ namespace McKM.UI.ViewModels
             AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.Left,       m_ElTypeColl); //вид слева
             AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.Front,      m_ElTypeColl); //вид спереди
             AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.Right,      m_ElTypeColl); //вид справа
-            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.FrontLeft,  m_ElTypeColl); //вид спереди слева
-            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.FrontRight, m_ElTypeColl); //вид спереди справа
-            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.BackRight,  m_ElTypeColl); //вид сзади справа
-            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.BackLeft,   m_ElTypeColl); //вид сзади слева
+            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.IsoBottomLeft,  m_ElTypeColl); //вид спереди слева
+            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.IsoBottomRight, m_ElTypeColl); //вид спереди справа
+            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.IsoTopRight,  m_ElTypeColl); //вид сзади справа
+            AddProjectionVMToCollection(Pelvira.Mc3D.ViewDirection.IsoTopLeft,   m_ElTypeColl); //вид сзади слева
 
             //Подписываемся на изменения IsChecked каждой проекции
             foreach (ProjectionParamsViewModel projVm in m_ProjectionParamsColl)
@@ -1474,10 +1474,10 @@ namespace McKM.UI.ViewModels
             resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Left));
             resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Front));
             resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Right));
-            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.FrontLeft));
-            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.FrontRight));
-            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.BackRight));
-            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.BackLeft));
+            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoBottomLeft));
+            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoBottomRight));
+            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoTopRight));
+            resTemplate.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoTopLeft));
             return resTemplate;
         }
 

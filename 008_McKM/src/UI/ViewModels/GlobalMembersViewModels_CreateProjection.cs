@@ -245,10 +245,10 @@ public class ProjectionParamsViewModel : ViewProjectionTreeNodeBase {
 
         // Only the four diagonal directions count as isometric. All other directions are treated
         // as orthogonal.
-        if (Pelvira.Mc3D.ViewDirection.Northeast == m_ViewDirection ||
-            Pelvira.Mc3D.ViewDirection.Northwest == m_ViewDirection ||
-            Pelvira.Mc3D.ViewDirection.Southeast == m_ViewDirection ||
-            Pelvira.Mc3D.ViewDirection.Southwest == m_ViewDirection)
+        if (Pelvira.Mc3D.ViewDirection.IsoTopRight == m_ViewDirection ||
+            Pelvira.Mc3D.ViewDirection.IsoTopLeft == m_ViewDirection ||
+            Pelvira.Mc3D.ViewDirection.IsoBottomRight == m_ViewDirection ||
+            Pelvira.Mc3D.ViewDirection.IsoBottomLeft == m_ViewDirection)
             m_bIsIsometricView = true;
 
         Recalc_IsAvailable( dialogVM );

@@ -1249,7 +1249,7 @@ namespace McKM.UI.ViewModels
         {
             // VT_FRONT is returned when the property is missing or its value is neither a string
             // nor a view type.
-            ParametricViewType value = ParametricViewType.VT_FRONT;
+            ParametricViewType value = ParametricViewType.Front;
             if (m_ViewType_Property != null)
             {
                 object oValue = m_ViewType_Property.GetValue();
@@ -1453,22 +1453,22 @@ namespace McKM.UI.ViewModels
                 // Each flag property wraps the shared view-side property, so setting one writes
                 // that enum value to every edited object.
                 m_TopViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_TOP, false, m_ViewType_Converter);
+                            ParametricViewType.Top, false, m_ViewType_Converter);
 
                 m_LeftViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_LEFT, false, m_ViewType_Converter);
+                            ParametricViewType.Left, false, m_ViewType_Converter);
 
                 m_FrontViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_FRONT, false, m_ViewType_Converter);
+                            ParametricViewType.Front, false, m_ViewType_Converter);
 
                 m_RightViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_RIGHT, false, m_ViewType_Converter);
+                            ParametricViewType.Right, false, m_ViewType_Converter);
 
                 m_RearViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_REAR, false, m_ViewType_Converter);
+                            ParametricViewType.Back, false, m_ViewType_Converter);
 
                 m_BottomViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_BOTTOM, false, m_ViewType_Converter);
+                            ParametricViewType.Bottom, false, m_ViewType_Converter);
             }
 
             m_PresentType_Property = new KmMultiObjectsProperty(objects, "objInsPresentType");

@@ -96,7 +96,7 @@ namespace McKM.UI.ViewModels
             /// </summary>
             private static Dictionary<string, int> m_StringToNameFormatDictTextWithoutNote = new Dictionary<string, int>()
             {
-                {Resources.Strings.NameFormatNoFormat, (int)ProjectionSettings.eNameFormat.eNone},
+                {Resources.Strings.NameFormatNoFormat, (int)ProjectionSettings.eNameFormat.eNoFormat},
                 {Resources.Strings.NameFormatDigit, (int)ProjectionSettings.eNameFormat.eDigit},
                 {Resources.Strings.NameFormatLetter, (int)ProjectionSettings.eNameFormat.eLetter}
             };
@@ -150,9 +150,9 @@ namespace McKM.UI.ViewModels
 
             private static Dictionary<string, int> m_StringToHiddenLinesScaleSource = new Dictionary<string, int>()
             {
-                {Resources.Strings.VPFromModel, (int)ProjectionSettings.eHiddenLinesScaleSource.eFromModel},
-                {Resources.Strings.VPFromObject, (int)ProjectionSettings.eHiddenLinesScaleSource.eFromObject},
-                {Resources.Strings.VPFromSheet, (int)ProjectionSettings.eHiddenLinesScaleSource.eFromSheet},
+                {Resources.Strings.VPFromModel, (int)ProjectionSettings.eHiddenLinesScaleSource.eModel},
+                {Resources.Strings.VPFromObject, (int)ProjectionSettings.eHiddenLinesScaleSource.eObject},
+                {Resources.Strings.VPFromSheet, (int)ProjectionSettings.eHiddenLinesScaleSource.eSheet},
                 {Resources.Strings.VPFromUser, (int)ProjectionSettings.eHiddenLinesScaleSource.eUser}
             };
 
@@ -193,8 +193,8 @@ namespace McKM.UI.ViewModels
             private static Dictionary<string, int> m_StringToMarkNoteType_BoltedConnection = new Dictionary<string, int>()
             {
                 {Resources.Strings.None, (int)KmBoltedConnectionInstance.MarkNoteType.None},
-                {Resources.Strings.CommonNote, (int)KmBoltedConnectionInstance.MarkNoteType.CommonNote},
-                {Resources.Strings.CombNote, (int)KmBoltedConnectionInstance.MarkNoteType.CombNote}
+                {Resources.Strings.CommonNote, (int)KmBoltedConnectionInstance.MarkNoteType.Common},
+                {Resources.Strings.CombNote, (int)KmBoltedConnectionInstance.MarkNoteType.Comb}
             };
 
             /// <summary>

@@ -240,8 +240,8 @@ namespace McKM.UI.ViewModels {
       m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Bottom, elementInfo: elementPartKm));
       m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementInfo: elementPartKm));
       m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kNEIsometric, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.kNWIsometric, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementInfo: elementPartKm));
       // Each projection reports its check changes so that IsAnyProjectionChecked is re-notified
       // and its validation rule re-evaluated.
       foreach (var prj in m_ProjectionParamsColl) {
@@ -928,8 +928,8 @@ namespace McKM.UI.ViewModels {
       projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Bottom));
       projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight));
       projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kNEIsometric));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.kNWIsometric));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight));
+      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft));
 
       return projSetupTmpl;
     }

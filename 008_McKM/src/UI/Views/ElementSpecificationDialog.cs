@@ -25,10 +25,10 @@ namespace McKM.UI.Views
 			this.Loaded += Pelvira.Wpf.McWindow.CommonWindow_Loaded;
 		}
 
-		protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.RestorePosition |
-																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.RestoreSize |
-																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.SavePosition |
-																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.SaveSize;
+		protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.Location |
+																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.Size |
+																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.Location |
+																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.Size;
 
 		private void ButtonOK_Click(object sender, RoutedEventArgs e)
 		{

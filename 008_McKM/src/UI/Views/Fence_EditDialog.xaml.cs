@@ -32,15 +32,15 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
     {
         get
         {
-            return WindowPersistedParameters.SizeWithoutPosition |
-                WindowPersistedParameters.WindowState |
-                WindowPersistedParameters.ThemeChanger;
+            return WindowPersistedParameters.Size |
+                WindowPersistedParameters.None |
+                WindowPersistedParameters.None;
         }
     }
 
     protected override wmHostKeepFocus HostKeepFocusMessage
     {
-        get { return wmHostKeepFocus.HostKeepFocusUseMcWindowsManager; }       
+        get { return wmHostKeepFocus.KeepFocus; }       
     }
 
     private void Fence_EditDialog_PreviewMouseDown(object sender, MouseButtonEventArgs e)

@@ -35,10 +35,10 @@ namespace McKM.UI.Views
 			this.ContentRendered += OnContentRendered;
 		}
 
-		protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.RestorePosition |
-																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.RestoreSize |
-																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.SavePosition |
-																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.SaveSize;
+		protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.Location |
+																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.Size |
+																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.Location |
+																								   Pelvira.Wpf.Extensions.WindowPersistedParameters.Size;
 
 		private void OnContentRendered(object sender, EventArgs e)
 		{

@@ -53,12 +53,12 @@ namespace McKM.UI.Views {
     }
 
     protected override McWindow.wmHostKeepFocus HostKeepFocusMessage {
-      get { return McWindow.wmHostKeepFocus.WM_KEEP_FOCUS; }
+      get { return McWindow.wmHostKeepFocus.KeepFocus; }
     }
 
     protected override WindowPersistedParameters PersistedParameters {
-      get { return WindowPersistedParameters.WindowSize | WindowPersistedParameters.WindowPosition | WindowPersistedParameters.WindowState |
-        WindowPersistedParameters.CollapsedElements; }
+      get { return WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.None |
+        WindowPersistedParameters.None; }
     }
 
     private void LoadSettingsFromRegistry() {

@@ -19,8 +19,8 @@ namespace McKM.UI.Views
 	{
 		#region Fields
 
-		protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Diagonal;
-		protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.FontSize | WindowPersistedParameters.FontFamily;
+		protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Ignore;
+		protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.None | WindowPersistedParameters.None;
 
 		#endregion
 

@@ -32,9 +32,9 @@ namespace McKM.UI.Views
             Closed += ScalesDialog_Closed;
         }
 
-        protected override wmHostKeepFocus HostKeepFocusMessage => wmHostKeepFocus.cmHostWindowManageKeepFocus;
+        protected override wmHostKeepFocus HostKeepFocusMessage => wmHostKeepFocus.KeepFocus;
 
-        protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.Position | Pelvira.Wpf.Extensions.WindowPersistedParameters.Size;
+        protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.Location | Pelvira.Wpf.Extensions.WindowPersistedParameters.Size;
 
         private void LoadSettingsFromRegistry()
         {

@@ -35,13 +35,13 @@ namespace McKM.UI.Views
             this.Closed += this.OnDialogClosed;
         }
 
-        protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.wmLoaded;
+        protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.KeepFocus;
 
         protected override WindowPersistedParameters PersistedParameters => 
             WindowPersistedParameters.Size | 
             WindowPersistedParameters.Location |
-            WindowPersistedParameters.TitleString |
-            WindowPersistedParameters.LogicalZoom;
+            WindowPersistedParameters.None |
+            WindowPersistedParameters.None;
 
         private void LoadSettingsFromRegistry()
         {

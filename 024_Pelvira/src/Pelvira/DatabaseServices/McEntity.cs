@@ -162,6 +162,15 @@ namespace Pelvira.DatabaseServices
 			/// Sheet metal (iMcEntity::SHEET_METAL_3D).
 			/// </summary>
 			SheetMetal3d = 0x00008000,
+
+			/// <summary>
+			/// 008's marks of its 3D objects: the layout projection is baked, the object is a section
+			/// of a layout or a placeholder section in 3D, its sub-entities are snapped to.
+			/// </summary>
+			McEntityLayoutBakedFlag = 0x00010000,
+			McEntityLayoutSectionSysFlag = 0x00020000,
+			McEntity3dDummySectionFlag = 0x00040000,
+			SubEntitySnapping = 0x00080000,
 		};
 
 

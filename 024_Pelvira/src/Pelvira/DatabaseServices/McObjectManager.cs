@@ -92,7 +92,14 @@ namespace Pelvira.DatabaseServices
             GripStretch = 0x2,
             GripPopup = 0x1,
             Quit = 0x4000,
-            Open = 0x20
+            Open = 0x20,
+            /// <summary>
+            /// 008's modes: its objects converted from an older form, the CAD mode (nothing of the
+            /// project erased), a change of the drawing's units.
+            /// </summary>
+            kConvertKmExec = 0x40000,
+            CmdModeCAD = 0x80000,
+            CommandMode_UnitChange = 0x100000
         }
 
         internal static McStyle m_Style;

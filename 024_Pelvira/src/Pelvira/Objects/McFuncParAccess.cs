@@ -39,7 +39,16 @@ namespace Pelvira.Objects
       Back = 0x400000,
       Front = 0x20000,
       In_ZY = 0x10000,
-      ViewTypeFilter = 0xFF0000
+      ViewTypeFilter = 0xFF0000,
+      // The views of a part that 008 names: none, the four sides along the axes, the section and a
+      // 3D view.
+      Undefined = 0,
+      Left = CodirectX,
+      Right = ContrDirectX,
+      Top = CodirectY,
+      Bottom = ContrDirectY,
+      Section = In_ZY,
+      View3d = 0x800000
     } ;
 
     #endregion Constants

@@ -10,6 +10,7 @@ namespace Pelvira.Symbols.Tables
 	[Flags]
 	public enum BorderTypesEnum
 	{
+		None = 0,
 		All = 0xFF,
 		ButBottom = 0x7,
 		ButRight = 0xB,
