@@ -485,7 +485,7 @@ namespace McKM
 		{
 			if (stream == null)
 			{
-				return CmtErrorCode.E_BADARGUMENT;
+				return hresult.e_InvalidArg;
 			}
 			stream.WriteVersionBlockStart(1, 0);
 
@@ -503,23 +503,23 @@ namespace McKM
 			}
 
 			stream.WriteVersionBlockEnd();
-			return CmtErrorCode.S_OK;
+			return hresult.s_Ok;
 		}
 
 		public hresult read(McStream stream)
 		{
 			if (stream == null)
 			{
-				return CmtErrorCode.E_BADARGUMENT;
+				return hresult.e_InvalidArg;
 			}
 
 			if (!stream.ReadVersionBlockStart(out short version, out short subversion))
 			{
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 			}
 			if (version != 1)
 			{
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			// состояние объекта созданного этой функцией перед
@@ -544,13 +544,13 @@ namespace McKM
 					if (tool == null)
 					{
 						KmUtil.DbgErrMsg("Unknown type of a cutting tool");
-						return CmtErrorCode.E_UNEXPECTED;
+						return hresult.e_Unexpected;
 					}
 
 					// The parent is set before the tool reads so the tool can reach its owner
 					// while reading.
 					tool.Parent = this;
-					hresult hr = CmtErrorCode.S_OK;
+					hresult hr = hresult.s_Ok;
 					if ((hr = tool.read(stream)).IsFailure())
 					{
 						return hr;
@@ -566,9 +566,9 @@ namespace McKM
 
 			if (!stream.ReadVersionBlockEnd())
 			{
-				return CmtErrorCode.E_UNEXPECTED;
+				return hresult.e_Unexpected;
 			}
-			return CmtErrorCode.S_OK;
+			return hresult.s_Ok;
 		}
 	}
 }

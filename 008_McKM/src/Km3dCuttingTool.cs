@@ -154,15 +154,15 @@ namespace McKM
 
 			S.WriteVersionBlockEnd();
 
-			return CmtErrorCode.S_OK;
+			return hresult.s_Ok;
 		}
 		public virtual hresult read(McStream S)
 		{
 			short ver, subver;
 			if (!S.GetVersion(out ver, out subver))
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 			if (ver != 2)
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 
 			S.GetId(ref m_ID);
 
@@ -171,7 +171,7 @@ namespace McKM
 			S.SeekSkipTag();
 
 			S.ReadVersionBlockEnd();
-			return CmtErrorCode.S_OK;
+			return hresult.s_Ok;
 		}
 		public bool SupportMcStreamSerialization()
 		{
@@ -414,7 +414,7 @@ namespace McKM
 
 		hresult IMcSerializable.OnMcSerialization(McSerializationInfo info)
 		{
-			return CmtErrorCode.E_NOTIMPL;
+			return hresult.e_NotImplemented;
 		}
 
 		/// <summary>
@@ -425,42 +425,42 @@ namespace McKM
 		{
 			if (info == null)
 			{
-				return CmtErrorCode.E_BADARGUMENT;
+				return hresult.e_InvalidArg;
 			}
 			if (!info.GetValue("Major", out int major))
 			{
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			// версия обновления
 			if (!info.GetValue("Minor", out int minor))
 			{
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			if (major != 1)
 			{
-				return CmtErrorCode.E_FAIL;
+				return hresult.e_Fail;
 			}
 
 			// идентификатор вырезания
 			if (!info.GetValue("ID", out m_ID))
 			{
-				return CmtErrorCode.E_UNEXPECTED;
+				return hresult.e_Unexpected;
 			}
 			// имя вырезания
 			if (!info.GetValue("Name", out m_Name))
 			{
-				return CmtErrorCode.E_UNEXPECTED;
+				return hresult.e_Unexpected;
 			}
 			// идентификатор объединения по которому создано вырезание
 			if (!info.GetValue("JointID", out m_IdJoint3d))
 			{
-				return CmtErrorCode.E_UNEXPECTED;
+				return hresult.e_Unexpected;
 			}
 			m_Parent = null;
 
-			return CmtErrorCode.S_OK;
+			return hresult.s_Ok;
 		}
 	}
 }

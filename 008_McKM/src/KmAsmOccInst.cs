@@ -3760,7 +3760,7 @@ namespace McKM
                 {
                     return vi.HostKmGroup;
                 }
-                return new KmGroup(prj.GetNode(m_IdSrcGroup) as McPrjNode);
+                return new KmGroup(prj.Project.GetNode(m_IdSrcGroup) as McPrjNode);
             }
         }
 

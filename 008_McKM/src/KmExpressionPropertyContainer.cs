@@ -4,7 +4,7 @@ using Pelvira.Geometry;
 namespace McKM
 {
   // Класс расширения для хранения примитива размера
-  public class KmExpressionPropertyContainer : IMcStreamSerializable, IMcSerializable
+  public partial class KmExpressionPropertyContainer : IMcStreamSerializable, IMcSerializable
   {
     // Получить вещественное значение
     public double RealValue
@@ -28,7 +28,7 @@ namespace McKM
     public virtual hresult read(McStream stream)
     {
       // Получим указатель на потоковый сериализатор
-      McStreamSerializerPtr serializer = new McStreamSerializerPtr(stream);
+      McStream serializer = stream;
 
       // Читаем данные из потока
       short iMajor = 0;
@@ -57,7 +57,7 @@ namespace McKM
           return hresult.e_Fail;
 
         string[] array = null;
-        if (!serializer.GetStringArr(ref array))
+        if (!serializer.GetStringArr(out array))
           return hresult.e_Fail;
 
         McObjectId[] objIds = null;

@@ -15,6 +15,7 @@ using System.Xml.Linq;
 using OrthoBounds = Pelvira.Geometry.BoundBlock;
 using System.Reflection.Emit;
 using static McKM.KmFenceInst;
+using static McKM.KmObject;
 
 namespace McKM
 {

@@ -16,7 +16,7 @@ namespace McKM
 	/// <summary>
 	/// Класс "объект конструирования" структурного проекта. Умеет работать с McPrjNode 'kmobj'
 	/// </summary>
-	public class KmObject : IKmGenericObj
+	public partial class KmObject : IKmGenericObj
     {
         /// <summary>
         /// проектный узел этого объекта
@@ -849,9 +849,9 @@ namespace McKM
             // Profile_1 otherwise.
             if (strObjTypeId == null)
             {
-                strObjTypeId = KmProjSubHeads.IdProfile_1;//"Profile_1"
+                strObjTypeId = KmUtil.DefBeamID;//"Profile_1"
                 if (bIsColumn)
-                    strObjTypeId = KmProjSubHeads.IdColumn; //"Column";
+                    strObjTypeId = KmUtil.ColumnTypeID; //"Column";
             }
             m_McPrjNode.ObjectProperties["objType"] = strObjTypeId;
 

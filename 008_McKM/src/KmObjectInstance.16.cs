@@ -246,7 +246,7 @@ namespace McKM
                     {
                         // The object is marked modified before the platform applies the transform.
                         TryModify();
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
                 case Pelvira.DatabaseServices.McEntity.EventsEx.Transfered:
@@ -344,7 +344,7 @@ namespace McKM
                             foreach (McObjectId id in toRemove)
                                 serv.RemoveCuttingTool(id);
 
-                            return KmResult.S_OK;
+                            return hresult.s_Ok;
                         }
 
                         // When the mode and sheet test fails, the event falls through to the base
@@ -380,7 +380,7 @@ namespace McKM
                             }
                         }
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
                 case Events.Regenerate:
@@ -391,7 +391,7 @@ namespace McKM
 
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
                 case Events.ScaleChanged:
@@ -409,14 +409,14 @@ namespace McKM
                             }
                         }
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
                 case Events.AfterAdd:
                     {
                         // The object type id is cached from KmObj on load.
                         m_StrObjTypeID = KmObj.ObjType;
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
 
@@ -442,14 +442,14 @@ namespace McKM
 
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
                 case Events.Duplicated:
                     // The handle string is refreshed so later events refer to the clone, not the
                     // source.
                     m__strID = this.ID.ToString();
-                    return KmResult.S_OK;
+                    return hresult.s_Ok;
 
             }
 
@@ -828,11 +828,11 @@ namespace McKM
             Point3d boundParamPoint = new();
             // Only parameters produced for this object are accepted.
             if (param.ID != this.ID) // для проверки адекватности
-                return KmResult.E_Fail;
+                return hresult.e_Fail;
 
             KmViewInstance pViewInst = HostViewInst;
             if (pViewInst is null)
-                return KmResult.E_Fail;
+                return hresult.e_Fail;
 
             // Named points (marker -1 or Data 0) are handled here. Pieces of geometry are handled
             // in the next branch.
@@ -963,7 +963,7 @@ namespace McKM
                 }
                 // <<< 2d exc projection
                 else
-                    return KmResult.E_Fail;
+                    return hresult.e_Fail;
 
 
                 // A zero-length object yields a point geometry instead of a degenerate segment.
@@ -981,7 +981,7 @@ namespace McKM
             else if (param.GSMarker != -1 || param.Data == 1000)
             {
                 var pieces = GetCachedBeforeCutGeometry_dcs();
-                hresult res = KmResult.E_Fail;
+                hresult res = hresult.e_Fail;
                 for (int i = 0; i < pieces.Count; i++)
                 {
                     // The piece must match both the GS marker and the parameter. If none does,
@@ -995,7 +995,7 @@ namespace McKM
                             geom = (EntityGeometry)pieces[i].Clone();
                         }
 
-                        res = KmResult.S_OK;
+                        res = hresult.s_Ok;
                         break;
                     }
                 }
@@ -1004,9 +1004,9 @@ namespace McKM
             }
             else // !!! проекции
             {
-                return KmResult.E_Fail;
+                return hresult.e_Fail;
             }
-            return KmResult.S_OK;
+            return hresult.s_Ok;
         }
     }
 }

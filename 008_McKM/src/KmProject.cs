@@ -16,7 +16,7 @@ using ObjectOverlays = Pelvira.Constants.ObjectOverlays;
 
 namespace McKM
 {
-    public class KmProject : IDisposable
+    public partial class KmProject : IDisposable
     {
         public static int s_curVerMajor = 5;
         public static int s_curVerMinor = 2;

@@ -27,7 +27,7 @@ namespace McKM
     {
       get
       {
-        return RfUtil.GetPMBoolParamOrDefault((int)PMParam.RF_GROUP_SPEC_AUTO_UPDATE, false);
+        return RfUtil.GetPMBoolParamOrDefault(30045, false);
       }
     }
 
@@ -70,7 +70,7 @@ namespace McKM
       ClearTable(m_Table);
 
       // A configured template id of zero means unset, so the built-in template id is used instead.
-      long tempId = RfUtil.GetPMInt64ParamOrDefault((int)PMParam.RF_MARK_SPEC_TEMPLATE_ID, TEMPLATE_DB_ID);
+      long tempId = RfUtil.GetPMInt64ParamOrDefault(KmPIDConstants.RF_GROUP_SPEC_TEMPLATE, TEMPLATE_DB_ID);
       if (tempId == 0)
         tempId = TEMPLATE_DB_ID;
 

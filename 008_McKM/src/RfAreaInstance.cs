@@ -172,7 +172,7 @@ namespace McKM
             {
                 this.DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 this.DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
-                this.DbEntity.Layer = RfUtil.GetPMStringParamOrDefault(PropertyString.RF_AREA_LAYER, "");
+                this.DbEntity.Layer = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_LAYER, "");
             }
         }
 
@@ -1487,7 +1487,7 @@ namespace McKM
             {
                 if (m_bShowFormworkBorder)
                 {
-                    var lineType = RfUtil.GetPMStringParamOrDefault(PropertyString.RF_AREA_FORMWORK_BORDER_LINE_TYPE, "");
+                    var lineType = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_FW_LINE_TYPE, "");
                     var weight = RfUtil.GetPMInt32ParamOrDefault(PropertyInt.RF_AREA_FORMWORK_BORDER_WEIGHT, LineWeights.ByObject);
                     var color = RfUtil.GetPMColorParamOrDefault(PropertyColor.RF_AREA_FORMWORK_BORDER_COLOR, Colors.ByObject);
                     foreach (var pl in m_listContrours)
@@ -1505,7 +1505,7 @@ namespace McKM
 
                 if (m_bShowReinfBorder)
                 {
-                    var lineType = RfUtil.GetPMStringParamOrDefault(PropertyString.RF_AREA_REINFORCEMENT_BORDER_LINE_TYPE, "");
+                    var lineType = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_LINE_TYPE, "");
                     var weight = RfUtil.GetPMInt32ParamOrDefault(PropertyInt.RF_AREA_REINFORCEMENT_BORDER_WEIGHT, LineWeights.ByObject);
                     var color = RfUtil.GetPMColorParamOrDefault(PropertyColor.RF_AREA_REINFORCEMENT_BORDER_COLOR, Colors.ByObject);
                     foreach (var pl in offsetContours)

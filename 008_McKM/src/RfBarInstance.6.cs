@@ -57,7 +57,7 @@ namespace McKM
         public override hresult OnEvent(Events ev, object param)
         {
             if (ID.IsNull)
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
 
             switch (ev)
             {
@@ -248,7 +248,7 @@ namespace McKM
         public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry? geom)
         {
             if (param == null || param.ID != ID)
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
 
             GetECS(out Matrix3d transform);
 
@@ -272,7 +272,7 @@ namespace McKM
             {
                 var entityGeoms = GetProjectionViewGeometry();
                 if (entityGeoms.Count == 0)
-                    return McMdiExeptions.eGENERAL_ERROR;
+                    return hresult.e_Fail;
 
                 Point3d pt = default;
                 foreach (var eg in entityGeoms)
@@ -294,13 +294,13 @@ namespace McKM
             Tolerance tol = KmUtil.Tol;
             Polyline3d? polyInRes = GetResultShapeLocalPolyline();
             if (polyInRes == null)
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
 
             Point3d pointAtDist = default;
             // Turns the normalised parameter back into a distance. Example: 0.25 × 1000 = 250
             // along the polyline.
             if (!polyInRes.GetPointAtDist(param.Param * polyInRes.Length, ref pointAtDist, tol))
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
             pnt = pointAtDist.TransformBy(transform);
 
             // Inside a joint, the point is pulled to the nearest point on any cut polyline. If
@@ -309,7 +309,7 @@ namespace McKM
             {
                 List<Polyline3d> cutPolylines = GetCutPolylinesInJointIns();
                 if (cutPolylines.Count == 0)
-                    return McMdiExeptions.eGENERAL_ERROR;
+                    return hresult.e_Fail;
 
                 var dMin = double.MaxValue;
                 var ptDone = Point3d.Origin;

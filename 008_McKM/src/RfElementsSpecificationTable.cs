@@ -615,7 +615,7 @@ namespace McKM
 						continue;
 					// Assembly-type subgroups become one row in the parent instead of their own
 					// section.
-					if (subGroups[iSubGroup].RfAssemblyType != RfAssemblyType.None)
+					if (subGroups[iSubGroup].RfAssemblyType != RfAssemblyTypes.None)
 					{
 						// Это сборочная единица - до конечного объекта
 						var descriptions = CreateDescriptions(subGroups[iSubGroup], KmGroup.AsmPosForObjects.None);
@@ -1139,7 +1139,7 @@ namespace McKM
 				if (group.Count == 0)
 					return res;
 
-				if (group.RfAssemblyType == RfAssemblyType.None)
+				if (group.RfAssemblyType == RfAssemblyTypes.None)
 					return res;
 
 				var descr = new RfElementDescription();

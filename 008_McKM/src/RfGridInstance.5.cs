@@ -722,7 +722,7 @@ namespace McKM
 				// Non-front projections and schematic mode hit-test cached or schematic geometry.
 				// Schematic geometry is tested in the aligned local frame, while cached geometry
 				// is tested in the frame that only reverses the ECS.
-				if (m__grid.Projection != RfProjectionType.FrontView || m__grid.PresentationMode == RfPresentationMode.Schematic)
+				if (m__grid.Projection != RfProjectionView.Front || m__grid.PresentationMode == RfPresentationMode.Schematic)
 				{
 					var geomList = m__cachedProjectionGeom;
                     if (m__grid.PresentationMode == RfPresentationMode.Schematic)
@@ -815,7 +815,7 @@ namespace McKM
                 Matrix3d mJointOffs = m__grid.GetALigmentOffsetMatrix();
                 Matrix3d mTfm = mJointOffs.PreMultiplyBy(mWcs);
 
-				if (m__grid.Projection != RfProjectionType.FrontView || m__grid.PresentationMode == RfPresentationMode.Schematic)
+				if (m__grid.Projection != RfProjectionView.Front || m__grid.PresentationMode == RfPresentationMode.Schematic)
 				{
                     // Если отображается схема - переключиться на ее геометрию
                     var geomList = m__cachedProjectionGeom;

@@ -317,7 +317,7 @@ namespace McKM
 				int count = 0;
 				count++;   //dimension for whole distribution
 				count++;   //dimension for elements of the distribution
-				if(m__grid.PresentationMode == RfGridPresentationMode.LinearElements
+				if(m__grid.PresentationMode == RfPresentationMode.FiniteBars
 					&& StepsCount > 1)
 					count++;  //dimension for a single element
 				// Must match the conditions in UpdateDimensions, or dimensions are left unused or
@@ -537,7 +537,7 @@ namespace McKM
 						dimElems.Text = String.Format("{0}x{1}={2}", iStepsCount, System.Math.Floor(StepLength), System.Math.Floor(StepLength * iStepsCount));
 				}
 
-				if(m__grid.m_presentationMode == RfGridPresentationMode.LinearElements
+				if(m__grid.m_presentationMode == RfPresentationMode.FiniteBars
 					&& StepsCount > 1)
 				{
 					UpdateDimensionAt(

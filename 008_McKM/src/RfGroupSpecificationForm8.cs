@@ -69,7 +69,7 @@ namespace McKM
 
       ClearTable(m_Table);
 
-      long tempId = RfUtil.GetPMInt64ParamOrDefault((int)PMParam.RF_MARK_SPEC_TEMPLATE8_ID, TEMPLATE_DB_ID);
+      long tempId = RfUtil.GetPMInt64ParamOrDefault(KmPIDConstants.RF_GROUP_SPEC_FORM8_TEMPLATE, TEMPLATE_DB_ID);
       if (tempId == 0)
         tempId = TEMPLATE_DB_ID;
 

@@ -449,7 +449,7 @@ namespace McKM
                 
                 // Any subgroup whose RfAssemblyType is not none is cut off along with everything
                 // under it.
-                if(bExludeRfAsm && subGrp.RfAssemblyType != KmGroup.RfAsmType.none)
+                if(bExludeRfAsm && subGrp.RfAssemblyType != RfAssemblyTypes.None)
                 {
                     continue;
                 }

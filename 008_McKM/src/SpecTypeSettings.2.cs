@@ -5,6 +5,7 @@ using System.Xml;
 using Pelvira;
 using Pelvira.AplicationServices;
 using McKM.UI.ViewModels;
+using static McKM.KmObject;
 
 
 

@@ -3977,5 +3977,30 @@ namespace McKM.Resources
         {
             get { return ResourceManager.GetString("ZRotation", resourceCulture); }
         }
+
+        public static string AttachmentType_ObjectEnd
+        {
+            get { return ResourceManager.GetString("AttachmentType_ObjectEnd", resourceCulture); }
+        }
+
+        public static string AttachmentType_ObjectSide
+        {
+            get { return ResourceManager.GetString("AttachmentType_ObjectSide", resourceCulture); }
+        }
+
+        public static string AttachmentType_AxesIntersection
+        {
+            get { return ResourceManager.GetString("AttachmentType_AxesIntersection", resourceCulture); }
+        }
+
+        public static string ObjectAlignment_Left
+        {
+            get { return ResourceManager.GetString("ObjectAlignment_Left", resourceCulture); }
+        }
+
+        public static string ObjectAlignment_Right
+        {
+            get { return ResourceManager.GetString("ObjectAlignment_Right", resourceCulture); }
+        }
     }
 }

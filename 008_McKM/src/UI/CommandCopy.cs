@@ -26,7 +26,7 @@ namespace McKM.UI
             return false;
 
          //Нельзя копировать ссылку на группу
-         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNodeViewModel)
             return false;
 
          if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel

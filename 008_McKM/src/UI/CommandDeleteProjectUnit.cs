@@ -63,7 +63,7 @@ namespace McKM.UI
 
                   // A group reference also passes the KmGroupNodeViewModel test, so it takes this
                   // branch; its parent ID is passed as the second ID.
-                  if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+                  if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNodeViewModel)
                   {
                      // With no parent, Command_ProjectNodeID_02 is left as the previous command
                      // set it.

@@ -51,7 +51,7 @@ namespace McKM.UI
           KmGroupNodeViewModel gr = viewModel.SingleSelectedKmNodeVM as KmGroupNodeViewModel;
           if (gr != null)
           {
-             if (gr.RfAssemblyType != KmGroup.RfAssemblyType.NoAsm)
+             if (gr.RfAssemblyType != RfAssemblyTypes.None)
                 return true;
           }
 
@@ -85,7 +85,7 @@ namespace McKM.UI
             KmGroupNodeViewModel gr = viewModel.SingleSelectedKmNodeVM as KmGroupNodeViewModel;
             if (gr != null)
             {
-               if (gr.RfAssemblyType != KmGroup.RfAssemblyType.NoAsm)
+               if (gr.RfAssemblyType != RfAssemblyTypes.None)
                   commandType = KmProjectManagerCommand.kRfGroup_InclInSpec;
             }
 				}

@@ -26,7 +26,7 @@ namespace McKM.UI
             return false;
 
          //В подключнную группу нельзя вставлять ничего
-         if (destNodeViewModel is KmGroupReferenceNoveViewModel)
+         if (destNodeViewModel is KmGroupReferenceNodeViewModel)
             return false;
 
          if (ccNode == null || destNodeViewModel == null)

@@ -311,7 +311,7 @@ namespace McKM.UI
 			m_strCategory = Res.Strings.BOM;
 
 			// Reference nodes show the same mass under the pile shell mass caption.
-			if( Owner is McKM.ProjectManager.ViewModels.KmGroupReferenceNoveViewModel )
+			if( Owner is McKM.ProjectManager.ViewModels.KmGroupReferenceNodeViewModel )
 				m_locName = McKM.Resources.Strings.PileShellMass;
 		}
 		public override object GetValue( object component )

@@ -8,6 +8,7 @@ using Pelvira.Geometry;
 using Pelvira.DatabaseServices.StandardObjects;
 
 using Pelvira;
+using static McKM.KmObject;
 
 
 namespace McKM.UI.Controls

@@ -1,4 +1,5 @@
 using McKM.UI;
+using static McKM.KmObject;
 using System;
 using System.Windows;
 using System.Windows.Data;
