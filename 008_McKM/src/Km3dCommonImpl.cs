@@ -177,7 +177,7 @@ namespace McKM
                 {
                     if (m_3dSolidExt.IsBound)
                     {
-                        if (!ParentCustomBase.DbObject.DocumentID.IsNull)
+                        if (!ParentCustomBase.DbEntity.DocumentID.IsNull)
                             return false;//Wrong section type readed                
                     }
                     m_3dSolidExt = null;
@@ -247,7 +247,7 @@ namespace McKM
                 if (m_parent == null)
                     return false;
 
-                if (ParentCustomBase.DbObject.DocumentID.IsNull)
+                if (ParentCustomBase.DbEntity.DocumentID.IsNull)
                     return true;
 
                 if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None)

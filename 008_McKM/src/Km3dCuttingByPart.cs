@@ -175,7 +175,7 @@ namespace McKM
 
             // A zero offset skips the Offset feature entirely, so no extra history entry is
             // created.
-            if (!Offset.Equ(0))
+            if (!KmUtil.Equ(Offset, 0))
             {
                 // The offset feature is tagged with this tool's ID before it is added to the
                 // history.

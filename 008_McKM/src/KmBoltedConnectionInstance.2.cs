@@ -295,9 +295,9 @@ namespace McKM {
 
         public bool TryModify(bool bGeomChanged) {
             if (bGeomChanged)
-                TryModify((uint)McDbEntity.ChangesFlags.cfGeom);
+                TryModify((uint)McDbObject.ObjChangesType.Geom);
             else
-                TryModify((uint)McDbEntity.ChangesFlags.cfNoChanges);
+                TryModify(0u);
 
             return true;
         }
@@ -307,13 +307,13 @@ namespace McKM {
 
             // A geometry change marks the 3D solid and the state flags, so OnUpdate rebuilds the
             // body.
-            bool hasGeomChanded = (changesMask & (uint)McDbEntity.ChangesFlags.cfGeom) != 0;
+            bool hasGeomChanded = (changesMask & (uint)McDbObject.ObjChangesType.Geom) != 0;
             if (Is3d && hasGeomChanded)
                 m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
 
             if (hasGeomChanded) {
                 m_StateFlags |= RfStateFlags.GeometryChanged;
-                DbEntity.AddChangesFlags((uint)McDbEntity.ChangesFlags.cfGeom);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
          }
 

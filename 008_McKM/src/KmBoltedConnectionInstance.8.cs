@@ -925,7 +925,7 @@ namespace McKM
 
                 // The parent is opened for write before the field changes, so the change is
                 // recorded in the object's undo history.
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_targetPlaneId = id;
                 return true;
             }
@@ -935,7 +935,7 @@ namespace McKM
                 if (assocParams == null)
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_assocParams.Clear();
                 m_assocParams.AddRange(assocParams);
                 return true;
@@ -945,7 +945,7 @@ namespace McKM
                 if (Util.FEQ(value, m_param1))
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_param1 = value;
                 return true;
             }
@@ -954,7 +954,7 @@ namespace McKM
                 if (Util.FEQ(value, m_param2))
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_param2 = value;
                 return true;
             }
@@ -963,7 +963,7 @@ namespace McKM
                 if (value == null)
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_partsIDs.Clear();
                 m_partsIDs.AddRange(value);
 
@@ -975,14 +975,14 @@ namespace McKM
             }
             public bool SetTransform(Matrix3d value)
             {
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_tfm = value;
                 return true;
             }
 
             public bool SetDepth(double rDepth)
             {
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
 
                 int count = m_depthsArr.GetLength(0);
                 if (count == 0)

@@ -529,9 +529,9 @@ namespace McKM {
 
 		public bool TryModify(bool bGeomChanged) {
 			if (bGeomChanged) {
-				TryModify(McEntity.ChangeFlags.Dimensions);
+				TryModify((uint)McDbObject.ObjChangesType.Geom);
 			} else {
-				TryModify(McEntity.ChangeFlags.None);
+				TryModify(0u);
 			}
 			return true;
 		}
@@ -541,7 +541,7 @@ namespace McKM {
 		}
 
 		public override void OnTransform(Matrix3d tfm) {
-			TryModify(McEntity.ChangeFlags.Transform);
+			TryModify((uint)McDbObject.ObjChangesType.Position);
 			// The accumulated transform is kept, and the incoming one is reported so copy tracking
 			// can follow the move.
 			m_tfm = m_tfm.PreMultiplyBy(tfm);

@@ -919,7 +919,7 @@ namespace McKM
                 try
                 {
                     res = (string)m_McPrjNode.ObjectProperties.GetValueEx("grptypename", "");
-                    if (res.IsEmpty() && GroupType == KmGroup.KmGroupType.kConstruction)
+                    if (Util.IsEmpty(res) && GroupType == KmGroup.KmGroupType.kConstruction)
                         res = Strings.Construction;
                 }
                 catch { }

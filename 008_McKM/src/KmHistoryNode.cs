@@ -58,7 +58,7 @@ namespace McKM
                 // Parameters are joined into one string, e.g. {"a","b"} becomes "a_b", so one
                 // history entry is one string.
                 string newHistoryItem = ConcatStrings(parameters.ToArray());
-                if (newHistoryItem == null || newHistoryItem.IsEmpty())
+                if (newHistoryItem == null || Util.IsEmpty(newHistoryItem))
                     return;
 
                 List<string> resultList = new List<string>();

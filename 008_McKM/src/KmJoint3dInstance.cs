@@ -444,7 +444,7 @@ namespace McKM
             }
             else if (objectOrItsId is McEntity)
             {
-                mcDbObject = ((McEntity) objectOrItsId).DbObject;
+                mcDbObject = ((McEntity) objectOrItsId).DbEntity;
             }
             else if (objectOrItsId is McObjectId)
             {
@@ -746,7 +746,7 @@ namespace McKM
             }
             else if (obj is McEntity)
             {
-                dbObject = ((McEntity) obj).DbObject;
+                dbObject = ((McEntity) obj).DbEntity;
             }
             else if (obj is McObjectId)
             {
@@ -794,7 +794,7 @@ namespace McKM
             }
             else if (obj is McEntity)
             {
-                dbObject = ((McEntity) obj).DbObject;
+                dbObject = ((McEntity) obj).DbEntity;
             }
             else if (obj is McObjectId)
             {

@@ -797,11 +797,11 @@ namespace McKM
             // program parameter.
             if (m_breaksType == JointTypeBreaks.Linear)
             {
-                ((Pelvira.McObject)this).DbEntity.Layer = McContext.GetUnplottedLayerName();
+                this.DbEntity.Layer = McContext.GetUnplottedLayerName();
             }
             else
             {
-                ((Pelvira.McObject)this).DbEntity.Layer = McParamManager.GetStringParam(6188);
+                this.DbEntity.Layer = McParamManager.GetStringParam(6188);
             }
         }
 

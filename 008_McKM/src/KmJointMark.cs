@@ -801,7 +801,7 @@ namespace McKM
 			{
 				if (ent.ID == m_jointInsID)
 				{
-					if ((ent.ChangesMask & (uint)McEntity.EntityChanges.Name) != 0)
+					if ((ent.ChangesMask & (uint)McDbObject.ObjChangesType.Name) != 0)
 					{
 						TryModify();
 						UpdateNoteKnotParams(null);

@@ -1261,7 +1261,7 @@ namespace McKM
 
         bool wasupdated = false;
         // Tells UpdateNode whether the entity is still queued for its post-insert update.
-        if ((plateInst.DbEntity.UpdateStatusInQueue & (uint)MudCAD.DbObject.UpdateStatus.UpdateAfterInsert) != 0)
+        if ((plateInst.DbEntity.UpdateStatusInQueue & (uint)MudCAD.McObjectManager.ObjectUpdateQueueStatus.Added) != 0)
             wasupdated = true;
 
         // обновить данные узла детали на основании экземпляра

@@ -899,7 +899,7 @@ using Constants = Pelvira.Constants;
                 TryModify();
                 m_pileMass = -1.0;
 
-                this.DbEntity.AddChangesFlags((uint)McDbEntity.Changes.Geometry);
+                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
         }
 
@@ -1166,7 +1166,7 @@ using Constants = Pelvira.Constants;
 
             this.TryModify();
             this.m_typeMarkContent = newVal;
-            this.DbEntity.AddChangesFlags((uint)McDbEntity.Changes.Color);
+            this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Color);
 
             this.UpdateByTemplate(bUpdateAllInstances);
         }
@@ -1177,7 +1177,7 @@ using Constants = Pelvira.Constants;
             TryModify();
             m_currentAlignmentType = newVal;
             UpdateByTemplate(bUpdateAllInstances);
-            this.DbEntity.AddChangesFlags((uint)McDbEntity.Changes.Geometry);
+            this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
         }
 
         private void SetViewType(ViewType newVal, bool bUpdateAllInstances)
@@ -2206,7 +2206,7 @@ using Constants = Pelvira.Constants;
             }
 
             pnt2 = pnt + new Vector3d(10 * scale, 10 * scale, 0);
-            TryModify((uint)McDbEntity.Changes.Color);
+            TryModify((uint)McDbObject.ObjChangesType.Color);
 
             if (!m_MarkNoteID.IsNull)
             {
@@ -2680,7 +2680,7 @@ using Constants = Pelvira.Constants;
         public bool TryModify(bool bGeomChanged)
         {
             if (bGeomChanged)
-                TryModify((uint)McDbEntity.Changes.Geometry);
+                TryModify((uint)McDbObject.ObjChangesType.Geom);
             else
                 TryModify(0U);
             return true;
@@ -2765,7 +2765,7 @@ using Constants = Pelvira.Constants;
             }
 
             uint changes = this.DbEntity.ChangesMask;
-            if (0 != (changes & (uint)McDbEntity.Changes.Color))
+            if (0 != (changes & (uint)McDbObject.ObjChangesType.Color))
             {
                 SetMarkNoteContent();
             }
@@ -4355,7 +4355,7 @@ using Constants = Pelvira.Constants;
                             // instance instead of renaming the mark.
                             if (strPropVal == McKM.Resources.Strings.NewMark)
                             {
-                                this.DbEntity.AddChangesFlags((uint)McDbEntity.Changes.Color);
+                                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Color);
                                 TryModify();
                                 return KmGenericObjects.SetNewMark(metaObj, this);
                             }
@@ -4382,7 +4382,7 @@ using Constants = Pelvira.Constants;
             KmGroup grp = HostGroup;
             if (null != grp)
             {
-                this.TryModify((uint)McDbEntity.Changes.Color);
+                this.TryModify((uint)McDbObject.ObjChangesType.Color);
 
                 if (strPropName == "prtpos")
                 {

@@ -487,7 +487,7 @@ namespace McKM
 
             for (i = 0; i < listT.Count; ++i)
             {
-              var curT = listT[i].ToDoubleEx();
+              var curT = Util.ToDoubleEx(listT[i]);
               if (Util.FEQ(curT, rCurPlateThick))
               {
                 foundIdx = i;
@@ -515,11 +515,11 @@ namespace McKM
             // nearest width wins.
             for (i = foundIdx; i < listT.Count; ++i)
             {
-              Double curT = listT[i].ToDoubleEx();
+              Double curT = Util.ToDoubleEx(listT[i]);
               if (!Util.FNE(curT, foundT))
               {
                 double rCurPlateWidth = this.Width;
-                var curB = listB[i].ToDoubleEx();
+                var curB = Util.ToDoubleEx(listB[i]);
                 if (Util.FEQ(curB, rCurPlateWidth))
                 {
                   foundIdxBiggerON = i;

@@ -593,7 +593,7 @@ namespace McKM
                 if (!TryModify(true)) return;
 
                 // The geometry flag is raised so the entity is redrawn with the new alignment.
-                DbEntity.AddChangesFlags((uint)McDbObject.Changed.Geometry);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
                 m_alignType = value;
             }
         }
@@ -702,7 +702,7 @@ namespace McKM
                 {
                     m_typeMarkContent = value;
                 }
-                DbEntity.AddChangesFlags((uint)McDbObject.Changed.General);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
         }
 

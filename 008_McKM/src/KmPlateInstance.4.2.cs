@@ -629,7 +629,7 @@ namespace McKM
             if (ent.ID == m_MarkNoteID & Erased)
             {
                 // The entity is opened for changes before the note fields are written.
-                DbEntity.TryModify();
+                TryModify();
                 MarkNoteType = KmMarkNoteType.kNone;
                 m_MarkNoteID = McObjectId.Null;
             }

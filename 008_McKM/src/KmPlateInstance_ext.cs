@@ -288,7 +288,7 @@ namespace McKM
 
             // During undo the linked objects are rolled back by the undo itself, so the cleanup
             // below is skipped.
-            if ((McObjectManager.CurrentCommandMode & McObject.CommandMode.Undo) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
                 return;
             
             var metaplate = MetaPlate;
@@ -481,7 +481,7 @@ namespace McKM
                         m_rTransform = Matrix3d.Identity;
                     else
                     {
-                        TryModify(McEntity.OpenMode.WRITE); //откроем обьект для записи
+                        TryModify((uint)McDbObject.ObjChangesType.Geom); //откроем обьект для записи
                         m_3dImpl.Extension3d?.OnTransform(m_rTransform);
                         this.m_tfm = this.m_tfm.PreMultiplyBy(m_rTransform);
 

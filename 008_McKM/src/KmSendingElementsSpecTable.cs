@@ -484,7 +484,7 @@ namespace McKM
                         sComment += $"Вес сварных швов {mdPercentWeldMass}%";
                     if (mdPercentCuttingMass != 0)
                     {
-                        if (!sComment.IsEmpty())
+                        if (!Util.IsEmpty(sComment))
                             sComment += ". ";
                         sComment += $"Раскрой, деловой отход {mdPercentCuttingMass}%";
                     }

@@ -686,7 +686,7 @@ namespace McKM
         if (null == strValue)
           strValue = "";
       }
-      if (strValue.IsEmpty())
+      if (Util.IsEmpty(strValue))
       {
         exValue = stdPart.Public.GetOrDefault("sStandart");
         if (!exValue.IsUndefined)
@@ -696,7 +696,7 @@ namespace McKM
             strValue = "";
         }
       }
-      if (strValue.IsEmpty())
+      if (Util.IsEmpty(strValue))
       {
         exValue = stdPart.Public.GetOrDefault("sStandard");
         if (!exValue.IsUndefined)

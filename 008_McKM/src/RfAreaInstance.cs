@@ -393,7 +393,7 @@ namespace McKM
                 if (m_IdHostView.IsNull)
                 {
                     McObjectId viewId;
-                    if (!((McObject)this).ID.IsNull && this.DbEntity.TryGetProjectHostView(out viewId))
+                    if (!((McObject)this).ID.IsNull && RfUtil.TryGetProjectHostView(this.DbEntity, out viewId))
                     {
                         m_IdHostView = viewId;
                     }

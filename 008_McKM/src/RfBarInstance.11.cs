@@ -458,7 +458,7 @@ namespace McKM
                             // The signed angle from the previous point to the current one is
                             // measured about Z, around the arc centre.
                             double a = v1.GetAngleTo(v0, Vector3d.ZAxis);
-                            if (!a.R2A().FGE(180))
+                            if (!Util.RtoA(a).FGE(180))
                             {
                                 // Bulge is the tangent of a quarter of the included angle. For a =
                                 // 90° the bulge is tan(22.5°) ≈ 0.414. Angles of 180° or more are
@@ -502,7 +502,7 @@ namespace McKM
                         Vector3d v0 = ptCur - arc.Center;
                         Vector3d v1 = pt0 - arc.Center;
                         double a = v1.GetAngleTo(v0, Vector3d.ZAxis);
-                        if (!a.R2A().FGE(180))
+                        if (!Util.RtoA(a).FGE(180))
                         {
                             // Same bulge rule as for sections: tan(a/4). For a = 60° the bulge is
                             // tan(15°) ≈ 0.268. Segments of 180° or more are left straight.

@@ -309,7 +309,7 @@ namespace McKM
             if (IsProjectOk == false)
                 return false;
 
-            DbEntity.GetECS(out Matrix3d ecsTfm);
+            DbEntity.Entity.GetECS(out Matrix3d ecsTfm);
             if (m_projection == RfProjectionView.Front)
             {
                 var baseScaledPline = GetBaseShapeECSPolyline();
@@ -554,7 +554,7 @@ namespace McKM
             {
                 if (Projection == RfProjectionView.Front)
                 {
-                    DbEntity.GetECS(out Matrix3d ecsTfm);
+                    DbEntity.Entity.GetECS(out Matrix3d ecsTfm);
                     foreach (var item in m_plBaseShape.Points)
                     {
                         var pt = item.TransformBy(ecsTfm);
@@ -577,7 +577,7 @@ namespace McKM
             {
                 case RfProjectionView.Front:
                     retPoints.AddRange(m_plBaseShape.Points);
-                    DbEntity.GetECS(out Matrix3d tfm);
+                    DbEntity.Entity.GetECS(out Matrix3d tfm);
                     for (int i = 0; i < retPoints.Count; i++)
                     {
                         retPoints[i] = retPoints[i].TransformBy(tfm);

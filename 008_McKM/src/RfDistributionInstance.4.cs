@@ -661,7 +661,7 @@ namespace McKM
             // During undo the view redraw and the erasing of the trajectory and ranges are
             // skipped, since undo restores those objects itself.
             if ((McObjectManager.CurrentCommandMode &
-                McObjectManager.McCommandMode.inUndo)
+                McObjectManager.CommandMode.Undo)
                 != 0)
             {
                 return;

@@ -429,7 +429,7 @@ namespace McKM
 								return;
 							}
 						}
-						else if (!m_byCount && commandEventArgs.UserInput.ToDoubleEx(out double userStep))
+						else if (!m_byCount && Util.ToDoubleEx(commandEventArgs.UserInput, out double userStep))
 						{
 							m_distribution.FirstDiapason.SetStepLength(userStep);
 							// After a step is typed the mode returns to input by count.

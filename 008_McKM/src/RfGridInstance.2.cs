@@ -897,7 +897,7 @@ namespace McKM
 
             if ((m_StateFlags & RfStateFlags.GeometryChanged) != 0)
             {
-                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjectChangedFlags.fGraphicsChanged);
+                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
                 if (!this.ID.IsNull)
                 {

@@ -455,7 +455,7 @@ namespace McKM
 
                 // The handling runs only inside a command or when the object's document is the
                 // active sheet. Otherwise the event falls through to the base class.
-                if (McObjectManager.CurrentCommandMode != McObjectManager.eCommandMode.eNone || McDocumentsManager.GetActiveSheet() == DbEntity.Document)
+                if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None || McDocumentsManager.GetActiveSheet() == DbEntity.Document)
                 {
                     bool bNewPrj = DbEntity.ProjectNode == null;
                     // The loop settles a single outcome. A new project node returns as a copy. A

@@ -120,7 +120,7 @@ namespace McKM
       foreach (var tupleLet in groups)
       {
         List<RfElementsSpecificationTable.RfElementDescription> allDescriptions = new List<RfElementsSpecificationTable.RfElementDescription>();
-        var grp = tupleLet.First;
+        var grp = tupleLet.Item1;
 
         List<KmGroup> allGroups;
         // The root group takes only its own objects. Other groups also take their nested
@@ -202,7 +202,7 @@ namespace McKM
       }
 
       // Done after collecting, so that the column indexes match the final group list.
-      groups.RemoveAll((tpl) => groupsToRemove.Contains(tpl.First));
+      groups.RemoveAll((tpl) => groupsToRemove.Contains(tpl.Item1));
       if (!UpdateAllTable(entriesList, groups))
         return hresult.e_Fail;
 
@@ -321,9 +321,9 @@ namespace McKM
 
       for (int j = 0; j < groups.Count; j++)
       {
-        var grp = groups[j].First;
+        var grp = groups[j].Item1;
         var cell = m_Table[2, staticCol + j];
-        int cnt = groups[j].Second;
+        int cnt = groups[j].Item2;
 
         // A group count above 1 is shown under the position, for example "Г1" with "(4шт.)" on the
         // next line.
@@ -400,7 +400,7 @@ namespace McKM
         double totalGroupCount = 0;
         for (int i = 0; i < groups.Count; i++)
         {
-          var count = entry.GetCountForGroup(groups[i].First);
+          var count = entry.GetCountForGroup(groups[i].Item1);
           // Groups with no count leave the cell blank and add nothing to the total.
           if (Util.FLE(count, 0))
             continue;
@@ -411,7 +411,7 @@ namespace McKM
 
           // The total is the per-group count times the group multiplier. For example, 2 in a group
           // of 4 plus 1 in a group of 1 gives 9.
-          totalGroupCount += count* groups[i].Second;
+          totalGroupCount += count* groups[i].Item2;
         }
 
         var cell2 = m_Table[iRow, 3 + groups.Count];

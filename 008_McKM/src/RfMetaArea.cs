@@ -902,7 +902,7 @@ namespace McKM
                         var kvpList = GetCutBarsMap(obj, m_idx);
                         if (rfCalcMode == RfCalculationMode.ByRunningMeters)
                         {
-                            sampleEntry.m_rLength += kvpList.Sum(kvp => kvp.First * kvp.Second);
+                            sampleEntry.m_rLength += kvpList.Sum(kvp => kvp.Item1 * kvp.Item2);
                         }
                         else if (rfCalcMode == RfCalculationMode.BySeparatePosition)
                         {
@@ -911,17 +911,17 @@ namespace McKM
                                 // In separate-position mode cut bars of equal length (within FEQ
                                 // tolerance) share one entry and their counts add up. Each new
                                 // length starts from a clone of the sample with a count of 0.
-                                var targetEntry = entries.FirstOrDefault(ent => ent.m_rLength.FEQ(kvp.First));
+                                var targetEntry = entries.FirstOrDefault(ent => ent.m_rLength.FEQ(kvp.Item1));
                                 if (targetEntry == null)
                                 {
                                     // Клонируем образец
                                     targetEntry = sampleEntry.GetClone();
-                                    targetEntry.m_rLength = kvp.First;
+                                    targetEntry.m_rLength = kvp.Item1;
                                     targetEntry.m_iCount = 0;
                                     entries.Add(targetEntry);
                                 }
 
-                                targetEntry.m_iCount += kvp.Second;
+                                targetEntry.m_iCount += kvp.Item2;
                             }
                         }
                     }

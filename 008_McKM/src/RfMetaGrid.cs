@@ -854,18 +854,18 @@ namespace McKM
                             // all bound nodes. If one node cuts 3 bars of 1.2 and another cuts 2
                             // bars of 1.2, the result is a single entry of length 1.2 with count
                             // 5.
-                            RfMetaBarEntry cutEntry = cutEntries.FirstOrDefault(ent => Util.FEQ(ent.m_rLength, kvp.First));
+                            RfMetaBarEntry cutEntry = cutEntries.FirstOrDefault(ent => Util.FEQ(ent.m_rLength, kvp.Item1));
                             if (cutEntry == null)
                             {
                                 // The clone is taken from uncutEntry, whose m_iCount may already
                                 // hold counts from uncut nodes seen earlier in the loop. That is
                                 // why the count is reset to zero before any cut bars are added.
                                 cutEntry = uncutEntry.GetClone();
-                                cutEntry.m_rLength = kvp.First;
+                                cutEntry.m_rLength = kvp.Item1;
                                 cutEntry.m_iCount = 0;
                                 cutEntries.Add(cutEntry);
                             }
-                            cutEntry.m_iCount += kvp.Second;
+                            cutEntry.m_iCount += kvp.Item2;
                         }
                     }
                     else

@@ -1363,9 +1363,9 @@ namespace McKM
                 // The format is "length:count" pairs joined by ';'. Example: lengths 1200 and 800
                 // with counts 3 and 1 give "1200:3;800:1". Numbers use the current culture's
                 // formatting.
-                sb.Append(val.First);
+                sb.Append(val.Item1);
                 sb.Append(':');
-                sb.Append(val.Second);
+                sb.Append(val.Item2);
             }
             #endregion
             string sVal = sb.ToString();
@@ -1396,12 +1396,12 @@ namespace McKM
                     string[] arrItem = strVal.Split(':');
                     if (arrItem.Length != 2)
                         continue;
-                    double dVal = arrItem[0].ToDoubleEx();
+                    double dVal = Util.ToDoubleEx(arrItem[0]);
                     // Entries with a length below 1 are dropped when reading, and an unparsable
                     // count becomes 0.
                     if (Util.FLT(dVal, 1))
                         continue;
-                    int iFreq = arrItem[1].ToInt32Ex(0);
+                    int iFreq = Util.ToInt32Ex(arrItem[1], 0);
                     barsMap.Add(new Tuple<double, int>(dVal, iFreq));
                 }
             }

@@ -1966,7 +1966,7 @@ namespace McKM.Tests
 			}
  
 
-			tb.PlaceObject( McDbEntity.PlaceFlags.Edit );
+			tb.PlaceObject( McEntity.PlaceFlags.Normal );
 
 
 
@@ -2044,7 +2044,7 @@ namespace McKM.Tests
 				tb2[1, 8].Value=(t40 );
 				tb2[1, 9].Value=(t41 );
 
-				tb2.PlaceObject( McDbEntity.PlaceFlags.Edit );
+				tb2.PlaceObject( McEntity.PlaceFlags.Normal );
 
 			}
   

@@ -130,7 +130,7 @@ namespace McKM.ProjectManager.ViewModels
                 // the stored value was not already empty.
                 if (value == null)
                 {
-                    if (m_strOverridenLength == null || !m_strOverridenLength.IsEmpty())
+                    if (m_strOverridenLength == null || !Util.IsEmpty(m_strOverridenLength))
                     {
                         m_strOverridenLength = string.Empty;
                         NotifyPropertyChanged(() => strOverridenLength);
@@ -304,7 +304,7 @@ namespace McKM.ProjectManager.ViewModels
                 if (!string.IsNullOrEmpty(strName))
                 {
                     // Part numbers may hold RTF markup; only the plain text goes to the tree.
-                    strName = strName.Filter(RtfFormat.TT);
+                    strName = RtfFilter.Filter(strName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
 
                 bool isRfLinear = mo.IsLinearMeters;
@@ -372,7 +372,7 @@ namespace McKM.ProjectManager.ViewModels
                 string strDesignation = mo.PartDesignation;
                 if (!string.IsNullOrEmpty(strDesignation))
                 {
-                    strDesignation = strDesignation.Filter(RtfFormat.TT);
+                    strDesignation = RtfFilter.Filter(strDesignation, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
 
                 if (string.Compare(strDesignation, Designation) != 0)

@@ -183,7 +183,7 @@ namespace McKM.ProjectManager.ViewModels
 
                     if (!string.IsNullOrEmpty(strName))
                     {
-                        strName = strName.Filter(RtfFormat.TT);
+                        strName = RtfFilter.Filter(strName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                     }
 
                     if (string.Compare(strName, m_strName) != 0)
@@ -215,7 +215,7 @@ namespace McKM.ProjectManager.ViewModels
 
                     if (!string.IsNullOrEmpty(strDesignation))
                     {
-                        strDesignation = strDesignation.Filter(RtfFormat.TT);
+                        strDesignation = RtfFilter.Filter(strDesignation, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                     }
 
                     if (string.Compare(strDesignation, Designation) != 0)

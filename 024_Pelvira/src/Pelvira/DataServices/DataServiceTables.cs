@@ -39,9 +39,10 @@ namespace Pelvira.DataServices
     }
 
     /// <summary>Loads every row, in storage order.</summary>
-    public void LoadAll()
+    public bool LoadAll()
     {
       Native.Loaded = new List<object[]>(Native.Rows);
+      return true;
     }
 
     /// <summary>Puts the loaded rows back in storage order.</summary>

@@ -12,6 +12,11 @@ namespace Pelvira.DataServices
     public enum ElementCustomType
     {
         /// <summary>
+        /// An element of a kind of its own (a joint template, say), none of the flags
+        /// </summary>
+        Custom = 0,
+
+        /// <summary>
         /// The element is 3-dimensional (2d views is default view)
         /// </summary>
         Is3D = 0x00010000,

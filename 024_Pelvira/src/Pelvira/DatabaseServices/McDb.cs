@@ -428,6 +428,14 @@ namespace Pelvira.DatabaseServices
             /// </summary>
             Reactors = 8,
             /// <summary>
+            /// Изменился цвет (008's piles redraw their marks)
+            /// </summary>
+            Color = 0x10,
+            /// <summary>
+            /// Изменилось имя (008's joint marks)
+            /// </summary>
+            Name = 0x20,
+            /// <summary>
             /// Изменилась система координат (ПСК) для объекта
             /// </summary>
             KmView_CS = 1 << 10,
@@ -486,7 +494,7 @@ namespace Pelvira.DatabaseServices
         /// <summary>
         /// Holds only a back reference to the owning object; it owns no native resources.
         /// </summary>
-        public class Parameters : IDisposable
+        public partial class Parameters : IDisposable
         {
             internal McDbObject @object;
 
