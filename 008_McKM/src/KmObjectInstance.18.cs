@@ -87,7 +87,7 @@ namespace McKM {
 
         [CommandMethod("cmSplitProfile")]
         public static void cmd_cmSplitProfile() {
-            SplitProfileState v = new SplitProfileState();
+            CutPointPreviewContext v = new CutPointPreviewContext();
 
             List<McObjectId> objIdSet = McObjectManager.SelectionSet.CurrentSelection;
             if (objIdSet == null || objIdSet.Count == 0) {
@@ -148,7 +148,7 @@ namespace McKM {
                     InputJig jig = new InputJig();
                     jig.ExcludeObject(v.objInst.ID);
                     jig.For3d = true;
-                    jig.MouseMove = v.OnMouseMove;
+                    jig.MouseMove = v.OnCutPointInput;
                     InputResult res = null;
 
                     int commandId = 1;

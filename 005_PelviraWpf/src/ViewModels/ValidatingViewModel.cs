@@ -29,6 +29,15 @@ namespace Pelvira.Wpf.ViewModels
         }
 
         /// <summary>
+        /// Whether the dialog's data may be applied: no rule of the view model is broken and the
+        /// view shows no validation error.
+        /// </summary>
+        public bool DataIsValid
+        {
+            get { return !ViewHasValidationErrors && Error == null; }
+        }
+
+        /// <summary>
         /// The message of the first broken rule of the property, or null.
         /// </summary>
         public string this[string propertyName]

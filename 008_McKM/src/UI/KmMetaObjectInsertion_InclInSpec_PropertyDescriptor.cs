@@ -4,7 +4,7 @@ using Pelvira;
 
 namespace McKM.UI
 {
-    public class KmMetaObjectInsertion_InclInSpec_PropertyDescriptor : KmModelPropertyDescriptor
+    public class KmMetaObjectInsertion_InclInSpec_PropertyDescriptor : KmProjectNodePropertyDescriptor
     { 
         /// <summary>
         /// Stays null when the object or its project node is missing; reads then fall back to
@@ -26,7 +26,7 @@ namespace McKM.UI
             // object is available.
             if (model != null)
                 m_locName = model.PartPosition;
-            m_TypeConverter = new McBooleanConverter();
+            m_TypeConverter = new Pelvira.ComponentModel.McBooleanConverter();
         }
 
         public McObjectId KmObjNodeID

@@ -16,8 +16,8 @@ namespace McKM.UI {
 	/// </summary>
 	public abstract class KmProjectNodePropertyDescriptor : PropertyDescriptor
 	{
-		private string m_strDisplayName = string.Empty;
-		private Type m_propType = typeof(string);
+		protected string m_locName = string.Empty;
+		protected Type m_propType = typeof(string);
 
 		// Имя категории
 		protected string m_strCategory;
@@ -27,11 +27,11 @@ namespace McKM.UI {
 		// Used by PropertyGrid to sort props
 		private int m_iSortOrder = -1;
 		// Логическое системное имя
-		private string m_sysName;
+		protected string m_sysName;
 		// Конвертер типов
-		private TypeConverter m_TypeConverter;
+		protected TypeConverter m_TypeConverter;
 		// Свойство доступно только для чтения, если установлен флаг
-		private bool m_IsReadOnly;
+		protected bool m_IsReadOnly;
 
 		// Конструктор
 		public KmProjectNodePropertyDescriptor(KmNodeViewModel Owner, string sysName, bool bUpdateProperties = true)
@@ -48,12 +48,19 @@ namespace McKM.UI {
 			}
 		}
 
+		/// <summary>The descriptor read-only or not from the start; the derived class sets the rest.</summary>
+		public KmProjectNodePropertyDescriptor(KmNodeViewModel Owner, string sysName, bool bUpdateProperties, bool bIsReadOnly)
+			: this(Owner, sysName, bUpdateProperties)
+		{
+			m_IsReadOnly = bIsReadOnly;
+		}
+
 		public McObjectId ProjectNodeID { get => m_owner is null ? McObjectId.Null : m_owner.ProjectNodeID; }
 
 		/// <summary>
 		/// With no display name set, the system name is shown.
 		/// </summary>
-		public override string DisplayName { get => string.IsNullOrEmpty(m_strDisplayName) ? Name : m_strDisplayName; }
+		public override string DisplayName { get => string.IsNullOrEmpty(m_locName) ? Name : m_locName; }
 		public override string Name { get => m_sysName; }
 		public override Type PropertyType { get => m_propType; }
 		public override TypeConverter Converter
@@ -112,7 +119,7 @@ namespace McKM.UI {
 			var dynProp = _GetProperty();
 			if(dynProp != null)
 			{
-				m_strDisplayName = dynProp.DisplayName;
+				m_locName = dynProp.DisplayName;
 				m_propType = dynProp.PropertyType;
 				m_strCategory = dynProp.Category;
 				m_TypeConverter = dynProp.Converter;
@@ -140,7 +147,7 @@ namespace McKM.UI {
 			if (dynProp is null) { return null; }
 			return dynProp.GetStandardValues();
 		}
-		public void UpdateStandardValues()
+		public virtual void UpdateStandardValues()
 		{
 			var stdValuesList = GetStandardValues();
 			// An existing standard-values converter is updated in place, even to a null or empty
@@ -160,7 +167,7 @@ namespace McKM.UI {
 		#region Protected members
 		protected void Set_DisplayName(string strDisplayName)
 		{
-			m_strDisplayName = strDisplayName;
+			m_locName = strDisplayName;
 		}
 		protected void Set_Category(string strCategory)
 		{

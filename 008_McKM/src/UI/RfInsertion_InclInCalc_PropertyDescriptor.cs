@@ -7,7 +7,7 @@ namespace McKM.UI
     /// <summary>
     /// Toggles whether one insertion counts in the specification; the caller supplies the label.
     /// </summary>
-    public class RfInsertion_InclInCalc_PropertyDescriptor : KmModelPropertyDescriptor
+    public class RfInsertion_InclInCalc_PropertyDescriptor : KmProjectNodePropertyDescriptor
     {
         McObjectId m_InsNodeID = McObjectId.Null;
         public RfInsertion_InclInCalc_PropertyDescriptor(KmGroupNodeViewModel Owner, McInsertionNode insNode,
@@ -20,7 +20,7 @@ namespace McKM.UI
             m_strCategory = Resources.Strings.Rf_IncludeInSpecification;
             m_locName = localName;
 
-            m_TypeConverter = new McBooleanConverter();
+            m_TypeConverter = new Pelvira.ComponentModel.McBooleanConverter();
         }
 
         public McObjectId InsNodeID

@@ -10,7 +10,7 @@ namespace McKM.UI
     /// Toggles whether one insertion of a meta object counts in the specification; its label
     /// follows the position numbering in use.
     /// </summary>
-    public class RfMetaObjectInsertion_InclInSpec_PropertyDescriptor : KmModelPropertyDescriptor
+    public class RfMetaObjectInsertion_InclInSpec_PropertyDescriptor : KmProjectNodePropertyDescriptor
     {
         McObjectId m_InsNodeID = McObjectId.Null;
         public RfMetaObjectInsertion_InclInSpec_PropertyDescriptor(RfMetaObjectViewModel Owner, McInsertionNode insNode, string systemName) :
@@ -21,7 +21,7 @@ namespace McKM.UI
             m_IsReadOnly = false;
             m_strCategory = Resources.Strings.Rf_IncludeInSpecification;
 
-            m_TypeConverter = new McBooleanConverter();
+            m_TypeConverter = new Pelvira.ComponentModel.McBooleanConverter();
             // Called after the fields above are set, because it reads the owner's project node.
             UpdateLocalName();
         }
