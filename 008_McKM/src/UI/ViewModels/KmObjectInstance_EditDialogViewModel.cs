@@ -1351,7 +1351,7 @@ namespace McKM.UI.ViewModels
 
             StdItemViewModel item = null;
 
-            KmContent_PropertyViewModel contentProp = ContentProperty;
+            Multi_IMcDynamicProperties_Objects_ContentProperty_ViewModel contentProp = ContentProperty;
             if (contentProp != null)
             {
                 item = contentProp.Value;
@@ -1393,7 +1393,7 @@ namespace McKM.UI.ViewModels
             NotifyPropertyChanged(() => VertClearanceProperty);
         }
         
-        protected override KmContent_PropertyViewModel GetContentProperty_ViewModel()
+        protected override Multi_IMcDynamicProperties_Objects_ContentProperty_ViewModel GetContentProperty_ViewModel()
         {
             // Returns null for an empty selection, and the content panel is then left without a
             // property.

@@ -1027,7 +1027,7 @@ namespace McKM.UI.ViewModels
         /// <summary>
         /// Запись в реестр параметров окна
         /// </summary>
-        public void WritePropertiesToRegistry()
+        public override void WritePropertiesToRegistry()
         {
             RegStorage regStorage = _GetRegStorage();
             if (regStorage == null)
@@ -1052,7 +1052,7 @@ namespace McKM.UI.ViewModels
         /// <summary>
         /// Чтение из реестра параметров окна
         /// </summary>
-        public void ReadPropertiesFromRegistry()
+        public override void ReadPropertiesFromRegistry()
         {
             RegStorage regStorage = _GetRegStorage();
             if (regStorage == null)
@@ -1118,7 +1118,7 @@ namespace McKM.UI.ViewModels
         /// Получить свойство "набираемое сообщение" сортаментом
         /// </summary>
         /// <returns></returns>
-        protected override KmContent_PropertyViewModel GetContentProperty_ViewModel()
+        protected override Multi_IMcDynamicProperties_Objects_ContentProperty_ViewModel GetContentProperty_ViewModel()
         {
             if (m_objects != null && m_objects.Count() > 0)
             {
