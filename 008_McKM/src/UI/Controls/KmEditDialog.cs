@@ -11,11 +11,13 @@ namespace McKM.UI.Controls
     /// </summary>
     public class KmEditDialog : KMWindow, IDisposable
     {
-        protected void Init(IntPtr parentHandle, object viewModel)
+        /// <param name="writeSettings">what keeps the view model's settings in the registry when the window closes</param>
+        protected void Init(IntPtr parentHandle, object viewModel, Action writeSettings)
         {
             new WindowInteropHelper(this).Owner = parentHandle;
             DataContext = viewModel;
             Loaded += McWindow.CommonWindow_Loaded;
+            Closed += (s, e) => writeSettings();
         }
 
         protected void ButtonOK_Click(object sender, RoutedEventArgs e)

@@ -16,7 +16,7 @@ namespace McKM.UI.ViewModels
 	public class PilePosition_PropertyViewModel : KmProperty_ViewModel
 	{
 		#region Свойства клсса
-		public KmPilePositionViewModel Value
+		public PositionComboboxItemViewModel Value
 		{
 			get
 			{
@@ -24,7 +24,7 @@ namespace McKM.UI.ViewModels
 				// show, so the getter yields null.
 				if( m_dialogVM != null && m_property != null && m_property.IsValuesDifferent == false )
 				{
-					ObservableCollection<KmPilePositionViewModel> positions = m_dialogVM.Positions;
+					ObservableCollection<PositionComboboxItemViewModel> positions = m_dialogVM.Positions;
 					if( positions != null && positions.Count > 0 )
 					{
 						string strPosition = m_property.GetValue() as string;
@@ -32,7 +32,7 @@ namespace McKM.UI.ViewModels
 						{
 							// Matching is ordinal and case-sensitive; with duplicate PartPosition
 							// entries the first one wins.
-							KmPilePositionViewModel pospos = positions.FirstOrDefault(
+							PositionComboboxItemViewModel pospos = positions.FirstOrDefault(
 								p => string.Compare(strPosition, p.PartPosition) == 0 );
 							if( pospos != null )
 								return pospos;

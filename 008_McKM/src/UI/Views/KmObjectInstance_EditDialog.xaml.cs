@@ -10,7 +10,7 @@ namespace McKM.UI.Views
         public KmObjectInstance_EditDialog(IntPtr parentHandle, KmObjectInstance_EditDialogViewModel vm)
         {
             InitializeComponent();
-            Init(parentHandle, vm);
+            Init(parentHandle, vm, vm.WritePropertiesToRegistry);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace McKM.UI.Views
         public PlateEditDialog(IntPtr parentHandle, PlateEditDialog_ViewModel vm)
         {
             InitializeComponent();
-            Init(parentHandle, vm);
+            Init(parentHandle, vm, vm.WritePropertiesToRegistry);
         }
     }
 }

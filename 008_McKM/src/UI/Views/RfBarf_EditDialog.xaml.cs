@@ -10,7 +10,7 @@ namespace McKM.UI.Views
         public RfBarf_EditDialog(IntPtr parentHandle, RfBar_EditDialogViewModel vm)
         {
             InitializeComponent();
-            Init(parentHandle, vm);
+            Init(parentHandle, vm, vm.WritePropertiesToRegistry);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace McKM.UI.Views
         public RfGrid_EditDialog(IntPtr parentHandle, RfGrid_EditDialogViewModel vm)
         {
             InitializeComponent();
-            Init(parentHandle, vm);
+            Init(parentHandle, vm, vm.WritePropertiesToRegistry);
         }
     }
 }
