@@ -19,6 +19,7 @@ using Pelvira.Mc3D;
 using McUnits;
 
 using McKM.Resources;
+using McKM.Tests;
 
 [assembly: CommandClass(typeof(McKM.KMCommands))]
 namespace McKM

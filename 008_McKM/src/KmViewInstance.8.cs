@@ -11,6 +11,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Mc3D;
 using Pelvira.DatabaseServices.StandardObjects;
 using System.Linq;
+using McKM.Tests;
 
 namespace McKM
 {

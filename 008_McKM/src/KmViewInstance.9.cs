@@ -10,6 +10,7 @@ using Pelvira.Mc3D;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.DataServices;
 using System.Linq;
+using McKM.Tests;
 
 namespace McKM
 {

@@ -12,8 +12,14 @@ namespace McKM.Tests
   /// </summary>
   class PairId
   {
-    private McObjectId id1;
-    private McObjectId id2;
+    internal McObjectId id1;
+    internal McObjectId id2;
+
+    /// <summary>The object (solid) whose face or edge is the first of the pair.</summary>
+    public McObjectId SolidId1 { get { return id1.HostFeatureOrParentId; } }
+
+    /// <summary>The object (solid) whose face or edge is the second of the pair.</summary>
+    public McObjectId SolidId2 { get { return id2.HostFeatureOrParentId; } }
 
     int idx; 
     
@@ -98,6 +104,17 @@ namespace McKM.Tests
 
     public Interval mTempInterval;
 
+    /// <summary>The normals of the welded faces (zero for an edge or a face that is not plane), along which a view moves the seam off its faces.</summary>
+    public Vector3d Surf1Normal { get; set; }
+
+    public Vector3d Surf2Normal { get; set; }
+
+    /// <summary>The id under which a view projects the seam.</summary>
+    public McObjectId SegmentID { get; set; }
+
+    /// <summary>The drawing order of the seam in a view (the nearer, the greater).</summary>
+    public double ZOrder2D { get; set; }
+
     public Curve3d WeldGeom
     {
       get
@@ -162,6 +179,7 @@ namespace McKM.Tests
       {
         mSurfEnt1 = ent1;
         mSurfEnt2 = ent2;
+        Surf2Normal = PlaneNormal( ent2 );
       }
 
       // For a face-edge weld the face is always stored as the surface and the edge as the curve,
@@ -179,6 +197,13 @@ namespace McKM.Tests
           mCurvEnt1 = ent1;
         }
       }
+      Surf1Normal = PlaneNormal( mSurfEnt1 );
+    }
+
+    private static Vector3d PlaneNormal( EntityGeometry surface )
+    {
+      Plane3d plane = surface != null ? surface.Plane : null;
+      return plane != null ? plane.Normal : new Vector3d();
     }
 
     /// <summary>
@@ -298,6 +323,8 @@ namespace McKM.Tests
 
       mWeldGeom = otherWeld.mWeldGeom;
       parentsId = new PairId( otherWeld.parentsId );
+      Surf1Normal = otherWeld.Surf1Normal;
+      Surf2Normal = otherWeld.Surf2Normal;
     }
 
 
@@ -486,16 +513,19 @@ namespace McKM.Tests
       if( !S.GetId( ref id ) )
         return hresult.e_InvalidArg;
 
+      McObjectId surfId1 = id;
       mSurfEnt1 = Mc3D.Service.GetFEVGeometry( id );
 
       if( !S.GetId( ref id ) )
         return hresult.e_InvalidArg;
 
+      McObjectId surfId2 = id;
       mSurfEnt2 = Mc3D.Service.GetFEVGeometry( id );
 
       if( !S.GetId( ref id ) )
         return hresult.e_InvalidArg;
 
+      McObjectId curvId1 = id;
       mCurvEnt1 = Mc3D.Service.GetFEVGeometry( id );
 
 
@@ -504,8 +534,21 @@ namespace McKM.Tests
 
       mCurvEnt2 = Mc3D.Service.GetFEVGeometry( id );
 
+      // The pair of the weld, as Set makes it: both faces, both edges, or the face and the edge.
+      if( mType == WeldType.SurfaceSurface )
+        parentsId = new PairId( surfId1, surfId2 );
+      else if( mType == WeldType.CurveCurve )
+        parentsId = new PairId( curvId1, id );
+      else
+        parentsId = new PairId( surfId1, curvId1 );
+      parentsId.SetId( mId );
+
       if( !S.ReadVersionBlockEnd() )
         return hresult.e_InvalidArg;
+
+      Surf1Normal = PlaneNormal( mSurfEnt1 );
+      if( mType == WeldType.SurfaceSurface )
+        Surf2Normal = PlaneNormal( mSurfEnt2 );
 
       return hresult.s_Ok;
     }
