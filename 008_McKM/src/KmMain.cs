@@ -45,6 +45,10 @@ namespace McKM
             GlobalEvents.CommandStart += OnCommandStart;
             GlobalEvents.CommandEnded += OnCommandEnded;
             GlobalEvents.ParamChanged += OnParamChanged;
+            // The project manager's tab, where the host has a project side bar.
+            Pelvira.Projects.McProjectCtrl sideBar = Pelvira.Projects.McProjectManager.GetSideBar();
+            if (sideBar != null)
+                UI.KmProjectManagerTabHost.AddTo(sideBar);
         }
 
         public void Terminate()
