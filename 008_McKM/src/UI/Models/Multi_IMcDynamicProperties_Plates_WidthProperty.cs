@@ -32,7 +32,7 @@ namespace McKM.UI.Models
 
                 if (plate != null)
                 {
-                    plate.Clear_InitialWidthSetted();
+                    plate.Clear_InitialWidthIsSet();
                 }
             }
         }

@@ -36,7 +36,11 @@ namespace McKM.UI.Models
 
                     if (obj != null)
                     {
-                        return obj.GetContainedStdItems();
+                        var stdItem = obj.GetContainedStdItemRef();
+                        var items = new Dictionary<int, McParametricObject>();
+                        if (stdItem != null)
+                            items.Add(0, stdItem.GetParametricObject_ro());
+                        return items;
                     }
                 }
             }
@@ -71,7 +75,7 @@ namespace McKM.UI.Models
                                 IKmCompoundParametricObject objCpo = obj as IKmCompoundParametricObject;
                                 if (objCpo != null)
                                 {
-                                    if (objCpo.SetContainedStdItems(ValSet))
+                                    if (ValSet.ContainsKey(0) && objCpo.SetContainedStdItem(ValSet[0]))
                                     {
                                         nCountSuceedSetted++;
                                     }
@@ -140,14 +144,9 @@ namespace McKM.UI.Models
 
                         if (obj != null)
                         {
-                            ICollection<int> coll = obj.GetContainedStdItemsIds();
-
-                            if (coll != null)
+                            if (obj.GetContainedStdItemRef() != null)
                             {
-                                if (coll.Count > 0)
-                                {
-                                    return false;
-                                }
+                                return false;
                             }
                         }
                     }

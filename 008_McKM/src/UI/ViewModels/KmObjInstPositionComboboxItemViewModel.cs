@@ -27,7 +27,7 @@ namespace McKM.UI.ViewModels
         protected override bool Update_DisplayName()
         {
             // Any other meta object type yields no update, and the previous name is kept.
-            KmMetaObject metaObj = this.KmMetaObject as KmMetaObject;
+            KmMetaObject metaObj = this.GenericMetaObject as KmMetaObject;
             if (metaObj == null)
                 return false;
 
@@ -52,7 +52,7 @@ namespace McKM.UI.ViewModels
                             // together with their leading space.
                             name.Append(": ");
 
-                            SchematicProfileType spType = KmObjectInstance.GetSchematicProfileTypeFromStd(dimType);
+                            KmObject.KmCompositeSectionType spType = KmObjectInstance.GetSchematicProfileTypeFromStd(dimType);
                             char spSymbol = KmObjectWithSectionType_EditDialogViewModel.GetSymbolByCompositeSectionType(spType);
                             name.Append(spSymbol);
 
@@ -95,7 +95,7 @@ namespace McKM.UI.ViewModels
 
         private bool Update_ObjectType()
         {
-            KmMetaObject metaObj = this.KmMetaObject as KmMetaObject;
+            KmMetaObject metaObj = this.GenericMetaObject as KmMetaObject;
             if (metaObj == null)
                 return false;
 

@@ -1399,12 +1399,11 @@ namespace McKM.UI.ViewModels
             // property.
             if (m_objects != null && m_objects.Count() > 0)
             {
-                KmMultiObjects_ContentProperty contentProperty = new KmMultiObjects_ContentProperty(m_objects);
+                var contentProperty = new Multi_IMcDynamocProperties_IKmCompoundParametricObjects_ContentProperty(m_objects);
                 if (contentProperty != null)
                 {
-                    return new KmMultiObjects_Content_PropertyViewModel(this,
-                                contentProperty,
-                                new KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback(On_Content_Changed));
+                    return new Multi_IMcDynamicProperties_IKmCompoundParametricObject_ContentProperty_ViewModel(this,
+                                contentProperty, value => On_Content_Changed());
                 }
             }
             return null;

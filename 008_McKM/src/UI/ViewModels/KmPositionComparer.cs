@@ -9,7 +9,7 @@ namespace McKM.UI.ViewModels
 	/// </summary>
 	public class KmPositionComparer : System.Collections.IComparer
 	{
-		public int Compare(object x, object y)
+		public virtual int Compare(object x, object y)
 		{
 			// определим Положения
 			string sPosition1 = string.Empty;

@@ -20,13 +20,13 @@ namespace McKM.UI.ViewModels
 			m_dialogVM = dialogVM;
 		}
 
-		public KmPositionComboboxItemViewModel Value
+		public PositionComboboxItemViewModel Value
 		{
 			get
 			{
 				if (m_dialogVM != null && m_property != null && !m_property.IsValuesDifferent)
 				{
-					ObservableCollection<KmPositionComboboxItemViewModel> col = m_dialogVM.Positions;
+					ObservableCollection<PositionComboboxItemViewModel> col = m_dialogVM.Positions;
 					if (col != null && col.Count() > 0)
 					{
 						string strPosition = m_property.GetValue() as string;

@@ -52,6 +52,17 @@ namespace McKM.UI.ViewModels
 		}
 
 		/// <summary>
+		/// Refreshes the bindings; with true, the property's standard values are read again first.
+		/// </summary>
+		public virtual void Update(bool bUpdatePropertyModel = false)
+		{
+			if (bUpdatePropertyModel && m_property != null)
+				m_property.Update_StandardValues();
+			NotifyPropertyChanged(() => IsValuesDifferent);
+			NotifyPropertyChanged(() => IsReadOnly);
+		}
+
+		/// <summary>
 		/// Lets other view models raise change notifications for this one.
 		/// </summary>
 		public void CallNotifyPropertyChanged<T>(Expression<Func<T>> property)

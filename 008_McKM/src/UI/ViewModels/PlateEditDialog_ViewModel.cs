@@ -531,7 +531,7 @@ namespace McKM.UI.ViewModels
             {
                 // Material is hidden only when every object has the same assortment and that
                 // element is the GOST 14918-80 sheet; differing or missing values show the field.
-                if (ContentProperty != null && !ContentProperty.AreValuesDifferent && ContentProperty.Value != null && ContentProperty.Value.ElementID == sPlate_GOST_14918_80)
+                if (ContentProperty != null && !ContentProperty.IsValuesDifferent && ContentProperty.Value != null && ContentProperty.Value.ElementID == sPlate_GOST_14918_80)
                     return false;
                 return true;
             }
@@ -1122,9 +1122,9 @@ namespace McKM.UI.ViewModels
         {
             if (m_objects != null && m_objects.Count() > 0)
             {
-                var prop = new KmMultiPlates_ContentProperty(m_objects, IsInitialEdit);
+                var prop = new Multi_IMcDynamocProperties_Plates_ContentProperty(m_objects, IsInitialEdit);
                 if (prop != null)
-                    return new KmPlate_Content_PropertyViewModel(this, prop, On_Content_Changed);
+                    return new Multi_IMcDynamicProperties_Plates_ContentProperty_ViewModel(this, prop, value => On_Content_Changed());
             }
 
             return null;

@@ -19,15 +19,19 @@ namespace McKM.UI.ViewModels
             m_GenericMetaObject = genericMetaObj;
 
             if(m_GenericMetaObject != null)
-            {
                 m_strPartPosition = m_GenericMetaObject.PartPosition;
+            Update_DisplayName();
+        }
 
-                string strInfoName = m_GenericMetaObject.GetInfoName();
-                // An empty info name leaves the display name as the empty default.
-                if (!string.IsNullOrEmpty(strInfoName))
-                    m_strDisplayName = strInfoName;
-            }
-
+        /// <summary>Reads the display name anew; true when it changed.</summary>
+        protected virtual bool Update_DisplayName()
+        {
+            string strInfoName = m_GenericMetaObject?.GetInfoName();
+            // An empty info name leaves the display name as it was.
+            if (string.IsNullOrEmpty(strInfoName) || strInfoName == m_strDisplayName)
+                return false;
+            m_strDisplayName = strInfoName;
+            return true;
         }
 
         #region Properties
