@@ -243,8 +243,8 @@ namespace McKM
                         else
                             m_idObjsForRebuildNote.Add(ent.ID);
                     }
-                    if ((ent.ChangesMask & DbChanges.Geometry) != 0
-                        || (ent.ChangesMask & DbChanges.Transform) != 0)
+                    if ((ent.ChangesMask & (uint)McDbObject.ObjChangesType.Geom) != 0
+                        || (ent.ChangesMask & (uint)McDbObject.ObjChangesType.Position) != 0)
                     {
                         TryModify(true);
                         m_boundBlock = null;
@@ -421,7 +421,7 @@ namespace McKM
         public bool TryModify(bool bGeomChanged)
         {
             if (bGeomChanged)
-                TryModify(DbChanges.Geometry);
+                TryModify((uint)McDbObject.ObjChangesType.Geom);
             else
                 TryModify(DbChanges.None);
 
@@ -463,7 +463,7 @@ namespace McKM
         {
             tfm = m_tfm.PreMultiplyBy(m_mirrorTfm);
 
-            if (!Is3d && Multicad.Util.FNE(DbEntity.DScale, 1.0))
+            if (!Is3d && Util.FNE(DbEntity.DScale, 1.0))
             {
                 Point3d pt = Point3d.Origin;
                 Vector3d vecX = Vector3d.XAxis;
@@ -2801,7 +2801,7 @@ namespace McKM
                 if (inNode != null)
                 {
                     val = (double)inNode.ObjectProperties.GetValueEx("asmMass", -1.0);
-                    if (Multicad.Util.FLT(val, 0.0, KmUtil.dTol))
+                    if (Util.FLT(val, 0.0, KmUtil.dTol))
                     {
                         var srcGroup = SrcGroup;
                         if (srcGroup != null)
@@ -2825,7 +2825,7 @@ namespace McKM
             var hostGrp = HostGroup;
             var srcGroup = SrcGroup;
 
-            if (Multicad.Util.FLE(dVal, 0.0, KmUtil.dTol))
+            if (Util.FLE(dVal, 0.0, KmUtil.dTol))
             {
                 dVal = MassAsmOcc;
             }
@@ -3158,14 +3158,14 @@ namespace McKM
         {
             base.TryModify(changesMask);
 
-            bool bGeomChanged = (changesMask & DbChanges.Geometry) != 0;
+            bool bGeomChanged = (changesMask & (uint)McDbObject.ObjChangesType.Geom) != 0;
             if (this.Is3d && bGeomChanged)
             {
                 m_bGeomChanged = true;
                 this.m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
             }
             if (bGeomChanged)
-                ((McDbObject)this.DbEntity).AddChangesFlags(DbChanges.Geometry);
+                ((McDbObject)this.DbEntity).AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
         }
 

@@ -758,7 +758,7 @@ namespace McKM {
 
                     // This branch handles everything except a copy into a sheet that is not
                     // active.
-                    if (McObjectManager.CurrentCommandMode != TaskMode.Copying ||
+                    if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy ||
                         McDocumentsManager.GetActiveSheet() == DbEntity.Document) {
                         // With no project node, the entity is treated as a copy, as it is when its
                         // host view lies in another document.

@@ -81,10 +81,10 @@ namespace McKM
 				double totalObjIns = objScale / dObjScale;
 				switch (m_viewSide)
 				{
-					case ViewType.Left:
-					case ViewType.Right:
-					case ViewType.Front:
-					case ViewType.Rear:
+					case McParametricObject.ViewType.Left:
+					case McParametricObject.ViewType.Right:
+					case McParametricObject.ViewType.Front:
+					case McParametricObject.ViewType.Back:
 						double depth = GetDepth();
 						if (m_viewType2d == ViewType2D.Holes)
 						{
@@ -122,8 +122,8 @@ namespace McKM
 							}
 						}
 						break;
-					case ViewType.Bottom:
-					case ViewType.Top:
+					case McParametricObject.ViewType.Bottom:
+					case McParametricObject.ViewType.Top:
 						if (m_viewType2d != ViewType2D.Full)
 							geom2d.AddRange(m_bcData.CreateUpperSchematic2dGeometry(m_viewType2d, objScale, this, totalObjIns));
 						else
@@ -660,26 +660,26 @@ namespace McKM
 			var results = new List<McDynamicProperty>();
 			bool is3d = this.Is3d;
 			if (is3d)
-				results.Add(this.GetProperty(nameof(View3d)));
+				results.Add(this.GetProperty("View3d"));
 			else
 			{
-				results.Add(this.GetProperty(nameof(View2d)));
+				results.Add(this.GetProperty("View2d"));
 				results.Add(this.GetProperty(nameof(MarkNoteType)));
 			}
 			results.Add(this.GetProperty(nameof(EnableHoles)));
-			results.Add(this.GetProperty(nameof(bcHoleDiameter)));
-			results.Add(this.GetProperty(nameof(HoleGap)));
+			results.Add(this.GetProperty("bcHoleDiameter"));
+			results.Add(this.GetProperty("HoleGap"));
 			results.Add(this.GetProperty(nameof(TargetOvalHoles)));
-			results.Add(this.GetProperty(nameof(HoleOvalLng)));
-			results.Add(this.GetProperty(nameof(HoleOvalRotAnge)));
-			results.Add(this.GetProperty(nameof(bcPackThickness)));
-			results.Add(this.GetProperty(nameof(prtmass)));
-			results.Add(this.GetProperty(nameof(boltedConInSpec)));
-			results.Add(this.GetProperty(nameof(prtpos)));
-			results.Add(this.GetProperty(nameof(rfDenomin)));
-			results.Add(this.GetProperty(nameof(rfDesignation)));
+			results.Add(this.GetProperty("HoleOvalLng"));
+			results.Add(this.GetProperty("HoleOvalRotAnge"));
+			results.Add(this.GetProperty("bcPackThickness"));
+			results.Add(this.GetProperty("prtmass"));
+			results.Add(this.GetProperty("boltedConInSpec"));
+			results.Add(this.GetProperty("prtpos"));
+			results.Add(this.GetProperty("rfDenomin"));
+			results.Add(this.GetProperty("rfDesignation"));
 			if (!is3d)
-				results.Add(this.GetProperty(nameof(objInsViewSide)));
+				results.Add(this.GetProperty("objInsViewSide"));
 
 			var ippProps = m_ippDefData.GetProperties();
 			if (ippProps != null)

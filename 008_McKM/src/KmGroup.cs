@@ -942,7 +942,7 @@ namespace McKM
 
                 var viewsInsts = GetViewsInstances(false, false);
                 foreach (var viewInst in viewsInsts)
-                    viewInst.TryModify(DBOptions.ForceModify);
+                    viewInst.TryModify();
 
                 if (RfAssemblyType != RfAssemblyTypes.None)
                 {
@@ -4577,7 +4577,7 @@ namespace McKM
                         var ent = boundObj.GetObject(false);
                         // Bound objects already inside a group operation are not modified here.
                         if (!McObjectManager.IsInGroupOperation(ent.ID))
-                            ent.Entity.TryModify(DBOptions.None);
+                            ent.Entity.TryModify();
                     }
                 }
             }

@@ -2780,7 +2780,7 @@ namespace McKM
                 var tmpEnt = id.GetObjectOfType<DbGeometry>();
                 if (tmpEnt != null)
                 {
-                    if (tmpEnt.Geometry.GeometryType == DbGeometryType.Text)
+                    if (tmpEnt.Geometry.GeometryType == EntityGeomType.kText)
                     {
                         geometryEnts.Add(tmpEnt);
                     }

@@ -837,7 +837,7 @@ namespace McKM
           // automatically.
           m_bGeomChanged = false;
 
-          DbEntity.AddChangesFlags((uint)McDbChangesFlags.kGeometry);
+          DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
           if (MetaObject != null)
             MetaObject.ResetArea();
 
@@ -973,11 +973,11 @@ namespace McKM
           UpdateCutterPolyline();
         }
 
-        //Проверку при if ((m_DbEntity.ChangesMask & (int)McDbChangesFlags.kClassSpecific) != 0) в OnEdit не работает 
+        //Проверку при if ((m_DbEntity.ChangesMask & (int)McDbObject.ObjChangesType.Geom) != 0) в OnEdit не работает 
         //м.б. дополнительная Transaction или дополнительный Redraw - Post Edit
         //Перенес сюда
         //Для пояснительных надписей
-        if ((DbEntity.ChangesMask & (uint)McDbChangesFlags.kClassSpecific) != 0)
+        if ((DbEntity.ChangesMask & (uint)McDbObject.ObjChangesType.Geom) != 0)
           SetMarkNoteContent();
 
         m_3dImpl.Extension3d?.OnUpdate();

@@ -51,7 +51,7 @@ namespace McKM
                 if (m_pathForExtrude_lcs != null && is3d )
                     return GetProfileWithBendGrips(info);
             
-                if (!is3d && m_viewSide != ViewType.V3D 
+                if (!is3d && m_viewSide != McParametricObject.ViewType.View3d 
                     && m_presentType != KmObject.KmPresentType.kSchematic)
                 {
                     //добавляем грипы для редактирования формы и размера секущего контура
@@ -84,7 +84,7 @@ namespace McKM
                 instView.AsmToDoc(asmPbox2);
 
                 //Грипы поворота в плане и в сторону колонны
-                if ((is3d && IsColumn) || (!is3d && IsColumn && m_viewSide != ViewType.V3D))
+                if ((is3d && IsColumn) || (!is3d && IsColumn && m_viewSide != McParametricObject.ViewType.View3d))
                 {
                     Point3d pnt2Grip;
                     if (PointBaseLevel(out pnt2Grip))
@@ -287,7 +287,7 @@ namespace McKM
             double y = 0;
             Vector3d perpendicular = half.GetPerpendicularVector();
             KmDrawInstData drawData;
-            McObject obj2d = MakeInstance2DGeometry(m_presentType, ViewType.V3D, m_sectionType, false, out drawData);
+            McObject obj2d = MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.View3d, m_sectionType, false, out drawData);
             BoundBlock bl2d = KmUtil.GetOrthoBounds(obj2d, false);
             // The grip is pushed past the larger 2D section size plus 150 so it lies clear of the
             // profile outline.

@@ -259,7 +259,7 @@ namespace McKM
                             return HResultAbort;
                         }
 
-                        if (McObjectManager.CurrentCommandMode != McCommandMode.kModelWorkMode ||
+                        if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None ||
                             Pelvira.DatabaseServices.McDocumentsManager.GetActiveSheet() == this.DbEntity.Document)
                         {
                             // param1 maps source ids to clone ids. The mark note link is kept only

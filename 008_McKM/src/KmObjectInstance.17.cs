@@ -272,7 +272,7 @@ namespace McKM
             if (m__bInInitialEdit)
                 return false;
 
-            TryModify(McModifyFlags.FLAG_NOTE_OBJ_ATTACHED);
+            TryModify((uint)McDbObject.ObjChangesType.Geom);
             KmObject.KmMarkNoteType typeMarkNote = MarkNoteType;
             m__bInRebuildMarkNote = true;
             if (!m_MarkNoteID.IsNull)

@@ -942,14 +942,14 @@ namespace McKM
         public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
         {
             if (McNativeGate.IsExternalEditorActive())
-                return (hresult)E_ACCESSDENIED;
+                return hresult.e_AccessDenied;
 
             if (!KmMain.IsKmLicensed(true))
-                return (hresult)E_ACCESSDENIED;
+                return hresult.e_AccessDenied;
 
             // не удалось вставить объект, так как пространство проекта элемента оказалось удаленным 
             if (DbEntity.ProjectNode != null && KmProject.ProjectFromNode(DbEntity.ProjectNode) == null)
-                return (hresult)E_FAIL;
+                return hresult.e_Fail;
 
             bool isStdObjInDB = true;
 

@@ -208,7 +208,7 @@ namespace McKM
                     }
                     else
                     {
-                        if (m_viewSide == KmView.SchematicViewType)
+                        if (m_viewSide == McParametricObject.ViewType.Section)
                             offset = 0;
                         pByWs_1 += Vector3d.YAxis * offset;
                         endPt = pByWs_1 + Vector3d.YAxis * m_geomLen;
@@ -654,7 +654,7 @@ namespace McKM
                 m__bInPlaceObject = false;
 
                 // Columns outside schematic views are opened for change again after placement.
-                if (IsColumn && m_viewSide != KmView.SchematicViewType) TryModify(true);
+                if (IsColumn && m_viewSide != McParametricObject.ViewType.Section) TryModify(true);
 
                 m__targetViewInstancesCandidates = null;
                 UpdateCutterPolyline();
@@ -710,7 +710,7 @@ namespace McKM
         {
             if (cutByPlane == null || cutByPlane.IsEmpty)
                 return;
-            if (m_viewSide == KmView.SchematicViewType)
+            if (m_viewSide == McParametricObject.ViewType.Section)
                 return;
             KmDrawInstData drawInstData;
             var bbox = KmUtil.GetOrthoBounds(
@@ -738,17 +738,17 @@ namespace McKM
 
             double rotAngle = cutByPlane.RotationAngleInRadians;
             
-            if (m_viewSide == KmView.TopViewType)
-                rotAngle += Angle.HalfPI;
-            else if (m_viewSide == KmView.BackViewType) rotAngle += Angle.PI;
-            else if (m_viewSide == KmView.LeftViewType) rotAngle += Angle.PI2 - Angle.HalfPI;
+            if (m_viewSide == McParametricObject.ViewType.Top)
+                rotAngle += (Math.PI / 2);
+            else if (m_viewSide == McParametricObject.ViewType.Back) rotAngle += Math.PI;
+            else if (m_viewSide == McParametricObject.ViewType.Left) rotAngle += (2 * Math.PI) - (Math.PI / 2);
 
             // The angle is brought into the range (-PI, PI]; for example 3PI/2 becomes -PI/2.
-            if (Util.FGT(rotAngle, Angle.PI2, KmUtil.dTol))
-                rotAngle -= Angle.PI2;
+            if (Util.FGT(rotAngle, (2 * Math.PI), KmUtil.dTol))
+                rotAngle -= (2 * Math.PI);
 
-            if (Util.FGT(rotAngle, Angle.PI, KmUtil.dTol))
-                rotAngle = -Angle.PI + (rotAngle - Angle.PI);
+            if (Util.FGT(rotAngle, Math.PI, KmUtil.dTol))
+                rotAngle = -Math.PI + (rotAngle - Math.PI);
             
             var mat = Matrix3d.Rotation(-rotAngle, Vector3d.XAxis,
                 pl.OrthoBoundBlock().Center);
@@ -799,7 +799,7 @@ namespace McKM
             if (m_presentType == KmObject.KmPresentType.kSchematic)
                 return;
             
-            if (m_viewSide == KmView.SchematicViewType)
+            if (m_viewSide == McParametricObject.ViewType.Section)
                 return;
 
             if (Is2dExactProjection)
@@ -858,7 +858,7 @@ namespace McKM
             if (m_presentType == KmObject.KmPresentType.kSchematic)
                 return;
             
-            if (m_viewSide == KmView.SchematicViewType)
+            if (m_viewSide == McParametricObject.ViewType.Section)
                 return;
 
             if (Is2dExactProjection)

@@ -395,7 +395,7 @@ namespace McKM
                }
                return res;
             case "prtSchemaTurnAngle":
-               res = new KmProp(this, -1, pname, McKM.Resources.Strings.SchematicProfileTurnAngle, R2A(m_rSchematicProfileTurnAngle));
+               res = new KmProp(this, -1, pname, McKM.Resources.Strings.SchematicProfileTurnAngle, Util.RtoA(m_rSchematicProfileTurnAngle));
                res.SetCategory(McKM.Resources.Strings.View);
                res.SetReadOnly(-1);
                // The turn angle is shown only when the schematic is drawn as a profile. It is

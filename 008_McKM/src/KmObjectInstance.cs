@@ -150,7 +150,7 @@ using Constants = Pelvira.Constants;
     void onCreate(CreateObjectFlags flags, bool b3d, bool bColumn) // общая инициализация
     {
       ZOrder = 7100;
-      OverlayOptions = Multicad.Constants.ObjectOverlays.OverlayOptionsEnum.KeepSelectionForInside;
+      OverlayOptions = Pelvira.Constants.ObjectOverlays.OverlayOptionsEnum.KeepSelectionForInside;
 
       // Every constructor passes through here, so m_3dImpl is never null once construction
       // finishes. Invalidate depends on that.

@@ -51,7 +51,7 @@ namespace McKM
             switch (propName)
             {
                 // this block in primary
-                case nameof(fillType):
+                case "fillType":
                     {
                         FillingType fType = KmPlate.StringToPlateFillType((string)value);
                         if (m_fillingType == fType)
@@ -74,7 +74,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(typeGradientFill):
+                case "typeGradientFill":
                     {
                         var gradType = KmPlate.StringToPlateGradientType((string)value);
 
@@ -100,7 +100,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(color1):
+                case "color1":
                     {
                         // A non-Color value is rejected instead of converted, so string colours
                         // from a property grid fail here.
@@ -123,7 +123,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(color2):
+                case "color2":
                     {
                         if (!(value is Color))
                         {
@@ -144,7 +144,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(backClr):
+                case "backClr":
                     {
                         if (!(value is Color))
                         {
@@ -165,7 +165,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(hatchProp):
+                case "hatchProp":
                     {
                         string hatch_StyleAndPropNames = (string)value;
                         // Hatch settings arrive as one combined style-and-property string. Parsing
@@ -225,7 +225,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateStdStandard):
+                case "plateStdStandard":
                     {
                         if (!(value is string))
                         {
@@ -252,7 +252,7 @@ namespace McKM
                         return false;
                     }
 
-                case nameof(plateTypeDim):
+                case "plateTypeDim":
                     {
                         if (!(value is string))
                         {
@@ -280,7 +280,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateMaterial):
+                case "plateMaterial":
                     {
                         if (!(value is string))
                         {
@@ -302,7 +302,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateArea):
+                case "plateArea":
                     {
                         // Area, mass and density are computed values. Only the sync panel may
                         // write them, and a user edit is refused.
@@ -322,7 +322,7 @@ namespace McKM
                         extStoredVal = myValue;
                         return true;
                     }
-                case nameof(plateMass):
+                case "plateMass":
                     {
                         if (!KmProjAdapter.IsSyncPropsNow)
                         {
@@ -338,7 +338,7 @@ namespace McKM
                         extStoredVal = myValue;
                         return true;
                     }
-                case nameof(plateDensity):
+                case "plateDensity":
                     {
                         if (!KmProjAdapter.IsSyncPropsNow)
                         {
@@ -354,7 +354,7 @@ namespace McKM
                         extStoredVal = myValue;
                         return true;
                     }
-                case nameof(plateLength):
+                case "plateLength":
                     {
                         double myValue = Convert.ToDouble(value);
                         // The second argument is true only outside sync, so a sync write sets the
@@ -368,7 +368,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateWidth):
+                case "plateWidth":
                     {
                         double myValue = Convert.ToDouble(value);
                         if (!SetWidth(myValue, !KmProjAdapter.IsSyncPropsNow))
@@ -379,7 +379,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateThickness):
+                case "plateThickness":
                     {
                         double myValue = Convert.ToDouble(value);
                         if (!SetThickness(myValue, true, !KmProjAdapter.IsSyncPropsNow))
@@ -421,7 +421,7 @@ namespace McKM
                         extStoredVal = (bool)value;
                         return true;
                     }
-                case nameof(geom):
+                case "geom":
                     {
                         if (!KmProjAdapter.IsSyncPropsNow)
                         {
@@ -437,7 +437,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateInSpec):
+                case "plateInSpec":
                     {
                         // extStoredVal takes the property as read back after the set, not the raw
                         // input.
@@ -451,7 +451,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(sclnum):
+                case "sclnum":
                     {
                         if (!KmProjAdapter.IsSyncPropsNow)
                         {
@@ -463,7 +463,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateView):
+                case "plateView":
                     {
                         // Strings, the enum and plain ints are accepted. An int outside the
                         // Front..Left range still succeeds, but as Front.
@@ -480,7 +480,7 @@ namespace McKM
                         return true;
                     }
 
-                case nameof(plateCntTyp):
+                case "plateCntTyp":
                     {
                         // An int other than Rect or Curved still converts successfully, but as
                         // Custom.

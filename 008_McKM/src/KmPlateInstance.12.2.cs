@@ -293,7 +293,7 @@ namespace McKM
                             KmMain.RegObjectToEnsureErasing(ID);
                             return hresult.e_Abort;
                         }
-                        else if (McObjectManager.CurrentCommandMode != CommandType.InteractiveCopy || (McObjectManager.CurrentCommandMode == CommandType.InteractiveCopy && McDocumentsManager.GetActiveSheet() == DbEntity.Document))
+                        else if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy || (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy && McDocumentsManager.GetActiveSheet() == DbEntity.Document))
                         {
                             Dictionary<McObjectId, McObjectId> replaceIds = (Dictionary<McObjectId, McObjectId>)param1;
                             // The mark note link is kept only if the note was copied along with
@@ -436,7 +436,7 @@ namespace McKM
             base.TryModify(changesMask);
             // The geometry bit also marks the 3D solid as changed, but only for 3D objects. Other
             // bits are passed to the base only.
-            bool bGeomChanged = ((changesMask & (uint)Changes.Geometry) != 0);
+            bool bGeomChanged = ((changesMask & (uint)McDbObject.ObjChangesType.Geom) != 0);
             if(Is3d && bGeomChanged)
             {
                 m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
@@ -444,14 +444,14 @@ namespace McKM
             if(bGeomChanged)
             {
                 m_bGeomChanged = true;
-                DbEntity.AddChangesFlags((uint)Changes.Geometry);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
         }
 
         public bool TryModify(bool bGeomChanged)
         {
             // Always returns true, even when the base call changes nothing.
-            TryModify(bGeomChanged ? (uint)Changes.Geometry : 0u);
+            TryModify(bGeomChanged ? (uint)McDbObject.ObjChangesType.Geom : 0u);
             return true;
         }
 

@@ -130,7 +130,7 @@ namespace McKM
                 // reads it again.
                 ResetMass();
                 //reset changes flags for specification or parameters access update
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
                 if (bUpdateAllInstances)
                     UpdateAllInstances();
@@ -334,7 +334,7 @@ namespace McKM
             // The mark note shows the designation only in the dimension-type mode, so only then
             // are the relevant aspects flagged.
             if (m_typeMarkContent == KmObject.KmMarkContentType.kDimensionType)
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
             return true;
         }
@@ -429,7 +429,7 @@ namespace McKM
             //обновить обозначение
             if (!ID.IsNull && UpdateDesignation())
             {
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
 
             if (bUpdateAllInstances)
@@ -484,7 +484,7 @@ namespace McKM
             //обновить обозначение
             if (!ID.IsNull && UpdateDesignation())
             {
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
 
             if (bUpdateAllInstances)

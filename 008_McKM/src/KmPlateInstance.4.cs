@@ -639,7 +639,7 @@ namespace McKM
       KmMain.RegErasedKmObjInst(this);
 
       // During undo, only the registration above happens. Area, view and note are left untouched.
-      if ((McObjectManager.CurrentCommandMode & McCommandMode.Undo) != 0)
+      if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
         return;
 
       // Сбрасываем площадь

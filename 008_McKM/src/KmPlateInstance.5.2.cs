@@ -73,7 +73,7 @@ namespace McKM
                 List<EntityGeometry> geoms = MakePlateGeometry(true, true);
                 if (geoms != null && geoms.Count > 0)
                 {
-                    if (geoms[0].GeometryType == GeometryType.PolylineType)
+                    if (geoms[0].GeometryType == EntityGeomType.kPolyline)
                     {
                         poly = geoms[0].Polyline;
                     }

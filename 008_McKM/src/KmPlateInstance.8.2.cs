@@ -464,7 +464,7 @@ namespace McKM
                                 const KmAlignmentType alignmentType = KmAlignmentType.kLeftBottom;
                                 // The rectangle is moved from the current alignment to
                                 // left-bottom, so the placement origin is the lower-left corner.
-                                var offs = GetAlignmentProfileOffset(ViewType.kProfilePart, alignmentType, m_alignType, Length, Width);
+                                var offs = GetAlignmentProfileOffset(McParametricObject.ViewType.Front, alignmentType, m_alignType, Length, Width);
                                 ptMin -= offs;
                                 ptMax -= offs;
                                 // fix small deltaX changing

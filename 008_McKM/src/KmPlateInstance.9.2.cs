@@ -128,7 +128,7 @@ namespace McKM
                                 if (e.SnapedObjectId.IsNull)
                                     return;
                                 var geom = Service.GetFEVGeometry(e.ObjectId);
-                                if (geom != null && geom.GeometryType == GeomType.geomPlane)
+                                if (geom != null && geom.GeometryType == EntityGeomType.kPlaneSegment)
                                     e.Accept = true;
                             };
                         }
@@ -161,7 +161,7 @@ namespace McKM
                     else
                     {
                         var geom = Service.GetFEVGeometry(ir.ObjectId);
-                        if (geom != null && geom.GeometryType == GeomType.geomPlane)
+                        if (geom != null && geom.GeometryType == EntityGeomType.kPlaneSegment)
                         {
                             plane = geom.Plane;
                             break;

@@ -346,7 +346,7 @@ namespace McKM
                 for (int i = 0; i < geometries.Count; i++)
                 {
                     double p;
-                    if (geometries[i].GeometryType == EntityGeometryType.Polyline 
+                    if (geometries[i].GeometryType == EntityGeomType.kPolyline 
                         && geometries[i].GetParamAtPoint(ecs_pnt, out p))
                     {
                         gp.ID = ID;
@@ -406,7 +406,7 @@ namespace McKM
                 if (ind < 0 || ind >= geometries.Count)
                     return hresult.e_Fail;
 
-                if (geometries[ind].GeometryType != EntityGeometryType.Polyline)
+                if (geometries[ind].GeometryType != EntityGeomType.kPolyline)
                     return hresult.e_Fail;
 
                 Point3d p1;

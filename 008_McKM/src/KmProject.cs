@@ -674,7 +674,7 @@ namespace McKM
         {
             get
             {
-                return 0 == (McObjectManager.CurrentCommandMode & (int)(McCommandMode.kInUndoRedoCmd))
+                return 0 == (McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo)
                     && McObjectManager.IsInCommand;
             }
         }

@@ -200,7 +200,7 @@ namespace McKM
         /// </summary>
         public override hresult OnUpdate()
         {
-            if ((DbObject.ChangesMask & 2u) == 0u)
+            if ((DbEntity.ChangesMask & 2u) == 0u)
             {
                 return hresult.s_Ok;
             }

@@ -116,7 +116,7 @@ namespace McKM
                     }
                     // Stream events outside a command, and on a sheet that is not the active one,
                     // go to the base handler instead.
-                    if (McObjectManager.CurrentCommandMode != McMdiCommandMode.eMcMdiNoCommand
+                    if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None
                         || McDocumentsManager.GetActiveSheet() == DbEntity.Document)
                     {
                         // An object counts as a copy when it has no project node, or when it has
@@ -343,7 +343,7 @@ namespace McKM
 
             // During a group edit, the host view, the dimensions and the mark note are left alone.
             // Only the meta object is registered.
-            if ((McObjectManager.CurrentCommandMode & McMdiCommandMode.eMcMdiGroupEdit) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.BlockOp) != 0)
                 return;
 
             var hostView = HostViewInst;

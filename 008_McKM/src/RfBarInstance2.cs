@@ -438,7 +438,7 @@ namespace McKM
 
                 FixAnkersForWeldedClamp(clamp);
 
-                var prop = clamp.GetProperty(nameof(CutMode));
+                var prop = clamp.GetProperty("CutMode");
                 // Any existing CutMode property is set to welded rounding; if there is none,
                 // nothing is set.
                 prop?.SetValue((int) CutModeRoundingType.Welded);

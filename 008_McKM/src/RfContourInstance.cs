@@ -957,7 +957,7 @@ namespace McKM
             KmMain.RegErasedRfMetaObject(RfMetaObj);
 
             if ((McObjectManager.CurrentCommandMode &
-              CommandMode.kWblockClone) > 0)
+              McObjectManager.CommandMode.Cloning) > 0)
                 return;
 
             var host = HostViewInst;

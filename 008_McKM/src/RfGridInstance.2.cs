@@ -538,7 +538,7 @@ namespace McKM
             hresult res = OnEdit(Point3d.Origin, EditFlags.None);
             m__bInInitialEdit = false;
             if (res == hresult.e_Abort)
-                res = Errors.RX_E_ABORT;
+                res = hresult.e_Abort;
 
             return res;
         }

@@ -504,7 +504,7 @@ namespace McKM
             // The meta object is registered as erased even for the undo-driven erase below, before
             // that early return.
             KmMain.RegErasedRfMetaObject(RfMetaObj);
-            if ((McObjectManager.CurrentCommandMode & CommandMode.EraseUccCommand) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Erase) != 0)
                 return; //это _undo erace. ничего делать не нужно
             KmViewInstance hvi = HostViewInst;
             if (null != hvi)

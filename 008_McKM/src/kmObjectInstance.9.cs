@@ -449,7 +449,7 @@ namespace McKM
                             continue;
                         }
 
-                        if (geom.GeometryType == GeometryType.kGeomPoint)
+                        if (geom.GeometryType == EntityGeomType.kPoint)
                         {
                             // This width is overwritten two lines below by the geometry's own
                             // weight, so the point is drawn with geom.Weight.

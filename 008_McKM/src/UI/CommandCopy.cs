@@ -12,7 +12,7 @@ namespace McKM.UI
    public class CommandCopy : CommandItem
    {
       public CommandCopy()
-         : base(Strings.PM_Copy, ImagesID.ImgKM_CopyLarge)
+         : base(Strings.PM_Copy, (int)Pelvira.AplicationServices.McContext.Images.IMG_COPY)
       {
 
       }

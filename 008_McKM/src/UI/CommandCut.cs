@@ -12,7 +12,7 @@ namespace McKM.UI
    public class CommandCut : CommandItem
    {
       public CommandCut()
-         : base(Strings.PM_Cut, ImagesID.ImgKM_CutLarge)
+         : base(Strings.PM_Cut, (int)Pelvira.AplicationServices.McContext.Images.IMG_CUT)
       {
 
       }

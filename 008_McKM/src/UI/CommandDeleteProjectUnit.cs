@@ -11,7 +11,7 @@ namespace McKM.UI
    public class CommandDeleteProjectUnit : CommandItem
    {
       public CommandDeleteProjectUnit()
-         : base(Strings.PM_DeleteCommand, ImagesID.ImgKM_DeleteCommandLarge)
+         : base(Strings.PM_DeleteCommand, (int)Pelvira.AplicationServices.McContext.Images.IMG_DELETE)
       {
       }
 

@@ -11,7 +11,7 @@ namespace McKM.UI
    public class CommandPaste : CommandItem
    {
       public CommandPaste()
-         : base(Strings.PM_Paste, ImagesID.ImgKM_PasteLarge)
+         : base(Strings.PM_Paste, (int)Pelvira.AplicationServices.McContext.Images.IMG_PASTE)
       {
 
       }

@@ -10,7 +10,7 @@ namespace McKM.UI
    public class CommandRefresh : CommandItem
    {
       public CommandRefresh()
-         : base(Strings.Refresh, ImagesID.ImgKM_RefreshLarge)
+         : base(Strings.Refresh, (int)Pelvira.AplicationServices.McContext.Images.IMG_REFRESH)
       {
          
       }

@@ -13,7 +13,7 @@ namespace McKM.UI
       private List<ICommandItem> m_children = new List<ICommandItem>();
             
       public CommandSpecifications(KmProject.PrjType prjType)
-         : base(Strings.Specifications, ImagesID.ImgKM_SpecificationsCommandLarge)
+         : base(Strings.Specifications, (int)Pelvira.AplicationServices.McContext.Images.IMG_SPECIFICATION)
       {
          // Unk gets both the KM and the RF reports, so an undetermined project type shows every
          // report.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using Pelvira.DatabaseServices;
-using Renlelia.Gate.IMGate;
+using Renlelia.Gate;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using Brilelio.Properties;
