@@ -6,7 +6,7 @@ namespace McKM.UI.Models
     /// <summary>
     /// Length property over several objects, where a zero length shows as blank.
     /// </summary>
-    public class KmMultiBar_LengthProperty : KmMultiObjects_Property
+    public class KmMultiBar_LengthProperty : KmMultiObjectsProperty
     {
         public KmMultiBar_LengthProperty(IMcDynamicProperties[] objects)
             : base(objects, "Length")

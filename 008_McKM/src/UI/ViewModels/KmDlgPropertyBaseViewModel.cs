@@ -11,14 +11,14 @@ namespace McKM.UI.ViewModels
     {
         public delegate void OnValueChangedCallback();
 
-        protected KmMultiObjects_Property m_property;
+        protected KmMultiObjectsProperty m_property;
 
         protected OnValueChangedCallback m_OnValueChangedCallback;
           
         /// <summary>
         /// Constructor
         /// </summary>
-        protected KmDlgPropertyBaseViewModel(KmMultiObjects_Property prop) :
+        protected KmDlgPropertyBaseViewModel(KmMultiObjectsProperty prop) :
                 this(null, prop)
         { }
 
@@ -28,7 +28,7 @@ namespace McKM.UI.ViewModels
         /// property is null.
         /// </summary>
         protected KmDlgPropertyBaseViewModel(OnValueChangedCallback valueChangedCallback, 
-                        KmMultiObjects_Property prop)
+                        KmMultiObjectsProperty prop)
         {
             m_OnValueChangedCallback = valueChangedCallback;
             m_property = prop;

@@ -9,9 +9,9 @@ namespace McKM.UI.ViewModels
     /// <summary>
     /// View model for a plate width property that is shown and entered as a string in millimetres.
     /// </summary>
-    public class KmPlate_Width_PropertyViewModel : KmProperty_ViewModel
+    public class KmPlate_Width_PropertyViewModel : Multi_IMcDynamicProperties_Objects_Property_BaseViewModel
     {
-        public KmPlate_Width_PropertyViewModel(KmMultiObjects_Property prop, OnValueChanged onValChanged) : base(onValChanged, prop)
+        public KmPlate_Width_PropertyViewModel(Multi_IMcDynamicProperties_Objects_Property prop, OnValueChanged onValChanged) : base(onValChanged, prop)
         {
         }
 
@@ -20,10 +20,10 @@ namespace McKM.UI.ViewModels
             set
             {
                 // An empty string clears the width instead of setting a value, and this applies
-                // only when the property is a KmMultiPlates_WidthProperty.
+                // only when the property is a Multi_IMcDynamicProperties_Plates_WidthProperty.
                 if (string.IsNullOrEmpty(value))
                 {
-                    KmMultiPlates_WidthProperty p = m_property as KmMultiPlates_WidthProperty;
+                    Multi_IMcDynamicProperties_Plates_WidthProperty p = m_property as Multi_IMcDynamicProperties_Plates_WidthProperty;
                     if (p != null)
                         p.ClearWidthSetted();
                 }

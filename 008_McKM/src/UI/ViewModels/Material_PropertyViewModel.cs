@@ -2,11 +2,11 @@ using McKM.UI.Models;
 
 namespace McKM.UI.ViewModels
 {
-    public class Material_PropertyViewModel : KmProperty_ViewModel
+    public class Material_PropertyViewModel : Multi_IMcDynamicProperties_Objects_Property_BaseViewModel
     {
         private string m_DifferentValue = string.Empty;
 
-        public Material_PropertyViewModel(McKM.UI.Models.KmMultiObjects_Property prop, string differentValue, OnValueChanged onValueChanged) :
+        public Material_PropertyViewModel(McKM.UI.Models.Multi_IMcDynamicProperties_Objects_Property prop, string differentValue, OnValueChanged onValueChanged) :
             base(onValueChanged, prop)
         {
             m_DifferentValue = differentValue;

@@ -13,7 +13,7 @@ namespace McKM.UI.ViewModels
 	/// Presents a pile's position property as one of the dialog's position view models, matched by
 	/// PartPosition text.
 	/// </summary>
-	public class PilePosition_PropertyViewModel : KmProperty_ViewModel
+	public class PilePosition_PropertyViewModel : Multi_IMcDynamicProperties_Objects_Property_BaseViewModel
 	{
 		#region Свойства клсса
 		public KmPilePositionViewModel Value
@@ -68,7 +68,7 @@ namespace McKM.UI.ViewModels
 		#endregion
 		#region Конструктор
 		public PilePosition_PropertyViewModel(Pile_EditDialogViewModel dialogVM,
-			KmMultiObjects_Property prop, OnValueChanged onValueChanged)
+			Multi_IMcDynamicProperties_Objects_Property prop, OnValueChanged onValueChanged)
 			: base(onValueChanged, prop)
 		{
 			m_dialogVM = dialogVM;
