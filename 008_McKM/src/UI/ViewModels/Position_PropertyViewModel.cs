@@ -4,8 +4,8 @@ using McKM.UI.Models;
 namespace McKM.UI.ViewModels
 {
     /// <summary>
-    /// The position (mark) of the edited objects, chosen from the positions that the edit dialog
-    /// offers, the new mark among them.
+    /// The part position of the edited objects, shown as an item of the dialog's list of positions
+    /// (the position property of the dialogs on KmMultiObjectsProperty).
     /// </summary>
     public class Position_PropertyViewModel : KmMultiObjectsPropertyBaseViewModel
     {
@@ -17,27 +17,23 @@ namespace McKM.UI.ViewModels
             m_dialogVM = dialogVM;
         }
 
-        /// <summary>The dialog's position whose mark the objects hold; null while their marks differ.</summary>
+        /// <summary>The item of the list whose position the objects have; none while they differ or it is not listed.</summary>
         public PositionComboboxItemViewModel Value
         {
             get
             {
-                if (m_dialogVM == null || m_property == null || m_property.AreValuesDifferent)
+                if (m_dialogVM == null || m_property == null || m_property.AreValuesDifferent || m_dialogVM.Positions == null)
                     return null;
-                string strPosition = m_property.GetValue() as string;
-                if (string.IsNullOrEmpty(strPosition) || m_dialogVM.Positions == null)
-                    return null;
-                return m_dialogVM.Positions.FirstOrDefault(p => string.Compare(strPosition, p.PartPosition) == 0);
+                string position = m_property.GetValue() as string;
+                return string.IsNullOrEmpty(position) ? null : m_dialogVM.Positions.FirstOrDefault(p => p.PartPosition == position);
             }
             set
             {
-                if (m_property != null && value != null && !string.IsNullOrEmpty(value.PartPosition))
-                {
-                    // the dialog keeps the meta object of a new mark before the objects take it
-                    m_dialogVM?.UpdateNewPositionMetaObject(value.PartPosition);
-                    if (m_property.TryToSetValue(value.PartPosition))
-                        RaiseOnValueChangedCallback();
-                }
+                string position = value == null ? string.Empty : value.PartPosition;
+                // The dialog learns of the choice first: "new mark" makes it keep a new position.
+                m_dialogVM?.UpdateNewPositionMetaObject(position);
+                if (m_property != null && m_property.TryToSetValue(position))
+                    RaiseOnValueChangedCallback();
                 NotifyPropertyChanged(() => Value);
                 NotifyPropertyChanged(() => AreValuesDifferent);
             }
