@@ -12,7 +12,7 @@ namespace McKM.UI
         public CommandClearLengthOverriding()
             : base(Strings.RemoveTheOverride)
         {
-            OnThemeChanged();
+            UpdateImages();
         }
 
         public override bool CanExecute(object parameter)
@@ -58,7 +58,7 @@ namespace McKM.UI
         /// <summary>
         /// Called from the constructor as well, so the icons are set before the first theme change.
         /// </summary>
-        public override void OnThemeChanged()
+        public override void UpdateImages()
         {
             Image = ImageStore.Eraser_16x16;
             DisabledImage = ImageStore.EraserDisabled_16x16;
@@ -74,7 +74,7 @@ namespace McKM.UI
         public CommandRfClearLengthOverriding()
             : base(Strings.RemoveTheOverride)
         {
-            OnThemeChanged();
+            UpdateImages();
         }
 
         public override bool CanExecute(object parameter)
@@ -111,7 +111,7 @@ namespace McKM.UI
             }
         }
 
-        public override void OnThemeChanged()
+        public override void UpdateImages()
         {
             Image = ImageStore.Eraser_16x16;
             DisabledImage = ImageStore.EraserDisabled_16x16;

@@ -1,3 +1,5 @@
+using Pelvira.Wpf.ViewModels;
+
 namespace Pelvira.Wpf.AttachedProperties.TreeViewAssist
 {
     /// <summary>
@@ -5,5 +7,12 @@ namespace Pelvira.Wpf.AttachedProperties.TreeViewAssist
     /// </summary>
     public interface ITreeViewMultiselectionViewModel
     {
+        /// <summary>Adds the item to the selected ones.</summary>
+        void AddToMultiselection(TreeViewModel item, bool updateToolbarCommands);
+
+        /// <summary>Takes the item out of the selected ones.</summary>
+        void RemoveFromMultiselection(TreeViewModel item, bool updateToolbarCommands);
+
+        bool IsItemSelected(TreeViewModel item);
     }
 }

@@ -95,7 +95,7 @@ namespace Pelvira.Wpf.ViewModels.Commands
             set { _description = value; NotifyPropertyChanged(nameof(Description)); }
         }
 
-        public IEnumerable<ICommandItem> Children
+        public virtual IEnumerable<ICommandItem> Children
         {
             get { return _children ?? (_children = new ObservableCollection<ICommandItem>()); }
         }

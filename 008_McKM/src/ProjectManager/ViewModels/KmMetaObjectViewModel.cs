@@ -161,6 +161,9 @@ namespace McKM.ProjectManager.ViewModels
             }
         }
 
+        /// <summary>The object instance whose length the object takes (null when none).</summary>
+        public McObjectId IdObjInstGetLengthFrom { get; protected set; } = McObjectId.Null;
+
         /// <summary>
         /// Переопределено количество объектов (прописано вручную).
         /// Количество объектов не подсчитывается, а берется из значения, 
@@ -281,6 +284,7 @@ namespace McKM.ProjectManager.ViewModels
             // property-grid descriptors see current values when they update.
             Update_Count(mo);
             Update_IsLengthOverriden(mo);
+            IdObjInstGetLengthFrom = mo.IdObjInstGetLengthFrom;
             Update_IsCountOverriden(mo);
             Update_IsLinearMeters(mo);
             Update_TypeDescriptor(mo);

@@ -87,7 +87,7 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
     {
         // If no value is stored, the default base font size stays.
         if (KmDialogsUtils.ReadBaseFontSizeFromRegistry(out double fontSize))
-            SetValue(AttachedProperties.FontSizeAssist.BaseFontSizeProperty, fontSize);
+            SetValue(NewInterface.FontSizeAssist.BaseFontSizeProperty, fontSize);
     }
 
     private void OnDialog_Closed(object sender, EventArgs e)
@@ -95,7 +95,7 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
         var vm = DataContext as Fence_EditDialogViewModel;
         vm?.WritePropertiesToRegistry();
 
-        KmDialogsUtils.WriteBaseFontSizeInRegistry((double)GetValue(AttachedProperties.FontSizeAssist.BaseFontSizeProperty));
+        KmDialogsUtils.WriteBaseFontSizeInRegistry((double)GetValue(NewInterface.FontSizeAssist.BaseFontSizeProperty));
     }
 
     private void OnContentRendered(object sender, EventArgs e)

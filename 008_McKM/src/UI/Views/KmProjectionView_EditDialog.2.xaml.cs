@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Pelvira;
 using Pelvira.Wpf;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf.Extensions;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;

@@ -10,6 +10,7 @@ using McKM.UI.Controls;
 using McKM.UI.ViewModels;
 using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf;
 using System.Windows.Interop;
 

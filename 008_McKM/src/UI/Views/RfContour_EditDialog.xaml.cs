@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf.Extensions;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;

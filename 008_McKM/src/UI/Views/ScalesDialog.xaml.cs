@@ -1,6 +1,7 @@
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using System;
 using System.Windows;
 using System.Windows.Interop;
