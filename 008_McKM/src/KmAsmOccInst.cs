@@ -696,8 +696,8 @@ namespace McKM
                     var geoms = obj.Explode();
                     foreach (var geom in geoms)
                     {
-                        geom.Transform(localTfm);
-                        geom.Transform(stretchTfm);
+                        geom.TransformBy(localTfm);
+                        geom.TransformBy(stretchTfm);
                     }
                     explodedGeom.AddRange(geoms);
                 }
@@ -900,7 +900,7 @@ namespace McKM
                 var geomsPntAtObjs = ent.Explode();
                 foreach (var geom in geomsPntAtObjs)
                 {
-                    geom.Transform(ecs);
+                    geom.TransformBy(ecs);
                 }
 
                 for (int i = 0; i < geomsPntAtObjs.Count; ++i)
@@ -1009,7 +1009,7 @@ namespace McKM
 
                         foreach (var gp in geoms)
                         {
-                            gp.Transform(ecs);
+                            gp.TransformBy(ecs);
                         }
 
                         Point3d pointAtParam = Point3d.Origin;
@@ -1651,7 +1651,7 @@ namespace McKM
 
                     foreach (var geom in explGeoms)
                     {
-                        geom.Transform(ecs);
+                        geom.TransformBy(ecs);
 
                         var geomCenter = geom.BndBlock.Center;
 
@@ -1735,7 +1735,7 @@ namespace McKM
                     var entGeoms = ent.Explode();
                     foreach (var geom in entGeoms)
                     {
-                        geom.Transform(offset);
+                        geom.TransformBy(offset);
                     }
                     geoms.AddRange(entGeoms);
                 }
@@ -2088,7 +2088,7 @@ namespace McKM
             if (id != this.ID)
                 foreach (var geom in geoms)
                 {
-                    geom.Transform(toDcs);
+                    geom.TransformBy(toDcs);
                 }
 
             McCutter cutter = new McCutter();

@@ -264,7 +264,7 @@ namespace McKM
                     // Transform all objs to align with root
                     Matrix3d matAlign = Matrix3d.Displacement(-ptCenter.GetAsVector());
                     foreach (var g in tempGeoms)
-                        g.Transform(matAlign);
+                        g.TransformBy(matAlign);
 
                     ViewGeometry2D geom2D = new ViewGeometry2D(eltId, viewType, tempGeoms);
                     toRet.Add(geom2D);

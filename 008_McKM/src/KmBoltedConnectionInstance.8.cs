@@ -732,7 +732,7 @@ namespace McKM
                 if (plane_geom == null)
                     return false;
 
-                if (plane_geom.GeometryType != EntityGeometry.Type.Plane)
+                if (plane_geom.GeometryType != EntityGeomType.kPlaneSegment)
                     return false;
 
                 Plane3d plane = plane_geom.Plane;
@@ -761,7 +761,7 @@ namespace McKM
                 if (plane_geom == null)
                     return false;
 
-                if (plane_geom.GeometryType != EntityGeometry.Type.Plane)
+                if (plane_geom.GeometryType != EntityGeomType.kPlaneSegment)
                     return false;
 
                 Plane3d plane = plane_geom.Plane;
@@ -799,7 +799,7 @@ namespace McKM
                 position = plane.ClosestPointTo(position, KmUtil.Tol);
 
                 EntityGeometry p = m_assocParams[0].GetGeometry();
-                if (p == null || p.GeometryType != EntityGeometry.Type.LineSeg)
+                if (p == null || p.GeometryType != EntityGeomType.kLine)
                     return false;
 
                 // Params are written only once the parent can be opened for change; otherwise it
@@ -827,7 +827,7 @@ namespace McKM
                 if (m_assocParams.Count > 1 && !m_assocParams[1].IsNull)
                 {
                     EntityGeometry p2 = m_assocParams[1].GetGeometry();
-                    if (p2 == null || p2.GeometryType != EntityGeometry.Type.LineSeg)
+                    if (p2 == null || p2.GeometryType != EntityGeomType.kLine)
                         return false;
 
                     LineSeg3d l2 = p2.LineSeg;
@@ -858,7 +858,7 @@ namespace McKM
                 Vector3d planeNorm = plane.Normal;
 
                 EntityGeometry p = m_assocParams[0].GetGeometry();
-                if (p == null || p.GeometryType != EntityGeometry.Type.LineSeg)
+                if (p == null || p.GeometryType != EntityGeomType.kLine)
                     return hresult.e_Fail;
 
                 // The segments are widened to infinite lines so that the shifted edges still cross
@@ -878,7 +878,7 @@ namespace McKM
                     l.TransformBy(disTfm);
 
                     EntityGeometry p2 = m_assocParams[1].GetGeometry();
-                    if (p2 == null || p2.GeometryType != EntityGeometry.Type.LineSeg)
+                    if (p2 == null || p2.GeometryType != EntityGeomType.kLine)
                         return hresult.e_Fail;
 
                     l2 = p2.LineSeg.Line;

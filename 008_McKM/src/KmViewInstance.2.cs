@@ -167,10 +167,9 @@ namespace McKM
             {
                 return hresult.e_Fail;
             }
-            // The int just read is the size of the epilogue; seeking from the end by that amount
-            // jumps past any fields this reader does not know, so later fields are read from a
-            // fixed position regardless of what precedes them.
-            S.Seek(McStream.SeekMode.End, nType);
+            // The int just read is the number of contained objects that write puts next (one id
+            // each); the reader takes them from the view's contents, so it skips them.
+            S.Seek(McStream.SeekMode.Current, nType);
             // Далее: идут другие параметры. Можно пропускать их чтение. Выше был считан Эпилог - состоящий из размера всех фрагментов
             // этого объекта
             // 29.08.2012

@@ -454,8 +454,8 @@ namespace McKM
 			var geoms = rfBar.DbEntity.Explode();
 			foreach (var geom in geoms)
 			{
-				geom.Transform(rot_LocalBar);
-				geom.Transform(rot_BarLocal);
+				geom.TransformBy(rot_LocalBar);
+				geom.TransformBy(rot_BarLocal);
 
 				bbs.Add(geom.OrthoBndBlock);
 			}

@@ -17,7 +17,7 @@ internal struct m3dRectArrIPP { }
 
 namespace Pelvira.Engine
 {
-	internal sealed class NativeIpp : EngineObject
+	internal sealed partial class NativeIpp : EngineObject
 	{
 		/// <summary>The number of positions along the first and the second direction.</summary>
 		public readonly int[] Counts = { 1, 0 };

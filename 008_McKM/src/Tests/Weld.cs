@@ -451,9 +451,9 @@ namespace McKM.Tests
       if( majorVersion != 1 )
         return hresult.e_Fail;
 
-      EntityGeometry savedGeom;
+      EntityGeometry savedGeom = null;
 
-      if( !S.GetGeomEnt( out savedGeom ) )
+      if( !S.GetGeomEnt( ref savedGeom ) )
         return hresult.e_InvalidArg;
 
       // Geometry that is not a NURBS curve is read back as null.

@@ -6,7 +6,7 @@ namespace Pelvira.Mc3D
     /// <summary>
     /// Определение вида "Круговые массивы по дуге".
     /// </summary>
-    public class CircArcIpp : IppDefinition
+    public partial class CircArcIpp : IppDefinition
     {
         [NonSerialized]internal unsafe m3dCircArrIPP* m_pClass;
 

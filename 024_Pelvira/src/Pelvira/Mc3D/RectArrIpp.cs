@@ -6,7 +6,7 @@ namespace Pelvira.Mc3D
     /// <summary>
     /// Определение вида "Прямоугольный массив".
     /// </summary>
-    public class RectArrIpp : IppDefinition
+    public partial class RectArrIpp : IppDefinition
     {
         [NonSerialized]internal unsafe m3dRectArrIPP* m_pClass;
 

@@ -6,7 +6,7 @@ using Pelvira.DatabaseServices;
 
 namespace Pelvira.Symbols
 {
-    public class McBaseLeader : McArrowsExtension
+    public partial class McBaseLeader : McArrowsExtension
     {
         /// <summary>
         /// This field hides McArrowsExtension.m_pClass, so each level of the hierarchy caches its
