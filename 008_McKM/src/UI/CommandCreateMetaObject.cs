@@ -24,7 +24,7 @@ namespace McKM.UI
         public CommandCreateMetaObject()
             : base(Strings.ObjInstClsName)
         {
-            KmPMHelper.ObjectTypes_Changed += new EventHandler(KmPMHelper_ObjectTypes_Changed);
+            KmPMHelper.OnSpecTypesChanged += new EventHandler(KmPMHelper_ObjectTypes_Changed);
             GetObjectTypes();
         }
 

@@ -154,7 +154,7 @@ namespace McKM.UI
 			// The sorted list is a new collection, so bindings to the old one must be told to
 			// refetch Children; that is why the notify call follows.
 			m_children = new ObservableCollection<Pelvira.Wpf.ViewModels.Commands.ICommandItem>
-				(m_children.OrderBy(x => x.Name, new StringAlphanumComparer()));
+				(m_children.OrderBy(x => x.Name, System.Collections.Generic.Comparer<string>.Create(ViewModels.AlphanumComparatorFast.Compare)));
 			NotifyPropertyChanged(() => Children);
 		}
 		#endregion

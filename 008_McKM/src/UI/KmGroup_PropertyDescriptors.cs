@@ -23,7 +23,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.SyncPlateAsmPosAndPartPos;
 			McContext.DebugOutputMessage( "Error: cant find group for \"SyncPlateAsmPosAndPartPos\" property." );
@@ -55,7 +55,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.ShowPlatePrefix;
 			McContext.DebugOutputMessage( "Error: cant find group for \"SyncPlateAsmPosAndPartPos\" property." );

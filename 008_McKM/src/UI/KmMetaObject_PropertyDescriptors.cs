@@ -69,7 +69,7 @@ namespace McKM.UI
 		/// <returns></returns>
 		protected KmObjectInstance _GetInstance()
 		{
-			MCKM.ProjectData.KmMetaObject mdlPart = null;
+			KmMetaObject mdlPart = null;
 			McObjectId ProjNodeID = ProjectNodeID;
 			if( ProjNodeID.IsNull == false )
 				mdlPart = KmPMHelper.GetMetaObject( ProjNodeID );
@@ -80,7 +80,7 @@ namespace McKM.UI
 
 				// Only the first bound object and its first instance are looked at; the others are
 				// ignored.
-				List<MCKM.ProjectData.KmObject> partsGroups = mdlPart.GetBoundObjects();
+				List<KmObject> partsGroups = mdlPart.GetBoundObjects();
 				if( partsGroups != null && partsGroups.Count > 0 )
 					instances = partsGroups[0].GetInstances();
 

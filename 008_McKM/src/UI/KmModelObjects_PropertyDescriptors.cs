@@ -60,7 +60,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.Designation;
 			return null;
@@ -97,7 +97,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.RfAssemblyPos;
 			return null;
@@ -147,7 +147,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 			{
 				// Without a context group the group's own Count is shown; with one, the
@@ -196,7 +196,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.IncludeInSpecification;
 			// A missing group reads as not included.
@@ -229,7 +229,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.Position;
 			McContext.DebugOutputMessage( "Error: cant find group for \"Position\" property." );
@@ -316,7 +316,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 			{
 				string unitStr;
@@ -350,7 +350,7 @@ namespace McKM.UI
 		public override object GetValue( object component )
 		{
 			double totMass = 0;
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( m_GroupNodeVM != null && group != null )
 				totMass = m_GroupNodeVM.Count * group.CalculateMass();
 
@@ -378,7 +378,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.BottomLevel;
 			McContext.DebugOutputMessage( "Error: cant find group for \"BottomLevel\" property." );
@@ -414,7 +414,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.TopLevel;
 			McContext.DebugOutputMessage( "Error: cant find group for \"TopLevel\" property." );
@@ -449,7 +449,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.ShowPositionNum;
 			McContext.DebugOutputMessage( "Error: cant find group for \"ShowPositionNum\" property." );
@@ -480,12 +480,12 @@ namespace McKM.UI
 			m_strCategory = Res.Strings.BOM;
 
 			// Subscribes to type list changes so the drop-down stays current.
-			KmPMHelper.ObjectTypes_Changed += OnObjectTypesChanged;
+			KmPMHelper.OnSpecTypesChanged += OnObjectTypesChanged;
 			UpdateStandardValues();
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.AsmConstuctionType;
 			McContext.DebugOutputMessage( "Error: cant find group for \"AsmConstuctionType\" property." );
@@ -517,7 +517,7 @@ namespace McKM.UI
 			if( prj != null )
 			{
 				// The list gets the localized "None" entry appended after the PartKM type names.
-				List<string> valuesCollection = prj.GetLocalizedObjectTypesNames( "PartKM" );
+				List<string> valuesCollection = prj.GetLocalizedObjectTypesNames( "PartKM", false );
 				valuesCollection.Add( Res.Strings.None );
 				standartValues = valuesCollection;
 			}

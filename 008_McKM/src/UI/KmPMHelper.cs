@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 
 
+using static Renlelia.Gate.IMGate;
 using McKM.UI;
 using McKM.UI.Views;
 using McKM.UI.ViewModels;
@@ -71,6 +72,21 @@ namespace McKM.UI
         }
 
         #region Functions for current command execution
+        /// <summary>The name of the property that the expression reads (a resource key, for example).</summary>
+        public static string GetName<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            return Util.GetNameOf(property);
+        }
+
+        /// <summary>The object of the active document's project at the project node (null when none).</summary>
+        public static KmObject GetKmObject(McObjectId kmObjPrjNodeID)
+        {
+            McDocument doc = McDocumentsManager.GetActiveDoc();
+            KmProject kmProj = doc == null ? null : KmProject.GetProject(doc.ID);
+            McPrj node = kmProj?.Project?.GetNode(kmObjPrjNodeID.ToGuid()) as McPrj;
+            return node == null ? null : new KmObject(node);
+        }
+
         public static KmGroup GetGroup(McObjectId groupPrjNodeID)
         {
             McDocument doc = McDocumentsManager.GetActiveDoc();
@@ -531,6 +547,22 @@ namespace McKM.UI
             catch
             {
             }
+        }
+
+        /// <summary>Runs the command on the project node.</summary>
+        public static void ExecuteCommand(KmProjectManagerCommand command, McObjectId projectNodeID)
+        {
+            Command = command;
+            Command_ProjectNodeID = projectNodeID;
+            RunCommand();
+        }
+
+        /// <summary>Runs the command that sets the property of the project node to the value.</summary>
+        public static void ExecuteCommand(KmProjectManagerCommand command, McObjectId projectNodeID, string propertySystemName, object value)
+        {
+            Command_PropertySystemName = propertySystemName;
+            Command_SetValue = value;
+            ExecuteCommand(command, projectNodeID);
         }
 
         //perform current command

@@ -70,7 +70,7 @@ namespace McKM.UI
 		/// </summary>
 		public KmPlate_MaterialPropertyDescriptor( KmPlateViewModel Owner, string sysName,
 			McDynamicProperty property ) :
-			base( Owner, sysName, property )
+			base( Owner, property )
 		{
 			m_TypeConverter = new StandardValuesTypeConverter(
 				MaterialStore.MaterialListForCurrentStandard );

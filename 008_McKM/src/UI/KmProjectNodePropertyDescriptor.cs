@@ -243,6 +243,11 @@ namespace McKM.UI {
 			m_GroupProperty = groupProp;
 			UpdateProperties();
 		}
+		/// <summary>A property of the group that the derived descriptor reads and sets itself.</summary>
+		public KmGroupPropertyDescriptor(ProjectManager.ViewModels.KmGroupNodeViewModel Owner,
+			string sysName, bool bIsReadOnly = false) : base(Owner, sysName, true, bIsReadOnly)
+		{
+		}
 		// ==========================================================================
 		public override object GetValue(object component)
 		{

@@ -186,7 +186,7 @@ namespace McKM.ProjectManager.ViewModels
         }
 
         //==========================================================================================================
-        public RfTypeData RfTypeData
+        public RfElementType.RfTypeData RfTypeData
         {
             get
             {
@@ -1492,7 +1492,7 @@ namespace McKM.ProjectManager.ViewModels
         private string m_strPosition = string.Empty;
 
         //==========================================================================================================
-        private RfTypeData m_RfTypeData;
+        private RfElementType.RfTypeData m_RfTypeData;
         // It's THE RIGHT PLACE and THE RIGHT WAY to implement RfTypeType for Multicad properties binding
 
         //==========================================================================================================

@@ -218,7 +218,7 @@ namespace McKM.ProjectManager.ViewModels
                             }
                             else if (currProj != m_SourceProject)
                             {
-                                McKM.UI.KmUtil.DbgWarnMsg("Warning! CutCopy nodes have different source projects.");
+                                KmUtil.DbgWarnMsg("Warning! CutCopy nodes have different source projects.");
                             }
 
                             // Each node lands in at most one counter, checked in the order group,

@@ -132,7 +132,7 @@ namespace McKM.ProjectManager.ViewModels
 
             string strName = mo.GetInfoName();
             if (!string.IsNullOrEmpty(strName))
-                strName = strName.Filter(RtfFormat.PlainTextFormat);
+                strName = RtfFilter.Filter(strName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
             if (string.Compare(strName, m_strName) != 0)
             {
                 m_strName = strName;
@@ -142,7 +142,7 @@ namespace McKM.ProjectManager.ViewModels
 
             string strDesignation = mo.GetDesignation();
             if (!string.IsNullOrEmpty(strDesignation))
-                strDesignation = strDesignation.Filter(RtfFormat.PlainTextFormat);
+                strDesignation = RtfFilter.Filter(strDesignation, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
             if (string.Compare(strDesignation, Designation) != 0)
                 Designation = strDesignation;
 

@@ -1,3 +1,5 @@
+using System;
+using Renlelia.Gate;
 using McKM.UI;
 using Pelvira;
 using Pelvira.AplicationServices;

@@ -1,3 +1,4 @@
+using System;
 using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.Units;

@@ -1,3 +1,4 @@
+using System;
 using McKM.UI.ViewModels;
 using System.Windows;
 using System.Windows.Controls;

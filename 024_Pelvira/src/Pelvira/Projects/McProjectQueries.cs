@@ -161,6 +161,7 @@ public partial class McProjectCtrl {
     if (string.IsNullOrEmpty(name) || window == null)
       return false;
     m_subWindows[name] = window;
+    m_activeSubWindow = window;
     return true;
   }
 }
