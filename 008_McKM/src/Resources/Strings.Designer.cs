@@ -3108,6 +3108,11 @@ namespace McKM.Resources
             get { return ResourceManager.GetString("ShowObjFromWhichLengthIsTaken", resourceCulture); }
         }
 
+        public static string ShowPlatePrefix
+        {
+            get { return ResourceManager.GetString("ShowPlatePrefix", resourceCulture); }
+        }
+
         public static string ShowPositionNum
         {
             get { return ResourceManager.GetString("ShowPositionNum", resourceCulture); }

@@ -25,7 +25,7 @@ namespace McKM.UI
         /// Builds the registry path as the module path followed by each element, joined with
         /// backslashes, under HKEY_CURRENT_USER. An empty array gives the module path itself.
         /// </summary>
-        public static RegStorage GetRegStorage(string[] strPathArr)
+        public static RegStorage GetRegStorage(params string[] strPathArr)
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(KmUtil.RegGetModulePath());

@@ -80,9 +80,9 @@ namespace McKM.UI
 
 				// Only the first bound object and its first instance are looked at; the others are
 				// ignored.
-				List<KmObject> partsGroups = mdlPart.GetBoundObjects();
+				List<KmObject> partsGroups = mdlPart.GetBoundObjects(true);
 				if( partsGroups != null && partsGroups.Count > 0 )
-					instances = partsGroups[0].GetInstances();
+					instances = partsGroups[0].GetInstances(false);
 
 				if( instances != null && instances.Count > 0 )
 					return instances[0];

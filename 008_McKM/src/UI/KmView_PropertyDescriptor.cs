@@ -31,6 +31,14 @@ namespace McKM.UI
       UpdateProperties();
     }
 
+    /// <summary>A property of the view that the derived descriptor reads and sets itself.</summary>
+    public KmView_PropertyDescriptor(KmView_ViewModel Owner, string sysName)
+      : base(Owner, sysName, false)
+    {
+      m_strCategory = McKM.Resources.Strings.Misc;
+      UpdateProperties();
+    }
+
     public eViewProperty ViewProperty
     {
       get

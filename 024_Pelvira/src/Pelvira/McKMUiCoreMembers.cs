@@ -115,3 +115,19 @@ namespace Pelvira.DataServices
     }
   }
 }
+
+namespace Pelvira
+{
+  public partial struct McObjectId
+  {
+    /// <summary>The top document that holds the object (of a sheet, its drawing); Null when no document holds it (an erased object).</summary>
+    public McObjectId IdHostTopDoc
+    {
+      get
+      {
+        DatabaseServices.McDocument document = ToDbEnity()?.Document;
+        return document == null ? Null : document.TopDoc.ID;
+      }
+    }
+  }
+}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Pelvira;
 using Pelvira.DatabaseServices;
 
@@ -5,7 +6,7 @@ namespace McKM.UI.Joint3DEditor
 {
     /// <summary>
     /// Names a parametric joint component after how its angle profile is attached to another object
-    /// and refreshes its property rows from the element instance.
+    /// and lists the parametric object's properties.
     /// </summary>
     internal class ParametricComponentViewModel : ObjectComponentViewModel
     {
@@ -16,11 +17,11 @@ namespace McKM.UI.Joint3DEditor
 
         protected override void UpdateStateOverride()
         {
-            var elementInstance = ObjectId.GetObjectOfType<KmElementInstance>();
+            var elementInstance = ObjectId.GetObjectOfType<KmParametricObject>();
             if (elementInstance == null)
                 return;
 
-            var attachment = elementInstance.AttachmentToObject;
+            var attachment = elementInstance.HasKmObjectAttachment ? elementInstance.KmObjectAttachment : null;
             var name = Resources.ComponentName_Unknown;
             // Only an angle profile with an attachment gets a specific name; anything else,
             // including an unlisted attachment type, stays "unknown".
@@ -28,26 +29,29 @@ namespace McKM.UI.Joint3DEditor
             {
                 switch (attachment.AttachmentType)
                 {
-                    case KmAttachmentToObjectType.ObjectEnd:
+                    case KmObjectAttachmentType.ObjectEnd:
                         name = Resources.ComponentName_EndAngle;
                         break;
-                    case KmAttachmentToObjectType.ObjectSide:
+                    case KmObjectAttachmentType.ObjectSide:
                         name = Resources.ComponentName_SideAngle;
                         break;
                       // An attachment at the intersection of axes is named the same as a side
                       // attachment.
-                      case KmAttachmentToObjectType.AxesIntersection:
+                      case KmObjectAttachmentType.AxesIntersection:
                         name = Resources.ComponentName_SideAngle;
                         break;
                 }
             }
             Name = name;
 
-            var properties = elementInstance.GetProperties(out var isMirrored);
-            // The mirrored flag is not used here; every property is refreshed with false as the
-            // second argument.
-            foreach(var p in properties)
-                UpdateProperty(p, false);
+            var propsViewModels = new List<Joint3DPropertyItemViewModel>();
+            foreach (var p in elementInstance.GetProperties(out _))
+            {
+                var propViewModel = new Joint3DPropertyItemViewModel();
+                propViewModel.InitFrom(p);
+                propsViewModels.Add(propViewModel);
+            }
+            PropertyItemsSource.Source = propsViewModels;
         }
     }
 }

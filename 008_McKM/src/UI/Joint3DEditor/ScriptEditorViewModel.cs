@@ -314,7 +314,7 @@ namespace McKM.UI.Joint3DEditor
                 _items[string.Empty] = commonItems = new List<ScriptEditorItemViewModel>();
             }
 
-            string[] funcDescriptions = KmJoint3dInstance.GetScriptFunctionDescriptions();
+            var funcDescriptions = KmJoint3dInstance.GetScriptFunctionDescriptions();
             foreach (string funcDescription in funcDescriptions)
             {
                 commonItems.Add(new ScriptEditorFunctionItemViewModel() { Description = funcDescription });

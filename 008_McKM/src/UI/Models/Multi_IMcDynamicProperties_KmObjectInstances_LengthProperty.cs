@@ -8,7 +8,7 @@ namespace McKM.UI.Models
     /// Свойство длина объекта - класс присутствует здесь тк стоковая длина вернет 0, но отвращает она пустую строку.
     /// Это может быть необходимо, что бы не показывать в строке свойства в гриде - иначе пользователь думает, что длина пластины равна 0
     /// </summary>
-    public class Multi_IMcDynamicProperties_KmObjectInstances_LengthProperty : Multi_IMcDynamicProperties_Objects_Property
+    public class Multi_IMcDynamicProperties_KmObjectInstances_LengthProperty : KmMultiObjectsProperty
     {
         /// <summary>
         /// первый заход на редактирование

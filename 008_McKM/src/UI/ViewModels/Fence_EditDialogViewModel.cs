@@ -2416,7 +2416,7 @@ namespace McKM.UI.ViewModels
 							KmProject currentPrj = KmProject.TryGetCurrent();
 							if (currentPrj != null)
 							{
-								hostGroup = currentPrj.GetWorkingGroup();
+								hostGroup = currentPrj.GetWorkingGroup(true, KmProject.PrjType.KM);
 							}
 						}
 
@@ -2978,7 +2978,7 @@ namespace McKM.UI.ViewModels
 				// Rows come from the parametric cache for this section type. Each row is given the
 				// rules delegate and the element-specific callbacks, so a pick writes to the right
 				// element.
-				Dictionary<long, KmDbElementInfo> dbElements = KmMain.ParametricCache.GetElements4Section(compositeSectionType);
+				Dictionary<long, KmDbElementInfo> dbElements = KmMain.ParametricCache.GetElements4Section(compositeSectionType, true);
 
 				if (dbElements != null)
 				{

@@ -819,37 +819,37 @@ namespace McKM.UI.ViewModels
 
             bool value;
             string strRegName = Util.GetNameOf(() => IsProfileSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsProfileSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsAxisOffsetSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsAxisOffsetSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsViewSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsViewSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsMarkingSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsMarkingSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsStatementSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsStatementSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsGeometrySectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsGeometrySectionExpanded = value;
             }
@@ -872,7 +872,7 @@ namespace McKM.UI.ViewModels
 
             bool value = false;
             string strRegName = Util.GetNameOf(() => IsLoopInsert);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 // The order matters: if both stored values are true, the later MultipleInsert
                 // assignment switches IsLoopInsert back off, so MultipleInsert wins.
@@ -880,7 +880,7 @@ namespace McKM.UI.ViewModels
             }
 
             strRegName = Util.GetNameOf(() => MultipleInsert);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 MultipleInsert = value;
             }
@@ -1504,7 +1504,7 @@ namespace McKM.UI.ViewModels
 
             // Length has its own property class that is given the initial-edit flag, and it is
             // created without a change callback.
-            m_Length_Property = new KmObjectInstances_LengthProperty(objects, IsInitialEdit);
+            m_Length_Property = new Multi_IMcDynamicProperties_KmObjectInstances_LengthProperty(objects, IsInitialEdit);
             if (m_Length_Property != null)
             {
                 LengthProperty = new KmMultiObjectsPropertyViewModel(m_Length_Property, string.Empty);
