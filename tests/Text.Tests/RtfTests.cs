@@ -62,4 +62,12 @@ public class RtfTests
         Assert.Contains(@"{\mcval Box}}", tt);
         Assert.Equal(2, tt.Split(new[] { @"\par" }, StringSplitOptions.None).Length - 1);
     }
+
+    [Fact]
+    public void PlainTextOfANameHasItsWhiteSpaceCollapsedOnlyWhenAsked()
+    {
+        string rtf = @"{\rtf1\ansi\pard  Beam \b  B1\b0   \par}";
+        Assert.Equal("Beam B1", RtfFilter.Filter(rtf, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.TrimMultipleWhitespaces));
+        Assert.NotEqual("Beam B1", RtfFilter.Filter(rtf, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None));
+    }
 }

@@ -602,7 +602,7 @@ namespace McKM.ProjectManager.ViewModels
         // RTF markup is stripped to plain text. Null and empty names are kept as they are.
         if (!string.IsNullOrEmpty(newName))
           newName = RtfFilter.Filter(newName, RtfFormat.TT, 
-            RtfFeatures.None, RtfReaderFlags.HyperlinksToString);
+            RtfFeatures.None, RtfReaderFlags.None);
         if (string.Compare(m_strName, newName) != 0)
         {
           m_strName = newName;
@@ -634,7 +634,7 @@ namespace McKM.ProjectManager.ViewModels
         var newDesignation = g.Designation;
         if (!string.IsNullOrEmpty(newDesignation))
           newDesignation = RtfFilter.Filter(newDesignation, RtfFormat.TT,
-            RtfFeatures.None, RtfReaderFlags.HyperlinksToString);
+            RtfFeatures.None, RtfReaderFlags.None);
         if (string.Compare(newDesignation, Designation) != 0)
         {
           Designation = newDesignation;

@@ -137,7 +137,7 @@ namespace McKM.ProjectManager.ViewModels
                     // The rfDenomin value may hold RTF markup. It is reduced to plain text so the
                     // tree shows readable text. An empty or missing value skips the filter and
                     // leaves the name empty.
-                    sName = RtfFilter.Filter(sName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.FullSyntaxCheck);
+                    sName = RtfFilter.Filter(sName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
                 if (string.Compare(sName, m_strName, System.StringComparison.CurrentCulture) != 0)
                 {

@@ -209,7 +209,7 @@ namespace McKM.ProjectManager.ViewModels
                 // unfiltered.
                 if (!string.IsNullOrEmpty(text))
                 {
-                    text = RtfFilter.Filter(text, Pelvira.Text.Rtf.RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.DontDecodePlusSlashSigns);
+                    text = RtfFilter.Filter(text, Pelvira.Text.Rtf.RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
 
                 // A null text compares as different from the initial empty string, so a null name

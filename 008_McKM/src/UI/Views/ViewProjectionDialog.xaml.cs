@@ -14,9 +14,9 @@ namespace McKM.UI.Views
     /// </summary>
     public partial class ViewProjectionDialog : KMWindow
     {
-        private ViewProjections_DialogViewModel m_ViewModel;
+        private CreateProjectionViews_DialogViewModel m_ViewModel;
 
-        public ViewProjectionDialog(IntPtr parentHandle, ViewProjections_DialogViewModel dialogVM)
+        public ViewProjectionDialog(IntPtr parentHandle, CreateProjectionViews_DialogViewModel dialogVM)
         {
             this.InitializeComponent();
             this.m_ViewModel = dialogVM;

@@ -42,7 +42,11 @@ namespace Pelvira.Text.Rtf
 
             // The result is RTF only when the writer produced control text (flags, indices or
             // embedded references), and plain Unicode otherwise.
-            return (filter.ContainsControlText ? filter.RtfText : filter.UnicodeText);
+            if (filter.ContainsControlText)
+                return filter.RtfText;
+            if ((flags & RtfReaderFlags.TrimMultipleWhitespaces) != 0)
+                return System.Text.RegularExpressions.Regex.Replace(filter.UnicodeText, @"\s+", " ").Trim();
+            return filter.UnicodeText;
         }
     }
 }

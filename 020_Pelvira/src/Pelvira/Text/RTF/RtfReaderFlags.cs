@@ -42,6 +42,11 @@ namespace Pelvira.Text.Rtf
         /// <summary>
         /// Embedded references are copied as they appear to the filtering engine (i.e. recognized CxEdit-specific tags are not passed to the filtering engine).
         /// </summary>
-        EmbeddingAsIs = 32
+        EmbeddingAsIs = 32,
+
+        /// <summary>
+        /// Runs of white space in the plain text output are collapsed to one space, and the text is trimmed.
+        /// </summary>
+        TrimMultipleWhitespaces = 64
     }
 }
