@@ -381,7 +381,7 @@ namespace Pelvira
         /// autoFillReplacementMap an id missing from the map gets a new one, added to the map;
         /// with onlyFilled the stream is not changed.
         /// </summary>
-        public void ReplaceIDs(Dictionary<McObjectId, McObjectId> replacementMap, [MarshalAs(UnmanagedType.U1)] bool autoFillReplacementMap, [MarshalAs(UnmanagedType.U1)] bool onlyFillMap)
+        public void ReplaceIDs(Dictionary<McObjectId, McObjectId> replacementMap, [MarshalAs(UnmanagedType.U1)] bool autoFillReplacementMap = false, [MarshalAs(UnmanagedType.U1)] bool onlyFillMap = false)
         {
             Func<Guid, Guid> replace = g =>
             {

@@ -6,6 +6,7 @@ using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using System;
 using System.Collections.Generic;
+using Pelvira.Runtime;
 
 namespace McKM
 {

@@ -19,6 +19,7 @@ using Pelvira.Mc3D;
 using McUnits;
 
 using McKM.Resources;
+using Pelvira.Runtime;
 
 [assembly: CommandClass(typeof(McKM.KMCommands))]
 namespace McKM
@@ -2850,7 +2851,7 @@ namespace McKM
 
             if (e.Accept)
             {
-              _tg.ShowCSAxis("BaseCS", Matrix3d.PlaneToWorld(workingPlane), bShowLines: true, bShowLetters: true);
+              _tg.ShowCSAxis("BaseCS", Matrix3d.PlaneToWorld(workingPlane), true, true);
               // The plate is shown half-transparent while a surface is being tracked and hidden
               // again when the cursor leaves a usable surface.
               if (_plateDbEntity.Visibility <= 0)
@@ -3297,7 +3298,7 @@ namespace McKM
             _plateDbEntity.Transform(tfmReference);
             _plateDbEntity.Update();
             
-            _tg.ShowCSAxis("BaseCS", Matrix3d.PlaneToWorld(workingPlane), bShowLines: true, bShowLetters: true);
+            _tg.ShowCSAxis("BaseCS", Matrix3d.PlaneToWorld(workingPlane), true, true);
           };
 
 

@@ -1277,7 +1277,7 @@ namespace McKM {
 
         #region ActionWithRefjector
         private void OnPlace_processArg(InputEventArgs args, bool bStartAt, bool bEndAt) {
-            KmUtil.OnPlace_processArg(args, out Point3d pnt, out McGeomParam gp, bSnapToVertex: true);
+            KmUtil.OnPlace_processArg(args, out Point3d pnt, out McGeomParam gp, true);
             #region // если привязали точку или грань, обрабатываем параметры привязки
             if (!gp.ID.IsNull) {
                 // сравниваем, присвоили ли мы новый ассоциативный 
@@ -1302,7 +1302,7 @@ namespace McKM {
 
         private void OnPlace_FirstPoint(object _em, InputEventArgs args) //doesn't use
         {
-            KmUtil.OnPlace_processArg(args, out Point3d pnt, out McGeomParam gp, bSnapToVertex: true);
+            KmUtil.OnPlace_processArg(args, out Point3d pnt, out McGeomParam gp, true);
             if (!gp.ID.IsNull) {
                 if (!gp.Equals(this.m_LinkPrmStart)) {
                     this.m_LinkPrmStart = gp;

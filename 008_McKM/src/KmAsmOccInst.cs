@@ -14,6 +14,7 @@ using Pelvira.Text;
 using Pelvira.AplicationServices;
 using Pelvira.Constants;
 using Pelvira.Services;
+using Pelvira.Runtime;
 
 namespace McKM
 {
@@ -423,7 +424,7 @@ namespace McKM
             if (bGeomChanged)
                 TryModify((uint)McDbObject.ObjChangesType.Geom);
             else
-                TryModify(DbChanges.None);
+                TryModify(0u);
 
             return true;
         }

@@ -23,7 +23,7 @@ namespace McKM
 			case "BoltMarkNote":
 			{
 				RfStringProperty rfStringProperty5 = new RfStringProperty("BoltMarkNote", "Mark Note", "Others", () => m_bcData.m_connector.GetMarkNoteValue(this));
-				rfStringProperty5.SetBrowsable(bParamBrowseable: false);
+				rfStringProperty5.SetBrowsable(false);
 				return rfStringProperty5;
 			}
 			case "View3d":
@@ -48,13 +48,13 @@ namespace McKM
 			case "BoltsCount":
 			{
 				RfIntProperty rfIntProperty4 = new RfIntProperty("BoltsCount", "Bolt Count Prop", "Others", () => GetBoltsCount());
-				rfIntProperty4.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty4.SetBrowsable(false);
 				return rfIntProperty4;
 			}
 			case "_boltedConSyncProp":
 			{
 				RfIntProperty rfIntProperty3 = new RfIntProperty("_boltedConSyncProp", "Sync Prop", "Others", () => m__iPropSyncVal, SetSyncValue);
-				rfIntProperty3.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty3.SetBrowsable(false);
 				return rfIntProperty3;
 			}
 			case "boltedConInSpec":
@@ -66,13 +66,13 @@ namespace McKM
 			case "NutsArrCount":
 			{
 				RfIntProperty rfIntProperty = new RfIntProperty("NutsArrCount", "Nuts Count", "Others", () => m_bcData.NutsArr.Length);
-				rfIntProperty.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty.SetBrowsable(false);
 				return rfIntProperty;
 			}
 			case "WashersArrCount":
 			{
 				RfIntProperty rfIntProperty2 = new RfIntProperty("WashersArrCount", "Washers Count", "Others", () => m_bcData.WashersArr.Length);
-				rfIntProperty2.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty2.SetBrowsable(false);
 				return rfIntProperty2;
 			}
 			case "objInsViewSide":
@@ -81,14 +81,14 @@ namespace McKM
 				rfExclusiveLocalizedCollectionProperty4.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				if (Is3d)
 				{
-					rfExclusiveLocalizedCollectionProperty4.SetBrowsable(bParamBrowseable: false);
+					rfExclusiveLocalizedCollectionProperty4.SetBrowsable(false);
 				}
 				return rfExclusiveLocalizedCollectionProperty4;
 			}
 			case "rfGeomToSync":
 			{
 				RfStringProperty rfStringProperty4 = new RfStringProperty("rfGeomToSync", "Geom to Sync", "Others", GetStrJointStream, SetJointStream);
-				rfStringProperty4.SetBrowsable(bParamBrowseable: false);
+				rfStringProperty4.SetBrowsable(false);
 				return rfStringProperty4;
 			}
 			case "bcHoleDiameter":
@@ -576,7 +576,7 @@ namespace McKM
 				resNote.End = end;
 				resNote.Start = origin;
 				DbEntity.Document.AddObject(resNote.DbEntity);
-				resNote.DbEntity.AddReactor(base.ID, throughDrwDoc: false);
+				resNote.DbEntity.AddReactor(base.ID, false);
 				KmViewInstance hostViewInst = HostViewInst;
 				if (hostViewInst != null)
 				{
@@ -626,7 +626,7 @@ namespace McKM
 				mcNotePosition.Leader.AddSegmentToObject(trgPos, mcGeomParam);
 			}
 			DbEntity.Document.AddObject(mcNotePosition.DbEntity);
-			mcNotePosition.DbEntity.AddReactor(base.ID, throughDrwDoc: false);
+			mcNotePosition.DbEntity.AddReactor(base.ID, false);
 			TryModify(false);
 			comp.SetMarkNoteId(mcNotePosition.ID);
 			KmViewInstance hostViewInst = HostViewInst;

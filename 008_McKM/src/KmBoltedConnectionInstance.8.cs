@@ -329,15 +329,15 @@ namespace McKM
                             "UpperCount_Washer_" + index.ToString(),
                             Strings.NumberOfWashersAtTheBoltHead,
                             groupName,
-                            getter: () => data.GetCount(0),
-                            setter: (value) => parent.SetComponentCount(data, 0, value));
+                            () => data.GetCount(0),
+                            (value) => parent.SetComponentCount(data, 0, value));
                     case "LowerCount": // Количество нижних шайб
                         return new RfIntProperty(
                             "LowerCount_Washer_" + index.ToString(),
                             Strings.NumberOfWashersBeforeNut,
                             groupName,
-                            getter: () => data.GetCount(1),
-                            setter: (value) =>
+                            () => data.GetCount(1),
+                            (value) =>
                                 {
                                     bool res = parent.SetComponentCount(data, 1, value);
                                     return res;
@@ -412,7 +412,7 @@ namespace McKM
             /// the flags are changed.
             /// </summary>
             private MarkNoteFlags m_markFlags = MarkNoteFlags.ObjectType;
-            public ComponentDymanicData(int[] countArr)
+            public ComponentDymanicData(int[] countArr = null)
             {
                 m_countsArr = countArr;
             }

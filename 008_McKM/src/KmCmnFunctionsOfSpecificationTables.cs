@@ -439,7 +439,7 @@ namespace McKM
 				{
 					KmMetaFence current = enumerator.Current;
 					string ctxName = RfSpecificationTable.GetCtxName(current);
-					if (group.GetBillsOfRolledSteel(true, bWithWarnings: false, ctxName).Count > 0)
+					if (group.GetBillsOfRolledSteel(true, false, ctxName).Count > 0)
 					{
 						KmSpecTable kmSpecTable2 = new KmSpecTable();
 						bool bPutNew2 = true;

@@ -16,7 +16,7 @@ namespace McKM
   {
     private readonly object _owner;
 
-    public KmExpressionPropertyContainer(object owner)
+    public KmExpressionPropertyContainer(object owner = null)
     {
       _owner = owner;
     }

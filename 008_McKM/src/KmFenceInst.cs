@@ -191,7 +191,7 @@ namespace McKM
 		/// <param name="element"></param>
 		/// <param name="bUpdateAllInstances"></param>
 		/// <returns></returns>
-		private bool SetMarkNoteTypeForElement(FenceMarkContentType newVal, TypeElement element, bool bUpdateAllInstances)
+		private bool SetMarkNoteTypeForElement(FenceMarkContentType newVal, TypeElement element, bool bUpdateAllInstances = false)
 		{
 			if (element == null)
 			{
@@ -239,7 +239,7 @@ namespace McKM
 			return true;
 		}
 
-		public bool RebuildMarkNoteForElement(string strElementName, KmFenceInst fenceInstOrigin)
+		public bool RebuildMarkNoteForElement(string strElementName, KmFenceInst fenceInstOrigin = null)
 		{
 			// In place mode no notes are built; every rebuild returns false until the mode is
 			// cleared.

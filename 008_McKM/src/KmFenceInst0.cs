@@ -811,7 +811,7 @@ namespace McKM
         /// <param name="strElementName">Имя конструктивного элемента</param>
         /// <param name="dLen">Заданная длина</param>
         /// <returns></returns>
-        private Pelvira.Objects.McParametricObject GetParametricObject(Pelvira.Objects.McParametricObject.ViewType viewType, string strElementName, double dLen)
+        private Pelvira.Objects.McParametricObject GetParametricObject(Pelvira.Objects.McParametricObject.ViewType viewType, string strElementName, double dLen = 0)
         {
             McParametricObjectRef parametricObjectRef = new McParametricObjectRef();
             var element = m_PropsElements[strElementName];

@@ -2728,7 +2728,7 @@ namespace McKM
             return GetIncludedAsmPos(realMetaNodes);
         }
 
-        public void UpdateAllNodesAndPos(McPrjNode prjNode, int iNewPos, string strIdAsm)
+        public void UpdateAllNodesAndPos(McPrjNode prjNode = null, int iNewPos = -1, string strIdAsm = null)
         {
             // Renumbers the assembly positions ("_pos") of every meta node in this group so that
             // no two share a number. prjNode is the node whose position was just set to iNewPos

@@ -17,7 +17,7 @@ namespace McKM
 	public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
 	{
 
-		internal List<EntityGeometry> MakeInstance2DGeometry(KmObject.KmPresentType presentType, McParametricObject.ViewType viewType, KmObject.KmCompositeSectionType sectionType, bool bEnableAddContours, out KmDrawInstData data, List<int> numGeomsPerObject, List<BoundBlock> multiSectionsBounds = null)
+		internal List<EntityGeometry> MakeInstance2DGeometry(KmObject.KmPresentType presentType, McParametricObject.ViewType viewType, KmObject.KmCompositeSectionType sectionType, bool bEnableAddContours, out KmDrawInstData data, List<int> numGeomsPerObject = null, List<BoundBlock> multiSectionsBounds = null)
 		{
 			data = new KmDrawInstData() {};
 			List<EntityGeometry> outDrawGeometry = new List<EntityGeometry>();

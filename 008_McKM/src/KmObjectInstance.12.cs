@@ -1071,7 +1071,7 @@ namespace McKM
           return false;
 
         // The Publisher configuration never moves objects.
-        if ((McContext.ConfigurationID & (int)McConfigurationId.kPublisher) != 0)
+        if ((McContext.ConfigurationID & ConfigurationID.Publisher) != 0)
           return false;
 
         if (IsPlaced)

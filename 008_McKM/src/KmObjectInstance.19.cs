@@ -105,7 +105,7 @@ namespace McKM
                     sbInput.Clear();
                     sbInput.NextFeatureID = m_3dImpl.ModelID;
                     sbInput.NextFeatureIdx = nFeatureIdx++;
-                    Polyline3d pathForExtrude = GetPath4Extrude_lcs(rLengthInstance: (rLength + rLengthExtend));
+                    Polyline3d pathForExtrude = GetPath4Extrude_lcs((rLength + rLengthExtend));
                     // The section is drawn in XY with its normal on Z, so it is rotated from Z
                     // onto the path's first tangent before sweeping; otherwise the sweep would
                     // start skewed to the path.

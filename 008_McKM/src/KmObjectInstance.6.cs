@@ -106,7 +106,7 @@ namespace McKM
             metaObj.BendingByXY = m_bendPnt_xy;
         }
 
-        public bool SetStartEnd(Point3d spt_dcs, Point3d ept_dcs, bool bRemoveAssocLinks, bool bRemoveAxisAssocLink = true)
+        public bool SetStartEnd(Point3d spt_dcs, Point3d ept_dcs, bool bRemoveAssocLinks = true, bool bRemoveAxisAssocLink = true)
         {
             // Lengths are taken from GetStart and GetEnd, so linked points count, not just stored
             // coordinates.

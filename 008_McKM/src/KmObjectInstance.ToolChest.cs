@@ -776,7 +776,7 @@ namespace McKM
                      return null;
                   }
 
-                  res = new KmProp(this, -1, pname, McKM.Resources.Strings.ObjAxisRotationProp, R2A(this.CorrRotAng));
+                  res = new KmProp(this, -1, pname, McKM.Resources.Strings.ObjAxisRotationProp, Util.RtoA(this.CorrRotAng));
                   res.SetCategory(McKM.Resources.Strings.View);
                   res.SetReadOnly(-1);
                   // This case breaks instead of returning, and the schematic block below runs only

@@ -2986,7 +2986,7 @@ using Constants = Pelvira.Constants;
 
                         // On the web platform the mark note is rebuilt after a cut, rather than
                         // being left to follow the pile.
-                        if ((int)McContext.PlatformID == (int)McContext.Platforms.Web)
+                        if ((int)McContext.PlatformID == (int)PlatformID.Web)
                             RebuildMarkNote(null);
                     }
 

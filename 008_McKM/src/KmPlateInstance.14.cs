@@ -17,9 +17,9 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace McKM
 {
-    [CustomEntity(typeid: "{F9B9530A-887C-4A3F-AFB5-31FE5CF21D8B}", 
-        className: "KmPlate",
-        localName: "McKM.Resources.Strings.resources/PlateClsName")]
+    [CustomEntity("{F9B9530A-887C-4A3F-AFB5-31FE5CF21D8B}", 
+        "KmPlate",
+        "McKM.Resources.Strings.resources/PlateClsName")]
     public partial class KmPlateInstance :
         McOverlappedBase,
         Pelvira.Mc3D.I3dQueryable,
@@ -107,7 +107,7 @@ namespace McKM
             if (Util.FEQ(m_rThickness, rNewThickness))
                 return true;
 
-            if (!TryModify(database_limit: true))
+            if (!TryModify(true))
                 return false;
 
             bool bRes = false;
@@ -1027,7 +1027,7 @@ namespace McKM
                 return;
             }
             TryModify(true);
-            DbEntity.AddChangesFlags(McChangesFlags.CF_GEOMETRY_MODIIED); //record changed graphics
+            DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom); //record changed graphics
             
             // New loops replace the rectangle rebuild that SetLength or SetWidth may have
             // requested.

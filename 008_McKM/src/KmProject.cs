@@ -2425,7 +2425,7 @@ namespace McKM
         /// parsed. When bCountOnly is set, only the format is checked. The empty marker gives true
         /// with a null result. A bad number makes the whole call return false.
         /// </summary>
-        public static bool DimTypeID_Parse(string strDimTypeID, out McParametricObject paramObj, int idItem, bool bCountOnly)
+        public static bool DimTypeID_Parse(string strDimTypeID, out McParametricObject paramObj, int idItem = -1, bool bCountOnly = false)
         {
             if (strDimTypeID == "0!0+0:0+nil")
             {

@@ -1024,7 +1024,7 @@ namespace McKM
 		}
 
 		//==============================================
-		public static bool AddReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow)
+		public static bool AddReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow = false)
 		{
 			try
 			{
@@ -1053,7 +1053,7 @@ namespace McKM
 		}
 
 		//==============================================
-		public static bool RemoveReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow)
+		public static bool RemoveReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow = false)
 		{
 			try
 			{

@@ -1096,7 +1096,7 @@ namespace McKM
             return true;
         }
 
-        public void Redraw(bool RighNow)
+        public void Redraw(bool RighNow = true)
         {
             // The object is opened for change so it is redrawn even when the update is not forced
             // now.

@@ -227,7 +227,7 @@ namespace McKM {
                 }
 
                 if (copyObjInst is KmPileInst) {
-                    (copyObjInst as KmPileInst).SetPositionNum((copyObjInst as KmPileInst).FindFreePosNum((copyObjInst as KmPileInst).PositionNum), updateTable: false);
+                    (copyObjInst as KmPileInst).SetPositionNum((copyObjInst as KmPileInst).FindFreePosNum((copyObjInst as KmPileInst).PositionNum), false);
                 }
 
                 if (copyObjInst is KmPlateInstance) {

@@ -212,7 +212,7 @@ namespace McKM
             return rc;
         }
 
-        internal List<string> GetElementParamValuesList(long ElementUID, string sParamName, ListMode mode)
+        internal List<string> GetElementParamValuesList(long ElementUID, string sParamName, ListMode mode = ListMode.Total_NoSort)
         {
             List<string> lstFull = null;
             Dictionary<string, List<string>> paramLists = null;

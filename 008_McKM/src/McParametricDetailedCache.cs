@@ -606,7 +606,7 @@ namespace McKM
 
     static Dictionary<McParametricObjectRef, McParametricObject> m_refToObj =
       new Dictionary<McParametricObjectRef, McParametricObject>();    
-    public static McParametricObject Get(McParametricObjectRef StdPartRef, bool bCopy)
+    public static McParametricObject Get(McParametricObjectRef StdPartRef, bool bCopy = false)
     {
       McParametricObject retVal;
       if (!m_refToObj.TryGetValue(StdPartRef, out retVal))

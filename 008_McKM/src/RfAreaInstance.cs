@@ -643,10 +643,10 @@ namespace McKM
 
                 var hostViews = hostGroup.GetViewsInstancesByDoc(doc, true);
                 viewInst = proj.GetOrCreateWorkingViewInstance(doc, origin,
-                                                               createViewIfNot: false,
-                                                               createGroupIfNot: false,
-                                                               viewInstances: hostViews,
-                                                               needType: hostGroup.ProjType);
+                                                               false,
+                                                               false,
+                                                               hostViews,
+                                                               hostGroup.ProjType);
             }
 
             if (viewInst == null)
@@ -704,7 +704,7 @@ namespace McKM
             // just renamed.
             if (metaObjExist != null)
             {
-                bindResult = metaObjExist.BindObject(this.DbEntity.ProjectNode, bSelect: true);
+                bindResult = metaObjExist.BindObject(this.DbEntity.ProjectNode, true);
             }
             else
             {
@@ -1488,8 +1488,8 @@ namespace McKM
                 if (m_bShowFormworkBorder)
                 {
                     var lineType = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_FW_LINE_TYPE, "");
-                    var weight = RfUtil.GetPMInt32ParamOrDefault(PropertyInt.RF_AREA_FORMWORK_BORDER_WEIGHT, LineWeights.ByObject);
-                    var color = RfUtil.GetPMColorParamOrDefault(PropertyColor.RF_AREA_FORMWORK_BORDER_COLOR, Colors.ByObject);
+                    var weight = RfUtil.GetPMInt32ParamOrDefault(KmPIDConstants.RF_AREA_FW_LINE_WEIGHT, LineWeights.ByObject);
+                    var color = RfUtil.GetPMColorParamOrDefault(KmPIDConstants.RF_AREA_FW_COLOR, Colors.ByObject);
                     foreach (var pl in m_listContrours)
                     {
                         geomList.Add(new EntityGeometry(pl)
@@ -1506,8 +1506,8 @@ namespace McKM
                 if (m_bShowReinfBorder)
                 {
                     var lineType = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_LINE_TYPE, "");
-                    var weight = RfUtil.GetPMInt32ParamOrDefault(PropertyInt.RF_AREA_REINFORCEMENT_BORDER_WEIGHT, LineWeights.ByObject);
-                    var color = RfUtil.GetPMColorParamOrDefault(PropertyColor.RF_AREA_REINFORCEMENT_BORDER_COLOR, Colors.ByObject);
+                    var weight = RfUtil.GetPMInt32ParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_LINE_WEIGHT, LineWeights.ByObject);
+                    var color = RfUtil.GetPMColorParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_COLOR, Colors.ByObject);
                     foreach (var pl in offsetContours)
                     {
                         geomList.Add(new EntityGeometry(pl)
@@ -2321,7 +2321,7 @@ namespace McKM
                 }
 
                 var proj = KmProject.GetCurrent();
-                var hostGroup = proj.GetWorkingGroup(bCreateIfNot: true, proj.CorrectProjType(KmProject.PrjType.RF));
+                var hostGroup = proj.GetWorkingGroup(true, proj.CorrectProjType(KmProject.PrjType.RF));
                 if (hostGroup == null)
                 {
                     return hresult.e_Fail;
@@ -2555,7 +2555,7 @@ namespace McKM
 
             var metaArea = RfMetaObj;
             var proj = KmProject.GetCurrent();
-            var hostGroup = metaArea != null ? RfMetaObj.HostGroup : proj.GetWorkingGroup(bCreateIfNot: false, KmProject.PrjType.ByContext);
+            var hostGroup = metaArea != null ? RfMetaObj.HostGroup : proj.GetWorkingGroup(false, KmProject.PrjType.ByContext);
             var doc = this.DbEntity.Document;
             rfList.AddRfBarsToProject(doc, hostGroup);
 
@@ -4079,7 +4079,7 @@ namespace McKM
                     var innerMetaDistribution = this.InnerMetaDistrib;
                     if (innerMetaDistribution != null)
                     {
-                        innerMetaDistribution.SetRfGostSizes(sizes, bFlagsForMetaSilent: true);
+                        innerMetaDistribution.SetRfGostSizes(sizes, true);
                     }
                 }
                 else

@@ -19,7 +19,7 @@ namespace McKM
                     return false;
 
                 Point3d[] sectsCenters = sections.Select(sec => sec.GetSectionCenterWithTrimmedOffsetECS()).ToArray();
-                m_bbSections = BoundBlock.Merge(sectsCenters, shrink: true);
+                m_bbSections = BoundBlock.Merge(sectsCenters, true);
                 List<McObjectId> viewIds = new List<McObjectId>();
                 foreach (var viewInst in m_rfBar.HostGroup.GetViewsInstancesByDoc(null, true, true))
                     viewIds.Add(viewInst.ID);
@@ -164,7 +164,7 @@ namespace McKM
                 // one stirrup point.
                 Tolerance tol = new Tolerance(0.5);
                 List<Point3d> pointsList = new List<Point3d>();
-                foreach (Matrix3d matrix in rfDistr.GetTrajectoryDistributionMatrices(overLap: false))
+                foreach (Matrix3d matrix in rfDistr.GetTrajectoryDistributionMatrices(false))
                 {
                     Point3d pt = ptSeed.TransformBy(matrix);
                     if (!pointsList.Any(pt1 => pt.IsEqualTo(pt1, tol)))
@@ -195,9 +195,9 @@ namespace McKM
                 {
                     var builder = m_jig.BuildCommand();
                     if (m_currentClampType != ClampType.Arc)
-                        builder.Add((int)ClampType.Arc, Resources.Strings.Arc, shortcutOrKeywords: "A");
+                        builder.Add((int)ClampType.Arc, Resources.Strings.Arc, "A");
                     else
-                        builder.Add((int)ClampType.ClosedArc, Resources.Strings.ClosedArc, shortcutOrKeywords: "L");
+                        builder.Add((int)ClampType.ClosedArc, Resources.Strings.ClosedArc, "L");
                     builder.Complete();
 
                     ir = m_jig.GetPoint(Resources.Strings.SpecifyDirection);
@@ -375,28 +375,28 @@ namespace McKM
                     if (m_currentClampType == ClampType.Welded)
                     {
                         string strShortcut = m_bDouble ? Resources.Strings.Dual : Resources.Strings.Single;
-                        builder.Add((int)ClampType.Open, strShortcut, shortcutOrKeywords: "S");
+                        builder.Add((int)ClampType.Open, strShortcut, "S");
                     }
                     else
                     {
                         if (CanCreateWeldedClamp(sections))
-                            builder.Add((int)ClampType.Welded, Resources.Strings.Welded, shortcutOrKeywords: "W");
+                            builder.Add((int)ClampType.Welded, Resources.Strings.Welded, "W");
                         if (m_currentClampType != ClampType.Open)
-                            builder.Add((int)ClampType.Open, Resources.Strings.Opened, shortcutOrKeywords: "O");
+                            builder.Add((int)ClampType.Open, Resources.Strings.Opened, "O");
                         else
-                            builder.Add((int)ClampType.Closed, Resources.Strings.Closed, shortcutOrKeywords: "C");
+                            builder.Add((int)ClampType.Closed, Resources.Strings.Closed, "C");
                         if (m_currentClampType != ClampType.Torsion)
-                            builder.Add((int)ClampType.Torsion, Resources.Strings.Torsion, shortcutOrKeywords: "T");
+                            builder.Add((int)ClampType.Torsion, Resources.Strings.Torsion, "T");
                         else
-                            builder.Add((int)ClampType.Closed, Resources.Strings.Closed, shortcutOrKeywords: "C");
+                            builder.Add((int)ClampType.Closed, Resources.Strings.Closed, "C");
 
                         // Arc types are offered only for single clamps.
                         if (!m_bDouble)
                         {
                             if (m_currentClampType != ClampType.Arc)
-                                builder.Add((int)ClampType.Arc, Resources.Strings.Arc, shortcutOrKeywords: "A");
+                                builder.Add((int)ClampType.Arc, Resources.Strings.Arc, "A");
                             else
-                                builder.Add((int)ClampType.ClosedArc, Resources.Strings.ClosedArc, shortcutOrKeywords: "L");
+                                builder.Add((int)ClampType.ClosedArc, Resources.Strings.ClosedArc, "L");
                         }
                     }
                     builder.Complete();

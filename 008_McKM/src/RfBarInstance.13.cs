@@ -49,7 +49,11 @@ namespace McKM
 			AxisContour,
 			Sketch,
 			SimpleContour,
-			Hatch
+			Hatch,
+			// a bar in section, a bar in axonometry, bars of different views (of a zone)
+			CircleAndCross,
+			Axonometric,
+			Mixed
 		}
 
 		public enum NodeBendMode

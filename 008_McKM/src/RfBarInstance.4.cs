@@ -250,7 +250,7 @@ namespace McKM
         /// в случае если вернулся пустой коллекция (создаём новую коллекцию хранения)
         /// или с проблемами - состояние вернувшейся коллекции не определенно</returns>
         static private List<EntityGeometry> GetCutContour(Polyline3d pline, double rRadius,
-                                            out List<Polyline3d> overlaps, Tolerance tol, bool bCutOverlaps)
+                                            out List<Polyline3d> overlaps, Tolerance tol, bool bAsHatch = false)
         {
             // The caller's polyline is cloned first because the segments below are offset and
             // resized in place; without the copy the caller's bar shape would be shifted.
@@ -326,11 +326,11 @@ namespace McKM
                 // one are removed.
                 cutter.Cut(satelliteGeoms, foreground);
                 satelliteGeoms = cutter.GetOuterGeometry();
-                if (bCutOverlaps)
+                if (!bAsHatch)
                 {
-                    // With bCutOverlaps, earlier overlap contours are also trimmed by the current
+                    // Unless for a hatch, earlier overlap contours are also trimmed by the current
                     // one before it is added. This keeps the stored contours from overlapping each
-                    // other. Without it, each raw contour is returned as is.
+                    // other. For a hatch, each raw contour is returned as is.
                     cutter.Cut(cutGeoms, foreground);
                     cutGeoms = cutter.GetOuterGeometry();
                     cutGeoms.Add(foreground);
@@ -352,7 +352,7 @@ namespace McKM
             {
                 satelliteGeoms.Add(capSegments[1]);
             }
-            if(bCutOverlaps)
+            if(!bAsHatch)
             {
                 foreach (EntityGeometry eg in cutGeoms)
                 {

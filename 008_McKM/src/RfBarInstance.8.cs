@@ -688,7 +688,7 @@ namespace McKM
                     var grid = m_snapBarId.GetObjectOfType<RfGridInstance>();
                     if (grid.Projection == RfProjectionView.Plan)
                         return false;
-                    if (grid.GetBarParametersForCurrentProjection(idx: m_iSnapBarIdx, pos: out Point3d pos, r: out double r))
+                    if (grid.GetBarParametersForCurrentProjection(idx: m_iSnapBarIdx, out Point3d pos, out double r))
                     {
                         bRad |= SetSnapedBarRadius(r);
                         bPos |= SetPosition(pos.TransformBy(mtx));
@@ -699,7 +699,7 @@ namespace McKM
                     var area = m_snapBarId.GetObjectOfType<RfAreaInstance>();
                     if (area.Projection == RfProjectionView.Plan)
                         return false;
-                    if (area.GetBarParametersForCurrentProjection(idx: m_iSnapBarIdx, pos: out Point3d pos, r: out double r))
+                    if (area.GetBarParametersForCurrentProjection(idx: m_iSnapBarIdx, out Point3d pos, out double r))
                     {
                         bRad |= SetSnapedBarRadius(r);
                         bPos |= SetPosition(pos.TransformBy(mtx));
@@ -708,7 +708,7 @@ namespace McKM
                 else if (m_snapBarId.IdentifiesObjectOfType<RfDistributionInstance>())
                 {
                     var ds = m_snapBarId.GetObjectOfType<RfDistributionInstance>();
-                    if (ds.GetBarParametersForCurrentProjection(idx: m_iSnapBarIdx, pos: out Point3d pos, r: out double r))
+                    if (ds.GetBarParametersForCurrentProjection(idx: m_iSnapBarIdx, out Point3d pos, out double r))
                     {
                         bRad |= SetSnapedBarRadius(r);
                         bPos |= SetPosition(pos.TransformBy(mtx));

@@ -215,8 +215,8 @@ namespace McKM
             // from an empty shape.
             if (s_bLengthInitByUser == false)
                 RemoveAllPoints();
-            PropertyInpector.SetSource(this);
-            PropertyInpector.UpdateProperties();
+            InputJig.PropertyInpector.SetSource(this);
+            InputJig.PropertyInpector.UpdateProperties();
             ClampFromSelectionPlacementMode? clampFromSelectionMode = null;
             SetPlacementVersion(1);
             switch (m_placeMode)

@@ -113,7 +113,7 @@ namespace McKM
                 else if (item.IdentifiesObjectOfType<RfBarInstance>())
                 {
                     var bar = item.GetObjectOfType<RfBarInstance>();
-                    if (bar.Projection == RfBarProjection.BASIS_PROJECTION)
+                    if (bar.Projection == RfProjectionView.Outlooker)
                     {
                         var cutter = bar.GetBaseShapeECSPolyline();
                         if (cutter != null)

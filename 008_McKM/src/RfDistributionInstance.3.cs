@@ -196,7 +196,7 @@ namespace McKM
         public override List<ContextMenuItem> GetContextMenu()
         {
             List<ContextMenuItem> menu = new List<ContextMenuItem>();
-            menu.Add(new ContextMenuItem(McKM.Resources.Strings.GetLengthFromObject, "rfGetLength", default_flags: true));
+            menu.Add(new ContextMenuItem(McKM.Resources.Strings.GetLengthFromObject, "rfGetLength", true));
             menu.Add(new ContextMenuItem(McKM.Resources.Strings.ReassingView, "stChangeView"));
             return menu;            
         }

@@ -476,27 +476,27 @@ namespace McKM
                 case "Name":
                     return new RfStringProperty(name: "Name",
                                                 displayName: Resource.StrName,
-                                                group: "",
-                                                getter: () => this.GetName(),
-                                                setter: null);
+                                                "",
+                                                () => this.GetName(),
+                                                null);
                 case "rfStartOffset":
                     return new RfDoubleProperty(name: "rfStartOffset",
                                                 displayName: Resource.StartIndent,
-                                                group: Resource.Layout,
-                                                getter: () => StartOffset,
-                                                setter: value => SetStartOffset(value, true));
+                                                Resource.Layout,
+                                                () => StartOffset,
+                                                value => SetStartOffset(value, true));
                 case "rfEndOffset":
                     return new RfDoubleProperty(name: "rfEndOffset",
                                                 displayName: Resource.EndIndent,
-                                                group: Resource.Layout,
-                                                getter: () => EndOffset,
-                                                setter: SetEndOffset);
+                                                Resource.Layout,
+                                                () => EndOffset,
+                                                SetEndOffset);
                 case "rfRangesCount":
                     var rangesCountProperty = new RfIntProperty(name: "rfRangesCount",
                                                                 displayName: Resource.DiapasonsCount,
-                                                                group: Resource.Layout,
-                                                                getter: () => RangesCount,
-                                                                setter: SetRangesCount);
+                                                                Resource.Layout,
+                                                                () => RangesCount,
+                                                                SetRangesCount);
                     // Changing the range count changes which range properties exist, so the panel
                     // must be rebuilt.
                     rangesCountProperty.SetExtendedAtributes(ExAttributesProperties.RegenButton);
@@ -504,30 +504,30 @@ namespace McKM
                 case "rfAddStep":
                     return new RfDoubleProperty(name: "rfAddStep",
                                                 displayName: Resource.AdditionalStep,
-                                                group: Resource.Layout,
-                                                getter: () => AdditionalStep,
-                                                setter: SetAdditionalStep);
+                                                Resource.Layout,
+                                                () => AdditionalStep,
+                                                SetAdditionalStep);
                 case "VerticalDisplacement":
                     var displacementProperty = new RfDoubleProperty(name: "VerticalDisplacement",
                                                                     displayName: Resource.Displacement,
-                                                                    group: Resource.Layout,
-                                                                    getter: () => VerticalDisplacement,
-                                                                    setter: SetVerticalDisplacement);
+                                                                    Resource.Layout,
+                                                                    () => VerticalDisplacement,
+                                                                    SetVerticalDisplacement);
                     displacementProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     return displacementProperty;
                 case "RotateObjectsPerp":
                     return new RfBoolProperty(name: "RotateObjectsPerp",
                                               displayName: Resource.Rf_RotateObjsPerpToTraj,
-                                              group: Resource.Layout,
-                                              getter: () => RotatePerpendiculary,
-                                              setter: SetRotatePerpendiculary);
+                                              Resource.Layout,
+                                              () => RotatePerpendiculary,
+                                              SetRotatePerpendiculary);
                 case "PresentationProp":
                     var presentationProp = new RfExclusiveLocalizedCollectionProperty<RfPresentationMode>(name: "PresentationProp",
                                                                                                           displayName: Resource.View,
-                                                                                                          group: Resource.View,
-                                                                                                          collection: GetActualPresentationModes(),
-                                                                                                          getter: () => Presentation,
-                                                                                                          setter: SetPresentationMode);
+                                                                                                          Resource.View,
+                                                                                                          GetActualPresentationModes(),
+                                                                                                          () => Presentation,
+                                                                                                          SetPresentationMode);
                     presentationProp.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     // The value list is set again from a fresh call, after the regen attribute has
                     // been added.
@@ -536,9 +536,9 @@ namespace McKM
                 case "ShowDimensions":
                     RfBoolProperty showDimensionsProperty = new RfBoolProperty(name: "ShowDimensions",
                                                                                displayName: Resource.Dimensions,
-                                                                               group: Resource.View,
-                                                                               getter: () => ShowDimensions,
-                                                                               setter: SetShowDimensions);
+                                                                               Resource.View,
+                                                                               () => ShowDimensions,
+                                                                               SetShowDimensions);
                     // Dimensions can be toggled only on a linear, perpendicular trajectory shown
                     // in Front projection.
                     bool isTrajectoryLinearAndPerpendicular = IsTrajectoryLinearAndPerpendicular();
@@ -547,19 +547,19 @@ namespace McKM
                 case "ShowSchematicBorders":
                     var borderProperty = new RfBoolProperty(name: "ShowSchematicBorders",
                                                         displayName: Resource.Borders,
-                                                        group: Resource.View,
-                                                        getter: () => ShowSchematicBorders,
-                                                        setter: SetShowSchematicBorders
+                                                        Resource.View,
+                                                        () => ShowSchematicBorders,
+                                                        SetShowSchematicBorders
                                                         );
                     borderProperty.SetBrowsable(Presentation == RfPresentationMode.Schematic);
                     return borderProperty;
                 case "Projection":
                     var projectionProperty = new RfExclusiveLocalizedCollectionProperty<RfProjectionView>(name: "Projection",
                                                                                                           displayName: Resource.Projection,
-                                                                                                          group: Resource.View,
-                                                                                                          collection: GetActualProjectionViews(),
-                                                                                                          getter: () => Projection,
-                                                                                                          setter: SetProjection);
+                                                                                                          Resource.View,
+                                                                                                          GetActualProjectionViews(),
+                                                                                                          () => Projection,
+                                                                                                          SetProjection);
                     projectionProperty.SetExtendedAtributes(ExAttributesProperties.RegenButton);
                     var sourceRf = SourceRfBar;
                     if (sourceRf != null)
@@ -583,24 +583,24 @@ namespace McKM
                 case "CountProp":
                     RfDoubleProperty countProp = new RfDoubleProperty(name: "CountProp",
                                                                                displayName: Resource.Amount,
-                                                                               group: Resource.Parameters,
-                                                                               getter: () => GetElementsCountByCalcMode(),
-                                                                               setter: null);
+                                                                               Resource.Parameters,
+                                                                               () => GetElementsCountByCalcMode(),
+                                                                               null);
                     return countProp;
                 case "CountMult":
                     RfIntProperty countMultProperty = new RfIntProperty(name: "CountMult",
                                                                           displayName: Resource.Coefficient,
-                                                                          group: Resource.Parameters,
-                                                                          getter: () => CountMultiplier,
-                                                                          setter: SetCountMultiplier);
+                                                                          Resource.Parameters,
+                                                                          () => CountMultiplier,
+                                                                          SetCountMultiplier);
                     countMultProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     return countMultProperty;
                 case "MassProp":
                     RfDoubleProperty massProp = new RfDoubleProperty(name: "MassProp",
                                                                            displayName: Resource.Mass,
-                                                                           group: Resource.Parameters,
-                                                                           getter: () => GetMassByCalcMode(),
-                                                                           setter: null);
+                                                                           Resource.Parameters,
+                                                                           () => GetMassByCalcMode(),
+                                                                           null);
                     // Mass, inclusion in the specification, position and calculation mode all
                     // depend on the source bar. They are hidden when there is none.
                     massProp.SetBrowsable((SourceRfBar != null));
@@ -608,54 +608,54 @@ namespace McKM
                 case "rfMarkValue":
                     RfStringProperty markValueProperty = new RfStringProperty(name: "rfMarkValue",
                                                                           displayName: "Mark Name",
-                                                                          group: "",
-                                                                          getter: () => GetMarkName(),
-                                                                          setter: null);
+                                                                          "",
+                                                                          () => GetMarkName(),
+                                                                          null);
                     markValueProperty.SetBrowsable(false);
                     return markValueProperty;
                 case "rfMarkType":
                     var markTypeProperty = new RfExclusiveLocalizedCollectionProperty<RfDistributionMarkFlags>(name: "rfMarkType",
                                                                                                                displayName: Resource.Rf_TypeOfDesignation,
-                                                                                                               group: Resource.Requisites,
-                                                                                                               collection: GetLocalizedDesignationTypesVarians(),
-                                                                                                               getter: () => MarkFlags,
-                                                                                                               setter: SetMarkFlags);
+                                                                                                               Resource.Requisites,
+                                                                                                               GetLocalizedDesignationTypesVarians(),
+                                                                                                               () => MarkFlags,
+                                                                                                               SetMarkFlags);
                     markTypeProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     return markTypeProperty;
                 case "MarkNoteType":
                     var typeOfMarkNoteProperty = new RfExclusiveLocalizedCollectionProperty<RfDistributionMarkType>(name: "MarkNoteType",
                                                                                                             displayName: Resource.NoteType,
-                                                                                                            group: Resource.Requisites,
-                                                                                                            collection: RfPropertiesUtils.GetLocalizedMarkNoteTypes(),
-                                                                                                            getter: () => TypeOfMarkNote,
-                                                                                                            setter: SetMarkNoteType);
+                                                                                                            Resource.Requisites,
+                                                                                                            RfPropertiesUtils.GetLocalizedMarkNoteTypes(),
+                                                                                                            () => TypeOfMarkNote,
+                                                                                                            SetMarkNoteType);
                     typeOfMarkNoteProperty.SetBrowsable(MarkFlags != RfDistributionMarkFlags.None);
                     return typeOfMarkNoteProperty;
                 case "rfUseInSpec":
                     var useInSpecProperty = new RfBoolProperty(name: "rfUseInSpec",
                                               displayName: Resource.IncludeInSpecification,
-                                              group: Resource.Requisites,
-                                              getter: () => GetUseInSpec(),
-                                              setter: SetUseInSpec);
+                                              Resource.Requisites,
+                                              () => GetUseInSpec(),
+                                              SetUseInSpec);
                     var rf = SourceRfBar;
                     useInSpecProperty.SetBrowsable(rf != null);
                     return useInSpecProperty;
                 case "prtpos":
                     var partPositionProperty = new RfStringProperty(name: "prtpos",
                                              displayName: Resource.Position,
-                                             group: Resource.Requisites,
-                                             getter: () => GetPartPosition(),
-                                             setter: SetPartPosition);
+                                             Resource.Requisites,
+                                             () => GetPartPosition(),
+                                             SetPartPosition);
                     var rfMetaObj = SourceRfBar;
                     partPositionProperty.SetBrowsable(rfMetaObj != null);
                     return partPositionProperty;
                 case "rfCalcMode":
                     var calcModeProperty = new RfExclusiveLocalizedCollectionProperty<RfCalculationMode>(name: "rfCalcMode",
                                               displayName: Resource.Consider,
-                                              group: Resource.CalculationParameters,
+                                              Resource.CalculationParameters,
                                               RfPropertiesUtils.GetLocalizedCalculationModes(),
-                                              getter: () => GetCalcMode(),
-                                              setter: SetCalcMode);
+                                              () => GetCalcMode(),
+                                              SetCalcMode);
                     calcModeProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     var barMeta = SourceRfBar;
                     calcModeProperty.SetBrowsable(barMeta != null);
@@ -705,16 +705,16 @@ namespace McKM
                 case "BarView":
                     return new RfExclusiveLocalizedCollectionProperty<RfBarInstance.ViewType>(name: "BarView",
                                                                  displayName: Resource.View,
-                                                                 group: Resource.ReinforcingBar,
+                                                                 Resource.ReinforcingBar,
                                                                  GetActualBarViewTypes(),
-                                                                 getter: () => rfBar.View,
-                                                                 setter: rfBar.SetView);
+                                                                 () => rfBar.View,
+                                                                 rfBar.SetView);
                 case "BarLength":
                     var barLengthProperty = new RfDoubleProperty(name: "BarLength",
                                                                  displayName: Resource.Length,
-                                                                 group: Resource.ReinforcingBar,
-                                                                 getter: rfBar.GetLength,
-                                                                 setter: rfBar.SetLength);
+                                                                 Resource.ReinforcingBar,
+                                                                 rfBar.GetLength,
+                                                                 rfBar.SetLength);
                     barLengthProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     barLengthProperty.SetReadOnly(!rfBar.IsLengthSettable);
                     return barLengthProperty;
@@ -722,9 +722,9 @@ namespace McKM
                     RfMetaBar rfMeta = rfBar.RfMetaObj;
                     var spectcLenProperty = new RfDoubleProperty(name: "rfSpecLng",
                                                                  displayName: Resource.ObjPropLenInBOM,
-                                                                 group: Resource.ReinforcingBar,
-                                                                 getter: rfBar.GetSpecCalcLength,
-                                                            setter: rfBar.SetSpecLength);
+                                                                 Resource.ReinforcingBar,
+                                                                 rfBar.GetSpecCalcLength,
+                                                            rfBar.SetSpecLength);
                     // The I_X_V attribute is removed only from the specification length property.
                     spectcLenProperty.RemoveExtendedAttribute(ExAttributesProperties.ReadOnly);
                     if (rfMeta != null)
@@ -747,9 +747,9 @@ namespace McKM
                 case "BarDiameter":
                     var barDiameterProperty = new RfExclusiveCollectionProperty<double>(name: "BarDiameter",
                                                                                    displayName: Resource.Diameter,
-                                                                                   group: Resource.ReinforcingBar,
-                                                                                   getter: () => rfBar.Diameter,
-                                                                                   setter: rfBar.SetDiameterByGost);
+                                                                                   Resource.ReinforcingBar,
+                                                                                   () => rfBar.Diameter,
+                                                                                   rfBar.SetDiameterByGost);
                     barDiameterProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     // Only the diameters defined for the current class are offered.
                     barDiameterProperty.SetValuesList(gost.GetSortedDiameters(rfBar.StandardClass));
@@ -757,9 +757,9 @@ namespace McKM
                 case "BarClass":
                     var barClassProperty = new RfExclusiveCollectionProperty<string>(name: "BarClass",
                                                                         displayName: Resource.Class,
-                                                                        group: Resource.ReinforcingBar,
-                                                                        getter: () => rfBar.StandardClass,
-                                                                        setter: rfBar.SetStandardClass);
+                                                                        Resource.ReinforcingBar,
+                                                                        () => rfBar.StandardClass,
+                                                                        rfBar.SetStandardClass);
                     barClassProperty.AddExtendedAttribute(ExAttributesProperties.RegenButton);
                     barClassProperty.SetValuesList(gost.GostClasses);
                     return barClassProperty;
@@ -856,11 +856,11 @@ namespace McKM
             // state. With no names given, every property is refreshed.
             DbEntity.Update();
             if (propsToUpdate == null || propsToUpdate.Length == 0)
-                PropertyInpector.UpdateProperties();
+                InputJig.PropertyInpector.UpdateProperties();
             else
             {
                 foreach (var prop in propsToUpdate)
-                    PropertyInpector.UpdateProperty(prop);
+                    InputJig.PropertyInpector.UpdateProperty(prop);
             }
         }
     }

@@ -26,7 +26,7 @@ namespace McKM {
 				if(!m_distribution.ShowDimensions)
 					return McObjectId.Null;
 
-				if(m_distribution.m_projection != ProjectionViewType.NoProjection)
+				if(m_distribution.m_projection != RfProjectionView.Outlooker)
 					return McObjectId.Null;
 
 				McLinearDimension dim = m_listDimensionsIds[i].GetObjectOfType<McLinearDimension>();

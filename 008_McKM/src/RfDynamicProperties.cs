@@ -232,7 +232,7 @@ namespace McKM
         /// <summary>
         /// Целочисленное свойство объекта
         /// </summary>
-        public RfIntProperty(string name, string displayName, string category, Func<int> getValueAction, Func<int, bool> setValueAction)
+        public RfIntProperty(string name, string displayName, string category, Func<int> getValueAction, Func<int, bool> setValueAction = null)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
             //Для единообразного отображения во всех диалоговых окнах как значений, так и единиц измерения
@@ -250,7 +250,7 @@ namespace McKM
         /// <summary>
         /// Вещественное свойство объекта
         /// </summary>
-        public RfDoubleProperty(string name, string displayName, string category, Func<double> getValueAction, Func<double, bool> setValueAction)
+        public RfDoubleProperty(string name, string displayName, string category, Func<double> getValueAction, Func<double, bool> setValueAction = null)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
             //При простом double'е бывает непонятно, что это - просто число или единица измерения длины
@@ -298,7 +298,7 @@ namespace McKM
         /// <summary>
         /// Строковое свойство объекта
         /// </summary>
-        public RfStringProperty(string name, string displayName, string category, Func<string> getValueAction, Func<string, bool> setValueAction)
+        public RfStringProperty(string name, string displayName, string category, Func<string> getValueAction, Func<string, bool> setValueAction = null)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
             //Для единообразного отображения во всех диалоговых окнах как значений, так и единиц измерения

@@ -328,7 +328,7 @@ namespace McKM
             pt0 = pt0 - (wv + hv) * 0.5;
 
             var pts = new[] { pt0, pt0 + wv, pt0 + wv + hv, pt0 + hv };
-            return BoundBlock.Merge(pts, prepareData: true);
+            return BoundBlock.Merge(pts, true);
         }
 
         private bool TryConnectToSingleMetaObject()

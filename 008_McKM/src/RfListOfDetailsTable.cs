@@ -223,7 +223,7 @@ namespace McKM
                     var barInst = dbEnt.Entity as RfBarInstance;
                     if (barInst == null) continue;
 
-                    if (barInst.Projection == RfElement.ViewType.Axonometric)//аксонометрия
+                    if (barInst.Projection == RfProjectionView.Axonometry)//аксонометрия
                         axonometry.Add(barInst);
                     else
                         frontProj.Add(barInst);

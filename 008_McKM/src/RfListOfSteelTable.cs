@@ -39,7 +39,7 @@ namespace McKM
         /// </summary>
         public static bool IsAutoUpdate
         {
-            get => RfUtil.GetPMBoolParamOrDefault(OtherParameters.ListOfSteelIsAutoUpdate, false);
+            get => RfUtil.GetPMBoolParamOrDefault(KmPIDConstants.RF_AUNTO_UPD_STEEL_LIST, false);
         }
 
         #endregion
@@ -75,7 +75,7 @@ namespace McKM
 
             ClearTable(m_Table);
 
-            Int64 dbID = RfUtil.GetPMInt64ParamOrDefault(PluginParameters.UseListOfSteelTemplate, TEMPLATE_DB_ID);
+            Int64 dbID = RfUtil.GetPMInt64ParamOrDefault(KmPIDConstants.RF_STEEL_LIST_TEMPLATE, TEMPLATE_DB_ID);
             if (dbID == 0)
                 dbID = TEMPLATE_DB_ID;
 
@@ -137,7 +137,7 @@ namespace McKM
             // With the parameter at 0, every element is reported under the root group, so there is
             // a single mark row. Any other value spreads the elements over the root and its
             // subgroups.
-            if (RfUtil.GetPMInt32ParamOrDefault(OtherParameters.LocationOfContainedElements, 0) == 0)
+            if (RfUtil.GetPMInt32ParamOrDefault(KmPIDConstants.RF_STEEL_LIST_FORMING, 0) == 0)
             {
                 foreach (RfSteelElement elt in allElements)
                     elt.m_hostGroup = rootGroup;

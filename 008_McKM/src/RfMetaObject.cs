@@ -1020,7 +1020,7 @@ namespace McKM
         /// <summary>
         /// Функция возвращает список привязанных к метаобъекту объектов.
         /// </summary>
-        public List<McObjNode> GetBoundObjects(bool bIncludeInSpecOnly)
+        public List<McObjNode> GetBoundObjects(bool bIncludeInSpecOnly = false)
         {
             List<McObjNode> objects = new List<McObjNode>();
             foreach (McInsertionNode insNode in GetBoundInsertions(bIncludeInSpecOnly))

@@ -465,7 +465,7 @@ namespace McKM
         /// <param name="content">Содержимое (текст в ячейке)</param>
         /// <param name="iRow">Номер строки, в которой выполняется поиск</param>
         /// <returns>Номер колонки или -1, если ничего не нашлось</returns>
-        static public int FindColumn(McTable table, string content, int iRow)
+        static public int FindColumn(McTable table, string content, int iRow = 0)
         {
             if (table == null)
             {

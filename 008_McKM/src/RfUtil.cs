@@ -132,7 +132,7 @@ namespace McKM{
       if(s_targetViewInstancesCandidates == null || s_targetViewInstancesCandidates.Count == 0){
         s_targetViewInstancesCandidates = group.GetViewsInstancesByDoc(); // Ищем только среди работающих проекций
       }
-      var pViewInst = proj.GetOrCreateWorkingViewInstance(null, pt, false, stayAlone: false, s_targetViewInstancesCandidates, group.ProjType);
+      var pViewInst = proj.GetOrCreateWorkingViewInstance(null, pt, false, false, s_targetViewInstancesCandidates, group.ProjType);
 
       // Only a change of target switches the highlight, so the previous view is always
       // unhighlighted before the new one is highlighted.
@@ -155,7 +155,7 @@ namespace McKM{
       // at the selected point.
       if(res == null){
         var currProj = KmProject.GetCurrent();
-        res = currProj.GetOrCreateWorkingViewInstance(null, selPt, false, stayAlone: true, null, currProj.CorrectProjType(KmProject.PrjType.RF));
+        res = currProj.GetOrCreateWorkingViewInstance(null, selPt, false, true, null, currProj.CorrectProjType(KmProject.PrjType.RF));
       }
       return res;
     }

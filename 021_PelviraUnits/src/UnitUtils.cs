@@ -471,12 +471,12 @@ namespace Pelvira.Units
         /// <returns>True if success else False</returns>
         public static bool Lin2Str(double srcValue,
                                 out string outValue,
-                                Name inputUnit,
-                                Name outputUnit,
-                                LinearMode mode,
-                                int precision,
-                                LinearSuppressZero dimzin,
-                                DisplayFormat displayFormat)
+                                Name inputUnit = Name.Default,
+                                Name outputUnit = Name.Default,
+                                LinearMode mode = LinearMode.Default,
+                                int precision = -1,
+                                LinearSuppressZero dimzin = LinearSuppressZero.Default,
+                                DisplayFormat displayFormat = DisplayFormat.Default)
         {
             outValue = "";
             // Size-class names resolve to concrete units before defaults are applied. The document
@@ -1174,7 +1174,7 @@ namespace Pelvira.Units
         /// <param name="outValue">In MM</param>
         /// <param name="unit">Input units (Auto, Inches, Feet, Millimeters, Centimeters, Meters, Kilometers, Miles), could not be Default</param>
         /// <param name="defUnit">Default input units (what if no dimension is specified) (by default == unit)</param>
-        public static bool Str2Lin(string srcValue, out double outValue, Name unit, Name defUnit)
+        public static bool Str2Lin(string srcValue, out double outValue, Name unit = Name.Default, Name defUnit = Name.Default)
         {
             defUnit = Simplify(defUnit);
 

@@ -28,6 +28,7 @@ using System.Windows.Interop;
 using System.Windows;
 using System.Runtime.InteropServices;
 using McUnits;
+using Renlelia.Gate;
 
 namespace McKM.UI
 {
@@ -43,10 +44,10 @@ namespace McKM.UI
         /// </summary>
         public static Dictionary<String, Color> sPlmColorStdValuesDict = new Dictionary<String, Color>
             {
-                { Gate.FormatColorValue(McDbEntity.ByLineType), McDbEntity.ByLineType },
-                { Gate.FormatColorValue(McDbEntity.ByLayer), McDbEntity.ByLayer },
-                { Gate.FormatColorValue(McDbEntity.ByBlock), McDbEntity.ByBlock },
-                { Gate.FormatColorValue(McDbEntity.ByObject), McDbEntity.ByObject }
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByLineType), McDbEntity.ByLineType },
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByLayer), McDbEntity.ByLayer },
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByBlock), McDbEntity.ByBlock },
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByObject), McDbEntity.ByObject }
             };
 
         public static List<String> sPlmStdColorNamesList => sPlmColorStdValuesDict.Keys.ToList();

@@ -46,7 +46,7 @@ namespace Pelvira
     }
 
     /// <summary>Makes an object a reactor of the object: it is told of the object's changes and erasure.</summary>
-    public bool AddReactor(McObjectId reactor, bool persistent)
+    public bool AddReactor(McObjectId reactor, bool persistent = true)
     {
       McDbEntity entity = ToDbEnity();
       return entity != null && entity.AddReactor(reactor, persistent);

@@ -4,6 +4,8 @@ using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using System.Windows.Data;
 using System.Windows.Media;
+using Renlelia.Gate;
+using System;
 
 namespace McKM.UI.Converters;
 

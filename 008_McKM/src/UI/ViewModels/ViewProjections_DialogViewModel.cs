@@ -233,15 +233,15 @@ namespace McKM.UI.ViewModels {
       // All nine projections share the PartKM element. The directions here must match those in
       // GetDefaultProjectionSetupTemplate, or CheckedProjParamsList drops the unmatched ones.
       RfElementType elementPartKm = KmProject.GetCurrent().GetRfElement("PartKM");
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Front, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Right, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Left, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Back, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.Bottom, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementInfo: elementPartKm));
-      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(owner: this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementInfo: elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.Front, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.Right, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.Left, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.Back, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.Bottom, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight, elementPartKm));
+      m_ProjectionParamsColl.Add(new ProjectionParamsViewModel(this, viewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft, elementPartKm));
       // Each projection reports its check changes so that IsAnyProjectionChecked is re-notified
       // and its validation rule re-evaluated.
       foreach (var prj in m_ProjectionParamsColl) {
@@ -362,7 +362,7 @@ namespace McKM.UI.ViewModels {
           // The old cube is un-highlighted before the switch, so at most one cube stays
           // highlighted.
           if (m_SelectedViewCube != null) {
-            m_SelectedViewCube.Highlight(isHighlight: false);
+            m_SelectedViewCube.Highlight(false);
           }
           #endregion m_SelectedViewCube.IsSelected = false
 
@@ -374,7 +374,7 @@ namespace McKM.UI.ViewModels {
           #region m_SelectedViewCube.IsSelected = true
 
           if (m_SelectedViewCube != null) {
-            m_SelectedViewCube.Highlight(isHighlight: true);
+            m_SelectedViewCube.Highlight(true);
           }
           #endregion m_SelectedViewCube.IsSelected = true
 
@@ -481,7 +481,7 @@ namespace McKM.UI.ViewModels {
 
           foreach (var proj in m_ProjectionParamsColl) {
             if (proj != null) {
-              proj.Recalc_IsAvailable(owner: this);
+              proj.Recalc_IsAvailable(this);
             }
           }
           if (ProjectionParamsCollView != null) {
@@ -557,7 +557,7 @@ namespace McKM.UI.ViewModels {
                 break;
               }
               ProjectionSettings prjSettings;
-              if (m_ProjectionSetupTemplate.GetProjectionSettings(qViewDirection: prj.ViewDirection, out prjSettings)) {
+              if (m_ProjectionSetupTemplate.GetProjectionSettings(prj.ViewDirection, out prjSettings)) {
                 lst.Add(item: prjSettings);
               }
             }
@@ -643,17 +643,17 @@ namespace McKM.UI.ViewModels {
       if (m_SelectedNode != null) {
         ProjectionParamsViewModel prjParamsVM;
         if (m_SelectedNode.GetTopLevelTreeNode(out prjParamsVM)) {
-          var prjSourceID = new ProjectionSourceID(qViewDirection: prjParamsVM.ViewDirection);
+          var prjSourceID = new ProjectionSourceID(prjParamsVM.ViewDirection);
 
           propSourceID = prjSourceID;
 
           ObjectTypeParamsViewModel objTypeParamsVM = m_SelectedNode as ObjectTypeParamsViewModel;
           if (objTypeParamsVM != null) {
-            propSourceID = new SpecTypeSourceID(prjSrcID: prjSourceID, qSpecTypeID: objTypeParamsVM.SpecTypeID);
+            propSourceID = new SpecTypeSourceID(prjSourceID, objTypeParamsVM.SpecTypeID);
           }
           ObjectParamsViewModel objParamsVM = m_SelectedNode as ObjectParamsViewModel;
           if (objParamsVM != null) {
-            propSourceID = new SpecTypeSourceID(prjSrcID: prjSourceID, qSpecTypeID: objParamsVM.SpecTypeID, qID: objParamsVM.ID);
+            propSourceID = new SpecTypeSourceID(prjSourceID, objParamsVM.SpecTypeID, objParamsVM.ID);
           }
         }
       }
@@ -767,7 +767,7 @@ namespace McKM.UI.ViewModels {
           }
         } else {
           foreach (var qPropID in PropSourceID.GetPropIDList()) {
-            var propVM = new KmProjectionPropertyViewModel(owner: this, qPropID: qPropID);
+            var propVM = new KmProjectionPropertyViewModel(this, qPropID);
             m_PropVMColl.Add(propVM);
           }
         }
@@ -833,7 +833,7 @@ namespace McKM.UI.ViewModels {
 
         ProjectionParamsViewModel prjParamsVM;
         if (SelectedNode != null && SelectedNode.GetTopLevelTreeNode(out prjParamsVM)) {
-          m_ProjectionSetupTemplate.GetProjectionSettings(qViewDirection: prjParamsVM.ViewDirection, out prjSettings);
+          m_ProjectionSetupTemplate.GetProjectionSettings(prjParamsVM.ViewDirection, out prjSettings);
         }
 
         return prjSettings;
@@ -890,7 +890,7 @@ namespace McKM.UI.ViewModels {
     /// result is tagged with component PartKM.
     /// </summary>
     private ViewProjection_ViewCubeObjectData GetViewCubeObjectData(Pelvira.McObjectId mcObjectId) {
-      IKmGenericObjInst kmGenObjInst = Pelvira.DatabaseServices.McObjectManager.GetObject(mcObjId: mcObjectId) as IKmGenericObjInst;
+      IKmGenericObjInst kmGenObjInst = Pelvira.DatabaseServices.McObjectManager.GetObject(mcObjectId) as IKmGenericObjInst;
       if (kmGenObjInst == null) {
         return null;
       }
@@ -903,10 +903,10 @@ namespace McKM.UI.ViewModels {
         return null;
       }
 
-      SpecTypeID specTypeID = new SpecTypeID(compName: "PartKM", objTypeID: kmGenMetaObj.ObjectTypeID);
+      SpecTypeID specTypeID = new SpecTypeID("PartKM", kmGenMetaObj.ObjectTypeID);
       string strObjType = kmGenMetaObj.GetInfoName();
       string strPartPosition = kmGenMetaObj.PartPosition;
-      return new ViewProjection_ViewCubeObjectData(qSpecTypeID: specTypeID, qMcObjId: mcObjectId, qStrObjType: strObjType, qStrPartPos: strPartPosition);
+      return new ViewProjection_ViewCubeObjectData(specTypeID, mcObjectId, strObjType, strPartPosition);
     }
 
     #endregion ViewCube3DVM IViewCubeOperations Members
@@ -921,15 +921,15 @@ namespace McKM.UI.ViewModels {
       var projSetupTmpl = new ProjectionsSetupTemplate();
       projSetupTmpl.ViewType = KmView.KmViewType.k2dSimpleProj;
 
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Front));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Right));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Left));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Back));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.Bottom));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopRight));
-      projSetupTmpl.AddProjectionSettings(tmpProjSettings: new ProjectionSettings(qViewDirection: Pelvira.Mc3D.ViewDirection.IsoTopLeft));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Front));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Right));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Left));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Back));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.Bottom));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoTopRight));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoTopLeft));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoTopRight));
+      projSetupTmpl.AddProjectionSettings(new ProjectionSettings(Pelvira.Mc3D.ViewDirection.IsoTopLeft));
 
       return projSetupTmpl;
     }
@@ -1013,7 +1013,7 @@ namespace McKM.UI.ViewModels {
 
       foreach (var viewCube in viewCubeList) {
         if (viewCube != null) {
-          m_ViewCubesCollection.Add(item: new ViewCube3DVM(viewCube: viewCube));
+          m_ViewCubesCollection.Add(item: new ViewCube3DVM(viewCube));
         }
       }
       if (m_ViewCubesCollection.Count == 1) {
@@ -1051,7 +1051,7 @@ namespace McKM.UI.ViewModels {
         if (sheetId.IsNull == false) {
           Pelvira.DatabaseServices.McDocument sheet = Pelvira.DatabaseServices.McDocumentsManager.GetDocument(id: sheetId);
           if (sheet != null) {
-            var sheetVM = new SheetViewModel(doc: sheet);
+            var sheetVM = new SheetViewModel(sheet);
             m_SheetsCollection.Add(item: sheetVM);
             if (firstSheet == null && sheetVM.IsModel == false) {
               firstSheet = sheetVM;
@@ -1182,7 +1182,7 @@ namespace McKM.UI.ViewModels {
 
       double dScale;
       string strScale;
-      viewCubeVM.CalculateScaleInDoc(sheetID: m_SelectedSheet.ID, docScale: out dScale, strDocScale: out strScale);
+      viewCubeVM.CalculateScaleInDoc(m_SelectedSheet.ID, out dScale, out strScale);
       if (string.IsNullOrEmpty(strScale)) {
         return;
       }
@@ -1204,7 +1204,7 @@ namespace McKM.UI.ViewModels {
           return;
         }
         double dNewVal;
-        if (KmViewInstance.sTryGetScaleFromString(strInitScale: strNewScale, out dNewVal) == false) {
+        if (KmViewInstance.sTryGetScaleFromString(strNewScale, out dNewVal) == false) {
           return;
         }
         m_ProjectionSetupTemplate.Scale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.ScaleToName(scale: dNewVal);
@@ -1282,8 +1282,8 @@ namespace McKM.UI.ViewModels {
     /// Only these two view types are offered for selection.
     /// </summary>
     private static Dictionary<KmView.KmViewType, string> m_sViewTypeTypeToNameDict = new Dictionary<KmView.KmViewType, string>() {
-      { KmView.KmViewType.k2dSimpleProj, KmView._cvtViewTypeToDisplayName(viewType: KmView.KmViewType.k2dSimpleProj) },
-      { KmView.KmViewType.k2dExactProj, KmView._cvtViewTypeToDisplayName(viewType: KmView.KmViewType.k2dExactProj) },
+      { KmView.KmViewType.k2dSimpleProj, KmView._cvtViewTypeToDisplayName(KmView.KmViewType.k2dSimpleProj) },
+      { KmView.KmViewType.k2dExactProj, KmView._cvtViewTypeToDisplayName(KmView.KmViewType.k2dExactProj) },
     };
 
     #endregion ViewType_name

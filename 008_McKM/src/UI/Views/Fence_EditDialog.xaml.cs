@@ -6,6 +6,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views;
 
@@ -87,7 +88,7 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
     {
         // If no value is stored, the default base font size stays.
         if (KmDialogsUtils.ReadBaseFontSizeFromRegistry(out double fontSize))
-            SetValue(AttachedProperties.FontSizeAssist.BaseFontSizeProperty, fontSize);
+            SetValue(FontSizeAssist.BaseFontSizeProperty, fontSize);
     }
 
     private void OnDialog_Closed(object sender, EventArgs e)
@@ -95,7 +96,7 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
         var vm = DataContext as Fence_EditDialogViewModel;
         vm?.WritePropertiesToRegistry();
 
-        KmDialogsUtils.WriteBaseFontSizeInRegistry((double)GetValue(AttachedProperties.FontSizeAssist.BaseFontSizeProperty));
+        KmDialogsUtils.WriteBaseFontSizeInRegistry((double)GetValue(FontSizeAssist.BaseFontSizeProperty));
     }
 
     private void OnContentRendered(object sender, EventArgs e)

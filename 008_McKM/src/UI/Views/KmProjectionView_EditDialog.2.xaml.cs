@@ -16,6 +16,7 @@ using ListBox = System.Windows.Controls.ListBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 using System.Windows.Interop;
 using McKM.UI;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views {
   /// <summary>

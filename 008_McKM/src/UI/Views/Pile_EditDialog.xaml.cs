@@ -12,6 +12,7 @@ using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.AttachedProperties;
 using Pelvira.Wpf;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {

@@ -12,6 +12,7 @@ using Pelvira.DatabaseServices;
 using Pelvira;
 using Pelvira.Wpf;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {

@@ -4,6 +4,7 @@ using Pelvira.Wpf.AttachedProperties;
 using System;
 using System.Windows;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {

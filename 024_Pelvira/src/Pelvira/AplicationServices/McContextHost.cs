@@ -16,6 +16,8 @@ namespace Pelvira
     AutoCAD = ACAD,
     PELVIRA_MEP = 4,
     BimManualPlatform = 4096,
+    /// <summary>The web platform (008 rebuilds its marks there after a cut).</summary>
+    Web = 8,
   }
 
   /// <summary>The configuration of the platform (flags).</summary>
@@ -29,6 +31,8 @@ namespace Pelvira
     ElektroKomplekt = 0x8,
     ElektroKomplektPowerSupply = 0x10,
     ElektroKomplektAutomation = 0x20,
+    /// <summary>The publishing configuration, which shows drawings and moves no object.</summary>
+    Publisher = 0x40,
   }
 
   /// <summary>The application built on the platform.</summary>

@@ -47,7 +47,7 @@ namespace Pelvira.DatabaseServices
         /// <param name="isForSingle">operates with one entity</param>
         /// <param name="isChecked">marked element</param>
         /// <param name="imageIndex">image index</param>
-        public ContextMenuItem(String DisplayName, String Command, int nID, bool isForSingle, bool isChecked, int imageIndex)
+        public ContextMenuItem(String DisplayName, String Command, int nID, bool isForSingle, bool isChecked = false, int imageIndex = -1)
         {
             this.m_DisplayName = DisplayName;
             this.m_Command = Command;

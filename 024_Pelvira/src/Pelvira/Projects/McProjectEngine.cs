@@ -207,7 +207,7 @@ public partial class McPrjNode {
   }
 
   /// <summary>The first object node of an insertion, or null.</summary>
-  public McObjNode GetFirstObjectNode(int iInsIndex) {
+  public McObjNode GetFirstObjectNode(int iInsIndex = 0) {
     List<McInsertionNode> insertions = GetInsertions(false);
     if (iInsIndex < 0 || iInsIndex >= insertions.Count)
       return null;
@@ -311,7 +311,7 @@ public partial class McObjNode {
   }
 
   /// <summary>The drawing's entity of the node, or null when it is not in an open document.</summary>
-  public McDbEntity GetObject(bool forWrite) {
+  public McDbEntity GetObject(bool forWrite = false) {
     McEntity entity = McObjectManager.GetObject(new McObjectId(Node.ObjectId)) as McEntity;
     return entity == null ? null : entity.DbEntity;
   }
