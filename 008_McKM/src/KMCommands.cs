@@ -20,6 +20,7 @@ using McUnits;
 
 using McKM.Resources;
 using Pelvira.Runtime;
+using McKM.Tests;
 
 [assembly: CommandClass(typeof(McKM.KMCommands))]
 namespace McKM
