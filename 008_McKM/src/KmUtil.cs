@@ -2191,7 +2191,7 @@ namespace McKM
 
 			Point3d pt2;
 			Point3d pt3;
-			if ((curve != null) && !curve.IsNull)
+			if (curve != null)
 			{
 				if (curve.HasStartPoint(ref pt2))
 				{

@@ -204,7 +204,7 @@ namespace Pelvira.Geometry
             get { return (GeCurveCurveInt)GeObj; }
         }
 
-        private readonly Curve3d m_curve1, m_curve2;
+        private Curve3d m_curve1, m_curve2;
 
         /// <summary>The intersections of two curves in the plane of planeNormal.</summary>
         public CurveCurveInt3d(Curve3d curve1, Curve3d curve2, Vector3d planeNormal, Tolerance tol)
