@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Pelvira.AplicationServices;
+using Pelvira.CustomObjectBase;
+using Pelvira.DatabaseServices;
+using Pelvira.Geometry;
+using Pelvira.Mc3D;
+
+// The forms in which 008 calls members of the core that the core has in other forms: the
+// application's name of a kind, an entity's changes of a kind, a line segment drawn, a polyline's
+// derivative at a point, its winding, a node's insertions of a type, objects picked into a list,
+// a distance from a point, a reactor removed, a body emptied.
+namespace Pelvira.AplicationServices
+{
+  public static partial class McContext
+  {
+    /// <summary>The name of the application in one of its forms (the console host has one name).</summary>
+    public static string ApplicationName(AppNameType type)
+    {
+      return ApplicationName();
+    }
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  public partial class McEntity
+  {
+    /// <summary>Tells the entity of changes of the given kinds (McDbObject.ObjChangesType) and marks it modified.</summary>
+    public void TryModify(uint changes)
+    {
+      DbEntity.AddChangesFlags(changes);
+      TryModify();
+    }
+  }
+
+  public partial class InputJig
+  {
+    /// <summary>Asks for objects; the list gets them. Enter when none was picked.</summary>
+    public InputResult.ResultCode SelectObjects(string prompt, ref List<McObjectId> ids)
+    {
+      ids = SelectObjects(prompt);
+      return ids.Count > 0 ? InputResult.ResultCode.Normal : InputResult.ResultCode.Enter;
+    }
+
+    /// <summary>Asks for a distance (from the base point, which the console host does not show).</summary>
+    public InputResult GetDistance(string prompt, Point3d basePoint)
+    {
+      return GetDistance(prompt);
+    }
+  }
+
+  public partial class McDbObject
+  {
+    public bool RemoveReactor(McObjectId reactor, bool persistent)
+    {
+      return RemoveReactor(reactor);
+    }
+  }
+}
+
+namespace Pelvira.Projects
+{
+  public partial class McPrjNode
+  {
+    /// <summary>The insertions of the node of a node type (with those of the nodes under it when recursive).</summary>
+    public List<McInsertionNode> GetInsertions(bool recursive, string nodeType)
+    {
+      List<McInsertionNode> insertions = Of<McInsertionNode>(Node.ChildrenOf(Pelvira.Engine.ProjectNodeKind.Insertion, nodeType));
+      if (recursive)
+        foreach (McPrjNode child in GetChildNodes())
+          insertions.AddRange(child.GetInsertions(true, nodeType));
+      return insertions;
+    }
+  }
+}
+
+namespace Pelvira.CustomObjectBase
+{
+  public partial class GeometryBuilder
+  {
+    public void DrawLine(LineSeg3d line)
+    {
+      DrawLine(line.StartPoint, line.EndPoint);
+    }
+  }
+}
+
+namespace Pelvira.Geometry
+{
+  public partial class Curve3d
+  {
+    public bool GetFirstDeriv(Point3d pnt, ref Vector3d deriv, Tolerance tol)
+    {
+      return GetFirstDeriv(pnt, ref deriv);
+    }
+  }
+
+  public partial class Polyline3d
+  {
+    /// <summary>Whether the closed polyline turns clockwise about the z axis (the normal given is the one of its plane).</summary>
+    public bool IsClockWise(ref double unused, Tolerance tol)
+    {
+      Vector3d normal = Vector3d.ZAxis;
+      return IsClockWise(ref normal);
+    }
+  }
+}
+
+namespace Pelvira.Mc3D
+{
+  public partial class SolidBody
+  {
+    /// <summary>Empties the body (the history too: the features are all there is).</summary>
+    public void Clear(bool withHistory)
+    {
+      Clear();
+    }
+  }
+}
