@@ -1329,7 +1329,7 @@ namespace McKM {
             Plane3d plane = new Plane3d(this.m_StartPoint.TransformBy(tfm), ucsZAxis);
             var look = this.DbEntity.Document.ActiveView.GetCameraLookDir();
             Point3d pntResult = default;
-            if (!plane.IntersectWith(new Line3d(args.Point, look), ref pntResult))
+            if (!plane.IntersectWith(new Line3d(args.Point, look), out pntResult))
                 return;
             this.TransformEndPnt(pntResult, ucsMatrix3d);
         }

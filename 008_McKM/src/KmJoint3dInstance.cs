@@ -411,7 +411,7 @@ namespace McKM
             else
             {
                 // Get the nearest segment points.
-                if (seg1.Line.IntersectWith(seg2.Line, ref ptCommon, KmUtil.Tol))
+                if (seg1.Line.IntersectWith(seg2.Line, out ptCommon, KmUtil.Tol))
                 {
                     return true;
                 }
@@ -2012,7 +2012,7 @@ namespace McKM
             if (iActionVersion >= 1)
             {
                 KmJoint3dLocation location = KmJoint3dLocation.KmObjectEnd;
-                if (!stream.GetEnumerable(ref location))
+                if (!stream.GetEnumerable(out location))
                 {
                     return (hresult)hresult.e_Fail;
                 }
@@ -3500,7 +3500,7 @@ namespace McKM
 
                 // Get the component class.
                 KmJoint3dComponentClass docComponentClass = KmJoint3dComponentClass.Unknown;
-                if (!templateStream.GetEnumerable(ref docComponentClass))
+                if (!templateStream.GetEnumerable(out docComponentClass))
                 {
                     return null;
                 }
@@ -3888,7 +3888,7 @@ namespace McKM
 
                                          // Get component type.
                                          KmJoint3dComponentClass componentType = KmJoint3dComponentClass.Unknown;
-                                         if (!jointTemplateDataStream.GetEnumerable(ref componentType))
+                                         if (!jointTemplateDataStream.GetEnumerable(out componentType))
                                          {
                                              return false;
                                          }
@@ -4998,7 +4998,7 @@ namespace McKM
                 for (int i = 0; i < iChildCount; i++)
                 {
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
-                    if (!stream.GetEnumerable(ref componentType))
+                    if (!stream.GetEnumerable(out componentType))
                     {
                         return (hresult)hresult.e_Fail;
                     }
@@ -5335,7 +5335,7 @@ namespace McKM
                 for (int i = 0; i < iComponentCount; i++)
                 {
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
-                    if (!stream.GetEnumerable(ref componentType))
+                    if (!stream.GetEnumerable(out componentType))
                     {
                         return (hresult)hresult.e_Fail;
                     }

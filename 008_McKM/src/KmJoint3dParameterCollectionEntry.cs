@@ -137,7 +137,7 @@ namespace McKM
             if (major != 1) return hresult.e_AccessDenied;
             if (!stream.GetString(out _parameterName)) return hresult.e_Fail;
             KmJoint3dParameterValueType vt = KmJoint3dParameterValueType.Unknown;
-            if (!stream.GetEnumerable(ref vt)) return hresult.e_Fail;
+            if (!stream.GetEnumerable(out vt)) return hresult.e_Fail;
             switch (vt)
             {
                 case KmJoint3dParameterValueType.Double:

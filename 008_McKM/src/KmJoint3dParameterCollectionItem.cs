@@ -170,7 +170,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
             KmJoint3dParameterValueType type = KmJoint3dParameterValueType.Unknown;
-            if (!stream.GetEnumerable(ref type))
+            if (!stream.GetEnumerable(out type))
             {
                 return hresult.e_Fail;
             }

@@ -381,7 +381,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		{
 			var viewDir = e.ViewPlane!.Normal;
 			Point3d pntPlnInt = default;
-			if (!pln1.IntersectWith(new Line3d(e.Point, viewDir), ref pntPlnInt))
+			if (!pln1.IntersectWith(new Line3d(e.Point, viewDir), out pntPlnInt))
 				return;
 			dAngle = dCurrCorrRotAng;
 			var vec1 = pntPlnInt - stPnt;
@@ -616,7 +616,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		var vecUcsAligned = KmUtil.GetLookDir(DbEntity);
 
 		Point3d intersectionPoint = default;
-		if (!plane.IntersectWith(new Line3d(ucsBendPointPos_dcs, vecUcsAligned), ref intersectionPoint))
+		if (!plane.IntersectWith(new Line3d(ucsBendPointPos_dcs, vecUcsAligned), out intersectionPoint))
 			return;
 
 		obj.GetECS(out var ecs);

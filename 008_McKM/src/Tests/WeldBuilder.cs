@@ -1463,7 +1463,7 @@ namespace McKM.Tests
                     result = true;
                     dist = distTemp;
                     mState.ChooseWeld = weld;
-                    mCapturePoint = weld.WeldGeom.ClosestPointTo(seg.Line, ref tmpPnt, mTol);
+                    mCapturePoint = weld.WeldGeom.ClosestPointTo(seg.Line, out tmpPnt, mTol);
                 }
             }
             return result;
@@ -1486,7 +1486,7 @@ namespace McKM.Tests
                 {
                     dist = distTemp;
                     mState.ChooseWeld = welds.Value;
-                    mCapturePoint = welds.Value.WeldGeom.ClosestPointTo(seg.Line, ref tmpPnt, mTol);
+                    mCapturePoint = welds.Value.WeldGeom.ClosestPointTo(seg.Line, out tmpPnt, mTol);
                 }
             }
         }

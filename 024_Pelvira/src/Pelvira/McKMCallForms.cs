@@ -117,3 +117,32 @@ namespace Pelvira.Mc3D
     }
   }
 }
+
+namespace Pelvira.CustomObjectBase
+{
+  // The texts, circles and line types that 008's objects draw, and the drawing of an assembly's
+  // graphics into the host's storage of other objects' graphics (the console host keeps all drawn).
+  public partial class GeometryBuilder
+  {
+    public void DrawText(TextGeom text)
+    {
+      DrawText(text, -1);
+    }
+
+    public void DrawText(TextGeom text, int gsMarker)
+    {
+      DrawGeometry(new EntityGeometry(text), gsMarker);
+    }
+
+    public void DrawCircle(Point3d center, double radius)
+    {
+      DrawArc(new CircArc3d(center, Vector3d.ZAxis, radius));
+    }
+
+    /// <summary>The line type of the next pieces by its name.</summary>
+    public string StrLineType { get; set; }
+
+    /// <summary>Whether the pieces drawn go to the storage of other objects' graphics (one storage here).</summary>
+    public bool AddGraphicsToExtStorage { get; set; }
+  }
+}
