@@ -12,7 +12,7 @@ namespace Pelvira.ReinforcementsObsolete
 {
 
     /// <summary> Reinforcement object: rod distribution ( reinforcement work " SpdsDistribution")</summary>
-    public unsafe class McOrfDistribution : Pelvira.DatabaseServices.McCdEntity
+    public unsafe partial class McOrfDistribution : Pelvira.DatabaseServices.McCdEntity
     {
 	[NonSerialized]
 	internal ISpdsDistribution* m_pClass;

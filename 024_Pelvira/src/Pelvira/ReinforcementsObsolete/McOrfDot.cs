@@ -12,7 +12,7 @@ namespace Pelvira.ReinforcementsObsolete
     /// <summary>
     /// Класс McOrfDot предназначен для работы с точками армирования.
     /// </summary>
-    public class McOrfDot : McOrfBaseRod
+    public partial class McOrfDot : McOrfBaseRod
     {
         #region Implementation
 

@@ -12,7 +12,7 @@ namespace Pelvira.ReinforcementsObsolete
     /// <summary>
     /// Класс McOrfReinforcedArea предназначен для работы условными обозначениями зоны армирования.
     /// </summary>
-    public class McOrfReinforcedArea : McCdEntity
+    public partial class McOrfReinforcedArea : McCdEntity
     {
         #region Implementation
         

@@ -12,7 +12,7 @@ namespace Pelvira.ReinforcementsObsolete
     /// <summary>
     /// Класс McOrfRod предназначен для работы со стержнями.
     /// </summary>
-    public class McOrfRod : McOrfBaseRod
+    public partial class McOrfRod : McOrfBaseRod
     {
         #region Implementation
 

@@ -12,7 +12,7 @@ namespace Pelvira.ReinforcementsObsolete
     /// <summary>
     /// Класс McOrfBaseRod предназначен для работы со стержнями и точками армирования.
     /// </summary>
-    public class McOrfBaseRod : McCdEntity
+    public partial class McOrfBaseRod : McCdEntity
     {
         #region Implementation
 
