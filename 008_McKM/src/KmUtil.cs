@@ -1024,7 +1024,7 @@ namespace McKM
 		}
 
 		//==============================================
-		public static bool AddReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow)
+		public static bool AddReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow = false)
 		{
 			try
 			{
@@ -1053,7 +1053,7 @@ namespace McKM
 		}
 
 		//==============================================
-		public static bool RemoveReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow)
+		public static bool RemoveReactor(McObjectId idFrom, McObjectId idTo, bool updateSenderRightNow = false)
 		{
 			try
 			{
@@ -2191,7 +2191,7 @@ namespace McKM
 
 			Point3d pt2;
 			Point3d pt3;
-			if ((curve != null) && !curve.IsNull)
+			if (curve != null)
 			{
 				if (curve.HasStartPoint(ref pt2))
 				{

@@ -13,6 +13,7 @@ using Pelvira.Wpf.AttachedProperties;
 using McKM.UI.NewInterface;
 using Pelvira.Wpf;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {

@@ -5,6 +5,7 @@ using McKM.UI.NewInterface;
 using System;
 using System.Windows;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {
