@@ -186,6 +186,8 @@ namespace McKM
             try
             {
                 ProcessRegisteredObjects();
+                // the specification's types changed in a dialog of the command
+                UI.KmPMHelper.RestoreProjectSpecTypes();
             }
             finally
             {

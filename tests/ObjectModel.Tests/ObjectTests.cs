@@ -144,6 +144,24 @@ namespace ObjectModel.Tests
 		}
 
 		[Fact]
+		public void JigSelectionTakesTheObjectsItsFilterLetsThroughOrAKeyword()
+		{
+			McObjectId a = AddBox(1), b = AddBox(2);
+			InputJig jig = new InputJig();
+			jig.SetCommands("2;-1;-1;7/undo/Undo");
+			jig.SelectionAddFilter = (sender, e) => e.Result = e.ObjectId != b;
+			NativeHost.Output = new StringWriter();
+			NativeHost.Input = new StringReader(string.Format("0x{0:x},0x{1:x}\nundo\n", HandleOf(a), HandleOf(b)));
+
+			List<McObjectId> ids = null;
+			Assert.Equal(InputResult.ResultCode.Normal, jig.SelectObjects("Select", ref ids));
+			Assert.Equal(new List<McObjectId> { a }, ids);
+			Assert.Equal(InputResult.ResultCode.Command, jig.SelectObjects("Select", ref ids));
+			Assert.Equal(7, jig.GetCommand().CommandID);
+			Assert.Equal(InputResult.ResultCode.Cancel, jig.SelectObjects("Select", ref ids));
+		}
+
+		[Fact]
 		public void GroupInDrawingGivesItsObjectsStillThere()
 		{
 			McObjectId a = AddBox(1), b = AddBox(2);

@@ -22,7 +22,12 @@ namespace Pelvira.Wpf.Extensions
         /// <summary>
         /// All sets every bit, including bits not assigned here.
         /// </summary>
-        All = 0xFFFFFFFF
+        All = 0xFFFFFFFF,
+
+        /// <summary>Whether the window is maximized or normal.</summary>
+        WindowState = 0x100,
+        FontSize = 0x200,
+        FontFamily = 0x400
     }
     #endregion
 }

@@ -363,6 +363,30 @@ namespace McKM.UI
             RfSpecificationsSettings(appWindowHandle, scrollTo_TypeData, bSaveSpecTypesInGlobalVariable);
         }
 
+        /// <summary>
+        /// The settings of the reinforcement specification's types: a copy of the project's types is
+        /// edited in their window (at the subtype given). On OK a change is kept, and written to the
+        /// project at once, or, when an edit dialog asks (bSaveSpecTypesInGlobalVariable), at the end of
+        /// its command (RestoreProjectSpecTypes); the listeners of OnSpecTypesChanged are told.
+        /// </summary>
+        private static void RfSpecificationsSettings(IntPtr hWndParent, RfElementType.RfTypeData scrollTo_TypeData, Boolean bSaveSpecTypesInGlobalVariable)
+        {
+            KmProject prj = KmProject.TryGetCurrent();
+            if (prj == null)
+                return;
+            RfSpecificationTypes types = new RfSpecificationTypes();
+            types.ReadFromProject(prj);
+            RfSpecificationsSettingsDialogViewModel vm = new RfSpecificationsSettingsDialogViewModel(types, scrollTo_TypeData);
+            RfSpecificationsSettingsDialog dlg = new RfSpecificationsSettingsDialog(hWndParent == IntPtr.Zero ? McContext.MainWindowHandle : hWndParent, vm);
+            if (dlg.ShowDialog() != true || !vm.IsChanged)
+                return;
+            sSpecTypes = types;
+            sSpecTypesProjectID = prj.ID;
+            sSpecTypesProbablyChanged = true;
+            if (!bSaveSpecTypesInGlobalVariable)
+                RestoreProjectSpecTypes();
+        }
+
         static Boolean sSpecTypesProbablyChanged = false;
         static RfSpecificationTypes sSpecTypes = null;
         static McObjectId sSpecTypesProjectID = McObjectId.Null;

@@ -34,7 +34,7 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
         get
         {
             return WindowPersistedParameters.Size |
-                WindowPersistedParameters.None |
+                WindowPersistedParameters.WindowState |
                 WindowPersistedParameters.None;
         }
     }

@@ -59,7 +59,7 @@ namespace McKM.UI.Views {
     }
 
     protected override WindowPersistedParameters PersistedParameters {
-      get { return WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.None |
+      get { return WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.WindowState |
         WindowPersistedParameters.None; }
     }
 
