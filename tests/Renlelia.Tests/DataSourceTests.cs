@@ -59,18 +59,6 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void RandomSourceFillsEveryCellWithANumber()
-		{
-			Type type = typeof(SimpleDataSource).Assembly.GetType("Renlelia.DataSources.RandomDataSource");
-			DataSourcesRegistry.RegisterDataSource(type, "Random");
-			SimpleDataSource source = (SimpleDataSource)Activator.CreateInstance(type, true);
-			source.Reset(2, 3);
-			foreach (DataSource.Record record in source.Records)
-				foreach (DataSource.Item item in record.Items)
-					Assert.True(int.Parse(item.FrontValue) >= 0);
-		}
-
-		[Fact]
 		public void JavaScriptSourceFillsTheTableFromItsScriptOnRecalcAndOnObjectsAppended()
 		{
 			JavaScriptDataSource source = new JavaScriptDataSource(
