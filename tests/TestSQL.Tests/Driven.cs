@@ -64,15 +64,20 @@ namespace TestSQL.Tests
 		public void Check(string radio) => Get<RadioButton>(radio).Checked = true;
 
 		// A base of resources (table R) in the working folder, chosen as base 1 or 2.
-		public string Base(string name, bool second, params string[] rows)
+		public string Base(string name, bool second, params object[][] rows)
 		{
 			var path = Path.Combine(Folder, name + ".sqlite");
 			using (var connection = new SQLiteConnection($"Data Source={path}"))
 			{
 				connection.Open();
-				var sql = "create table R(Raw_Tex_ID integer, Name, Comment, File, Y_24, YD_24, Views, Only3D, Label, Label_U, English, Russian);"
-					+ string.Concat(rows.Select(row => $"insert into R(Raw_Tex_ID, Name, File, Y_24, YD_24, Views, Only3D) values ({row});"));
-				new SQLiteCommand(sql, connection).ExecuteNonQuery();
+				new SQLiteCommand("create table R(Raw_Tex_ID integer, Name, Comment, File, Y_24, YD_24, Views, Only3D, Label, Label_U, English, Russian)", connection).ExecuteNonQuery();
+				foreach (var row in rows)
+				{
+					var insert = new SQLiteCommand("insert into R(Raw_Tex_ID, Name, File, Y_24, YD_24, Views, Only3D) values (@0, @1, @2, @3, @4, @5, @6)", connection);
+					for (int i = 0; i < row.Length; i++)
+						insert.Parameters.AddWithValue("@" + i, row[i]);
+					insert.ExecuteNonQuery();
+				}
 			}
 			Set(second ? "basefilename1" : "basefilename", path);
 			Text(second ? "txtUnion" : "txtBase", path);

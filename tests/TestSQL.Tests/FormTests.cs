@@ -9,13 +9,13 @@ namespace TestSQL.Tests
 	public class FormTests
 	{
 		// Resources: id, name, file, standards, standards of architecture, views, only 3D.
-		static readonly string[] resources =
+		static readonly object[][] resources =
 		{
-			"1, 'Bolt M10', 'bolt.png', 'GOST#ISO', '', 'MC2D#MC3D', 0",
-			"2, 'Nut M10', 'nut.png', 'GOST', '', 'MC2D', 1",
-			"3, 'Nut M12', 'nut12.png', 'DIN', '', 'MC3D', 0",
-			"4, 'Washer', 'washer.png', 'GOST', 'ISO_ARCH', 'MC2D', 0",
-			"5, 'Beam', 'beam.png', 'SPDS', '', 'MC2D', 0",
+			new object[] { 1, "Bolt M10", "bolt.png", "GOST#ISO", "", "MC2D#MC3D", 0 },
+			new object[] { 2, "Nut M10", "nut.png", "GOST", "", "MC2D", 1 },
+			new object[] { 3, "Nut M12", "nut12.png", "DIN", "", "MC3D", 0 },
+			new object[] { 4, "Washer", "washer.png", "GOST", "ISO_ARCH", "MC2D", 0 },
+			new object[] { 5, "Beam", "beam.png", "SPDS", "", "MC2D", 0 },
 		};
 
 		[Fact]
@@ -173,7 +173,7 @@ namespace TestSQL.Tests
 			using (var form = new Driven())
 			{
 				form.Base("b1", false, resources);
-				form.Base("b2", true, "7, 'Bolt M8', 'bolt8.png', 'GOST', '', 'MC2D', 0");
+				form.Base("b2", true, new object[] { 7, "Bolt M8", "bolt8.png", "GOST", "", "MC2D", 0 });
 				form.Text("txtName", "Bolt");
 				form.Run();
 				Assert.Equal(new[] { "bolt.png", "bolt8.png" }, form.Copies("Name_b1xb2"));
