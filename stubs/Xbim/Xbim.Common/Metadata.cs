@@ -13,7 +13,6 @@ namespace Xbim.Common.Metadata
 		public PropertyInfo PropertyInfo { get; internal set; }
 		public EntityAttributeAttribute EntityAttribute { get; internal set; }
 		public bool IsInverse => EntityAttribute.Order < 0;
-		public bool IsDerived { get; internal set; }
 		/// <summary>The item type of a list attribute.</summary>
 		public Type EnumerableType => PropertyInfo.PropertyType.IsGenericType ? PropertyInfo.PropertyType.GetGenericArguments()[0] : null;
 	}

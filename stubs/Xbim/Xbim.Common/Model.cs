@@ -50,8 +50,6 @@ namespace Xbim.Common
 		double Precision { get; }
 		double AngleToRadiansConversionFactor { get; }
 		double LengthToMetresConversionFactor { get; }
-		double OneMilliMeter { get; }
-		double OneMeter { get; }
 	}
 
 	public class XbimModelFactors : IModelFactors
@@ -65,8 +63,6 @@ namespace Xbim.Common
 		public double Precision { get; }
 		public double AngleToRadiansConversionFactor { get; }
 		public double LengthToMetresConversionFactor { get; }
-		public double OneMilliMeter => 0.001 / LengthToMetresConversionFactor;
-		public double OneMeter => 1.0 / LengthToMetresConversionFactor;
 	}
 
 	/// <summary>An entity of a model by its label and type.</summary>
@@ -88,9 +84,7 @@ namespace Xbim.Common
 	/// <summary>Which entity of one model stands for an entity of another.</summary>
 	public class XbimInstanceHandleMap : Dictionary<XbimInstanceHandle, XbimInstanceHandle>
 	{
-		public XbimInstanceHandleMap(IModel fromModel, IModel toModel) { FromModel = fromModel; ToModel = toModel; }
-		public IModel FromModel { get; }
-		public IModel ToModel { get; }
+		public XbimInstanceHandleMap(IModel fromModel, IModel toModel) { }
 	}
 
 	public static class PersistEntityExtensions

@@ -14,7 +14,6 @@ namespace Xbim.Common.Geometry
 
 	public class XbimShapeInstance
 	{
-		public int IfcProductLabel { get; set; }
 		public short IfcTypeId { get; set; }
 		public int StyleLabel { get; set; }
 		public bool HasStyle => StyleLabel > 0;
