@@ -6,6 +6,7 @@ using Pelvira.AplicationServices;
 using Pelvira.CustomObjectBase;
 using System;
 using System.Collections.Generic;
+using Pelvira.Runtime;
 
 namespace McKM
 {
@@ -846,7 +847,7 @@ namespace McKM
 		private ExAttributesProperties m_exAttr;
 		private int m_iBrowsable = 0;
 		private int m_iRO = 0;
-		private StandardValueTypeEnum m_ValType = StandardValueTypeEnum.StandardValuesNone;
+		private StandardValueTypeEnum m_ValType = StandardValueTypeEnum.None;
 
 		public MakeAsmProperty(MakeAsmNames owner, string CategoryName, string SystemName, string DisplayName, object Value)
 		{
@@ -917,7 +918,7 @@ namespace McKM
 
 		public override StandardValueTypeEnum GetStandardValueType()
 		{
-			return StandardValueTypeEnum.StandardValuesNone;
+			return StandardValueTypeEnum.None;
 		}
 
 		public override string Name { get { return m_SystemName; } }

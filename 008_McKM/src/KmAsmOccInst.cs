@@ -14,6 +14,7 @@ using Pelvira.Text;
 using Pelvira.AplicationServices;
 using Pelvira.Constants;
 using Pelvira.Services;
+using Pelvira.Runtime;
 
 namespace McKM
 {
@@ -243,8 +244,8 @@ namespace McKM
                         else
                             m_idObjsForRebuildNote.Add(ent.ID);
                     }
-                    if ((ent.ChangesMask & DbChanges.Geometry) != 0
-                        || (ent.ChangesMask & DbChanges.Transform) != 0)
+                    if ((ent.ChangesMask & (uint)McDbObject.ObjChangesType.Geom) != 0
+                        || (ent.ChangesMask & (uint)McDbObject.ObjChangesType.Position) != 0)
                     {
                         TryModify(true);
                         m_boundBlock = null;
@@ -270,7 +271,7 @@ namespace McKM
                 // During undo only, the id list is refreshed on the next update. Outside undo, an
                 // erased source object is checked against the view's current contents, and this
                 // object is erased once the view holds nothing.
-                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.UndoMode) != 0)
+                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
                 {
                     if (m_objIds.Contains(ent.ID))
                     {
@@ -421,9 +422,9 @@ namespace McKM
         public bool TryModify(bool bGeomChanged)
         {
             if (bGeomChanged)
-                TryModify(DbChanges.Geometry);
+                TryModify((uint)McDbObject.ObjChangesType.Geom);
             else
-                TryModify(DbChanges.None);
+                TryModify(0u);
 
             return true;
         }
@@ -463,7 +464,7 @@ namespace McKM
         {
             tfm = m_tfm.PreMultiplyBy(m_mirrorTfm);
 
-            if (!Is3d && Multicad.Util.FNE(DbEntity.DScale, 1.0))
+            if (!Is3d && Util.FNE(DbEntity.DScale, 1.0))
             {
                 Point3d pt = Point3d.Origin;
                 Vector3d vecX = Vector3d.XAxis;
@@ -560,7 +561,7 @@ namespace McKM
             info.AppendGrip(
                  new McSmartGrip<KmAsmOccInst>(
                      pnt_wcs,
-                     McBaseGrip.GripAppearance.Shaped,
+                     McBaseGrip.GripAppearance.Standard,
                      0.0,  // Угол поворота маркера
                      Resources.Strings.PileMoving, // текст-подсказка маркера
                      System.Drawing.Color.Cyan,
@@ -582,14 +583,14 @@ namespace McKM
         {
             switch (ev)
             {
-                case Events.MirrorHoriz:
+                case Events.Rebuild:
                     {
                         TryModify(true);
                         return hresult.s_Ok;
                     }
                 // Vertical mirroring is handled here only in 3D; in 2D it falls through to the
                 // base class.
-                case Events.MirrorVert:
+                case Events.Regenerate:
                     {
                         if (!Is3d)
                             break;
@@ -597,7 +598,7 @@ namespace McKM
                         TryModify(true);
                         return hresult.s_Ok;
                     }
-                case Events.EntityDescendantLoaded:
+                case Events.Duplicated:
                     {
                         m__strID = ID.ToString();
                         return hresult.s_Ok;
@@ -616,7 +617,7 @@ namespace McKM
         /// </summary>
         public override hresult OnEventEx(EventsEx evEx, object param1, object param2)
         {
-            if (evEx == EventsEx.AfterRead)
+            if (evEx == EventsEx.Transfered)
             {
                 if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))
                 {
@@ -624,7 +625,7 @@ namespace McKM
                     return hresult.e_Abort;
                 }
 
-                if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.LoadDWGMode && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
+                if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Open && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
                 { }
                 else
                 {
@@ -696,8 +697,8 @@ namespace McKM
                     var geoms = obj.Explode();
                     foreach (var geom in geoms)
                     {
-                        geom.Transform(localTfm);
-                        geom.Transform(stretchTfm);
+                        geom.TransformBy(localTfm);
+                        geom.TransformBy(stretchTfm);
                     }
                     explodedGeom.AddRange(geoms);
                 }
@@ -724,7 +725,7 @@ namespace McKM
 
             if (!m__bInHostViewSelMode)
             {
-                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.UndoMode) == 0)
+                if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) == 0)
                 {
                     foreach (ObjMarkNoteIDs objNoteId in m_objMarkNoteIDs)
                     {
@@ -900,7 +901,7 @@ namespace McKM
                 var geomsPntAtObjs = ent.Explode();
                 foreach (var geom in geomsPntAtObjs)
                 {
-                    geom.Transform(ecs);
+                    geom.TransformBy(ecs);
                 }
 
                 for (int i = 0; i < geomsPntAtObjs.Count; ++i)
@@ -1009,7 +1010,7 @@ namespace McKM
 
                         foreach (var gp in geoms)
                         {
-                            gp.Transform(ecs);
+                            gp.TransformBy(ecs);
                         }
 
                         Point3d pointAtParam = Point3d.Origin;
@@ -1203,7 +1204,7 @@ namespace McKM
             m_objIDForOriginPoint.GetObjectOfType<McDbEntity>().Highlight(true);
 
             jig.ExcludeObject(this.ID);
-            jig.SetInputOptions(InputJig.InputReturnMode.IgnoreGrips);
+            jig.SetInputOptions(InputJig.InputReturnMode.Other);
 
             jig.For3d = true;
             jig.MouseMove = new EventHandler<InputEventArgs>(OnPlace_SelectObj);
@@ -1651,7 +1652,7 @@ namespace McKM
 
                     foreach (var geom in explGeoms)
                     {
-                        geom.Transform(ecs);
+                        geom.TransformBy(ecs);
 
                         var geomCenter = geom.BndBlock.Center;
 
@@ -1735,7 +1736,7 @@ namespace McKM
                     var entGeoms = ent.Explode();
                     foreach (var geom in entGeoms)
                     {
-                        geom.Transform(offset);
+                        geom.TransformBy(offset);
                     }
                     geoms.AddRange(entGeoms);
                 }
@@ -2088,7 +2089,7 @@ namespace McKM
             if (id != this.ID)
                 foreach (var geom in geoms)
                 {
-                    geom.Transform(toDcs);
+                    geom.TransformBy(toDcs);
                 }
 
             McCutter cutter = new McCutter();
@@ -2801,7 +2802,7 @@ namespace McKM
                 if (inNode != null)
                 {
                     val = (double)inNode.ObjectProperties.GetValueEx("asmMass", -1.0);
-                    if (Multicad.Util.FLT(val, 0.0, KmUtil.dTol))
+                    if (Util.FLT(val, 0.0, KmUtil.dTol))
                     {
                         var srcGroup = SrcGroup;
                         if (srcGroup != null)
@@ -2825,7 +2826,7 @@ namespace McKM
             var hostGrp = HostGroup;
             var srcGroup = SrcGroup;
 
-            if (Multicad.Util.FLE(dVal, 0.0, KmUtil.dTol))
+            if (Util.FLE(dVal, 0.0, KmUtil.dTol))
             {
                 dVal = MassAsmOcc;
             }
@@ -3158,14 +3159,14 @@ namespace McKM
         {
             base.TryModify(changesMask);
 
-            bool bGeomChanged = (changesMask & DbChanges.Geometry) != 0;
+            bool bGeomChanged = (changesMask & (uint)McDbObject.ObjChangesType.Geom) != 0;
             if (this.Is3d && bGeomChanged)
             {
                 m_bGeomChanged = true;
                 this.m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
             }
             if (bGeomChanged)
-                ((McDbObject)this.DbEntity).AddChangesFlags(DbChanges.Geometry);
+                ((McDbObject)this.DbEntity).AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
         }
 
@@ -3760,7 +3761,7 @@ namespace McKM
                 {
                     return vi.HostKmGroup;
                 }
-                return new KmGroup(prj.GetNode(m_IdSrcGroup) as McPrjNode);
+                return new KmGroup(prj.Project.GetNode(m_IdSrcGroup) as McPrjNode);
             }
         }
 
@@ -4273,7 +4274,7 @@ namespace McKM
 
             // Same id-string refresh as in the stream readers, limited to the descendant-loaded
             // command mode.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
                 if (!ID.IsNull)
                     m__strID = ID.ToString();
             m_objIds.Clear();
@@ -4744,7 +4745,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
                 if (!ID.IsNull)
                     m__strID = ID.ToString();
             m_objIds.Clear();
@@ -5012,7 +5013,7 @@ namespace McKM
 
             // While an entity descendant is being loaded, the stored id string is replaced with
             // this object's own id so that later project checks refer to the loaded copy.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.EntityDescendantLoaded)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
                 if (!ID.IsNull)
                     m__strID = ID.ToString();
 

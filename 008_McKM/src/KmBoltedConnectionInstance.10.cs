@@ -195,12 +195,12 @@ namespace McKM
                 bool BoltType = (bcData.m_connector.m_type != ConnectorType.TieStud);
 
                 // Need rebuild cache
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInFront, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInBottom, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInLeft, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInRear, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInRight, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInTop, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Front, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Bottom, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Left, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Back, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Right, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Top, EltIds, BoltType));
                 return toRet;
             }
 
@@ -264,7 +264,7 @@ namespace McKM
                     // Transform all objs to align with root
                     Matrix3d matAlign = Matrix3d.Displacement(-ptCenter.GetAsVector());
                     foreach (var g in tempGeoms)
-                        g.Transform(matAlign);
+                        g.TransformBy(matAlign);
 
                     ViewGeometry2D geom2D = new ViewGeometry2D(eltId, viewType, tempGeoms);
                     toRet.Add(geom2D);

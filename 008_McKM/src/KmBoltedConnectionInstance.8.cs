@@ -329,15 +329,15 @@ namespace McKM
                             "UpperCount_Washer_" + index.ToString(),
                             Strings.NumberOfWashersAtTheBoltHead,
                             groupName,
-                            getter: () => data.GetCount(0),
-                            setter: (value) => parent.SetComponentCount(data, 0, value));
+                            () => data.GetCount(0),
+                            (value) => parent.SetComponentCount(data, 0, value));
                     case "LowerCount": // Количество нижних шайб
                         return new RfIntProperty(
                             "LowerCount_Washer_" + index.ToString(),
                             Strings.NumberOfWashersBeforeNut,
                             groupName,
-                            getter: () => data.GetCount(1),
-                            setter: (value) =>
+                            () => data.GetCount(1),
+                            (value) =>
                                 {
                                     bool res = parent.SetComponentCount(data, 1, value);
                                     return res;
@@ -412,7 +412,7 @@ namespace McKM
             /// the flags are changed.
             /// </summary>
             private MarkNoteFlags m_markFlags = MarkNoteFlags.ObjectType;
-            public ComponentDymanicData(int[] countArr)
+            public ComponentDymanicData(int[] countArr = null)
             {
                 m_countsArr = countArr;
             }
@@ -714,7 +714,7 @@ namespace McKM
             {
                 // если плоскость сдвинется - то и ассоц. параметры бессмысленны
                 if (Service.GetFEVGeometry(m_targetPlaneId,
-                    FEVGeometryQueryMode.FEVGQM_AddAllPossibilitiesInSectorIndex) == null)
+                    FEVGeometryQueryMode.AnyPossible) == null)
                     return false;
 
                 foreach (McGeomParam par in m_assocParams)
@@ -728,11 +728,11 @@ namespace McKM
 
             public bool RecalcAssocParamsByPosition()
             {
-                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.FEVGQM_AddAllPossibilitiesInSectorIndex);
+                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.AnyPossible);
                 if (plane_geom == null)
                     return false;
 
-                if (plane_geom.GeometryType != EntityGeometry.Type.Plane)
+                if (plane_geom.GeometryType != EntityGeomType.kPlaneSegment)
                     return false;
 
                 Plane3d plane = plane_geom.Plane;
@@ -745,8 +745,8 @@ namespace McKM
                 bool succeeded = false;
                 switch (m__defType)
                 {
-                    case IppDefinitionType.IppDefinitionType_1:                      //2E
-                    case IppDefinitionType.IppDefinitionType_3E:
+                    case IppDefinitionType.TwoEdges:                      //2E
+                    case IppDefinitionType.Fixed:
                         RecalculateAssocParams2E(plane, curOrigin); break;
                 }
 
@@ -757,11 +757,11 @@ namespace McKM
             public bool GetAssocTransform(out Matrix3d resTfm)
             {
                 resTfm = Matrix3d.Identity;
-                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.FEVGQM_AddAllPossibilitiesInSectorIndex);
+                EntityGeometry plane_geom = Service.GetFEVGeometry(m_targetPlaneId, FEVGeometryQueryMode.AnyPossible);
                 if (plane_geom == null)
                     return false;
 
-                if (plane_geom.GeometryType != EntityGeometry.Type.Plane)
+                if (plane_geom.GeometryType != EntityGeomType.kPlaneSegment)
                     return false;
 
                 Plane3d plane = plane_geom.Plane;
@@ -770,8 +770,8 @@ namespace McKM
                 hresult res = hresult.e_Fail;
                 switch (m__defType)
                 {
-                    case IppDefinitionType.IppDefinitionType_1:                      //2E
-                    case IppDefinitionType.IppDefinitionType_3E:
+                    case IppDefinitionType.TwoEdges:                      //2E
+                    case IppDefinitionType.Fixed:
                         res = CalculatePosition2E(plane, out p); break;
                 }
 
@@ -799,7 +799,7 @@ namespace McKM
                 position = plane.ClosestPointTo(position, KmUtil.Tol);
 
                 EntityGeometry p = m_assocParams[0].GetGeometry();
-                if (p == null || p.GeometryType != EntityGeometry.Type.LineSeg)
+                if (p == null || p.GeometryType != EntityGeomType.kLine)
                     return false;
 
                 // Params are written only once the parent can be opened for change; otherwise it
@@ -827,7 +827,7 @@ namespace McKM
                 if (m_assocParams.Count > 1 && !m_assocParams[1].IsNull)
                 {
                     EntityGeometry p2 = m_assocParams[1].GetGeometry();
-                    if (p2 == null || p2.GeometryType != EntityGeometry.Type.LineSeg)
+                    if (p2 == null || p2.GeometryType != EntityGeomType.kLine)
                         return false;
 
                     LineSeg3d l2 = p2.LineSeg;
@@ -858,7 +858,7 @@ namespace McKM
                 Vector3d planeNorm = plane.Normal;
 
                 EntityGeometry p = m_assocParams[0].GetGeometry();
-                if (p == null || p.GeometryType != EntityGeometry.Type.LineSeg)
+                if (p == null || p.GeometryType != EntityGeomType.kLine)
                     return hresult.e_Fail;
 
                 // The segments are widened to infinite lines so that the shifted edges still cross
@@ -878,7 +878,7 @@ namespace McKM
                     l.TransformBy(disTfm);
 
                     EntityGeometry p2 = m_assocParams[1].GetGeometry();
-                    if (p2 == null || p2.GeometryType != EntityGeometry.Type.LineSeg)
+                    if (p2 == null || p2.GeometryType != EntityGeomType.kLine)
                         return hresult.e_Fail;
 
                     l2 = p2.LineSeg.Line;
@@ -893,7 +893,7 @@ namespace McKM
                 {
                     // A single edge gives a position only for the 3E type; IppDefinitionType_1
                     // needs two edges and fails here.
-                    if (m__defType == IppDefinitionType.IppDefinitionType_3E)
+                    if (m__defType == IppDefinitionType.Fixed)
                     {
                         point = l.EvalPoint(m_param2) + n * m_param1;
                         return hresult.s_Ok;
@@ -925,7 +925,7 @@ namespace McKM
 
                 // The parent is opened for write before the field changes, so the change is
                 // recorded in the object's undo history.
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_targetPlaneId = id;
                 return true;
             }
@@ -935,7 +935,7 @@ namespace McKM
                 if (assocParams == null)
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_assocParams.Clear();
                 m_assocParams.AddRange(assocParams);
                 return true;
@@ -945,7 +945,7 @@ namespace McKM
                 if (Util.FEQ(value, m_param1))
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_param1 = value;
                 return true;
             }
@@ -954,7 +954,7 @@ namespace McKM
                 if (Util.FEQ(value, m_param2))
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_param2 = value;
                 return true;
             }
@@ -963,7 +963,7 @@ namespace McKM
                 if (value == null)
                     return false;
 
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_partsIDs.Clear();
                 m_partsIDs.AddRange(value);
 
@@ -975,14 +975,14 @@ namespace McKM
             }
             public bool SetTransform(Matrix3d value)
             {
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
                 m_tfm = value;
                 return true;
             }
 
             public bool SetDepth(double rDepth)
             {
-                m__parentObj.TryModify((int)McObject.OpenMode.Write);
+                m__parentObj.TryModify((uint)McDbObject.ObjChangesType.Geom);
 
                 int count = m_depthsArr.GetLength(0);
                 if (count == 0)

@@ -411,7 +411,7 @@ namespace McKM
             else
             {
                 // Get the nearest segment points.
-                if (seg1.Line.IntersectWith(seg2.Line, ref ptCommon, KmUtil.Tol))
+                if (seg1.Line.IntersectWith(seg2.Line, out ptCommon, KmUtil.Tol))
                 {
                     return true;
                 }
@@ -444,7 +444,7 @@ namespace McKM
             }
             else if (objectOrItsId is McEntity)
             {
-                mcDbObject = ((McEntity) objectOrItsId).DbObject;
+                mcDbObject = ((McEntity) objectOrItsId).DbEntity;
             }
             else if (objectOrItsId is McObjectId)
             {
@@ -746,7 +746,7 @@ namespace McKM
             }
             else if (obj is McEntity)
             {
-                dbObject = ((McEntity) obj).DbObject;
+                dbObject = ((McEntity) obj).DbEntity;
             }
             else if (obj is McObjectId)
             {
@@ -794,7 +794,7 @@ namespace McKM
             }
             else if (obj is McEntity)
             {
-                dbObject = ((McEntity) obj).DbObject;
+                dbObject = ((McEntity) obj).DbEntity;
             }
             else if (obj is McObjectId)
             {
@@ -860,7 +860,7 @@ namespace McKM
                 {
                     // Get the parametersRO from the related multicad object.
                     McParametricObjectRef paramObjRef = McParametricObjectRef.Make2dFrom(kmObject.GetContainedStdItemRef());
-                    paramObjRef.m_ViewInXY = McParametricObject.ViewType.PP_3DOBJECT_FORCE_3D;
+                    paramObjRef.m_ViewInXY = McParametricObject.ViewType.View3d;
 
                     McParametricObject paramObj = McParametricDetailedCache.Get(paramObjRef, false);
                     if (paramObj != null)
@@ -1111,7 +1111,7 @@ namespace McKM
 
                     KmJoint3dInstance newJoint = new KmJoint3dInstance();
 
-                    if (!newJoint.PlaceObject(McEntity.PlaceFlags.NO_PARAM | McEntity.PlaceFlags.NO_EDIT).IsFailure())
+                    if (!newJoint.PlaceObject(McEntity.PlaceFlags.Wout_Params | McEntity.PlaceFlags.Wout_Params).IsFailure())
                     {
                         bool bProfilesIncluded = true;
                         foreach (McObjectId profileId in profileIds)
@@ -1430,7 +1430,7 @@ namespace McKM
                     return false;
                 }
 
-                McStream stream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+                McStream stream = new McStream(McStream.ContentType.PlatformIndependent);
                 if (cuttingTool.write(stream).IsFailure())
                 {
                     return false;
@@ -1476,7 +1476,7 @@ namespace McKM
                     return false;
                 }
 
-                McStream stream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+                McStream stream = new McStream(McStream.ContentType.PlatformIndependent);
                 if (mcObject.write(stream).IsFailure())
                 {
                     return false;
@@ -2012,7 +2012,7 @@ namespace McKM
             if (iActionVersion >= 1)
             {
                 KmJoint3dLocation location = KmJoint3dLocation.KmObjectEnd;
-                if (!stream.GetEnumerable(ref location))
+                if (!stream.GetEnumerable(out location))
                 {
                     return (hresult)hresult.e_Fail;
                 }
@@ -2181,7 +2181,7 @@ namespace McKM
 
             // On the last edit step all joints within 50 units of this origin are edited together
             // in the multiple-joint editor.
-            if ((lFlag & EditFlags.LAST) != 0)
+            if ((lFlag & EditFlags.None) != 0)
             {
                 Matrix3d tfm;
                 GetECS(out tfm);
@@ -2232,7 +2232,7 @@ namespace McKM
 
         public override hresult OnEventEx(McEntity.EventsEx evEx, object param1, object param2)
         {
-            if (evEx == McEntity.EventsEx.FINISH_COPY)
+            if (evEx == McEntity.EventsEx.Transfered)
             {
                 // Delete useless links.
                 _componentTree.Clean(c => c.ObjectId.IsNull);
@@ -2267,7 +2267,7 @@ namespace McKM
         {
             // The joint follows transforms only in move and copy commands. Otherwise its placement
             // comes only from UpdatePosition.
-            if (KmMain.CurrentCommandMode == McObjectManager.CommandMode.MOVE || KmMain.CurrentCommandMode == McObjectManager.CommandMode.COPY)
+            if (KmMain.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy || KmMain.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy)
             {
                 if (tfm.IsIdentity())
                 {
@@ -2310,7 +2310,7 @@ namespace McKM
             List<McObjectId> profileIds = new List<McObjectId>();
 
             // Place joint along profile.
-            if ((placeFlags & McEntity.PlaceFlags.NO_PARAM) == 0)
+            if ((placeFlags & McEntity.PlaceFlags.Wout_Params) == 0)
             {
                 using (InputJig jig = new InputJig { For3d = true })
                 {
@@ -2385,7 +2385,7 @@ namespace McKM
             dbEntity.Update();
 
             // Edit joint.
-            if ((placeFlags & McEntity.PlaceFlags.NO_EDIT) == 0)
+            if ((placeFlags & McEntity.PlaceFlags.Wout_Params) == 0)
             {
                 Joint3DEditor.EditJoint(ID);
                 return 0;
@@ -3104,7 +3104,7 @@ namespace McKM
             KmObject.KmCompositeSectionType compositeType = kmObject.SectionType;
 
             KmObjectInstance.KmDrawInstData instData;
-            List<EntityGeometry> egContour = kmObject.MakeInstance2DGeometry(kmObject.PresentType, McParametricObject.ViewType.PP_FRONTVIEW, compositeType, false, out instData);
+            List<EntityGeometry> egContour = kmObject.MakeInstance2DGeometry(kmObject.PresentType, McParametricObject.ViewType.Front, compositeType, false, out instData);
             if (egContour == null || egContour.Count == 0)
             {
                 return false;
@@ -3500,7 +3500,7 @@ namespace McKM
 
                 // Get the component class.
                 KmJoint3dComponentClass docComponentClass = KmJoint3dComponentClass.Unknown;
-                if (!templateStream.GetEnumerable(ref docComponentClass))
+                if (!templateStream.GetEnumerable(out docComponentClass))
                 {
                     return null;
                 }
@@ -3728,7 +3728,7 @@ namespace McKM
                                                                            }
                                                                            else
                                                                            {
-                                                                               return entity.PlaceObject(McEntity.PlaceFlags.NO_EDIT).IsSuccess();
+                                                                               return entity.PlaceObject(McEntity.PlaceFlags.Wout_Params).IsSuccess();
                                                                            }
                                                                        }
 
@@ -3888,7 +3888,7 @@ namespace McKM
 
                                          // Get component type.
                                          KmJoint3dComponentClass componentType = KmJoint3dComponentClass.Unknown;
-                                         if (!jointTemplateDataStream.GetEnumerable(ref componentType))
+                                         if (!jointTemplateDataStream.GetEnumerable(out componentType))
                                          {
                                              return false;
                                          }
@@ -4139,7 +4139,7 @@ namespace McKM
         private KmJoint3dTemplate MakeTemplatePrivate()
         {
             // Make joint stream from the template.
-            McStream jointDataStream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+            McStream jointDataStream = new McStream(McStream.ContentType.PlatformIndependent);
 
             // Template stream begin.
             if (!jointDataStream.WriteVersionBlockStart(1, 0))
@@ -4468,7 +4468,7 @@ namespace McKM
                     {
                         CircArc3d arc = new CircArc3d(pntCut, vDirection, rBoundRadius);
                         SolidBody body = new SolidBody(false);
-                        if (!body.Extrude(new EntityGeometry(arc), vDirection, profileSegment.Length * 2, BoolOperType.NEW_BODY))
+                        if (!body.Extrude(new EntityGeometry(arc), vDirection, profileSegment.Length * 2, BoolOperType.kJoin))
                         {
                             return null;
                         }
@@ -4489,7 +4489,7 @@ namespace McKM
             foreach (SolidBody solidBody in solidBodies)
             {
                 solidBody.TransformBy(trRotate);
-                var smp = solidBody.GetModelPreview(SolidBody.PreviewType.WireframeAndSimpleShading);
+                var smp = solidBody.GetModelPreview(SolidBody.PreviewType.FE);
 
                 List<Image3d> image3d = smp.Get3dImages();
                 if (image3d != null)
@@ -4869,7 +4869,7 @@ namespace McKM
                     {
                         stream.PutEnumerable(extId);
 
-                        McStream extStream = new McStream(McStream.ContentType.JOINT_TEMPLATE_DATA);
+                        McStream extStream = new McStream(McStream.ContentType.PlatformIndependent);
                         hresult hr = ext.write(extStream);
                         if (hr.IsFailure())
                         {
@@ -4998,7 +4998,7 @@ namespace McKM
                 for (int i = 0; i < iChildCount; i++)
                 {
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
-                    if (!stream.GetEnumerable(ref componentType))
+                    if (!stream.GetEnumerable(out componentType))
                     {
                         return (hresult)hresult.e_Fail;
                     }
@@ -5335,7 +5335,7 @@ namespace McKM
                 for (int i = 0; i < iComponentCount; i++)
                 {
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
-                    if (!stream.GetEnumerable(ref componentType))
+                    if (!stream.GetEnumerable(out componentType))
                     {
                         return (hresult)hresult.e_Fail;
                     }

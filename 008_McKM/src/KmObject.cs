@@ -16,7 +16,7 @@ namespace McKM
 	/// <summary>
 	/// Класс "объект конструирования" структурного проекта. Умеет работать с McPrjNode 'kmobj'
 	/// </summary>
-	public class KmObject : IKmGenericObj
+	public partial class KmObject : IKmGenericObj
     {
         /// <summary>
         /// проектный узел этого объекта
@@ -87,7 +87,7 @@ namespace McKM
 
 
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Front] = Strings.ViewOrientName_Front;//"Спереди";
-            _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Rear] = Strings.ViewOrientName_Rear;//"Сзади";
+            _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Back] = Strings.ViewOrientName_Rear;//"Сзади";
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Section] = Strings.Section;//"Сечение";
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Top] = Strings.ViewOrientName_Top;//"Cверху";
             _s_MapParametricViewTypeToStr[McParametricObject.ViewType.Bottom] = Strings.ViewOrientName_Bottom;//"Снизу";
@@ -849,9 +849,9 @@ namespace McKM
             // Profile_1 otherwise.
             if (strObjTypeId == null)
             {
-                strObjTypeId = KmProjSubHeads.IdProfile_1;//"Profile_1"
+                strObjTypeId = KmUtil.DefBeamID;//"Profile_1"
                 if (bIsColumn)
-                    strObjTypeId = KmProjSubHeads.IdColumn; //"Column";
+                    strObjTypeId = KmUtil.ColumnTypeID; //"Column";
             }
             m_McPrjNode.ObjectProperties["objType"] = strObjTypeId;
 
@@ -2000,7 +2000,7 @@ namespace McKM
         {
             KmAlignmentType calcAlign = KmAlignmentType.kUndef;
             //Если представление фасадное, то
-            if ((viewType == McParametricObject.ViewType.Front) || (viewType == McParametricObject.ViewType.Rear))
+            if ((viewType == McParametricObject.ViewType.Front) || (viewType == McParametricObject.ViewType.Back))
             {
                 //варианты привязки в модификаторе
                 switch (alignInstance)

@@ -717,7 +717,7 @@ namespace McKM
 
       // Without private properties in the flags, this returns false with no changes, although
       // TryModify has already been called.
-      if ((matchPropFlags & MatchPropEnum.kPrivateProperties) == 0)
+      if ((matchPropFlags & MatchPropEnum.Values) == 0)
         return bMatched;
 
       // 1. связать себя с тем KmObject-ом, с которым связан from:
@@ -837,7 +837,7 @@ namespace McKM
           // automatically.
           m_bGeomChanged = false;
 
-          DbEntity.AddChangesFlags((uint)McDbChangesFlags.kGeometry);
+          DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
           if (MetaObject != null)
             MetaObject.ResetArea();
 
@@ -973,11 +973,11 @@ namespace McKM
           UpdateCutterPolyline();
         }
 
-        //Проверку при if ((m_DbEntity.ChangesMask & (int)McDbChangesFlags.kClassSpecific) != 0) в OnEdit не работает 
+        //Проверку при if ((m_DbEntity.ChangesMask & (int)McDbObject.ObjChangesType.Geom) != 0) в OnEdit не работает 
         //м.б. дополнительная Transaction или дополнительный Redraw - Post Edit
         //Перенес сюда
         //Для пояснительных надписей
-        if ((DbEntity.ChangesMask & (uint)McDbChangesFlags.kClassSpecific) != 0)
+        if ((DbEntity.ChangesMask & (uint)McDbObject.ObjChangesType.Geom) != 0)
           SetMarkNoteContent();
 
         m_3dImpl.Extension3d?.OnUpdate();
@@ -1071,7 +1071,7 @@ namespace McKM
           return false;
 
         // The Publisher configuration never moves objects.
-        if ((McContext.ConfigurationID & (int)McConfigurationId.kPublisher) != 0)
+        if ((McContext.ConfigurationID & ConfigurationID.Publisher) != 0)
           return false;
 
         if (IsPlaced)

@@ -51,7 +51,7 @@ namespace McKM
                 if (m_pathForExtrude_lcs != null && is3d )
                     return GetProfileWithBendGrips(info);
             
-                if (!is3d && m_viewSide != ViewType.V3D 
+                if (!is3d && m_viewSide != McParametricObject.ViewType.View3d 
                     && m_presentType != KmObject.KmPresentType.kSchematic)
                 {
                     //добавляем грипы для редактирования формы и размера секущего контура
@@ -84,7 +84,7 @@ namespace McKM
                 instView.AsmToDoc(asmPbox2);
 
                 //Грипы поворота в плане и в сторону колонны
-                if ((is3d && IsColumn) || (!is3d && IsColumn && m_viewSide != ViewType.V3D))
+                if ((is3d && IsColumn) || (!is3d && IsColumn && m_viewSide != McParametricObject.ViewType.View3d))
                 {
                     Point3d pnt2Grip;
                     if (PointBaseLevel(out pnt2Grip))
@@ -140,10 +140,10 @@ namespace McKM
                     // StretchGripHandler instead of moving freely.
                     grip3 = new McSmartGrip<KmObjectInstance>(1, grip1, McBaseGrip.GripAppearance.Arrow, Math.PI, "", Colors.ByObject);
                     grip3.MouseMove += StretchGripHandler;
-                    grip3.Type = McBaseGrip.GripType.Stretch;
+                    grip3.Type = McBaseGrip.GripType.Simple;
                     grip4 = new McSmartGrip<KmObjectInstance>(2, grip2, McBaseGrip.GripAppearance.Arrow, Math.PI, "", Colors.ByObject);
                     grip4.MouseMove += StretchGripHandler;
-                    grip4.Type = McBaseGrip.GripType.Stretch;
+                    grip4.Type = McBaseGrip.GripType.Simple;
                 }
 
                 // AltPosition keeps the real end point. The stretch handler measures the offset
@@ -205,8 +205,8 @@ namespace McKM
                     Point3d gripXShape = pntPbox1 + gripOffsetDirection * (10 * info.GripGridStep);
                     // Id 5000 keeps this rotation grip apart from the numbered end grips; clicking
                     // it only runs the rotate-profile command.
-                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.OptionalRotation, 1, gripXShape,
-                        McBaseGrip.GripAppearance.hollow, 0,
+                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.Interactive, 1, gripXShape,
+                        McBaseGrip.GripAppearance.Square, 0,
                         Strings.RotationAroundAxis,
                         McEntityComboBox.ColorGreen)
                     {
@@ -251,8 +251,8 @@ namespace McKM
                     Vector3d gripOffsetDirection = Vector3d.XAxis.TransformBy(ecs);
                     Vector3d gripOffsetDirectionY = Vector3d.YAxis.TransformBy(ecs);
                     Point3d gripXShape = pntPbox2 + gripOffsetDirection * (10 * info.GripGridStep) + gripOffsetDirectionY * (10 * info.GripGridStep);
-                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.Retract, 1, gripXShape,
-                        McBaseGrip.GripAppearance.Cross, 0,
+                    var grip1R = new McSmartGrip<KmObjectInstance>(McBaseGrip.GripType.Simple, 1, gripXShape,
+                        McBaseGrip.GripAppearance.Plus, 0,
                         Strings.RemoveCutting,
                         McEntityComboBox.ColorGreen)
                     {
@@ -287,7 +287,7 @@ namespace McKM
             double y = 0;
             Vector3d perpendicular = half.GetPerpendicularVector();
             KmDrawInstData drawData;
-            McObject obj2d = MakeInstance2DGeometry(m_presentType, ViewType.V3D, m_sectionType, false, out drawData);
+            McObject obj2d = MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.View3d, m_sectionType, false, out drawData);
             BoundBlock bl2d = KmUtil.GetOrthoBounds(obj2d, false);
             // The grip is pushed past the larger 2D section size plus 150 so it lies clear of the
             // profile outline.

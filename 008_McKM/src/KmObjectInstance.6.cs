@@ -106,7 +106,7 @@ namespace McKM
             metaObj.BendingByXY = m_bendPnt_xy;
         }
 
-        public bool SetStartEnd(Point3d spt_dcs, Point3d ept_dcs, bool bRemoveAssocLinks, bool bRemoveAxisAssocLink = true)
+        public bool SetStartEnd(Point3d spt_dcs, Point3d ept_dcs, bool bRemoveAssocLinks = true, bool bRemoveAxisAssocLink = true)
         {
             // Lengths are taken from GetStart and GetEnd, so linked points count, not just stored
             // coordinates.
@@ -410,7 +410,7 @@ namespace McKM
         {
             // Hatching shows only on a 2D plan (XY) view that is not schematic, whatever the
             // stored flag says.
-            get { return !Is3d && m_viewSide == McParametricObject.ViewType.vtXY && m_presentType != KmObject.KmPresentType.kSchematic && m_isShowHatch; }
+            get { return !Is3d && m_viewSide == McParametricObject.ViewType.Front && m_presentType != KmObject.KmPresentType.kSchematic && m_isShowHatch; }
             set
             {
                 if (m_isShowHatch == value)
@@ -893,7 +893,7 @@ namespace McKM
             // The entity is hidden while the first edit runs.
             DbEntity.Visibility = 0;
             m__bInInitialEdit = true;
-            hresult ret = OnEdit(Point3d.Origin, McEntity.EditFlags.ToolInitial);
+            hresult ret = OnEdit(Point3d.Origin, McEntity.EditFlags.None);
             m__bInInitialEdit = false;
 
             // Cancel from the first edit is turned into DlgCancel so callers can tell a dismissed
@@ -942,14 +942,14 @@ namespace McKM
         public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
         {
             if (McNativeGate.IsExternalEditorActive())
-                return (hresult)E_ACCESSDENIED;
+                return hresult.e_AccessDenied;
 
             if (!KmMain.IsKmLicensed(true))
-                return (hresult)E_ACCESSDENIED;
+                return hresult.e_AccessDenied;
 
             // не удалось вставить объект, так как пространство проекта элемента оказалось удаленным 
             if (DbEntity.ProjectNode != null && KmProject.ProjectFromNode(DbEntity.ProjectNode) == null)
-                return (hresult)E_FAIL;
+                return hresult.e_Fail;
 
             bool isStdObjInDB = true;
 

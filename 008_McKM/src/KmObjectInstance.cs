@@ -35,7 +35,7 @@ using Constants = Pelvira.Constants;
 
 
         // ---
-    McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.kPerpendicular; // Y V для схематичного поворачивать в проекции или перпендикулярно плоскости
+    McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Section; // Y V для схематичного поворачивать в проекции или перпендикулярно плоскости
 
     // ---
     KmObject.KmAlignmentType m_alignType = KmObject.KmAlignmentType.kCenter; // Y V вычисляется сдвиг для выравнивания оси к краям
@@ -150,7 +150,7 @@ using Constants = Pelvira.Constants;
     void onCreate(CreateObjectFlags flags, bool b3d, bool bColumn) // общая инициализация
     {
       ZOrder = 7100;
-      OverlayOptions = Multicad.Constants.ObjectOverlays.OverlayOptionsEnum.KeepSelectionForInside;
+      OverlayOptions = Pelvira.Constants.ObjectOverlays.OverlayOptionsEnum.KeepSelectionForInside;
 
       // Every constructor passes through here, so m_3dImpl is never null once construction
       // finishes. Invalidate depends on that.

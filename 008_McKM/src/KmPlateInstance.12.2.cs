@@ -284,7 +284,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case EventsEx.AfterCopyEx:
+                case EventsEx.Transfered:
                     {
                         // A copy made across incompatible projects is aborted, and the new object
                         // is queued for erasing.
@@ -293,7 +293,7 @@ namespace McKM
                             KmMain.RegObjectToEnsureErasing(ID);
                             return hresult.e_Abort;
                         }
-                        else if (McObjectManager.CurrentCommandMode != CommandType.InteractiveCopy || (McObjectManager.CurrentCommandMode == CommandType.InteractiveCopy && McDocumentsManager.GetActiveSheet() == DbEntity.Document))
+                        else if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy || (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy && McDocumentsManager.GetActiveSheet() == DbEntity.Document))
                         {
                             Dictionary<McObjectId, McObjectId> replaceIds = (Dictionary<McObjectId, McObjectId>)param1;
                             // The mark note link is kept only if the note was copied along with
@@ -339,7 +339,7 @@ namespace McKM
                                 else
                                     hostViewInst.Redraw(false);
                                 KmMain.RegCutObject(m__strID, ID); // запоминаем исходный Id объекта для обработки дерева
-                                if ((int)McContext.PlatformID == (int)PlatformType.APISynergy_3D)
+                                if ((int)McContext.PlatformID == (int)PlatformID.Web)
                                 {
                                     RebuildMarkNote();
                                 }
@@ -360,7 +360,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case Events.AfterCopy:
+                case Events.Duplicated:
                     {
                         // Every copy is flagged with a geometry change.
                         TryModify(true);
@@ -385,17 +385,17 @@ namespace McKM
                         }
                         break;
                     }
-                case Events.BeforeScaleStandartSheet:
+                case Events.ScaleChanged:
                     {
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
                         break;
                     }
-                case Events.AfterScaleStandartSheet:
+                case Events.DScaleChanged:
                     {
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
                         break;
                     }
-                case Events.AfterProjectSynchronize:
+                case Events.ProjectChanged:
                     {
                         TryModify(true);
                         // The comparison ignores case. The meta plate is refreshed from this
@@ -412,7 +412,7 @@ namespace McKM
                         }
                         break;
                     }
-                case Events.AfterLoad:
+                case Events.AfterAdd:
                     {
                         // After loading, m__strID is reset to the current id so that copy checks
                         // compare against this object.
@@ -436,7 +436,7 @@ namespace McKM
             base.TryModify(changesMask);
             // The geometry bit also marks the 3D solid as changed, but only for 3D objects. Other
             // bits are passed to the base only.
-            bool bGeomChanged = ((changesMask & (uint)Changes.Geometry) != 0);
+            bool bGeomChanged = ((changesMask & (uint)McDbObject.ObjChangesType.Geom) != 0);
             if(Is3d && bGeomChanged)
             {
                 m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
@@ -444,14 +444,14 @@ namespace McKM
             if(bGeomChanged)
             {
                 m_bGeomChanged = true;
-                DbEntity.AddChangesFlags((uint)Changes.Geometry);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
         }
 
         public bool TryModify(bool bGeomChanged)
         {
             // Always returns true, even when the base call changes nothing.
-            TryModify(bGeomChanged ? (uint)Changes.Geometry : 0u);
+            TryModify(bGeomChanged ? (uint)McDbObject.ObjChangesType.Geom : 0u);
             return true;
         }
 

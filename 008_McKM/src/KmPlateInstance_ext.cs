@@ -180,7 +180,7 @@ namespace McKM
             // each failed step leaves the loop with the last good contour kept.
             do
             {
-                ContourBuildMethod def_Method = ContourBuildMethod.Menu;
+                ContourBuildMethod def_Method = ContourBuildMethod.Clean;
                 // The last build method is stored in the registry so the next build starts with
                 // the method the user chose before.
                 object bldr_Method = KmUtil.RegGetValue("plateobj", "ContourBuilderLastMethod");
@@ -195,9 +195,9 @@ namespace McKM
                 //создаем построитель контура
                 var bcontourBilder = new McContourBuilder();
 
-                ContourBuildFlag cbFlags = ContourBuildFlag.D3_Contour;
+                ContourBuildFlag cbFlags = ContourBuildFlag.Default;
                 if (Is3d)
-                    cbFlags |= ContourBuildFlag.FilledModesFor3d;
+                    cbFlags |= ContourBuildFlag.Default;
                 bcontourBilder.InitFlags(cbFlags);
 
                 bcontourBilder.SetEnabledBuildModes(enabledModes, disabledModes);
@@ -288,7 +288,7 @@ namespace McKM
 
             // During undo the linked objects are rolled back by the undo itself, so the cleanup
             // below is skipped.
-            if ((McObjectManager.CurrentCommandMode & McObject.CommandMode.Undo) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
                 return;
             
             var metaplate = MetaPlate;
@@ -346,7 +346,7 @@ namespace McKM
                 for (int i = 0; i < geometries.Count; i++)
                 {
                     double p;
-                    if (geometries[i].GeometryType == EntityGeometryType.Polyline 
+                    if (geometries[i].GeometryType == EntityGeomType.kPolyline 
                         && geometries[i].GetParamAtPoint(ecs_pnt, out p))
                     {
                         gp.ID = ID;
@@ -406,7 +406,7 @@ namespace McKM
                 if (ind < 0 || ind >= geometries.Count)
                     return hresult.e_Fail;
 
-                if (geometries[ind].GeometryType != EntityGeometryType.Polyline)
+                if (geometries[ind].GeometryType != EntityGeomType.kPolyline)
                     return hresult.e_Fail;
 
                 Point3d p1;
@@ -481,7 +481,7 @@ namespace McKM
                         m_rTransform = Matrix3d.Identity;
                     else
                     {
-                        TryModify(McEntity.OpenMode.WRITE); //откроем обьект для записи
+                        TryModify((uint)McDbObject.ObjChangesType.Geom); //откроем обьект для записи
                         m_3dImpl.Extension3d?.OnTransform(m_rTransform);
                         this.m_tfm = this.m_tfm.PreMultiplyBy(m_rTransform);
 
@@ -639,7 +639,7 @@ namespace McKM
                 else
                 {
                     List<Point3d> pts;
-                    m_polyExternalContour_xy.Points.GetGripPoints(out pts, Pelvira.Geometry.Polyline3d.GripPointsMode.PolylineVertices);
+                    m_polyExternalContour_xy.Points.GetGripPoints(out pts, Pelvira.Geometry.Polyline3d.GripPointsMode.StartEnd_AllowTwoPoints);
                     var count = pts.Count;
                     // An open primitive whose first and last vertices coincide gets a single end
                     // grip instead of two grips on the same spot.

@@ -164,7 +164,7 @@ namespace McKM
                     return hresult.e_Fail;
                 if (Projection == RfProjectionView.Section)
                     SetPlaceMode(BarPlaceMode.Section);
-                else if (NodeBend == NodeBendMode.None)
+                else if (NodeBend == NodeBendMode.Rounding)
                 {
                     // With no metadata the bar is treated as a clamp; "Claw" maps to a staple and
                     // "Stud" to a pin.
@@ -215,8 +215,8 @@ namespace McKM
             // from an empty shape.
             if (s_bLengthInitByUser == false)
                 RemoveAllPoints();
-            PropertyInpector.SetSource(this);
-            PropertyInpector.UpdateProperties();
+            InputJig.PropertyInpector.SetSource(this);
+            InputJig.PropertyInpector.UpdateProperties();
             ClampFromSelectionPlacementMode? clampFromSelectionMode = null;
             SetPlacementVersion(1);
             switch (m_placeMode)
@@ -309,7 +309,7 @@ namespace McKM
             if (IsProjectOk == false)
                 return false;
 
-            DbEntity.GetECS(out Matrix3d ecsTfm);
+            DbEntity.Entity.GetECS(out Matrix3d ecsTfm);
             if (m_projection == RfProjectionView.Front)
             {
                 var baseScaledPline = GetBaseShapeECSPolyline();
@@ -351,7 +351,7 @@ namespace McKM
             var idx = (bFromStart ? 1 : 0);
             var discLengthGrip = new McSmartGrip<RfBarInstance>(pline.Points[idx]);
             discLengthGrip.AltPosition = pline.Points[idx];
-            discLengthGrip.Type = McBaseGrip.GripType.Stretch;
+            discLengthGrip.Type = McBaseGrip.GripType.Simple;
             discLengthGrip.MouseMove = (obj, ea, grip, offset) =>
             {
                 var pline = obj.GetBaseShapeECSPolyline();
@@ -380,7 +380,7 @@ namespace McKM
 
         private bool GetRoundingDirectionGripPoints(GripPointsInfo info, Polyline3d baseScaledPline)
         {
-            if (m_nodeBendMode != NodeBendMode.None)
+            if (m_nodeBendMode != NodeBendMode.Rounding)
                 return false;
             if (baseScaledPline.Segments.Count == 0)
                 return false;
@@ -389,7 +389,7 @@ namespace McKM
                 var gripPoint = new McSmartGrip<RfBarInstance>(
                     baseScaledPline.Points[i] + new Vector3d(-1, -1, 0) * 3 * info.GripGridStep);
                 gripPoint.Appearance = McBaseGrip.GripAppearance.Circle;
-                gripPoint.Type = McBaseGrip.GripType.Cold;
+                gripPoint.Type = McBaseGrip.GripType.Simple;
                 int idxVertex = i;
                 gripPoint.OnCommand = (obj, commandId, grip) =>
                 {
@@ -426,9 +426,9 @@ namespace McKM
                 (GetProtectiveLayerOffsetValue() * (1 / DbEntity.DScale));
 
             var plGrip = new McSmartGrip<RfBarInstance>(point);
-            plGrip.Appearance = McBaseGrip.GripAppearance.Ball;
+            plGrip.Appearance = McBaseGrip.GripAppearance.Circle;
             plGrip.Direction = dirNorm;
-            plGrip.Type = McBaseGrip.GripType.Stretch;
+            plGrip.Type = McBaseGrip.GripType.Simple;
             plGrip.MouseMove = (obj, ea, grip, offset) =>
             {
                 obj.GetInversedECS(out Matrix3d ecs);
@@ -450,9 +450,9 @@ namespace McKM
             var offsetDistribution = dirNorm.GetPerpendicularVector();
             var distGrip = new McSmartGrip<RfBarInstance>(
                 point - crossNormal * 7 * info.GripGridStep);
-            distGrip.Appearance = McBaseGrip.GripAppearance.Match;
+            distGrip.Appearance = McBaseGrip.GripAppearance.Congruence;
             distGrip.Direction = offsetDistribution;
-            distGrip.Type = McBaseGrip.GripType.Cold;
+            distGrip.Type = McBaseGrip.GripType.Simple;
             distGrip.Color = System.Drawing.Color.Green;
             distGrip.OnCommand = (obj, commandId, grip) =>
             {
@@ -520,9 +520,9 @@ namespace McKM
         {
             var gripDir = tangent.CrossProduct(normal).GetNormal();
             var gripPoint = new McSmartGrip<RfBarInstance>(point);
-            gripPoint.Appearance = McBaseGrip.GripAppearance.Ball;
+            gripPoint.Appearance = McBaseGrip.GripAppearance.Circle;
             gripPoint.Direction = -gripDir;
-            gripPoint.Type = McBaseGrip.GripType.Stretch;
+            gripPoint.Type = McBaseGrip.GripType.Simple;
             return gripPoint;
         }
         private void MoveKnotOrDetachFromObject(Knot? knot, McBaseGrip grip, Vector3d offset)
@@ -554,7 +554,7 @@ namespace McKM
             {
                 if (Projection == RfProjectionView.Front)
                 {
-                    DbEntity.GetECS(out Matrix3d ecsTfm);
+                    DbEntity.Entity.GetECS(out Matrix3d ecsTfm);
                     foreach (var item in m_plBaseShape.Points)
                     {
                         var pt = item.TransformBy(ecsTfm);
@@ -577,7 +577,7 @@ namespace McKM
             {
                 case RfProjectionView.Front:
                     retPoints.AddRange(m_plBaseShape.Points);
-                    DbEntity.GetECS(out Matrix3d tfm);
+                    DbEntity.Entity.GetECS(out Matrix3d tfm);
                     for (int i = 0; i < retPoints.Count; i++)
                     {
                         retPoints[i] = retPoints[i].TransformBy(tfm);

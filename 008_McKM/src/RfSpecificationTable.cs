@@ -449,7 +449,7 @@ namespace McKM
                 
                 // Any subgroup whose RfAssemblyType is not none is cut off along with everything
                 // under it.
-                if(bExludeRfAsm && subGrp.RfAssemblyType != KmGroup.RfAsmType.none)
+                if(bExludeRfAsm && subGrp.RfAssemblyType != RfAssemblyTypes.None)
                 {
                     continue;
                 }
@@ -465,7 +465,7 @@ namespace McKM
         /// <param name="content">Содержимое (текст в ячейке)</param>
         /// <param name="iRow">Номер строки, в которой выполняется поиск</param>
         /// <returns>Номер колонки или -1, если ничего не нашлось</returns>
-        static public int FindColumn(McTable table, string content, int iRow)
+        static public int FindColumn(McTable table, string content, int iRow = 0)
         {
             if (table == null)
             {

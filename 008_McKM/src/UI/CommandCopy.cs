@@ -12,7 +12,7 @@ namespace McKM.UI
    public class CommandCopy : CommandItem
    {
       public CommandCopy()
-         : base(Strings.PM_Copy, ImagesID.ImgKM_CopyLarge)
+         : base(Strings.PM_Copy, (int)Pelvira.AplicationServices.McContext.Images.IMG_COPY)
       {
 
       }
@@ -26,7 +26,7 @@ namespace McKM.UI
             return false;
 
          //Нельзя копировать ссылку на группу
-         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNodeViewModel)
             return false;
 
          if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel

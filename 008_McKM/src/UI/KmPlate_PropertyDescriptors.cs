@@ -1,6 +1,7 @@
 using Pelvira;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
+using Pelvira.Wpf.Converters;
 using McKM.ProjectManager.ViewModels;
 using McKM.UI;
 using Res = McKM.Resources;
@@ -69,7 +70,7 @@ namespace McKM.UI
 		/// </summary>
 		public KmPlate_MaterialPropertyDescriptor( KmPlateViewModel Owner, string sysName,
 			McDynamicProperty property ) :
-			base( Owner, sysName, property )
+			base( Owner, property )
 		{
 			m_TypeConverter = new StandardValuesTypeConverter(
 				MaterialStore.MaterialListForCurrentStandard );

@@ -601,8 +601,8 @@ namespace McKM.ProjectManager.ViewModels
         var newName = g.Name;
         // RTF markup is stripped to plain text. Null and empty names are kept as they are.
         if (!string.IsNullOrEmpty(newName))
-          newName = RtfFilter.Filter(newName, RtfFormat.Text, 
-            RtfFeatures.None, RtfReaderFlags.HyperlinksToString);
+          newName = RtfFilter.Filter(newName, RtfFormat.TT, 
+            RtfFeatures.None, RtfReaderFlags.None);
         if (string.Compare(m_strName, newName) != 0)
         {
           m_strName = newName;
@@ -633,8 +633,8 @@ namespace McKM.ProjectManager.ViewModels
       {
         var newDesignation = g.Designation;
         if (!string.IsNullOrEmpty(newDesignation))
-          newDesignation = RtfFilter.Filter(newDesignation, RtfFormat.Text,
-            RtfFeatures.None, RtfReaderFlags.HyperlinksToString);
+          newDesignation = RtfFilter.Filter(newDesignation, RtfFormat.TT,
+            RtfFeatures.None, RtfReaderFlags.None);
         if (string.Compare(newDesignation, Designation) != 0)
         {
           Designation = newDesignation;

@@ -27,7 +27,7 @@ namespace McKM.ProjectManager.ViewModels
 
         private static List<ICommandItem> m_ContextMenuCommands;
 
-        public KmMetaBoltedConnectionViewModel(KmMetaBoltedConnection metaBoltedConnection, KmNodeViewModel parentVM, TreeViewAssist.ITreeViewMultiselectionViewModel treeViewMultiselectionVM) :
+        public KmMetaBoltedConnectionViewModel(KmMetaBoltedConnection metaBoltedConnection, KmNodeViewModel parentVM, Pelvira.Wpf.AttachedProperties.TreeViewAssist.ITreeViewMultiselectionViewModel treeViewMultiselectionVM) :
             base(metaBoltedConnection.PrjNode, parentVM, treeViewMultiselectionVM)
         {
             // The image is fixed for this node type. It is set before synchronizing, and the
@@ -137,7 +137,7 @@ namespace McKM.ProjectManager.ViewModels
                     // The rfDenomin value may hold RTF markup. It is reduced to plain text so the
                     // tree shows readable text. An empty or missing value skips the filter and
                     // leaves the name empty.
-                    sName = RtfFilter.Filter(sName, RtfFormat.PlainText, RtfFeatures.None, RtfReaderFlags.FullSyntaxCheck);
+                    sName = RtfFilter.Filter(sName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
                 if (string.Compare(sName, m_strName, System.StringComparison.CurrentCulture) != 0)
                 {

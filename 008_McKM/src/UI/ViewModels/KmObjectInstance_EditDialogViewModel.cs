@@ -819,37 +819,37 @@ namespace McKM.UI.ViewModels
 
             bool value;
             string strRegName = Util.GetNameOf(() => IsProfileSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsProfileSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsAxisOffsetSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsAxisOffsetSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsViewSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsViewSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsMarkingSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsMarkingSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsStatementSectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsStatementSectionExpanded = value;
             }
 
             strRegName = Util.GetNameOf(() => IsGeometrySectionExpanded);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 IsGeometrySectionExpanded = value;
             }
@@ -872,7 +872,7 @@ namespace McKM.UI.ViewModels
 
             bool value = false;
             string strRegName = Util.GetNameOf(() => IsLoopInsert);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 // The order matters: if both stored values are true, the later MultipleInsert
                 // assignment switches IsLoopInsert back off, so MultipleInsert wins.
@@ -880,7 +880,7 @@ namespace McKM.UI.ViewModels
             }
 
             strRegName = Util.GetNameOf(() => MultipleInsert);
-            if (McKM.UI.Forms.KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
+            if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 MultipleInsert = value;
             }
@@ -1249,7 +1249,7 @@ namespace McKM.UI.ViewModels
         {
             // VT_FRONT is returned when the property is missing or its value is neither a string
             // nor a view type.
-            ParametricViewType value = ParametricViewType.VT_FRONT;
+            ParametricViewType value = ParametricViewType.Front;
             if (m_ViewType_Property != null)
             {
                 object oValue = m_ViewType_Property.GetValue();
@@ -1351,7 +1351,7 @@ namespace McKM.UI.ViewModels
 
             StdItemViewModel item = null;
 
-            KmContent_PropertyViewModel contentProp = ContentProperty;
+            Multi_IMcDynamicProperties_Objects_ContentProperty_ViewModel contentProp = ContentProperty;
             if (contentProp != null)
             {
                 item = contentProp.Value;
@@ -1393,18 +1393,17 @@ namespace McKM.UI.ViewModels
             NotifyPropertyChanged(() => VertClearanceProperty);
         }
         
-        protected override KmContent_PropertyViewModel GetContentProperty_ViewModel()
+        protected override Multi_IMcDynamicProperties_Objects_ContentProperty_ViewModel GetContentProperty_ViewModel()
         {
             // Returns null for an empty selection, and the content panel is then left without a
             // property.
             if (m_objects != null && m_objects.Count() > 0)
             {
-                KmMultiObjects_ContentProperty contentProperty = new KmMultiObjects_ContentProperty(m_objects);
+                var contentProperty = new Multi_IMcDynamocProperties_IKmCompoundParametricObjects_ContentProperty(m_objects);
                 if (contentProperty != null)
                 {
-                    return new KmMultiObjects_Content_PropertyViewModel(this,
-                                contentProperty,
-                                new KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback(On_Content_Changed));
+                    return new Multi_IMcDynamicProperties_IKmCompoundParametricObject_ContentProperty_ViewModel(this,
+                                contentProperty, value => On_Content_Changed());
                 }
             }
             return null;
@@ -1453,22 +1452,22 @@ namespace McKM.UI.ViewModels
                 // Each flag property wraps the shared view-side property, so setting one writes
                 // that enum value to every edited object.
                 m_TopViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_TOP, false, m_ViewType_Converter);
+                            ParametricViewType.Top, false, m_ViewType_Converter);
 
                 m_LeftViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_LEFT, false, m_ViewType_Converter);
+                            ParametricViewType.Left, false, m_ViewType_Converter);
 
                 m_FrontViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_FRONT, false, m_ViewType_Converter);
+                            ParametricViewType.Front, false, m_ViewType_Converter);
 
                 m_RightViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_RIGHT, false, m_ViewType_Converter);
+                            ParametricViewType.Right, false, m_ViewType_Converter);
 
                 m_RearViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_REAR, false, m_ViewType_Converter);
+                            ParametricViewType.Back, false, m_ViewType_Converter);
 
                 m_BottomViewType_Property = new KmMultiObjects_EnumProperty(m_ViewType_Property,
-                            ParametricViewType.VT_BOTTOM, false, m_ViewType_Converter);
+                            ParametricViewType.Bottom, false, m_ViewType_Converter);
             }
 
             m_PresentType_Property = new KmMultiObjectsProperty(objects, "objInsPresentType");
@@ -1505,7 +1504,7 @@ namespace McKM.UI.ViewModels
 
             // Length has its own property class that is given the initial-edit flag, and it is
             // created without a change callback.
-            m_Length_Property = new KmObjectInstances_LengthProperty(objects, IsInitialEdit);
+            m_Length_Property = new Multi_IMcDynamicProperties_KmObjectInstances_LengthProperty(objects, IsInitialEdit);
             if (m_Length_Property != null)
             {
                 LengthProperty = new KmMultiObjectsPropertyViewModel(m_Length_Property, string.Empty);

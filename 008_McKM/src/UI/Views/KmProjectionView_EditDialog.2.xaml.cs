@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Pelvira;
 using Pelvira.Wpf;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf.Extensions;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
@@ -16,6 +17,7 @@ using ListBox = System.Windows.Controls.ListBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 using System.Windows.Interop;
 using McKM.UI;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views {
   /// <summary>
@@ -53,12 +55,12 @@ namespace McKM.UI.Views {
     }
 
     protected override McWindow.wmHostKeepFocus HostKeepFocusMessage {
-      get { return McWindow.wmHostKeepFocus.WM_KEEP_FOCUS; }
+      get { return McWindow.wmHostKeepFocus.KeepFocus; }
     }
 
     protected override WindowPersistedParameters PersistedParameters {
-      get { return WindowPersistedParameters.WindowSize | WindowPersistedParameters.WindowPosition | WindowPersistedParameters.WindowState |
-        WindowPersistedParameters.CollapsedElements; }
+      get { return WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.WindowState |
+        WindowPersistedParameters.None; }
     }
 
     private void LoadSettingsFromRegistry() {

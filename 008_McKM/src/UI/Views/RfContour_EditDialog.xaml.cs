@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf.Extensions;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
@@ -12,6 +13,7 @@ using Pelvira.DatabaseServices;
 using Pelvira;
 using Pelvira.Wpf;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {
@@ -19,7 +21,7 @@ namespace McKM.UI.Views
 	{
 		#region Fields
 
-		protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Diagonal;
+		protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Ignore;
 		protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.FontSize | WindowPersistedParameters.FontFamily;
 
 		#endregion

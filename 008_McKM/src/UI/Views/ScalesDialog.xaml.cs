@@ -1,9 +1,11 @@
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using System;
 using System.Windows;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {
@@ -32,9 +34,9 @@ namespace McKM.UI.Views
             Closed += ScalesDialog_Closed;
         }
 
-        protected override wmHostKeepFocus HostKeepFocusMessage => wmHostKeepFocus.cmHostWindowManageKeepFocus;
+        protected override wmHostKeepFocus HostKeepFocusMessage => wmHostKeepFocus.KeepFocus;
 
-        protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.Position | Pelvira.Wpf.Extensions.WindowPersistedParameters.Size;
+        protected override Pelvira.Wpf.Extensions.WindowPersistedParameters PersistedParameters => Pelvira.Wpf.Extensions.WindowPersistedParameters.Location | Pelvira.Wpf.Extensions.WindowPersistedParameters.Size;
 
         private void LoadSettingsFromRegistry()
         {
