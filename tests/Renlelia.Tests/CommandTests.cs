@@ -34,13 +34,18 @@ namespace Renlelia.Tests
 			string file = Path.Combine(Path.GetTempPath(), "renlelia-textedit.rtf");
 			File.WriteAllText(file, @"{\rtf1 Hello text\par}");
 			string text = null;
+			Form editor = null;
 			Host.Run("TEXTEDIT", "", form =>
 			{
 				if (Host.ChooseFile(form, file))
 					return;
+				editor = form;
 				form.Controls.OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Name == "openButton").PerformClick();
 				text = Host.Find<Control>(form, "richEdit1").Text;
 			});
+			// the command leaves its closed form to the collector: the editor's caret thread runs until
+			// the editor is disposed
+			editor.Dispose();
 			Assert.Contains("Hello text", text);
 		}
 

@@ -3,20 +3,11 @@ using System.Collections.Generic;
 
 namespace Pelvira.Geometry
 {
-    // What 012's 2D break asks of curves, lines and planes: a curve's middle, its segments, a
-    // line set from a point and a direction, and where a plane crosses a curve.
+    // What 012's 2D break asks of curves, lines and planes: the closest points of two curves, a
+    // curve's segments, a line set from a point and a direction, where a plane crosses a curve
+    // or another plane.
     public partial class Curve3d
     {
-        /// <summary>The point halfway along the curve's length.</summary>
-        public Point3d MidPoint
-        {
-            get
-            {
-                Interval range = GetInterval();
-                return EvalPoint(ParamAtLength(range.Lower, GetLength() / 2));
-            }
-        }
-
         /// <summary>How finely the curves are sampled to start the search of their closest points.</summary>
         private const int ClosestSamples = 128;
 

@@ -46,7 +46,7 @@ namespace Pelvira.Symbols.Tables
 		/// height of a page; the first page is at the table's origin, the next ones to its right
 		/// unless placed.
 		/// </summary>
-		public sealed class TablePages
+		public sealed partial class TablePages
 		{
 			private readonly McTable m_table;
 			private readonly Dictionary<int, Point3d> m_origins = new Dictionary<int, Point3d>();
