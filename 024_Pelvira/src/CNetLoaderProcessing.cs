@@ -64,13 +64,14 @@ internal sealed partial class CNetLoader {
     foreach (CommandClassAttribute attr in pAssm.GetCustomAttributes(typeof(CommandClassAttribute), false)) {
       commandClasses.Add(attr.Type);
     }
+    // An assembly that names no command classes has its commands found in all its classes.
+    bool anyClass = commandClasses.Count == 0;
     // The classes of objects are known by their class ids before any application starts.
     foreach (Type type in types) {
       if (type != null && type.IsDefined(typeof(McImplementationAttribute), false)) {
         Pelvira.DatabaseServices.McObjectManager.RegisterImplementation(type);
       }
     }
-    bool namesCommandClasses = commandClasses.Count > 0;
     int result = 0;
     foreach (Type type in types) {
       if (type == null) {
@@ -91,8 +92,7 @@ internal sealed partial class CNetLoader {
           result = E_FAIL;
         }
       }
-      // An assembly that names no command classes has its commands searched in every class.
-      if (!commandClasses.Contains(type) && (!namesCommandClasses || type.IsDefined(typeof(ContainsCommandsAttribute), false))) {
+      if (!commandClasses.Contains(type) && (type.IsDefined(typeof(ContainsCommandsAttribute), false) || anyClass && DeclaresCommands(type))) {
         commandClasses.Add(type);
       }
     }
@@ -102,10 +102,7 @@ internal sealed partial class CNetLoader {
       }
       catch (Exception e) {
         // A class whose methods name types that cannot load here keeps its commands out; the
-        // other classes still register theirs (a class searched only because the assembly names
-        // none is left out silently).
-        if (!namesCommandClasses && !type.IsDefined(typeof(ContainsCommandsAttribute), false))
-          continue;
+        // other classes still register theirs.
         NativeHost.WriteMessage(type.FullName + ": " + e.Message);
         result = E_FAIL;
       }
@@ -113,9 +110,21 @@ internal sealed partial class CNetLoader {
     return result;
   }
 
+  private const BindingFlags CommandMethods = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+
+  /// <summary>Whether a class has command methods; false for one whose methods name types that cannot load here (WPF under Mono).</summary>
+  private static bool DeclaresCommands(Type type) {
+    try {
+      return Array.Exists(type.GetMethods(CommandMethods), m => m.IsDefined(typeof(CommandMethodAttribute), false));
+    }
+    catch (Exception) {
+      return false;
+    }
+  }
+
   private void RegisterCommands(Type type) {
     object instance = null;
-    foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
+    foreach (MethodInfo method in type.GetMethods(CommandMethods)) {
       foreach (CommandMethodAttribute attr in method.GetCustomAttributes(typeof(CommandMethodAttribute), false)) {
         MethodInfo target = method;
         Action execute = delegate {

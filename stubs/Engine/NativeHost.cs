@@ -50,10 +50,17 @@ namespace Pelvira.Engine
 			JSSubSystem.Init();
 		}
 
-		/// <summary>Loads a plug-in through the core's loader; 0 on success.</summary>
+		/// <summary>
+		/// Loads a plug-in through the core's loader; 0 on success. A model-check tool in it is
+		/// loaded into the host's model-check service, as the host's BIM side did.
+		/// </summary>
 		public static int LoadPlugin(string path)
 		{
-			return AssemblyManaging.gpNetLoader.LoadDLL(path);
+			System.Reflection.Assembly assembly;
+			int result = AssemblyManaging.gpNetLoader.LoadDLL(path, out assembly);
+			if (assembly != null)
+				NativeModelCheck.Load(assembly);
+			return result;
 		}
 
 		/// <summary>Terminates the extension applications and forgets the commands.</summary>
@@ -114,12 +121,25 @@ namespace Pelvira.Engine
 			return true;
 		}
 
+		/// <summary>Runs a command with its answers typed ahead of the lines typed before.</summary>
+		public static bool RunCommand(string name, IEnumerable<string> answers)
+		{
+			List<string> lines = new List<string>(answers);
+			lines.AddRange(typedAhead);
+			typedAhead.Clear();
+			lines.ForEach(typedAhead.Enqueue);
+			return RunCommand(name);
+		}
+
 		/// <summary>Shows a prompt and reads the answer; null at the end of input.</summary>
 		public static string ReadInput(string prompt)
 		{
 			Output.Write(prompt);
 			Output.Flush();
 			string line = typedAhead.Count > 0 ? typedAhead.Dequeue() : Input.ReadLine();
+			// Esc typed cancels the prompt of a command (as the end of input); at the command prompt it is nothing.
+			if (line != null && line.Contains(CommandLineWindow.Escape))
+				line = CurrentCommand == null ? "" : null;
 			Output.WriteLine(line ?? "");
 			return line;
 		}

@@ -173,6 +173,17 @@ namespace Pelvira.Geometry
             return hits.Count > 0;
         }
 
+        public NurbCurve3d Nurb
+        {
+            get { return AsCurve() as NurbCurve3d; }
+        }
+
+        /// <summary>The point held (its box is the point alone), or Point3d.Unknown.</summary>
+        public Point3d Point
+        {
+            get { return GeometryType == EntityGeomType.kPoint ? BndBlock.BasePoint : Point3d.Unknown; }
+        }
+
         /// <summary>The plane held (a view: changes to it change this geometry), or null.</summary>
         public unsafe Plane3d Plane
         {

@@ -50,16 +50,6 @@ namespace Pelvira.DatabaseServices
       m_pPtr = (IMcObject*)native;
     }
 
-    /// <summary>The view that shows the document: the console host has one for each document (its native view is the document's own).</summary>
-    public unsafe NativeView ActiveView
-    {
-      get
-      {
-        Drawing drawing = DrawingOf(this);
-        return drawing == null ? null : new NativeView((IMcsNativeView*)drawing.Native);
-      }
-    }
-
     /// <summary>The one wrapper of a document.</summary>
     internal static McDocument Of(Drawing drawing)
     {
@@ -398,11 +388,14 @@ namespace Pelvira.DatabaseServices
       return true;
     }
 
-    /// <summary>The entities the entity breaks into (empty when it does not explode).</summary>
-    public List<McDbEntity> Explode()
+    /// <summary>The geometry the entity breaks into: a custom object's exploded geometry, a standard object's own (empty when it has none).</summary>
+    public List<EntityGeometry> Explode()
     {
       McCustomBase custom = Entity as McCustomBase;
-      return (custom == null ? null : custom.OnExplode()) ?? new List<McDbEntity>();
+      if (custom != null)
+        return custom.OnGetExplodedGeometry() ?? new List<EntityGeometry>();
+      EntityGeometry geometry = HeldGeometry;
+      return (object)geometry == null ? new List<EntityGeometry>() : new List<EntityGeometry> { geometry };
     }
 
     /// <summary>The place on the entity's geometry at a point (null when the entity tells none).</summary>
@@ -589,6 +582,12 @@ namespace Pelvira.DatabaseServices
       if (hidden && active != null)
         Database.Activate(active);
       return Opened(drawing, !hidden);
+    }
+
+    /// <summary>Opens a document from a file as the active drawing.</summary>
+    public static McDocument OpenDocument(string path, bool readOnly)
+    {
+      return OpenDocument(path, false, readOnly);
     }
 
     public static void ActivateDocument(McDocument document)
