@@ -77,9 +77,6 @@ namespace Pelvira
           m_hr = hresult.e_Fail;
           return;
         }
-        // the engine keeps whole numbers signed: an unsigned one is kept as the signed one of its bits
-        if (value is uint)
-          value = unchecked((int)(uint)value);
         store[name] = value;
         m_hr = hresult.s_Ok;
       }

@@ -133,7 +133,7 @@ namespace CalvoNia
 
             // The preview geometry is the exploded database entity. A null object yields null.
             if (obj != null)
-                return obj.DbEntity.ExplodeGeometry();
+                return obj.DbEntity.Explode();
 
             return null;
         }

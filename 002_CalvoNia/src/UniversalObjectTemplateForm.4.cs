@@ -239,7 +239,7 @@ namespace CalvoNia
                 McDbEntity dbEnt = obj.Cast<McDbEntity>();
                 if (dbEnt != null)
                 {   // Разложить объект на элементы графики.
-                    listTemplateEnts.AddRange(dbEnt.ExplodeGeometry());
+                    listTemplateEnts.AddRange(dbEnt.Explode());
                 }
             }
 

@@ -32,18 +32,6 @@ namespace Pelvira.Painter
 			return control != null;
 		}
 
-		/// <summary>The geometry given to draw.</summary>
-		public IList<EntityGeometry> Custom
-		{
-			get { return m_custom.AsReadOnly(); }
-		}
-
-		/// <summary>The objects given to draw.</summary>
-		public IList<McObjectId> Objects
-		{
-			get { return m_objects.AsReadOnly(); }
-		}
-
 		public Color BackColor { get; private set; }
 
 		public void AddCustom(IEnumerable<EntityGeometry> geometry)

@@ -168,6 +168,11 @@ namespace Pelvira
     {
       if (value == null)
         return "";
+      // a point or a vector as its coordinates separated by ';', which no decimal separator is
+      if (value is Geometry.Point3d point)
+        return string.Format(GetCulture(), "{0};{1};{2}", point.X, point.Y, point.Z);
+      if (value is Geometry.Vector3d vector)
+        return string.Format(GetCulture(), "{0};{1};{2}", vector.X, vector.Y, vector.Z);
       var formattable = value as IFormattable;
       if (formattable != null)
         return formattable.ToString(null, GetCulture());

@@ -61,10 +61,6 @@ namespace Pelvira.AplicationServices
     internal static void FireRegenerate() { Raise(Regenerate, EventArgs.Empty); }
     internal static void FireUndo() { Raise(Undo, EventArgs.Empty); }
     internal static void FireRedo() { Raise(Redo, EventArgs.Empty); }
-    /// <summary>Asks the handlers to edit an entity; true when one of them did.</summary>
-    internal static bool FireEditObject(McEntity entity) { EditObjectArgs args = new EditObjectArgs(entity); Raise(EditObject, args); return args.EditComplete; }
-    internal static bool FireEditObjects(McObjectId[] objects) { EditObjectsArgs args = new EditObjectsArgs(objects); Raise(EditObjects, args); return args.EditComplete; }
-    internal static void FireCustomEvent(CustomEventEventArgs.CustomEventEnum customEvent) { Raise(CustomEvent, new CustomEventEventArgs(customEvent)); }
     internal static void FireUpdateAll() { Raise(UpdateAll, EventArgs.Empty); }
   }
 

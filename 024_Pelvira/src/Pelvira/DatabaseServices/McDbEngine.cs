@@ -412,7 +412,14 @@ namespace Pelvira.DatabaseServices
       {
         McCustomBase custom = Entity as McCustomBase;
         if (custom != null)
-          return custom.GetBound();
+        {
+          BoundBlock bound = custom.GetBound();
+          // an object that tells no bounds has the extents of what it draws
+          if ((object)bound == null)
+            foreach (EntityGeometry piece in custom.GeometryCache)
+              bound = (object)bound == null ? piece.BndBlock : bound.MergeWith(piece.BndBlock);
+          return bound;
+        }
         EntityGeometry geometry = HeldGeometry;
         return (object)geometry == null ? null : geometry.BndBlock;
       }

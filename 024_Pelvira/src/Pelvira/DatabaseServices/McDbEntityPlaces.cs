@@ -1,10 +1,9 @@
-using System.Collections.Generic;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
 
 namespace Pelvira.DatabaseServices
 {
-  // The places on an entity and the geometry it breaks into, as 002's network objects ask them.
+  // The places on an entity, as 002's network objects ask them.
   public partial class McDbEntity
   {
     /// <summary>
@@ -22,16 +21,6 @@ namespace Pelvira.DatabaseServices
       if ((object)geometry != null)
         geometry.GetPointAtParam(param.Param, ref point);
       return point;
-    }
-
-    /// <summary>The geometry the entity breaks into: a custom object's exploded geometry, else the geometry the engine holds for it.</summary>
-    public List<EntityGeometry> ExplodeGeometry()
-    {
-      McCustomBase custom = Entity as McCustomBase;
-      if (custom != null)
-        return custom.OnGetExplodedGeometry() ?? new List<EntityGeometry>();
-      EntityGeometry held = HeldGeometry;
-      return new List<EntityGeometry>((object)held == null ? new EntityGeometry[0] : new[] { held });
     }
   }
 }

@@ -8,8 +8,8 @@ namespace Pelvira.DatabaseServices
     public partial class McEntity
     {
         /// <summary>
-        /// The geometry that the entity shows: a standard object's own geometry, else the curves,
-        /// lines and geometries that its OnDraw draws.
+        /// The geometry that the entity shows: a standard object's own geometry, else the pieces
+        /// that its OnDraw draws (in the world: moved by the entity's own coordinate system).
         /// </summary>
         public List<EntityGeometry> GeometryCache
         {
@@ -25,16 +25,12 @@ namespace Pelvira.DatabaseServices
                 }
                 GeometryBuilder dc = new GeometryBuilder();
                 OnDraw(dc);
-                foreach (GeometryBuilder.Primitive piece in dc.Drawn)
-                {
-                    Point3d[] line = piece.Geometry as Point3d[];
-                    if (piece.Geometry is EntityGeometry)
-                        list.Add((EntityGeometry)piece.Geometry);
-                    else if (piece.Geometry is Curve3d)
-                        list.Add(new EntityGeometry((Curve3d)piece.Geometry));
-                    else if (line != null)
-                        list.Add(new EntityGeometry(new LineSeg3d(line[0], line[1])));
-                }
+                list = dc.GetContainer();
+                // what the entity draws in its own coordinate system is shown in the world's
+                Matrix3d ecs;
+                if (GetECS(out ecs))
+                    foreach (EntityGeometry piece in list)
+                        piece.TransformBy(ecs);
                 return list;
             }
         }

@@ -192,7 +192,8 @@ namespace Pelvira.DatabaseServices
     /// <summary>
     /// The cursor goes to the point typed: the jig's handler hears of the move, as the host's
     /// monitor told it of the last move before a click, with the object there (the first one of
-    /// the active drawing, not excluded, whose geometry passes through the point) in the XY plane.
+    /// the active drawing, not excluded, whose geometry or a piece of whose drawing passes
+    /// through the point) in the XY plane.
     /// </summary>
     private void MoveTo(Point3d point)
     {
@@ -203,13 +204,20 @@ namespace Pelvira.DatabaseServices
       foreach (DrawingObject obj in drawing == null ? new DrawingObject[0] : drawing.Objects)
       {
         McEntity entity = obj.Managed as McEntity;
-        EntityGeometry geometry = entity == null || m_excluded.Contains(entity.ID) ? null : entity.DbEntity.HeldGeometry;
-        if ((object)geometry != null && geometry.DistanceTo(point) <= Tolerance.Global.EqualPoint)
+        if (entity == null || m_excluded.Contains(entity.ID))
+          continue;
+        EntityGeometry held = entity.DbEntity.HeldGeometry;
+        foreach (EntityGeometry geometry in (object)held != null ? new List<EntityGeometry> { held } : entity.GeometryCache)
         {
-          args.ObjectId = entity.ID;
-          args.Geometry = geometry;
-          break;
+          if (geometry.DistanceTo(point) <= Tolerance.Global.EqualPoint)
+          {
+            args.ObjectId = entity.ID;
+            args.Geometry = geometry;
+            break;
+          }
         }
+        if (!args.ObjectId.IsNull)
+          break;
       }
       MouseMove(this, args);
     }

@@ -268,15 +268,15 @@ namespace Pelvira.NativeLineTypes
 
         /// <summary>
         /// Places the long object by the points of its path, asked with the jig until Enter (a
-        /// click handler may stop it with StopJig); with "ExtendObject" the repeated last point of
-        /// the path is the first to place. The object goes into the drawing with its first point.
+        /// click handler may stop it with StopJig). While placing, the path ends in a moving
+        /// vertex, the end that the jig drags: a click fixes it where clicked and a new one starts
+        /// there ("ExtendObject" comes with the path's last point repeated as its moving end), and
+        /// it goes when placing ends. The object goes into the drawing with its first point.
         /// Cancel, or fewer than two points, fails.
         /// </summary>
         public unsafe hresult PlaceObject(McEntity.PlaceFlags lInsertType, List<ExValue> AdditionalParameters, CustomJig jig)
         {
             NativeLongObjectAssistant native = Native;
-            if (AdditionalParameters != null && AdditionalParameters.Exists(v => v.StrParName == "ExtendObject") && native.Path.Points.Count > 0)
-                native.Path.Vertices.RemoveVertexAt((uint)(native.Path.Points.Count - 1));
             InputJig input = jig ?? new InputJig();
             while (true)
             {
@@ -286,7 +286,12 @@ namespace Pelvira.NativeLineTypes
                     return hresult.e_Fail;
                 if (result.Result != InputResult.ResultCode.Normal)
                     break;
-                native.Path.Points.Add(result.Point);
+                Polyline3d path = native.Path;
+                if (path.Points.Count == 0)
+                    path.Points.Add(result.Point);
+                else
+                    path.Points[path.Points.Count - 1] = result.Point;
+                path.Points.Add(result.Point);
                 McCdEntity longObject = native.LongObject;
                 if (longObject != null && longObject.ID.IsNull)
                     longObject.DbEntity.AddToCurrentDocument();
@@ -298,7 +303,10 @@ namespace Pelvira.NativeLineTypes
                         break;
                 }
             }
-            return native.Path.Points.Count < 2 ? hresult.e_Fail : hresult.s_Ok;
+            Polyline3d placed = native.Path;
+            if (placed.Points.Count > 0)
+                placed.Vertices.RemoveVertexAt((uint)(placed.Points.Count - 1));
+            return placed.Points.Count < 2 ? hresult.e_Fail : hresult.s_Ok;
         }
 
         public override hresult OnMcSerialization(McSerializationInfo info)

@@ -7,8 +7,13 @@ namespace Pelvira.Symbols
   /// A universal marker: a marker whose form is a template element of the data service (data type
   /// 648); it keeps the element it was loaded from.
   /// </summary>
-  public class McUMarker : McEntity
+  public class McUMarker : McCdEntity
   {
+    /// <summary>A new marker: a native entity of the engine, not yet in a document.</summary>
+    public unsafe McUMarker() : base((IMcCdEntity*)null)
+    {
+    }
+
     /// <summary>The template element the marker was loaded from (0 for none).</summary>
     public long ElementId { get; private set; }
 
