@@ -708,7 +708,7 @@ namespace CalvoNia
             OnCommandStart();
             ConnectorsTableForm dlg = new ConnectorsTableForm();
             IsConnectorsTableFormVisible = true;
-            dlg.Show(McContext.MainWindow());
+            dlg.Show(Control.FromHandle(McContext.MainWindow().Handle)); // Mono shows a form only over a window of its own
         }
         //---
         // Редактор шаблонов конструкций

@@ -26,8 +26,8 @@ namespace CalvoNia;
 
 public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
 {
-    // the results of a load that met wrong data or a newer version than this one reads
-    internal const hresult ILLEGAL_INPUT_DATA = hresult.e_InvalidArg;
+    // a load that met wrong data or a cancelled placement; a load of data newer than this version reads
+    internal const hresult ILLEGAL_INPUT_DATA = hresult.e_Fail;
     internal const hresult REFERENCED_DATA_IS_TOO_NEW = unchecked((hresult)(int)0x8004BA10);
     public enum McPropOperation
     {

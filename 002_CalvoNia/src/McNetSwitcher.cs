@@ -215,7 +215,7 @@ namespace CalvoNia
                 {
                     // The property is unboxed as int before the uint cast; a missing or
                     // differently typed value throws, and that node is skipped.
-                    nNetId = (uint)(int)nodeNet.CustomProperties["NetNetId"];
+                    nNetId = (uint)nodeNet.CustomProperties["NetNetId"];
                 }
                 catch (Exception e)
                 {

@@ -561,7 +561,7 @@ namespace CalvoNia
             // Показываем таблицу
             ConnectorsTableForm frmTable = new ConnectorsTableForm();
 
-            frmTable.Show(McContext.MainWindow());
+            frmTable.Show(System.Windows.Forms.Control.FromHandle(McContext.MainWindow().Handle)); // Mono shows a form only over a window of its own
 
             // The flag is set here and not cleared in this method; until other code resets it,
             // every later OnEdit returns S_FALSE.

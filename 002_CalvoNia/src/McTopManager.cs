@@ -163,9 +163,9 @@ namespace CalvoNia
             {
                 // Values are unboxed as int first, so a stored uint or missing key throws and the
                 // read reports false.
-                this.m_NetState = (uint)(int)node.CustomProperties["State"];
-                this.m_NetType = (uint)(int)node.CustomProperties["NetType"];
-                this.m_FreeId = (uint)(int)node.CustomProperties["FreeId"];
+                this.m_NetState = (uint)node.CustomProperties["State"];
+                this.m_NetType = (uint)node.CustomProperties["NetType"];
+                this.m_FreeId = (uint)node.CustomProperties["FreeId"];
                 this.m_NetName = (string)node.CustomProperties["Name"];
             }
             catch (Exception)

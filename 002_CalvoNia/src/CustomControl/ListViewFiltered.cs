@@ -20,9 +20,9 @@ namespace CalvoNia.CustomControl
 
         /// <summary>
         /// Writes the current settings into a flat dictionary. Per-column values use the column
-        /// index as a key suffix, e.g. "Name0", "Width0", "Name1". ColumnCount is 0 when the header
-        /// does not exist yet, which only happens before the handle is created. The keys must match
-        /// the ones LoadSettins reads.
+        /// index as a key suffix, e.g. "Name0", "Width0", "Name1". Null when the header does not
+        /// exist (before the handle is created, or where the platform's list has none). The keys
+        /// must match the ones LoadSettins reads.
         /// </summary>
         public Dictionary<string, object> SaveSettins ()
         {
@@ -33,9 +33,11 @@ namespace CalvoNia.CustomControl
             group.Add("SortAscending", m_bSortAscending);
             group.Add("FilterCaseIgnore", m_bFilterCaseIgnore);
 
+            // without its header the list has no columns' layout to keep (an empty one would
+            // leave the list without columns when loaded)
             if (m_ctrlHeader == null)
             {
-                group.Add("ColumnCount", 0);
+                return null;
             }
             else
             {
@@ -380,7 +382,16 @@ namespace CalvoNia.CustomControl
         {
             base.OnHandleCreated(args);
 
-            m_ctrlHeader = new ListViewFilteredHeader(this, m_bHeaderFiltered, m_idxSortColumn, m_bSortAscending);
+            // The header is the native header control of Windows' list view; a list drawn by
+            // Mono's own controls has none, and goes without the header's filters.
+            try
+            {
+                m_ctrlHeader = new ListViewFilteredHeader(this, m_bHeaderFiltered, m_idxSortColumn, m_bSortAscending);
+            }
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+            {
+                m_ctrlHeader = null;
+            }
         }
 
         /// <summary>
