@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Pelvira.AplicationServices;
 using Pelvira.Engine;
 using Xunit;
@@ -17,7 +20,13 @@ namespace CalvoNia.Tests
 			DataService.Reset();
 			Database.NewDocument("Drawing1.dwg");
 			foreach (int type in new[] { 820, 821, 822 })
-				File.Delete(Path.Combine(McContext.GetDataPath(McContext.DataPathType.TEMPORARY), "db" + type + ".dat"));
+				File.Delete(LastPlacedFile(type));
+		}
+
+		/// <summary>The file that keeps the last placed object of a data type.</summary>
+		public static string LastPlacedFile(int type)
+		{
+			return Path.Combine(McContext.GetDataPath(McContext.DataPathType.TEMPORARY), "db" + type + ".dat");
 		}
 
 		/// <summary>Runs a command with its prompts answered by the lines typed; what the host printed.</summary>
@@ -28,6 +37,75 @@ namespace CalvoNia.Tests
 			NativeHost.Input = new StringReader(typed);
 			NativeHost.RunCommand(command);
 			return output.ToString();
+		}
+
+		/// <summary>
+		/// Runs a command that opens a modal screen: the screen is handed to the action once it
+		/// shows, then closed if the action left it open.
+		/// </summary>
+		public static string Run(string command, string typed, Action<Form> onShown)
+		{
+			Exception failure = null;
+			EventHandler shown = null;
+			shown = (sender, e) =>
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
+				if (form == null)
+					return;
+				Application.Idle -= shown;
+				try
+				{
+					onShown(form);
+				}
+				catch (Exception exception)
+				{
+					failure = exception;
+				}
+				if (form.Visible)
+					form.Close();
+			};
+			Application.Idle += shown;
+			string printed;
+			try
+			{
+				printed = Run(command, typed);
+			}
+			finally
+			{
+				Application.Idle -= shown;
+			}
+			if (failure != null)
+				throw failure;
+			return printed;
+		}
+
+		/// <summary>The objects of a class in the drawing, in the order they were added.</summary>
+		public static List<T> Objects<T>()
+		{
+			return Database.Active.Objects.Select(o => o.Managed).OfType<T>().ToList();
+		}
+
+		/// <summary>The handle of an object, as it is typed at a prompt that selects objects.</summary>
+		public static string Handle(object managed)
+		{
+			return Database.Active.Objects.Single(o => o.Managed == managed).Handle.ToString("X");
+		}
+
+		/// <summary>The control of a name on a screen.</summary>
+		public static T Find<T>(Control root, string name) where T : Control
+		{
+			return (T)root.Controls.Find(name, true).Single();
+		}
+
+		/// <summary>The nodes of a tree, with the nodes below them.</summary>
+		public static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+		{
+			foreach (TreeNode node in nodes)
+			{
+				yield return node;
+				foreach (TreeNode below in Nodes(node.Nodes))
+					yield return below;
+			}
 		}
 	}
 }

@@ -1,5 +1,5 @@
 using System.Linq;
-using Pelvira.Engine;
+using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Xunit;
 
@@ -17,8 +17,50 @@ namespace CalvoNia.Tests
 		public void PortPlacesAPortAtThePointTyped()
 		{
 			string printed = Host.Run("Port", "10,5\n\n");
-			McConnectorObj2 port = Database.Active.Objects.Select(o => o.Managed).OfType<McConnectorObj2>().Single();
+			McConnectorObj2 port = Host.Objects<McConnectorObj2>().Single();
 			Assert.True(port.ucsOrigin.IsEqualTo(new Point3d(10, 5, 0)), printed);
+		}
+
+		[Fact]
+		public void TracePlacesATraceThroughThePointsTyped()
+		{
+			string printed = Host.Run("Trace", "0,0\n10,0\n10,10\n\n\n");
+			McTraceObj2 trace = Host.Objects<McTraceObj2>().Single();
+			Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0) }, trace.Trace.Points.ToArray());
+			Assert.Contains("Specify start point", printed);
+		}
+
+		[Fact]
+		public void EquipmentPlacesEquipmentAtThePointTyped()
+		{
+			string printed = Host.Run("Equipment", "20,20\n\n");
+			McEquipmentObj2 equipment = Host.Objects<McEquipmentObj2>().Single();
+			Assert.True(equipment.ucsOrigin.IsEqualTo(new Point3d(20, 20, 0)), printed);
+		}
+
+		[Fact]
+		public void ExtendTraceGoesOnFromTheEndOfTheTraceChosen()
+		{
+			Host.Run("Trace", "0,0\n10,0\n\n\n");
+			McTraceObj2 trace = Host.Objects<McTraceObj2>().Single();
+			string printed = Host.Run("ExtendTrace", Host.Handle(trace) + "\n20,0\n\n\n");
+			Assert.Equal(new Point3d(20, 0, 0), Host.Objects<McTraceObj2>().Single().Trace.Points.LastPoint);
+			Assert.Contains("Select trace to extend", printed);
+		}
+
+		[Fact]
+		public void ATraceCancelledAfterItsFirstPointLeavesNothingInTheDrawing()
+		{
+			Host.Run("Trace", "0,0\n");
+			Assert.Empty(Host.Objects<McTraceObj2>());
+		}
+
+		[Fact]
+		public void APortPlacedIsKeptForTheNextPlacing()
+		{
+			Host.Run("Port", "10,5\n\n");
+			byte[] kept = System.IO.File.ReadAllBytes(Host.LastPlacedFile(820));
+			Assert.IsType<McConnectorObj2>(McEntity.DeserializeNewFromBytes(kept));
 		}
 	}
 }

@@ -1,0 +1,85 @@
+using System.Linq;
+using System.Windows.Forms;
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.DataServices;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Symbols;
+using Xunit;
+
+namespace CalvoNia.Tests
+{
+	/// <summary>The screens over the drawing's objects, and the markers that the object form gives.</summary>
+	[Collection("host")]
+	public class ScreenTests
+	{
+		public ScreenTests()
+		{
+			Host.Start();
+		}
+
+		[Fact]
+		public void PortTableListsThePortsOfTheDrawingByTheirNumbers()
+		{
+			Host.Run("Port", "0,0\n\n");
+			Host.Run("Port", "10,0\n\n");
+			Host.Run("PortTable", "");
+			Form table = Application.OpenForms.OfType<ConnectorsTableForm>().Single();
+			try
+			{
+				ListView ports = Host.Find<ListView>(table, "listView1");
+				Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
+			}
+			finally
+			{
+				Host.Find<Button>(table, "buttonOk").PerformClick();
+			}
+			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
+		}
+
+		/// <summary>A marker template in the data service: a position note with one leader branch.</summary>
+		private static void MarkerTemplate(string text)
+		{
+			McNotePosition note = new McNotePosition { FirstLine = text };
+			note.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
+			Element element = new Connection().GetRoot("Markers", true).CreateElement(text, DbDataTypes.Markers);
+			DataService.FindElement(element.ID).Object = note;
+		}
+
+		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
+		private static McConnectorObj2 PortWithMarkers()
+		{
+			Host.Run("Port", "Dialog\n10,5\n\n", screen =>
+			{
+				foreach (TreeNode node in Host.Nodes(Host.Find<TreeView>(screen, "treeViewMarker").Nodes).Where(n => n.Nodes.Count == 0))
+					node.Checked = true;
+				Host.Find<Button>(screen, "buttonOk").PerformClick();
+			});
+			return Host.Objects<McConnectorObj2>().Single();
+		}
+
+		[Fact]
+		public void AMarkerTickedInTheObjectFormIsPlacedBesideThePortAtTheEndOfTheCommand()
+		{
+			MarkerTemplate("P1");
+			McConnectorObj2 port = PortWithMarkers();
+			McNotePosition marker = port.Markers.Values.Single().GetObject() as McNotePosition;
+			Assert.NotNull(marker);
+			Assert.Equal("P1", marker.FirstLine);
+			Assert.Equal(port.ID, marker.Leader.Childs[0].Companion.ID);
+		}
+
+		[Fact]
+		public void TheMarkerOfAnErasedPortGoesAtTheEndOfTheNextCommand()
+		{
+			MarkerTemplate("P1");
+			McConnectorObj2 port = PortWithMarkers();
+			McObjectId marker = port.Markers.Values.Single();
+			McObjectManager.Erase(port.ID);
+			Assert.NotNull(marker.GetObject());
+			Host.Run("Port", "");
+			Assert.Null(marker.GetObject());
+		}
+	}
+}
