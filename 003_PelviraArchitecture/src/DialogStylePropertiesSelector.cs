@@ -40,7 +40,7 @@ namespace Pelvira.Architecture
             return new List<PropertySelectorViewModel>();
         }
 
-        private static StoreyObjectCategory GetEntityCategory(McDbEntity dbEntity)
+        private static StyleCategory GetEntityCategory(McDbEntity dbEntity)
         {
             return StyledObject.GetCategory(dbEntity);
         }

@@ -12,6 +12,6 @@ namespace Pelvira.Architecture
 
         void RemoveStyle();
 
-        StoreyObjectCategory Category { get; }
+        StyleCategory Category { get; }
     }
 }

@@ -26,23 +26,21 @@ namespace Pelvira.Architecture
 
     internal interface IHighlight
     {
-        void Highlight(IEnumerable<StoreyObjectNode> storeyObjects);
+        void Highlight(IEnumerable<ProductNodeBase> storeyObjects);
     }
 
     /// <summary>
-    /// The work can be given as an action taking the transaction, a plain action, or the name of a
-    /// platform command.
+    /// The work can be given as an action taking the transaction, or as the base's plain action or
+    /// name of a platform command.
     /// </summary>
-    internal interface IPlatformCommandExecutor
+    internal interface IPlatformCommandExecutor : IPlatformCommandExecutorBase
     {
-        void ExecuteCommand(Action<RepositoryTransaction> commandAction);
-        void ExecuteCommand(Action commandAction);
-        void ExecuteCommand(string commandName);
+        void ExecuteCommand(Action<NodeStorageTransaction> commandAction);
     }
 
     internal interface IProjectEventMediator
     {
-        void MaterialLayerCollectionChanged(StyleManagerStoreNode interestedGroup,
+        void MaterialLayerCollectionChanged(StyleGroupNode interestedGroup,
             IMaterialLayerCollectionNode eventSource);
     }
 

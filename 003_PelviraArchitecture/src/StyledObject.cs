@@ -7,13 +7,13 @@ namespace Pelvira.Architecture
 	{
 		private readonly McDbEntity _dbEntity;
 
-		private Persistance.RepositoryTransaction _transaction;
+		private Persistance.NodeStorageTransaction _transaction;
 
-		public StyledObject(McEntity entity, Persistance.RepositoryTransaction transaction) : this(entity == null ? null : entity.DbEntity, transaction)
+		public StyledObject(McEntity entity, Persistance.NodeStorageTransaction transaction) : this(entity == null ? null : entity.DbEntity, transaction)
 		{
 		}
 
-		public StyledObject(McDbEntity dbEntity, Persistance.RepositoryTransaction transaction)
+		public StyledObject(McDbEntity dbEntity, Persistance.NodeStorageTransaction transaction)
 		{
 			_transaction = transaction;
 			_dbEntity = dbEntity;
@@ -63,11 +63,11 @@ namespace Pelvira.Architecture
 				// the project node, so the materials survive without the style.
 				var materialsTargetObject = DbEntity.Entity as IMaterialLayersObject;
 				if (materialsTargetObject != null)
-					new MaterialsObjectProjectStorer(storeyObjectNode.NodeRepository).Materials = materialsTargetObject.Materials;
+					new MaterialsObjectProjectStorer(storeyObjectNode.NodeStorage).Materials = materialsTargetObject.Materials;
 			}
 		}
 
-		public StoreyObjectCategory Category
+		public StyleCategory Category
 		{
 			get
 			{
@@ -75,24 +75,24 @@ namespace Pelvira.Architecture
 			}
 		}
 
-		public static StoreyObjectCategory GetCategory(McDbEntity dbEntity)
+		public static StyleCategory GetCategory(McDbEntity dbEntity)
 		{
 			if (dbEntity == null)
-				return null;
+				return StyleCategory.None;
 			var entity = dbEntity.Entity;
 			if (entity is McSlab)
-				return StoreyObjectCategory.Slab;
+				return StyleCategory.Slab;
 			if (entity is McRoof)
-				return StoreyObjectCategory.Roof;
+				return StyleCategory.Roof;
 			if (entity is McPTWall)
-				return StoreyObjectCategory.Wall;
+				return StyleCategory.Wall;
 			if (entity is McPTWindow)
-				return StoreyObjectCategory.Window;
+				return StyleCategory.Window;
 			if (entity is McPTDoor)
-				return StoreyObjectCategory.Door;
+				return StyleCategory.Door;
 			if (entity is McPTColumn)
-				return StoreyObjectCategory.Column;
-			return null;
+				return StyleCategory.Column;
+			return StyleCategory.None;
 		}
 
         public void SetStyle(StyleNode style)
@@ -107,7 +107,7 @@ namespace Pelvira.Architecture
 			}
 
 			style.BindObject(DbEntity);
-			StoreyObjectNode storeyObjectNode = GetPlanObject();
+			ProductNodeBase storeyObjectNode = GetPlanObject();
 			if(storeyObjectNode != null)
 				storeyObjectNode.Style = style;
 			style.UpdateObject(DbEntity, storeyObjectNode);
@@ -115,7 +115,7 @@ namespace Pelvira.Architecture
 
 		public bool IsInitializedByStyle(StyleNode style)
 		{
-			StoreyObjectNode storeyObjectNode = GetPlanObject();
+			ProductNodeBase storeyObjectNode = GetPlanObject();
 			if (storeyObjectNode == null)
 				return false;
 			// A null style matches an object whose style id is Guid.Empty.
@@ -128,14 +128,14 @@ namespace Pelvira.Architecture
 		}
 		#endregion
 
-		private StoreyObjectNode GetPlanObject()
+		private ProductNodeBase GetPlanObject()
 		{
-			return _transaction.GetActivatedNodeOf(DbEntity) as StoreyObjectNode;
+			return _transaction.GetActivatedNodeOf(DbEntity) as ProductNodeBase;
 		}
 
 		private bool AssertNoStyle(McDbEntity dbEntity)
 		{
-			StoreyObjectNode storeyObjectNode = GetPlanObject();
+			ProductNodeBase storeyObjectNode = GetPlanObject();
 			if (storeyObjectNode == null)
 				return true;
 			if (storeyObjectNode.StyleId == Guid.Empty)

@@ -8,8 +8,8 @@ namespace Pelvira.Architecture
     /// </summary>
     internal interface ICategoryCollection<T>: IEnumerable<T>
     {
-        T this[StoreyObjectCategory category] { get; }
+        T this[StyleCategory category] { get; }
 
-        void Add(StoreyObjectCategory category);
+        void Add(StyleCategory category);
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Pelvira.Architecture
 {
     /// <summary>What changed in a collection.</summary>
-    internal enum CollectionChangedAction
+    public enum CollectionChangedAction
     {
         Add,
         Remove,
@@ -13,7 +13,7 @@ namespace Pelvira.Architecture
     }
 
     /// <summary>A change of a collection: the action and the items it concerns.</summary>
-    internal class CollectionChangedEventArgs<T> : EventArgs
+    public class CollectionChangedEventArgs<T> : EventArgs
     {
         public CollectionChangedEventArgs(CollectionChangedAction action)
             : this(action, new T[0])
@@ -27,20 +27,20 @@ namespace Pelvira.Architecture
 
         public CollectionChangedEventArgs(CollectionChangedAction action, IEnumerable<T> items)
         {
-            Action = action;
-            Items = new List<T>(items);
+            ChangeAction = action;
+            ChangedItems = new List<T>(items);
         }
 
-        public CollectionChangedAction Action { get; private set; }
+        public CollectionChangedAction ChangeAction { get; private set; }
 
-        public IList<T> Items { get; private set; }
+        public IList<T> ChangedItems { get; private set; }
     }
 
     /// <summary>
     /// The material layers of an object. A change is made only when no handler of MemberChanging
     /// cancels it (TrySet), and is then told through CollectionChanged.
     /// </summary>
-    internal abstract class MaterialLayerCollectionBase : IEnumerable<MaterialLayer>
+    public abstract class MaterialLayerCollectionBase : IEnumerable<MaterialLayer>
     {
         public event EventHandler<TryModifyCancelEventArgs> MemberChanging;
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Tools;
+using Pelvira.Architecture.Materials;
 using Pelvira.Geometry;
 
 namespace Pelvira.Architecture

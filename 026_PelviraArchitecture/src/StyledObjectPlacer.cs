@@ -37,21 +37,20 @@ namespace Pelvira.Architecture
             ArchPlaceStyleCommand.StyleForNewObject = _style;
             McContext.TerminateCommand();
             var category = _style.Category;
-            // Categories are compared by reference, so only the shared StoreyObjectCategory
-            // instances match. Any other category sets the style but starts no command.
-            if (ReferenceEquals(category, StoreyObjectCategory.Window) ||
-                ReferenceEquals(category, StoreyObjectCategory.Door) ||
-                ReferenceEquals(category, StoreyObjectCategory.Wall) ||
-                ReferenceEquals(category, StoreyObjectCategory.Column)
+            // Any other category sets the style but starts no command.
+            if (category == StyleCategory.Window ||
+                category == StyleCategory.Door ||
+                category == StyleCategory.Wall ||
+                category == StyleCategory.Column
                 )
             {
                 McContext.ExecuteCommand(ArchInitializer.CommandNames.PlaceStyledObject, true);
             }
-            else if (ReferenceEquals(category, StoreyObjectCategory.Slab))
+            else if (category == StyleCategory.Slab)
             {
                 McContext.ExecuteCommand(ArchInitializer.CommandNames.CreateSlab, true);
             }
-            else if (ReferenceEquals(category, StoreyObjectCategory.Roof))
+            else if (category == StyleCategory.Roof)
             {
                 McContext.ExecuteCommand(ArchInitializer.CommandNames.CreateRoof, true);
             }

@@ -32,8 +32,8 @@ namespace Pelvira.Architecture
 
         public StyleGroupNode GetStyleGroup(StyleCategory category)
         {
-            // Unknown category has no group and yields null instead of throwing.
-            if (category == StyleCategory.Unknown)
+            // No category has no group and yields null instead of throwing.
+            if (category == StyleCategory.None)
                 return null;
 
             var res = this.StyleGroups.FirstOrDefault(group => group.Category == category);

@@ -1,3 +1,4 @@
+using Pelvira.Architecture.ComponentModel;
 using Pelvira.Architecture.Tools;
 
 namespace Pelvira.Architecture.Persistance
@@ -24,13 +25,13 @@ namespace Pelvira.Architecture.Persistance
     internal class ArchNodeCommandAccessPropertyDescriptorDecorator : CommandAccessPropertyDescriptorDecoratorBase
     {
         /// <summary>
-        /// Wraps a property whose Owner is a hierarchical repository, so reads and writes happen
-        /// inside that repository's transaction.
+        /// Wraps a property of a node's storage, so reads and writes happen inside that storage's
+        /// transaction.
         /// </summary>
         public ArchNodeCommandAccessPropertyDescriptorDecorator(ArchNodePropertyDescriptorBase property)
             : base(property) { }
 
-        private IHierarchycalRepository Owner { get { return ((ArchNodePropertyDescriptorBase)_Property).Owner; } }
+        private INodeStorage Owner { get { return ((ArchNodePropertyDescriptorBase)_Property).OwnerNodeStorage; } }
 
         protected override IPlatformCommandExecutor CommandExecutor { get { return Owner.CommandExecutor; } }
 
@@ -40,10 +41,10 @@ namespace Pelvira.Architecture.Persistance
         /// </summary>
         public sealed override object GetValue(object component)
         {
-            RepositoryTransaction ownerTransaction = Owner.Transaction;
+            NodeStorageTransaction ownerTransaction = Owner.Transaction;
             if (ownerTransaction != null)
                 return base.GetValue(component);
-            else using (RepositoryTransaction currentTransaction = RepositoryTransaction.BeginWith(Owner.ArchNode, TransactionTypes.Read))
+            else using (NodeStorageTransaction currentTransaction = NodeStorageTransaction.BeginWith(Owner.ArchNode, TransactionTypes.Read))
                     if (currentTransaction != null)
                         return base.GetValue(component);
             // Reached only when a read transaction could not be started; the grid then shows null
@@ -57,13 +58,13 @@ namespace Pelvira.Architecture.Persistance
         /// </summary>
         protected sealed override void SetValueCore(object component, object value)
         {
-            RepositoryTransaction ownerTransaction = Owner.Transaction;
+            NodeStorageTransaction ownerTransaction = Owner.Transaction;
             if (ownerTransaction != null)
             {
                 if (ownerTransaction.TransactionType.HasEnumFlags(TransactionTypes.Write))
                     SetValueCore(component, value, ownerTransaction);
             }
-            else using (RepositoryTransaction currentTransaction = RepositoryTransaction.BeginWith(Owner.ArchNode))
+            else using (NodeStorageTransaction currentTransaction = NodeStorageTransaction.BeginWith(Owner.ArchNode))
                 {
                     if (currentTransaction.ActivateNode(Owner))
                         SetValueCore(component, value, currentTransaction);
@@ -74,7 +75,7 @@ namespace Pelvira.Architecture.Persistance
         /// Override point for subclasses that need the transaction in hand; the base simply
         /// forwards to the wrapped descriptor.
         /// </summary>
-        protected virtual void SetValueCore(object component, object value, RepositoryTransaction transaction)
+        protected virtual void SetValueCore(object component, object value, NodeStorageTransaction transaction)
         {
             _Property.SetValue(component, value);
         }

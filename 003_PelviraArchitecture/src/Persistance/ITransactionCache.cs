@@ -8,7 +8,7 @@ namespace Pelvira.Architecture.Persistance
     /// </summary>
     internal interface ITransactionCache : IDisposable
     {
-        RepositoryTransaction Transaction { get; }
+        NodeStorageTransaction Transaction { get; }
 
         void UpdateFrom(ITransactionCache transactionCache);
     }

@@ -5,6 +5,6 @@ namespace Pelvira.Architecture.Tools
     /// </summary>
     internal interface ISolutionProvider
     {
-        SolutionNode Provide();
+        SolutionNode Provide(out bool isNew);
     }
 }

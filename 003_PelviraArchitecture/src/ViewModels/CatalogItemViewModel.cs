@@ -22,7 +22,7 @@ namespace Pelvira.Architecture.ViewModels
         /// <summary>
         /// "Подсветчик" объектов, выделяемых в окне чертежа.
         /// </summary>
-        protected readonly IHighlight _ObjectHighlighter;
+        protected readonly IHighlight ProductHighlighter;
 
         /// <summary>
         /// Хранит список объетов для создания ячеек со свойствами.
@@ -48,7 +48,7 @@ namespace Pelvira.Architecture.ViewModels
         protected CatalogItemViewModel(IHighlight objectHighlighter)
         {
             IsExpanded = true;
-            _ObjectHighlighter = objectHighlighter;
+            ProductHighlighter = objectHighlighter;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace Pelvira.Architecture.ViewModels
         /// <summary>
         /// Гетер, что определяет список объектов по заданным PlanNode'ам.
         /// </summary>
-        public abstract List<StoreyObjectNode> FiltredNodes { get; }
+        public abstract List<ProductNodeBase> FiltredNodes { get; }
 
         /// <summary>
         /// Свойство, что возвращает или устанавливает флаг раскрытия узла дерева элементов
@@ -89,7 +89,7 @@ namespace Pelvira.Architecture.ViewModels
                 if (this._isSelected)
                 {
                     //// Если выделение включено, выделяем соответствующий узксел на чертеже
-                    this._ObjectHighlighter.Highlight(this.FiltredNodes);
+                    this.ProductHighlighter.Highlight(this.FiltredNodes);
                 }
             }
         }
@@ -105,7 +105,7 @@ namespace Pelvira.Architecture.ViewModels
         /// <value>
         /// Владелец.
         /// </value>
-        public virtual ObjectsStoreyPlanOcurrenceDialogViewModel Owner
+        public virtual ProductsFloorPlanOcurrenceDialogViewModel Owner
         {
             get
             {
@@ -198,7 +198,7 @@ namespace Pelvira.Architecture.ViewModels
         /// <returns>
         /// Состояние ячейки.
         /// </returns>
-        public bool? GetIntegratedChildValue(int index)
+        public bool? GetIsIncluded_IntegratedFromAllChildrenItemsOfIndex(int index)
         {
             // Cells of a leaf have no combined value and stay indeterminate.
             if (Children == null || Children.Count == 0)
@@ -321,7 +321,7 @@ namespace Pelvira.Architecture.ViewModels
         /// <param name="index"> Хранит отвечающий за планов этажей </param>
         private void RefreshCheck(int index)
         {
-            Items[index].Included = GetIntegratedChildValue(index);
+            Items[index].Included = GetIsIncluded_IntegratedFromAllChildrenItemsOfIndex(index);
         }
         #endregion
     }

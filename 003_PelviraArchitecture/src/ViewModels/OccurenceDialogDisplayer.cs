@@ -10,16 +10,16 @@ namespace Pelvira.Architecture.ViewModels
    /// </summary>
    internal class OccurenceDialogDisplayer
    {
-      private readonly ObjectsStoreyPlanOcurrenceDialogViewModel _vm;
+      private readonly ProductsFloorPlanOcurrenceDialogViewModel _vm;
 
-      public OccurenceDialogDisplayer(ObjectsStoreyPlanOcurrenceDialogViewModel vm)
+      public OccurenceDialogDisplayer(ProductsFloorPlanOcurrenceDialogViewModel vm)
       {
          this._vm = vm;
       }
 
       public void UpdateState()
       {
-         var nodeStorey2Erase = new List<StoreyObjectNode>();
+         var nodeStorey2Erase = new List<ProductNodeBase>();
          foreach (var item in this._vm.ObjectItems)
          {
             //сначала обрабатываем главные вхождения и собираем вхождения, с которых была снята галочка
@@ -33,16 +33,15 @@ namespace Pelvira.Architecture.ViewModels
                      {
                         // Copies the object itself onto the ticked plan and records the new node
                         // in the object's row so later lookups see it.
-                        var newNode = o.TreeNode.CopyTo(this._vm.StoreyPlans[o.Index].StoreyPlan);
+                        var newNode = o.TreeNode.CopyTo(this._vm.FloorPlans[o.Index].FloorPlan);
                         if (newNode != null)
                         {
                            //достаем тот объект для которого был добавлен + в целую строку                              
                            this._vm.GetNodesRow(o.TreeNode.Id)[o.Index] = newNode;
 
-                           var docNodeId = this._vm.StoreyPlans[o.Index].StoreyPlan.GetDocumentNodeId();
-                           // Only plans bound to a drawing document get the copy placed on the
+                           // Only plans placed on the drawing get the copy placed on the
                            // drawing.
-                           if (docNodeId != Guid.Empty)
+                           if (this._vm.FloorPlans[o.Index].FloorPlan.IsOnDrawing)
                            {
                               newNode.PlaceOnDrawing();
                            }
@@ -76,14 +75,13 @@ namespace Pelvira.Architecture.ViewModels
                   var masterIndex = item.GetMasterNodeIndex(o.Index);
                   if (masterIndex >= 0)
                   {
-                     var newNode = item.Items[masterIndex].Node.CopyTo(this._vm.StoreyPlans[o.Index].StoreyPlan);
+                     var newNode = item.Items[masterIndex].Node.CopyTo(this._vm.FloorPlans[o.Index].FloorPlan);
                      if (newNode != null)
                      {
                         //достаем тот объект для которого был добавлен + в целую строку                              
                         this._vm.GetNodesRow(o.TreeNode.Id)[o.Index] = newNode;
 
-                        var docNodeId = this._vm.StoreyPlans[o.Index].StoreyPlan.GetDocumentNodeId();
-                        if (docNodeId != Guid.Empty)
+                        if (this._vm.FloorPlans[o.Index].FloorPlan.IsOnDrawing)
                         {
                            newNode.PlaceOnDrawing();
                         }

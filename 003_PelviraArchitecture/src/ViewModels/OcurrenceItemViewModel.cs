@@ -21,13 +21,13 @@ namespace Pelvira.Architecture.ViewModels
         readonly CatalogItemViewModel _parent;
         readonly bool _isIntegralSwitch;
         readonly int _index;
-        readonly StoreyObjectNode _node;
+        readonly ProductNodeBase _node;
         /// <summary>
         /// Это метка "Согласование вхождений",
         /// а не вхождение компонента в этаже
         /// </summary>
         bool _isMaster;
-        readonly StoreyObjectNode _treeNode;
+        readonly ProductNodeBase _treeNode;
 
         /// <summary>
         /// Создать объект вхождения.
@@ -88,7 +88,7 @@ namespace Pelvira.Architecture.ViewModels
             _isIntegralSwitch = true;
         }
 
-        public StoreyObjectNode Node
+        public ProductNodeBase Node
         {
             get { return _node; }
         }
@@ -98,7 +98,7 @@ namespace Pelvira.Architecture.ViewModels
             get { return _isIntegralSwitch; }
         }
 
-        public StoreyObjectNode TreeNode
+        public ProductNodeBase TreeNode
         {
             get { return _treeNode; }
         }
@@ -130,14 +130,14 @@ namespace Pelvira.Architecture.ViewModels
                     return Brushes.Goldenrod;
 
                 // Goldenrod marks the master whatever the storey colour; otherwise the brush comes
-                // from StoreyPlans, so _index must be a valid storey index.
-                return _parent.Owner.StoreyPlans[_index].BackgroundBrush;
+                // from FloorPlans, so _index must be a valid plan index.
+                return _parent.Owner.FloorPlans[_index].BackgroundBrush;
             }
         }
 
         public Guid StoreyId
         {
-            get { return _parent.Owner.StoreyPlans[_index].StoreyId; }
+            get { return _parent.Owner.FloorPlans[_index].StoreyId; }
         }
 
         /// <summary>

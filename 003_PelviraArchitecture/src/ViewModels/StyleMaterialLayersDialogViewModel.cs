@@ -13,21 +13,21 @@ namespace Pelvira.Architecture.ViewModels
         /// </summary>
         private const double DefaultLayerThickness = 100;
 
-        public StyleMaterialLayersDialogViewModel(StoreyObjectCategory category)
+        public StyleMaterialLayersDialogViewModel(StyleCategory category)
         {
             MaterialLayersControlViewModel = new MaterialLayersControlViewModel(DefaultLayerThickness);
 
             // Only roof, slab and wall set DataType. Any other category leaves the control's own
             // value.
-            if (category == StoreyObjectCategory.Roof)
+            if (category == StyleCategory.Roof)
             {
                 MaterialLayersControlViewModel.DataType = DbDataTypes.ObjRoof;
             }
-            else if (category == StoreyObjectCategory.Slab)
+            else if (category == StyleCategory.Slab)
             {
                 MaterialLayersControlViewModel.DataType = DbDataTypes.ObjSlab;
             }
-            else if (category == StoreyObjectCategory.Wall)
+            else if (category == StyleCategory.Wall)
             {
                 MaterialLayersControlViewModel.DataType = DbDataTypes.ObjWall;
             }

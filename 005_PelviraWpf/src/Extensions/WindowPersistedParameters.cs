@@ -16,7 +16,11 @@ namespace Pelvira.Wpf.Extensions
         Width = 0x04,
         Height = 0x08,
 
+        Maximized = 0x10,
+        Visibility = 0x20,
+
         Location = X | Y,
+        Position = Location,
         Size = Width | Height,
         SizeAndLocation = Size | Location,
         /// <summary>

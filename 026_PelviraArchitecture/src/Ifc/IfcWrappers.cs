@@ -26,7 +26,7 @@ namespace Pelvira.Architecture.Ifc
             if(arch != null)
                 using (IProgressListener progress = IfcViewerCommands.CreateProgressListener())
                 {
-                    Tools.CurrentArchSolutionProvider solutionProvider = new Tools.CurrentArchSolutionProvider(arch);
+                    Architecture.Tools.CurrentArchSolutionProvider solutionProvider = new Architecture.Tools.CurrentArchSolutionProvider(arch);
                     // The flags differ from the import command, which passes true as the third
                     // argument.
                     arch.IfcImport(solutionProvider, progress, false, true);
@@ -121,7 +121,7 @@ namespace Pelvira.Architecture.Ifc
             if (arch != null)
                 using (IProgressListener progress = CreateProgressListener())
                 {
-                    Tools.CurrentArchSolutionProvider solutionProvider = new Tools.CurrentArchSolutionProvider(arch);
+                    Architecture.Tools.CurrentArchSolutionProvider solutionProvider = new Architecture.Tools.CurrentArchSolutionProvider(arch);
                     arch.IfcImport(solutionProvider, progress, true, true);
                 }
         }
@@ -139,7 +139,7 @@ namespace Pelvira.Architecture.Ifc
                     if (tr != null)
                         using (IProgressListener progress = CreateProgressListener())
                         {
-                            Tools.SpecifiedSolutionProvider solutionProvider = new Tools.SpecifiedSolutionProvider(solution);
+                            Architecture.Tools.SpecifiedSolutionProvider solutionProvider = new Architecture.Tools.SpecifiedSolutionProvider(solution);
                             arch.IfcImport(solutionProvider, progress, true, false);
                         }
             }

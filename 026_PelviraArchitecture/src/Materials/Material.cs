@@ -3,7 +3,7 @@ using Pelvira.Geometry;
 namespace Pelvira.Architecture.Materials
 {
     /// <summary>A material of the architecture: its name, category, priority and hatch.</summary>
-    internal interface IMaterial
+    public interface IMaterial
     {
         string Name { get; set; }
         string Category { get; set; }
@@ -15,7 +15,7 @@ namespace Pelvira.Architecture.Materials
     /// A material of the project's material layers: the library's material (ArchMaterial, which a
     /// material layer holds) as the architecture's IMaterial.
     /// </summary>
-    internal class Material : ArchMaterial, IMaterial
+    public class Material : ArchMaterial, IMaterial
     {
         public Material(string name) : base(name)
         {

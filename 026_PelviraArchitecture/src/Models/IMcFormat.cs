@@ -8,7 +8,7 @@ namespace Pelvira.Architecture.Models
     /// </summary>
     interface IMcFormat
     {
-        FormatSize Format { get; set; }
+        Pelvira.Symbols.McFormat.FormatSize Format { get; set; }
         BoundBlock GetClientBounds();
         double Scale { get; set; }
         /// <summary>

@@ -81,7 +81,7 @@ namespace Pelvira.Architecture.Persistance
 			{
 				res.Add(new OriginalFloorPlanProperty(product));
 
-				if (product.StyleCategory != StyleCategory.Unset)
+				if (product.StyleCategory != StyleCategory.None)
 				{
 					res.Add(new CurrentStyleProperty(product));
 				}

@@ -266,6 +266,14 @@ namespace Pelvira.Architecture.Persistance
             return new NodeStorageTransaction(transactionType);
         }
 
+        /// <summary>
+        /// Начинает транзакцию с правами ReadWrite на работу с заданным узлом.
+        /// </summary>
+        public static NodeStorageTransaction BeginWith(IModelObject node)
+        {
+            return BeginWith(node, TransactionTypes.ReadWrite);
+        }
+
         public static NodeStorageTransaction BeginWith(IModelObject node, TransactionTypes transactionType)
         {
             if (node is null) return null;

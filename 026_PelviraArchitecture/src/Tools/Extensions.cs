@@ -69,6 +69,88 @@ namespace Pelvira.Architecture.Tools
             return target;
         }
 
+        public static bool TryGetFirstClosestTo(this IEnumerable<Point3d> points, Curve3d targetCurve, out Point3d closestPoint)
+        {
+            closestPoint = Point3d.Origin;
+            if (points.Any())
+            {
+                double minDistance = double.MaxValue;
+                foreach (var point in points)
+                {
+                    // Strict less-than keeps the first point among equally close ones. Returns
+                    // true for any non-empty input.
+                    double dist = targetCurve.DistanceTo(point);
+                    if (dist < minDistance)
+                    {
+                        minDistance = dist;
+                        closestPoint = point;
+                    }
+                }
+
+                return true;
+            }
+
+            return false;
+        }
+
+        public static bool TryGetFirstClosestTo<T>(this IEnumerable<T> curves, Curve3d targetCurve, out T closestCurve)
+               where T : Curve3d
+        {
+            closestCurve = default(T);
+            if (curves.Any())
+            {
+                double minDistance = double.MaxValue;
+                foreach (var curve in curves)
+                {
+                    // Same rule for curves: ties keep the earliest curve; an empty sequence gives
+                    // false and default(T).
+                    double dist = targetCurve.DistanceTo(curve);
+                    if (dist < minDistance)
+                    {
+                        minDistance = dist;
+                        closestCurve = curve;
+                    }
+                }
+
+                return true;
+            }
+
+
+            return false;
+        }
+
+        public static bool HasEnumFlags(this Enum enumVar, Enum flags)
+        {
+            if (enumVar == null)
+            {
+                ErrorManager.OutputMessage("An attempt to check that null enum variable has flags.");
+                return false;
+            }
+
+            if (flags == null)
+            {
+                ErrorManager.OutputMessage(string.Format("An attempt to check that enum variable of type {0} has the null flag.", enumVar.GetType().Name));
+                return false;
+            }
+
+            // Both values must be of the same enum type; a mismatch is reported and gives false
+            // rather than throwing.
+            if (enumVar.GetType() != flags.GetType())
+            {
+                ErrorManager.OutputMessage(string.Format(
+                    "An attempt to check that enum variable of type {0} has the flag of a different enum type {1}",
+                    enumVar.GetType().Name,
+                    flags.GetType().Name));
+                return false;
+            }
+
+            ulong uFlag = Convert.ToUInt64(flags);
+            ulong ulValue = Convert.ToUInt64(enumVar);
+            // True only if every bit of flags is set, e.g. ReadWrite holding Write. A zero flags
+            // value always gives true.
+            return (ulValue & uFlag) == uFlag;
+        }
+
         /// <summary>
         /// Moves to first position.
         /// </summary>

@@ -3,6 +3,7 @@ using Pelvira.Geometry;
 using Pelvira.Wpf.ViewModels;
 using Pelvira.Wpf.Extensions;
 using Pelvira.AplicationServices;
+using Pelvira.Architecture.Materials;
 
 namespace Pelvira.Architecture.ViewModels
 {

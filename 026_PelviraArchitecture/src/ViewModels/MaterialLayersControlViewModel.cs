@@ -610,7 +610,7 @@ namespace Pelvira.Architecture.ViewModels
 
 				// The library changes are written back only when the dialog returns true.
 				// Materials is then re-notified so bindings refresh.
-				MaterialLibraryDialogViewModel materialLibraryDialogVm = new MaterialLibraryDialogViewModel(MaterialLibrary.Materials);
+				MaterialLibraryDialogViewModel materialLibraryDialogVm = new MaterialLibraryDialogViewModel(Pelvira.Architecture.Materials.MaterialLibrary.Materials);
 				if (DialogManager.Instance.ShowDialog<MaterialLibraryDialog>(owner.GetWin32Window().Handle, materialLibraryDialogVm))
 				{
 					materialLibraryDialogVm.UpdateMaterialLibrary();

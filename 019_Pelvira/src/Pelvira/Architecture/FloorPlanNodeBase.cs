@@ -61,7 +61,6 @@ namespace Pelvira.Architecture
 
         public bool IsOnDrawing
         {
-            // IsPlaced on products is always false, so this is always false.
             get { var border = FloorBorder; return border != null && border.IsPlaced; }
         }
 

@@ -8,7 +8,7 @@ namespace Pelvira.Architecture
         /// <summary>
         /// Слои материалов.
         /// </summary>
-        MaterialLayerCollection Materials {get; set;}
+        MaterialLayerCollectionBase Materials {get; set;}
 
         /// <summary>
         /// Порядок компонент.

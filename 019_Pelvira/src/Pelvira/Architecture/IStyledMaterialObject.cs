@@ -13,7 +13,7 @@ namespace Pelvira.Architecture
         /// <summary>
         /// Слои материалов.
         /// </summary>
-        MaterialLayerCollection Materials { get; }
+        MaterialLayerCollectionBase Materials { get; }
 
         /// <summary>
         /// Толщина.

@@ -26,10 +26,10 @@ namespace Pelvira.Architecture
         {
             get
             {
-                // ABD is used as the "not yet read" marker: while the cached value is ABD, each
-                // read goes back to storage. A group whose stored category really is ABD is
+                // None is used as the "not yet read" marker: while the cached value is None, each
+                // read goes back to storage. A group whose stored category really is None is
                 // re-read on every access.
-                if (_category == StyleCategory.ABD)
+                if (_category == StyleCategory.None)
                 {
                     string category = GetProperty<string>(CategoryPropertyKey);
                     _category = StyleCategoryTools.From(category);
@@ -45,6 +45,20 @@ namespace Pelvira.Architecture
             }
         }
 
+        public event EventHandler CollectionChanged;
+
+        /// <summary>
+        /// Null is ignored, and in that case no change event is raised.
+        /// </summary>
+        public void Remove(MaterialLayerCollectionNode materials)
+        {
+            if (materials != null)
+            {
+                materials.Erase();
+                OnCollectionChanged();
+            }
+        }
+
         public IEnumerable<MaterialLayerCollectionNode> Materials
         {
             get { return GetChildren<MaterialLayerCollectionNode>(); }
@@ -53,13 +67,15 @@ namespace Pelvira.Architecture
         /// <summary>
         /// The material layers are written before the name, through the property initializer.
         /// </summary>
-        public MaterialLayerCollectionNode Add(MaterialLayerCollection materials, string name)
+        public MaterialLayerCollectionNode Add(MaterialLayerCollectionBase materials, string name)
         {
             MaterialLayerCollectionNode result = new MaterialLayerCollectionNode(this)
             {
                 Materials = materials,
                 Name = name
             };
+
+            OnCollectionChanged();
 
             return result;
         }
@@ -80,6 +96,11 @@ namespace Pelvira.Architecture
             }
             MaterialLayerCollectionNode materials = GetMaterials(node.Id);
             return materials != null;
+        }
+
+        protected virtual void OnCollectionChanged()
+        {
+            CollectionChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

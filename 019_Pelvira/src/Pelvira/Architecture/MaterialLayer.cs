@@ -2,20 +2,60 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 using System.Collections;
+using System.ComponentModel;
+using Pelvira.Architecture.Materials;
 using Pelvira.Geometry;
 
 namespace Pelvira.Architecture
 {
     /// <summary>
-    /// Defaults: black colour, priority 1, no hatch, and width 0 unless one is given.
+    /// Defaults: black colour, priority 1, no hatch, and width 0 unless one is given. A change is
+    /// made only when no handler of MemberChanging cancels it, and is then told through
+    /// PropertyChanged.
     /// </summary>
-    public class MaterialLayer
+    public class MaterialLayer : INotifyPropertyChanged
     {
-        public ArchMaterial Material { get; set; }
-        public double Width { get; set; }
+        public event EventHandler<TryModifyCancelEventArgs> MemberChanging;
 
-        public Color Color { get; set; }
-        public int Priority { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        IMaterial _material;
+        public IMaterial Material
+        {
+            get { return _material; }
+            set { Set(ref _material, value, nameof(Material)); }
+        }
+
+        double _width;
+        public double Width
+        {
+            get { return _width; }
+            set { Set(ref _width, value, nameof(Width)); }
+        }
+
+        /// <summary>
+        /// Whether Width is a share of the object's thickness rather than a length.
+        /// </summary>
+        bool _widthIsRelative;
+        public bool WidthIsRelative
+        {
+            get { return _widthIsRelative; }
+            set { Set(ref _widthIsRelative, value, nameof(WidthIsRelative)); }
+        }
+
+        Color _color;
+        public Color Color
+        {
+            get { return _color; }
+            set { Set(ref _color, value, nameof(Color)); }
+        }
+
+        int _priority;
+        public int Priority
+        {
+            get { return _priority; }
+            set { Set(ref _priority, value, nameof(Priority)); }
+        }
 
         EntityGeometry _hatch;
         public EntityGeometry Hatch
@@ -23,8 +63,26 @@ namespace Pelvira.Architecture
             get { return _hatch; }
             set
             {
+                if (!TrySet())
+                    return;
                 _hatch = value == null ? null : (EntityGeometry)value.Clone();
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Hatch)));
             }
+        }
+
+        bool TrySet()
+        {
+            var args = new TryModifyCancelEventArgs();
+            MemberChanging?.Invoke(this, args);
+            return !args.Cancel;
+        }
+
+        void Set<T>(ref T field, T value, string propertyName)
+        {
+            if (Equals(field, value) || !TrySet())
+                return;
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         // copy ctor
@@ -35,6 +93,7 @@ namespace Pelvira.Architecture
             Material = layer.Material;
             Priority = layer.Priority;
             Width = layer.Width;
+            WidthIsRelative = layer.WidthIsRelative;
             Color = layer.Color;
 
             Hatch = layer.Hatch;
@@ -64,88 +123,5 @@ namespace Pelvira.Architecture
             return new MaterialLayer(this);
         }
 
-    }
-
-
-    /// <summary>
-    /// Add, Insert and AddRange silently ignore a null argument. An out-of-range index throws, as
-    /// it does for List&lt;T&gt;.
-    /// </summary>
-    public class MaterialLayerCollection : IEnumerable<MaterialLayer>
-    {
-        private readonly List<MaterialLayer> _items = new List<MaterialLayer>();
-
-        public MaterialLayer this[int index]
-        {
-            get
-            {
-                return _items[index];
-            }
-            set
-            {
-                // Compares references, since MaterialLayer doesn't override equality.
-                if (_items[index] != value)
-                {
-                    _items[index] = value;
-                }
-            }
-        }
-
-        public int Count
-        {
-            get
-            {
-                return _items.Count;
-            }
-        }
-
-        public void Add(MaterialLayer item)
-        {
-            if (item == null) return;
-
-            _items.Add(item);
-        }
-
-        public void Insert(int index, MaterialLayer item)
-        {
-            if (item == null) return;
-
-            _items.Insert(index, item);
-        }
-        public void Clear()
-        {
-            _items.Clear();
-        }
-
-        public void RemoveAt(int index)
-        {
-            if (index < 0 || index >= _items.Count)
-            {
-                // Checked here so the exception names the "index" parameter.
-                throw new ArgumentOutOfRangeException("index");
-            }
-            _items.RemoveAt(index);
-        }
-
-        public void AddRange(IEnumerable<MaterialLayer> items)
-        {
-            if (items == null) return;
-            _items.AddRange(items);
-        }
-
-        public IEnumerator<MaterialLayer> GetEnumerator()
-        {
-            return _items.GetEnumerator();
-        }
-
-        IEnumerator<MaterialLayer> IEnumerable<MaterialLayer>.GetEnumerator()
-        {
-            return _items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return _items.GetEnumerator();
-        }
     }
 }

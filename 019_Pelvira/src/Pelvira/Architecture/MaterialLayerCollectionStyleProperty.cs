@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Pelvira.Architecture.Models;
+using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Tools;
 
 namespace Pelvira.Architecture
@@ -27,7 +28,7 @@ namespace Pelvira.Architecture
 
         public override Type PropertyType { get { return typeof(IMaterialLayerCollectionNode); } }
 
-        protected override void SetValueCore(object component, object val)
+        protected override void SetValueCore(object component, object val, NodeStorageTransaction transaction)
         {
             IMaterialLayerCollectionNode materials = GetMaterialNodeFrom(val);
 
@@ -43,7 +44,7 @@ namespace Pelvira.Architecture
                 {
                     // Only the id is stored; a value that cannot be resolved to a collection is
                     // not written at all.
-                    base.SetValueCore(component, materials.Id);
+                    base.SetValueCore(component, materials.Id, transaction);
                 }
             }
         }
@@ -51,15 +52,15 @@ namespace Pelvira.Architecture
         /// <summary>
         /// The stored id is converted back to a collection node on every read.
         /// </summary>
-        protected override object GetValueCore(object component)
+        protected override object GetValueCore(object component, NodeStorageTransaction transaction)
         {
-            object persistedValue = GetPersistedValue(component);
+            object persistedValue = GetPersistedValue(component, transaction);
             return GetMaterialNodeFrom(persistedValue);
         }
 
-        private object GetPersistedValue(object component)
+        private object GetPersistedValue(object component, NodeStorageTransaction transaction)
         {
-            object val = base.GetValueCore(component);
+            object val = base.GetValueCore(component, transaction);
             if (val == null)
             {
                 ErrorManager.OutputMessage($"An attempt to get a value from the unexisting property {GetType()}");

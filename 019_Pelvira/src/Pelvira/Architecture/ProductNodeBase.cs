@@ -5,6 +5,7 @@ using System.Linq;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Geometry;
 using Pelvira.Architecture.Tools;
+using Pelvira.DatabaseServices;
 
 namespace Pelvira.Architecture
 {
@@ -48,11 +49,40 @@ namespace Pelvira.Architecture
         public abstract Pelvira.Geometry.BoundBlock GetBoundBlock();
 
         /// <summary>
-        /// Always false for every product.
+        /// Тип объекта чертежа, представляющего продукт; null, если продукт не представлен на чертеже.
+        /// </summary>
+        public abstract Type GetMcEntityType();
+
+        /// <summary>
+        /// Создает объект чертежа для продукта; null, если продукт не размещается на чертеже.
+        /// </summary>
+        public abstract McEntity CreateMcEntity();
+
+        /// <summary>
+        /// True once at least one drawing object is bound to the product's node.
         /// </summary>
         public bool IsPlaced
         {
-            get { return false; }
+            get { return NodeStorage.HasAnyDbEntity(false); }
+        }
+
+        /// <summary>
+        /// The drawing object bound to the product's node; null when it is not on the drawing.
+        /// </summary>
+        public virtual McDbEntity DbEntity
+        {
+            get { return NodeStorage.GetDbEntity(); }
+        }
+
+        internal const string IsInitializedPropertyName = "IsInitialized";
+
+        /// <summary>
+        /// Whether the node has been initialized from the drawing object bound to it.
+        /// </summary>
+        public bool IsInitializedByObjectProperties
+        {
+            get { return GetProperty(IsInitializedPropertyName, false); }
+            set { SetProperty(IsInitializedPropertyName, value); }
         }
 
         internal const string StyleIdPropertyName = "style_id";
@@ -287,6 +317,147 @@ namespace Pelvira.Architecture
             }
         }
 
+
+        /// <summary>
+        /// Binds the drawing object to the node and writes the node's, its style's and its
+        /// position's properties into it, in that order, so the position's data wins.
+        /// </summary>
+        public virtual void SetObject(McDbEntity dbEntity)
+        {
+            if (dbEntity == null)
+                return;
+
+            try
+            {
+                BindObject(dbEntity);
+                UpdateObject(dbEntity, this);
+                var style = Style;
+                if (style != null)
+                {
+                    using (var styledObject = new StyledObject(dbEntity, NodeStorage.Transaction))
+                    {
+                        styledObject.SetStyle(style);
+                    }
+                }
+
+                var position = Position;
+                if (position != null)
+                {
+                    position.BindObject(dbEntity);
+                    position.UpdateObject(dbEntity, this);
+                }
+            }
+            finally
+            {
+                IsInitializedByObjectProperties = false;
+            }
+        }
+
+        /// <summary>
+        /// The copy on the ubiquitous plan becomes the main product and this one its dependent.
+        /// </summary>
+        public ProductNodeBase MakeUbiquitousOn(UbiquitousFloorPlanNode ubiquitousFloorPlan)
+        {
+            var copy = CopyTo(ubiquitousFloorPlan);
+            MainProduct = copy;
+            copy.MainProduct = null;
+            return copy;
+        }
+
+        /// <summary>
+        /// Copies the product onto every dependent plan that holds no product whose main one is this.
+        /// </summary>
+        public void EnsureExistanceOnDependentFloorPlans()
+        {
+            var floorPlan = FloorPlan;
+            if (floorPlan == null)
+                return;
+            foreach (var dependentPlan in floorPlan.GetDependentFloorPlans())
+            {
+                if (!dependentPlan.GetProducts().Any(product => Equals(product.MainProduct, this)))
+                    CopyTo(dependentPlan);
+            }
+        }
+
+        /// <summary>
+        /// Products that must not make a drawing object return false; PlaceOnDrawing then fails.
+        /// </summary>
+        internal virtual bool McEntityCanBePlacedOnDrawing()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Whether the new drawing object is updated before and after the node is bound to it.
+        /// </summary>
+        protected virtual bool NeedsDbEntityUpdateDuringPlacing
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// The created object must be exactly of the type the product declares.
+        /// </summary>
+        protected virtual bool IsValidEntity(McEntity entity)
+        {
+            return entity != null && entity.GetType() == GetMcEntityType();
+        }
+
+        /// <summary>
+        /// After binding, the node must still be found for the drawing object.
+        /// </summary>
+        protected virtual bool IsPlacedCorrectly(McDbEntity dbEntity)
+        {
+            return NodeStorage.Transaction.GetActivatedNodeOf(dbEntity) != null;
+        }
+
+        /// <summary>
+        /// Places the product on the drawing; true at once when it is placed already.
+        /// </summary>
+        public bool PlaceOnDrawing()
+        {
+            if (IsPlaced)
+                return true;
+            return PlaceOnDrawingCore();
+        }
+
+        /// <summary>
+        /// On every failure the created object is erased, so no orphan remains on the drawing.
+        /// </summary>
+        protected virtual bool PlaceOnDrawingCore()
+        {
+            if (!McEntityCanBePlacedOnDrawing())
+                return false;
+
+            var mcEntity = CreateMcEntity();
+            if (mcEntity == null)
+                return false;
+            var dbEntity = mcEntity.DbEntity;
+            if (!IsValidEntity(mcEntity))
+            {
+                ErrorManager.OutputMessage(string.Format(
+                    "Экземпляр объекта неожиданного типа {2} был создан для узла продукта ID={0} типа {1} на чертеже.",
+                    Id, GetType(), mcEntity.GetType()));
+                dbEntity.Erase();
+                return false;
+            }
+            dbEntity.AddToCurrentDocument();
+            if (NeedsDbEntityUpdateDuringPlacing)
+                dbEntity.Update();
+            SetObject(dbEntity);
+            if (NeedsDbEntityUpdateDuringPlacing)
+                dbEntity.Update();
+
+            if (!IsPlacedCorrectly(dbEntity))
+            {
+                ErrorManager.OutputMessage(string.Format(
+                    "Узел продукта ID={0} типа {1} был неожиданным образом удален во время его размещения на чертеже.",
+                    Id, GetType()));
+                dbEntity.Erase();
+                return false;
+            }
+            return true;
+        }
 
         #endregion
 

@@ -111,6 +111,66 @@ namespace Pelvira.Architecture
             set { SetProperty(_NeedPropertiesSetupPropertyName, value); }
         }
 
+        /// <summary>
+        /// Обновляет все объекты, зависящие от данного стиля: объекты чертежа всех вставок
+        /// проектного узла, уже считанные в память, обновляются без чтения из базы.
+        /// </summary>
+        public void UpdateDependentObjects()
+        {
+            var projectNode = (NodeStorage as McPrjNodeStorage)?.Node;
+            if (projectNode == null)
+                return;
+
+            foreach (var insNode in projectNode.GetInsertions(true))
+            {
+                foreach (var objNode in insNode.GetObjects())
+                {
+                    var objEntity = objNode.GetObject(false);
+                    if (objEntity != null)
+                        objNode.UpdateObject(objEntity, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Проверяет, что dbEntity удовлетворяет этому стилю: each property that the category's
+        /// adapter synchronizes (material layers aside) and the entity reports has the style's value.
+        /// </summary>
+        public bool FitsStyle(Pelvira.DatabaseServices.McDbEntity dbEntity)
+        {
+            var adapter = ArchitectureProjectAdapter.GetProductNodeAdapter(Category);
+            if (adapter == null)
+                return false;
+
+            var propertiesForSync = adapter.GetPropertiesArrangedForSynchronization(this);
+            foreach (var styleProperty in StyleProperties)
+            {
+                if (!propertiesForSync.Contains(styleProperty.Name) || styleProperty.Name == "material_layers_id")
+                    continue;
+
+                object entityValue = adapter.GetEntityProperty(dbEntity, styleProperty.Name);
+                if (entityValue != null)
+                {
+                    if (entityValue is Enum)
+                        entityValue = (int)entityValue;
+                    if (!PropertyValuesAreEqual(entityValue, styleProperty.GetValue()))
+                        return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Doubles are compared with the tolerant FNE check, so tiny rounding differences count as
+        /// equal.
+        /// </summary>
+        internal static bool PropertyValuesAreEqual(object leftVal, object rightVal)
+        {
+            if (rightVal is double && leftVal is double)
+                return !Util.FNE((double)leftVal, (double)rightVal);
+            return Equals(leftVal, rightVal);
+        }
+
         public override string ToString()
         {
             return $"{Name} ID: {Id}";

@@ -10,7 +10,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// —ÍÎ‡‰Í‡ Ï‡ÚÂË‡ÎÓ‚ ‰Îˇ Ô‡ÚÂÌÓ‚.
     /// </summary>
-    public class MaterialLibrary : Pelvira.McObject
+    public partial class MaterialLibrary : Pelvira.McObject
     {
         #region API access
 
@@ -53,9 +53,9 @@ namespace Pelvira.Architecture
         /// <summary>
         /// Nested wrapper that only forwards an IMaterial to the Material constructor.
         /// </summary>
-        private class PTMaterial : Pelvira.Architecture.Material
+        private class PTMaterial : Pelvira.Architecture.Materials.Material
         {
-            public PTMaterial(IMaterial material) : base (material)
+            public PTMaterial(Pelvira.Architecture.Materials.IMaterial material) : base (material)
             {
             }
         }

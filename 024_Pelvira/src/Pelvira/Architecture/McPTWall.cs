@@ -141,18 +141,9 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>The layers of materials of the wall, from its left face.</summary>
-        public MaterialLayerCollection Materials
+        public MaterialLayerCollectionBase Materials
         {
-            get
-            {
-                MaterialLayerCollection layers = NativeGet<MaterialLayerCollection>("Materials", null);
-                if (layers == null)
-                {
-                    layers = new MaterialLayerCollection();
-                    NativeSet("Materials", layers);
-                }
-                return layers;
-            }
+            get { return NativeGet<MaterialLayerCollectionBase>("Materials", null); }
             set { NativeSet("Materials", value); }
         }
 

@@ -12,7 +12,7 @@ namespace Pelvira.Architecture.Ifc.Tools
     {
         public static MaterialLayerSet GetDefaultMaterialLayerSet(double thickness)
         {
-            return new MaterialLayerSet(new MaterialLayer(thickness));
+            return new MaterialLayerSet(new LorreVan.MaterialLayer(thickness));
         }
 
         public static bool IsDefaultMaterialLayerSet(MaterialLayerSet materials)

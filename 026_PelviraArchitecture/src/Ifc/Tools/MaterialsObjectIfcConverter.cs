@@ -77,7 +77,7 @@ namespace Pelvira.Architecture.Ifc.Tools
         {
             var result = new MaterialLayerCollection();
             // Layers are cloned so the reversed collection shares no layer objects with the input.
-            result.AddRange(materialLayers.Select(materialLayer => (McPTWall.MaterialLayer)materialLayer.Clone()).Reverse());
+            result.AddRange(materialLayers.Select(materialLayer => (Architecture.MaterialLayer)materialLayer.Clone()).Reverse());
             return result;
         }
 
@@ -86,9 +86,9 @@ namespace Pelvira.Architecture.Ifc.Tools
             return new MaterialLayerSet(materials.Select(Convert).ToList());
         }
 
-        MaterialLayer Convert(McPTWall.MaterialLayer materialLayer)
+        LorreVan.MaterialLayer Convert(Architecture.MaterialLayer materialLayer)
         {
-            return new MaterialLayer(materialLayer.Width, Convert(materialLayer.Material));
+            return new LorreVan.MaterialLayer(materialLayer.Width, Convert(materialLayer.Material));
         }
 
         LorreVan.Material Convert(IMaterial material)
@@ -99,9 +99,9 @@ namespace Pelvira.Architecture.Ifc.Tools
             return new LorreVan.Material(material.Name);
         }
 
-        static McPTWall.MaterialLayer Convert(MaterialLayer materialLayer)
+        static Architecture.MaterialLayer Convert(LorreVan.MaterialLayer materialLayer)
         {
-            var result = new McPTWall.MaterialLayer(materialLayer.Thickness)
+            var result = new Architecture.MaterialLayer(materialLayer.Thickness)
             {
                 Material = Convert(materialLayer.Material),
             };

@@ -18,20 +18,23 @@ namespace Pelvira.Architecture.ComponentModel
 
         public sealed override dynamic GetValue(object component)
         {
-            return GetValueCore(component);
+            return GetValueCore(component, _ownerNodeStorage.Transaction);
         }
 
         public sealed override void SetValue(object component, dynamic value)
         {
-            SetValueCore(component, value);
+            SetValueCore(component, value, _ownerNodeStorage.Transaction);
         }
 
-        protected virtual dynamic GetValueCore(object component)
+        /// <summary>
+        /// The transaction is the one the owning storage is active in (null outside one).
+        /// </summary>
+        protected virtual object GetValueCore(object component, NodeStorageTransaction transaction)
         {
             return _ownerNodeStorage.GetPrjProperty(Name);
         }
 
-        protected virtual void SetValueCore(object component, dynamic value)
+        protected virtual void SetValueCore(object component, object value, NodeStorageTransaction transaction)
         {
             _ownerNodeStorage.SetPrjProperty(Name, value);
         }

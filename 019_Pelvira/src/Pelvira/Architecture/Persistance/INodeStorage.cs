@@ -75,6 +75,8 @@ namespace Pelvira.Architecture.Persistance
 
         NodeStorageTransaction Transaction { get; }
 
+        IPlatformCommandExecutor CommandExecutor { get; }
+
         string NodeType { get; set; }
 
         bool TryActivate(NodeStorageTransaction transaction);
@@ -86,6 +88,8 @@ namespace Pelvira.Architecture.Persistance
         void SetObject(McDbEntity dbEntity, int iIdx, string insertionName, string namedNodeId);
 
         void UpdateObject(McDbEntity dbEntity, ProductNodeBase mainProduct, string namedNodeId);
+
+        McDbEntity GetDbEntity();
 
         ArchNodeBase GetNodeOf(McDbEntity dbEntity, string namedNodeId);
 

@@ -14,7 +14,7 @@ namespace Pelvira.Ifc.IfcViewer
 	/// <summary>
 	/// Уровень Ешки или Ифки
 	/// </summary>
-	class IfcArchNode : IfcArchNodeBase, IArchNodeWithProperties, IDisposable
+	class IfcArchNode : IfcArchNodeBase, IModelObjectWithProperties, IDisposable
 	{
 		private IMcIfcEntity _ifcObject = null;
 		private string _name;

@@ -397,14 +397,14 @@ namespace Pelvira.Ifc.IfcViewer
             MaterialProductNode mpn = node as MaterialProductNode;
             if (mpn != null)
             {
-                MaterialLayerCollection materials = mpn.Materials;
+                MaterialLayerCollectionBase materials = mpn.Materials;
                 if(materials != null && materials.Count > 0)
                 {
-                    foreach(MaterialLayer m in materials)
+                    foreach(Architecture.MaterialLayer m in materials)
                     {
                         // A layer without a material gets an empty name but keeps its width and
                         // colour.
-                        var am = new ArchMaterial(
+                        var am = new Pelvira.Bim.ArchMaterial(
                             m.Material != null ? m.Material.Name : "",
                             m.Width,
                             m.Color

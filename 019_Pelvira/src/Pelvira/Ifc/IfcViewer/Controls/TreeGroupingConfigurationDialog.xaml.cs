@@ -22,7 +22,7 @@ namespace Pelvira.Ifc.IfcViewer.Controls
         /// Only position and size are kept between sessions, combined as flags; other window state
         /// is not persisted.
         /// </summary>
-        protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Poisition | WindowPersistedParameters.Size;
+        protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Position | WindowPersistedParameters.Size;
 
     }
 }

@@ -5,7 +5,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Node that exposes its properties through a type descriptor, for property grids.
     /// </summary>
-    internal interface IArchNodeWithProperties:IArchNode
+    internal interface IModelObjectWithProperties : IModelObject
     {
         ICustomTypeDescriptor Properties { get; }
     }
