@@ -26,7 +26,7 @@ using Pelvira.Services;
 using Pelvira.Symbols;
 using Pelvira.Units;
 
-using Util = Multicad.Util;
+using Util = Pelvira.Util;
 
 namespace Pelvira.Architecture
 {
@@ -102,7 +102,7 @@ namespace Pelvira.Architecture
 		#region Constructor
 
 		protected McSlabBase(CreateObjectFlags flags)
-			: base(ObjectOverlays.OverlayModeEnum.New)
+			: base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.New)
 		{}
 
 		#endregion
@@ -844,7 +844,7 @@ namespace Pelvira.Architecture
 				method = (ContourBuildMethod) Enum.Parse(typeof(ContourBuildMethod), str);
 			}
 			else
-				method = ContourBuildMethod.Boundaries;
+				method = ContourBuildMethod.Full;
 
 			var builder = new McContourBuilder();
 
@@ -935,7 +935,7 @@ namespace Pelvira.Architecture
 							contour.Points[(grip.ItemIndex + 1) % contour.Points.Count] += offset;
 						})
 					{
-						Appearance = GripAppearance.GtgrCloseContourRect,
+						Appearance = McBaseGrip.GripAppearance.Rectangle,
 						Direction = endPoint - startPoint
 					};
 
@@ -1047,6 +1047,25 @@ namespace Pelvira.Architecture
 				layer.MemberChanging -= Materials_MemberChanging;
 				layer.PropertyChanged -= MaterialLayer_PropertyChanged;
 			}
+		}
+
+		/// <summary>
+		/// Shows the edit dialog of the slab's view model; e_Abort when it is cancelled. The view
+		/// model lets go of the slab afterwards, even if the dialog throws.
+		/// </summary>
+		private protected hresult OnEditCore(ViewModels.SlabBaseEditDialogViewModel viewModel, Point3d pnt, EditFlags editFlags)
+		{
+			hresult result = hresult.s_Ok;
+			try
+			{
+				if (!ViewModels.DialogManager.Instance.ShowDialog<Controls.SlabEditDialog>(AplicationServices.McContext.MainWindow().Handle, viewModel))
+					result = hresult.e_Abort;
+			}
+			finally
+			{
+				viewModel.Slab = null;
+			}
+			return result;
 		}
 
 		#region Grips
@@ -1237,7 +1256,7 @@ namespace Pelvira.Architecture
 		{
 			// Defaults are applied only when the Created event arrives; every other event is
 			// acknowledged without action.
-			if (ev == McEntity.Events.Created)
+			if (ev == McEntity.Events.AfterAdd)
 				InitDefaultParameters();
 
 			return hresult.s_Ok;
@@ -1285,7 +1304,7 @@ namespace Pelvira.Architecture
 				return hresult.e_Fail;
 
 			var markTemplateId = default(McObjectId);
-			if (!info.GetValue("MarkTemplateId", ref markTemplateId))
+			if (!info.GetValue("MarkTemplateId", out markTemplateId))
 				return hresult.e_Fail;
 
 			var markProperty = GetProperty(MarkPropertyName) as MarkDynamicProperty;
@@ -1317,10 +1336,10 @@ namespace Pelvira.Architecture
 			if (!info.GetValue(PivotAxisIsVisiblePropertyName, out _pivotAxisVisible))
 				return hresult.e_Fail;
 
-			if (!info.GetValue("PivotAxisPoint1", ref _pivotAxisStartPoint))
+			if (!info.GetValue("PivotAxisPoint1", out _pivotAxisStartPoint))
 				return hresult.e_Fail;
 
-			if (!info.GetValue("PivotAxisPoint2", ref _pivotAxisEndPoint))
+			if (!info.GetValue("PivotAxisPoint2", out _pivotAxisEndPoint))
 				return hresult.e_Fail;
 
 			if (!info.GetValue(SlopeAnglePropertyName, out _slopeAngle))
@@ -1456,7 +1475,7 @@ namespace Pelvira.Architecture
 			{
 				// Elements and marks selected in the same operation are transformed by that
 				// operation. Skipping them here keeps them from being transformed twice.
-				if (McObjectManager.OperationGroup.Contains(element.ElementId))
+				if (McObjectManager.IsInGroupOperation(element.ElementId))
 					continue;
 
 				var elementObject = element.ElementId.GetObject();
@@ -1470,7 +1489,7 @@ namespace Pelvira.Architecture
 
 			foreach (var markProperty in DynamicProperties.OfType<MarkDynamicProperty>())
 			{
-				if (McObjectManager.OperationGroup.Contains(markProperty.MarkId))
+				if (McObjectManager.IsInGroupOperation(markProperty.MarkId))
 					continue;
 
 				var markObject = markProperty.MarkId.GetObject();
@@ -1534,8 +1553,8 @@ namespace Pelvira.Architecture
 			if (markProperty != null)
 				markProperty.SetFirstValidValue();
 
-			var style = ArchPrj.StyleForNewObject;
-			using (var transaction = RepositoryTransaction.BeginWith(style, TransactionTypes.ReadWrite))
+			var style = Commands.ArchPlaceStyleCommand.StyleForNewObject;
+			using (var transaction = NodeStorageTransaction.BeginWith(style, TransactionTypes.ReadWrite))
 			{
 				// A null transaction leaves the object without a style, but placement still
 				// succeeds.
@@ -1756,9 +1775,10 @@ namespace Pelvira.Architecture
 				return Owner.AxisAlignment;
 			}
 
-			protected override void SetValueBase(SlabAxisAlignment value)
+			protected override bool SetValueBase(SlabAxisAlignment value)
 			{
 				Owner.AxisAlignment = value;
+				return true;
 			}
 		}
 
@@ -1784,7 +1804,7 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Angle;
 
-			public override Name UnitName => Name.Degree;
+			public override Name UnitName => Pelvira.Units.Name.Degrees;
 
 			public override object GetValue()
 			{
@@ -1828,9 +1848,10 @@ namespace Pelvira.Architecture
 				return Owner.EdgeType;
 			}
 
-			protected override void SetValueBase(SlabEdgeType value)
+			protected override bool SetValueBase(SlabEdgeType value)
 			{
 				Owner.EdgeType = value;
+				return true;
 			}
 		}
 
@@ -1891,13 +1912,13 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Area;
 
-			public override Name UnitName => Name.Meter;
+			public override Name UnitName => Pelvira.Units.Name.Meters;
 
 			public override object GetValue()
 			{
 				// Geometry is in millimetres, so the area is converted to square metres. For
 				// example, 2,000,000 mm² shows as 2 m².
-				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Area, Name.Milli, Name.Meter);
+				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Area, Pelvira.Units.Name.Millimeters, Pelvira.Units.Name.Meters);
 				return factor*Owner.GrossArea;
 			}
 		}
@@ -1921,13 +1942,13 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Volume;
 
-			public override Name UnitName => Name.Meter;
+			public override Name UnitName => Pelvira.Units.Name.Meters;
 
 			public override object GetValue()
 			{
 				// Converts cubic millimetres to cubic metres. For example, 3·10⁸ mm³ shows as 0.3
 				// m³.
-				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Volume, Name.Milli, Name.Meter);
+				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Volume, Pelvira.Units.Name.Millimeters, Pelvira.Units.Name.Meters);
 				return factor*Owner.GrossVolume;
 			}
 		}
@@ -1989,11 +2010,11 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Area;
 
-			public override Name UnitName => Name.Meter;
+			public override Name UnitName => Pelvira.Units.Name.Meters;
 
 			public override object GetValue()
 			{
-				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Area, Name.Milli, Name.Meter);
+				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Area, Pelvira.Units.Name.Millimeters, Pelvira.Units.Name.Meters);
 				return factor*Owner.NetArea;
 			}
 		}
@@ -2017,11 +2038,11 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Volume;
 
-			public override Name UnitName => Name.Meter;
+			public override Name UnitName => Pelvira.Units.Name.Meters;
 
 			public override object GetValue()
 			{
-				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Volume, Name.Milli, Name.Meter);
+				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Volume, Pelvira.Units.Name.Millimeters, Pelvira.Units.Name.Meters);
 				return factor*Owner.NetVolume;
 			}
 		}
@@ -2083,12 +2104,12 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Length;
 
-			public override Name UnitName => Name.Meter;
+			public override Name UnitName => Pelvira.Units.Name.Meters;
 
 			public override object GetValue()
 			{
 				// Converts millimetres to metres, so a 12,000 mm perimeter shows as 12.
-				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Length, Name.Milli, Name.Meter);
+				var factor = UnitUtils.GetUnitFactor(MeasureCategory.Length, Pelvira.Units.Name.Millimeters, Pelvira.Units.Name.Meters);
 				return factor*Owner.Perimeter;
 			}
 		}
@@ -2110,7 +2131,7 @@ namespace Pelvira.Architecture
 
 			public override Type PropertyType => typeof(bool);
 
-			public override MeasureCategory UnitCategory => MeasureCategory.None;
+			public override MeasureCategory UnitCategory => MeasureCategory.Undefined;
 
 			public override object GetValue()
 			{
@@ -2147,7 +2168,7 @@ namespace Pelvira.Architecture
 
 			public override MeasureCategory UnitCategory => MeasureCategory.Angle;
 
-			public override Name UnitName => Name.Degree;
+			public override Name UnitName => Pelvira.Units.Name.Degrees;
 
 			public override object GetValue()
 			{
@@ -2300,8 +2321,8 @@ namespace Pelvira.Architecture
 			{
 				var grip = new SlabPlaneGrip(position, GripTarget.Direction)
 				{
-					Type = GripType.InstantlyExecuteCommand,
-					Appearance = GripAppearance.GtgrSphereIcon,
+					Type = GripType.Simple,
+					Appearance = GripAppearance.Circle,
 					Direction = direction,
 					Color = Color.LightBlue,
 					OnCommand = (obj, cmdId, grip2) => commandDelegate(obj, grip2 as SlabPlaneGrip)

@@ -12,6 +12,8 @@ using Pelvira.DataServices;
 using Pelvira.Geometry;
 using Pelvira.Ifc;
 using Pelvira.Ifc.IfcViewer;
+using Pelvira.Objects;
+using Pelvira.Projects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 
@@ -235,7 +237,7 @@ namespace Pelvira.Architecture
                     // Only the bounding-box center decides the floor plan. An object whose center
                     // lies outside every floor border and format frame stays unlinked.
                     var center = dbEntity.BoundingBox.Center;
-                    var id = AreaManager.GetAreaObjectAround(center, McFloorBorder.TypeID, McFormat.TypeID);
+                    var id = InputJig.AreaManager.GetAreaObjectAround(center, McFloorBorder.TypeID, McFormat.TypeID);
                     var formatEntity = id.GetObjectOfType<McEntity>();
                     if (formatEntity == null) return;
                     using (var tr = NodeStorageTransaction.Begin(TransactionTypes.ReadWrite))
@@ -289,7 +291,7 @@ namespace Pelvira.Architecture
 
             var center = entity.BoundingBox.Center;
             
-            var surrouningSlabId = AreaManager.GetAreaObjectAround(center, McSlab.TypeID);
+            var surrouningSlabId = InputJig.AreaManager.GetAreaObjectAround(center, McSlab.TypeID);
 
             var slab = surrouningSlabId.GetObjectOfType<McSlab>();
 

@@ -123,7 +123,7 @@ namespace Pelvira.Architecture
                 var displacement = new Vector3d(formatInfo.SizeByX*0.5*scale, formatInfo.SizeByY*0.5*scale, 0);
                 // The plan origin is moved to the frame centre only when interactive placement
                 // succeeds. On failure the entity is erased and placement reports false.
-                if (format.PlaceObject(McEntity.PlaceFlags.ERASE_ON_FAIL) == hresult.s_Ok)
+                if (format.PlaceObject(McEntity.PlaceFlags.Normal) == hresult.s_Ok)
                 {
                     FloorPlan.Origin = format.Origin + displacement;
                     format.DbEntity.UpdateProjectData();

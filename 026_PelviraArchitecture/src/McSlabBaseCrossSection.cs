@@ -105,7 +105,7 @@ namespace Pelvira.Architecture
 		/// Default contructor
 		/// </summary>
 		public McSlabBaseCrossSection()
-			: base(ObjectOverlays.OverlayModeEnum.Overlayed2D)
+			: base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlayed2D)
 		{
 			// Both constructors share onCreate so the defaults are applied only to objects created
 			// fresh and not to objects read from the drawing.
@@ -117,7 +117,7 @@ namespace Pelvira.Architecture
 		/// </summary>
 		/// <param name="flags"></param>
 		public McSlabBaseCrossSection(CreateObjectFlags flags)
-			: base(ObjectOverlays.OverlayModeEnum.Overlayed2D)
+			: base(Pelvira.Constants.ObjectOverlays.OverlayModeEnum.Overlayed2D)
 		{
 			onCreate(flags);
 		}
@@ -155,7 +155,7 @@ namespace Pelvira.Architecture
 						{
 							return;
 						}
-						Slab.DbEntity.RemoveReactor(this.ID, true);
+						Slab.DbEntity.RemoveReactor(this.ID);
 						_slabId = McObjectId.Null;
 						_dynamicProperties = new List<McDynamicProperty>();
 					}
@@ -169,7 +169,7 @@ namespace Pelvira.Architecture
 					var prvSlab = Slab;
 					if (prvSlab != null)
 					{
-						prvSlab.DbEntity.RemoveReactor(this.ID, true);
+						prvSlab.DbEntity.RemoveReactor(this.ID);
 					}
 					value.DbEntity.AddReactor(this.ID, true);
 					_slabId = value.ID;
@@ -346,7 +346,7 @@ namespace Pelvira.Architecture
 				dc.Color = Colors.ByObject;
 				dc.LineType = LineTypes.ByObject;
 				dc.LineWidth = LineWeights.ByObject;
-				dc.DrawPolyline(_startPoint, _endPoint);
+				dc.DrawLine(_startPoint, _endPoint);
 				return;
 			}
 
@@ -434,7 +434,7 @@ namespace Pelvira.Architecture
 			{
 				// при переносе в другие данные параметры слоя, цвета и т.д. перепишутся значениями из слоя, в который вставили.
 				// нужно выровнять их.
-				case DatabaseServices.McEntity.Events.Copied:
+				case DatabaseServices.McEntity.Events.Duplicated:
 					{
 						var slab = Slab;
 						if (slab != null)
@@ -597,7 +597,7 @@ namespace Pelvira.Architecture
 		/// <returns></returns>
 		public override hresult PlaceObject()
 		{
-			return PlaceObject(DatabaseServices.McEntity.PlaceFlags.Default);
+			return PlaceObject(DatabaseServices.McEntity.PlaceFlags.Normal);
 		}
 
 		/// <summary>
@@ -609,10 +609,10 @@ namespace Pelvira.Architecture
 		{
 			switch (lInsertType)
 			{
-			case DatabaseServices.McEntity.PlaceFlags.Default:
+			case DatabaseServices.McEntity.PlaceFlags.Normal:
 				{
 					var inputJig = new InputJig();
-					inputJig.SetInputOptions(InputJig.InputReturnMode.All);
+					inputJig.SetInputOptions(InputJig.InputReturnMode.Other);
 					inputJig.ForceInputNumbers = true;
 
 					InputJig.PropertyInpector.SetSource(this);

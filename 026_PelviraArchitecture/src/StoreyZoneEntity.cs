@@ -274,7 +274,7 @@ namespace Pelvira.Architecture
 
 			// On cancel at either step the already-added entity is erased, so no half-placed zone
 			// remains.
-			if( inpRes.Result != InputResult.ResultCode.Ok )
+			if( inpRes.Result != InputResult.ResultCode.Normal )
 			{
 				DbEntity.Erase();
 				return hresult.e_Fail;
@@ -288,7 +288,7 @@ namespace Pelvira.Architecture
 			};
 			inpRes = jig.GetPoint( Resources.SelectSecondPoint );
 
-			if( inpRes.Result != InputResult.ResultCode.Ok )
+			if( inpRes.Result != InputResult.ResultCode.Normal )
 			{
 				DbEntity.Erase();
 				return hresult.e_Fail;

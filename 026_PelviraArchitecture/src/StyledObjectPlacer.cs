@@ -44,7 +44,7 @@ namespace Pelvira.Architecture
                 category == StyleCategory.Column
                 )
             {
-                McContext.ExecuteCommand(ArchInitializer.CommandNames.PlaceStyledObject, true);
+                McContext.ExecuteCommand(ArchInitializer.CommandNames.ArchPlaceStyle, true);
             }
             else if (category == StyleCategory.Slab)
             {

@@ -42,9 +42,9 @@ namespace Pelvira.Architecture
 						string error = string.Format(Resources.UnsupportedProjectVersion_ErrorMessage,
 						                             solution.Name,
 						                             solution.Version,
-						                             McContext.ApplicationName(McContext.AppNameType.FullAppName),
+						                             McContext.ApplicationName(McContext.AppNameType.Full),
 						                             ProjectCodeVersion);
-						MessageBox.Show(McContext.MainWindow(), error, McContext.ApplicationName(McContext.AppNameType.FullAppName),
+						MessageBox.Show(McContext.MainWindow(), error, McContext.ApplicationName(McContext.AppNameType.Full),
 						                MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 

@@ -110,11 +110,13 @@ namespace Pelvira.Engine
 				node.Items.Remove(this);
 		}
 
-		/// <summary>The object node of a drawing's object in a project, or null.</summary>
+		/// <summary>The main object node of a drawing's object in a project (not one it has under a node by a name), or null.</summary>
 		public ProjectNode FindObjectNode(Guid objectId)
 		{
+			object named;
 			foreach (ProjectNode node in Project.Nodes.Values)
-				if (!node.Erased && node.Kind == ProjectNodeKind.Object && node.ObjectId == objectId)
+				if (!node.Erased && node.Kind == ProjectNodeKind.Object && node.ObjectId == objectId
+					&& !(node.Parent.Properties((int)McProperties.PropertyType.System).TryGetValue("NamedNodeId", out named) && !string.IsNullOrEmpty((string)named)))
 					return node;
 			return null;
 		}

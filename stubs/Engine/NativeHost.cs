@@ -9,7 +9,7 @@ using Pelvira.Runtime;
 
 namespace Pelvira.Engine
 {
-	public static class NativeHost
+	public static partial class NativeHost
 	{
 		private sealed class Command
 		{
@@ -117,6 +117,8 @@ namespace Pelvira.Engine
 				WriteMessage(command.Name + ": " + inner.GetType().Name + ": " + inner.Message);
 			}
 			CurrentCommand = outer;
+			if (terminated == command.Name)
+				terminated = null;
 			Pelvira.AplicationServices.GlobalEvents.FireCommandEnded(command.Name);
 			return true;
 		}
@@ -138,6 +140,11 @@ namespace Pelvira.Engine
 		{
 			Output.Write(prompt);
 			Output.Flush();
+			if (IsTerminated)
+			{
+				Output.WriteLine();
+				return null;
+			}
 			string line = typedAhead.Count > 0 ? typedAhead.Dequeue() : Input.ReadLine();
 			// Esc typed cancels the prompt of a command (as the end of input); at the command prompt it is nothing.
 			if (line != null && line.Contains(CommandLineWindow.Escape))

@@ -1528,7 +1528,7 @@ namespace Pelvira.Architecture.Controls
                     // Runs even when no new geometry was copied, so choosing an existing preset
                     // also writes its name to every edited room.
                     for (int i = 0; i < m_objects.Count; i++)
-                        m_objects[i].GetObject().Cast<McPropertySource>().GetProperties(McProperties.PropertyType.IN_XDATA)["mc_flooring_emf"] = currNameSection;
+                        m_objects[i].GetObject().Cast<McPropertySource>().GetProperties(McProperties.PropertyType.Custom)["mc_flooring_emf"] = currNameSection;
                 }
             }
             catch (Exception)

@@ -1237,7 +1237,7 @@ namespace Pelvira.Architecture.Controls
 
           var curPropSrc = new ObjectCharacter();
 
-          curPropSrc.prs = ent.GetProperties(McProperties.PropertyType.MixedAllAutoUser);
+          curPropSrc.prs = ent.GetProperties(McProperties.PropertyType.All);
           curPropSrc.IDObj = room.ID;
           curPropSrc.RoomGuid = ent.Guid;
 

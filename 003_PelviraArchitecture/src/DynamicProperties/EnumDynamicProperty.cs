@@ -16,13 +16,13 @@ namespace Pelvira.Architecture.DynamicProperties
 		where TOwnerType : McEntity
 	{ 
 
-		protected EnumDynamicProperty(TOwnerType owner, string name, string displayName, string description, string category)
+		protected EnumDynamicProperty(TOwnerType owner, string name, string displayName, string description = null, string category = null)
 			: base(owner, name, displayName, description, category)
 		{
 		}
 
 		protected abstract TEnumPropertyType GetValueBase();
-		protected abstract void SetValueBase(TEnumPropertyType value);
+		protected abstract bool SetValueBase(TEnumPropertyType value);
 
 		#region DynamicProperty overrdes
 
@@ -62,8 +62,7 @@ namespace Pelvira.Architecture.DynamicProperties
 					return false;
 				}
 
-				SetValueBase((TEnumPropertyType)tc.ConvertFrom(value));
-				return true;
+				return SetValueBase((TEnumPropertyType)tc.ConvertFrom(value));
 			}
 			else
 			{
@@ -79,7 +78,7 @@ namespace Pelvira.Architecture.DynamicProperties
 
 		public override McDynamicProperty.StandardValueTypeEnum GetStandardValueType()
 		{
-			return McDynamicProperty.StandardValueTypeEnum.valueStandartSmall;
+			return McDynamicProperty.StandardValueTypeEnum.Exclusive;
 		}
 		#endregion
 	}

@@ -18,6 +18,7 @@ namespace Pelvira.Wpf.Extensions
 
         Maximized = 0x10,
         Visibility = 0x20,
+        Focus = 0x40,
 
         Location = X | Y,
         Position = Location,

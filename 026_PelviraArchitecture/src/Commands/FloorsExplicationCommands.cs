@@ -67,7 +67,7 @@ namespace Pelvira.Architecture.Commands
                     return;
                 // The room list and settings are saved only after the user has placed the table.
                 // If placement fails or is cancelled, the table gets no edit data.
-                if (table.PlaceObject(McEntity.PlaceFlags.PlaceRubberPick) != hresult.s_Ok)
+                if (table.PlaceObject(McEntity.PlaceFlags.Wout_Params) != hresult.s_Ok)
                     return;
                 // SaveExplicationInfo writes what the table needs to be rebuilt: the table type
                 // marker, the room GUIDs and the serialized settings.

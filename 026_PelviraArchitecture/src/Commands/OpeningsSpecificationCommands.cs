@@ -621,7 +621,7 @@ namespace Pelvira.Architecture.Commands
                 {
                     return;
                 }
-                if (table.PlaceObject(McEntity.PlaceFlags.AutoColor) != hresult.s_Ok)
+                if (table.PlaceObject(McEntity.PlaceFlags.Normal) != hresult.s_Ok)
                 {
                     return;
                 }

@@ -205,7 +205,7 @@ namespace Pelvira.Architecture.Commands
 
         // Custom properties are written only after a successful placement, so an unplaced table
         // never gets edit metadata.
-        if (FillExplicationTable(table) && table.PlaceObject(McEntity.PlaceFlags.NotAsk) == hresult.s_Ok)
+        if (FillExplicationTable(table) && table.PlaceObject(McEntity.PlaceFlags.Silent) == hresult.s_Ok)
         {
           using (var tableDbEntity = table.DbEntity)
           {

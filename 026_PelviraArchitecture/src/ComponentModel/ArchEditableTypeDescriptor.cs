@@ -153,7 +153,7 @@ namespace Pelvira.Architecture.ComponentModel
         {
             if (dbEntity != null)
             {
-                McProperties properties = dbEntity.GetProperties(McProperties.PropertyType.Document);
+                McProperties properties = dbEntity.GetProperties(McProperties.PropertyType.All);
                 SetPropertiesOwner(properties);
 
                 McEntity entity = dbEntity.Entity;

@@ -5,7 +5,7 @@ namespace Pelvira.Architecture.Controls {
 
 	using AplProp = Pelvira.AplicationServices;
 	using Geom = Pelvira.Geometry;
-	using Prop = Multicad.McProperties;
+	using Prop = Pelvira.McProperties;
 	using PropDB = Pelvira.DatabaseServices;
 	using PropTables = Pelvira.Symbols.Tables;
   
@@ -67,7 +67,7 @@ namespace Pelvira.Architecture.Controls {
 			if(System.Windows.Forms.DialogResult.OK == formExplicFloors.ShowDialog(AplProp.McContext.MainWindow())) {
 				PropTables.McTable genTab = formExplicFloors.GetTable();
 				if(genTab != null) {
-					genTab.PlaceObject(PropDB.McEntity.PlaceFlags.ReadUserPoint);
+					genTab.PlaceObject(PropDB.McEntity.PlaceFlags.Wout_Params);
 				}
 			}
 			// The form is disposed after ShowDialog because modal forms are not disposed on close.
@@ -107,7 +107,7 @@ namespace Pelvira.Architecture.Controls {
 
 			      //Данные о помещении
 			      var prop = new ObjectCharacter();
-			      prop.prs = objRoom.GetProperties(Prop.PropertyType.PROP_PALETTE);
+			      prop.prs = objRoom.GetProperties(Prop.PropertyType.All);
 			      prop.IDObj = oneRoom.ID;
 			      //Список полученных слоёв и их толщин
 			      List<string> lstLayers = new List<string>();

@@ -652,7 +652,7 @@ namespace Pelvira.Architecture.Controls
                 if (ent != null)
                 {
                     // Обновление данных в элементе управления
-                    ent.OnEvent(McEntity.Events.EV_UPDATE_GARNITURE, null);
+                    ent.OnEvent(McEntity.Events.Custom, null);
                 }
             }
         }
@@ -1126,7 +1126,7 @@ namespace Pelvira.Architecture.Controls
             // Picking repeats until the user ends or cancels the input. Each hit toggles the
             // segment through OnSegmentClick, and only m_objectPainter is updated while the form
             // is hidden; the preview is rebuilt once afterwards.
-            while (jigResult.Result == InputResult.ResultCode.Ok)
+            while (jigResult.Result == InputResult.ResultCode.Normal)
             {
                 List<McObjectId> ids = m_objectPainter.GetEntitiesByPoint(jigResult.RawPoint, true, 4);
                 if (ids.Count == 1)
@@ -1313,7 +1313,7 @@ namespace Pelvira.Architecture.Controls
 
         #region Component Designer generated code
 
-        private IContainer components;
+        private System.ComponentModel.IContainer components;
         private McToolStrip m_toolStrip1;
         private BindingSource m_objectsSource;
         private BindingSource m_elementTypeSource;

@@ -24,6 +24,11 @@ namespace Pelvira.Architecture.Controls
 			this.Loaded += Pelvira.Wpf.McWindow.CommonWindow_Loaded;
 		}
 
+		private void OkButton_Click(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
+		}
+
 		/// <summary>
 		/// Parametros persistentes
 		/// </summary>

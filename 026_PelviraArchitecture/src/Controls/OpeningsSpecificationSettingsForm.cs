@@ -14,6 +14,8 @@ using Pelvira.Geometry;
 
 namespace Pelvira.Architecture.Controls
 {
+    using Graphics = System.Drawing.Graphics;
+
 	/// <summary>
 	/// Диалог управления настройками создания спецификации проемов. 
 	/// </summary>
@@ -136,7 +138,7 @@ namespace Pelvira.Architecture.Controls
         /// <summary>
         /// Инициализация диалога управления настройками создания спецификации проемов.
         /// </summary>
-        internal void Initialize(IEnumerable<Commands.OpeningInfo> openingInfos, Commands.OpeningsSpecificationSettings settings)
+        internal void Initialize(IEnumerable<Commands.OpeningInfo> openingInfos, Commands.OpeningsSpecificationSettings settings = null)
         {
             if (openingInfos == null)                
                 return;

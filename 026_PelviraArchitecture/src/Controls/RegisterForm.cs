@@ -95,7 +95,7 @@ namespace Pelvira.Architecture.Controls
             // call itself always returns null.
             if (name == "WIdTable" && generalTable != null)
             {
-                generalTable.PlaceObject(McEntity.PlaceFlags.Complete); //ПОСТАВИТЬ ТАБЛИЦУ
+                generalTable.PlaceObject(McEntity.PlaceFlags.Normal); //ПОСТАВИТЬ ТАБЛИЦУ
             }
             return null;
         }
@@ -134,7 +134,7 @@ namespace Pelvira.Architecture.Controls
                 var table = form.GetTable();
                 if (table != null)
                 {
-                    table.PlaceObject(McEntity.PlaceFlags.Complete);
+                    table.PlaceObject(McEntity.PlaceFlags.Normal);
                 }
             }
             form.Dispose();
@@ -158,7 +158,7 @@ namespace Pelvira.Architecture.Controls
                     var prop = objID.DbEntity;
                     if (prop == null || !prop.IsKindOf(typeof(McRoom))) continue;
                     ObjectCharacter stObj = new ObjectCharacter();
-                    stObj.prs = prop.GetProperties(McProperties.PropertyType.ObjectProperties);
+                    stObj.prs = prop.GetProperties(McProperties.PropertyType.Object);
                     stObj.IDObj = objID.ID;
                     propsObjs.Add(stObj);
                     // A room whose garniture XML fails to parse stops collection and returns

@@ -99,7 +99,7 @@ namespace Pelvira.Architecture.DynamicProperties
         public override McDynamicProperty.StandardValueTypeEnum GetStandardValueType()
         {
             // Значения должны быть выбраны только из специально сформированного списка.
-            const McDynamicProperty.StandardValueTypeEnum standardValuesType = McDynamicProperty.StandardValueTypeEnum.ValueListOnly;
+            const McDynamicProperty.StandardValueTypeEnum standardValuesType = McDynamicProperty.StandardValueTypeEnum.Exclusive;
 
             // A drop-down limited to the list is offered only inside a project; outside, free
             // input is allowed (None).

@@ -78,7 +78,7 @@ namespace Pelvira.Architecture.DynamicProperties
 
         public override McDynamicProperty.StandardValueTypeEnum GetStandardValueType()
         {
-            return McDynamicProperty.StandardValueTypeEnum.StandartExWithTemplates;
+            return McDynamicProperty.StandardValueTypeEnum.NonExclusive;
         }
 
         public override ICollection GetStandardValues()

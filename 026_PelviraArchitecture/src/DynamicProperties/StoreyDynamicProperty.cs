@@ -72,9 +72,9 @@ namespace Pelvira.Architecture.DynamicProperties
         {
             McPrjNode prjNode = GetPrjNode();
             if (prjNode != null)
-                return StandardValueTypeEnum.StandartExWithTemplates;
+                return StandardValueTypeEnum.NonExclusive;
 
-            return StandardValueTypeEnum.Standart;
+            return StandardValueTypeEnum.Exclusive;
         }
 
         public override ICollection GetStandardValues()

@@ -613,7 +613,7 @@ namespace Pelvira.Architecture.FloorPlans
                             if (propertyValue is double)
                             {
                                 var angle = (double)propertyValue;
-                                wallObject.Angle = TransformDegreeAngle(Util.R2A(angle), GetTfm(floorPlanBasePointCenteredInFormat));
+                                wallObject.Angle = TransformDegreeAngle(Util.RtoA(angle), GetTfm(floorPlanBasePointCenteredInFormat));
                             }
 
                             return true;
@@ -1039,7 +1039,7 @@ namespace Pelvira.Architecture.FloorPlans
                             if (propertyValue is double)
                             {
                                 var angle = (double)propertyValue;
-                                column.Angle = TransformDegreeAngle(Util.R2A(angle), GetTfm(floorPlanBasePointCenteredInFormat));
+                                column.Angle = TransformDegreeAngle(Util.RtoA(angle), GetTfm(floorPlanBasePointCenteredInFormat));
                             }
 
                             return true;
@@ -1382,9 +1382,9 @@ namespace Pelvira.Architecture.FloorPlans
 
         internal static double TransformDegreeAngle(double degreeAngle, Matrix3d transformMatrix)
         {
-            var radians = Util.A2R(degreeAngle);
+            var radians = Util.AtoR(degreeAngle);
             var outAngle = TransformRadianAngle(radians, transformMatrix);
-            return Util.R2A(outAngle);
+            return Util.RtoA(outAngle);
         }
 
         private static double TransformRadianAngle(double radianAngle, Matrix3d transformMatrix)

@@ -892,7 +892,7 @@ namespace Pelvira.Architecture.Ifc
                 materials = new MaterialsObjectIfcConverter().ConvertMaterialsFrom(archNode);
             }
 
-            var referenceUp = Vector3d.ZAxis.RotateBy(Util.A2R(archNode.EdgeDegreeAngle), Vector3d.XAxis);
+            var referenceUp = Vector3d.ZAxis.RotateBy(Util.AtoR(archNode.EdgeDegreeAngle), Vector3d.XAxis);
             var upperPlaneOrigin = plane.Origin + Vector3d.ZAxis * archNode.InStoreyLevel;
 
             Location location = new Location(upperPlaneOrigin, plane.DirU, plane.DirV, plane.Normal);

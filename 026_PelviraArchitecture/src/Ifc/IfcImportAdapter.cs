@@ -1228,7 +1228,7 @@ namespace Pelvira.Architecture.Ifc
                 dto.OffsetFromAxis = 0;
             }
 
-            dto.EdgeDegreeAngle = slab.EdgeRadianAngle.R2A();
+            dto.EdgeDegreeAngle = Util.RtoA(slab.EdgeRadianAngle);
             dto.Thickness = slab.Thickness;
 
             // The solid is moved from the slab's local system into the storey system. This changes

@@ -92,7 +92,7 @@ namespace Pelvira.Architecture.Models {
         }
 
         public override McDynamicProperty.StandardValueTypeEnum GetStandardValueType() {
-            return McDynamicProperty.StandardValueTypeEnum.Standard;
+            return McDynamicProperty.StandardValueTypeEnum.Exclusive;
         }
     }
 }

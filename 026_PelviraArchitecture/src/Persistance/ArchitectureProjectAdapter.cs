@@ -317,7 +317,7 @@ namespace Pelvira.Architecture.Persistance
         {
             foreach (string prop in prjNodeProperties)
             {
-                objNode.SetPropertyMode(prop, McObjNode.PropertySyncType.External, string.Format("{0}@{1}", prop, prjNodeType));
+                objNode.SetPropertyMode(prop, McObjNode.PropertySyncType.GetCustom, string.Format("{0}@{1}", prop, prjNodeType));
             }
         }
 
@@ -547,9 +547,9 @@ namespace Pelvira.Architecture.Persistance
 
         internal static double TransformDegreeAngle(double degreeAngle, Matrix3d tfm)
         {
-            double radianAngle = Util.A2R(degreeAngle);
+            double radianAngle = Util.AtoR(degreeAngle);
             double resRadAngle = TransformRadianAngle(radianAngle, tfm);
-            return Util.R2A(resRadAngle);
+            return Util.RtoA(resRadAngle);
         }
 
         internal static double TransformRadianAngle(double radianAngle, Matrix3d tfm)

@@ -49,7 +49,7 @@ namespace Pelvira.Architecture.Persistance
                         {
                             // The project stores radians while the entity angle is in degrees, so
                             // the value is converted to degrees before the transform.
-                            columnEntity.Angle = ArchitectureProjectAdapter.TransformDegreeAngle(Pelvira.Util.R2A(angle), GetTfm());
+                            columnEntity.Angle = ArchitectureProjectAdapter.TransformDegreeAngle(Pelvira.Util.RtoA(angle), GetTfm());
                         }
                         return true;
                 }
@@ -75,7 +75,7 @@ namespace Pelvira.Architecture.Persistance
                         // Reverse of the setter: transform the degree angle by the inverse matrix,
                         // then convert it to radians for the project.
                         double angle = ArchitectureProjectAdapter.TransformDegreeAngle(column.Angle, GetTfm().Inverse());
-                        objectValue = Pelvira.Util.A2R(angle);
+                        objectValue = Pelvira.Util.AtoR(angle);
                         return true;
 
                     case "loops":

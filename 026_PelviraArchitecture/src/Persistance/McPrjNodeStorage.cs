@@ -141,7 +141,7 @@ namespace Pelvira.Architecture.Persistance
 
         protected override object GetPrjProperty_Core(string propertyName)
         {
-            object value = Cache.PrjNode.ObjectProperties.GetValueEx(propertyName, null);
+            object value = Cache.PrjNode.ObjectProperties.GetValueEx<object>(propertyName, null);
             return value;
         }
 
@@ -155,7 +155,7 @@ namespace Pelvira.Architecture.Persistance
             object value = null;
             var objNode = ObjNode;
             if (objNode != null)
-                value = objNode.ObjectProperties.GetValueEx(propertyName, null);
+                value = objNode.ObjectProperties.GetValueEx<object>(propertyName, null);
 
             if (value == null)
                 value = GetPrjProperty(TempPropertyNamePrefix + propertyName);
@@ -704,7 +704,7 @@ namespace Pelvira.Architecture.Persistance
             foreach (var propertyName in sourceNodeStorage.GetObjPropertyNames())
             {
                 var syncMode = sourceNodeStorage.GetObjPropertySyncMode(propertyName);
-                if (syncMode != McObjNode.PropertySyncType.SLAVE)
+                if (syncMode != McObjNode.PropertySyncType.Get)
                 {
                     var value = sourceNodeStorage.GetObjProperty(propertyName);
                     if (value != null)
@@ -1025,7 +1025,7 @@ namespace Pelvira.Architecture.Persistance
                     continue;
 
                 var objKey = key.Remove(0, TempPropertyNamePrefix.Length);
-                var value = prjNode.ObjectProperties.GetValueEx(key, null);
+                var value = prjNode.ObjectProperties.GetValueEx<object>(key, null);
                 if (value != null)
                 {
                     objNode.ObjectProperties[objKey] = value;

@@ -37,10 +37,10 @@ namespace Pelvira.Architecture.Persistance
                     // Project-space point goes into drawing space through GetTfm(); the getter
                     // applies the inverse, so a round trip returns the same point.
                     case "pPosition": if (nodeValue is Point3d) { var p = (Point3d)nodeValue; o.InsertPoint = p.TransformBy(GetTfm()); } break;
-                    // The node holds radians and the entity holds degrees: R2A converts before the
+                    // The node holds radians and the entity holds degrees: RtoA converts before the
                     // transform, e.g. a node value of π/2 becomes 90 degrees ahead of rotation by
                     // GetTfm().
-                    case "radianAngle": if (nodeValue is double) { var a = (double)nodeValue; o.Angle = ArchitectureProjectAdapter.TransformDegreeAngle(a.R2A(), GetTfm()); } break;
+                    case "radianAngle": if (nodeValue is double) { var a = (double)nodeValue; o.Angle = ArchitectureProjectAdapter.TransformDegreeAngle(Util.RtoA(a), GetTfm()); } break;
                     case "ParentPosId":
                         // Without an owner product there is no node storage to resolve the parent
                         // from, so the value is dropped and the case still returns true.
@@ -94,8 +94,8 @@ namespace Pelvira.Architecture.Persistance
                     // Inverse of the setter's transform, so the stored point is in project space.
                     case "pPosition": var p = o.InsertPoint; objectValue = p.TransformBy(GetTfm().Inverse()); return true;
                     // Mirror of the setter: transform in degrees first, then convert to radians
-                    // with A2R.
-                    case "radianAngle": var a = ArchitectureProjectAdapter.TransformDegreeAngle(o.Angle, GetTfm().Inverse()); objectValue = a.A2R(); return true;
+                    // with AtoR.
+                    case "radianAngle": var a = ArchitectureProjectAdapter.TransformDegreeAngle(o.Angle, GetTfm().Inverse()); objectValue = Util.AtoR(a); return true;
                     // A parent that is not a product node (for example the floor plan itself) is
                     // stored as an empty Guid id.
                     case "ParentPosId": if (_OwnerProduct != null) { var parent = GetContextWallObjectParent(o, _OwnerProduct.NodeStorage.Transaction); var id = parent is ProductNodeBase ? ((ProductNodeBase)parent).Position.Id : Guid.Empty; objectValue = new McObjectId(id); } return true;

@@ -67,7 +67,7 @@ namespace Pelvira.Architecture.Tools
 
             // If an architecture project already exists, no solution is created and null is
             // returned.
-            if( McProjectManager.GetProject(McProjectManager.GetPrjType.Any, McProjectManager.Root_ARCH) != null )
+            if( McProjectManager.GetProject(McProjectManager.GetPrjType.GetCurrent, McProjectManager.Root_ARCH) != null )
                 return null;
 
             var isDocumentActive = false;
@@ -81,8 +81,8 @@ namespace Pelvira.Architecture.Tools
             // Takes the project from the active document and creates it if needed, but only when
             // the document is the active one. Otherwise the project is only created.
             var project = McProjectManager.GetProject(isDocumentActive ? 
-                                                                McProjectManager.GetPrjType.FromActive | McProjectManager.GetPrjType.Create : 
-                                                                McProjectManager.GetPrjType.Create, McProjectManager.Root_ARCH);
+                                                                McProjectManager.GetPrjType.Auto : 
+                                                                McProjectManager.GetPrjType.CreateNew, McProjectManager.Root_ARCH);
             if (project == null)
                 return null;
 

@@ -24,8 +24,8 @@ namespace Pelvira.Architecture.Tools
         /// <param name="bWithDebugFail">if set to <c>true</c> [b with debug fail].</param>
         public static void OutputMessage(string errorMessage, bool bWithDebugFail)
         {
-            // The flag only chooses DebugError or DebugInfo as the message type.
-            McContext.DebugOutputMessage(errorMessage, bWithDebugFail ? McContext.DebugMessageTypeEnum.DebugError : McContext.DebugMessageTypeEnum.DebugInfo);
+            // The flag only chooses Error or Simple as the message type.
+            McContext.DebugOutputMessage(errorMessage, bWithDebugFail ? McContext.DebugMessageTypeEnum.Error : McContext.DebugMessageTypeEnum.Simple);
         }
     }
 }

@@ -182,7 +182,7 @@ namespace Pelvira.Architecture.Tools
             {
                 var result = inputJig.GetPoint(Resources.FloorPlanPlacer_SelectPoint_UserPrompt );
 
-                if (result.Result != InputResult.ResultCode.Okey)
+                if (result.Result != InputResult.ResultCode.Normal)
                     return false;
 
                 resultPoint = result.Point;

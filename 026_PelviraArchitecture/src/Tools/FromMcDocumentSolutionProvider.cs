@@ -19,7 +19,7 @@ namespace Pelvira.Architecture.Tools
             if( mcDocument == null)
                 return null;
 
-            var project  = McProjectManager.GetProject(mcDocument, McProjectManager.GetPrjType.Any, McProjectManager.Root_ARCH, null);
+            var project  = McProjectManager.GetProject(mcDocument, McProjectManager.GetPrjType.GetCurrent, McProjectManager.Root_ARCH, null);
 
             var solution = ArchApp.CreateArchSolutionFromMcProject( project );
 

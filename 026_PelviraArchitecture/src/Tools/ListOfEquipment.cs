@@ -119,7 +119,7 @@ namespace Pelvira.Architecture.Tools
         {
             var table = new McTable();
             if(!table.LoadFromBase(GetTableDbId())) return null;
-            if (((McEntity)table).PlaceObject(McEntity.PlaceFlags.Standard).IsFailure()) return null;
+            if (((McEntity)table).PlaceObject(McEntity.PlaceFlags.Normal).IsFailure()) return null;
             _equipmentTableId = ((McObject) table).ID;
             return table;
         }

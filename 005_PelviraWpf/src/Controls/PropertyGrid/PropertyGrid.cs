@@ -1,28 +1,43 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
+using System.Windows.Input;
 
 namespace Pelvira.Wpf.Controls.PropertyGrid
 {
     /// <summary>
-    /// The property grid of a selected object: a row for each browsable property of its type
-    /// descriptor (a custom type descriptor gives its own), the name beside the value, which is
-    /// edited as text and set through the property's converter.
+    /// The property grid of a selected object: an item (PropertyItem) for each browsable property of
+    /// its type descriptor (a custom type descriptor gives its own), the name beside the value, which
+    /// is edited as text and set through the property's converter. The item that has the keyboard
+    /// focus is the selected one.
     /// </summary>
-    public class PropertyGrid : ItemsControl
+    public class PropertyGrid : ItemsControl, IPropertyContainer
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register("SelectedObject",
             typeof(object), typeof(PropertyGrid), new PropertyMetadata(null, (d, e) => ((PropertyGrid)d).ShowProperties()));
 
+        public static readonly DependencyProperty SelectedPropertyItemProperty = DependencyProperty.Register("SelectedPropertyItem",
+            typeof(PropertyItemBase), typeof(PropertyGrid), new PropertyMetadata(null, OnSelectedPropertyItemChanged));
+
+        public static readonly RoutedEvent SelectedPropertyItemChangedEvent = EventManager.RegisterRoutedEvent("SelectedPropertyItemChanged",
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<PropertyItemBase>), typeof(PropertyGrid));
+
+        public static readonly RoutedEvent PropertyValueChangedEvent = EventManager.RegisterRoutedEvent("PropertyValueChanged",
+            RoutingStrategy.Bubble, typeof(PropertyValueChangedEventHandler), typeof(PropertyGrid));
+
+        private readonly EditorDefinitionCollection m_editorDefinitions = new EditorDefinitionCollection();
+        private readonly PropertyDefinitionCollection m_propertyDefinitions = new PropertyDefinitionCollection();
+
         public PropertyGrid()
         {
-            ItemTemplate = (DataTemplate)XamlReader.Parse(
-                "<DataTemplate xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation'><DockPanel>" +
-                "<TextBlock Text='{Binding Name}' Width='150'/>" +
-                "<TextBox Text='{Binding Value, UpdateSourceTrigger=LostFocus}' IsReadOnly='{Binding IsReadOnly, Mode=OneWay}'/>" +
-                "</DockPanel></DataTemplate>");
+            AddHandler(GotKeyboardFocusEvent, new KeyboardFocusChangedEventHandler((sender, e) =>
+            {
+                PropertyItem item = (e.OriginalSource as DependencyObject).FindItem();
+                if (item != null)
+                    SelectedPropertyItem = item;
+            }));
         }
 
         public object SelectedObject
@@ -31,34 +46,95 @@ namespace Pelvira.Wpf.Controls.PropertyGrid
             set { SetValue(SelectedObjectProperty, value); }
         }
 
+        public PropertyItemBase SelectedPropertyItem
+        {
+            get { return (PropertyItemBase)GetValue(SelectedPropertyItemProperty); }
+            set { SetValue(SelectedPropertyItemProperty, value); }
+        }
+
+        public event RoutedPropertyChangedEventHandler<PropertyItemBase> SelectedPropertyItemChanged
+        {
+            add { AddHandler(SelectedPropertyItemChangedEvent, value); }
+            remove { RemoveHandler(SelectedPropertyItemChangedEvent, value); }
+        }
+
+        /// <summary>Raised by an item after the value of its property was set.</summary>
+        public event PropertyValueChangedEventHandler PropertyValueChanged
+        {
+            add { AddHandler(PropertyValueChangedEvent, value); }
+            remove { RemoveHandler(PropertyValueChangedEvent, value); }
+        }
+
+        /// <summary>The registry key under which the grid keeps its state (none when empty).</summary>
+        public string StoragePath { get; set; }
+
+        /// <summary>Chooses the template that shows the name of each item (the item's default when null).</summary>
+        public DataTemplateSelector PropertyItemLeftSideControlTemplateSelector { get; set; }
+
+        /// <summary>Reads the values of the properties again.</summary>
+        public void Update()
+        {
+            foreach (PropertyItem item in Items.OfType<PropertyItem>())
+                item.Refresh();
+        }
+
+        #region IPropertyContainer
+
+        public ContainerHelperBase ContainerHelper { get; } = new ContainerHelperBase();
+
+        public Style PropertyContainerStyle { get { return null; } }
+
+        public EditorDefinitionCollection EditorDefinitions { get { return m_editorDefinitions; } }
+
+        public PropertyDefinitionCollection PropertyDefinitions { get { return m_propertyDefinitions; } }
+
+        public bool IsCategorized { get { return false; } }
+
+        public bool IsSortingEnabled { get { return false; } }
+
+        public bool AutoGenerateProperties { get { return true; } }
+
+        FilterInfo IPropertyContainer.FilterInfo { get { return new FilterInfo(); } }
+
+        #endregion
+
         private void ShowProperties()
         {
             object selected = SelectedObject;
+            SelectedPropertyItem = null;
             ItemsSource = selected == null ? null : TypeDescriptor.GetProperties(selected).Cast<PropertyDescriptor>()
-                .Where(p => p.IsBrowsable).Select(p => new Row(selected, p)).ToList();
+                .Where(p => p.IsBrowsable).Select(p => new PropertyItem(selected, p, PropertyItemLeftSideControlTemplateSelector)).ToList();
         }
 
-        /// <summary>A property of the selected object as its row shows it.</summary>
-        public class Row
+        private static void OnSelectedPropertyItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            private readonly object m_owner;
-            private readonly PropertyDescriptor m_property;
+            PropertyGrid grid = (PropertyGrid)d;
+            grid.RaiseEvent(new RoutedPropertyChangedEventArgs<PropertyItemBase>((PropertyItemBase)e.OldValue,
+                (PropertyItemBase)e.NewValue, SelectedPropertyItemChangedEvent));
+        }
+    }
 
-            public Row(object owner, PropertyDescriptor property)
-            {
-                m_owner = owner;
-                m_property = property;
-            }
+    /// <summary>What hosts property items keeps of them (nothing more than the grid itself here).</summary>
+    public class ContainerHelperBase
+    {
+    }
 
-            public string Name { get { return m_property.DisplayName; } }
+    /// <summary>The editors given to properties in place of the default text box (none here).</summary>
+    public class EditorDefinitionCollection : System.Collections.ObjectModel.Collection<object>
+    {
+    }
 
-            public bool IsReadOnly { get { return m_property.IsReadOnly; } }
+    /// <summary>The properties given to the grid in place of those of the selected object (none here).</summary>
+    public class PropertyDefinitionCollection : System.Collections.ObjectModel.Collection<object>
+    {
+    }
 
-            public string Value
-            {
-                get { return m_property.Converter.ConvertToString(m_property.GetValue(m_owner)); }
-                set { m_property.SetValue(m_owner, m_property.Converter.ConvertFromString(value)); }
-            }
+    internal static class PropertyItemSearch
+    {
+        /// <summary>The property item that holds an element (the element itself when it is one).</summary>
+        internal static PropertyItem FindItem(this DependencyObject element)
+        {
+            return element as PropertyItem ?? (element == null ? null : Extensions.DependencyObjectExtensions.FindVisualParent<PropertyItem>(element));
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Pelvira.AplicationServices
   /// The events of the application: documents, commands, objects, selection, parameters. The
   /// engine raises them through the Fire methods.
   /// </summary>
-  public static class GlobalEvents
+  public static partial class GlobalEvents
   {
     public static event EventHandler<DocumentEventArgs> DocumentOpened;
     public static event EventHandler<DocumentEventArgs> CloseDocument;

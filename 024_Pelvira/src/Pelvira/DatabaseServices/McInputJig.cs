@@ -486,7 +486,7 @@ namespace Pelvira.DatabaseServices
         public partial class PropertyInpector
         {
         }
-        public class AreaManager
+        public partial class AreaManager
         {
         }
     }

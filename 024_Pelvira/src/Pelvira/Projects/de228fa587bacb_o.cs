@@ -60,6 +60,11 @@ public partial class McNodeGroup : McBasePrjNode {
       }
       return m_pCollection;
     }
+    set {
+      Items.Clear();
+      foreach (McBasePrjNode item in value)
+        Items.Add(item);
+    }
   }
 
   protected partial class NodeGroupIdCollection : CustomICollection<McBasePrjNode> {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Pelvira.DatabaseServices;
+using Pelvira.DataServices;
 using Pelvira.Geometry;
 
 namespace Pelvira.Symbols
@@ -8,7 +10,7 @@ namespace Pelvira.Symbols
     /// The frame of a drawing sheet: a standard sheet size, laid horizontally (long side along X)
     /// or vertically, its lower left corner at Origin; drawn at the entity's scale.
     /// </summary>
-    public class McFormat : McEntity
+    public class McFormat : McEntity, IAreaObject
     {
         /// <summary>The standard sheet sizes.</summary>
         public enum FormatSize
@@ -67,6 +69,13 @@ namespace Pelvira.Symbols
         {
             double width = Horizontal ? LongSide : ShortSide;
             return new BoundBlock(new Point3d(LeftMargin, Margin, 0), new Point3d(width - Margin, Height - Margin, 0));
+        }
+
+        /// <summary>The sheet, at the entity's scale.</summary>
+        public List<Polyline3d> GetArea()
+        {
+            double scale = DbEntity.Scale, width = Horizontal ? LongSide : ShortSide;
+            return new List<Polyline3d> { Polyline3d.CreateRectangle(Origin, Origin + new Vector3d(width * scale, Height * scale, 0)) };
         }
 
         /// <summary>A0 is 841 by 1189 mm; each next size halves the long side.</summary>

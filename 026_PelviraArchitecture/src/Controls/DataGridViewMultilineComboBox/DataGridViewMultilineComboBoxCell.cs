@@ -6,6 +6,8 @@ using System.ComponentModel;
 
 namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
 {
+    using Graphics = System.Drawing.Graphics;
+
     class DataGridViewMultilineComboBoxCell : DataGridViewCell
     {
         private Rectangle _borderWidths;
@@ -254,7 +256,7 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
                 }
 
                 // Only the hover state is reflected here; the pressed state is not drawn.
-                DataGridViewMultilineComboBoxEditingControl.ComboButtonState state = _mouseOverButton ? DataGridViewMultilineComboBoxEditingControl.ComboButtonState.ThemedHot : DataGridViewMultilineComboBoxEditingControl.ComboButtonState.Normal;
+                DataGridViewMultilineComboBoxEditingControl.ComboButtonState state = _mouseOverButton ? DataGridViewMultilineComboBoxEditingControl.ComboButtonState.Hot : DataGridViewMultilineComboBoxEditingControl.ComboButtonState.Normal;
 
                 Rectangle buttonRect = GetButtonRectInCellBounds(cellBounds);
 

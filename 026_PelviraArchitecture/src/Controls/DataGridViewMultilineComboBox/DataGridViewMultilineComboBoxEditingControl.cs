@@ -8,6 +8,8 @@ using System.Windows.Forms.VisualStyles;
 
 namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
 {
+    using Graphics = System.Drawing.Graphics;
+
     /// <summary>
     /// Provides editing facilities for <see cref="DataGridViewMultilineComboBoxCell">DataGridViewMultilineComboBoxCell</see>.
     /// </summary>
@@ -31,7 +33,7 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
         #region Controls
         private ToolStripControlHost _listBoxWrapper;
         private ToolStripDropDown _popupStrip;
-        private IContainer components;
+        private System.ComponentModel.IContainer components;
         private TextBox _textBox;
         private ListBoxEx _listBox;
         #endregion

@@ -149,7 +149,7 @@ namespace Pelvira.Architecture.Ifc.Tools
         public static double GetDegreeAngle(this Vector3d v)
         {
             var radianAngle = v.GetRadianAngle();
-            return Util.R2A(radianAngle);
+            return Util.RtoA(radianAngle);
         }
 
         internal static Vector3d RadianToVector(this double radianAngle)

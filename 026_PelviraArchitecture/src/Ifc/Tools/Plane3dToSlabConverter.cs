@@ -14,7 +14,7 @@ namespace Pelvira.Architecture.Ifc.Tools
             var dir1 = slab.PivotAxisStartPoint.GetVectorTo(slab.PivotAxisEndPoint);
 
             var dir2 = dir1.GetPerpendicularVector();
-            dir2 = dir2.RotateBy(Util.A2R(-slab.SlopeDegreeAngle), dir1);
+            dir2 = dir2.RotateBy(Util.AtoR(-slab.SlopeDegreeAngle), dir1);
 
             return new Pelvira.Geometry.Plane3d(slab.PivotAxisStartPoint, dir1, dir2);
         }
@@ -33,7 +33,7 @@ namespace Pelvira.Architecture.Ifc.Tools
             var dirU = alignedPlane.DirU;
             var perpToDirU = dirU.RotateBy(Math.PI / 2, Vector3d.ZAxis);
             var radSlopeDegreeAngle = alignedPlane.DirV.GetAngleTo(perpToDirU, alignedPlane.DirU);
-            slopeDegreeAngle = Util.R2A(radSlopeDegreeAngle);
+            slopeDegreeAngle = Util.RtoA(radSlopeDegreeAngle);
 
             bool cathetIsNegative = false;
             isReversedAlignment = false;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Pelvira.Wpf.Controls;
+using Pelvira.Wpf.Extensions;
 using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Wpf.ViewModels;
@@ -43,7 +44,7 @@ namespace Pelvira.Architecture.Controls
         /// </summary>
         private McTreeViewItem GetClickedItemViewModel(MouseButtonEventArgs e)
         {
-            return VisualTreeHelperEx.FindAncestorByType<McTreeViewItem>((DependencyObject)e.OriginalSource);
+            return ((DependencyObject)e.OriginalSource).FindVisualParent<McTreeViewItem>();
         }
 
         private bool IsClickInCheckbox(MouseButtonEventArgs e)
@@ -53,7 +54,7 @@ namespace Pelvira.Architecture.Controls
             var targetCheckBox = e.OriginalSource as CheckBox; 
             if (targetCheckBox == null)
             {
-                targetCheckBox = VisualTreeHelperEx.FindAncestorByType<CheckBox>((DependencyObject)e.OriginalSource); 
+                targetCheckBox = ((DependencyObject)e.OriginalSource).FindVisualParent<CheckBox>(); 
             }
 
             return targetCheckBox != null; 

@@ -142,18 +142,19 @@ namespace Pelvira.Ifc.IfcViewer
             var treeNodeIfc = IfcEntityToDelete;
             if (treeNodeIfc != null)
             {
+                var transaction = new McUndoPoint();
                 try
                 {
                     // All erases run in one transaction, so the removal of a whole branch is a
-                    // single step; End always runs, even when an erase throws.
-                    McObjectManager.Transactions.Start();
+                    // single step; Stop always runs, even when an erase throws.
+                    transaction.Start();
                     // The node and all of its descendants are erased, not only the node itself.
                     TreeNodeIfcExtensions.AsTreeNode(treeNodeIfc)
                         .ForEachNodeInBranchAndSelf(node => node.Erase());
                 }
                 finally
                 {
-                    McObjectManager.Transactions.End();
+                    transaction.Stop();
                 }
             }
         }

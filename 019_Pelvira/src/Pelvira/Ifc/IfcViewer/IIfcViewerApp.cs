@@ -1,4 +1,5 @@
 using Pelvira.Architecture;
+using Pelvira.Architecture.Ifc;
 using Pelvira.Ifc.IfcViewer.Tools;
 
 

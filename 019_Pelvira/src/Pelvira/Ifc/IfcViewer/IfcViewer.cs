@@ -1,5 +1,6 @@
 using Pelvira.Architecture;
 using Pelvira.Architecture.Ifc;
+using Pelvira.Architecture.Ifc;
 using Pelvira.Architecture.Persistance;
 using System.Threading;
 using System.Diagnostics;

@@ -1,6 +1,6 @@
-using log4net;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
+using Pelvira.Architecture.Ifc;
 using Pelvira.Architecture.Models;
 using Pelvira.Architecture.Tools;
 using Pelvira.Architecture.ViewModels;

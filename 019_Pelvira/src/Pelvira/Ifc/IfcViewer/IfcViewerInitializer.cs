@@ -1,4 +1,3 @@
-using log4net;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
 using Pelvira.Ifc.IfcViewer.Controls;
@@ -90,7 +89,7 @@ namespace Pelvira.Ifc.IfcViewer
       if (tabManager == null)
       {
         McContext.DebugOutputMessage("Error accessing IMcTabManager during removing IFCViewer Panel.", 
-          McContext.DebugMessageTypeEnum.ERROR_MESSAGE);
+          McContext.DebugMessageTypeEnum.Error);
         return;
       }
 
@@ -107,7 +106,7 @@ namespace Pelvira.Ifc.IfcViewer
         else
 		{
           McContext.DebugOutputMessage("Error removing IFCViewer Panel from IMcTabManager.", 
-          McContext.DebugMessageTypeEnum.ERROR_MESSAGE);
+          McContext.DebugMessageTypeEnum.Error);
         }
 	  }
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using Xbim.Common.Step21;
 using LorreVan;
+using Pelvira.Architecture.Ifc;
 
 namespace Pelvira.Ifc.IfcViewer.Tools
 {

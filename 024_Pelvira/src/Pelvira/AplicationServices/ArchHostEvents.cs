@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
+using Pelvira.Projects;
+
+namespace Pelvira.AplicationServices
+{
+  // What the architecture asks of the host's events and commands: the project of a document read
+  // in, the objects a command appended, changed and erased (told when it ends), whether an
+  // object is of some classes, and ending the command that runs.
+
+  public static partial class GlobalEvents
+  {
+    public static event EventHandler<ProjectLoadedEventArgs> ProjectLoaded;
+
+    internal static unsafe void FireProjectLoaded(McProject project, McDocument document)
+    {
+      Raise(ProjectLoaded, new ProjectLoadedEventArgs((IMcProject*)project.GetIntPtr(), (IMcDocument*)document.GetIntPtr()));
+    }
+
+    internal static void FireChangesCompleted(McObjectId[] erased, McObjectId[] appended, McObjectId[] changed)
+    {
+      Raise(ChangesCompleted, new ChangesEventsArgs(erased, appended, changed));
+    }
+  }
+
+  public sealed partial class ChangesEventsArgs
+  {
+    private McObjectId[] m_erased = new McObjectId[0], m_appended = new McObjectId[0], m_changed = new McObjectId[0];
+
+    internal ChangesEventsArgs(McObjectId[] erased, McObjectId[] appended, McObjectId[] changed)
+    {
+      m_erased = erased;
+      m_appended = appended;
+      m_changed = changed;
+    }
+
+    public McObjectId[] getErased() { return m_erased; }
+
+    public McObjectId[] getAppended() { return m_appended; }
+
+    public McObjectId[] getChanged() { return m_changed; }
+  }
+
+  public sealed partial class ObjectEventArgs
+  {
+    /// <summary>Whether the object is of one of the classes (or of a class derived from one).</summary>
+    public bool IsObjectType(params Guid[] typeIds)
+    {
+      McEntity entity = m_id.GetObject() as McEntity;
+      return entity != null && typeIds.Any(id => InputJig.AreaManager.IsOfType(entity, id));
+    }
+  }
+
+  public static partial class McContext
+  {
+    /// <summary>Ends the command that runs: its prompts are cancelled from now on.</summary>
+    public static void TerminateCommand()
+    {
+      NativeHost.TerminateCommand();
+    }
+  }
+}
