@@ -296,29 +296,29 @@ namespace Pelvira.Architecture
                 // Written last, but loading reads it before ElementType; the reads are by key, so
                 // order does not matter.
                 info.Add("EmbeddingType", EmbeddingType);
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             public hresult OnMcDeserialization(McSerializationInfo info)
             {
                 int majorVersion;
-                if (!info.GetValue("Major", out majorVersion)) return hresult.E_FAIL;
+                if (!info.GetValue("Major", out majorVersion)) return hresult.e_Fail;
 
                 // Any other major version returns S_OK with every field left at its default.
                 if (majorVersion == 1)
                 {
-                    if (!info.GetValue("Height", out Height)) return hresult.E_FAIL;
-                    if (!info.GetValue("Caption", out Caption)) return hresult.E_FAIL;
-                    if (!info.GetValue("Comment", out Comment)) return hresult.E_FAIL;
-                    if (!info.GetValue("ElementId", ref ElementId)) return hresult.E_FAIL;
+                    if (!info.GetValue("Height", out Height)) return hresult.e_Fail;
+                    if (!info.GetValue("Caption", out Caption)) return hresult.e_Fail;
+                    if (!info.GetValue("Comment", out Comment)) return hresult.e_Fail;
+                    if (!info.GetValue("ElementId", out ElementId)) return hresult.e_Fail;
                     object embeddingType;
-                    if (!info.GetValue("EmbeddingType", out embeddingType)) return hresult.E_FAIL;
+                    if (!info.GetValue("EmbeddingType", out embeddingType)) return hresult.e_Fail;
                     // Stored boxed, so it is read as object and cast back.
                     EmbeddingType = (SlabElementEmbeddingType)embeddingType;
-                    if (!info.GetValue("ElementType", out ElementType)) return hresult.E_FAIL;
+                    if (!info.GetValue("ElementType", out ElementType)) return hresult.e_Fail;
                 }
 
-                return hresult.S_OK;
+                return hresult.s_Ok;
             }
 
             #endregion

@@ -4,7 +4,6 @@ namespace Pelvira.Architecture
     using Pelvira.Architecture.Properties;
     using Pelvira.DatabaseServices;
     using Pelvira.DatabaseServices.StandardObjects;
-    using Multicad.DynamicBlocks;
     using Pelvira.Geometry;
     using Pelvira.Objects;
     using System;

@@ -566,7 +566,7 @@ namespace Pelvira.Architecture
             using (IfcFileNameDialogProvider fileNameProvider = new IfcFileNameDialogProvider(null,
                 Resources.IfcImportCommand_DialogCaption, false))
             {
-                IIfcModelProvider ifcImportModelProvider = IfcImportModelProvider ?? new FromFileIfcModelProvider(fileNameProvider, ParamManager);
+                IIfcModelProvider ifcImportModelProvider = IfcImportModelProvider ?? new FromFileIfcModelProvider(fileNameProvider);
                 return IfcImport(solutionProvider, ifcImportModelProvider, progressListener, bPlaceFloorPlansOnDrawing, bImport3DModel);
             }
         }
@@ -649,7 +649,7 @@ namespace Pelvira.Architecture
             {
                 return;
             }
-            if (project.IfcState == SourceIfcState.None)
+            if (project.IfcState == IfcNodeState.NotIfc)
             {
                 return;
             }

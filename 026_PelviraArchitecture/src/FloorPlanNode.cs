@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Pelvira.Architecture.Persistance;
+using Pelvira.Architecture.Tools;
 
 namespace Pelvira.Architecture
 {
@@ -66,6 +67,18 @@ namespace Pelvira.Architecture
                 result.MainObject = MainObject as FloorPlanNode ?? this;
 
             return result;
+        }
+
+        /// <summary>
+        /// The box that holds every product of the plan that tells its bounds; null when none does.
+        /// </summary>
+        public Pelvira.Geometry.BoundBlock GetProductsBoundBlock()
+        {
+            return GetProducts()
+                .Select(product => product.GetBoundBlock())
+                .Where(bound => bound != null)
+                .Select(bound => new Pelvira.Geometry.BoundBlock(bound))
+                .GetBoundBlock();
         }
 
         public override IEnumerable<FloorPlanNodeBase> GetDependentFloorPlans()

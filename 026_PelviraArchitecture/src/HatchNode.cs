@@ -101,10 +101,10 @@ namespace Pelvira.Architecture
 		/// Для того, чтобы можно было штриховать любую область с одной и той же точкой привязки,
 		/// свойство используется как смещение относительно точки [0.0, 0.0, 0.0].
 		/// </summary>
-		public Point2d? Origin
+		public Point3d? Origin
 		{
 			// When no origin is stored, the value is null, meaning the origin is automatic.
-			get { return GetProperty<Point2d?>(HatchPropertyName.Origin, null); }
+			get { return GetProperty<Point3d?>(HatchPropertyName.Origin, null); }
 			set
 			{
 				if (value.HasValue)

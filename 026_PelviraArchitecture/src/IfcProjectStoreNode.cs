@@ -112,7 +112,7 @@ namespace Pelvira.Architecture
                     var ifcViewerApp = IfcViewerInitializer.IfcViewerApp;
                     if (ifcViewerApp != null)
                     {
-                        _converter = IfcViewer.CreateConverterFor(_ifcModel, ifcViewerApp.McIfcEntityFactory, null);
+                        _converter = IfcViewer.CreateConverterFor(_ifcModel, ifcViewerApp.McIfcEntityFactory);
                     }
                 }
                 return _converter;
@@ -187,15 +187,7 @@ namespace Pelvira.Architecture
             // from the persister under FilePersisterKey, and its file name is remembered.
             if (File.Exists(DbFileName))
             {
-                // Stays null when no application is available.
-                IParamManager paramManager = null;
-                var app = ARRoot.App;
-                if (app != null)
-                {
-                    paramManager = app.ParamManager;
-                }
-
-                model = new SpecifiedFileIfcModelProvider(DbFileName, paramManager)
+                model = new SpecifiedFileIfcModelProvider(DbFileName)
                 {
                     ApplyModelScaling = false // замасштабирован должен быть при его конвертации, 
                     // делать это до заполнения и преобразовывать координаты отдельно не нужно

@@ -164,11 +164,11 @@ namespace Pelvira.Architecture
 			// scale set in onCreate; with DScale 1 each axis line is 1000 units long and its
 			// arrowhead 100.
 			dc.DrawLine(_pntStart, _pntStart + Vector3d.XAxis * 1000 * sc);
-			dc.DrawArrow(_pntStart + Vector3d.XAxis * 1000 * sc, -Vector3d.XAxis, Arrows.Lines, 100*sc);
+			dc.DrawArrow(_pntStart + Vector3d.XAxis * 1000 * sc, -Vector3d.XAxis, Arrows.Open, 100*sc);
 
 			dc.Color = Color.Red;
 			dc.DrawLine(_pntStart, _pntStart + Vector3d.YAxis * 1000 * DbEntity.DScale);
-			dc.DrawArrow(_pntStart + Vector3d.YAxis * 1000 * sc, -Vector3d.YAxis, Arrows.Lines, 100 * sc);
+			dc.DrawArrow(_pntStart + Vector3d.YAxis * 1000 * sc, -Vector3d.YAxis, Arrows.Open, 100 * sc);
 		}
 		
 		/// <summary>

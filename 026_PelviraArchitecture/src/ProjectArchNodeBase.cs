@@ -102,7 +102,7 @@ namespace Pelvira.Architecture
 				}
 
 				// Unlike the getter, this call may create the store.
-				IfcModificationStoreNode ifcStore = project.GetIfcModificationStore();
+				IfcModificationStoreNode ifcStore = project.GetIfcModificationStore(true);
 				ifcStore.SetState(ifcGuid, value);
 			}
 		}
@@ -117,7 +117,7 @@ namespace Pelvira.Architecture
 			// be read.
 			if (IfcState != IfcNodeState.NotIfc)
 			{
-				Project.GetIfcModificationStore().SetState(this.GetIfcGuid(), IfcNodeState.Deleted);
+				Project.GetIfcModificationStore(true).SetState(this.GetIfcGuid(), IfcNodeState.Deleted);
 			}
 
 			base.Erase();

@@ -150,7 +150,7 @@ namespace Pelvira.Architecture
 		{
 			// Base state is restored before the version check, so a rejected newer version still
 			// leaves the base part read.
-			info.GetObject( "McCustomBase", (object)this, typeof( StoreyZoneEntity ).BaseType );
+			info.GetObject( "McCustomBase", this, typeof( StoreyZoneEntity ).BaseType );
 
 			// Версия пользовательского объекта
 			int lMajor = 0;
@@ -193,10 +193,10 @@ namespace Pelvira.Architecture
 			// Axis lines are 1000 drawing units times DScale, and arrows are 100 times DScale. For
 			// example, DScale 0.5 gives 500-long axes.
 			dc.DrawLine( _pntStart, _pntStart + Vector3d.XAxis * 1000 * dScale );
-			dc.DrawArrow( _pntStart + Vector3d.XAxis * 1000 * dScale, -Vector3d.XAxis, Arrows.RightAngleArrow, 100 * dScale );
+			dc.DrawArrow( _pntStart + Vector3d.XAxis * 1000 * dScale, -Vector3d.XAxis, Arrows.Open90, 100 * dScale );
 			dc.Color = Color.Red;
 			dc.DrawLine( _pntStart, _pntStart + Vector3d.YAxis * 1000 * DbEntity.DScale );
-			dc.DrawArrow( _pntStart + Vector3d.YAxis * 1000 * dScale, -Vector3d.YAxis, Arrows.RightAngleArrow, 100 * dScale );
+			dc.DrawArrow( _pntStart + Vector3d.YAxis * 1000 * dScale, -Vector3d.YAxis, Arrows.Open90, 100 * dScale );
 		}
 
 		//-----------------------------------------------------------------------------

@@ -35,16 +35,29 @@ namespace Pelvira.Architecture.DynamicProperties
 
         public override Object GetValue()
         {
+            return GetValueBase();
+        }
+
+        /// <summary>The value as the property holds it; subclasses may read it from elsewhere.</summary>
+        protected virtual String GetValueBase()
+        {
             return _Value;
         }
 
+        /// <summary>Null and non-string input return false without reaching SetValueBase.</summary>
         public override Boolean SetValue(Object value)
         {
             String stringValue = value as String;
-           
-            // Null, non-string input and an unchanged value return false without calling
-            // TryModify, so no modification is started for a no-op.
-            if (stringValue != null && _Value != stringValue)
+            return stringValue != null && SetValueBase(stringValue);
+        }
+
+        /// <summary>
+        /// Stores a new value; subclasses check it first. An unchanged value returns false without
+        /// calling TryModify, so no modification is started for a no-op.
+        /// </summary>
+        protected virtual Boolean SetValueBase(String stringValue)
+        {
+            if (_Value != stringValue)
             {
                 if (!Owner.TryModify())
                 {

@@ -7,6 +7,7 @@ namespace Pelvira.Architecture.ViewModels
    using System.Xml;
    using Pelvira.AplicationServices;
    using Pelvira.Architecture.Properties;
+   using Pelvira.Architecture.Tools;
    using Pelvira.Wpf.ViewModels;
 
    /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Pelvira.Architecture.Properties;
+using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.DatabaseServices;
 using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.ViewModels;

@@ -62,7 +62,7 @@ namespace Pelvira.Architecture.Commands
 
                 var res = new OpeningInfo()
                 {
-                    OpeningGuid = dbEntity.Guid,
+                    OpeningGuid = dbEntity.ID.ToGuid(),
                     OpeningPosition = Util.ObjectToString(dbEntity.ObjectProperties["sPosition"]),
                     OpeningMark = Util.ObjectToString(dbEntity.ObjectProperties["sStandart"]),
                     OpeningName = Util.ObjectToString(dbEntity.ObjectProperties["sDesignation"]),

@@ -32,6 +32,18 @@ namespace Pelvira.Architecture.Controls
         }
 
         /// <summary>
+        /// Closes the dialog as confirmed only while the view model breaks none of its rules (a
+        /// plan needs a name).
+        /// </summary>
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            var validating = DataContext as System.ComponentModel.IDataErrorInfo;
+            if (validating != null && !string.IsNullOrEmpty(validating.Error))
+                return;
+            DialogResult = true;
+        }
+
+        /// <summary>
         /// Position and size are both persisted, so the dialog reopens where and how large it was
         /// last left.
         /// </summary>

@@ -15,7 +15,6 @@ using LorreVan.Architecture;
 using LorreVan.Internal;
 using LorreVan.Tools;
 using Point3d = Pelvira.Geometry.Point3d;
-using MBoundaryBlock = Pelvira.Symbols.MBoundaryBlock;
 
 namespace Pelvira.Architecture.Ifc
 {
@@ -469,7 +468,7 @@ namespace Pelvira.Architecture.Ifc
                 Polyline3d axisRepresentation;
                 if (archNode.IsArc)
                 {
-                    var circArcAxis = CircArc3d.MakeArcWithBulge(startPoint, endPoint, Vector3d.ZAxis, archNode.Bulge);
+                    var circArcAxis = CircArc3d.MakeArcWithBulge(startPoint, endPoint, Vector3d.ZAxis, archNode.Bulge, Tolerance.Global);
                     Line3d tangentLine;
                     circArcAxis.Tangent(startPoint, out tangentLine);
                     // An arc wall is placed at its start point, with its direction set to the
@@ -512,7 +511,7 @@ namespace Pelvira.Architecture.Ifc
                 // placement above uses the lifted ones.
                 wall.SetRepresentation(archNode.Height, archNode.StartPoint, archNode.EndPoint, new Contour(locationLoops.External), axisRepresentation);
                 wall.DefiningType = partsType;
-                wall.Properties["LoadBearing"].SetValue(archNode.BearingType == WallType.Bearing);
+                wall.Properties["LoadBearing"].SetValue(archNode.BearingType == WallType.Main);
 
                 ifcWalls.Add(wall);
 
@@ -1068,6 +1067,62 @@ namespace Pelvira.Architecture.Ifc
             }
 
             return ifcObjects;
+        }
+
+        /// <summary>
+        /// The object of an earlier export that the node stands for (by its IFC GlobalId), if it
+        /// is of the type; it is taken out of the possible existing objects, so it is reused once.
+        /// </summary>
+        private T GetExistingIfcObject<T>(ArchNodeBase archNode) where T : BaseObjectDefinition
+        {
+            if (archNode == null || PossibleExistingObjects == null)
+            {
+                return null;
+            }
+
+            BaseObjectDefinition existing;
+            var guid = archNode.GetIfcGuid();
+            if (guid == Guid.Empty || !PossibleExistingObjects.TryGetValue(guid, out existing))
+            {
+                return null;
+            }
+
+            var result = existing as T;
+            if (result != null)
+            {
+                PossibleExistingObjects.Remove(guid);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The IFC type of a product: one for each style, named after it, kept for the run and
+        /// taken from an earlier export when the style has one there (the style and the type then
+        /// share their GlobalId). A product without a style gets a type of its own, named after
+        /// it, when createForUnstyled; otherwise none.
+        /// </summary>
+        private TTemplate GetOrCreateTemplate<TTemplate>(ProductNodeBase product, bool createForUnstyled, Func<string, TTemplate> templateFactory)
+            where TTemplate : ProductType
+        {
+            var style = product.Style;
+            if (style == null)
+            {
+                return createForUnstyled ? templateFactory(product.Name) : null;
+            }
+
+            ProductType known;
+            if (_styleMap.TryGetValue(style.Id, out known))
+            {
+                return known as TTemplate;
+            }
+
+            var template = GetExistingIfcObject<TTemplate>(style) ?? templateFactory(style.Name);
+            if (template != null)
+            {
+                ProcessIfcGlobalIdExchange(template, style);
+                _styleMap[style.Id] = template;
+            }
+            return template;
         }
 
         /// <summary>

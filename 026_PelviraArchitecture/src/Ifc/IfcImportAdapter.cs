@@ -81,7 +81,7 @@ namespace Pelvira.Architecture.Ifc
             // Seeds the GlobalId maps from the current project before importing, so every Create
             // call can refresh an existing node instead of adding a duplicate. Nodes with an empty
             // GlobalId are skipped and are never erased here.
-            var childs = projectNode.NodeStorage.GetChildren<ProjectArchNodeBase>(recursive: true);
+            var childs = projectNode.NodeStorage.GetChildren<ProjectArchNodeBase>(true);
             var allProjectItems = childs.Concat(new[] {projectNode});
 
             foreach (var archNode in allProjectItems)
@@ -184,7 +184,7 @@ namespace Pelvira.Architecture.Ifc
                         {
                             ImportProperties(importedNode, ifcChild);
 
-                            var childs = ifcChild.Children<LorreVan.BaseObject>(recursive: false, setParents: true);
+                            var childs = ifcChild.Children<LorreVan.BaseObject>(false);
                             foreach (var child in childs)
                             {
                                 Import(importedNode, child);
@@ -294,7 +294,7 @@ namespace Pelvira.Architecture.Ifc
                 node.EndPoint = wall.EndPoint.Get2DCoord();
 
                 node.InStoreyLevel = wall.StartPoint.Z;
-                node.BearingType = WallType.Loadbearing;
+                node.BearingType = WallType.Main;
                 node.Height = wall.Height;
                 var style = CreateMaterialStyle(node, wall.DefiningType);
                 node.Style = style;
@@ -323,7 +323,7 @@ namespace Pelvira.Architecture.Ifc
                 // LoadBearing defaults to true when the property is missing, which overrides the
                 // Loadbearing value set above.
                 node.BearingType = wall.Properties["LoadBearing"].GetValue<bool>(true) ? 
-                    WallType.Loadbearing : WallType.Partition;
+                    WallType.Main : WallType.Partition;
 
                 var footprint = wall.Footprint;
                 if (footprint != null && footprint.Outer != null)

@@ -85,7 +85,7 @@ namespace Pelvira.Architecture.Models {
                     // while an unmatched name gives null.
                     if (isGuid) {
                         var guidValue = _materialGroup.GetMaterials(id);
-                        return guidValue ?? new EmptyMaterialLayerColleciton();
+                        return (IMaterialLayerCollectionNode)guidValue ?? new EmptyMaterialLayerColleciton();
                     }
                     return _materialGroup.Materials.FirstOrDefault(material => material.Name == stringValue);
                 }

@@ -723,7 +723,7 @@ namespace Pelvira.Architecture.Persistance
 
         public virtual object GetEntityProperty(McDbEntity dbEntity, string propertyName)
 		{
-			return dbEntity.ObjectProperties.GetValueEx(propertyName);
+			return dbEntity.ObjectProperties.GetValueEx<object>(propertyName, null);
 		}
 
 		public virtual void UpdateEntityFromProjectNode(McDbEntity dbEntity, ArchNodeBase node)

@@ -44,7 +44,7 @@ namespace Pelvira.Architecture.Persistance
             // creating it fails, _undoPoint stays null and Undo only marks the transaction as
             // undone.
             if (_transactionType.HasFlag(TransactionTypes.Write) &&
-                McContext.PlatformID != PlatformID.AutoCAD)
+                McContext.PlatformID != Pelvira.PlatformID.AutoCAD)
             {
                 try
                 {

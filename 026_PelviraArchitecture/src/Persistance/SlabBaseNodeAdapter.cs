@@ -1,6 +1,7 @@
 namespace Pelvira.Architecture.Persistance
 {
     using Pelvira.Architecture.DynamicProperties;
+    using Pelvira.Architecture.Tools;
     using Pelvira.DatabaseServices;
     using Pelvira.DatabaseServices.StandardObjects;
     using Pelvira.Geometry;

@@ -214,6 +214,14 @@ namespace Pelvira.Architecture.Tools
         }
 
         /// <summary>
+        /// The number a text holds, read as Util.ToDoubleEx reads it (0 when it holds none).
+        /// </summary>
+        public static double ToDoubleEx(this string str)
+        {
+            return Util.ToDoubleEx(str);
+        }
+
+        /// <summary>
         /// Determines whether the specified curve is circle.
         /// </summary>
         /// <param name="curve">The curve.</param>

@@ -120,7 +120,7 @@ namespace Pelvira.Architecture.ViewModels
 
 					// Update is offered only once the project has an IFC file name.
 					if (!string.IsNullOrEmpty(projectNode.IfcFileName))
-						result.Add(new ArchIfcUpdateProjectCommand(projectNode, PlatformCommandExecutor));
+						result.Add(new Pelvira.Ifc.IfcViewer.ViewModels.Commands.IfcUpdateProjectCommand(projectNode, PlatformCommandExecutor));
 
 				}
 				else if (this.ModelObject is SiteNode)

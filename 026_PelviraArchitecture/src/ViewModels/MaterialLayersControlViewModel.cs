@@ -71,13 +71,13 @@ namespace Pelvira.Architecture.ViewModels
 			#region Initialize commands
 			this.SaveAsTemplateCommand = new UICommand(SaveAsTemplate, CanSaveAsTemplate)
 			{
-				DisplayName = Resources.MaterialsControl_SaveAsTemplate_CommandCaption,
+				Name = Resources.MaterialsControl_SaveAsTemplate_CommandCaption,
 				Description = Resources.MaterialsControl_SaveAsTemplate_CommandCaption,
 				CommonImageIdentifier = 165
 			};
 			this.LoadFromTemplateCommand = new UICommand(LoadFromTemplate, CanLoadFromTemplate)
 			{
-				DisplayName = Resources.MaterialsControl_LoadFromTemplate_CommandName,
+				Name = Resources.MaterialsControl_LoadFromTemplate_CommandName,
 				Description = Resources.MaterialsControl_LoadFromTemplate_CommandName,
 				CommonImageIdentifier = 207
 			};
@@ -752,7 +752,7 @@ namespace Pelvira.Architecture.ViewModels
 		protected override void NotifyPropertyChanged(string propertyName)
 		{
 			base.NotifyPropertyChanged(propertyName);
-			if (propertyName == this.NameOf(() => this.MaterialLayers))
+			if (propertyName == NameOf(() => this.MaterialLayers))
 			{
 				this.RedrawDependentObjects();
 			}

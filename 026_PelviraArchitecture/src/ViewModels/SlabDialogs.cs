@@ -2,6 +2,7 @@ using Pelvira.AplicationServices;
 using Pelvira.Architecture.ComponentModel;
 using Pelvira.Architecture.DynamicProperties;
 using Pelvira.Architecture.Materials;
+using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry.UI;
 using Pelvira.Geometry;
@@ -449,14 +450,14 @@ namespace Pelvira.Architecture.ViewModels
 
             EditHatchCommand = new UICommand(EditHatch, null)
             {
-                DisplayName = Architecture.Properties.Resources.SlabEditDialog_EditSlabHatch_CommandCaption,
+                Name = Architecture.Properties.Resources.SlabEditDialog_EditSlabHatch_CommandCaption,
                 Description = Architecture.Properties.Resources.SlabEditDialog_EditSlabHatch_CommandCaption,
                 CommonImageIdentifier = 506,
             };
 
             ResetContourCommand = new UICommand(ResetContour, null)
             {
-                DisplayName = Architecture.Properties.Resources.SlabEditDialog_ResetSlabContour_CommandCaption,
+                Name = Architecture.Properties.Resources.SlabEditDialog_ResetSlabContour_CommandCaption,
                 Description = Architecture.Properties.Resources.SlabEditDialog_ResetSlabContour_CommandCaption,
                 CommonImageIdentifier = 650,
             };

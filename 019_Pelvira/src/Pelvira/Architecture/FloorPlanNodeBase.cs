@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Architecture.Persistance;
+using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 
 namespace Pelvira.Architecture
@@ -42,6 +43,22 @@ namespace Pelvira.Architecture
         public IEnumerable<T> GetProducts<T>() where T : ProductNodeBase
         {
             return GetChildren<T>(false);
+        }
+
+        /// <summary>
+        /// The product of this plan that the entity of the drawing stands for; null when none does.
+        /// </summary>
+        public ProductNodeBase GetProductFor(McDbEntity dbEntity)
+        {
+            if (dbEntity == null || dbEntity.ID.IsNull)
+            {
+                return null;
+            }
+            return GetProducts().FirstOrDefault(product =>
+            {
+                var productEntity = product.DbEntity;
+                return productEntity != null && productEntity.ID == dbEntity.ID;
+            });
         }
 
         /// <summary>

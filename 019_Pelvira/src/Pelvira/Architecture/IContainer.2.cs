@@ -17,6 +17,6 @@ namespace Pelvira.Architecture
 
 		IEnumerable<object> Objects { get; }
 
-	    object GetMcEntity<TMcObject>(Guid id) where TMcObject : McObject;
+	    TMcObject GetMcEntity<TMcObject>(Guid id) where TMcObject : McObject;
     }
 }

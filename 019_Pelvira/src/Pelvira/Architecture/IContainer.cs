@@ -16,15 +16,15 @@ namespace Pelvira.Architecture
         public void Remove(object item)
         {
             if (item is McObject mcObject)
-                McObjectManager.RemoveFromDocument(mcObject);
+                McObjectManager.RemoveFromDocument(mcObject.ID);
         }
 
         public virtual IEnumerable<object> Objects => throw new NotImplementedException();
 
         /// <summary>
-        /// The result is typed as object, so callers must cast it.
+        /// The object of the id if it is of the type; null otherwise.
         /// </summary>
-        public virtual object GetMcEntity<TMcObject>(Guid id) where TMcObject: McObject
+        public virtual TMcObject GetMcEntity<TMcObject>(Guid id) where TMcObject: McObject
         {
             var mcId = new McObjectId(id);
             return mcId.GetObjectOfType<TMcObject>();

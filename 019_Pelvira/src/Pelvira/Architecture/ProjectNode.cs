@@ -14,6 +14,12 @@ namespace Pelvira.Architecture
     {
         const string ModelProjectIdPropertyName = "ModelProjectId";
 
+        /// <summary>
+        /// Passes changes of one node to the nodes that depend on it elsewhere in the hierarchy
+        /// (a changed set of material layers to the styles that use it).
+        /// </summary>
+        internal static readonly IProjectEventMediator Mediator = new ProjectEventMediator();
+
         public ProjectNode(INodeStorage nodeStorage) : base(nodeStorage)
         {
         }

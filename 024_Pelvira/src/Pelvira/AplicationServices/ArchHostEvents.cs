@@ -61,5 +61,20 @@ namespace Pelvira.AplicationServices
     {
       NativeHost.TerminateCommand();
     }
+
+    /// <summary>
+    /// Runs a command by name with its arguments typed ahead, as the first answer its prompts read;
+    /// bAddPrefix marks the name as a global one.
+    /// </summary>
+    public static void ExecuteCommand(string cmd, bool bAddPrefix, string args)
+    {
+      NativeHost.RunCommand(bAddPrefix ? "_" + cmd : cmd, string.IsNullOrEmpty(args) ? new string[0] : new[] { args });
+    }
+
+    /// <summary>The application's name in one of its forms; this host has one name for all.</summary>
+    public static string ApplicationName(AppNameType type)
+    {
+      return ApplicationName();
+    }
   }
 }

@@ -12,7 +12,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// A straight or arc wall between two points, into which windows, doors and wall modifiers are set.
     /// </summary>
-    public class McPTWall : McPTBaseWall, IMaterialLayersObject
+    public partial class McPTWall : McPTBaseWall, IMaterialLayersObject
     {
         /// <summary>How the wall lies against its axis, the line between its start and end points.</summary>
         public enum WallJusttify

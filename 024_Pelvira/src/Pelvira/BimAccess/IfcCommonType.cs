@@ -18,6 +18,9 @@ namespace Pelvira.BimAccess
         IfcStair = 9,
         IfcStorey = 10,
         IfcWall = 11,
-        IfcWindow = 12
+        IfcWindow = 12,
+        IfcRamp = 13,
+        /// <summary>Any element that none of the other kinds names.</summary>
+        IfcOther = 14
     }
 }

@@ -22,6 +22,30 @@ namespace Pelvira.DatabaseServices
     {
       return McDocumentsManager.GetDocument(id);
     }
+
+    /// <summary>The sheet of the document being shown: the document itself, its sheets being documents of their own.</summary>
+    public McDocument GetActiveSheet()
+    {
+      return this;
+    }
+
+    /// <summary>The box that holds every entity of the document that tells its bounds; null when none does.</summary>
+    public BoundBlock BoundingBox
+    {
+      get
+      {
+        BoundBlock result = null;
+        foreach (DrawingObject obj in Drawing.Objects)
+        {
+          McDbEntity entity = new McObjectId(obj.Id).GetObject() as McDbEntity;
+          BoundBlock bound = entity == null ? null : entity.BoundingBox;
+          if ((object)bound == null || !bound.IsValid)
+            continue;
+          result = (object)result == null ? new BoundBlock(bound) : result.MergeWith(bound);
+        }
+        return result;
+      }
+    }
   }
 
   public partial class InputJig

@@ -138,6 +138,15 @@ public partial class McDbEntity {
     if (objNode != null)
       objNode.Node.ObjectId = ID.m_id;
   }
+
+  /// <summary>Brings the entity and its project node together: the node takes the entity, or the
+  /// entity is updated from the node. Without a project node nothing happens (false).</summary>
+  public bool UpdateProjectData(ProjectDataUpdateDirection direction = ProjectDataUpdateDirection.FromObjectToNode) {
+    Pelvira.Projects.McObjNode node = ProjectNode;
+    if (node == null)
+      return false;
+    return direction == ProjectDataUpdateDirection.FromObjectToNode ? node.UpdateNode(this, true) : node.UpdateObject(this);
+  }
 }
 
 public partial class McDbObject {

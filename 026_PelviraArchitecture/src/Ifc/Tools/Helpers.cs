@@ -19,9 +19,9 @@ namespace Pelvira.Architecture.Ifc.Tools
         {
             // Default means exactly one layer with no name, no material and not air, the shape
             // GetDefaultMaterialLayerSet produces.
-            if (materials.Count() != 1) return false;
+            if (Enumerable.Count<LorreVan.MaterialLayer>(materials) != 1) return false;
 
-            var materialLayer = materials.First();
+            var materialLayer = Enumerable.First<LorreVan.MaterialLayer>(materials);
             if (materialLayer.Name != null) return false;
             if (materialLayer.Material != null) return false;
             if (materialLayer.IsAir != MaterialLayerType.NotAir) return false;
@@ -63,7 +63,7 @@ namespace Pelvira.Architecture.Ifc.Tools
             return GetBulge(arc.StartAng, arc.EndAng, arc.Normal);
         }
 
-        public static LocationLoops Get2DCoord(Contour contour)
+        public static LocationLoops Get2DCoord(this Contour contour)
         {
             // Projects the outline straight down onto a default plane to drop Z. A curve that does
             // not project to a Curve3d becomes a null polyline, which then passes through as null.
@@ -83,7 +83,7 @@ namespace Pelvira.Architecture.Ifc.Tools
                 inners.Add(innerPolyline);
             }
 
-            return new Pelvira.Symbols.LocationLoops(outerPolyline, inners);
+            return new Pelvira.Geometry.LocationLoops(outerPolyline, inners);
         }
 
         /// <summary>

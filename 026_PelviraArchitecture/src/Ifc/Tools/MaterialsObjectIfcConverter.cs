@@ -52,7 +52,7 @@ namespace Pelvira.Architecture.Ifc.Tools
 
             // Priorities count down from the layer count. With 3 layers they are 3, 2 and 1 in set
             // order.
-            var priority = materialsInfo.Count();
+            var priority = Enumerable.Count<LorreVan.MaterialLayer>(materialsInfo);
             foreach (var ifcLayer in materialsInfo)
             {
                 var mcLayer = Convert(ifcLayer);

@@ -1,6 +1,5 @@
 namespace Pelvira.Architecture.Ifc.Tools
 {
-    using Pelvira.Architecture.Tools;
     using Pelvira.Ifc.IfcViewer;
     using Pelvira.Ifc.IfcViewer.Tools;
 
@@ -14,17 +13,7 @@ namespace Pelvira.Architecture.Ifc.Tools
         /// </summary>
         /// <param name="ifcFileName">Имя файла ifc, который необходимо использовать.</param>
         public SpecifiedFileIfcModelProvider(
-            string ifcFileName) : this(ifcFileName, null)
-        { }
-
-        /// <summary>
-        /// Создает объект класса <see cref="SpecifiedFileIfcModelProvider"/>.
-        /// </summary>
-        /// <param name="ifcFileName">Имя файла ifc, который необходимо использовать.</param>
-        /// <param name="paramManager">Менеджер параметров. Может быть <c>null</c>.</param>
-        public SpecifiedFileIfcModelProvider(
-            string ifcFileName,
-            IParamManager paramManager) : base(new SpecifiedFilenameProvider(ifcFileName), paramManager)
+            string ifcFileName) : base(new SpecifiedFilenameProvider(ifcFileName))
         { }
     }
 }

@@ -58,7 +58,7 @@ namespace Pelvira.Architecture.ViewModels.Commands
             if (building == null) return null;
 
             var storeys = building.Storeys;
-            return storeys.FirstOrDefault(storey => storey.Name == storeyName) ?? storeys.Create(storeyName);
+            return storeys.FirstOrDefault(storey => storey.Name == storeyName) ?? storeys.Create(storeyName, Enumerable.Empty<LevelNode>());
         }
     }
 }

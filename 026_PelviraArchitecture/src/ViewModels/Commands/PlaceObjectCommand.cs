@@ -3,7 +3,7 @@ namespace Pelvira.Architecture.ViewModels.Commands
     using Pelvira.AplicationServices;
     using Pelvira.Architecture.Properties;
 
-    internal class PlaceObjectCommand : ArchCommandBase
+    internal class PlaceObjectCommand : ImageCachingCommandBase
     {
         private readonly IObjectPlacer _objectPlacer;
 

@@ -37,7 +37,7 @@ namespace Pelvira.Architecture.ViewModels.Commands
             // preselected.
             if (!selectedObjectIds.Any())
             {
-                selectedObjectIds = McObjectManager.SelectObjects(Resources.StyleableObjectsSelector_UserPrompt);
+                selectedObjectIds = McObjectManager.SelectObjects(Resources.StyleableObjectsSelector_UserPrompt).ToList();
             }
             var styledDbEntities = FilterSelection(selectedObjectIds, _category);
             _styledDbEntities.AddRange(styledDbEntities);

@@ -28,7 +28,7 @@ namespace Pelvira.Ifc.IfcViewer
             {
                 // The model is disposed after viewing because this command loads it only for that
                 // purpose.
-                ifcViewerApp.IfcView3D(new FromFileIfcModelProvider(filenameProvider, ifcViewerApp.ParamManager), progressListener, bDisposeOfModel: true);
+                ifcViewerApp.IfcView3D(new FromFileIfcModelProvider(filenameProvider), progressListener, bDisposeOfModel: true);
             }
         }
     }

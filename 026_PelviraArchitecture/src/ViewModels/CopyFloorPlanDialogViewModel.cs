@@ -1,23 +1,22 @@
 namespace Pelvira.Architecture.ViewModels
 {
     using System.Collections.Generic;
-    using Pelvira.Architecture.Controls.CreateStoreyPlanValidationRules;
     using Pelvira.Architecture.Properties;
     using Pelvira.Wpf.ViewModels;
 
     /// <summary>
-    /// Dialog state for copying a storey plan: the new plan name and the name of the target storey.
+    /// Dialog state for copying a floor plan: the new plan name and the name of the target storey.
     /// </summary>
-    internal class CopyStoreyPlanDialogViewModel : ValidatingViewModel
+    internal class CopyFloorPlanDialogViewModel : ValidatingViewModel
     {
-        private string _storeyPlanName;
+        private string _floorPlanName;
         private readonly List<string> _storeys = new List<string>();
         private string _selectItem = string.Empty;
 
-        public CopyStoreyPlanDialogViewModel(StoreyPlanNode storeyPlan)
+        public CopyFloorPlanDialogViewModel(FloorPlanNode floorPlan)
         {
-            StoreyPlan = storeyPlan;
-            var storeys = storeyPlan.Building.Storeys;
+            FloorPlan = floorPlan;
+            var storeys = floorPlan.Building.Storeys;
             // The storey list holds names only, taken once at construction; storeys added later
             // are not shown.
             foreach (StandardStoreyNode storey in storeys)
@@ -29,18 +28,18 @@ namespace Pelvira.Architecture.ViewModels
 
         }
         
-        public string StoreyPlanName
+        public string FloorPlanName
         {
             get
             {
-                return _storeyPlanName;
+                return _floorPlanName;
             }
             set
             {
-                if (_storeyPlanName != value)
+                if (_floorPlanName != value)
                 {
-                    _storeyPlanName = value;
-                    NotifyPropertyChanged(() => StoreyPlanName);
+                    _floorPlanName = value;
+                    NotifyPropertyChanged(() => FloorPlanName);
                 }
             }
         }
@@ -68,7 +67,7 @@ namespace Pelvira.Architecture.ViewModels
             get { return _storeys; }
         }
 
-        public StoreyPlanNode StoreyPlan
+        public FloorPlanNode FloorPlan
         {
 
             get;
@@ -82,7 +81,7 @@ namespace Pelvira.Architecture.ViewModels
         {
             get
             {
-                if (StoreyPlan.Storey.Name == SelectedItem)
+                if (FloorPlan.Storey.Name == SelectedItem)
                 {
                     return true;
                 }
@@ -92,7 +91,7 @@ namespace Pelvira.Architecture.ViewModels
 
         public void InitSelection()
         {
-            SelectedItem = StoreyPlan.Storey.Name;
+            SelectedItem = FloorPlan.Storey.Name;
         }
         
         /// <summary>
@@ -101,9 +100,9 @@ namespace Pelvira.Architecture.ViewModels
         /// </summary>
         private void InitValidationRules()
         {
-            AddPropertyValidationRule(() => StoreyPlanName, () =>
+            AddPropertyValidationRule(() => FloorPlanName, () =>
             {
-                if (!Pelvira.Util.IsEmpty(StoreyPlanName))
+                if (!Pelvira.Util.IsEmpty(FloorPlanName))
                 {
                     return null;
                 }
