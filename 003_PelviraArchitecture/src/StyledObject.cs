@@ -1,5 +1,6 @@
 using System;
 using Pelvira.DatabaseServices;
+using Pelvira.Architecture.Persistance;
 
 namespace Pelvira.Architecture
 {

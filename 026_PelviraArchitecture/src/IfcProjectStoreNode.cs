@@ -112,7 +112,7 @@ namespace Pelvira.Architecture
                     var ifcViewerApp = IfcViewerInitializer.IfcViewerApp;
                     if (ifcViewerApp != null)
                     {
-                        _converter = IfcViewer.CreateConverterFor(_ifcModel, ifcViewerApp.McIfcEntityFactory);
+                        _converter = Pelvira.Architecture.Ifc.IfcViewer.CreateConverterFor(_ifcModel, ifcViewerApp.McIfcEntityFactory, null);
                     }
                 }
                 return _converter;

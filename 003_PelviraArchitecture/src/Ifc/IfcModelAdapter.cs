@@ -2,6 +2,7 @@ using System;
 using LorreVan;
 using System.Linq;
 using System.ComponentModel;
+using Pelvira.Ifc.IfcViewer;
 
 namespace Pelvira.Architecture.Ifc
 {
@@ -10,11 +11,11 @@ namespace Pelvira.Architecture.Ifc
     /// </summary>
     internal class IfcModelAdapter
     {
-        private readonly IIfcToMcIfcEntityConverter _converter;
+        private readonly Pelvira.Architecture.IConverter<BaseObject, IMcIfcEntity> _converter;
         private float _totalProgress = 0;
         private float _lastNotifiedProgress = 0;
 
-        public IfcModelAdapter(IIfcToMcIfcEntityConverter converter)
+        public IfcModelAdapter(Pelvira.Architecture.IConverter<BaseObject, IMcIfcEntity> converter)
         {
             _converter = converter;
         }
@@ -67,7 +68,7 @@ namespace Pelvira.Architecture.Ifc
                 {
                     entity = Convert(project, toContainer, 1);
                     // This assumes the converter returned an entity for the project.
-                    entity.AddProperty(new Tools.IfcProperty("FileName",
+                    entity.AddProperty(new Pelvira.Ifc.IfcViewer.Tools.IfcProperty("FileName",
                                                        Properties.Resources.McIfcEntity_Attributes_PropertyCategoryName,
                                                        model.FileName));
                 }

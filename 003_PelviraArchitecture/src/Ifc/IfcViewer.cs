@@ -8,8 +8,10 @@ using Pelvira.Architecture.ViewModels;
 using Pelvira.Architecture.Tools;
 using Pelvira.Architecture.Models;
 using Pelvira.Architecture.Controls;
-using Pelvira.Architecture.Ifc.Tools;
 using Pelvira.Architecture.Ifc;
+using Pelvira.Ifc.IfcViewer;
+using Pelvira.Ifc.IfcViewer.Tools;
+using DalmeDex.IfcWpf.ISD.Tools;
 
 
 namespace Pelvira.Architecture.Ifc
@@ -101,7 +103,7 @@ namespace Pelvira.Architecture.Ifc
             // below is shown.
             if (geometryAccessor != null)
             {
-                IIfcToMcIfcEntityConverter converter = CreateConverterFor(model, geometryAccessor, this.McIfcEntityFactory);
+                Pelvira.Architecture.IConverter<BaseObject, IMcIfcEntity> converter = CreateConverterFor(model, geometryAccessor, this.McIfcEntityFactory);
                 IfcModelAdapter modelAdapter = new IfcModelAdapter(converter);
                 try
                 {
@@ -122,31 +124,25 @@ namespace Pelvira.Architecture.Ifc
         /// Builds geometry synchronously on the calling thread, unlike View, which runs it on a
         /// background worker.
         /// </summary>
-        public static IIfcToMcIfcEntityConverter CreateConverterFor(Model model, IFactory<IMcIfcEntity> mcIfcEntityFactory, EventHandler<ProgressChangedEventArgs> ifcGeometryGenerationProgressHandler)
+        public static Pelvira.Architecture.IConverter<BaseObject, IMcIfcEntity> CreateConverterFor(Model model, IFactory<IMcIfcEntity> mcIfcEntityFactory, EventHandler<ProgressChangedEventArgs> ifcGeometryGenerationProgressHandler)
         {
             ModelGeometryAccessor geometryAccessor = CreateModelGeometryAccessor(model, ifcGeometryGenerationProgressHandler);
             return CreateConverterFor(model, geometryAccessor, mcIfcEntityFactory);
         }
+        /// <summary>
+        /// The model's geometry, built now (all of it, so later reads come from its cache); the
+        /// handler is told when it is done (the accessor reports its steps to the model's callback).
+        /// </summary>
         private static ModelGeometryAccessor CreateModelGeometryAccessor(Model model, EventHandler<ProgressChangedEventArgs> ifcGeometryGenerationProgressHandler)
         {
-            ModelGeometryAccessor geometryAccessor = new ModelGeometryAccessor(model);
-            try
-            {
-                geometryAccessor.GeometryGenerationProgressChanged += ifcGeometryGenerationProgressHandler;
-                // All geometry generation happens here, so the handler is attached only for the
-                // span of this call.
-                geometryAccessor.InitContext();
-            }
-            finally
-            {
-                geometryAccessor.GeometryGenerationProgressChanged -= ifcGeometryGenerationProgressHandler;
-                // After InitContext call geometry storage has a cached data for all available entities.
-            }
+            ModelGeometryAccessor geometryAccessor = model.GeometryAccessor;
+            geometryAccessor.InitContext();
+            ifcGeometryGenerationProgressHandler?.Invoke(geometryAccessor, new ProgressChangedEventArgs(100, null));
             return geometryAccessor;
         }
-        private static IIfcToMcIfcEntityConverter CreateConverterFor(Model model, ModelGeometryAccessor geometryAccessor, IFactory<IMcIfcEntity> mcIfcEntityFactory)
+        private static Pelvira.Architecture.IConverter<BaseObject, IMcIfcEntity> CreateConverterFor(Model model, ModelGeometryAccessor geometryAccessor, IFactory<IMcIfcEntity> mcIfcEntityFactory)
         {
-            IfcPropertyProvider propertyProvider = new Ifc.Tools.IfcPropertyProvider()
+            IfcPropertyProvider propertyProvider = new IfcPropertyProvider()
             {
                 IncludeAttributes = true,
                 IncludeProperties = true,
@@ -162,8 +158,8 @@ namespace Pelvira.Architecture.Ifc
             return new IfcToMcIfcEntityConverter(mcIfcEntityFactory, geometryAccessor)
             {
                 IfcPropertyProvider = propertyProvider,
-                IfcEntityStyleProvider = new IfcEntityBodyStyleProvider(model, new IfcEntityFirstMaterialStyleProvider(new IfcEntityStyleSettingsProvider())),
-                IfcEntityLayerProvider = new IfcEntityLayerSettingsProvider(),
+                IfcEntityStyleProvider = new IfcEntityBodyStyleProvider(model, new IfcEntityFirstMaterialStyleProvider(new IfcEntityStyleSettingsProvider(model.XBimModel.Metadata, new IfcImportSettings()))),
+                IfcEntityLayerProvider = new IfcEntityLayerSettingsProvider(new IfcImportSettings()),
             };
         }
 

@@ -26,7 +26,7 @@ namespace Pelvira.Architecture.ViewModels
             var addLevelCmd = new AddLevelCommand(_building.Levels,
                                                   DialogManager.Instance,
                                                   OwnerWindowProvider.Instance,
-                                                  building.NodeRepository.Transaction);
+                                                  building.NodeStorage.Transaction);
             // A level added from the dialog appears in the list only through this refresh.
             addLevelCmd.Executed += (sender, args) => Refresh();
             AddLevelCmd = addLevelCmd;

@@ -116,6 +116,15 @@ namespace LorreVan
 		bool _bNeedToRecreateContext = false;
 
 		/// <summary>
+		/// Asks for the geometry to be built again at the next request (after the model's objects
+		/// changed, as an export that fills the model does).
+		/// </summary>
+		public void RecreateContextOnNextRequest()
+		{
+			_bNeedToRecreateContext = true;
+		}
+
+		/// <summary>
 		/// Context to access geometry of the model
 		/// </summary>
 		internal Xbim3DModelContext Context

@@ -92,7 +92,7 @@ namespace Pelvira.Architecture.FloorPlans
                 floorPlansBoundBlock.MergeWith(floorPlan.BoundBlock);
             }
 
-            var count = 0;
+            var count = 0.0;
             foreach (var floorPlan in floorPlans)
             {
                 var format = CreateFormat(floorPlansBoundBlock);
@@ -110,9 +110,9 @@ namespace Pelvira.Architecture.FloorPlans
                 HashSet<long> unconvertedIfcHandles;
                 CreatePlanTracerObjectsOnDrawing(floorPlan, basePointCenteredInFormat, out unconvertedIfcHandles);
 
-                if (floorPlan.NodesByType.ContainsKey(IfcCommonType.Unknown))
+                if (floorPlan.NodesByType.ContainsKey(IfcCommonType.IfcOther))
                 {
-                    var unknownNodes = floorPlan.NodesByType[IfcCommonType.Unknown];
+                    var unknownNodes = floorPlan.NodesByType[IfcCommonType.IfcOther];
                     foreach (var ifcNode in unknownNodes)
                     {
                         if (DisplaceObjectByRelativeBasePoint(ifcNode.Handle, basePointCenteredInFormat))
@@ -170,35 +170,35 @@ namespace Pelvira.Architecture.FloorPlans
             var floorPlan = new FloorPlan();
             foreach (var node in nodes)
             {
-                var ifcCommonType = IfcCommonType.Unknown;
+                var ifcCommonType = IfcCommonType.IfcOther;
                 var lowerType = node.IfcType.ToLower();
                 if (lowerType.Contains(IfcCommonTypeName.Window))
                 {
-                    ifcCommonType = IfcCommonType.Window;
+                    ifcCommonType = IfcCommonType.IfcWindow;
                 }
                 else if (lowerType.Contains(IfcCommonTypeName.Door))
                 {
-                    ifcCommonType = IfcCommonType.Door;
+                    ifcCommonType = IfcCommonType.IfcDoor;
                 }
                 else if (lowerType.Contains(IfcCommonTypeName.Column))
                 {
-                    ifcCommonType = IfcCommonType.Column;
+                    ifcCommonType = IfcCommonType.IfcColumn;
                 }
                 else if (lowerType.Contains(IfcCommonTypeName.Slab))
                 {
-                    ifcCommonType = IfcCommonType.Slab;
+                    ifcCommonType = IfcCommonType.IfcSlab;
                 }
                 else if (lowerType.Contains(IfcCommonTypeName.Wall))
                 {
-                    ifcCommonType = IfcCommonType.Wall;
+                    ifcCommonType = IfcCommonType.IfcWall;
                 }
                 else if (lowerType.Contains(IfcCommonTypeName.Space))
                 {
-                    ifcCommonType = IfcCommonType.Space;
+                    ifcCommonType = IfcCommonType.IfcSpace;
                 }
                 else if (lowerType.Contains(IfcCommonTypeName.Roof))
                 {
-                    ifcCommonType = IfcCommonType.Roof;
+                    ifcCommonType = IfcCommonType.IfcRoof;
                 }
 
                 if (floorPlan.NodesByType.ContainsKey(ifcCommonType))
@@ -262,38 +262,38 @@ namespace Pelvira.Architecture.FloorPlans
             McObject mcObject = null;
             switch (ifcCommonType)
             {
-                case IfcCommonType.Door:
+                case IfcCommonType.IfcDoor:
                     {
                         mcObject = new McPTDoor();
                         break;
                     }
 
-                case IfcCommonType.Window:
+                case IfcCommonType.IfcWindow:
                     {
                         mcObject = new McPTWindow();
                         break;
                     }
 
-                case IfcCommonType.Wall:
+                case IfcCommonType.IfcWall:
                     {
                         mcObject = new McPTWall();
                         break;
                     }
 
-                case IfcCommonType.Roof:
-                case IfcCommonType.Slab:
+                case IfcCommonType.IfcRoof:
+                case IfcCommonType.IfcSlab:
                     {
                         mcObject = new McSlab();
                         break;
                     }
 
-                case IfcCommonType.Column:
+                case IfcCommonType.IfcColumn:
                     {
                         mcObject = new McPTColumn();
                         break;
                     }
 
-                case IfcCommonType.Space:
+                case IfcCommonType.IfcSpace:
                     {
                         mcObject = new McRoom();
                         break;
@@ -332,13 +332,13 @@ namespace Pelvira.Architecture.FloorPlans
             {
                 var ifcCommonType = typeNodes.Key;
                 var nodes = typeNodes.Value;
-                if (ifcCommonType != IfcCommonType.Unknown)
+                if (ifcCommonType != IfcCommonType.IfcOther)
                 {
                     foreach (var node in nodes)
                     {
                         if (node.Architecture != null)
                         {
-                            if ((ifcCommonType == IfcCommonType.Door) || (ifcCommonType == IfcCommonType.Window))
+                            if ((ifcCommonType == IfcCommonType.IfcDoor) || (ifcCommonType == IfcCommonType.IfcWindow))
                             {
                                 if ((node.Architecture.PositionProperties.Count == 1)
                                     && node.Architecture.PositionProperties.ContainsKey("tfm"))
@@ -364,7 +364,7 @@ namespace Pelvira.Architecture.FloorPlans
                                                              node.Architecture.StyleProperties
                                                          };
 
-                                    if (ifcCommonType == IfcCommonType.Column)
+                                    if (ifcCommonType == IfcCommonType.IfcColumn)
                                     {
                                         SetColumnTemplate(mcObject, containers);
                                     }
@@ -397,21 +397,21 @@ namespace Pelvira.Architecture.FloorPlans
                                         AddMaterialToObject(material, mcObjectDb);
                                     }
 
-                                    if (ifcCommonType == IfcCommonType.Space)
+                                    if (ifcCommonType == IfcCommonType.IfcSpace)
                                     {
                                         CreateRoomMarkerOnDrawing(mcObject);
                                     }
 
                                     mcObjectDb.Update();
-                                    if (!mcObjectDb.BoundingBox.IsValid || Util.FEQ(mcObjectDb.BoundingBox.AsSphere().Radius, 0))
+                                    if (!mcObjectDb.BoundingBox.IsValid || Util.FEQ(mcObjectDb.BoundingBox.Diagonal.Length, 0))
                                     {
                                         mcObjectDb.Erase();
                                         switch (ifcCommonType)
                                         {
-                                            case IfcCommonType.Column:
-                                            case IfcCommonType.Door:
-                                            case IfcCommonType.Wall:
-                                            case IfcCommonType.Window:
+                                            case IfcCommonType.IfcColumn:
+                                            case IfcCommonType.IfcDoor:
+                                            case IfcCommonType.IfcWall:
+                                            case IfcCommonType.IfcWindow:
                                                 {
                                                     unconvertedIfcHandles.Add(node.Handle);
                                                     break;
@@ -449,10 +449,10 @@ namespace Pelvira.Architecture.FloorPlans
         private static void CreateBasePointAxes(Point3d startPoint)
         {
             var xAxis = CreateAxis("1", startPoint, true);
-            xAxis.DbObject.AddToCurrentDocument();
+            xAxis.DbEntity.AddToCurrentDocument();
 
             var yAxis = CreateAxis("A", startPoint, false);
-            yAxis.DbObject.AddToCurrentDocument();
+            yAxis.DbEntity.AddToCurrentDocument();
         }
 
         private static string GetIfcFileNameByOpenFileDialog()
@@ -1292,7 +1292,7 @@ namespace Pelvira.Architecture.FloorPlans
             return false;
         }
 
-        public static void AddMaterialToObject(ArchMaterial material, McDbObject mcDbEntity)
+        public static void AddMaterialToObject(Pelvira.Bim.ArchMaterial material, McDbObject mcDbEntity)
         {
             var entity = mcDbEntity.Entity;
             var materialLayer = new MaterialLayer();

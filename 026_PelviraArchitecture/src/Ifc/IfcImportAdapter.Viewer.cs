@@ -3,8 +3,6 @@ using Pelvira.DatabaseServices;
 
 namespace Pelvira.Architecture.Ifc
 {
-    using IfcViewer = Pelvira.Ifc.IfcViewer.IfcViewer;
-
     // The import of architecture nodes one IFC object at a time, as the IFC viewer calls it while
     // it walks a model (IfcModelAdapter), and the objects set in walls.
     internal partial class IfcImportAdapter
@@ -67,7 +65,7 @@ namespace Pelvira.Architecture.Ifc
 
             // Null results are added too, so each imported child keeps its place in
             // DeferredArchNodes by index.
-            IfcViewer.DeferredArchNodes.Add(newNode);
+            Pelvira.Ifc.IfcViewer.IfcViewer.DeferredArchNodes.Add(newNode);
 
             if (newNode != null)
             {
@@ -78,7 +76,7 @@ namespace Pelvira.Architecture.Ifc
                     {
                         // Maps pos_id to the index of the node just added. That index is Count -
                         // 1, so the Add above must come first. Add throws on a repeated pos_id.
-                        IfcViewer.DeferredArchPosIds.Add(((McObjectId)posId).ToGuid(), IfcViewer.DeferredArchNodes.Count - 1);
+                        Pelvira.Ifc.IfcViewer.IfcViewer.DeferredArchPosIds.Add(((McObjectId)posId).ToGuid(), Pelvira.Ifc.IfcViewer.IfcViewer.DeferredArchNodes.Count - 1);
                     }
                 }
             }
@@ -101,7 +99,7 @@ namespace Pelvira.Architecture.Ifc
                 // Resolves to Guid.Empty when the host wall was not imported earlier in this
                 // session.
                 result.ParentPosId = this.GetParentWallId(parentOpening);
-                var parentWall = parentOpening.ModifiedBuildingElement as AxisWall;
+                var parentWall = parentOpening.ModifiedBuildingElement as LorreVan.AxisWall;
                 if (parentWall != null)
                 {
                     // Gabarit is half of how far the opening depth exceeds the wall thickness. For

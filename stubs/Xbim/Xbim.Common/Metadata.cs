@@ -14,6 +14,8 @@ namespace Xbim.Common.Metadata
 		public EntityAttributeAttribute EntityAttribute { get; internal set; }
 		public bool IsInverse => EntityAttribute.Order < 0;
 		public bool IsDerived { get; internal set; }
+		/// <summary>Whether the store keeps an index of the attribute's values (the stand-in keeps none).</summary>
+		public bool IsIndexed { get; internal set; }
 		/// <summary>The item type of a list attribute.</summary>
 		public Type EnumerableType => PropertyInfo.PropertyType.IsGenericType ? PropertyInfo.PropertyType.GetGenericArguments()[0] : null;
 	}
@@ -31,6 +33,8 @@ namespace Xbim.Common.Metadata
 		public string ExpressName { get; }
 		public string ExpressNameUpper => ExpressName.ToUpperInvariant();
 		public ExpressType SuperType { get; internal set; }
+		/// <summary>The number of the type in this process (shape instances carry it as IfcTypeId).</summary>
+		public short TypeId { get; internal set; }
 
 		/// <summary>The explicit attributes, inherited ones included, by their order (from 1).</summary>
 		public Dictionary<int, ExpressMetaProperty> Properties { get; } = new Dictionary<int, ExpressMetaProperty>();
@@ -47,6 +51,7 @@ namespace Xbim.Common.Metadata
 	{
 		static readonly Dictionary<Module, ExpressMetaData> Schemas = new Dictionary<Module, ExpressMetaData>();
 		static readonly Dictionary<Type, ExpressType> ByClr = new Dictionary<Type, ExpressType>();
+		static readonly Dictionary<short, ExpressType> ById = new Dictionary<short, ExpressType>();
 
 		readonly Dictionary<string, ExpressType> _byName = new Dictionary<string, ExpressType>();
 		readonly Dictionary<string, Type> _values = new Dictionary<string, Type>();
@@ -80,6 +85,8 @@ namespace Xbim.Common.Metadata
 		public ExpressType ExpressType(IPersistEntity entity) => TypeOf(entity.GetType());
 		public ExpressType ExpressType(Type type) => TypeOf(type);
 		public ExpressType ExpressType(string name) => _byName.TryGetValue(name.ToUpperInvariant(), out var t) ? t : null;
+		/// <summary>The entity type of a type id (as shape instances give it), or null.</summary>
+		public ExpressType ExpressType(short typeId) { lock (ByClr) return ById.TryGetValue(typeId, out var t) ? t : null; }
 
 		public bool TryGetExpressType(string name, out ExpressType type)
 		{
@@ -98,6 +105,9 @@ namespace Xbim.Common.Metadata
 				if (ByClr.TryGetValue(type, out var et)) return et;
 				et = new ExpressType(type);
 				ByClr[type] = et;
+				// Ids are given in the order the types are first met, from 1.
+				et.TypeId = (short)(ById.Count + 1);
+				ById[et.TypeId] = et;
 				if (type.BaseType != null && typeof(IPersistEntity).IsAssignableFrom(type.BaseType) && !type.BaseType.IsAbstract)
 				{
 					et.SuperType = TypeOf(type.BaseType);

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using LorreVan;
 
-namespace Pelvira.Architecture.Ifc.Tools
+namespace Pelvira.Ifc.IfcViewer.Tools
 {
     /// <summary>
     /// Reads the IFC properties of an object as a sequence.
     /// </summary>
     internal interface IIfcPropertyProvider
     {
-        IEnumerable<IfcProperty> ProvideFrom(BaseObject ifcObject);
+        IEnumerable<Pelvira.Bim.IfcProperty> ProvideFrom(BaseObject ifcObject);
     }
 }

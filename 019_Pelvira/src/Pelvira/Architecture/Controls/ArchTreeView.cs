@@ -60,6 +60,43 @@ namespace Pelvira.Architecture.Controls
             return targetCheckBox != null; 
         }
 
+        /// <summary>
+        /// The container of the selected item, looked for through the containers made so far
+        /// (those of expanded items); null when there is none.
+        /// </summary>
+        public TreeViewItem GetSelectedTreeViewItem()
+        {
+            return FindContainer(this, SelectedItem);
+        }
+
+        private static TreeViewItem FindContainer(ItemsControl parent, object item)
+        {
+            if (parent == null || item == null)
+            {
+                return null;
+            }
+            var container = parent.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+            if (container != null)
+            {
+                return container;
+            }
+            foreach (var child in parent.Items)
+            {
+                var found = FindContainer(parent.ItemContainerGenerator.ContainerFromItem(child) as TreeViewItem, item);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The scroll viewer of the tree's template; null before the template is applied.</summary>
+        public ScrollViewer GetScrollHost()
+        {
+            return this.FindVisualChild<ScrollViewer>();
+        }
+
         public event NotifyCollectionChangedEventHandler SelectedItemsChanged; 
 
 

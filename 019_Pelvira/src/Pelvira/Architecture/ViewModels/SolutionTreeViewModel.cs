@@ -137,6 +137,23 @@ namespace Pelvira.Architecture.ViewModels
             }
         }
 
+        private bool _isLoaded;
+
+        /// <summary>
+        /// Builds the root items the first time the tree is asked for (from then on they follow the
+        /// solution's changes); returns the tree itself.
+        /// </summary>
+        public SolutionTreeViewModel LazyLoad()
+        {
+            if (!_isLoaded)
+            {
+                _isLoaded = true;
+                if (Solution != null)
+                    CreateRootViewModels(Solution);
+            }
+            return this;
+        }
+
         public void Refresh()
         {
             if (Solution != null)

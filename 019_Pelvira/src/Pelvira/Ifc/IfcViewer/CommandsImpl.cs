@@ -10,7 +10,7 @@ namespace Pelvira.Ifc.IfcViewer
     {
         public virtual void Execute(CommandFlags flags)
         {
-			using (var pathProvider = new IfcFileNameDialogProvider(parent: null, title: IfcViewerResources.IfcViewer_SelectIfcFileToView_UserPrompt, bMulticheck: false))
+			using (var pathProvider = new IfcFileNameDialogProvider(null, IfcViewerResources.IfcViewer_SelectIfcFileToView_UserPrompt, false))
 			{
 				ExecuteCore(pathProvider);
 			}

@@ -9,7 +9,7 @@ namespace Pelvira.Ifc.IfcViewer
     /// <summary>
     /// Model entity from an IFC file, carrying properties, meshes and children.
     /// </summary>
-    internal interface IMcIfcEntity:IVisible
+    public interface IMcIfcEntity:IVisible
     {
         string Layer { get; set; }
         string IfcType { get; set; }

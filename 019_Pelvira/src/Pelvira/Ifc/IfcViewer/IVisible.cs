@@ -3,7 +3,7 @@ namespace Pelvira.Ifc.IfcViewer
     /// <summary>
     /// Visibility flag of a viewer entity.
     /// </summary>
-    internal interface IVisible
+    public interface IVisible
     {
         bool IsVisible { get; set; }
     }

@@ -6,6 +6,7 @@ using Pelvira.Architecture;
 using Pelvira.Architecture.Ifc;
 using Pelvira.Bim;
 using Pelvira.Ifc.IfcViewer.Tools;
+using IfcProperty = Pelvira.Bim.IfcProperty;
 using LorreVan;
 
 namespace Pelvira.Ifc.IfcViewer
@@ -40,7 +41,7 @@ namespace Pelvira.Ifc.IfcViewer
 			{
 				// includeSelf is true, so the object itself may appear among its own children;
 				// whether that recurses depends on Children.
-				var children = ifcObject.Children<BaseObject>(recursively: false, includeSelf: true).ToArray();
+				var children = ifcObject.Children<BaseObject>(false, true).ToArray();
 				if (children.Any())
 				{
 					var step = progressStep / children.Length;

@@ -7,6 +7,7 @@ using Pelvira.Wpf.Controls.TreeDataGrid;
 using Pelvira.Architecture;
 using Pelvira.Architecture.ComponentModel;
 using Pelvira.Architecture.ViewModels;
+using Pelvira.Ifc.IfcViewer.Tools;
 
 namespace Pelvira.Ifc.IfcViewer
 {
@@ -106,9 +107,7 @@ namespace Pelvira.Ifc.IfcViewer
         #region Дополнительные свойства
 
         /// <summary>
-        /// Builds a new descriptor on every read. Only properties whose name ends with "IFC" are
-        /// shown, and system names are read-only. objectProperties stays null unless the entity is
-        /// an McIfcEntity.
+        /// Builds a new descriptor on every read, of the IFC properties of the entity.
         /// </summary>
         public override ICustomTypeDescriptor Properties
         {
@@ -121,21 +120,17 @@ namespace Pelvira.Ifc.IfcViewer
 
                 EditableTypeDescriptor descriptor = new EditableTypeDescriptor();
 
-                McProperties objectProperties = null;
+                // The IFC properties of the entity (its attributes and property sets), read-only as
+                // the entity keeps them; those it hides are left out.
                 McIfcEntity ifcEntity = IfcObject as McIfcEntity;
                 if (ifcEntity != null)
                 {
-                    objectProperties = ifcEntity.DbEntity.ObjectProperties;
-                }
-
-                foreach (McProperty property in IfcObject.GetProperties())
-                {
-                    if (property.Name.EndsWith("IFC"))
+                    foreach (McDynamicProperty property in ifcEntity.GetProperties(out _))
                     {
-                        Boolean isReadOnly = McIfcEntity.DynamicPropertyNames.IsSystemName(property.Name);
-                        IfcPropertyDescriptor discriptor = new IfcPropertyDescriptor(property, objectProperties);
-                        discriptor.SetIsReadOnly(isReadOnly);
-                        descriptor.AddProperty(discriptor);
+                        if (property.IsBrowsable)
+                        {
+                            descriptor.AddProperty(new SimplePropertyDescriptor(property.Name, property.Category, property.DisplayName, true, property.GetValue()));
+                        }
                     }
                 }
 
@@ -221,14 +216,15 @@ namespace Pelvira.Ifc.IfcViewer
         }
         protected Object GetPropertyValue(String propertyName)
         {
-            return IfcObject.GetAttributeProperty(propertyName);
+            // Attributes are the properties of no property set (the empty category).
+            return IfcObject.GetPropertyValueOrNull(propertyName, IfcPropertyProvider.AttributeCategoryName);
         }
 
         protected void SetPropertyValue(String propertyName, Object value)
         {
             // The name is recorded in the shared set before the property is added to the entity.
             _systemPropertyNames.Add(propertyName);
-            IfcObject.AddProperty(propertyName, String.Empty, -1, value);
+            IfcObject.AddProperty(new IfcProperty(propertyName, String.Empty, -1, value));
         }
 
         /// <summary>

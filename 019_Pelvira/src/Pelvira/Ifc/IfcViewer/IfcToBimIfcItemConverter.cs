@@ -6,6 +6,7 @@ using Xbim.Common.Geometry;
 using Xbim.Common.Metadata;
 using Pelvira.Bim;
 using Pelvira.Ifc.IfcViewer.Tools;
+using IfcProperty = Pelvira.Bim.IfcProperty;
 using LorreVan;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 

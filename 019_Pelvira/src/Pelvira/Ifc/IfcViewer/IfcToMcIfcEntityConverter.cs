@@ -19,7 +19,7 @@ namespace Pelvira.Ifc.IfcViewer
     /// Builds a drawing entity from a model object: type, id, material name, properties, layer,
     /// visibility and meshes.
     /// </summary>
-    class IfcToMcIfcEntityConverter:IConverter<BaseObject,IMcIfcEntity>
+    class IfcToMcIfcEntityConverter : Pelvira.Architecture.IConverter<BaseObject,IMcIfcEntity>
     {
         private readonly IFactory<IMcIfcEntity> _mcIfcENtityFactory;
         private readonly ModelGeometryAccessor _geometryAccessor;
@@ -60,7 +60,7 @@ namespace Pelvira.Ifc.IfcViewer
                 var materials = (materialElement).Materials;
                 if (materials != null)
                 {
-                    mcIfcEntity.SetAttributeProperty("MaterialsName", materials.Name);
+                    mcIfcEntity.AddProperty(new IfcProperty("MaterialsName", Tools.IfcPropertyProvider.AttributeCategoryName, materials.Name));
                 }
             }
 
@@ -69,7 +69,7 @@ namespace Pelvira.Ifc.IfcViewer
             {
                 // Null property values are stored as an empty string.
                 object val = prop.Value ?? "";
-                mcIfcEntity.AddProperty(prop.Name, prop.Category, prop.CategoryIndex, val);
+                mcIfcEntity.AddProperty(new IfcProperty(prop.Name, prop.Category, prop.CategoryIndex, val));
             }
             
             // Without a layer provider the entity keeps the factory's default layer and
@@ -94,7 +94,7 @@ namespace Pelvira.Ifc.IfcViewer
                     string ifcPropductLayerName = GetIfcProductLayer(measurableObject);
                     if (ifcPropductLayerName != null)
                     {
-                        mcIfcEntity.SetAttributeProperty("LayerName", ifcPropductLayerName);
+                        mcIfcEntity.AddProperty(new IfcProperty("LayerName", Tools.IfcPropertyProvider.AttributeCategoryName, ifcPropductLayerName));
                     }
                     var shapeDatas = _geometryAccessor.GetInstanceShapeData(measurableObject);
                     var colTest = new List<ShapeData>();
@@ -106,8 +106,7 @@ namespace Pelvira.Ifc.IfcViewer
                         double transparency = 0;
                         if (IfcEntityStyleProvider != null)
                         {
-                            color = IfcEntityStyleProvider.ProvideColor(item, measurableObject as MaterialElement);
-                            transparency = IfcEntityStyleProvider.ProvideTransparency(item, measurableObject as MaterialElement);
+                            IfcEntityStyleProvider.ProvideColorAndTransparency(item, measurableObject as MaterialElement, ref color, ref transparency);
                         }
                         
                         // Only shapes of this representation type become meshes; every other shape
@@ -134,20 +133,13 @@ namespace Pelvira.Ifc.IfcViewer
                         }
                     }
 
-                    // When a deferred collection exists, meshes are only queued with the entity
-                    // and are not added here; optimisation and adding happen later.
-                    if (IfcViewer.DataForDeferredOptimization != null)
-                        IfcViewer.DataForDeferredOptimization.Add(mcIfcEntity, colTest);
-                    else
+                    // The collected meshes are optimised in one pass and then added with their
+                    // colour and transparency (already moved into place).
+                    MeshOptimizer optimizer = new MeshOptimizer();
+                    optimizer.Optimize(colTest);
+                    foreach (ShapeData shapeData in colTest)
                     {
-                        // Otherwise the collected meshes are optimised in one pass and then added
-                        // with their colour and transparency.
-                        MeshOptimizer optimizer = new MeshOptimizer();
-                        optimizer.Optimize(colTest);
-                        foreach (ShapeData shapeData in colTest)
-                        {
-                            mcIfcEntity.AddMesh(shapeData.Mesh, shapeData.Color, shapeData.Transparency);
-                        }
+                        mcIfcEntity.AddMesh(shapeData.Mesh, Matrix3d.Identity, shapeData.Color, shapeData.Transparency);
                     }
                 }
             }
@@ -155,11 +147,11 @@ namespace Pelvira.Ifc.IfcViewer
             return mcIfcEntity;
         }
 
-        private IEnumerable<IfcProperty> GetProperties(BaseObject ifcEntity)
+        private IEnumerable<Pelvira.Bim.IfcProperty> GetProperties(BaseObject ifcEntity)
         {
             if (IfcPropertyProvider != null)
                 return IfcPropertyProvider.ProvideFrom(ifcEntity);
-            return new List<IfcProperty>();
+            return new List<Pelvira.Bim.IfcProperty>();
         }
 
         /// <summary>

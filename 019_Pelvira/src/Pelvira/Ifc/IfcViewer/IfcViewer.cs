@@ -320,7 +320,16 @@ namespace Pelvira.Ifc.IfcViewer
         /// </summary>
         private static IConverter<BaseObject, IfcItem> CreateConverterFor(Model model, ModelGeometryAccessor geometryAccessor)
         {
-            var propertyProvider = CreatePropertyProvider();
+            var propertyProvider = new IfcPropertyProvider
+            {
+                IncludeAttributes = true,
+                IncludeProperties = true
+            };
+            propertyProvider.IgnoredAttributes.Add("RepresentationContexts");
+            propertyProvider.IgnoredAttributes.Add("Representation");
+            propertyProvider.IgnoredAttributes.Add("ObjectPlacement");
+            propertyProvider.IgnoredAttributes.Add("OwnerHistory");
+            propertyProvider.IgnoredAttributes.Add("UnitsInContext");
 
             var project = model.Project;
             if(project != null)
@@ -335,40 +344,6 @@ namespace Pelvira.Ifc.IfcViewer
                     model, 
                     new IfcEntityFirstMaterialStyleProvider(null)
                 )
-            };
-        }
-
-        /// <summary>
-        /// The attributes and properties of the objects, without their placement, representation
-        /// and history.
-        /// </summary>
-        private static IfcPropertyProvider CreatePropertyProvider()
-        {
-            var propertyProvider = new IfcPropertyProvider
-            {
-                IncludeAttributes = true,
-                IncludeProperties = true
-            };
-            propertyProvider.IgnoredAttributes.Add("RepresentationContexts");
-            propertyProvider.IgnoredAttributes.Add("Representation");
-            propertyProvider.IgnoredAttributes.Add("ObjectPlacement");
-            propertyProvider.IgnoredAttributes.Add("OwnerHistory");
-            propertyProvider.IgnoredAttributes.Add("UnitsInContext");
-            return propertyProvider;
-        }
-
-        /// <summary>
-        /// The converter of a model's objects to IFC entities of the drawing, made by the factory,
-        /// on the model's geometry; properties and styles as the view's converter reads them.
-        /// </summary>
-        public static IConverter<BaseObject, IMcIfcEntity> CreateConverterFor(Model model, IFactory<IMcIfcEntity> mcIfcEntityFactory)
-        {
-            var propertyProvider = CreatePropertyProvider();
-
-            return new IfcToMcIfcEntityConverter(mcIfcEntityFactory, model.GeometryAccessor)
-            {
-                IfcPropertyProvider = propertyProvider,
-                IfcEntityStyleProvider = new IfcEntityBodyStyleProvider(model, new IfcEntityFirstMaterialStyleProvider(null))
             };
         }
 

@@ -50,7 +50,7 @@ namespace Pelvira.Ifc.IfcViewer
 
         public IFactory<IMcIfcEntity> McIfcEntityFactory { get; set; }
 
-        public IConverter<IContainer, IObservableSolutionNode> IfcProjectFromDocumentProvider { get; set; }
+        public Pelvira.Architecture.IConverter<IContainer, IObservableSolutionNode> IfcProjectFromDocumentProvider { get; set; }
 
         public IIfcModelProvider IfcView3dModelProvider { get; set; }
 
@@ -88,7 +88,7 @@ namespace Pelvira.Ifc.IfcViewer
         public virtual IMcIfcEntity IfcView3D(IIfcModelProvider ifcModelProvider, IProgressListener progressListener, bool bDisposeOfModel)
         {
             IMcIfcEntity viewedIfcEntity = null;
-            var ifcViewer = new IfcViewer
+            var ifcViewer = new Pelvira.Architecture.Ifc.IfcViewer
             {
                 IfcModelProvider = IfcView3dModelProvider != null ? IfcView3dModelProvider : ifcModelProvider,
                 McIfcEntityFactory = McIfcEntityFactory,

@@ -1,5 +1,6 @@
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
+using Pelvira.Architecture.ViewModels;
 using Pelvira.Ifc.IfcViewer.Controls;
 using Pelvira.Ifc.IfcViewer.ViewModels;
 using Pelvira.Ifc.IfcViewer.ViewModels.Commands;
@@ -51,10 +52,7 @@ namespace Pelvira.Ifc.IfcViewer
         InitializeUICore();
 
         var tabManager = McContext.GetTabManager();
-		tabManager?.Add(
-		  dlgAdd: IfcViewerForm,
-          dlgName: IfcViewerInitializer.IfcViewerTabName, dlgTitle: IfcViewerInitializer.IfcViewerTabName, 
-          dlgIcon: McContext.MainIcon);
+		tabManager?.Add(IfcViewerForm, IfcViewerInitializer.IfcViewerTabName, IfcViewerInitializer.IfcViewerTabName, McContext.MainIcon);
 
         var doc = DatabaseServices.McDocument.ActiveDocument;
         if (doc != null)

@@ -431,7 +431,7 @@ namespace Pelvira.Ifc.IfcViewer
 
             switch (osnapMode)
             {
-                case OsnapMode.End:
+                case OsnapMode.EndPoint:
                     // Mesh vertices are stored without _tfm, so they are moved into drawing space
                     // before comparison.
                     var vertices = GetMeshData().SelectMany(m => m.Vertices).Select(p => p.TransformBy(_tfm));
@@ -442,7 +442,7 @@ namespace Pelvira.Ifc.IfcViewer
                     // here. Modes other than End and Nea return false.
                     return true;
 
-                case OsnapMode.Nea:
+                case OsnapMode.Near:
                     var segs = new List<LineSeg3d>();
                     foreach (var data in GetMeshData())
                     {
@@ -622,6 +622,12 @@ namespace Pelvira.Ifc.IfcViewer
             }
         }
 
+        /// <summary>Copies of the meshes of the entity, placed where the drawing shows them (with its transformation).</summary>
+        internal IEnumerable<Mesh> GetMeshes()
+        {
+            return _shapes.Select(shape => (Mesh)((Mesh)shape.Mesh.Clone()).TransformBy(_tfm)).ToArray();
+        }
+
         public IEnumerable<MeshData> GetMeshData()
         {
             // ToArray takes a snapshot, so later mesh changes do not show in the result. Vertices
@@ -792,7 +798,7 @@ namespace Pelvira.Ifc.IfcViewer
             {
                 dc.Color = e.Color;
 
-                var geom = (EntityGeometry)e.Mesh;
+                var geom = new EntityGeometry(e.Mesh);
                 geom.Transparency = e.Transparency;
                 dc.DrawGeometry(geom, gcMarker++);
             }
@@ -898,7 +904,7 @@ namespace Pelvira.Ifc.IfcViewer
                 return null;
 
             Color color = default(Color);
-            if (!info.GetValue(Keys.ShapeColor + keySuffix, ref color))
+            if (!info.GetValue(Keys.ShapeColor + keySuffix, out color))
                 return null;
 
             return new ShapeData

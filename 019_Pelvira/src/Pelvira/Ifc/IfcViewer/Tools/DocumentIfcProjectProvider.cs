@@ -8,9 +8,9 @@ namespace Pelvira.Ifc.IfcViewer.Tools
     /// <summary>
     /// Builds one solution node from every IFC project entity in a document.
     /// </summary>
-    internal class DocumentIfcProjectProvider : IConverter<IContainer, IObservableSolutionNode>
+    internal class DocumentIfcProjectProvider : Pelvira.Architecture.IConverter<IContainer, IObservableSolutionNode>
     {
-        private readonly IConverter<IMcIfcEntity, IProjectNode> _converter;
+        private readonly Pelvira.Architecture.IConverter<IMcIfcEntity, IProjectNode> _converter;
 
         public DocumentIfcProjectProvider()
         {

@@ -39,6 +39,15 @@ namespace Pelvira.Ifc.IfcViewer.Tools
             _value = value ?? string.Empty;
         }
 
+        /// <summary>The property of an IFC property: its name, set, set index and value.</summary>
+        public IfcDynamicProperty(IfcProperty property)
+            : this(property.Name, property.Category, property.CategoryIndex, property.Value)
+        {
+        }
+
+        /// <summary>Whether the display name begins with the IFC prefix (it does unless told otherwise).</summary>
+        public bool ShowDisplayNamePrefix { get; set; } = true;
+
         public string IfcCategory { get; private set; } // IFC property set
 
         public int IfcCategoryIndex { get; private set; } // IFC category index in a property set
@@ -53,7 +62,7 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 
         public override string DisplayName
         {
-            get { return IfcPropertyTools.IfcPropertyNamePrefix + DisplayNameWithoutPrefix; }
+            get { return ShowDisplayNamePrefix ? IfcPropertyTools.IfcPropertyNamePrefix + DisplayNameWithoutPrefix : DisplayNameWithoutPrefix; }
         }
 
         public override Type PropertyType => _value?.GetType() ?? typeof(string); // value type
@@ -101,6 +110,11 @@ namespace Pelvira.Ifc.IfcViewer.Tools
     {
         public LocalizableIfcDynamicProperty(string name, string category, int categoryIndex, object value) 
             : base(name, category, categoryIndex, value)
+        {
+        }
+
+        public LocalizableIfcDynamicProperty(IfcProperty property)
+            : base(property)
         {
         }
 

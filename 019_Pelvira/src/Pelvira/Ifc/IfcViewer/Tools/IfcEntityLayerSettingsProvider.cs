@@ -1,5 +1,6 @@
 using System.Linq;
 using Xbim.Common.Metadata;
+using DalmeDex.IfcWpf.ISD.Tools;
 
 namespace Pelvira.Ifc.IfcViewer.Tools
 {

@@ -3,6 +3,7 @@ using System.Windows.Media;
 using LorreVan;
 using Xbim.Common.Geometry;
 using Xbim.Common.Metadata;
+using DalmeDex.IfcWpf.ISD.Tools;
 
 namespace Pelvira.Ifc.IfcViewer.Tools
 {
@@ -62,6 +63,12 @@ namespace Pelvira.Ifc.IfcViewer.Tools
                 }
             }
             return transparency;
+        }
+
+        public void ProvideColorAndTransparency(XbimShapeInstance instance, MaterialElement ifcObject, ref System.Drawing.Color clr, ref double transparency)
+        {
+            clr = ProvideColor(instance, ifcObject);
+            transparency = ProvideTransparency(instance, ifcObject);
         }
 
         private ExpressType GetIfcTypeOf(XbimShapeInstance instance)

@@ -76,7 +76,7 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 		private void CreateIfcEntity(Model model, Root ifcParent, McIfcEntity mcIfcEntity, double progressStep)
 		{
 			BaseObject ifcEntity = null;
-			var id = mcIfcEntity.GetIfcGuid(); 
+			var id = mcIfcEntity.IfcGuid;
 
 			// Every IfcProject entity after the first one in a collection export merges into the
 			// first Project created, instead of producing another project.
@@ -205,26 +205,9 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 			if (mcIfcEntity == null)
 				return;
 
-			var meshes = new List<Mesh>();
-
-			#region Сделано по мотивам метода ModelObjectWithCachedGeometry.CreateMesh()
-
-			// Only surface geometry is collected and solid entries are ignored. An empty list is
-			// still passed on when nothing qualifies.
-			foreach (EntityGeometry geom in mcIfcEntity.GeometryCache)
-			{
-				if (geom.GeometryType == geom_type.surf_ent)	//	геометрия в кэше может быть или объемной или ПОВЕРХНОСТНОЙ
-				{
-					Mesh meshSurf = geom.MeshSurf;
-
-					if (meshSurf != null)
-					{
-						meshes.Add(meshSurf);
-					}
-				}
-			}
-
-			#endregion
+			// The meshes of the entity where the drawing shows them, so the slot and its place in
+			// space can be seen when the new file is viewed.
+			var meshes = mcIfcEntity.GetMeshes().ToList();
 
 			ifcProduct.CreateMeshRepresentation(meshes);
 		}
@@ -241,23 +224,22 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 			// keyed by that name.
 			var propertySetsMap = new Dictionary<string, List<Tuple<string, IIfcValue>>>();
 
-			foreach (var mcProperty in mcIfcEntity.DbEntity.ObjectProperties.GetProps())
+			foreach (var ifcProperty in ((IMcIfcEntity)mcIfcEntity).GetIfcProperties())
 			{
-				if (!IsCustomIfcProperty(mcProperty, mcIfcEntity))
+				// The attributes (the properties of no set) are written by PopulateIfcAttributes.
+				if (ifcProperty.Category == IfcPropertyProvider.AttributeCategoryName)
 					continue;
 
-				var ifcValue = GetIfcValue(mcProperty);
+				var ifcValue = GetIfcValue(ifcProperty.Value);
 
 				if (ifcValue == null)
 					continue;
 
-				var propertySetsName = mcProperty.Category;
+				var propertySetsName = ifcProperty.Category;
 				if (propertySetsName == null)
 					continue;
 
-				// Safe only because IsCustomIfcProperty already required DisplayName to start with
-				// "Ifc". For example, "IfcFireRating" becomes "FireRating".
-				var ifcPropertyName = mcProperty.DisplayName.Substring(3); // cutting out the "Ifc" string appended to the beginning
+				var ifcPropertyName = ifcProperty.Name;
 
 				List<Tuple<string, IIfcValue>> properties;
 				if (!propertySetsMap.TryGetValue(propertySetsName, out properties))
@@ -301,26 +283,6 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 			}
 		}
 
-		/// <summary>
-		/// A custom property must satisfy all three rules: its Name ends in "IFC", its category is
-		/// not an attribute category, and its DisplayName starts with "Ifc".
-		/// </summary>
-		bool IsCustomIfcProperty(McProperty mcProperty, McIfcEntity mcIfcEntity)
-		{
-			// Проперти, являющиеся IFC-атрибутами, тоже имеют в конце 'IFC', так что нужно
-			// не только проверить окончание, но и что проперти принадлежит категории Ifc-проперти (PropertySet)
-			if (!mcProperty.Name.EndsWith("IFC"))
-				return false;
-
-			if (mcIfcEntity.IsIfcAttributePropertyCategory(mcProperty.Category))
-				return false;
-
-			if (!mcProperty.DisplayName.StartsWith("Ifc"))
-				return false;
-
-			return true;
-		}
-
 		static void PopulateIfcAttributes(BaseObject ifcRoot, IMcIfcEntity mcIfcEntity)
 		{
 			if (ifcRoot == null)
@@ -351,7 +313,7 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 							continue;
 						
 
-						var mcPropertyValue = mcIfcEntity.GetAttributeProperty(expressMetaProperty.Name);
+						var mcPropertyValue = mcIfcEntity.GetPropertyValueOrNull(expressMetaProperty.Name, IfcPropertyProvider.AttributeCategoryName);
 
 						if (mcPropertyValue == null)
 							continue;

@@ -5,7 +5,7 @@ namespace Pelvira.Ifc.IfcViewer.Tools
     /// <summary>
     /// Converts only project entities. Every other entity, or null, gives null.
     /// </summary>
-    internal class McIfcEntityToIProjectNodeSafeConverter : IConverter<IMcIfcEntity, IProjectNode>
+    internal class McIfcEntityToIProjectNodeSafeConverter : Pelvira.Architecture.IConverter<IMcIfcEntity, IProjectNode>
     {
         private LorreVanProjectAdapter _converter = new LorreVanProjectAdapter();
 

@@ -1,6 +1,7 @@
 using Pelvira.Architecture;
 using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.AplicationServices;
+using DalmeDex.IfcWpf.ISD;
 using System.Windows.Forms;
 using System.Windows.Interop;
 
@@ -25,7 +26,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
         /// Создаёт новый экземпляр класса <see cref="IfcImportSettingsCommand"/>
         /// </summary>
         /// <param name="app">Корневой объект приложения</param>
-        public IfcImportSettingsCommand(IIfcViewerApp app) : base(BaseResources.ImportSettings, McContext.Images.Format)
+        public IfcImportSettingsCommand(IIfcViewerApp app) : base(BaseResources.ImportSettings, McContext.Images.IMG_FORMAT)
         {
             _app = app;
         }

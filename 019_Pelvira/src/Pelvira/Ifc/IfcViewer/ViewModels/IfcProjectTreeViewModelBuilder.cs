@@ -224,7 +224,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
                 // Descendants with the same Name land in one group, so same-named storeys from
                 // different buildings merge.
                 result = GetDescendantNodes(childObjects, groupingType)
-                    .GroupBy((ifcNode) => ifcNode.IfcObject.GetAttributeProperty("Name") as string)
+                    .GroupBy((ifcNode) => ifcNode.IfcObject.GetPropertyValueOrNull("Name", IfcPropertyProvider.AttributeCategoryName) as string)
                     .Select((group) => new Tuple<string, ICollection<IfcNode>>(group.Key, group.ToArray()));
             }
             else
@@ -280,7 +280,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
                 var ancestorNode = hierarchicalNode.Object as IfcNode;
                 // Children with no matching ancestor, or with a null Name, fall into the
                 // empty-string group.
-                var key = ancestorNode != null ? ancestorNode.IfcObject.GetAttributeProperty("Name") as string : null;
+                var key = ancestorNode != null ? ancestorNode.IfcObject.GetPropertyValueOrNull("Name", IfcPropertyProvider.AttributeCategoryName) as string : null;
                 key = key ?? string.Empty;
                 List<IfcNode> value;
                 if (!result.TryGetValue(key, out value))
@@ -317,7 +317,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
                                 return;
                             }
 
-                            var value = ((McIfcEntity)product.IfcObject).DbEntity.ObjectProperties.GetValueEx(propertyName, null);
+                            var value = ((McIfcEntity)product.IfcObject).GetProperty(propertyName)?.GetValue();
                             // A missing property value and an empty one share the empty-string
                             // key.
                             var key = value != null ? value.ToString() : string.Empty;
@@ -495,7 +495,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
                 }
                 else if (key != null && key != TreeGroupingConfigurationDialogViewModel.Grouping_None)
                 {
-                    var groupedProducts = GroupProductsByPropertyValue(childObjects, key.SystemName);
+                    var groupedProducts = GroupProductsByPropertyValue(childObjects, key.Key);
                     foreach (var groupedProduct in groupedProducts)
                     {
                         // Only type grouping gets a node type for the icon; other property

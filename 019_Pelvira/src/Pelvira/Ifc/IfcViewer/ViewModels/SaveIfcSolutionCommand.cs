@@ -30,7 +30,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
             string fileName;
             // The dialog provider is disposed before the export starts, so its window is closed
             // while the progress bar runs.
-            using (var fileNameDialogProvider = new IfcFileNameDialogProvider(null, IfcViewerResources.SaveIfcSolution_CommandCaption, createNew: true))
+            using (var fileNameDialogProvider = new IfcFileNameDialogProvider(null, IfcViewerResources.SaveIfcSolution_CommandCaption, true))
             {
                 fileName = fileNameDialogProvider.Provide();
                 if (fileName == null) return;

@@ -16,7 +16,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels.Commands
 	internal class TreeGroupingConfigurationCommandItem : CommandItem
 	{
         public TreeGroupingConfigurationCommandItem(Pelvira.Architecture.ViewModels.AppPanelViewModel appPanelViewModel, IfcViewerApp app)
-            : base(IfcViewerResources.Grouping_DialogCaption, AplicationServices.McContext.Images.McadPluginMenu)
+            : base(IfcViewerResources.Grouping_DialogCaption, (int)AplicationServices.McContext.Images.McadPluginMenu)
         {
             _appPanelViewModel = appPanelViewModel;
             _app = app;
@@ -41,7 +41,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels.Commands
                 {
                     // Keys are matched by SystemName only, so a configured key whose property no
                     // longer exists on any entity shows as "none".
-                    var itemValue = vm.AvailableItemValues.FirstOrDefault(value => string.Equals(value.SystemName, groupingValues[i].SystemName))
+                    var itemValue = vm.AvailableItemValues.FirstOrDefault(value => string.Equals(value.Key, groupingValues[i].Key))
                         ?? TreeGroupingConfigurationDialogViewModel.Grouping_None;
 
                     // Assumes the current configuration has no more entries than the dialog has
