@@ -101,8 +101,9 @@ namespace Pelvira.Architecture
                 McContext.RegisterCommand("convertToRooms", OldRoomsToNewRoomsCommand.OldRoomsToNewRooms, CommandFlags.Modal);
                 McContext.RegisterCommand("EquipmentList", ListOfEquipmentCommand.EquipmentList, CommandFlags.Modal);
 
-                // RoomForm is released again by RoomUninit in Terminate.
-                GlobalEvents.EditObjects += RoomForm.RoomsEdit;
+                // Rooms are edited in renlelia's RoomForm, which renlelia's own initializer opens on
+                // EditObjects (and releases in its Terminate); the architecture uses renlelia's room
+                // forms, so it hooks nothing of its own here.
 
                 McContext.RegisterCommand(CommandNames.IfcExport, IfcCommands.IfcExport, CommandFlags.None);
                 McContext.RegisterCommand(CommandNames.IfcImport, IfcCommands.IfcImport, CommandFlags.None);
@@ -193,8 +194,6 @@ namespace Pelvira.Architecture
         {
             GlobalEvents.ObjectAppended -= OnObjectAppended;
             TerminateCore();
-
-            RoomForm.RoomUninit();
         }
 
         public void TerminateCore()

@@ -268,7 +268,7 @@ namespace Pelvira.Architecture.Controls
         if (objInfo == null || roomElementTypes == null)
           return null;
 
-        List<GarnitureInfo> garnitures;
+        List<Renlelia.GarnitureInfo> garnitures;
         try
         {
           var objInfos = new ObjectInfo();
@@ -286,7 +286,7 @@ namespace Pelvira.Architecture.Controls
         }
         
         //Выделим периметры\площади
-        var areaGarnitures = new List<GarnitureInfo>();
+        var areaGarnitures = new List<Renlelia.GarnitureInfo>();
         {
           var countInfs = garnitures.Count;
           for (var i = 0; i < countInfs; i++)
@@ -540,11 +540,11 @@ namespace Pelvira.Architecture.Controls
     [CommandMethod("tablerooms", CommandFlags.Modal)]
     public static void RoomsTable()
     {
-      // removeDuplicate is false; repeated ids are dropped later when GetRoomsDictFromIDObjs
-      // builds its dictionary.
+      // The rooms are asked for (not taken from the selection made before); repeated ids are
+      // dropped later when GetRoomsDictFromIDObjs builds its dictionary.
       var ents = McObjectManager.SelectObjects(
-          Resources.SelectRooms_Prompt,
-          removeDuplicate: false,
+          Pelvira.Architecture.RoomsExplicationResources.SelectRooms_Prompt,
+          false,
           McRoom.TypeID);
 
       if (ents == null || ents.Length == 0)
@@ -1197,7 +1197,7 @@ namespace Pelvira.Architecture.Controls
       // Zero and negative values are written as a "-" text cell instead of a number.
       if (rValue > 0)
       {
-        cell.Type = CellFormatEnum.mc_CELLFORMAT_VALUE;
+        cell.Type = CellFormatEnum.Number;
         cell.Zeros = true;
         // The decimal count is cast straight to the precision enum, so its values must line up
         // with digit counts.
@@ -1206,7 +1206,7 @@ namespace Pelvira.Architecture.Controls
       }
       else
       {
-        cell.Type = CellFormatEnum.mc_CELLFORMAT_TEXT;
+        cell.Type = CellFormatEnum.String;
         cell.Value = "-";
       }
     }
@@ -1239,7 +1239,7 @@ namespace Pelvira.Architecture.Controls
 
           curPropSrc.prs = ent.GetProperties(McProperties.PropertyType.All);
           curPropSrc.IDObj = room.ID;
-          curPropSrc.RoomGuid = ent.Guid;
+          curPropSrc.RoomGuid = ent.ID.ToGuid();
 
           this._propsObjs.Add(curPropSrc);
 
@@ -1459,13 +1459,13 @@ namespace Pelvira.Architecture.Controls
 
         //Подбираем инфорации для i-го помещения так, чтобы каждый элемент класса GarnitureInfo содержал только уникальную информацию
         //Сортируем для каждого actitureInfo по их типам, чтобы каждый type содержал только уникальную информацию
-        var dictGarnInfsByType = new Dictionary<string, List<GarnitureInfo>>();
+        var dictGarnInfsByType = new Dictionary<string, List<Renlelia.GarnitureInfo>>();
         for (int j = 0; j < typesGarniture.Count; j++)
         {
           List<string> currGarns = new List<string>();
           // currGarns keeps the filter to one entry per finish name, so two wall entries of the
           // same paint count as one.
-          var currGInfs = garnitures.FindAll(delegate(GarnitureInfo inf)
+          var currGInfs = garnitures.FindAll(delegate(Renlelia.GarnitureInfo inf)
           {
             if (inf.CalculateBy != "aperture" &&
                 inf.ElementType == typesGarniture[j] && !string.IsNullOrEmpty(inf.Garniture) &&
@@ -1799,7 +1799,7 @@ namespace Pelvira.Architecture.Controls
 
 
           int countInfs;
-          List<GarnitureInfo> garnitures;
+          List<Renlelia.GarnitureInfo> garnitures;
 
           try
           {
@@ -2000,7 +2000,7 @@ namespace Pelvira.Architecture.Controls
 
 
         int countInfs;
-        List<GarnitureInfo> garnitures1;
+        List<Renlelia.GarnitureInfo> garnitures1;
 
         try
         {
@@ -2109,7 +2109,7 @@ namespace Pelvira.Architecture.Controls
         if (wordExist)
         {
           var curPos = this._generalTable.Rows.Count - 1;
-          this._generalTable[curPos, beginCol].VertFits = VerticalFitsEnum.TablevertFitsCenter;
+          this._generalTable[curPos, beginCol].VertFits = VerticalFitsEnum.None;
 
           switch (this._byNumbers)
           {
@@ -3036,8 +3036,8 @@ namespace Pelvira.Architecture.Controls
       Pelvira.WinForms.Helpers.HideForm(this);
 
       var objectIds = McObjectManager.SelectObjects(
-          Resources.SelectRooms_Prompt,
-          removeDuplicate: false,
+          Pelvira.Architecture.RoomsExplicationResources.SelectRooms_Prompt,
+          false,
           McRoom.TypeID);
 
       if (objectIds != null)

@@ -61,7 +61,7 @@ namespace Pelvira.Architecture.Commands
                     return;
                 // This path adds the table to the document before filling and placing it. The edit
                 // path does the reverse: it fills the table first and adds it afterwards.
-                if (!McObjectManager.Add2Document(table.DbObject))
+                if (!McObjectManager.Add2Document(table.DbEntity))
                     return;
                 if (!FillExplicationTable(table))
                     return;
@@ -218,7 +218,7 @@ namespace Pelvira.Architecture.Commands
 
             if (!LoadTableInfo(table))
             {
-                McNotificator.CreateMessage(FloorsExplicationResources.BadTableTemplate_Message, NotificationEnumMgd.nfTypeWarning);
+                McNotificator.CreateMessage(FloorsExplicationResources.BadTableTemplate_Message, NotificationEnumMgd.Warning);
                 return false;
             }
 
@@ -337,12 +337,12 @@ namespace Pelvira.Architecture.Commands
                 {
                     if (room == null)
                         return null;
-                    using (McDbObject roomDbObj = room.DbObject)
+                    using (McDbObject roomDbObj = room.DbEntity)
                     {
                         if (roomDbObj == null)
                             return null;
                         RoomInfo ri = new RoomInfo();
-                        ri.RoomGuid = roomDbObj.Guid;
+                        ri.RoomGuid = roomDbObj.ID.ToGuid();
                         ri.RoomGroup = room.Group;
                         ri.RoomNumber = room.Number;
                         ri.RoomDescription = room.Description;
@@ -630,8 +630,8 @@ namespace Pelvira.Architecture.Commands
             foreach (Cell c in rows[currentRow].Cells)
             {
                 if (lineweight == -1)
-                    lineweight = c.GetBorderLineweight(BorderTypesEnum.TOP);
-                c.SetBorderLineweight(BorderTypesEnum.BOTTOM, lineweight);
+                    lineweight = c.GetBorderLineweight(BorderTypesEnum.Top);
+                c.SetBorderLineweight(BorderTypesEnum.Bottom, lineweight);
             }
         }
 

@@ -438,7 +438,7 @@ namespace Pelvira.Architecture.Commands
             {
                 // Each record row is copied from the template to the end of the table, so iRow is
                 // always the last row.
-                table.Rows.CopyRange(indexes.iRecordTemplateRow);
+                table.Rows.CopyRange(indexes.iRecordTemplateRow, table.Rows.Count, 1);
                 int iRow = table.Rows.Count - 1;
                 SetValue(table, iRow, indexes.iPositionColumn, row.Position);
                 SetValue(table, iRow, indexes.iDesignationColumn, row.Mark);

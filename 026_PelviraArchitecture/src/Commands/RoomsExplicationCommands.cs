@@ -60,14 +60,14 @@ namespace Pelvira.Architecture.Commands
         {
           if (room != null)
           {
-            using (var dbObject = room.DbObject)
+            using (var dbObject = room.DbEntity)
             {
               if (dbObject != null)
               {
                 roomInfo = new RoomInfo()
                 {
                   RoomId = room.ID,
-                  RoomGuid = dbObject.Guid,
+                  RoomGuid = dbObject.ID.ToGuid(),
                   RoomCategory = room.Category,
                   RoomNumber = room.Number,
                   RoomDescription = room.Description,
@@ -380,7 +380,7 @@ namespace Pelvira.Architecture.Commands
 
       if (!LoadTableInfo(table))
       {
-        McNotificator.CreateMessage(RoomsExplicationResources.BadTableTemplate_Message, NotificationEnumMgd.ERROR);
+        McNotificator.CreateMessage(RoomsExplicationResources.BadTableTemplate_Message, NotificationEnumMgd.Error);
         return false;
       }
 
@@ -724,7 +724,7 @@ namespace Pelvira.Architecture.Commands
           var roomArea = _explicationSettings.ExcludeWallFinishing ? info.RoomFinishedArea : info.RoomArea;
           var lastCell = table[lastRow, _iRoomAreaColumn];
 
-          lastCell.Type = CellFormatEnum.NUMERIC;
+          lastCell.Type = CellFormatEnum.Number;
           lastCell.Value = Convert.ToString(Math.Round(roomArea, _nDigitsAfterFloatingPoint));
 
           // The sum uses unrounded areas, so it can differ from the sum of the shown values; areas
@@ -740,7 +740,7 @@ namespace Pelvira.Architecture.Commands
       if (_explicationSettings.DisplayApartmentArea && sectionRow != -1)
       {
         var lastCell = table[sectionRow, _iRoomAreaColumn];
-        lastCell.Type = CellFormatEnum.NUMERIC;
+        lastCell.Type = CellFormatEnum.Number;
         lastCell.Value = string.Format("{0:F2}", sum);
       }
 
@@ -751,7 +751,7 @@ namespace Pelvira.Architecture.Commands
 
         foreach (Cell cellOfLastRow in lastRow.Cells)
         {
-          cellOfLastRow.SetBorderLineweight(BorderTypesEnum.BOTTOM, cellOfLastRow.GetBorderLineweight(BorderTypesEnum.TOP));
+          cellOfLastRow.SetBorderLineweight(BorderTypesEnum.Bottom, cellOfLastRow.GetBorderLineweight(BorderTypesEnum.Top));
         }
       }
     }

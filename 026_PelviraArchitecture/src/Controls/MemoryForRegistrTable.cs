@@ -12,12 +12,15 @@ namespace Pelvira.Architecture.Controls
         public static RoomsFinishingTableForm.ChoiceByGroup byGroup;
         public static RoomsFinishingTableForm.ChoiceByNumbers byNumbers;
         public static bool byApartment;
+        /// <summary>Where the additional finishing elements go (columns, the default, or rows).</summary>
+        public static RoomsFinishingTableForm.AdditionalFinishingElements additionalFinishingElements;
         static MemoryForRegistrTable()
         {
             byApartment = false;
             byFloor = RoomsFinishingTableForm.ChoiceByFloor.None;
             byGroup = RoomsFinishingTableForm.ChoiceByGroup.None;
             byNumbers = RoomsFinishingTableForm.ChoiceByNumbers.RoomName;
+            additionalFinishingElements = RoomsFinishingTableForm.AdditionalFinishingElements.InColumns;
             McParamManager.SetParam(1, 19630);
         }
     }

@@ -178,13 +178,16 @@ namespace Pelvira.Architecture.Controls
 
         #endregion
 
+        /// <summary>The window message of F1 (help).</summary>
+        private const int WM_HELP = 0x0053;
+
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             switch (m.Msg)
             {
                 // F1 (WM_HELP) opens the same help as the toolbar button; a nonzero result marks
                 // the message as handled so it is not passed to the default handler.
-                case McMessageID.WM_HELP:
+                case WM_HELP:
                     {
                         HelpToolButton_Click(null, null);
                         m.Result = new IntPtr(1);

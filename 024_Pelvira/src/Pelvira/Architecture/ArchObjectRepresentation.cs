@@ -53,4 +53,17 @@ namespace Pelvira.Architecture
             NativeSet("Contours", new List<Polyline3d>(contours));
         }
     }
+
+    public partial class McRoom
+    {
+        /// <summary>
+        /// The area of the room's floor after its finishing, as the room keeps it; the room's area
+        /// until one is set.
+        /// </summary>
+        public double FinishedArea
+        {
+            get { return NativeGet("FinishedArea", Area); }
+            set { NativeSet("FinishedArea", value); }
+        }
+    }
 }
