@@ -68,13 +68,13 @@ internal sealed partial class CNetLoader {
     bool anyClass = commandClasses.Count == 0;
     // The classes of objects are known by their class ids before any application starts.
     foreach (Type type in types) {
-      if (type != null && type.IsDefined(typeof(McImplementationAttribute), false)) {
+      if (type != null && IsLoadable(type) && type.IsDefined(typeof(McImplementationAttribute), false)) {
         Pelvira.DatabaseServices.McObjectManager.RegisterImplementation(type);
       }
     }
     int result = 0;
     foreach (Type type in types) {
-      if (type == null) {
+      if (type == null || !IsLoadable(type)) {
         continue;
       }
       if (type.IsClass && !type.IsAbstract && typeof(IExtensionApplication).IsAssignableFrom(type)) {
@@ -113,10 +113,29 @@ internal sealed partial class CNetLoader {
     return result;
   }
 
+  /// <summary>
+  /// Whether a class can be set up here: under Mono a class whose base classes or fields name WPF
+  /// types fails when first asked about them (even when GetTypes listed it), and it is skipped.
+  /// </summary>
+  private static bool IsLoadable(Type type) {
+    try {
+      typeof(IExtensionApplication).IsAssignableFrom(type);
+      return true;
+    }
+    catch (TypeLoadException) {
+      return false;
+    }
+  }
+
   private const BindingFlags CommandMethods = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
 
   /// <summary>Whether a class has command methods; false for one whose methods name types that cannot load here (WPF under Mono).</summary>
   private static bool DeclaresCommands(Type type) {
+    // Commands are methods of classes. Interfaces are not asked: under Mono, listing the methods
+    // of an interface whose generic methods are constrained to WPF types brings the runtime down.
+    if (!type.IsClass) {
+      return false;
+    }
     try {
       return Array.Exists(type.GetMethods(CommandMethods), m => m.IsDefined(typeof(CommandMethodAttribute), false));
     }
@@ -135,7 +154,10 @@ internal sealed partial class CNetLoader {
           if (!target.IsStatic && instance == null) {
             instance = Activator.CreateInstance(type, true);
           }
-          target.Invoke(target.IsStatic ? null : instance, null);
+          // A command method with one parameter takes the command's arguments (a list of
+          // strings); the command line here gives none, so the list is empty.
+          object[] arguments = target.GetParameters().Length == 1 ? new object[] { new List<string>() } : null;
+          target.Invoke(target.IsStatic ? null : instance, arguments);
         };
         m_Commands.Add(NativeHost.AddCommand(attr.GlobalName, attr.Flags, execute, null));
       }

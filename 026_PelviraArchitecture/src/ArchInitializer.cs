@@ -235,7 +235,10 @@ namespace Pelvira.Architecture
 
                     // Only the bounding-box center decides the floor plan. An object whose center
                     // lies outside every floor border and format frame stays unlinked.
-                    var center = dbEntity.BoundingBox.Center;
+                    // An entity that tells no bounds (nothing drawn yet) stays unlinked.
+                    var bound = dbEntity.BoundingBox;
+                    if (bound == null) return;
+                    var center = bound.Center;
                     var id = InputJig.AreaManager.GetAreaObjectAround(center, McFloorBorder.TypeID, McFormat.TypeID);
                     var formatEntity = id.GetObjectOfType<McEntity>();
                     if (formatEntity == null) return;

@@ -31,7 +31,7 @@ namespace Pelvira.Engine
 			}
 			foreach (Type type in types)
 			{
-				if (tool != null || type == null || type.IsAbstract || !typeof(INetModelCheckTool).IsAssignableFrom(type))
+				if (tool != null || type == null || type.IsAbstract || !IsCheckTool(type))
 					continue;
 				INetModelCheckTool loaded = (INetModelCheckTool)Activator.CreateInstance(type);
 				if (!loaded.Initialize(new McNetModelAccess(), new McNetCallBack()))
@@ -39,6 +39,22 @@ namespace Pelvira.Engine
 				tool = loaded;
 				string path = Path.Combine(Path.GetDirectoryName(assembly.Location), "CheckRulesTemplate.json");
 				template = File.Exists(path) ? File.ReadAllText(path) : null;
+			}
+		}
+
+		/// <summary>
+		/// Whether a class of the plug-in is a check tool; a class that cannot load (under Mono, one
+		/// whose base classes name WPF types) is none.
+		/// </summary>
+		private static bool IsCheckTool(Type type)
+		{
+			try
+			{
+				return typeof(INetModelCheckTool).IsAssignableFrom(type);
+			}
+			catch (TypeLoadException)
+			{
+				return false;
 			}
 		}
 
