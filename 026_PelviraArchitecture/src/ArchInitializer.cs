@@ -12,6 +12,8 @@ using Pelvira.DataServices;
 using Pelvira.Geometry;
 using Pelvira.Ifc;
 using Pelvira.Ifc.IfcViewer;
+using Pelvira.Objects;
+using Pelvira.Projects;
 using Pelvira.Runtime;
 using Pelvira.Symbols;
 
@@ -99,8 +101,9 @@ namespace Pelvira.Architecture
                 McContext.RegisterCommand("convertToRooms", OldRoomsToNewRoomsCommand.OldRoomsToNewRooms, CommandFlags.Modal);
                 McContext.RegisterCommand("EquipmentList", ListOfEquipmentCommand.EquipmentList, CommandFlags.Modal);
 
-                // RoomForm is released again by RoomUninit in Terminate.
-                GlobalEvents.EditObjects += RoomForm.RoomsEdit;
+                // Rooms are edited in renlelia's RoomForm, which renlelia's own initializer opens on
+                // EditObjects (and releases in its Terminate); the architecture uses renlelia's room
+                // forms, so it hooks nothing of its own here.
 
                 McContext.RegisterCommand(CommandNames.IfcExport, IfcCommands.IfcExport, CommandFlags.None);
                 McContext.RegisterCommand(CommandNames.IfcImport, IfcCommands.IfcImport, CommandFlags.None);
@@ -191,8 +194,6 @@ namespace Pelvira.Architecture
         {
             GlobalEvents.ObjectAppended -= OnObjectAppended;
             TerminateCore();
-
-            RoomForm.RoomUninit();
         }
 
         public void TerminateCore()
@@ -234,8 +235,11 @@ namespace Pelvira.Architecture
 
                     // Only the bounding-box center decides the floor plan. An object whose center
                     // lies outside every floor border and format frame stays unlinked.
-                    var center = dbEntity.BoundingBox.Center;
-                    var id = AreaManager.GetAreaObjectAround(center, McFloorBorder.TypeID, McFormat.TypeID);
+                    // An entity that tells no bounds (nothing drawn yet) stays unlinked.
+                    var bound = dbEntity.BoundingBox;
+                    if (bound == null) return;
+                    var center = bound.Center;
+                    var id = InputJig.AreaManager.GetAreaObjectAround(center, McFloorBorder.TypeID, McFormat.TypeID);
                     var formatEntity = id.GetObjectOfType<McEntity>();
                     if (formatEntity == null) return;
                     using (var tr = NodeStorageTransaction.Begin(TransactionTypes.ReadWrite))
@@ -289,7 +293,7 @@ namespace Pelvira.Architecture
 
             var center = entity.BoundingBox.Center;
             
-            var surrouningSlabId = AreaManager.GetAreaObjectAround(center, McSlab.TypeID);
+            var surrouningSlabId = InputJig.AreaManager.GetAreaObjectAround(center, McSlab.TypeID);
 
             var slab = surrouningSlabId.GetObjectOfType<McSlab>();
 

@@ -5,21 +5,8 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.Mc3D;
 
-// The forms in which 008 calls members of the core that the core has in other forms: the
-// application's name of a kind, an entity's changes of a kind, a line segment drawn, a polyline's
-// derivative at a point, its winding, a node's insertions of a type, a distance from a point, a reactor removed, a body emptied.
-namespace Pelvira.AplicationServices
-{
-  public static partial class McContext
-  {
-    /// <summary>The name of the application in one of its forms (the console host has one name).</summary>
-    public static string ApplicationName(AppNameType type)
-    {
-      return ApplicationName();
-    }
-  }
-}
-
+// The forms in which 008 calls members of the core that the core has in other forms: an
+// entity's changes of a kind, a line segment drawn, a polyline's derivative at a point, its winding, a node's insertions of a type, a distance from a point, a reactor removed, a body emptied.
 namespace Pelvira.DatabaseServices
 {
   public partial class McEntity

@@ -5,8 +5,8 @@ using System.Linq;
 using Pelvira.Engine;
 
 // The host's members that 008's dialogs, project tree and joint editor call: the colour of a
-// palette index, the shown tab of the side bar, objects asked for with the jig's keywords, the
-// objects a batch of changes erased, added and changed, a folder's element by name.
+// palette index, the shown tab of the side bar, objects asked for with the jig's keywords, a
+// folder's element by name.
 namespace Pelvira.AplicationServices
 {
   public static partial class McNativeGate
@@ -38,22 +38,6 @@ namespace Pelvira.AplicationServices
         : hue < 240 ? new[] { 0, x, c } : hue < 300 ? new[] { x, 0, c } : new[] { c, 0, x };
       return Color.FromArgb((int)Math.Round((rgb[0] + m) * 255), (int)Math.Round((rgb[1] + m) * 255), (int)Math.Round((rgb[2] + m) * 255));
     }
-  }
-
-  public sealed partial class ChangesEventsArgs
-  {
-    internal readonly List<McObjectId> m_erased = new List<McObjectId>();
-    internal readonly List<McObjectId> m_appended = new List<McObjectId>();
-    internal readonly List<McObjectId> m_changed = new List<McObjectId>();
-
-    /// <summary>The objects that the changes erased.</summary>
-    public ICollection<McObjectId> getErased() { return m_erased; }
-
-    /// <summary>The objects that the changes added.</summary>
-    public ICollection<McObjectId> getAppended() { return m_appended; }
-
-    /// <summary>The objects that the changes changed.</summary>
-    public ICollection<McObjectId> getChanged() { return m_changed; }
   }
 }
 

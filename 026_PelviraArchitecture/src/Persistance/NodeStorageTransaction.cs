@@ -44,7 +44,7 @@ namespace Pelvira.Architecture.Persistance
             // creating it fails, _undoPoint stays null and Undo only marks the transaction as
             // undone.
             if (_transactionType.HasFlag(TransactionTypes.Write) &&
-                McContext.PlatformID != PlatformID.AutoCAD)
+                McContext.PlatformID != Pelvira.PlatformID.AutoCAD)
             {
                 try
                 {
@@ -264,6 +264,14 @@ namespace Pelvira.Architecture.Persistance
         public static NodeStorageTransaction Begin(TransactionTypes transactionType)
         {
             return new NodeStorageTransaction(transactionType);
+        }
+
+        /// <summary>
+        /// Начинает транзакцию с правами ReadWrite на работу с заданным узлом.
+        /// </summary>
+        public static NodeStorageTransaction BeginWith(IModelObject node)
+        {
+            return BeginWith(node, TransactionTypes.ReadWrite);
         }
 
         public static NodeStorageTransaction BeginWith(IModelObject node, TransactionTypes transactionType)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Pelvira.Architecture.Persistance;
+using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 
 namespace Pelvira.Architecture
@@ -45,6 +46,22 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>
+        /// The product of this plan that the entity of the drawing stands for; null when none does.
+        /// </summary>
+        public ProductNodeBase GetProductFor(McDbEntity dbEntity)
+        {
+            if (dbEntity == null || dbEntity.ID.IsNull)
+            {
+                return null;
+            }
+            return GetProducts().FirstOrDefault(product =>
+            {
+                var productEntity = product.DbEntity;
+                return productEntity != null && productEntity.ID == dbEntity.ID;
+            });
+        }
+
+        /// <summary>
         /// Works only for product types with a public constructor taking exactly FloorPlanNodeBase;
         /// others give null.
         /// </summary>
@@ -61,7 +78,6 @@ namespace Pelvira.Architecture
 
         public bool IsOnDrawing
         {
-            // IsPlaced on products is always false, so this is always false.
             get { var border = FloorBorder; return border != null && border.IsPlaced; }
         }
 

@@ -12,7 +12,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// A straight or arc wall between two points, into which windows, doors and wall modifiers are set.
     /// </summary>
-    public class McPTWall : McPTBaseWall, IMaterialLayersObject
+    public partial class McPTWall : McPTBaseWall, IMaterialLayersObject
     {
         /// <summary>How the wall lies against its axis, the line between its start and end points.</summary>
         public enum WallJusttify
@@ -141,18 +141,9 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>The layers of materials of the wall, from its left face.</summary>
-        public MaterialLayerCollection Materials
+        public MaterialLayerCollectionBase Materials
         {
-            get
-            {
-                MaterialLayerCollection layers = NativeGet<MaterialLayerCollection>("Materials", null);
-                if (layers == null)
-                {
-                    layers = new MaterialLayerCollection();
-                    NativeSet("Materials", layers);
-                }
-                return layers;
-            }
+            get { return NativeGet<MaterialLayerCollectionBase>("Materials", null); }
             set { NativeSet("Materials", value); }
         }
 

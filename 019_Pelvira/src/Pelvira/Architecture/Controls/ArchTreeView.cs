@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Pelvira.Wpf.Controls;
+using Pelvira.Wpf.Extensions;
 using Pelvira.Architecture.ViewModels.Commands;
 using Pelvira.Architecture.ViewModels;
 using Pelvira.Wpf.ViewModels;
@@ -43,7 +44,7 @@ namespace Pelvira.Architecture.Controls
         /// </summary>
         private McTreeViewItem GetClickedItemViewModel(MouseButtonEventArgs e)
         {
-            return VisualTreeHelperEx.FindAncestorByType<McTreeViewItem>((DependencyObject)e.OriginalSource);
+            return ((DependencyObject)e.OriginalSource).FindVisualParent<McTreeViewItem>();
         }
 
         private bool IsClickInCheckbox(MouseButtonEventArgs e)
@@ -53,10 +54,47 @@ namespace Pelvira.Architecture.Controls
             var targetCheckBox = e.OriginalSource as CheckBox; 
             if (targetCheckBox == null)
             {
-                targetCheckBox = VisualTreeHelperEx.FindAncestorByType<CheckBox>((DependencyObject)e.OriginalSource); 
+                targetCheckBox = ((DependencyObject)e.OriginalSource).FindVisualParent<CheckBox>(); 
             }
 
             return targetCheckBox != null; 
+        }
+
+        /// <summary>
+        /// The container of the selected item, looked for through the containers made so far
+        /// (those of expanded items); null when there is none.
+        /// </summary>
+        public TreeViewItem GetSelectedTreeViewItem()
+        {
+            return FindContainer(this, SelectedItem);
+        }
+
+        private static TreeViewItem FindContainer(ItemsControl parent, object item)
+        {
+            if (parent == null || item == null)
+            {
+                return null;
+            }
+            var container = parent.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem;
+            if (container != null)
+            {
+                return container;
+            }
+            foreach (var child in parent.Items)
+            {
+                var found = FindContainer(parent.ItemContainerGenerator.ContainerFromItem(child) as TreeViewItem, item);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The scroll viewer of the tree's template; null before the template is applied.</summary>
+        public ScrollViewer GetScrollHost()
+        {
+            return this.FindVisualChild<ScrollViewer>();
         }
 
         public event NotifyCollectionChangedEventHandler SelectedItemsChanged; 

@@ -10,7 +10,7 @@ namespace Pelvira.Ifc.IfcViewer
     {
         public virtual void Execute(CommandFlags flags)
         {
-			using (var pathProvider = new IfcFileNameDialogProvider(parent: null, title: IfcViewerResources.IfcViewer_SelectIfcFileToView_UserPrompt, bMulticheck: false))
+			using (var pathProvider = new IfcFileNameDialogProvider(null, IfcViewerResources.IfcViewer_SelectIfcFileToView_UserPrompt, false))
 			{
 				ExecuteCore(pathProvider);
 			}
@@ -28,7 +28,7 @@ namespace Pelvira.Ifc.IfcViewer
             {
                 // The model is disposed after viewing because this command loads it only for that
                 // purpose.
-                ifcViewerApp.IfcView3D(new FromFileIfcModelProvider(filenameProvider, ifcViewerApp.ParamManager), progressListener, bDisposeOfModel: true);
+                ifcViewerApp.IfcView3D(new FromFileIfcModelProvider(filenameProvider), progressListener, bDisposeOfModel: true);
             }
         }
     }
@@ -142,18 +142,19 @@ namespace Pelvira.Ifc.IfcViewer
             var treeNodeIfc = IfcEntityToDelete;
             if (treeNodeIfc != null)
             {
+                var transaction = new McUndoPoint();
                 try
                 {
                     // All erases run in one transaction, so the removal of a whole branch is a
-                    // single step; End always runs, even when an erase throws.
-                    McObjectManager.Transactions.Start();
+                    // single step; Stop always runs, even when an erase throws.
+                    transaction.Start();
                     // The node and all of its descendants are erased, not only the node itself.
                     TreeNodeIfcExtensions.AsTreeNode(treeNodeIfc)
                         .ForEachNodeInBranchAndSelf(node => node.Erase());
                 }
                 finally
                 {
-                    McObjectManager.Transactions.End();
+                    transaction.Stop();
                 }
             }
         }

@@ -1,5 +1,6 @@
 using Pelvira.Architecture;
 using Pelvira.Architecture.Ifc;
+using Pelvira.Architecture.Ifc;
 using Pelvira.Architecture.Persistance;
 using System.Threading;
 using System.Diagnostics;
@@ -397,14 +398,14 @@ namespace Pelvira.Ifc.IfcViewer
             MaterialProductNode mpn = node as MaterialProductNode;
             if (mpn != null)
             {
-                MaterialLayerCollection materials = mpn.Materials;
+                MaterialLayerCollectionBase materials = mpn.Materials;
                 if(materials != null && materials.Count > 0)
                 {
-                    foreach(MaterialLayer m in materials)
+                    foreach(Architecture.MaterialLayer m in materials)
                     {
                         // A layer without a material gets an empty name but keeps its width and
                         // colour.
-                        var am = new ArchMaterial(
+                        var am = new Pelvira.Bim.ArchMaterial(
                             m.Material != null ? m.Material.Name : "",
                             m.Width,
                             m.Color

@@ -1,6 +1,6 @@
-using log4net;
 using Pelvira.AplicationServices;
 using Pelvira.Architecture;
+using Pelvira.Architecture.ViewModels;
 using Pelvira.Ifc.IfcViewer.Controls;
 using Pelvira.Ifc.IfcViewer.ViewModels;
 using Pelvira.Ifc.IfcViewer.ViewModels.Commands;
@@ -52,10 +52,7 @@ namespace Pelvira.Ifc.IfcViewer
         InitializeUICore();
 
         var tabManager = McContext.GetTabManager();
-		tabManager?.Add(
-		  dlgAdd: IfcViewerForm,
-          dlgName: IfcViewerInitializer.IfcViewerTabName, dlgTitle: IfcViewerInitializer.IfcViewerTabName, 
-          dlgIcon: McContext.MainIcon);
+		tabManager?.Add(IfcViewerForm, IfcViewerInitializer.IfcViewerTabName, IfcViewerInitializer.IfcViewerTabName, McContext.MainIcon);
 
         var doc = DatabaseServices.McDocument.ActiveDocument;
         if (doc != null)
@@ -90,7 +87,7 @@ namespace Pelvira.Ifc.IfcViewer
       if (tabManager == null)
       {
         McContext.DebugOutputMessage("Error accessing IMcTabManager during removing IFCViewer Panel.", 
-          McContext.DebugMessageTypeEnum.ERROR_MESSAGE);
+          McContext.DebugMessageTypeEnum.Error);
         return;
       }
 
@@ -107,7 +104,7 @@ namespace Pelvira.Ifc.IfcViewer
         else
 		{
           McContext.DebugOutputMessage("Error removing IFCViewer Panel from IMcTabManager.", 
-          McContext.DebugMessageTypeEnum.ERROR_MESSAGE);
+          McContext.DebugMessageTypeEnum.Error);
         }
 	  }
 
