@@ -116,27 +116,35 @@ namespace Pelvira
       return GetNames().Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ? new McProperty(name, this) : null;
     }
 
-    /// <summary>A property's value converted to T, or the default if it is missing or does not convert.</summary>
-    public T GetValueEx<T>(string name, T defaultValue)
+    /// <summary>A property's value as it is held, or the default if it is missing.</summary>
+    public object GetValueEx(string name, object defaultValue)
+    {
+      return this[name] ?? defaultValue;
+    }
+
+    /// <summary>A property's value converted to T (named: GetValueEx&lt;T&gt;), or the default if it is missing or does not convert.</summary>
+    public T GetValueEx<T>(string name, object defaultValue)
     {
       object value = this[name];
       if (value is T)
         return (T)value;
       if (value == null)
-        return defaultValue;
+        return (T)defaultValue;
       try
       {
         return (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
       }
       catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
       {
-        return defaultValue;
+        return (T)defaultValue;
       }
     }
 
-    public int GetIntValue(string name)
+    /// <summary>A property's value as a whole number, or the default if it is missing or is none.</summary>
+    public int GetIntValue(string name, int defaultValue = 0)
     {
-      return GetValueEx(name, 0);
+      object value = this[name];
+      return value is IConvertible ? Convert.ToInt32(value, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
     }
 
     /// <summary>The properties of the group.</summary>

@@ -626,6 +626,31 @@ namespace Pelvira.Geometry
             }
         }
 
+        /// <summary>A reference to the object of an id, placed by a transform (the object's own coordinate system as it is shown).</summary>
+        public unsafe ObjGeomRef(McObjectId id, Matrix3d tfm) : this()
+        {
+            *(Guid*)this.m_pUmObj = id.ToGuid();
+            Transform = tfm;
+        }
+
+        /// <summary>A reference to an object that may be in no document (a temporary one), placed by a transform.</summary>
+        public ObjGeomRef(McObject obj, Matrix3d tfm) : this(IdOf(obj), tfm)
+        {
+            m_tmpObject = obj;
+        }
+
+        private static McObjectId IdOf(McObject obj)
+        {
+            if (obj is Pelvira.DatabaseServices.McDbObject dbObj)
+                return dbObj.ID;
+            return obj is Pelvira.DatabaseServices.McEntity entity ? entity.ID : McObjectId.Null;
+        }
+
+        /// <summary>The transform that places the referred object.</summary>
+        public Matrix3d Transform { get; set; } = Matrix3d.Identity;
+
+        private McObject m_tmpObject;
+
         //! <summary>
         //!  Конструктор. Выдает сообщение, если произошла ошибка.
         //! </summary>
@@ -749,11 +774,11 @@ namespace Pelvira.Geometry
         {
             get
             {
-                return null;
+                return m_tmpObject;
             }
             set
             {
-                ;
+                m_tmpObject = value;
             }
         }
 

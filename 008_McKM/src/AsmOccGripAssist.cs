@@ -205,7 +205,7 @@ namespace McKM
         private void SetOverrideCamera(Matrix3d tfmAsmOccToObj)
         {
 
-            McDocument.ActiveDocument.ActiveView.GetCamera(out CameraData cameraData);
+            CameraData cameraData = McDocument.ActiveDocument.ActiveView.Camera;
             KmUtil.ActiveCameraOverride = new CameraData
             {
                 Target = cameraData.Target.TransformBy(tfmAsmOccToObj),

@@ -40,7 +40,7 @@ namespace McKM
         /// возвращает ссылку на параметрический объект, библиотечный объект, сохраненный в базе данных
         /// </summary>
         /// <returns></returns>
-        ModelsServices.MetaClasses.Refs.McParametricObjectRef? GetContainedStdItemRef();
+        McParametricObjectRef? GetContainedStdItemRef();
 
         /// <summary>
         /// Устанавливает параметрический объект, библиотечный объект, в базу данных
@@ -51,7 +51,7 @@ namespace McKM
         /// <summary>
         /// Sets the contained library item by reference; the reference may be null.
         /// </summary>
-        bool SetContainedStdItemRef(ModelsServices.MetaClasses.Refs.McParametricObjectRef? StdComponent);
+        bool SetContainedStdItemRef(McParametricObjectRef? StdComponent);
     }
     #endregion
 

@@ -1,3 +1,4 @@
+using Pelvira.AplicationServices;
 
 namespace McKM
 {

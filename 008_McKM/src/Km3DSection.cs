@@ -930,7 +930,7 @@ namespace McKM
             Line3d objLine = new Line3d(objCenter, yAxis);
             Line3d secLine = new Line3d(Center.TransformBy(secTfm), secDir);
             Point3d closestPt = default(Point3d);
-            ((Curve3d)objLine).ClosestPointTo((Curve3d)secLine, ref closestPt);
+            ((Curve3d)objLine).ClosestPointTo((Curve3d)secLine, out closestPt);
             Plane3d secPlane = (Plane3d)((GeEntity3d)Plane3d.XYPlane).TransformBy(secTfm);
             dist = secPlane.SignedDistanceTo(closestPt);
             return Math.Abs(dist);

@@ -3745,12 +3745,12 @@ namespace McKM
                     KmViewInstance vInst = m_viewSrcID.GetObjectOfType<KmViewInstance>();
                     if (vInst != null && vInst.DbEntity.ProjectNode != null)
                     {
-                        prj = vInst.DbEntity.ProjectNode.Parent.Project;
+                        prj = KmProject.GetProject(vInst.DbEntity.ProjectNode.Parent.Project);
                     }
                 }
                 else
                 {
-                    prj = DbEntity.ProjectNode.Parent.Project;
+                    prj = KmProject.GetProject(DbEntity.ProjectNode.Parent.Project);
                 }
 
                 if (prj == null)

@@ -371,7 +371,9 @@ namespace McKM
             private void OnMouseMove(object sender, InputEventArgs e)
             {
                 m_boltedConn.GetECS(out Matrix3d mECS);
-                mECS.GetCoordinateSystem(out Point3d ptOrigin, out Vector3d vXAxis, out Vector3d vYAxis, out Vector3d vZAxis);
+                Point3d ptOrigin = Point3d.Origin;
+                Vector3d vXAxis = Vector3d.XAxis, vYAxis = Vector3d.YAxis, vZAxis = Vector3d.ZAxis;
+                mECS.GetCoordinateSystem(ref ptOrigin, ref vXAxis, ref vYAxis, ref vZAxis);
                 Vector3d vPos = e.Point - ptOrigin;
                 m_boltedConn.DbEntity.Transform(Matrix3d.Displacement(vPos));
                 m_boltedConn.DbEntity.Update();

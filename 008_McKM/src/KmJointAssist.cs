@@ -136,7 +136,7 @@ namespace McKM
             }
 
             // The angle of the UCS X axis from world X is measured about the UCS Z axis.
-            doc.UCS.GetCoordinateSystem(out m_ptUcs, out m_vUcs1, out m_vUcs2, out m_vUcs3);
+            doc.UCS.GetCoordinateSystem(ref m_ptUcs, ref m_vUcs1, ref m_vUcs2, ref m_vUcs3);
             m_rAngleUcs = Vector3d.XAxis.GetAngleTo(m_vUcs1, m_vUcs3);
 
             return true;

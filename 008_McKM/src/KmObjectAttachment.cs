@@ -704,9 +704,9 @@ namespace McKM
 								// then points from that point back toward the first axis.
 								if (!struts[0].IntersectWith(struts[1], out plateMovePoint))
 								{
-									struts[1].ClosestPointTo(struts[0], ref plateMovePoint);
+									struts[1].ClosestPointTo(struts[0], out plateMovePoint);
 									Point3d otherProfileClPt = Point3d.Origin;
-									struts[0].ClosestPointTo(struts[1], ref otherProfileClPt);
+									struts[0].ClosestPointTo(struts[1], out otherProfileClPt);
 									Vector3d v = otherProfileClPt - plateMovePoint;
 									Vector3d n = v.GetNormal();
 									// The angle of the unit vector n in the XY plane: acos gives

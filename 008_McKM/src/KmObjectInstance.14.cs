@@ -137,7 +137,7 @@ namespace McKM
 			// regardless of camera angle.
 			Line3d planeMove = new Line3d(pGrip, vLookDir);
 			Point3d currentPoint = new Point3d();
-			planeMove.ClosestPointTo(axLine, ref currentPoint);
+			planeMove.ClosestPointTo(axLine, out currentPoint);
 
 			cutGrip.mCurrPoint = currentPoint;
 
@@ -398,7 +398,7 @@ namespace McKM
 			Point3d ptOwner = glineCurAxis.ClosestPointTo(plCS.PointOnPlane, KmUtil.Tol);
 			Point3d ptCursor = new Point3d();
 			new Line3d(plCS.PointOnPlane, vDirAxis)
-				.ClosestPointTo(glineCurAxis, ref ptCursor);
+				.ClosestPointTo(glineCurAxis, out ptCursor);
 
 			LineSeg3d ls = new LineSeg3d(ptOwner, ptCursor);
 

@@ -365,7 +365,9 @@ namespace McKM
             if (!entInfo.SnapedObjectId.IsNull)
             {
                 obj.GetECS(out var ecs);
-                ecs.GetCoordinateSystem(out var _, out var _, out var mcAxisZ, out var _);
+                Point3d ecsOrigin = Point3d.Origin;
+                Vector3d ecsX = Vector3d.XAxis, mcAxisZ = Vector3d.YAxis, ecsZ = Vector3d.ZAxis;
+                ecs.GetCoordinateSystem(ref ecsOrigin, ref ecsX, ref mcAxisZ, ref ecsZ);
                 // в системе координат объекта
                 newGripPosProject = instLine.ProjClosestPointTo(newGripPos, mcAxisZ);
             }

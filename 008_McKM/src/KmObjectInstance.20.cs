@@ -159,7 +159,7 @@ namespace McKM
 					// axis is used, so picks off the axis still land on it.
 					if (!a.Computed)
 					{
-						((Curve3d)line3d).ClosestPointTo(this.objAxis, ref point3d1);
+						((Curve3d)line3d).ClosestPointTo(this.objAxis, out point3d1);
 					}
 					else
 					{

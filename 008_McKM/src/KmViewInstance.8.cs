@@ -532,9 +532,9 @@ namespace McKM
 			if (ViewCube == null)
 				return false;
 			McSpdsGridRect srcGrid = srcGridId.GetObjectOfType<McSpdsGridRect>();
-			Point3d ocsBasePoint;
-			Vector3d ocsXAxis, ocsYAxis, ocsZAxis;
-			srcGrid.OCS.GetCoordinateSystem(out ocsBasePoint, out ocsXAxis, out ocsYAxis, out ocsZAxis);
+			Point3d ocsBasePoint = Point3d.Origin;
+			Vector3d ocsXAxis = Vector3d.XAxis, ocsYAxis = Vector3d.YAxis, ocsZAxis = Vector3d.ZAxis;
+			srcGrid.OCS.GetCoordinateSystem(ref ocsBasePoint, ref ocsXAxis, ref ocsYAxis, ref ocsZAxis);
 
 			McSpdsGridRect grid = (srcGrid.DbEntity.Clone() as McDbEntity).Entity as McSpdsGridRect;
 			if (grid == null || !grid.DbEntity.AddToCurrentDocument())

@@ -117,7 +117,9 @@ namespace McKM
             // The stored transform is used with the drawing scale divided out around its own
             // origin. A DScale of 2, for example, shrinks the ECS by half about cp.
             tfm = m_tfm;
-            m_tfm.GetCoordinateSystem(out var cp, out var cv, out var cn, out var ct);
+            Point3d cp = Point3d.Origin;
+            Vector3d cv = Vector3d.XAxis, cn = Vector3d.YAxis, ct = Vector3d.ZAxis;
+            m_tfm.GetCoordinateSystem(ref cp, ref cv, ref cn, ref ct);
             var scale = Matrix3d.Scaling(1.0 / DbEntity.DScale, cp);
             tfm = tfm.PreMultiplyBy(scale);
             return true;
@@ -128,7 +130,9 @@ namespace McKM
                 return false;
             // Only the origin is replaced. The axis vectors are read back and reused, so the
             // orientation is preserved.
-            m_tfm.GetCoordinateSystem(out var cp, out var cv, out var cn, out var ct);
+            Point3d cp = Point3d.Origin;
+            Vector3d cv = Vector3d.XAxis, cn = Vector3d.YAxis, ct = Vector3d.ZAxis;
+            m_tfm.GetCoordinateSystem(ref cp, ref cv, ref cn, ref ct);
             m_tfm = Matrix3d.SetCoordinateSystem(pt, cv, cn, ct);
             return true;
         }

@@ -123,6 +123,7 @@ namespace Pelvira.Engine
 				case EntityGeomType.kPlaneSegment: return new Plane3d();
 				case EntityGeomType.kSphereSegment: return new Sphere();
 				case EntityGeomType.kCylinderSegment: return new Cylinder();
+				case EntityGeomType.kConeSegment: return new Cone();
 				case EntityGeomType.kTorusSegment: return new Torus();
 				case EntityGeomType.kMesh: return new Mesh();
 				case EntityGeomType.kText: return new TextGeom();
@@ -182,6 +183,7 @@ internal static unsafe class Kernel
 	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, mcsTorus* o) { return Construct(p, EntityGeomType.kTorusSegment, new Torus(o)); }
 	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, SphereUtils.mcsCylinder o) { return Construct(p, EntityGeomType.kCylinderSegment, new Cylinder(o)); }
 	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, SphereUtils.mcsSphere o) { return Construct(p, EntityGeomType.kSphereSegment, new Sphere(o)); }
+	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, SphereUtils.mcsCone o) { return Construct(p, EntityGeomType.kConeSegment, new Cone(o)); }
 	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, mcsMesh* o) { return Construct(p, EntityGeomType.kMesh, new Mesh(o)); }
 	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, mcsRepeatedShape* o) { return Construct(p, EntityGeomType.kRepeatedShape, new RepeatedShape(o)); }
 	internal static McsEntityGeometry* ConstructEntityGeometry(McsEntityGeometry* p, mcsHatch* o) { return Construct(p, EntityGeomType.kHatch, new Hatch(o)); }

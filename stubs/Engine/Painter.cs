@@ -51,6 +51,11 @@ namespace Pelvira.Painter
 			m_custom.AddRange(geometry);
 		}
 
+		public void AddCustom(EntityGeometry geometry)
+		{
+			m_custom.Add(geometry);
+		}
+
 		public void AddObject(McObjectId id)
 		{
 			m_objects.Add(id);
@@ -73,6 +78,12 @@ namespace Pelvira.Painter
 			Control control = m_target as Control;
 			if (control != null)
 				control.Invalidate();
+		}
+
+		/// <summary>Shows what the painter holds (the flags ask the host's renderer to regenerate and to redraw at once; the console host only redraws the control).</summary>
+		public void Update(bool regenerate, bool immediately)
+		{
+			Update();
 		}
 
 		/// <summary>Fits the view to what the painter holds: the console host has no view to zoom.</summary>

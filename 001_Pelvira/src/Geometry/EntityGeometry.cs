@@ -584,6 +584,19 @@ namespace Pelvira.Geometry
 
         public unsafe Cylinder CylinderSurf
         {
+            get
+            {
+                // A view of the Cylinder held (null when another kind is held), valid while this
+                // geometry lives.
+                Cylinder held = Kernel.Held<Cylinder>(this.m_pUmObj);
+                if (held == null)
+                {
+                    return null;
+                }
+                Cylinder view = new Cylinder(held.op_Implicit(), GeEntityDelFlag.kReference);
+                System.GC.KeepAlive(this);
+                return view;
+            }
             set
             {
                 if (value != null)
@@ -610,6 +623,19 @@ namespace Pelvira.Geometry
 
         public unsafe ObjGeomRef RefObj
         {
+            get
+            {
+                // A view of the reference held (null when another kind is held), valid while this
+                // geometry lives.
+                ObjGeomRef held = Kernel.Held<ObjGeomRef>(this.m_pUmObj);
+                if (held == null)
+                {
+                    return null;
+                }
+                ObjGeomRef view = new ObjGeomRef(held.op_Implicit(), GeEntityDelFlag.kReference);
+                System.GC.KeepAlive(this);
+                return view;
+            }
             set
             {
                 if (value != null)

@@ -71,6 +71,36 @@ namespace Pelvira.Geometry
             }
         }
 
+        /// <summary>A sphere of a centre and radius.</summary>
+        public Sphere(Point3d center, double radius)
+            : this()
+        {
+            unsafe
+            {
+                SphereUtils.setsphcnt(m_pUmObj, center, radius);
+            }
+            GC.KeepAlive(this);
+        }
+
+        /// <summary>The points where a line (within its bounds) crosses the sphere's surface, added to points (made when null); false when there is none.</summary>
+        public bool IntersectBy(LineEnt3d line, ref System.Collections.Generic.List<Point3d> points)
+        {
+            if (points == null)
+                points = new System.Collections.Generic.List<Point3d>();
+            Point3d center = Center;
+            Vector3d dir = line.Direction.GetNormal();
+            Point3d foot = line.PointOnLine + dir * (center - line.PointOnLine).DotProduct(dir);
+            double dist = foot.DistanceTo(center), radius = Radius;
+            if (dist > radius + Tolerance.Global.EqualPoint)
+                return false;
+            double half = System.Math.Sqrt(System.Math.Max(0.0, radius * radius - dist * dist));
+            int count = points.Count;
+            foreach (Point3d pnt in half > Tolerance.Global.EqualPoint ? new[] { foot - dir * half, foot + dir * half } : new[] { foot })
+                if (line.IsOn(pnt))
+                    points.Add(pnt);
+            return points.Count > count;
+        }
+
         public Sphere()
             : base(GeEntityDelFlag.kOwnIt)
         {

@@ -207,10 +207,19 @@ namespace McKM.Facade
             m_tfm = Matrix3d.Identity;
         }
 
-        private List<Polyline3d> GetContoursFromIFC(McIfcEntity wall)
+        // The wall of the IFC viewer (019's McIfcEntity, a McCustomBase) is in the architecture
+        // plug-in, which McKM does not reference.
+        private List<Polyline3d> GetContoursFromIFC(McCustomBase wall)
         {
             List<Polyline3d> plines = new List<Polyline3d>();
             return plines;
+        }
+
+        /// <summary>The outline of a wall (joined with the walls connected to it); false when it has none.</summary>
+        private bool GetContoursFromSPDSWall(McPTWall wall, out List<Polyline3d>? contours)
+        {
+            contours = wall.GetConnectedContour();
+            return contours != null && contours.Count > 0;
         }
 
         private bool PlaceContours(List<Polyline3d> plines)

@@ -7,32 +7,13 @@ namespace Pelvira.AplicationServices
   // each document shows one drawing unit a pixel, and showing objects in it moves nothing.
   public partial class NativeView
   {
-    /// <summary>The camera of a view: where it looks.</summary>
-    public class ViewCamera
-    {
-      public Point3d Eye { get; internal set; }
-      public Point3d Target { get; internal set; }
-      public Vector3d UpDir { get; internal set; }
-
-      public Vector3d LookDir
-      {
-        get { return (Target - Eye).GetNormal(); }
-      }
-    }
-
-    public ViewCamera Camera
+    /// <summary>The camera of the view: where it looks from and to, and how.</summary>
+    public CameraData Camera
     {
       get
       {
-        ViewCamera camera = new ViewCamera();
-        bool perspective = false;
-        double scaleOrAngle = 0.0;
-        Point3d eye = Point3d.Origin, target = Point3d.Origin;
-        Vector3d upDir = Vector3d.YAxis;
-        GetCamera(ref eye, ref target, ref upDir, ref perspective, ref scaleOrAngle);
-        camera.Eye = eye;
-        camera.Target = target;
-        camera.UpDir = upDir;
+        CameraData camera = new CameraData();
+        GetCamera(ref camera);
         return camera;
       }
     }

@@ -64,7 +64,7 @@ namespace Pelvira.CustomObjectBase
         public override void FireGetContextMenu(object obj, List<ContextMenuItem> items)
         {
             if (GetContextMenu != null)
-                GetContextMenu(getEnt(obj), items);
+                GetContextMenu(getEnt(obj), this, items);
         }
 
         public override void FireGetCycleModes(object obj, out List<McCycleGripMode> gripModes)
@@ -186,7 +186,7 @@ namespace Pelvira.CustomObjectBase
 
         public delegate void MoveGripDelegate(T obj, McBaseGrip grip, Vector3d offset);
         public delegate void OnCommandDelegate(T obj, int commandId, McBaseGrip grip);
-        public delegate void GetContextMenuDelegate(T obj, List<ContextMenuItem> items);
+        public delegate void GetContextMenuDelegate(T obj, McBaseGrip grip, List<ContextMenuItem> items);
         public delegate void MouseMoveDelegate(T obj, InputEventArgs entInfo, McBaseGrip grip, Vector3d offset);
         public delegate void GetCycleModesDelegate(T obj, out List<McCycleGripMode> gripModes);
         public delegate void GetCurrentCycleModeIdDelegate(T obj, out uint id);

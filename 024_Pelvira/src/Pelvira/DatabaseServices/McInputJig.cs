@@ -425,6 +425,15 @@ namespace Pelvira.DatabaseServices
             /// Default and current command of -1 are what Complete writes when State was never
             /// called.
             /// </summary>
+            /// <summary>A builder of options for any jig: its text (ToString) is given to InputJig.SetCommands.</summary>
+            public CommandBuilder() : this(null)
+            {
+            }
+            /// <summary>The options as SetCommands takes them: the default and current command, then the options.</summary>
+            public override string ToString()
+            {
+                return String.Format("2;{0};{1};", this.m_defaultCmd, this.m_currentCmd) + this.m_builder.ToString();
+            }
             internal CommandBuilder(InputJig owner){
                 this.m_defaultCmd = -1;
                 this.m_currentCmd = -1;

@@ -27,7 +27,7 @@ namespace Pelvira.Mc3D
       if (!visited.Add(id))
         return;
       McEntity entity = id.GetObjectOfType<McEntity>();
-      List<McObjectId> dependsOn = entity == null ? null : entity.GetDependsOn(false);
+      List<McObjectId> dependsOn = entity == null ? null : entity.GetDependsOn(false, false);
       if (dependsOn != null)
       {
         foreach (McObjectId other in dependsOn)

@@ -62,6 +62,18 @@ namespace Pelvira.Runtime
 		{
 			_MajorVersion = majorVersion;
 		}
+
+		/// <summary>The class id alone: the name and the caption are given as HandleName and RegisteredName.</summary>
+		public CustomEntityAttribute(string classId)
+			: base(classId, null, null)
+		{
+		}
+
+		/// <summary>The name of the class in the drawing (the database name).</summary>
+		public string HandleName { get { return _databaseName; } set { _databaseName = value; } }
+
+		/// <summary>The localized name of the class, or the resource that gives it.</summary>
+		public string RegisteredName { get { return _localName; } set { _localName = value; } }
 	}
 
 	/// <summary>
