@@ -1174,7 +1174,7 @@ namespace Pelvira.Units
         /// <param name="outValue">In MM</param>
         /// <param name="unit">Input units (Auto, Inches, Feet, Millimeters, Centimeters, Meters, Kilometers, Miles), could not be Default</param>
         /// <param name="defUnit">Default input units (what if no dimension is specified) (by default == unit)</param>
-        public static bool Str2Lin(string srcValue, out double outValue, Name unit = Name.Default, Name defUnit = Name.Default)
+        public static bool Str2Lin(string srcValue, out double outValue, Name unit = Name.Default, Name defUnit = Name.None)
         {
             defUnit = Simplify(defUnit);
 

@@ -7,8 +7,7 @@ using Pelvira.Mc3D;
 
 // The forms in which 008 calls members of the core that the core has in other forms: the
 // application's name of a kind, an entity's changes of a kind, a line segment drawn, a polyline's
-// derivative at a point, its winding, a node's insertions of a type, objects picked into a list,
-// a distance from a point, a reactor removed, a body emptied.
+// derivative at a point, its winding, a node's insertions of a type, a distance from a point, a reactor removed, a body emptied.
 namespace Pelvira.AplicationServices
 {
   public static partial class McContext
@@ -35,13 +34,6 @@ namespace Pelvira.DatabaseServices
 
   public partial class InputJig
   {
-    /// <summary>Asks for objects; the list gets them. Enter when none was picked.</summary>
-    public InputResult.ResultCode SelectObjects(string prompt, ref List<McObjectId> ids)
-    {
-      ids = SelectObjects(prompt);
-      return ids.Count > 0 ? InputResult.ResultCode.Normal : InputResult.ResultCode.Enter;
-    }
-
     /// <summary>Asks for a distance (from the base point, which the console host does not show).</summary>
     public InputResult GetDistance(string prompt, Point3d basePoint)
     {

@@ -38,5 +38,11 @@ namespace McKM.UI.ViewModels
                 NotifyPropertyChanged(() => AreValuesDifferent);
             }
         }
+
+        public override void Update(bool bUpdatePropertyModel = false)
+        {
+            base.Update(bUpdatePropertyModel);
+            NotifyPropertyChanged(() => Value);
+        }
     }
 }

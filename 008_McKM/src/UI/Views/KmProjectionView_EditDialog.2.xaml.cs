@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Pelvira;
 using Pelvira.Wpf;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf.Extensions;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
@@ -58,7 +59,7 @@ namespace McKM.UI.Views {
     }
 
     protected override WindowPersistedParameters PersistedParameters {
-      get { return WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.None |
+      get { return WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.WindowState |
         WindowPersistedParameters.None; }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf.Extensions;
 using McKM.UI.Controls;
 using McKM.UI.ViewModels;
@@ -21,7 +22,7 @@ namespace McKM.UI.Views
 		#region Fields
 
 		protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Ignore;
-		protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.None | WindowPersistedParameters.None;
+		protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.FontSize | WindowPersistedParameters.FontFamily;
 
 		#endregion
 
