@@ -195,7 +195,7 @@ namespace McKM
         /// <param name="objInst"></param>
         /// <param name="bUpdateAllReferences"></param>
         /// <returns></returns>
-        bool UpdateByTemplate(IKmGenericObjInst objInst, bool bUpdateAllReferences);
+        bool UpdateByTemplate(IKmGenericObjInst objInst, bool bUpdateAllReferences = true);
 
         /// <summary>
         /// Вычислить массу

@@ -425,7 +425,7 @@ namespace McKM
         viewModel.SelectViewCube(viewCube);
 
 
-        var view = new McKM.UI.Views.CreateProjectionViewsDialog(
+        var view = new McKM.UI.Views.ViewProjectionDialog(
           McContext.MainWindowHandle, viewModel);
 
         // The dialog is modeless. Closing it ends the point prompt, and the loop below only stops

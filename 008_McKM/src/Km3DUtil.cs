@@ -635,7 +635,7 @@ namespace McKM
                 });
             }
 
-            public void ShowCSAxis(string name, Matrix3d tfmCS, bool bXAxis, bool bYAxis, bool bZAxis, double rAxisLength, LineWeight axisThikcness, bool bScaleToView = false)
+            public void ShowCSAxis(string name, Matrix3d tfmCS, bool bXAxis, bool bYAxis, bool bZAxis = true, double rAxisLength = 0, LineWeight axisThikcness = LineWeight.Wt000, bool bScaleToView = false)
             {
                 Point3d ptOrigin = tfmCS * Point3d.Origin;
                 // A non-positive length falls back to 100. With bScaleToView the length is in
@@ -654,7 +654,7 @@ namespace McKM
                 Show(name, new List<EntityGeometry>() { egX, egY, egZ });
             }
 
-            public void ShowDimensions(string name, Matrix3d tfmCS, Point3d pt, bool bX, bool bY, bool bZ, LineWeight thickness)
+            public void ShowDimensions(string name, Matrix3d tfmCS, Point3d pt, bool bX, bool bY, bool bZ, LineWeight thickness = LineWeight.Wt000)
             {
                 // The point is taken into the local system so each coordinate gives a leg running
                 // from the matching coordinate plane to the point. The legs are then moved back to

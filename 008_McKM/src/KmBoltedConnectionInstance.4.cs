@@ -211,7 +211,7 @@ namespace McKM
 				}
 				// Only the entry/exit pair nearest the origin is kept, so a part pierced several
 				// times contributes just the wall the bolt actually passes through.
-				LineSeg3d min = list2.GetMin((LineSeg3d a) => ptOrigin.DistanceTo(a.PointOnLine(0.0)));
+				LineSeg3d min = list2.GetMin((LineSeg3d a) => ptOrigin.DistanceTo(a.EvalPoint(0.0)));
 				list.Clear();
 				list.Add(min.StartPoint);
 				list.Add(min.EndPoint);

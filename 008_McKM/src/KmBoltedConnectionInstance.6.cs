@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using JetBrains.Annotations;
 using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.Geometry;
@@ -102,7 +103,7 @@ namespace McKM
                 double rLineScale)
             {
                 var res = new List<EntityGeometry>();
-                bool bIsHoleOval = owner.TargetOvalHoles != ImageValue.Off;
+                bool bIsHoleOval = owner.TargetOvalHoles != TargetParts.None;
                 var sHoleParam = owner.m_holeParams;
 
                 double rHeadRadius = m_connector.HeadRadius;
@@ -234,7 +235,7 @@ namespace McKM
                         e2.LineType = 6;
                         e2.LineTypeScale = (rHeadRadius * rLineScale * 1e-3);
 
-                        BaseGeometry centerGeom;
+                        Curve3d centerGeom;
                         if (bIsHoleOval)
                         {
 

@@ -537,7 +537,7 @@ namespace McKM
                 result.m_iElementId = pObj.ElementID;
                 // Every nut built from a library object gets fresh dynamic data, so counts and
                 // mark flags are not shared between nuts.
-                result.m_dynamicData = new ComponentDymanicData(0, 1);
+                result.m_dynamicData = new ComponentDymanicData(new[] { 0, 1 });
                 return result;
             }
 
@@ -1048,7 +1048,7 @@ namespace McKM
                 result.m_sMark = pObj.Public.GetValueOrDefault<String>("Mark", "");
                 result.m_sObjDescription = pObj.Public.GetValueOrDefault<String>("ObjectDescription", "Шайба");
                 result.m_iElementId = pObj.ElementID;
-                result.m_dynamicData = new ComponentDymanicData(0, 1);
+                result.m_dynamicData = new ComponentDymanicData(new[] { 0, 1 });
                 return result;
             }
 

@@ -605,7 +605,7 @@ namespace McKM
                 }
             }
 
-            public virtual bool GetDepth(out double depth, int idx1, int idx2, int idxPart)
+            public virtual bool GetDepth(out double depth, int idx1, int idx2, int idxPart = -1)
             {
                 depth = 0.0;
 

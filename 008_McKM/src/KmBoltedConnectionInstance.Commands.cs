@@ -154,7 +154,7 @@ namespace McKM
       return OnGetParamAtPointForComponent(pnt, -1);
     }
 
-    McGeomParam OnGetParamAtPointForComponent(Point3d pnt, int iCompOrder)
+    McGeomParam OnGetParamAtPointForComponent(Point3d pnt, int iCompOrder = -1)
     {
       McGeomParam param = new McGeomParam();
       param.ID = this.ID;
@@ -291,7 +291,7 @@ namespace McKM
       return true;
     }
 
-    bool Rebuild2dGeometryCache(List<McParametricObject> paramObjs)
+    bool Rebuild2dGeometryCache(List<McParametricObject> paramObjs = null)
     {
       if (ID.IsNull)
         return false;

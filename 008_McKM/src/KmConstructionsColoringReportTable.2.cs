@@ -425,6 +425,9 @@ namespace McKM
 			return false;
 		}
 
+		/// <summary>Whether the vertical fits of the columns are set here (the section type's column expands) rather than read from the template (they are read from it, as the other version of the table does).</summary>
+		private static readonly bool bSetTemplateVerticalFitsEnum = false;
+
 		protected override bool FillCurrentKMDTable(bool bUpdate)
 		{
 			try

@@ -667,7 +667,7 @@ namespace McKM
         /// and l3 absorbs the remainder. For example, with l1 = l2 = 1000, l3 = 1000, queue 0 and a
         /// new L of 4500, n = 2 and l3 becomes 500.
         /// </summary>
-        private bool SetLen_L(double dNewVal, ref Object extStoredVal, bool bUpdateAllInstances)
+        private bool SetLen_L(double dNewVal, ref Object extStoredVal, bool bUpdateAllInstances = true)
         {
             if (KmUtil.Equ(Len_L, dNewVal))
                 return true;

@@ -479,7 +479,7 @@ namespace McKM
             double stand_length = m_H + m_hk;
 
             // —мещение полок на половину их высоты
-            Point3d std_base_len = baseHandRailPoint - (Matrix3d)Vector3d.YAxis * hangRailBounds.Direction2 / 2;
+            Point3d std_base_len = baseHandRailPoint - hangRailBounds.Direction2 / 2;
             Point3d std_base_right_point = baseHandRailPoint - Vector3d.YAxis * (m_H + m_hk);
 
             if (!istWFence)

@@ -228,7 +228,7 @@ namespace McKM
 		 InputJig m_jig = null;
 
 
-		public bool RebuildMarkNote(KmFenceInst fence)
+		public bool RebuildMarkNote(KmFenceInst fence = null)
 		{
 			foreach (string strElementName in m_PropsElements.Keys)
 			{
@@ -553,7 +553,7 @@ namespace McKM
 			return pnt3d;
 		}
 
-		public bool RebuildMarkNoteForBoardElement(KmFenceInst fenceInstOrigin)
+		public bool RebuildMarkNoteForBoardElement(KmFenceInst fenceInstOrigin = null)
 		{
 			// As for elements, the board note is erased before being rebuilt so only one exists.
 			if (!m_boardMarkId.IsNull)
@@ -637,7 +637,7 @@ namespace McKM
 		/// Пока условие, что выноска для всего ограждения только одна.
 		/// </summary>
 		/// <param name="fence"></param>
-		private void RebuildMarkNoteForFence(KmFenceInst fence)
+		private void RebuildMarkNoteForFence(KmFenceInst fence = null)
 		{
 			if (!m_FenceMarkId.IsNull)
 			{

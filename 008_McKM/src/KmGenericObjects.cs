@@ -292,7 +292,7 @@ namespace McKM
 		/// <param name="kmo"></param>
 		/// <param name="bUpdateObjectNow">Обновить сразу или не обновлять сразу.</param>
 		/// <returns></returns>
-		public static bool BindKmObject(this IKmGenericMetaObj MetaObj, IKmGenericObj kmo, bool bUpdateObjectNow)
+		public static bool BindKmObject(this IKmGenericMetaObj MetaObj, IKmGenericObj kmo, bool bUpdateObjectNow = false)
 		{
 			try
 			{
@@ -375,7 +375,7 @@ namespace McKM
 		/// <param name="objInst"></param>
 		/// <param name="bUpdateObjectNow">Обновить сразу или не обновлять сразу.</param>
 		/// <returns></returns>
-		public static bool BindKmObjectInstance(this IKmGenericMetaObj MetaObj, IKmGenericObjInst objInst, bool bUpdateObjectNow)
+		public static bool BindKmObjectInstance(this IKmGenericMetaObj MetaObj, IKmGenericObjInst objInst, bool bUpdateObjectNow = true)
 		{
 			try
 			{

@@ -3691,7 +3691,7 @@ namespace McKM
         /// Скопировать экземпляр вида (только обозначение экземпляра по умолчанию)
         /// </summary>
         public static bool CopyViewInstance(KmViewInstance srcViewInst, KmViewInstance copiedViewInst,
-                                     KmGroup destGroup, bool keepAssocs)
+                                     KmGroup destGroup, bool keepAssocs = true)
         {
             if (srcViewInst == null || copiedViewInst == null)
                 return false;

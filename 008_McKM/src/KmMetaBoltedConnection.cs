@@ -768,7 +768,7 @@ namespace McKM
                 return prtcount < 0 ? false : true;
             }
         }
-        public List<KmBoltedConnectionInstance> GetInstances(bool bOpenDocs)
+        public List<KmBoltedConnectionInstance> GetInstances(bool bOpenDocs = false)
         {
             List<KmBoltedConnectionInstance> insts = new List<KmBoltedConnectionInstance>();
             try

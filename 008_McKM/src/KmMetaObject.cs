@@ -1630,6 +1630,13 @@ namespace McKM
                     kmGroup.SetTransferredIdsInfo(dict);
             }
         }
+        /// <summary>The library part of the parametric size (shared from the cache: read it, do not change it), or null.</summary>
+        public McParametricObject GetContainedStdItem()
+        {
+            McParametricObjectRef stdItemRef = GetContainedStdItemRef();
+            return stdItemRef == null ? null : stdItemRef.GetParametricObject_ro();
+        }
+
         //  Заготовка, хранимая в параметрическом типоразмере 
         public McParametricObjectRef GetContainedStdItemRef()
         {
@@ -1679,7 +1686,7 @@ namespace McKM
         }
         //  Задает сортамент. Возвращает успешность операции
         // bNeedUpdateIns - необходимо обновление всех вставок
-        public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns)
+        public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns = false)
         {
             if (m_PrjNode == null)
                 return false;

@@ -1407,7 +1407,7 @@ namespace McKM
       }
     }
     //-----------------------------
-    public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns)
+    public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns = false)
     {
       if (m_McPrjNode == null)
         return false;

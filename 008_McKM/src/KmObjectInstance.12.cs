@@ -367,7 +367,7 @@ namespace McKM
       DbEntity.Update();
     }
     
-    public Matrix3d CalculateRotateMatrixByNewPoints(Point3d oldStPnt, Point3d oldEndPnt, Point3d newStPnt, Point3d newEndPnt, bool bStart)
+    public Matrix3d CalculateRotateMatrixByNewPoints(Point3d oldStPnt, Point3d oldEndPnt, Point3d newStPnt, Point3d newEndPnt, bool bStart = false)
     {
       Matrix3d tfm = Matrix3d.Identity;
 

@@ -24,7 +24,7 @@ namespace McKM
             SetBendPoint(bendPnt.X, bendPnt.Y);
         }
 
-        public bool SetSectionType(KmObject.KmCompositeSectionType newSecType, bool bCheck, bool bUpdateAllInstances)
+        public bool SetSectionType(KmObject.KmCompositeSectionType newSecType, bool bCheck, bool bUpdateAllInstances = true)
         {
             // Comparing with the current type first means repeated calls leave the entity
             // untouched and do not raise change flags.
@@ -889,6 +889,13 @@ namespace McKM
             return new Line3d(GetEnd(), GetStart());
         }
         #endregion Points
+
+        /// <summary>The library part of the object (shared from the cache: read it, do not change it), or null.</summary>
+        public McParametricObject GetContainedStdItem()
+        {
+            McParametricObjectRef stdItemRef = GetContainedStdItemRef();
+            return stdItemRef == null ? null : stdItemRef.GetParametricObject_ro();
+        }
 
         public McParametricObjectRef GetContainedStdItemRef()
         {

@@ -1065,7 +1065,7 @@ namespace McKM
       }
 
       solidBody.Clear();
-      var parametricObject = _parametricObjectRef.GetParametricObject();
+      var parametricObject = _parametricObjectRef.GetParametricObject_ro();
       if (parametricObject != null)
       {
         // The source element is updated first so that its solid reflects the current parameters.

@@ -450,7 +450,7 @@ namespace McKM
       return ei.Description;
     }
 
-    public bool SetStdStandard(string NewStandard, bool bUpdateAllInstances)
+    public bool SetStdStandard(string NewStandard, bool bUpdateAllInstances = true)
     {
       if (NewStandard == null) return false;
 

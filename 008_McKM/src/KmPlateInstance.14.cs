@@ -339,7 +339,7 @@ namespace McKM
             return true;
         }
 
-        public bool SetName(string strNewVal, bool bUpdateAllInstances)
+        public bool SetName(string strNewVal, bool bUpdateAllInstances = true)
         {
             if (strNewVal == null)
                 return false;

@@ -618,7 +618,7 @@ namespace McKM
 		}
 
 		public static EntityGeometry SquareGeom(Point3d centerPntLcl, double dSize, Matrix3d tfm,
-										 System.Drawing.Color color, bool bIsSolid, bool bIsPixelSize)
+										 System.Drawing.Color color, bool bIsSolid = true, bool bIsPixelSize = true)
 		{
 			EntityGeometry drag = new EntityGeometry();
 			double dScale = 1;

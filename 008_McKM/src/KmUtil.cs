@@ -2718,7 +2718,7 @@ namespace McKM
 		}
 
 		//Функция для определения верхней ноды с тем же именем
-		public static McPrjNode GetTopMostPrjNode(McPrjNode childNode, string strNodeName)
+		public static McPrjNode GetTopMostPrjNode(McPrjNode childNode, string strNodeName = null)
 		{
 			if (childNode == null)
 			{

@@ -255,7 +255,7 @@ namespace McKM
         /// contained objects, skipping in-place objects, hidden objects and empty boxes. Returns
         /// false if the result is not valid, for example when no object gives a box.
         /// </summary>
-        bool _calcBoundOfContetns(out BoundBlock resBnd_dcs, bool Ortho)
+        bool _calcBoundOfContetns(out BoundBlock resBnd_dcs, bool Ortho = true)
         {
             resBnd_dcs = new BoundBlock();
 

@@ -946,7 +946,7 @@ namespace McKM
 
             Vector3d dirProj;
             Matrix3d viewCubeTfm; 
-            Get3dViewCubeDir4SimpleProj(out dirProj, out viewCubeTfm);
+            Get3dViewCubeDir4SimpleProj(out dirProj, out viewCubeTfm, m_viewDir);
             Point3d origin;
             Vector3d dirX, dirY, dirZ;
             viewCubeTfm.GetCoordinateSystem(ref origin, ref dirX, ref dirY, ref dirZ);

@@ -84,7 +84,7 @@ public partial class RfBarInstance : global::Pelvira.CustomObjectBase.McOverlapp
 		return GetFrontalProjectionGeometry(m_viewType, contourColor, 1, m_bShowProtectiveLayer);
 	}
 
-	public List<EntityGeometry> GetFrontalProjectionGeometry(ViewType type, Color contourColor, int contourLineWeight, bool bShowPrLayer)
+	public List<EntityGeometry> GetFrontalProjectionGeometry(ViewType type, Color contourColor, int contourLineWeight, bool bShowPrLayer = false)
 	{
 		global::Pelvira.Geometry.Tolerance tol = global::McKM.KmUtil.Tol;
 		List<EntityGeometry> frontalProjectionGeometry = GetFrontalProjectionGeometry(GetResultShapeLocalPolyline(), type, out var _, contourColor, contourLineWeight, 1, bShowPrLayer, tol);

@@ -463,6 +463,12 @@ namespace McKM
     {
         readonly List<TPropertyType> m_listValues;
 
+        /// <summary>A property whose list of values is given later (SetValuesList).</summary>
+        public RfExclusiveCollectionProperty(string name, string displayName, string category, Func<TPropertyType> getValueAction, Func<TPropertyType, bool> setValueAction)
+            : this(name, displayName, category, null, getValueAction, setValueAction)
+        {
+        }
+
         public RfExclusiveCollectionProperty(string name, string displayName, string category, ICollection<TPropertyType> values, Func<TPropertyType> getValueAction, Func<TPropertyType, bool> setValueAction)
             : base(name, displayName, category, getValueAction, setValueAction)
         {

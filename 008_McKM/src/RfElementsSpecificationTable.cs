@@ -488,7 +488,7 @@ namespace McKM
 					if (!AddOrGetDataRow(iFirstDataRow))
 						continue;
 					// AutoCAD cells get plain text; other hosts use underlined text for headers.
-					if ((McContext.ConfigurationID & Pelvira.ConfigurationIDFlags.AutoCAD) != 0)
+					if ((McContext.ConfigurationID & Pelvira.ConfigurationID.AutoCAD) != 0)
 					{
 						m_Table[iFirstDataRow, 2].Value = sect.Name;
 					}
@@ -743,7 +743,7 @@ namespace McKM
 				// add category string ("Категория")
 				if (!AddOrGetDataRow(iRow))
 					return false; // таблица переполнена
-				if ((McContext.ConfigurationID & Pelvira.ConfigurationIDFlags.AutoCAD) != 0)
+				if ((McContext.ConfigurationID & Pelvira.ConfigurationID.AutoCAD) != 0)
 				{
 					m_Table[iRow, 2].Value = category;
 				}

@@ -237,7 +237,7 @@ namespace McKM
         /// <param name="bUseInSpecOnly"> Учитывать только те объекты, что включены в спецификацию
         /// (не применяется к "несвязанным" объектам) </param>
         /// <returns></returns>
-        public List<RfBarInstance> GetInstances(bool bOpenDoc, bool bUseInSpecOnly)
+        public List<RfBarInstance> GetInstances(bool bOpenDoc = false, bool bUseInSpecOnly = false)
         {
             List<RfBarInstance> rfList = new List<RfBarInstance>();
             foreach (var on in GetBoundObjects(bUseInSpecOnly))
@@ -516,7 +516,7 @@ namespace McKM
         }
 
         public static string GetDenomination(RfCalculationMode calcMode, RfDenominationFlags flags, string objType, double rDiameter,
-            string sClass, double rLength, string sSubTypeID)
+            string sClass, double rLength, string sSubTypeID = null)
         {
             var sb = new StringBuilder();
             // The sub type "Bar" switches to a space delimiter and a fixed size text with a

@@ -822,7 +822,7 @@ namespace McKM
         /// </summary>
         /// <param name="objNode"> Узел геометрического объекта. </param>
         /// <param name="bUpdateObjectNow"> Принудительное обновление объекта. </param>
-        public bool BindObject(McObjNode objNode, bool bUpdateObjectNow)
+        public bool BindObject(McObjNode objNode, bool bUpdateObjectNow = false)
         {
             try
             {
@@ -868,7 +868,7 @@ namespace McKM
         {
         }
 
-        public virtual bool UpdateObjects(bool bForce)
+        public virtual bool UpdateObjects(bool bForce = false)
         {
             try
             {
@@ -1091,7 +1091,7 @@ namespace McKM
 		/// Функция для подсчета количества объектов, привязанных к метаобъекту.
 		/// количество объектов в метаобъекте считается только по привязанным геометрическим объектам на плоскостях.
 		/// </summary>
-		public int GetCount(bool bIncludeInSpecOnly)
+		public int GetCount(bool bIncludeInSpecOnly = true)
 		{
 			if (m_PrjNode == null)
 				return 0;

@@ -381,7 +381,7 @@ namespace McKM
         /// <summary>
         /// Any exception while counting yields zero mass rather than propagating.
         /// </summary>
-        public override double GetTotalMass(bool bIncludeInSpecOnly)
+        public override double GetTotalMass(bool bIncludeInSpecOnly = true)
         {
             try
             {

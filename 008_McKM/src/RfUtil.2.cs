@@ -507,7 +507,7 @@ namespace McKM
         }
 
         public static BoundBlock GetBoundBlock(this IEnumerable<Polyline3d> polylines, 
-            bool forceOrtogonalMerge)
+            bool forceOrtogonalMerge = false)
         {
             if (polylines == null)
                 return new BoundBlock();

@@ -554,7 +554,7 @@ namespace Pelvira.Mc3D
 		public List<McObjectId> Get3dEntitiesInView() { return new List<McObjectId>(ParamList<McObjectId>("Objects")); }
 
 		/// <summary>Sets the 3D objects that the view shows (replacing those it showed, or adding to them).</summary>
-		public void Set3dEntsIds(IEnumerable<McObjectId> ids, bool replace)
+		public void Set3dEntsIds(IEnumerable<McObjectId> ids, bool replace = true)
 		{
 			List<McObjectId> objects = ParamList<McObjectId>("Objects");
 			if (replace)

@@ -33,6 +33,89 @@ namespace Pelvira.Geometry
     }
   }
 
+  public partial class Line3d
+  {
+    /// <summary>The unbounded line along the X axis through the origin.</summary>
+    public Line3d()
+      : this(Point3d.Origin, Vector3d.XAxis)
+    {
+    }
+
+    /// <summary>Moves the line through a point along a direction.</summary>
+    public void Set(Point3d pnt, Vector3d vec)
+    {
+      GeLine line = (GeLine)Crv;
+      line.Origin = pnt;
+      line.Dir = vec.GetNormal();
+    }
+  }
+
+  public partial class LineSeg3d
+  {
+    /// <summary>A copy of a segment.</summary>
+    public LineSeg3d(LineSeg3d seg)
+      : this(seg.StartPoint, seg.EndPoint)
+    {
+    }
+  }
+
+  public partial class Curve3d
+  {
+    /// <summary>The foot of the normal from the point to the curve, at the default tolerance.</summary>
+    public bool GetNormalPoint(Point3d point, out Point3dOnCurve pointOnCurve)
+    {
+      return GetNormalPoint(point, out pointOnCurve, Tolerance.Global);
+    }
+  }
+
+  public unsafe partial class Polyline3d
+  {
+    /// <summary>Whether the polyline is well formed, at the default tolerance.</summary>
+    public bool IsOk()
+    {
+      return IsOk(Tolerance.Global);
+    }
+
+    public partial class VertexDataOfPolyline
+    {
+      /// <summary>Adds a vertex at the end (joined by a plain segment at the default tolerance unless fAutoLinkNurbs).</summary>
+      public bool AddVertex(Pline3dVertex vrt, bool fAutoLinkNurbs)
+      {
+        return AddVertex(vrt, fAutoLinkNurbs, Tolerance.Global);
+      }
+
+      /// <summary>Inserts a vertex at an index, joined by plain segments, at the default tolerance.</summary>
+      public bool AddVertexAt(uint index, Pline3dVertex vrt)
+      {
+        return AddVertexAt(index, vrt, false, Tolerance.Global);
+      }
+    }
+
+    public partial class SegmentDataOfPolyline
+    {
+      /// <summary>The curve of a segment (read only), its tangents as they are.</summary>
+      public Curve3d GetSegAt(uint index)
+      {
+        return GetSegAt(index, false);
+      }
+    }
+  }
+
+  public sealed unsafe partial class BoundBlock
+  {
+    /// <summary>The box holding all the boxes, along its first box's axes.</summary>
+    public static BoundBlock Merge(BoundBlock[] blocks)
+    {
+      return Merge(blocks, false);
+    }
+
+    /// <summary>Sets a flat box: a base point and the vectors of its two sides.</summary>
+    public void Set(Point3d basePoint, Vector3d dir1, Vector3d dir2)
+    {
+      Set(basePoint, dir1, dir2, new Vector3d());
+    }
+  }
+
   public partial class Cone
   {
     internal unsafe SphereUtils.mcsCone op_Implicit()
@@ -43,6 +126,12 @@ namespace Pelvira.Geometry
 
   public partial class EntityGeometry
   {
+    /// <summary>The point of the point, curve or plane held nearest to pnt, at the default tolerance.</summary>
+    public Point3d GetClosestPointTo(Point3d pnt)
+    {
+      return GetClosestPointTo(pnt, Tolerance.Global);
+    }
+
     /// <summary>A text where an entity geometry is wanted: a geometry holding a copy.</summary>
     public static implicit operator EntityGeometry(TextGeom text)
     {

@@ -21,6 +21,7 @@ using Pelvira.Projects;
 using Pelvira.AplicationServices;
 
 using McObjectId = Pelvira.McObjectId;
+using InputFlags = Pelvira.DatabaseServices.InputJigOption;
 using mc = Pelvira.Symbols;
 namespace McKM.Tests
 {

@@ -62,3 +62,33 @@ namespace Pelvira.DataServices
     }
   }
 }
+
+namespace Pelvira.DatabaseServices
+{
+  /// <summary>How a jig asks for an entity (InputJig.GetEntity): what may be picked and how it is shown.</summary>
+  [Flags]
+  public enum InputJigOption : uint
+  {
+    None = 0,
+    /// <summary>A whole object.</summary>
+    Object = 0x1,
+    /// <summary>Parts hidden by others too.</summary>
+    Hidden = 0x2,
+    /// <summary>The entity under the pointer highlighted.</summary>
+    Highlight = 0x4,
+    /// <summary>Any point, on an entity or not.</summary>
+    Anything = 0x8,
+    /// <summary>Faces, edges and vertices of 3D objects.</summary>
+    Allow3D = 0x10,
+    /// <summary>The jig's own graphics drawn in the world (not the view).</summary>
+    WorldDraw = 0x20,
+    /// <summary>The point taken in the plane of the 3D system.</summary>
+    From3dSysPlane = 0x40,
+    /// <summary>Measured from the jig's base entity.</summary>
+    UseBaseEnt = 0x80,
+    /// <summary>No snap marker at the pointer.</summary>
+    NoSnPointer = 0x100,
+    /// <summary>A list of entities accepted as the answer.</summary>
+    AcceptList = 0x200,
+  }
+}

@@ -33,6 +33,8 @@ namespace Pelvira
     ElektroKomplektAutomation = 0x20,
     /// <summary>The publishing configuration, which shows drawings and moves no object.</summary>
     Publisher = 0x40,
+    /// <summary>The platform of another maker whose table cells take plain text only (008's specifications).</summary>
+    AutoCAD = 0x80,
   }
 
   /// <summary>The application built on the platform.</summary>

@@ -22,8 +22,8 @@ namespace Pelvira.AplicationServices
             return true;
         }
 
-        /// <summary>Scrolls the view to show an object: the console host's view shows them all.</summary>
-        public bool MakeObjectVisible(McObjectId id, int flags = 0)
+        /// <summary>Scrolls the view to show an object, zoomed by a factor around it: the console host's view shows them all.</summary>
+        public bool MakeObjectVisible(McObjectId id, double zoomFactor = 1.0)
         {
             return !id.IsNull;
         }

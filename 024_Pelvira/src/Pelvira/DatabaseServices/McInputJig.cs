@@ -440,7 +440,7 @@ namespace Pelvira.DatabaseServices
                 this.m_builder = new StringBuilder();
                 this.m_owner = owner;
             }
-            public CommandBuilder State(int defaultCmd, int currentCmd)
+            public CommandBuilder State(int defaultCmd = -1, int currentCmd = -1)
             {
                 this.m_defaultCmd = defaultCmd;
                 this.m_currentCmd = currentCmd;

@@ -335,9 +335,15 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>Asks for an entity by its handle; the console host picks whole objects, whatever part the flags ask for.</summary>
-    public InputResult GetEntity(string prompt, uint flags)
+    public InputResult GetEntity(string prompt, uint flags = 0)
     {
       return SelectObject(prompt);
+    }
+
+    /// <summary>Asks for an entity by its handle, with the jig's options (the console host picks whole objects).</summary>
+    public InputResult GetEntity(string prompt, InputJigOption options)
+    {
+      return GetEntity(prompt, (uint)options);
     }
 
     /// <summary>

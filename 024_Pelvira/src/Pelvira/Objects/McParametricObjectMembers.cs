@@ -248,12 +248,14 @@ namespace Pelvira
     public double AsNumber
     {
       get { return ParserVl.Num; }
+      set { Value = value; }
     }
 
     /// <summary>The value as a string.</summary>
     public string AsString
     {
       get { return ParserVl.Str; }
+      set { Value = value; }
     }
   }
 }

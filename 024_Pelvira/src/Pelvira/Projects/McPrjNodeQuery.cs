@@ -44,7 +44,7 @@ public partial class McPrjNode {
 
 public partial class McObjNode {
   /// <summary>The id of the drawing's object of the node (the documents are all open in the engine).</summary>
-  public McObjectId GetObjectId(bool openDocs) {
+  public McObjectId GetObjectId(bool openDocs = false) {
     return new McObjectId(Node.ObjectId);
   }
 

@@ -10,7 +10,7 @@ namespace Pelvira.Symbols.Tables
 	
 	
 	//Summary: Cell in Model McTable. 
-	public class Cell: System.IDisposable
+	public partial class Cell: System.IDisposable
 	{
 		
 		// Summary: SetBorderColor real default value

@@ -425,7 +425,7 @@ namespace Pelvira.Symbols.Tables
 			}
 		}
 
-		public class RowsCollection : LinesCollection<Row>
+		public partial class RowsCollection : LinesCollection<Row>
 		{
 			internal RowsCollection(McTable table) : base(table, true) { }
 

@@ -1,0 +1,38 @@
+namespace Pelvira.Symbols.Tables
+{
+	// What 008 asks of a table's cells and rows beside their formats: a line weight of a border by
+	// its name, a text underlined, a row that starts a section.
+
+	/// <summary>The line weights that a table's border is set by (hundredths of a millimetre).</summary>
+	public enum LineweightEnum
+	{
+		LineWeight80 = 80,
+	}
+
+	public partial class Cell
+	{
+		/// <summary>The border line weight (SetBorderLineweight's number) of a named weight.</summary>
+		public static int MakeLinewidth(LineweightEnum weight)
+		{
+			return (int)weight;
+		}
+
+		/// <summary>Sets the cell's text, to be shown underlined (the engine stand-in keeps the text, it draws no underline).</summary>
+		public void SetUnderlineText(string text)
+		{
+			Value = text;
+		}
+	}
+
+	public partial class McTable
+	{
+		public partial class RowsCollection
+		{
+			/// <summary>Makes the row at an index start a section of a type.</summary>
+			public void InsertSection(SectionTypeEnum type, int index)
+			{
+				this[index].SectionType = type;
+			}
+		}
+	}
+}
