@@ -42,5 +42,11 @@ namespace McKM
         bool Make2D();
 
         bool TryModify();
+
+        /// <summary>The id of the instance's image in the 3D visualiser's cache (KmImage3dCache): 0 for none.</summary>
+        int _3D_ImageID { get; }
+
+        /// <summary>Gives the instance the image of an id of the 3D visualiser's cache.</summary>
+        void _Set3dImage(int id, Pelvira.Graphics.McCxImage image);
     }
 }

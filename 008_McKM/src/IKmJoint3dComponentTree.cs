@@ -15,6 +15,9 @@ namespace McKM
         /// <summary>The component of an object, or null.</summary>
         IKmJoint3dComponent GetComponent(McObjectId objectId);
 
+        /// <summary>The component of a qualifier, or null.</summary>
+        IKmJoint3dComponent GetComponent(string qualifier);
+
         /// <summary>Adds the ids of the objects of the components of the classes; their count.</summary>
         int GetComponentIds(HashSet<KmJoint3dComponentClass> componentClasses, ICollection<McObjectId> componentIdCollection);
 

@@ -21,6 +21,12 @@ namespace McKM
     [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0FF1}", "KmAsmOcc", "McKM.Resources.Strings.resources/AsmOccClsName")]
     public class KmAsmOccInst : McOverlappedBase, IMcDynamicProperties, IMcStreamSerializable, I3dQueryable, IKmObjectWithSolidBody, IKmGenericObjInst
     {
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+        public int _3D_ImageID { get { return 0; } }
+
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+        public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
         public int m__iIncludeInSpec = 1;
         public enum AsmMarkContentType
         {

@@ -21,6 +21,12 @@ namespace McKM
     public partial class KmBoltedConnectionInstance : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst,
         Pelvira.Mc3D.I3dQueryable, IRfDependedObjectsUpdater, IKmSolidBodyFeatureBuiltEventReceiver, IKmObjectWithSolidBody
     {
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+        public int _3D_ImageID { get { return 0; } }
+
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+        public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
         public const int GsMARKER_RANGE = 100000;
         public const double SIN60 = 0.8660254037844386;
 

@@ -24,6 +24,12 @@ namespace McKM
                   @"McKM.Resources.Strings.resources/KmElementClsName")]
     public class KmElementInstance : McOverlappedBase, IKmGenericObjInst, IMcDynamicProperties, IMcStreamSerializable, I3dQueryable, IKmObjectWithSolidBody
     {
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+        public int _3D_ImageID { get { return 0; } }
+
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+        public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
         /// <summary>
         /// Признаки, с которыми объект может быть создан
         /// </summary>

@@ -786,7 +786,7 @@ namespace McKM
                 {
                     return false;
                 }
-                if (!KmGenericObjects.BindKmObject(kmMO, (KmGenericObject)FenceObj, false))
+                if (!KmGenericObjects.BindKmObject(kmMO, (IKmGenericObj)FenceObj, false))
                 {
                     return false;
                 }

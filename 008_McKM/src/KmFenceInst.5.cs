@@ -29,7 +29,7 @@ namespace McKM
             var handStartPoint = m_baseLine.StartPoint - Pelvira.Geometry.Vector3d.XAxis * m_l4;
             var handEndPoint = handStartPoint + Pelvira.Geometry.Vector3d.XAxis * (m_l4 + m_L + m_l5);
             double handLength = handStartPoint.DistanceTo(handEndPoint);
-            ViewType viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceHandRail);
+            var viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceHandRail);
             var handGeom = this.GetStdPartGeom(viewType, McKM.Resources.Strings.FenceHandRail,
                 out listPolylHandRail, handLength);
             // The standard part is built at the origin along local X, so a single displacement
@@ -49,7 +49,7 @@ namespace McKM
             }
 
             List<Pelvira.Geometry.EntityGeometry> standGeom = new List<Pelvira.Geometry.EntityGeometry>();
-            ViewType viewTypeStand = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceStand);
+            var viewTypeStand = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceStand);
             // Posts have no length of their own, so zero is passed.
             var standAsStd = this.GetStdPartGeom(viewTypeStand, McKM.Resources.Strings.FenceStand, out listPolylStand, 0);
             movementMatrix = Pelvira.Geometry.Matrix3d.Displacement(this.m_baseLine.StartPoint.GetAsVector());
@@ -144,7 +144,7 @@ namespace McKM
                 var impoStart = m_baseLine.StartPoint - Pelvira.Geometry.Vector3d.XAxis * m_l6;
                 var impoEnd = m_baseLine.StartPoint + Pelvira.Geometry.Vector3d.XAxis * (m_L + m_l7);
                 double impoLength = impoStart.DistanceTo(impoEnd);
-                ViewType viewTypeImpo = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
+                var viewTypeImpo = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
                 List<Pelvira.Geometry.Polyline3d> impoPoly;
                 var impoGeom = this.GetStdPartGeom(viewTypeImpo, McKM.Resources.Strings.FenceIntermediateElement
                     , out impoPoly, impoLength);
@@ -263,7 +263,7 @@ namespace McKM
             List<Polyline3d> polyl;
             List<EntityGeometry> standGeom = new List<Pelvira.Geometry.EntityGeometry>();
             var distance = 0.0;
-            ViewType viewTypeStand = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceStand);
+            var viewTypeStand = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceStand);
             var standAsStd = this.GetStdPartGeom(viewTypeStand, McKM.Resources.Strings.FenceStand, out polyl, 0);
             var orthoBounds=KmUtil.GetOrthoBounds(standAsStd, false);
             var tfmMatr = GetTfmMatrixForGeom(m_basePolyline, distance);
@@ -347,7 +347,7 @@ namespace McKM
         {
             List<Polyline3d> polyl;
             var length = curve.LengthOfCurve;
-            ViewType viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceHandRail);
+            var viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceHandRail);
             var geom = this.GetStdPartGeom(viewType, McKM.Resources.Strings.FenceHandRail, out polyl, length);
             var tfmMatr = GetTfmMatrixForGeom(new Pelvira.Geometry.Polyline3d(curve), 0);
             foreach (var handGeom in geom)
@@ -366,7 +366,7 @@ namespace McKM
             List<Polyline3d> polyl;
             var length = curve.LengthOfCurve;
             var tfmMatr = GetTfmMatrixForGeom(new Pelvira.Geometry.Polyline3d(curve), 0);
-            ViewType viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
+            var viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
             var geom = this.GetStdPartGeom(viewType, McKM.Resources.Strings.FenceIntermediateElement, out polyl, length);
             foreach (var eGeom in geom)
             {
@@ -384,7 +384,7 @@ namespace McKM
             List<Polyline3d> polyl;
             var length = curve.LengthOfCurve;
             var tfmMatr = GetTfmMatrixForGeom(new Pelvira.Geometry.Polyline3d(curve), 0);
-            ViewType viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
+            var viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
             var geom = this.GetStdPartGeom(viewType, McKM.Resources.Strings.FenceIntermediateElement, out polyl, length);
             foreach (var eGeom in geom)
             {

@@ -761,7 +761,7 @@ namespace McKM
 			McNotePosition markNote = (McNotePosition)m_FenceMarkId.GetObjectOfType<McNotePosition>();
 			if (markNote != null)
 			{
-				((McBLNote)markNote).FirstLine = firstLine;
+				markNote.FirstLine = firstLine;
 			}
 		}
 		public string BoardDimensionType
@@ -1096,8 +1096,8 @@ namespace McKM
 			McNotePosition markNote = (McNotePosition)m_boardMarkId.GetObjectOfType<McNotePosition>();
 			if (markNote != null)
 			{
-				((McBLNote)markNote).FirstLine = firstLine;
-				((McBLNote)markNote).SecondLine = secondLine;
+				markNote.FirstLine = firstLine;
+				markNote.SecondLine = secondLine;
 			}
 		}
 

@@ -680,7 +680,7 @@ public class KmJoint
             List<McInsertionNode>? jointViewInst = view.GetInsertions(false);
             if (jointViewInst != null && jointViewInst.Count >= 1)
             {
-                McObjectId[] idArr = jointViewInst[0].GetObjectIDs();
+                McObjectId[] idArr = jointViewInst[0].GetObjectIDs().ToArray();
                 foreach (McObjectId id in idArr)
                 {
                     idJoints.Add(id);

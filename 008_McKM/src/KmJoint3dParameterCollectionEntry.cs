@@ -44,7 +44,7 @@ namespace McKM
                     if (_parent != null && _parent.Parent != null) {
                         // The owning joint is put into modify mode before the field changes, so
                         // the change is recorded with the parameters flag.
-                        _parent.Parent.TryModify(KmJoint3dInstance.UpdateFlags.Parameters);
+                        _parent.Parent.TryModify(KmJoint3dUpdateFlags.Parameters);
                     }
                     string oldValue = _parameterName;
                     _parameterName = value;
@@ -64,7 +64,7 @@ namespace McKM
             {
                 if(_parent!=null && _parent.Parent!=null){
                     // Every assignment requests modification, even when the value is unchanged.
-                    _parent.Parent.TryModify(KmJoint3dInstance.UpdateFlags.Parameters);
+                    _parent.Parent.TryModify(KmJoint3dUpdateFlags.Parameters);
                 }
                 _parameterValue = value;
             }

@@ -529,7 +529,7 @@ namespace McKM
             DbGeometry? dbGeometry = id.GetObjectOfType<DbGeometry>();
             if (dbGeometry is not null)
             {
-                if (dbGeometry.Geometry.GeometryType == GeometryType.UnattachedMlead)
+                if (dbGeometry.Geometry.GeometryType == EntityGeomType.UnattachedMlead)
                 {
                     return false;
                 }

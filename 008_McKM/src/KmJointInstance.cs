@@ -1816,7 +1816,7 @@ namespace McKM
                                 if (rfBar != null)
                                 {
                                     if (!rfBar.MarkNoteID.IsNull
-                                    && (RfBarInstance.MarkType.NoMark != rfBar.MarkType)
+                                    && (RfBarMarkType.NoNote != rfBar.MarkType)
                                     && !McObjectManager.IsInGroupOperation(rfBar.MarkNoteID))
                                     {
                                         var entity = rfBar.MarkNoteID.GetObject() as McEntity;

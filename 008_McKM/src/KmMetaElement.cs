@@ -224,7 +224,7 @@ namespace McKM
         {
             get
             {
-                return PartPositionWS + this.GetSuffix();
+                return PartPositionWS + KmMetaObject.GetSuffix(this);
             }
         }
         public String PartPositionWS
@@ -235,7 +235,7 @@ namespace McKM
                 {
                     return String.Empty;
                 }
-                return PrjNode.ObjectProperties.GetValueEx("prtpos", String.Empty);
+                return (string)PrjNode.ObjectProperties.GetValueEx("prtpos", String.Empty);
             }
         }
 
@@ -340,7 +340,7 @@ namespace McKM
                 {
                     return String.Empty;
                 }
-                return node.ObjectProperties.GetValueEx("objType", String.Empty);
+                return (string)node.ObjectProperties.GetValueEx("objType", String.Empty);
             }
         }
 
@@ -361,7 +361,7 @@ namespace McKM
                 {
                     return false;
                 }
-                return node.ObjectProperties.GetValueEx("blockDel", false);
+                return (bool)node.ObjectProperties.GetValueEx("blockDel", false);
             }
             set
             {

@@ -1195,7 +1195,7 @@ namespace McKM
                 {
                     List<KmPileInst> lstTOP = GetInstances(false);
                     foreach (KmPileInst pileInst in lstTOP)
-                        pileInst.OnRegenerate(null);
+                        pileInst.OnEvent(McEntity.Events.Rebuild, null);
                 }
                 else if (typeUpd == KmGenericObjects.TypeObjUpdate.TryModify)
                 {

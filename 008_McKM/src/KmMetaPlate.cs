@@ -691,7 +691,7 @@ namespace McKM
       if (m_McPrjNode == null)
         return props;
 
-      foreach (var item in this.PrjNode.ObjectProperties)
+      foreach (McProperty item in this.PrjNode.ObjectProperties)
       {
         KmProp prop = null;
         switch (item.Name)

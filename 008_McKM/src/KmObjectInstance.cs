@@ -25,6 +25,12 @@ using Constants = Pelvira.Constants;
   [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0868}", "KmObjectInstance", "McKM.Resources.Strings.resources/ObjInstClsName")]
   public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
   {
+    /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+    public int _3D_ImageID { get { return 0; } }
+
+    /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+    public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
     #region KmObject enums
 
     // ---

@@ -1127,7 +1127,7 @@ namespace McKM
 			BoundBlock boundBlock = upperText.BoundBlock;
 			// Each text is moved left by half its box width so that it is centered on the base
 			// point; the box is measured before Origin is set.
-			center1 = center1 - (Vector3d.XAxis * boundBlock.Direction1) / 2;
+			center1 = center1 - Vector3d.XAxis * (boundBlock.Direction1.X / 2);
 			upperText.Origin = center1;
 			dc.DrawText(upperText);
 			#endregion
@@ -1139,7 +1139,7 @@ namespace McKM
 			lowerText.TextStyle = m_strTextStyle;
 
 			boundBlock = lowerText.BoundBlock;
-			center2 = center2 - (Vector3d.XAxis * boundBlock.Direction1) / 2;
+			center2 = center2 - Vector3d.XAxis * (boundBlock.Direction1.X / 2);
 			lowerText.Origin = center2;
 			dc.DrawText(lowerText);
 			#endregion

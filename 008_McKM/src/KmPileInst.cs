@@ -2986,7 +2986,7 @@ using Constants = Pelvira.Constants;
 
                         // On the web platform the mark note is rebuilt after a cut, rather than
                         // being left to follow the pile.
-                        if ((int)McContext.PlatformID == (int)PlatformID.Web)
+                        if ((int)McContext.PlatformID == (int)Pelvira.PlatformID.Web)
                             RebuildMarkNote(null);
                     }
 

@@ -339,7 +339,7 @@ namespace McKM
                                 else
                                     hostViewInst.Redraw(false);
                                 KmMain.RegCutObject(m__strID, ID); // запоминаем исходный Id объекта для обработки дерева
-                                if ((int)McContext.PlatformID == (int)PlatformID.Web)
+                                if ((int)McContext.PlatformID == (int)Pelvira.PlatformID.Web)
                                 {
                                     RebuildMarkNote();
                                 }

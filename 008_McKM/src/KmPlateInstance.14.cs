@@ -29,6 +29,12 @@ namespace McKM
         IKmObjectWithSolidBody,
         IMcParameterRedefinitions
     {
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+        public int _3D_ImageID { get { return 0; } }
+
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+        public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
         private string m__strID;
         private int m__iPropSyncVal;
 

@@ -2358,7 +2358,7 @@ namespace McKM
 			prFilter.AddDoc(doc);
 			prFilter.AddType(typeof(Km3dViewCube));
 
-			McObjectId[] objIds = prFilter.GetObjects();
+			McObjectId[] objIds = prFilter.GetObjects().ToArray();
 
 			foreach (McObjectId curId in objIds)
 			{

@@ -8,7 +8,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
 
-namespace McKM
+namespace McKM.UI
 {
     /// <summary>
     /// Loads the material standards XML once and hands out the materials of the standard chosen in
@@ -70,6 +70,15 @@ namespace McKM
                 
                 return result;
             }
+        }
+
+        /// <summary>
+        /// The materials offered for bent profiles: the materials file lists no others, so they are
+        /// those of the current standard.
+        /// </summary>
+        public static List<string> BentSectionMaterialsList
+        {
+            get { return MaterialListForCurrentStandard; }
         }
 
         /// <summary>

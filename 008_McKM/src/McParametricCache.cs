@@ -107,7 +107,7 @@ namespace McKM
         }
 
         //Получить отфильтрованные объекты
-        internal Dictionary<long, KmDbElementInfo> GetElements4Section(KmObject.KmCompositeSectionType typeSection, bool bAddComment)
+        internal Dictionary<long, KmDbElementInfo> GetElements4Section(KmObject.KmCompositeSectionType typeSection, bool bAddComment = false)
         {
             // Undefined section types have no filter, so an empty new dictionary is returned and
             // nothing is cached.
@@ -118,7 +118,7 @@ namespace McKM
         }
 
         //bAddComment - добавлять комментарии?
-        internal Dictionary<long, KmDbElementInfo> GetElements4Section(Int32 indexTechfilter, bool bAddComment)
+        internal Dictionary<long, KmDbElementInfo> GetElements4Section(Int32 indexTechfilter, bool bAddComment = false)
         {
             Dictionary<long, KmDbElementInfo> rc = null;
             if (m_mapTechInfo.TryGetValue(indexTechfilter, out rc))

@@ -327,7 +327,7 @@ namespace McKM
         internal bool CreateMetaAreaAndBindObject(KmGroup hostGroup, string sSubTypeId)
         {
             if (hostGroup == null) return false;
-            var metaObj = hostGroup.CreateRfMetaObject(RfElementType.RfType.RfMetaArea, sSubTypeId) as RfMetaArea;
+            var metaObj = hostGroup.CreateRfMetaObject((int)RfMetaObject.eMetaClassId.Area, sSubTypeId) as RfMetaArea;
             if (metaObj == null) return false;
             metaObj.SyncWithObject(this);
             metaObj.SetCalcMode(GetCalculationMode());

@@ -15,6 +15,24 @@ namespace McKM
     /// </summary>
 	public class RfMetaObject : IMcDynamicProperties, IGenericMetaObj
 	{
+		/// <summary>The classes of reinforcement meta objects, as their nodes keep them ("rfMetaClassId"; see CreateMetaObject).</summary>
+		public enum eMetaClassId
+		{
+			Object = 0,
+			Bar = 1,
+			Grid = 2,
+			Area = 3,
+			Parametric = 4,
+			Material = 5,
+		}
+
+		/// <summary>When an assembly's colour is shown on the faces or edges of its 3D objects (the project parameter 33211 for edges).</summary>
+		public enum eAsmColorShowMode
+		{
+			None = 0,
+			Always = 1,
+		}
+
 		/// <summary>
 		/// This may be a link node. All stored overrides are read from BasePrjNode, the link
 		/// target, while "_pos" and "blockDel" stay on this node itself.

@@ -284,7 +284,7 @@ namespace McKM
                 return sDesignation;
             }
 
-            if (typeData.m_designation == RfElementType.DesignationType.None)
+            if (typeData.m_designation == RfDesignationType.None)
             {
                 return "";
             }

@@ -482,7 +482,7 @@ namespace McKM
             foreach (McDbEntity dbEnt in ContentsDbEntities)
             {
                 if (dbEnt == null) continue;
-                if (m_bAllowGroupOperations || !McObjectManager.InGroupOperation(dbEnt.ID))
+                if (m_bAllowGroupOperations || !McObjectManager.IsInGroupOperation(dbEnt.ID))
                     dbEnt.Transform(tfm);
             }
         }

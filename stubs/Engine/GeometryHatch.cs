@@ -1,7 +1,7 @@
 // Stand-in for the native hatch of the geometric kernel behind 024's Hatch (mcsHatch and the
 // umHatch* functions that Hatch calls): a native block laid out as the hatch's data (style,
 // pattern type, angle, spacing, pattern name, scale, background colour, double pattern, automatic
-// origin, origin), which Hatch reads and writes directly, and the handles of its contours (kernel
+// origin, origin, and a gradient fill's name and colours), which Hatch reads and writes directly, and the handles of its contours (kernel
 // polylines, which the Polyline3d views of Contours share). The host's hatch dialog is not here:
 // ShowHatchDlg shows none and reports it cancelled. Compiled into the core, where the native code was.
 using System;
@@ -45,6 +45,11 @@ internal struct mcsHatchGeom
 	[MarshalAs(UnmanagedType.U1)]
 	public bool bAutoOrig;
 	public mcsHatchPoint2d ptOrig;
+	/// <summary>A gradient fill (1) rather than a pattern (0), the gradient's name and its two colours.</summary>
+	public int objType;
+	public mcsHatchPattName gradName;
+	public int gradColor1;
+	public int gradColor2;
 }
 
 /// <summary>Native hatch: its data and the handle of the list of its contours' handles.</summary>

@@ -61,6 +61,12 @@ namespace Pelvira.Geometry
 
   public partial class Curve3d
   {
+    /// <summary>The trimmed offset of the curve in a plane (the extension kind given before the plane's normal).</summary>
+    public List<Curve3d> GetTrimmedOffset(double distance, GeOffsetCrvExtType extType, Vector3d planeNormal, Tolerance tol)
+    {
+      return GetTrimmedOffset(distance, planeNormal, extType, tol);
+    }
+
     /// <summary>The foot of the normal from the point to the curve, at the default tolerance.</summary>
     public bool GetNormalPoint(Point3d point, out Point3dOnCurve pointOnCurve)
     {
@@ -82,6 +88,12 @@ namespace Pelvira.Geometry
       public bool AddVertex(Pline3dVertex vrt, bool fAutoLinkNurbs)
       {
         return AddVertex(vrt, fAutoLinkNurbs, Tolerance.Global);
+      }
+
+      /// <summary>Adds a vertex at the end, with the bulge of the segment after it.</summary>
+      public bool AddVertex(Point3d point, double bulge)
+      {
+        return owner.AddVertexAt(owner.NumberOfVertices, point, bulge, 0.0, 0.0);
       }
 
       /// <summary>Inserts a vertex at an index, joined by plain segments, at the default tolerance.</summary>
@@ -109,11 +121,23 @@ namespace Pelvira.Geometry
       return Merge(blocks, false);
     }
 
+    /// <summary>The sphere around the box: at its centre, through its corners.</summary>
+    public Sphere AsSphere()
+    {
+      Point3d center = Center;
+      return new Sphere(center, center.DistanceTo(GetMinimumPoint()));
+    }
+
     /// <summary>Sets a flat box: a base point and the vectors of its two sides.</summary>
     public void Set(Point3d basePoint, Vector3d dir1, Vector3d dir2)
     {
       Set(basePoint, dir1, dir2, new Vector3d());
     }
+  }
+
+  /// <summary>A coordinate system held as an entity geometry (an object's axes drawn as one piece): the kernel stand-in makes none.</summary>
+  public class CoordSystem3d : EntityGeometry
+  {
   }
 
   public partial class Cone

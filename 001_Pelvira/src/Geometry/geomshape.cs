@@ -64,6 +64,8 @@ namespace Pelvira.Geometry {
         kMcsObjGeomRef = 64,
         kMesh = 128,
         Image3dRef = 268435456,
+        /// <summary>A leader of the host's own (a multileader) attached to no object, held as the geometry of a foreign entity.</summary>
+        UnattachedMlead = 536870912,
         kCurveEntities = 65280,
         kSurfaceEntities = 8323072,
         /// <summary>

@@ -1,25 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Windows.Forms;
+using Pelvira.Engine;
+using Pelvira.Geometry;
 
-// What 008's other files call of the core and no file held: a number read from typed text, the
-// kind of change an object is opened for, a mark of classes read from objects' data, a 3D
-// parametric part, a browse dialog of elements set up by its options.
-namespace Pelvira
-{
-  public static partial class Util
-  {
-    /// <summary>Reads a number from text as ToDoubleEx(str, curVal) does (a point or a comma as the decimal separator); false when it holds none.</summary>
-    public static bool ToDoubleEx(string str, out double val)
-    {
-      return double.TryParse(str, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out val)
-        || double.TryParse(str, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out val)
-        || double.TryParse(str, NumberStyles.Float, CultInfo, out val);
-    }
-  }
-}
-
+// What 008's other files call of the core and no file held: the kind of change an object is
+// opened for, a mark of classes read from objects' data, a 3D parametric part, a browse dialog of
+// elements set up by its options, the options of a jig's GetEntity.
 namespace Pelvira.Constants
 {
   /// <summary>The kinds of change an object is opened for (McCustomBase.TryModify's mask of McDbObject.ObjChangesType).</summary>
@@ -90,5 +77,151 @@ namespace Pelvira.DatabaseServices
     NoSnPointer = 0x100,
     /// <summary>A list of entities accepted as the answer.</summary>
     AcceptList = 0x200,
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  public static partial class McObjectManager
+  {
+    /// <summary>The host's transactions of changes: what is changed between Start and End is one step.</summary>
+    public static readonly McTransactions Transactions = new McTransactions();
+
+    /// <summary>The open transactions of changes (nested ones count).</summary>
+    public sealed class McTransactions
+    {
+      /// <summary>How many transactions are open.</summary>
+      public int Depth { get; private set; }
+
+      public void Start()
+      {
+        Depth++;
+      }
+
+      /// <summary>Ends the innermost open transaction; false when none is open.</summary>
+      public bool End()
+      {
+        if (Depth == 0)
+          return false;
+        Depth--;
+        return true;
+      }
+    }
+  }
+
+  public partial class InputJig
+  {
+    /// <summary>Asks for a whole number (Enter gives the default); false when cancelled or a keyword is answered.</summary>
+    public bool GetIntNumber(string prompt, out int value, int defaultValue)
+    {
+      value = defaultValue;
+      while (true)
+      {
+        string answer = Ask(prompt, defaultValue.ToString());
+        InputResult result = NonValue(answer);
+        if (result != null)
+          return result.Result == InputResult.ResultCode.Enter;
+        if (int.TryParse(answer, out value))
+          return true;
+        NativeHost.WriteMessage("A whole number is asked.");
+      }
+    }
+  }
+}
+
+namespace Pelvira.CustomObjectBase
+{
+  public partial class GeometryBuilder
+  {
+    /// <summary>Draws the polyline through points.</summary>
+    public void DrawPolyline(Point3d[] points)
+    {
+      DrawPolyline(new Polyline3d(points));
+    }
+  }
+}
+
+namespace Pelvira.DataServices
+{
+  public partial class Folder
+  {
+    /// <summary>The subfolder of a name, or null.</summary>
+    public Folder GetSubFolder(string name)
+    {
+      DataFolder folder = Native.Folders.Find(f => f.Name == name);
+      return folder == null ? null : new Folder(folder);
+    }
+
+    public Folder CreateSubFolder(string name)
+    {
+      return CreateFolder(name);
+    }
+
+    /// <summary>Writes the folder to the data service (the engine keeps a folder as it is made).</summary>
+    public void Update()
+    {
+    }
+  }
+}
+
+namespace Pelvira.Projects
+{
+  public partial class McInsertionNode
+  {
+    /// <summary>Makes an entity the one object of the insertion, which stands at insIndex among its node's insertions (McObjNode.InsIndex: an insertion keeps the place it was made at).</summary>
+    public bool SetObject(Pelvira.DatabaseServices.McDbEntity entity, int insIndex)
+    {
+      return SetObject(entity);
+    }
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  /// <summary>A command offered on objects (a context menu's line).</summary>
+  public static class ObjectVerb
+  {
+    /// <summary>Which objects the command works on.</summary>
+    public enum Type
+    {
+      /// <summary>The one object it is offered on.</summary>
+      OneObject,
+      /// <summary>All the objects selected.</summary>
+      AllObjects,
+    }
+  }
+}
+
+namespace Pelvira.Projects
+{
+  public partial class McProjectManager
+  {
+    /// <summary>
+    /// Keeps the next update of an object from copying its properties to its project node (while
+    /// the node's are copied to it): the engine copies no object's properties to its node on
+    /// update, so there is nothing to keep back.
+    /// </summary>
+    public static void LockObjToNodePropsTransfer(McObjectId objectId)
+    {
+    }
+  }
+}
+
+namespace Pelvira.Objects
+{
+  public partial class McParametricObject
+  {
+    /// <summary>The name of a parameter as it is shown: the library elements of the engine stand-in have no translations, so the name itself.</summary>
+    public string GetParamLocalName(string name)
+    {
+      return name;
+    }
+
+    /// <summary>The direction in the part's plane across its Direction (its local Y axis).</summary>
+    public Vector3d PlaneVector
+    {
+      get { return NativeGet("PlaneVector", Vector3d.YAxis); }
+      set { NativeSet("PlaneVector", value); }
+    }
   }
 }

@@ -10,13 +10,17 @@ namespace Pelvira.AplicationServices
   /// </summary>
   public sealed class EditObjectArgs : EventArgs
   {
-    internal EditObjectArgs(McEntity entity)
+    internal EditObjectArgs(McEntity entity, Pelvira.Geometry.Point3d editPoint = default(Pelvira.Geometry.Point3d))
     {
       Entity = entity;
+      EditPoint = editPoint;
     }
 
     /// <summary>The managed object of the entity being edited.</summary>
     public McEntity Entity { get; private set; }
+
+    /// <summary>The point at which the entity was picked for editing.</summary>
+    public Pelvira.Geometry.Point3d EditPoint { get; private set; }
 
     public bool EditComplete { get; set; }
   }

@@ -34,6 +34,8 @@ namespace Pelvira.AplicationServices
     public static event EventHandler<EditObjectArgs> EditObject;
     public static event EventHandler<EditObjectsArgs> EditObjects;
     public static event EventHandler<CustomEventEventArgs> CustomEvent;
+    /// <summary>A view's camera changed (008's attachments redraw their axes).</summary>
+    public static event EventHandler<ViewCameraChangedArgs> ViewCameraChanged;
 
     private static void Raise<T>(EventHandler<T> handler, T args) where T : EventArgs
     {
@@ -66,6 +68,7 @@ namespace Pelvira.AplicationServices
     internal static bool FireEditObjects(McObjectId[] objects) { EditObjectsArgs args = new EditObjectsArgs(objects); Raise(EditObjects, args); return args.EditComplete; }
     internal static void FireCustomEvent(CustomEventEventArgs.CustomEventEnum customEvent) { Raise(CustomEvent, new CustomEventEventArgs(customEvent)); }
     internal static void FireUpdateAll() { Raise(UpdateAll, EventArgs.Empty); }
+    internal static unsafe void FireViewCameraChanged(NativeView view) { Raise(ViewCameraChanged, new ViewCameraChangedArgs((IMcsNativeView*)(void*)view.GetIntPtr())); }
   }
 
   public sealed partial class DocumentEventArgs

@@ -72,6 +72,7 @@ namespace Pelvira.AplicationServices
       view.Up = new[] { upDir.X, upDir.Y, upDir.Z };
       view.Perspective = isPerspective;
       view.ScaleOrAngle = scaleOrAngle;
+      GlobalEvents.FireViewCameraChanged(this);
     }
 
     /// <summary>Turns the camera to the centre of a bound, keeping its direction and distance.</summary>

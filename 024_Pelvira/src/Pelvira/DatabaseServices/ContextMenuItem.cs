@@ -57,6 +57,12 @@ namespace Pelvira.DatabaseServices
             this.m_isChecked=isChecked;
         }
 
+        /// <summary>A line of the menu whose command works on one object or on all those selected.</summary>
+        public ContextMenuItem(String DisplayName, String Command, ObjectVerb.Type verbType)
+            : this(DisplayName, Command, 0, verbType == ObjectVerb.Type.OneObject)
+        {
+        }
+
         public ContextMenuItem()
         {
             // The parameterless constructor leaves display name and command null.

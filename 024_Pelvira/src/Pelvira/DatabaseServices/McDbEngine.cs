@@ -264,7 +264,7 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>A copy of the object (of its managed object, deep when asked), not in any document.</summary>
-    public virtual object Clone(bool deep)
+    public virtual McDbEntity Clone(bool deep)
     {
       DrawingObject native = Native;
       McEntity entity = native == null ? null : native.Managed as McEntity;
@@ -393,7 +393,7 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>Highlights the entity, or takes its highlight off; true when done.</summary>
-    public bool Highlight(bool highlight)
+    public bool Highlight(bool highlight = true)
     {
       Set("Highlight", highlight);
       return true;

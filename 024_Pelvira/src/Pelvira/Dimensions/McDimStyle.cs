@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace Pelvira.Dimensions
 {
-    public class McDimStyle : McObject
+    public partial class McDimStyle : McObject
     {
         [NonSerialized]
         internal unsafe IMcDimStyle* m_pClass;
@@ -20,7 +20,7 @@ namespace Pelvira.Dimensions
             McDimStyleHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McDimStyleHandle((global::IUnknown*)((global::McObject)this).GetIntPtr());
+                handle = new McDimStyleHandle((global::IUnknown*)((McObject)this).GetIntPtr());
                 bool assigned = false;
                 try
                 {

@@ -194,6 +194,16 @@ namespace Pelvira.Geometry
             // Read-only here; the name is converted from the native buffer on each access, so
             // every call returns a new string.
             get { return ToManagedString((*(mcsHatch*)pUmObj).geom.cPattName.GetBuffer()); }
+            // The native buffer holds 63 characters and the terminating zero; longer names are cut.
+            set
+            {
+                char* buffer = (*(mcsHatch*)pUmObj).geom.cPattName.GetBuffer();
+                string name = value ?? string.Empty;
+                int n = Math.Min(name.Length, 63);
+                for (int i = 0; i < n; i++)
+                    buffer[i] = name[i];
+                buffer[n] = '\0';
+            }
         }
         /// <summary>
         /// Возвращает или устанавливает масштаб штриховки.
@@ -271,6 +281,13 @@ namespace Pelvira.Geometry
                 // elevation.
                 Point3d ret = new Point3d((*inHatch).geom.ptOrig.fX, (*inHatch).geom.ptOrig.fY, 0);
                 return ret;
+            }
+            // Z is dropped: only X and Y are stored.
+            set
+            {
+                mcsHatch* inHatch = (mcsHatch*)pUmObj;
+                (*inHatch).geom.ptOrig.fX = value.X;
+                (*inHatch).geom.ptOrig.fY = value.Y;
             }
         }
         #endregion

@@ -35,6 +35,7 @@ namespace Pelvira.Geometry
                 && stream.PutDouble(h->geom.ptOrig.fX) && stream.PutDouble(h->geom.ptOrig.fY) && stream.PutInt(umHatchContoursCountGet(h));
             for (int i = 0; ok && i < umHatchContoursCountGet(h); i++)
                 ok = new Polyline3d(umHatchContourGet(h, i), GeEntityDelFlag.kReference).write(stream) == hresult.s_Ok;
+            ok = ok && stream.PutInt(h->geom.objType) && stream.PutString(GradientName) && stream.PutInt(h->geom.gradColor1) && stream.PutInt(h->geom.gradColor2);
             GC.KeepAlive(this);
             return ok ? hresult.s_Ok : hresult.e_Fail;
         }
@@ -58,6 +59,14 @@ namespace Pelvira.Geometry
                     return hresult.e_Fail;
                 umHatchContourAdd(h, Polyline3d.op_Implicit(contour));
             }
+            int objType, gradColor1, gradColor2;
+            string gradName;
+            if (!(stream.GetInt(out objType) && stream.GetString(out gradName) && stream.GetInt(out gradColor1) && stream.GetInt(out gradColor2)))
+                return hresult.e_Fail;
+            h->geom.objType = objType;
+            GradientName = gradName;
+            h->geom.gradColor1 = gradColor1;
+            h->geom.gradColor2 = gradColor2;
             h->geom.style = (HatchStyle)style;
             h->geom.pattType = (PatternType)type;
             h->geom.fAngle = angle;

@@ -76,6 +76,13 @@ namespace Pelvira.Symbols
             set { NativeSet("Align", value); }
         }
 
+        /// <summary>The angle of the note's text, in radians.</summary>
+        public double Angle
+        {
+            get { return NativeGet("Angle", 0.0); }
+            set { NativeSet("Angle", value); }
+        }
+
         /// <summary>The leader of the note.</summary>
         public unsafe McBaseLeader Leader
         {
