@@ -35,6 +35,8 @@ namespace Pelvira
     [Flags]
     public enum MatchPropEnum : uint
     {
+        /// <summary>Nothing is matched (008 restores a part keeping all its own).</summary>
+        _none = 0u,
         Color = 1u,
         Layer = 2u,
         LineType = 4u,

@@ -382,6 +382,12 @@ namespace McKM
 			}
 		}
 
+		/// <summary>The owner's outline changed (its new loops): its cuttings are made again with its body, as for a change of geometry.</summary>
+		public void SetSize(LocationLoops loops)
+		{
+			TryModify(true);
+		}
+
 		/// <summary>
 		/// Flag 2 marks a geometry change for a plain McEntity owner; 0 marks only a data change.
 		/// </summary>

@@ -4,6 +4,9 @@ using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
+using Pelvira.Graphics;
+using Pelvira.Mc3D;
+using McTolerance = Pelvira.Geometry.Tolerance;
 
 namespace McKM;
 

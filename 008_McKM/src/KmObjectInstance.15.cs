@@ -27,7 +27,7 @@ namespace McKM
     {
         #region Profile by bend by X or Y
 
-        public override bool GetGripPoints(McCustomObjectBase.GripPointsInfo info)
+        public override bool GetGripPoints(GripPointsInfo info)
         {
             try
             {
@@ -287,7 +287,7 @@ namespace McKM
             double y = 0;
             Vector3d perpendicular = half.GetPerpendicularVector();
             KmDrawInstData drawData;
-            McObject obj2d = MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.View3d, m_sectionType, false, out drawData);
+            List<EntityGeometry> obj2d = MakeInstance2DGeometry(m_presentType, McParametricObject.ViewType.View3d, m_sectionType, false, out drawData);
             BoundBlock bl2d = KmUtil.GetOrthoBounds(obj2d, false);
             // The grip is pushed past the larger 2D section size plus 150 so it lies clear of the
             // profile outline.

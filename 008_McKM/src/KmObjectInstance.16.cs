@@ -317,7 +317,7 @@ namespace McKM
                                         meta.SetIdObjInstGetLengthFrom(McObjectId.Null);
                                 }
 
-                                if (McContext.PlatformID == (int)Pelvira.Constants.Platform.BricsCAD)
+                                if ((McContext.ConfigurationID & ConfigurationID.BricsCAD) != 0)
                                 {
                                     RebuildMarkNote(null, m_rSpecialMarkParam);
                                 }

@@ -254,7 +254,7 @@ namespace McKM
         {
             return RebuildMarkNote(null, -1);
         }
-        public bool RebuildMarkNote(KmObjectInstance objInstOrigin, double rSpecialMarkParam)
+        public bool RebuildMarkNote(KmObjectInstance objInstOrigin, double rSpecialMarkParam = -1)
         {
            return RebuildMarkNote(objInstOrigin, rSpecialMarkParam, false);
         }

@@ -12,7 +12,7 @@ using Pelvira.Mc3D;
 using Microsoft.Win32;
 using McUnits;
 
-using static McKM.KmUtils;
+using static McKM.KmUtil;
 
 namespace McKM
 {

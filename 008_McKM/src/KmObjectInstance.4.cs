@@ -47,11 +47,11 @@ namespace McKM
 			// implementation allows switching type.
 			if(b3d != Is3d && !m_3dImpl.CanChange3dType) 
 				return hresult.e_Fail;
-			if(m_LinkPrmStart.read(S).IsFailure)
+			if(m_LinkPrmStart.read(S).IsFailure())
 				return hresult.e_Fail;
-			if(m_LinkPrmEnd.read(S).IsFailure)
+			if(m_LinkPrmEnd.read(S).IsFailure())
 				return hresult.e_Fail;
-			if(m_LinkPrmAxis.read(S).IsFailure)
+			if(m_LinkPrmAxis.read(S).IsFailure())
 				return hresult.e_Fail;
 			if(!S.GetPoint( ref m_CachedLinkedStartPt_dcs )) return hresult.e_Fail;
 			if(!S.GetPoint( ref m_CachedLinkedEndPt_dcs )) return hresult.e_Fail;
@@ -77,7 +77,7 @@ namespace McKM
 				// is created just when none exists.
 				if(m_stdItem == null)
 					m_stdItem = new StdItem(this, 0, b3d);
-				if(m_stdItem.read( S ).IsFailure) return hresult.e_Fail;
+				if(m_stdItem.read( S ).IsFailure()) return hresult.e_Fail;
 			}
 			//профиль для схематик
 			if(!S.GetDouble( out m_rSchematicProfileTurnAngle )) return hresult.e_Fail;
@@ -146,7 +146,7 @@ namespace McKM
 				return hresult.e_Fail;
 			if(!S.GetDouble( out m_vertClearance )) 
 				return hresult.e_Fail; 
-			if(m_cutterPoly.read( S ).IsFailure)
+			if(m_cutterPoly.read( S ).IsFailure())
 				return hresult.e_Fail;
 			// An empty cutter outline read from the stream is rebuilt from the current geometry so
 			// later cut logic always has points.
@@ -164,7 +164,7 @@ namespace McKM
 			for(int id = 0; id < nCuts; id++)
 			{
 				ObjInsCutterFragment instCuttingFragment = new ObjInsCutterFragment();
-				if(instCuttingFragment.read(S).IsFailure)
+				if(instCuttingFragment.read(S).IsFailure())
 					return hresult.e_Fail;
 				m_2DCuttingFragments.Add(instCuttingFragment);
 			}
@@ -196,7 +196,7 @@ namespace McKM
 				bool doesAnyDataExist;
 				if(!S.GetBool(out doesAnyDataExist))
 					return hresult.e_Fail;
-				if(CuttingService.read(S).IsFailure)
+				if(CuttingService.read(S).IsFailure())
 					return hresult.e_Fail;
 				if(!S.GetBool(out doesAnyDataExist)) return hresult.e_Fail;
 				if(doesAnyDataExist && !S.SeekSkipVersionBlock()) return hresult.e_Fail;
@@ -241,7 +241,7 @@ namespace McKM
 					if(nPoints > 0)
 					{
 						m_pathForExtrude_lcs = new Polyline3d();
-						if(m_pathForExtrude_lcs.read( S ).IsFailure)
+						if(m_pathForExtrude_lcs.read( S ).IsFailure())
 							return hresult.e_Fail;
 					}
 				}

@@ -19,12 +19,10 @@ using Pelvira.Objects;
 using Pelvira.Mc3D;
 using System.Windows;
 using System.Windows.Forms;
-using static McKM.Registry.KmRegistry;
 
 using CAG = Pelvira.Geometry;
 using CDBS = Pelvira.DatabaseServices;
 using CASB = Pelvira.AplicationServices;
-using static McKM.UI.ViewModels.KmParametricSectionViewModel;
 
 namespace McKM
 {

@@ -552,8 +552,8 @@ namespace McKM
                 // Views and this instance itself are excluded from snapping so that the cursor
                 // does not snap to them.
                 List<McObjectId> arrExcludesIds = new List<McObjectId>();
-                foreach (KmViewInstance viewInstance in HostGroup.GetViewsInstancesByDoc(null, true, true))
-                    arrExcludesIds.Add(viewInstance.ID);
+                foreach (KmViewInstance hostViewInstance in HostGroup.GetViewsInstancesByDoc(null, true, true))
+                    arrExcludesIds.Add(hostViewInstance.ID);
 
                 arrExcludesIds.Add(ID);
                 inputJig.ExcludeObjects(arrExcludesIds);

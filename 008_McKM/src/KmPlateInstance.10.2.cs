@@ -394,10 +394,10 @@ namespace McKM
       var sourceContours = new List<LocationLoops>();
       sourceContours.Add(this.Loops_xy);
 
-      Vector3d vecNormal;
+      Vector3d vecNormal = Vector3d.ZAxis;
       // The winding of the original outer contour is recorded so the resulting contour can be
       // reversed to match it, since the cutter may return it in the other direction.
-      var bClockWise = sourceContours[0].External.IsClockWise(out vecNormal);
+      var bClockWise = sourceContours[0].External.IsClockWise(ref vecNormal);
       var cuter = new McHoledAreaCutter();
       IEnumerable<LocationLoops> res = null;
       if (bInside)
@@ -416,7 +416,7 @@ namespace McKM
         
       var newContours = res.First();
 
-      if (newContours.External.IsClockWise(out vecNormal) != bClockWise)
+      if (newContours.External.IsClockWise(ref vecNormal) != bClockWise)
         newContours.External.ReverseParam();
 
       //Вернуть смещения вершин в полиглинию, чтобы корректно вырезать из изогнутого слоя

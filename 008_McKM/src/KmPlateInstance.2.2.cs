@@ -18,7 +18,6 @@ namespace McKM
     /// <summary>
     /// Основной класс для работы с листовыми деталями.
     /// </summary>
-    [CustomEntity("{F9B9530A-887C-4A3F-AFB5-31FE5CF21D8B}", "KmPlate", "McKM.Resources.Strings.resources/PlateClsName")]
     public partial class KmPlateInstance : McOverlappedBase, Pelvira.Mc3D.I3dQueryable, IMcDynamicProperties, Pelvira.DataServices.IAreaObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
     {
         #region Поля

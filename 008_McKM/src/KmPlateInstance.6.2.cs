@@ -254,7 +254,7 @@ namespace McKM
 
                 // Trimming zeros is limited to strings with a decimal separator, so an integer
                 // string such as "100" keeps its trailing zeros.
-                if (sT.Contains(',') || sT.Contains('.'))
+                if (sT.Contains(",") || sT.Contains("."))
                 {
                     // Trailing zeros are removed first and then a bare separator, e.g. "10.00" ->
                     // "10." -> "10", and "2.50" -> "2.5".

@@ -641,7 +641,7 @@ namespace McKM
 				List<Polyline3d> polys = new List<Polyline3d>();
 				polys.Add(pline);
 				drag = new Hatch(polys, "SOLID", 0.0, 0.0, false, HatchStyle.Normal, Pelvira.Geometry.PatternType.PreDefined, 1);
-				(drag as Hatch).BackgroundColor = color;
+				drag.HatchGeom.BackgroundColor = color;
 
 			}
 			else
@@ -757,7 +757,7 @@ namespace McKM
 			var resOffsets = crtPolyTemp.GetTrimmedOffset(dOffset, offsetType, Vector3d.ZAxis, KmUtil.Tol);
 			if (resOffsets != null && resOffsets.Count > 0)
 			{
-				resPoly = resOffsets[0];
+				resPoly = resOffsets[0] as Polyline3d;
 			}
 			else
 			{

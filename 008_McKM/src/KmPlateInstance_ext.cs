@@ -246,7 +246,8 @@ namespace McKM
 
                 // Join or cut the new contour
                 //------------------
-                var r_cw = barrel[0].External.IsClockWise(out _);
+                Vector3d cwNormal = Vector3d.ZAxis;
+                var r_cw = barrel[0].External.IsClockWise(ref cwNormal);
                 var cutter = new McHoledAreaCutter();
                 IEnumerable< LocationLoops > new_loops = null;
                 if (operation == KmContourOperationType.kJoin)
@@ -257,7 +258,7 @@ namespace McKM
                 if (new_loops == null || new_loops.Count() == 0 || !TryModify(true))
                     break;
                 var nloial = new_loops.First();
-                var n_cw = nloial.External.IsClockWise(out _);
+                var n_cw = nloial.External.IsClockWise(ref cwNormal);
                 if (n_cw != r_cw)
                     nloial.External.ReverseParam();
 

@@ -62,7 +62,7 @@ namespace McKM
 			try
 			{
 				KmViewInstance view = instObj.HostViewInst;
-				Pelvira.Geometry.Point3d dotAcs = node.ObjectProperties.GetValueEx(propName_acs, Pelvira.Geometry.Point3d.Origin);
+				Pelvira.Geometry.Point3d dotAcs = (Pelvira.Geometry.Point3d)node.ObjectProperties.GetValueEx(propName_acs, Pelvira.Geometry.Point3d.Origin);
 
 				return view.AsmToDoc(dotAcs);
 			}
@@ -352,9 +352,9 @@ namespace McKM
 							if (!view.HasAssocDefinition)
 							{
 								var obProps = node.ObjectProperties;
-								Pelvira.Geometry.Point3d pt = obProps.GetValueEx("pt", Pelvira.Geometry.Point3d.Origin);
-								Pelvira.Geometry.Vector3d vU = obProps.GetValueEx("vU", Pelvira.Geometry.Vector3d.XAxis);
-								Pelvira.Geometry.Vector3d vV = obProps.GetValueEx("vV", Pelvira.Geometry.Vector3d.YAxis);
+								Pelvira.Geometry.Point3d pt = (Pelvira.Geometry.Point3d)obProps.GetValueEx("pt", Pelvira.Geometry.Point3d.Origin);
+								Pelvira.Geometry.Vector3d vU = (Pelvira.Geometry.Vector3d)obProps.GetValueEx("vU", Pelvira.Geometry.Vector3d.XAxis);
+								Pelvira.Geometry.Vector3d vV = (Pelvira.Geometry.Vector3d)obProps.GetValueEx("vV", Pelvira.Geometry.Vector3d.YAxis);
 								// The plane is reset only when one of origin, U or V differs. This
 								// avoids rebuilding the view on a no-op sync.
 								if (!KmUtil.Equ(view.ViewPlane_acs.PointOnPlane, pt) ||
@@ -416,7 +416,7 @@ namespace McKM
 					if (!view.Is3d)
 					{
 						// в профиле ИХМ видов не приводит точки обратно к родному виду, а переносит в план вида
-						Pelvira.Geometry.Point3d nodePt = node.ObjectProperties.GetValueEx(propName_acs, Pelvira.Geometry.Point3d.Origin);
+						Pelvira.Geometry.Point3d nodePt = (Pelvira.Geometry.Point3d)node.ObjectProperties.GetValueEx(propName_acs, Pelvira.Geometry.Point3d.Origin);
 						Pelvira.Geometry.Point3d nodePtView;
 
 						// During a rebuild the view's own transform cannot be used, so the stored
@@ -1281,7 +1281,7 @@ namespace McKM
 			try
 			{
 				// Marked bars are opened for modification before any property is written.
-				if (rfBar.MarkType != RfBarInstance.BarMarkType.kNotMark)
+				if (rfBar.MarkType != RfBarMarkType.NoNote)
 					rfBar.TryModify();
 
 				// Node to bar skips rfBarLng and rfMassPerUnit, so these two flow only from the

@@ -2000,8 +2000,8 @@ namespace McKM
                 else
                 {
                     List<IKmGenericMetaObj> metaObjs = HostGroup.GetContainingKmMetaObjects(strNodeObjs, strNodeObj, strObjectType);
-                    foreach (IKmGenericMetaObj metaObj in metaObjs)
-                        vUsedPositionsNumbers.Add(metaObj.PartPositionNumber);
+                    foreach (IKmGenericMetaObj usedMetaObj in metaObjs)
+                        vUsedPositionsNumbers.Add(usedMetaObj.PartPositionNumber);
                 }
                 nPosNumber = KmUtil.FindMinFreePosNumber(vUsedPositionsNumbers);
                 McPrjNode metaPilesDirNode = HostGroup.PrjNode.GetOrCreateChild(strNodeObjs);

@@ -288,7 +288,7 @@ namespace McKM
 
         protected void AddAssembliesSE(KmGroup group, int nInsertCount)
         {
-            List<KmGroup> listAsms = group.GetContainingAsmOccs();
+            var listAsms = group.GetContainingAsmOccs();
             foreach (KmGroup asm in listAsms)
             {
                 // Each occurrence count of an assembly is multiplied by the insertion count of the

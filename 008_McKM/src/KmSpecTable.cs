@@ -1633,7 +1633,7 @@ namespace McKM
                     return;
             }
 
-            if (instance.CurrPileType != KmPileInst.KmPileType.kPileMetal)
+            if (instance.CurrPileType != KmPileInst.PileType.Metal)
                 return;
 
             KmProfileDescription desc = new KmProfileDescription();

@@ -953,6 +953,15 @@ namespace McKM
 
 		//Точнрсть, с которой считается равенство координат
 		public static double dTol								= 0.00001;
+		/// <summary>The visibility of a preview of geometry not yet made an object (EntityGeometry.Visibility): faint.</summary>
+		public static double NoGeomVisibility = 0.3;
+		/// <summary>The ids of the plate commands (KmPlateInstance's m_commandID): those greater than the primitive's creation choose the split point of a closed primitive.</summary>
+		public enum MCLDK_CMD_ID
+		{
+			CREATE_PLATE_PRIMITIVE = 3,
+		}
+		/// <summary>The application parameter of the standard that an object is given (its own value of the materials' standard, MaterialStore.PID_MATERIAL_STANDARD).</summary>
+		public static int IdAssignedStandard = UI.MaterialStore.PID_MATERIAL_STANDARD;
 		public static Tolerance Tol								= new Tolerance(dTol, 1.0E-08);
 		
 		public static int IdGridEnabled							= 14155;

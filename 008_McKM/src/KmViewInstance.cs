@@ -17,6 +17,9 @@ namespace McKM {
     [CustomEntity("{5F8B3973-CD79-4cb3-9C9F-9F74BC96EEC8}", "KmView", "McKM.Resources.Strings.resources/ViewClsLocalName")]
     public partial class KmViewInstance : McOverlappedBase, IMcDynamicProperties, IMcStreamSerializable, IAreaObject {
 
+        /// <summary>The colour the view draws its objects' previews in: its own colour.</summary>
+        public System.Drawing.Color GeomColor => DbEntity.Color;
+
         public KmViewInstance() : base(OverlayModeEnum.Normal) {
             OnCreate(CreateObjectFlags.None);
         }

@@ -227,7 +227,7 @@ namespace McKM
       m_dScale = 1.0;
     }
 
-    public McParametricObjectRef(McParametricObject StdPart, List<string> valsToCache)
+    public McParametricObjectRef(McParametricObject StdPart, List<string> valsToCache = null)
     {
       InitByObject(StdPart, valsToCache);
     }

@@ -1370,6 +1370,12 @@ namespace McKM
 			return SetIncludeInCalc(objNode.Parent, value);
 		}
 
+        /// <summary>Stores the lengths of cut bars and their counts (pairs of length and count, as the distributions give them).</summary>
+        public static bool SetCutBarsMap(McObjNode objNode, int iDisIdx, List<Tuple35<double, int>> barsMap)
+        {
+            return SetCutBarsMap(objNode, iDisIdx, barsMap.ConvertAll(t => Tuple.Create(t.First, t.Second)));
+        }
+
         public static bool SetCutBarsMap(McObjNode objNode, int iDisIdx, List<Tuple<double, int>> barsMap)
         {
             #region Формирование строки

@@ -506,6 +506,12 @@ namespace McKM
             return defValue;
         }
 
+        /// <summary>The box of the geometries along the world's axes (KmUtil.GetOrthoBounds).</summary>
+        public static BoundBlock GetOrthoBounds(this List<EntityGeometry> geometries, bool bAdjustDirection)
+        {
+            return KmUtil.GetOrthoBounds(geometries, bAdjustDirection);
+        }
+
         public static BoundBlock GetBoundBlock(this IEnumerable<Polyline3d> polylines, 
             bool forceOrtogonalMerge = false)
         {

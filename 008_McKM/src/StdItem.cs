@@ -464,6 +464,30 @@ namespace McKM
             get { return McParametricDetailedCache.Get(m_StdPartRef, false); }
         }
 
+        /// <summary>The library part's parameter of a name when it holds text (its public one, else its protected one), or null.</summary>
+        public string GetStringParam(string name)
+        {
+            return GetPropertyItem(name) as string;
+        }
+
+        /// <summary>The library part's parameter of a name (its public one, else its protected one), or null.</summary>
+        public object GetPropertyItem(string name)
+        {
+            McParametricObject part = StdPart_RO;
+            if (part == null)
+                return null;
+            ExValue value = part.Public.GetOrDefault(name);
+            if (value.IsUndefined)
+                value = part.Protected.GetOrDefault(name);
+            return value.Value;
+        }
+
+        /// <summary>The item this one stands for: an item refers to no other, so itself.</summary>
+        public object ResolveItem()
+        {
+            return this;
+        }
+
         /// <summary>
         /// Задать стандартную деталь
         /// </summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Pelvira.Engine;
 
@@ -8,6 +9,16 @@ namespace Pelvira.Geometry
   // text or a cone held as an entity geometry.
   public partial class LineEnt3d
   {
+    /// <summary>The point of this line nearest the line through a point along a direction (the point projected onto this line along the direction, where they cross).</summary>
+    public Point3d ProjClosestPointTo(Point3d pnt, Vector3d projectDirection)
+    {
+      Vector3d u = Direction, v = projectDirection.GetNormal(), w = PointOnLine - pnt;
+      double b = u.DotProduct(v), d = u.DotProduct(w), e = v.DotProduct(w), denom = 1.0 - b * b;
+      if (Math.Abs(denom) < 1e-12)
+        return ClosestPointTo(pnt);
+      return PointOnLine + u * ((b * e - d) / denom);
+    }
+
     /// <summary>Where the line (within its bounds) crosses the plane.</summary>
     public bool IntersectWith(PlaneEnt3d plane, out Point3d pnt)
     {
@@ -52,6 +63,12 @@ namespace Pelvira.Geometry
 
   public partial class LineSeg3d
   {
+    /// <summary>Whether the segment has no length (its ends are the same point).</summary>
+    public bool Degenerated
+    {
+      get { return StartPoint.IsEqualTo(EndPoint); }
+    }
+
     /// <summary>A copy of a segment.</summary>
     public LineSeg3d(LineSeg3d seg)
       : this(seg.StartPoint, seg.EndPoint)
@@ -61,6 +78,12 @@ namespace Pelvira.Geometry
 
   public partial class Curve3d
   {
+    /// <summary>The length of the curve between two parameters (the tolerance is the kernel's).</summary>
+    public double Length(double fromParam, double toParam, double tol)
+    {
+      return Length(fromParam, toParam);
+    }
+
     /// <summary>The trimmed offset of the curve in a plane (the extension kind given before the plane's normal).</summary>
     public List<Curve3d> GetTrimmedOffset(double distance, GeOffsetCrvExtType extType, Vector3d planeNormal, Tolerance tol)
     {
@@ -90,10 +113,22 @@ namespace Pelvira.Geometry
         return AddVertex(vrt, fAutoLinkNurbs, Tolerance.Global);
       }
 
+      /// <summary>Chamfers the corner at a vertex: from dist1 back along the segment before it to dist2 along the one after it.</summary>
+      public bool MakeChamferAtVertex(int idxVert, double dist1, double dist2)
+      {
+        return Module1.ChamferAtVertex((mcsPline3d*)owner.m_pUmObj, idxVert, dist1, dist2);
+      }
+
       /// <summary>Adds a vertex at the end, with the bulge of the segment after it.</summary>
       public bool AddVertex(Point3d point, double bulge)
       {
         return owner.AddVertexAt(owner.NumberOfVertices, point, bulge, 0.0, 0.0);
+      }
+
+      /// <summary>Inserts a point as a vertex at an index, joined by plain segments, at the default tolerance.</summary>
+      public bool AddVertexAt(uint index, Point3d point)
+      {
+        return AddVertexAt(index, new Pline3dVertex(point));
       }
 
       /// <summary>Inserts a vertex at an index, joined by plain segments, at the default tolerance.</summary>
@@ -105,6 +140,19 @@ namespace Pelvira.Geometry
 
     public partial class SegmentDataOfPolyline
     {
+      /// <summary>The index of the segment nearest a point and its curve (null when there is none).</summary>
+      public int GetNearestSegment(out Curve3d nearest, Point3d pickPoint, Tolerance tol)
+      {
+        int index = GetNearestSegment(pickPoint, tol);
+        nearest = index < 0 ? null : GetSegAt((uint)index);
+        return index;
+      }
+
+      public int GetNearestSegment(out Curve3d nearest, Point3d pickPoint)
+      {
+        return GetNearestSegment(out nearest, pickPoint, Tolerance.Global);
+      }
+
       /// <summary>The curve of a segment (read only), its tangents as they are.</summary>
       public Curve3d GetSegAt(uint index)
       {
@@ -135,9 +183,27 @@ namespace Pelvira.Geometry
     }
   }
 
+  /// <summary>The entity geometry of a polyline.</summary>
+  public class PolylineGeometry : EntityGeometry
+  {
+    public PolylineGeometry(Polyline3d polyline)
+      : base(polyline)
+    {
+    }
+  }
+
   /// <summary>A coordinate system held as an entity geometry (an object's axes drawn as one piece): the kernel stand-in makes none.</summary>
   public class CoordSystem3d : EntityGeometry
   {
+  }
+
+  public partial class CircArc3d
+  {
+    /// <summary>The plane of the arc: through its centre, across its normal.</summary>
+    public Plane3d Plane
+    {
+      get { return new Plane3d(Center, Normal); }
+    }
   }
 
   public partial class Cone
@@ -150,6 +216,13 @@ namespace Pelvira.Geometry
 
   public partial class EntityGeometry
   {
+    /// <summary>How much the geometry is seen: 1 opaque, 0 not at all (1 less its transparency).</summary>
+    public double Visibility
+    {
+      get { return 1.0 - Transparency; }
+      set { Transparency = 1.0 - value; }
+    }
+
     /// <summary>The point of the point, curve or plane held nearest to pnt, at the default tolerance.</summary>
     public Point3d GetClosestPointTo(Point3d pnt)
     {

@@ -15,6 +15,12 @@ namespace Pelvira
     public long Data;
     public string Name;
 
+    /// <summary>A copy of the place (its object, parameter, marker, data and name).</summary>
+    public object Clone()
+    {
+      return MemberwiseClone();
+    }
+
     public McGeomParam()
     {
     }

@@ -89,10 +89,9 @@ namespace Pelvira.Geometry
 
   public partial class Polyline3d
   {
-    /// <summary>Whether the closed polyline turns clockwise about the z axis (the normal given is the one of its plane).</summary>
-    public bool IsClockWise(ref double unused, Tolerance tol)
+    /// <summary>Whether the closed polyline turns clockwise about the normal (a zero normal is set: see IsClockWise(ref normal)); the tolerance is the kernel's.</summary>
+    public bool IsClockWise(ref Vector3d normal, Tolerance tol)
     {
-      Vector3d normal = Vector3d.ZAxis;
       return IsClockWise(ref normal);
     }
   }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Pelvira.Engine;
 using Pelvira.Geometry;
@@ -223,5 +224,154 @@ namespace Pelvira.Objects
       get { return NativeGet("PlaneVector", Vector3d.YAxis); }
       set { NativeSet("PlaneVector", value); }
     }
+  }
+}
+
+namespace Pelvira.Services
+{
+  public partial class McCutter
+  {
+    /// <summary>
+    /// Cuts closed contours by closed cutters: the parts of the contours inside any cutter and
+    /// those outside every cutter, as closed contours (with McHoledAreaCutter at this cutter's
+    /// tolerance).
+    /// </summary>
+    public hresult Cut(ICollection<Polyline3d> contours, ICollection<Polyline3d> cutters, ref ICollection<Polyline3d> inside, ref ICollection<Polyline3d> outside)
+    {
+      if (contours == null || cutters == null)
+        return hresult.e_InvalidArg;
+      McHoledAreaCutter areaCutter = new McHoledAreaCutter();
+      areaCutter.SetTolerance(m_tol);
+      List<LocationLoops> areas = contours.Select(c => new LocationLoops(c)).ToList();
+      List<LocationLoops> inner = new List<LocationLoops>(), outer = areas;
+      foreach (Polyline3d cutter in cutters)
+      {
+        inner.AddRange(areaCutter.Intersect(areas, cutter));
+        outer = areaCutter.Cut(outer, cutter);
+      }
+      inside = inner.SelectMany(a => a.GetAllContours()).ToList();
+      outside = outer.SelectMany(a => a.GetAllContours()).ToList();
+      return hresult.s_Ok;
+    }
+  }
+}
+
+namespace Pelvira.CustomObjectBase
+{
+  public partial class GeometryBuilder
+  {
+    /// <summary>Draws a segment, its piece marked with gsMarker.</summary>
+    public void DrawLine(LineSeg3d segment, int gsMarker)
+    {
+      DrawLine(segment.StartPoint, segment.EndPoint, 0, gsMarker);
+    }
+  }
+}
+
+namespace Pelvira.Objects
+{
+  public partial class McParametricObject
+  {
+    /// <summary>Whether the part is made in 3D (with a solid body).</summary>
+    public bool Is3dPart
+    {
+      get { return NativeGet("Is3d", false); }
+    }
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  public partial class InputResult
+  {
+    /// <summary>A result of no answer yet (none of the result codes).</summary>
+    public InputResult() : base(0.0, null)
+    {
+    }
+  }
+}
+
+namespace Pelvira.Projects
+{
+  public partial class McPrjNode
+  {
+    /// <summary>The nodes of the project that are links to this node.</summary>
+    public List<McPrjNode> GetLinks()
+    {
+      ProjectNode node = Node;
+      return Of<McPrjNode>(node.Project.Nodes.Values.Where(n => !n.Erased && n.LinkTo == node).ToList());
+    }
+
+    /// <summary>Whether the node has insertions (of its child nodes too when recursive).</summary>
+    public bool HasInsertions(bool recursive)
+    {
+      return GetInsertions(recursive).Count > 0;
+    }
+  }
+
+  public partial class McInsertionNode
+  {
+    /// <summary>Moves the insertion, with its objects, under another node of its project; false for a node of another project.</summary>
+    public bool MoveToNewParent(McPrjNode newParent)
+    {
+      ProjectNode node = Node, target = newParent == null ? null : newParent.Node;
+      if (target == null || target.Project != node.Project)
+        return false;
+      if (node.Parent != null)
+        node.Parent.Children.Remove(node);
+      target.Children.Add(node);
+      node.Parent = target;
+      return true;
+    }
+  }
+
+  public partial class McProject
+  {
+    /// <summary>The path of the document the project belongs to (empty for a document never saved).</summary>
+    public string Path
+    {
+      get { return Node.Document == null ? string.Empty : Node.Document.Path ?? string.Empty; }
+    }
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  public partial class McEntity
+  {
+    /// <summary>The class id of entities: an object filter or a kind test of it takes every entity.</summary>
+    public static readonly Guid TypeID = typeof(McEntity).GUID;
+  }
+}
+
+namespace Pelvira.CustomObjectBase
+{
+  public partial class McOverlappedBase
+  {
+    /// <summary>The class id of overlapped objects: an object filter of it takes every object of a class derived from it.</summary>
+    public static readonly new Guid TypeID = typeof(McOverlappedBase).GUID;
+  }
+
+  public partial class GeometryBuilder
+  {
+    /// <summary>A builder of the drawing of an entity (it draws into the builder, as OnDraw does).</summary>
+    public GeometryBuilder(Pelvira.DatabaseServices.McEntity entity) : this()
+    {
+    }
+  }
+}
+
+namespace Pelvira.Mc3D
+{
+  public partial class ExtrudeFeature
+  {
+    /// <summary>The class id of extrusions (an object filter or a kind test of it takes them).</summary>
+    public static readonly new Guid TypeID = typeof(ExtrudeFeature).GUID;
+  }
+
+  public partial class ThreadFeature
+  {
+    /// <summary>The class id of threads (an object filter or a kind test of it takes them).</summary>
+    public static readonly new Guid TypeID = typeof(ThreadFeature).GUID;
   }
 }

@@ -182,7 +182,8 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>The command mode of the running command: the host stand-in runs plain commands.</summary>
-    public static CommandMode CurrentCommandMode { get { return CommandMode.None; } }
+    /// <summary>The mode of the command under way (set by a plug-in around an operation of its own; none otherwise).</summary>
+    public static CommandMode CurrentCommandMode { get; set; }
 
     public static CommandMode AllCurrentCommandModes { get { return CommandMode.None; } }
 

@@ -16,7 +16,8 @@ namespace Pelvira.DatabaseServices
         return false;
       if ((m_Mask & 0x4) != 0 && (m_Documents == null || !m_Documents.Contains(new McObjectId(drawing.Id))))
         return false;
-      if ((m_Mask & 0x8) != 0 && (m_Types == null || !m_Types.Contains(obj.TypeId)))
+      // a class of the filter takes the objects of its own class and of the classes derived from it
+      if ((m_Mask & 0x8) != 0 && (m_Types == null || !(m_Types.Contains(obj.TypeId) || (obj.Managed is McObject managed && m_Types.Exists(managed.IsKindOf)))))
         return false;
       if ((m_Mask & 0x40) != 0 && (m_Layers == null || !m_Layers.Exists(l => string.Equals(l, obj.Layer, StringComparison.OrdinalIgnoreCase))))
         return false;

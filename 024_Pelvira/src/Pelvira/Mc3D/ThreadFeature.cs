@@ -10,7 +10,7 @@ namespace Pelvira.Mc3D
 	/// Представляет элемент, который нарезает внутреннюю или внешнюю резьбу в теле твердотельной модели.
 	/// </summary>
 	/// <seealso cref="Pelvira.Mc3D.FeatureEntity"/>
-	public class ThreadFeature : FeatureEntity
+	public partial class ThreadFeature : FeatureEntity
 	{
 
 		/// <summary>
