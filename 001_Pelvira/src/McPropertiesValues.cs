@@ -170,9 +170,15 @@ namespace Pelvira
   public partial class McProperty
   {
     /// <summary>The named values offered for the property: the engine's properties offer none.</summary>
-    public virtual ICollection GetStandardStringValues()
+    public virtual List<string> GetStandardStringValues()
     {
       return new List<string>();
+    }
+
+    /// <summary>The unit category the property's value is measured in: the engine's properties name none.</summary>
+    public virtual Pelvira.Units.MeasureCategory UnitCategory
+    {
+      get { return Pelvira.Units.MeasureCategory.Undefined; }
     }
   }
 }

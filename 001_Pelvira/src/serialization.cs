@@ -70,6 +70,8 @@ namespace Pelvira
         Filing = 4,
         /// <summary>Resolving of hard pointer ids (McStream.modeNativeToManaged).</summary>
         LinkResolving = 5,
+        /// <summary>A copy of an object's fields as they are, its contents not taken over (no filer of the host gives it here).</summary>
+        MemberwiseClone = 6,
         /// <summary>The mode of a serialization context that is given none (filing).</summary>
         Default = File,
     }

@@ -47,6 +47,8 @@ namespace McKM
             Axial,
             Holes,
             Full,
+            /// <summary>Not shown (the projections test for it; nothing sets it yet).</summary>
+            Invisible,
         }
 
         /// <summary>
@@ -60,6 +62,8 @@ namespace McKM
             PermanentBolts,
             SelfTappingBolts,
             Holes,
+            /// <summary>Not shown (the projections test for it; nothing sets it yet).</summary>
+            Invisible,
         }
 
         /// <summary>

@@ -233,7 +233,7 @@ namespace McKM
 
       // The marker must match exactly; the first geometry with that marker is used.
       var cachedGeoms = GetCachedBeforeCutGeometry_dcs();
-      Point3d pntLocal;
+      Point3d pntLocal = default;
       foreach (var oGeom in cachedGeoms)
       {
         if (oGeom.GSMarker == param.GSMarker)

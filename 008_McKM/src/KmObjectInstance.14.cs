@@ -507,7 +507,7 @@ namespace McKM
 			{
 				Curve3d l = p.Segments.GetSegAt(0, true);
 				Interval i = l.GetInterval();
-				List<Vector3d> uu;
+				List<Vector3d> uu = default;
 				l.EvalPoint(
 					i.Lower,
 					2,

@@ -410,7 +410,7 @@ namespace McKM
                 if (geometries[ind].GeometryType != EntityGeomType.kPolyline)
                     return hresult.e_Fail;
 
-                Point3d p1;
+                Point3d p1 = default;
                 if (!geometries[ind].GetPointAtParam(param.Param, ref p1))
                     return hresult.e_Fail;
                 pnt = p1.TransformBy(ecs3d_to_wcs);
@@ -453,8 +453,8 @@ namespace McKM
             // Учет масштабирования
             if (!Is3d)
             {
-                Point3d origin;
-                Vector3d vectorX, vectorY, vectorZ;
+                Point3d origin = default;
+                Vector3d vectorX = default, vectorY = default, vectorZ = default;
                 this.m_tfm.GetCoordinateSystem(ref origin, ref vectorX, ref vectorY, ref vectorZ);
                 var scaleT = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
                 tfm = tfm.PreMultiplyBy(scaleT);
@@ -599,7 +599,7 @@ namespace McKM
             {
                 CircArc3d arc = seg as CircArc3d;
                 double pr = seg.ParamOf(arc.EndPoint, KmUtil.Tol);
-                List<Vector3d> listVect;
+                List<Vector3d> listVect = default;
                 seg.EvalPoint(pr, 1, ref listVect);
                 dir = listVect[0];
             }

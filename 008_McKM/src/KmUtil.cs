@@ -2198,8 +2198,8 @@ namespace McKM
 		{
 			List<Point3d> pts = new List<Point3d>();
 
-			Point3d pt2;
-			Point3d pt3;
+			Point3d pt2 = default;
+			Point3d pt3 = default;
 			if (curve != null)
 			{
 				if (curve.HasStartPoint(ref pt2))
@@ -2563,10 +2563,10 @@ namespace McKM
 		//левая тройка осей приводится к правой.
 		public static void RemoveMirroringFromTfm(ref Matrix3d tfm)
 		{
-			Point3d b;
-			Vector3d ax;
-			Vector3d ay;
-			Vector3d az;
+			Point3d b = default;
+			Vector3d ax = default;
+			Vector3d ay = default;
+			Vector3d az = default;
 
 			tfm.GetCoordinateSystem(ref b, ref ax, ref ay, ref az);
 
@@ -2622,11 +2622,11 @@ namespace McKM
 			}
 
 
-			Point3d toLocation;
-			Vector3d toX, toY, toN, frX, frY, frN;
+			Point3d toLocation = default;
+			Vector3d toX = default, toY = default, toN = default, frX = default, frY = default, frN = default;
 			tfmTo.GetCoordinateSystem(ref toLocation, ref toX, ref toY, ref toN);
 			
-			Point3d frLoc;
+			Point3d frLoc = default;
 			tfmFrom.GetCoordinateSystem(ref frLoc, ref frX, ref frY, ref frN);
 			Matrix3d res = Matrix3d.AlignCoordinateSystem(frLoc, frX, frY, frN,
 								toLocation, toX, toY, toN);
@@ -2640,11 +2640,11 @@ namespace McKM
 			var tfmFrom_ = tfmFrom;
 			var tfmTo_ = tfmTo;
 
-			Point3d toLocation;
-			Vector3d toX, toY, toN, frX, frY, frN;
+			Point3d toLocation = default;
+			Vector3d toX = default, toY = default, toN = default, frX = default, frY = default, frN = default;
 			tfmTo_.GetCoordinateSystem(ref toLocation, ref toX, ref toY, ref toN);
 			
-			Point3d fr_loc;
+			Point3d fr_loc = default;
 			tfmFrom_.GetCoordinateSystem(ref fr_loc, ref frX, ref frY, ref frN);
 			Matrix3d res = Matrix3d.AlignCoordinateSystem(fr_loc, frX, frY, frN,
 													toLocation, toX, toY, toN);

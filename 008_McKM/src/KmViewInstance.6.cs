@@ -165,15 +165,15 @@ namespace McKM
 
             // Each axis runs from the base point along the world axis, scaled by the bound's
             // matching direction: X is red, Y green and Z blue.
-            end = ptOr + xAx * bnd_dcs.Direction1;
+            end = ptOr + xAx * bnd_dcs.Direction1.X;
             dc.Color = System.Drawing.Color.Red;
             dc.DrawLine(ptOr, end);
 
-            end = ptOr + yAx * bnd_dcs.Direction2;
+            end = ptOr + yAx * bnd_dcs.Direction2.Y;
             dc.Color = System.Drawing.Color.Green;
             dc.DrawLine(ptOr, end);
 
-            end = ptOr + zAx * bnd_dcs.Direction3;
+            end = ptOr + zAx * bnd_dcs.Direction3.Z;
             dc.Color = System.Drawing.Color.Blue;
             dc.DrawLine(ptOr, end);
 

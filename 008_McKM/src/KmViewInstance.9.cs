@@ -947,8 +947,8 @@ namespace McKM
             Vector3d dirProj;
             Matrix3d viewCubeTfm; 
             Get3dViewCubeDir4SimpleProj(out dirProj, out viewCubeTfm, m_viewDir);
-            Point3d origin;
-            Vector3d dirX, dirY, dirZ;
+            Point3d origin = default;
+            Vector3d dirX = default, dirY = default, dirZ = default;
             viewCubeTfm.GetCoordinateSystem(ref origin, ref dirX, ref dirY, ref dirZ);
             Plane3d projCube = new Plane3d(origin, dirX, dirY);
 

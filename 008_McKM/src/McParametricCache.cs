@@ -4,6 +4,7 @@ using System.Linq;
 using Pelvira;
 using Pelvira.DataServices;
 using Pelvira.Projects;
+using Pelvira.DatabaseServices;
 using Pelvira.Objects;
 using Pelvira.AplicationServices;
 

@@ -172,7 +172,7 @@ namespace McKM
                 Interval plInterval = pline.GetInterval();
                 double param = fromEnd ? plInterval.Upper : plInterval.Lower;
 
-                List<Vector3d> derivs;
+                List<Vector3d> derivs = default;
                 Point3d point = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
@@ -299,7 +299,7 @@ namespace McKM
                 if (Util.FLE(Math.Abs(dist), 0, tol.EqualPoint))
                     return false;
 
-                List<Vector3d> derivs;
+                List<Vector3d> derivs = default;
                 Point3d pt = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;

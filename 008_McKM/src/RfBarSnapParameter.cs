@@ -119,7 +119,7 @@ namespace McKM
 					num2 = num;
 				}
 				double parameter = curve.ParamAtLength(interval.Lower, num2);
-				List<Vector3d> list;
+				List<Vector3d> list = default;
 				point = curve.EvalPoint(parameter, 1, ref list);
 				// The Y axis is the fallback tangent when no derivative comes back.
 				tangent = ((list != null && list.Count > 0) ? list[0] : Vector3d.YAxis);

@@ -496,8 +496,8 @@ namespace McKM
                 return false;
             }
 
-            Point3d oldOrigin;
-            Vector3d oldBasisX, oldBasisY, oldBasisZ;
+            Point3d oldOrigin = default;
+            Vector3d oldBasisX = default, oldBasisY = default, oldBasisZ = default;
             m_tfm.GetCoordinateSystem(
               ref oldOrigin, ref oldBasisX, ref oldBasisY, ref oldBasisZ);
 
@@ -1259,8 +1259,8 @@ namespace McKM
         {
             tfm = this.m_tfm;
 
-            Point3d origin;
-            Vector3d vx, vy, vz;
+            Point3d origin = default;
+            Vector3d vx = default, vy = default, vz = default;
             m_tfm.GetCoordinateSystem(ref origin, ref vx, ref vy, ref vz);
             // DScale is the divisor here. A DScale of zero would make the scale factor infinite.
             Matrix3d scaleMat = Matrix3d.Scaling(1 / DbEntity.DScale, origin);

@@ -702,7 +702,7 @@ namespace McKM
 
             #region Calculate matrix
             Interval interv = newCurve.GetInterval();
-            List<Vector3d> vects;
+            List<Vector3d> vects = default;
             // The start tangent is taken at each curve's lower parameter, with the Y axis used
             // when no derivative is returned.
             Point3d pnt = newCurve.EvalPoint(interv.Lower, 1, ref vects);

@@ -474,7 +474,7 @@ namespace McKM
          if (!curve.HasStartPoint(ref ptOrigin))
             ptOrigin = Point3d.Origin;
 
-         List<Vector3d> deriv;
+         List<Vector3d> deriv = default;
          curve.EvalPoint(curve.GetInterval().Lower, 1, ref deriv);
 
          Vector3d vZ = Vector3d.YAxis;

@@ -106,19 +106,21 @@ namespace McKM
         /// Установить расширенные атрибуты
         /// </summary>
         /// <param name="extAttributes"></param>
-        public void SetExtendedAtributes(ExAttributesProperties extAttributes)
+        public RfDynamicProperty SetExtendedAtributes(ExAttributesProperties extAttributes)
         {
             m_extAttributes = extAttributes;
+            return this;
         }
 
         /// <summary>
         /// Добавить расширенный атрибут к свойству
         /// </summary>
-        public void AddExtendedAttribute(ExAttributesProperties attribute)
+        public RfDynamicProperty AddExtendedAttribute(ExAttributesProperties attribute)
         {
             // Attributes are bit flags: OR adds one without touching the others, and adding the
             // same flag twice has no further effect.
             m_extAttributes = m_extAttributes | attribute;
+            return this;
         }
 
         /// <summary>
@@ -143,18 +145,20 @@ namespace McKM
         /// Определяет, может ли свойство редактироваться в диалоговых окнах
         /// </summary>
         /// <param name="isReadOnly">true - свойство является только для чтения</param>
-        public void SetReadOnly(bool isReadOnly)
+        public RfDynamicProperty SetReadOnly(bool isReadOnly)
         {
             m_isReadOnly = isReadOnly;
+            return this;
         }
 
         /// <summary>
         /// Определяет отображается ли свойство в окнах "Свойства объекта"  и "Свойства документа" 
         /// </summary>
         /// <param name="isBrowsable">отображается ли свойство в окнах</param>
-        public void SetBrowsable(bool isBrowsable)
+        public RfDynamicProperty SetBrowsable(bool isBrowsable)
         {
             m_isBrowsable = isBrowsable;
+            return this;
         }
 
         /// <summary>

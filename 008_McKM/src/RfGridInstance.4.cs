@@ -1,4 +1,5 @@
 using Renlelia;
+using Renlelia.Settings;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
 using Pelvira;

@@ -16,7 +16,6 @@ using Pelvira.Symbols;
 using HRESULT = Pelvira.hresult;
 
 using static McKM.Resources.Strings;
-using static McKM.RegStrings;
 
 namespace McKM
 {

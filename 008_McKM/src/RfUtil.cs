@@ -88,8 +88,8 @@ namespace McKM{
       Point3d AsEcsOrg = Point3d.Origin.TransformBy(AsEcsTf);
 
       Matrix3d ecsTf = asmOcc.DbEntity.GetEcsTransform();
-      Point3d ecsOrg;
-      Vector3d vX, vY, vZ;
+      Point3d ecsOrg = default;
+      Vector3d vX = default, vY = default, vZ = default;
       ecsTf.GetCoordinateSystem(ref ecsOrg, ref vX, ref vY, ref vZ);
 
       // The result maps the world axes at the base point's origin onto the occurrence's ECS, so
@@ -130,7 +130,7 @@ namespace McKM{
 
       // The candidate list is built once per session and reused on every mouse move.
       if(s_targetViewInstancesCandidates == null || s_targetViewInstancesCandidates.Count == 0){
-        s_targetViewInstancesCandidates = group.GetViewsInstancesByDoc(); // Ищем только среди работающих проекций
+        s_targetViewInstancesCandidates = group.GetViewsInstancesByDoc(null, true); // Ищем только среди работающих проекций
       }
       var pViewInst = proj.GetOrCreateWorkingViewInstance(null, pt, false, false, s_targetViewInstancesCandidates, group.ProjType);
 

@@ -330,8 +330,8 @@ namespace McKM
         protected bool InitTfmByPoint(Point3d pt)
         {
             if (!TryModify()) return false;
-            Point3d oldPt;
-            Vector3d oldVX, oldVY, oldVZ;
+            Point3d oldPt = default;
+            Vector3d oldVX = default, oldVY = default, oldVZ = default;
             m_tfm.GetCoordinateSystem(ref oldPt, ref oldVX, ref oldVY, ref oldVZ);
             m_tfm = Matrix3d.SetCoordinateSystem(pt, oldVX, oldVY, oldVZ);
             return true;
@@ -356,8 +356,8 @@ namespace McKM
             // параметр getECS = true не требуется так как
             // чтобы элекменты оставались при масштабе аннотации всегда на одном месте,
             // то в новом объекте экс ставется на точку  m_tfm 
-            Point3d pt;
-            Vector3d vx, vy, vz;
+            Point3d pt = default;
+            Vector3d vx = default, vy = default, vz = default;
             m_tfm.GetCoordinateSystem(ref pt, ref vx, ref vy, ref vz);
             Matrix3d transformByScale = Matrix3d.Scaling(1 / DbEntity.DScale, pt);
             tfm = tfm.PreMultiplyBy(transformByScale);
@@ -508,9 +508,9 @@ namespace McKM
         /// </summary>
         public override bool GetGripPoints(GripPointsInfo info)
         {
-            Point3d ptOrigin;
+            Point3d ptOrigin = default;
             Matrix3d tfm;
-            Vector3d xAxis, yAxis, zAxis;
+            Vector3d xAxis = default, yAxis = default, zAxis = default;
             GetECS(out tfm);
             tfm.GetCoordinateSystem(ref ptOrigin, ref xAxis, ref yAxis, ref zAxis);
             var grip = new McSmartGrip<RfZoneInstance>(ptOrigin);

@@ -324,6 +324,19 @@ namespace McKM
             return true;
         }
         /// <summary>
+        /// Marks the parent modified with its geometry changed, where it keeps that (profiles and
+        /// elements); another parent is marked modified only.
+        /// </summary>
+        private void ParentGeomModified()
+        {
+            if (m_Parent is KmObjectInstance obj)
+                obj.TryModify(true);
+            else if (m_Parent is KmElementInstance elem)
+                elem.TryModify(true);
+            else
+                m_Parent.TryModify();
+        }
+        /// <summary>
         /// Marks the parent as modified when one is set, then drops the cached section so it is
         /// regenerated from the changed part.
         /// </summary>
@@ -331,7 +344,7 @@ namespace McKM
         {
             if (m_Parent != null)
             {
-                m_Parent.TryModify(true);
+                ParentGeomModified();
             }
             m_bPropsChanged = true;
             m_TwoDimCentratedSimpleSection.Clear();
@@ -545,7 +558,7 @@ namespace McKM
             // элемента. За это отвечает данный метод SetPropModified(). После такого уведомления конструктив генерирует сечение элемента заново.
             if(m_bPropsChanged && m_TwoDimCentratedSimpleSection.Count > 0)
             {
-                m_Parent.TryModify(true);
+                ParentGeomModified();
                 m_TwoDimCentratedSimpleSection.Clear();
             }
 
@@ -562,7 +575,7 @@ namespace McKM
                     return new List<EntityGeometry>();
                 }
 
-                m_Parent.TryModify(true);
+                ParentGeomModified();
                 m_TwoDimCentratedSimpleSection = STDObj.DbEntity.Explode();
             }
             // Callers receive clones, so transforming the result never alters the cache.

@@ -94,16 +94,18 @@ namespace Pelvira.Geometry
 
     public partial class Plane3d
     {
-        /// <summary>Makes the plane the one through a point with a normal.</summary>
-        public void Set(Point3d origin, Vector3d normal)
+        /// <summary>Makes the plane the one through a point with a normal (and gives it back).</summary>
+        public Plane3d Set(Point3d origin, Vector3d normal)
         {
             Attach(new GePlane(origin, normal));
+            return this;
         }
 
-        /// <summary>Makes the plane the one through a point spanned by two axes.</summary>
-        public void Set(Point3d origin, Vector3d uAxis, Vector3d vAxis)
+        /// <summary>Makes the plane the one through a point spanned by two axes (and gives it back).</summary>
+        public Plane3d Set(Point3d origin, Vector3d uAxis, Vector3d vAxis)
         {
             Attach(new GePlane(origin, uAxis, vAxis));
+            return this;
         }
     }
 }

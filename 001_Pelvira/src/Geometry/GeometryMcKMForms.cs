@@ -169,6 +169,15 @@ namespace Pelvira.Geometry
       return Merge(blocks, false);
     }
 
+    /// <summary>The box around the points, along the world's axes (so orthogonal either way); an empty array gives an empty box.</summary>
+    public static BoundBlock Merge(Point3d[] points, bool orthogonal)
+    {
+      BoundBlock box = new BoundBlock(orthogonal);
+      for (int i = 0; i < points.Length; i++)
+        box = i == 0 ? new BoundBlock(points[0], points[0]) : box.ExtendTo(points[i]);
+      return box;
+    }
+
     /// <summary>The sphere around the box: at its centre, through its corners.</summary>
     public Sphere AsSphere()
     {
@@ -242,6 +251,131 @@ namespace Pelvira.Geometry
       McsEntityGeometry* memory = (McsEntityGeometry*)Kernel.Allocate(64ul);
       this.m_pUmObj = Kernel.ConstructEntityGeometry(memory, (obj ?? new Cone()).op_Implicit());
       System.GC.KeepAlive(this);
+    }
+  }
+}
+
+namespace Pelvira.Geometry
+{
+  // More of 008's forms: points on curves nearest a point or another curve, a point at a distance
+  // and a derivative with a tolerance, an area with one, a line segment put in at an index, where
+  // an elliptic arc meets a line, a text made with its place, direction and style or alignment.
+  public partial class Curve3d
+  {
+    /// <summary>The curve's point nearest a point, as a point on the curve (always found).</summary>
+    public bool GetClosestPointTo(Point3d pnt, out Point3dOnCurve pntOnCrv, Tolerance tol)
+    {
+      pntOnCrv = GetClosestPointTo(pnt, tol);
+      return true;
+    }
+
+    /// <summary>The nearest points of this curve and another, as points on each.</summary>
+    public bool GetClosestPointTo(Curve3d curve, out Point3dOnCurve pntOnThis, out Point3dOnCurve pntOnOther)
+    {
+      Point3d other;
+      pntOnThis = GetClosestPointTo(ClosestPointTo(curve, out other));
+      pntOnOther = curve.GetClosestPointTo(other);
+      return true;
+    }
+
+    public bool GetPointAtDist(double distance, ref Point3d point, Tolerance tol)
+    {
+      return GetPointAtDist(distance, ref point);
+    }
+
+    public bool GetFirstDeriv(double param, ref Vector3d deriv, Tolerance tol)
+    {
+      return GetFirstDeriv(param, ref deriv);
+    }
+  }
+
+  public unsafe partial class Polyline3d
+  {
+    public double GetArea(Tolerance tol)
+    {
+      return GetArea();
+    }
+
+    public partial class SegmentDataOfPolyline
+    {
+      /// <summary>Puts a line segment in at an index, with no widths.</summary>
+      public bool AddSegmentAt(uint index, LineSeg3d line)
+      {
+        return AddSegmentAt(index, line, 0.0, 0.0, Tolerance.Global);
+      }
+    }
+  }
+
+  public partial class EllipArc3d
+  {
+    /// <summary>The points (none, one or two) where the line meets the arc, in the arc's plane.</summary>
+    public bool IntersectWith(LineEnt3d line, ref int intn, ref Point3d p1, ref Point3d p2)
+    {
+      List<GeIntersect.Hit> hits = new GeCurveCurveInt(Crv, line.Crv, Normal, Tolerance.Global.EqualPoint).Hits;
+      intn = Math.Min(hits.Count, 2);
+      if (intn > 0)
+        p1 = hits[0].Point;
+      if (intn > 1)
+        p2 = hits[1].Point;
+      return intn > 0;
+    }
+  }
+
+  public partial class TextGeom
+  {
+    /// <summary>A text at a point along a direction, in a text style at a height.</summary>
+    public TextGeom(string text, Point3d origin, Vector3d direction, string textStyle, double height) : this()
+    {
+      Text = text;
+      Origin = origin;
+      Direction = direction;
+      TextStyle = textStyle;
+      Height = height;
+    }
+
+    /// <summary>A text at a point along a direction, aligned to the point as given.</summary>
+    public TextGeom(string text, Point3d origin, Vector3d direction, HorizTextAlign horizAlign, VertTextAlign vertAlign) : this()
+    {
+      Text = text;
+      Origin = origin;
+      Direction = direction;
+      HorizAlign = horizAlign;
+      VertAlign = vertAlign;
+    }
+  }
+
+  /// <summary>
+  /// The forms with out where the core has ref, or ref where it has out, in which 008 calls them
+  /// (the instance forms are tried first, so these only take the other kind of argument).
+  /// </summary>
+  public static class McKMArgumentForms
+  {
+    public static Point3d EvalPoint(this Curve3d curve, double param, int numDeriv, out List<Vector3d> derivatives)
+    {
+      derivatives = null;
+      return curve.EvalPoint(param, numDeriv, ref derivatives);
+    }
+
+    public static bool GetFirstDeriv(this Curve3d curve, double param, out Vector3d deriv, Tolerance tol)
+    {
+      deriv = new Vector3d();
+      return curve.GetFirstDeriv(param, ref deriv);
+    }
+
+    public static bool GetFirstDeriv(this Curve3d curve, Point3d pnt, out Vector3d deriv, Tolerance tol)
+    {
+      deriv = new Vector3d();
+      return curve.GetFirstDeriv(pnt, ref deriv);
+    }
+
+    public static bool IntersectWith(this PlaneEnt3d plane, LineEnt3d line, ref Point3d pnt)
+    {
+      return plane.IntersectWith(line, out pnt);
+    }
+
+    public static bool GetEnumerable<T>(this McStream stream, ref T e) where T : Enum
+    {
+      return stream.GetEnumerable(out e);
     }
   }
 }

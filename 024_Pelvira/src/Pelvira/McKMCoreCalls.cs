@@ -375,3 +375,105 @@ namespace Pelvira.Mc3D
     public static readonly new Guid TypeID = typeof(ThreadFeature).GUID;
   }
 }
+
+namespace Pelvira
+{
+  public static partial class Util
+  {
+    /// <summary>Whether a number is less than nought by more than the tolerance.</summary>
+    public static bool FLT(double a)
+    {
+      return FLT(a, 0.0);
+    }
+  }
+
+  /// <summary>The sign test of Util called on the number (a.FLT()).</summary>
+  public static class DoubleSignComparisons
+  {
+    public static bool FLT(this double a) { return Util.FLT(a, 0.0); }
+  }
+}
+
+namespace Pelvira.Geometry.UI
+{
+  public partial class HatchPropertiesEditor
+  {
+    /// <summary>The hatch dialog over the host's main window.</summary>
+    public static bool ShowDialog(EntityGeometry inEntHatch)
+    {
+      return ShowDialog(inEntHatch, null);
+    }
+  }
+}
+
+namespace Pelvira.Symbols
+{
+  using Pelvira.DatabaseServices;
+
+  public partial class McEntitySpdsGrid
+  {
+    public partial class McAxisMethods
+    {
+      /// <summary>How the markers of the family's axes are named: counting up or down, or as set by hand.</summary>
+      public Chunk_naming_mode NamingMode
+      {
+        get { return ownGrid.GridNamingMode(typeGrid); }
+        set { ownGrid.SetGridNamingMode(typeGrid, value); }
+      }
+
+      /// <summary>The number of axes in the family.</summary>
+      public uint Count
+      {
+        get { return (uint)ownGrid.GridAxes(typeGrid).Count; }
+      }
+
+      /// <summary>The axis at an index of the family (null when its entity is gone).</summary>
+      public McBasicAxis GetAxis(uint index)
+      {
+        McAxisEntity entity = ownGrid.GridAxes(typeGrid)[(int)index].GetObjectOfType<McAxisEntity>();
+        return entity != null ? entity.Axis : null;
+      }
+
+      /// <summary>Takes the axis at an index out of the grid and erases it.</summary>
+      public bool Remove(uint index)
+      {
+        System.Collections.Generic.List<McObjectId> axes = ownGrid.GridAxes(typeGrid);
+        if (index >= axes.Count)
+          return false;
+        McObjectId id = axes[(int)index];
+        axes.RemoveAt((int)index);
+        McDbEntity axis = id.GetObject() as McDbEntity;
+        if (axis != null)
+          axis.Erase();
+        return true;
+      }
+
+      /// <summary>Takes all the family's axes out of the grid and erases them.</summary>
+      public void RemoveAll()
+      {
+        while (Count > 0)
+          Remove(Count - 1);
+      }
+    }
+  }
+
+  public partial class McSpdsGridRect
+  {
+    /// <summary>The grid's own coordinate system: its base point and the directions of its X and Y axes.</summary>
+    public Matrix3d OCS
+    {
+      get
+      {
+        Matrix3d ecs;
+        GetECS(out ecs);
+        return ecs;
+      }
+    }
+
+    /// <summary>The grid's base point (the origin of its coordinate system).</summary>
+    public Point3d BasePoint
+    {
+      get { return Point3d.Origin.TransformBy(OCS); }
+    }
+  }
+}

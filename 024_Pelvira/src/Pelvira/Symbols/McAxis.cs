@@ -141,7 +141,7 @@ namespace Pelvira.Symbols
         /// <summary>
         /// Indicates methods for uncharacterized grid utilise manipulating the main axis and for uncharacterized grid utilised for manipulating the sub-axes. 
         /// </summary>
-		public class McAxisMethods : IDisposable
+		public partial class McAxisMethods : IDisposable
 		{
 			/// <summary>
 			/// The grid kind is stored as given and is not checked against the grid's real type.
@@ -183,7 +183,7 @@ namespace Pelvira.Symbols
 	/// This field hides McEntitySpdsGrid.m_pClass. Each level caches its own interface, and
 	/// mcs_reset clears them in order down the chain.
 	/// </summary>
-	public class McSpdsGridRect : McEntitySpdsGrid
+	public partial class McSpdsGridRect : McEntitySpdsGrid
     {
 		[NonSerialized]
         unsafe internal ISpdsRectGrid* m_pClass;

@@ -26,6 +26,13 @@ namespace Pelvira.Symbols.Tables
 
 	public partial class McTable
 	{
+		/// <summary>Merges the rectangle of cells from one cell to another (in either order) into one.</summary>
+		public bool Merge(Cell first, Cell second)
+		{
+			return Merge(new RectRange(System.Math.Min(first.ColumnIndex, second.ColumnIndex), System.Math.Min(first.RowIndex, second.RowIndex),
+				System.Math.Max(first.ColumnIndex, second.ColumnIndex), System.Math.Max(first.RowIndex, second.RowIndex)));
+		}
+
 		public partial class RowsCollection
 		{
 			/// <summary>Makes the row at an index start a section of a type.</summary>
