@@ -501,9 +501,9 @@ namespace McKM
                 // first. This keeps the two closing segments from crossing each other.
                 if (list[0].EndPoint.DistanceTo(list[1].StartPoint).FGT(list[0].EndPoint.DistanceTo(list[1].EndPoint)))
                     list[1].ReverseParam();
-                poly2.AddPolyline(list[0]);
+                poly2.AddGeometry(list[0]);
                 poly2.AddGeometry(new Pelvira.Geometry.LineSeg3d(list[0].EndPoint, list[1].StartPoint));
-                poly2.AddPolyline(list[1]);
+                poly2.AddGeometry(list[1]);
                 poly2.AddGeometry(new Pelvira.Geometry.LineSeg3d(list[1].EndPoint, list[0].StartPoint));           
             }
             if (poly2.Segments.Count > 0)

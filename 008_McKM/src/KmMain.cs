@@ -380,11 +380,11 @@ namespace McKM
         /// <summary>Explodes an object into plain geometry of a document; false when it gives none.</summary>
         public static bool ExplodeToDbGeometry(McDbEntity entity, McDocument document)
         {
-            List<McDbEntity> parts = entity.Explode();
+            List<EntityGeometry> parts = entity.Explode();
             if (parts == null || parts.Count == 0)
                 return false;
-            foreach (McDbEntity part in parts)
-                McObjectManager.Add2Document(part, document);
+            foreach (EntityGeometry part in parts)
+                McObjectManager.Add2Document(new Pelvira.DatabaseServices.StandardObjects.DbGeometry { Geometry = part }.DbEntity, document);
             return true;
         }
 

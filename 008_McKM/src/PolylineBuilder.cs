@@ -426,7 +426,7 @@ namespace McKM
                 // The sign of normal.Z is taken here, but the arc below is built from -normal
                 // alone, so this value does not decide which way the arc turns.
                 Vector3d normal = vec1.CrossProduct(startDerv);
-                int direction = RfUtil.SignD(normal.Z);
+                int direction = (int)RfUtil.SignD(normal.Z);
 
                 double flatAngle = startDerv.GetAngleTo(vec1);
                 if (KmUtil.Equ(flatAngle, Math.PI))

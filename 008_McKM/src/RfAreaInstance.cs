@@ -10,6 +10,7 @@ using Renlelia.Settings;
 
 using Pelvira;
 using Pelvira.Constants;
+using Pelvira.Constants.ObjectOverlays;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
@@ -2557,7 +2558,7 @@ namespace McKM
             var proj = KmProject.GetCurrent();
             var hostGroup = metaArea != null ? RfMetaObj.HostGroup : proj.GetWorkingGroup(false, KmProject.PrjType.ByContext);
             var doc = this.DbEntity.Document;
-            rfList.AddRfBarsToProject(doc, hostGroup);
+            RfUtil.AddRfBarsToProject(rfList, doc, hostGroup);
 
             var useInSpec = this.GetUseInSpecification();
 

@@ -1070,12 +1070,12 @@ namespace McKM
             /// <summary>
             /// Список сечений, отсортированный по параметру 
             /// </summary>
-            private readonly List<RfBarInstance> m_sortedSections = new();
+            private List<RfBarInstance> m_sortedSections = new();
 
             /// <summary>
             /// Список точек сечений, отсортированный по параметру
             /// </summary>
-            private readonly List<Point3d> m_sortedPoints = new();
+            private List<Point3d> m_sortedPoints = new();
 
             /// <summary>
             /// Габаритный блок сечений.

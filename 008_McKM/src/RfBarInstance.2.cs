@@ -6,6 +6,7 @@ using System.Windows;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
+using Pelvira.CustomObjectBase;
 using Constants = Pelvira.Constants;
 
 namespace McKM

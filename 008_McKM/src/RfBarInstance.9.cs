@@ -9,8 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Windows;
-using System.Windows.Input;
 
 namespace McKM
 {
@@ -527,7 +525,7 @@ namespace McKM
             {
                 m_jig.BuildCommand()
                     .Add((int)CommandMode.PolylineSelect,   Polyline,   "P")
-                    .Add((int)CommandMode.ViewSelect,       View,       "V")
+                    .Add((int)CommandMode.ViewSelect,       Resources.Strings.View, "V")
                     .Add((int)CommandMode.AnalogSelect,     Analog,     "A")
                     .Complete();
             }
@@ -550,7 +548,7 @@ namespace McKM
                 }
 
                 jcb.Add((int)CommandMode.Undo, Rf_BarUndo, "U");
-                jcb.Add((int)CommandMode.ViewSelect, View, "V");
+                jcb.Add((int)CommandMode.ViewSelect, Resources.Strings.View, "V");
 
                 jcb.Complete();
             }
@@ -560,7 +558,7 @@ namespace McKM
             /// between the current tangent and the chord, the sweep is 2θ and the bulge is
             /// tan(θ/2). A chord at 90 degrees to the tangent gives bulge 1, a semicircle.
             /// </summary>
-            static private void AddArcSegmentToPolyline(Polyline3d pline, Point3d point)
+            private void AddArcSegmentToPolyline(Polyline3d pline, Point3d point)
             {
                 if (pline.Points.Count == 0)
                     return;
@@ -576,7 +574,7 @@ namespace McKM
 
                 double sign = RfUtil.SignD(normal.Z);
                 // Holding Ctrl bends the arc to the other side.
-                if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
+                if (m_jig.IsKeyPressed((int)System.Windows.Forms.Keys.ControlKey))
                     sign *= -1;
 
                 double bulge = Math.Tan(dir.GetAngleTo(curVect) / 2);

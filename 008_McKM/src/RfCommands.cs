@@ -433,7 +433,7 @@ namespace McKM
                     {
                         // The mask is the complement of the three excluded flags, so any property
                         // added to MatchPropEnum later is copied by default.
-                        obj.DbEntity.MatchProperties(m_cmd_LastBarInst.DbEntity, (MatchPropEnum)(~(long)(MatchPropEnum.Direction | MatchPropEnum.Object | MatchPropEnum.Object)));
+                        obj.DbEntity.MatchProperties(m_cmd_LastBarInst.DbEntity, unchecked((MatchPropEnum)(~(long)(MatchPropEnum.Direction | MatchPropEnum.Object | MatchPropEnum.Object))));
                         obj.IsMultipleInsertion = m_cmd_bMultipleMode;
                     }
                     else
@@ -549,7 +549,7 @@ namespace McKM
                     // placement.
                     if (m_cmd_bMultipleMode && m_cmd_LastGridInst != null)
                     {
-                        obj.DbEntity.MatchProperties(m_cmd_LastGridInst.DbEntity, (MatchPropEnum)(~(long)(MatchPropEnum.Direction | MatchPropEnum.Object | MatchPropEnum.Object)));
+                        obj.DbEntity.MatchProperties(m_cmd_LastGridInst.DbEntity, unchecked((MatchPropEnum)(~(long)(MatchPropEnum.Direction | MatchPropEnum.Object | MatchPropEnum.Object))));
                         RfGridInstance.s_bLengthInitByUser = true;
                         RfGridInstance.s_bWidthInitByUser = true;
                     }

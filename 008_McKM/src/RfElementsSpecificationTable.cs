@@ -1267,7 +1267,7 @@ namespace McKM
 					sLen = RfUtil.GetTextWithUpperIndex("м", "2");
 					sMat = sLen;
 
-					if (kmPlate.UnitsOfMeasure == KmMeasurementUnit.kMillimeter)
+					if (kmPlate.UnitsOfMeasure == KmMetaPlate.UnitsOfMeasureForPlate.BySquareMeters)
 					{
 						var width = (double)plateProps.GetValueEx("plateWidth", 0.0);
 						width *= 0.001;// перевод из мм в метры

@@ -1032,7 +1032,7 @@ namespace McKM
                     plContour.TransformBy(offsetMat);
             }
 
-            RfExtensions.AddRange<Polyline3d>(Contours, listPl3d);
+            RfExtensions.AddRange(Contours, listPl3d);
 
             for (int i = 0; i < listGeom.Count; i++)
             {

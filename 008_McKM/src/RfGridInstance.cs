@@ -379,7 +379,7 @@ namespace McKM
         {
             if (hostGroup == null)
                 return false;
-            RfMetaGrid mgrid = hostGroup.CreateRfMetaObject(RfExtensions.BaseMetaType.Grid, sSubTypeId) as RfMetaGrid;
+            RfMetaGrid mgrid = hostGroup.CreateRfMetaObject((int)RfMetaObject.eMetaClassId.Grid, sSubTypeId) as RfMetaGrid;
             if (mgrid == null)
                 return false;
             mgrid.SyncWithObject(this);

@@ -239,7 +239,7 @@ namespace McKM
                 foreach (RfBarInstance oBar in frontProj)
                 {
                     Polyline3d outline = oBar.GetResultShapeLocalPolyline();
-                    Pelvira.Geometry.Line3d line3d;
+                    Pelvira.Geometry.LineSeg3d line3d;
                     // Straight bars are skipped, since they have no shape worth sketching.
                     if (outline == null || outline.IsLinear(out line3d, KmUtil.Tol)) continue;
                     // Instances whose shape matches one already emitted, within tolerance, are

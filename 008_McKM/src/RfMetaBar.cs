@@ -933,9 +933,9 @@ namespace McKM
                     oldVal = this.BasePrjNode.ObjectProperties.GetValueEx("rfVecOffset", null);
                     // A stored base-point offset is applied to the other copies in the same
                     // projection, then cleared so it is applied once.
-                    if (oldVal != null && oldVal is Geometry.Vector3d)
+                    if (oldVal != null && oldVal is Pelvira.Geometry.Vector3d)
                     {
-                        Geometry.Vector3d vecOffset = (Geometry.Vector3d)oldVal;
+                        Pelvira.Geometry.Vector3d vecOffset = (Pelvira.Geometry.Vector3d)oldVal;
                         if (!vecOffset.IsZeroLength(KmUtil.Tol))
                         {
                             var barsInstances = this.GetInstances(true, false);

@@ -1322,7 +1322,7 @@ namespace McKM
                 insNode.ObjectProperties["rfUseInSpec"] = value;
                 if (bUpdateObjects)
                 {
-                    McObjNode[] objNodes = insNode.GetObjects();
+                    List<McObjNode> objNodes = insNode.GetObjects();
 
                     foreach (McObjNode objNode in objNodes)
                     {

@@ -33,6 +33,12 @@ namespace McKM{
     public const int CUTTING_COVERT_MODE_IDX = 1;
     public const int MASK_COVERT_MODE_IDX = 2;
 
+    /// <summary>A text with an index raised after it (its digits as superscripts: "м", "2" gives "м²").</summary>
+    public static string GetTextWithUpperIndex(string text, string index){
+      const string digits = "⁰¹²³⁴⁵⁶⁷⁸⁹";
+      return text + new string(index.Select(c => c >= '0' && c <= '9' ? digits[c - '0'] : c).ToArray());
+    }
+
     /// <summary>Возвращает аннотацию для объектов в кубических метрах.</summary>
     public static string GetM3annotation(){
       return GetTextWithUpperIndex("м", "3");
@@ -81,7 +87,7 @@ namespace McKM{
       var asmOcc = asmOccId.GetObjectOfType<KmAsmOccInst>();
       if(asmOcc == null || asmOcc.DbEntity.DocumentID.IsNull) return Matrix3d.Identity;
 
-      DbBasePoint basePoint = asmOcc.ObjForOriginPointID.GetObjectOfType<DbBasePoint>();
+      McDbEntity basePoint = asmOcc.ObjForOriginPointID.GetObjectOfType<McDbEntity>();
       if(basePoint == null || basePoint.DocumentID.IsNull){ return Matrix3d.Identity; }
 
       Matrix3d AsEcsTf = basePoint.GetEcsTransform();

@@ -538,7 +538,7 @@ namespace McKM
 		{
 			// kUndefined is rejected with only a debug message. The stored default is left
 			// unchanged.
-			if (presentType == KmPresentType.kUndefined)
+			if (presentType == KmPresentType.kUndef)
 			{
 				McContext.DebugOutputMessage("SpecTypeSettings: unsupported KmObject.KmPresentType");
 				return;
@@ -607,7 +607,7 @@ namespace McKM
 		{
 			if (!objectID.IsNull)
 			{
-				if (objPresentType == KmPresentType.kUndefined)
+				if (objPresentType == KmPresentType.kUndef)
 				{
 					McContext.DebugOutputMessage("SpecTypeSettings: unsupported KmObject.KmPresentType");
 					return;
@@ -1083,7 +1083,7 @@ namespace McKM
 		/// </summary>
 		public void SetMarkContentType(KmObject.KmMarkContentType markContentType)
 		{
-			if (markContentType == KmMarkContentType.kUndefined)
+			if (markContentType == KmMarkContentType.kUndef)
 			{
 				McContext.DebugOutputMessage("SpecTypeSettings: unsupported KmObject.KmMarkContentType");
 				return;
@@ -1146,7 +1146,7 @@ namespace McKM
 		{
 			if (!objectID.IsNull)
 			{
-				if (objMarkContentType == KmMarkContentType.kUndefined)
+				if (objMarkContentType == KmMarkContentType.kUndef)
 				{
 					McContext.DebugOutputMessage("SpecTypeSettings: unsupported KmObject.KmMarkContentType");
 					return;

@@ -170,6 +170,11 @@ namespace Pelvira.Geometry
     }
 
     /// <summary>The box around the points, along the world's axes (so orthogonal either way); an empty array gives an empty box.</summary>
+    public static BoundBlock Merge(Point3d[] points)
+    {
+      return Merge(points, true);
+    }
+
     public static BoundBlock Merge(Point3d[] points, bool orthogonal)
     {
       BoundBlock box = new BoundBlock(orthogonal);
@@ -212,6 +217,16 @@ namespace Pelvira.Geometry
     public Plane3d Plane
     {
       get { return new Plane3d(Center, Normal); }
+    }
+
+    /// <summary>Sets the arc's normal and the direction its angles are measured from (taken across the normal).</summary>
+    public void SetAxes(Vector3d normal, Vector3d refVector)
+    {
+      GeArc arc = Arc;
+      arc.Normal = normal.GetNormal();
+      arc.RefVec = refVector.OrthoProjectTo(arc.Normal).GetNormal();
+      if (arc.RefVec.IsZeroLength())
+        arc.RefVec = arc.Normal.GetPerpendicularVector();
     }
   }
 
@@ -296,6 +311,12 @@ namespace Pelvira.Geometry
       return GetArea();
     }
 
+    /// <summary>Appends a polyline at the global tolerance.</summary>
+    public bool AddPolyline(Polyline3d polyline)
+    {
+      return AddPolyline(polyline, Tolerance.Global);
+    }
+
     public partial class SegmentDataOfPolyline
     {
       /// <summary>Puts a line segment in at an index, with no widths.</summary>
@@ -341,6 +362,24 @@ namespace Pelvira.Geometry
       Direction = direction;
       HorizAlign = horizAlign;
       VertAlign = vertAlign;
+    }
+  }
+
+  public partial struct Matrix3d
+  {
+    /// <summary>The move by a vector (a displacement), as a vector cast to a transform gives it.</summary>
+    public static explicit operator Matrix3d(Vector3d offset)
+    {
+      return Displacement(offset);
+    }
+  }
+
+  public partial class PlaneEnt3d
+  {
+    /// <summary>Whether a line runs parallel to the plane (across its normal).</summary>
+    public bool IsParallelTo(LineEnt3d line)
+    {
+      return line.Direction.IsPerpendicularTo(Normal);
     }
   }
 

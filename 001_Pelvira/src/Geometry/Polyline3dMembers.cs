@@ -239,10 +239,11 @@ namespace Pelvira.Geometry
                 get { return owner.Pline.Closed ? this[0] : this[Count - 1]; }
             }
 
-            /// <summary>Appends a vertex with a line segment.</summary>
-            public void Add(Point3d pnt)
+            /// <summary>Appends a vertex with a line segment (always done: true).</summary>
+            public bool Add(Point3d pnt)
             {
                 owner.Pline.Vertices.Add(new GeVertex { Point = pnt });
+                return true;
             }
 
             /// <summary>The vertices; an open polyline may offer two grips at a shared start and end.</summary>

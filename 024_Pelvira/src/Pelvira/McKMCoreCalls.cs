@@ -36,6 +36,16 @@ namespace Pelvira.Objects
     {
       NativeSet("Is3d", b3d);
     }
+
+    /// <summary>Sets several public parameters at once; with process, the object is rebuilt after the last.</summary>
+    public bool Change(IEnumerable<ExValue> values, bool process)
+    {
+      foreach (ExValue value in values)
+        Change(value, false);
+      if (process)
+        InvalidateView();
+      return true;
+    }
   }
 }
 
@@ -288,6 +298,12 @@ namespace Pelvira.DatabaseServices
     public InputResult() : base(0.0, null)
     {
     }
+
+    /// <summary>Whether the input was cancelled (no result, or Cancel): !jig.GetTextInput(...) is true when nothing was answered.</summary>
+    public static bool operator !(InputResult result)
+    {
+      return (object)result == null || result.Result == ResultCode.Cancel;
+    }
   }
 }
 
@@ -474,6 +490,135 @@ namespace Pelvira.Symbols
     public Point3d BasePoint
     {
       get { return Point3d.Origin.TransformBy(OCS); }
+    }
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  /// <summary>
+  /// The dimensions a jig shows while it runs (the host draws them at the cursor and takes typed
+  /// values into the active one): each by its id, linear or along an arc, with its style flags.
+  /// The console host draws none; the container keeps them as set.
+  /// </summary>
+  public partial class McDynamicDimensionContainer
+  {
+    private sealed class Dimension
+    {
+      public Point3d First, Second, Center;
+      public Vector3d Normal;
+      public bool IsArc;
+      public DynamicLinearDimensionType LinearType;
+      public string Name;
+      public double Offset;
+      public DynamicDimensionMode Style;
+    }
+
+    private readonly Dictionary<uint, Dimension> m_dimensions = new Dictionary<uint, Dimension>();
+
+    private Dimension Get(uint id)
+    {
+      Dimension dim;
+      if (!m_dimensions.TryGetValue(id, out dim))
+        m_dimensions[id] = dim = new Dimension();
+      return dim;
+    }
+
+    /// <summary>Makes the dimension of an id a linear one between two points, of a kind, with its name and offset.</summary>
+    public void SetLinear(uint id, Point3d first, Point3d second, string name, double offset, DynamicLinearDimensionType type, Vector3d normal)
+    {
+      Dimension dim = Get(id);
+      dim.IsArc = false;
+      dim.First = first;
+      dim.Second = second;
+      dim.Name = name;
+      dim.Offset = offset;
+      dim.LinearType = type;
+      dim.Normal = normal;
+    }
+
+    /// <summary>Makes the dimension of an id one along the arc about a centre from one point to another.</summary>
+    public void SetArc(uint id, Point3d first, Point3d second, Point3d center, string name, double offset)
+    {
+      Dimension dim = Get(id);
+      dim.IsArc = true;
+      dim.First = first;
+      dim.Second = second;
+      dim.Center = center;
+      dim.Name = name;
+      dim.Offset = offset;
+    }
+
+    /// <summary>Adds style flags to the dimension of an id.</summary>
+    public void AddStyle(uint id, DynamicDimensionMode style)
+    {
+      Get(id).Style |= style;
+    }
+
+    /// <summary>Takes style flags off the dimension of an id.</summary>
+    public void RemoveStyle(uint id, DynamicDimensionMode style)
+    {
+      Get(id).Style &= ~style;
+    }
+  }
+}
+
+namespace Pelvira.DatabaseServices
+{
+  public partial class McDbEntity
+  {
+    /// <summary>Moves the entity by a vector.</summary>
+    public bool Transform(Vector3d offset)
+    {
+      return Transform(Matrix3d.Displacement(offset));
+    }
+  }
+}
+
+namespace Pelvira.ReinforcementsObsolete
+{
+  public partial class McOrfDistribution
+  {
+    /// <summary>The trajectory the distribution's elements are laid along (kept by the native distribution as its polyline).</summary>
+    public McOrfTrajectory Trajectory
+    {
+      get { return new McOrfTrajectory(NativeGet<Polyline3d>("Trajectory", null) ?? new Polyline3d()); }
+    }
+  }
+
+  public partial class McOrfTrajectory
+  {
+    private readonly Polyline3d m_curve;
+
+    /// <summary>A trajectory of the native distribution (the kinds of trajectory read it from their own native objects: empty here).</summary>
+    internal McOrfTrajectory() : this(new Polyline3d())
+    {
+    }
+
+    internal McOrfTrajectory(Polyline3d curve)
+    {
+      m_curve = curve;
+    }
+
+    /// <summary>The trajectory's polyline (a copy).</summary>
+    public Polyline3d Trajectory
+    {
+      get { return (Polyline3d)m_curve.Clone(); }
+    }
+
+    /// <summary>The length of the trajectory.</summary>
+    public double Length
+    {
+      get { return m_curve.Length; }
+    }
+
+    /// <summary>The part of the trajectory between two distances along it from its start (null when they are off it).</summary>
+    public Polyline3d GetPartOfTrajectory(double fromDistance, double toDistance)
+    {
+      double from, to;
+      if (!m_curve.GetParamAtDist(fromDistance, out from) || !m_curve.GetParamAtDist(toDistance, out to))
+        return null;
+      return Curve3d.Wrap(m_curve.Crv.Sub(from, to)) as Polyline3d;
     }
   }
 }

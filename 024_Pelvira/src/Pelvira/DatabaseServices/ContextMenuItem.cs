@@ -63,6 +63,12 @@ namespace Pelvira.DatabaseServices
         {
         }
 
+        /// <summary>A line of the menu whose command works on one object (isForSingle) or on all those selected.</summary>
+        public ContextMenuItem(String DisplayName, String Command, bool isForSingle)
+            : this(DisplayName, Command, 0, isForSingle)
+        {
+        }
+
         public ContextMenuItem()
         {
             // The parameterless constructor leaves display name and command null.

@@ -10,7 +10,7 @@ using System.Windows.Media.Media3D;
 
 namespace Pelvira.DatabaseServices
 {
-    public class McDynamicDimensionContainer : McObject
+    public partial class McDynamicDimensionContainer : McObject
     {
         [NonSerialized]
         internal unsafe IMcDynamicDimensionContainer* m_pClass;

@@ -32,6 +32,8 @@ namespace Pelvira.Constants.ObjectOverlays
     kFirstInteresting = 1L << 22,
     kOarExcavated = 1L << 23,
     kUnderlay = 1L << 24,
+    /// <summary>Overlaid along the object's contour (008's reinforcement areas).</summary>
+    Contour = 1L << 25,
   }
 
   /// <summary>The options of an overlapped object in the overlay (flags).</summary>

@@ -55,5 +55,18 @@ namespace Pelvira.Dimensions
             get { return NativeGet("Footer", ""); }
             set { NativeSet("Footer", value); }
         }
+
+        /// <summary>The text shown in place of the value (empty: the value itself).</summary>
+        public string Text
+        {
+            get { return NativeGet("Text", ""); }
+            set { NativeSet("Text", value ?? ""); }
+        }
+
+        /// <summary>Whether the text stands where the dimension puts it (its position was never set).</summary>
+        public bool IsTextPositionDefault
+        {
+            get { return NativeGet<object>("TextPosition", null) == null; }
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Pelvira.ReinforcementsObsolete
 {
 
     /// <summary> Reinforcement object: trajectories for rod distributions ( reinforcement work " Orf")</summary>
-    public unsafe class McOrfTrajectory : McObject
+    public unsafe partial class McOrfTrajectory : McObject
     {
 	[NonSerialized]
 	internal IMcTrajectory* m_pClass;

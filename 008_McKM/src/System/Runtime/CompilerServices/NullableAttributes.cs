@@ -8,6 +8,8 @@ namespace System.Runtime.CompilerServices
         AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableAttribute : Attribute
     {
+        public readonly byte[] NullableFlags;
+
         /// <summary>
         /// Single-flag form. It is stored as a one-element array, so 1 becomes {1}.
         /// </summary>
@@ -23,6 +25,8 @@ namespace System.Runtime.CompilerServices
         AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableContextAttribute : Attribute
     {
+        public readonly byte Flag;
+
         /// <summary>
         /// Default nullability flag for members inside the annotated type or method.
         /// </summary>
