@@ -33,6 +33,12 @@ namespace Pelvira.Geometry
       : this(origin, pntU - origin, pntV - origin)
     {
     }
+
+    /// <summary>Makes the plane the one through three points (its origin the middle one, as the constructor of three points).</summary>
+    public Plane3d Set(Point3d pntU, Point3d origin, Point3d pntV)
+    {
+      return Set(origin, pntU - origin, pntV - origin);
+    }
   }
 
   public partial class Curve3d
@@ -383,6 +389,67 @@ namespace Pelvira.Geometry
     }
   }
 
+  public partial class NurbCurve3d
+  {
+    /// <summary>The knots of the curve.</summary>
+    public GeomKnotVector Knots
+    {
+      get { return new GeomKnotVector(Nurbs.Knots.ToArray()); }
+    }
+
+    /// <summary>A fit point of the curve; false when it has none at the index.</summary>
+    public bool GetFitPointAt(int idx, ref Point3d point)
+    {
+      if (idx < 0 || idx >= NumFitPoints)
+        return false;
+      point = GetFitPointAt(idx);
+      return true;
+    }
+
+    /// <summary>Trims the curve to the parameters between two (its knots and points kept).</summary>
+    public bool HardTrimByParams(double newStartParam, double newEndParam)
+    {
+      Attach(Nurbs.Sub(newStartParam, newEndParam));
+      return true;
+    }
+
+    /// <summary>
+    /// A simpler curve the spline comes to within the tolerance: the line segment between its
+    /// ends when all its control points lie on it, else null (no simpler curve).
+    /// </summary>
+    public Curve3d Simplify(Tolerance tol)
+    {
+      LineSeg3d chord = new LineSeg3d(StartPoint, EndPoint);
+      if (chord.Length <= tol.EqualPoint)
+        return null;
+      foreach (Point3d p in Nurbs.ControlPoints)
+        if (chord.GetClosestPointTo(p).Point().DistanceTo(p) > tol.EqualPoint)
+          return null;
+      return chord;
+    }
+  }
+
+  public partial class EntityGeometry
+  {
+    /// <summary>The point of the shape held nearest to pnt; bBounded asks it within a face's bounds, which the kernel stand-in measures to either way.</summary>
+    public Point3d GetClosestPointTo(Point3d pnt, bool bBounded)
+    {
+      return GetClosestPointTo(pnt, Tolerance.Global);
+    }
+
+    /// <summary>A cone where an entity geometry is wanted: a geometry holding a copy.</summary>
+    public static implicit operator EntityGeometry(Cone cone)
+    {
+      return (object)cone == null ? null : new EntityGeometry(cone);
+    }
+
+    /// <summary>A cylinder where an entity geometry is wanted: a geometry holding a copy.</summary>
+    public static implicit operator EntityGeometry(Cylinder cylinder)
+    {
+      return (object)cylinder == null ? null : new EntityGeometry(cylinder);
+    }
+  }
+
   /// <summary>
   /// The forms with out where the core has ref, or ref where it has out, in which 008 calls them
   /// (the instance forms are tried first, so these only take the other kind of argument).
@@ -415,6 +482,11 @@ namespace Pelvira.Geometry
     public static bool GetEnumerable<T>(this McStream stream, ref T e) where T : Enum
     {
       return stream.GetEnumerable(out e);
+    }
+
+    public static bool GetVersion(this McStream stream, ref short majorVersion, ref short minorVersion)
+    {
+      return stream.GetVersion(out majorVersion, out minorVersion);
     }
   }
 }

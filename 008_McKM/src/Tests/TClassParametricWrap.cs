@@ -159,7 +159,7 @@ namespace McKM.Tests
     /// <param name="tfm"></param>
     public override void OnTransform(Matrix3d tfm)
     {
-      TryModify(McObjUpdateType.TRANSFORM);
+      TryModify((uint)McDbObject.ObjChangesType.Geom);
       // Pre-multiplying applies the incoming transform after the stored one, so successive edits
       // accumulate in world space.
       m_tfm = m_tfm.PreMultiplyBy(tfm);

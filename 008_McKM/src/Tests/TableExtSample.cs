@@ -114,7 +114,7 @@ namespace McKM.Tests
             if (!this.DbEntity.DocumentID.IsNull)
                 return hresult.s_False;
 
-            return base.PlaceObject(PlaceFlags.None);
+            return base.PlaceObject(PlaceFlags.Normal);
         }
         public override bool GetGripPoints(GripPointsInfo info)
         {

@@ -485,7 +485,7 @@ namespace McKM.Tests
             Point3d stPnt = new Point3d();
             // On a planar face, a curve that stays clear of the face edges is either wholly inside
             // or wholly outside, so testing its start point settles it.
-            if (bndSurf.surfaseEnt.GeometryType == SurfaceType.Planar)
+            if (bndSurf.surfaseEnt.GeometryType == EntityGeomType.kPlaneSegment)
             {
                 // если кривая пересекается с границами поверхности, то полного наложения нет
                 bool curvesIsIntersecting = false;

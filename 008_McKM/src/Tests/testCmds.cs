@@ -907,7 +907,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        McParametricObject realObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        McParametricObject realObj = id.GetObject() as McParametricObject;
                         if (realObj != null)
                         {
                             //  Раздел 1
@@ -941,7 +941,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        sakObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        sakObj = id.GetObject() as McParametricObject;
                         if (sakObj != null)
                         {
                             McParametricObject tmpObj = sakObj.DbEntity.Clone(false).Cast<McParametricObject>();
@@ -974,7 +974,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        sakObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        sakObj = id.GetObject() as McParametricObject;
                     }
                     if (sakObj != null && sakObj.Is3dPart)
                     {
@@ -1002,7 +1002,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        sakObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        sakObj = id.GetObject() as McParametricObject;
                     }
                     // Project nodes are built only for an object that is not already in a project.
                     // Both the original and a clone moved 200 units along X get insertions under

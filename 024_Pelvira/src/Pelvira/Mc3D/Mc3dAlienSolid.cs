@@ -10,7 +10,7 @@ namespace Pelvira.Mc3D
 	/// Represents an imported solid.
 	/// </summary>
 	/// <seealso cref="Pelvira.Mc3D.Mc3dSolid"/>
-	public class Mc3dAlienSolid : Mc3dSolid
+	public partial class Mc3dAlienSolid : Mc3dSolid
 	{
 		/// <summary>
 		/// Представляет указатель на объект API ядра. Использовать <see cref="GetImpObj()">GetImpObj()</see>

@@ -14,7 +14,7 @@ namespace Pelvira.Mc3D
   /// <summary>
   /// Plane coordinate system
   /// </summary>
-  public class WorkPlane : CoordSysObject
+  public partial class WorkPlane : CoordSysObject
   {
     [NonSerialized]
     internal unsafe IMc3dWorkPlane* m_pClass;

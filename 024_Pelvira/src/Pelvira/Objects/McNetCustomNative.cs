@@ -6,7 +6,6 @@ using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using System.ComponentModel;
 using Pelvira.CustomObjectBase.Serialization;
-using vc.cppcli;
 
 namespace Pelvira.Objects
 {
@@ -518,20 +517,5 @@ namespace Pelvira.Objects
             GC.KeepAlive(this);
             return res;
         }
-    }
-}
-
-//  =========================================================================
-
-internal class McExtGripWrapper : McSmartGrip<Pelvira.McObject>
-{
-    protected unsafe McGripData* m_pExtGripData;
-
-    /// <summary>
-    /// Returns the raw native grip data pointer; the wrapper does not manage its lifetime.
-    /// </summary>
-    public unsafe McGripData* externalGripData()
-    {
-        return m_pExtGripData;
     }
 }

@@ -119,7 +119,7 @@ namespace Pelvira.Symbols.Tables
 
 		// The members that Cell reads and writes: cell text and its format.
 		internal string GetCellText(int row, int col) { return Data(row, col).Text; }
-		internal void SetCellText(int row, int col, string value) { Data(row, col).Text = value ?? ""; }
+		public void SetCellText(int row, int col, string value) { Data(row, col).Text = value ?? ""; }
 		internal string GetCellFormula(int row, int col) { return Data(row, col).Formula; }
 		internal void SetCellFormula(int row, int col, string value) { Data(row, col).Formula = value ?? ""; }
 		internal string GetCellComment(int row, int col) { return Data(row, col).Comment; }

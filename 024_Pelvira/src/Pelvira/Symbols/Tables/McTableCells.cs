@@ -26,6 +26,25 @@ namespace Pelvira.Symbols.Tables
 
 	public partial class McTable
 	{
+		/// <summary>Makes the table count columns: new ones of the default format added at the end, or the last ones deleted.</summary>
+		public bool SetColCount(int count)
+		{
+			return SetLineCount(Columns, count);
+		}
+
+		/// <summary>Makes the table count rows: new ones of the default format added at the end, or the last ones deleted.</summary>
+		public bool SetRowCountAbs(int count)
+		{
+			return SetLineCount(Rows, count);
+		}
+
+		private static bool SetLineCount<T>(LinesCollection<T> lines, int count)
+		{
+			if (count < 0)
+				return false;
+			return lines.Count < count ? lines.AddRange(-1, count - lines.Count) : lines.Count == count || lines.DeleteRange(count, lines.Count - count);
+		}
+
 		/// <summary>Merges the rectangle of cells from one cell to another (in either order) into one.</summary>
 		public bool Merge(Cell first, Cell second)
 		{
