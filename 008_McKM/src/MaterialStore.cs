@@ -17,6 +17,18 @@ namespace McKM.UI
     public class MaterialStore
     {
         public static int PID_MATERIAL_STANDARD = 22001;
+
+        /// <summary>Raised when the current material standard (application parameter PID_MATERIAL_STANDARD) is changed, so that the lists of materials shown are read again.</summary>
+        public static event EventHandler OnMaterialStandardChanged;
+
+        static MaterialStore()
+        {
+            GlobalEvents.ParamChanged += (sender, e) =>
+            {
+                if (e.idParam == PID_MATERIAL_STANDARD)
+                    OnMaterialStandardChanged?.Invoke(null, EventArgs.Empty);
+            };
+        }
         private static List<MaterialStandard> m_sMaterialStandards = null;
         public static string DefaultPath
         {
