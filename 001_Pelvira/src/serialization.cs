@@ -35,6 +35,8 @@ namespace Pelvira
     [Flags]
     public enum MatchPropEnum : uint
     {
+        /// <summary>Nothing is matched (008 restores a part keeping all its own).</summary>
+        _none = 0u,
         Color = 1u,
         Layer = 2u,
         LineType = 4u,
@@ -68,6 +70,8 @@ namespace Pelvira
         Filing = 4,
         /// <summary>Resolving of hard pointer ids (McStream.modeNativeToManaged).</summary>
         LinkResolving = 5,
+        /// <summary>A copy of an object's fields as they are, its contents not taken over (no filer of the host gives it here).</summary>
+        MemberwiseClone = 6,
         /// <summary>The mode of a serialization context that is given none (filing).</summary>
         Default = File,
     }

@@ -691,7 +691,7 @@ namespace McKM
       if (m_McPrjNode == null)
         return props;
 
-      foreach (var item in this.PrjNode.ObjectProperties)
+      foreach (McProperty item in this.PrjNode.ObjectProperties)
       {
         KmProp prop = null;
         switch (item.Name)
@@ -1407,7 +1407,7 @@ namespace McKM
       }
     }
     //-----------------------------
-    public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns)
+    public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns = false)
     {
       if (m_McPrjNode == null)
         return false;

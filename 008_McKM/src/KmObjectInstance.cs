@@ -25,6 +25,12 @@ using Constants = Pelvira.Constants;
   [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0868}", "KmObjectInstance", "McKM.Resources.Strings.resources/ObjInstClsName")]
   public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
   {
+    /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+    public int _3D_ImageID { get { return 0; } }
+
+    /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+    public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
     #region KmObject enums
 
     // ---
@@ -177,7 +183,7 @@ using Constants = Pelvira.Constants;
           // Converting the stored integer into a colour may throw. The catch below logs the error
           // and falls back to ByObject, so creation still goes on.
           int32 nColor = McParamManager.GetInt32Param(33002); // цвет схематичного представления
-          ColorConverter conv = new ColorConverter();
+          System.Drawing.ColorConverter conv = new System.Drawing.ColorConverter();
           DbEntity.Color = (System.Drawing.Color)(conv.ConvertFrom(null, McContext.GetCulture(), nColor));
         }
         catch (Exception ex)

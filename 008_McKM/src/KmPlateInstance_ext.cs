@@ -246,7 +246,8 @@ namespace McKM
 
                 // Join or cut the new contour
                 //------------------
-                var r_cw = barrel[0].External.IsClockWise(out _);
+                Vector3d cwNormal = Vector3d.ZAxis;
+                var r_cw = barrel[0].External.IsClockWise(ref cwNormal);
                 var cutter = new McHoledAreaCutter();
                 IEnumerable< LocationLoops > new_loops = null;
                 if (operation == KmContourOperationType.kJoin)
@@ -257,7 +258,7 @@ namespace McKM
                 if (new_loops == null || new_loops.Count() == 0 || !TryModify(true))
                     break;
                 var nloial = new_loops.First();
-                var n_cw = nloial.External.IsClockWise(out _);
+                var n_cw = nloial.External.IsClockWise(ref cwNormal);
                 if (n_cw != r_cw)
                     nloial.External.ReverseParam();
 
@@ -409,7 +410,7 @@ namespace McKM
                 if (geometries[ind].GeometryType != EntityGeomType.kPolyline)
                     return hresult.e_Fail;
 
-                Point3d p1;
+                Point3d p1 = default;
                 if (!geometries[ind].GetPointAtParam(param.Param, ref p1))
                     return hresult.e_Fail;
                 pnt = p1.TransformBy(ecs3d_to_wcs);
@@ -452,8 +453,8 @@ namespace McKM
             // Учет масштабирования
             if (!Is3d)
             {
-                Point3d origin;
-                Vector3d vectorX, vectorY, vectorZ;
+                Point3d origin = default;
+                Vector3d vectorX = default, vectorY = default, vectorZ = default;
                 this.m_tfm.GetCoordinateSystem(ref origin, ref vectorX, ref vectorY, ref vectorZ);
                 var scaleT = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
                 tfm = tfm.PreMultiplyBy(scaleT);
@@ -598,7 +599,7 @@ namespace McKM
             {
                 CircArc3d arc = seg as CircArc3d;
                 double pr = seg.ParamOf(arc.EndPoint, KmUtil.Tol);
-                List<Vector3d> listVect;
+                List<Vector3d> listVect = default;
                 seg.EvalPoint(pr, 1, ref listVect);
                 dir = listVect[0];
             }

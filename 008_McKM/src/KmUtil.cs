@@ -953,6 +953,15 @@ namespace McKM
 
 		//Точнрсть, с которой считается равенство координат
 		public static double dTol								= 0.00001;
+		/// <summary>The visibility of a preview of geometry not yet made an object (EntityGeometry.Visibility): faint.</summary>
+		public static double NoGeomVisibility = 0.3;
+		/// <summary>The ids of the plate commands (KmPlateInstance's m_commandID): those greater than the primitive's creation choose the split point of a closed primitive.</summary>
+		public enum MCLDK_CMD_ID
+		{
+			CREATE_PLATE_PRIMITIVE = 3,
+		}
+		/// <summary>The application parameter of the standard that an object is given (its own value of the materials' standard, MaterialStore.PID_MATERIAL_STANDARD).</summary>
+		public static int IdAssignedStandard = UI.MaterialStore.PID_MATERIAL_STANDARD;
 		public static Tolerance Tol								= new Tolerance(dTol, 1.0E-08);
 		
 		public static int IdGridEnabled							= 14155;
@@ -2189,8 +2198,8 @@ namespace McKM
 		{
 			List<Point3d> pts = new List<Point3d>();
 
-			Point3d pt2;
-			Point3d pt3;
+			Point3d pt2 = default;
+			Point3d pt3 = default;
 			if (curve != null)
 			{
 				if (curve.HasStartPoint(ref pt2))
@@ -2358,7 +2367,7 @@ namespace McKM
 			prFilter.AddDoc(doc);
 			prFilter.AddType(typeof(Km3dViewCube));
 
-			McObjectId[] objIds = prFilter.GetObjects();
+			McObjectId[] objIds = prFilter.GetObjects().ToArray();
 
 			foreach (McObjectId curId in objIds)
 			{
@@ -2554,10 +2563,10 @@ namespace McKM
 		//левая тройка осей приводится к правой.
 		public static void RemoveMirroringFromTfm(ref Matrix3d tfm)
 		{
-			Point3d b;
-			Vector3d ax;
-			Vector3d ay;
-			Vector3d az;
+			Point3d b = default;
+			Vector3d ax = default;
+			Vector3d ay = default;
+			Vector3d az = default;
 
 			tfm.GetCoordinateSystem(ref b, ref ax, ref ay, ref az);
 
@@ -2613,11 +2622,11 @@ namespace McKM
 			}
 
 
-			Point3d toLocation;
-			Vector3d toX, toY, toN, frX, frY, frN;
+			Point3d toLocation = default;
+			Vector3d toX = default, toY = default, toN = default, frX = default, frY = default, frN = default;
 			tfmTo.GetCoordinateSystem(ref toLocation, ref toX, ref toY, ref toN);
 			
-			Point3d frLoc;
+			Point3d frLoc = default;
 			tfmFrom.GetCoordinateSystem(ref frLoc, ref frX, ref frY, ref frN);
 			Matrix3d res = Matrix3d.AlignCoordinateSystem(frLoc, frX, frY, frN,
 								toLocation, toX, toY, toN);
@@ -2631,11 +2640,11 @@ namespace McKM
 			var tfmFrom_ = tfmFrom;
 			var tfmTo_ = tfmTo;
 
-			Point3d toLocation;
-			Vector3d toX, toY, toN, frX, frY, frN;
+			Point3d toLocation = default;
+			Vector3d toX = default, toY = default, toN = default, frX = default, frY = default, frN = default;
 			tfmTo_.GetCoordinateSystem(ref toLocation, ref toX, ref toY, ref toN);
 			
-			Point3d fr_loc;
+			Point3d fr_loc = default;
 			tfmFrom_.GetCoordinateSystem(ref fr_loc, ref frX, ref frY, ref frN);
 			Matrix3d res = Matrix3d.AlignCoordinateSystem(fr_loc, frX, frY, frN,
 													toLocation, toX, toY, toN);
@@ -2718,7 +2727,7 @@ namespace McKM
 		}
 
 		//Функция для определения верхней ноды с тем же именем
-		public static McPrjNode GetTopMostPrjNode(McPrjNode childNode, string strNodeName)
+		public static McPrjNode GetTopMostPrjNode(McPrjNode childNode, string strNodeName = null)
 		{
 			if (childNode == null)
 			{

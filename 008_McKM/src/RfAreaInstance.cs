@@ -10,6 +10,7 @@ using Renlelia.Settings;
 
 using Pelvira;
 using Pelvira.Constants;
+using Pelvira.Constants.ObjectOverlays;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
@@ -327,7 +328,7 @@ namespace McKM
         internal bool CreateMetaAreaAndBindObject(KmGroup hostGroup, string sSubTypeId)
         {
             if (hostGroup == null) return false;
-            var metaObj = hostGroup.CreateRfMetaObject(RfElementType.RfType.RfMetaArea, sSubTypeId) as RfMetaArea;
+            var metaObj = hostGroup.CreateRfMetaObject((int)RfMetaObject.eMetaClassId.Area, sSubTypeId) as RfMetaArea;
             if (metaObj == null) return false;
             metaObj.SyncWithObject(this);
             metaObj.SetCalcMode(GetCalculationMode());
@@ -2557,7 +2558,7 @@ namespace McKM
             var proj = KmProject.GetCurrent();
             var hostGroup = metaArea != null ? RfMetaObj.HostGroup : proj.GetWorkingGroup(false, KmProject.PrjType.ByContext);
             var doc = this.DbEntity.Document;
-            rfList.AddRfBarsToProject(doc, hostGroup);
+            RfUtil.AddRfBarsToProject(rfList, doc, hostGroup);
 
             var useInSpec = this.GetUseInSpecification();
 

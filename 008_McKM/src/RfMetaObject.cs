@@ -15,6 +15,24 @@ namespace McKM
     /// </summary>
 	public class RfMetaObject : IMcDynamicProperties, IGenericMetaObj
 	{
+		/// <summary>The classes of reinforcement meta objects, as their nodes keep them ("rfMetaClassId"; see CreateMetaObject).</summary>
+		public enum eMetaClassId
+		{
+			Object = 0,
+			Bar = 1,
+			Grid = 2,
+			Area = 3,
+			Parametric = 4,
+			Material = 5,
+		}
+
+		/// <summary>When an assembly's colour is shown on the faces or edges of its 3D objects (the project parameter 33211 for edges).</summary>
+		public enum eAsmColorShowMode
+		{
+			None = 0,
+			Always = 1,
+		}
+
 		/// <summary>
 		/// This may be a link node. All stored overrides are read from BasePrjNode, the link
 		/// target, while "_pos" and "blockDel" stay on this node itself.
@@ -822,7 +840,7 @@ namespace McKM
         /// </summary>
         /// <param name="objNode"> Узел геометрического объекта. </param>
         /// <param name="bUpdateObjectNow"> Принудительное обновление объекта. </param>
-        public bool BindObject(McObjNode objNode, bool bUpdateObjectNow)
+        public bool BindObject(McObjNode objNode, bool bUpdateObjectNow = false)
         {
             try
             {
@@ -868,7 +886,7 @@ namespace McKM
         {
         }
 
-        public virtual bool UpdateObjects(bool bForce)
+        public virtual bool UpdateObjects(bool bForce = false)
         {
             try
             {
@@ -1091,7 +1109,7 @@ namespace McKM
 		/// Функция для подсчета количества объектов, привязанных к метаобъекту.
 		/// количество объектов в метаобъекте считается только по привязанным геометрическим объектам на плоскостях.
 		/// </summary>
-		public int GetCount(bool bIncludeInSpecOnly)
+		public int GetCount(bool bIncludeInSpecOnly = true)
 		{
 			if (m_PrjNode == null)
 				return 0;
@@ -1304,7 +1322,7 @@ namespace McKM
                 insNode.ObjectProperties["rfUseInSpec"] = value;
                 if (bUpdateObjects)
                 {
-                    McObjNode[] objNodes = insNode.GetObjects();
+                    List<McObjNode> objNodes = insNode.GetObjects();
 
                     foreach (McObjNode objNode in objNodes)
                     {
@@ -1351,6 +1369,12 @@ namespace McKM
 				return false;
 			return SetIncludeInCalc(objNode.Parent, value);
 		}
+
+        /// <summary>Stores the lengths of cut bars and their counts (pairs of length and count, as the distributions give them).</summary>
+        public static bool SetCutBarsMap(McObjNode objNode, int iDisIdx, List<Tuple35<double, int>> barsMap)
+        {
+            return SetCutBarsMap(objNode, iDisIdx, barsMap.ConvertAll(t => Tuple.Create(t.First, t.Second)));
+        }
 
         public static bool SetCutBarsMap(McObjNode objNode, int iDisIdx, List<Tuple<double, int>> barsMap)
         {

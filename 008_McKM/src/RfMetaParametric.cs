@@ -284,7 +284,7 @@ namespace McKM
                 return sDesignation;
             }
 
-            if (typeData.m_designation == RfElementType.DesignationType.None)
+            if (typeData.m_designation == RfDesignationType.None)
             {
                 return "";
             }
@@ -381,7 +381,7 @@ namespace McKM
         /// <summary>
         /// Any exception while counting yields zero mass rather than propagating.
         /// </summary>
-        public override double GetTotalMass(bool bIncludeInSpecOnly)
+        public override double GetTotalMass(bool bIncludeInSpecOnly = true)
         {
             try
             {

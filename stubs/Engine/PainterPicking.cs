@@ -111,12 +111,6 @@ namespace Pelvira.Painter
 			return m_highlighted.Contains(id);
 		}
 
-		/// <summary>Redraws, regenerating what it holds: its control is redrawn.</summary>
-		public void Update(bool regenerate, bool redraw)
-		{
-			Update();
-		}
-
 		/// <summary>
 		/// The entities under the cursor in the painter's window, within a tolerance in pixels:
 		/// the console host has no cursor over a painter, so none is found (false).

@@ -34,6 +34,8 @@ namespace Pelvira.AplicationServices
     public static event EventHandler<EditObjectArgs> EditObject;
     public static event EventHandler<EditObjectsArgs> EditObjects;
     public static event EventHandler<CustomEventEventArgs> CustomEvent;
+    /// <summary>A view's camera changed (008's attachments redraw their axes).</summary>
+    public static event EventHandler<ViewCameraChangedArgs> ViewCameraChanged;
 
     private static void Raise<T>(EventHandler<T> handler, T args) where T : EventArgs
     {
@@ -62,6 +64,7 @@ namespace Pelvira.AplicationServices
     internal static void FireUndo() { Raise(Undo, EventArgs.Empty); }
     internal static void FireRedo() { Raise(Redo, EventArgs.Empty); }
     internal static void FireUpdateAll() { Raise(UpdateAll, EventArgs.Empty); }
+    internal static unsafe void FireViewCameraChanged(NativeView view) { Raise(ViewCameraChanged, new ViewCameraChangedArgs((IMcsNativeView*)(void*)view.GetIntPtr())); }
   }
 
   public sealed partial class DocumentEventArgs

@@ -57,6 +57,18 @@ namespace Pelvira.DatabaseServices
             this.m_isChecked=isChecked;
         }
 
+        /// <summary>A line of the menu whose command works on one object or on all those selected.</summary>
+        public ContextMenuItem(String DisplayName, String Command, ObjectVerb.Type verbType)
+            : this(DisplayName, Command, 0, verbType == ObjectVerb.Type.OneObject)
+        {
+        }
+
+        /// <summary>A line of the menu whose command works on one object (isForSingle) or on all those selected.</summary>
+        public ContextMenuItem(String DisplayName, String Command, bool isForSingle)
+            : this(DisplayName, Command, 0, isForSingle)
+        {
+        }
+
         public ContextMenuItem()
         {
             // The parameterless constructor leaves display name and command null.

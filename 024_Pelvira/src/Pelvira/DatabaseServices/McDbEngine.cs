@@ -268,7 +268,7 @@ namespace Pelvira.DatabaseServices
     /// custom object copies itself through its serialization, a standard one (which has no
     /// class of its own to make from its class id) is copied with its properties.
     /// </summary>
-    public virtual object Clone(bool deep)
+    public virtual McDbEntity Clone(bool deep)
     {
       DrawingObject native = Native;
       McEntity entity = native == null ? null : native.Managed as McEntity;
@@ -402,7 +402,7 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>Highlights the entity, or takes its highlight off; true when done.</summary>
-    public bool Highlight(bool highlight)
+    public bool Highlight(bool highlight = true)
     {
       Set("Highlight", highlight);
       return true;
