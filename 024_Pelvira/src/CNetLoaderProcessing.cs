@@ -64,8 +64,9 @@ internal sealed partial class CNetLoader {
     foreach (CommandClassAttribute attr in pAssm.GetCustomAttributes(typeof(CommandClassAttribute), false)) {
       commandClasses.Add(attr.Type);
     }
-    // An assembly that names no command classes has its commands found in all its classes.
-    bool anyClass = commandClasses.Count == 0;
+    // The classes an assembly names come first; commands are found in all its classes (McKM
+    // names KMCommands, whose commands KmMain registers, and holds its [CommandMethod]s elsewhere).
+    const bool anyClass = true;
     // The classes of objects are known by their class ids before any application starts.
     foreach (Type type in types) {
       if (type != null && IsLoadable(type) && type.IsDefined(typeof(McImplementationAttribute), false)) {

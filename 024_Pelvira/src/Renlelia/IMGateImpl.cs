@@ -53,9 +53,13 @@ internal class IMGateImpl : Renlelia.Gate.IMGate {
   }
 
   /// <summary>
-  /// The form that 008's colour converters read back: "Цвет (r, g, b)".
+  /// The form that 008's colour converters read back: "Цвет (r, g, b)"; the special colours by name.
   /// </summary>
   public override string FormatColorValue(Color color) {
+    if (color.ToArgb() == McDbEntity.ByLayer.ToArgb()) return "ByLayer";
+    if (color.ToArgb() == McDbEntity.ByBlock.ToArgb()) return "ByBlock";
+    if (color.ToArgb() == McDbEntity.ByObject.ToArgb()) return "ByObject";
+    if (color.ToArgb() == McDbEntity.ByLineType.ToArgb()) return "ByLineType";
     return string.Format(CultureInfo.InvariantCulture, "Цвет ({0}, {1}, {2})", color.R, color.G, color.B);
   }
 
