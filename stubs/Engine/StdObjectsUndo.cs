@@ -57,7 +57,7 @@ namespace Pelvira.Engine
 	}
 
 	/// <summary>An undo group of a drawing.</summary>
-	public sealed class UndoGroup : EngineObject
+	public sealed partial class UndoGroup : EngineObject
 	{
 		private sealed class Saved
 		{
@@ -85,6 +85,7 @@ namespace Pelvira.Engine
 				return;
 			foreach (DrawingObject obj in drawing.Objects)
 				saved.Add(new Saved { Object = obj, Id = obj.Id, Handle = obj.Handle, Layer = obj.Layer, Properties = obj.CopyProperties() });
+			SaveProject();
 		}
 
 		/// <summary>Closes the group: its changes stay.</summary>
@@ -114,6 +115,7 @@ namespace Pelvira.Engine
 				s.Object.Layer = s.Layer;
 				s.Object.RestoreProperties(s.Properties);
 			}
+			RestoreProject();
 		}
 	}
 }

@@ -77,8 +77,20 @@ public partial class McPrjNode {
       Expect('[');
       int eq = m_text.IndexOf('=', m_pos);
       int close = m_text.IndexOf(']', m_pos);
-      if (eq < 0 || close < eq)
-        throw new FormatException("A filter term is [name = \"value\"]: " + m_text);
+      if (close < 0)
+        throw new FormatException("A filter term is [name = \"value\"] or [name]: " + m_text);
+      if (eq < 0 || close < eq) {
+        // [name]: the node has the property (in any of its groups), whatever its value.
+        string present = m_text.Substring(m_pos, close - m_pos).Trim();
+        m_pos = close + 1;
+        return n => {
+          foreach (McProperties.PropertyType group in Enum.GetValues(typeof(McProperties.PropertyType))) {
+            if (n.Properties((int)group).ContainsKey(present))
+              return true;
+          }
+          return false;
+        };
+      }
       string name = m_text.Substring(m_pos, eq - m_pos).Trim();
       string value = m_text.Substring(eq + 1, close - eq - 1).Trim().Trim('"');
       m_pos = close + 1;

@@ -1,0 +1,45 @@
+using System.Linq;
+using Pelvira.Engine;
+using Pelvira;
+using Xunit;
+
+namespace Architecture.Tests
+{
+	[Collection("host")]
+	public class CommandTests
+	{
+		public CommandTests()
+		{
+			Host.Start();
+		}
+
+		public static readonly string[] Commands =
+		{
+			"TestArch", "TestArchFull", "explrooms", "editexplrooms", "listofopennings", "editlistofopennings",
+			"explfloors", "editexplfloors", "archObjectOcurrence", "arch_delegate_node_storage_command",
+			"arch_delegate_command", "arch_place_style", "Slab", "Roof", "BrowserTest", "convertToRooms",
+			"EquipmentList", "IfcExportSb", "IfcImportSb", "importIfcPlans", "IfcView3D", "IfcUpdate",
+			"DeleteIfcEntity", "tablerooms", "editconfigtable",
+		};
+
+		[Fact]
+		public void ThePluginRegistersItsCommands()
+		{
+			foreach (string command in Commands)
+				NativeHost.GetFlags(command);
+		}
+
+		/// <summary>
+		/// With no architecture project in the drawing, the IFC export has nothing to write: it ends
+		/// quietly and leaves the drawing as it was.
+		/// </summary>
+		[Fact]
+		public void TheIfcExportRunWithNoProjectEndsQuietly()
+		{
+			string printed = Host.Run("IfcExportSb", "");
+			Assert.DoesNotContain("Exception", printed);
+			Assert.Empty(Database.Active.Objects);
+			Assert.Null(Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH));
+		}
+	}
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Pelvira;
+using Pelvira.Engine;
+using Xunit;
+
+namespace Architecture.Tests
+{
+	/// <summary>renlelia and the architecture plug-in loaded in the host stand-in, with a new drawing.</summary>
+	internal static class Host
+	{
+		public static void Start()
+		{
+			NativeHost.Start();
+			Assert.Equal(0, NativeHost.LoadPlugin(typeof(Renlelia.RoomForm).Assembly.Location));
+			Assert.Equal(0, NativeHost.LoadPlugin(typeof(Pelvira.Architecture.ArchInitializer).Assembly.Location));
+			Database.Reset();
+			DataService.Reset();
+			Database.NewDocument("Drawing1.dwg");
+		}
+
+		/// <summary>The handle of an object as a prompt reads it.</summary>
+		public static string Handle(McObjectId id)
+		{
+			long handle = 0;
+			McObjectId document = McObjectId.Null;
+			id.ToHandle(ref handle, ref document);
+			return handle.ToString("X");
+		}
+
+		/// <summary>
+		/// Runs a command by name with the typed answers. Each dialog it shows is handed, once
+		/// open, to the handler; a dialog that the handler leaves open is closed. Returns what the
+		/// host printed.
+		/// </summary>
+		public static string Run(string command, string typed, Action<Form> onForm = null)
+		{
+			StringWriter output = new StringWriter();
+			NativeHost.Output = output;
+			NativeHost.Input = new StringReader(typed);
+			HashSet<Form> handled = new HashSet<Form>();
+			EventHandler idle = (sender, e) =>
+			{
+				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && handled.Add(f)).ToList())
+				{
+					if (onForm != null)
+						onForm(form);
+					if (!form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None)
+						form.Close();
+				}
+			};
+			Application.Idle += idle;
+			try
+			{
+				NativeHost.RunCommand(command);
+			}
+			finally
+			{
+				Application.Idle -= idle;
+			}
+			return output.ToString();
+		}
+	}
+}

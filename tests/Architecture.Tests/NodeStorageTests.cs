@@ -1,0 +1,79 @@
+using System.Linq;
+using Pelvira.Architecture;
+using Pelvira.Architecture.Persistance;
+using Xunit;
+
+namespace Architecture.Tests
+{
+	/// <summary>The project hierarchy on the node storage held in memory, and its transactions.</summary>
+	[Collection("host")]
+	public class NodeStorageTests
+	{
+		public NodeStorageTests()
+		{
+			Host.Start();
+		}
+
+		/// <summary>A site, building, level, storey and floor plan as the tree's actions make them.</summary>
+		internal static ProjectNode BuildProject(SolutionNode solution)
+		{
+			var project = new ProjectNode(solution) { Name = "House" };
+			var site = project.Sites.Create("Site 1");
+			var building = site.Buildings.Create("Building 1");
+			var level = new LevelNode(building.Levels) { Name = "Level 0", Elevation = 0 };
+			var storey = building.Storeys.Create("Storey 1", level);
+			storey.FloorPlans.Create("Plan 1");
+			return project;
+		}
+
+		[Fact]
+		public void AProjectMadeInATransactionIsKeptWithItsHierarchy()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				Assert.NotNull(tr);
+				BuildProject(solution);
+			}
+
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
+			{
+				var project = solution.NodeStorage.GetChildren<ProjectNode>(false).Single();
+				Assert.Equal("House", project.Name);
+				var building = project.Sites.Single().Buildings.Single();
+				Assert.Equal("Building 1", building.Name);
+				var storey = building.Storeys.Single();
+				Assert.Equal("Storey 1", storey.Name);
+				Assert.Equal("Level 0", storey.GetLevels().Single().Name);
+				Assert.Equal("Plan 1", storey.FloorPlans.Single().Name);
+				// A building has its construction-lines plan from the start.
+				Assert.NotNull(building.UbiquitousFloorPlan);
+			}
+		}
+
+		/// <summary>
+		/// In the drawing's project, what a transaction made and then undid is gone (the drawing's
+		/// undo takes it back), while what a closed one made stays.
+		/// </summary>
+		[Fact]
+		public void WhatAnUndoneTransactionMadeInTheDrawingIsGone()
+		{
+			bool isNew;
+			SolutionNode solution = new Pelvira.Architecture.Tools.CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
+			Assert.NotNull(solution);
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				new ProjectNode(solution) { Name = "Kept" };
+			}
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				new ProjectNode(solution) { Name = "Dropped" };
+				tr.Undo();
+			}
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
+			{
+				Assert.Equal(new[] { "Kept" }, solution.NodeStorage.GetChildren<ProjectNode>(false).Select(p => p.Name).ToArray());
+			}
+		}
+	}
+}
