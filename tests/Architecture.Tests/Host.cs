@@ -1,15 +1,12 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Windows.Forms;
-using Pelvira;
 using Pelvira.Engine;
 using Xunit;
 
 namespace Architecture.Tests
 {
-	/// <summary>renlelia and the architecture plug-in loaded in the host stand-in, with a new drawing.</summary>
+	/// <summary>
+	/// renlelia and the architecture plug-in loaded in the host stand-in, with a new drawing; the
+	/// commands run through renlelia's test host (Renlelia.Tests.Host.Run, compiled here).
+	/// </summary>
 	internal static class Host
 	{
 		public static void Start()
@@ -22,46 +19,9 @@ namespace Architecture.Tests
 			Database.NewDocument("Drawing1.dwg");
 		}
 
-		/// <summary>The handle of an object as a prompt reads it.</summary>
-		public static string Handle(McObjectId id)
+		public static string Run(string command, string typed)
 		{
-			long handle = 0;
-			McObjectId document = McObjectId.Null;
-			id.ToHandle(ref handle, ref document);
-			return handle.ToString("X");
-		}
-
-		/// <summary>
-		/// Runs a command by name with the typed answers. Each dialog it shows is handed, once
-		/// open, to the handler; a dialog that the handler leaves open is closed. Returns what the
-		/// host printed.
-		/// </summary>
-		public static string Run(string command, string typed, Action<Form> onForm = null)
-		{
-			StringWriter output = new StringWriter();
-			NativeHost.Output = output;
-			NativeHost.Input = new StringReader(typed);
-			HashSet<Form> handled = new HashSet<Form>();
-			EventHandler idle = (sender, e) =>
-			{
-				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && handled.Add(f)).ToList())
-				{
-					if (onForm != null)
-						onForm(form);
-					if (!form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None)
-						form.Close();
-				}
-			};
-			Application.Idle += idle;
-			try
-			{
-				NativeHost.RunCommand(command);
-			}
-			finally
-			{
-				Application.Idle -= idle;
-			}
-			return output.ToString();
+			return Renlelia.Tests.Host.Run(command, typed);
 		}
 	}
 }
