@@ -77,7 +77,8 @@ namespace Pelvira
           m_hr = hresult.e_Fail;
           return;
         }
-        store[name] = value;
+        // the engine's values have no Guid: it keeps one as its text (the architecture's tables read their type id so)
+        store[name] = value is Guid ? value.ToString() : value;
         EngineObject owner = m_pPtr == null ? null : EngineObject.FromNative(m_pPtr.GetIntPtr());
         if (owner != null)
           owner.OnPropertySet((int)m_iPropType, name, value);

@@ -417,9 +417,13 @@ namespace Pelvira.DatabaseServices
     /// <summary>Transforms the entity (a custom object transforms itself); false for an entity that cannot be transformed.</summary>
     public bool Transform(Matrix3d tfm)
     {
+      // a table (the engine's own object) moves its origin
+      Pelvira.Symbols.Tables.McTable table = Entity as Pelvira.Symbols.Tables.McTable;
+      if (table != null)
+        table.Origin = table.Origin.TransformBy(tfm);
       McCustomBase custom = Entity as McCustomBase;
       if (custom == null || !custom.TryModify())
-        return false;
+        return table != null;
       custom.OnTransform(tfm);
       AddChangesFlags((uint)ObjChangesType.Geom);
       Changed();
@@ -458,6 +462,9 @@ namespace Pelvira.DatabaseServices
               bound = (object)bound == null ? piece.BndBlock : bound.MergeWith(piece.BndBlock);
           return bound;
         }
+        Pelvira.Symbols.Tables.McTable table = Entity as Pelvira.Symbols.Tables.McTable;
+        if (table != null)
+          return table.Bounds;
         EntityGeometry geometry = HeldGeometry;
         return (object)geometry == null ? null : geometry.BndBlock;
       }

@@ -48,10 +48,15 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>The object of an id in any open document, or null.</summary>
-    public static McObject GetObject(McObjectId id)
+    public static unsafe McObject GetObject(McObjectId id)
     {
       DrawingObject obj = Find(id);
-      return obj == null ? null : obj.Managed as McObject;
+      McObject managed = obj == null ? null : obj.Managed as McObject;
+      // the engine keeps the object while its drawing holds it: a wrapper disposed by a command
+      // (using (McTable table ...)) is handed out again with its pointer
+      if (managed != null && managed.m_pPtr == null)
+        managed.m_pPtr = (IMcObject*)obj.Native;
+      return managed;
     }
 
     public static McObject GetObjectByGuid(Guid objectGuid)

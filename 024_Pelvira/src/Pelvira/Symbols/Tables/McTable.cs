@@ -65,14 +65,25 @@ namespace Pelvira.Symbols.Tables
 		/// <summary>The insertion point of the table: its top left corner.</summary>
 		public Point3d Origin;
 
-		/// <summary>Asks for the insertion point and puts the table there, in the current document.</summary>
+		/// <summary>Asks for the insertion point and puts the table there, in the current document (a table in it already is moved).</summary>
 		public override hresult PlaceObject(PlaceFlags lInsertType)
 		{
 			Pelvira.DatabaseServices.InputResult point = new Pelvira.DatabaseServices.InputJig().GetPoint("Insertion point:");
 			if (point.Result != Pelvira.DatabaseServices.InputResult.ResultCode.Normal)
 				return hresult.e_Abort;
 			Origin = point.Point;
-			return DbEntity.AddToCurrentDocument() ? hresult.s_Ok : hresult.e_Fail;
+			return !ID.IsNull || DbEntity.AddToCurrentDocument() ? hresult.s_Ok : hresult.e_Fail;
+		}
+
+		/// <summary>The bounds of the table: its columns' width to the right of its origin, its rows' height below it.</summary>
+		internal BoundBlock Bounds
+		{
+			get
+			{
+				double width = Enumerable.Range(0, Native.columns.Count).Sum(col => GetColumnWidth(col));
+				double height = Enumerable.Range(0, Native.rows.Count).Sum(row => GetRowHeight(row));
+				return new BoundBlock(new Point3d(Origin.X, Origin.Y - height, Origin.Z), new Point3d(Origin.X + width, Origin.Y, Origin.Z));
+			}
 		}
 
 		internal Pelvira.Engine.NativeTable.CellData Data(int row, int col)

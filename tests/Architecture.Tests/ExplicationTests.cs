@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Pelvira;
+using Pelvira.AplicationServices;
+using Pelvira.Architecture;
+using Pelvira.Architecture.Commands;
+using Pelvira.Architecture.Controls;
+using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Symbols.Tables;
+using Xunit;
+
+namespace Architecture.Tests
+{
+	/// <summary>The explications and schedules that the architecture makes as tables in the drawing, and their edit commands.</summary>
+	[Collection("host")]
+	public class ExplicationTests
+	{
+		public ExplicationTests()
+		{
+			Host.Start();
+		}
+
+		private static string Handle(McObjectId id)
+		{
+			return Renlelia.Tests.Host.Handle(id);
+		}
+
+		/// <summary>The tables of the drawing, by their ids.</summary>
+		private static McObjectId[] Tables()
+		{
+			return Database.Active.Objects.Where(o => !o.Erased && o.Managed is McTable).Select(o => new McObjectId(o.Id)).ToArray();
+		}
+
+		/// <summary>
+		/// A template table of the catalogue (as the program's parameter names it): a heading row,
+		/// then the row of markers that is copied for each row written.
+		/// </summary>
+		private static void Template(int parameter, long id, params string[][] rows)
+		{
+			McTable template = new McTable();
+			template.Columns.AddRange(0, rows[0].Length);
+			template.Rows.AddRange(0, rows.Length);
+			for (int r = 0; r < rows.Length; r++)
+				for (int c = 0; c < rows[r].Length; c++)
+					template[r, c].Value = rows[r][c];
+			DataElement stored = DataService.CreateElement(DataService.Root, "Template " + parameter, 0);
+			stored.Id = id;
+			stored.Object = template;
+			McParamManager.SetParam(id, parameter);
+		}
+
+		/// <summary>A room of the drawing (a rectangle from the origin, made by convertToRooms) with its floor's layers.</summary>
+		private static McRoom Room(string number, string name, string group, double width, double height, string flooring)
+		{
+			Polyline3d outline = new Polyline3d(new[] { Point3d.Origin, new Point3d(width, 0, 0), new Point3d(width, height, 0), new Point3d(0, height, 0) });
+			outline.SetClosed(true);
+			DbPolyline contour = outline;
+			Assert.True(contour.DbEntity.AddToCurrentDocument());
+			Host.Run("convertToRooms", Handle(contour.ID) + "\n");
+			McRoom room = Database.Active.Objects.Where(o => !o.Erased).Select(o => o.Managed).OfType<McRoom>().Last();
+			room.Number = number;
+			room.Description = name;
+			room.Group = group;
+			room.DbEntity.ObjectProperties["label_flooring"] = flooring;
+			room.DbEntity.ObjectProperties["mc_flooring"] = "<root><flooring><layer><prop name=\"cont\">" + flooring + "</prop><prop name=\"thick\">20</prop><prop name=\"unit\">mm</prop></layer></flooring></root>";
+			return room;
+		}
+
+		/// <summary>
+		/// explfloors writes a row per floor with the rooms that have it and their summed area; its
+		/// table keeps the rooms, so editexplfloors rebuilds it in its place, here grouped by the
+		/// rooms' type as the settings chosen in its dialog say.
+		/// </summary>
+		[Fact]
+		public void ExplfloorsSumsTheRoomsOfEachFloorAndItsEditGroupsThemByType()
+		{
+			Template(20674, 7001, new[] { "$HeaderNameOrNumber", "Floor", "Drawing", "Layers", "Thickness", "Units", "Area" },
+				new[] { "", "$RowNameOrNumberType", "$RowDrawing", "$RowElementsFloor", "$RowThickness", "$RowUnits", "$RowSquare" });
+			McRoom office = Room("101", "Office", "Offices", 4000, 2500, "Tile");
+			McRoom hall = Room("102", "Hall", "Public", 2000, 1500, "Stone");
+			McRoom store = Room("103", "Store", "Offices", 1000, 1000, "Tile");
+			string typed = string.Join(" ", new[] { office, hall, store }.Select(r => Handle(r.ID))) + "\n5,5\n";
+			string printed = Renlelia.Tests.Host.Run("explfloors", typed, form =>
+			{
+				((FloorsExplicationSettingsForm)form).ExplicationSettings.RoomIdentificationType = RoomIdentificationType.RoomNumber;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.DoesNotContain("Exception", printed);
+			McObjectId tableId = Tables().Single();
+			McTable table = tableId.GetObjectOfType<McTable>();
+			Assert.Equal(3, table.Rows.Count);
+			Assert.Equal("101, 103", table[1, 0].Value);
+			Assert.Equal("Tile", table[1, 1].Value);
+			Assert.Equal("11000000", table[1, 6].Value);
+			Assert.Equal("102", table[2, 0].Value);
+			Assert.Equal("3000000", table[2, 6].Value);
+
+			printed = Renlelia.Tests.Host.Run("editexplfloors", Handle(tableId) + "\n", form =>
+			{
+				((FloorsExplicationSettingsForm)form).ExplicationSettings.RoomIdentificationType = RoomIdentificationType.RoomType;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McObjectId rebuiltId = Tables().Single();
+			Assert.NotEqual(tableId, rebuiltId);
+			McTable rebuilt = rebuiltId.GetObjectOfType<McTable>();
+			Assert.Equal("Offices", rebuilt[1, 0].Value);
+			Assert.Equal("11000000", rebuilt[1, 6].Value);
+			Assert.Equal("Public", rebuilt[2, 0].Value);
+		}
+
+		/// <summary>The cells of a table, a row a line, cells parted by "|".</summary>
+		private static string Cells(McObjectId id)
+		{
+			McTable table = id.GetObjectOfType<McTable>();
+			return string.Join("\n", Enumerable.Range(0, table.Rows.Count).Select(r => string.Join("|", Enumerable.Range(0, table.Columns.Count).Select(c => table[r, c].Value))));
+		}
+
+		/// <summary>
+		/// explrooms lists the rooms under a heading for each apartment with the sum of its rooms'
+		/// areas; editexplrooms rebuilds the table as one list in the rooms' order when the
+		/// headings are turned off.
+		/// </summary>
+		[Fact]
+		public void ExplroomsHeadsEachApartmentWithItsAreaAndItsEditListsTheRoomsInOrder()
+		{
+			Template(20672, 7002, new[] { "Number", "Name", "Area", "Category" }, new[] { "$Section", "", "", "" },
+				new[] { "$RowNumber", "$RowName", "$Square", "$RowCategory" });
+			McRoom office = Room("101", "Office", "", 4000, 2500, "Tile");
+			McRoom hall = Room("201", "Hall", "", 2000, 1500, "Stone");
+			McRoom store = Room("102", "Store", "", 1000, 1000, "Tile");
+			office.DbEntity.ObjectProperties["appartment_type"] = "A";
+			hall.DbEntity.ObjectProperties["appartment_type"] = "B";
+			store.DbEntity.ObjectProperties["appartment_type"] = "A";
+			string typed = string.Join(" ", new[] { office, hall, store }.Select(r => Handle(r.ID))) + "\n5,5\n";
+			string printed = Renlelia.Tests.Host.Run("explrooms", typed, form =>
+			{
+				var settings = ((RoomsExplicationSettingsForm)form).ExplicationSettings;
+				settings.DisplayApartmentHeadings = true;
+				settings.DisplayApartmentArea = true;
+				settings.DisplayCategory = false;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McObjectId tableId = Tables().Single();
+			Assert.Equal("Number|Name|Area\nA||11000000.00\n101|Office|10000000\n102|Store|1000000\nB||3000000.00\n201|Hall|3000000", Cells(tableId));
+
+			printed = Renlelia.Tests.Host.Run("editexplrooms", Handle(tableId) + "\n", form =>
+			{
+				((RoomsExplicationSettingsForm)form).ExplicationSettings.DisplayApartmentHeadings = false;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			Assert.Equal("Number|Name|Area\n101|Office|10000000\n102|Store|1000000\n201|Hall|3000000", Cells(Tables().Single()));
+		}
+	}
+}
