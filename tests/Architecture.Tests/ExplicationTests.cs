@@ -36,8 +36,8 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
-		/// A template table of the catalogue (as the program's parameter names it): a heading row,
-		/// then the row of markers that is copied for each row written.
+		/// A template table of the catalogue with its id (which a program's parameter names, when
+		/// one is given): its heading rows, then the rows of markers that are copied for each row written.
 		/// </summary>
 		private static void Template(int parameter, long id, params string[][] rows)
 		{
@@ -50,7 +50,8 @@ namespace Architecture.Tests
 			DataElement stored = DataService.CreateElement(DataService.Root, "Template " + parameter, 0);
 			stored.Id = id;
 			stored.Object = template;
-			McParamManager.SetParam(id, parameter);
+			if (parameter != 0)
+				McParamManager.SetParam(id, parameter);
 		}
 
 		/// <summary>A room of the drawing (a rectangle from the origin, made by convertToRooms) with its floor's layers.</summary>
@@ -156,6 +157,54 @@ namespace Architecture.Tests
 			});
 			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
 			Assert.Equal("Number|Name|Area\n101|Office|10000000\n102|Store|1000000\n201|Hall|3000000", Cells(Tables().Single()));
+		}
+
+		/// <summary>A window of the given mark in a wall of the drawing, on a floor.</summary>
+		private static McObjectId Window(string position, string mark, string floor)
+		{
+			McPTWall wall = new McPTWall();
+			wall.StartPoint = Point3d.Origin;
+			wall.EndPoint = new Point3d(5000, 0, 0);
+			wall.Width = 200;
+			Assert.True(wall.DbEntity.AddToCurrentDocument());
+			McPTWindow window = new McPTWindow();
+			window.WallID = wall.ID;
+			Assert.True(window.DbEntity.AddToCurrentDocument());
+			wall.SubObjects.Add(window.ID);
+			var properties = window.DbEntity.ObjectProperties;
+			properties["sPosition"] = position;
+			properties["sStandart"] = mark;
+			properties["sDesignation"] = "Window " + mark;
+			properties["sFillType"] = "Windows";
+			properties["Floor"] = floor;
+			return window.ID;
+		}
+
+		/// <summary>
+		/// listofopennings counts the windows of each position by floor (a floor range "2-3"
+		/// counts its windows on each of its floors) with their total; editlistofopennings
+		/// rebuilds the list from the windows that its table keeps.
+		/// </summary>
+		[Fact]
+		public void ListofopenningsCountsTheWindowsOfEachPositionByFloorAndItsEditRebuildsIt()
+		{
+			Template(0, 5824333821000942488L, new[] { "$NameSpecification", "", "", "", "", "" },
+				new[] { "Pos", "Mark", "Name", "$RowGroup", "Total", "Note" },
+				new[] { "", "", "", "$NameGroup", "", "" },
+				new[] { "$Section", "", "", "", "", "" },
+				new[] { "$Mark", "$StandartWindowOrDoor", "$NameWindowOrDoor", "", "$RowAll", "$Note" });
+			McObjectId[] windows = { Window("1", "OK-1", "1"), Window("1", "OK-1", "2-3"), Window("2", "OK-2", "1") };
+			string printed = Renlelia.Tests.Host.Run("listofopennings", string.Join(" ", windows.Select(Handle)) + "\n5,5\n", form => ((Button)form.AcceptButton).PerformClick());
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McObjectId tableId = Tables().Single();
+			string cells = Cells(tableId);
+			Assert.EndsWith("|||1|2-3||\nWindows||||||\n1|OK-1|Window OK-1|1|2|3|\n2|OK-2|Window OK-2|1|-|1|", cells);
+
+			printed = Renlelia.Tests.Host.Run("editlistofopennings", Handle(tableId) + "\n", form => ((Button)form.AcceptButton).PerformClick());
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McObjectId rebuilt = Tables().Single();
+			Assert.NotEqual(tableId, rebuilt);
+			Assert.Equal(cells, Cells(rebuilt));
 		}
 	}
 }

@@ -70,7 +70,7 @@ namespace Core024.Tests
 			Assert.True(table.Rows.DuplicateRow(0, -1, 2, false));
 			Assert.True(table.Rows.Copy(0));
 			Assert.Equal(4, table.Rows.Count);
-			Assert.Equal(new[] { "12.5", "12.5", "", "" }, table.Rows.Select(r => r.Cells[0].Value).ToArray());
+			Assert.Equal(new[] { "12.5", "", "", "12.5" }, table.Rows.Select(r => r.Cells[0].Value).ToArray());
 			Assert.All(table.Rows, r => Assert.Equal(CellPrecisionEnum.Precision2, r.Cells[0].Precision));
 			Assert.All(table.Rows, r => Assert.Equal(Color.Red, r.Cells[0].FillColor));
 			Assert.All(table.Rows, r => Assert.Equal(12, r.Height));

@@ -406,10 +406,10 @@ namespace Pelvira.Symbols.Tables
 				return table.Native.Remove(isRow, index, count);
 			}
 
-			/// <summary>Puts a copy of the row right after it.</summary>
+			/// <summary>Puts a copy of the row at the end (the architecture's and 008's tables read it there).</summary>
 			public bool Copy(int index, bool withContent = true)
 			{
-				return table.Native.CopyLines(isRow, index, index + 1, 1, withContent, 1);
+				return table.Native.CopyLines(isRow, index, Count, 1, withContent, 1);
 			}
 
 			/// <summary>Puts copies of count rows from index from at index to.</summary>
