@@ -206,5 +206,45 @@ namespace Architecture.Tests
 			Assert.NotEqual(tableId, rebuilt);
 			Assert.Equal(cells, Cells(rebuilt));
 		}
+
+		/// <summary>A finishing of a room: its element, its finish and the area it covers.</summary>
+		private static string Finishing(string element, string finish, double value)
+		{
+			return "<element><prop name=\"element_type\">" + element + "</prop><prop name=\"garniture\">" + finish + "</prop><prop name=\"calculate_by\">modificator</prop><prop name=\"value\">" + value + "</prop></element>";
+		}
+
+		/// <summary>
+		/// tablerooms (the architecture's, which replaces renlelia's) writes a row for each room
+		/// chosen, by its name, with its finish and area for each kind of element (a column pair
+		/// each); editconfigtable rebuilds it with the rooms' numbers chosen in its form.
+		/// </summary>
+		[Fact]
+		public void TableroomsWritesTheFinishesOfEachRoomAndItsEditRebuildsIt()
+		{
+			Template(20670, 7003, new[] { "$HeaderFloor", "$HeaderNumber", "$HeaderName", "Finishing", "", "Note" },
+				new[] { "", "", "", "$HeaderElementName", "$HeaderPerimeterOrSquare", "" },
+				new[] { "", "$Section", "", "", "", "" },
+				new[] { "", "$RowNumber", "$RowName", "", "", "$RowNote" });
+			McRoom office = Room("101", "Office", "", 4000, 2500, "Tile");
+			McRoom hall = Room("102", "Hall", "", 2000, 1500, "Stone");
+			office.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture>" + Finishing("Walls", "Paint", 30) + Finishing("Ceiling", "Plaster", 10) + "</garniture></root>";
+			hall.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture>" + Finishing("Walls", "Tiles", 20) + "</garniture></root>";
+			string printed = Renlelia.Tests.Host.Run("tablerooms", Handle(office.ID) + " " + Handle(hall.ID) + "\n5,5\n", form => ((Button)form.AcceptButton).PerformClick());
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McObjectId tableId = Tables().Single();
+			string[] rows = Cells(tableId).Split('\n');
+			Assert.StartsWith("|Ceiling|", rows[1]);
+			Assert.Equal(new[] { "Hall||-|Tiles|20|", "Office|Plaster|10|Paint|30|" }, rows.Skip(2).ToArray());
+
+			printed = Renlelia.Tests.Host.Run("editconfigtable", Handle(tableId) + "\n", form =>
+			{
+				Renlelia.Tests.Host.Find<ComboBox>(form, "_nameColumnContentComboBox").SelectedIndex = 2;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			McObjectId rebuilt = Tables().Single();
+			Assert.NotEqual(tableId, rebuilt);
+			Assert.Equal(new[] { "101|Plaster|10|Paint|30|", "102||-|Tiles|20|" }, Cells(rebuilt).Split('\n').Skip(2).ToArray());
+		}
 	}
 }
