@@ -15,9 +15,12 @@ namespace Architecture.Tests
 			Host.Start();
 		}
 
-		/// <summary>Slab and Roof ask for the corners of a contour and put their object on it in the drawing.</summary>
+		/// <summary>
+		/// Slab and Roof ask for the corners of a contour and put their object on it in the drawing;
+		/// run with no architecture project in the drawing, they link it to no floor plan.
+		/// </summary>
 		[Fact]
-		public void SlabAndRoofArePlacedOnTheContourTyped()
+		public void SlabAndRoofArePlacedOnTheContourTypedWithNoProject()
 		{
 			const string rectangle = "0,0\n6000,0\n6000,4000\n0,4000\n\n";
 			string printed = Host.Run("Slab", rectangle) + Host.Run("Roof", rectangle);
@@ -26,6 +29,7 @@ namespace Architecture.Tests
 			Assert.Equal(new[] { typeof(McSlab), typeof(McRoof) }, placed.Select(o => o.GetType()).ToArray());
 			Assert.All(placed, o => Assert.Equal(6000 * 4000, o.GrossArea, 3));
 			Assert.All(placed, o => Assert.Equal(20000, o.Perimeter, 3));
+			Assert.All(placed, o => Assert.Null(o.DbEntity.ProjectNode));
 		}
 	}
 }
