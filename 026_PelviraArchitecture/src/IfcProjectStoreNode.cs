@@ -160,8 +160,8 @@ namespace Pelvira.Architecture
 
 		public IMcIfcEntity CreateIfcEntityFromDb(int ifcEntityLabel)
         {
-            // Returns null when no model is loaded or when the label does not resolve to a
-            // BaseObject.
+            // Returns null when no model is loaded, when the label does not resolve to a
+            // BaseObject or when there is no converter.
             if (_ifcModel != null)
             {
                 var obj = _ifcModel.Objects(ifcEntityLabel, true);
@@ -171,8 +171,9 @@ namespace Pelvira.Architecture
                     return null;
                 }
 
-                var entity = IfcConverter.Convert(baseObject);
-                return entity;
+                // Without the IFC viewer (IfcConverter) no entity is made.
+                var converter = IfcConverter;
+                return converter != null ? converter.Convert(baseObject) : null;
             }
 
             return null;

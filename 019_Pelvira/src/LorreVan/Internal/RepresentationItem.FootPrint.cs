@@ -6,9 +6,10 @@ namespace LorreVan.Internal
     internal partial class RepresentationItem
     {
         /// <summary>
-        /// The outline of the item seen along the Z axis of the placement, in the placement's
-        /// coordinates: the profile of an extruded solid (of a clipped one, its solid's), or a
-        /// curve. Null for other items.
+        /// The outline of the item seen along the Z axis of the placement, in the object's own
+        /// coordinates (those of its representation, which its callers take to its parent's): the
+        /// profile of an extruded solid (of a clipped one, its solid's), or a curve. Null for other
+        /// items.
         /// </summary>
         private Contour GetFootPrint(Location placement)
         {
@@ -22,8 +23,8 @@ namespace LorreVan.Internal
             if (contour == null)
                 return null;
 
-            contour = contour.TransformBy(ObjectPosition).TransformBy(placement.Lcs.Inverse());
-            return contour.Project(new Plane3d(Point3d.Origin, Vector3d.ZAxis), Vector3d.ZAxis, new Tolerance(_model.XBimModel.ModelFactors.Precision));
+            Vector3d direction = placement.Axes.Z;
+            return contour.Project(new Plane3d(Point3d.Origin, direction), direction, new Tolerance(_model.XBimModel.ModelFactors.Precision));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Pelvira.Architecture
     /// <summary>
     /// Represents the project structure element in the structural hierarchy
     /// </summary>
-    internal class ProjectNode : ProjectArchNodeBase, IProjectNode
+    internal class ProjectNode : ProjectArchNodeBase, IProjectNode, ISiteOwner, IBuildingOwner
     {
         const string ModelProjectIdPropertyName = "ModelProjectId";
 

@@ -7,14 +7,14 @@ namespace Pelvira.AplicationServices
 {
   /// <summary>
   /// The application parameters (the options), read and written by id. A parameter that was never
-  /// set reads as the type's empty value.
+  /// set reads as the host's default for it, else as the type's empty value.
   /// </summary>
   public static class McParamManager
   {
     public static object GetParam(int id)
     {
       object value;
-      return Database.Parameters.TryGetValue(id, out value) ? value : null;
+      return Database.Parameters.TryGetValue(id, out value) || Database.ParameterDefaults.TryGetValue(id, out value) ? value : null;
     }
 
     /// <summary>Sets a parameter; false when the value is null.</summary>
