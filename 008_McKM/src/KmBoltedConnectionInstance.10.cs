@@ -47,6 +47,8 @@ namespace McKM
             Axial,
             Holes,
             Full,
+            /// <summary>Not shown (the projections test for it; nothing sets it yet).</summary>
+            Invisible,
         }
 
         /// <summary>
@@ -60,6 +62,8 @@ namespace McKM
             PermanentBolts,
             SelfTappingBolts,
             Holes,
+            /// <summary>Not shown (the projections test for it; nothing sets it yet).</summary>
+            Invisible,
         }
 
         /// <summary>
@@ -195,12 +199,12 @@ namespace McKM
                 bool BoltType = (bcData.m_connector.m_type != ConnectorType.TieStud);
 
                 // Need rebuild cache
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInFront, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInBottom, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInLeft, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInRear, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInRight, EltIds, BoltType));
-                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.ViewInTop, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Front, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Bottom, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Left, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Back, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Right, EltIds, BoltType));
+                toRet.AddRange(BuildCacheForProjection(paramObjs, McParametricObject.ViewType.Top, EltIds, BoltType));
                 return toRet;
             }
 
@@ -264,7 +268,7 @@ namespace McKM
                     // Transform all objs to align with root
                     Matrix3d matAlign = Matrix3d.Displacement(-ptCenter.GetAsVector());
                     foreach (var g in tempGeoms)
-                        g.Transform(matAlign);
+                        g.TransformBy(matAlign);
 
                     ViewGeometry2D geom2D = new ViewGeometry2D(eltId, viewType, tempGeoms);
                     toRet.Add(geom2D);
@@ -371,7 +375,9 @@ namespace McKM
             private void OnMouseMove(object sender, InputEventArgs e)
             {
                 m_boltedConn.GetECS(out Matrix3d mECS);
-                mECS.GetCoordinateSystem(out Point3d ptOrigin, out Vector3d vXAxis, out Vector3d vYAxis, out Vector3d vZAxis);
+                Point3d ptOrigin = Point3d.Origin;
+                Vector3d vXAxis = Vector3d.XAxis, vYAxis = Vector3d.YAxis, vZAxis = Vector3d.ZAxis;
+                mECS.GetCoordinateSystem(ref ptOrigin, ref vXAxis, ref vYAxis, ref vZAxis);
                 Vector3d vPos = e.Point - ptOrigin;
                 m_boltedConn.DbEntity.Transform(Matrix3d.Displacement(vPos));
                 m_boltedConn.DbEntity.Update();

@@ -295,9 +295,9 @@ namespace McKM {
 
         public bool TryModify(bool bGeomChanged) {
             if (bGeomChanged)
-                TryModify((uint)McDbEntity.ChangesFlags.cfGeom);
+                TryModify((uint)McDbObject.ObjChangesType.Geom);
             else
-                TryModify((uint)McDbEntity.ChangesFlags.cfNoChanges);
+                TryModify(0u);
 
             return true;
         }
@@ -307,13 +307,13 @@ namespace McKM {
 
             // A geometry change marks the 3D solid and the state flags, so OnUpdate rebuilds the
             // body.
-            bool hasGeomChanded = (changesMask & (uint)McDbEntity.ChangesFlags.cfGeom) != 0;
+            bool hasGeomChanded = (changesMask & (uint)McDbObject.ObjChangesType.Geom) != 0;
             if (Is3d && hasGeomChanded)
                 m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
 
             if (hasGeomChanded) {
                 m_StateFlags |= RfStateFlags.GeometryChanged;
-                DbEntity.AddChangesFlags((uint)McDbEntity.ChangesFlags.cfGeom);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
          }
 
@@ -728,15 +728,15 @@ namespace McKM {
             switch (ev) {
                 // A size or scale change forces a geometry rebuild and an update of dependent
                 // objects.
-                case McEntity.Events.cevSizeChanged:
+                case McEntity.Events.DScaleChanged:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     KmMain.RegObjectToUpdateAllDependedObjects(ID);
                     break;
-                case McEntity.Events.cevScaleChanged:
+                case McEntity.Events.ScaleChanged:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     KmMain.RegObjectToUpdateAllDependedObjects(ID);
                     break;
-                case McEntity.Events.cevIdReserved:
+                case McEntity.Events.Duplicated:
                     m__strID = ID.ToString() ;
                     break;
                 default:
@@ -748,7 +748,7 @@ namespace McKM {
 
         public override hresult OnEventEx(McEntity.EventsEx ev, object param1, object param2) {
             switch (ev) {
-                case McEntity.EventsEx.cevBeforeErase:
+                case McEntity.EventsEx.Transfered:
                     // When the projects do not match, the erase is deferred through registration
                     // and aborted.
                     if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID)) {
@@ -758,7 +758,7 @@ namespace McKM {
 
                     // This branch handles everything except a copy into a sheet that is not
                     // active.
-                    if (McObjectManager.CurrentCommandMode != TaskMode.Copying ||
+                    if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.MoveCopy ||
                         McDocumentsManager.GetActiveSheet() == DbEntity.Document) {
                         // With no project node, the entity is treated as a copy, as it is when its
                         // host view lies in another document.
@@ -801,7 +801,7 @@ namespace McKM {
                     }
                     break;
 
-                case McEntity.EventsEx.cevAfterSolidBodyFeatureBuild:
+                case McEntity.EventsEx.ModifyContoursChanged:
                     var idsList = m_ippDefData.PartIds;
                     // Each associated part is told that the solid body was built, so parts can
                     // update this connection.

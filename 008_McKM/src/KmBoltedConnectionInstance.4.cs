@@ -23,7 +23,7 @@ namespace McKM
 			case "BoltMarkNote":
 			{
 				RfStringProperty rfStringProperty5 = new RfStringProperty("BoltMarkNote", "Mark Note", "Others", () => m_bcData.m_connector.GetMarkNoteValue(this));
-				rfStringProperty5.SetBrowsable(bParamBrowseable: false);
+				rfStringProperty5.SetBrowsable(false);
 				return rfStringProperty5;
 			}
 			case "View3d":
@@ -48,13 +48,13 @@ namespace McKM
 			case "BoltsCount":
 			{
 				RfIntProperty rfIntProperty4 = new RfIntProperty("BoltsCount", "Bolt Count Prop", "Others", () => GetBoltsCount());
-				rfIntProperty4.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty4.SetBrowsable(false);
 				return rfIntProperty4;
 			}
 			case "_boltedConSyncProp":
 			{
 				RfIntProperty rfIntProperty3 = new RfIntProperty("_boltedConSyncProp", "Sync Prop", "Others", () => m__iPropSyncVal, SetSyncValue);
-				rfIntProperty3.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty3.SetBrowsable(false);
 				return rfIntProperty3;
 			}
 			case "boltedConInSpec":
@@ -66,13 +66,13 @@ namespace McKM
 			case "NutsArrCount":
 			{
 				RfIntProperty rfIntProperty = new RfIntProperty("NutsArrCount", "Nuts Count", "Others", () => m_bcData.NutsArr.Length);
-				rfIntProperty.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty.SetBrowsable(false);
 				return rfIntProperty;
 			}
 			case "WashersArrCount":
 			{
 				RfIntProperty rfIntProperty2 = new RfIntProperty("WashersArrCount", "Washers Count", "Others", () => m_bcData.WashersArr.Length);
-				rfIntProperty2.SetBrowsable(bParamBrowseable: false);
+				rfIntProperty2.SetBrowsable(false);
 				return rfIntProperty2;
 			}
 			case "objInsViewSide":
@@ -81,14 +81,14 @@ namespace McKM
 				rfExclusiveLocalizedCollectionProperty4.AddExtendedAttribute(ExAttributesProperties.ReadOnly);
 				if (Is3d)
 				{
-					rfExclusiveLocalizedCollectionProperty4.SetBrowsable(bParamBrowseable: false);
+					rfExclusiveLocalizedCollectionProperty4.SetBrowsable(false);
 				}
 				return rfExclusiveLocalizedCollectionProperty4;
 			}
 			case "rfGeomToSync":
 			{
 				RfStringProperty rfStringProperty4 = new RfStringProperty("rfGeomToSync", "Geom to Sync", "Others", GetStrJointStream, SetJointStream);
-				rfStringProperty4.SetBrowsable(bParamBrowseable: false);
+				rfStringProperty4.SetBrowsable(false);
 				return rfStringProperty4;
 			}
 			case "bcHoleDiameter":
@@ -104,13 +104,13 @@ namespace McKM
 			case "HoleOvalLng":
 			{
 				RfDoubleProperty rfDoubleProperty2 = new RfDoubleProperty("HoleOvalLng", Strings.OvalLength, Strings.BoltedConnection, () => m_holeParams.OvalLng, SetHoleOvalLength);
-				rfDoubleProperty2.SetBrowsable(m_targetOvalHoles != TargetParts.none);
+				rfDoubleProperty2.SetBrowsable(m_targetOvalHoles != TargetParts.None);
 				return rfDoubleProperty2;
 			}
 			case "HoleOvalRotAnge":
 			{
 				RfDoubleProperty rfDoubleProperty = new RfDoubleProperty("HoleOvalRotAnge", Strings.OvalRotationAngle, Strings.BoltedConnection, () => m_holeParams.OvalRotAngle, SetHoleOvalAngle);
-				rfDoubleProperty.SetBrowsable(m_targetOvalHoles != TargetParts.none);
+				rfDoubleProperty.SetBrowsable(m_targetOvalHoles != TargetParts.None);
 				return rfDoubleProperty;
 			}
 			default:
@@ -211,7 +211,7 @@ namespace McKM
 				}
 				// Only the entry/exit pair nearest the origin is kept, so a part pierced several
 				// times contributes just the wall the bolt actually passes through.
-				LineSeg3d min = list2.GetMin((LineSeg3d a) => ptOrigin.DistanceTo(a.PointOnLine(0.0)));
+				LineSeg3d min = list2.GetMin((LineSeg3d a) => ptOrigin.DistanceTo(a.EvalPoint(0.0)));
 				list.Clear();
 				list.Add(min.StartPoint);
 				list.Add(min.EndPoint);
@@ -406,7 +406,7 @@ namespace McKM
 		/// </summary>
 		private static McStream SaveBFObjectsSet(List<McParametricObject> jointSet)
 		{
-			McStream mcStream = new McStream(McStream.ContentType.mcctAllMemoryStream);
+			McStream mcStream = new McStream(McStream.ContentType.PlatformIndependent);
 			mcStream.PutVersion(1, 0);
 			mcStream.PutInt(jointSet.Count);
 			foreach (McParametricObject item in jointSet)
@@ -576,7 +576,7 @@ namespace McKM
 				resNote.End = end;
 				resNote.Start = origin;
 				DbEntity.Document.AddObject(resNote.DbEntity);
-				resNote.DbEntity.AddReactor(base.ID, throughDrwDoc: false);
+				resNote.DbEntity.AddReactor(base.ID, false);
 				KmViewInstance hostViewInst = HostViewInst;
 				if (hostViewInst != null)
 				{
@@ -626,7 +626,7 @@ namespace McKM
 				mcNotePosition.Leader.AddSegmentToObject(trgPos, mcGeomParam);
 			}
 			DbEntity.Document.AddObject(mcNotePosition.DbEntity);
-			mcNotePosition.DbEntity.AddReactor(base.ID, throughDrwDoc: false);
+			mcNotePosition.DbEntity.AddReactor(base.ID, false);
 			TryModify(false);
 			comp.SetMarkNoteId(mcNotePosition.ID);
 			KmViewInstance hostViewInst = HostViewInst;

@@ -154,7 +154,7 @@ namespace McKM
       return OnGetParamAtPointForComponent(pnt, -1);
     }
 
-    McGeomParam OnGetParamAtPointForComponent(Point3d pnt, int iCompOrder)
+    McGeomParam OnGetParamAtPointForComponent(Point3d pnt, int iCompOrder = -1)
     {
       McGeomParam param = new McGeomParam();
       param.ID = this.ID;
@@ -233,7 +233,7 @@ namespace McKM
 
       // The marker must match exactly; the first geometry with that marker is used.
       var cachedGeoms = GetCachedBeforeCutGeometry_dcs();
-      Point3d pntLocal;
+      Point3d pntLocal = default;
       foreach (var oGeom in cachedGeoms)
       {
         if (oGeom.GSMarker == param.GSMarker)
@@ -291,7 +291,7 @@ namespace McKM
       return true;
     }
 
-    bool Rebuild2dGeometryCache(List<McParametricObject> paramObjs)
+    bool Rebuild2dGeometryCache(List<McParametricObject> paramObjs = null)
     {
       if (ID.IsNull)
         return false;
@@ -338,7 +338,7 @@ namespace McKM
           var inParObj = new McParametricObject(true);
           if (inParObj.Initialize(po2Copy.ElementID))
           {
-            inParObj.OnMatchProperties(po2Copy, MatchPropEnum.Mc_MatchAll);
+            inParObj.OnMatchProperties(po2Copy, MatchPropEnum.All);
             doc.AddObject(inParObj.DbEntity);
             inParObj.DbEntity.Update();
 
@@ -688,12 +688,12 @@ namespace McKM
     {
       return new SortedDictionary<McParametricObject.ViewType, string>
             {
-                {McParametricObject.ViewType.Axial, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Axial)},
+                {McParametricObject.ViewType.Section, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Section)},
                 {McParametricObject.ViewType.Front, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Front)},
-                {McParametricObject.ViewType.Plan, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Plan)},
-                {McParametricObject.ViewType.AxialTop, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.AxialTop)},
-                {McParametricObject.ViewType.PlanBottom, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.PlanBottom)},
-                {McParametricObject.ViewType.FrontRight, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.FrontRight)}
+                {McParametricObject.ViewType.Top, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Top)},
+                {McParametricObject.ViewType.Right, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Right)},
+                {McParametricObject.ViewType.Bottom, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Bottom)},
+                {McParametricObject.ViewType.Back, KmObject.ParametricViewTypeToString(McParametricObject.ViewType.Back)}
             };
     }
     #endregion

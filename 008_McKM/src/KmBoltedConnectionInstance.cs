@@ -21,6 +21,12 @@ namespace McKM
     public partial class KmBoltedConnectionInstance : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst,
         Pelvira.Mc3D.I3dQueryable, IRfDependedObjectsUpdater, IKmSolidBodyFeatureBuiltEventReceiver, IKmObjectWithSolidBody
     {
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+        public int _3D_ImageID { get { return 0; } }
+
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+        public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
         public const int GsMARKER_RANGE = 100000;
         public const double SIN60 = 0.8660254037844386;
 
@@ -50,7 +56,7 @@ namespace McKM
         private Matrix3d m_localPartMatrix = Matrix3d.Identity;
         private Matrix3d m_assocOffsetMatrix = Matrix3d.Identity;
 
-        private McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Assembling;
+        private McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Front;
 
         private Dictionary<long, SolidBody> m__parametricBodyCache = new Dictionary<long, SolidBody>();
         private Dictionary<long, SolidBody> m__simpleBodyCache = new Dictionary<long, SolidBody>();
@@ -1006,7 +1012,7 @@ namespace McKM
             if (HostViewInst.IsProjectionView)
             {
                 //для вооьбщутвида режим холостого болтового соединения игнорируем
-                if (m_viewType2d != ViewType2D.BoltedConnection)
+                if (m_viewType2d != ViewType2D.Full)
                 {
                     // In a projection view every mode other than BoltedConnection raises the Z
                     // order and turns holes off. Only BoltedConnection mode turns them back on.

@@ -203,10 +203,10 @@ namespace McKM
 			if (null == prmObj)
 				return 0;
 
-			if (prmObj.RealView != Pelvira.Objects.McParametricObject.ViewType.profileXZ)
+			if (prmObj.RealView != Pelvira.Objects.McParametricObject.ViewType.Top)
 			{
-				prmObj.RealView = Pelvira.Objects.McParametricObject.ViewType.profileXZ;
-				prmObj.ViewInXY = Pelvira.Objects.McParametricObject.ViewType.profileXZ;
+				prmObj.RealView = Pelvira.Objects.McParametricObject.ViewType.Top;
+				prmObj.ViewInXY = Pelvira.Objects.McParametricObject.ViewType.Top;
 			}
 
 			prmObj.DbEntity.Update();
@@ -425,6 +425,9 @@ namespace McKM
 			return false;
 		}
 
+		/// <summary>Whether the vertical fits of the columns are set here (the section type's column expands) rather than read from the template (they are read from it, as the other version of the table does).</summary>
+		private static readonly bool bSetTemplateVerticalFitsEnum = false;
+
 		protected override bool FillCurrentKMDTable(bool bUpdate)
 		{
 			try
@@ -476,11 +479,11 @@ namespace McKM
 						// rest a single one.
 						if (i == 3)
 						{
-							maVerticalFits[i] = VerticalFitsEnum.Double;
+							maVerticalFits[i] = VerticalFitsEnum.Expand;
 						}
 						else
 						{
-							maVerticalFits[i] = VerticalFitsEnum.Single;
+							maVerticalFits[i] = VerticalFitsEnum.None;
 						}
 					}
 				}

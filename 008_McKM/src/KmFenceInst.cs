@@ -191,7 +191,7 @@ namespace McKM
 		/// <param name="element"></param>
 		/// <param name="bUpdateAllInstances"></param>
 		/// <returns></returns>
-		private bool SetMarkNoteTypeForElement(FenceMarkContentType newVal, TypeElement element, bool bUpdateAllInstances)
+		private bool SetMarkNoteTypeForElement(FenceMarkContentType newVal, TypeElement element, bool bUpdateAllInstances = false)
 		{
 			if (element == null)
 			{
@@ -228,7 +228,7 @@ namespace McKM
 		 InputJig m_jig = null;
 
 
-		public bool RebuildMarkNote(KmFenceInst fence)
+		public bool RebuildMarkNote(KmFenceInst fence = null)
 		{
 			foreach (string strElementName in m_PropsElements.Keys)
 			{
@@ -239,7 +239,7 @@ namespace McKM
 			return true;
 		}
 
-		public bool RebuildMarkNoteForElement(string strElementName, KmFenceInst fenceInstOrigin)
+		public bool RebuildMarkNoteForElement(string strElementName, KmFenceInst fenceInstOrigin = null)
 		{
 			// In place mode no notes are built; every rebuild returns false until the mode is
 			// cleared.
@@ -553,7 +553,7 @@ namespace McKM
 			return pnt3d;
 		}
 
-		public bool RebuildMarkNoteForBoardElement(KmFenceInst fenceInstOrigin)
+		public bool RebuildMarkNoteForBoardElement(KmFenceInst fenceInstOrigin = null)
 		{
 			// As for elements, the board note is erased before being rebuilt so only one exists.
 			if (!m_boardMarkId.IsNull)
@@ -637,7 +637,7 @@ namespace McKM
 		/// Пока условие, что выноска для всего ограждения только одна.
 		/// </summary>
 		/// <param name="fence"></param>
-		private void RebuildMarkNoteForFence(KmFenceInst fence)
+		private void RebuildMarkNoteForFence(KmFenceInst fence = null)
 		{
 			if (!m_FenceMarkId.IsNull)
 			{
@@ -761,7 +761,7 @@ namespace McKM
 			McNotePosition markNote = (McNotePosition)m_FenceMarkId.GetObjectOfType<McNotePosition>();
 			if (markNote != null)
 			{
-				((McBLNote)markNote).FirstLine = firstLine;
+				markNote.FirstLine = firstLine;
 			}
 		}
 		public string BoardDimensionType
@@ -1096,8 +1096,8 @@ namespace McKM
 			McNotePosition markNote = (McNotePosition)m_boardMarkId.GetObjectOfType<McNotePosition>();
 			if (markNote != null)
 			{
-				((McBLNote)markNote).FirstLine = firstLine;
-				((McBLNote)markNote).SecondLine = secondLine;
+				markNote.FirstLine = firstLine;
+				markNote.SecondLine = secondLine;
 			}
 		}
 

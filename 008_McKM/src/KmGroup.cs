@@ -722,7 +722,7 @@ namespace McKM
                 if (prjNode == null)
                 {
                     // No child node is created during undo or redo. The caller gets null instead.
-                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.ModifyUndoRedo)
+                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Undo)
                         return null;    // Do not create new node in undo operation! 
 
                     prjNode = m_McPrjNode.GetOrCreateChild(strDirType);
@@ -919,7 +919,7 @@ namespace McKM
                 try
                 {
                     res = (string)m_McPrjNode.ObjectProperties.GetValueEx("grptypename", "");
-                    if (res.IsEmpty() && GroupType == KmGroup.KmGroupType.kConstruction)
+                    if (Util.IsEmpty(res) && GroupType == KmGroup.KmGroupType.kConstruction)
                         res = Strings.Construction;
                 }
                 catch { }
@@ -942,7 +942,7 @@ namespace McKM
 
                 var viewsInsts = GetViewsInstances(false, false);
                 foreach (var viewInst in viewsInsts)
-                    viewInst.TryModify(DBOptions.ForceModify);
+                    viewInst.TryModify();
 
                 if (RfAssemblyType != RfAssemblyTypes.None)
                 {
@@ -1485,7 +1485,7 @@ namespace McKM
                 if (value && mps.Count > 0)
                 {
                     bToDo = false;
-                    var sRes = System.Windows.Forms.MessageBox.Show(Strings.PlatePosSyncWarning, McContext.ApplicationName(McContext.AppNameType.RealApp), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                    var sRes = System.Windows.Forms.MessageBox.Show(Strings.PlatePosSyncWarning, McContext.ApplicationName(McContext.AppNameType.Main), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
                     if (sRes == System.Windows.Forms.DialogResult.Yes)
                         bToDo = true;
                 }
@@ -2728,7 +2728,7 @@ namespace McKM
             return GetIncludedAsmPos(realMetaNodes);
         }
 
-        public void UpdateAllNodesAndPos(McPrjNode prjNode, int iNewPos, string strIdAsm)
+        public void UpdateAllNodesAndPos(McPrjNode prjNode = null, int iNewPos = -1, string strIdAsm = null)
         {
             // Renumbers the assembly positions ("_pos") of every meta node in this group so that
             // no two share a number. prjNode is the node whose position was just set to iNewPos
@@ -2815,7 +2815,7 @@ namespace McKM
                         // and takes the free number iPos.
                         if (kmGenObj.AsmPosition > 0 && kmGenObj.AsmPosition != iPos)
                         {
-                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, kmGenObj.AsmPosition, typeName, iPos), McContext.ApplicationName(McContext.AppNameType.RealApp), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, kmGenObj.AsmPosition, typeName, iPos), McContext.ApplicationName(McContext.AppNameType.Main), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
                             if (dlgRes == System.Windows.Forms.DialogResult.Yes)
                             {
                                 curNode.ObjectProperties["_pos"] = iPos;
@@ -2847,7 +2847,7 @@ namespace McKM
                     {
                         if (rfMeta.AsmPosition > 0 && rfMeta.AsmPosition != iPos)
                         {
-                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, rfMeta.AsmPosition, rfMeta.GetObjectType(), iPos), McContext.ApplicationName(McContext.AppNameType.RealApp), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
+                            var dlgRes = System.Windows.Forms.MessageBox.Show(string.Format(Strings.AsmPosNumberBusy, rfMeta.AsmPosition, rfMeta.GetObjectType(), iPos), McContext.ApplicationName(McContext.AppNameType.Main), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Warning);
                             if (dlgRes == System.Windows.Forms.DialogResult.Yes)
                             {
                                 curNode.ObjectProperties["_pos"] = iPos;
@@ -3691,7 +3691,7 @@ namespace McKM
         /// Скопировать экземпляр вида (только обозначение экземпляра по умолчанию)
         /// </summary>
         public static bool CopyViewInstance(KmViewInstance srcViewInst, KmViewInstance copiedViewInst,
-                                     KmGroup destGroup, bool keepAssocs)
+                                     KmGroup destGroup, bool keepAssocs = true)
         {
             if (srcViewInst == null || copiedViewInst == null)
                 return false;
@@ -4577,7 +4577,7 @@ namespace McKM
                         var ent = boundObj.GetObject(false);
                         // Bound objects already inside a group operation are not modified here.
                         if (!McObjectManager.IsInGroupOperation(ent.ID))
-                            ent.Entity.TryModify(DBOptions.None);
+                            ent.Entity.TryModify();
                     }
                 }
             }

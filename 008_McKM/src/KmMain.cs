@@ -45,6 +45,10 @@ namespace McKM
             GlobalEvents.CommandStart += OnCommandStart;
             GlobalEvents.CommandEnded += OnCommandEnded;
             GlobalEvents.ParamChanged += OnParamChanged;
+            // The project manager's tab, where the host has a project side bar.
+            Pelvira.Projects.McProjectCtrl sideBar = Pelvira.Projects.McProjectManager.GetSideBar();
+            if (sideBar != null)
+                UI.KmProjectManagerTabHost.AddTo(sideBar);
         }
 
         public void Terminate()
@@ -182,6 +186,8 @@ namespace McKM
             try
             {
                 ProcessRegisteredObjects();
+                // the specification's types changed in a dialog of the command
+                UI.KmPMHelper.RestoreProjectSpecTypes();
             }
             finally
             {
@@ -374,11 +380,11 @@ namespace McKM
         /// <summary>Explodes an object into plain geometry of a document; false when it gives none.</summary>
         public static bool ExplodeToDbGeometry(McDbEntity entity, McDocument document)
         {
-            List<McDbEntity> parts = entity.Explode();
+            List<EntityGeometry> parts = entity.Explode();
             if (parts == null || parts.Count == 0)
                 return false;
-            foreach (McDbEntity part in parts)
-                McObjectManager.Add2Document(part, document);
+            foreach (EntityGeometry part in parts)
+                McObjectManager.Add2Document(new Pelvira.DatabaseServices.StandardObjects.DbGeometry { Geometry = part }.DbEntity, document);
             return true;
         }
 

@@ -935,10 +935,10 @@ namespace McKM
                 return dRet;
             // The contour is read in side XY view; the parametric object is switched to that view
             // first so that Contours yields the section outline.
-            if (parmtrObj.RealView != McParametricObject.ViewType.kSideViewXY)
+            if (parmtrObj.RealView != McParametricObject.ViewType.Front)
             {
-                parmtrObj.RealView = McParametricObject.ViewType.kSideViewXY;
-                parmtrObj.ViewInXY = McParametricObject.ViewType.kSideViewXY;
+                parmtrObj.RealView = McParametricObject.ViewType.Front;
+                parmtrObj.ViewInXY = McParametricObject.ViewType.Front;
             }
 
             Pelvira.Geometry.Polyline3d axis = null;
@@ -1630,6 +1630,13 @@ namespace McKM
                     kmGroup.SetTransferredIdsInfo(dict);
             }
         }
+        /// <summary>The library part of the parametric size (shared from the cache: read it, do not change it), or null.</summary>
+        public McParametricObject GetContainedStdItem()
+        {
+            McParametricObjectRef stdItemRef = GetContainedStdItemRef();
+            return stdItemRef == null ? null : stdItemRef.GetParametricObject_ro();
+        }
+
         //  Заготовка, хранимая в параметрическом типоразмере 
         public McParametricObjectRef GetContainedStdItemRef()
         {
@@ -1679,7 +1686,7 @@ namespace McKM
         }
         //  Задает сортамент. Возвращает успешность операции
         // bNeedUpdateIns - необходимо обновление всех вставок
-        public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns)
+        public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns = false)
         {
             if (m_PrjNode == null)
                 return false;
@@ -2269,7 +2276,7 @@ namespace McKM
                 {
                     foreach (KmObjectInstance kmoi in GetInstances(false))
                     {
-                        kmoi.OnEvent(McEntity.Events.kGeometryChanged, null);
+                        kmoi.OnEvent(McEntity.Events.Rebuild, null);
                     }
                 }
                 else if (typeUpd == KmGenericObjects.TypeObjUpdate.TryModify)

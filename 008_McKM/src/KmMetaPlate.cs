@@ -691,7 +691,7 @@ namespace McKM
       if (m_McPrjNode == null)
         return props;
 
-      foreach (var item in this.PrjNode.ObjectProperties)
+      foreach (McProperty item in this.PrjNode.ObjectProperties)
       {
         KmProp prop = null;
         switch (item.Name)
@@ -1261,7 +1261,7 @@ namespace McKM
 
         bool wasupdated = false;
         // Tells UpdateNode whether the entity is still queued for its post-insert update.
-        if ((plateInst.DbEntity.UpdateStatusInQueue & (uint)MudCAD.DbObject.UpdateStatus.UpdateAfterInsert) != 0)
+        if ((plateInst.DbEntity.UpdateStatusInQueue & (uint)MudCAD.McObjectManager.ObjectUpdateQueueStatus.Added) != 0)
             wasupdated = true;
 
         // обновить данные узла детали на основании экземпляра
@@ -1315,7 +1315,7 @@ namespace McKM
         {
           foreach (KmPlateInstance item in this.GetInstances(false))
           {
-            item.OnEvent(McEntity.Events.BuildGraphicsData, null);
+            item.OnEvent(McEntity.Events.Regenerate, null);
           }
         }
         else if (typeUpd == KmGenericObjects.TypeObjUpdate.TryModify)
@@ -1407,7 +1407,7 @@ namespace McKM
       }
     }
     //-----------------------------
-    public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns)
+    public bool SetStdOfMaterial(string newVal, bool bNeedUpdateIns = false)
     {
       if (m_McPrjNode == null)
         return false;

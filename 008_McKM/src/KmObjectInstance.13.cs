@@ -4,6 +4,9 @@ using Pelvira;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
+using Pelvira.Graphics;
+using Pelvira.Mc3D;
+using McTolerance = Pelvira.Geometry.Tolerance;
 
 namespace McKM;
 
@@ -293,9 +296,9 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		// than one grid step.
 		maxSize = Util.Max(maxSize * 1.25, info.GripGridStep);
 		var pnt2 = prj_spt_dcs + hView * maxSize + vView * maxSize;
-		var gripRotate90 = new McSmartGrip<KmObjectInstance>(pnt2, McBaseGrip.GripAppearance.WedgeArrow, Math.PI, "", color)
+		var gripRotate90 = new McSmartGrip<KmObjectInstance>(pnt2, McBaseGrip.GripAppearance.Arrow, Math.PI, "", color)
 		{
-			Type = McBaseGrip.GripType.Command,
+			Type = McBaseGrip.GripType.Button,
 			AlignCamera = true
 		};
 		gripRotate90.OnCommand += Grip90TurnHandler;
@@ -381,7 +384,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		{
 			var viewDir = e.ViewPlane!.Normal;
 			Point3d pntPlnInt = default;
-			if (!pln1.IntersectWith(new Line3d(e.Point, viewDir), ref pntPlnInt))
+			if (!pln1.IntersectWith(new Line3d(e.Point, viewDir), out pntPlnInt))
 				return;
 			dAngle = dCurrCorrRotAng;
 			var vec1 = pntPlnInt - stPnt;
@@ -572,11 +575,11 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 			var gripOnStart = new McSmartGrip<KmObjectInstance>(j, ptOnStart, MoveCutFragmentsGrip);
 			var gripOnEnd = new McSmartGrip<KmObjectInstance>(j, ptOnEnd, MoveCutFragmentsGrip);
 			var normZ = Vector3d.ZAxis.TransformBy(objEcs);
-			gripOnStart.Appearance = McBaseGrip.GripAppearance.GripMiddle;
+			gripOnStart.Appearance = McBaseGrip.GripAppearance.Standard;
 			// The start and end arrows point along ECS Y turned by π and 2π around Z, in opposite
 			// directions.
 			gripOnStart.Direction = Vector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI, normZ);
-			gripOnEnd.Appearance = McBaseGrip.GripAppearance.GripMiddle;
+			gripOnEnd.Appearance = McBaseGrip.GripAppearance.Standard;
 			gripOnEnd.Direction = Vector3d.YAxis.TransformBy(objEcs).RotateBy(Math.PI * 2, normZ);
 
 			info.AppendGrip(gripOnStart);
@@ -616,7 +619,7 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 		var vecUcsAligned = KmUtil.GetLookDir(DbEntity);
 
 		Point3d intersectionPoint = default;
-		if (!plane.IntersectWith(new Line3d(ucsBendPointPos_dcs, vecUcsAligned), ref intersectionPoint))
+		if (!plane.IntersectWith(new Line3d(ucsBendPointPos_dcs, vecUcsAligned), out intersectionPoint))
 			return;
 
 		obj.GetECS(out var ecs);

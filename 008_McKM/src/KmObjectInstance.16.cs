@@ -242,14 +242,14 @@ namespace McKM
         {
             switch (ev)
             {
-                case Pelvira.DatabaseServices.McEntity.EventsEx.kPreTransform:
+                case Pelvira.DatabaseServices.McEntity.EventsEx.ModifyContoursChanged:
                     {
                         // The object is marked modified before the platform applies the transform.
                         TryModify();
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
-                case Pelvira.DatabaseServices.McEntity.EventsEx.kPostClone:
+                case Pelvira.DatabaseServices.McEntity.EventsEx.Transfered:
                     {
                         // A copy made across non-matching projects is queued for erasing, and the
                         // clone is aborted.
@@ -259,7 +259,7 @@ namespace McKM
                             return HResultAbort;
                         }
 
-                        if (McObjectManager.CurrentCommandMode != McCommandMode.kModelWorkMode ||
+                        if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None ||
                             Pelvira.DatabaseServices.McDocumentsManager.GetActiveSheet() == this.DbEntity.Document)
                         {
                             // param1 maps source ids to clone ids. The mark note link is kept only
@@ -317,7 +317,7 @@ namespace McKM
                                         meta.SetIdObjInstGetLengthFrom(McObjectId.Null);
                                 }
 
-                                if (McContext.PlatformID == (int)Pelvira.Constants.Platform.BricsCAD)
+                                if ((McContext.ConfigurationID & ConfigurationID.BricsCAD) != 0)
                                 {
                                     RebuildMarkNote(null, m_rSpecialMarkParam);
                                 }
@@ -344,7 +344,7 @@ namespace McKM
                             foreach (McObjectId id in toRemove)
                                 serv.RemoveCuttingTool(id);
 
-                            return KmResult.S_OK;
+                            return hresult.s_Ok;
                         }
 
                         // When the mode and sheet test fails, the event falls through to the base
@@ -360,7 +360,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case Events.kOnMove:
+                case Events.Rebuild:
                     {
                         UpdateStdItemsLength_ForGraphics();
                         TryModify();
@@ -380,10 +380,10 @@ namespace McKM
                             }
                         }
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
-                case Events.kViewResize:
+                case Events.Regenerate:
                     {
                         KmViewInstance hostView = HostViewInst;
                         if (hostView is not null)
@@ -391,10 +391,10 @@ namespace McKM
 
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
-                case Events.kOnScale:
+                case Events.ScaleChanged:
                     {
                         TryModify();
                         // The command name is compared in lower case. Only "pr" and "mcpr" push
@@ -409,18 +409,18 @@ namespace McKM
                             }
                         }
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
-                case Events.kOnLoad:
+                case Events.AfterAdd:
                     {
                         // The object type id is cached from KmObj on load.
                         m_StrObjTypeID = KmObj.ObjType;
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
 
-                case Events.kAfterMove:
+                case Events.DScaleChanged:
                     {
                         var hostView = HostViewInst;
                         if (hostView is not null
@@ -442,14 +442,14 @@ namespace McKM
 
                         KmOnlyTextNote.UpdateScale(m_MarkNoteID);
 
-                        return KmResult.S_OK;
+                        return hresult.s_Ok;
                     }
 
-                case Events.kAfterClone:
+                case Events.Duplicated:
                     // The handle string is refreshed so later events refer to the clone, not the
                     // source.
                     m__strID = this.ID.ToString();
-                    return KmResult.S_OK;
+                    return hresult.s_Ok;
 
             }
 
@@ -599,7 +599,7 @@ namespace McKM
             ContextMenuItem createAsmItem = new(Resources.Strings.CreateAssemblyOccurrence, "stMakeAsmOccFromObjs", 1);
             MenuItems.Add(createAsmItem);
 
-            if ((m_viewSide != McParametricObject.ViewType.kLeft &&
+            if ((m_viewSide != McParametricObject.ViewType.Left &&
                 !Is2dExactProjection) || Is3d)
             {
                 if (!Is3d)
@@ -828,11 +828,11 @@ namespace McKM
             Point3d boundParamPoint = new();
             // Only parameters produced for this object are accepted.
             if (param.ID != this.ID) // для проверки адекватности
-                return KmResult.E_Fail;
+                return hresult.e_Fail;
 
             KmViewInstance pViewInst = HostViewInst;
             if (pViewInst is null)
-                return KmResult.E_Fail;
+                return hresult.e_Fail;
 
             // Named points (marker -1 or Data 0) are handled here. Pieces of geometry are handled
             // in the next branch.
@@ -963,7 +963,7 @@ namespace McKM
                 }
                 // <<< 2d exc projection
                 else
-                    return KmResult.E_Fail;
+                    return hresult.e_Fail;
 
 
                 // A zero-length object yields a point geometry instead of a degenerate segment.
@@ -981,7 +981,7 @@ namespace McKM
             else if (param.GSMarker != -1 || param.Data == 1000)
             {
                 var pieces = GetCachedBeforeCutGeometry_dcs();
-                hresult res = KmResult.E_Fail;
+                hresult res = hresult.e_Fail;
                 for (int i = 0; i < pieces.Count; i++)
                 {
                     // The piece must match both the GS marker and the parameter. If none does,
@@ -995,7 +995,7 @@ namespace McKM
                             geom = (EntityGeometry)pieces[i].Clone();
                         }
 
-                        res = KmResult.S_OK;
+                        res = hresult.s_Ok;
                         break;
                     }
                 }
@@ -1004,9 +1004,9 @@ namespace McKM
             }
             else // !!! проекции
             {
-                return KmResult.E_Fail;
+                return hresult.e_Fail;
             }
-            return KmResult.S_OK;
+            return hresult.s_Ok;
         }
     }
 }

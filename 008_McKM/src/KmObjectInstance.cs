@@ -25,6 +25,12 @@ using Constants = Pelvira.Constants;
   [CustomEntity("{3310A23F-3487-4774-AC8D-2F74609F0868}", "KmObjectInstance", "McKM.Resources.Strings.resources/ObjInstClsName")]
   public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynamicProperties, IKmCompoundParametricObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
   {
+    /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+    public int _3D_ImageID { get { return 0; } }
+
+    /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+    public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
     #region KmObject enums
 
     // ---
@@ -35,7 +41,7 @@ using Constants = Pelvira.Constants;
 
 
         // ---
-    McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.kPerpendicular; // Y V для схематичного поворачивать в проекции или перпендикулярно плоскости
+    McParametricObject.ViewType m_viewSide = McParametricObject.ViewType.Section; // Y V для схематичного поворачивать в проекции или перпендикулярно плоскости
 
     // ---
     KmObject.KmAlignmentType m_alignType = KmObject.KmAlignmentType.kCenter; // Y V вычисляется сдвиг для выравнивания оси к краям
@@ -150,7 +156,7 @@ using Constants = Pelvira.Constants;
     void onCreate(CreateObjectFlags flags, bool b3d, bool bColumn) // общая инициализация
     {
       ZOrder = 7100;
-      OverlayOptions = Multicad.Constants.ObjectOverlays.OverlayOptionsEnum.KeepSelectionForInside;
+      OverlayOptions = Pelvira.Constants.ObjectOverlays.OverlayOptionsEnum.KeepSelectionForInside;
 
       // Every constructor passes through here, so m_3dImpl is never null once construction
       // finishes. Invalidate depends on that.
@@ -177,7 +183,7 @@ using Constants = Pelvira.Constants;
           // Converting the stored integer into a colour may throw. The catch below logs the error
           // and falls back to ByObject, so creation still goes on.
           int32 nColor = McParamManager.GetInt32Param(33002); // цвет схематичного представления
-          ColorConverter conv = new ColorConverter();
+          System.Drawing.ColorConverter conv = new System.Drawing.ColorConverter();
           DbEntity.Color = (System.Drawing.Color)(conv.ConvertFrom(null, McContext.GetCulture(), nColor));
         }
         catch (Exception ex)

@@ -394,10 +394,10 @@ namespace McKM
       var sourceContours = new List<LocationLoops>();
       sourceContours.Add(this.Loops_xy);
 
-      Vector3d vecNormal;
+      Vector3d vecNormal = Vector3d.ZAxis;
       // The winding of the original outer contour is recorded so the resulting contour can be
       // reversed to match it, since the cutter may return it in the other direction.
-      var bClockWise = sourceContours[0].External.IsClockWise(out vecNormal);
+      var bClockWise = sourceContours[0].External.IsClockWise(ref vecNormal);
       var cuter = new McHoledAreaCutter();
       IEnumerable<LocationLoops> res = null;
       if (bInside)
@@ -416,7 +416,7 @@ namespace McKM
         
       var newContours = res.First();
 
-      if (newContours.External.IsClockWise(out vecNormal) != bClockWise)
+      if (newContours.External.IsClockWise(ref vecNormal) != bClockWise)
         newContours.External.ReverseParam();
 
       //Вернуть смещения вершин в полиглинию, чтобы корректно вырезать из изогнутого слоя
@@ -450,7 +450,7 @@ namespace McKM
       return ei.Description;
     }
 
-    public bool SetStdStandard(string NewStandard, bool bUpdateAllInstances)
+    public bool SetStdStandard(string NewStandard, bool bUpdateAllInstances = true)
     {
       if (NewStandard == null) return false;
 
@@ -487,7 +487,7 @@ namespace McKM
 
             for (i = 0; i < listT.Count; ++i)
             {
-              var curT = listT[i].ToDoubleEx();
+              var curT = Util.ToDoubleEx(listT[i]);
               if (Util.FEQ(curT, rCurPlateThick))
               {
                 foundIdx = i;
@@ -515,11 +515,11 @@ namespace McKM
             // nearest width wins.
             for (i = foundIdx; i < listT.Count; ++i)
             {
-              Double curT = listT[i].ToDoubleEx();
+              Double curT = Util.ToDoubleEx(listT[i]);
               if (!Util.FNE(curT, foundT))
               {
                 double rCurPlateWidth = this.Width;
-                var curB = listB[i].ToDoubleEx();
+                var curB = Util.ToDoubleEx(listB[i]);
                 if (Util.FEQ(curB, rCurPlateWidth))
                 {
                   foundIdxBiggerON = i;

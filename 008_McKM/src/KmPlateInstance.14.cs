@@ -17,9 +17,9 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace McKM
 {
-    [CustomEntity(typeid: "{F9B9530A-887C-4A3F-AFB5-31FE5CF21D8B}", 
-        className: "KmPlate",
-        localName: "McKM.Resources.Strings.resources/PlateClsName")]
+    [CustomEntity("{F9B9530A-887C-4A3F-AFB5-31FE5CF21D8B}", 
+        "KmPlate",
+        "McKM.Resources.Strings.resources/PlateClsName")]
     public partial class KmPlateInstance :
         McOverlappedBase,
         Pelvira.Mc3D.I3dQueryable,
@@ -29,6 +29,12 @@ namespace McKM
         IKmObjectWithSolidBody,
         IMcParameterRedefinitions
     {
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image of its own (0).</summary>
+        public int _3D_ImageID { get { return 0; } }
+
+        /// <summary>Stub for the 3D visualiser's patch: the instance keeps no image.</summary>
+        public void _Set3dImage(int id, Pelvira.Graphics.McCxImage image) { }
+
         private string m__strID;
         private int m__iPropSyncVal;
 
@@ -107,7 +113,7 @@ namespace McKM
             if (Util.FEQ(m_rThickness, rNewThickness))
                 return true;
 
-            if (!TryModify(database_limit: true))
+            if (!TryModify(true))
                 return false;
 
             bool bRes = false;
@@ -130,7 +136,7 @@ namespace McKM
                 // reads it again.
                 ResetMass();
                 //reset changes flags for specification or parameters access update
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
                 if (bUpdateAllInstances)
                     UpdateAllInstances();
@@ -334,12 +340,12 @@ namespace McKM
             // The mark note shows the designation only in the dimension-type mode, so only then
             // are the relevant aspects flagged.
             if (m_typeMarkContent == KmObject.KmMarkContentType.kDimensionType)
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
             return true;
         }
 
-        public bool SetName(string strNewVal, bool bUpdateAllInstances)
+        public bool SetName(string strNewVal, bool bUpdateAllInstances = true)
         {
             if (strNewVal == null)
                 return false;
@@ -429,7 +435,7 @@ namespace McKM
             //обновить обозначение
             if (!ID.IsNull && UpdateDesignation())
             {
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
 
             if (bUpdateAllInstances)
@@ -484,7 +490,7 @@ namespace McKM
             //обновить обозначение
             if (!ID.IsNull && UpdateDesignation())
             {
-                DbEntity.AddChangesFlags(McChangesFlags.CF_RELEVANT_ASPECTS_MODIIED);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
 
             if (bUpdateAllInstances)
@@ -1027,7 +1033,7 @@ namespace McKM
                 return;
             }
             TryModify(true);
-            DbEntity.AddChangesFlags(McChangesFlags.CF_GEOMETRY_MODIIED); //record changed graphics
+            DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom); //record changed graphics
             
             // New loops replace the rectangle rebuild that SetLength or SetWidth may have
             // requested.
@@ -1044,7 +1050,7 @@ namespace McKM
 
             // Default contour type keeps the current type, except that a non-rectangular outline
             // becomes Custom unless the plate is curved.
-            if (contourType == KmPlate.ContourType.Default)
+            if (contourType == KmPlate.ContourType._Auto)
             {
                 if (!IsRectangle() && m_contourType != KmPlate.ContourType.Curved)
                     contourType = KmPlate.ContourType.Custom;

@@ -18,7 +18,6 @@ namespace McKM
     /// <summary>
     /// Основной класс для работы с листовыми деталями.
     /// </summary>
-    [CustomEntity("{F9B9530A-887C-4A3F-AFB5-31FE5CF21D8B}", "KmPlate", "McKM.Resources.Strings.resources/PlateClsName")]
     public partial class KmPlateInstance : McOverlappedBase, Pelvira.Mc3D.I3dQueryable, IMcDynamicProperties, Pelvira.DataServices.IAreaObject, IKmGenericObjInst, IKmObjectWithSolidBody, IMcParameterRedefinitions
     {
         #region Поля
@@ -67,7 +66,7 @@ namespace McKM
             // During a full copy, the mark-note type is written through
             // MarkNoteTypeDependOnStateObj. A copied plate that is not being placed or edited then
             // gets kNone, unless its note id already points to an object.
-            if (stream.Mode == SerializationMode.Full && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Copy)
+            if (stream.Mode == SerializationMode.File && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy)
             {
                 stream.PutEnumerable(MarkNoteTypeDependOnStateObj);
             }
@@ -160,7 +159,7 @@ namespace McKM
                 pl.write(stream);
 
             stream.PutEnumerable(m_alignType);
-            if (stream.Mode == SerializationMode.Full && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Copy)
+            if (stream.Mode == SerializationMode.File && McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.MoveCopy)
             {
                 stream.PutEnumerable(MarkNoteTypeDependOnStateObj);
             }
@@ -593,7 +592,7 @@ namespace McKM
                 if (!TryModify(true)) return;
 
                 // The geometry flag is raised so the entity is redrawn with the new alignment.
-                DbEntity.AddChangesFlags((uint)McDbObject.Changed.Geometry);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
                 m_alignType = value;
             }
         }
@@ -649,7 +648,7 @@ namespace McKM
 
                 // Only these three note types are stored. Any other value, kNone included, is
                 // ignored without error, yet TryModify has already run.
-                if (value == KmObject.KmMarkNoteType.kLeaderNotation ||
+                if (value == KmObject.KmMarkNoteType.kPositionNote ||
                    value == KmObject.KmMarkNoteType.kPositionNote ||
                         value == KmObject.KmMarkNoteType.kOnlyTextNote)
                 {
@@ -702,7 +701,7 @@ namespace McKM
                 {
                     m_typeMarkContent = value;
                 }
-                DbEntity.AddChangesFlags((uint)McDbObject.Changed.General);
+                DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
             }
         }
 

@@ -618,7 +618,7 @@ namespace McKM
 		}
 
 		public static EntityGeometry SquareGeom(Point3d centerPntLcl, double dSize, Matrix3d tfm,
-										 System.Drawing.Color color, bool bIsSolid, bool bIsPixelSize)
+										 System.Drawing.Color color, bool bIsSolid = true, bool bIsPixelSize = true)
 		{
 			EntityGeometry drag = new EntityGeometry();
 			double dScale = 1;
@@ -641,7 +641,7 @@ namespace McKM
 				List<Polyline3d> polys = new List<Polyline3d>();
 				polys.Add(pline);
 				drag = new Hatch(polys, "SOLID", 0.0, 0.0, false, HatchStyle.Normal, Pelvira.Geometry.PatternType.PreDefined, 1);
-				(drag as Hatch).BackgroundColor = color;
+				drag.HatchGeom.BackgroundColor = color;
 
 			}
 			else
@@ -757,7 +757,7 @@ namespace McKM
 			var resOffsets = crtPolyTemp.GetTrimmedOffset(dOffset, offsetType, Vector3d.ZAxis, KmUtil.Tol);
 			if (resOffsets != null && resOffsets.Count > 0)
 			{
-				resPoly = resOffsets[0];
+				resPoly = resOffsets[0] as Polyline3d;
 			}
 			else
 			{
@@ -787,7 +787,7 @@ namespace McKM
 			
 			// An arc primitive is rebuilt from its first segment with new angles instead of simply
 			// being opened.
-			if ((int)m_geomType == (int)Pelvira.Geometry.EntityGeomType.Arc)
+			if ((int)m_geomType == (int)Pelvira.Geometry.EntityGeomType.kCircArc)
 			{
 				var arcTemp = (polyTemp.Segments[0].Clone() as CircArc3d);
 				var pi = 6.283185307179586;

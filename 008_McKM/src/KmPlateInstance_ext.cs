@@ -180,7 +180,7 @@ namespace McKM
             // each failed step leaves the loop with the last good contour kept.
             do
             {
-                ContourBuildMethod def_Method = ContourBuildMethod.Menu;
+                ContourBuildMethod def_Method = ContourBuildMethod.Clean;
                 // The last build method is stored in the registry so the next build starts with
                 // the method the user chose before.
                 object bldr_Method = KmUtil.RegGetValue("plateobj", "ContourBuilderLastMethod");
@@ -195,9 +195,9 @@ namespace McKM
                 //создаем построитель контура
                 var bcontourBilder = new McContourBuilder();
 
-                ContourBuildFlag cbFlags = ContourBuildFlag.D3_Contour;
+                ContourBuildFlag cbFlags = ContourBuildFlag.Default;
                 if (Is3d)
-                    cbFlags |= ContourBuildFlag.FilledModesFor3d;
+                    cbFlags |= ContourBuildFlag.Default;
                 bcontourBilder.InitFlags(cbFlags);
 
                 bcontourBilder.SetEnabledBuildModes(enabledModes, disabledModes);
@@ -246,7 +246,8 @@ namespace McKM
 
                 // Join or cut the new contour
                 //------------------
-                var r_cw = barrel[0].External.IsClockWise(out _);
+                Vector3d cwNormal = Vector3d.ZAxis;
+                var r_cw = barrel[0].External.IsClockWise(ref cwNormal);
                 var cutter = new McHoledAreaCutter();
                 IEnumerable< LocationLoops > new_loops = null;
                 if (operation == KmContourOperationType.kJoin)
@@ -257,7 +258,7 @@ namespace McKM
                 if (new_loops == null || new_loops.Count() == 0 || !TryModify(true))
                     break;
                 var nloial = new_loops.First();
-                var n_cw = nloial.External.IsClockWise(out _);
+                var n_cw = nloial.External.IsClockWise(ref cwNormal);
                 if (n_cw != r_cw)
                     nloial.External.ReverseParam();
 
@@ -288,7 +289,7 @@ namespace McKM
 
             // During undo the linked objects are rolled back by the undo itself, so the cleanup
             // below is skipped.
-            if ((McObjectManager.CurrentCommandMode & McObject.CommandMode.Undo) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Undo) != 0)
                 return;
             
             var metaplate = MetaPlate;
@@ -346,7 +347,7 @@ namespace McKM
                 for (int i = 0; i < geometries.Count; i++)
                 {
                     double p;
-                    if (geometries[i].GeometryType == EntityGeometryType.Polyline 
+                    if (geometries[i].GeometryType == EntityGeomType.kPolyline 
                         && geometries[i].GetParamAtPoint(ecs_pnt, out p))
                     {
                         gp.ID = ID;
@@ -406,10 +407,10 @@ namespace McKM
                 if (ind < 0 || ind >= geometries.Count)
                     return hresult.e_Fail;
 
-                if (geometries[ind].GeometryType != EntityGeometryType.Polyline)
+                if (geometries[ind].GeometryType != EntityGeomType.kPolyline)
                     return hresult.e_Fail;
 
-                Point3d p1;
+                Point3d p1 = default;
                 if (!geometries[ind].GetPointAtParam(param.Param, ref p1))
                     return hresult.e_Fail;
                 pnt = p1.TransformBy(ecs3d_to_wcs);
@@ -452,8 +453,8 @@ namespace McKM
             // Учет масштабирования
             if (!Is3d)
             {
-                Point3d origin;
-                Vector3d vectorX, vectorY, vectorZ;
+                Point3d origin = default;
+                Vector3d vectorX = default, vectorY = default, vectorZ = default;
                 this.m_tfm.GetCoordinateSystem(ref origin, ref vectorX, ref vectorY, ref vectorZ);
                 var scaleT = Matrix3d.Scaling(1 / DbEntity.DScale, origin);
                 tfm = tfm.PreMultiplyBy(scaleT);
@@ -481,7 +482,7 @@ namespace McKM
                         m_rTransform = Matrix3d.Identity;
                     else
                     {
-                        TryModify(McEntity.OpenMode.WRITE); //откроем обьект для записи
+                        TryModify((uint)McDbObject.ObjChangesType.Geom); //откроем обьект для записи
                         m_3dImpl.Extension3d?.OnTransform(m_rTransform);
                         this.m_tfm = this.m_tfm.PreMultiplyBy(m_rTransform);
 
@@ -598,7 +599,7 @@ namespace McKM
             {
                 CircArc3d arc = seg as CircArc3d;
                 double pr = seg.ParamOf(arc.EndPoint, KmUtil.Tol);
-                List<Vector3d> listVect;
+                List<Vector3d> listVect = default;
                 seg.EvalPoint(pr, 1, ref listVect);
                 dir = listVect[0];
             }
@@ -639,7 +640,7 @@ namespace McKM
                 else
                 {
                     List<Point3d> pts;
-                    m_polyExternalContour_xy.Points.GetGripPoints(out pts, Pelvira.Geometry.Polyline3d.GripPointsMode.PolylineVertices);
+                    m_polyExternalContour_xy.Points.GetGripPoints(out pts, Pelvira.Geometry.Polyline3d.GripPointsMode.StartEnd_AllowTwoPoints);
                     var count = pts.Count;
                     // An open primitive whose first and last vertices coincide gets a single end
                     // grip instead of two grips on the same spot.

@@ -11,6 +11,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Mc3D;
 using Pelvira.DatabaseServices.StandardObjects;
 using System.Linq;
+using McKM.Tests;
 
 namespace McKM
 {
@@ -79,7 +80,7 @@ namespace McKM
 		{
 			// Relies on the enum order: every direction declared after Curve3dDirection counts as
 			// isometric.
-			if ((int)m_viewDir > (int)ViewDirection.Curve3dDirection)
+			if ((int)m_viewDir > (int)ViewDirection.Back)
 				return true;
 			else
 				return false;
@@ -531,9 +532,9 @@ namespace McKM
 			if (ViewCube == null)
 				return false;
 			McSpdsGridRect srcGrid = srcGridId.GetObjectOfType<McSpdsGridRect>();
-			Point3d ocsBasePoint;
-			Vector3d ocsXAxis, ocsYAxis, ocsZAxis;
-			srcGrid.OCS.GetCoordinateSystem(out ocsBasePoint, out ocsXAxis, out ocsYAxis, out ocsZAxis);
+			Point3d ocsBasePoint = Point3d.Origin;
+			Vector3d ocsXAxis = Vector3d.XAxis, ocsYAxis = Vector3d.YAxis, ocsZAxis = Vector3d.ZAxis;
+			srcGrid.OCS.GetCoordinateSystem(ref ocsBasePoint, ref ocsXAxis, ref ocsYAxis, ref ocsZAxis);
 
 			McSpdsGridRect grid = (srcGrid.DbEntity.Clone() as McDbEntity).Entity as McSpdsGridRect;
 			if (grid == null || !grid.DbEntity.AddToCurrentDocument())
@@ -557,8 +558,8 @@ namespace McKM
 
 			var xGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_X);
 			var yGrMethods = grid.getAxisMethods(AxisGridKind.AxisGridKind_Y);
-			xGrMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
-			yGrMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
+			xGrMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
+			yGrMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
 			Matrix3d rotaateMatrix1 = Matrix3d.Identity;
 			// An X axis along the view direction but pointing against it is flipped half a turn
 			// about Y.
@@ -655,8 +656,8 @@ namespace McKM
 			}
 			// Custom marker naming is set before removal so remaining axes keep their labels
 			// instead of being renumbered.
-			xMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
-			yMethods.NamingMode = Chunk_naming_mode.cnmCustomMarkers;
+			xMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
+			yMethods.NamingMode = Chunk_naming_mode.Chunk_naming_mode_manual;
 			foreach (var s in delKeys)
 				if (!RemoveAxisFromSpdsGrid(xMethods, s))
 					RemoveAxisFromSpdsGrid(yMethods, s);

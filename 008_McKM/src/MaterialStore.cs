@@ -8,7 +8,7 @@ using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
 using Pelvira.AplicationServices;
 
-namespace McKM
+namespace McKM.UI
 {
     /// <summary>
     /// Loads the material standards XML once and hands out the materials of the standard chosen in
@@ -17,12 +17,24 @@ namespace McKM
     public class MaterialStore
     {
         public static int PID_MATERIAL_STANDARD = 22001;
+
+        /// <summary>Raised when the current material standard (application parameter PID_MATERIAL_STANDARD) is changed, so that the lists of materials shown are read again.</summary>
+        public static event EventHandler OnMaterialStandardChanged;
+
+        static MaterialStore()
+        {
+            GlobalEvents.ParamChanged += (sender, e) =>
+            {
+                if (e.idParam == PID_MATERIAL_STANDARD)
+                    OnMaterialStandardChanged?.Invoke(null, EventArgs.Empty);
+            };
+        }
         private static List<MaterialStandard> m_sMaterialStandards = null;
         public static string DefaultPath
         {
             get
             {
-                return McContext.GetDataPath(McContext.DataPathType.Materials);
+                return McContext.GetDataPath(McContext.DataPathType.DATA_FILE_KmMaterials_xml);
             }
         }
 
@@ -70,6 +82,15 @@ namespace McKM
                 
                 return result;
             }
+        }
+
+        /// <summary>
+        /// The materials offered for bent profiles: the materials file lists no others, so they are
+        /// those of the current standard.
+        /// </summary>
+        public static List<string> BentSectionMaterialsList
+        {
+            get { return MaterialListForCurrentStandard; }
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using Pelvira;
 using Pelvira.DataServices;
 using Pelvira.Projects;
+using Pelvira.DatabaseServices;
 using Pelvira.Objects;
 using Pelvira.AplicationServices;
 
@@ -107,7 +108,7 @@ namespace McKM
         }
 
         //Получить отфильтрованные объекты
-        internal Dictionary<long, KmDbElementInfo> GetElements4Section(KmObject.KmCompositeSectionType typeSection, bool bAddComment)
+        internal Dictionary<long, KmDbElementInfo> GetElements4Section(KmObject.KmCompositeSectionType typeSection, bool bAddComment = false)
         {
             // Undefined section types have no filter, so an empty new dictionary is returned and
             // nothing is cached.
@@ -118,7 +119,7 @@ namespace McKM
         }
 
         //bAddComment - добавлять комментарии?
-        internal Dictionary<long, KmDbElementInfo> GetElements4Section(Int32 indexTechfilter, bool bAddComment)
+        internal Dictionary<long, KmDbElementInfo> GetElements4Section(Int32 indexTechfilter, bool bAddComment = false)
         {
             Dictionary<long, KmDbElementInfo> rc = null;
             if (m_mapTechInfo.TryGetValue(indexTechfilter, out rc))
@@ -212,7 +213,7 @@ namespace McKM
             return rc;
         }
 
-        internal List<string> GetElementParamValuesList(long ElementUID, string sParamName, ListMode mode)
+        internal List<string> GetElementParamValuesList(long ElementUID, string sParamName, ListMode mode = ListMode.Total_NoSort)
         {
             List<string> lstFull = null;
             Dictionary<string, List<string>> paramLists = null;

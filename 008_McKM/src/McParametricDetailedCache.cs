@@ -227,7 +227,7 @@ namespace McKM
       m_dScale = 1.0;
     }
 
-    public McParametricObjectRef(McParametricObject StdPart, List<string> valsToCache)
+    public McParametricObjectRef(McParametricObject StdPart, List<string> valsToCache = null)
     {
       InitByObject(StdPart, valsToCache);
     }
@@ -606,7 +606,7 @@ namespace McKM
 
     static Dictionary<McParametricObjectRef, McParametricObject> m_refToObj =
       new Dictionary<McParametricObjectRef, McParametricObject>();    
-    public static McParametricObject Get(McParametricObjectRef StdPartRef, bool bCopy)
+    public static McParametricObject Get(McParametricObjectRef StdPartRef, bool bCopy = false)
     {
       McParametricObject retVal;
       if (!m_refToObj.TryGetValue(StdPartRef, out retVal))
@@ -686,7 +686,7 @@ namespace McKM
         if (null == strValue)
           strValue = "";
       }
-      if (strValue.IsEmpty())
+      if (Util.IsEmpty(strValue))
       {
         exValue = stdPart.Public.GetOrDefault("sStandart");
         if (!exValue.IsUndefined)
@@ -696,7 +696,7 @@ namespace McKM
             strValue = "";
         }
       }
-      if (strValue.IsEmpty())
+      if (Util.IsEmpty(strValue))
       {
         exValue = stdPart.Public.GetOrDefault("sStandard");
         if (!exValue.IsUndefined)

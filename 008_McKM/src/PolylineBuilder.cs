@@ -233,9 +233,9 @@ namespace McKM
             {
                 ProcessNormalResult(((InputEventArgs)res).Point);
             }
-            else if (res.Result == InputResult.ResultCode.InputType)
+            else if (res.Result == InputResult.ResultCode.Normal)
                 return false;
-            else if (res.Result == InputResult.ResultCode.UserCancel)
+            else if (res.Result == InputResult.ResultCode.Cancel)
             {
                 // On cancel the result is dropped and Polyline becomes null, so callers must check
                 // for null.
@@ -426,7 +426,7 @@ namespace McKM
                 // The sign of normal.Z is taken here, but the arc below is built from -normal
                 // alone, so this value does not decide which way the arc turns.
                 Vector3d normal = vec1.CrossProduct(startDerv);
-                int direction = RfUtil.SignD(normal.Z);
+                int direction = (int)RfUtil.SignD(normal.Z);
 
                 double flatAngle = startDerv.GetAngleTo(vec1);
                 if (KmUtil.Equ(flatAngle, Math.PI))

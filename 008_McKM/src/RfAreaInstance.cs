@@ -10,6 +10,7 @@ using Renlelia.Settings;
 
 using Pelvira;
 using Pelvira.Constants;
+using Pelvira.Constants.ObjectOverlays;
 using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
@@ -166,13 +167,13 @@ namespace McKM
                 m_verticalDistrib.SetRfGost(RfBarGost.DefaultGostSizes, false);
             }
 
-            SysFlags |= SysFlag.Regeneration;
+            SysFlags |= SysFlag.NoGraphicsCache;
 
             if ((flags & CreateObjectFlags.NotInitDbEntity) == 0)
             {
                 this.DbEntity.Scale = McObjectManager.CurrentStyle.Scale;
                 this.DbEntity.DScale = McObjectManager.CurrentStyle.MeasureScale;
-                this.DbEntity.Layer = RfUtil.GetPMStringParamOrDefault(PropertyString.RF_AREA_LAYER, "");
+                this.DbEntity.Layer = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_LAYER, "");
             }
         }
 
@@ -327,7 +328,7 @@ namespace McKM
         internal bool CreateMetaAreaAndBindObject(KmGroup hostGroup, string sSubTypeId)
         {
             if (hostGroup == null) return false;
-            var metaObj = hostGroup.CreateRfMetaObject(RfElementType.RfType.RfMetaArea, sSubTypeId) as RfMetaArea;
+            var metaObj = hostGroup.CreateRfMetaObject((int)RfMetaObject.eMetaClassId.Area, sSubTypeId) as RfMetaArea;
             if (metaObj == null) return false;
             metaObj.SyncWithObject(this);
             metaObj.SetCalcMode(GetCalculationMode());
@@ -393,7 +394,7 @@ namespace McKM
                 if (m_IdHostView.IsNull)
                 {
                     McObjectId viewId;
-                    if (!((McObject)this).ID.IsNull && this.DbEntity.TryGetProjectHostView(out viewId))
+                    if (!((McObject)this).ID.IsNull && RfUtil.TryGetProjectHostView(this.DbEntity, out viewId))
                     {
                         m_IdHostView = viewId;
                     }
@@ -643,10 +644,10 @@ namespace McKM
 
                 var hostViews = hostGroup.GetViewsInstancesByDoc(doc, true);
                 viewInst = proj.GetOrCreateWorkingViewInstance(doc, origin,
-                                                               createViewIfNot: false,
-                                                               createGroupIfNot: false,
-                                                               viewInstances: hostViews,
-                                                               needType: hostGroup.ProjType);
+                                                               false,
+                                                               false,
+                                                               hostViews,
+                                                               hostGroup.ProjType);
             }
 
             if (viewInst == null)
@@ -704,7 +705,7 @@ namespace McKM
             // just renamed.
             if (metaObjExist != null)
             {
-                bindResult = metaObjExist.BindObject(this.DbEntity.ProjectNode, bSelect: true);
+                bindResult = metaObjExist.BindObject(this.DbEntity.ProjectNode, true);
             }
             else
             {
@@ -1115,11 +1116,11 @@ namespace McKM
             SetShowFormworkBorder(oldArea.IsFormworkShown);
             SetBarOverhang(oldArea.Extension);
             SetBarViewType(oldArea.RodsView.ToNewViewType());
-            if (oldArea.ViewMode == ViewAreaModes.ClassicView)
+            if (oldArea.ViewMode == ViewAreaModes.Full)
             {
                 SetPresentationMode(RfPresentationMode.FullView);
             }
-            else if (oldArea.ViewMode == ViewAreaModes.SchematicView)
+            else if (oldArea.ViewMode == ViewAreaModes.Sketch)
             {
                 SetPresentationMode(RfPresentationMode.Schematic);
             }
@@ -1279,7 +1280,7 @@ namespace McKM
             // While a jig is adding the object, m__strID is reset to the object's own ID, so
             // PlaceObject and AfterCopying do not treat it as a copy of the object it was read
             // from.
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.AddJig)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.None)
             {
                 if (!((McObject)this).ID.IsNull)
                 {
@@ -1292,7 +1293,7 @@ namespace McKM
             m__bUpdateCutLines = true;
             UpdateCutLines();
 
-            SysFlags |= SysFlag.Regeneration;
+            SysFlags |= SysFlag.NoGraphicsCache;
             return hresult.s_Ok;
         }
 
@@ -1364,7 +1365,7 @@ namespace McKM
                 S.ReadVersionBlockEnd();
             }
 
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.AddJig)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.None)
             {
                 if (!((McObject)this).ID.IsNull)
                 {
@@ -1375,7 +1376,7 @@ namespace McKM
             m__bUpdateCutLines = true;
             UpdateCutLines();
 
-            SysFlags |= SysFlag.Regeneration;
+            SysFlags |= SysFlag.NoGraphicsCache;
 
             return hresult.s_Ok;
         }
@@ -1487,9 +1488,9 @@ namespace McKM
             {
                 if (m_bShowFormworkBorder)
                 {
-                    var lineType = RfUtil.GetPMStringParamOrDefault(PropertyString.RF_AREA_FORMWORK_BORDER_LINE_TYPE, "");
-                    var weight = RfUtil.GetPMInt32ParamOrDefault(PropertyInt.RF_AREA_FORMWORK_BORDER_WEIGHT, LineWeights.ByObject);
-                    var color = RfUtil.GetPMColorParamOrDefault(PropertyColor.RF_AREA_FORMWORK_BORDER_COLOR, Colors.ByObject);
+                    var lineType = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_FW_LINE_TYPE, "");
+                    var weight = RfUtil.GetPMInt32ParamOrDefault(KmPIDConstants.RF_AREA_FW_LINE_WEIGHT, LineWeights.ByObject);
+                    var color = RfUtil.GetPMColorParamOrDefault(KmPIDConstants.RF_AREA_FW_COLOR, Colors.ByObject);
                     foreach (var pl in m_listContrours)
                     {
                         geomList.Add(new EntityGeometry(pl)
@@ -1505,9 +1506,9 @@ namespace McKM
 
                 if (m_bShowReinfBorder)
                 {
-                    var lineType = RfUtil.GetPMStringParamOrDefault(PropertyString.RF_AREA_REINFORCEMENT_BORDER_LINE_TYPE, "");
-                    var weight = RfUtil.GetPMInt32ParamOrDefault(PropertyInt.RF_AREA_REINFORCEMENT_BORDER_WEIGHT, LineWeights.ByObject);
-                    var color = RfUtil.GetPMColorParamOrDefault(PropertyColor.RF_AREA_REINFORCEMENT_BORDER_COLOR, Colors.ByObject);
+                    var lineType = RfUtil.GetPMStringParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_LINE_TYPE, "");
+                    var weight = RfUtil.GetPMInt32ParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_LINE_WEIGHT, LineWeights.ByObject);
+                    var color = RfUtil.GetPMColorParamOrDefault(KmPIDConstants.RF_AREA_COTOUR_COLOR, Colors.ByObject);
                     foreach (var pl in offsetContours)
                     {
                         geomList.Add(new EntityGeometry(pl)
@@ -2246,7 +2247,7 @@ namespace McKM
             vRotDir = vRotDir.TransformBy(tfm);
             vRotDir = vRotDir.GetNormal();
             var rotGrip = new McSmartGrip<RfAreaInstance>(ptStart + vRotDir * info.GripGridStep * 7);
-            rotGrip.Appearance = McBaseGrip.GripAppearance.ComplexGrip;
+            rotGrip.Appearance = McBaseGrip.GripAppearance.PopupMenu;
             rotGrip.AltPosition = ptStart;
             rotGrip.Color = Color.Red;
             rotGrip.MoveGrip = (RfAreaInstance obj, McBaseGrip grip, Vector3d offset) =>
@@ -2321,7 +2322,7 @@ namespace McKM
                 }
 
                 var proj = KmProject.GetCurrent();
-                var hostGroup = proj.GetWorkingGroup(bCreateIfNot: true, proj.CorrectProjType(KmProject.PrjType.RF));
+                var hostGroup = proj.GetWorkingGroup(true, proj.CorrectProjType(KmProject.PrjType.RF));
                 if (hostGroup == null)
                 {
                     return hresult.e_Fail;
@@ -2413,7 +2414,7 @@ namespace McKM
 
             switch (ev)
             {
-                case Events.McUndoPostWrite:
+                case Events.Rebuild:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     break;
                 case Events.ScaleChanged:
@@ -2421,10 +2422,10 @@ namespace McKM
                     m_horizontalDistrib.OnScaleChanged();
                     m_verticalDistrib.OnScaleChanged();
                     break;
-                case Events.KmAfterCopied:
+                case Events.Duplicated:
                     m__strID = this.ID.ToString();
                     break;
-                case Events.DProperty:
+                case Events.Regenerate:
                     TryRebuildProjectionCache();
                     break;
                 default:
@@ -2458,7 +2459,7 @@ namespace McKM
                 // After a copy, a node whose project differs from the source's gets the object
                 // erased. Otherwise the object is either re-registered as a new copy (no node, or
                 // a host view in another document) or kept as a cut-and-paste move.
-                case EventsEx.AfterCopying:
+                case EventsEx.Transfered:
                     if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))
                     {
                         KmMain.RegObjectToEnsureErasing(this.ID);
@@ -2467,7 +2468,7 @@ namespace McKM
 
                     // A clipboard paste into a sheet that is not active is left for that sheet's
                     // own event.
-                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.CfPaste && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
+                    if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.Paste && McDocumentsManager.GetActiveSheet() != DbEntity.Document)
                     {
                         break;
                     }
@@ -2555,9 +2556,9 @@ namespace McKM
 
             var metaArea = RfMetaObj;
             var proj = KmProject.GetCurrent();
-            var hostGroup = metaArea != null ? RfMetaObj.HostGroup : proj.GetWorkingGroup(bCreateIfNot: false, KmProject.PrjType.ByContext);
+            var hostGroup = metaArea != null ? RfMetaObj.HostGroup : proj.GetWorkingGroup(false, KmProject.PrjType.ByContext);
             var doc = this.DbEntity.Document;
-            rfList.AddRfBarsToProject(doc, hostGroup);
+            RfUtil.AddRfBarsToProject(rfList, doc, hostGroup);
 
             var useInSpec = this.GetUseInSpecification();
 
@@ -2590,7 +2591,7 @@ namespace McKM
         public override void OnErase()
         {
             KmMain.RegErasedRfMetaObject(this.RfMetaObj);
-            if ((((int)(McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Copy)) != 0))
+            if ((((int)(McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.MoveCopy)) != 0))
             {
                 return;
             }
@@ -3096,7 +3097,7 @@ namespace McKM
                     return;
                 }
 
-                var rangeObj = new McRange() { ArrowType = Arrows.Filled };
+                var rangeObj = new McRange() { ArrowType = Arrows.Arrow };
                 ((McEntity)m_area).DbEntity.Document.AddObject(rangeObj.DbEntity);
                 m_rangeObjectId = rangeObj.ID;
 
@@ -3573,13 +3574,13 @@ namespace McKM
                 {
                     case RfDistributionMarkType.Common:
                         {
-                            mnEntity = new McNotePosition() { Arrow = Arrows.Filled };
+                            mnEntity = new McNotePosition() { Arrow = Arrows.Arrow };
                             KmMain.RegObjectToUpdateDependedObject(m_area.ID, mnEntity.ID);
                             break;
                         }
                     case RfDistributionMarkType.Chain:
                         {
-                            var note = new McNoteChain() { Arrow = Arrows.Row, Origin = Point3d.Origin };
+                            var note = new McNoteChain() { Arrow = Arrows.Arrow, Origin = Point3d.Origin };
                             note.Leader.AddSegment(Point3d.Origin, new Point3d(0, -1, 0));
                             note.Leader.AddSegment(new Point3d(0, -1, 0), Point3d.Origin);
                             mnEntity = note;
@@ -4079,7 +4080,7 @@ namespace McKM
                     var innerMetaDistribution = this.InnerMetaDistrib;
                     if (innerMetaDistribution != null)
                     {
-                        innerMetaDistribution.SetRfGostSizes(sizes, bFlagsForMetaSilent: true);
+                        innerMetaDistribution.SetRfGostSizes(sizes, true);
                     }
                 }
                 else
@@ -4757,7 +4758,7 @@ namespace McKM
             private readonly RfAreaInstance m_area;
             private readonly McTransientGraphics m_transientGraphics;
 
-            private static ContourBuildMethod s_buldMethod = ContourBuildMethod.Undefined;
+            private static ContourBuildMethod s_buldMethod = ContourBuildMethod.Clean;
 
             public AreaPlacementMode(RfAreaInstance area)
             {
@@ -4782,7 +4783,7 @@ namespace McKM
                 while (true)
                 {
                     var service = new McContourBuilder();
-                    service.InitFlags(ContourBuildFlag.ClosestPoint | ContourBuildFlag.Selection | ContourBuildFlag.KeyBord);
+                    service.InitFlags(ContourBuildFlag.Default | ContourBuildFlag.Default | ContourBuildFlag.Default);
                     service.SetExcludedCLSIDs(new[] { KmUtil.RfGridInstanceClassTypeID, KmUtil.KmViewInstClassTypeID });
                     service.FirstPointSelecting += OnFirstPointSelecting;
 
@@ -4833,7 +4834,7 @@ namespace McKM
                         return;
                     }
 
-                    if (result.Result == InputResult.ResultCode.MenuCommand)
+                    if (result.Result == InputResult.ResultCode.Command)
                     {
                         var cmdId = m_jig.GetCommand().CommandID;
                         if (cmdId == ADD_CONTOUR_CMD_ID)

@@ -6,6 +6,7 @@ using System.Windows;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
+using Pelvira.CustomObjectBase;
 using Constants = Pelvira.Constants;
 
 namespace McKM
@@ -643,7 +644,7 @@ namespace McKM
 
                 BendPolylineInVertex(resultPolyline, m_listKnots);
             }
-            else if(m_nodeBendMode == NodeBendMode.Chamber)
+            else if(m_nodeBendMode == NodeBendMode.Offset)
             {
                 BendPolylineAroundVertex(m_plBaseShape, m_listKnots, m_rRadius, out resultPolyline, tol);
             }

@@ -57,15 +57,15 @@ namespace McKM
         public override hresult OnEvent(Events ev, object param)
         {
             if (ID.IsNull)
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
 
             switch (ev)
             {
-                case Events.eMirrored:
+                case Events.Rebuild:
                     m_StateFlags |= RfStateFlags.GeometryChanged;
                     KmMain.RegObjectToUpdateAllDependedObjects(ID); //регистрируем объект для обновления привязанных объектов
                     return 0;
-                case Events.eScaled:
+                case Events.ScaleChanged:
                     {
                         m_StateFlags |= RfStateFlags.GeometryChanged;
                         KmMain.RegObjectToUpdateAllDependedObjects(ID);
@@ -76,13 +76,13 @@ namespace McKM
                             note.DbEntity.Scale = DbEntity.Scale;
                     }
                     return 0;
-                case Events.eAfterECS:
-                case Events.eAfterObjectManagerState:
+                case Events.Duplicated:
+                case Events.ConvertedFrom:
                     // Keeps the cached ID string in step with the current ID. OnEventEx compares
                     // it against the current project and uses it to match copies to their source.
                     m__strID = ID.ToString();
                     return 0;
-                case Events.eAfterOpen:
+                case Events.AfterAdd:
                     // Only an opened object with no project node is re-attached to the nearest
                     // view of the current project. In every other case the base handler runs.
                     if (DbEntity.ProjectNode == null)
@@ -106,7 +106,7 @@ namespace McKM
         {
             switch (ev)
             {
-                case EventsEx.eAfterStreamInOut:
+                case EventsEx.Transfered:
                     // An object whose stored ID string points to a different project than the
                     // current one is queued for erasure, and the stream operation is aborted.
                     if (!KmUtil.AreProjectsOk_CurAndFromObject(m__strID))  // копирование в другой проект при копировании в спецификацию
@@ -116,7 +116,7 @@ namespace McKM
                     }
                     // Stream events outside a command, and on a sheet that is not the active one,
                     // go to the base handler instead.
-                    if (McObjectManager.CurrentCommandMode != McMdiCommandMode.eMcMdiNoCommand
+                    if (McObjectManager.CurrentCommandMode != McObjectManager.CommandMode.None
                         || McDocumentsManager.GetActiveSheet() == DbEntity.Document)
                     {
                         // An object counts as a copy when it has no project node, or when it has
@@ -248,7 +248,7 @@ namespace McKM
         public override hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry? geom)
         {
             if (param == null || param.ID != ID)
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
 
             GetECS(out Matrix3d transform);
 
@@ -272,7 +272,7 @@ namespace McKM
             {
                 var entityGeoms = GetProjectionViewGeometry();
                 if (entityGeoms.Count == 0)
-                    return McMdiExeptions.eGENERAL_ERROR;
+                    return hresult.e_Fail;
 
                 Point3d pt = default;
                 foreach (var eg in entityGeoms)
@@ -294,13 +294,13 @@ namespace McKM
             Tolerance tol = KmUtil.Tol;
             Polyline3d? polyInRes = GetResultShapeLocalPolyline();
             if (polyInRes == null)
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
 
             Point3d pointAtDist = default;
             // Turns the normalised parameter back into a distance. Example: 0.25 × 1000 = 250
             // along the polyline.
             if (!polyInRes.GetPointAtDist(param.Param * polyInRes.Length, ref pointAtDist, tol))
-                return McMdiExeptions.eGENERAL_ERROR;
+                return hresult.e_Fail;
             pnt = pointAtDist.TransformBy(transform);
 
             // Inside a joint, the point is pulled to the nearest point on any cut polyline. If
@@ -309,7 +309,7 @@ namespace McKM
             {
                 List<Polyline3d> cutPolylines = GetCutPolylinesInJointIns();
                 if (cutPolylines.Count == 0)
-                    return McMdiExeptions.eGENERAL_ERROR;
+                    return hresult.e_Fail;
 
                 var dMin = double.MaxValue;
                 var ptDone = Point3d.Origin;
@@ -343,7 +343,7 @@ namespace McKM
 
             // During a group edit, the host view, the dimensions and the mark note are left alone.
             // Only the meta object is registered.
-            if ((McObjectManager.CurrentCommandMode & McMdiCommandMode.eMcMdiGroupEdit) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.BlockOp) != 0)
                 return;
 
             var hostView = HostViewInst;
@@ -445,7 +445,7 @@ namespace McKM
                 do
                 {
                     result = m_jig.GetPoint();
-                } while (result.Result != ResultCode.eKey && (result.Result != ResultCode.eOK && result.Result != ResultCode.eCancel));
+                } while (result.Result != ResultCode.Command && (result.Result != ResultCode.Normal && result.Result != ResultCode.Cancel));
 
                 // The edit counts as cancelled unless the dialog was closed with Enter or the jig
                 // returned OK.
@@ -544,7 +544,7 @@ namespace McKM
                 return false;
             // Properties are copied only when the meta object flag is set. Otherwise the match
             // reports failure.
-            if ((matchPropFlags & MatchPropEnum.eRfMatchMetaObject) == 0)
+            if ((matchPropFlags & MatchPropEnum.ObjectType) == 0)
                 return false;
 
             var metaFrom = barInstFrom.RfMetaObj;

@@ -9,8 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Windows;
-using System.Windows.Input;
 
 namespace McKM
 {
@@ -172,7 +170,7 @@ namespace McKM
                 Interval plInterval = pline.GetInterval();
                 double param = fromEnd ? plInterval.Upper : plInterval.Lower;
 
-                List<Vector3d> derivs;
+                List<Vector3d> derivs = default;
                 Point3d point = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
@@ -299,7 +297,7 @@ namespace McKM
                 if (Util.FLE(Math.Abs(dist), 0, tol.EqualPoint))
                     return false;
 
-                List<Vector3d> derivs;
+                List<Vector3d> derivs = default;
                 Point3d pt = pline.EvalPoint(param, 1, ref derivs);
                 if (derivs == null || derivs.Count == 0)
                     return false;
@@ -480,7 +478,7 @@ namespace McKM
                     }
 
                     if (ir.Result == InputResult.ResultCode.Cancel ||
-                        ir.Result == InputResult.ResultCode.Empty)
+                        ir.Result == InputResult.ResultCode.Enter)
                     {
                         break;
                     }
@@ -527,7 +525,7 @@ namespace McKM
             {
                 m_jig.BuildCommand()
                     .Add((int)CommandMode.PolylineSelect,   Polyline,   "P")
-                    .Add((int)CommandMode.ViewSelect,       View,       "V")
+                    .Add((int)CommandMode.ViewSelect,       Resources.Strings.View, "V")
                     .Add((int)CommandMode.AnalogSelect,     Analog,     "A")
                     .Complete();
             }
@@ -550,7 +548,7 @@ namespace McKM
                 }
 
                 jcb.Add((int)CommandMode.Undo, Rf_BarUndo, "U");
-                jcb.Add((int)CommandMode.ViewSelect, View, "V");
+                jcb.Add((int)CommandMode.ViewSelect, Resources.Strings.View, "V");
 
                 jcb.Complete();
             }
@@ -560,7 +558,7 @@ namespace McKM
             /// between the current tangent and the chord, the sweep is 2θ and the bulge is
             /// tan(θ/2). A chord at 90 degrees to the tangent gives bulge 1, a semicircle.
             /// </summary>
-            static private void AddArcSegmentToPolyline(Polyline3d pline, Point3d point)
+            private void AddArcSegmentToPolyline(Polyline3d pline, Point3d point)
             {
                 if (pline.Points.Count == 0)
                     return;
@@ -576,7 +574,7 @@ namespace McKM
 
                 double sign = RfUtil.SignD(normal.Z);
                 // Holding Ctrl bends the arc to the other side.
-                if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
+                if (m_jig.IsKeyPressed((int)System.Windows.Forms.Keys.ControlKey))
                     sign *= -1;
 
                 double bulge = Math.Tan(dir.GetAngleTo(curVect) / 2);
@@ -751,7 +749,7 @@ namespace McKM
                 // The cover is saved so Esc can restore it after the mouse preview has changed it.
                 m_savedProtectiveLayer = m_bar.ProtectiveLayer;
 
-                m_jig.SetInputOptions(InputJig.InputReturnMode.AcceptOtherInputString);
+                m_jig.SetInputOptions(InputJig.InputReturnMode.Other);
                 m_jig.ForceInputNumbers = true;
                 m_jig.OnCommand = null;
                 m_jig.MouseMove = OnProtectiveLayerSetupMouseMove;
@@ -763,7 +761,7 @@ namespace McKM
                     m_bar.ProtectiveLayer = m_savedProtectiveLayer;
                     m_bar.UpdateWithProperties();
                 }
-                else if (jir.Result == InputResult.ResultCode.String)
+                else if (jir.Result == InputResult.ResultCode.Normal)
                 {
                     CommandEventArgs cea = m_jig.GetCommand();
                     cea.Continue = false;

@@ -438,7 +438,7 @@ namespace McKM
 
                 FixAnkersForWeldedClamp(clamp);
 
-                var prop = clamp.GetProperty(nameof(CutMode));
+                var prop = clamp.GetProperty("CutMode");
                 // Any existing CutMode property is set to welded rounding; if there is none,
                 // nothing is set.
                 prop?.SetValue((int) CutModeRoundingType.Welded);
@@ -713,7 +713,7 @@ namespace McKM
                                 break;
                             }
                     }
-                } while (ir != null && ir.Result != InputResult.ResultCode.Cancel && ir.Result != InputResult.ResultCode.Abort);
+                } while (ir != null && ir.Result != InputResult.ResultCode.Cancel && ir.Result != InputResult.ResultCode.Cancel);
 
                 m_rfBar.DbEntity.Erase();
             }

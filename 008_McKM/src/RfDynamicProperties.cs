@@ -19,11 +19,11 @@ namespace McKM
         private readonly string m_category;
         private string          m_displayName;
         private MeasureCategory m_unitCategory = MeasureCategory.Undefined;
-        private Name            m_unitName = Pelvira.Units.Name.empty;
+        private Name            m_unitName = Pelvira.Units.Name.None;
         private ExAttributesProperties m_extAttributes = ExAttributesProperties.visibleInDclAndPsObject;
         private bool m_isReadOnly = false;
         private bool m_isBrowsable = true;
-        private StandardValueTypeEnum m_standardValueType = StandardValueTypeEnum.nonStandard;
+        private StandardValueTypeEnum m_standardValueType = StandardValueTypeEnum.None;
 
         protected RfPropertiesListeners m_listeners;
 
@@ -106,19 +106,21 @@ namespace McKM
         /// Установить расширенные атрибуты
         /// </summary>
         /// <param name="extAttributes"></param>
-        public void SetExtendedAtributes(ExAttributesProperties extAttributes)
+        public RfDynamicProperty SetExtendedAtributes(ExAttributesProperties extAttributes)
         {
             m_extAttributes = extAttributes;
+            return this;
         }
 
         /// <summary>
         /// Добавить расширенный атрибут к свойству
         /// </summary>
-        public void AddExtendedAttribute(ExAttributesProperties attribute)
+        public RfDynamicProperty AddExtendedAttribute(ExAttributesProperties attribute)
         {
             // Attributes are bit flags: OR adds one without touching the others, and adding the
             // same flag twice has no further effect.
             m_extAttributes = m_extAttributes | attribute;
+            return this;
         }
 
         /// <summary>
@@ -143,18 +145,20 @@ namespace McKM
         /// Определяет, может ли свойство редактироваться в диалоговых окнах
         /// </summary>
         /// <param name="isReadOnly">true - свойство является только для чтения</param>
-        public void SetReadOnly(bool isReadOnly)
+        public RfDynamicProperty SetReadOnly(bool isReadOnly)
         {
             m_isReadOnly = isReadOnly;
+            return this;
         }
 
         /// <summary>
         /// Определяет отображается ли свойство в окнах "Свойства объекта"  и "Свойства документа" 
         /// </summary>
         /// <param name="isBrowsable">отображается ли свойство в окнах</param>
-        public void SetBrowsable(bool isBrowsable)
+        public RfDynamicProperty SetBrowsable(bool isBrowsable)
         {
             m_isBrowsable = isBrowsable;
+            return this;
         }
 
         /// <summary>
@@ -232,7 +236,7 @@ namespace McKM
         /// <summary>
         /// Целочисленное свойство объекта
         /// </summary>
-        public RfIntProperty(string name, string displayName, string category, Func<int> getValueAction, Func<int, bool> setValueAction)
+        public RfIntProperty(string name, string displayName, string category, Func<int> getValueAction, Func<int, bool> setValueAction = null)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
             //Для единообразного отображения во всех диалоговых окнах как значений, так и единиц измерения
@@ -250,7 +254,7 @@ namespace McKM
         /// <summary>
         /// Вещественное свойство объекта
         /// </summary>
-        public RfDoubleProperty(string name, string displayName, string category, Func<double> getValueAction, Func<double, bool> setValueAction)
+        public RfDoubleProperty(string name, string displayName, string category, Func<double> getValueAction, Func<double, bool> setValueAction = null)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
             //При простом double'е бывает непонятно, что это - просто число или единица измерения длины
@@ -298,7 +302,7 @@ namespace McKM
         /// <summary>
         /// Строковое свойство объекта
         /// </summary>
-        public RfStringProperty(string name, string displayName, string category, Func<string> getValueAction, Func<string, bool> setValueAction)
+        public RfStringProperty(string name, string displayName, string category, Func<string> getValueAction, Func<string, bool> setValueAction = null)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
             //Для единообразного отображения во всех диалоговых окнах как значений, так и единиц измерения
@@ -364,7 +368,7 @@ namespace McKM
                 m_dicLocalizedValues = localizedValues;
 
             //Задание стандартного значения
-            SetStandardValueType(StandardValueTypeEnum.standard);
+            SetStandardValueType(StandardValueTypeEnum.Exclusive);
         }
 
         /// <summary>
@@ -463,6 +467,12 @@ namespace McKM
     {
         readonly List<TPropertyType> m_listValues;
 
+        /// <summary>A property whose list of values is given later (SetValuesList).</summary>
+        public RfExclusiveCollectionProperty(string name, string displayName, string category, Func<TPropertyType> getValueAction, Func<TPropertyType, bool> setValueAction)
+            : this(name, displayName, category, null, getValueAction, setValueAction)
+        {
+        }
+
         public RfExclusiveCollectionProperty(string name, string displayName, string category, ICollection<TPropertyType> values, Func<TPropertyType> getValueAction, Func<TPropertyType, bool> setValueAction)
             : base(name, displayName, category, getValueAction, setValueAction)
         {
@@ -473,7 +483,7 @@ namespace McKM
                 m_listValues.AddRange(values);
             // standardAndEditable lets the user pick from the list or type a value that is not in
             // it.
-            SetStandardValueType(StandardValueTypeEnum.standardAndEditable);
+            SetStandardValueType(StandardValueTypeEnum.NonExclusive);
         }
 
         /// <summary>
@@ -509,7 +519,7 @@ namespace McKM
         public override ICollection GetStandardValues()
         {
             //Если нестандартное значение, то не возвращаем список допустимых значений
-            if (GetStandardValueType() == StandardValueTypeEnum.nonStandard)
+            if (GetStandardValueType() == StandardValueTypeEnum.None)
                 return null;
 
             // Returns the internal list itself, not a copy.
@@ -561,7 +571,7 @@ namespace McKM
             var listVal = m_originProp.GetStandardStringValues();
             // A non-empty string list switches to index-to-text mapping in GetValue and SetValue.
             if (listVal != null && listVal.Count > 0)
-                SetStandardValueType(StandardValueTypeEnum.standard);
+                SetStandardValueType(StandardValueTypeEnum.Exclusive);
         }
  
         public override ICollection GetStandardValues()
@@ -581,7 +591,7 @@ namespace McKM
 
             // The origin stores an index; it is turned into its display string. If the conversion
             // fails or the index is out of range, the raw value is returned instead.
-            if (GetStandardValueType() == StandardValueTypeEnum.standard)
+            if (GetStandardValueType() == StandardValueTypeEnum.Exclusive)
             {
                 try
                 {
@@ -602,7 +612,7 @@ namespace McKM
             if (val == null)
                 return false;
 
-            if (GetStandardValueType() == StandardValueTypeEnum.standard)
+            if (GetStandardValueType() == StandardValueTypeEnum.Exclusive)
             {
                 var standValues = m_originProp.GetStandardStringValues();
                 // Refuses the change rather than indexing an empty list.

@@ -488,7 +488,7 @@ namespace McKM
 					if (!AddOrGetDataRow(iFirstDataRow))
 						continue;
 					// AutoCAD cells get plain text; other hosts use underlined text for headers.
-					if ((McContext.ConfigurationID & Pelvira.ConfigurationIDFlags.AutoCAD) != 0)
+					if ((McContext.ConfigurationID & Pelvira.ConfigurationID.AutoCAD) != 0)
 					{
 						m_Table[iFirstDataRow, 2].Value = sect.Name;
 					}
@@ -615,7 +615,7 @@ namespace McKM
 						continue;
 					// Assembly-type subgroups become one row in the parent instead of their own
 					// section.
-					if (subGroups[iSubGroup].RfAssemblyType != RfAssemblyType.None)
+					if (subGroups[iSubGroup].RfAssemblyType != RfAssemblyTypes.None)
 					{
 						// Это сборочная единица - до конечного объекта
 						var descriptions = CreateDescriptions(subGroups[iSubGroup], KmGroup.AsmPosForObjects.None);
@@ -743,7 +743,7 @@ namespace McKM
 				// add category string ("Категория")
 				if (!AddOrGetDataRow(iRow))
 					return false; // таблица переполнена
-				if ((McContext.ConfigurationID & Pelvira.ConfigurationIDFlags.AutoCAD) != 0)
+				if ((McContext.ConfigurationID & Pelvira.ConfigurationID.AutoCAD) != 0)
 				{
 					m_Table[iRow, 2].Value = category;
 				}
@@ -769,7 +769,7 @@ namespace McKM
 
 				m_Table[iRow, 0].Value = elem.m_position;
 				m_Table[iRow, 1].Value = elem.m_designation;
-				m_Table[iRow, 1].HorzFits = HorizontalFitsEnum.Fits;
+				m_Table[iRow, 1].HorzFits = HorizontalFitsEnum.Shrink;
 
 				m_Table[iRow, 2].Value = elem.m_denomination;
 				m_Table[iRow, 2].HorizontalTextAlign = HorizTextAlign.Left;
@@ -792,12 +792,12 @@ namespace McKM
 				m_Table[iRow, 5].Value = elem.m_annotation;
 
 				var cDenom = m_Table[iRow, 2];
-				cDenom.HorzFits = HorizontalFitsEnum.Fits;
-				cDenom.VertFits = VerticalFitsEnum.WordWrap;
+				cDenom.HorzFits = HorizontalFitsEnum.Shrink;
+				cDenom.VertFits = VerticalFitsEnum.AddRows;
 
 				var cAnn = m_Table[iRow, 5];
-				cAnn.HorzFits = HorizontalFitsEnum.WordWrap;
-				cAnn.VertFits = VerticalFitsEnum.Fits;
+				cAnn.HorzFits = HorizontalFitsEnum.Wrap;
+				cAnn.VertFits = VerticalFitsEnum.Shrink;
 				cAnn.HorizontalTextAlign = HorizTextAlign.Center;
 
 				iRow++;
@@ -1139,7 +1139,7 @@ namespace McKM
 				if (group.Count == 0)
 					return res;
 
-				if (group.RfAssemblyType == RfAssemblyType.None)
+				if (group.RfAssemblyType == RfAssemblyTypes.None)
 					return res;
 
 				var descr = new RfElementDescription();
@@ -1267,7 +1267,7 @@ namespace McKM
 					sLen = RfUtil.GetTextWithUpperIndex("м", "2");
 					sMat = sLen;
 
-					if (kmPlate.UnitsOfMeasure == KmMeasurementUnit.kMillimeter)
+					if (kmPlate.UnitsOfMeasure == KmMetaPlate.UnitsOfMeasureForPlate.BySquareMeters)
 					{
 						var width = (double)plateProps.GetValueEx("plateWidth", 0.0);
 						width *= 0.001;// перевод из мм в метры
@@ -2066,7 +2066,7 @@ namespace McKM
 		/// <returns></returns>
 		static string GetKmComponentName(KmObject.KmCompositeSectionType type)
 		{
-            if (type == KmObject.KmCompositeSectionType.k0Undefined)
+            if (type == KmObject.KmCompositeSectionType.kUndef)
             {
                 return "";
             }

@@ -328,7 +328,7 @@ namespace McKM
             pt0 = pt0 - (wv + hv) * 0.5;
 
             var pts = new[] { pt0, pt0 + wv, pt0 + wv + hv, pt0 + hv };
-            return BoundBlock.Merge(pts, prepareData: true);
+            return BoundBlock.Merge(pts, true);
         }
 
         private bool TryConnectToSingleMetaObject()
@@ -535,10 +535,10 @@ namespace McKM
             DbEntity.Visibility = 0;
             DbEntity.Update();
 
-            hresult res = OnEdit(Point3d.Origin, EditFlags.fInitialPlacement);
+            hresult res = OnEdit(Point3d.Origin, EditFlags.None);
             m__bInInitialEdit = false;
             if (res == hresult.e_Abort)
-                res = Errors.RX_E_ABORT;
+                res = hresult.e_Abort;
 
             return res;
         }
@@ -713,7 +713,7 @@ namespace McKM
 
                 // When an object state is restored, the stored string id is replaced by the
                 // current object ID, so the object keeps a key that matches its ID.
-                if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.cmd_fRestoreObjectState)
+                if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Undo)
                 {
                     if (!ID.IsNull)
                     {
@@ -728,7 +728,7 @@ namespace McKM
 
             RebuildGridGeometry();
 
-            SysFlags |= SysFlag.fDontRedraw;
+            SysFlags |= SysFlag.NoGraphicsCache;
             return hresult.s_Ok;
         }
 
@@ -804,7 +804,7 @@ namespace McKM
                 S.ReadVersionBlockEnd();
             }
 
-            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.cmd_fRestoreObjectState)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Undo)
             {
                 if (!ID.IsNull)
                 {
@@ -816,7 +816,7 @@ namespace McKM
             m__bRebuildGeometry = true;
             RebuildGridGeometry();
 
-            SysFlags |= SysFlag.fDontRedraw;
+            SysFlags |= SysFlag.NoGraphicsCache;
             return hresult.s_Ok;
         }
 
@@ -897,7 +897,7 @@ namespace McKM
 
             if ((m_StateFlags & RfStateFlags.GeometryChanged) != 0)
             {
-                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjectChangedFlags.fGraphicsChanged);
+                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
                 if (!this.ID.IsNull)
                 {
@@ -1032,7 +1032,7 @@ namespace McKM
                     plContour.TransformBy(offsetMat);
             }
 
-            RfExtensions.AddRange<Polyline3d>(Contours, listPl3d);
+            RfExtensions.AddRange(Contours, listPl3d);
 
             for (int i = 0; i < listGeom.Count; i++)
             {

@@ -1,4 +1,5 @@
 using Renlelia;
+using Renlelia.Settings;
 using McKM.UI.ViewModels;
 using McKM.UI.Views;
 using Pelvira;
@@ -32,7 +33,7 @@ namespace McKM
                 sMirror = -1;
             var grip = new McSmartGrip<RfGridInstance>(pos.TransformBy(tfm))
             {
-                Appearance = McBaseGrip.GripAppearance.Toggle,
+                Appearance = McBaseGrip.GripAppearance.SwitchOn,
                 Color = Color.Green,
                 Direction = dir.GetPerpendicularVector().TransformBy(tfm) * sMirror
             };
@@ -117,7 +118,9 @@ namespace McKM
             // The stored transform is used with the drawing scale divided out around its own
             // origin. A DScale of 2, for example, shrinks the ECS by half about cp.
             tfm = m_tfm;
-            m_tfm.GetCoordinateSystem(out var cp, out var cv, out var cn, out var ct);
+            Point3d cp = Point3d.Origin;
+            Vector3d cv = Vector3d.XAxis, cn = Vector3d.YAxis, ct = Vector3d.ZAxis;
+            m_tfm.GetCoordinateSystem(ref cp, ref cv, ref cn, ref ct);
             var scale = Matrix3d.Scaling(1.0 / DbEntity.DScale, cp);
             tfm = tfm.PreMultiplyBy(scale);
             return true;
@@ -128,7 +131,9 @@ namespace McKM
                 return false;
             // Only the origin is replaced. The axis vectors are read back and reused, so the
             // orientation is preserved.
-            m_tfm.GetCoordinateSystem(out var cp, out var cv, out var cn, out var ct);
+            Point3d cp = Point3d.Origin;
+            Vector3d cv = Vector3d.XAxis, cn = Vector3d.YAxis, ct = Vector3d.ZAxis;
+            m_tfm.GetCoordinateSystem(ref cp, ref cv, ref cn, ref ct);
             m_tfm = Matrix3d.SetCoordinateSystem(pt, cv, cn, ct);
             return true;
         }
@@ -435,7 +440,7 @@ namespace McKM
                 GridType = (RfGridType)rs.GetIntOrDefault("m_gridType", (int)defaultGType);
                 SetUseInSpecification(rs.GetBoolOrDefault("UseInSpec", true));
                 PresentationMode = (RfPresentationMode)rs.GetIntOrDefault("m_presentationMode", (int)RfPresentationMode.FiniteBarsWithSource);
-                BarViewType = (RfBarInstance.ViewType)rs.GetIntOrDefault("m_barView", (int)RfBarInstance.ViewType.Axis);
+                BarViewType = (RfBarInstance.ViewType)rs.GetIntOrDefault("m_barView", (int)RfBarInstance.ViewType.AxisContour);
                 MarkType = (RfGridMarkType)rs.GetIntOrDefault("m_markType", (int)RfGridMarkType.None);
                 m_rHorizontalDistrGostOffset = rs.GetDoubleOrDefault("m_rHrzDistOffs", 0);
                 // The distributions are read before the alignment because SetAligment may depend
@@ -504,7 +509,7 @@ namespace McKM
             // The meta object is registered as erased even for the undo-driven erase below, before
             // that early return.
             KmMain.RegErasedRfMetaObject(RfMetaObj);
-            if ((McObjectManager.CurrentCommandMode & CommandMode.EraseUccCommand) != 0)
+            if ((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.Erase) != 0)
                 return; //это _undo erace. ничего делать не нужно
             KmViewInstance hvi = HostViewInst;
             if (null != hvi)
@@ -612,7 +617,7 @@ namespace McKM
                 return false;
             // Only text-type matching copies mesh settings. A request without the text flag is
             // rejected.
-            if (0 == (matchPropFlags & MatchPropEnum.matchText))
+            if (0 == (matchPropFlags & MatchPropEnum.Text))
                 return false;
             var meta = other.RfMetaObj;
             if (meta == null)

@@ -220,7 +220,7 @@ namespace McKM
             }
 
             InitGridRestrictions();
-            SysFlags |= SysFlag.IsDrawInPlotterOnly;           //  объект чертится только в Layout и НЕ чертится в Model    
+            SysFlags |= SysFlag.ViewDraw;           //  объект чертится только в Layout и НЕ чертится в Model    
 
             // Cursor preview objects skip the style and layer defaults.
             if ((flags & CreateObjectFlags.FlagCreateNonDefault) != CreateObjectFlags.FlagCreateNonDefault)
@@ -379,7 +379,7 @@ namespace McKM
         {
             if (hostGroup == null)
                 return false;
-            RfMetaGrid mgrid = hostGroup.CreateRfMetaObject(RfExtensions.BaseMetaType.Grid, sSubTypeId) as RfMetaGrid;
+            RfMetaGrid mgrid = hostGroup.CreateRfMetaObject((int)RfMetaObject.eMetaClassId.Grid, sSubTypeId) as RfMetaGrid;
             if (mgrid == null)
                 return false;
             mgrid.SyncWithObject(this);

@@ -15,6 +15,24 @@ namespace McKM
     /// </summary>
 	public class RfMetaObject : IMcDynamicProperties, IGenericMetaObj
 	{
+		/// <summary>The classes of reinforcement meta objects, as their nodes keep them ("rfMetaClassId"; see CreateMetaObject).</summary>
+		public enum eMetaClassId
+		{
+			Object = 0,
+			Bar = 1,
+			Grid = 2,
+			Area = 3,
+			Parametric = 4,
+			Material = 5,
+		}
+
+		/// <summary>When an assembly's colour is shown on the faces or edges of its 3D objects (the project parameter 33211 for edges).</summary>
+		public enum eAsmColorShowMode
+		{
+			None = 0,
+			Always = 1,
+		}
+
 		/// <summary>
 		/// This may be a link node. All stored overrides are read from BasePrjNode, the link
 		/// target, while "_pos" and "blockDel" stay on this node itself.
@@ -822,7 +840,7 @@ namespace McKM
         /// </summary>
         /// <param name="objNode"> Узел геометрического объекта. </param>
         /// <param name="bUpdateObjectNow"> Принудительное обновление объекта. </param>
-        public bool BindObject(McObjNode objNode, bool bUpdateObjectNow)
+        public bool BindObject(McObjNode objNode, bool bUpdateObjectNow = false)
         {
             try
             {
@@ -868,7 +886,7 @@ namespace McKM
         {
         }
 
-        public virtual bool UpdateObjects(bool bForce)
+        public virtual bool UpdateObjects(bool bForce = false)
         {
             try
             {
@@ -1020,7 +1038,7 @@ namespace McKM
         /// <summary>
         /// Функция возвращает список привязанных к метаобъекту объектов.
         /// </summary>
-        public List<McObjNode> GetBoundObjects(bool bIncludeInSpecOnly)
+        public List<McObjNode> GetBoundObjects(bool bIncludeInSpecOnly = false)
         {
             List<McObjNode> objects = new List<McObjNode>();
             foreach (McInsertionNode insNode in GetBoundInsertions(bIncludeInSpecOnly))
@@ -1091,7 +1109,7 @@ namespace McKM
 		/// Функция для подсчета количества объектов, привязанных к метаобъекту.
 		/// количество объектов в метаобъекте считается только по привязанным геометрическим объектам на плоскостях.
 		/// </summary>
-		public int GetCount(bool bIncludeInSpecOnly)
+		public int GetCount(bool bIncludeInSpecOnly = true)
 		{
 			if (m_PrjNode == null)
 				return 0;
@@ -1304,7 +1322,7 @@ namespace McKM
                 insNode.ObjectProperties["rfUseInSpec"] = value;
                 if (bUpdateObjects)
                 {
-                    McObjNode[] objNodes = insNode.GetObjects();
+                    List<McObjNode> objNodes = insNode.GetObjects();
 
                     foreach (McObjNode objNode in objNodes)
                     {
@@ -1352,6 +1370,12 @@ namespace McKM
 			return SetIncludeInCalc(objNode.Parent, value);
 		}
 
+        /// <summary>Stores the lengths of cut bars and their counts (pairs of length and count, as the distributions give them).</summary>
+        public static bool SetCutBarsMap(McObjNode objNode, int iDisIdx, List<Tuple35<double, int>> barsMap)
+        {
+            return SetCutBarsMap(objNode, iDisIdx, barsMap.ConvertAll(t => Tuple.Create(t.First, t.Second)));
+        }
+
         public static bool SetCutBarsMap(McObjNode objNode, int iDisIdx, List<Tuple<double, int>> barsMap)
         {
             #region Формирование строки
@@ -1363,9 +1387,9 @@ namespace McKM
                 // The format is "length:count" pairs joined by ';'. Example: lengths 1200 and 800
                 // with counts 3 and 1 give "1200:3;800:1". Numbers use the current culture's
                 // formatting.
-                sb.Append(val.First);
+                sb.Append(val.Item1);
                 sb.Append(':');
-                sb.Append(val.Second);
+                sb.Append(val.Item2);
             }
             #endregion
             string sVal = sb.ToString();
@@ -1396,12 +1420,12 @@ namespace McKM
                     string[] arrItem = strVal.Split(':');
                     if (arrItem.Length != 2)
                         continue;
-                    double dVal = arrItem[0].ToDoubleEx();
+                    double dVal = Util.ToDoubleEx(arrItem[0]);
                     // Entries with a length below 1 are dropped when reading, and an unparsable
                     // count becomes 0.
                     if (Util.FLT(dVal, 1))
                         continue;
-                    int iFreq = arrItem[1].ToInt32Ex(0);
+                    int iFreq = Util.ToInt32Ex(arrItem[1], 0);
                     barsMap.Add(new Tuple<double, int>(dVal, iFreq));
                 }
             }

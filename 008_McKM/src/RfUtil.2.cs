@@ -506,8 +506,14 @@ namespace McKM
             return defValue;
         }
 
+        /// <summary>The box of the geometries along the world's axes (KmUtil.GetOrthoBounds).</summary>
+        public static BoundBlock GetOrthoBounds(this List<EntityGeometry> geometries, bool bAdjustDirection)
+        {
+            return KmUtil.GetOrthoBounds(geometries, bAdjustDirection);
+        }
+
         public static BoundBlock GetBoundBlock(this IEnumerable<Polyline3d> polylines, 
-            bool forceOrtogonalMerge)
+            bool forceOrtogonalMerge = false)
         {
             if (polylines == null)
                 return new BoundBlock();
@@ -824,13 +830,13 @@ namespace McKM
         {
             switch (view)
             {
-                case DistributionViews.FullyView:
+                case DistributionViews.Full:
                     return RfPresentationMode.FullView;
-                case DistributionViews.FinitelView:
+                case DistributionViews.Edges:
                     return RfPresentationMode.FiniteBars;
-                case DistributionViews.ScheamaticView:
+                case DistributionViews.Sketch:
                     return RfPresentationMode.Schematic;
-                case DistributionViews.SourceView:
+                case DistributionViews.Editing:
                     return RfPresentationMode.SourceObject;
             }
 
@@ -885,9 +891,9 @@ namespace McKM
         {
             switch (oldView)
             {
-                case RodViews.LINE:
+                case RodViews.Simple:
                     return RfBarInstance.ViewType.Line;
-                case RodViews.AXIS:
+                case RodViews.OutlineWithoutAxis:
                     return RfBarInstance.ViewType.AxisContour;
                 case RodViews.Outline:
                     return RfBarInstance.ViewType.SimpleContour;

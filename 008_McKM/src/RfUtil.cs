@@ -33,6 +33,12 @@ namespace McKM{
     public const int CUTTING_COVERT_MODE_IDX = 1;
     public const int MASK_COVERT_MODE_IDX = 2;
 
+    /// <summary>A text with an index raised after it (its digits as superscripts: "м", "2" gives "м²").</summary>
+    public static string GetTextWithUpperIndex(string text, string index){
+      const string digits = "⁰¹²³⁴⁵⁶⁷⁸⁹";
+      return text + new string(index.Select(c => c >= '0' && c <= '9' ? digits[c - '0'] : c).ToArray());
+    }
+
     /// <summary>Возвращает аннотацию для объектов в кубических метрах.</summary>
     public static string GetM3annotation(){
       return GetTextWithUpperIndex("м", "3");
@@ -81,15 +87,15 @@ namespace McKM{
       var asmOcc = asmOccId.GetObjectOfType<KmAsmOccInst>();
       if(asmOcc == null || asmOcc.DbEntity.DocumentID.IsNull) return Matrix3d.Identity;
 
-      DbBasePoint basePoint = asmOcc.ObjForOriginPointID.GetObjectOfType<DbBasePoint>();
+      McDbEntity basePoint = asmOcc.ObjForOriginPointID.GetObjectOfType<McDbEntity>();
       if(basePoint == null || basePoint.DocumentID.IsNull){ return Matrix3d.Identity; }
 
       Matrix3d AsEcsTf = basePoint.GetEcsTransform();
       Point3d AsEcsOrg = Point3d.Origin.TransformBy(AsEcsTf);
 
       Matrix3d ecsTf = asmOcc.DbEntity.GetEcsTransform();
-      Point3d ecsOrg;
-      Vector3d vX, vY, vZ;
+      Point3d ecsOrg = default;
+      Vector3d vX = default, vY = default, vZ = default;
       ecsTf.GetCoordinateSystem(ref ecsOrg, ref vX, ref vY, ref vZ);
 
       // The result maps the world axes at the base point's origin onto the occurrence's ECS, so
@@ -130,9 +136,9 @@ namespace McKM{
 
       // The candidate list is built once per session and reused on every mouse move.
       if(s_targetViewInstancesCandidates == null || s_targetViewInstancesCandidates.Count == 0){
-        s_targetViewInstancesCandidates = group.GetViewsInstancesByDoc(); // Ищем только среди работающих проекций
+        s_targetViewInstancesCandidates = group.GetViewsInstancesByDoc(null, true); // Ищем только среди работающих проекций
       }
-      var pViewInst = proj.GetOrCreateWorkingViewInstance(null, pt, false, stayAlone: false, s_targetViewInstancesCandidates, group.ProjType);
+      var pViewInst = proj.GetOrCreateWorkingViewInstance(null, pt, false, false, s_targetViewInstancesCandidates, group.ProjType);
 
       // Only a change of target switches the highlight, so the previous view is always
       // unhighlighted before the new one is highlighted.
@@ -155,7 +161,7 @@ namespace McKM{
       // at the selected point.
       if(res == null){
         var currProj = KmProject.GetCurrent();
-        res = currProj.GetOrCreateWorkingViewInstance(null, selPt, false, stayAlone: true, null, currProj.CorrectProjType(KmProject.PrjType.RF));
+        res = currProj.GetOrCreateWorkingViewInstance(null, selPt, false, true, null, currProj.CorrectProjType(KmProject.PrjType.RF));
       }
       return res;
     }

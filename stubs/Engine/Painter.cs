@@ -32,23 +32,16 @@ namespace Pelvira.Painter
 			return control != null;
 		}
 
-		/// <summary>The geometry given to draw.</summary>
-		public IList<EntityGeometry> Custom
-		{
-			get { return m_custom.AsReadOnly(); }
-		}
-
-		/// <summary>The objects given to draw.</summary>
-		public IList<McObjectId> Objects
-		{
-			get { return m_objects.AsReadOnly(); }
-		}
-
 		public Color BackColor { get; private set; }
 
 		public void AddCustom(IEnumerable<EntityGeometry> geometry)
 		{
 			m_custom.AddRange(geometry);
+		}
+
+		public void AddCustom(EntityGeometry geometry)
+		{
+			m_custom.Add(geometry);
 		}
 
 		public void AddObject(McObjectId id)
@@ -73,6 +66,12 @@ namespace Pelvira.Painter
 			Control control = m_target as Control;
 			if (control != null)
 				control.Invalidate();
+		}
+
+		/// <summary>Shows what the painter holds (the flags ask the host's renderer to regenerate and to redraw at once; the console host only redraws the control).</summary>
+		public void Update(bool regenerate, bool immediately)
+		{
+			Update();
 		}
 
 		/// <summary>Fits the view to what the painter holds: the console host has no view to zoom.</summary>

@@ -3108,6 +3108,11 @@ namespace McKM.Resources
             get { return ResourceManager.GetString("ShowObjFromWhichLengthIsTaken", resourceCulture); }
         }
 
+        public static string ShowPlatePrefix
+        {
+            get { return ResourceManager.GetString("ShowPlatePrefix", resourceCulture); }
+        }
+
         public static string ShowPositionNum
         {
             get { return ResourceManager.GetString("ShowPositionNum", resourceCulture); }
@@ -3976,6 +3981,31 @@ namespace McKM.Resources
         public static string ZRotation
         {
             get { return ResourceManager.GetString("ZRotation", resourceCulture); }
+        }
+
+        public static string AttachmentType_ObjectEnd
+        {
+            get { return ResourceManager.GetString("AttachmentType_ObjectEnd", resourceCulture); }
+        }
+
+        public static string AttachmentType_ObjectSide
+        {
+            get { return ResourceManager.GetString("AttachmentType_ObjectSide", resourceCulture); }
+        }
+
+        public static string AttachmentType_AxesIntersection
+        {
+            get { return ResourceManager.GetString("AttachmentType_AxesIntersection", resourceCulture); }
+        }
+
+        public static string ObjectAlignment_Left
+        {
+            get { return ResourceManager.GetString("ObjectAlignment_Left", resourceCulture); }
+        }
+
+        public static string ObjectAlignment_Right
+        {
+            get { return ResourceManager.GetString("ObjectAlignment_Right", resourceCulture); }
         }
     }
 }

@@ -358,7 +358,7 @@ namespace McKM.Tests
             Interval overlap1 = crv.GetInterval();
             switch (crv.Type)
             {
-                case GeEntityId.LineSeg3dLR:
+                case GeEntityId.geLineSeg3d:
                     arcPoints.AddRange(GetList(overlap1.Lower, overlap1.Upper, additionalDivision));
                     prms.AddRange(GetPrms(overlap1.Lower, overlap1.Upper, additionalDivision));
                     break;
@@ -413,7 +413,7 @@ namespace McKM.Tests
             {
                 // Only lines use the passed interval; arcs and elliptic arcs replace it with their
                 // own full interval.
-                case GeEntityId.LineSeg3dLR:
+                case GeEntityId.geLineSeg3d:
                     var seg = crv as LineSeg3d;
                     arcPoints.Add(seg.EvalPoint(ivl.Lower));
                     arcPoints.Add(seg.EvalPoint(ivl.Upper));
@@ -485,7 +485,7 @@ namespace McKM.Tests
             Point3d stPnt = new Point3d();
             // On a planar face, a curve that stays clear of the face edges is either wholly inside
             // or wholly outside, so testing its start point settles it.
-            if (bndSurf.surfaseEnt.GeometryType == SurfaceType.Planar)
+            if (bndSurf.surfaseEnt.GeometryType == EntityGeomType.kPlaneSegment)
             {
                 // если кривая пересекается с границами поверхности, то полного наложения нет
                 bool curvesIsIntersecting = false;
@@ -696,7 +696,7 @@ namespace McKM.Tests
                     if (overlap1 && overlap2)
                     {
                         Curve3d tmp;
-                        if (crv.IsKindOf(GeEntityId.LinearEnt3d))
+                        if (crv.IsKindOf(GeEntityId.geLinearEnt3d))
                         {
                             // Linear pieces become a LineSeg3d between the piece ends; other
                             // curves are cloned and trimmed to the piece's interval.
@@ -945,8 +945,8 @@ namespace McKM.Tests
             for (int i = 0; i < objIds.Count; i++)
             {
                 var id = mSolidIds[i];
-                var ids = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.Vector, true);
-                var faes = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.AllPl, true);
+                var ids = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.kLine, true);
+                var faes = Mc3D.Service.GetLinkedFEVsToObject(id, EntityGeomType.kAllEntities, true);
                 foreach (var idi in ids)
                 {
                     var crv = Mc3D.Service.GetFEVGeometry(idi);
@@ -957,7 +957,7 @@ namespace McKM.Tests
                 foreach (var faeId in faes)
                 {
                     List<EntityGeometry> linearIds = new List<EntityGeometry>();
-                    foreach (var idi in Mc3D.Service.GetLinkedFEVsToObject(faeId, EntityGeomType.Vector, false))
+                    foreach (var idi in Mc3D.Service.GetLinkedFEVsToObject(faeId, EntityGeomType.kLine, false))
                     {
                         linearIds.Add(new EntityGeometry(Mc3D.Service.GetFEVGeometry(idi)));
                         linearIds[linearIds.Count - 1].SubentId = idi;
@@ -1463,7 +1463,7 @@ namespace McKM.Tests
                     result = true;
                     dist = distTemp;
                     mState.ChooseWeld = weld;
-                    mCapturePoint = weld.WeldGeom.ClosestPointTo(seg.Line, ref tmpPnt, mTol);
+                    mCapturePoint = weld.WeldGeom.ClosestPointTo(seg.Line, out tmpPnt, mTol);
                 }
             }
             return result;
@@ -1486,7 +1486,7 @@ namespace McKM.Tests
                 {
                     dist = distTemp;
                     mState.ChooseWeld = welds.Value;
-                    mCapturePoint = welds.Value.WeldGeom.ClosestPointTo(seg.Line, ref tmpPnt, mTol);
+                    mCapturePoint = welds.Value.WeldGeom.ClosestPointTo(seg.Line, out tmpPnt, mTol);
                 }
             }
         }

@@ -21,6 +21,7 @@ using Pelvira.Projects;
 using Pelvira.AplicationServices;
 
 using McObjectId = Pelvira.McObjectId;
+using InputFlags = Pelvira.DatabaseServices.InputJigOption;
 using mc = Pelvira.Symbols;
 namespace McKM.Tests
 {
@@ -45,7 +46,7 @@ namespace McKM.Tests
                 List<EntityGeometry> entityGeometryList;
                 // -1 is passed through as the second preview argument. A null geometry list skips
                 // that body.
-                sb.GetModelPreview(SolidBody.PreviewType.BothLods, -1).ToGeomEntArray(out entityGeometryList);
+                sb.GetModelPreview(SolidBody.PreviewType.DetailedFE, -1).ToGeomEntArray(out entityGeometryList);
                 if (entityGeometryList != null)
                 {
                     Color? color = null;
@@ -154,7 +155,7 @@ namespace McKM.Tests
         /// </summary>
         private static McStream SaveBFObjectsSet(List<McParametricObject> jointSet)
         {
-            McStream stream = new McStream(McStream.ContentType.Binary);
+            McStream stream = new McStream(McStream.ContentType.PlatformDependent);
             stream.PutVersion(1, 0);
             stream.PutInt(jointSet.Count);
             foreach (McParametricObject obj in jointSet)
@@ -733,7 +734,7 @@ namespace McKM.Tests
                         if (!id.IsNull)
                         {
                             EntityGeometry geom = Service.GetFEVGeometry(r.ObjectId);
-                            List<McObjectId> ids = Service.GetLinkedFEVsToObject(r.ObjectId, EntityGeomType.Surface, false);
+                            List<McObjectId> ids = Service.GetLinkedFEVsToObject(r.ObjectId, EntityGeomType.kSurfaceEntities, false);
                             bool flag = geom.IsNull();
                         }
                     }
@@ -842,7 +843,7 @@ namespace McKM.Tests
                     InputResult r = null;
                     Pelvira.Graphics.McTransientGraphics TG = new McTransientGraphics();
                     McObjectId idPrevHL = McObjectId.Null;
-                    uint curvesAndSurfacesMask = (uint) (EntityGeomType.Curve | EntityGeomType.Surface);
+                    uint curvesAndSurfacesMask = (uint) (EntityGeomType.kCurveEntities | EntityGeomType.kSurfaceEntities);
                     int linkedEntsWeight = 200;
                     // The mouse handler reacts only when the hovered id changes. For a hovered
                     // curve it highlights the linked surfaces, and for a surface the linked
@@ -862,11 +863,11 @@ namespace McKM.Tests
                                                      return;
                                                  fevGeom.SubentId = feaId;
                                                  fevGeom.Color = Color.LightGoldenrodYellow;
-                                                 EntityGeomType returnGeomType = EntityGeomType.Empty;
-                                                 if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.Curve) != 0)
-                                                     returnGeomType = EntityGeomType.Surface;
-                                                 else if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.Surface) != 0)
-                                                     returnGeomType = EntityGeomType.Curve;
+                                                 EntityGeomType returnGeomType = EntityGeomType.kNull;
+                                                 if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.kCurveEntities) != 0)
+                                                     returnGeomType = EntityGeomType.kSurfaceEntities;
+                                                 else if (((uint) fevGeom.GeometryType & (uint) EntityGeomType.kSurfaceEntities) != 0)
+                                                     returnGeomType = EntityGeomType.kCurveEntities;
                                                  List<McObjectId> ids = Service.GetLinkedFEVsToObject(feaId, returnGeomType);
                                                  foreach (McObjectId fevId in ids)
                                                  {
@@ -906,7 +907,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        McParametricObject realObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        McParametricObject realObj = id.GetObject() as McParametricObject;
                         if (realObj != null)
                         {
                             //  Раздел 1
@@ -940,7 +941,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        sakObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        sakObj = id.GetObject() as McParametricObject;
                         if (sakObj != null)
                         {
                             McParametricObject tmpObj = sakObj.DbEntity.Clone(false).Cast<McParametricObject>();
@@ -973,7 +974,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        sakObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        sakObj = id.GetObject() as McParametricObject;
                     }
                     if (sakObj != null && sakObj.Is3dPart)
                     {
@@ -986,9 +987,9 @@ namespace McKM.Tests
                         SolidBody csb = clonedSakObj.GetSolidBody();
                         SolidBody s2 = sb.CloneAndPurgeHistory();
                         SolidBody s3 = csb.CloneAndPurgeHistory();
-                        sb.GetModelPreview(SolidBody.PreviewType.BothLods);
-                        s2.GetModelPreview(SolidBody.PreviewType.BothLods);
-                        s2.GetModelPreview(SolidBody.PreviewType.BothLods);
+                        sb.GetModelPreview(SolidBody.PreviewType.DetailedFE);
+                        s2.GetModelPreview(SolidBody.PreviewType.DetailedFE);
+                        s2.GetModelPreview(SolidBody.PreviewType.DetailedFE);
                     }
                     return;
                 }
@@ -1001,7 +1002,7 @@ namespace McKM.Tests
                         McObjectId id = col.First();
                         DbGeometry g = id.GetObject() as DbGeometry;
                         id = col.First();
-                        sakObj = (id.GetObject() as McDbEntity) as McParametricObject;
+                        sakObj = id.GetObject() as McParametricObject;
                     }
                     // Project nodes are built only for an object that is not already in a project.
                     // Both the original and a clone moved 200 units along X get insertions under
@@ -1966,7 +1967,7 @@ namespace McKM.Tests
 			}
  
 
-			tb.PlaceObject( McDbEntity.PlaceFlags.Edit );
+			tb.PlaceObject( McEntity.PlaceFlags.Normal );
 
 
 
@@ -2044,7 +2045,7 @@ namespace McKM.Tests
 				tb2[1, 8].Value=(t40 );
 				tb2[1, 9].Value=(t41 );
 
-				tb2.PlaceObject( McDbEntity.PlaceFlags.Edit );
+				tb2.PlaceObject( McEntity.PlaceFlags.Normal );
 
 			}
   

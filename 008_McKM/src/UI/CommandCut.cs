@@ -12,7 +12,7 @@ namespace McKM.UI
    public class CommandCut : CommandItem
    {
       public CommandCut()
-         : base(Strings.PM_Cut, ImagesID.ImgKM_CutLarge)
+         : base(Strings.PM_Cut, (int)Pelvira.AplicationServices.McContext.Images.IMG_CUT)
       {
 
       }
@@ -26,7 +26,7 @@ namespace McKM.UI
             return false;
 
          //Нельзя вырезать ссылку на группу
-         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNoveViewModel)
+         if (vm.SingleSelectedKmNodeVM is KmGroupReferenceNodeViewModel)
             return false;
 
          if (vm.SingleSelectedKmNodeVM is KmGroupNodeViewModel

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Pelvira;
 using Pelvira.Units;
 using Pelvira.AplicationServices;
+using Pelvira.Wpf.Converters;
 using Res = McKM.Resources;
 using McKM.ProjectManager.ViewModels;
 
@@ -59,7 +60,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.Designation;
 			return null;
@@ -96,7 +97,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.RfAssemblyPos;
 			return null;
@@ -146,7 +147,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 			{
 				// Without a context group the group's own Count is shown; with one, the
@@ -195,7 +196,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.IncludeInSpecification;
 			// A missing group reads as not included.
@@ -228,7 +229,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.Position;
 			McContext.DebugOutputMessage( "Error: cant find group for \"Position\" property." );
@@ -310,12 +311,12 @@ namespace McKM.UI
 			m_strCategory = Res.Strings.BOM;
 
 			// Reference nodes show the same mass under the pile shell mass caption.
-			if( Owner is McKM.ProjectManager.ViewModels.KmGroupReferenceNoveViewModel )
+			if( Owner is McKM.ProjectManager.ViewModels.KmGroupReferenceNodeViewModel )
 				m_locName = McKM.Resources.Strings.PileShellMass;
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 			{
 				string unitStr;
@@ -349,7 +350,7 @@ namespace McKM.UI
 		public override object GetValue( object component )
 		{
 			double totMass = 0;
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( m_GroupNodeVM != null && group != null )
 				totMass = m_GroupNodeVM.Count * group.CalculateMass();
 
@@ -377,7 +378,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.BottomLevel;
 			McContext.DebugOutputMessage( "Error: cant find group for \"BottomLevel\" property." );
@@ -413,7 +414,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.TopLevel;
 			McContext.DebugOutputMessage( "Error: cant find group for \"TopLevel\" property." );
@@ -448,7 +449,7 @@ namespace McKM.UI
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.ShowPositionNum;
 			McContext.DebugOutputMessage( "Error: cant find group for \"ShowPositionNum\" property." );
@@ -479,12 +480,12 @@ namespace McKM.UI
 			m_strCategory = Res.Strings.BOM;
 
 			// Subscribes to type list changes so the drop-down stays current.
-			KmPMHelper.ObjectTypes_Changed += OnObjectTypesChanged;
+			KmPMHelper.OnSpecTypesChanged += OnObjectTypesChanged;
 			UpdateStandardValues();
 		}
 		public override object GetValue( object component )
 		{
-			MCKM.ProjectData.KmGroup group = GetGroup();
+			KmGroup group = GetGroup();
 			if( group != null )
 				return group.AsmConstuctionType;
 			McContext.DebugOutputMessage( "Error: cant find group for \"AsmConstuctionType\" property." );
@@ -516,7 +517,7 @@ namespace McKM.UI
 			if( prj != null )
 			{
 				// The list gets the localized "None" entry appended after the PartKM type names.
-				List<string> valuesCollection = prj.GetLocalizedObjectTypesNames( "PartKM" );
+				List<string> valuesCollection = prj.GetLocalizedObjectTypesNames( "PartKM", false );
 				valuesCollection.Add( Res.Strings.None );
 				standartValues = valuesCollection;
 			}

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 
 
+using static Renlelia.Gate.IMGate;
 using McKM.UI;
 using McKM.UI.Views;
 using McKM.UI.ViewModels;
@@ -28,6 +29,7 @@ using System.Windows.Interop;
 using System.Windows;
 using System.Runtime.InteropServices;
 using McUnits;
+using Renlelia.Gate;
 
 namespace McKM.UI
 {
@@ -43,10 +45,10 @@ namespace McKM.UI
         /// </summary>
         public static Dictionary<String, Color> sPlmColorStdValuesDict = new Dictionary<String, Color>
             {
-                { Gate.FormatColorValue(McDbEntity.ByLineType), McDbEntity.ByLineType },
-                { Gate.FormatColorValue(McDbEntity.ByLayer), McDbEntity.ByLayer },
-                { Gate.FormatColorValue(McDbEntity.ByBlock), McDbEntity.ByBlock },
-                { Gate.FormatColorValue(McDbEntity.ByObject), McDbEntity.ByObject }
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByLineType), McDbEntity.ByLineType },
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByLayer), McDbEntity.ByLayer },
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByBlock), McDbEntity.ByBlock },
+                { IMGate.Gate.FormatColorValue(McDbEntity.ByObject), McDbEntity.ByObject }
             };
 
         public static List<String> sPlmStdColorNamesList => sPlmColorStdValuesDict.Keys.ToList();
@@ -71,6 +73,21 @@ namespace McKM.UI
         }
 
         #region Functions for current command execution
+        /// <summary>The name of the property that the expression reads (a resource key, for example).</summary>
+        public static string GetName<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            return Util.GetNameOf(property);
+        }
+
+        /// <summary>The object of the active document's project at the project node (null when none).</summary>
+        public static KmObject GetKmObject(McObjectId kmObjPrjNodeID)
+        {
+            McDocument doc = McDocumentsManager.GetActiveDoc();
+            KmProject kmProj = doc == null ? null : KmProject.GetProject(doc.ID);
+            McPrj node = kmProj?.Project?.GetNode(kmObjPrjNodeID.ToGuid()) as McPrj;
+            return node == null ? null : new KmObject(node);
+        }
+
         public static KmGroup GetGroup(McObjectId groupPrjNodeID)
         {
             McDocument doc = McDocumentsManager.GetActiveDoc();
@@ -125,7 +142,7 @@ namespace McKM.UI
                 {
                     // Views are looked up in the project of type "TCM", not through KmProject as
                     // the other lookups do.
-                    McProject prj = McProjectManager.GetProject(doc, McProjectManager.GetPrjType.glblInstantly, "TCM", null);
+                    McProject prj = McProjectManager.GetProject(doc, McProjectManager.GetPrjType.GetCurrent, "TCM", null);
 
                     if (null != prj)
                     {
@@ -346,6 +363,30 @@ namespace McKM.UI
             RfSpecificationsSettings(appWindowHandle, scrollTo_TypeData, bSaveSpecTypesInGlobalVariable);
         }
 
+        /// <summary>
+        /// The settings of the reinforcement specification's types: a copy of the project's types is
+        /// edited in their window (at the subtype given). On OK a change is kept, and written to the
+        /// project at once, or, when an edit dialog asks (bSaveSpecTypesInGlobalVariable), at the end of
+        /// its command (RestoreProjectSpecTypes); the listeners of OnSpecTypesChanged are told.
+        /// </summary>
+        private static void RfSpecificationsSettings(IntPtr hWndParent, RfElementType.RfTypeData scrollTo_TypeData, Boolean bSaveSpecTypesInGlobalVariable)
+        {
+            KmProject prj = KmProject.TryGetCurrent();
+            if (prj == null)
+                return;
+            RfSpecificationTypes types = new RfSpecificationTypes();
+            types.ReadFromProject(prj);
+            RfSpecificationsSettingsDialogViewModel vm = new RfSpecificationsSettingsDialogViewModel(types, scrollTo_TypeData);
+            RfSpecificationsSettingsDialog dlg = new RfSpecificationsSettingsDialog(hWndParent == IntPtr.Zero ? McContext.MainWindowHandle : hWndParent, vm);
+            if (dlg.ShowDialog() != true || !vm.IsChanged)
+                return;
+            sSpecTypes = types;
+            sSpecTypesProjectID = prj.ID;
+            sSpecTypesProbablyChanged = true;
+            if (!bSaveSpecTypesInGlobalVariable)
+                RestoreProjectSpecTypes();
+        }
+
         static Boolean sSpecTypesProbablyChanged = false;
         static RfSpecificationTypes sSpecTypes = null;
         static McObjectId sSpecTypesProjectID = McObjectId.Null;
@@ -531,6 +572,22 @@ namespace McKM.UI
             catch
             {
             }
+        }
+
+        /// <summary>Runs the command on the project node.</summary>
+        public static void ExecuteCommand(KmProjectManagerCommand command, McObjectId projectNodeID)
+        {
+            Command = command;
+            Command_ProjectNodeID = projectNodeID;
+            RunCommand();
+        }
+
+        /// <summary>Runs the command that sets the property of the project node to the value.</summary>
+        public static void ExecuteCommand(KmProjectManagerCommand command, McObjectId projectNodeID, string propertySystemName, object value)
+        {
+            Command_PropertySystemName = propertySystemName;
+            Command_SetValue = value;
+            ExecuteCommand(command, projectNodeID);
         }
 
         //perform current command
@@ -3222,7 +3279,7 @@ namespace McKM.UI
                 return;
             }
 
-            if (MultipleNodesOperationInfo.eOperation.eNone == McKM.UI.Views.KmProjectManagerTab.sSelectedNodesDragDropInfo.m_Operation)
+            if (MultipleNodesOperationInfo.eOperation.eUndefined == McKM.UI.Views.KmProjectManagerTab.sSelectedNodesDragDropInfo.m_Operation)
             {
                 return;
             }

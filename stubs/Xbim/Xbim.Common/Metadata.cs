@@ -13,7 +13,6 @@ namespace Xbim.Common.Metadata
 		public PropertyInfo PropertyInfo { get; internal set; }
 		public EntityAttributeAttribute EntityAttribute { get; internal set; }
 		public bool IsInverse => EntityAttribute.Order < 0;
-		public bool IsDerived { get; internal set; }
 		/// <summary>Whether the store keeps an index of the attribute's values (the stand-in keeps none).</summary>
 		public bool IsIndexed { get; internal set; }
 		/// <summary>The item type of a list attribute.</summary>

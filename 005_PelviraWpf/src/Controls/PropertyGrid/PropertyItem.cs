@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -43,6 +44,12 @@ namespace Pelvira.Wpf.Controls.PropertyGrid
         }
 
         public PropertyDescriptor PropertyDescriptor { get; private set; }
+
+        /// <summary>The type of the property's values.</summary>
+        public Type PropertyType
+        {
+            get { return PropertyDescriptor.PropertyType; }
+        }
 
         /// <summary>Chooses the template that shows the name (the grid's PropertyItemLeftSideControlTemplateSelector).</summary>
         public DataTemplateSelector NameTemplateSelector { get; private set; }

@@ -130,7 +130,7 @@ namespace McKM.ProjectManager.ViewModels
                 // the stored value was not already empty.
                 if (value == null)
                 {
-                    if (m_strOverridenLength == null || !m_strOverridenLength.IsEmpty())
+                    if (m_strOverridenLength == null || !Util.IsEmpty(m_strOverridenLength))
                     {
                         m_strOverridenLength = string.Empty;
                         NotifyPropertyChanged(() => strOverridenLength);
@@ -160,6 +160,9 @@ namespace McKM.ProjectManager.ViewModels
                 }
             }
         }
+
+        /// <summary>The object instance whose length the object takes (null when none).</summary>
+        public McObjectId IdObjInstGetLengthFrom { get; protected set; } = McObjectId.Null;
 
         /// <summary>
         /// Переопределено количество объектов (прописано вручную).
@@ -281,6 +284,7 @@ namespace McKM.ProjectManager.ViewModels
             // property-grid descriptors see current values when they update.
             Update_Count(mo);
             Update_IsLengthOverriden(mo);
+            IdObjInstGetLengthFrom = mo.IdObjInstGetLengthFrom;
             Update_IsCountOverriden(mo);
             Update_IsLinearMeters(mo);
             Update_TypeDescriptor(mo);
@@ -304,7 +308,7 @@ namespace McKM.ProjectManager.ViewModels
                 if (!string.IsNullOrEmpty(strName))
                 {
                     // Part numbers may hold RTF markup; only the plain text goes to the tree.
-                    strName = strName.Filter(RtfFormat.PlainTextFormat);
+                    strName = RtfFilter.Filter(strName, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
 
                 bool isRfLinear = mo.IsLinearMeters;
@@ -372,7 +376,7 @@ namespace McKM.ProjectManager.ViewModels
                 string strDesignation = mo.PartDesignation;
                 if (!string.IsNullOrEmpty(strDesignation))
                 {
-                    strDesignation = strDesignation.Filter(RtfFormat.PlainTextFormat);
+                    strDesignation = RtfFilter.Filter(strDesignation, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None);
                 }
 
                 if (string.Compare(strDesignation, Designation) != 0)

@@ -1,9 +1,13 @@
+using System;
+using Renlelia.Gate;
 using McKM.UI;
 using Pelvira;
 using Pelvira.AplicationServices;
 using Pelvira.DatabaseServices;
 using System.Windows.Data;
 using System.Windows.Media;
+using Renlelia.Gate;
+using System;
 
 namespace McKM.UI.Converters;
 

@@ -13,10 +13,10 @@ namespace McKM.UI.ViewModels
 	/// Presents a pile's position property as one of the dialog's position view models, matched by
 	/// PartPosition text.
 	/// </summary>
-	public class PilePosition_PropertyViewModel : KmProperty_ViewModel
+	public class PilePosition_PropertyViewModel : Multi_IMcDynamicProperties_Objects_Property_BaseViewModel
 	{
 		#region Свойства клсса
-		public KmPilePositionViewModel Value
+		public PositionComboboxItemViewModel Value
 		{
 			get
 			{
@@ -24,7 +24,7 @@ namespace McKM.UI.ViewModels
 				// show, so the getter yields null.
 				if( m_dialogVM != null && m_property != null && m_property.IsValuesDifferent == false )
 				{
-					ObservableCollection<KmPilePositionViewModel> positions = m_dialogVM.Positions;
+					ObservableCollection<PositionComboboxItemViewModel> positions = m_dialogVM.Positions;
 					if( positions != null && positions.Count > 0 )
 					{
 						string strPosition = m_property.GetValue() as string;
@@ -32,7 +32,7 @@ namespace McKM.UI.ViewModels
 						{
 							// Matching is ordinal and case-sensitive; with duplicate PartPosition
 							// entries the first one wins.
-							KmPilePositionViewModel pospos = positions.FirstOrDefault(
+							PositionComboboxItemViewModel pospos = positions.FirstOrDefault(
 								p => string.Compare(strPosition, p.PartPosition) == 0 );
 							if( pospos != null )
 								return pospos;
@@ -68,7 +68,7 @@ namespace McKM.UI.ViewModels
 		#endregion
 		#region Конструктор
 		public PilePosition_PropertyViewModel(Pile_EditDialogViewModel dialogVM,
-			KmMultiObjects_Property prop, OnValueChanged onValueChanged)
+			Multi_IMcDynamicProperties_Objects_Property prop, OnValueChanged onValueChanged)
 			: base(onValueChanged, prop)
 		{
 			m_dialogVM = dialogVM;

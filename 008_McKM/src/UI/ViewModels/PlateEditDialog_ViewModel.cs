@@ -531,7 +531,7 @@ namespace McKM.UI.ViewModels
             {
                 // Material is hidden only when every object has the same assortment and that
                 // element is the GOST 14918-80 sheet; differing or missing values show the field.
-                if (ContentProperty != null && !ContentProperty.AreValuesDifferent && ContentProperty.Value != null && ContentProperty.Value.ElementID == sPlate_GOST_14918_80)
+                if (ContentProperty != null && !ContentProperty.IsValuesDifferent && ContentProperty.Value != null && ContentProperty.Value.ElementID == sPlate_GOST_14918_80)
                     return false;
                 return true;
             }
@@ -1027,7 +1027,7 @@ namespace McKM.UI.ViewModels
         /// <summary>
         /// Запись в реестр параметров окна
         /// </summary>
-        public void WritePropertiesToRegistry()
+        public override void WritePropertiesToRegistry()
         {
             RegStorage regStorage = _GetRegStorage();
             if (regStorage == null)
@@ -1052,7 +1052,7 @@ namespace McKM.UI.ViewModels
         /// <summary>
         /// Чтение из реестра параметров окна
         /// </summary>
-        public void ReadPropertiesFromRegistry()
+        public override void ReadPropertiesFromRegistry()
         {
             RegStorage regStorage = _GetRegStorage();
             if (regStorage == null)
@@ -1118,13 +1118,13 @@ namespace McKM.UI.ViewModels
         /// Получить свойство "набираемое сообщение" сортаментом
         /// </summary>
         /// <returns></returns>
-        protected override KmContent_PropertyViewModel GetContentProperty_ViewModel()
+        protected override Multi_IMcDynamicProperties_Objects_ContentProperty_ViewModel GetContentProperty_ViewModel()
         {
             if (m_objects != null && m_objects.Count() > 0)
             {
-                var prop = new KmMultiPlates_ContentProperty(m_objects, IsInitialEdit);
+                var prop = new Multi_IMcDynamocProperties_Plates_ContentProperty(m_objects, IsInitialEdit);
                 if (prop != null)
-                    return new KmPlate_Content_PropertyViewModel(this, prop, On_Content_Changed);
+                    return new Multi_IMcDynamicProperties_Plates_ContentProperty_ViewModel(this, prop, value => On_Content_Changed());
             }
 
             return null;

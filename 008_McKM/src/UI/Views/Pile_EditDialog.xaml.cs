@@ -10,8 +10,10 @@ using McKM.UI.Controls;
 using McKM.UI.ViewModels;
 using Pelvira.Wpf.Extensions;
 using Pelvira.Wpf.AttachedProperties;
+using McKM.UI.NewInterface;
 using Pelvira.Wpf;
 using System.Windows.Interop;
+using McKM.UI.NewInterface;
 
 namespace McKM.UI.Views
 {
@@ -21,7 +23,7 @@ namespace McKM.UI.Views
 
         private bool m_bDisposed = false;
 
-        protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Diagonal;
+        protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.Ignore;
         protected override WindowPersistedParameters PersistedParameters => WindowPersistedParameters.Size | WindowPersistedParameters.Location | WindowPersistedParameters.FontSize | WindowPersistedParameters.FontFamily;
 
         #endregion

@@ -14,9 +14,9 @@ namespace McKM.UI.Views
     /// </summary>
     public partial class ViewProjectionDialog : KMWindow
     {
-        private ViewProjections_DialogViewModel m_ViewModel;
+        private CreateProjectionViews_DialogViewModel m_ViewModel;
 
-        public ViewProjectionDialog(IntPtr parentHandle, ViewProjections_DialogViewModel dialogVM)
+        public ViewProjectionDialog(IntPtr parentHandle, CreateProjectionViews_DialogViewModel dialogVM)
         {
             this.InitializeComponent();
             this.m_ViewModel = dialogVM;
@@ -35,13 +35,13 @@ namespace McKM.UI.Views
             this.Closed += this.OnDialogClosed;
         }
 
-        protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.wmLoaded;
+        protected override McWindow.wmHostKeepFocus HostKeepFocusMessage => McWindow.wmHostKeepFocus.KeepFocus;
 
         protected override WindowPersistedParameters PersistedParameters => 
             WindowPersistedParameters.Size | 
             WindowPersistedParameters.Location |
-            WindowPersistedParameters.TitleString |
-            WindowPersistedParameters.LogicalZoom;
+            WindowPersistedParameters.None |
+            WindowPersistedParameters.None;
 
         private void LoadSettingsFromRegistry()
         {

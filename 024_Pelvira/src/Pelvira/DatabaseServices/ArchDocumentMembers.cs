@@ -7,7 +7,7 @@ using Pelvira.Geometry;
 
 namespace Pelvira.DatabaseServices
 {
-  // What the architecture asks of the documents: the working document, a document by its id, and
+  // What the architecture asks of the documents: the working document and
   // the object whose area holds a point.
 
   public partial class McDocument
@@ -16,17 +16,6 @@ namespace Pelvira.DatabaseServices
     public static McDocument WorkingDocument
     {
       get { return ActiveDocument; }
-    }
-
-    public static McDocument GetDocument(McObjectId id)
-    {
-      return McDocumentsManager.GetDocument(id);
-    }
-
-    /// <summary>The sheet of the document being shown: the document itself, its sheets being documents of their own.</summary>
-    public McDocument GetActiveSheet()
-    {
-      return this;
     }
 
     /// <summary>The box that holds every entity of the document that tells its bounds; null when none does.</summary>

@@ -47,7 +47,7 @@ namespace Pelvira.DatabaseServices
         /// <param name="isForSingle">operates with one entity</param>
         /// <param name="isChecked">marked element</param>
         /// <param name="imageIndex">image index</param>
-        public ContextMenuItem(String DisplayName, String Command, int nID, bool isForSingle, bool isChecked, int imageIndex)
+        public ContextMenuItem(String DisplayName, String Command, int nID, bool isForSingle, bool isChecked = false, int imageIndex = -1)
         {
             this.m_DisplayName = DisplayName;
             this.m_Command = Command;
@@ -55,6 +55,18 @@ namespace Pelvira.DatabaseServices
             this.m_iBmpIndex = imageIndex;
             this.m_bSingleObject = isForSingle;
             this.m_isChecked=isChecked;
+        }
+
+        /// <summary>A line of the menu whose command works on one object or on all those selected.</summary>
+        public ContextMenuItem(String DisplayName, String Command, ObjectVerb.Type verbType)
+            : this(DisplayName, Command, 0, verbType == ObjectVerb.Type.OneObject)
+        {
+        }
+
+        /// <summary>A line of the menu whose command works on one object (isForSingle) or on all those selected.</summary>
+        public ContextMenuItem(String DisplayName, String Command, bool isForSingle)
+            : this(DisplayName, Command, 0, isForSingle)
+        {
         }
 
         public ContextMenuItem()

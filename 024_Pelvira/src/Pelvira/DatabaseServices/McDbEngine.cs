@@ -263,8 +263,12 @@ namespace Pelvira.DatabaseServices
       return McObjectManager.Erase(ID);
     }
 
-    /// <summary>A copy of the object (of its managed object, deep when asked), not in any document.</summary>
-    public virtual object Clone(bool deep)
+    /// <summary>
+    /// A copy of the object (of its managed object, deep when asked), not in any document: a
+    /// custom object copies itself through its serialization, a standard one (which has no
+    /// class of its own to make from its class id) is copied with its properties.
+    /// </summary>
+    public virtual McDbEntity Clone(bool deep)
     {
       DrawingObject native = Native;
       McEntity entity = native == null ? null : native.Managed as McEntity;
@@ -272,6 +276,11 @@ namespace Pelvira.DatabaseServices
         return null;
       byte[] data = ((McDbEntity)this).SerializeToBytes(deep);
       McDbEntity copy = McDbEntity.DeserializeNewFromBytes(data);
+      if (copy == null)
+      {
+        McEntity standard = Module1.CopyEngineObject(entity);
+        copy = standard == null ? null : standard.DbEntity;
+      }
       return copy;
     }
 
@@ -393,7 +402,7 @@ namespace Pelvira.DatabaseServices
     }
 
     /// <summary>Highlights the entity, or takes its highlight off; true when done.</summary>
-    public bool Highlight(bool highlight)
+    public bool Highlight(bool highlight = true)
     {
       Set("Highlight", highlight);
       return true;
@@ -441,7 +450,14 @@ namespace Pelvira.DatabaseServices
       {
         McCustomBase custom = Entity as McCustomBase;
         if (custom != null)
-          return custom.GetBound();
+        {
+          BoundBlock bound = custom.GetBound();
+          // an object that tells no bounds has the extents of what it draws
+          if ((object)bound == null)
+            foreach (EntityGeometry piece in custom.GeometryCache)
+              bound = (object)bound == null ? piece.BndBlock : bound.MergeWith(piece.BndBlock);
+          return bound;
+        }
         EntityGeometry geometry = HeldGeometry;
         return (object)geometry == null ? null : geometry.BndBlock;
       }
