@@ -155,9 +155,10 @@ internal sealed partial class CNetLoader {
           if (!target.IsStatic && instance == null) {
             instance = Activator.CreateInstance(type, true);
           }
-          // A command method with one parameter takes the command's arguments (a list of
-          // strings); the command line here gives none, so the list is empty.
-          object[] arguments = target.GetParameters().Length == 1 ? new object[] { new List<string>() } : null;
+          // A command method with one parameter takes the command's flags, or its arguments (a
+          // list of strings); the command line here gives none, so the list is empty.
+          ParameterInfo[] parameters = target.GetParameters();
+          object[] arguments = parameters.Length == 1 ? new object[] { parameters[0].ParameterType == typeof(CommandFlags) ? (object)attr.Flags : new List<string>() } : null;
           target.Invoke(target.IsStatic ? null : instance, arguments);
         };
         m_Commands.Add(NativeHost.AddCommand(attr.GlobalName, attr.Flags, execute, null));

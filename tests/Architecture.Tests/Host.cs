@@ -16,7 +16,8 @@ namespace Architecture.Tests
 			Assert.Equal(0, NativeHost.LoadPlugin(typeof(Pelvira.Architecture.ArchInitializer).Assembly.Location));
 			Database.Reset();
 			DataService.Reset();
-			Database.NewDocument("Drawing1.dwg");
+			// a new drawing, opened as the host opens one: the plug-in is told that it is active
+			Pelvira.DatabaseServices.McDocumentsManager.CreateDocument();
 		}
 
 		public static string Run(string command, string typed)

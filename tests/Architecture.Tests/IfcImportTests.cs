@@ -18,7 +18,12 @@ namespace Architecture.Tests
 		public IfcImportTests()
 		{
 			Host.Start();
-			// LorreVan finds its data one folder above the main assembly's, in 019_Pelvira/Data.
+			SetLorreVanData();
+		}
+
+		/// <summary>LorreVan finds its data one folder above the main assembly's, in 019_Pelvira/Data.</summary>
+		internal static void SetLorreVanData()
+		{
 			string repository = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(IfcImportTests).Assembly.Location), ".."));
 			AppDomain.CurrentDomain.SetData("MCS_MAIN_ASSEMBLY_PATH", Path.Combine(repository, "019_Pelvira", "Bins").Replace('/', '\\'));
 		}
@@ -64,6 +69,66 @@ namespace Architecture.Tests
 				var room = plan.GetProducts<RoomNode>().Single();
 				Assert.Equal("101", room.Number);
 			}
+		}
+	
+		/// <summary>An IFC file of a storey, written for the run.</summary>
+		private static string StoreyFile()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "arch-house.ifc");
+			using (var model = BuildStorey())
+				Assert.True(model.Save(path));
+			return path;
+		}
+
+		/// <summary>
+		/// The three commands that read an IFC file chosen in the open dialog: IfcImportSb makes the
+		/// project in the drawing's project and places its plans; importIfcPlans places the plans
+		/// from a project held in memory; IfcView3D makes the project in the drawing's project and
+		/// its 3D model, which the IFC viewer makes (not on this platform: no objects).
+		/// </summary>
+		[Theory]
+		[InlineData("IfcImportSb", true, true)]
+		[InlineData("importIfcPlans", false, true)]
+		[InlineData("IfcView3D", true, false)]
+		public void AnIfcFileIsReadIntoTheProjectAndTheDrawing(string command, bool inDrawingProject, bool plansPlaced)
+		{
+			string path = StoreyFile();
+			string printed = Renlelia.Tests.Host.Run(command, "", form => Renlelia.Tests.Host.ChooseFile(form, path));
+			Assert.DoesNotContain("Exception", printed);
+
+			// the plan's walls, door and room, and the plan's border, placed in the drawing
+			var placed = Pelvira.Engine.Database.Active.Objects.Select(o => o.Managed).ToList();
+			Assert.Equal(plansPlaced ? 2 : 0, placed.OfType<McPTWall>().Count());
+			Assert.Equal(plansPlaced, placed.OfType<Pelvira.Architecture.McRoom>().Any());
+
+			var drawingProject = Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH);
+			Assert.Equal(inDrawingProject, drawingProject != null);
+			if (!inDrawingProject)
+				return;
+			SolutionNode solution = ArchApp.CreateArchSolutionFromMcProject(drawingProject);
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
+			{
+				var project = solution.NodeStorage.GetChildren<ProjectNode>(false).Single();
+				Assert.Equal(path, project.IfcFileName);
+				var plan = project.NodeStorage.GetChildren<FloorPlanNode>(true).Single();
+				Assert.Equal(plansPlaced, plan.IsOnDrawing);
+				Assert.Equal(2, plan.GetProducts<WallNode>().Count());
+				var door = plan.GetProducts<DoorNode>().Single();
+				Assert.Equal(900, door.Width, 6);
+				Assert.Equal(2100, door.Height, 6);
+			}
+		}
+
+		/// <summary>A file that is not IFC STEP text is refused: no project, nothing in the drawing.</summary>
+		[Fact]
+		public void AFileThatIsNotIfcIsRefused()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "arch-not-ifc.ifc");
+			File.WriteAllText(path, "a plain text, not an IFC file");
+			string printed = Renlelia.Tests.Host.Run("IfcImportSb", "", form => Renlelia.Tests.Host.ChooseFile(form, path));
+			Assert.Contains("not IFC", printed);
+			Assert.Empty(Pelvira.Engine.Database.Active.Objects);
+			Assert.Null(Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH));
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Xbim.ModelGeometry.Scene, the shape types of Xbim.Common.Geometry and Xbim.Presentation (not served):
 // the shapes of a model belong to the geometry engine, which is not rebuilt here: a context gives
-// no shape instances and no shape geometries, and a mesh reads nothing.
+// the boxes of the products' extruded solids (GeometryBounds.cs) and shape geometries without
+// meshes, and a mesh reads nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +33,7 @@ namespace Xbim.Common.Geometry
 
 namespace Xbim.ModelGeometry.Scene
 {
-	/// <summary>The geometry of a model: none, since the geometry engine is not here.</summary>
+	/// <summary>The geometry of a model: the boxes of its products, since the geometry engine is not here.</summary>
 	public class Xbim3DModelContext
 	{
 		public Xbim3DModelContext(IModel model, string contextType = "model", string requiredContextIdentifier = null, Microsoft.Extensions.Logging.ILogger logger = null)
@@ -44,9 +45,9 @@ namespace Xbim.ModelGeometry.Scene
 		public int MaxThreads { get; set; }
 
 		public bool CreateContext(object progressDelegate = null, bool adjustWcs = true) => true;
-		public IEnumerable<XbimShapeInstance> ShapeInstances() => Enumerable.Empty<XbimShapeInstance>();
-		public IEnumerable<XbimShapeInstance> ShapeInstancesOf(IPersistEntity product) => Enumerable.Empty<XbimShapeInstance>();
-		public XbimShapeGeometry ShapeGeometry(int shapeGeometryLabel) => null;
+		public IEnumerable<XbimShapeInstance> ShapeInstances() => Model.Instances.OfType<Xbim.Ifc4.Interfaces.IIfcProduct>().SelectMany(ProductShapes.Of);
+		public IEnumerable<XbimShapeInstance> ShapeInstancesOf(IPersistEntity product) => ProductShapes.Of(product as Xbim.Ifc4.Interfaces.IIfcProduct);
+		public XbimShapeGeometry ShapeGeometry(int shapeGeometryLabel) => new XbimShapeGeometry { ShapeData = new byte[0] };
 	}
 }
 

@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LorreVan;
+using Pelvira.Architecture;
+using Pelvira.Architecture.Ifc;
+using Pelvira.Architecture.Persistance;
+using Pelvira.Architecture.Tools;
+using Pelvira.Geometry;
+using Xbim.Common.Step21;
+using Xunit;
+
+namespace Architecture.Tests
+{
+	/// <summary>The project of the drawing written to an IFC file by IfcExportSb.</summary>
+	[Collection("host")]
+	public class IfcExportTests
+	{
+		public IfcExportTests()
+		{
+			Host.Start();
+			IfcImportTests.SetLorreVanData();
+		}
+
+		/// <summary>
+		/// The project tree's export action hands its project to IfcExportSb, whose save dialog
+		/// names the file: the file reads back with the project's site, building, storey and wall.
+		/// </summary>
+		[Fact]
+		public void IfcExportSbWritesTheProjectToTheChosenFile()
+		{
+			bool isNew;
+			SolutionNode solution = new CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
+			ProjectNode project;
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				project = NodeStorageTests.BuildProject(solution);
+				var plan = project.Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single();
+				// a wall as placing it on the plan keeps it
+				var wall = new WallNode(plan)
+				{
+					StartPoint = new Point3d(1000, 0, 0), EndPoint = new Point3d(7000, 0, 0), Height = 3000, Thickness = 250,
+					IsArc = false, Bulge = 0, InStoreyLevel = 0, OffsetFromCenter = 0, BearingType = WallType.Main, AxisJustify = McPTWall.WallJusttify.WALL_JUSTIFY_CENTER,
+				};
+				var outline = new Polyline3d(new[] { new Point3d(1000, -125, 0), new Point3d(7000, -125, 0), new Point3d(7000, 125, 0), new Point3d(1000, 125, 0), new Point3d(1000, -125, 0) });
+				wall.Contours = new List<LocationLoops> { new LocationLoops(outline, new List<Polyline3d>()) };
+			}
+			string path = Path.Combine(Path.GetTempPath(), "arch-export.ifc");
+			File.Delete(path);
+
+			IfcCommands.ExportedProject = project;
+			Renlelia.Tests.Host.Run("IfcExportSb", "", form => Renlelia.Tests.Host.ChooseFile(form, path));
+
+			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
+			{
+				Assert.True(model.OpenIfcFile(path));
+				Assert.Equal("House", model.Project.Name);
+				// a node's name is the zone's number (the IFC Name; LorreVan's Name is the LongName)
+				Assert.Equal("Site 1", model.Objects<Site>().Single().Number);
+				Assert.Equal("Building 1", model.Objects<Building>().Single().Number);
+				Assert.Equal("Storey 1", model.Objects<Storey>().Single().Number);
+				var read = model.Objects<AxisWall>().Single();
+				Assert.True(read.StartPoint.IsEqualTo(new Point3d(1000, 0, 0)), read.StartPoint.ToString());
+				Assert.True(read.EndPoint.IsEqualTo(new Point3d(7000, 0, 0)), read.EndPoint.ToString());
+			}
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
+				Assert.Equal(path, solution.NodeStorage.GetChildren<ProjectNode>(false).Single().IfcFileName);
+		}
+	}
+}
