@@ -1,10 +1,10 @@
 namespace McKM
 {
-    /// <summary>How a reinforcement object is drawn: schematically, in full, as its bars (with or without the object it is made from).</summary>
+    /// <summary>How a reinforcement object is drawn: in full (a new distribution's mode: schematic needs a trajectory), schematically, as its bars (with or without the object it is made from).</summary>
     public enum RfPresentationMode
     {
-        Schematic,
         FullView,
+        Schematic,
         FiniteBars,
         FiniteBarsWithSource,
         SourceObject,

@@ -85,6 +85,21 @@ namespace Pelvira.Objects
 			return true;
 		}
 
+		/// <summary>Writes the class of the extension object (the engine rebuilds the object itself from the entity).</summary>
+		public override hresult write(McStream stream)
+		{
+			return stream.PutGUID(m_ExtClass) ? hresult.s_Ok : hresult.e_Fail;
+		}
+
+		/// <summary>Reads what write wrote: the extension object of the class is made again for the bound entity.</summary>
+		private hresult ReadExtension(McStream stream)
+		{
+			Guid extClass = Guid.Empty;
+			if (!stream.GetGUID(ref extClass))
+				return hresult.e_Fail;
+			return m_BoundEntity == null || bind(m_BoundEntity, Module1.rco(extClass)) ? hresult.s_Ok : hresult.e_Fail;
+		}
+
 		/// <summary>Lets the entity go together with the extension object.</summary>
 		public bool Unbind()
 		{

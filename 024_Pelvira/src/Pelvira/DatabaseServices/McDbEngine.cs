@@ -511,14 +511,26 @@ namespace Pelvira.DatabaseServices
 
     /// <summary>
     /// The managed entity written by the serializer (McSerializationInfo through its
-    /// OnMcSerialization), after its class id; null when the entity cannot be written. The
-    /// engine keeps no children of entities, so there are none to write.
+    /// OnMcSerialization), after its class id; an entity that supports McStream serialization
+    /// writes itself to a stream instead (its write), after a zero byte. Null when the entity
+    /// cannot be written. The engine keeps no children of entities, so there are none to write.
     /// </summary>
     public byte[] SerializeToBytes(bool bSerializeChildren)
     {
       McEntity entity = Entity;
       if (entity == null)
         return null;
+      if (entity.SupportMcStreamSerialization())
+      {
+        McStream stream = new McStream();
+        if (entity.write(stream).IsFailure())
+          return null;
+        byte[] written = stream.ToByteArray();
+        byte[] result = new byte[17 + written.Length];
+        entity.ClassID.ToByteArray().CopyTo(result, 0);
+        written.CopyTo(result, 17);
+        return result;
+      }
       McSerializationContext context = new McSerializationContext(Document, false);
       context.CurrentObject = entity;
       MemoryStream body = new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context));
@@ -543,6 +555,15 @@ namespace Pelvira.DatabaseServices
       McEntity entity = McObjectManager.Create(new Guid(classId)) as McEntity;
       if (entity == null)
         return null;
+      if (data.Length > 16 && data[16] == 0)
+      {
+        byte[] written = new byte[data.Length - 17];
+        Array.Copy(data, 17, written, 0, written.Length);
+        if (entity.read(McStream.FromByteArray(written)).IsFailure())
+          return null;
+        childrenObjects = new List<McDbEntity>();
+        return entity.DbEntity;
+      }
       McSerializationContext context = new McSerializationContext(null, false);
       context.CurrentObject = entity;
       if (new McSerializer().ReadObject(new MemoryStream(data, 16, data.Length - 16), new StreamingContext(StreamingContextStates.All, context)) == null)

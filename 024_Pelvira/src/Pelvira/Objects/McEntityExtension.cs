@@ -25,9 +25,8 @@ namespace Pelvira.Objects
 
     public override hresult read(McStream stream)
     {
-      // Stream reading is not supported here and always returns this failure code, even though
-      // stream serialization is reported as supported.
-      return unchecked((hresult)(-2147467263));
+      // The engine reads the extension (see its write).
+      return ReadExtension(stream);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

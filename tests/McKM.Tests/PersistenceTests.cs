@@ -1,0 +1,131 @@
+using System.Linq;
+using McKM.Facade;
+using Pelvira;
+using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Objects;
+using Xunit;
+
+namespace McKM.Tests
+{
+	/// <summary>
+	/// 008's objects written to a drawing's data and read back as the host does on save and load
+	/// (SerializeToBytes and DeserializeNewFromBytes: McStream for the objects that support it,
+	/// McSerializationInfo otherwise), made through their classes as the code makes them past the
+	/// licence gate.
+	/// </summary>
+	[Collection("host")]
+	public class PersistenceTests : Host
+	{
+		/// <summary>The object written and read back as a new object, which writes the same data again.</summary>
+		private static T WrittenAndReadBack<T>(T obj) where T : McEntity
+		{
+			byte[] data = obj.DbEntity.SerializeToBytes();
+			Assert.NotNull(data);
+			T copy = Assert.IsType<T>(McEntity.DeserializeNewFromBytes(data));
+			Assert.NotSame(obj, copy);
+			Assert.Equal(data, copy.DbEntity.SerializeToBytes());
+			return copy;
+		}
+
+		[Fact]
+		public void KmObjectsComeBackWithTheirValues()
+		{
+			Assert.True(WrittenAndReadBack(new KmObjectInstance(true, true)).Is3d);
+
+			KmPlateInstance plate = new KmPlateInstance(false);
+			Assert.True(plate.SetThickness(14, false, false));
+			Assert.Equal(14, WrittenAndReadBack(plate).Thickness);
+
+			KmPileInst pile = new KmPileInst();
+			Assert.True(pile.SetPileDesignation("С1", false));
+			Assert.Equal("С1", WrittenAndReadBack(pile).PileDesignation);
+
+			KmFenceInst fence = new KmFenceInst();
+			fence.Count_n = 4;
+			Assert.Equal(4, WrittenAndReadBack(fence).Count_n);
+
+			KmJointInstance joint = new KmJointInstance();
+			joint.SetDesignationJoint("У1", false);
+			WrittenAndReadBack(joint);
+
+			// a bolted connection gets its parts as a joint set of parametric objects (the engine
+			// stand-in writes no parametric object to a stream: the screw is read with its defaults)
+			McStream set = new McStream(McStream.ContentType.PlatformIndependent);
+			set.PutVersion(1, 0);
+			set.PutInt(1);
+			new McParametricObject().DbEntity.write(set);
+			set.WriteVersionBlockEnd();
+			KmBoltedConnectionInstance bolts = new KmBoltedConnectionInstance(false);
+			Assert.True(bolts.SetJointStream(set.ToString(true)));
+			Assert.True(bolts.SetViewSide(McParametricObject.ViewType.Top));
+			Assert.Equal(McParametricObject.ViewType.Top, WrittenAndReadBack(bolts).ViewSide);
+		}
+
+		[Fact]
+		public void RfObjectsComeBackWithTheirValues()
+		{
+			RfBarInstance bar = new RfBarInstance();
+			Assert.True(bar.SetBaseShape(new LineSeg3d(new Point3d(0, 0, 0), new Point3d(1500, 0, 0))));
+			Assert.Equal(1500, WrittenAndReadBack(bar).GetBaseLength(), 6);
+
+			RfGridInstance grid = new RfGridInstance();
+			Assert.True(grid.SetWidth(2400));
+			Assert.Equal(grid.Width, WrittenAndReadBack(grid).Width);
+
+			RfAreaInstance area = new RfAreaInstance();
+			Assert.True(area.SetReinforcementRotation(30));
+			WrittenAndReadBack(area);
+
+			RfContourInstance contour = new RfContourInstance();
+			Assert.True(contour.SetMark("B25"));
+			Assert.Equal("B25", WrittenAndReadBack(contour).Mark);
+
+			RfFrameInstance frame = new RfFrameInstance();
+			frame.RangesCount = 3;
+			Assert.Equal(3, WrittenAndReadBack(frame).RangesCount);
+
+			RfDistributionInstance distribution = new RfDistributionInstance();
+			Assert.True(distribution.SetVerticalDisplacement(50));
+			Assert.Equal(50, WrittenAndReadBack(distribution).VerticalDisplacement);
+		}
+
+		/// <summary>A closed rectangle of the drawing (a standard geometry object); its handle, as the prompts name it.</summary>
+		private static string Rectangle(double x0, double y0, double x1, double y1)
+		{
+			Polyline3d pline = new Polyline3d();
+			pline.Points.Add(new Point3d(x0, y0, 0));
+			pline.Points.Add(new Point3d(x1, y0, 0));
+			pline.Points.Add(new Point3d(x1, y1, 0));
+			pline.Points.Add(new Point3d(x0, y1, 0));
+			pline.SetClosed(true);
+			DbGeometry geometry = new DbGeometry();
+			geometry.Geometry = pline;
+			Assert.True(McObjectManager.Add2Document(geometry.DbEntity));
+			return Database.Active.Objects.Single(o => o.Managed == geometry).Handle.ToString("X");
+		}
+
+		[Fact]
+		public void FacadeObjectsComeBackWithTheirValues()
+		{
+			// the region is placed on the contours picked (the longest bounds it, the other is a hole)
+			NativeHost.Input = new System.IO.StringReader(Rectangle(0, 0, 6000, 3000) + "\n" + Rectangle(1000, 1000, 2000, 2000) + "\n\n");
+			FcRegion region = new FcRegion();
+			Assert.Equal(hresult.s_Ok, region.PlaceObject(McEntity.PlaceFlags.Normal));
+			WrittenAndReadBack(region);
+			WrittenAndReadBack(new FcOpening());
+		}
+
+		[Fact]
+		public void ViewsAndAssembliesComeBackWithTheirValues()
+		{
+			WrittenAndReadBack(new KmViewInstance());
+			Km3dViewCube cube = new Km3dViewCube();
+			Assert.True(cube.SetCubeName("А-А", false));
+			Assert.Equal("А-А", WrittenAndReadBack(cube).ViewCubeName);
+			WrittenAndReadBack(new KmAsmOccInst(false));
+		}
+	}
+}
