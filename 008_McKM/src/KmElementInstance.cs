@@ -1580,6 +1580,12 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
+            // An object made by the class factory (as a drawing is read) has no 3D helper yet.
+            if (_3dImpl == null)
+            {
+                _3dImpl = new Km3dCommonImpl(this);
+            }
+
             // A stream whose 2D/3D kind differs from the live object is accepted only if the 3D
             // helper allows the switch; otherwise reading fails before any field is touched.
             if (b3d != Is3d)

@@ -1,11 +1,16 @@
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using McKM.Facade;
 using Pelvira;
+using Pelvira.AplicationServices;
+using Pelvira.CustomObjectBase.Serialization;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Engine;
 using Pelvira.Geometry;
 using Pelvira.Objects;
+using Pelvira.Runtime;
 using Xunit;
 
 namespace McKM.Tests
@@ -50,6 +55,14 @@ namespace McKM.Tests
 			KmJointInstance joint = new KmJointInstance();
 			joint.SetDesignationJoint("У1", false);
 			WrittenAndReadBack(joint);
+			WrittenAndReadBack(new KmJointMark());
+			WrittenAndReadBack(new KmJoint3dInstance());
+			WrittenAndReadBack(new KmOnlyTextNote());
+			WrittenAndReadBack(new KmWeldInst());
+			WrittenAndReadBack(new KmWeldedSeam3d());
+			WrittenAndReadBack(new KmParametricObject());
+			WrittenAndReadBack(new KmParametricProfile());
+			WrittenAndReadBack(new KmParametricAngle());
 
 			// a bolted connection gets its parts as a joint set of parametric objects (the engine
 			// stand-in writes no parametric object to a stream: the screw is read with its defaults)
@@ -126,6 +139,67 @@ namespace McKM.Tests
 			Assert.True(cube.SetCubeName("А-А", false));
 			Assert.Equal("А-А", WrittenAndReadBack(cube).ViewCubeName);
 			WrittenAndReadBack(new KmAsmOccInst(false));
+		}
+
+		/// <summary>A plate's data in the older form (keyed values of McSerializationInfo, version 3.0), as an older version wrote it.</summary>
+		private sealed class OlderForm : IMcSerializable
+		{
+			/// <summary>The data under the plate's class name, as the serializer writes a plate.</summary>
+			private sealed class KmPlateInstance : IMcSerializable
+			{
+				public hresult OnMcSerialization(McSerializationInfo info)
+				{
+					Polyline3d contour = new Polyline3d();
+					contour.Points.Add(new Point3d(0, 0, 0));
+					contour.Points.Add(new Point3d(400, 0, 0));
+					contour.Points.Add(new Point3d(400, 300, 0));
+					contour.SetClosed(true);
+					bool written = info.Add("Major", 3) && info.Add("Minor", 0) && info.Add("StdPartUID", 0L)
+						&& info.Add("TypeDim", "") && info.Add("Designation", "") && info.Add("Name", "Лист")
+						&& info.Add("Length", 400.0) && info.Add("Width", 300.0) && info.Add("Thickness", 13.0)
+						&& info.Add("Mass", 12.2) && info.Add("Area", 0.12) && info.Add("Material", "С245")
+						&& info.Add("Standard", "ГОСТ 27772-2015") && info.Add("Density", 7850.0) && info.Add("InSpec", true)
+						&& info.Add("tfm", Matrix3d.Identity) && info.Add("contourExt", contour) && info.Add("holesCount", 0)
+						&& info.Add("idMark", McObjectId.Null) && info.Add("IdHostView", McObjectId.Null) && info.Add("_strID", "")
+						&& info.Add("_PropSyncVal", 0) && info.Add("CorrugationType", "") && info.Add("ScriptListNumber", 0.0)
+						&& info.Add("i3d", 0);
+					return written ? hresult.s_Ok : hresult.e_Fail;
+				}
+
+				public hresult OnMcDeserialization(McSerializationInfo info) { return hresult.e_NotImplemented; }
+			}
+
+			public static byte[] Plate()
+			{
+				McSerializationContext context = new McSerializationContext(null, false);
+				context.CurrentObject = new KmPlateInstance();
+				return new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
+			}
+
+			public hresult OnMcSerialization(McSerializationInfo info) { return hresult.e_NotImplemented; }
+
+			public hresult OnMcDeserialization(McSerializationInfo info) { return hresult.e_NotImplemented; }
+		}
+
+		[Fact]
+		public void APlateCopiedInItsOlderFormGetsItsStandardOfMaterialWhenTheCommandEnds()
+		{
+			KmPlateInstance plate = new KmPlateInstance(false);
+			Assert.True(McObjectManager.Add2Document(plate.DbEntity));
+			// the host copies the plate of an older drawing: it reads the older data into the copy
+			McContext.RegisterCommand("testCopyOlderPlate", delegate
+			{
+				McObjectManager.CurrentCommandMode = McObjectManager.CommandMode.MoveCopy;
+				McSerializationContext context = new McSerializationContext(plate.DbEntity.Document, false);
+				context.CurrentObject = plate;
+				Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(OlderForm.Plate()), new StreamingContext(StreamingContextStates.All, context)));
+				McObjectManager.CurrentCommandMode = McObjectManager.CommandMode.None;
+				Assert.Equal("", plate.DbEntity.Params.GetStringParam(22001));
+			}, CommandFlags.Modal);
+			Assert.True(Run("testCopyOlderPlate", out string printed));
+			Assert.Equal("", printed);
+			Assert.Equal(13, plate.Thickness);
+			Assert.Equal("ГОСТ 27772-2015", plate.DbEntity.Params.GetStringParam(22001));
 		}
 	}
 }
