@@ -116,6 +116,8 @@ namespace Architecture.Tests
 				var door = plan.GetProducts<DoorNode>().Single();
 				Assert.Equal(900, door.Width, 6);
 				Assert.Equal(2100, door.Height, 6);
+				// in the middle of the opening, which starts 1500 along the wall
+				Assert.True(door.Origin.IsEqualTo(new Point3d(1950, 0, 0)), door.Origin.ToString());
 			}
 		}
 
