@@ -30,6 +30,7 @@ namespace McKM
         private static readonly Dictionary<string, string> s_commandNames = new Dictionary<string, string>
         {
             { "KMCommands.cmd_GetLegthFromObject", KmUtil.CmdGetLengthFromObjects },
+            { "RfCommands.cmd_GetLegthFromObject", KmUtil.RfCmdGetLengthFromObjects },
             { "KmPlateInstance.cmd_cmRemoveHoleInPlate", "stRemoveHole" },
             { "KmPlateInstance.cmd_cmMakeFillet", "stMakeFilletAtPlate" },
             { "KmJointInstance.cmd_cmCreateJointMarker", "stJointMarker" },

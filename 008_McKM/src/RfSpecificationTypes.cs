@@ -117,8 +117,8 @@ namespace McKM
 
             RfElementType.WriteToProject(m_allElementsTypesMap.Values, proj);
 
-            // m_elsSpecSetup is not checked for null here, unlike in the read paths.
-            m_elsSpecSetup.WriteToProject(proj);
+            // No setup was read where the project XML has none.
+            m_elsSpecSetup?.WriteToProject(proj);
         }
 
         public void ReadFromProject(KmProject proj)

@@ -156,8 +156,10 @@ internal sealed partial class CNetLoader {
             instance = Activator.CreateInstance(type, true);
           }
           // A command method with one parameter takes the command's arguments (a list of
-          // strings); the command line here gives none, so the list is empty.
-          object[] arguments = target.GetParameters().Length == 1 ? new object[] { new List<string>() } : null;
+          // strings); the command line here gives none, so the list is empty. Another parameter
+          // (008's MakeAsmFromObj takes a switch) is off.
+          ParameterInfo[] parameters = target.GetParameters();
+          object[] arguments = parameters.Length != 1 ? null : new object[] { parameters[0].ParameterType == typeof(bool) ? (object)false : new List<string>() };
           target.Invoke(target.IsStatic ? null : instance, arguments);
         };
         m_Commands.Add(NativeHost.AddCommand(attr.GlobalName, attr.Flags, execute, null));

@@ -1,5 +1,5 @@
 // Stand-in for the native side of McEntityExtension: the engine's extension classes (the object
-// an extension of a class id makes: an Mc3dSolid), the binding of such an object to an entity, the
+// an extension of a class id makes: an Mc3dSolid, a table), the binding of such an object to an entity, the
 // handlers of it that 008 calls, and the raw block of the extension's property source. Compiled
 // into the core.
 using System;
@@ -79,7 +79,7 @@ namespace Pelvira.Objects
 				return false;
 			Guid extClass = Module1.ExtensionGuid(extObjClass);
 			if (m_Extension == null || extClass != m_ExtClass)
-				m_Extension = extClass == Mc3dSolid.TypeID ? new Mc3dSolid() : McObjectManager.Create(extClass) as McEntity;
+				m_Extension = extClass == Mc3dSolid.TypeID ? new Mc3dSolid() : extClass == Pelvira.Symbols.Tables.McTable.TypeID ? new Pelvira.Symbols.Tables.McTable() : McObjectManager.Create(extClass) as McEntity;
 			m_BoundEntity = entity;
 			m_ExtClass = extClass;
 			return true;
