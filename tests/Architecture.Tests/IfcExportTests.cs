@@ -24,7 +24,7 @@ namespace Architecture.Tests
 
 		/// <summary>
 		/// The project tree's export action hands its project to IfcExportSb, whose save dialog
-		/// names the file: the file reads back with the project's site, building, storey and wall.
+		/// names the file (the file provider here): the file reads back with the project's site, building, storey and wall.
 		/// </summary>
 		[Fact]
 		public void IfcExportSbWritesTheProjectToTheChosenFile()
@@ -48,8 +48,17 @@ namespace Architecture.Tests
 			string path = Path.Combine(Path.GetTempPath(), "arch-export.ifc");
 			File.Delete(path);
 
+			// the file named through the export's file provider, where its save dialog would name it
+			ARRoot.App.IfcExportFilenameProvider = new Pelvira.Ifc.IfcViewer.Tools.SpecifiedFilenameProvider(path);
 			IfcCommands.ExportedProject = project;
-			Renlelia.Tests.Host.Run("IfcExportSb", "", form => Renlelia.Tests.Host.ChooseFile(form, path));
+			try
+			{
+				Host.Run("IfcExportSb", "");
+			}
+			finally
+			{
+				ARRoot.App.IfcExportFilenameProvider = null;
+			}
 
 			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
 			{

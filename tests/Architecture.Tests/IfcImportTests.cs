@@ -81,7 +81,25 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
-		/// The three commands that read an IFC file chosen in the open dialog: IfcImportSb makes the
+		/// Runs a command that reads an IFC file, named through the import's file provider where its
+		/// open dialog would name it (Mono's file dialog lists its folder on a thread that can
+		/// outlive it).
+		/// </summary>
+		private static string RunOnFile(string command, string path)
+		{
+			ARRoot.App.IfcImportModelProvider = new Pelvira.Ifc.IfcViewer.FromFileIfcModelProvider(new Pelvira.Ifc.IfcViewer.Tools.SpecifiedFilenameProvider(path));
+			try
+			{
+				return Host.Run(command, "");
+			}
+			finally
+			{
+				ARRoot.App.IfcImportModelProvider = null;
+			}
+		}
+
+		/// <summary>
+		/// The three commands that read the IFC file chosen in their open dialog: IfcImportSb makes the
 		/// project in the drawing's project and places its plans; importIfcPlans places the plans
 		/// from a project held in memory; IfcView3D makes the project in the drawing's project and
 		/// its 3D model, which the IFC viewer makes (not on this platform: no objects).
@@ -93,7 +111,7 @@ namespace Architecture.Tests
 		public void AnIfcFileIsReadIntoTheProjectAndTheDrawing(string command, bool inDrawingProject, bool plansPlaced)
 		{
 			string path = StoreyFile();
-			string printed = Renlelia.Tests.Host.Run(command, "", form => Renlelia.Tests.Host.ChooseFile(form, path));
+			string printed = RunOnFile(command, path);
 			Assert.DoesNotContain("Exception", printed);
 
 			// the plan's walls, door and room, and the plan's border, placed in the drawing
@@ -127,7 +145,7 @@ namespace Architecture.Tests
 		{
 			string path = Path.Combine(Path.GetTempPath(), "arch-not-ifc.ifc");
 			File.WriteAllText(path, "a plain text, not an IFC file");
-			string printed = Renlelia.Tests.Host.Run("IfcImportSb", "", form => Renlelia.Tests.Host.ChooseFile(form, path));
+			string printed = RunOnFile("IfcImportSb", path);
 			Assert.Contains("not IFC", printed);
 			Assert.Empty(Pelvira.Engine.Database.Active.Objects);
 			Assert.Null(Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH));
