@@ -1,13 +1,13 @@
 namespace McKM
 {
-    /// <summary>How a reinforcement object is drawn: schematically, in full, as its bars (with or without the object it is made from).</summary>
+    /// <summary>How a reinforcement object is drawn: in full (a new object's mode), as its end bars, schematically, as the object it is made from, or as its bars with that object.</summary>
     public enum RfPresentationMode
     {
-        Schematic,
         FullView,
         FiniteBars,
-        FiniteBarsWithSource,
+        Schematic,
         SourceObject,
+        FiniteBarsWithSource,
         WithAllBars,
     }
 }

@@ -21,8 +21,8 @@ namespace McKM.ConsoleUI
 
             var res = InputJig.GetPoint();
 
-            // A keyword choice comes back as kReturn, and its id is then read through GetCommand.
-            if (res.Result == InputResult.ResultCode.Enter)
+            // A keyword choice comes back as a Command, and its id is then read through GetCommand.
+            if (res.Result == InputResult.ResultCode.Command)
             {
                 var commandId = InputJig.GetCommand().CommandID;
 

@@ -31,7 +31,7 @@ namespace McKM.ConsoleUI
 
             var res = InputJig.GetPoint();
 
-            if (res.Result == InputResult.ResultCode.Enter)
+            if (res.Result == InputResult.ResultCode.Command)
             {
                 var commandId = InputJig.GetCommand().CommandID;
 

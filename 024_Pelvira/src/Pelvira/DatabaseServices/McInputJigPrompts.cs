@@ -287,14 +287,16 @@ namespace Pelvira.DatabaseServices
       return result;
     }
 
-    /// <summary>Asks for a text; null when the input ended. Spaces are kept when allowed.</summary>
+    /// <summary>Asks for a text; null when the input ended. Spaces are kept when allowed. GetCommand then gives the answer, with the id of the keyword of the jig's commands that it names (-1 for none).</summary>
     public string GetText(string prompt, bool allowSpaces)
     {
       m_lastCommand = null;
       string answer = NativeHost.ReadInput((prompt ?? "") + ": ");
       if (answer == null)
         return null;
-      return allowSpaces ? answer : answer.Trim();
+      answer = allowSpaces ? answer : answer.Trim();
+      m_lastCommand = new CommandEventArgs(FindCommand(answer.Trim()), answer);
+      return answer;
     }
 
     /// <summary>Asks for a text or a keyword of the jig's commands.</summary>

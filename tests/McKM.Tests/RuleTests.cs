@@ -1,0 +1,111 @@
+using System.Linq;
+using Xunit;
+
+namespace McKM.Tests
+{
+	/// <summary>The rules the jobs rest on: the positions of a project's parts, the bars of a distribution, an element's cuttings.</summary>
+	[Collection("host")]
+	public class RuleTests : Host
+	{
+		private static string NewPosition(KmProject project, KmGroup group, string nodes, string node, string type)
+		{
+			return project.CreateKmGenericMetaObject(nodes, node, group, type).PartPosition;
+		}
+
+		[Fact]
+		public void PartsAreNumberedPerTypeAndGroupWithTheSmallestFreeNumber()
+		{
+			KmProject project = KmProject.GetCurrent();
+			Assert.True(project.IsValid);
+			KmGroup group = project.CreateRootConstruction(KmProject.PrjType.KM);
+			IKmGenericMetaObj first = project.CreateKmGenericMetaObject("metapiles", "metapile", group, "Pile");
+			Assert.Equal("Св1", first.PartPosition);
+			Assert.Equal("Св2", NewPosition(project, group, "metapiles", "metapile", "Pile"));
+			// each type counts on its own, with the prefix that the project's types give it
+			Assert.Equal("Ог1", NewPosition(project, group, "metafences", "metafence", "Fence"));
+			Assert.Equal("Пл1", project.CreateMetaPlate(group, "Plate").PartPosition);
+			Assert.Equal("К1", project.CreateMetaObject(group, "Column").PartPosition);
+			// a type the project does not know is numbered without a prefix of its own
+			Assert.Equal("NoPrefix1", NewPosition(project, group, "metapiles", "metapile", "Truss"));
+			// the number freed by a deleted part is given again
+			Assert.True(first.PrjNode.Erase());
+			Assert.Equal("Св1", NewPosition(project, group, "metapiles", "metapile", "Pile"));
+			Assert.Equal("Св3", NewPosition(project, group, "metapiles", "metapile", "Pile"));
+			// another group counts from 1
+			KmGroup other = project.CreateRootConstruction(KmProject.PrjType.KM);
+			Assert.Equal("Св1", NewPosition(project, other, "metapiles", "metapile", "Pile"));
+		}
+
+		[Fact]
+		public void APositionSplitsIntoThePrefixOfItsTypeAndItsNumber()
+		{
+			KmProject project = KmProject.GetCurrent();
+			int numberAt;
+			Assert.Equal(12, KmMetaObject.sGetNumberFromPosString("Пл12", out numberAt));
+			Assert.Equal(2, numberAt);
+			Assert.Equal(-1, KmMetaObject.sGetNumberFromPosString("К1а", out numberAt));
+			Assert.Equal(-1, KmMetaObject.sGetNumberFromPosString("Ог", out numberAt));
+			Assert.Equal("Plate", KmMetaObject.sGetObjTypeIDFromPosString("Пл12", project));
+			Assert.Equal("Column", KmMetaObject.sGetObjTypeIDFromPosString("К3", project));
+			Assert.Equal("", KmMetaObject.sGetObjTypeIDFromPosString("Ж3", project));
+		}
+
+		[Fact]
+		public void ADistributionCountsTheBarsOfItsRangesWithTheirMarginsTheAdditionalStepAndTheMultiplier()
+		{
+			var distribution = new RfDistributionInstance();
+			// a range of 10 steps of 100 has a bar at each end
+			Assert.Equal(11, distribution.GetElementsCount());
+			Assert.True(distribution.SetRangesCount(3));
+			Assert.Equal(33, distribution.GetElementsCount());
+			Assert.Equal(3 * 1000 + 2 * 100, distribution.GetDiapasonsLength());
+			// a range with no margin shares its first bar with the range before it
+			Assert.True(distribution.Ranges[1].SetMargin(0));
+			Assert.Equal(32, distribution.GetElementsCount());
+			Assert.Equal(3 * 1000 + 100, distribution.GetDiapasonsLength());
+			Assert.True(distribution.Ranges[2].SetElementsCount(6));
+			Assert.Equal(5, distribution.Ranges[2].StepsCount);
+			Assert.Equal(27, distribution.GetElementsCount());
+			Assert.False(distribution.Ranges[2].SetStepLength(0));
+			// an additional step adds one bar whatever its side, and its length
+			Assert.True(distribution.SetAdditionalStep(-50));
+			Assert.Equal(28, distribution.GetElementsCount());
+			Assert.Equal(1000 + 1000 + 100 + 500 + 50, distribution.GetFullDistributionLength());
+			Assert.False(distribution.SetCountMultiplier(0));
+			Assert.True(distribution.SetCountMultiplier(2));
+			Assert.Equal(56, distribution.GetElementsCount());
+			// ranges go from the end; the first keeps its steps
+			Assert.True(distribution.Ranges[0].SetStepsCount(4));
+			Assert.True(distribution.SetRangesCount(1));
+			Assert.Equal((4 + 1 + 1) * 2, distribution.GetElementsCount());
+			Assert.False(distribution.SetRangesCount(0));
+		}
+
+		private static Km3dCuttingByPlane Plane(bool fromEnd, double depth1, double depth2)
+		{
+			return new Km3dCuttingByPlane { CutFromEnd = fromEnd, DepthOfCut1 = depth1, DepthOfCut2 = depth2 };
+		}
+
+		[Fact]
+		public void TheCuttingServiceKeepsEachToolOnceAndExtendsTheElementByItsDeepestPlaneCuts()
+		{
+			var service = new Km3dCuttingService(null);
+			Km3dCuttingByPlane start = Plane(false, -50, -20), end = Plane(true, -30, 10), inside = Plane(false, 40, 40);
+			Assert.True(service.AddCuttingTool(start));
+			Assert.False(service.AddCuttingTool(start));
+			Assert.False(new Km3dCuttingService(null).AddCuttingTool(start));
+			Assert.True(service.AddCuttingTool(end));
+			Assert.True(service.AddCuttingTool(inside));
+			Assert.Same(end, service.GetCuttingTool(end.ID));
+			service.GetExtendings(out double atStart, out double atEnd);
+			Assert.Equal(50, atStart);
+			Assert.Equal(30, atEnd);
+			Assert.True(service.RemoveCuttingTool(start.ID));
+			Assert.Null(start.Parent);
+			Assert.False(service.RemoveCuttingTool(start.ID));
+			service.GetExtendings(out atStart, out atEnd);
+			Assert.Equal(0, atStart);
+			Assert.Equal(new[] { end, inside }, service.Cuttings.Cast<Km3dCuttingByPlane>());
+		}
+	}
+}
