@@ -123,10 +123,14 @@ namespace Pelvira.Objects
 
 		/// <summary>
 		/// Runs the script: statements split by ';' or line ends, each an assignment "name = expr"
-		/// or an expression. False on a syntax error or a name that nobody could give a value.
+		/// or an expression. False on a syntax error or a name that nobody could give a value. A
+		/// handler of a name not found may run another script meanwhile: the script being run is
+		/// taken up again where it was.
 		/// </summary>
 		public bool ExecuteScript(string script)
 		{
+			string outerScript = m_script;
+			int outerPos = m_pos;
 			m_script = script ?? string.Empty;
 			m_pos = 0;
 			try
@@ -144,6 +148,11 @@ namespace Pelvira.Objects
 				if (e.Message.Length != 0 && m_pSyntaxErrorDelegate != null)
 					m_pSyntaxErrorDelegate(this, new ParserSyntaxErrorEventArgs(e.Message, e.Position));
 				return false;
+			}
+			finally
+			{
+				m_script = outerScript;
+				m_pos = outerPos;
 			}
 		}
 
