@@ -49,6 +49,8 @@ namespace Pelvira.Engine
 		public Drawing Document;
 		/// <summary>The drawing's object of an object node.</summary>
 		public Guid ObjectId;
+		/// <summary>The index an object node was given among the objects of its project node (McInsertionNode.SetObject), -1 for none.</summary>
+		public int InsIndex = -1;
 		/// <summary>The node that a project node is a link to (null for none).</summary>
 		public ProjectNode LinkTo;
 		public bool Erased;

@@ -1,4 +1,5 @@
 using System.Linq;
+using Pelvira.Geometry;
 using Xunit;
 
 namespace McKM.Tests
@@ -79,6 +80,41 @@ namespace McKM.Tests
 			Assert.True(distribution.SetRangesCount(1));
 			Assert.Equal((4 + 1 + 1) * 2, distribution.GetElementsCount());
 			Assert.False(distribution.SetRangesCount(0));
+		}
+
+		[Fact]
+		public void ABarWeighsItsRunningMassByItsLengthAndIsCountedByItsCalculationMode()
+		{
+			var bar = new RfBarInstance();
+			Assert.True(bar.SetBaseShape(new LineSeg3d(Point3d.Origin, new Point3d(2500, 0, 0))));
+			Assert.True(bar.SetByGost(new RfBarGostSizes { Standard = "ГОСТ 34028-2016", StandardClass = "А500С", Diameter = 12, RunningMeterMass = 0.888, BendRadiusCoefficient = "2.5d" }));
+			Assert.Equal(12, bar.Diameter);
+			Assert.Equal(0.888 * 2.5, bar.Mass, 9);
+			// only a straight bar is stretched, to no less than 5 and never through its start
+			Assert.True(bar.SetLength(3000));
+			Assert.False(bar.SetLength(4));
+			Assert.Equal(3000, bar.Length, 9);
+			Assert.Equal(0.888 * 3, bar.Mass, 9);
+			// a bar in the drawing joins the reinforcement of the project, counted by separate positions
+			KmGroup group = KmProject.GetCurrent().CreateRootConstruction(KmProject.PrjType.RF);
+			Assert.True(bar.DbEntity.AddToCurrentDocument());
+			Assert.Equal(group.ID, bar.RfMetaObj.HostGroup.ID);
+			Assert.Equal(bar.Mass, bar.CalculatedMass);
+			var distribution = new RfDistributionInstance();
+			Assert.True(distribution.DbEntity.AddToCurrentDocument());
+			Assert.True(distribution.SetObjectToDistribution(bar.ID));
+			// the distribution joins its bar's insertion in the project, and the bar stays there
+			Assert.Equal(bar.DbEntity.ProjectNode.Parent.ID, distribution.DbEntity.ProjectNode.Parent.ID);
+			Assert.NotNull(bar.RfMetaObj);
+			Assert.Equal(11, distribution.GetElementsCountByCalcMode());
+			Assert.Equal(11 * bar.Mass, distribution.GetMassByCalcMode(), 9);
+			// by running metres the bar counts its length and the mass of a metre
+			Assert.True(bar.SetCalculationMode(RfCalculationMode.ByRunningMeters));
+			Assert.Equal(0.888, bar.CalculatedMass);
+			Assert.Equal(3000, bar.GetSpecBarLength(), 9);
+			Assert.Equal(11 * 3.0, distribution.GetElementsCountByCalcMode(), 9);
+			Assert.Equal(0.888, distribution.GetMassByCalcMode());
+			Assert.Equal(11 * bar.Mass, distribution.GetMass(), 9);
 		}
 
 		private static Km3dCuttingByPlane Plane(bool fromEnd, double depth1, double depth2)

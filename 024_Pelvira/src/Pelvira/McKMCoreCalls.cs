@@ -179,10 +179,18 @@ namespace Pelvira.Projects
 {
   public partial class McInsertionNode
   {
-    /// <summary>Makes an entity the one object of the insertion, which stands at insIndex among its node's insertions (McObjNode.InsIndex: an insertion keeps the place it was made at).</summary>
+    /// <summary>Adds an entity to the objects of the insertion (a bar and its distributions share one), with its index among the objects of the insertion's node (McObjNode.InsIndex); it leaves the object node it had in the insertion.</summary>
     public bool SetObject(Pelvira.DatabaseServices.McDbEntity entity, int insIndex)
     {
-      return SetObject(entity);
+      if (entity == null || entity.ID.IsNull)
+        return false;
+      ProjectNode had = Node.FindObjectNode(entity.ID.m_id);
+      if (had != null)
+        had.Erase();
+      ProjectNode added = Node.Add(ProjectNodeKind.Object, string.Empty);
+      added.ObjectId = entity.ID.m_id;
+      added.InsIndex = insIndex;
+      return true;
     }
   }
 }

@@ -56,9 +56,11 @@ public partial class McObjNode {
     }
   }
 
-  /// <summary>The place of the node's insertion among the insertions of its project node.</summary>
+  /// <summary>The index the node was given among the objects of its project node, else the place of its insertion among the insertions of that node.</summary>
   public int InsIndex {
     get {
+      if (Node.InsIndex >= 0)
+        return Node.InsIndex;
       ProjectNode insertion = Node.Parent;
       return insertion == null || insertion.Parent == null ? -1 : insertion.Parent.ChildrenOf(ProjectNodeKind.Insertion, null).IndexOf(insertion);
     }
