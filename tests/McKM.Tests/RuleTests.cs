@@ -4,7 +4,7 @@ using Xunit;
 
 namespace McKM.Tests
 {
-	/// <summary>The rules the jobs rest on: the positions of a project's parts, the bars of a distribution, an element's cuttings.</summary>
+	/// <summary>The rules the jobs rest on: the positions of a project's parts, the masses and counts of bars and distributions, an element's cuttings.</summary>
 	[Collection("host")]
 	public class RuleTests : Host
 	{
