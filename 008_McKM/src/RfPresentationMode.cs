@@ -1,13 +1,13 @@
 namespace McKM
 {
-    /// <summary>How a reinforcement object is drawn: in full (a new object's mode), as its end bars, schematically, as the object it is made from, or as its bars with that object.</summary>
+    /// <summary>How a reinforcement object is drawn: in full (a new distribution's mode: schematic needs a trajectory), schematically, as its bars (with or without the object it is made from).</summary>
     public enum RfPresentationMode
     {
         FullView,
-        FiniteBars,
         Schematic,
-        SourceObject,
+        FiniteBars,
         FiniteBarsWithSource,
+        SourceObject,
         WithAllBars,
     }
 }
