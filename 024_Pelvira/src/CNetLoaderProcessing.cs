@@ -156,8 +156,12 @@ internal sealed partial class CNetLoader {
             instance = Activator.CreateInstance(type, true);
           }
           // A command method with one parameter takes the command's arguments (a list of
-          // strings); the command line here gives none, so the list is empty.
-          object[] arguments = target.GetParameters().Length == 1 ? new object[] { new List<string>() } : null;
+          // strings); the command line here gives none, so the list is empty. A CommandFlags
+          // parameter (019's IfcView3D) gets the command's flags; another parameter (008's
+          // MakeAsmFromObj takes a switch) is off.
+          ParameterInfo[] parameters = target.GetParameters();
+          Type parameter = parameters.Length == 1 ? parameters[0].ParameterType : null;
+          object[] arguments = parameter == null ? null : new object[] { parameter == typeof(CommandFlags) ? (object)attr.Flags : parameter == typeof(bool) ? (object)false : new List<string>() };
           target.Invoke(target.IsStatic ? null : instance, arguments);
         };
         m_Commands.Add(NativeHost.AddCommand(attr.GlobalName, attr.Flags, execute, null));
