@@ -2,7 +2,9 @@ using System.Linq;
 using Pelvira.Architecture;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Tools;
+using Pelvira.Geometry;
 using Pelvira.Projects;
+using Pelvira.Symbols;
 using Xunit;
 
 namespace Architecture.Tests
@@ -21,6 +23,15 @@ namespace Architecture.Tests
 			Host.Start();
 		}
 
+		/// <summary>Nodes made in the drawing's project, in a transaction of their own.</summary>
+		private static T MadeInTheDrawing<T>(System.Func<SolutionNode, T> make)
+		{
+			bool isNew;
+			SolutionNode solution = new CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
+			using (NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+				return make(solution);
+		}
+
 		/// <summary>
 		/// "Add site" and "add building" (CreateSiteCommand's and CreateBuildingCommand's work: the
 		/// node activated in the command's transaction, then its child made) on a project of the
@@ -29,11 +40,7 @@ namespace Architecture.Tests
 		[Fact]
 		public void SiteAndBuildingAddedThroughTheDelegateCommandAreKeptInTheDrawing()
 		{
-			bool isNew;
-			SolutionNode solution = new CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
-			ProjectNode project;
-			using (NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
-				project = new ProjectNode(solution) { Name = "House" };
+			ProjectNode project = MadeInTheDrawing(solution => new ProjectNode(solution) { Name = "House" });
 
 			var executor = new McCommandExecutor();
 			int runs = 0;
@@ -59,6 +66,35 @@ namespace Architecture.Tests
 				BuildingNode building = read.Projects.Single().Sites.Single().Buildings.Single();
 				Assert.Equal("Building 1", building.Name);
 				Assert.NotNull(building.UbiquitousFloorPlan);
+			}
+		}
+
+		/// <summary>
+		/// "Place on the drawing" of a floor plan (PlaceFloorPlanCommand's work) puts the plan's
+		/// format frame where the user points, bound to the plan's floor border, and puts the plan's
+		/// origin half the frame's drawing area away from the frame's corner.
+		/// </summary>
+		[Fact]
+		public void AFloorPlanPlacedOnTheDrawingGetsItsFrameThere()
+		{
+			FloorPlanNodeBase plan = MadeInTheDrawing(solution => NodeStorageTests.BuildProject(solution).Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single());
+			Pelvira.Engine.NativeHost.Input = new System.IO.StringReader("1000,0\n");
+			bool placed = false;
+			new McCommandExecutor().ExecuteCommand(tr =>
+			{
+				if (tr.ActivateNode(plan))
+					placed = (plan.FloorBorder ?? new FloorBorderNode(plan)).PlaceOnDrawing();
+			});
+			Assert.True(placed);
+
+			McFormat frame = Pelvira.Engine.Database.Active.Objects.Select(o => o.Managed).OfType<McFormat>().Single();
+			Assert.Equal(new Point3d(1000, 0, 0), frame.Origin);
+			using (var tr = NodeStorageTransaction.Begin(TransactionTypes.Read))
+			{
+				var border = (FloorBorderNode)McPrjNodeStorage.GetFromCacheOrCreateActivated(frame.DbEntity.ProjectNode, tr);
+				Assert.Equal(plan.Id, border.FloorPlan.Id);
+				// an A4 frame's drawing area is 185 by 287
+				Assert.Equal(new Point3d(1092.5, 143.5, 0), border.FloorPlan.Origin);
 			}
 		}
 	}

@@ -65,6 +65,16 @@ namespace Pelvira.Symbols
         }
 
         /// <summary>The area inside the inner frame, relative to Origin and unscaled.</summary>
+        /// <summary>Asks for the insertion point (its lower left corner) and puts the format there, in the current document.</summary>
+        public override hresult PlaceObject(PlaceFlags lInsertType)
+        {
+            InputResult point = new InputJig().GetPoint("Insertion point:");
+            if (point.Result != InputResult.ResultCode.Normal)
+                return hresult.e_Abort;
+            Origin = point.Point;
+            return !ID.IsNull || DbEntity.AddToCurrentDocument() ? hresult.s_Ok : hresult.e_Fail;
+        }
+
         public BoundBlock GetClient()
         {
             double width = Horizontal ? LongSide : ShortSide;
