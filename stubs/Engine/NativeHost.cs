@@ -117,6 +117,8 @@ namespace Pelvira.Engine
 				WriteMessage(command.Name + ": " + inner.GetType().Name + ": " + inner.Message);
 			}
 			CurrentCommand = outer;
+			if (outer == null)
+				TellAppended();
 			if (terminated == command.Name)
 				terminated = null;
 			Pelvira.AplicationServices.GlobalEvents.FireCommandEnded(command.Name);

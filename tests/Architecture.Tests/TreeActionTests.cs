@@ -72,10 +72,11 @@ namespace Architecture.Tests
 		/// <summary>
 		/// "Place on the drawing" of a floor plan (PlaceFloorPlanCommand's work) puts the plan's
 		/// format frame where the user points, bound to the plan's floor border, and puts the plan's
-		/// origin half the frame's drawing area away from the frame's corner.
+		/// origin half the frame's drawing area away from the frame's corner; a slab then placed
+		/// inside the frame becomes a product of the plan.
 		/// </summary>
 		[Fact]
-		public void AFloorPlanPlacedOnTheDrawingGetsItsFrameThere()
+		public void AFloorPlanPlacedOnTheDrawingGetsItsFrameAndTheSlabsPlacedInIt()
 		{
 			FloorPlanNodeBase plan = MadeInTheDrawing(solution => NodeStorageTests.BuildProject(solution).Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single());
 			Pelvira.Engine.NativeHost.Input = new System.IO.StringReader("1000,0\n");
@@ -95,6 +96,14 @@ namespace Architecture.Tests
 				Assert.Equal(plan.Id, border.FloorPlan.Id);
 				// an A4 frame's drawing area is 185 by 287
 				Assert.Equal(new Point3d(1092.5, 143.5, 0), border.FloorPlan.Origin);
+			}
+
+			Host.Run("Slab", "1020,20\n1180,20\n1180,250\n1020,250\n\n");
+			McSlab slab = Pelvira.Engine.Database.Active.Objects.Select(o => o.Managed).OfType<McSlab>().Single();
+			using (var tr = NodeStorageTransaction.Begin(TransactionTypes.Read))
+			{
+				Assert.True(tr.ActivateNode(plan));
+				Assert.Equal(slab.ID, plan.GetProducts<SlabNode>().Single().DbEntity.ID);
 			}
 		}
 	}

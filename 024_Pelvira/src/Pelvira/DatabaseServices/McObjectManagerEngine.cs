@@ -111,7 +111,7 @@ namespace Pelvira.DatabaseServices
       McEntity entity = native.Managed as McEntity;
       if (entity != null)
         entity.OnEvent(McEntity.Events.AfterAdd, null);
-      GlobalEvents.FireObjectAppended(new McObjectId(native.Id));
+      NativeHost.ObjectAppended(native.Id);
       return true;
     }
 
