@@ -140,12 +140,16 @@ namespace Pelvira.AplicationServices
     /// <summary>Whether the normative-documents system (its normacs: links) is installed: the console host has none.</summary>
     public static bool NormaCSInstalled { get { return false; } }
 
-    /// <summary>The host's main window as the owner of dialogs.</summary>
+    /// <summary>
+    /// The host's main window as the owner of dialogs. The console host has none: a control stands
+    /// in (a message box under Mono finds its owner's control by the handle, and throws for none).
+    /// </summary>
     public static IWin32Window MainWindow()
     {
+      if (MainWindowHandle == IntPtr.Zero)
+        return new Control();
       NativeWindow window = new NativeWindow();
-      if (MainWindowHandle != IntPtr.Zero)
-        window.AssignHandle(MainWindowHandle);
+      window.AssignHandle(MainWindowHandle);
       return window;
     }
 

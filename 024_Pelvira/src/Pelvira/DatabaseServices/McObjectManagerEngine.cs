@@ -261,11 +261,13 @@ namespace Pelvira.DatabaseServices
 
     /// <summary>
     /// Copies objects (their managed objects, written and read back), into the document of each
-    /// when asked; the copy of each id by the id.
+    /// when asked; the copy of each id by the id. The copies added to a document refer to the
+    /// copies of the group where their sources refer to its objects.
     /// </summary>
     public static Dictionary<McObjectId, McObjectId> CloneGroupEx(ICollection<McObjectId> ids, bool addToDocument)
     {
       Dictionary<McObjectId, McObjectId> copies = new Dictionary<McObjectId, McObjectId>();
+      List<KeyValuePair<McDbEntity, McDbEntity>> made = new List<KeyValuePair<McDbEntity, McDbEntity>>();
       foreach (McObjectId id in ids)
       {
         McDbEntity source = id.GetObjectOfType<McDbEntity>();
@@ -275,8 +277,27 @@ namespace Pelvira.DatabaseServices
         if (addToDocument)
           Add2Document(copy, source.Document);
         copies[id] = copy.ID;
+        made.Add(new KeyValuePair<McDbEntity, McDbEntity>(source, copy));
       }
+      if (addToDocument)
+        foreach (KeyValuePair<McDbEntity, McDbEntity> pair in made)
+          ReadRedirected(pair.Value, pair.Key, copies);
       return copies;
+    }
+
+    /// <summary>
+    /// Reads into a copy the stream that its source writes, each id of the map replaced by its
+    /// value: as the host's id map does, a group's copy refers to the copies of the group.
+    /// </summary>
+    private static void ReadRedirected(McDbEntity copy, McDbEntity source, Dictionary<McObjectId, McObjectId> idMap)
+    {
+      McEntity entity = copy.Entity, written = source.Entity;
+      McStream stream = new McStream();
+      if (entity == null || written == null || !written.SupportMcStreamSerialization() || written.write(stream).IsFailure())
+        return;
+      stream = McStream.FromByteArray(stream.ToByteArray());
+      stream.ReplaceIDs(idMap);
+      entity.read(stream);
     }
 
     public static Dictionary<McObjectId, McObjectId> CloneGroupEx(ICollection<McObjectId> ids)
