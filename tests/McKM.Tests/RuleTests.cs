@@ -143,5 +143,12 @@ namespace McKM.Tests
 			Assert.Equal(0, atStart);
 			Assert.Equal(new[] { end, inside }, service.Cuttings.Cast<Km3dCuttingByPlane>());
 		}
+
+		[Fact]
+		public void ANewPlateTakesTheColourOfTheHostsParameter()
+		{
+			Assert.True(Pelvira.AplicationServices.McParamManager.SetParam(0x332211, 33005));
+			Assert.Equal(System.Drawing.Color.FromArgb(0x11, 0x22, 0x33).ToArgb(), new KmPlateInstance(false).DbEntity.Color.ToArgb());
+		}
 	}
 }

@@ -6,9 +6,18 @@ using Pelvira.Constants;
 
 namespace Pelvira.ComponentModel
 {
-  /// <summary>The colour of an entity, edited as the framework edits colours.</summary>
+  /// <summary>The colour of an entity, edited as the framework edits colours; a whole number is the host's colour value (the colour parameters).</summary>
   public class ColorConverter : System.Drawing.ColorConverter
   {
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+    {
+      return sourceType == typeof(int) || base.CanConvertFrom(context, sourceType);
+    }
+
+    public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+    {
+      return value is int ? Module1.ConvertUIntToColor((uint)(int)value) : base.ConvertFrom(context, culture, value);
+    }
   }
 
   /// <summary>A text property whose value is chosen from a list (the host's layers, line types ...).</summary>
