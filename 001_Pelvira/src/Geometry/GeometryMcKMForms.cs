@@ -301,12 +301,6 @@ namespace Pelvira.Geometry
       return GetArea();
     }
 
-    /// <summary>Appends a polyline at the global tolerance.</summary>
-    public bool AddPolyline(Polyline3d polyline)
-    {
-      return AddPolyline(polyline, Tolerance.Global);
-    }
-
     public partial class SegmentDataOfPolyline
     {
       /// <summary>Puts a line segment in at an index, with no widths.</summary>

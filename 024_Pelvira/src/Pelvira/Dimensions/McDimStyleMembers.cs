@@ -23,11 +23,6 @@ namespace Pelvira.Dimensions
             Native.Arrows[index] = arrow;
         }
 
-        public Arrows GetArrowType(int index)
-        {
-            return Native.Arrows[index];
-        }
-
         /// <summary>Shows or hides the extension line at an end of the dimension (0 or 1).</summary>
         public void SetExtensionLineVisible(int index, bool visible)
         {
