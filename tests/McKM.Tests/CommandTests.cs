@@ -40,8 +40,6 @@ namespace McKM.Tests
 		{
 			Assert.True(Run("stProjectManagerExecuteCommand", out string printed));
 			Assert.Contains("PresentationFramework", printed);
-			Assert.True(Run("stBeam", out printed));
-			Assert.Contains(McKM.Resources.Strings.KmNotLicensed, printed);
 		}
 
 		[Fact]

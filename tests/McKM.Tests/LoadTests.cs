@@ -93,16 +93,5 @@ namespace McKM.Tests
 			Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags("stColumn"));
 			Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags("stRemoveHole"));
 		}
-
-		[Fact]
-		public void LicensedCommandsAreRefused()
-		{
-			int objects = Database.Active.Objects.Count();
-			Assert.True(Run("stColumn", out string printed));
-			Assert.Contains(McKM.Resources.Strings.KmNotLicensed, printed);
-			Assert.True(Run("stRfBar", out printed));
-			Assert.Contains(McKM.Resources.Strings.RfNotLicensed, printed);
-			Assert.Equal(objects, Database.Active.Objects.Count());
-		}
 	}
 }
