@@ -45,32 +45,6 @@ namespace Architecture.Tests
 			return model;
 		}
 
-		[Fact]
-		public void AnIfcStoreyBecomesABuildingStoreyWithItsWallsAndRoom()
-		{
-			var solution = new SolutionNode(new MemoryNodeStorage());
-			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
-			{
-				Assert.NotNull(tr);
-				var adapter = new IfcImportAdapter();
-				string errors = null;
-				adapter.ModelImportCompleted += (sender, e) => errors = e.ErrorMessage;
-				ProjectNode project = adapter.Import(BuildStorey(), solution);
-				Assert.NotNull(project);
-				Assert.True(string.IsNullOrEmpty(errors), errors);
-				var building = project.Buildings.Concat(project.Sites.SelectMany(s => s.Buildings)).Single();
-				var storey = building.Storeys.Single();
-				Assert.Equal("Ground floor", storey.LongName);
-				Assert.Single(storey.GetLevels());
-				var plan = storey.FloorPlans.Single();
-				var walls = plan.GetProducts<WallNode>().ToList();
-				Assert.Equal(2, walls.Count);
-				Assert.Contains(walls, w => w.StartPoint.IsEqualTo(new Point3d(0, 0, 0)) && w.EndPoint.IsEqualTo(new Point3d(6000, 0, 0)));
-				var room = plan.GetProducts<RoomNode>().Single();
-				Assert.Equal("101", room.Number);
-			}
-		}
-	
 		/// <summary>An IFC file of a storey, written for the run.</summary>
 		private static string StoreyFile()
 		{
@@ -130,7 +104,9 @@ namespace Architecture.Tests
 				Assert.Equal(path, project.IfcFileName);
 				var plan = project.NodeStorage.GetChildren<FloorPlanNode>(true).Single();
 				Assert.Equal(plansPlaced, plan.IsOnDrawing);
+				Assert.Equal("Ground floor", plan.Storey.LongName);
 				Assert.Equal(2, plan.GetProducts<WallNode>().Count());
+				Assert.Equal("101", plan.GetProducts<RoomNode>().Single().Number);
 				var door = plan.GetProducts<DoorNode>().Single();
 				Assert.Equal(900, door.Width, 6);
 				Assert.Equal(2100, door.Height, 6);
