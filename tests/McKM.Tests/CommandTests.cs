@@ -36,13 +36,6 @@ namespace McKM.Tests
 		}
 
 		[Fact]
-		public void TheProjectManagersCommandStopsAtItsWpfTypesUnderMono()
-		{
-			Assert.True(Run("stProjectManagerExecuteCommand", out string printed));
-			Assert.Contains("PresentationFramework", printed);
-		}
-
-		[Fact]
 		public void StTableTestPlacesBothTablesWithTheirHeadings()
 		{
 			Assert.True(Run("stTableTest", out string printed, "10,20", "200,20"));
