@@ -7,8 +7,8 @@ using Pelvira.Engine;
 namespace Pelvira
 {
   // The values of a property group: read and written by name on the engine object of the source.
-  // A custom object's own public properties are its object properties; other names are kept in
-  // the engine's group.
+  // A custom object's own public properties and its dynamic properties (IMcDynamicProperties) are
+  // its object properties; other names are kept in the engine's group.
   public partial class McProperties
   {
     internal unsafe Dictionary<string, object> Store
@@ -49,6 +49,13 @@ namespace Pelvira
       return info != null && info.GetIndexParameters().Length == 0 ? info : null;
     }
 
+    /// <summary>The dynamic property of a name of the custom object behind the source, or null.</summary>
+    private McDynamicProperty DynamicProperty(string name)
+    {
+      IMcDynamicProperties managed = Managed as IMcDynamicProperties;
+      return managed == null ? null : managed.GetProperty(name);
+    }
+
     /// <summary>The value of a property; null if the source has no such property.</summary>
     public unsafe object this[string name]
     {
@@ -57,6 +64,9 @@ namespace Pelvira
         PropertyInfo info = ManagedProperty(name);
         if (info != null && info.CanRead)
           return info.GetValue(Managed, null);
+        McDynamicProperty dynamic = DynamicProperty(name);
+        if (dynamic != null)
+          return dynamic.GetValue();
         object value;
         Dictionary<string, object> store = Store;
         m_hr = store != null && store.TryGetValue(name, out value) ? hresult.s_Ok : hresult.e_InvalidArg;
@@ -68,6 +78,12 @@ namespace Pelvira
         if (info != null && info.CanWrite)
         {
           info.SetValue(Managed, value, null);
+          m_hr = hresult.s_Ok;
+          return;
+        }
+        McDynamicProperty dynamic = DynamicProperty(name);
+        if (dynamic != null && dynamic.SetValue(value))
+        {
           m_hr = hresult.s_Ok;
           return;
         }
@@ -98,6 +114,11 @@ namespace Pelvira
           if (info.GetIndexParameters().Length == 0 && info.DeclaringType.Assembly != typeof(McObject).Assembly)
             names.Add(info.Name);
         }
+        bool exclusive;
+        IMcDynamicProperties dynamic = managed as IMcDynamicProperties;
+        foreach (McDynamicProperty property in (dynamic == null ? null : dynamic.GetProperties(out exclusive)) ?? new McDynamicProperty[0])
+          if (property != null && !names.Contains(property.Name))
+            names.Add(property.Name);
       }
       Dictionary<string, object> store = Store;
       if (store != null)
@@ -114,7 +135,7 @@ namespace Pelvira
     /// <summary>The property of this name, or null.</summary>
     public McProperty GetProperty(string name)
     {
-      return GetNames().Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ? new McProperty(name, this) : null;
+      return DynamicProperty(name) != null || GetNames().Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ? new McProperty(name, this) : null;
     }
 
     /// <summary>A property's value as it is held, or the default if it is missing.</summary>

@@ -23,7 +23,7 @@ namespace ObjectModel.Tests
 			Assert.Null(McProjectManager.GetProject("TCM"));
 			McProject project = McProjectManager.GetProject(McProjectManager.GetPrjType.CreateNew, "TCM");
 			Assert.Equal(project.ID, McProjectManager.GetProject("TCM").ID);
-			McPrjNode root = project.GetRootNode("TCM", false);
+			McPrjNode root = project.GetRootNode("TCM", true);
 			Assert.Same(null, project.GetRootNode("ARCH", false));
 
 			McPrjNode plate = root.Create("metaplates").Create("metaplate");

@@ -201,7 +201,7 @@ namespace Pelvira.DatabaseServices
       return true;
     }
 
-    /// <summary>Tells the world of a change: the object-changed event and the persistent reactors.</summary>
+    /// <summary>Tells the world of a change: the object-changed event, the persistent reactors and the project node (its values).</summary>
     internal void Changed()
     {
       McObjectId id = ID;
@@ -209,6 +209,8 @@ namespace Pelvira.DatabaseServices
         return;
       GlobalEvents.FireObjectChanged(id);
       NotifyReactors(Native, this, false);
+      if (this is McDbEntity)
+        ((McDbEntity)this).UpdateProjectData();
     }
 
     /// <summary>Calls OnPersistentReactor on the custom objects that react to an object.</summary>

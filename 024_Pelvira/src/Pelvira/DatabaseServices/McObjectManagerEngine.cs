@@ -101,7 +101,7 @@ namespace Pelvira.DatabaseServices
       return Add2Document(obj, McDocumentsManager.GetActiveDoc());
     }
 
-    /// <summary>Adds an object to a document: it gets its id and handle there; false if it is in a document already.</summary>
+    /// <summary>Adds an object to a document: it gets its id and handle there, and its project node its values; false if it is in a document already.</summary>
     public static bool Add2Document(McDbObject obj, McDocument document)
     {
       Drawing drawing = McDocument.DrawingOf(document);
@@ -111,6 +111,8 @@ namespace Pelvira.DatabaseServices
       McEntity entity = native.Managed as McEntity;
       if (entity != null)
         entity.OnEvent(McEntity.Events.AfterAdd, null);
+      if (obj is McDbEntity)
+        ((McDbEntity)obj).UpdateProjectData();
       NativeHost.ObjectAppended(native.Id);
       return true;
     }

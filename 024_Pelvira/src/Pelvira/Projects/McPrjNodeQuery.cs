@@ -66,17 +66,31 @@ public partial class McObjNode {
     }
   }
 
-  /// <summary>Ties the node to an entity of the drawing.</summary>
+  /// <summary>Ties the node to an entity of the drawing; the project's adapter brings the entity's values to the node.</summary>
   public bool UpdateNode(McDbEntity entity, bool force = false) {
     if (entity == null || entity.ID.IsNull)
       return false;
     Node.ObjectId = entity.ID.m_id;
-    return true;
+    McObjectAdapter adapter = Adapter;
+    return adapter == null || adapter.UpdateNode(this, entity, Node.Parent.ChildrenOf(ProjectNodeKind.Object, null).IndexOf(Node) == 0);
   }
 
   /// <summary>Updates the drawing's entity of the node from the project.</summary>
   public bool UpdateObject(McDbEntity entity, bool force = true) {
+    McObjectAdapter adapter = Adapter;
+    if (entity != null && adapter != null)
+      adapter.UpdateObject(this, entity);
     return entity != null && entity.Update();
+  }
+
+  /// <summary>The adapter of the node's project: made from the class id that the nearest node above it keeps (McPrjNode.SetAdapterCLSID), or null.</summary>
+  private McObjectAdapter Adapter {
+    get {
+      object classId = null;
+      for (ProjectNode node = Node; node != null && classId == null; node = node.Parent)
+        node.Properties((int)McProperties.PropertyType.System).TryGetValue("AdapterCLSID", out classId);
+      return classId is Guid ? McObjectManager.Create((Guid)classId) as McObjectAdapter : null;
+    }
   }
 }
 }

@@ -11,7 +11,7 @@ public partial class McProjectManager {
   /// <summary>
   /// The project of a document (the active one when null). Not, GetCurrent and Open give the
   /// project the document has (or null); CreateNew makes a new one; Auto gives the one it has or
-  /// makes one. A project that is made gets the desired root node.
+  /// makes one. A project that is made has no root node: its callers make the desired one.
   /// </summary>
   public static McProject GetProject(McDocument doc, McProjectManager.GetPrjType CreateType, string desiredRoot, string path) {
     Drawing drawing = doc == null ? Database.Active : McDocument.DrawingOf(doc);
@@ -20,11 +20,8 @@ public partial class McProjectManager {
     ProjectNode project = Engine.Projects.Of(drawing);
     int mode = (int)CreateType & 0xFFFF;
     bool create = (mode & (int)GetPrjType.CreateNew) != 0 || (project == null && CreateType == GetPrjType.Auto);
-    if (create) {
+    if (create)
       project = Engine.Projects.Create(drawing);
-      if (!string.IsNullOrEmpty(desiredRoot))
-        project.Add(ProjectNodeKind.Node, desiredRoot);
-    }
     return project == null ? null : (McProject)McBasePrjNode.Of(project);
   }
 }
@@ -113,6 +110,14 @@ public partial class McBasePrjNode {
 
 public partial class McPrjNode {
   internal unsafe McPrjNode(IMcPrjNode* native) : base((IMcBasePrjNode*)native) {
+  }
+
+  /// <summary>A node as a project node (Cast): an insertion and an object node are project nodes too, of their project; a group is none.</summary>
+  internal static new unsafe McObject CastFrom(IntPtr native) {
+    ProjectNode node = EngineObject.FromNative((void*)native) as ProjectNode;
+    if (node == null || node.Erased || node.Kind == ProjectNodeKind.Group)
+      return null;
+    return node.Kind == ProjectNodeKind.Insertion || node.Kind == ProjectNodeKind.Object ? new McPrjNode((IMcPrjNode*)node.Native) : Of(node);
   }
 
   /// <summary>The type of the node.</summary>

@@ -1,0 +1,27 @@
+using Pelvira.Geometry;
+using Xunit;
+
+namespace McKM.Tests
+{
+	/// <summary>The project's object adapter (KmProjAdapter, the class id of the project's root node) keeps the object nodes in step with their objects.</summary>
+	[Collection("host")]
+	public class AdapterTests : Host
+	{
+		[Fact]
+		public void ABarsLengthReachesItsPositionThroughTheAdapterWhenTheBarIsAddedAndChanged()
+		{
+			KmProject.GetCurrent().CreateRootConstruction(KmProject.PrjType.RF);
+			var bar = new RfBarInstance();
+			Assert.True(bar.SetBaseShape(new LineSeg3d(Point3d.Origin, new Point3d(2500, 0, 0))));
+			Assert.True(bar.SetByGost(new RfBarGostSizes { Standard = "ГОСТ 34028-2016", StandardClass = "А500С", Diameter = 12, RunningMeterMass = 0.888, BendRadiusCoefficient = "2.5d" }));
+			// the bar joins the reinforcement of the project when it is added; its position reads its length from its object node
+			Assert.True(bar.DbEntity.AddToCurrentDocument());
+			var position = (RfMetaBar)bar.RfMetaObj;
+			Assert.Equal(2500, position.GetLengthFromSingleObject(), 9);
+			// a change reaches the node when the object is updated, as the host updates a changed object
+			Assert.True(bar.SetLength(3000));
+			Assert.True(bar.DbEntity.Update());
+			Assert.Equal(3000, position.GetLengthFromSingleObject(), 9);
+		}
+	}
+}
