@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using BimChecking.Tests;
+using DalmeDex.CheckIM;
 using McBimChecking;
 using McBimChecking.C3DNetWrapper.CheckReport;
 using Newtonsoft.Json;
@@ -130,6 +132,100 @@ namespace DalmeDex.Tests
 				McDynamicBimAccess.GetAccess().RemoveIFC(path);
 				File.Delete(path);
 			}
+		}
+
+		/// <summary>
+		/// A rule's type chosen from the check tool's template, as the panel does: the rule takes the
+		/// type's object lists and copies of its parameters, whose values are checked by their type.
+		/// </summary>
+		[Fact]
+		public void NewRuleTakesTheParametersOfItsTypeFromTheTemplate()
+		{
+			NativeHost.Start();
+			NativeHost.LoadPlugin(Path.Combine(Bin, "McBimChecking.dll"));
+			JsRuleQueryTemplate template = JsonConvert.DeserializeObject<List<JsRuleQueryTemplate>>(McDynamicBimAccess.GetAccess().GetIfcCheckingRulesTemplate())
+				.Single(t => t.SysName == "PointOnLine");
+			var rule = new JsRuleQuery { Name = "on the axis", Type = template.SysName, IsSingleObjectList = template.IsSingleObjectList };
+			// the panel's copy of each parameter (its Utils class is internal)
+			var createObjectCopy = typeof(JsRuleQueryTemplate).Assembly.GetType("DalmeDex.Utils").GetMethod("CreateObjectCopy");
+			foreach (JsRuleQueryParameter parameter in template.Parameters)
+				rule.Parameters.Add((JsRuleQueryParameter)createObjectCopy.Invoke(null, new object[] { parameter }));
+			Assert.True(rule.IsSingleObjectList);
+			Assert.Equal(template.Parameters.Select(p => p.Name + " " + p.DataType + " " + p.Value), rule.Parameters.Select(p => p.Name + " " + p.DataType + " " + p.Value));
+			rule.Parameters[0].Value = "x";
+			Assert.Equal("0", template.Parameters[0].Value);
+			Assert.False(rule.Parameters[0].IsValueValid);
+			Assert.Equal("Value is not double", ((IDataErrorInfo)rule.Parameters[0])["Value"]);
+		}
+
+		/// <summary>
+		/// The rules exported to a JSON file and imported, as the panel does: the objects and types
+		/// each rule checks, its state and counts are kept; once the panel has given each rule its
+		/// parent again, an entry resolved lowers every level.
+		/// </summary>
+		[Fact]
+		public void ImportedRulesKeepTheirObjectsAndCounts()
+		{
+			JsRuleQuery folder, rule;
+			JsRuleQuery root = Tree(out folder, out rule, "MinDistance", "100");
+			rule.ObjectIdsLeft.Add("a.ifc", new HashSet<int> { 5, 7 });
+			rule.ObjectIdsRight.Add("b.ifc", new HashSet<int> { 9 });
+			rule.ObjectIfcTypesLeft.Add("Стены");
+			rule.IsEnabled = false;
+			rule.UnresolvedIssuesCount = 2;
+			rule.CheckDoneStatus = false;
+
+			string json = JsonConvert.SerializeObject(new ObservableCollection<JsRuleQuery> { root }, Formatting.Indented);
+			JsRuleQuery readRoot = JsonConvert.DeserializeObject<ObservableCollection<JsRuleQuery>>(json).Single();
+			JsRuleQuery readFolder = readRoot.Childs.Single();
+			JsRuleQuery readRule = readFolder.Childs.Single();
+			Assert.Equal(new[] { 5, 7 }, readRule.ObjectIdsLeft["a.ifc"].OrderBy(i => i));
+			Assert.Equal(new[] { 9 }, readRule.ObjectIdsRight["b.ifc"]);
+			Assert.Equal(new[] { "Стены" }, readRule.ObjectIfcTypesLeft);
+			Assert.Empty(readRule.ObjectIfcTypesRight);
+			Assert.False(readRule.IsEnabled);
+			Assert.False(readRule.CheckDoneStatus);
+			Assert.Equal(new[] { 2, 2, 2 }, new[] { readRule, readFolder, readRoot }.Select(r => r.UnresolvedIssuesCount));
+
+			readFolder.Parent = readRoot;
+			readRule.Parent = readFolder;
+			readRule.UnresolvedIssuesCount--;
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { readRule, readFolder, readRoot }.Select(r => r.UnresolvedIssuesCount));
+		}
+
+		/// <summary>
+		/// An entry resolved and unresolved again loses its date, and the rule's count and status
+		/// follow as the panel sets them; the reports exported keep their entries, objects and notes.
+		/// </summary>
+		[Fact]
+		public void UnresolvedEntryLosesItsDateAndReportsAreExported()
+		{
+			JsRuleQuery folder, rule;
+			Tree(out folder, out rule, "MinDistance", "100");
+			var check = new JsReportCheck("distance", "min distance") { Parameters = "[MinDistance]=\"100\"" };
+			check.Entries.Add(new JsReportCheckEntry("42.5", new List<string> { IfcModel.GlobalId(3) }, null) { Note = "agreed" });
+			var report = new JsReport { Guid = rule.Guid };
+			report.Checks.Add(check);
+			rule.UnresolvedIssuesCount = 1;
+
+			JsReportCheckEntry entry = check.Entries[0];
+			entry.IsResolved = true;
+			rule.UnresolvedIssuesCount--;
+			rule.CheckDoneStatus = rule.UnresolvedIssuesCount == 0;
+			Assert.True(rule.CheckDoneStatus);
+			entry.IsResolved = false;
+			rule.UnresolvedIssuesCount++;
+			rule.CheckDoneStatus = rule.UnresolvedIssuesCount == 0;
+			Assert.Null(entry.ResolveDate);
+			Assert.Equal(new bool?[] { false, null }, new[] { rule.CheckDoneStatus, folder.CheckDoneStatus });
+
+			string json = JsonConvert.SerializeObject(new Dictionary<Guid, JsReport> { { report.Guid, report } }.Values, Formatting.Indented);
+			JsReportCheck readCheck = JsonConvert.DeserializeObject<List<JsReport>>(json).Single(r => r.Guid == rule.Guid).Check;
+			Assert.Equal(new[] { "distance", "min distance", check.Parameters }, new[] { readCheck.Name, readCheck.Description, readCheck.Parameters });
+			JsReportCheckEntry readEntry = readCheck.Entries.Single();
+			Assert.Equal(new[] { "42.5", IfcModel.GlobalId(3), "agreed" }, new[] { readEntry.Output, readEntry.LeftObjects.Single(), readEntry.Note });
+			Assert.Empty(readEntry.RightObjects);
+			Assert.False(readEntry.IsResolved);
 		}
 	}
 }
