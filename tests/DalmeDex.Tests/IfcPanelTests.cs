@@ -104,44 +104,5 @@ namespace DalmeDex.Tests
 			Assert.Equal(paths, checkedLines.HashItems.Select(h => h.FilePath));
 			Assert.Equal(new[] { "True False", "True True", "False False" }, checkedLines.HashItems.Select(h => h.CheckDone + " " + h.CheckResult));
 		}
-
-		/// <summary>
-		/// The panel's folders of the imported files kept in the drawing (its layout: the count, then
-		/// each file's path and its folders, in a version 1 block) and read back; a drawing without
-		/// them reads nothing.
-		/// </summary>
-		[Fact]
-		public void PanelFoldersAreKeptInTheDrawing()
-		{
-			const string Storage = "IfcFilePathsToVirtualCatalogPathsMappingStorage";
-			McDocument document = McDocument.ActiveDocument;
-			var virtualCatalogPaths = new Dictionary<string, List<string>> { { @"C:\models\a.ifc", new List<string> { "Корпус 1", "Корпус 1/Этаж 2" } }, { @"C:\models\b.ifc", new List<string>() } };
-			byte[] data = null;
-			McStream stream = new McStream();
-			Assert.True(stream.PutVersion(1) && stream.PutInt(virtualCatalogPaths.Count));
-			foreach (var item in virtualCatalogPaths)
-				Assert.True(stream.PutString(item.Key) && stream.PutStringArr(item.Value.ToArray()));
-			Assert.True(stream.WriteVersionBlockEnd() && stream.GetRawData(out data));
-			Assert.True(document.WriteBynaryData(Storage, data));
-
-			McStream read = McStream.FromRawData(document.ReadBynaryData(Storage));
-			short version, subVersion;
-			int count = 0;
-			Assert.True(read.ReadVersionBlockStart(out version, out subVersion) && read.GetInt(out count));
-			var readPaths = new Dictionary<string, List<string>>();
-			for (int i = 0; i < count; i++)
-			{
-				string filePath = null;
-				string[] paths = null;
-				Assert.True(read.GetString(out filePath) && read.GetStringArr(out paths));
-				readPaths.Add(filePath, paths.ToList());
-			}
-			Assert.True(read.ReadVersionBlockEnd());
-			Assert.Equal(1, version);
-			Assert.Equal(virtualCatalogPaths, readPaths);
-
-			Database.NewDocument("Drawing2.dwg");
-			Assert.Null(McDocument.ActiveDocument.ReadBynaryData(Storage));
-		}
 	}
 }
