@@ -11,13 +11,15 @@ namespace McKM
         /// The plate's property of a name (those of PublicPropertySystemNames and the mark note's
         /// texts), with the value the plate has now; edits go back through SetPropertyValue. Names
         /// the plate does not hold itself are its metaplate's (as the project node keeps them). While
-        /// properties are synchronised, the names that the sync skips give null, and the values are
+        /// properties are synchronised, the names that the sync skips give null (once it has listed
+        /// them: a sync of named properties may come first), and the values are
         /// the stored forms (type ids, no lists of choices).
         /// </summary>
         private McDynamicProperty _GetProperty(string name)
         {
             bool sync = KmProjAdapter.IsSyncPropsNow;
-            if (sync && (KmProjAdapter.SyncCopyCachedProps ? KmProjAdapter._propsToSkipSet : KmProjAdapter._propsToSkipSet_plusCached).Contains(name))
+            HashSet<string> skipped = KmProjAdapter.SyncCopyCachedProps ? KmProjAdapter._propsToSkipSet : KmProjAdapter._propsToSkipSet_plusCached;
+            if (sync && skipped != null && skipped.Contains(name))
                 return null;
 
             KmMetaPlate metaPlate = MetaPlate;

@@ -23,5 +23,22 @@ namespace McKM.Tests
 			Assert.True(bar.DbEntity.Update());
 			Assert.Equal(3000, position.GetLengthFromSingleObject(), 9);
 		}
+
+		[Fact]
+		public void AMetaplateTakesThePlatesThicknessThroughThePlatesNode()
+		{
+			KmProject project = KmProject.GetCurrent();
+			KmGroup group = project.CreateRootConstruction(KmProject.PrjType.KM);
+			var plate = new KmPlateInstance(false);
+			Assert.True(plate.DbEntity.AddToCurrentDocument());
+			// the plate placed in an insertion of its part's node, as placing it does
+			KmPlate part = project.CreatePlateInGroup(group);
+			Assert.True(part.PrjNode.CreateInsertion(plate.DbEntity.Document, "pri").SetObject(plate.DbEntity));
+			plate.Thickness = 12;
+			KmMetaPlate metaplate = project.CreateMetaPlate(group, "Plate");
+			Assert.True(metaplate.UpdateByTemplate(plate, false));
+			Assert.Equal(12.0, part.PrjNode.ObjectProperties["plateThickness"]);
+			Assert.Equal(12.0, metaplate.PrjNode.ObjectProperties["plateThickness"]);
+		}
 	}
 }
