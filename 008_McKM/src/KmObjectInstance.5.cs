@@ -890,13 +890,6 @@ namespace McKM
         }
         #endregion Points
 
-        /// <summary>The library part of the object (shared from the cache: read it, do not change it), or null.</summary>
-        public McParametricObject GetContainedStdItem()
-        {
-            McParametricObjectRef stdItemRef = GetContainedStdItemRef();
-            return stdItemRef == null ? null : stdItemRef.GetParametricObject_ro();
-        }
-
         public McParametricObjectRef GetContainedStdItemRef()
         {
             if (m_stdItem == null)

@@ -106,12 +106,6 @@ namespace Pelvira.Geometry
 
     public partial class VertexDataOfPolyline
     {
-      /// <summary>Adds a vertex at the end (joined by a plain segment at the default tolerance unless fAutoLinkNurbs).</summary>
-      public bool AddVertex(Pline3dVertex vrt, bool fAutoLinkNurbs)
-      {
-        return AddVertex(vrt, fAutoLinkNurbs, Tolerance.Global);
-      }
-
       /// <summary>Chamfers the corner at a vertex: from dist1 back along the segment before it to dist2 along the one after it.</summary>
       public bool MakeChamferAtVertex(int idxVert, double dist1, double dist2)
       {
@@ -162,12 +156,6 @@ namespace Pelvira.Geometry
 
   public sealed unsafe partial class BoundBlock
   {
-    /// <summary>The box holding all the boxes, along its first box's axes.</summary>
-    public static BoundBlock Merge(BoundBlock[] blocks)
-    {
-      return Merge(blocks, false);
-    }
-
     /// <summary>The box around the points, along the world's axes (so orthogonal either way); an empty array gives an empty box.</summary>
     public static BoundBlock Merge(Point3d[] points)
     {
