@@ -20,11 +20,11 @@ namespace McKM.Tests
 			try
 			{
 				Assert.Empty(MaterialStore.MaterialListForCurrentStandard);
-				McParamManager.SetParam("ГОСТ 27772-2015", MaterialStore.PID_MATERIAL_STANDARD);
+				McParamManager.SetParam("ГОСТ 27772-88", MaterialStore.PID_MATERIAL_STANDARD);
 				Assert.Equal(1, told);
 				Assert.Contains("С255", MaterialStore.MaterialListForCurrentStandard);
 				Assert.Equal(MaterialStore.MaterialListForCurrentStandard, MaterialStore.BentSectionMaterialsList);
-				McParamManager.SetParam("гост 27772-2015", MaterialStore.PID_MATERIAL_STANDARD);
+				McParamManager.SetParam("гост 27772-88", MaterialStore.PID_MATERIAL_STANDARD);
 				Assert.Empty(MaterialStore.MaterialListForCurrentStandard);
 			}
 			finally
