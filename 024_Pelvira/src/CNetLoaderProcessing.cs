@@ -66,7 +66,6 @@ internal sealed partial class CNetLoader {
     }
     // The classes an assembly names come first; commands are found in all its classes (McKM
     // names KMCommands, whose commands KmMain registers, and holds its [CommandMethod]s elsewhere).
-    const bool anyClass = true;
     // The classes of objects are known by their class ids before any application starts.
     foreach (Type type in types) {
       if (type != null && IsLoadable(type) && type.IsDefined(typeof(McImplementationAttribute), false)) {
@@ -93,7 +92,7 @@ internal sealed partial class CNetLoader {
           result = E_FAIL;
         }
       }
-      if (!commandClasses.Contains(type) && (type.IsDefined(typeof(ContainsCommandsAttribute), false) || anyClass && DeclaresCommands(type))) {
+      if (!commandClasses.Contains(type) && (type.IsDefined(typeof(ContainsCommandsAttribute), false) || DeclaresCommands(type))) {
         commandClasses.Add(type);
       }
     }
@@ -103,9 +102,9 @@ internal sealed partial class CNetLoader {
       }
       catch (Exception e) {
         // A class whose methods name types that cannot load here keeps its commands out; the
-        // other classes still register theirs (a class searched only because the assembly names
-        // none is left out silently).
-        if (anyClass && !type.IsDefined(typeof(ContainsCommandsAttribute), false))
+        // other classes still register theirs (one not marked [ContainsCommands] is left out
+        // silently).
+        if (!type.IsDefined(typeof(ContainsCommandsAttribute), false))
           continue;
         NativeHost.WriteMessage(type.FullName + ": " + e.Message);
         result = E_FAIL;
