@@ -4,7 +4,7 @@ using Xunit;
 
 namespace McKM.Tests
 {
-	/// <summary>The rules the jobs rest on: the positions of a project's parts, the masses and counts of bars and distributions, an element's cuttings.</summary>
+	/// <summary>The rules the jobs rest on: the positions of a project's parts, the masses and counts of bars and distributions, an element's cuttings, the profile kinds of a fence's elements.</summary>
 	[Collection("host")]
 	public class RuleTests : Host
 	{
@@ -149,6 +149,17 @@ namespace McKM.Tests
 		{
 			Assert.True(Pelvira.AplicationServices.McParamManager.SetParam(0x332211, 33005));
 			Assert.Equal(System.Drawing.Color.FromArgb(0x11, 0x22, 0x33).ToArgb(), new KmPlateInstance(false).DbEntity.Color.ToArgb());
+		}
+
+		[Fact]
+		public void AFenceElementTakesEachProfileKindItsListOffers()
+		{
+			Pelvira.McDynamicProperty kind = new KmFenceInst().GetProperty("fe_ST_0");
+			string[] offered = kind.GetStandardValues().Cast<string>().ToArray();
+			Assert.Contains(kind.GetValue(), offered);
+			foreach (string offer in offered)
+				Assert.True(kind.SetValue(offer), offer);
+			Assert.Equal(KmObject.KmCompositeSectionType.k1Rectangular, kind.GetValue());
 		}
 	}
 }
