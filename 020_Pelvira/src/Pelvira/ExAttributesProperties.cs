@@ -19,7 +19,6 @@ namespace Pelvira
         IsPropertyTakeSource = 0x4,
         // the attributes of 008's properties
         ReadOnly = 0x8,
-        hasSpecialGrid = 0x20,
         GROUP = 0x40,
         RegenButton = 0x80,
         Standalone = 0x100,
@@ -39,7 +38,6 @@ namespace Pelvira
         CountLinesBasedOnText = 0x800000,
         CheckBox = 0x1000000,
         EditableOnSelection = 0x2000000,
-        CompositionField = 0x4000000,
         HasSecondDisplayValue = 0x8000000,
         McIgnoreInSearchAndReplace = 0x10000000,
         kWantChooseItems = 0x20000000,
@@ -48,7 +46,6 @@ namespace Pelvira
         // 32 bits: the bits below are taken)
         Writeable = 0x100000000,
         Length = 0x200000000,
-        Multiply = 0x400000000,
-        ChangeDoNotMove = 0x800000000
+        Multiply = 0x400000000
     }
 }

@@ -317,10 +317,6 @@ namespace Pelvira.DatabaseServices
 
 namespace Pelvira.Projects
 {
-  public partial class McPrjNode
-  {
-  }
-
   public partial class McInsertionNode
   {
     /// <summary>Moves the insertion, with its objects, under another node of its project; false for a node of another project.</summary>
@@ -397,12 +393,6 @@ namespace Pelvira
     {
       return FLT(a, 0.0);
     }
-  }
-
-  /// <summary>The sign test of Util called on the number (a.FLT()).</summary>
-  public static class DoubleSignComparisons
-  {
-    public static bool FLT(this double a) { return Util.FLT(a, 0.0); }
   }
 }
 
@@ -495,66 +485,28 @@ namespace Pelvira.DatabaseServices
   /// <summary>
   /// The dimensions a jig shows while it runs (the host draws them at the cursor and takes typed
   /// values into the active one): each by its id, linear or along an arc, with its style flags.
-  /// The console host draws none; the container keeps them as set.
+  /// The console host draws none, so nothing is kept.
   /// </summary>
   public partial class McDynamicDimensionContainer
   {
-    private sealed class Dimension
-    {
-      public Point3d First, Second, Center;
-      public Vector3d Normal;
-      public bool IsArc;
-      public DynamicLinearDimensionType LinearType;
-      public string Name;
-      public double Offset;
-      public DynamicDimensionMode Style;
-    }
-
-    private readonly Dictionary<uint, Dimension> m_dimensions = new Dictionary<uint, Dimension>();
-
-    private Dimension Get(uint id)
-    {
-      Dimension dim;
-      if (!m_dimensions.TryGetValue(id, out dim))
-        m_dimensions[id] = dim = new Dimension();
-      return dim;
-    }
-
     /// <summary>Makes the dimension of an id a linear one between two points, of a kind, with its name and offset.</summary>
     public void SetLinear(uint id, Point3d first, Point3d second, string name, double offset, DynamicLinearDimensionType type, Vector3d normal)
     {
-      Dimension dim = Get(id);
-      dim.IsArc = false;
-      dim.First = first;
-      dim.Second = second;
-      dim.Name = name;
-      dim.Offset = offset;
-      dim.LinearType = type;
-      dim.Normal = normal;
     }
 
     /// <summary>Makes the dimension of an id one along the arc about a centre from one point to another.</summary>
     public void SetArc(uint id, Point3d first, Point3d second, Point3d center, string name, double offset)
     {
-      Dimension dim = Get(id);
-      dim.IsArc = true;
-      dim.First = first;
-      dim.Second = second;
-      dim.Center = center;
-      dim.Name = name;
-      dim.Offset = offset;
     }
 
     /// <summary>Adds style flags to the dimension of an id.</summary>
     public void AddStyle(uint id, DynamicDimensionMode style)
     {
-      Get(id).Style |= style;
     }
 
     /// <summary>Takes style flags off the dimension of an id.</summary>
     public void RemoveStyle(uint id, DynamicDimensionMode style)
     {
-      Get(id).Style &= ~style;
     }
   }
 }

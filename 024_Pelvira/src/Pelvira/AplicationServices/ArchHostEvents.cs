@@ -14,28 +14,11 @@ namespace Pelvira.AplicationServices
   public static partial class GlobalEvents
   {
     public static event EventHandler<ProjectLoadedEventArgs> ProjectLoaded;
-
-    internal static unsafe void FireProjectLoaded(McProject project, McDocument document)
-    {
-      Raise(ProjectLoaded, new ProjectLoadedEventArgs((IMcProject*)project.GetIntPtr(), (IMcDocument*)document.GetIntPtr()));
-    }
-
-    internal static void FireChangesCompleted(McObjectId[] erased, McObjectId[] appended, McObjectId[] changed)
-    {
-      Raise(ChangesCompleted, new ChangesEventsArgs(erased, appended, changed));
-    }
   }
 
   public sealed partial class ChangesEventsArgs
   {
     private McObjectId[] m_erased = new McObjectId[0], m_appended = new McObjectId[0], m_changed = new McObjectId[0];
-
-    internal ChangesEventsArgs(McObjectId[] erased, McObjectId[] appended, McObjectId[] changed)
-    {
-      m_erased = erased;
-      m_appended = appended;
-      m_changed = changed;
-    }
 
     public McObjectId[] getErased() { return m_erased; }
 

@@ -94,11 +94,10 @@ namespace Pelvira.AplicationServices
 
   public static partial class McContext
   {
-    /// <summary>An integer option of the host in a section; the default where it is not set.</summary>
+    /// <summary>An integer option of the host in a section; the default where it is not set (the console host sets none).</summary>
     public static int GetIntOption(string name, int defaultValue, string section)
     {
-      int value;
-      return HostOptions.Values.TryGetValue(section + "/" + name, out value) ? value : defaultValue;
+      return defaultValue;
     }
 
     /// <summary>The host's colour theme.</summary>
@@ -140,15 +139,10 @@ namespace Pelvira.AplicationServices
 
   public partial class McTabManager
   {
-    private readonly Dictionary<IMgdBaseDialog, string> m_SheetNames = new Dictionary<IMgdBaseDialog, string>();
-
     /// <summary>Adds a sheet to the panels under its name (its caption and icon are the host's to show).</summary>
     public bool Add(IMgdBaseDialog sheet, string name, string caption, System.Drawing.Icon icon)
     {
-      if (!Show(sheet, false))
-        return false;
-      m_SheetNames[sheet] = name;
-      return true;
+      return Show(sheet, false);
     }
   }
 }

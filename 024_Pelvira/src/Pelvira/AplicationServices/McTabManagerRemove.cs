@@ -4,13 +4,10 @@ namespace Pelvira.AplicationServices
 {
   public partial class McTabManager
   {
-    /// <summary>Takes a sheet out of the panels (with its name); false if it is not there.</summary>
+    /// <summary>Takes a sheet out of the panels; false if it is not there.</summary>
     public bool Remove(IMgdBaseDialog sheet)
     {
-      if (sheet == null || !m_Sheets.Remove(sheet))
-        return false;
-      m_SheetNames.Remove(sheet);
-      return true;
+      return sheet != null && m_Sheets.Remove(sheet);
     }
   }
 }

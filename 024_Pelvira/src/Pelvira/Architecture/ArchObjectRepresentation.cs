@@ -48,10 +48,6 @@ namespace Pelvira.Architecture
             return NativeGet<List<Polyline3d>>("Contours", null) ?? new List<Polyline3d>();
         }
 
-        public void SetContours(IEnumerable<Polyline3d> contours)
-        {
-            NativeSet("Contours", new List<Polyline3d>(contours));
-        }
     }
 
     public partial class McRoom

@@ -4,7 +4,7 @@ namespace Pelvira.DataServices
 {
     /// <summary>
     /// A page of a host dialog (a tab of an object's properties dialog): it is given the objects it
-    /// shows, named parameters, and the dialog's events (EconstType).
+    /// shows, named parameters, and the dialog's events.
     /// </summary>
     public interface IMgdDialog : IMgdBaseDialog
     {
@@ -13,19 +13,5 @@ namespace Pelvira.DataServices
         bool SetParameter(string name, object val);
 
         object GetParameter(string name);
-    }
-
-    /// <summary>The events that a dialog sends its pages (IMgdBaseDialog.OnEvent).</summary>
-    public enum EconstType
-    {
-        mgINIT = 1,
-        mgACTIVATE,
-        mgOBJECTSSETTED,
-        mgCHANGE,
-        mgAPPLY,
-        mgCANCEL,
-        mgHELP,
-        mgCALL_OPTIONS,
-        mgCLOSED
     }
 }

@@ -72,11 +72,6 @@ namespace Pelvira.Graphics
       }
     }
 
-    public IList<Point3d[]> Strokes
-    {
-      get { return m_strokes; }
-    }
-
     public IList<Vector3d> FaceNormals
     {
       get { return m_faceNormals; }

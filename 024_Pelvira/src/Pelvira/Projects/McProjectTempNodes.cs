@@ -26,10 +26,5 @@ public partial class McProjectManager {
     return true;
   }
 
-  /// <summary>The nodes on the host's clipboard of nodes, and how they are to be pasted.</summary>
-  public static List<McPrjNode> GetNodesFromClipboard(out DragDropEffects effect) {
-    effect = s_clipboardEffect;
-    return new List<McPrjNode>(s_clipboardNodes);
-  }
 }
 }

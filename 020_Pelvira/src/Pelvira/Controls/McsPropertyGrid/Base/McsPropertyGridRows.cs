@@ -29,12 +29,6 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 				_standardValues[propertyName] = values;
 		}
 
-		/// <summary>The values offered for a text property, or null.</summary>
-		public ICollection GetStandartValuesForProperty(string propertyName) {
-			ICollection values;
-			return propertyName != null && _standardValues.TryGetValue(propertyName, out values) ? values : null;
-		}
-
 		private bool IsPropertyInvisible(System.ComponentModel.PropertyDescriptor property, int nestedLevel) {
 			return nestedLevel == 0 && InvisiblePropertiesNames != null && InvisiblePropertiesNames.Contains(property.Name);
 		}
