@@ -32,6 +32,13 @@ namespace Pelvira
         private System.ComponentModel.PropertyDescriptor m_pd;
         private object m_context;
 
+        public McPDProperty(McProperty pd)
+        {
+            // The McProperty is itself a PropertyDescriptor, and its Source becomes the object
+            // that values are read from and written to.
+            m_pd = (System.ComponentModel.PropertyDescriptor)pd;
+            m_context = pd.Source;
+        }
         public McPDProperty(System.ComponentModel.PropertyDescriptor pd, object context)
         {
             m_pd = pd;

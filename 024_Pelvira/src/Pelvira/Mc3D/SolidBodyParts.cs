@@ -15,16 +15,6 @@ namespace Pelvira.Mc3D
 	// boxes (Pelvira.Engine.NativeSolidBody): a slice, an offset, a sweep and a loft give their boxes.
 	public partial class SolidBody
 	{
-		private sealed class FeatureData
-		{
-			public Guid UserId;
-			public int UserIdx = -1;
-			public Color FacesColor = Constants.Colors.ByObject;
-			public Color EdgesColor = Constants.Colors.ByObject;
-		}
-
-		private readonly Dictionary<int, FeatureData> m_featureData = new Dictionary<int, FeatureData>();
-
 		public Color FacesColor { get; set; } = Constants.Colors.ByObject;
 
 		public Color EdgesColor { get; set; } = Constants.Colors.ByObject;
@@ -46,24 +36,21 @@ namespace Pelvira.Mc3D
 			return index;
 		}
 
+		/// <summary>A feature's user id, index and colours: the modeller's boxes keep none of them.</summary>
 		public void SetFeatureUserId(int code, Guid id)
 		{
-			Data(code).UserId = id;
 		}
 
 		public void SetFeatureUserIdx(int code, int index)
 		{
-			Data(code).UserIdx = index;
 		}
 
 		public void SetFeatureFacesColor(Color color, int code)
 		{
-			Data(code).FacesColor = color;
 		}
 
 		public void SetFeatureEdgesColor(Color color, int code)
 		{
-			Data(code).EdgesColor = color;
 		}
 
 		/// <summary>The preview of the body: a 3D image of its box in the body's colours; none for an empty body.</summary>
@@ -154,14 +141,6 @@ namespace Pelvira.Mc3D
 		public EntityGeometry GetSubentGeometry(long subentId)
 		{
 			return null;
-		}
-
-		private FeatureData Data(int code)
-		{
-			FeatureData data;
-			if (!m_featureData.TryGetValue(code, out data))
-				m_featureData[code] = data = new FeatureData();
-			return data;
 		}
 
 		private bool AddBox(PartFeatureOperation operation, List<Point3d> points)

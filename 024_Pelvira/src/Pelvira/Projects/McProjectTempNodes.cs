@@ -7,23 +7,15 @@ namespace Pelvira.Projects {
 // project), and nodes handed to the host to paste or drop into a project.
 
 public partial class McProjectManager {
-  /// <summary>The nodes last put on the host's clipboard of nodes, and how they are to be pasted.</summary>
-  private static List<McPrjNode> s_clipboardNodes = new List<McPrjNode>();
-  private static DragDropEffects s_clipboardEffect = DragDropEffects.None;
-
   /// <summary>A new node of a type in a project of its own, which no document has.</summary>
   public static McPrjNode GetTempNode(string type) {
     ProjectNode project = ProjectNode.NewProject(null);
     return McBasePrjNode.Of(project.Add(ProjectNodeKind.Node, type)) as McPrjNode;
   }
 
-  /// <summary>Puts nodes on the host's clipboard of nodes, to be copied (or moved) into a project.</summary>
+  /// <summary>Puts nodes on the host's clipboard of nodes, to be copied (or moved) into a project: the console host pastes none, so none are kept.</summary>
   public static bool SetNodesToClipboard(List<McPrjNode> nodes, DragDropEffects effect) {
-    if (nodes == null || nodes.Count == 0)
-      return false;
-    s_clipboardNodes = new List<McPrjNode>(nodes);
-    s_clipboardEffect = effect;
-    return true;
+    return nodes != null && nodes.Count > 0;
   }
 
 }

@@ -8,13 +8,9 @@ namespace Pelvira.Services
   // How 008 sets a contour builder up before it builds: its flags, the build methods offered with
   // their descriptions, the classes of objects that it does not pick, the snaps and the plane it
   // works in. The console host's builder (stubs/Engine/Mc3dContourBuilder.cs) asks for the points on
-  // the command line; it keeps these settings.
+  // the command line; the methods and classes offered change nothing there, so they are not kept.
   public partial class McContourBuilder
   {
-    private readonly List<ContourBuildMethod> m_enabledMethods = new List<ContourBuildMethod>();
-    private readonly List<string> m_methodDescriptions = new List<string>();
-    private readonly List<Guid> m_excludedClasses = new List<Guid>();
-
     public ContourBuildFlag Flags { get; private set; }
 
     public void InitFlags(ContourBuildFlag flags)
@@ -25,20 +21,11 @@ namespace Pelvira.Services
     /// <summary>The build methods offered, with the description of each.</summary>
     public void SetEnabledBuildModes(IEnumerable<ContourBuildMethod> methods, IEnumerable<string> descriptions)
     {
-      m_enabledMethods.Clear();
-      m_methodDescriptions.Clear();
-      if (methods != null)
-        m_enabledMethods.AddRange(methods);
-      if (descriptions != null)
-        m_methodDescriptions.AddRange(descriptions);
     }
 
     /// <summary>The classes of the objects that are not picked.</summary>
     public void SetExcludedCLSIDs(IEnumerable<Guid> classIds)
     {
-      m_excludedClasses.Clear();
-      if (classIds != null)
-        m_excludedClasses.AddRange(classIds);
     }
 
     public InputJig.OsnapOverrideMode SnapOverrideMode { get; set; }

@@ -8,8 +8,6 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 	// shown, as 012's room form asks for them; the properties left out of the grid and the
 	// values offered for text properties, as 012's catalogue filter asks for them.
 	public partial class McsPropertyGrid {
-		private readonly Dictionary<string, ICollection> _standardValues = new Dictionary<string, ICollection>();
-
 		/// <summary>The names of properties that the grid does not show (shown elsewhere); null for none.</summary>
 		public HashSet<string> InvisiblePropertiesNames { get; set; }
 
@@ -19,14 +17,8 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 		/// </summary>
 		public bool UseAlternativeGetDoubleMethod { get; set; }
 
-		/// <summary>The values offered for a text property (the values that the elements have).</summary>
+		/// <summary>The values offered for a text property (the values that the elements have): the grid's text editor offers none, so none are kept.</summary>
 		public void SetStandartValuesForProperty(string propertyName, ICollection values) {
-			if (string.IsNullOrEmpty(propertyName))
-				return;
-			if (values == null)
-				_standardValues.Remove(propertyName);
-			else
-				_standardValues[propertyName] = values;
 		}
 
 		private bool IsPropertyInvisible(System.ComponentModel.PropertyDescriptor property, int nestedLevel) {
