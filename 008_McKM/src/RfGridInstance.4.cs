@@ -100,7 +100,7 @@ namespace McKM
             };
             
             foreach (var mode in modes)
-                rc[mode] = mode.GetAligmentPoint();
+                rc[mode] = RfUtil.GetAligmentPoint(mode);
             
             return rc;
         }
