@@ -7,20 +7,18 @@ using Pelvira.Wpf.ViewModels.Commands;
 using McKM.UI;
 using System.Collections.Generic;
 using System.Windows.Media;
-using static Pelvira.Util;
 
 namespace McKM.ProjectManager.ViewModels
 {
     /// <summary>
     /// The node of a reinforcement element of the project (RfMetaObject: a bar, grid, area,
-    /// parametric element or material) in the project tree: its position, name, designation and
-    /// count, whether its mass or length was set by hand (and, for a bar, the object its length was
+    /// parametric element or material) in the project tree: its position, name and designation,
+    /// whether its mass or length was set by hand (and, for a bar, the object its length was
     /// taken from), and its properties in the property grid.
     /// </summary>
     public class RfMetaObjectViewModel : KmNodeViewModel
     {
         private string m_strName = string.Empty;
-        private double m_Count;
         private bool m_IsLengthOverriden;
         private bool m_IsMassOverriden;
         private bool m_IsItRfMetaBar;
@@ -44,19 +42,6 @@ namespace McKM.ProjectManager.ViewModels
         public bool IsItRfMetaBar
         {
             get { return m_IsItRfMetaBar; }
-        }
-
-        public double Count
-        {
-            get { return m_Count; }
-            protected set
-            {
-                if (FNE(value, m_Count))
-                {
-                    m_Count = value;
-                    NotifyPropertyChanged(() => Count);
-                }
-            }
         }
 
         public bool IsLengthOverriden
@@ -146,7 +131,6 @@ namespace McKM.ProjectManager.ViewModels
             if (string.Compare(strDesignation, Designation) != 0)
                 Designation = strDesignation;
 
-            Count = mo.GetCount(true);
             IsLengthOverriden = mo.HasCustomLength;
             IsMassOverriden = mo.HasCustomMass;
             RfMetaBar bar = mo as RfMetaBar;
@@ -267,12 +251,6 @@ namespace McKM.ProjectManager.ViewModels
         protected override ImageSource _GetImageSource()
         {
             return GetRfMetaObject() is RfMetaGrid ? ImageStore.RfGrid_16x16 : null;
-        }
-
-        public override void OnPrecisionChanged()
-        {
-            NotifyPropertyChanged(() => Count);
-            base.OnPrecisionChanged();
         }
 
         public override bool CanExecute_Edit()

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using McKM.UI.Models;
 
 namespace McKM.UI.ViewModels
 {
     /// <summary>
-    /// The edit dialog of reinforcement bars: the bar's standard, class and diameter, its position
-    /// and whether it is in the specification, the insertion options while it is placed, and the
+    /// The edit dialog of reinforcement bars: the insertion options while it is placed, and the
     /// history of the bar sizes used in the project ("rfBar_history": standard, class, diameter).
     /// </summary>
     public class RfBar_EditDialogViewModel : KmInsertionDialogViewModel
@@ -22,12 +20,6 @@ namespace McKM.UI.ViewModels
         {
             m_objects = new RfBarInstance[] { instance };
 
-            StandardProperty = new KmMultiObjectsPropertyViewModel(new KmMultiObjectsProperty(m_objects, "barStandard"), OnStandardChanged, string.Empty);
-            ClassProperty = new KmMultiObjectsPropertyViewModel(new KmMultiObjectsProperty(m_objects, "barClass"), string.Empty);
-            DiameterProperty = new KmMultiObjectsPropertyViewModel(new KmMultiObjectsProperty(m_objects, "barDiameter"), string.Empty);
-            PositionProperty = new KmMultiObjectsPropertyViewModel(new KmMultiObjectsProperty(m_objects, "prtpos"), string.Empty);
-            IncludeInSpecProperty = new KmMultiObjectsPropertyViewModel(new KmMultiObjectsProperty(m_objects, "rfUseInSpec"), false);
-
             ReadPropertiesFromRegistry();
         }
 
@@ -42,25 +34,6 @@ namespace McKM.UI.ViewModels
                 m_bDisplayOnlyMetaObjectProperties = value;
                 NotifyPropertyChanged(() => DisplayOnlyMetaObjectProperties);
             }
-        }
-
-        public KmMultiObjectsPropertyViewModel StandardProperty { get; }
-
-        public KmMultiObjectsPropertyViewModel ClassProperty { get; }
-
-        public KmMultiObjectsPropertyViewModel DiameterProperty { get; }
-
-        public KmMultiObjectsPropertyViewModel PositionProperty { get; }
-
-        public KmMultiObjectsPropertyViewModel IncludeInSpecProperty { get; }
-
-        /// <summary>A new standard keeps the nearest diameter: its class and diameter are read again.</summary>
-        private void OnStandardChanged()
-        {
-            ClassProperty.Update(true);
-            DiameterProperty.Update(true);
-            NotifyPropertyChanged(() => ClassProperty);
-            NotifyPropertyChanged(() => DiameterProperty);
         }
 
         /// <summary>Keeps the bar's standard, class and diameter in the project's history (after the dialog's OK).</summary>

@@ -94,12 +94,6 @@ namespace McKM.UI.ViewModels
             get { return m_ContentHistory; }
         }
 
-        /// <summary>The standard parts of the dialog's section.</summary>
-        public ObservableCollection<dbElementViewModel> FilteredStdParts
-        {
-            get { return m_FilteredStdParts; }
-        }
-
         public KmObject.SelRules Rules
         {
             get { return m_rules; }
