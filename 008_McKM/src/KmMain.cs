@@ -140,12 +140,6 @@ namespace McKM
 
         #region Host and command
 
-        /// <summary>KM runs inside the mechanical application, where plates have no grips.</summary>
-        public static bool IsKmInMechPro
-        {
-            get { return McContext.ApplicationID == ApplicationID.mcadMechanical; }
-        }
-
         /// <summary>The 3D mode of the projects: the host's 3D modeller is there.</summary>
         public static bool Is3dAllowed
         {
@@ -235,34 +229,24 @@ namespace McKM
 
         #region Copies
 
-        private sealed class Copy
-        {
-            public McObjectId Source;
-            public bool Cut;
-            public Matrix3d Transform = Matrix3d.Identity;
-        }
-
-        /// <summary>The copies made by the running command, by their ids.</summary>
-        private static readonly Dictionary<McObjectId, Copy> s_copies = new Dictionary<McObjectId, Copy>();
+        /// <summary>The copies made by the running command, by their ids, with their sources' ids.</summary>
+        private static readonly Dictionary<McObjectId, McObjectId> s_copies = new Dictionary<McObjectId, McObjectId>();
 
         /// <summary>A copy made outside the model (it keeps no host view), with its transform.</summary>
         public static void RegCopiedObject(string sourceId, McObjectId copyId, ref Matrix3d tfm)
         {
-            s_copies[copyId] = new Copy { Source = McObjectId.Parse(sourceId), Transform = tfm };
+            s_copies[copyId] = McObjectId.Parse(sourceId);
         }
 
         /// <summary>A copy made in the model, whose source stays where it was.</summary>
         public static void RegCutObject(string sourceId, McObjectId copyId)
         {
-            s_copies[copyId] = new Copy { Source = McObjectId.Parse(sourceId), Cut = true };
+            s_copies[copyId] = McObjectId.Parse(sourceId);
         }
 
-        /// <summary>The transform that a copy got after it was made.</summary>
+        /// <summary>The transform that a copy got after it was made (nothing here reads a copy's transform).</summary>
         public static void ReportNewTfmForCopiedObject(McObjectId copyId, ref Matrix3d tfm)
         {
-            Copy copy;
-            if (s_copies.TryGetValue(copyId, out copy))
-                copy.Transform = copy.Transform.PreMultiplyBy(tfm);
         }
 
         public static bool IsObjectInCopyProcessing(McObjectId id)
@@ -272,7 +256,7 @@ namespace McKM
 
         public static bool IsOriginObjectInCopyProcessing(McObjectId sourceId)
         {
-            return s_copies.Values.Any(c => c.Source == sourceId);
+            return s_copies.ContainsValue(sourceId);
         }
 
         #endregion
