@@ -483,11 +483,6 @@ namespace McKM.Resources
             get { return ResourceManager.GetString("ConstructiveElement", resourceCulture); }
         }
 
-        public static string ConstValues
-        {
-            get { return ResourceManager.GetString("ConstValues", resourceCulture); }
-        }
-
         public static string Contour
         {
             get { return ResourceManager.GetString("Contour", resourceCulture); }
@@ -1011,11 +1006,6 @@ namespace McKM.Resources
         public static string GetLengthFromObject
         {
             get { return ResourceManager.GetString("GetLengthFromObject", resourceCulture); }
-        }
-
-        public static string GOST2_304
-        {
-            get { return ResourceManager.GetString("GOST2_304", resourceCulture); }
         }
 
         public static string Gradient
@@ -3096,11 +3086,6 @@ namespace McKM.Resources
         public static string ShowHoles
         {
             get { return ResourceManager.GetString("ShowHoles", resourceCulture); }
-        }
-
-        public static string ShowNote
-        {
-            get { return ResourceManager.GetString("ShowNote", resourceCulture); }
         }
 
         public static string ShowObjFromWhichLengthIsTaken
