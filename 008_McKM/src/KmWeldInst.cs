@@ -56,8 +56,6 @@ namespace McKM
         {
         }
 
-        public static System.Guid TypeID => GetTypeID(typeof(KmWeldInst));
-
         internal WeldData WeldData
         {
             get { return m_weldData; }

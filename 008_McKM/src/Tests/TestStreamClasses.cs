@@ -136,8 +136,6 @@ namespace McKM.Tests
         public TClassConvFE(CreateObjectFlags flags) { }
         public TClassConvFE(int number) { m_number = number; }
 
-        public static Guid TypeID { get { return GetTypeID(typeof(TClassConvFE)); } }
-
         public override void OnDraw(GeometryBuilder dc)
         {
             dc.Clear();
