@@ -9,8 +9,6 @@ namespace McKM
     {
         KmJoint3dComponentClass ComponentClass { get; }
 
-        KmJoint3dComponentType ComponentType { get; }
-
         string Qualifier { get; }
 
         McObjectId ObjectId { get; }

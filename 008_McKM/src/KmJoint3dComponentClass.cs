@@ -3,7 +3,7 @@ namespace McKM
     /// <summary>
     /// The class of a component of a 3D joint, in the high 16 bits of its KmJoint3dComponentType:
     /// the frame's profiles, the joint's own profiles and plates, the cuttings; and the classes of
-    /// the components of joint templates (profiles, plates, cuttings, angles).
+    /// the components of joint templates (profiles, plates, cuttings).
     /// </summary>
     public enum KmJoint3dComponentClass
     {
@@ -15,6 +15,5 @@ namespace McKM
         KmObject = 0x50000,
         Plate = 0x60000,
         Cutting = 0x70000,
-        Angle = 0x80000,
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Windows.Data;
 
 namespace McKM.UI.ViewModels
 {
@@ -7,8 +6,6 @@ namespace McKM.UI.ViewModels
     public interface IPositionsCollectionSource
     {
         ObservableCollection<PositionComboboxItemViewModel> Positions { get; }
-
-        ListCollectionView Positions_View { get; }
 
         /// <summary>Gives the edited objects the new position.</summary>
         void UpdateNewPositionMetaObject(string strNewPositionValue);
