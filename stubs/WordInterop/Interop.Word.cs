@@ -72,7 +72,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Поведение выравнивания текста
     /// </summary>
-        public enum WdListLevelAlignment
+    public enum WdListLevelAlignment
     {
         /// <summary>
         /// Выравнивание по левому краю
@@ -91,7 +91,7 @@ namespace Microsoft.Office.Interop.Word
     /// <summary>
     /// Взаимоотношения между строками абзаца
     /// </summary>
-        public enum WdLineSpacing
+    public enum WdLineSpacing
     {
         /// <summary>
         /// Одинарный интервал

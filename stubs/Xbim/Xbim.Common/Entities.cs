@@ -8,9 +8,7 @@ using Xbim.Common.Metadata;
 
 namespace Xbim.Common
 {
-	public interface IPersist { }
-
-	public interface IPersistEntity : IPersist
+	public interface IPersistEntity
 	{
 		int EntityLabel { get; }
 		IModel Model { get; }
@@ -69,7 +67,6 @@ namespace Xbim.Common
 	public interface IItemSet<T> : IList<T>
 	{
 		void AddRange(IEnumerable<T> values);
-		IPersistEntity OwningEntity { get; }
 		/// <summary>The first item of type TF for which the predicate holds.</summary>
 		TF FirstOrDefault<TF>(Func<TF, bool> predicate) where TF : T;
 	}
@@ -135,7 +132,6 @@ namespace Xbim.Common
 			_inner = inner; _out = outward; _in = inward;
 		}
 
-		public IPersistEntity OwningEntity => (_inner as ItemSet<T>)?.OwningEntity;
 		public T this[int index] { get => _out(_inner[index]); set => _inner[index] = _in(value); }
 		public int Count => _inner.Count;
 		public bool IsReadOnly => false;

@@ -80,7 +80,6 @@ namespace Xbim.Common.Geometry
 		public XbimPoint3D Location => new XbimPoint3D(X, Y, Z);
 		public XbimPoint3D Min => new XbimPoint3D(X, Y, Z);
 		public XbimPoint3D Max => new XbimPoint3D(X + SizeX, Y + SizeY, Z + SizeZ);
-		public bool IsEmpty => SizeX <= 0 && SizeY <= 0 && SizeZ <= 0;
 	}
 
 	public interface IVector3D { double X { get; } double Y { get; } double Z { get; } bool IsInvalid(); }

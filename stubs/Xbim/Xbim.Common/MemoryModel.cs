@@ -25,7 +25,7 @@ namespace Xbim.IO.Memory
 			SchemaVersion = version;
 			Header = new StepFileHeader(schemaName);
 			_instances = new EntityCollection(this);
-			ModelFactors = new XbimModelFactors(1, 1, 1e-5);
+			ModelFactors = new XbimModelFactors(1, 1e-5);
 		}
 
 		/// <summary>Raised for each entity that New makes.</summary>
@@ -76,7 +76,7 @@ namespace Xbim.IO.Memory
 				else if (type == "PLANEANGLEUNIT") angle = factor;
 			}
 			var settable = model as MemoryModel ?? (model as IModelWrapper)?.Inner;
-			if (settable != null) settable.ModelFactors = new XbimModelFactors(angle, length, 1e-5 / length);
+			if (settable != null) settable.ModelFactors = new XbimModelFactors(angle, 1e-5 / length);
 		}
 
 		static double UnitFactor(object unit)

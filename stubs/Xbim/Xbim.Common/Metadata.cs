@@ -78,9 +78,6 @@ namespace Xbim.Common.Metadata
 			}
 		}
 
-		/// <summary>The entity types of this schema.</summary>
-		public IEnumerable<ExpressType> Types() => _byName.Values;
-
 		public ExpressType ExpressType(IPersistEntity entity) => TypeOf(entity.GetType());
 		public ExpressType ExpressType(Type type) => TypeOf(type);
 		public ExpressType ExpressType(string name) => _byName.TryGetValue(name.ToUpperInvariant(), out var t) ? t : null;

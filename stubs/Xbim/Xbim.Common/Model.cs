@@ -42,27 +42,23 @@ namespace Xbim.Common
 	{
 		string Name { get; }
 		void Commit();
-		void RollBack();
 	}
 
 	public interface IModelFactors
 	{
 		double Precision { get; }
 		double AngleToRadiansConversionFactor { get; }
-		double LengthToMetresConversionFactor { get; }
 	}
 
 	public class XbimModelFactors : IModelFactors
 	{
-		public XbimModelFactors(double angleToRadians, double lengthToMetres, double precision)
+		public XbimModelFactors(double angleToRadians, double precision)
 		{
 			AngleToRadiansConversionFactor = angleToRadians;
-			LengthToMetresConversionFactor = lengthToMetres;
 			Precision = precision;
 		}
 		public double Precision { get; }
 		public double AngleToRadiansConversionFactor { get; }
-		public double LengthToMetresConversionFactor { get; }
 	}
 
 	/// <summary>An entity of a model by its label and type.</summary>
@@ -75,7 +71,6 @@ namespace Xbim.Common
 		public IModel Model { get; }
 		public int EntityLabel { get; }
 		public Type EntityType { get; }
-		public IPersistEntity GetEntity() => Model?.Instances[EntityLabel];
 		public bool Equals(XbimInstanceHandle other) => Model == other.Model && EntityLabel == other.EntityLabel;
 		public override bool Equals(object obj) => obj is XbimInstanceHandle h && Equals(h);
 		public override int GetHashCode() => EntityLabel;
@@ -133,9 +128,7 @@ namespace Xbim.Common
 	{
 		public string EditorsFamilyName { get; set; }
 		public string EditorsGivenName { get; set; }
-		public string EditorsIdentifier { get; set; }
 		public string EditorsOrganisationName { get; set; }
-		public string EditorsOrganisationIdentifier { get; set; }
 		public string ApplicationDevelopersName { get; set; }
 		public string ApplicationFullName { get; set; }
 		public string ApplicationIdentifier { get; set; }

@@ -138,13 +138,6 @@ namespace Xbim.Common.Step21
 					if (!schemas.Any() || !acceptsSchema(schemas[0])) throw new XbimException("Schema " + string.Join(",", schemas) + " is not supported");
 					result.Header = new StepFileHeader(schemas[0]);
 				}
-				else if (section == "HEADER" && word == "FILE_NAME" && args.Count >= 7)
-				{
-					result.Header = result.Header ?? new StepFileHeader("");
-					result.Header.Name = args[0] as string ?? "";
-					result.Header.TimeStamp = args[1] as string ?? "";
-					result.Header.OriginatingSystem = args[5] as string ?? "";
-				}
 			}
 			if (result.Header == null || result.Header.Schemas.Count == 0 || result.Header.Schemas[0] == "")
 				throw new XbimException("The file names no schema");

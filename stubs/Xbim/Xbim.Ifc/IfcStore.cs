@@ -34,7 +34,6 @@ namespace Xbim.Ifc
 		MemoryModel MemoryModel.IModelWrapper.Inner => _model;
 
 		public IModel ReferencingModel => _model;
-		public string FileName { get; private set; }
 		public IEntityCollection Instances => _model.Instances;
 		public ExpressMetaData Metadata => _model.Metadata;
 		public IModelFactors ModelFactors => _model.ModelFactors;
@@ -59,7 +58,7 @@ namespace Xbim.Ifc
 		{
 			if (version != XbimSchemaVersion.Ifc2X3 && version != XbimSchemaVersion.Ifc4 && version != XbimSchemaVersion.Ifc4x1)
 				throw new XbimException("Schema " + version + " is not supported");
-			return new IfcStore(new EsentModel(SchemaOf(version), version, SchemaName(version), fileName), editor) { FileName = fileName };
+			return new IfcStore(new EsentModel(SchemaOf(version), version, SchemaName(version), fileName), editor);
 		}
 
 		public static IfcStore Create(XbimEditorCredentials editor, XbimSchemaVersion version) => Create(null, editor, version);
@@ -71,13 +70,13 @@ namespace Xbim.Ifc
 			var ext = Path.GetExtension(path).ToLowerInvariant();
 			if (ext == ".ifczip" || ext == ".ifcxml") throw new XbimException("Format " + ext + " is not supported");
 			string schema;
-			using (var r = new StreamReader(path, Encoding.UTF8)) schema = SchemaOfText(r);
+			using (var r = new StreamReader(path, Encoding.UTF8)) schema = SchemaOf(r);
 			var version = schema.StartsWith("IFC2X") ? XbimSchemaVersion.Ifc2X3 : schema.StartsWith("IFC4X1") ? XbimSchemaVersion.Ifc4x1 : XbimSchemaVersion.Ifc4;
 			var db = ext == ".xbim" ? path : Path.ChangeExtension(Path.GetTempFileName(), ".xbim");
 			var model = new EsentModel(SchemaOf(version), version, SchemaName(version), db);
 			using (var r = new StreamReader(path, Encoding.UTF8)) model.LoadStep(r, s => s.StartsWith("IFC2X") || s.StartsWith("IFC4"));
 			progDelegate?.Invoke(100, null);
-			var store = new IfcStore(model, editor) { FileName = path };
+			var store = new IfcStore(model, editor);
 			MemoryModel.CalculateModelFactors(store);
 			return store;
 		}
@@ -92,8 +91,6 @@ namespace Xbim.Ifc
 			var q = text.IndexOf('\'', i);
 			return text.Substring(q + 1, text.IndexOf('\'', q + 1) - q - 1).ToUpperInvariant();
 		}
-
-		static string SchemaOfText(TextReader reader) => SchemaOf(reader);
 
 		/// <summary>Writes the model: IFC STEP text for .ifc and .xbim.</summary>
 		public void SaveAs(string fileName, StorageType? storageType = null)
@@ -115,8 +112,8 @@ namespace Xbim.Ifc
 			{
 				_model.EntityNew -= OnNew;
 				var create = new Create(this);
-				var person = create.Person(p => { p.FamilyName = _editor.EditorsFamilyName; p.GivenName = _editor.EditorsGivenName; p.Identification = _editor.EditorsIdentifier; });
-				var organization = create.Organization(o => { o.Name = _editor.EditorsOrganisationName; o.Identification = _editor.EditorsOrganisationIdentifier; });
+				var person = create.Person(p => { p.FamilyName = _editor.EditorsFamilyName; p.GivenName = _editor.EditorsGivenName; });
+				var organization = create.Organization(o => o.Name = _editor.EditorsOrganisationName);
 				DefaultOwningUser = create.PersonAndOrganization(po => { po.ThePerson = person; po.TheOrganization = organization; });
 				var developer = create.Organization(o => o.Name = _editor.ApplicationDevelopersName ?? _editor.EditorsOrganisationName ?? "");
 				DefaultOwningApplication = create.Application(a =>

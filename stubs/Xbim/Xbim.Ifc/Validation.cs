@@ -14,9 +14,7 @@ namespace Xbim.Ifc.Validation
 
 	public class ValidationResult
 	{
-		public object Item { get; set; }
 		public string Message { get; set; }
-		public override string ToString() => Message;
 	}
 
 	public class Validator
@@ -35,7 +33,7 @@ namespace Xbim.Ifc.Validation
 					var holders = e.Model.Instances.Where<IPersistEntity>(r => inverse.PropertyInfo.PropertyType.IsInstanceOfType(r))
 						.Count(r => Holds(r.GetType().GetProperty(inverse.EntityAttribute.InverseOf)?.GetValue(r), e));
 					if (holders > 1)
-						results.Add(new ValidationResult { Item = e, Message = $"#{e.EntityLabel} {e.ExpressType.ExpressName}.{inverse.Name}: {holders} relations where one is allowed" });
+						results.Add(new ValidationResult { Message = $"#{e.EntityLabel} {e.ExpressType.ExpressName}.{inverse.Name}: {holders} relations where one is allowed" });
 				}
 			}
 			return results;

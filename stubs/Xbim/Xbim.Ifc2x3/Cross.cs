@@ -46,9 +46,6 @@ namespace Xbim.Ifc2x3
 			return new ItemSetView<T>(inner, o => To<T>(o), t => ToType(t, item));
 		}
 
-		/// <summary>An attribute that the IFC2x3 entity does not have: an empty list of its own.</summary>
-		public static IItemSet<T> Empty<T>(IPersistEntity owner) => new ItemSet<T>(owner);
-
 		static object ToType(object value, Type type)
 			=> typeof(Cross).GetMethod(nameof(To)).MakeGenericMethod(type).Invoke(null, new[] { value });
 	}
