@@ -168,7 +168,6 @@ namespace Xbim.IO.Memory
 
 			public bool Contains(IPersistEntity entity) => entity != null && _byLabel.TryGetValue(entity.EntityLabel, out var e) && e == entity;
 			public T FirstOrDefault<T>() where T : IPersistEntity => OfType<T>().FirstOrDefault();
-			public T FirstOrDefault<T>(Func<T, bool> predicate) where T : IPersistEntity => OfType<T>().FirstOrDefault(predicate);
 			public IEnumerable<T> OfType<T>() where T : IPersistEntity => _byLabel.Values.OfType<T>().ToList();
 			public IEnumerable<T> Where<T>(Func<T, bool> predicate) where T : IPersistEntity => OfType<T>().Where(predicate);
 			public IEnumerator<IPersistEntity> GetEnumerator() => _byLabel.Values.ToList().GetEnumerator();

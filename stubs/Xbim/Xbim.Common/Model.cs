@@ -13,10 +13,7 @@ namespace Xbim.Common
 		IEntityCollection Instances { get; }
 		ExpressMetaData Metadata { get; }
 		IModelFactors ModelFactors { get; }
-		XbimSchemaVersion SchemaVersion { get; }
 		IStepFileHeader Header { get; }
-		ITransaction CurrentTransaction { get; }
-		ITransaction BeginTransaction(string name);
 		void Delete(IPersistEntity entity);
 	}
 
@@ -25,7 +22,6 @@ namespace Xbim.Common
 		long Count { get; }
 		IPersistEntity this[int label] { get; }
 		T FirstOrDefault<T>() where T : IPersistEntity;
-		T FirstOrDefault<T>(Func<T, bool> predicate) where T : IPersistEntity;
 		IEnumerable<T> OfType<T>() where T : IPersistEntity;
 		IEnumerable<T> Where<T>(Func<T, bool> predicate) where T : IPersistEntity;
 		bool Contains(IPersistEntity entity);

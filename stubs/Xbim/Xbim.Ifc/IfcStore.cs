@@ -61,8 +61,6 @@ namespace Xbim.Ifc
 			return new IfcStore(new EsentModel(SchemaOf(version), version, SchemaName(version), fileName), editor);
 		}
 
-		public static IfcStore Create(XbimEditorCredentials editor, XbimSchemaVersion version) => Create(null, editor, version);
-
 		/// <summary>Opens an IFC STEP file (.ifc, or an .xbim saved by this library).</summary>
 		public static IfcStore Open(string path, XbimEditorCredentials editor = null, double? ifcDatabaseSizeThreshHold = null,
 			ReportProgressDelegate progDelegate = null, XbimDBAccess accessMode = XbimDBAccess.Read, int codePageOverride = -1)
