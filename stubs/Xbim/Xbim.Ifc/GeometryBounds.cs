@@ -24,6 +24,7 @@ namespace Xbim.ModelGeometry.Scene
 			var min = new XbimPoint3D(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z));
 			yield return new XbimShapeInstance
 			{
+				IfcTypeId = product.ExpressType.TypeId,
 				RepresentationType = XbimGeometryRepresentationType.OpeningsAndAdditionsIncluded,
 				BoundingBox = new XbimRect3D(min.X, min.Y, min.Z, points.Max(p => p.X) - min.X, points.Max(p => p.Y) - min.Y, points.Max(p => p.Z) - min.Z),
 				Transformation = Placement(product.ObjectPlacement),
