@@ -134,7 +134,7 @@ namespace Xbim.Common
 
 namespace Xbim.Common.Step21
 {
-	public enum XbimSchemaVersion { Ifc4, Ifc4x1, Ifc2X3, Cobie2X4, Unsupported }
+	public enum XbimSchemaVersion { Ifc4, Ifc4x1, Ifc2X3, Unsupported }
 
 	public interface IStepFileHeader
 	{

@@ -141,7 +141,7 @@ namespace Xbim.IO
 {
 	public enum StorageType { Invalid, Ifc, IfcXml, IfcZip, Xbim }
 
-	public enum XbimDBAccess { Read, ReadWrite, Exclusive }
+	public enum XbimDBAccess { Read, ReadWrite }
 
 	public static class TypeExtensions
 	{

@@ -10,7 +10,7 @@ using Xbim.Common;
 namespace Xbim.Ifc.Validation
 {
 	[Flags]
-	public enum ValidationFlags { None = 0, Properties = 1, Inverses = 2, EntityWhereClauses = 4, TypeWhereClauses = 8, All = 15 }
+	public enum ValidationFlags { None = 0, Inverses = 2 }
 
 	public class ValidationResult
 	{
