@@ -1,47 +1,50 @@
-// Stand-in for the host's controller of the catalogue filter (McNetDBElementFilterCtrl): the
-// native side that hosted the filter control (INetDbCtl), read the data service's elements for
-// it and took the user's choice. The console host has no such controller of its own: one made
-// here keeps what the control tells it, and answers no to its questions. Compiled into the core.
+// Stand-in for the host's filter of the element database (McDBElementFilterCtrl) behind
+// McNetDBElementFilterCtrl: the native side that read the technical filters from an XML file,
+// hosted the filter control (INetDbCtl), read the data service's elements for it and took the
+// user's choice. The console host has no element database: a filter finds no elements, and the
+// control's reports are answered no. Compiled into the core.
 using System.Collections.Generic;
+using Pelvira.Projects;
 
 namespace Pelvira.DataServices
 {
 	public partial class McNetDBElementFilterCtrl
 	{
-		/// <summary>A controller of the console host's own, with no native side.</summary>
-		public unsafe McNetDBElementFilterCtrl()
+		/// <summary>A filter of its own (released with it when bOwn).</summary>
+		public unsafe McNetDBElementFilterCtrl(bool bOwn)
 		{
 			m_pNative = null;
-			m_bAddRef = false;
+			m_bAddRef = bOwn;
 		}
 
-		/// <summary>The product that the control shows.</summary>
-		public int TechIndex { get; private set; }
+		/// <summary>Reads the technical filters from an XML file: false when there is no such file.</summary>
+		public bool InitFromXMLFile(string path)
+		{
+			return System.IO.File.Exists(path);
+		}
 
-		/// <summary>How many times the control asked for the elements to be counted again.</summary>
-		public int Recalculations { get; private set; }
-
-		/// <summary>The control's reports (code, text, kind), in their order.</summary>
-		public List<string[]> Reports { get; } = new List<string[]>();
-
+		/// <summary>Chooses the technical filter (the product that the control shows).</summary>
 		public void SetTechIndex(int techIndex)
 		{
-			TechIndex = techIndex;
 		}
 
-		/// <summary>The filter changed: the host counts the elements again.</summary>
+		/// <summary>The elements the chosen filter lets through (none in the console host).</summary>
+		public List<McPrjNode> getAll(bool bRecursive)
+		{
+			return new List<McPrjNode>();
+		}
+
+		/// <summary>The filter changed: the host counts the elements again (there are none here).</summary>
 		public void Recalculate()
 		{
-			Recalculations++;
 		}
 
 		/// <summary>
 		/// A report or question of the control: the elements chosen (their count), a button
-		/// pressed, or whether a button is shown (CallbackModeEnum). Kept; the answer is no.
+		/// pressed, or whether a button is shown (CallbackModeEnum). The answer is no.
 		/// </summary>
 		public bool CallBack(int code, string text, string kind)
 		{
-			Reports.Add(new[] { code.ToString(), text ?? string.Empty, kind ?? string.Empty });
 			return false;
 		}
 	}
