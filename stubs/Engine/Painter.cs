@@ -1,7 +1,7 @@
 // Stand-in for the host's painter (Pelvira.Painter.McPainter): the renderer that drew objects and
 // custom geometry over a document's view or into a control (the previews of the template forms).
-// The console host renders nothing: the painter keeps what it is given to draw, and its image is
-// an empty picture. Compiled into the core.
+// The console host renders nothing: the painter draws nothing of what it is given, and its image
+// is an empty picture. Compiled into the core.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -14,8 +14,6 @@ namespace Pelvira.Painter
 {
 	public partial class McPainter : IDisposable
 	{
-		private readonly List<EntityGeometry> m_custom = new List<EntityGeometry>();
-		private readonly List<McObjectId> m_objects = new List<McObjectId>();
 		private object m_target;
 
 		/// <summary>Paints over a document's view; false without a view.</summary>
@@ -32,32 +30,24 @@ namespace Pelvira.Painter
 			return control != null;
 		}
 
-		public Color BackColor { get; private set; }
-
 		public void AddCustom(IEnumerable<EntityGeometry> geometry)
 		{
-			m_custom.AddRange(geometry);
 		}
 
 		public void AddCustom(EntityGeometry geometry)
 		{
-			m_custom.Add(geometry);
 		}
 
 		public void AddObject(McObjectId id)
 		{
-			m_objects.Add(id);
 		}
 
 		public void RemoveAll()
 		{
-			m_custom.Clear();
-			m_objects.Clear();
 		}
 
 		public void SetBkColor(Color color)
 		{
-			BackColor = color;
 		}
 
 		/// <summary>Shows what the painter holds: its control is redrawn.</summary>
