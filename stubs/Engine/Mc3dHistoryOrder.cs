@@ -41,14 +41,13 @@ namespace Pelvira.Mc3D
 			return true;
 		}
 
-		/// <summary>Makes the item the last one of its solid's part (those after it are left out of the body).</summary>
+		/// <summary>
+		/// Makes the item the last one of its solid's part; false when it is in no solid. The
+		/// stand-in's body is made of all the solid's items: none after it is left out.
+		/// </summary>
 		public bool SetAsLastPartItem(bool bRecompute)
 		{
-			Mc3dSolid solid = HostSolid;
-			if (solid == null)
-				return false;
-			solid.SetParam("EndOfPart", ID);
-			return true;
+			return HostSolid != null;
 		}
 	}
 
