@@ -1,5 +1,3 @@
-using System.ComponentModel;
-
 namespace Pelvira.Architecture
 {
     /// <summary>
@@ -8,8 +6,6 @@ namespace Pelvira.Architecture
     /// </summary>
     internal interface IMaterialLayerCollectionNode : IModelObject
     {
-        ICustomTypeDescriptor Properties { get; }
-
         MaterialLayerCollectionBase Materials { get; set; }
 
         bool ComponentsAreReversed { get; set; }

@@ -1961,29 +1961,11 @@ namespace Pelvira.Architecture.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Names of rooms.
-        /// </summary>
-        public static string NamesOfRooms {
-            get {
-                return ResourceManager.GetString("NamesOfRooms", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Floor plan.
         /// </summary>
         public static string NewFloorPlanName {
             get {
                 return ResourceManager.GetString("NewFloorPlanName", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Numbers of rooms.
-        /// </summary>
-        public static string NumbersOfRooms {
-            get {
-                return ResourceManager.GetString("NumbersOfRooms", resourceCulture);
             }
         }
         
@@ -2011,15 +1993,6 @@ namespace Pelvira.Architecture.Properties {
         public static string StyleGroupViewModel_Commands_Add_Style {
             get {
                 return ResourceManager.GetString("StyleGroupViewModel_Commands_Add_Style", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Types of rooms.
-        /// </summary>
-        public static string TypesOfRooms {
-            get {
-                return ResourceManager.GetString("TypesOfRooms", resourceCulture);
             }
         }
         

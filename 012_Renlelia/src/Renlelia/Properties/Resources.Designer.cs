@@ -1090,27 +1090,9 @@ namespace Renlelia.Properties {
             }
         }
 
-        public static string Current {
-            get {
-                return ResourceManager.GetString("Current", resourceCulture);
-            }
-        }
-
         public static string Curved {
             get {
                 return ResourceManager.GetString("Curved", resourceCulture);
-            }
-        }
-
-        public static string Erase {
-            get {
-                return ResourceManager.GetString("Erase", resourceCulture);
-            }
-        }
-
-        public static string Exit {
-            get {
-                return ResourceManager.GetString("Exit", resourceCulture);
             }
         }
 
@@ -1120,21 +1102,9 @@ namespace Renlelia.Properties {
             }
         }
 
-        public static string Layer {
-            get {
-                return ResourceManager.GetString("Layer", resourceCulture);
-            }
-        }
-
         public static string Linear {
             get {
                 return ResourceManager.GetString("Linear", resourceCulture);
-            }
-        }
-
-        public static string Multiple {
-            get {
-                return ResourceManager.GetString("Multiple", resourceCulture);
             }
         }
 
@@ -1144,93 +1114,9 @@ namespace Renlelia.Properties {
             }
         }
 
-        public static string SelectObject_Prompt {
-            get {
-                return ResourceManager.GetString("SelectObject_Prompt", resourceCulture);
-            }
-        }
-
         public static string SelectSpecPosition_Prompt {
             get {
                 return ResourceManager.GetString("SelectSpecPosition_Prompt", resourceCulture);
-            }
-        }
-
-        public static string Source {
-            get {
-                return ResourceManager.GetString("Source", resourceCulture);
-            }
-        }
-
-        public static string TOC_EraseLabel {
-            get {
-                return ResourceManager.GetString("TOC_EraseLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_EraseProp {
-            get {
-                return ResourceManager.GetString("TOC_EraseProp", resourceCulture);
-            }
-        }
-
-        public static string TOC_IncorrectDistanceNotify {
-            get {
-                return ResourceManager.GetString("TOC_IncorrectDistanceNotify", resourceCulture);
-            }
-        }
-
-        public static string TOC_LayerLabel {
-            get {
-                return ResourceManager.GetString("TOC_LayerLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_MainModeDistLabel {
-            get {
-                return ResourceManager.GetString("TOC_MainModeDistLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_MainModePointLabel {
-            get {
-                return ResourceManager.GetString("TOC_MainModePointLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_SecondModePointLabel {
-            get {
-                return ResourceManager.GetString("TOC_SecondModePointLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_SelectObjLabel {
-            get {
-                return ResourceManager.GetString("TOC_SelectObjLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_SettingsLabel {
-            get {
-                return ResourceManager.GetString("TOC_SettingsLabel", resourceCulture);
-            }
-        }
-
-        public static string TOC_UndoEndNotify {
-            get {
-                return ResourceManager.GetString("TOC_UndoEndNotify", resourceCulture);
-            }
-        }
-
-        public static string Through {
-            get {
-                return ResourceManager.GetString("Through", resourceCulture);
-            }
-        }
-
-        public static string Undo {
-            get {
-                return ResourceManager.GetString("Undo", resourceCulture);
             }
         }
 

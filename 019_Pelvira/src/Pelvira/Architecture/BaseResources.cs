@@ -17,11 +17,6 @@ namespace Pelvira.Architecture {
             }
         }
 
-        public static global::System.Globalization.CultureInfo Culture {
-            get { return resourceCulture; }
-            set { resourceCulture = value; }
-        }
-
         public static string Command_ShowHide_InModel {
             get { return ResourceManager.GetString("Command_ShowHide_InModel", resourceCulture); }
         }

@@ -5,14 +5,11 @@ namespace Pelvira.Architecture.ComponentModel
 {
     /// <summary>
     /// A property descriptor that hands everything to the descriptor it decorates (_Property);
-    /// derived decorators change what they need. The category can be set apart from the decorated
-    /// one.
+    /// derived decorators change what they need.
     /// </summary>
     internal abstract class PropertyDescriptorDecoratorBase : PropertyDescriptor
     {
         protected readonly PropertyDescriptor _Property;
-
-        private string _category;
 
         protected PropertyDescriptorDecoratorBase(PropertyDescriptor property)
             : this(property, property.Name)
@@ -25,12 +22,7 @@ namespace Pelvira.Architecture.ComponentModel
             _Property = property;
         }
 
-        public void SetCategory(string category)
-        {
-            _category = category;
-        }
-
-        public override string Category => _category ?? _Property.Category;
+        public override string Category => _Property.Category;
         public override Type ComponentType => _Property.ComponentType;
         public override bool IsReadOnly => _Property.IsReadOnly;
         public override Type PropertyType => _Property.PropertyType;
