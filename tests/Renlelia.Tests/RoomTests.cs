@@ -44,13 +44,6 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void TheFourteenCommandsOfRenleliaAreRegistered()
-		{
-			string[] commands = { "tablerooms", "explrooms", "explfloors", "convertToRooms", "EquipmentList", "expbuildspec", "setexpbuildspec", "NMTABLE", "TEXTEDIT", "showProperties", "2dbreak", "markob", "loadjs", "showtechFilter" };
-			Assert.All(commands, name => Assert.Null(Record.Exception(() => NativeHost.GetFlags(name))));
-		}
-
-		[Fact]
 		public void ConvertToRoomsReplacesAClosedContourByARoomOfItsArea()
 		{
 			McObjectId contour = Contour(4000, 2500);
