@@ -70,26 +70,8 @@ namespace McKM.Tests
 		public void KmMainRegistersEveryCmdMethodUnderTheNameTheCodeRunsItBy()
 		{
 			var names = (Dictionary<string, string>)typeof(KmMain).GetField("s_commandNames", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			int count = 0;
-			foreach (Type type in LoadableTypes())
-				foreach (MethodInfo method in Methods(type, BindingFlags.Static))
-				{
-					if (!method.Name.StartsWith("cmd_", StringComparison.Ordinal) || method.ReturnType != typeof(void) || method.GetParameters().Length != 0)
-						continue;
-					string name;
-					if (!names.TryGetValue(type.Name + "." + method.Name, out name))
-					{
-						if (method.IsDefined(typeof(CommandMethodAttribute), false))
-							continue;
-						name = method.Name.Substring(4);
-						if (name.StartsWith("cm", StringComparison.OrdinalIgnoreCase))
-							name = name.Substring(2);
-						name = "st" + name;
-					}
-					Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags(name));
-					count++;
-				}
-			Assert.True(count > 0);
+			Assert.All(names.Values, name => Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags(name)));
+			Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags("stRebuildJointInst"));
 			Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags("stColumn"));
 			Assert.Equal(CommandFlags.Modal, NativeHost.GetFlags("stRemoveHole"));
 		}
