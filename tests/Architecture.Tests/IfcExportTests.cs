@@ -19,7 +19,7 @@ namespace Architecture.Tests
 		public IfcExportTests()
 		{
 			Host.Start();
-			IfcImportTests.SetLorreVanData();
+			LorreVan.Tests.Data.Init();
 		}
 
 		/// <summary>

@@ -1,12 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
-using LorreVan;
 using Pelvira.Architecture;
 using Pelvira.Architecture.Ifc;
 using Pelvira.Architecture.Persistance;
 using Pelvira.Geometry;
-using Xbim.Common.Step21;
 using Xunit;
 
 namespace Architecture.Tests
@@ -18,38 +16,14 @@ namespace Architecture.Tests
 		public IfcImportTests()
 		{
 			Host.Start();
-			SetLorreVanData();
-		}
-
-		/// <summary>LorreVan finds its data one folder above the main assembly's, in 019_Pelvira/Data.</summary>
-		internal static void SetLorreVanData()
-		{
-			string repository = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(IfcImportTests).Assembly.Location), ".."));
-			AppDomain.CurrentDomain.SetData("MCS_MAIN_ASSEMBLY_PATH", Path.Combine(repository, "019_Pelvira", "Bins").Replace('/', '\\'));
-		}
-
-		/// <summary>A storey with two walls, an opening in the first and a room.</summary>
-		private static Model BuildStorey()
-		{
-			var model = new Model(XbimSchemaVersion.Ifc2X3);
-			var project = new Project(model, "House");
-			var storey = project.CreateBuilding().CreateStorey();
-			storey.Name = "Ground floor";
-			var brick = new Material(model, "Brick");
-			var layers = new MaterialLayerSet(model, new[] { new LorreVan.MaterialLayer(250, brick) }, "Wall 250");
-			var wall = new LineWall(storey, layers, 3000, new Point3d(0, 0, 0), new Point3d(6000, 0, 0), MaterialJustify.Center);
-			new LineWall(storey, layers, 3000, new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), MaterialJustify.Center);
-			new LorreVan.Architecture.Opening(model, wall, 900, 2100, 1500);
-			var footprint = new Contour(new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), new Point3d(0, 4000, 0), new Point3d(0, 0, 0) }.ToList()));
-			new Space(storey, 2700, footprint, new LorreVan.Internal.Location(), "101", "Living room");
-			return model;
+			LorreVan.Tests.Data.Init();
 		}
 
 		/// <summary>An IFC file of a storey, written for the run.</summary>
 		private static string StoreyFile()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "arch-house.ifc");
-			using (var model = BuildStorey())
+			using (var model = LorreVan.Tests.Data.BuildStorey(out _))
 				Assert.True(model.Save(path));
 			return path;
 		}

@@ -35,7 +35,7 @@ namespace LorreVan.Tests
 		[Fact]
 		public void TheMergeDialogPairsTheModelsAndMergesTheUpdate()
 		{
-			var current = ModelTests.BuildStorey(out _);
+			var current = Data.BuildStorey(out _);
 			var file = Data.TempFile("dialog-update.ifc");
 			Assert.True(current.Save(file));
 			var update = new Model(XbimSchemaVersion.Ifc2X3);
@@ -70,7 +70,7 @@ namespace LorreVan.Tests
 		[Fact]
 		public void TheMatcherPairsTheModelsTypesWithTheCatalogueAndADraggedMaterial()
 		{
-			var model = ModelTests.BuildStorey(out _);
+			var model = Data.BuildStorey(out _);
 			var directory = Environment.CurrentDirectory;
 			// the matcher reads data\Properties.xml from the program's folder (the current one)
 			var program = Path.GetDirectoryName(Data.TempFile(Path.Combine("program", "data", "Properties.xml")));

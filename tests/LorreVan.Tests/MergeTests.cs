@@ -28,7 +28,7 @@ namespace LorreVan.Tests
 		[Fact]
 		public void AnUpdatedModelMergesIntoTheCurrentOneByGuid()
 		{
-			var current = ModelTests.BuildStorey(out LineWall wall);
+			var current = Data.BuildStorey(out LineWall wall);
 			var update = Reopen(current, "update.ifc");
 			var updatedSpace = update.Objects<Space>().Single();
 			updatedSpace.Name = "Kitchen";
@@ -52,7 +52,7 @@ namespace LorreVan.Tests
 		[Fact]
 		public void AnObjectMapPairsObjectsOfOtherGuids()
 		{
-			var current = ModelTests.BuildStorey(out _);
+			var current = Data.BuildStorey(out _);
 			var update = Reopen(current, "update2.ifc");
 			var space = update.Objects<Space>().Single();
 			var oldGuid = space.Guid;
@@ -83,7 +83,7 @@ namespace LorreVan.Tests
 		[InlineData(false)]
 		public void ARelationOfObjectsTheUpdateLacksGoesOnlyWhenTheirTypeIsDeletable(bool openingsDeletable)
 		{
-			var current = ModelTests.BuildStorey(out LineWall wall);
+			var current = Data.BuildStorey(out LineWall wall);
 			var update = Reopen(current, "update3.ifc");
 			// the opening is moved: deleted, and a new one (of another Guid) made elsewhere in the wall
 			update.Objects<Architecture.Opening>().Single().Delete();

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using LorreVan.Architecture;
-using Pelvira.Geometry;
 using Xbim.Common.Step21;
 using Xbim.Ifc4.Interfaces;
 using Xunit;
@@ -20,29 +19,10 @@ namespace LorreVan.Tests
 			Data.Init();
 		}
 
-		internal static Model BuildStorey(out LineWall wall)
-		{
-			var model = new Model(XbimSchemaVersion.Ifc2X3);
-			var project = new Project(model, "House");
-			var storey = project.CreateBuilding().CreateStorey();
-			storey.Name = "Ground floor";
-			var brick = new Material(model, "Brick");
-			var plaster = new Material(model, "Plaster");
-			var layers = new MaterialLayerSet(model, new[] { new MaterialLayer(240, brick), new MaterialLayer(20, plaster) }, "Wall 260");
-			wall = new LineWall(storey, layers, 3000, new Point3d(0, 0, 0), new Point3d(6000, 0, 0), MaterialJustify.Center);
-			new LineWall(storey, layers, 3000, new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), MaterialJustify.Center);
-			new Opening(model, wall, 900, 2100, 1500);
-			var footprint = new Contour(new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), new Point3d(0, 4000, 0), new Point3d(0, 0, 0) }.ToList()));
-			var space = new Space(storey, 2700, footprint, new Internal.Location(), "101", "Living room");
-			space.SetSingleValueProperty("Pset_Finishes", "FloorFinish", "Oak");
-			wall.SetSingleValueProperty("Pset_WallCommon", "FireRating", "REI 60");
-			return model;
-		}
-
 		[Fact]
 		public void AStoreyWrittenAsIfcReadsBackWithItsObjectsRelationsAndProperties()
 		{
-			var model = BuildStorey(out _);
+			var model = Data.BuildStorey(out _);
 			var file = Data.TempFile("storey.ifc");
 			Assert.True(model.Save(file));
 
