@@ -29,54 +29,13 @@ namespace CalvoNia.Tests
 			return Path.Combine(McContext.GetDataPath(McContext.DataPathType.TEMPORARY), "db" + type + ".dat");
 		}
 
-		/// <summary>Runs a command with its prompts answered by the lines typed; what the host printed.</summary>
-		public static string Run(string command, string typed)
-		{
-			StringWriter output = new StringWriter();
-			NativeHost.Output = output;
-			NativeHost.Input = new StringReader(typed);
-			NativeHost.RunCommand(command);
-			return output.ToString();
-		}
-
 		/// <summary>
-		/// Runs a command that opens a modal screen: the screen is handed to the action once it
-		/// shows, then closed if the action left it open.
+		/// Runs a command with its prompts answered by the lines typed, a modal screen it opens
+		/// handed to the action (renlelia's tests' Host.Run); what the host printed.
 		/// </summary>
-		public static string Run(string command, string typed, Action<Form> onShown)
+		public static string Run(string command, string typed, Action<Form> onShown = null)
 		{
-			Exception failure = null;
-			EventHandler shown = null;
-			shown = (sender, e) =>
-			{
-				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
-				if (form == null)
-					return;
-				Application.Idle -= shown;
-				try
-				{
-					onShown(form);
-				}
-				catch (Exception exception)
-				{
-					failure = exception;
-				}
-				if (form.Visible)
-					form.Close();
-			};
-			Application.Idle += shown;
-			string printed;
-			try
-			{
-				printed = Run(command, typed);
-			}
-			finally
-			{
-				Application.Idle -= shown;
-			}
-			if (failure != null)
-				throw failure;
-			return printed;
+			return Renlelia.Tests.Host.Run(command, typed, onShown);
 		}
 
 		/// <summary>The objects of a class in the drawing, in the order they were added.</summary>
@@ -89,12 +48,6 @@ namespace CalvoNia.Tests
 		public static string Handle(object managed)
 		{
 			return Database.Active.Objects.Single(o => o.Managed == managed).Handle.ToString("X");
-		}
-
-		/// <summary>The control of a name on a screen.</summary>
-		public static T Find<T>(Control root, string name) where T : Control
-		{
-			return (T)root.Controls.Find(name, true).Single();
 		}
 
 		/// <summary>The nodes of a tree, with the nodes below them.</summary>

@@ -28,12 +28,12 @@ namespace CalvoNia.Tests
 			Form table = Application.OpenForms.OfType<ConnectorsTableForm>().Single();
 			try
 			{
-				ListView ports = Host.Find<ListView>(table, "listView1");
+				ListView ports = Renlelia.Tests.Host.Find<ListView>(table, "listView1");
 				Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
 			}
 			finally
 			{
-				Host.Find<Button>(table, "buttonOk").PerformClick();
+				Renlelia.Tests.Host.Find<Button>(table, "buttonOk").PerformClick();
 			}
 			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
 		}
@@ -52,9 +52,9 @@ namespace CalvoNia.Tests
 		{
 			Host.Run("Port", "Dialog\n10,5\n\n", screen =>
 			{
-				foreach (TreeNode node in Host.Nodes(Host.Find<TreeView>(screen, "treeViewMarker").Nodes).Where(n => n.Nodes.Count == 0))
+				foreach (TreeNode node in Host.Nodes(Renlelia.Tests.Host.Find<TreeView>(screen, "treeViewMarker").Nodes).Where(n => n.Nodes.Count == 0))
 					node.Checked = true;
-				Host.Find<Button>(screen, "buttonOk").PerformClick();
+				Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
 			});
 			return Host.Objects<McConnectorObj2>().Single();
 		}

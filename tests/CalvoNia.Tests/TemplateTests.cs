@@ -27,7 +27,7 @@ namespace CalvoNia.Tests
 
 		private static void Ok(Form screen)
 		{
-			Host.Find<Button>(screen, "buttonOk").PerformClick();
+			Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
 		}
 
 		[Fact]
@@ -46,7 +46,7 @@ namespace CalvoNia.Tests
 		[Fact]
 		public void CreateTraceCancelledTakesBackTheTemplateItMade()
 		{
-			Host.Run("CreateTrace", "Cable\n", screen => Host.Find<Button>(screen, "buttonCancel").PerformClick());
+			Host.Run("CreateTrace", "Cable\n", screen => Renlelia.Tests.Host.Find<Button>(screen, "buttonCancel").PerformClick());
 			Assert.Null(Element("Cable"));
 		}
 
@@ -83,7 +83,7 @@ namespace CalvoNia.Tests
 			string[] listed = null;
 			Host.Run("EquipmentLibrary", "", screen =>
 			{
-				listed = Host.Nodes(Host.Find<TreeView>(screen, "treeViewTemplate").Nodes).Select(n => n.Text).ToArray();
+				listed = Host.Nodes(Renlelia.Tests.Host.Find<TreeView>(screen, "treeViewTemplate").Nodes).Select(n => n.Text).ToArray();
 				Ok(screen);
 			});
 			Assert.Contains("Drain", listed);

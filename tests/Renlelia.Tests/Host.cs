@@ -33,7 +33,7 @@ namespace Renlelia.Tests
 		/// <summary>
 		/// Runs a command by name with the typed answers. Each dialog it shows is handed, once
 		/// open, to the handler; a dialog that the handler leaves open is closed. Returns what the
-		/// host printed.
+		/// host printed; what the handler threw is thrown once the command has ended.
 		/// </summary>
 		public static string Run(string command, string typed, Action<Form> onForm = null)
 		{
@@ -41,12 +41,20 @@ namespace Renlelia.Tests
 			NativeHost.Output = output;
 			NativeHost.Input = new StringReader(typed);
 			HashSet<Form> handled = new HashSet<Form>();
+			Exception failure = null;
 			EventHandler idle = (sender, e) =>
 			{
 				foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && handled.Add(f)).ToList())
 				{
-					if (onForm != null)
-						onForm(form);
+					try
+					{
+						if (onForm != null)
+							onForm(form);
+					}
+					catch (Exception exception)
+					{
+						failure = failure ?? exception;
+					}
 					if (!form.IsDisposed && form.Visible && form.DialogResult == DialogResult.None)
 						form.Close();
 				}
@@ -60,6 +68,8 @@ namespace Renlelia.Tests
 			{
 				Application.Idle -= idle;
 			}
+			if (failure != null)
+				throw failure;
 			return output.ToString();
 		}
 
