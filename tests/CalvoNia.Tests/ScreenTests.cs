@@ -2,9 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Pelvira.DataServices;
 using Pelvira.Engine;
-using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Xunit;
 
@@ -38,15 +36,6 @@ namespace CalvoNia.Tests
 			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
 		}
 
-		/// <summary>A marker template in the data service: a position note with one leader branch.</summary>
-		private static void MarkerTemplate(string text)
-		{
-			McNotePosition note = new McNotePosition { FirstLine = text };
-			note.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
-			Element element = new Connection().GetRoot("Markers", true).CreateElement(text, DbDataTypes.Markers);
-			DataService.FindElement(element.ID).Object = note;
-		}
-
 		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
 		private static McConnectorObj2 PortWithMarkers()
 		{
@@ -62,7 +51,7 @@ namespace CalvoNia.Tests
 		[Fact]
 		public void AMarkerTickedInTheObjectFormIsPlacedBesideThePortAtTheEndOfTheCommand()
 		{
-			MarkerTemplate("P1");
+			Renlelia.Tests.Host.MarkerTemplate("P1");
 			McConnectorObj2 port = PortWithMarkers();
 			McNotePosition marker = port.Markers.Values.Single().GetObject() as McNotePosition;
 			Assert.NotNull(marker);
@@ -73,7 +62,7 @@ namespace CalvoNia.Tests
 		[Fact]
 		public void TheMarkerOfAnErasedPortGoesAtTheEndOfTheNextCommand()
 		{
-			MarkerTemplate("P1");
+			Renlelia.Tests.Host.MarkerTemplate("P1");
 			McConnectorObj2 port = PortWithMarkers();
 			McObjectId marker = port.Markers.Values.Single();
 			McObjectManager.Erase(port.ID);

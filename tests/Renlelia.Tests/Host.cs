@@ -21,6 +21,16 @@ namespace Renlelia.Tests
 			Database.NewDocument("Drawing1.dwg");
 		}
 
+		/// <summary>A marker template in the data service: a position note with one leader branch.</summary>
+		public static long MarkerTemplate(string text)
+		{
+			Pelvira.Symbols.McNotePosition note = new Pelvira.Symbols.McNotePosition { FirstLine = text };
+			note.Leader.AddSegment(Pelvira.Geometry.Point3d.Origin, Pelvira.Geometry.Point3d.Origin);
+			Pelvira.DataServices.Element element = new Pelvira.DataServices.Connection().GetRoot("Markers", true).CreateElement(text, Pelvira.DataServices.DbDataTypes.Markers);
+			DataService.FindElement(element.ID).Object = note;
+			return element.ID;
+		}
+
 		/// <summary>The handle of an object as a prompt reads it.</summary>
 		public static string Handle(McObjectId id)
 		{

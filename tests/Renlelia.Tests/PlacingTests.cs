@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Pelvira;
 using Pelvira.DatabaseServices.StandardObjects;
-using Pelvira.DataServices;
 using Pelvira.Engine;
 using Pelvira.Geometry;
 using Pelvira.Symbols;
@@ -17,22 +16,12 @@ namespace Renlelia.Tests
 			Host.Start();
 		}
 
-		/// <summary>A marker template in the data service: a position note with one leader branch.</summary>
-		private static long MarkerTemplate(string text)
-		{
-			McNotePosition note = new McNotePosition { FirstLine = text };
-			note.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
-			Element element = new Connection().GetRoot("Markers", true).CreateElement(text, DbDataTypes.Markers);
-			DataService.FindElement(element.ID).Object = note;
-			return element.ID;
-		}
-
 		[Fact]
 		public void MarkObjectsPutsANewMarkerOfTheTemplateBesideTheObjectWithItsLeaderOnIt()
 		{
 			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0));
 			Assert.True(line.DbEntity.AddToCurrentDocument());
-			long template = MarkerTemplate("P1");
+			long template = Host.MarkerTemplate("P1");
 
 			var result = PlacingService.PlacingService.MarkObjects(new Dictionary<McObjectId, IEnumerable<KeyValuePair<long, McObjectId>>>
 			{

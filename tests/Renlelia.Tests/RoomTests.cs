@@ -150,10 +150,7 @@ namespace Renlelia.Tests
 		{
 			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0));
 			line.DbEntity.AddToCurrentDocument();
-			Pelvira.Symbols.McNotePosition template = new Pelvira.Symbols.McNotePosition { FirstLine = "P7" };
-			template.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
-			Pelvira.DataServices.Element element = new Pelvira.DataServices.Connection().GetRoot("Markers", true).CreateElement("P7", Pelvira.DataServices.DbDataTypes.Markers);
-			DataService.FindElement(element.ID).Object = template;
+			Host.MarkerTemplate("P7");
 
 			// the dialog stays open after the command (it is modeless): it is driven as the user would
 			Host.Run("markob", "");
