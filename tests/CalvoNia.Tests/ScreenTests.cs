@@ -2,9 +2,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Pelvira;
 using Pelvira.DatabaseServices;
-using Pelvira.DataServices;
 using Pelvira.Engine;
-using Pelvira.Geometry;
 using Pelvira.Symbols;
 using Xunit;
 
@@ -28,23 +26,14 @@ namespace CalvoNia.Tests
 			Form table = Application.OpenForms.OfType<ConnectorsTableForm>().Single();
 			try
 			{
-				ListView ports = Host.Find<ListView>(table, "listView1");
+				ListView ports = Renlelia.Tests.Host.Find<ListView>(table, "listView1");
 				Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
 			}
 			finally
 			{
-				Host.Find<Button>(table, "buttonOk").PerformClick();
+				Renlelia.Tests.Host.Find<Button>(table, "buttonOk").PerformClick();
 			}
 			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
-		}
-
-		/// <summary>A marker template in the data service: a position note with one leader branch.</summary>
-		private static void MarkerTemplate(string text)
-		{
-			McNotePosition note = new McNotePosition { FirstLine = text };
-			note.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
-			Element element = new Connection().GetRoot("Markers", true).CreateElement(text, DbDataTypes.Markers);
-			DataService.FindElement(element.ID).Object = note;
 		}
 
 		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
@@ -52,9 +41,9 @@ namespace CalvoNia.Tests
 		{
 			Host.Run("Port", "Dialog\n10,5\n\n", screen =>
 			{
-				foreach (TreeNode node in Host.Nodes(Host.Find<TreeView>(screen, "treeViewMarker").Nodes).Where(n => n.Nodes.Count == 0))
+				foreach (TreeNode node in Host.Nodes(Renlelia.Tests.Host.Find<TreeView>(screen, "treeViewMarker").Nodes).Where(n => n.Nodes.Count == 0))
 					node.Checked = true;
-				Host.Find<Button>(screen, "buttonOk").PerformClick();
+				Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
 			});
 			return Host.Objects<McConnectorObj2>().Single();
 		}
@@ -62,7 +51,7 @@ namespace CalvoNia.Tests
 		[Fact]
 		public void AMarkerTickedInTheObjectFormIsPlacedBesideThePortAtTheEndOfTheCommand()
 		{
-			MarkerTemplate("P1");
+			Renlelia.Tests.Host.MarkerTemplate("P1");
 			McConnectorObj2 port = PortWithMarkers();
 			McNotePosition marker = port.Markers.Values.Single().GetObject() as McNotePosition;
 			Assert.NotNull(marker);
@@ -73,7 +62,7 @@ namespace CalvoNia.Tests
 		[Fact]
 		public void TheMarkerOfAnErasedPortGoesAtTheEndOfTheNextCommand()
 		{
-			MarkerTemplate("P1");
+			Renlelia.Tests.Host.MarkerTemplate("P1");
 			McConnectorObj2 port = PortWithMarkers();
 			McObjectId marker = port.Markers.Values.Single();
 			McObjectManager.Erase(port.ID);
