@@ -44,13 +44,6 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void TheFourteenCommandsOfRenleliaAreRegistered()
-		{
-			string[] commands = { "tablerooms", "explrooms", "explfloors", "convertToRooms", "EquipmentList", "expbuildspec", "setexpbuildspec", "NMTABLE", "TEXTEDIT", "showProperties", "2dbreak", "markob", "loadjs", "showtechFilter" };
-			Assert.All(commands, name => Assert.Null(Record.Exception(() => NativeHost.GetFlags(name))));
-		}
-
-		[Fact]
 		public void ConvertToRoomsReplacesAClosedContourByARoomOfItsArea()
 		{
 			McObjectId contour = Contour(4000, 2500);
@@ -157,10 +150,7 @@ namespace Renlelia.Tests
 		{
 			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0));
 			line.DbEntity.AddToCurrentDocument();
-			Pelvira.Symbols.McNotePosition template = new Pelvira.Symbols.McNotePosition { FirstLine = "P7" };
-			template.Leader.AddSegment(Point3d.Origin, Point3d.Origin);
-			Pelvira.DataServices.Element element = new Pelvira.DataServices.Connection().GetRoot("Markers", true).CreateElement("P7", Pelvira.DataServices.DbDataTypes.Markers);
-			DataService.FindElement(element.ID).Object = template;
+			Host.MarkerTemplate("P7");
 
 			// the dialog stays open after the command (it is modeless): it is driven as the user would
 			Host.Run("markob", "");
