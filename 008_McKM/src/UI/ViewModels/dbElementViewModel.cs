@@ -79,12 +79,6 @@ namespace McKM.UI.ViewModels
             get { return m_getSectionType != null ? m_getSectionType() : KmObject.KmCompositeSectionType.kUndef; }
         }
 
-        /// <summary>The columns of the part's selection rule, filled when the popup opens.</summary>
-        public ObservableCollection<ColumnViewModel> Columns
-        {
-            get { return m_Columns; }
-        }
-
         /// <summary>Selecting the part makes it the dialog's selected part and opens its popup.</summary>
         public bool IsSelected
         {
