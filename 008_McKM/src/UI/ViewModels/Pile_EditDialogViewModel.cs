@@ -69,12 +69,6 @@ namespace McKM.UI.ViewModels
             }
         }
 
-        /// <summary>The pile parts (metal and reinforced concrete) with their tables of sizes.</summary>
-        public ObservableCollection<dbElementViewModel> StdParts
-        {
-            get { return m_StdParts; }
-        }
-
         public dbElementViewModel SelectedStdPartInFilter
         {
             get { return m_SelectedStdPartInFilter; }
