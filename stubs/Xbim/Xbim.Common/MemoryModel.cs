@@ -25,7 +25,7 @@ namespace Xbim.IO.Memory
 			SchemaVersion = version;
 			Header = new StepFileHeader(schemaName);
 			_instances = new EntityCollection(this);
-			ModelFactors = new XbimModelFactors(1, 1, 1e-5);
+			ModelFactors = new XbimModelFactors(1, 1e-5);
 		}
 
 		/// <summary>Raised for each entity that New makes.</summary>
@@ -76,7 +76,7 @@ namespace Xbim.IO.Memory
 				else if (type == "PLANEANGLEUNIT") angle = factor;
 			}
 			var settable = model as MemoryModel ?? (model as IModelWrapper)?.Inner;
-			if (settable != null) settable.ModelFactors = new XbimModelFactors(angle, length, 1e-5 / length);
+			if (settable != null) settable.ModelFactors = new XbimModelFactors(angle, 1e-5 / length);
 		}
 
 		static double UnitFactor(object unit)
@@ -168,7 +168,6 @@ namespace Xbim.IO.Memory
 
 			public bool Contains(IPersistEntity entity) => entity != null && _byLabel.TryGetValue(entity.EntityLabel, out var e) && e == entity;
 			public T FirstOrDefault<T>() where T : IPersistEntity => OfType<T>().FirstOrDefault();
-			public T FirstOrDefault<T>(Func<T, bool> predicate) where T : IPersistEntity => OfType<T>().FirstOrDefault(predicate);
 			public IEnumerable<T> OfType<T>() where T : IPersistEntity => _byLabel.Values.OfType<T>().ToList();
 			public IEnumerable<T> Where<T>(Func<T, bool> predicate) where T : IPersistEntity => OfType<T>().Where(predicate);
 			public IEnumerator<IPersistEntity> GetEnumerator() => _byLabel.Values.ToList().GetEnumerator();

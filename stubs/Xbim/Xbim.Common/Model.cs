@@ -13,10 +13,7 @@ namespace Xbim.Common
 		IEntityCollection Instances { get; }
 		ExpressMetaData Metadata { get; }
 		IModelFactors ModelFactors { get; }
-		XbimSchemaVersion SchemaVersion { get; }
 		IStepFileHeader Header { get; }
-		ITransaction CurrentTransaction { get; }
-		ITransaction BeginTransaction(string name);
 		void Delete(IPersistEntity entity);
 	}
 
@@ -25,7 +22,6 @@ namespace Xbim.Common
 		long Count { get; }
 		IPersistEntity this[int label] { get; }
 		T FirstOrDefault<T>() where T : IPersistEntity;
-		T FirstOrDefault<T>(Func<T, bool> predicate) where T : IPersistEntity;
 		IEnumerable<T> OfType<T>() where T : IPersistEntity;
 		IEnumerable<T> Where<T>(Func<T, bool> predicate) where T : IPersistEntity;
 		bool Contains(IPersistEntity entity);
@@ -42,27 +38,23 @@ namespace Xbim.Common
 	{
 		string Name { get; }
 		void Commit();
-		void RollBack();
 	}
 
 	public interface IModelFactors
 	{
 		double Precision { get; }
 		double AngleToRadiansConversionFactor { get; }
-		double LengthToMetresConversionFactor { get; }
 	}
 
 	public class XbimModelFactors : IModelFactors
 	{
-		public XbimModelFactors(double angleToRadians, double lengthToMetres, double precision)
+		public XbimModelFactors(double angleToRadians, double precision)
 		{
 			AngleToRadiansConversionFactor = angleToRadians;
-			LengthToMetresConversionFactor = lengthToMetres;
 			Precision = precision;
 		}
 		public double Precision { get; }
 		public double AngleToRadiansConversionFactor { get; }
-		public double LengthToMetresConversionFactor { get; }
 	}
 
 	/// <summary>An entity of a model by its label and type.</summary>
@@ -75,7 +67,6 @@ namespace Xbim.Common
 		public IModel Model { get; }
 		public int EntityLabel { get; }
 		public Type EntityType { get; }
-		public IPersistEntity GetEntity() => Model?.Instances[EntityLabel];
 		public bool Equals(XbimInstanceHandle other) => Model == other.Model && EntityLabel == other.EntityLabel;
 		public override bool Equals(object obj) => obj is XbimInstanceHandle h && Equals(h);
 		public override int GetHashCode() => EntityLabel;
@@ -133,9 +124,7 @@ namespace Xbim.Common
 	{
 		public string EditorsFamilyName { get; set; }
 		public string EditorsGivenName { get; set; }
-		public string EditorsIdentifier { get; set; }
 		public string EditorsOrganisationName { get; set; }
-		public string EditorsOrganisationIdentifier { get; set; }
 		public string ApplicationDevelopersName { get; set; }
 		public string ApplicationFullName { get; set; }
 		public string ApplicationIdentifier { get; set; }
@@ -145,7 +134,7 @@ namespace Xbim.Common
 
 namespace Xbim.Common.Step21
 {
-	public enum XbimSchemaVersion { Ifc4, Ifc4x1, Ifc2X3, Cobie2X4, Unsupported }
+	public enum XbimSchemaVersion { Ifc4, Ifc4x1, Ifc2X3, Unsupported }
 
 	public interface IStepFileHeader
 	{
