@@ -5,8 +5,8 @@ namespace Pelvira.Engine
 {
 	// Stands in for the host's document views, sheets, named document data and options, which the
 	// IFC and BCF panels of 010 call: each drawing has one view with its camera, the active sheet
-	// of a document, the binary data that plug-ins store under a name in the document, and the
-	// host's options (the console host has none set).
+	// of a document and the binary data that plug-ins store under a name in the document (the
+	// host's options: the console host has none set, McContext.GetIntOption gives their defaults).
 	public sealed partial class Drawing
 	{
 		public readonly Dictionary<string, byte[]> BinaryData = new Dictionary<string, byte[]>();
@@ -22,11 +22,5 @@ namespace Pelvira.Engine
 		public double[] Up = { 0, 1, 0 };
 		public bool Perspective;
 		public double ScaleOrAngle = 1;
-	}
-
-	public static class HostOptions
-	{
-		/// <summary>Integer options by section and name.</summary>
-		public static readonly Dictionary<string, int> Values = new Dictionary<string, int>();
 	}
 }
