@@ -29,13 +29,21 @@ test)
 	build
 	runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 	rm -rf TestResults && mkdir -p TestResults
+	# the tests run in a new empty HOME (Mono's registry and ~/.mono/mwf_config are under it), so
+	# that no result depends on what an earlier run stored, and on one X server that answers
+	# before the first test starts (Xvfb writes its display number once it takes connections)
+	home=$(mktemp -d)
+	Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$home/display" 2>/dev/null &
+	xvfb=$!
+	trap 'kill $xvfb; rm -rf "$home"' EXIT
+	until [ -s "$home/display" ]; do kill -0 $xvfb || exit 1; sleep 0.1; done
+	export DISPLAY=:$(cat "$home/display") HOME="$home"
 	status=0
 	for project in tests/*/*.csproj; do
 		name=$(basename "$project" .csproj)
 		# one test at a time, as the host runs its commands on one thread; a run that hangs gets
-		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped; each run looks for a free X
-		# display from a number of its own, so that runs side by side do not take one display
-		xvfb-run -a -n $((100 + RANDOM % 900)) timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || status=1
+		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped
+		timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || status=1
 	done
 	python3 - <<'PY'
 import glob, xml.etree.ElementTree as ET

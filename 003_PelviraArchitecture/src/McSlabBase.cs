@@ -827,7 +827,7 @@ namespace Pelvira.Architecture
 		public void ConstructBodyContour()
 		{
 			// The contour build method is remembered per slab class between commands. A missing or
-			// unknown stored value falls back to Boundaries.
+			// unknown stored value falls back to Polyline.
 			const string BuildMethodKey = "ContourBuildMethod";
 
 			var storage = new McRegStorage(Resources.SlabClassName);
@@ -844,7 +844,7 @@ namespace Pelvira.Architecture
 				method = (ContourBuildMethod) Enum.Parse(typeof(ContourBuildMethod), str);
 			}
 			else
-				method = ContourBuildMethod.Full;
+				method = ContourBuildMethod.Polyline;
 
 			var builder = new McContourBuilder();
 
