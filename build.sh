@@ -29,15 +29,16 @@ test)
 	build
 	runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 	rm -rf TestResults && mkdir -p TestResults
-	# the tests run in a new empty HOME (Mono's registry and ~/.mono/mwf_config are under it), so
-	# that no result depends on what an earlier run stored, and on one X server that answers
-	# before the first test starts (Xvfb writes its display number once it takes connections)
+	# the tests run in a new empty HOME (Mono's registry and ~/.mono/mwf_config are under it) and
+	# temporary folder, so that no result depends on what an earlier or a parallel run stored, and
+	# on one X server that answers before the first test starts (Xvfb writes its display number
+	# once it takes connections)
 	home=$(mktemp -d)
 	Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$home/display" 2>/dev/null &
 	xvfb=$!
 	trap 'kill $xvfb; rm -rf "$home"' EXIT
 	until [ -s "$home/display" ]; do kill -0 $xvfb || exit 1; sleep 0.1; done
-	export DISPLAY=:$(cat "$home/display") HOME="$home"
+	export DISPLAY=:$(cat "$home/display") HOME="$home" TMPDIR="$home"
 	status=0
 	for project in tests/*/*.csproj; do
 		name=$(basename "$project" .csproj)
