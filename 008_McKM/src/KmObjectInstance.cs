@@ -183,7 +183,7 @@ using Constants = Pelvira.Constants;
           // Converting the stored integer into a colour may throw. The catch below logs the error
           // and falls back to ByObject, so creation still goes on.
           int32 nColor = McParamManager.GetInt32Param(33002); // цвет схематичного представления
-          System.Drawing.ColorConverter conv = new System.Drawing.ColorConverter();
+          Pelvira.ComponentModel.ColorConverter conv = new Pelvira.ComponentModel.ColorConverter();
           DbEntity.Color = (System.Drawing.Color)(conv.ConvertFrom(null, McContext.GetCulture(), nColor));
         }
         catch (Exception ex)

@@ -151,6 +151,17 @@ namespace McKM.Tests
 			Assert.Equal(System.Drawing.Color.FromArgb(0x11, 0x22, 0x33).ToArgb(), new KmPlateInstance(false).DbEntity.Color.ToArgb());
 		}
 
+		/// <summary>A profile made by its class id, as the core makes an object, takes its schematic colour from the host's parameter with no error.</summary>
+		[Fact]
+		public void ANewProfileTakesTheColourOfTheHostsParameter()
+		{
+			int start = Printed.GetStringBuilder().Length;
+			Assert.True(Pelvira.AplicationServices.McParamManager.SetParam(0x332211, 33002));
+			var profile = Assert.IsType<KmObjectInstance>(Pelvira.DatabaseServices.McObjectManager.Create(new System.Guid("3310A23F-3487-4774-AC8D-2F74609F0868")));
+			Assert.Equal(System.Drawing.Color.FromArgb(0x11, 0x22, 0x33).ToArgb(), profile.DbEntity.Color.ToArgb());
+			Assert.Equal("", Printed.ToString().Substring(start));
+		}
+
 		[Fact]
 		public void AFenceElementTakesEachProfileKindItsListOffers()
 		{
