@@ -10,7 +10,7 @@ namespace McBimChecking {
   /// One rule from the rules JSON: a name, a type string picking the check, left and right object
   /// selectors, and positional parameters.
   /// </summary>
-  public class JsRuleQuery {
+  public class JsRuleQuery : INotifyPropertyChanged {
     private string m_name;
     private HashSet<string> m_ObjectIfcTypesLeft = new HashSet<string>();
     private HashSet<string> m_objectIfcTypesRight = new HashSet<string>();

@@ -58,17 +58,24 @@ namespace DalmeDex.Tests
 			return JsonConvert.DeserializeObject<T>(json);
 		}
 
-		/// <summary>A rule's unresolved entries count in the folders above it; a rule reset (as a deleted one is) takes them back.</summary>
+		/// <summary>
+		/// A rule's unresolved entries count in the folders above it; a rule reset (as a deleted one is) takes
+		/// them back. The panel's bindings hear each change of a folder's count and edit mode.
+		/// </summary>
 		[Fact]
 		public void UnresolvedCountsOfARuleReachItsFolders()
 		{
 			JsRuleQuery folder, rule;
 			JsRuleQuery root = Tree(out folder, out rule, "ValueOfStringAttribute");
+			var heard = new List<string>();
+			Assert.IsAssignableFrom<INotifyPropertyChanged>(folder).PropertyChanged += (sender, e) => heard.Add(e.PropertyName);
 			rule.UnresolvedIssuesCount += 3;
 			rule.UnresolvedIssuesCount -= 1;
 			Assert.Equal(new[] { 2, 2, 2 }, new[] { rule, folder, root }.Select(r => r.UnresolvedIssuesCount));
 			rule.UnresolvedIssuesCount = 0;
 			Assert.Equal(0, root.UnresolvedIssuesCount);
+			folder.IsFolderEditMode = true;
+			Assert.Equal(new[] { "UnresolvedIssuesCount", "UnresolvedIssuesCount", "UnresolvedIssuesCount", "IsFolderEditMode" }, heard);
 		}
 
 		/// <summary>
