@@ -135,6 +135,12 @@ namespace DalmeDex.IfcWpf
             }
         }
 
+        private void CheckBox_Click(object sender, RoutedEventArgs e)
+        {
+            CheckBox checkBox = (CheckBox)sender;
+            RunCheckBoxClickActions(checkBox, checkBox.IsChecked == true);
+        }
+
         private void ChangeStateNodeGuidsDictAdd(IfcNodeRep ifcNodeRep)
         {
             // GUIDs are grouped by the model file the node comes from, one set per file path, so

@@ -16,10 +16,13 @@ namespace Pelvira.Wpf.Controls.PropertyGrid
     public class PropertyGrid : ItemsControl, IPropertyContainer
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register("SelectedObject",
-            typeof(object), typeof(PropertyGrid), new PropertyMetadata(null, (d, e) => ((PropertyGrid)d).ShowProperties()));
+            typeof(object), typeof(PropertyGrid), new PropertyMetadata(null, OnSelectedObjectChanged));
 
         public static readonly DependencyProperty SelectedPropertyItemProperty = DependencyProperty.Register("SelectedPropertyItem",
             typeof(PropertyItemBase), typeof(PropertyGrid), new PropertyMetadata(null, OnSelectedPropertyItemChanged));
+
+        public static readonly RoutedEvent SelectedObjectChangedEvent = EventManager.RegisterRoutedEvent("SelectedObjectChanged",
+            RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<object>), typeof(PropertyGrid));
 
         public static readonly RoutedEvent SelectedPropertyItemChangedEvent = EventManager.RegisterRoutedEvent("SelectedPropertyItemChanged",
             RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<PropertyItemBase>), typeof(PropertyGrid));
@@ -50,6 +53,13 @@ namespace Pelvira.Wpf.Controls.PropertyGrid
         {
             get { return (PropertyItemBase)GetValue(SelectedPropertyItemProperty); }
             set { SetValue(SelectedPropertyItemProperty, value); }
+        }
+
+        /// <summary>Raised after the grid shows the properties of another selected object.</summary>
+        public event RoutedPropertyChangedEventHandler<object> SelectedObjectChanged
+        {
+            add { AddHandler(SelectedObjectChangedEvent, value); }
+            remove { RemoveHandler(SelectedObjectChangedEvent, value); }
         }
 
         public event RoutedPropertyChangedEventHandler<PropertyItemBase> SelectedPropertyItemChanged
@@ -104,6 +114,13 @@ namespace Pelvira.Wpf.Controls.PropertyGrid
             SelectedPropertyItem = null;
             ItemsSource = selected == null ? null : TypeDescriptor.GetProperties(selected).Cast<PropertyDescriptor>()
                 .Where(p => p.IsBrowsable).Select(p => new PropertyItem(selected, p, PropertyItemLeftSideControlTemplateSelector)).ToList();
+        }
+
+        private static void OnSelectedObjectChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            PropertyGrid grid = (PropertyGrid)d;
+            grid.ShowProperties();
+            grid.RaiseEvent(new RoutedPropertyChangedEventArgs<object>(e.OldValue, e.NewValue, SelectedObjectChangedEvent));
         }
 
         private static void OnSelectedPropertyItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
