@@ -213,8 +213,7 @@ namespace DalmeDex.IfcWpf
                     }
                 }
             }
-            // This flag starts true and the check inside the loop runs only once it is already
-            // false, so as written it stays true for the whole loop.
+            // True until an item outside the selection is found shown in the model.
             var isAllOtherItemsStatesFalse = true;
             var otherTviRepIndices = new HashSet<int>();
             foreach (var tviRepIndex in m_aDocRep.TviRepsWithIndices.Keys)
@@ -225,7 +224,7 @@ namespace DalmeDex.IfcWpf
                 {
                     otherTviRepIndices.Add(tviRepIndex);
 
-                    if (!isAllOtherItemsStatesFalse)
+                    if (isAllOtherItemsStatesFalse && !selectedTviRepIndices.Contains(tviRepIndex))
                     {
                         if (tviRep is TviRepCommon && (tviRep.IfcNodeRep != null) && tviRep.IfcNodeRep.Visibility)
                         {
