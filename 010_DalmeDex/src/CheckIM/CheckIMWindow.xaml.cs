@@ -825,6 +825,7 @@ namespace DalmeDex.CheckIM
                             }
                             foreach (var check in report.Checks)
                             {
+                                check.Type = jsRQ.Type;
                                 check.Parameters = paramsText;
                             }
 

@@ -17,6 +17,9 @@ namespace McBimChecking.C3DNetWrapper.CheckReport
 
         public string Description { get; }
 
+        /// <summary>The rule's type (its check, as the rules template names it), set by the rules panel.</summary>
+        public string Type { get; set; }
+
         /// <summary>The rule's parameters as the rules panel shows them: [Name]="Value", ...</summary>
         public string Parameters { get; set; }
 
