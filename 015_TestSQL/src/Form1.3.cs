@@ -66,12 +66,14 @@ namespace TestSQL
         {
             txtBase.Text = "";
             txtBase.Clear();
+            basefilename = "";
         }
 
         private void btnUnionClear_Click(object sender, EventArgs e)
         {
             txtUnion.Text = "";
             txtUnion.Clear();
+            basefilename1 = "";
         }
 
         private void btnFolderClear_Click(object sender, EventArgs e)
@@ -751,7 +753,7 @@ namespace TestSQL
             {
                 // Only a .sql file with a matching .cfg beside it is shown. Folders fail
                 // File.Exists and are skipped.
-                if (File.Exists(file) && File.Exists(file.Replace(".sql", ".cfg")))
+                if (File.Exists(file) && Path.GetExtension(file) == ".sql" && File.Exists(Path.ChangeExtension(file, ".cfg")))
                     AppendToTree(treeTest, file);
             }
 

@@ -249,6 +249,8 @@ namespace TestSQL
             clearViews();
             clearViewsOr();
 
+            basefilename = empty;
+            basefilename1 = empty;
             Base = empty;
             Union = empty;
             Folder = empty;
@@ -281,6 +283,7 @@ namespace TestSQL
         private void clearViews()
         {
             cmbMC2D.SelectedIndex = 0;
+            cmbM3D.SelectedIndex = 0;
             cmbMC3D.SelectedIndex = 0;
             cmbMCFORM.SelectedIndex = 0;
             cmbPIPE.SelectedIndex = 0;
@@ -294,6 +297,7 @@ namespace TestSQL
         private void clearViewsOr()
         {
             cmbMC2DOR.SelectedIndex = 0;
+            cmbM3DOR.SelectedIndex = 0;
             cmbMC3DOR.SelectedIndex = 0;
             cmbMCFORMOR.SelectedIndex = 0;
             cmbPIPEOR.SelectedIndex = 0;

@@ -79,9 +79,14 @@ namespace TestSQL.Tests
 					insert.ExecuteNonQuery();
 				}
 			}
+			ChooseBase(path, second);
+			return path;
+		}
+
+		public void ChooseBase(string path, bool second)
+		{
 			Set(second ? "basefilename1" : "basefilename", path);
 			Text(second ? "txtUnion" : "txtBase", path);
-			return path;
 		}
 
 		// Runs the "Запустить" button with the output folder out/.

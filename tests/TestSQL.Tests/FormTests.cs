@@ -18,6 +18,9 @@ namespace TestSQL.Tests
 			new object[] { 5, "Beam", "beam.png", "SPDS", "", "MC2D", 0 },
 		};
 
+		// the resource of base 2
+		static readonly object[] bolt8 = { 7, "Bolt M8", "bolt8.png", "GOST", "", "MC2D", 0 };
+
 		[Fact]
 		public void RunWritesTheScriptOfTheFilterAndItsCount()
 		{
@@ -173,12 +176,33 @@ namespace TestSQL.Tests
 			using (var form = new Driven())
 			{
 				form.Base("b1", false, resources);
-				form.Base("b2", true, new object[] { 7, "Bolt M8", "bolt8.png", "GOST", "", "MC2D", 0 });
+				form.Base("b2", true, bolt8);
 				form.Text("txtName", "Bolt");
 				form.Run();
 				Assert.Equal(new[] { "bolt.png", "bolt8.png" }, form.Copies("Name_b1xb2"));
 				Assert.Equal(new[] { "bolt.png" }, form.Copies("Name_b1"));
 				Assert.Equal(new[] { "bolt8.png" }, form.Copies("Name_b2"));
+			}
+		}
+
+		[Fact]
+		public void RemovedBasesAndClearedViewsAreNotReadByTheNextRun()
+		{
+			using (var form = new Driven())
+			{
+				var b1 = form.Base("b1", false, resources);
+				var b2 = form.Base("b2", true, bolt8);
+				form.Choose("cmbM3D", 1);
+				form.Choose("cmbM3DOR", 1);
+				form.Click("btnClear_Click");
+				form.ChooseBase(b1, false);
+				form.Text("txtName", "Bolt");
+				form.Run();
+				// "Убрать" on base 2
+				form.ChooseBase(b2, true);
+				form.Click("btnUnionClear_Click");
+				form.Run();
+				Assert.Equal(new[] { "Name_b1.cmd" }, Directory.GetFiles(Path.Combine(form.Folder, "out"), "*.cmd").Select(Path.GetFileName));
 			}
 		}
 
