@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Data.SQLite;
+using System.Web.Script.Serialization;
 using TestSQL;
 
 namespace TestSQL
@@ -154,8 +155,12 @@ namespace TestSQL
         }
         
 
-        static void AddCfg(string filename)
+        /// <summary>
+        /// Writes the settings of the run beside its script, as a test's .cfg, named after it.
+        /// </summary>
+        void AddCfg(string filename)
         {
+            createJSON($"{filename}.cfg", new JavaScriptSerializer().Serialize(setTest(Path.GetFileName(filename), "")));
         }
 
         /// <summary>
@@ -630,13 +635,18 @@ namespace TestSQL
 
         private void btnLoad_Click(object sender, EventArgs e)
         {
-            // The group path is resolved relative to the working directory.
-            var path = Path.GetFullPath(cmbGroups.Text);
+            loadTestFile($"{getPath()}.cfg");
         }
 
         private void btnRun_Click(object sender, EventArgs e)
         {
             ClearValues(rbtnView.Checked, rbtnViewOr.Checked, rbtnStandarts.Checked, rbtnStandartsOr.Checked);
+            // Each checked test of the tree runs with its settings, as "Запустить" runs the fields.
+            foreach (var test in checkedTests())
+            {
+                loadTestFile(Path.ChangeExtension(test, ".cfg"));
+                btnTestRun_Click(sender, e);
+            }
         }
 
         private void btnEditTest_Click(object sender, EventArgs e)
@@ -660,6 +670,7 @@ namespace TestSQL
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
+                cmbGroups.Items.Add($"ini\\{txtGroup.Text}");
             }
         }
 
@@ -697,6 +708,10 @@ namespace TestSQL
         private void btnSave_Click(object sender, EventArgs e)
         {
             FilterAll();
+            // The test is its query and its settings, in the chosen group.
+            var path = getPath();
+            File.WriteAllText($"{path}.sql", query);
+            createJSON($"{path}.cfg", new JavaScriptSerializer().Serialize(setTest(txtTest.Text, cmbGroups.Text)));
         }
 
         private void rbtnStandarts_CheckedChanged(object sender, EventArgs e)

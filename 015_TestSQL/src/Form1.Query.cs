@@ -17,7 +17,8 @@ namespace TestSQL
     // flags Only3D, View3d and Embed (1 or 0).
     public partial class Form1
     {
-        // The form's values by name: showParameters shows them, ClearValues clears them.
+        // The form's values by name: setParams reads them from the fields, showParameters shows them,
+        // ClearValues clears them.
         string Base = "", Union = "", Folder = "", File1 = "", Output = "", NameObj = "", NameObjOr = "", CommentObj = "", CommentObjOr = "",
             ClassObj = "", ClassObjOr = "", SpecObj = "", SpecObjOr = "", Resource = "", ResourceOr = "", FormResource = "", FormResourceOr = "",
             Script = "", ScriptOr = "", Standart = "", StandartOr = "", View = "", ViewOr = "", View3d = "", Embed = "", Only3D = "", Lang = "", Sql = "";

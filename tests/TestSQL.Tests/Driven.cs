@@ -38,8 +38,9 @@ namespace TestSQL.Tests
 
 		public object Call(string name, params object[] arguments) => typeof(Form1).GetMethod(name, all).Invoke(Form, arguments);
 
-		// Runs a handler of the form; a message box that it opens is read and closed.
-		public void Click(string handler, EventArgs e = null)
+		// Runs a handler of the form; a message box that it opens is read and closed, a folder dialog
+		// is answered with the folder given.
+		public void Click(string handler, EventArgs e = null, string folder = null)
 		{
 			var box = typeof(MessageBox).GetNestedType("MessageBoxForm", all);
 			using (var timer = new Timer { Interval = 100 })
@@ -50,6 +51,12 @@ namespace TestSQL.Tests
 					{
 						Messages.Add((string)box.GetField("msgbox_text", all).GetValue(open));
 						open.Close();
+					}
+					foreach (var tree in Application.OpenForms.Cast<Form>().SelectMany(form => form.Controls.OfType<TreeView>()).Where(tree => tree.GetType().Name == "FolderBrowserTreeView").ToList())
+					{
+						var dialog = tree.GetType().GetField("parentDialog", all).GetValue(tree);
+						dialog.GetType().GetField("selectedPath", all).SetValue(dialog, folder);
+						((Button)dialog.GetType().GetField("okButton", all).GetValue(dialog)).PerformClick();
 					}
 				};
 				timer.Start();

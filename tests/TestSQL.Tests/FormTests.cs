@@ -186,6 +186,50 @@ namespace TestSQL.Tests
 		}
 
 		[Fact]
+		public void SavedTestIsListedInItsGroupPassedBackAndRunAsItWasSaved()
+		{
+			using (var form = new Driven())
+			{
+				form.Base("b1", false, resources);
+				form.Base("b2", true, bolt8);
+				form.Text("txtName", "Bolt#Nut");
+				form.Choose("cmbGOST", 1);
+				form.Choose("cmbMC3D", 2);
+				form.Run();
+				var output = Path.Combine(form.Folder, "out");
+				var scripts = Directory.GetFiles(output, "*.cmd").ToDictionary(Path.GetFileName, File.ReadAllText);
+				Assert.Equal(3, scripts.Count);
+				Assert.True(File.Exists(Path.Combine(output, "Name_GOST_-MC3D_b1.cfg")));
+
+				// "Сохранить тест" writes the test named "t1" into the group made and chosen
+				form.Text("txtGroup", "G");
+				form.Click("btnCreateGroup_Click");
+				form.Choose("cmbGroups", 0);
+				form.Text("txtTest", "t1");
+				form.Click("btnSave_Click");
+				File.WriteAllText("ini/G/lone.sql", "");
+				form.Click("btnChooseFile_Click", folder: Path.Combine(form.Folder, "ini", "G"));
+				var group = Assert.Single(form.Get<TreeView>("treeTest").Nodes.Cast<TreeNode>());
+				Assert.Equal("G (1)", group.Text);
+				Assert.Equal("t1.sql", Assert.Single(group.Nodes.Cast<TreeNode>()).Text);
+
+				// "Передать в параметры" after "Очистить"
+				form.Click("btnClear_Click");
+				form.Click("btnLoad_Click");
+				Assert.Equal("Bolt#Nut", form.Get<TextBox>("txtName").Text);
+				Assert.Equal("нет", form.Get<ComboBox>("cmbMC3D").Text);
+				Assert.EndsWith("b2.sqlite", form.Get<TextBox>("txtUnion").Text);
+
+				// "Запустить выбранные тесты" runs the checked test as it was saved
+				foreach (var script in scripts.Keys)
+					File.Delete(Path.Combine(output, script));
+				group.Nodes[0].Checked = true;
+				form.Click("btnRun_Click");
+				Assert.Equal(scripts, Directory.GetFiles(output, "*.cmd").ToDictionary(Path.GetFileName, File.ReadAllText));
+			}
+		}
+
+		[Fact]
 		public void RemovedBasesAndClearedViewsAreNotReadByTheNextRun()
 		{
 			using (var form = new Driven())
