@@ -17,7 +17,8 @@ namespace TestSQL
     // flags Only3D, View3d and Embed (1 or 0).
     public partial class Form1
     {
-        // The form's values by name: showParameters shows them, ClearValues clears them.
+        // The form's values by name: setParams reads them from the fields, showParameters shows them,
+        // ClearValues clears them.
         string Base = "", Union = "", Folder = "", File1 = "", Output = "", NameObj = "", NameObjOr = "", CommentObj = "", CommentObjOr = "",
             ClassObj = "", ClassObjOr = "", SpecObj = "", SpecObjOr = "", Resource = "", ResourceOr = "", FormResource = "", FormResourceOr = "",
             Script = "", ScriptOr = "", Standart = "", StandartOr = "", View = "", ViewOr = "", View3d = "", Embed = "", Only3D = "", Lang = "", Sql = "";
@@ -249,6 +250,8 @@ namespace TestSQL
             clearViews();
             clearViewsOr();
 
+            basefilename = empty;
+            basefilename1 = empty;
             Base = empty;
             Union = empty;
             Folder = empty;
@@ -281,6 +284,7 @@ namespace TestSQL
         private void clearViews()
         {
             cmbMC2D.SelectedIndex = 0;
+            cmbM3D.SelectedIndex = 0;
             cmbMC3D.SelectedIndex = 0;
             cmbMCFORM.SelectedIndex = 0;
             cmbPIPE.SelectedIndex = 0;
@@ -294,6 +298,7 @@ namespace TestSQL
         private void clearViewsOr()
         {
             cmbMC2DOR.SelectedIndex = 0;
+            cmbM3DOR.SelectedIndex = 0;
             cmbMC3DOR.SelectedIndex = 0;
             cmbMCFORMOR.SelectedIndex = 0;
             cmbPIPEOR.SelectedIndex = 0;
