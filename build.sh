@@ -32,9 +32,10 @@ test)
 	# the tests run in a new empty HOME (Mono's registry and ~/.mono/mwf_config are under it) and
 	# temporary folder, so that no result depends on what an earlier or a parallel run stored, and
 	# on one X server that answers before the first test starts (Xvfb writes its display number
-	# once it takes connections)
+	# once it takes connections; it does not reset when a test program leaves, as a reset refuses
+	# the next one)
 	home=$(mktemp -d)
-	Xvfb -displayfd 3 -screen 0 1280x1024x24 -nolisten tcp 3>"$home/display" 2>/dev/null &
+	Xvfb -displayfd 3 -noreset -screen 0 1280x1024x24 -nolisten tcp 3>"$home/display" 2>/dev/null &
 	xvfb=$!
 	trap 'kill $xvfb; rm -rf "$home"' EXIT
 	until [ -s "$home/display" ]; do kill -0 $xvfb || exit 1; sleep 0.1; done
