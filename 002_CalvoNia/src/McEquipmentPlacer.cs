@@ -251,7 +251,7 @@ namespace CalvoNia
         }
       } while (InputResult.ResultCode.Command == input.Result || m_bStopByCommand);
 
-      if (InputResult.ResultCode.Cancel == input.Result || InputResult.ResultCode.Cancel == input.Result)
+      if (InputResult.ResultCode.Cancel == input.Result || InputResult.ResultCode.Enter == input.Result)
         return hresult.e_Fail;
 
       // Снятие подсветки и обновление свойств связей по параметрическому объекту

@@ -31,9 +31,10 @@ namespace CalvoNia.Tests
 		}
 
 		[Fact]
-		public void EquipmentPlacesEquipmentAtThePointTyped()
+		public void EquipmentPlacesEquipmentAtThePointTypedAndEndsOnEnter()
 		{
-			string printed = Host.Run("Equipment", "20,20\n\n");
+			// the point, Enter at its direction, Enter at the next base point
+			string printed = Host.Run("Equipment", "20,20\n\n\n");
 			McEquipmentObj2 equipment = Host.Objects<McEquipmentObj2>().Single();
 			Assert.True(equipment.ucsOrigin.IsEqualTo(new Point3d(20, 20, 0)), printed);
 		}
