@@ -49,11 +49,18 @@ namespace Pelvira
       return info != null && info.GetIndexParameters().Length == 0 ? info : null;
     }
 
-    /// <summary>The dynamic property of a name of the custom object behind the source, or null.</summary>
-    private McDynamicProperty DynamicProperty(string name)
+    /// <summary>The dynamic property of a name of the custom object behind the source (one it keeps, or one it shows), or null.</summary>
+    internal McDynamicProperty DynamicProperty(string name)
     {
       IMcDynamicProperties managed = Managed as IMcDynamicProperties;
-      return managed == null ? null : managed.GetProperty(name);
+      McDynamicProperty property = managed == null ? null : managed.GetProperty(name);
+      if (property != null || managed == null)
+        return property;
+      bool exclusive;
+      foreach (McDynamicProperty shown in managed.GetProperties(out exclusive) ?? new McDynamicProperty[0])
+        if (shown != null && shown.Name == name)
+          return shown;
+      return null;
     }
 
     /// <summary>The value of a property; null if the source has no such property.</summary>
@@ -109,14 +116,16 @@ namespace Pelvira
       object managed = Managed;
       if (managed != null)
       {
-        foreach (PropertyInfo info in managed.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        bool exclusive = false;
+        IMcDynamicProperties dynamic = managed as IMcDynamicProperties;
+        ICollection<McDynamicProperty> properties = dynamic == null ? null : dynamic.GetProperties(out exclusive);
+        // an object whose dynamic properties are exclusive shows only them, not its own members
+        foreach (PropertyInfo info in exclusive ? new PropertyInfo[0] : managed.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
         {
           if (info.GetIndexParameters().Length == 0 && info.DeclaringType.Assembly != typeof(McObject).Assembly)
             names.Add(info.Name);
         }
-        bool exclusive;
-        IMcDynamicProperties dynamic = managed as IMcDynamicProperties;
-        foreach (McDynamicProperty property in (dynamic == null ? null : dynamic.GetProperties(out exclusive)) ?? new McDynamicProperty[0])
+        foreach (McDynamicProperty property in properties ?? new McDynamicProperty[0])
           if (property != null && !names.Contains(property.Name))
             names.Add(property.Name);
       }
@@ -191,6 +200,32 @@ namespace Pelvira
 
   public partial class McProperty
   {
+    /// <summary>The dynamic property that this property shows, or null.</summary>
+    private McDynamicProperty Dynamic
+    {
+      get { return m_src == null ? null : m_src.DynamicProperty(Name); }
+    }
+
+    /// <summary>The category of a dynamic property is its own.</summary>
+    public override string Category
+    {
+      get
+      {
+        McDynamicProperty dynamic = Dynamic;
+        return dynamic == null || string.IsNullOrEmpty(dynamic.Category) ? base.Category : dynamic.Category;
+      }
+    }
+
+    /// <summary>The name that a dynamic property shows is its own.</summary>
+    public override string DisplayName
+    {
+      get
+      {
+        McDynamicProperty dynamic = Dynamic;
+        return dynamic == null || string.IsNullOrEmpty(dynamic.DisplayName) ? base.DisplayName : dynamic.DisplayName;
+      }
+    }
+
     /// <summary>The named values offered for the property: the engine's properties offer none.</summary>
     public virtual List<string> GetStandardStringValues()
     {

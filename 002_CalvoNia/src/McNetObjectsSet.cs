@@ -74,12 +74,12 @@ namespace CalvoNia
             m_propertyGridObject.DisplayCategories = true;
         }
 
-        /// <summary>Shows the objects of the set in the grid again (their properties may have changed).</summary>
+        /// <summary>Shows the object properties of the set's objects in the grid again (they may have changed), as the library editor shows its sources.</summary>
         public void UpdateObjectPropGrid()
         {
             if (m_propertyGridObject == null)
                 return;
-            m_propertyGridObject.SelectedObjects = m_listObjects.ConvertAll(o => (object)o).ToArray();
+            m_propertyGridObject.SelectedObjects = m_listObjects.ConvertAll(o => (object)o.DbEntity.ObjectProperties).ToArray();
         }
 
         /// <summary>

@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Pelvira;
+using Pelvira.Controls.McsPropertyGrid.Base;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
 using Pelvira.Symbols;
@@ -34,6 +37,30 @@ namespace CalvoNia.Tests
 				Renlelia.Tests.Host.Find<Button>(table, "buttonOk").PerformClick();
 			}
 			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
+		}
+
+		[Fact]
+		public void ThePortScreensGridShowsTheNetworkPropertiesAndSetsTheConnectTypeOfThePlacedPort()
+		{
+			string[] categories = null, rows = null;
+			Host.Run("Port", "Dialog\n10,5\n\n", screen =>
+			{
+				McsPropertyGrid grid = Renlelia.Tests.Host.Find<McsPropertyGrid>(screen, "propertyGridConnector");
+				categories = grid.GetCategoryIndexes().Select(c => c._categoryName).ToArray();
+				// each row is a label and its editor at the same height, in the grid's drawing box
+				Control box = Renlelia.Tests.Host.Find<PictureBox>(grid, "panelProp");
+				rows = box.Controls.OfType<Label>().Select(l => l.Text).ToArray();
+				Label connectType = box.Controls.OfType<Label>().Single(l => l.Text == "Connect type");
+				Control editor = box.Controls.Cast<Control>().Single(c => !(c is Label) && c.Top == connectType.Top);
+				editor.Text = "Вентиляция";
+				typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { EventArgs.Empty });
+				Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
+			});
+			Assert.Equal(new[] { "Object parameters" }, categories);
+			// the network properties by their names, not the object's own members
+			Assert.Contains("Trace template", rows);
+			Assert.DoesNotContain("DbEntity", rows);
+			Assert.Equal("Вентиляция", Host.Objects<McConnectorObj2>().Single().GetProperty("ConnectType").GetValue());
 		}
 
 		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
