@@ -67,10 +67,57 @@ namespace CalvoNia
         protected static McObjectId m_docIdPainter = McObjectId.Null;
         //---
         //---
-        [DllImport("user32.dll")]
-        private static extern nint GetParent(nint handle);
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        private static extern int GetClassName(nint handle, string name, int nMaxCount);
+        [DllImport("user32.dll", EntryPoint = "GetParent")]
+        private static extern nint _GetParent(nint handle);
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "GetClassName")]
+        private static extern int _GetClassName(nint handle, string name, int nMaxCount);
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static nint GetParentCaller(nint handle)
+        {
+            return _GetParent(handle);
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static int GetClassNameCaller(nint handle, string name, int nMaxCount)
+        {
+            return _GetClassName(handle, name, nMaxCount);
+        }
+        /// <summary>
+        /// As 012's NativeMethods: where user32 is missing (a host without Windows), the parent of
+        /// the window's control.
+        /// </summary>
+        private static nint GetParent(nint handle)
+        {
+            try
+            {
+                return GetParentCaller(handle);
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                Control control = Control.FromHandle(handle);
+                return control == null || control.Parent == null ? 0 : control.Parent.Handle;
+            }
+        }
+        /// <summary>
+        /// The class name of a window. GetClassName writes into the buffer in place; the name is
+        /// used as filled, including trailing zero characters, which is why the caller matches
+        /// with Contains rather than equality. As 012's NativeMethods: where user32 is missing, the
+        /// name of the window's control class (a combo box's ComboBox, a tree's label editor's
+        /// LabelEditTextBox).
+        /// </summary>
+        private static string GetClassName(nint handle, int nMaxCount)
+        {
+            var builder = new String(new Char[nMaxCount]);
+            try
+            {
+                GetClassNameCaller(handle, builder, nMaxCount);
+                return builder;
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                Control control = Control.FromHandle(handle);
+                return control == null ? string.Empty : control.GetType().Name;
+            }
+        }
         //---
         // Globals properties
         internal static McXPropLibrary XLibrary
@@ -1452,11 +1499,7 @@ namespace CalvoNia
                 {
                     //---
                     int length = 256;
-                    // GetClassName writes into this buffer in place; the name is used as filled,
-                    // including trailing zero characters, which is why matching below uses
-                    // Contains rather than equality.
-                    var builder = new String(new Char[length]);
-                    GetClassName(hWnd, builder, length);
+                    var builder = GetClassName(hWnd, length);
                     listClasses.Add(builder.ToLowerInvariant());
                     //---
                     listHandles.Add(hWnd);

@@ -63,6 +63,35 @@ namespace CalvoNia.Tests
 			Assert.Equal("Вентиляция", Host.Objects<McConnectorObj2>().Single().GetProperty("ConnectType").GetValue());
 		}
 
+		[Fact]
+		public void EscInCreatePortsScreenClosesItAsCancelAndTakesBackTheTemplate()
+		{
+			DialogResult result = DialogResult.None;
+			Host.Run("CreatePort", "\nWater inlet\n", screen =>
+			{
+				Control focused = Renlelia.Tests.Host.Find<TreeView>(screen, "treeViewTemplate");
+				Message escape = Message.Create(focused.Handle, 0x0100, (IntPtr)Keys.Escape, IntPtr.Zero);
+				focused.PreProcessMessage(ref escape);
+				result = screen.DialogResult;
+			});
+			Assert.Equal(DialogResult.Cancel, result);
+			Assert.DoesNotContain(DataService.Elements(DataService.Root, true), e => e.Name == "Water inlet");
+		}
+
+		[Fact]
+		public void TheLibraryButtonOfAScreenOpensTheAttributeLibraryEditor()
+		{
+			bool opened = false;
+			Host.Run("CreatePort", "\nWater inlet\n", screen =>
+			{
+				if (screen is DynPropLibraryForm)
+					opened = true;
+				else
+					Renlelia.Tests.Host.Find<ToolStrip>(screen, "toolStripFind").Items["toolStripButtonEditLibrary"].PerformClick();
+			});
+			Assert.True(opened);
+		}
+
 		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
 		private static McConnectorObj2 PortWithMarkers()
 		{

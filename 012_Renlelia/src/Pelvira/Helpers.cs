@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Pelvira.AplicationServices;
@@ -12,10 +13,38 @@ namespace Pelvira.WinForms
     public class Helpers
     {
         [DllImport("user32.dll", EntryPoint = "SetCapture")]
-        private static extern IntPtr SetCapture(IntPtr hWnd);
+        private static extern IntPtr _SetCapture(IntPtr hWnd);
 
         [DllImport("user32.dll", EntryPoint = "ReleaseCapture")]
-        private static extern bool ReleaseCapture();
+        private static extern bool _ReleaseCapture();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void SetCaptureCaller(IntPtr hWnd)
+        {
+            _SetCapture(hWnd);
+            _ReleaseCapture();
+        }
+
+        /// <summary>
+        /// The window takes the mouse capture and releases it. As 012's NativeMethods: where user32
+        /// is missing (a host without Windows), its control does so through WinForms.
+        /// </summary>
+        private static void SetAndReleaseCapture(IntPtr hWnd)
+        {
+            try
+            {
+                SetCaptureCaller(hWnd);
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                Control control = Control.FromHandle(hWnd);
+                if (control != null)
+                {
+                    control.Capture = true;
+                    control.Capture = false;
+                }
+            }
+        }
 
         [DllImport("user32.dll", EntryPoint = "EnableWindow")]
         private static extern bool EnableWindow(IntPtr hWnd, bool bEnable);
@@ -39,8 +68,7 @@ namespace Pelvira.WinForms
             IWin32Window mainWindow = McContext.MainWindow();
             if (mainWindow != null && mainWindow.Handle != IntPtr.Zero)
             {
-                SetCapture(mainWindow.Handle);
-                ReleaseCapture();
+                SetAndReleaseCapture(mainWindow.Handle);
             }
         }
 
