@@ -92,6 +92,24 @@ namespace CalvoNia.Tests
 			Assert.True(opened);
 		}
 
+		[Fact]
+		public void TheTemplatePaneOfTheScreenKeepsItsWidthToTheNextOpening()
+		{
+			int width = 0;
+			for (int opening = 0; opening < 2; opening++)
+			{
+				Host.Run("EquipmentLibrary", "", screen =>
+				{
+					SplitContainer pane = Renlelia.Tests.Host.Find<SplitContainer>(screen, "splitContainerTemplate2Prop");
+					if (opening == 0)
+						pane.SplitterDistance = 200;
+					width = pane.SplitterDistance;
+					Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
+				});
+			}
+			Assert.Equal(200, width);
+		}
+
 		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
 		private static McConnectorObj2 PortWithMarkers()
 		{

@@ -87,6 +87,10 @@ namespace Pelvira.WinForms
                     // controls.
                     if (skey == null)
                         throw new Exception(@"Ошибка в реестре");
+                    // The container is laid out in its parent first (Mono lays out nested
+                    // containers late), so that the distance is not clamped to a size it has not
+                    // yet got.
+                    ctr.Parent.PerformLayout();
                     //Считываем его свойство "положение границы" из реестра
                     ((SplitContainer)ctr).SplitterDistance = (int)skey.GetValue(name + "_Dist");
                 }
