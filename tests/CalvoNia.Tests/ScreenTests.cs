@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Pelvira;
+using Pelvira.Controls.McsPropertyGrid.Base;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
 using Pelvira.Symbols;
@@ -34,6 +37,77 @@ namespace CalvoNia.Tests
 				Renlelia.Tests.Host.Find<Button>(table, "buttonOk").PerformClick();
 			}
 			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
+		}
+
+		[Fact]
+		public void ThePortScreensGridShowsTheNetworkPropertiesAndSetsTheConnectTypeOfThePlacedPort()
+		{
+			string[] categories = null, rows = null;
+			Host.Run("Port", "Dialog\n10,5\n\n", screen =>
+			{
+				McsPropertyGrid grid = Renlelia.Tests.Host.Find<McsPropertyGrid>(screen, "propertyGridConnector");
+				categories = grid.GetCategoryIndexes().Select(c => c._categoryName).ToArray();
+				// each row is a label and its editor at the same height, in the grid's drawing box
+				Control box = Renlelia.Tests.Host.Find<PictureBox>(grid, "panelProp");
+				rows = box.Controls.OfType<Label>().Select(l => l.Text).ToArray();
+				Label connectType = box.Controls.OfType<Label>().Single(l => l.Text == "Connect type");
+				Control editor = box.Controls.Cast<Control>().Single(c => !(c is Label) && c.Top == connectType.Top);
+				editor.Text = "Вентиляция";
+				typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { EventArgs.Empty });
+				Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
+			});
+			Assert.Equal(new[] { "Object parameters" }, categories);
+			// the network properties by their names, not the object's own members
+			Assert.Contains("Trace template", rows);
+			Assert.DoesNotContain("DbEntity", rows);
+			Assert.Equal("Вентиляция", Host.Objects<McConnectorObj2>().Single().GetProperty("ConnectType").GetValue());
+		}
+
+		[Fact]
+		public void EscInCreatePortsScreenClosesItAsCancelAndTakesBackTheTemplate()
+		{
+			DialogResult result = DialogResult.None;
+			Host.Run("CreatePort", "\nWater inlet\n", screen =>
+			{
+				Control focused = Renlelia.Tests.Host.Find<TreeView>(screen, "treeViewTemplate");
+				Message escape = Message.Create(focused.Handle, 0x0100, (IntPtr)Keys.Escape, IntPtr.Zero);
+				focused.PreProcessMessage(ref escape);
+				result = screen.DialogResult;
+			});
+			Assert.Equal(DialogResult.Cancel, result);
+			Assert.DoesNotContain(DataService.Elements(DataService.Root, true), e => e.Name == "Water inlet");
+		}
+
+		[Fact]
+		public void TheLibraryButtonOfAScreenOpensTheAttributeLibraryEditor()
+		{
+			bool opened = false;
+			Host.Run("CreatePort", "\nWater inlet\n", screen =>
+			{
+				if (screen is DynPropLibraryForm)
+					opened = true;
+				else
+					Renlelia.Tests.Host.Find<ToolStrip>(screen, "toolStripFind").Items["toolStripButtonEditLibrary"].PerformClick();
+			});
+			Assert.True(opened);
+		}
+
+		[Fact]
+		public void TheTemplatePaneOfTheScreenKeepsItsWidthToTheNextOpening()
+		{
+			int width = 0;
+			for (int opening = 0; opening < 2; opening++)
+			{
+				Host.Run("EquipmentLibrary", "", screen =>
+				{
+					SplitContainer pane = Renlelia.Tests.Host.Find<SplitContainer>(screen, "splitContainerTemplate2Prop");
+					if (opening == 0)
+						pane.SplitterDistance = 200;
+					width = pane.SplitterDistance;
+					Renlelia.Tests.Host.Find<Button>(screen, "buttonOk").PerformClick();
+				});
+			}
+			Assert.Equal(200, width);
 		}
 
 		/// <summary>Places a port at 10,5, ticking every marker in the object form opened at its first prompt.</summary>
