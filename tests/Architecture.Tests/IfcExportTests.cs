@@ -71,6 +71,11 @@ namespace Architecture.Tests
 				var read = model.Objects<AxisWall>().Single();
 				Assert.True(read.StartPoint.IsEqualTo(new Point3d(1000, 0, 0)), read.StartPoint.ToString());
 				Assert.True(read.EndPoint.IsEqualTo(new Point3d(7000, 0, 0)), read.EndPoint.ToString());
+				// valid IFC: an optional list with no items is not given, and each shape representation has its context
+				Assert.DoesNotContain("()", File.ReadAllText(path));
+				var representations = model.XBimModel.Instances.OfType<Xbim.Ifc4.Interfaces.IIfcShapeRepresentation>().ToList();
+				Assert.NotEmpty(representations);
+				Assert.All(representations, r => Assert.Equal("Model", r.ContextOfItems?.ContextType?.ToString()));
 			}
 			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
 				Assert.Equal(path, solution.NodeStorage.GetChildren<ProjectNode>(false).Single().IfcFileName);

@@ -424,6 +424,7 @@ namespace LorreVan
 			if (storageType == StorageType.Invalid)
 				return false;
 
+			SetRepresentationContexts();
 			try
 			{
 				XBimModel.SaveAs(fileName, storageType);
@@ -433,6 +434,22 @@ namespace LorreVan
 			{
 				return false;
 			}
+		}
+
+		/// <summary>
+		/// The representations made without a context (IfcCreator makes shapes and styles so) are
+		/// given the project's model context before the model is written.
+		/// </summary>
+		private void SetRepresentationContexts()
+		{
+			var context = Project?.Native.ModelContext();
+			var representations = XBimModel.Instances.OfType<IIfcRepresentation>().Where(r => r.ContextOfItems == null).ToList();
+			if (context == null || representations.Count == 0)
+				return;
+			beginTransaction("Representation contexts");
+			foreach (var representation in representations)
+				representation.ContextOfItems = context;
+			endTransaction();
 		}
 
 		/// <summary>

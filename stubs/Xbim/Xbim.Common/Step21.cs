@@ -20,10 +20,10 @@ namespace Xbim.Common.Step21
 			var h = model.Header;
 			w.WriteLine("ISO-10303-21;");
 			w.WriteLine("HEADER;");
-			w.WriteLine("FILE_DESCRIPTION(({0}),{1});", string.Join(",", h.FileDescription.Description.Select(Str)), Str(h.FileDescription.ImplementationLevel));
+			w.WriteLine("FILE_DESCRIPTION(({0}),{1});", Strs(h.FileDescription.Description), Str(h.FileDescription.ImplementationLevel));
 			var n = h.FileName;
-			w.WriteLine("FILE_NAME({0},{1},({2}),({3}),{4},{5},{6});", Str(n.Name), Str(n.TimeStamp), string.Join(",", n.AuthorName.Select(Str)),
-				string.Join(",", n.Organization.Select(Str)), Str(n.PreprocessorVersion), Str(n.OriginatingSystem), Str(n.AuthorizationName));
+			w.WriteLine("FILE_NAME({0},{1},({2}),({3}),{4},{5},{6});", Str(n.Name), Str(n.TimeStamp), Strs(n.AuthorName),
+				Strs(n.Organization), Str(n.PreprocessorVersion), Str(n.OriginatingSystem), Str(n.AuthorizationName));
 			w.WriteLine("FILE_SCHEMA(({0}));", string.Join(",", h.FileSchema.Schemas.Select(Str)));
 			w.WriteLine("ENDSEC;");
 			w.WriteLine("DATA;");
@@ -35,7 +35,12 @@ namespace Xbim.Common.Step21
 				for (var i = 1; i <= count; i++)
 				{
 					if (type.DerivedOrders.Contains(i)) values.Add("*");
-					else if (type.Properties.TryGetValue(i, out var p)) values.Add(Value(p.PropertyInfo.GetValue(e), p.PropertyInfo.PropertyType));
+					else if (type.Properties.TryGetValue(i, out var p))
+					{
+						var value = Value(p.PropertyInfo.GetValue(e), p.PropertyInfo.PropertyType);
+						// an optional list with no items is not given
+						values.Add(p.EntityAttribute.IsOptional && value == "()" ? "$" : value);
+					}
 					else values.Add("$");
 				}
 				w.WriteLine("#{0}={1}({2});", e.EntityLabel, type.ExpressNameUpper, string.Join(",", values));
@@ -68,6 +73,9 @@ namespace Xbim.Common.Step21
 			}
 			throw new XbimException("Value of type " + t.Name + " can not be written");
 		}
+
+		/// <summary>A list of the header: it holds at least one string, an empty one where none is given.</summary>
+		static string Strs(IList<string> list) => list.Count == 0 ? Str("") : string.Join(",", list.Select(Str));
 
 		static string ExpressName(Type t) => (t.GetCustomAttributes(typeof(ExpressTypeAttribute), false).FirstOrDefault() as ExpressTypeAttribute)?.Name.ToUpperInvariant() ?? t.Name.ToUpperInvariant();
 
