@@ -1,7 +1,10 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using LorreVan.FileMerge;
+using LorreVanDialogs;
 using Pelvira.Geometry;
 using Xbim.Common.Step21;
+using Xbim.Ifc4.Interfaces;
 using Xunit;
 
 namespace LorreVan.Tests
@@ -76,6 +79,41 @@ namespace LorreVan.Tests
 			var merged = Reopen(current, "merged2.ifc").Objects<Space>().Single();
 			Assert.Equal("Hall", merged.Name);
 			Assert.Equal(oldGuid, merged.Guid);
+		}
+
+		/// <summary>
+		/// The merge dialog's merge (every deletable type checked, as the dialog starts) of an update
+		/// that lacks the opening, has a new wall and has moved the other wall to a new storey: the
+		/// opening goes, the new wall comes with its material, the moved wall leaves its old storey,
+		/// and the relations keep their GlobalIds, each once.
+		/// </summary>
+		[Fact]
+		public void AMergeRemovesTheOpeningTheUpdateLacksAndAddsTheNewWallWithItsMaterial()
+		{
+			var current = Data.BuildStorey(out LineWall wall);
+			var update = Reopen(current, "update4.ifc");
+			update.Objects<Architecture.Opening>().Single().Delete();
+			var updatedWall = update.Objects<LineWall>().Single(w => w.Guid == wall.Guid);
+			var added = new LineWall(update.Objects<Storey>().Single(), updatedWall.Materials.MaterialLayerSet, 3000, new Point3d(0, 4000, 0), new Point3d(6000, 4000, 0), MaterialJustify.Center);
+			var moved = (IIfcProduct)update.Objects<LineWall>().Single(w => w.Guid != wall.Guid && w.Guid != added.Guid).Native;
+			var storey = update.Objects<Building>().Single().CreateStorey();
+			update.BeginTransaction();
+			update.XBimModel.Instances.OfType<IIfcRelContainedInSpatialStructure>().Single().RelatedElements.Remove(moved);
+			new Create(update.XBimModel).RelContainedInSpatialStructure(r => { r.RelatingStructure = (IIfcSpatialStructureElement)storey.Native; r.RelatedElements.Add(moved); });
+			update.EndTransaction();
+
+			new MergeDialogViewModel(current, update).Inmerge();
+
+			var file = Data.TempFile("merged4.ifc");
+			Assert.True(current.Save(file));
+			var guids = Regex.Matches(Data.Body(file), @"=IFC\w+\('([^']{22})',#").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+			Assert.Equal(guids.Count, guids.Distinct().Count());
+			var merged = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.True(merged.OpenIfcFile(file));
+			Assert.Empty(merged.Objects<Architecture.Opening>());
+			var layers = merged.Objects<LineWall>().Single(w => w.Guid == added.Guid).Materials.MaterialLayerSet;
+			Assert.Equal(new[] { "Brick", "Plaster" }, ((System.Collections.Generic.IEnumerable<MaterialLayer>)layers).Select(l => l.Material.Name));
+			Assert.Single(merged.XBimModel.Instances.OfType<IIfcRelContainedInSpatialStructure>(), r => r.RelatedElements.Any(e => e.GlobalId == moved.GlobalId));
 		}
 
 		[Theory]

@@ -217,18 +217,13 @@ namespace LorreVan.FileMerge {
                 RelationDataItem relData = RelationData.GetData(ifcMeta.Type);
                 var relatedEntitiesProperty = ifcMeta.Properties.First(a => a.Value.PropertyInfo.Name == relData.RelatedEntitiesName).Value.PropertyInfo;
                 object relatedValue = relatedEntitiesProperty.GetValue(IfcRelation, null);
-                var t = relatedValue.GetType();
-                // Climbs to the nearest generic base type; a value with none is treated as a
-                // single reference.
-                while (!t.IsGenericType && t != typeof(object))
-                    t = t.BaseType;
-                if (t.IsGenericType) {
-                    if (t.GetGenericTypeDefinition() == typeof(IList<>)) {
-                        var baseIfcRootType = t.GetGenericArguments()[0];
-                        if (typeof(IPersistEntity).IsAssignableFrom(baseIfcRootType)) {
-                            var removalMethod = relatedValue.GetType().GetMethod("Remove", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new Type[] { baseIfcRootType }, null);
-                            removalMethod.Invoke(relatedValue, new object[] { relatedCopy });
-                        }
+                // The IList<T> that the value implements; a value that implements none is a single reference.
+                var t = relatedValue.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IList<>));
+                if (t != null) {
+                    var baseIfcRootType = t.GetGenericArguments()[0];
+                    if (typeof(IPersistEntity).IsAssignableFrom(baseIfcRootType)) {
+                        var removalMethod = relatedValue.GetType().GetMethod("Remove", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new Type[] { baseIfcRootType }, null);
+                        removalMethod.Invoke(relatedValue, new object[] { relatedCopy });
                     }
                 }
                 else {
@@ -729,6 +724,10 @@ namespace LorreVan.FileMerge {
                                 if (!deleteResultRel) break;
                             }
                             if (deleteResultRel) {
+                                // Its deletable related objects go at the end of InMerge if no
+                                // other relation of this kind holds them.
+                                foreach (var resultRelated in resultRel.RelatedEntities.Where(EntityIsDeletable))
+                                    m_possiblyDeletedEntites.Add(Tuple.Create(resultRel, (IPersistEntity)resultRelated));
                                 resultRel.IfcRelation.Delete();
                             }
                             else {
@@ -780,19 +779,36 @@ namespace LorreVan.FileMerge {
                                 }
                             }
                             // Слияние самих IfcRelation
-                            Merge(newRelation.IfcRelation, mappings, completedMerges, updatablePropertiesByType, includeInverses);
+                            MergeRelation(newRelation, targetRelations, mappings, completedMerges, updatablePropertiesByType, includeInverses);
                         }
                     }
                     else {
-                        // On the related side only the relating entities are merged; the relation
-                        // itself is handled from the relating entity's side.
+                        // On the related side the relating entities are merged; the relation
+                        // itself is handled from the relating entity's side, or here when that
+                        // side did not reach it (an IFC2x3 material has no inverse of its
+                        // associations).
                         foreach (var relation in sourceRelations) {
                             Merge(relation.RelatingEntity, mappings, completedMerges, updatablePropertiesByType, includeInverses);
+                            if (GetExistingCopy(relation.IfcRelation, mappings) == null)
+                                MergeRelation(relation, targetRelations, mappings, completedMerges, updatablePropertiesByType, includeInverses);
                         }
                     }
                 }
             }
             return copy;
+        }
+
+        /// <summary>
+        /// Relations are not paired with the objects: the result's relation of the same GlobalId
+        /// among the copy's relations is mapped here, so the update's relation is merged into it
+        /// rather than copied under its GlobalId.
+        /// </summary>
+        private void MergeRelation(RelInfo relation, IEnumerable<RelInfo> resultRelations, XbimInstanceHandleMap mappings,
+                                   XBimInstanceMergedColection completedMerges, XBimUpdatableAttributes updatablePropertiesByType, bool includeInverses) {
+            var sameRelation = resultRelations.FirstOrDefault(a => !a.IsDeleted && SameEntity(a.IfcRelation, relation.IfcRelation));
+            if (sameRelation != null && GetExistingCopy(relation.IfcRelation, mappings) == null)
+                mappings.Add(relation.IfcRelation.GetHandle(), sameRelation.IfcRelation.GetHandle());
+            Merge(relation.IfcRelation, mappings, completedMerges, updatablePropertiesByType, includeInverses);
         }
 
         private static Type GetItemTypeFromGenericType(Type propertyType) {
