@@ -21,7 +21,7 @@ build() {
 }
 
 # The plug-ins that the host stand-in loads: every plug-in assembly that builds.
-PLUGINS=(NetGeomExt.dll TestTool.dll McBimChecking.dll SymbolsTests.dll SPDSTests.dll renlelia.dll CalvoNia.dll PelviraArchitecture.dll McKM.dll)
+PLUGINS=(NetGeomExt.dll TestTool.dll McBimChecking.dll SymbolsTests.dll SPDSTests.dll renlelia.dll CalvoNia.dll PelviraArchitecture.dll McKM.dll DalmeDex.dll)
 
 case "$1" in
 test)

@@ -74,7 +74,16 @@ internal sealed partial class CNetLoader {
     }
     int result = 0;
     foreach (Type type in types) {
-      if (type == null || !IsLoadable(type)) {
+      if (type == null) {
+        continue;
+      }
+      string failure = LoadFailure(type);
+      if (failure != null) {
+        // an extension application that cannot be set up here says why, as one that fails to start
+        if (Array.IndexOf(type.GetInterfaces(), typeof(IExtensionApplication)) >= 0) {
+          NativeHost.WriteMessage(type.FullName + ": " + failure);
+          result = E_FAIL;
+        }
         continue;
       }
       if (type.IsClass && !type.IsAbstract && typeof(IExtensionApplication).IsAssignableFrom(type)) {
@@ -118,12 +127,17 @@ internal sealed partial class CNetLoader {
   /// types fails when first asked about them (even when GetTypes listed it), and it is skipped.
   /// </summary>
   private static bool IsLoadable(Type type) {
+    return LoadFailure(type) == null;
+  }
+
+  /// <summary>Why a class cannot be set up here; null when it can.</summary>
+  private static string LoadFailure(Type type) {
     try {
       typeof(IExtensionApplication).IsAssignableFrom(type);
-      return true;
+      return null;
     }
-    catch (TypeLoadException) {
-      return false;
+    catch (TypeLoadException e) {
+      return e.Message;
     }
   }
 

@@ -4,7 +4,8 @@
 // is a folder named by the setting CADHOST_COMMAND_LINE (by default CadHost in the temporary
 // folder), whose file "input" takes the keys typed, read by the host as lines of its input, and
 // whose file "text" holds what the host printed since it was last cleared. The host program opens
-// it; it stands while the host runs. Compiled into the core.
+// it; it stands while the host runs, and while the host waits there for a line its open windows
+// (a modeless one) handle their events. Compiled into the core.
 using System;
 using System.IO;
 using System.Text;
@@ -63,7 +64,7 @@ namespace Pelvira.Engine
 			return true;
 		}
 
-		/// <summary>Opens the command line for the host: it reads the lines of console and those typed, whichever come first, and prints to console and the window's text.</summary>
+		/// <summary>Opens the command line for the host: it reads the lines of console and those typed, whichever come first (the open windows' events run meanwhile), and prints to console and the window's text.</summary>
 		public static void Open(TextReader console, TextWriter printed)
 		{
 			Directory.CreateDirectory(Folder);
@@ -101,6 +102,9 @@ namespace Pelvira.Engine
 						return line;
 					if (consoleLine == null)
 						consoleLine = Task.Run(() => console.ReadLine());
+					// the host's windows go on while it waits: a modeless window takes its clicks
+					if (System.Windows.Forms.Application.OpenForms.Count > 0)
+						System.Windows.Forms.Application.DoEvents();
 					if (consoleLine.Wait(100))
 					{
 						line = consoleLine.Result;

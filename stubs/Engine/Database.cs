@@ -153,7 +153,9 @@ namespace Pelvira.Engine
 		{
 			if (obj.Drawing != null)
 				return false;
-			obj.Id = Guid.NewGuid();
+			// an object taken out of the container keeps its id
+			if (!Database.Uncontain(obj))
+				obj.Id = Guid.NewGuid();
 			obj.Handle = nextHandle++;
 			obj.Layer = obj.Layer ?? CurrentLayer;
 			AddLayer(obj.Layer);
@@ -292,7 +294,7 @@ namespace Pelvira.Engine
 			return Documents.Find(d => d.Id == id) ?? FindBlock(id);
 		}
 
-		/// <summary>Finds an object in any open document or its blocks.</summary>
+		/// <summary>Finds an object in any open document or its blocks, or in the container (in no drawing).</summary>
 		public static DrawingObject FindObject(Guid id, out Drawing drawing)
 		{
 			foreach (Drawing d in Documents.SelectMany(doc => doc.Blocks.Prepend(doc)))
@@ -305,13 +307,14 @@ namespace Pelvira.Engine
 				}
 			}
 			drawing = null;
-			return null;
+			return FindContained(id);
 		}
 
 		/// <summary>Closes every document and forgets the parameters (a new session).</summary>
 		public static void Reset()
 		{
 			Documents.Clear();
+			contained.Clear();
 			Active = null;
 			Parameters.Clear();
 		}

@@ -1,7 +1,7 @@
 // Stand-in for the native object containers of the data service: an element of a template or
 // marker type holds one object (DataElement.Object, an entity in no drawing), and taking the
-// object out of its element puts a copy of it into the active drawing, as the host did when a
-// template was inserted. A copy of an object of the engine's own classes (symbols, standard
+// object out of its element puts a copy of it into the engine's container, in no drawing
+// (DatabaseObjectContainer.cs). A copy of an object of the engine's own classes (symbols, standard
 // objects) carries its native properties and components; a custom object is copied through its
 // serialization. Compiled into the core.
 using System;

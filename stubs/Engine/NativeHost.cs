@@ -113,16 +113,22 @@ namespace Pelvira.Engine
 			}
 			catch (Exception e)
 			{
-				Exception inner = e.InnerException ?? e;
-				WriteMessage(command.Name + ": " + inner.GetType().Name + ": " + inner.Message);
+				ReportException(command.Name, e);
 			}
 			CurrentCommand = outer;
 			if (outer == null)
-				TellAppended();
+				TellAppended(command.Name);
 			if (terminated == command.Name)
 				terminated = null;
 			Pelvira.AplicationServices.GlobalEvents.FireCommandEnded(command.Name);
 			return true;
+		}
+
+		/// <summary>Reports an exception of a command, or of a plug-in's handler in it, as a message; the host goes on.</summary>
+		private static void ReportException(string command, Exception e)
+		{
+			Exception inner = e.InnerException ?? e;
+			WriteMessage(command + ": " + inner.GetType().Name + ": " + inner.Message);
 		}
 
 		/// <summary>Runs a command with its answers typed ahead of the lines typed before (an unknown command takes none).</summary>

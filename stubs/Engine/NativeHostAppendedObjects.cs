@@ -21,8 +21,8 @@ namespace Pelvira.Engine
 				appended.Add(id);
 		}
 
-		/// <summary>Tells of the objects added by the command that returned and still in their drawing.</summary>
-		private static void TellAppended()
+		/// <summary>Tells of the objects added by the command that returned and still in their drawing; a handler's exception is the command's.</summary>
+		private static void TellAppended(string command)
 		{
 			List<Guid> ids = new List<Guid>(appended);
 			appended.Clear();
@@ -30,8 +30,16 @@ namespace Pelvira.Engine
 			{
 				Drawing drawing;
 				DrawingObject obj = Database.FindObject(id, out drawing);
-				if (obj != null && !obj.Erased)
+				if (obj == null || obj.Erased)
+					continue;
+				try
+				{
 					Pelvira.AplicationServices.GlobalEvents.FireObjectAppended(new Pelvira.McObjectId(id));
+				}
+				catch (Exception e)
+				{
+					ReportException(command, e);
+				}
 			}
 		}
 	}

@@ -73,7 +73,8 @@ namespace Architecture.Tests
 		/// "Place on the drawing" of a floor plan (PlaceFloorPlanCommand's work) puts the plan's
 		/// format frame where the user points, bound to the plan's floor border, and puts the plan's
 		/// origin half the frame's drawing area away from the frame's corner; a slab then placed
-		/// inside the frame becomes a product of the plan.
+		/// inside the frame becomes a product of the plan, and so does a wall (by the box of its
+		/// outline); a library part placed on the slab is embedded in it.
 		/// </summary>
 		[Fact]
 		public void AFloorPlanPlacedOnTheDrawingGetsItsFrameAndTheSlabsPlacedInIt()
@@ -104,6 +105,17 @@ namespace Architecture.Tests
 			{
 				Assert.True(tr.ActivateNode(plan));
 				Assert.Equal(slab.ID, plan.GetProducts<SlabNode>().Single().DbEntity.ID);
+			}
+
+			McPTWall wall = new McPTWall { StartPoint = new Point3d(1030, 40, 0), EndPoint = new Point3d(1170, 40, 0), Width = 10 };
+			wall.DbEntity.AddToCurrentDocument();
+			Pelvira.Objects.McParametricObject part = new Pelvira.Objects.McParametricObject { Origin = new Point3d(1100, 100, 0) };
+			part.DbEntity.AddToCurrentDocument();
+			Assert.True(slab.EmbeddedElements.Contains(part.ID));
+			using (var tr = NodeStorageTransaction.Begin(TransactionTypes.Read))
+			{
+				Assert.True(tr.ActivateNode(plan));
+				Assert.Equal(wall.ID, plan.GetProducts<WallNode>().Single().DbEntity.ID);
 			}
 		}
 	}

@@ -48,6 +48,8 @@ namespace CalvoNia.Tests
 		{
 			Host.Run("CreateTrace", "Cable\n", screen => Renlelia.Tests.Host.Find<Button>(screen, "buttonCancel").PerformClick());
 			Assert.Null(Element("Cable"));
+			// the trace that the screen edited was in the container, in no drawing
+			Assert.Empty(Database.Active.Objects);
 		}
 
 		[Fact]
@@ -87,6 +89,8 @@ namespace CalvoNia.Tests
 				Ok(screen);
 			});
 			Assert.Contains("Drain", listed);
+			// the templates' objects that the library shows belong to no drawing
+			Assert.Single(Database.Active.Objects);
 		}
 	}
 }

@@ -148,8 +148,9 @@ namespace Renlelia.Tests
 		[Fact]
 		public void MarkobMarksTheObjectsPickedInTheDrawingWithTheMarkerChosen()
 		{
-			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0));
+			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0)), other = new LineSeg3d(new Point3d(0, 50, 0), new Point3d(20, 50, 0));
 			line.DbEntity.AddToCurrentDocument();
+			other.DbEntity.AddToCurrentDocument();
 			Host.MarkerTemplate("P7");
 
 			// the dialog stays open after the command (it is modeless): it is driven as the user would
@@ -157,7 +158,7 @@ namespace Renlelia.Tests
 			Form dialog = Application.OpenForms.OfType<McsObjectsMarking.McsMarkingDialog>().Single();
 			try
 			{
-				NativeHost.Input = new System.IO.StringReader(Host.Handle(line.ID) + "\n");
+				NativeHost.Input = new System.IO.StringReader(Host.Handle(line.ID) + "," + Host.Handle(other.ID) + "\n");
 				Host.Find<Button>(dialog, "buttonSelectFromDrawing").PerformClick();
 				TreeView tree = Host.Find<TreeView>(dialog, "treeViewMarkingType");
 				tree.SelectedNode = tree.Nodes[0].Nodes[0];
@@ -169,14 +170,14 @@ namespace Renlelia.Tests
 				dialog.Close();
 			}
 
-			// the marker placed by the line, its leader starting on it (the data service's template,
-			// at the origin, is put in the drawing when it is read, as ObjectContainerManager.GetObject does)
-			Pelvira.Symbols.McNotePosition marker = Database.Active.Objects.Select(o => o.Managed).OfType<Pelvira.Symbols.McNotePosition>()
-				.Single(m => m.Origin != Point3d.Origin);
-			Point3d start = marker.Leader.Childs[0].Start;
-			Assert.Equal(0, start.Y, 6);
-			Assert.InRange(start.X, 0, 20);
-			Assert.Equal("P7", marker.FirstLine);
+			// the lines and a marker by each, its leader starting on it: nothing else (the template's
+			// copy that ObjectContainerManager.GetObject gives is in no drawing)
+			Assert.Equal(4, Database.Active.Objects.Count());
+			Pelvira.Symbols.McNotePosition[] markers = Database.Active.Objects.Select(o => o.Managed).OfType<Pelvira.Symbols.McNotePosition>()
+				.OrderBy(m => m.Leader.Childs[0].Start.Y).ToArray();
+			Assert.Equal(new[] { 0.0, 50.0 }, markers.Select(m => System.Math.Round(m.Leader.Childs[0].Start.Y, 6)));
+			Assert.All(markers, m => Assert.InRange(m.Leader.Childs[0].Start.X, 0, 20));
+			Assert.All(markers, m => Assert.Equal("P7", m.FirstLine));
 		}
 
 		[Fact]

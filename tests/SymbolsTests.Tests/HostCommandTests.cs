@@ -28,7 +28,8 @@ namespace SymbolsTests.Tests
 		{
 			Table(MarkColumns, new[] { Hex(AddPoint(1, 2)), Hex(AddPoint(3, 4)), "1", "1", "C", "M", "", "", "", "" });
 			string printed = Run("T_SYMBOLS_CREATE_MARK_EX", "0");
-			Assert.Contains("Unknown command \"mcmark\".", printed);
+			// typed alone from the test, the command is read by the host once the test has returned
+			Assert.Equal("mcmark", Pelvira.Engine.NativeHost.ReadInput("Command: "));
 			Assert.Contains("No window \"Маркирование и клеймение\"", printed);
 			Assert.Contains("TESTERROR - Создано объектов: 0", printed);
 			Assert.Equal("Создано объектов: 0", Windows.GetRegistryValue("resultMessage"));

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
@@ -42,6 +43,20 @@ namespace TestTool.Tests
 			Point3d[] points = System.Array.ConvertAll(made, h => McObjectId.FromHandle(Test.strHandleToLong(h)).GetObjectOfType<DbPoint>().Position);
 			Assert.Equal(new[] { new Point3d(1, 2, 0), new Point3d(5, 6, 0), new Point3d(7, 8, 0) }, points);
 			Assert.Equal(Test.trueColor, McObjectId.FromHandle(Test.strHandleToLong(made[0])).GetObjectOfType<McDbEntity>().Color);
+		}
+
+		/// <summary>T_COMMON_TEST2 types the row's command and then each answer on its own: the host runs the command when the test has returned, its prompts answered in the row's order.</summary>
+		[Fact]
+		public void CommonTest2TypesTheRowsCommandAndThenEachAnswerForTheHostToRun()
+		{
+			Assert.Equal(0, NativeHost.LoadPlugin(typeof(PointCommand).Assembly.Location));
+			McObjectId at = AddPoint(1, 2);
+			Table(new[] { "Объекты", "Команда", "Параметры" }, new[] { "", "TT_POINTS", Hex(at) + " 5,6" });
+			Assert.Contains("TESTSUCCES", Run("T_COMMON_TEST2", "0"));
+			Assert.Equal("TT_POINTS", NativeHost.ReadInput("Command: "));
+			NativeHost.RunCommand("TT_POINTS");
+			Point3d[] points = Database.Active.Objects.Select(o => o.Managed).OfType<DbPoint>().Select(p => p.Position).ToArray();
+			Assert.Equal(new[] { new Point3d(1, 2, 0), new Point3d(1, 2, 0), new Point3d(5, 6, 0) }, points);
 		}
 
 		[Fact]

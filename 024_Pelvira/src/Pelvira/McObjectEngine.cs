@@ -8,7 +8,7 @@ namespace Pelvira
   // What McObjectExtensions.IsKindOf asks of any object: its id and whether it is of a class.
   public partial class McObject
   {
-    /// <summary>The id of the object in its drawing or project tree; Null for none.</summary>
+    /// <summary>The id of the object in its drawing, the container or project tree; Null for none.</summary>
     public McObjectId ID
     {
       get
@@ -18,7 +18,7 @@ namespace Pelvira
           EngineObject native = EngineObject.FromNative(GetIntPtr());
           DrawingObject obj = native as DrawingObject;
           if (obj != null)
-            return obj.Drawing == null ? McObjectId.Null : new McObjectId(obj.Id);
+            return obj.Drawing == null && !Database.IsContained(obj) ? McObjectId.Null : new McObjectId(obj.Id);
           ProjectNode node = native as ProjectNode;
           return node == null ? McObjectId.Null : new McObjectId(node.Id);
         }

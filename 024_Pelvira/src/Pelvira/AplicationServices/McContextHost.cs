@@ -163,8 +163,9 @@ namespace Pelvira.AplicationServices
     /// <summary>
     /// Types a command on the host's command line as a test does: the command, then the value of
     /// each "key=value" answer (separated by spaces) for its prompts. Within a running command (a
-    /// test driving another) the command runs now, and has run when this returns; else the host
-    /// runs it next.
+    /// test driving another) a command typed with its answers runs now, and has run when this
+    /// returns; a line typed alone (a command, or an answer to the one typed before it) is read
+    /// by the host's next prompt, as outside a command, where the host runs the command next.
     /// </summary>
     public static void TestExecuteCommand(string command, string answers)
     {
@@ -174,7 +175,7 @@ namespace Pelvira.AplicationServices
         int eq = answer.IndexOf('=');
         lines.Add(eq < 0 ? answer : answer.Substring(eq + 1));
       }
-      if (NativeHost.CurrentCommand != null)
+      if (NativeHost.CurrentCommand != null && lines.Count > 0)
       {
         NativeHost.RunCommand(command, lines);
         return;

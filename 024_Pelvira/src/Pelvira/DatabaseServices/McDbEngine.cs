@@ -122,13 +122,13 @@ namespace Pelvira.DatabaseServices
       get { return EngineObject.FromNative(GetIntPtr()) as DrawingObject; }
     }
 
-    /// <summary>The id of the object: Null until it is in a document.</summary>
+    /// <summary>The id of the object: Null until it is in a document or the container.</summary>
     public McObjectId ID
     {
       get
       {
         DrawingObject native = Native;
-        return native == null || native.Drawing == null ? McObjectId.Null : new McObjectId(native.Id);
+        return native == null || (native.Drawing == null && !Database.IsContained(native)) ? McObjectId.Null : new McObjectId(native.Id);
       }
     }
 
@@ -449,7 +449,7 @@ namespace Pelvira.DatabaseServices
       return custom == null ? null : custom.OnGetParamAtPoint(pnt);
     }
 
-    /// <summary>The bounds of the entity: a custom object's own, the box of a standard object's geometry (null when it tells none).</summary>
+    /// <summary>The bounds of the entity: a custom object's own, the box of a standard object's geometry or of an engine object's (null when it tells none).</summary>
     public BoundBlock BoundingBox
     {
       get
@@ -468,7 +468,7 @@ namespace Pelvira.DatabaseServices
         if (table != null)
           return table.Bounds;
         EntityGeometry geometry = HeldGeometry;
-        return (object)geometry == null ? null : geometry.BndBlock;
+        return (object)geometry == null ? EngineBounds.Of(Entity) : geometry.BndBlock;
       }
     }
 

@@ -16,7 +16,7 @@ namespace Pelvira.DatabaseServices
       get { return GetIntPtr() == null ? null : new McDbEntity((IntPtr)GetIntPtr()); }
     }
 
-    /// <summary>The id of the entity: Null until it is in a document.</summary>
+    /// <summary>The id of the entity: Null until it is in a document or the container.</summary>
     public McObjectId ID
     {
       get

@@ -117,10 +117,11 @@ namespace Pelvira.DatabaseServices
       return true;
     }
 
-    /// <summary>Adds an object to the current container: the active document (no block is open for editing).</summary>
+    /// <summary>Puts an object into the engine's container: it gets an id, and belongs to no drawing until it is added to one.</summary>
     public static bool Add2Container(McDbObject obj)
     {
-      return Add2Document(obj);
+      DrawingObject native = obj == null ? null : obj.Native;
+      return native != null && Database.Contain(native);
     }
 
     public static bool Add2Container(McEntity entity)
@@ -128,13 +129,15 @@ namespace Pelvira.DatabaseServices
       return entity != null && Add2Container(entity.DbEntity);
     }
 
-    /// <summary>Erases the object of an id from its document; false if there is none.</summary>
+    /// <summary>Erases the object of an id from its document, or takes it out of the container; false if there is none.</summary>
     public static bool Erase(McObjectId id)
     {
       Drawing drawing;
       DrawingObject obj = Database.FindObject(id.m_id, out drawing);
       if (obj == null)
         return false;
+      if (drawing == null)
+        return Database.Uncontain(obj);
       McCustomBase custom = obj.Managed as McCustomBase;
       if (custom != null)
         custom.OnErase();
