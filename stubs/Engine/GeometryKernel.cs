@@ -583,6 +583,17 @@ namespace Pelvira.Engine
 					Normal = src.Normal;
 					return true;
 				}
+				// a closed arc (a circle): its two halves, the polyline closed
+				GeArc arc = c as GeArc;
+				if (arc != null && Math.Abs(arc.EndAng - arc.StartAng) > Math.PI && arc.StartPoint.IsEqualTo(arc.EndPoint, tol))
+				{
+					double half = (arc.StartAng + arc.EndAng) / 2.0;
+					AddSegment(arc.Sub(arc.StartAng, half), 0, 0, eqPoint);
+					AddSegment(arc.Sub(half, arc.EndAng), 0, 0, eqPoint);
+					Vertices.RemoveAt(Vertices.Count - 1);
+					Closed = true;
+					return true;
+				}
 				return AddSegment(c, 0, 0, eqPoint);
 			}
 			if (Closed || (src != null && src.SegmentCount == 0))
