@@ -29,7 +29,7 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void TexteditOpensARichTextFileInItsEditor()
+		public void TexteditOpensARichTextFileInItsEditorAndDisposesItWhenClosed()
 		{
 			string file = Path.Combine(Path.GetTempPath(), "renlelia-textedit.rtf");
 			File.WriteAllText(file, @"{\rtf1 Hello text\par}");
@@ -43,10 +43,9 @@ namespace Renlelia.Tests
 				form.Controls.OfType<ToolStrip>().First().Items.Cast<ToolStripItem>().First(i => i.Name == "openButton").PerformClick();
 				text = Host.Find<Control>(form, "richEdit1").Text;
 			});
-			// the command leaves its closed form to the collector: the editor's caret thread runs until
-			// the editor is disposed
-			editor.Dispose();
 			Assert.Contains("Hello text", text);
+			// the editor's caret thread runs until the editor is disposed: the host could not end
+			Assert.True(editor.IsDisposed);
 		}
 
 		[Fact]

@@ -425,8 +425,9 @@ namespace Pelvira.WinForms.Controls
 				Parent = parent;
 				BlinkTime = GetCaretBlinkTime();
 
-				// The caret blink loop runs on its own thread.
+				// The caret blink loop runs on its own thread, which does not keep the program running.
 				Thread th = new Thread(new ParameterizedThreadStart(cursorDrawCicle));
+				th.IsBackground = true;
 				th.Start();
 			}
 

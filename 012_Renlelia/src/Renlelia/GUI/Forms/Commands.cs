@@ -20,7 +20,8 @@ namespace Renlelia.GUI.Forms
         static public void placeTable()
         {
             // Shown modally, so the command does not return until the editor window is closed.
-            new TextEdit().ShowDialog();
+            using (TextEdit form = new TextEdit())
+                form.ShowDialog();
         }
 
         [CommandMethod("showProperties")]
