@@ -48,6 +48,7 @@ namespace Pelvira.Engine
 			typeof(Pelvira.Units.DefaultUnitFormater).GetField("implementation", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Pelvira.Units.McUnitFormater());
 			// The host then gave scripts their global namespaces.
 			JSSubSystem.Init();
+			AddCommand("edit", CommandFlags.UsePickSet, EditSelected, null);
 		}
 
 		/// <summary>

@@ -173,7 +173,7 @@ namespace Renlelia
 
                     ObjectCharacter oneObject = new ObjectCharacter();
 
-                    oneObject.prs = objProps.GetProperties(McProperties.PropertyType.Custom);
+                    oneObject.prs = objProps.GetProperties(McProperties.PropertyType.Object);
 
                     oneObject.IDObj = inObj.ID;
 

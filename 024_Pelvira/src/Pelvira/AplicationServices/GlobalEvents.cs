@@ -64,6 +64,8 @@ namespace Pelvira.AplicationServices
     internal static void FireUndo() { Raise(Undo, EventArgs.Empty); }
     internal static void FireRedo() { Raise(Redo, EventArgs.Empty); }
     internal static void FireUpdateAll() { Raise(UpdateAll, EventArgs.Empty); }
+    internal static void FireEditObject(EditObjectArgs args) { Raise(EditObject, args); }
+    internal static void FireEditObjects(EditObjectsArgs args) { Raise(EditObjects, args); }
     internal static unsafe void FireViewCameraChanged(NativeView view) { Raise(ViewCameraChanged, new ViewCameraChangedArgs((IMcsNativeView*)(void*)view.GetIntPtr())); }
   }
 

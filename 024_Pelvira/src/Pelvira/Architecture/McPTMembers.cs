@@ -174,10 +174,12 @@ namespace Pelvira.Architecture
     {
         public static readonly Guid TypeID = NativeGlobals.RoomClassId;
 
-        /// <summary>A new room: not yet in a document.</summary>
+        /// <summary>A new room: not yet in a document; its finishing and flooring (the XML texts that the room dialog edits) are empty.</summary>
         public unsafe McRoom()
             : base(null)
         {
+            NativeSet("mc_garniture", string.Empty);
+            NativeSet("mc_flooring", string.Empty);
         }
 
         public override Guid ClassID

@@ -105,7 +105,7 @@ namespace Renlelia.GUI.Controls.DataGridViewMultilineComboBox
 			// _buttonPressed or the grid began editing on its own while the left button is still
 			// down.
 			bool mouseKeyDown = (Control.MouseButtons & MouseButtons.Left) != 0;
-			if (_buttonPressed || (IsMouseOverButton && mouseKeyDown))
+			if (_buttonPressed || (mouseKeyDown && IsMouseOverButton))
 			{
 				// Reset so that later edits of this cell do not open the list unasked.
 				_buttonPressed = false;

@@ -1311,8 +1311,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 			// This drops all category grids and removes every child control from panelProp, the
 			// split line panel included.
 			ClearProperties();
-			// The height is set again from FullGridHeight() once all rows exist.
-			panelProp.Height = 0;
+			// The height is set again from FullGridHeight() once all rows exist; until then it is 1, as
+			// a paint in between redraws the grid (a bitmap of the panel's size).
+			panelProp.Height = 1;
 			PropertyDescriptorCollection[] objInfo = new PropertyDescriptorCollection[propertyOwners.Length];
 			for (int i = 0; i < propertyOwners.Length; i++) {
 				object objOne = propertyOwners[i];
