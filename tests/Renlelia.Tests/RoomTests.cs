@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Pelvira;
@@ -77,16 +78,83 @@ namespace Renlelia.Tests
 			Assert.Equal(new Point3d(5, 5, 0), table.Origin);
 		}
 
+		/// <summary>No two controls that a dialog or a panel of it places (not docked) overlap; user controls in it lay out themselves.</summary>
+		private static void AssertLaidOut(Control parent)
+		{
+			Control[] placed = parent.Controls.Cast<Control>().Where(c => c.Dock == DockStyle.None && !(c is TabPage)).ToArray();
+			foreach (Control control in placed)
+				foreach (Control other in placed)
+					Assert.False(other != control && other.Bounds.IntersectsWith(control.Bounds), control.Name + " " + control.Bounds + " overlaps " + other.Name + " " + other.Bounds);
+			foreach (Control child in parent.Controls)
+				if (!(child is UserControl) && !(child is TableLayoutPanel))
+					AssertLaidOut(child);
+		}
+
 		[Fact]
-		public void TableroomsAndExplfloorsOpenTheirFormsOnTheChosenRooms()
+		public void TableroomsExplfloorsAndMarkobOpenTheirDialogsLaidOut()
 		{
 			McRoom room = Room("102", "Hall");
 			List<Form> opened = new List<Form>();
-			string printed = Host.Run("tablerooms", Host.Handle(room.ID) + "\n", opened.Add);
-			printed += Host.Run("explfloors", Host.Handle(room.ID) + "\n", opened.Add);
+			Action<Form> open = form =>
+			{
+				opened.Add(form);
+				AssertLaidOut(form);
+			};
+			string printed = Host.Run("tablerooms", Host.Handle(room.ID) + "\n", open);
+			printed += Host.Run("explfloors", Host.Handle(room.ID) + "\n", open);
+			// the marking dialog is modeless: it stays open after the command
+			printed += Host.Run("markob", "");
+			using (Form marking = Application.OpenForms.OfType<McsObjectsMarking.McsMarkingDialog>().Single())
+				open(marking);
 			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
 			Assert.IsType<RegisterForm>(opened[0]);
 			Assert.IsType<ExplicFloors>(opened[1]);
+		}
+
+		[Fact]
+		public void EditOfTwoRoomsOpensTheRoomDialogWhoseFinishingTableroomsLists()
+		{
+			McRoom[] rooms = { Room("104", "Office"), Room("105", "Hall") };
+			foreach (McRoom room in rooms)
+				room.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture><element><prop name=\"element_type\">Walls</prop><prop name=\"garniture\">Paint</prop><prop name=\"calculate_by\">modificator</prop><prop name=\"value\">10</prop></element></garniture></root>";
+			string handles = string.Join(" ", rooms.Select(r => Host.Handle(r.ID))) + "\n";
+			Form dialog = null;
+			// the room dialog, once shown, has the finishing of both rooms set to the ceiling (as its
+			// grid sets the row's item) and is confirmed
+			EventHandler<OnShowFormEventArgs> shown = (sender, e) => ((Form)sender).Shown += (form, args) =>
+			{
+				dialog = (Form)form;
+				AssertLaidOut(dialog);
+				DataGridView finishing = Host.Find<DataGridView>(Host.Find<Control>(dialog, "garniture"), "dataGridView1");
+				object element = ((BindingSource)finishing.DataSource)[0];
+				TypeDescriptor.GetProperties(element)["ElementType"].SetValue(element, "Ceiling");
+				Host.Find<Button>(dialog, "button5").PerformClick();
+			};
+			McRoom.OnShowForm += shown;
+			string printed;
+			try
+			{
+				printed = Host.Run("edit", handles);
+			}
+			finally
+			{
+				McRoom.OnShowForm -= shown;
+			}
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			Assert.IsType<RoomForm>(dialog);
+			List<string> elements = null;
+			Host.Run("tablerooms", handles, form => elements = Host.Find<CheckedListBox>(form, "checkedListBox1").Items.Cast<object>().Select(i => i.ToString()).ToList());
+			Assert.Equal(new[] { "Ceiling" }, elements);
+		}
+
+		[Fact]
+		public void ConvertToRoomsMakesACircleARoomOfItsArea()
+		{
+			DbCircle circle = new CircArc3d(Point3d.Origin, Vector3d.ZAxis, 1000);
+			Assert.True(circle.DbEntity.AddToCurrentDocument());
+			Host.Run("convertToRooms", Host.Handle(circle.ID) + "\n");
+			McRoom room = Database.Active.Objects.Select(o => o.Managed).OfType<McRoom>().Single();
+			Assert.Equal(Math.PI * 1000 * 1000, room.Area, 3);
 		}
 
 		[Fact]
