@@ -703,7 +703,7 @@ namespace CalvoNia
         }
         /// <summary>
         /// Rebuilds one row. Tag is the object id, the text is CustomId, then one subitem per
-        /// property column, then an empty subitem for connections. Returns false for a null item,
+        /// property column, then the subitem of connections. Returns false for a null item,
         /// null id or missing object, and the row is then not added.
         /// </summary>
         internal bool UpdateLVItem(ListViewItemExTag itemExTagLV, McObjectId id, List<string> listColumnNames)
@@ -797,9 +797,12 @@ namespace CalvoNia
                     }
                 }
 
-                // Placeholder for the connections column. Its text stays empty because
-                // ListView_DrawSubItem paints it.
+                // The connections column. ListView_DrawSubItem paints it where the list sends its
+                // custom draw (Windows' list view); a list that sends none (Mono's) shows this
+                // text: the same ids, without the traced links' colour.
                 ListViewItem.ListViewSubItem subItem1 = new ListViewItem.ListViewSubItem();
+                subItem1.Text = itemExTagLV.IdsCustomTo.Count == 0 ? "_" :
+                    string.Join("  ", itemExTagLV.IdsCustomTo.ConvertAll(idCustom => idCustom.ToString(McContext.GetCulture())));
                 itemExTagLV.SubItems.Add(subItem1);
             }
 
