@@ -89,10 +89,12 @@ namespace Pelvira.WinForms
                         throw new Exception(@"Ошибка в реестре");
                     // The container is laid out in its parent first (Mono lays out nested
                     // containers late), so that the distance is not clamped to a size it has not
-                    // yet got.
+                    // yet got; and in itself after, as Mono sizes the first panel to the distance
+                    // even when the second is collapsed, so that a container in it gets its size.
                     ctr.Parent.PerformLayout();
                     //Считываем его свойство "положение границы" из реестра
                     ((SplitContainer)ctr).SplitterDistance = (int)skey.GetValue(name + "_Dist");
+                    ctr.PerformLayout();
                 }
 
                 //Если имеет дочерние элементы, выполняем рекурсию
