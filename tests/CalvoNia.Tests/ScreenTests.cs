@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -21,22 +23,47 @@ namespace CalvoNia.Tests
 		}
 
 		[Fact]
-		public void PortTableListsThePortsOfTheDrawingByTheirNumbers()
+		public void PortTableListsThePortsOfTheDrawingByTheirNumbersAndLinksAPortDroppedOnAnotherToTheNextOpening()
 		{
 			Host.Run("Port", "0,0\n\n");
 			Host.Run("Port", "10,0\n\n");
-			Host.Run("PortTable", "");
-			Form table = Application.OpenForms.OfType<ConnectorsTableForm>().Single();
-			try
+			int width = 0;
+			for (int opening = 0; opening < 2; opening++)
 			{
-				ListView ports = Renlelia.Tests.Host.Find<ListView>(table, "listView1");
-				Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
-			}
-			finally
-			{
-				Renlelia.Tests.Host.Find<Button>(table, "buttonOk").PerformClick();
+				Host.Run("PortTable", "");
+				Form table = Application.OpenForms.OfType<ConnectorsTableForm>().Single();
+				try
+				{
+					ListView ports = Renlelia.Tests.Host.Find<ListView>(table, "listView1");
+					ListView targets = Renlelia.Tests.Host.Find<ListView>(table, "listView2");
+					SplitContainer tables = Renlelia.Tests.Host.Find<SplitContainer>(table, "splitContainerTableTable");
+					if (opening == 0)
+					{
+						Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
+						Drop(table, Host.Objects<McConnectorObj2>()[0], targets, targets.Items[1]);
+						width = tables.SplitterDistance;
+					}
+					// the connections column: port 1 linked to port 2 and back, kept on OK
+					Assert.Equal(new[] { "2", "1" }, ports.Items.Cast<ListViewItem>().Select(item => item.SubItems[item.SubItems.Count - 1].Text).ToArray());
+					Assert.Equal(width, tables.SplitterDistance);
+				}
+				finally
+				{
+					Renlelia.Tests.Host.Find<Button>(table, "buttonOk").PerformClick();
+				}
 			}
 			Assert.Empty(Application.OpenForms.OfType<ConnectorsTableForm>());
+		}
+
+		/// <summary>Drags an object over a row of a table and drops it there, with the payload that the table's own drag of it carries.</summary>
+		private static void Drop(Form table, McDynPropObject2 dragged, ListView list, ListViewItem row)
+		{
+			object[] payload = { new List<McDynPropObject2> { dragged }, null };
+			typeof(ConnectorsTableForm).GetMethod("MakeDragTextFromObjects", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table, payload);
+			Point at = list.PointToScreen(new Point(row.Bounds.X + 1, row.Bounds.Y + 1));
+			DragEventArgs drag = new DragEventArgs(new DataObject(payload[1]), 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.None);
+			foreach (string raise in new[] { "OnDragOver", "OnDragDrop" })
+				typeof(Control).GetMethod(raise, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { drag });
 		}
 
 		[Fact]
