@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Pelvira.Architecture.Persistance;
 using Pelvira.DatabaseServices;
 
@@ -78,9 +79,15 @@ namespace Pelvira.Architecture
 			}
 		}
 
+		/// <summary>
+		/// The node's object properties, and those of its drawing object with its contour (which
+		/// the adapters read from the object's own), which a newly bound object's node has none of yet.
+		/// </summary>
 		public virtual IEnumerable<string> GetSyncedPropertyNamesToSynchronizeFromEntityToNode()
 		{
-			return NodeStorage.GetObjPropertyNames();
+			var dbEntity = NodeStorage.GetDbEntity();
+			var names = NodeStorage.GetObjPropertyNames();
+			return dbEntity == null ? names : names.Union(dbEntity.ObjectProperties.GetNames()).Union(new[] { ARRoot.PropertyNames.Contours });
 		}
 
 		#endregion

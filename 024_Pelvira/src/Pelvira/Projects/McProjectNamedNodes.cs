@@ -116,18 +116,16 @@ public partial class McDbEntity {
   public Pelvira.Projects.McObjNode GetNamedProjectNode(string name) {
     if (string.IsNullOrEmpty(name))
       return ProjectNode;
-    Drawing drawing = McDocument.DrawingOf(Document);
-    ProjectNode project = Engine.Projects.Of(drawing);
+    return ObjectNodes().Find(objNode => ((Pelvira.Projects.McInsertionNode)objNode.Parent).NamedNodeId == name);
+  }
+
+  /// <summary>The object nodes of the entity in its document's project: its main one and those under which it belongs by a name.</summary>
+  private List<Pelvira.Projects.McObjNode> ObjectNodes() {
+    ProjectNode project = Engine.Projects.Of(McDocument.DrawingOf(Document));
     if (project == null || ID.IsNull)
-      return null;
-    foreach (ProjectNode node in project.Nodes.Values) {
-      if (!node.Erased && node.Kind == ProjectNodeKind.Object && node.ObjectId == ID.m_id) {
-        Pelvira.Projects.McObjNode objNode = (Pelvira.Projects.McObjNode)Pelvira.Projects.McBasePrjNode.Of(node);
-        if (((Pelvira.Projects.McInsertionNode)objNode.Parent).NamedNodeId == name)
-          return objNode;
-      }
-    }
-    return null;
+      return new List<Pelvira.Projects.McObjNode>();
+    return project.Nodes.Values.Where(node => !node.Erased && node.Kind == ProjectNodeKind.Object && node.ObjectId == ID.m_id)
+      .Select(node => (Pelvira.Projects.McObjNode)Pelvira.Projects.McBasePrjNode.Of(node)).ToList();
   }
 
   /// <summary>Puts the entity under a named object node (null takes it from the one it has).</summary>
@@ -139,13 +137,20 @@ public partial class McDbEntity {
       objNode.Node.ObjectId = ID.m_id;
   }
 
-  /// <summary>Brings the entity and its project node together: the node takes the entity, or the
-  /// entity is updated from the node. Without a project node nothing happens (false).</summary>
+  /// <summary>Brings the entity and its project nodes together: its nodes take the entity (its main
+  /// node first, then those it belongs to by a name), or the entity is updated from its main node.
+  /// Without a main project node nothing happens (false).</summary>
   public bool UpdateProjectData(ProjectDataUpdateDirection direction = ProjectDataUpdateDirection.FromObjectToNode) {
     Pelvira.Projects.McObjNode node = ProjectNode;
     if (node == null)
       return false;
-    return direction == ProjectDataUpdateDirection.FromObjectToNode ? node.UpdateNode(this, true) : node.UpdateObject(this);
+    if (direction != ProjectDataUpdateDirection.FromObjectToNode)
+      return node.UpdateObject(this);
+    bool updated = node.UpdateNode(this, true);
+    foreach (Pelvira.Projects.McObjNode named in ObjectNodes())
+      if (named.Node != node.Node)
+        named.UpdateNode(this, true);
+    return updated;
   }
 }
 
