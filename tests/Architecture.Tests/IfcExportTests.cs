@@ -8,6 +8,7 @@ using Pelvira.Architecture.Persistance;
 using Pelvira.Architecture.Tools;
 using Pelvira.Geometry;
 using Xbim.Common.Step21;
+using Xbim.Ifc4.Interfaces;
 using Xunit;
 
 namespace Architecture.Tests
@@ -45,20 +46,7 @@ namespace Architecture.Tests
 				var outline = new Polyline3d(new[] { new Point3d(1000, -125, 0), new Point3d(7000, -125, 0), new Point3d(7000, 125, 0), new Point3d(1000, 125, 0), new Point3d(1000, -125, 0) });
 				wall.Contours = new List<LocationLoops> { new LocationLoops(outline, new List<Polyline3d>()) };
 			}
-			string path = Path.Combine(Path.GetTempPath(), "arch-export.ifc");
-			File.Delete(path);
-
-			// the file named through the export's file provider, where its save dialog would name it
-			ARRoot.App.IfcExportFilenameProvider = new Pelvira.Ifc.IfcViewer.Tools.SpecifiedFilenameProvider(path);
-			IfcCommands.ExportedProject = project;
-			try
-			{
-				Host.Run("IfcExportSb", "");
-			}
-			finally
-			{
-				ARRoot.App.IfcExportFilenameProvider = null;
-			}
+			string path = Export(project, "arch-export.ifc");
 
 			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
 			{
@@ -74,6 +62,65 @@ namespace Architecture.Tests
 			}
 			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
 				Assert.Equal(path, solution.NodeStorage.GetChildren<ProjectNode>(false).Single().IfcFileName);
+		}
+
+		/// <summary>
+		/// A slab and a roof drawn (Slab, Roof) inside a floor plan placed on the drawing become
+		/// products of the plan with their object's values, so that IfcExportSb writes them: they
+		/// read back, the roof with its slab.
+		/// </summary>
+		[Fact]
+		public void ASlabAndARoofDrawnInAPlacedPlanAreExported()
+		{
+			bool isNew;
+			SolutionNode solution = new CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
+			ProjectNode project;
+			FloorPlanNodeBase plan;
+			using (NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				project = NodeStorageTests.BuildProject(solution);
+				plan = project.Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single();
+			}
+			// the tree's "place on the drawing" (PlaceFloorPlanCommand's work): the plan's frame at the point typed
+			Pelvira.Engine.NativeHost.Input = new StringReader("1000,0\n");
+			new McCommandExecutor().ExecuteCommand(tr =>
+			{
+				if (tr.ActivateNode(plan))
+					(plan.FloorBorder ?? new FloorBorderNode(plan)).PlaceOnDrawing();
+			});
+			const string insideTheFrame = "1020,20\n1180,20\n1180,250\n1020,250\n\n";
+			Host.Run("Slab", insideTheFrame);
+			Host.Run("Roof", insideTheFrame);
+
+			string path = Export(project, "arch-export-slabs.ifc");
+			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
+			{
+				Assert.True(model.OpenIfcFile(path));
+				var slabs = model.Objects<LorreVan.Architecture.Slab>().ToList();
+				Assert.Equal(new IfcSlabTypeEnum?[] { IfcSlabTypeEnum.FLOOR, IfcSlabTypeEnum.ROOF }, slabs.Select(slab => slab.Type).ToArray());
+				Assert.Single(model.Objects<LorreVan.Architecture.Roof>());
+			}
+		}
+
+		/// <summary>
+		/// Runs IfcExportSb on a project as the project tree's export action hands it over, the file
+		/// named through the export's file provider where its save dialog would name it; the file's path.
+		/// </summary>
+		private static string Export(ProjectNode project, string name)
+		{
+			string path = Path.Combine(Path.GetTempPath(), name);
+			File.Delete(path);
+			ARRoot.App.IfcExportFilenameProvider = new Pelvira.Ifc.IfcViewer.Tools.SpecifiedFilenameProvider(path);
+			IfcCommands.ExportedProject = project;
+			try
+			{
+				Host.Run("IfcExportSb", "");
+			}
+			finally
+			{
+				ARRoot.App.IfcExportFilenameProvider = null;
+			}
+			return path;
 		}
 	}
 }

@@ -66,6 +66,16 @@ namespace Architecture.Tests
 			var placed = Pelvira.Engine.Database.Active.Objects.Select(o => o.Managed).ToList();
 			Assert.Equal(plansPlaced ? 2 : 0, placed.OfType<McPTWall>().Count());
 			Assert.Equal(plansPlaced, placed.OfType<Pelvira.Architecture.McRoom>().Any());
+			if (plansPlaced)
+			{
+				// with the file's geometry, moved with the plan: a wall of 6000 along X, then one of 4000 along Y, 260 wide; the room's number
+				var walls = placed.OfType<McPTWall>().ToList();
+				Assert.True((walls[0].EndPoint - walls[0].StartPoint).IsEqualTo(new Vector3d(6000, 0, 0)), walls[0].StartPoint + " " + walls[0].EndPoint);
+				Assert.True(walls[1].StartPoint.IsEqualTo(walls[0].EndPoint), walls[1].StartPoint.ToString());
+				Assert.True((walls[1].EndPoint - walls[1].StartPoint).IsEqualTo(new Vector3d(0, 4000, 0)), walls[1].EndPoint.ToString());
+				Assert.All(walls, w => Assert.Equal(260, w.Width, 6));
+				Assert.Equal("101", placed.OfType<Pelvira.Architecture.McRoom>().Single().Number);
+			}
 
 			var drawingProject = Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH);
 			Assert.Equal(inDrawingProject, drawingProject != null);

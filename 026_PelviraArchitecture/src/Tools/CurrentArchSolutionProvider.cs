@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Pelvira.Architecture.Persistance;
+using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.Projects;
 
@@ -90,6 +91,9 @@ namespace Pelvira.Architecture.Tools
 
             if( root == null )
                 return null;
+
+            // The objects of the project are synchronized with their nodes by the architecture's adapter.
+            root.SetAdapterCLSID(McCustomBase.GetTypeID(typeof(ArchitectureProjectAdapter)));
 
             // Reuses the existing "solution" node or creates it.
             var solutionPrjNode = root.GetChildNode("solution") ?? root.Create("solution");
