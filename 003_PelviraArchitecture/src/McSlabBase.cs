@@ -1520,6 +1520,11 @@ namespace Pelvira.Architecture
 
 		public override hresult PlaceObject(McEntity.PlaceFlags lInsertType)
 		{
+			// The style that the placing of a styled slab set is taken by this slab only: it is
+			// cleared before use, as arch_place_style clears it.
+			var style = Commands.ArchPlaceStyleCommand.StyleForNewObject;
+			Commands.ArchPlaceStyleCommand.StyleForNewObject = null;
+
 			if (!DbEntity.AddToCurrentDocument())
 				return hresult.e_Fail;
 
@@ -1553,7 +1558,6 @@ namespace Pelvira.Architecture
 			if (markProperty != null)
 				markProperty.SetFirstValidValue();
 
-			var style = Commands.ArchPlaceStyleCommand.StyleForNewObject;
 			using (var transaction = NodeStorageTransaction.BeginWith(style, TransactionTypes.ReadWrite))
 			{
 				// A null transaction leaves the object without a style, but placement still

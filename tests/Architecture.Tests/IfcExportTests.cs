@@ -72,27 +72,12 @@ namespace Architecture.Tests
 		[Fact]
 		public void ASlabAndARoofDrawnInAPlacedPlanAreExported()
 		{
-			bool isNew;
-			SolutionNode solution = new CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
-			ProjectNode project;
-			FloorPlanNodeBase plan;
-			using (NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
-			{
-				project = NodeStorageTests.BuildProject(solution);
-				plan = project.Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single();
-			}
-			// the tree's "place on the drawing" (PlaceFloorPlanCommand's work): the plan's frame at the point typed
-			Pelvira.Engine.NativeHost.Input = new StringReader("1000,0\n");
-			new McCommandExecutor().ExecuteCommand(tr =>
-			{
-				if (tr.ActivateNode(plan))
-					(plan.FloorBorder ?? new FloorBorderNode(plan)).PlaceOnDrawing();
-			});
+			FloorPlanNodeBase plan = TreeActionTests.PlacedPlan();
 			const string insideTheFrame = "1020,20\n1180,20\n1180,250\n1020,250\n\n";
 			Host.Run("Slab", insideTheFrame);
 			Host.Run("Roof", insideTheFrame);
 
-			string path = Export(project, "arch-export-slabs.ifc");
+			string path = Export(TreeActionTests.MadeInTheDrawing(solution => solution.Projects.Single()), "arch-export-slabs.ifc");
 			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
 			{
 				Assert.True(model.OpenIfcFile(path));

@@ -31,5 +31,30 @@ namespace Architecture.Tests
 			Assert.All(placed, o => Assert.Equal(20000, o.Perimeter, 3));
 			Assert.All(placed, o => Assert.Null(o.DbEntity.ProjectNode));
 		}
+
+		/// <summary>
+		/// A slab placed by a slab style's "place" action (StyledObjectPlacer, which runs Slab) in a
+		/// floor plan on the drawing takes the style; a Slab typed after it has none.
+		/// </summary>
+		[Fact]
+		public void APlainSlabAfterAStyledOneHasNoStyle()
+		{
+			FloorPlanNodeBase plan = TreeActionTests.PlacedPlan();
+			StyleNode style = TreeActionTests.MadeInTheDrawing(solution =>
+			{
+				var project = solution.Projects.Single();
+				Pelvira.Architecture.ProjectNode.CreateDefaultNodes(project);
+				return project.StylesRoot.GetStyleGroup(StyleCategory.Slab).CreateStyle();
+			});
+			NativeHost.Input = new System.IO.StringReader("1020,20\n1080,20\n1080,100\n1020,100\n\n");
+			new StyledObjectPlacer(style).StartObjectPlacement();
+			Host.Run("Slab", "1100,20\n1180,20\n1180,100\n1100,100\n\n");
+
+			using (var tr = Pelvira.Architecture.Persistance.NodeStorageTransaction.Begin(Pelvira.Architecture.Persistance.TransactionTypes.Read))
+			{
+				Assert.True(tr.ActivateNode(plan));
+				Assert.Equal(new[] { style.Id, Guid.Empty }, plan.GetProducts<SlabNode>().Select(slab => slab.StyleId).ToArray());
+			}
+		}
 	}
 }

@@ -24,12 +24,30 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>Nodes made in the drawing's project, in a transaction of their own.</summary>
-		private static T MadeInTheDrawing<T>(System.Func<SolutionNode, T> make)
+		internal static T MadeInTheDrawing<T>(System.Func<SolutionNode, T> make)
 		{
 			bool isNew;
 			SolutionNode solution = new CurrentArchSolutionProvider(ARRoot.App).Provide(out isNew);
 			using (NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
 				return make(solution);
+		}
+
+		/// <summary>
+		/// The floor plan of a project made in the drawing's project, placed on the drawing by the
+		/// tree's "place on the drawing" (PlaceFloorPlanCommand's work) with its frame at 1000,0.
+		/// </summary>
+		internal static FloorPlanNodeBase PlacedPlan()
+		{
+			FloorPlanNodeBase plan = MadeInTheDrawing(solution => NodeStorageTests.BuildProject(solution).Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single());
+			Pelvira.Engine.NativeHost.Input = new System.IO.StringReader("1000,0\n");
+			bool placed = false;
+			new McCommandExecutor().ExecuteCommand(tr =>
+			{
+				if (tr.ActivateNode(plan))
+					placed = (plan.FloorBorder ?? new FloorBorderNode(plan)).PlaceOnDrawing();
+			});
+			Assert.True(placed);
+			return plan;
 		}
 
 		/// <summary>
@@ -78,15 +96,7 @@ namespace Architecture.Tests
 		[Fact]
 		public void AFloorPlanPlacedOnTheDrawingGetsItsFrameAndTheSlabsPlacedInIt()
 		{
-			FloorPlanNodeBase plan = MadeInTheDrawing(solution => NodeStorageTests.BuildProject(solution).Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single());
-			Pelvira.Engine.NativeHost.Input = new System.IO.StringReader("1000,0\n");
-			bool placed = false;
-			new McCommandExecutor().ExecuteCommand(tr =>
-			{
-				if (tr.ActivateNode(plan))
-					placed = (plan.FloorBorder ?? new FloorBorderNode(plan)).PlaceOnDrawing();
-			});
-			Assert.True(placed);
+			FloorPlanNodeBase plan = PlacedPlan();
 
 			McFormat frame = Pelvira.Engine.Database.Active.Objects.Select(o => o.Managed).OfType<McFormat>().Single();
 			Assert.Equal(new Point3d(1000, 0, 0), frame.Origin);
