@@ -41,5 +41,17 @@ namespace Architecture.Tests
 			Assert.Empty(Database.Active.Objects);
 			Assert.Null(Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH));
 		}
+
+		/// <summary>
+		/// EquipmentList is the architecture's list, whose template table is the one that program
+		/// parameter 28490 names: with no template it places no table and ends quietly.
+		/// </summary>
+		[Fact]
+		public void EquipmentListWithNoTemplatePlacesNoTable()
+		{
+			string printed = Host.Run("EquipmentList", "0,0\n");
+			Assert.DoesNotContain("Exception", printed);
+			Assert.Empty(Database.Active.Objects);
+		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Pelvira.Architecture.Commands
         /// </summary>
         public static void EquipmentList()
         {
-            var list = new Renlelia.TechnologyReports.ListOfEquipment();
+            var list = new ListOfEquipment();
             list.ReadMarkers("ТХ_Позиция");
             list.SetTable();
         }

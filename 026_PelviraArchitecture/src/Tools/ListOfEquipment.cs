@@ -208,7 +208,8 @@ namespace Pelvira.Architecture.Tools
             for (var i = 0; i < l; )
             {
                 var row = rs[i];
-                if (row.SectionType == TableSectionType.Body && i != _iTemplateTableRow)
+                // the body's rows: those of no header, footer or report section
+                if (row.SectionType == SectionTypeEnum.None && i != _iTemplateTableRow)
                 {
                     rs.Delete(i);
                     l--;
