@@ -181,6 +181,34 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
+		/// The settings forms of explrooms, explfloors, tablerooms and listofopennings take their
+		/// texts and layout from their resources: a title, the texts of their labels, boxes and
+		/// buttons, OK within the form (no panel of it clips the button), and the focus going first
+		/// to another control than Cancel.
+		/// </summary>
+		[Fact]
+		public void TheSettingsFormsShowTheirTextsWithOkInTheFormAndTheFocusOffCancel()
+		{
+			string room = Handle(Room("101", "Office", "", 4000, 2500, "Tile").ID);
+			var titles = new System.Collections.Generic.List<string>();
+			Action<Form> check = form =>
+			{
+				titles.Add(form.Text);
+				Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+				all = parent => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(all(c)));
+				Assert.All(all(form).Where(c => c is ButtonBase || c is Label || c is GroupBox), c => Assert.NotEmpty(c.Text));
+				for (Control c = (Control)form.AcceptButton; c != form; c = c.Parent)
+					Assert.True(c.Parent.ClientRectangle.Contains(c.Bounds), form.Text + ": " + c.Name + " " + c.Bounds + " outside " + c.Parent.Name);
+				form.SelectNextControl(null, true, true, true, false);
+				Assert.NotSame(form.CancelButton, form.ActiveControl);
+			};
+			foreach (string command in new[] { "explrooms", "explfloors", "tablerooms" })
+				Renlelia.Tests.Host.Run(command, room + "\n", check);
+			Renlelia.Tests.Host.Run("listofopennings", Handle(Window("1", "W1", "1")) + "\n", check);
+			Assert.Equal(4, titles.Where(title => title.Length > 0).Distinct().Count());
+		}
+
+		/// <summary>
 		/// listofopennings counts the windows of each position by floor (a floor range "2-3"
 		/// counts its windows on each of its floors) with their total; editlistofopennings
 		/// rebuilds the list from the windows that its table keeps.
