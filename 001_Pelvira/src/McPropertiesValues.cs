@@ -112,6 +112,12 @@ namespace Pelvira
     /// <summary>The names of the properties of the group.</summary>
     public List<string> GetNames()
     {
+      return GetNames(false);
+    }
+
+    /// <summary>The names of the properties of the group, or of those it shows (in a property grid).</summary>
+    private List<string> GetNames(bool shown)
+    {
       List<string> names = new List<string>();
       object managed = Managed;
       if (managed != null)
@@ -120,7 +126,7 @@ namespace Pelvira
         IMcDynamicProperties dynamic = managed as IMcDynamicProperties;
         ICollection<McDynamicProperty> properties = dynamic == null ? null : dynamic.GetProperties(out exclusive);
         // an object whose dynamic properties are exclusive shows only them, not its own members
-        foreach (PropertyInfo info in exclusive ? new PropertyInfo[0] : managed.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        foreach (PropertyInfo info in shown && exclusive ? new PropertyInfo[0] : managed.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
         {
           if (info.GetIndexParameters().Length == 0 && info.DeclaringType.Assembly != typeof(McObject).Assembly)
             names.Add(info.Name);
@@ -178,10 +184,10 @@ namespace Pelvira
       return value is IConvertible ? Convert.ToInt32(value, System.Globalization.CultureInfo.InvariantCulture) : defaultValue;
     }
 
-    /// <summary>The properties of the group.</summary>
+    /// <summary>The properties of the group that it shows.</summary>
     public List<McProperty> GetProps()
     {
-      return GetNames().ConvertAll(n => new McProperty(n, this));
+      return GetNames(true).ConvertAll(n => new McProperty(n, this));
     }
   }
 
