@@ -1,7 +1,8 @@
 // Stand-in for the native CAD host program: it starts the core as the host did, loads each
 // plug-in named on its command line through the core's loader, then runs the commands typed on
 // standard input or typed into its command-line window (a command's prompts read the lines after
-// it) until the standard input ends. Like the host, it opens a new drawing to work in.
+// it) until the standard input ends. Like the host, it opens a new drawing to work in, and builds
+// its project side bar once the plug-ins have started.
 using System;
 using Pelvira.Engine;
 
@@ -18,6 +19,7 @@ namespace CadHost
 			{
 				NativeHost.LoadPlugin(path);
 			}
+			NativeHost.BuildProjectBar();
 			string line;
 			while ((line = NativeHost.ReadInput("Command: ")) != null)
 			{

@@ -11,12 +11,19 @@ namespace McKM.UI
     /// The project manager's tab of the host's project side bar (the "TCM" project): the panel
     /// (KmProjectManagerTab) in a WinForms host that the side bar embeds by its handle, over the
     /// view model of the side bar's project, shown anew when the project changes. Its fields name
-    /// no WPF type, so KmMain can make it where the host has a side bar.
+    /// no WPF type and its WPF host is made only when shown, so KmMain can make it where the host
+    /// has a side bar (under Mono too).
     /// </summary>
     public class KmProjectManagerTabHost : IMgdProjectSubWindow
     {
-        private readonly Control m_host = new ElementHost { Dock = DockStyle.Fill };
+        private Control m_host;
         private object m_viewModel;
+
+        /// <summary>The WinForms host of the panel, made when the side bar first shows the tab.</summary>
+        private Control Host
+        {
+            get { return m_host ?? (m_host = new ElementHost { Dock = DockStyle.Fill }); }
+        }
 
         /// <summary>Adds the tab to the side bar.</summary>
         public static void AddTo(McProjectCtrl sideBar)
@@ -26,7 +33,7 @@ namespace McKM.UI
 
         public IntPtr GetHandle()
         {
-            return m_host.Handle;
+            return Host.Handle;
         }
 
         public bool OnEvent(int Event, object param1, object param2)
@@ -47,7 +54,7 @@ namespace McKM.UI
                 return false;
             var viewModel = new KmProjectManagerViewModel(kmProject);
             m_viewModel = viewModel;
-            ((ElementHost)m_host).Child = new KmProjectManagerTab(viewModel);
+            ((ElementHost)Host).Child = new KmProjectManagerTab(viewModel);
             return true;
         }
 

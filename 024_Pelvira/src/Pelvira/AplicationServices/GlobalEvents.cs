@@ -66,6 +66,8 @@ namespace Pelvira.AplicationServices
     internal static void FireUpdateAll() { Raise(UpdateAll, EventArgs.Empty); }
     internal static void FireEditObject(EditObjectArgs args) { Raise(EditObject, args); }
     internal static void FireEditObjects(EditObjectsArgs args) { Raise(EditObjects, args); }
+    /// <summary>The handlers of the host's custom events, each told on its own (NativeHost.BuildProjectBar).</summary>
+    internal static Delegate[] CustomEventHandlers { get { return CustomEvent == null ? new Delegate[0] : CustomEvent.GetInvocationList(); } }
     internal static unsafe void FireViewCameraChanged(NativeView view) { Raise(ViewCameraChanged, new ViewCameraChangedArgs((IMcsNativeView*)(void*)view.GetIntPtr())); }
   }
 
