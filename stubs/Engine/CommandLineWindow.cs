@@ -105,6 +105,9 @@ namespace Pelvira.Engine
 					// the host's windows go on while it waits: a modeless window takes its clicks
 					if (System.Windows.Forms.Application.OpenForms.Count > 0)
 						System.Windows.Forms.Application.DoEvents();
+					// a window that ended the prompt's jig meanwhile ends the prompt as cancelled
+					if (NativeHost.PromptEnded)
+						return null;
 					if (consoleLine.Wait(100))
 					{
 						line = consoleLine.Result;

@@ -154,7 +154,9 @@ namespace Pelvira.Engine
 				Output.WriteLine();
 				return null;
 			}
+			waiting = true;
 			string line = typedAhead.Count > 0 ? typedAhead.Dequeue() : Input.ReadLine();
+			waiting = PromptEnded = false;
 			// Esc typed cancels the prompt of a command (as the end of input); at the command prompt it is nothing.
 			if (line != null && line.Contains(CommandLineWindow.Escape))
 				line = CurrentCommand == null ? "" : null;

@@ -1,6 +1,8 @@
 // Stand-in for the host's ending of the running command (McContext.TerminateCommand): the command
 // that runs has its prompts cancelled until it returns; a command it starts afterwards runs as
-// usual. Compiled into the core.
+// usual. And for the ending of a jig's input (InputJig.Terminate, as a dialog that closes ends the
+// prompt that it kept open): the prompt that waits for its line then ends as cancelled. Compiled
+// into the core.
 namespace Pelvira.Engine
 {
 	public static partial class NativeHost
@@ -16,6 +18,15 @@ namespace Pelvira.Engine
 		private static bool IsTerminated
 		{
 			get { return terminated != null && terminated == CurrentCommand; }
+		}
+
+		/// <summary>Whether a prompt waits for its line, and whether its jig ended it meanwhile (a prompt of a command: the command line's is never ended).</summary>
+		private static bool waiting;
+		internal static bool PromptEnded { get; private set; }
+
+		internal static void EndPrompt()
+		{
+			PromptEnded = waiting && CurrentCommand != null;
 		}
 	}
 }

@@ -107,10 +107,11 @@ namespace Pelvira.DatabaseServices
       }
     }
 
-    /// <summary>Ends the jig's input.</summary>
+    /// <summary>Ends the jig's input: a prompt of it that waits for its line ends as cancelled.</summary>
     public void Terminate()
     {
       Release();
+      NativeHost.EndPrompt();
     }
 
     public void ExcludeObject(McObjectId id)
