@@ -35,25 +35,6 @@ namespace Architecture.Tests
 			return Database.Active.Objects.Where(o => !o.Erased && o.Managed is McTable).Select(o => new McObjectId(o.Id)).ToArray();
 		}
 
-		/// <summary>
-		/// A template table of the catalogue with its id (which a program's parameter names, when
-		/// one is given): its heading rows, then the rows of markers that are copied for each row written.
-		/// </summary>
-		private static void Template(int parameter, long id, params string[][] rows)
-		{
-			McTable template = new McTable();
-			template.Columns.AddRange(0, rows[0].Length);
-			template.Rows.AddRange(0, rows.Length);
-			for (int r = 0; r < rows.Length; r++)
-				for (int c = 0; c < rows[r].Length; c++)
-					template[r, c].Value = rows[r][c];
-			DataElement stored = DataService.CreateElement(DataService.Root, "Template " + parameter, 0);
-			stored.Id = id;
-			stored.Object = template;
-			if (parameter != 0)
-				McParamManager.SetParam(id, parameter);
-		}
-
 		/// <summary>A room of the drawing (a rectangle from the origin, made by convertToRooms) with its floor's layers.</summary>
 		private static McRoom Room(string number, string name, string group, double width, double height, string flooring)
 		{
@@ -79,7 +60,7 @@ namespace Architecture.Tests
 		[Fact]
 		public void ExplfloorsSumsTheRoomsOfEachFloorAndItsEditGroupsThemByType()
 		{
-			Template(20674, 7001, new[] { "$HeaderNameOrNumber", "Floor", "Drawing", "Layers", "Thickness", "Units", "Area" },
+			Renlelia.Tests.Host.TableTemplate(20674, 7001, new[] { "$HeaderNameOrNumber", "Floor", "Drawing", "Layers", "Thickness", "Units", "Area" },
 				new[] { "", "$RowNameOrNumberType", "$RowDrawing", "$RowElementsFloor", "$RowThickness", "$RowUnits", "$RowSquare" });
 			McRoom office = Room("101", "Office", "Offices", 4000, 2500, "Tile");
 			McRoom hall = Room("102", "Hall", "Public", 2000, 1500, "Stone");
@@ -129,7 +110,7 @@ namespace Architecture.Tests
 		[Fact]
 		public void ExplroomsHeadsEachApartmentWithItsAreaAndItsEditListsTheRoomsInOrder()
 		{
-			Template(20672, 7002, new[] { "Number", "Name", "Area", "Category" }, new[] { "$Section", "", "", "" },
+			Renlelia.Tests.Host.TableTemplate(20672, 7002, new[] { "Number", "Name", "Area", "Category" }, new[] { "$Section", "", "", "" },
 				new[] { "$RowNumber", "$RowName", "$Square", "$RowCategory" });
 			McRoom office = Room("101", "Office", "", 4000, 2500, "Tile");
 			McRoom hall = Room("201", "Hall", "", 2000, 1500, "Stone");
@@ -188,7 +169,7 @@ namespace Architecture.Tests
 		[Fact]
 		public void ListofopenningsCountsTheWindowsOfEachPositionByFloorAndItsEditRebuildsIt()
 		{
-			Template(0, 5824333821000942488L, new[] { "$NameSpecification", "", "", "", "", "" },
+			Renlelia.Tests.Host.TableTemplate(0, 5824333821000942488L, new[] { "$NameSpecification", "", "", "", "", "" },
 				new[] { "Pos", "Mark", "Name", "$RowGroup", "Total", "Note" },
 				new[] { "", "", "", "$NameGroup", "", "" },
 				new[] { "$Section", "", "", "", "", "" },
@@ -221,7 +202,7 @@ namespace Architecture.Tests
 		[Fact]
 		public void TableroomsWritesTheFinishesOfEachRoomAndItsEditRebuildsIt()
 		{
-			Template(20670, 7003, new[] { "$HeaderFloor", "$HeaderNumber", "$HeaderName", "Finishing", "", "Note" },
+			Renlelia.Tests.Host.TableTemplate(20670, 7003, new[] { "$HeaderFloor", "$HeaderNumber", "$HeaderName", "Finishing", "", "Note" },
 				new[] { "", "", "", "$HeaderElementName", "$HeaderPerimeterOrSquare", "" },
 				new[] { "", "$Section", "", "", "", "" },
 				new[] { "", "$RowNumber", "$RowName", "", "", "$RowNote" });

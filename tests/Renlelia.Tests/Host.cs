@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Pelvira;
+using Pelvira.AplicationServices;
 using Pelvira.Engine;
+using Pelvira.Symbols.Tables;
 using Xunit;
 
 namespace Renlelia.Tests
@@ -29,6 +31,25 @@ namespace Renlelia.Tests
 			Pelvira.DataServices.Element element = new Pelvira.DataServices.Connection().GetRoot("Markers", true).CreateElement(text, Pelvira.DataServices.DbDataTypes.Markers);
 			DataService.FindElement(element.ID).Object = note;
 			return element.ID;
+		}
+
+		/// <summary>
+		/// A template table of the catalogue with its id (which a program's parameter names, when
+		/// one is given): its heading rows, then the rows of markers that are copied for each row written.
+		/// </summary>
+		public static void TableTemplate(int parameter, long id, params string[][] rows)
+		{
+			McTable template = new McTable();
+			template.Columns.AddRange(0, rows[0].Length);
+			template.Rows.AddRange(0, rows.Length);
+			for (int r = 0; r < rows.Length; r++)
+				for (int c = 0; c < rows[r].Length; c++)
+					template[r, c].Value = rows[r][c];
+			DataElement stored = DataService.CreateElement(DataService.Root, "Template " + parameter, 0);
+			stored.Id = id;
+			stored.Object = template;
+			if (parameter != 0)
+				McParamManager.SetParam(id, parameter);
 		}
 
 		/// <summary>The handle of an object as a prompt reads it.</summary>

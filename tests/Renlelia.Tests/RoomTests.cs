@@ -111,23 +111,33 @@ namespace Renlelia.Tests
 			Assert.IsType<ExplicFloors>(opened[1]);
 		}
 
+		/// <summary>Types a text into a cell of the first row of a grid: into the box that the keys go to (the focus) once the cell is entered.</summary>
+		private static void Type(DataGridView grid, int column, string text)
+		{
+			grid.CurrentCell = grid[column, 0];
+			grid.EditingControl.Controls.OfType<TextBox>().Single(box => box.Focused).Text = text;
+		}
+
 		[Fact]
-		public void EditOfTwoRoomsOpensTheRoomDialogWhoseFinishingTableroomsLists()
+		public void EditOfTwoRoomsOpensTheRoomDialogWhoseFinishingTypedTableroomsTabulates()
 		{
 			McRoom[] rooms = { Room("104", "Office"), Room("105", "Hall") };
-			foreach (McRoom room in rooms)
-				room.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture><element><prop name=\"element_type\">Walls</prop><prop name=\"garniture\">Paint</prop><prop name=\"calculate_by\">modificator</prop><prop name=\"value\">10</prop></element></garniture></root>";
 			string handles = string.Join(" ", rooms.Select(r => Host.Handle(r.ID))) + "\n";
 			Form dialog = null;
-			// the room dialog, once shown, has the finishing of both rooms set to the ceiling (as its
-			// grid sets the row's item) and is confirmed
+			// the room dialog, once shown: on its finishing tab (the rooms have none yet) a finishing
+			// is added, its element and finish typed and the typing ended in the next cell, then the
+			// dialog is confirmed
 			EventHandler<OnShowFormEventArgs> shown = (sender, e) => ((Form)sender).Shown += (form, args) =>
 			{
 				dialog = (Form)form;
 				AssertLaidOut(dialog);
-				DataGridView finishing = Host.Find<DataGridView>(Host.Find<Control>(dialog, "garniture"), "dataGridView1");
-				object element = ((BindingSource)finishing.DataSource)[0];
-				TypeDescriptor.GetProperties(element)["ElementType"].SetValue(element, "Ceiling");
+				Control garniture = Host.Find<Control>(dialog, "garniture");
+				((TabControl)garniture.Parent.Parent).SelectedTab = (TabPage)garniture.Parent;
+				Host.Find<ToolStrip>(garniture, "m_toolStrip1").Items["toolStripButton1"].PerformClick();
+				DataGridView finishing = Host.Find<DataGridView>(garniture, "dataGridView1");
+				Type(finishing, 0, "Ceiling");
+				Type(finishing, 1, "Plaster");
+				finishing.CurrentCell = finishing[2, 0];
 				Host.Find<Button>(dialog, "button5").PerformClick();
 			};
 			McRoom.OnShowForm += shown;
@@ -142,9 +152,24 @@ namespace Renlelia.Tests
 			}
 			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
 			Assert.IsType<RoomForm>(dialog);
+
+			Host.TableTemplate(20670, 7003, new[] { "", "Finishing of the rooms", "", "" },
+				new[] { "$HeaderFloor", "", "Finishing", "" },
+				new[] { "", "$HeaderNameOrNumber", "$HeaderElementName", "$HeaderPerimeterOrSquare" },
+				new[] { "", "$Section", "", "" },
+				new[] { "$RowFloor", "$RowNameOrNumber", "$RowElementFurniture", "" });
 			List<string> elements = null;
-			Host.Run("tablerooms", handles, form => elements = Host.Find<CheckedListBox>(form, "checkedListBox1").Items.Cast<object>().Select(i => i.ToString()).ToList());
+			printed = Host.Run("tablerooms", handles + "5,5\n", form =>
+			{
+				elements = Host.Find<CheckedListBox>(form, "checkedListBox1").Items.Cast<object>().Select(i => i.ToString()).ToList();
+				Host.Find<Button>(form, "button5").PerformClick();
+			});
+			Assert.True(printed.IndexOf("Error", StringComparison.Ordinal) < 0, printed);
 			Assert.Equal(new[] { "Ceiling" }, elements);
+			McTable table = Database.Active.Objects.Select(o => o.Managed).OfType<McTable>().Single();
+			string[] rows = Enumerable.Range(0, table.Rows.Count).Select(r => table[r, 0].Value + "|" + table[r, 1].Value).ToArray();
+			Assert.Equal("Ceiling", table[2, 1].Value);
+			Assert.Equal(new[] { "Hall|Plaster", "Office|Plaster" }, rows.Skip(3).ToArray());
 		}
 
 		[Fact]

@@ -654,7 +654,8 @@ namespace Renlelia
 
         /// <summary>
         /// The pending edit is cancelled first, and the new item is inserted above the current row,
-        /// which then moves to it.
+        /// which then moves to it; with no row yet (no finishing) it is the first. The grid has no
+        /// row for new items: under Mono a grid bound to a list adds items from it twice and fails.
         /// </summary>
         private void toolStripButton1_Click(object sender, EventArgs e)
         {
@@ -667,6 +668,10 @@ namespace Renlelia
                     m_objectsSource.Insert(index, ObjectInfo.CreateNew(m_objectInfoList));
                     dataGridView1.CurrentCell = dataGridView1[0, index];
                 }
+            }
+            else
+            {
+                m_objectsSource.Add(ObjectInfo.CreateNew(m_objectInfoList));
             }
         }
 
@@ -1821,6 +1826,7 @@ namespace Renlelia
             // 
             // dataGridView1
             // 
+            this.dataGridView1.AllowUserToAddRows = false;
             this.dataGridView1.AutoGenerateColumns = false;
             this.dataGridView1.ClipboardCopyMode = System.Windows.Forms.DataGridViewClipboardCopyMode.EnableWithoutHeaderText;
             this.dataGridView1.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;

@@ -1004,6 +1004,10 @@ namespace Renlelia.GUI.Controls.DataGridViewMultilineComboBox
 			if (selectAll)
 				_textBox.SelectAll();
 
+			// The keys go to the text box once this control has the focus. Mono's grid does not give
+			// it (it keeps the focus and sends the keys to this control's own window).
+			Focus();
+
 			// Reopens the list if DropDownListVisible was set before editing began.
 			if (_buttonPressed)
 				ShowDropDownList();
