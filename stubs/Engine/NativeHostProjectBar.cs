@@ -1,6 +1,6 @@
 // Stand-in for the host's project side bar: the core's McProjectCtrl that McProjectManager.GetSideBar
-// gives, which keeps the tabs (sub windows) that plug-ins set on it; the console host shows none of
-// them. The host has it from its start, and builds it once the plug-ins that start with it have
+// gives, which keeps the tab (sub window) that a plug-in set on it last as its active one; the
+// console host shows none. The host has it from its start, and builds it once the plug-ins that start with it have
 // started: then it raises GlobalEvents.CustomEvent with BuildProjectBar, whose handlers add their
 // tabs. Compiled into the core.
 using System;

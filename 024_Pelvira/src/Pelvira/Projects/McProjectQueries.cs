@@ -166,13 +166,10 @@ public partial class McObjNode {
 }
 
 public partial class McProjectCtrl {
-  private readonly Dictionary<string, IMgdProjectSubWindow> m_subWindows = new Dictionary<string, IMgdProjectSubWindow>();
-
   /// <summary>Adds a tab of a name to the side bar, showing the window.</summary>
   public bool SetSubWindow(string name, IMgdProjectSubWindow window) {
     if (string.IsNullOrEmpty(name) || window == null)
       return false;
-    m_subWindows[name] = window;
     m_activeSubWindow = window;
     return true;
   }
