@@ -12,7 +12,7 @@ namespace TestSQL
     public partial class Form1
     {
         /// <summary>
-        /// Copies the form state into the fields read by setSqlParams and setTest. The standards
+        /// Copies the form state into the fields read by setTest. The standards
         /// and views strings are built fresh on each call.
         /// </summary>
         private void setParams()
