@@ -20,6 +20,6 @@ internal static class Program
 			Console.WriteLine("edited: " + edit.Text.Replace("\r\n", " / "));
 			File.WriteAllText(saved, edit.Rtf);
 		}
-		Console.WriteLine("saved " + Path.GetFileName(saved) + ": " + File.ReadAllText(saved));
+		Console.WriteLine("saved " + Path.GetFileName(saved));
 	}
 }
