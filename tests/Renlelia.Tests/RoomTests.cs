@@ -91,7 +91,7 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void TableroomsExplfloorsAndMarkobOpenTheirDialogsLaidOut()
+		public void TableroomsAndExplfloorsOpenTheirDialogsLaidOut()
 		{
 			McRoom room = Room("102", "Hall");
 			List<Form> opened = new List<Form>();
@@ -102,10 +102,6 @@ namespace Renlelia.Tests
 			};
 			string printed = Host.Run("tablerooms", Host.Handle(room.ID) + "\n", open);
 			printed += Host.Run("explfloors", Host.Handle(room.ID) + "\n", open);
-			// the marking dialog is modeless: it stays open after the command
-			printed += Host.Run("markob", "");
-			using (Form marking = Application.OpenForms.OfType<McsObjectsMarking.McsMarkingDialog>().Single())
-				open(marking);
 			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
 			Assert.IsType<RegisterForm>(opened[0]);
 			Assert.IsType<ExplicFloors>(opened[1]);
@@ -251,6 +247,7 @@ namespace Renlelia.Tests
 			Form dialog = Application.OpenForms.OfType<McsObjectsMarking.McsMarkingDialog>().Single();
 			try
 			{
+				AssertLaidOut(dialog);
 				NativeHost.Input = new System.IO.StringReader(Host.Handle(line.ID) + "," + Host.Handle(other.ID) + "\n");
 				Host.Find<Button>(dialog, "buttonSelectFromDrawing").PerformClick();
 				TreeView tree = Host.Find<TreeView>(dialog, "treeViewMarkingType");
