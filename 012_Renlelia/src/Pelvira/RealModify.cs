@@ -87,13 +87,11 @@ namespace Pelvira.WinForms
                     // controls.
                     if (skey == null)
                         throw new Exception(@"Ошибка в реестре");
-                    // The container is laid out in its parent first (Mono lays out nested
-                    // containers late), so that the distance is not clamped to a size it has not
-                    // yet got; and in itself after, as Mono sizes the first panel to the distance
-                    // even when the second is collapsed, so that a container in it gets its size.
-                    ctr.Parent.PerformLayout();
                     //Считываем его свойство "положение границы" из реестра
                     ((SplitContainer)ctr).SplitterDistance = (int)skey.GetValue(name + "_Dist");
+                    // The container is laid out after (Mono lays out nested containers late and
+                    // sizes the first panel to the distance even when the second is collapsed), so
+                    // that a container in it has its size when its own distance is restored.
                     ctr.PerformLayout();
                 }
 
