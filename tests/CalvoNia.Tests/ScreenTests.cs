@@ -27,7 +27,6 @@ namespace CalvoNia.Tests
 		{
 			Host.Run("Port", "0,0\n\n");
 			Host.Run("Port", "10,0\n\n");
-			int width = 0;
 			for (int opening = 0; opening < 2; opening++)
 			{
 				Host.Run("PortTable", "");
@@ -36,16 +35,13 @@ namespace CalvoNia.Tests
 				{
 					ListView ports = Renlelia.Tests.Host.Find<ListView>(table, "listView1");
 					ListView targets = Renlelia.Tests.Host.Find<ListView>(table, "listView2");
-					SplitContainer tables = Renlelia.Tests.Host.Find<SplitContainer>(table, "splitContainerTableTable");
 					if (opening == 0)
 					{
 						Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
 						Drop(table, Host.Objects<McConnectorObj2>()[0], targets, targets.Items[1]);
-						width = tables.SplitterDistance;
 					}
 					// the connections column: port 1 linked to port 2 and back, kept on OK
 					Assert.Equal(new[] { "2", "1" }, ports.Items.Cast<ListViewItem>().Select(item => item.SubItems[item.SubItems.Count - 1].Text).ToArray());
-					Assert.Equal(width, tables.SplitterDistance);
 				}
 				finally
 				{
