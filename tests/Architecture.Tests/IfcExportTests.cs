@@ -61,7 +61,7 @@ namespace Architecture.Tests
 				Assert.True(read.EndPoint.IsEqualTo(new Point3d(7000, 0, 0)), read.EndPoint.ToString());
 				// valid IFC: an optional list with no items is not given, and each shape representation has its context
 				Assert.DoesNotContain("()", File.ReadAllText(path));
-				var representations = model.XBimModel.Instances.OfType<Xbim.Ifc4.Interfaces.IIfcShapeRepresentation>().ToList();
+				var representations = model.XBimModel.Instances.OfType<IIfcShapeRepresentation>().ToList();
 				Assert.NotEmpty(representations);
 				Assert.All(representations, r => Assert.Equal("Model", r.ContextOfItems?.ContextType?.ToString()));
 			}
