@@ -68,7 +68,7 @@ internal sealed partial class CNetLoader {
     // names KMCommands, whose commands KmMain registers, and holds its [CommandMethod]s elsewhere).
     // The classes of objects are known by their class ids before any application starts.
     foreach (Type type in types) {
-      if (type != null && IsLoadable(type) && type.IsDefined(typeof(McImplementationAttribute), false)) {
+      if (type != null && LoadFailure(type) == null && type.IsDefined(typeof(McImplementationAttribute), false)) {
         Pelvira.DatabaseServices.McObjectManager.RegisterImplementation(type);
       }
     }
@@ -123,14 +123,10 @@ internal sealed partial class CNetLoader {
   }
 
   /// <summary>
-  /// Whether a class can be set up here: under Mono a class whose base classes or fields name WPF
-  /// types fails when first asked about them (even when GetTypes listed it), and it is skipped.
+  /// Why a class cannot be set up here; null when it can: under Mono a class whose base classes or
+  /// fields name WPF types fails when first asked about them (even when GetTypes listed it), and it
+  /// is skipped.
   /// </summary>
-  private static bool IsLoadable(Type type) {
-    return LoadFailure(type) == null;
-  }
-
-  /// <summary>Why a class cannot be set up here; null when it can.</summary>
   private static string LoadFailure(Type type) {
     try {
       typeof(IExtensionApplication).IsAssignableFrom(type);
