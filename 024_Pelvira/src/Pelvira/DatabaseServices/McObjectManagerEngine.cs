@@ -47,10 +47,12 @@ namespace Pelvira.DatabaseServices
       return Database.FindObject(id.m_id, out drawing);
     }
 
-    /// <summary>The object of an id in any open document, or null.</summary>
+    /// <summary>The object of an id in any open document, or the document of a document's id, or null.</summary>
     public static unsafe McObject GetObject(McObjectId id)
     {
       DrawingObject obj = Find(id);
+      if (obj == null)
+        return McDocument.Of(Database.FindDocument(id.m_id));
       McObject managed = obj == null ? null : obj.Managed as McObject;
       // the engine keeps the object while its drawing holds it: a wrapper disposed by a command
       // (using (McTable table ...)) is handed out again with its pointer
