@@ -1235,7 +1235,16 @@ namespace CalvoNia
                 return false;
             }
 
-            ListViewHitTestInfo hitItem = listView.HitTest(e.Location);
+            ListViewHitTestInfo hitItem = null;
+            try
+            {
+                hitItem = listView.HitTest(e.Location);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // Mono's list view throws for a point outside the list (the button held down and
+                // the mouse moved off it), where Windows answers with no item.
+            }
 
             HighlightListviewHitItem(hitItem);
             return true;
