@@ -38,6 +38,10 @@ namespace CalvoNia.Tests
 					if (opening == 0)
 					{
 						Assert.Equal(new[] { "1", "2" }, ports.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray());
+						// a drag from the targets' empty part toward the ports' list leaves the table open and usable
+						Point toward = targets.PointToClient(ports.PointToScreen(new Point(10, ports.Height / 2)));
+						typeof(Control).GetMethod("OnMouseMove", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(targets, new object[] { new MouseEventArgs(MouseButtons.Left, 0, toward.X, toward.Y, 0) });
+						Assert.True(table.Visible);
 						Drop(table, Host.Objects<McConnectorObj2>()[0], targets, targets.Items[1]);
 					}
 					// the connections column: port 1 linked to port 2 and back, kept on OK
@@ -102,13 +106,18 @@ namespace CalvoNia.Tests
 		}
 
 		[Fact]
-		public void TheLibraryButtonOfAScreenOpensTheAttributeLibraryEditor()
+		public void TheLibraryButtonOfAScreenOpensTheAttributeLibraryEditorWithItsOkAndCancelLabelledApart()
 		{
 			bool opened = false;
 			Host.Run("CreatePort", "\nWater inlet\n", screen =>
 			{
 				if (screen is DynPropLibraryForm)
+				{
 					opened = true;
+					Button ok = Renlelia.Tests.Host.Find<Button>(screen, "buttonOk"), cancel = Renlelia.Tests.Host.Find<Button>(screen, "buttonCancel");
+					Assert.Equal(new[] { "OK", "Cancel" }, new[] { ok.Text, cancel.Text });
+					Assert.False(ok.Bounds.IntersectsWith(cancel.Bounds));
+				}
 				else
 					Renlelia.Tests.Host.Find<ToolStrip>(screen, "toolStripFind").Items["toolStripButtonEditLibrary"].PerformClick();
 			});
