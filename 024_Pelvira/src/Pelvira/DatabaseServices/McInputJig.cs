@@ -17,7 +17,7 @@ namespace Pelvira.DatabaseServices
         protected McObjectId m_ObjectId;
         protected McObjectId m_SnapedObjectId;
         protected Pelvira.Geometry.EntityGeometry m_geom;
-        protected McGeomParam m_geomPrm;
+        protected McGeomParam m_geomPrm = new McGeomParam();
         protected Pelvira.Geometry.Plane3d m_viewPlane;
         protected bool m_bAccept;
         protected bool m_bComputed;

@@ -218,6 +218,7 @@ namespace Pelvira.DatabaseServices
           result = new InputResult(0.0, this, 0);
           result.Point = point;
           result.RawPoint = point;
+          result.ViewPlane = new Plane3d();
           return result;
         }
         NativeHost.WriteMessage("A point is x,y[,z].");

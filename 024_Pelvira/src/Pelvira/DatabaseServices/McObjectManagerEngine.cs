@@ -103,11 +103,13 @@ namespace Pelvira.DatabaseServices
       return Add2Document(obj, McDocumentsManager.GetActiveDoc());
     }
 
-    /// <summary>Adds an object to a document: it gets its id and handle there, and its project node its values; false if it is in a document already.</summary>
+    /// <summary>Adds an object to a document: it gets its id and handle there, and its project node its values; true and nothing more if it is in that document already, false if it is in another.</summary>
     public static bool Add2Document(McDbObject obj, McDocument document)
     {
       Drawing drawing = McDocument.DrawingOf(document);
       DrawingObject native = obj == null ? null : obj.Native;
+      if (drawing != null && native != null && native.Drawing == drawing)
+        return true;
       if (drawing == null || native == null || !drawing.Add(native))
         return false;
       McEntity entity = native.Managed as McEntity;
@@ -143,7 +145,8 @@ namespace Pelvira.DatabaseServices
       McCustomBase custom = obj.Managed as McCustomBase;
       if (custom != null)
         custom.OnErase();
-      McDbEntity.NotifyReactors(obj, custom == null ? null : custom.DbEntity, true);
+      McEntity entity = obj.Managed as McEntity;
+      McDbEntity.NotifyReactors(obj, entity == null ? null : entity.DbEntity, true);
       bool selected = drawing.Selection.Contains(id.m_id);
       drawing.Erase(id.m_id);
       GlobalEvents.FireObjectErased(id);
