@@ -87,6 +87,7 @@ namespace McKM.Tests
 		{
 			var bar = new RfBarInstance();
 			Assert.True(bar.SetBaseShape(new LineSeg3d(Point3d.Origin, new Point3d(2500, 0, 0))));
+			Assert.True(bar.SetProjectionView(RfProjectionView.Frontal));
 			Assert.True(bar.SetByGost(new RfBarGostSizes { Standard = "ГОСТ 34028-2016", StandardClass = "А500С", Diameter = 12, RunningMeterMass = 0.888, BendRadiusCoefficient = "2.5d" }));
 			Assert.Equal(12, bar.Diameter);
 			Assert.Equal(0.888 * 2.5, bar.Mass, 9);

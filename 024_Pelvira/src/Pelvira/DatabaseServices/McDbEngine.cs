@@ -432,12 +432,12 @@ namespace Pelvira.DatabaseServices
       return true;
     }
 
-    /// <summary>The geometry the entity breaks into: a custom object's exploded geometry, a standard object's own (empty when it has none).</summary>
+    /// <summary>The geometry the entity breaks into: a custom object's exploded geometry (what it draws when it gives none), a standard object's own (empty when it has none).</summary>
     public List<EntityGeometry> Explode()
     {
       McCustomBase custom = Entity as McCustomBase;
       if (custom != null)
-        return custom.OnGetExplodedGeometry() ?? new List<EntityGeometry>();
+        return custom.OnGetExplodedGeometry() ?? custom.GeometryCache;
       EntityGeometry geometry = HeldGeometry;
       return (object)geometry == null ? new List<EntityGeometry>() : new List<EntityGeometry> { geometry };
     }
