@@ -21,7 +21,11 @@ namespace McKM
 			// without a message and without opening an undo point.
 			if (!KmMain.IsKmLicensed(false) && !KmMain.IsRfLicensed(false) && !KmMain.IsKmLicensed(true))
 				return;
+			MakeAsmFromObj(bCreateAsmOcc);
+		}
 
+		private static void MakeAsmFromObj(bool bCreateAsmOcc)
+		{
 			//Получить предворительно выбранные объекты
 			var m_objsForNewAsm = McObjectManager.SelectionSet.CurrentSelection;
 			var jig = new InputJig();
