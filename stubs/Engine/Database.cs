@@ -90,7 +90,7 @@ namespace Pelvira.Engine
 	/// An object of a drawing: the native side of a managed object (a custom object's entity),
 	/// with its id, handle and layer once it is in a drawing.
 	/// </summary>
-	public sealed class DrawingObject : EngineObject
+	public sealed partial class DrawingObject : EngineObject
 	{
 		public Guid Id;
 		public long Handle;

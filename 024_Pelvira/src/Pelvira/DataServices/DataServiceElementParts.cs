@@ -55,9 +55,6 @@ namespace Pelvira.DataServices
 
   public partial class DBTable
   {
-    private static readonly ConditionalWeakTable<DataTable, object> ids = new ConditionalWeakTable<DataTable, object>();
-    private static int lastId;
-
     /// <summary>The index of the column with a name, or -1.</summary>
     public int GetColIdxByName(string name)
     {
@@ -70,10 +67,19 @@ namespace Pelvira.DataServices
       return Native.Rows.IndexOf(Native.Loaded[row]) + 1;
     }
 
-    /// <summary>The number of the table, given when first asked (the engine's tables have no numbers of their own).</summary>
+    /// <summary>The number of the table: its place among its element's tables, from 0 (a parameter code names its element's first table "0:").</summary>
     public int TableID
     {
-      get { return (int)ids.GetValue(Native, table => ++lastId); }
+      get
+      {
+        foreach (DataElement element in DataService.Elements(DataService.Root, true))
+        {
+          int index = DataTable.Of(element).IndexOf(Native);
+          if (index >= 0)
+            return index;
+        }
+        return -1;
+      }
     }
   }
 }
