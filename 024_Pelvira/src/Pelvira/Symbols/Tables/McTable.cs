@@ -54,7 +54,10 @@ namespace Pelvira.Symbols.Tables
 		public unsafe McTable()
 		{
 			Native = new Pelvira.Engine.NativeTable();
-			m_pPtr = (IMcObject*)new Pelvira.Engine.DrawingObject(this, TypeID).Native;
+			Pelvira.Engine.DrawingObject native = new Pelvira.Engine.DrawingObject(this, TypeID);
+			// the engine's table has a title among its object properties (008's specifications set it)
+			native.Properties((int)McProperties.PropertyType.Object)["Title"] = "";
+			m_pPtr = (IMcObject*)native.Native;
 		}
 
 		public override Guid ClassID

@@ -1,7 +1,7 @@
 namespace Pelvira.Symbols.Tables
 {
 	// What 008 asks of a table's cells and rows beside their formats: a line weight of a border by
-	// its name, a text underlined, a row that starts a section.
+	// its name, a text underlined, a section inserted.
 
 	/// <summary>The line weights that a table's border is set by (hundredths of a millimetre).</summary>
 	public enum LineweightEnum
@@ -54,10 +54,14 @@ namespace Pelvira.Symbols.Tables
 
 		public partial class RowsCollection
 		{
-			/// <summary>Makes the row at an index start a section of a type.</summary>
+			/// <summary>
+			/// Inserts a section of a type before the row at an index: its first and last line, both
+			/// of that type (008's specification has its title and the line under it so).
+			/// </summary>
 			public void InsertSection(SectionTypeEnum type, int index)
 			{
-				this[index].SectionType = type;
+				AddRange(index, 2);
+				this[index].SectionType = this[index + 1].SectionType = type;
 			}
 		}
 	}
