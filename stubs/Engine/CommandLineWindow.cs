@@ -101,7 +101,7 @@ namespace Pelvira.Engine
 					if (line != null)
 						return line;
 					if (consoleLine == null)
-						consoleLine = Task.Run(() => console.ReadLine());
+						consoleLine = ReadConsole();
 					// the host's windows go on while it waits: a modeless window takes its clicks
 					if (System.Windows.Forms.Application.OpenForms.Count > 0)
 						System.Windows.Forms.Application.DoEvents();
@@ -111,10 +111,18 @@ namespace Pelvira.Engine
 					if (consoleLine.Wait(100))
 					{
 						line = consoleLine.Result;
-						consoleLine = null;
+						// the next line is read at once: a prompt of a window's handler run meanwhile
+						// (a dialog's selection) takes it, and the prompt that waited reads the one after
+						if (line != null)
+							consoleLine = ReadConsole();
 						return line;
 					}
 				}
+			}
+
+			private Task<string> ReadConsole()
+			{
+				return Task.Run(() => console.ReadLine());
 			}
 
 			/// <summary>The next whole line typed into the window, or null.</summary>

@@ -234,28 +234,34 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void MarkobMarksTheObjectsPickedInTheDrawingWithTheMarkerChosen()
+		public void MarkobMarksTheObjectsPickedInTheDrawingWithTheMarkerChosenAndTheHostGoesOn()
 		{
 			DbLine line = new LineSeg3d(Point3d.Origin, new Point3d(20, 0, 0)), other = new LineSeg3d(new Point3d(0, 50, 0), new Point3d(20, 50, 0));
 			line.DbEntity.AddToCurrentDocument();
 			other.DbEntity.AddToCurrentDocument();
 			Host.MarkerTemplate("P7");
 
-			// the dialog stays open after the command (it is modeless): it is driven as the user would
+			// the dialog stays open after the command (it is modeless): it is driven as the user
+			// would while the host waits for the next command, its selection reading the line before it
 			Host.Run("markob", "");
 			Form dialog = Application.OpenForms.OfType<McsObjectsMarking.McsMarkingDialog>().Single();
 			try
 			{
 				AssertLaidOut(dialog);
-				NativeHost.Input = new System.IO.StringReader(Host.Handle(line.ID) + "," + Host.Handle(other.ID) + "\n");
-				Host.Find<Button>(dialog, "buttonSelectFromDrawing").PerformClick();
-				TreeView tree = Host.Find<TreeView>(dialog, "treeViewMarkingType");
-				tree.SelectedNode = tree.Nodes[0].Nodes[0];
-				Host.Find<RadioButton>(dialog, "radioButtonDefault").Checked = true;
-				Host.Find<Button>(dialog, "buttonOk").PerformClick();
+				dialog.BeginInvoke(new Action(() =>
+				{
+					Host.Find<Button>(dialog, "buttonSelectFromDrawing").PerformClick();
+					TreeView tree = Host.Find<TreeView>(dialog, "treeViewMarkingType");
+					tree.SelectedNode = tree.Nodes[0].Nodes[0];
+					Host.Find<RadioButton>(dialog, "radioButtonDefault").Checked = true;
+					Host.Find<Button>(dialog, "buttonOk").PerformClick();
+				}));
+				CommandLineWindow.Open(new System.IO.StringReader(Host.Handle(line.ID) + "," + Host.Handle(other.ID) + "\nnext\n"), new System.IO.StringWriter());
+				Assert.Equal("next", NativeHost.ReadInput("Command: "));
 			}
 			finally
 			{
+				CommandLineWindow.Close();
 				dialog.Close();
 			}
 
