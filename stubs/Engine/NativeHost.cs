@@ -132,6 +132,19 @@ namespace Pelvira.Engine
 			WriteMessage(command + ": " + inner.GetType().Name + ": " + inner.Message);
 		}
 
+		/// <summary>Tells the plug-ins' handlers of an event of the engine (objects appended, a drawing closed); a handler's exception is reported as the command's, and the engine goes on.</summary>
+		internal static void Tell(string command, Action tell)
+		{
+			try
+			{
+				tell();
+			}
+			catch (Exception e)
+			{
+				ReportException(command, e);
+			}
+		}
+
 		/// <summary>Runs a command with its answers typed ahead of the lines typed before (an unknown command takes none).</summary>
 		public static bool RunCommand(string name, IEnumerable<string> answers)
 		{

@@ -32,14 +32,7 @@ namespace Pelvira.Engine
 				DrawingObject obj = Database.FindObject(id, out drawing);
 				if (obj == null || obj.Erased)
 					continue;
-				try
-				{
-					Pelvira.AplicationServices.GlobalEvents.FireObjectAppended(new Pelvira.McObjectId(id));
-				}
-				catch (Exception e)
-				{
-					ReportException(command, e);
-				}
+				Tell(command, () => Pelvira.AplicationServices.GlobalEvents.FireObjectAppended(new Pelvira.McObjectId(id)));
 			}
 		}
 	}

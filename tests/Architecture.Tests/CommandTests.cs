@@ -43,6 +43,20 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
+		/// 018's T_CLOSEACTIVE closes the drawing, though the plug-in's handler of its close reaches
+		/// WPF types that Mono cannot load: the host reports it and closes the drawing all the same.
+		/// </summary>
+		[Fact]
+		public void CloseActiveClosesTheDrawingWithThePluginLoaded()
+		{
+			Assert.Equal(0, NativeHost.LoadPlugin(typeof(TestTool.Test).Assembly.Location));
+			// the host reads the line that 018 typed on its start
+			NativeHost.ReadInput("Command: ");
+			Host.Run("T_CLOSEACTIVE", "");
+			Assert.Empty(Pelvira.DatabaseServices.McDocumentsManager.GetDocuments());
+		}
+
+		/// <summary>
 		/// EquipmentList is the architecture's list, whose template table is the one that program
 		/// parameter 28490 names: with no template it places no table and ends quietly.
 		/// </summary>

@@ -660,9 +660,10 @@ namespace Pelvira.DatabaseServices
     public static void CloseDocument(McDocument document)
     {
       Drawing drawing = McDocument.DrawingOf(document);
-      GlobalEvents.FireCloseDocument(document);
+      // a plug-in's handler that fails is reported, and the drawing is closed all the same
+      NativeHost.Tell(NativeHost.CurrentCommand, () => GlobalEvents.FireCloseDocument(document));
       Database.Close(drawing);
-      GlobalEvents.FireDocumentClosed(drawing.Path);
+      NativeHost.Tell(NativeHost.CurrentCommand, () => GlobalEvents.FireDocumentClosed(drawing.Path));
     }
   }
 }
