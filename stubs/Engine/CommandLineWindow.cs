@@ -5,12 +5,16 @@
 // folder), whose file "input" takes the keys typed, read by the host as lines of its input, and
 // whose file "text" holds what the host printed since it was last cleared. The host program opens
 // it; it stands while the host runs, and while the host waits there for a line its open windows
-// (a modeless one) handle their events. Compiled into the core.
+// (a modeless one) handle their events; once its standard input has ended, the host quits and its
+// windows are closed. Compiled into the core.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 
 namespace Pelvira.Engine
 {
@@ -120,9 +124,34 @@ namespace Pelvira.Engine
 				}
 			}
 
+			/// <summary>Reads the console's next line; at its end the host quits, and its windows are closed.</summary>
 			private Task<string> ReadConsole()
 			{
-				return Task.Run(() => console.ReadLine());
+				Task<string> read = Task.Run(() => console.ReadLine());
+				read.ContinueWith(t => { if (t.Result == null) CloseWindows(); }, TaskContinuationOptions.LongRunning);
+				return read;
+			}
+
+			/// <summary>
+			/// As a host that quits closes its windows, they are closed on their thread, those that
+			/// its commands open meanwhile too (a dialog that a command waits on returns, and the
+			/// command with it), until the host has quit and closed its command line.
+			/// </summary>
+			private static void CloseWindows()
+			{
+				while (IsOpen)
+				{
+					try
+					{
+						foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+							form.BeginInvoke(new Action(() => { if (!form.IsDisposed) form.Close(); }));
+					}
+					catch (InvalidOperationException)
+					{
+						// a window opened or closed meanwhile: the next round takes them as they are
+					}
+					Thread.Sleep(100);
+				}
 			}
 
 			/// <summary>The next whole line typed into the window, or null.</summary>
