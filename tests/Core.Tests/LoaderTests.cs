@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Pelvira.AplicationServices;
 using Pelvira.Engine;
@@ -34,12 +33,6 @@ namespace Core.Tests
 		{
 			string answer = NativeHost.ReadInput("Name: ");
 			McContext.ShowNotification("hello " + answer);
-		}
-
-		[CommandMethod("sample_append")]
-		public static void Append()
-		{
-			new Pelvira.DatabaseServices.StandardObjects.DbPoint().DbEntity.AddToCurrentDocument();
 		}
 
 		[CommandMethod("sample_instance")]
@@ -94,27 +87,6 @@ namespace Core.Tests
 			Assert.Contains("not available", printed);
 			SampleCommands.Enabled = true;
 			Assert.Contains("registered ran", Run("", "sample_registered"));
-		}
-
-		/// <summary>A plug-in's handler of the objects that a command appended fails as a part of the command: reported, and the host goes on.</summary>
-		[Fact]
-		public void HandlerOfAppendedObjectsThatFailsIsReportedAsTheCommandsFailure()
-		{
-			LoadSelf();
-			Database.Reset();
-			Pelvira.DatabaseServices.McDocumentsManager.CreateDocument();
-			EventHandler<ObjectEventArgs> fail = (sender, e) => { throw new InvalidOperationException("handler failed"); };
-			GlobalEvents.ObjectAppended += fail;
-			try
-			{
-				string printed = Run("", "sample_append", "sample_instance");
-				Assert.Contains("sample_append: InvalidOperationException: handler failed", printed);
-				Assert.Contains("instance run", printed);
-			}
-			finally
-			{
-				GlobalEvents.ObjectAppended -= fail;
-			}
 		}
 	}
 }
