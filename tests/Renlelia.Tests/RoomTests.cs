@@ -126,6 +126,9 @@ namespace Renlelia.Tests
 			{
 				dialog = (Form)form;
 				AssertLaidOut(dialog);
+				// the Properties tab lists the rooms' parameters by the names that the dialog asks
+				var properties = Host.Find<Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid>(dialog, "propertyGrid1");
+				Assert.All(new[] { "number", "description", "category", "group", "height", "draw_boundary" }, name => Assert.True(properties.SetSelectedRow(name), name));
 				Control garniture = Host.Find<Control>(dialog, "garniture");
 				((TabControl)garniture.Parent.Parent).SelectedTab = (TabPage)garniture.Parent;
 				Host.Find<ToolStrip>(garniture, "m_toolStrip1").Items["toolStripButton1"].PerformClick();

@@ -174,12 +174,18 @@ namespace Pelvira.Architecture
     {
         public static readonly Guid TypeID = NativeGlobals.RoomClassId;
 
-        /// <summary>A new room: not yet in a document; its finishing and flooring (the XML texts that the room dialog edits) are empty.</summary>
+        /// <summary>
+        /// A new room: not yet in a document; it has its parameters under the names that the room
+        /// dialog and the architecture's room node ask, its finishing and flooring (the XML texts
+        /// that the room dialog edits) empty.
+        /// </summary>
         public unsafe McRoom()
             : base(null)
         {
-            NativeSet("mc_garniture", string.Empty);
-            NativeSet("mc_flooring", string.Empty);
+            foreach (string name in new[] { "number", "description", "category", "group", "mc_garniture", "mc_flooring" })
+                NativeSet(name, string.Empty);
+            Height = 0.0;
+            ShowBorder = false;
         }
 
         public override Guid ClassID
@@ -189,40 +195,40 @@ namespace Pelvira.Architecture
 
         public string Number
         {
-            get { return NativeGet("Number", string.Empty); }
-            set { NativeSet("Number", value); }
+            get { return NativeGet("number", string.Empty); }
+            set { NativeSet("number", value); }
         }
 
         public string Description
         {
-            get { return NativeGet("Description", string.Empty); }
-            set { NativeSet("Description", value); }
+            get { return NativeGet("description", string.Empty); }
+            set { NativeSet("description", value); }
         }
 
         public double Height
         {
-            get { return NativeGet("Height", 0.0); }
-            set { NativeSet("Height", value); }
+            get { return NativeGet("height", 0.0); }
+            set { NativeSet("height", value); }
         }
 
         /// <summary>The group of rooms that the room is listed under in the floor explication.</summary>
         public string Group
         {
-            get { return NativeGet("Group", string.Empty); }
-            set { NativeSet("Group", value); }
+            get { return NativeGet("group", string.Empty); }
+            set { NativeSet("group", value); }
         }
 
         public string Category
         {
-            get { return NativeGet("Category", string.Empty); }
-            set { NativeSet("Category", value); }
+            get { return NativeGet("category", string.Empty); }
+            set { NativeSet("category", value); }
         }
 
         /// <summary>Whether the contour of the room is drawn.</summary>
         public bool ShowBorder
         {
-            get { return NativeGet("ShowBorder", false); }
-            set { NativeSet("ShowBorder", value); }
+            get { return NativeGet("draw_boundary", false); }
+            set { NativeSet("draw_boundary", value); }
         }
 
         /// <summary>Whether the hatch of the room is drawn.</summary>
