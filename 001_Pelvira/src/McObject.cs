@@ -153,10 +153,14 @@ namespace Pelvira
 
         /// <summary>
         /// Lets go of the native object: the wrapper forgets its pointer and cached interfaces; the
-        /// engine keeps the object as long as its drawing holds it.
+        /// engine keeps the object as long as its drawing (or its container) holds it: the engine's
+        /// own object, which McObjectManager.GetObject hands out, stays whole when a command disposes it.
         /// </summary>
         private unsafe void _finalizeObj()
         {
+            Pelvira.Engine.DrawingObject held = Pelvira.Engine.EngineObject.FromNative(m_pPtr) as Pelvira.Engine.DrawingObject;
+            if (held != null && held.Managed == this && (held.Drawing != null || Pelvira.Engine.Database.IsContained(held)))
+                return;
             mcs_reset(true);
             m_pPtr = null;
         }

@@ -52,6 +52,12 @@ namespace Architecture.Tests
 			return room;
 		}
 
+		/// <summary>The number, name and area of each room, as the drawing holds them.</summary>
+		private static string[] Values(params McRoom[] rooms)
+		{
+			return rooms.Select(r => r.Number + "|" + r.Description + "|" + r.Area).ToArray();
+		}
+
 		/// <summary>
 		/// explfloors writes a row per floor with the rooms that have it and their summed area; its
 		/// table keeps the rooms, so editexplfloors rebuilds it in its place, here grouped by the
@@ -72,6 +78,8 @@ namespace Architecture.Tests
 				((Button)form.AcceptButton).PerformClick();
 			});
 			Assert.DoesNotContain("Exception", printed);
+			// the rooms that the command read (and disposed) keep their values
+			Assert.Equal(new[] { "101|Office|10000000", "102|Hall|3000000", "103|Store|1000000" }, Values(office, hall, store));
 			McObjectId tableId = Tables().Single();
 			McTable table = tableId.GetObjectOfType<McTable>();
 			Assert.Equal(3, table.Rows.Count);
@@ -138,6 +146,20 @@ namespace Architecture.Tests
 			});
 			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
 			Assert.Equal("Number|Name|Area\n101|Office|10000000\n102|Store|1000000\n201|Hall|3000000", Cells(Tables().Single()));
+		}
+
+		/// <summary>
+		/// explrooms with no template table in the catalogue ends as its code says, placing nothing,
+		/// and the rooms that it read (and disposed) keep their numbers, names and areas.
+		/// </summary>
+		[Fact]
+		public void ExplroomsWithNoTemplatePlacesNothingAndLeavesItsRoomsWhole()
+		{
+			McRoom office = Room("101", "Office", "", 4000, 2500, "Tile"), hall = Room("102", "Hall", "", 2000, 1500, "Stone");
+			string printed = Renlelia.Tests.Host.Run("explrooms", Handle(office.ID) + " " + Handle(hall.ID) + "\n", form => ((Button)form.AcceptButton).PerformClick());
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			Assert.Empty(Tables());
+			Assert.Equal(new[] { "101|Office|10000000", "102|Hall|3000000" }, Values(office, hall));
 		}
 
 		/// <summary>A window of the given mark in a wall of the drawing, on a floor.</summary>

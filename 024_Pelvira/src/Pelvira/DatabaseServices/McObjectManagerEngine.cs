@@ -54,8 +54,9 @@ namespace Pelvira.DatabaseServices
       if (obj == null)
         return McDocument.Of(Database.FindDocument(id.m_id));
       McObject managed = obj == null ? null : obj.Managed as McObject;
-      // the engine keeps the object while its drawing holds it: a wrapper disposed by a command
-      // (using (McTable table ...)) is handed out again with its pointer
+      // the engine keeps the object while its drawing holds it (a command's Dispose leaves it
+      // whole): one disposed while out of its drawing (erased, then undone) is handed out again
+      // with its pointer
       if (managed != null && managed.m_pPtr == null)
         managed.m_pPtr = (IMcObject*)obj.Native;
       return managed;
