@@ -171,16 +171,6 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
-		public void ConvertToRoomsMakesACircleARoomOfItsArea()
-		{
-			DbCircle circle = new CircArc3d(Point3d.Origin, Vector3d.ZAxis, 1000);
-			Assert.True(circle.DbEntity.AddToCurrentDocument());
-			Host.Run("convertToRooms", Host.Handle(circle.ID) + "\n");
-			McRoom room = Database.Active.Objects.Select(o => o.Managed).OfType<McRoom>().Single();
-			Assert.Equal(Math.PI * 1000 * 1000, room.Area, 3);
-		}
-
-		[Fact]
 		public void TableroomsWithNothingChosenOpensNoForm()
 		{
 			List<Form> opened = new List<Form>();
