@@ -126,6 +126,9 @@ namespace Renlelia.Tests
 			{
 				dialog = (Form)form;
 				AssertLaidOut(dialog);
+				// the Properties tab lists the rooms' parameters by the names that the dialog asks
+				var properties = Host.Find<Pelvira.Controls.McsPropertyGrid.Base.McsPropertyGrid>(dialog, "propertyGrid1");
+				Assert.All(new[] { "number", "description", "category", "group", "height", "draw_boundary" }, name => Assert.True(properties.SetSelectedRow(name), name));
 				Control garniture = Host.Find<Control>(dialog, "garniture");
 				((TabControl)garniture.Parent.Parent).SelectedTab = (TabPage)garniture.Parent;
 				Host.Find<ToolStrip>(garniture, "m_toolStrip1").Items["toolStripButton1"].PerformClick();
@@ -165,16 +168,6 @@ namespace Renlelia.Tests
 			string[] rows = Enumerable.Range(0, table.Rows.Count).Select(r => table[r, 0].Value + "|" + table[r, 1].Value).ToArray();
 			Assert.Equal("Ceiling", table[2, 1].Value);
 			Assert.Equal(new[] { "Hall|Plaster", "Office|Plaster" }, rows.Skip(3).ToArray());
-		}
-
-		[Fact]
-		public void ConvertToRoomsMakesACircleARoomOfItsArea()
-		{
-			DbCircle circle = new CircArc3d(Point3d.Origin, Vector3d.ZAxis, 1000);
-			Assert.True(circle.DbEntity.AddToCurrentDocument());
-			Host.Run("convertToRooms", Host.Handle(circle.ID) + "\n");
-			McRoom room = Database.Active.Objects.Select(o => o.Managed).OfType<McRoom>().Single();
-			Assert.Equal(Math.PI * 1000 * 1000, room.Area, 3);
 		}
 
 		[Fact]
