@@ -25,6 +25,12 @@ namespace Pelvira.Objects
       get { return TypeID; }
     }
 
+    /// <summary>The parametric object of a native entity (the one the engine keeps for it), or null.</summary>
+    internal static new unsafe McObject CastFrom(IntPtr native)
+    {
+      return McEntity.CastFrom(native) as McParametricObject;
+    }
+
     /// <summary>Makes the object from an element of the data service; false if there is no such element.</summary>
     public bool Initialize(long elementId)
     {
