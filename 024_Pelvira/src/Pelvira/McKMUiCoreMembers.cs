@@ -75,11 +75,7 @@ namespace Pelvira.DatabaseServices
       foreach (string item in answer.Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries))
       {
         McObjectId id = McObjectId.FromHandle(McObjectManager.ParseHandle(item));
-        if (id.IsNull || m_excluded.Contains(id) || ids.Contains(id))
-          continue;
-        SelectionChangedEventArgs args = new SelectionChangedEventArgs { ObjectId = id, Result = true };
-        SelectionAddFilter?.Invoke(this, args);
-        if (args.Result)
+        if (!id.IsNull && !m_excluded.Contains(id) && !ids.Contains(id) && FilterTakes(id))
           ids.Add(id);
       }
       return InputResult.ResultCode.Normal;

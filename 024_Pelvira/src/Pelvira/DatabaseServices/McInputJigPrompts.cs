@@ -313,7 +313,15 @@ namespace Pelvira.DatabaseServices
       return result;
     }
 
-    /// <summary>Asks for an object by its handle; excluded objects and unknown handles are refused and asked again.</summary>
+    /// <summary>Whether the selection's add filter takes an object (every object without a filter).</summary>
+    private bool FilterTakes(McObjectId id)
+    {
+      SelectionChangedEventArgs args = new SelectionChangedEventArgs { ObjectId = id, Result = true };
+      SelectionAddFilter?.Invoke(this, args);
+      return args.Result;
+    }
+
+    /// <summary>Asks for an object by its handle; excluded objects, those that the selection's add filter refuses and unknown handles are refused and asked again.</summary>
     public InputResult SelectObject(string prompt)
     {
       while (true)
@@ -323,7 +331,7 @@ namespace Pelvira.DatabaseServices
         if (result != null)
           return result;
         McObjectId id = McObjectId.FromHandle(McObjectManager.ParseHandle(answer));
-        if (!id.IsNull && !m_excluded.Contains(id))
+        if (!id.IsNull && !m_excluded.Contains(id) && FilterTakes(id))
         {
           result = new InputResult(0.0, this, 0);
           result.ObjectId = id;
