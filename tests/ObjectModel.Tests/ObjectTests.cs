@@ -122,7 +122,10 @@ namespace ObjectModel.Tests
 		{
 			TestBox box = new TestBox { Width = width };
 			Assert.True(box.DbEntity.AddToCurrentDocument());
-			Assert.False(box.DbEntity.AddToCurrentDocument());
+			// added again, it stays in the document as it is (the plug-ins add their new objects once more)
+			long handle = box.ID.Handle;
+			Assert.True(box.DbEntity.AddToCurrentDocument());
+			Assert.Equal(handle, box.ID.Handle);
 			return box.ID;
 		}
 
