@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Pelvira;
+using Pelvira.AplicationServices;
+using Pelvira.DatabaseServices;
+using Pelvira.DataServices;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Runtime;
+using Pelvira.Symbols.Tables;
+using Xunit;
+
+namespace McKM.Tests
+{
+	/// <summary>
+	/// The jobs of 008's licensed views, assemblies and specifications, which the host refuses at
+	/// their gate (the licence service grants none): each test starts behind the gate, running what
+	/// the command's body runs once its gate lets it pass, with the host stand-in answering the prompts.
+	/// </summary>
+	[Collection("host")]
+	public class ViewsSpecsBehindGateTests : Host
+	{
+		/// <summary>The managed objects of a class in the drawing.</summary>
+		private static T[] Objects<T>()
+		{
+			return Database.Active.Objects.Select(o => o.Managed).OfType<T>().ToArray();
+		}
+
+		/// <summary>Runs a command's body behind its gate as the host runs the command: by a name of its own, with the lines that answer its prompts.</summary>
+		private string Behind(Action body, params string[] answers)
+		{
+			McContext.RegisterCommand("behindGate", () => body(), CommandFlags.Modal);
+			Assert.True(Run("behindGate", out string printed, answers));
+			return printed;
+		}
+
+		/// <summary>
+		/// A beam or column placed by the points answered, as stBeam and stColumn's body places it
+		/// (KMCommands._cmd_insKmObject; its edit window is WPF), with the standard part that a new
+		/// profile takes when no other was used before, if the library holds it.
+		/// </summary>
+		private KmObjectInstance PlaceProfile(bool column, params string[] points)
+		{
+			KmObjectInstance profile = null;
+			Behind(() =>
+			{
+				KmProject project = KmProject.GetCurrent();
+				KmViewInstance view = project.GetOrCreateWorkingViewInstance(null, Point3d.Origin, project.Is3dMode, true, null, project.CorrectProjType(KmProject.PrjType.KM));
+				profile = view.CreateObjectInstance(project.CreateObjectInGroup(view.HostKmGroup, column, null), !view.Is3d);
+				Assert.Equal(hresult.s_Ok, profile.PlaceObject());
+			}, points);
+			return profile;
+		}
+
+		/// <summary>stAdd3dView's body: a 3D view of the working construction where the point is answered.</summary>
+		private static hresult Add3dView()
+		{
+			return KmProject.GetCurrent().CreateView(null, KmView.KmViewType.k3d, Plane3d.XYPlane, null, KmProject.PrjType.KM).PlaceObject();
+		}
+
+		private static string Handle(McObjectId id)
+		{
+			return id.Handle.ToString("X");
+		}
+
+		[Fact]
+		public void ProfilesArePlacedInA3dViewAndAnAssemblyIsMadeOfThem()
+		{
+			hresult placed = hresult.s_Ok;
+			// the view's place not answered: the view goes
+			Behind(() => placed = Add3dView(), "");
+			Assert.Equal(hresult.e_Fail, placed);
+			Assert.Empty(Objects<KmViewInstance>());
+			Behind(() => placed = Add3dView(), "5000,5000");
+			Assert.Equal(hresult.s_Ok, placed);
+			KmViewInstance view = Objects<KmViewInstance>().Single();
+			Assert.True(view.Is3d);
+			// stKmUse3dModels' body: the profiles are placed in 3D, in the view
+			KmProject.GetCurrent().Is3dMode = true;
+			KmObjectInstance beam = PlaceProfile(false, "0,0,3000", "6000,0,3000");
+			KmObjectInstance column = PlaceProfile(true, "6000,0,0");
+			Assert.Equal(new[] { beam.ID, column.ID }, view.KmV.GetKmObjInstancesIds());
+			// stMakeAsmOccFromObjs' body: the view selected with them is no part and is left out; the
+			// beam gives the occurrence its origin, and the occurrence's view is moved to the point
+			string printed = Behind(() => typeof(CommandMakeAsm).GetMethod("MakeAsmFromObj", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { true }),
+				Handle(beam.ID) + "," + Handle(column.ID) + "," + Handle(view.ID), "0,0,3000", "20000,5000");
+			Assert.Contains(string.Format(McKM.Resources.Strings.NumOfObjsMoved, McKM.Resources.Strings.Construction, 2), printed);
+			KmAsmOccInst occurrence = Objects<KmAsmOccInst>().Single();
+			Assert.Equal(view.ID, occurrence.HostViewInst.ID);
+			Assert.Equal(new[] { occurrence.ID }, view.KmV.GetKmObjInstancesIds());
+			KmViewInstance source = occurrence.SrcViewId.GetObjectOfType<KmViewInstance>();
+			Assert.True(source.Is3d);
+			Assert.Equal(McKM.Resources.Strings.Construction, source.HostKmGroup.Name);
+			Assert.Equal(view.HostKmGroup.ID, source.HostKmGroup.PrjNode.Parent.ID);
+			Assert.Equal(new[] { beam.ID, column.ID }, source.KmV.GetKmObjInstancesIds());
+			occurrence.GetECS(out Matrix3d ecs);
+			Assert.Equal(new Point3d(15000, 0, 3000), Point3d.Origin.TransformBy(ecs));
+		}
+
+		[Fact]
+		public void ASpecificationListsTheSizeOfTheProfilesPlacedWithTheMassOfEachType()
+		{
+			// the library's standard part that a new profile takes, its first size
+			DataElement standardBeam = DataService.CreateElement(DataService.GetFolder("DB\\Profiles", true), "Двутавр", 0);
+			standardBeam.Id = 5953229839950921681;
+			Pelvira.Engine.DataTable sizes = new Pelvira.Engine.DataTable();
+			foreach (string column in new[] { "Designation", "strStandard", "massa", "L" })
+				sizes.Columns.Add(new DBTableColumnInfo { strName = column, lValueType = column.Length == 1 || column == "massa" ? 1 : 0 });
+			sizes.Rows.Add(new object[] { "20Б1", "ГОСТ 26020-83", 22.4, 1000.0 });
+			Pelvira.Engine.DataTable.Of(standardBeam).Add(sizes);
+			try
+			{
+				// masses in tonnes rounded up to three places, a column for each type of part, totals of the rounded masses
+				McParamManager.SetParam(3, 33101);
+				McParamManager.SetParam(2, 30044);
+				PlaceProfile(false, "0,0", "6000,0");
+				PlaceProfile(true, "500,500");
+				// stCreateSpecification's body; the table's place not answered, the table goes
+				Action specify = () => new KmSpecTable().ShowUpdatedTable(KmProject.GetCurrent().GetActiveGroup(), (KmGroup)null, false);
+				Behind(specify, CommandLineWindow.Escape);
+				Assert.Empty(Objects<McTable>());
+				Behind(specify, "500,500");
+				McTable table = Objects<McTable>().Single();
+				Assert.Equal(new[] { "Балки", "Колонны" }, new[] { table[3, 4].Value, table[3, 5].Value });
+				Assert.Equal(new[] { "ГОСТ 26020-83", "I20Б1", "1", "0.135", "0.068", "0.203" }, new[] { 0, 2, 3, 4, 5, 6 }.Select(column => table[5, column].Value));
+				Assert.Equal(new[] { McKM.Resources.Strings.Tbl_AllProfiles, "0.203" }, new[] { table[7, 0].Value, table[7, 6].Value });
+			}
+			finally
+			{
+				DataService.Delete(standardBeam);
+			}
+		}
+	}
+}
