@@ -53,5 +53,25 @@ namespace Architecture.Tests
 			Assert.DoesNotContain("Exception", printed);
 			Assert.Empty(Database.Active.Objects);
 		}
+
+		/// <summary>
+		/// EquipmentList fills the template with the drawing's position markers: the template's
+		/// body row above its "$row" row goes, the "$row" row stays hidden, then the category's
+		/// heading and its positions follow.
+		/// </summary>
+		[Fact]
+		public void EquipmentListFillsATemplateWithABodyRowAboveItsTemplateRow()
+		{
+			Renlelia.Tests.Host.TableTemplate(28490, 7002, new[] { "Pos.", "Name", "Type", "Code", "Maker", "Units", "Quantity", "Mass", "Note" }, new[] { "$row" });
+			Renlelia.Tests.Host.PositionMarker("1", "Pump", "2");
+			Renlelia.Tests.Host.PositionMarker("2", "Tank", "1");
+
+			string printed = Host.Run("EquipmentList", "0,0\n");
+			Assert.DoesNotContain("Exception", printed);
+			Pelvira.Symbols.Tables.McTable table = Database.Active.Objects.Select(o => o.Managed).OfType<Pelvira.Symbols.Tables.McTable>().Single();
+			Assert.Equal(new[] { "$row", "%%uEquipment", "1", "2" }, table.Rows.Select(row => row.RowIndex == 1 ? table[1, 1].Value : table[row.RowIndex, 0].Value).ToArray());
+			Assert.Equal(0, table.Rows[0].Height);
+			Assert.Equal("2", table[2, 6].Value);
+		}
 	}
 }

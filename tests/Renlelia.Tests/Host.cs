@@ -33,6 +33,18 @@ namespace Renlelia.Tests
 			return element.ID;
 		}
 
+		/// <summary>A position marker of the equipment lists in the drawing (a universal marker named ТХ_Позиция) of the category Equipment.</summary>
+		public static void PositionMarker(string position, string name, string quantity)
+		{
+			Pelvira.Symbols.McUMarker marker = new Pelvira.Symbols.McUMarker();
+			Assert.True(marker.DbEntity.AddToCurrentDocument());
+			marker.DbEntity.ObjectProperties["Name"] = "ТХ_Позиция";
+			marker.DbEntity.ObjectProperties["sPosition"] = position;
+			marker.DbEntity.ObjectProperties["sName"] = name;
+			marker.DbEntity.ObjectProperties["sQuantity"] = quantity;
+			marker.DbEntity.ObjectProperties["sCategory"] = "Equipment";
+		}
+
 		/// <summary>
 		/// A template table of the catalogue with its id (which a program's parameter names, when
 		/// one is given): its heading rows, then the rows of markers that are copied for each row written.

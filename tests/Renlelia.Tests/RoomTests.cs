@@ -209,16 +209,9 @@ namespace Renlelia.Tests
 			DataElement stored = DataService.CreateElement(DataService.Root, "Equipment", 0);
 			stored.Id = 5524759105234443126L;
 			stored.Object = template;
-			foreach (string[] position in new[] { new[] { "1", "Pump", "2" }, new[] { "2", "Tank", "1" }, new[] { "1", "Pump", "3" } })
-			{
-				Pelvira.Symbols.McUMarker marker = new Pelvira.Symbols.McUMarker();
-				Assert.True(marker.DbEntity.AddToCurrentDocument());
-				marker.DbEntity.ObjectProperties["Name"] = "ТХ_Позиция";
-				marker.DbEntity.ObjectProperties["sPosition"] = position[0];
-				marker.DbEntity.ObjectProperties["sName"] = position[1];
-				marker.DbEntity.ObjectProperties["sQuantity"] = position[2];
-				marker.DbEntity.ObjectProperties["sCategory"] = "Equipment";
-			}
+			Host.PositionMarker("1", "Pump", "2");
+			Host.PositionMarker("2", "Tank", "1");
+			Host.PositionMarker("1", "Pump", "3");
 
 			string printed = Host.Run("EquipmentList", "0,0\n");
 

@@ -204,7 +204,7 @@ namespace Pelvira.Architecture.Tools
 
             var l = rs.Count;
             // The index advances only when no row is deleted, because deletion shifts the next row
-            // into position i.
+            // into position i (and the template row up by one where it lay below).
             for (var i = 0; i < l; )
             {
                 var row = rs[i];
@@ -213,6 +213,7 @@ namespace Pelvira.Architecture.Tools
                 {
                     rs.Delete(i);
                     l--;
+                    if (i < _iTemplateTableRow) _iTemplateTableRow--;
                 }
                 else i++;
             }
