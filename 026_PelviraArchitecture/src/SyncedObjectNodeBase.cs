@@ -80,14 +80,28 @@ namespace Pelvira.Architecture
 		}
 
 		/// <summary>
-		/// The node's object properties, and those of its drawing object with its contour (which
-		/// the adapters read from the object's own), which a newly bound object's node has none of yet.
+		/// The project's property keys (ARRoot.PropertyNames with its groups): the names under
+		/// which the adapters read a drawing object's values in the form that its nodes keep.
+		/// </summary>
+		private static readonly string[] ProjectPropertyKeys = PropertyKeys(typeof(ARRoot.PropertyNames)).ToArray();
+
+		private static IEnumerable<string> PropertyKeys(Type names)
+		{
+			return names.GetFields().Where(field => field.IsLiteral).Select(field => (string)field.GetRawConstantValue())
+				.Concat(names.GetNestedTypes().SelectMany(PropertyKeys));
+		}
+
+		/// <summary>
+		/// The node's object properties, then the project's keys, which the adapters read from its
+		/// drawing object in the node's form (a contour as text, a wall's points in its plan), then
+		/// the object's own, which a newly bound object's node has none of yet: each name once,
+		/// whatever its case (the node keeps one value a name), as the first of them spells it.
 		/// </summary>
 		public virtual IEnumerable<string> GetSyncedPropertyNamesToSynchronizeFromEntityToNode()
 		{
 			var dbEntity = NodeStorage.GetDbEntity();
 			var names = NodeStorage.GetObjPropertyNames();
-			return dbEntity == null ? names : names.Union(dbEntity.ObjectProperties.GetNames()).Union(new[] { ARRoot.PropertyNames.Contours });
+			return dbEntity == null ? names : names.Union(ProjectPropertyKeys, StringComparer.OrdinalIgnoreCase).Union(dbEntity.ObjectProperties.GetNames(), StringComparer.OrdinalIgnoreCase);
 		}
 
 		#endregion

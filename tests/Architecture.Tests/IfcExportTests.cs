@@ -70,17 +70,18 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
-		/// A slab and a roof drawn (Slab, Roof) inside a floor plan placed on the drawing become
-		/// products of the plan with their object's values, so that IfcExportSb writes them: they
-		/// read back, the roof with its slab.
+		/// A slab and a roof drawn (Slab, Roof) and a wall added inside a floor plan placed on the
+		/// drawing become products of the plan with their object's values, so that IfcExportSb
+		/// writes them: they read back, the roof with its slab.
 		/// </summary>
 		[Fact]
-		public void ASlabAndARoofDrawnInAPlacedPlanAreExported()
+		public void ASlabARoofAndAWallInAPlacedPlanAreExported()
 		{
 			FloorPlanNodeBase plan = TreeActionTests.PlacedPlan();
 			const string insideTheFrame = "1020,20\n1180,20\n1180,250\n1020,250\n\n";
 			Host.Run("Slab", insideTheFrame);
 			Host.Run("Roof", insideTheFrame);
+			new McPTWall { StartPoint = new Point3d(1020, 20, 0), EndPoint = new Point3d(1170, 20, 0), Width = 10, Height = 30 }.DbEntity.AddToCurrentDocument();
 
 			string path = Export(TreeActionTests.MadeInTheDrawing(solution => solution.Projects.Single()), "arch-export-slabs.ifc");
 			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
@@ -89,12 +90,43 @@ namespace Architecture.Tests
 				var slabs = model.Objects<LorreVan.Architecture.Slab>().ToList();
 				Assert.Equal(new IfcSlabTypeEnum?[] { IfcSlabTypeEnum.FLOOR, IfcSlabTypeEnum.ROOF }, slabs.Select(slab => slab.Type).ToArray());
 				Assert.Single(model.Objects<LorreVan.Architecture.Roof>());
+				var wall = model.Objects<AxisWall>().Single();
+				Assert.True((wall.EndPoint - wall.StartPoint).IsEqualTo(new Vector3d(150, 0, 0)), wall.StartPoint + " " + wall.EndPoint);
+			}
+		}
+
+		/// <summary>
+		/// A building read by IfcImportSb and exported again: its plan's frame, laid out at the scale
+		/// that the plan's extent needs, holds the walls, so a slab drawn over them joins the plan; the
+		/// file holds the walls, the door's opening, the room with its number and the slab.
+		/// </summary>
+		[Fact]
+		public void AnImportedBuildingIsExportedAgainWithItsRoomAndASlabDrawnOverItsWalls()
+		{
+			IfcImportTests.RunOnFile("IfcImportSb", IfcImportTests.StoreyFile());
+			var placed = Pelvira.Engine.Database.Active.Objects.Select(o => o.Managed).ToList();
+			BoundBlock sheet = placed.OfType<Pelvira.Symbols.McFormat>().Single().GetArea().Single().OrthoBoundBlock();
+			var walls = placed.OfType<McPTWall>().ToList();
+			Assert.All(walls, wall => Assert.True(sheet.Contains(wall.StartPoint) && sheet.Contains(wall.EndPoint), sheet.BasePoint + " " + wall.EndPoint));
+			Point3d corner = walls[0].StartPoint;
+			Host.Run("Slab", string.Join("\n", new[] { new Vector3d(100, -100, 0), new Vector3d(900, -100, 0), new Vector3d(900, 500, 0), new Vector3d(100, 500, 0) }
+				.Select(offset => (corner + offset).X + "," + (corner + offset).Y)) + "\n\n");
+
+			string path = Export(TreeActionTests.MadeInTheDrawing(solution => solution.Projects.Single()), "arch-reexport.ifc");
+			using (var model = new Model(XbimSchemaVersion.Ifc2X3))
+			{
+				Assert.True(model.OpenIfcFile(path));
+				Assert.Equal(2, model.Objects<AxisWall>().Count());
+				Assert.Single(model.Objects<LorreVan.Architecture.Opening>());
+				Assert.Equal("101", model.Objects<Space>().Single().Number);
+				Assert.Single(model.Objects<LorreVan.Architecture.Slab>());
 			}
 		}
 
 		/// <summary>
 		/// Runs IfcExportSb on a project as the project tree's export action hands it over, the file
-		/// named through the export's file provider where its save dialog would name it; the file's path.
+		/// named through the export's file provider where its save dialog would name it; the file's
+		/// path. Every object of the project is written: none is reported left out.
 		/// </summary>
 		private static string Export(ProjectNode project, string name)
 		{
@@ -104,7 +136,7 @@ namespace Architecture.Tests
 			IfcCommands.ExportedProject = project;
 			try
 			{
-				Host.Run("IfcExportSb", "");
+				Assert.DoesNotContain("not exported", Host.Run("IfcExportSb", ""));
 			}
 			finally
 			{

@@ -20,7 +20,7 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>An IFC file of a storey, written for the run.</summary>
-		private static string StoreyFile()
+		internal static string StoreyFile()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "arch-house.ifc");
 			using (var model = LorreVan.Tests.Data.BuildStorey(out _))
@@ -33,7 +33,7 @@ namespace Architecture.Tests
 		/// open dialog would name it (Mono's file dialog lists its folder on a thread that can
 		/// outlive it).
 		/// </summary>
-		private static string RunOnFile(string command, string path)
+		internal static string RunOnFile(string command, string path)
 		{
 			ARRoot.App.IfcImportModelProvider = new Pelvira.Ifc.IfcViewer.FromFileIfcModelProvider(new Pelvira.Ifc.IfcViewer.Tools.SpecifiedFilenameProvider(path));
 			try

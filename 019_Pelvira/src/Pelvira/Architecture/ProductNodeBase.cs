@@ -526,12 +526,13 @@ namespace Pelvira.Architecture
 
         /// <summary>
         /// Properties named by SkippedInitMainNodePropertyNames stay per copy and are not synced
-        /// from the entity.
+        /// from the entity where the node keeps a value of its own (a newly bound object's node,
+        /// which has none, takes the entity's).
         /// </summary>
         public override IEnumerable<string> GetSyncedPropertyNamesToSynchronizeFromEntityToNode()
         {
             var names = new List<string>();
-            names.AddRange(SkippedInitMainNodePropertyNames());
+            names.AddRange(SkippedInitMainNodePropertyNames().Where(name => NodeStorage.GetObjProperty(name) != null));
 
             return base.GetSyncedPropertyNamesToSynchronizeFromEntityToNode().Except(names);
         }
