@@ -5,7 +5,7 @@ using Pelvira.DatabaseServices;
 namespace Pelvira.Architecture.Persistance
 {
     /// <summary>
-    /// Maps sheet frame node properties (origin, size, orientation) to a McFormat entity.
+    /// Maps sheet frame node properties (origin, size, orientation, scale) to a McFormat entity.
     /// </summary>
     internal class FormatAdapter : ProductNodeAdapterBase
     {
@@ -43,6 +43,12 @@ namespace Pelvira.Architecture.Persistance
                             format.Horizontal = horiz;
                         }
                         return true;
+                    case "Scale":
+                        if (nodeValue is double scale)
+                        {
+                            format.DbEntity.Scale = scale;
+                        }
+                        return true;
                 }
             }
             return base.SetObjectProperty(entity, propertyName, nodeValue);
@@ -64,6 +70,9 @@ namespace Pelvira.Architecture.Persistance
                         return true;
                     case "Orientation":
                         objectValue = format.Horizontal;
+                        return true;
+                    case "Scale":
+                        objectValue = format.DbEntity.Scale;
                         return true;
                 }
             }
