@@ -119,6 +119,8 @@ namespace Architecture.Tests
 				Assert.Equal(2, model.Objects<AxisWall>().Count());
 				Assert.Single(model.Objects<LorreVan.Architecture.Opening>());
 				Assert.Equal("101", model.Objects<Space>().Single().Number);
+				// the storey aggregates the room once
+				Assert.Single(model.XBimModel.Instances.OfType<IIfcRelAggregates>().Single(r => r.RelatedObjects.OfType<IIfcSpace>().Any()).RelatedObjects);
 				Assert.Single(model.Objects<LorreVan.Architecture.Slab>());
 			}
 		}

@@ -292,7 +292,8 @@ namespace LorreVan.Internal
 
         /// <summary>
         /// The first aggregation whose relating object is obj is reused, and one is created
-        /// otherwise. The related object is added without checking for duplicates.
+        /// otherwise. The related object is added unless the aggregation already lists it (an
+        /// object placed in its parent again, as a space exported again).
         /// </summary>
         internal void AddDecomposingObjectToFirstAggregation(BaseObject obj, IIfcObjectDefinition decomposingObject)
         {
@@ -303,7 +304,8 @@ namespace LorreVan.Internal
                 relAggregates = (IIfcRelAggregates)_model.New(f => f.RelAggregates(ifc => ifc.RelatingObject = obj.Native));
                 relAggregates.RelatingObject = obj.Native;
             }
-            relAggregates.RelatedObjects.Add(decomposingObject);
+            if (!relAggregates.RelatedObjects.Contains(decomposingObject))
+                relAggregates.RelatedObjects.Add(decomposingObject);
         }
 
         /// <summary>
