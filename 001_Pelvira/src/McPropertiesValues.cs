@@ -54,7 +54,8 @@ namespace Pelvira
     {
       IMcDynamicProperties managed = Managed as IMcDynamicProperties;
       McDynamicProperty property = managed == null ? null : managed.GetProperty(name);
-      if (property != null || managed == null)
+      // a name of the engine's own is none of those the object shows
+      if (property != null || managed == null || Holds(name))
         return property;
       bool exclusive;
       foreach (McDynamicProperty shown in managed.GetProperties(out exclusive) ?? new McDynamicProperty[0])
@@ -120,12 +121,13 @@ namespace Pelvira
     {
       List<string> names = new List<string>();
       object managed = Managed;
+      bool exclusive = false;
       if (managed != null)
       {
-        bool exclusive = false;
         IMcDynamicProperties dynamic = managed as IMcDynamicProperties;
         ICollection<McDynamicProperty> properties = dynamic == null ? null : dynamic.GetProperties(out exclusive);
         // an object whose dynamic properties are exclusive shows only them, not its own members
+        // nor the engine's
         foreach (PropertyInfo info in shown && exclusive ? new PropertyInfo[0] : managed.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
         {
           if (info.GetIndexParameters().Length == 0 && info.DeclaringType.Assembly != typeof(McObject).Assembly)
@@ -136,7 +138,7 @@ namespace Pelvira
             names.Add(property.Name);
       }
       Dictionary<string, object> store = Store;
-      if (store != null)
+      if (store != null && !(shown && exclusive))
       {
         foreach (string name in store.Keys)
         {
@@ -147,10 +149,17 @@ namespace Pelvira
       return names;
     }
 
+    /// <summary>Whether the engine keeps a property of this name in the group.</summary>
+    private bool Holds(string name)
+    {
+      Dictionary<string, object> store = Store;
+      return store != null && store.ContainsKey(name);
+    }
+
     /// <summary>The property of this name, or null.</summary>
     public McProperty GetProperty(string name)
     {
-      return DynamicProperty(name) != null || GetNames().Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ? new McProperty(name, this) : null;
+      return Holds(name) || DynamicProperty(name) != null || GetNames().Exists(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)) ? new McProperty(name, this) : null;
     }
 
     /// <summary>A property's value as it is held, or the default if it is missing.</summary>

@@ -15,6 +15,11 @@ namespace Pelvira.CustomObjectBase
     public McOverlappedBase(OverlayModeEnum mode)
     {
       SetOverlay("OverlayMode", mode);
+      // the host's own property of an overlapped object, how it cuts the elements under it (008's
+      // CutMode shows it); none until set
+      DrawingObject native = Native;
+      if (native != null)
+        native.Properties((int)McProperties.PropertyType.Object)["CutAcElements"] = 0;
     }
 
     /// <summary>The overlay mode of the object (the one it was made with unless set since).</summary>
