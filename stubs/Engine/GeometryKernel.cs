@@ -576,6 +576,9 @@ namespace Pelvira.Engine
 			GePline src = c as GePline;
 			if (Vertices.Count == 0)
 			{
+				// a polyline of no points adds nothing
+				if (src != null && src.Vertices.Count == 0)
+					return false;
 				if (src != null)
 				{
 					Vertices = src.Vertices.ConvertAll(v => v.Clone());
