@@ -42,7 +42,7 @@ namespace McKM
 		Plan = 8,
 		Side = 9,
 		Line = 10,
-		Frontal = 11,
+		Frontal = Front,
 		Axonometry = 12
 	};
 
