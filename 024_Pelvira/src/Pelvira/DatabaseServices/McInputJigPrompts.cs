@@ -202,7 +202,11 @@ namespace Pelvira.DatabaseServices
       return GetPoint(prompt, Point3d.Origin);
     }
 
-    /// <summary>Asks for a point (absolute, or relative to the base point with "@"); another answer asks again.</summary>
+    /// <summary>
+    /// Asks for a point (absolute, or relative to the base point with "@"); where the jig forces
+    /// numbers, a number typed is taken too (the cursor does not move; GetCommand gives the number);
+    /// another answer asks again.
+    /// </summary>
     public InputResult GetPoint(string prompt, Point3d basePoint)
     {
       while (true)
@@ -211,6 +215,12 @@ namespace Pelvira.DatabaseServices
         InputResult result = NonValue(answer);
         if (result != null)
           return result;
+        double number;
+        if (ForceInputNumbers && TryParseNumber(answer, out number))
+        {
+          m_lastCommand = new CommandEventArgs(-1, answer);
+          return new InputResult(number, this, 0);
+        }
         Point3d point;
         if (TryParsePoint(answer, basePoint, out point))
         {
