@@ -64,9 +64,11 @@ namespace Pelvira.Services
 			return m_lastMethod;
 		}
 
-		/// <summary>Asks for a contour built in that way; null when the user cancels or the way gives none.</summary>
+		/// <summary>Asks for a contour built in that way (no way chosen: the last one); null when the user cancels or the way gives none.</summary>
 		public virtual LocationLoops BuildContour(ContourBuildMethod method)
 		{
+			if (method == ContourBuildMethod.Clean)
+				method = m_lastMethod;
 			List<Point3d> points = AskPoints(method);
 			if (points == null || points.Count < 3)
 				return null;
