@@ -118,7 +118,10 @@ namespace Pelvira.Engine
 			}
 			CurrentCommand = outer;
 			if (outer == null)
+			{
+				UpdateModified(command.Name);
 				TellAppended(command.Name);
+			}
 			if (terminated == command.Name)
 				terminated = null;
 			Pelvira.AplicationServices.GlobalEvents.FireCommandEnded(command.Name);
