@@ -113,7 +113,8 @@ namespace Pelvira.Geometry
         /// <summary>
         /// The offset of the polyline by the data's distance: the geometry extensions are asked in
         /// their order of registration (unless the data locks them out) and the first that handles
-        /// it fills the data's Result. The kernel stand-in has no trimmed offset of its own.
+        /// it fills the data's Result. The kernel stand-in's own trimmed offset is by no distance
+        /// alone, whatever the joins: the polyline itself.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool GetTrimmedOffset(PolylineOffsetData offsetData)
@@ -128,7 +129,10 @@ namespace Pelvira.Geometry
                         return true;
                 }
             }
-            return false;
+            if (Math.Abs(offsetData.Distance) >= offsetData.Tolerance.EqualPoint)
+                return false;
+            offsetData.Result.Add(new Polyline3d(this));
+            return true;
         }
 
         /// <summary>The polyline as text; CreateFromString reads it back.</summary>
