@@ -1962,7 +1962,7 @@ namespace McKM
                       KmGenericObjects.BindKmObject(metaFence, portion, false);
                       fenceInstance.SetIncludeInSpecification(prevFenceInstance.IncludeInSpecification);
                       prevFenceInstance.MarkNoteID = McObjectId.Null;
-                      flags = McEntity.PlaceFlags.Normal;
+                      flags = McEntity.PlaceFlags.Wout_Params;
                       tempUndo.Stop();
                       isFenceCreated = true;
                     }
@@ -1994,7 +1994,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.Normal)
+          if (flags != McEntity.PlaceFlags.Wout_Params)
           {
             bool isCycleInsertion = fenceInstance.IsCycleInsertion;
             isMultipleInsertion = fenceInstance.IsMultipleInsertion;
@@ -2067,7 +2067,7 @@ namespace McKM
                       KmGenericObjects.BindKmObject(metaPile, portion, false);
                       pileInstance.SetIncludeInSpecification(prevPileInstance.IncludeInSpecification);
                       pileInstance.MarkNoteID = McObjectId.Null;
-                      flags = McEntity.PlaceFlags.Normal;
+                      flags = McEntity.PlaceFlags.Wout_Params;
                       tempUndo.Stop();
                       isPileCreated = true;
                     }
@@ -2099,7 +2099,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.Normal)
+          if (flags != McEntity.PlaceFlags.Wout_Params)
           {
             bool isCycleInsertion = pileInstance.IsCycleInsertion;
             isMultipleInsertion = pileInstance.IsMultipleInsertion;

@@ -3262,8 +3262,8 @@ using Constants = Pelvira.Constants;
             int newPosNum = this.FindFreePosNum();
             this.SetPositionNum(newPosNum, false);
 
-            // Placement through undo skips the edit dialog.
-            if ((lInsertType != McEntity.PlaceFlags.Normal) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
+            // A repeated insertion (a copy of the pile placed before) skips the edit dialog.
+            if ((lInsertType != McEntity.PlaceFlags.Wout_Params) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
 
             if (null != this.HostViewInst)
                 this.HostViewInst.DbEntity.Highlight(true);
