@@ -1,0 +1,100 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Pelvira;
+using Pelvira.AplicationServices;
+using Pelvira.DatabaseServices;
+using Pelvira.Engine;
+using Pelvira.Geometry;
+using Pelvira.Runtime;
+using Xunit;
+
+namespace McKM.Tests
+{
+	/// <summary>
+	/// The host stand-in that runs, as a command of its own, the code that a command of McKM runs
+	/// once its licence gate lets it pass; the gate itself stays shut (the licence service refuses).
+	/// </summary>
+	public abstract class BehindTheGate : Host
+	{
+		/// <summary>Runs the code past a gate as a command, with the lines that answer its prompts; what the host printed meanwhile.</summary>
+		protected string RunBehindTheGate(Action body, params string[] answers)
+		{
+			McContext.RegisterCommand("behindTheGate", () => body(), CommandFlags.Modal);
+			Assert.True(Run("behindTheGate", out string printed, answers));
+			Assert.DoesNotContain("behindTheGate:", printed);
+			return printed;
+		}
+
+		/// <summary>Calls a method of McKM that the tests cannot name: a static one of the class named, else one of the object.</summary>
+		protected static object Call(object target, string method, params object[] args)
+		{
+			Type type = target is string ? typeof(KmMain).Assembly.GetType("McKM." + target) : target.GetType();
+			return type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
+				.Single(m => m.Name == method && m.GetParameters().Length == args.Length)
+				.Invoke(target is string ? null : target, args);
+		}
+
+		/// <summary>The handle that names an object at a prompt.</summary>
+		protected static string Handle(McObjectId id)
+		{
+			return id.Handle.ToString("X");
+		}
+
+		/// <summary>The managed objects of a class in the drawing.</summary>
+		protected static T[] Placed<T>()
+		{
+			return Database.Active.Objects.Where(o => !o.Erased).Select(o => o.Managed).OfType<T>().ToArray();
+		}
+	}
+
+	/// <summary>The reinforcement commands (stRfBar, stRfDistribution, stRfArea) past their gate.</summary>
+	[Collection("host")]
+	public class ReinforcementBehindGateTests : BehindTheGate
+	{
+		[Fact]
+		public void BarsADistributionOfABarAndAnAreaArePlacedByTheirPoints()
+		{
+			// the commands ask the parts database for its folder of reinforced concrete
+			DataService.GetFolder(@"DB\BearingStructures\ReinforcedConcrete", true);
+			// stRfBar places a bar a run (its dialog is off), by its points until Enter
+			RunBehindTheGate(() => Call("RfCommands", "_InsertRfBarInstance", RfBarInstance.BarPlaceMode.Common), "0,0", "1000,0", "");
+			RunBehindTheGate(() => Call("RfCommands", "_InsertRfBarInstance", RfBarInstance.BarPlaceMode.Common), "0,2000", "@1500,0", "");
+			RfBarInstance[] bars = Placed<RfBarInstance>();
+			Assert.Equal(new[] { 1000.0, 1500.0 }, bars.Select(b => Math.Round(b.Length)));
+			Assert.All(bars, b => Assert.NotNull(b.RfMetaObj));
+
+			// stRfDistribution lays the first bar out across it by a count of bars: one bar is asked again
+			RfDistributionInstance distribution = null;
+			string printed = RunBehindTheGate(() =>
+			{
+				distribution = new RfDistributionInstance();
+				distribution.SetTrajectoryByType(RfDistributionTrajectoryType.Linear);
+				Call(distribution, "ReadFromRegister", RfUtil.GetCurrentStorage("DistribPlaceMode"));
+				Assert.Equal(hresult.s_Ok, distribution.PlaceObject());
+			}, Handle(bars[0].ID), "500,1000", "1", "5");
+			Assert.Equal(3, printed.Split('\n').Count(l => l.StartsWith(Resources.Strings.SpecifyAmount)));
+			Assert.Same(bars[0], distribution.SourceRfBar);
+			Assert.Equal(5, distribution.GetElementsCount());
+			Assert.Equal(4 * distribution.FirstDiapason.StepLength, distribution.GetFullDistributionLength(), 9);
+
+			// stRfArea lays bars across the contour drawn both ways, a step apart
+			RunBehindTheGate(() =>
+			{
+				KmProject project = KmProject.GetCurrent();
+				RfAreaInstance area = new RfAreaInstance();
+				Assert.True(area.DbEntity.AddToCurrentDocument());
+				KmGroup group = project.GetWorkingGroup(true, project.CorrectProjType(KmProject.PrjType.RF));
+				group.CreateRfObjInsertion(area.DbEntity);
+				Call(area, "CreateMetaAreaAndBindObject", group, "Product");
+				area.ReadFromRegister(RfUtil.GetCurrentStorage("AreaPlaceMode"));
+				Assert.Equal(hresult.s_Ok, area.PlaceObject());
+			}, "0,0", "3000,0", "3000,2000", "0,2000", "", "1500,1000");
+			RfAreaInstance placed = Placed<RfAreaInstance>().Single();
+			BoundBlock contour = placed.GetECSContours().Single().OrthoBoundBlock();
+			Assert.Equal(new[] { 3000.0, 2000.0 }, new[] { contour.SizeByX, contour.SizeByY });
+			Assert.Equal(2000 / placed.HorizontalDistrib.DistrStep, placed.HorizontalDistrib.RfCount);
+			Assert.Equal(3000 / placed.VerticalDistrib.DistrStep, placed.VerticalDistrib.RfCount);
+		}
+	}
+}
