@@ -2,7 +2,8 @@
 // behind EntityGeometry: a native block that holds the handle of its kernel object, which keeps
 // the geometry (a point, or a wrapper owning its own native copy of a curve, plane, solid, mesh,
 // text, hatch, repeated shape or geometry reference), its type and its properties (visibility,
-// line type, GS marker, cut mode, line type scale and name, layer, colour, weight, transparency).
+// line type, GS marker, cut mode, line type scale and name, layer, colour, weight, transparency)
+// and the id of the face or edge of a solid that it is the geometry of.
 // The block is real memory, so an entity geometry embedded in another native object (the path of
 // a RepeatedShape) is one too. Compiled into the core, where the native code was.
 using System;
@@ -53,12 +54,13 @@ namespace Pelvira.Engine
 		public bool Visible = true;
 		public int LineType;
 		public Dictionary<EMcGeomExtendedProperties, object> Props = new Dictionary<EMcGeomExtendedProperties, object>();
+		public McObjectId SubentId;
 		/// <summary>Pinned copies of the string properties handed out as char*.</summary>
 		private readonly Dictionary<EMcGeomExtendedProperties, GCHandle> strings = new Dictionary<EMcGeomExtendedProperties, GCHandle>();
 
 		public GeEntityGeom Copy()
 		{
-			GeEntityGeom c = new GeEntityGeom { Type = Type, Visible = Visible, LineType = LineType };
+			GeEntityGeom c = new GeEntityGeom { Type = Type, Visible = Visible, LineType = LineType, SubentId = SubentId };
 			c.Props = new Dictionary<EMcGeomExtendedProperties, object>(Props);
 			GeEntity3d w = Shape as GeEntity3d;
 			c.Shape = w != null ? w.Clone() : Shape;
@@ -218,6 +220,7 @@ internal static unsafe class Kernel
 		d.Visible = copy.Visible;
 		d.LineType = copy.LineType;
 		d.Props = copy.Props;
+		d.SubentId = copy.SubentId;
 	}
 
 	internal static void DeleteEntityGeometry(McsEntityGeometry* p, uint flags)
@@ -436,6 +439,8 @@ internal static unsafe class Kernel
 
 	internal static void SetLineType(McsEntityGeometry* p, int lineType) { G(p).LineType = lineType; }
 	internal static int GetLineType(McsEntityGeometry* p) { return G(p).LineType; }
+	internal static McObjectId GetSubentId(McsEntityGeometry* p) { return G(p).SubentId; }
+	internal static void SetSubentId(McsEntityGeometry* p, McObjectId id) { G(p).SubentId = id; }
 	internal static bool GetVisible(McsEntityGeometry* p) { return G(p).Visible; }
 	internal static void SetVisible(McsEntityGeometry* p, bool visible) { G(p).Visible = visible; }
 

@@ -908,17 +908,21 @@ namespace Pelvira.Geometry
         }
 
         /// <summary>
-        /// Always returns McObjectId.Null, and any assignment is discarded.
+        /// The face or edge of a solid that this is the geometry of; McObjectId.Null for none.
         /// </summary>
-        public McObjectId SubentId
+        public unsafe McObjectId SubentId
         {
             get
             {
-                return McObjectId.Null;
+                McObjectId result = Kernel.GetSubentId(this.m_pUmObj);
+                System.GC.KeepAlive(this);
+                return result;
             }
 
             set
             {
+                Kernel.SetSubentId(this.m_pUmObj, value);
+                System.GC.KeepAlive(this);
             }
         }
 
