@@ -1,8 +1,10 @@
 // Stand-in for the engine's bounds of its own objects (McDbEntity.BoundingBox of the architecture
 // objects and of parametric objects): the box of the geometry that the engine holds for each, a
 // wall's outline, a column's section, a room's contours, the insertion point of any other
-// architecture object, a parametric object's origin; none for the others. Compiled into the core.
+// architecture object, a parametric object's origin; none for the others; and the box of a 3D
+// object's solid body (the modeller's boxes). Compiled into the core.
 using System.Collections.Generic;
+using System.Linq;
 using Pelvira.Architecture;
 using Pelvira.DatabaseServices;
 using Pelvira.Geometry;
@@ -32,6 +34,13 @@ namespace Pelvira.Engine
 			if (entity is McParametricObject)
 				return new EntityGeometry(((McParametricObject)entity).Origin).BndBlock;
 			return null;
+		}
+
+		/// <summary>The box of the solid body of an object (I3dQueryable), null when it has none.</summary>
+		internal static BoundBlock OfBody(McObjectId id)
+		{
+			Point3d[] corners = NativeFaces.Boxes(id).SelectMany(box => box).ToArray();
+			return corners.Length == 0 ? null : BoundBlock.Merge(corners, true);
 		}
 	}
 }

@@ -1,8 +1,9 @@
 // Stand-in for the modeller's queries behind Pelvira.Mc3D.Service that 008 asks: a ray cast at an
 // object's solid body (the modeller stand-in's body is the boxes of its features, so the ray meets
-// the faces of those boxes that add material), the intersection of two surfaces (of two planes: a
-// line; the kernel stand-in intersects no other surfaces), and the faces and native models of
-// solids (the modeller stand-in makes none). Compiled into the core.
+// the faces of those boxes that add material, where the object's coordinate system places them),
+// the intersection of two surfaces (of two planes: a line; the kernel stand-in intersects no other
+// surfaces), and the loops of faces and native models of solids (the modeller stand-in gives
+// none). Compiled into the core.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,12 +30,10 @@ namespace Pelvira.Mc3D
 				return hresult.e_Fail;
 			Vector3d dir = direction.GetNormal();
 			List<Tuple<double, Vector3d>> hits = new List<Tuple<double, Vector3d>>();
-			foreach (var feature in body.Native.Features)
+			foreach (Point3d[] box in Pelvira.Engine.NativeFaces.Boxes(id))
 			{
-				if (feature.Operation != PartFeatureOperation.Join && feature.Operation != PartFeatureOperation.NewBody)
-					continue;
-				Point3d corner = feature.Corners[0];
-				Vector3d[] edges = { feature.Corners[1] - corner, feature.Corners[2] - corner, feature.Corners[4] - corner };
+				Point3d corner = box[0];
+				Vector3d[] edges = { box[1] - corner, box[2] - corner, box[4] - corner };
 				double tIn = double.MinValue, tOut = double.MaxValue;
 				Vector3d nIn = Vector3d.ZAxis, nOut = Vector3d.ZAxis;
 				bool miss = false;
@@ -92,7 +91,7 @@ namespace Pelvira.Mc3D
 			return curves.Length;
 		}
 
-		/// <summary>The loops of a face of a solid: the modeller stand-in makes no faces, so there are none.</summary>
+		/// <summary>The loops of a face of a solid: the modeller stand-in gives none.</summary>
 		public static LocationLoops GetFaceLoops(McObjectId faceId)
 		{
 			return null;

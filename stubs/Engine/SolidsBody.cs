@@ -3,8 +3,9 @@
 // (an extruded profile: the profile's box swept along the extrusion; a boolean with another body:
 // that body's box), held as its eight corners so that the body can be moved. The body's box
 // follows from its features: a join widens it, an intersection narrows it, a cut leaves it (a cut
-// never makes a body larger). The modeller's faces, edges and vertices, draft angles and exact
-// shapes are not made here. Compiled into the core.
+// never makes a body larger). The faces and edges of a body are those of the boxes that add
+// material (Mc3dServices.cs); no vertices, draft angles or exact shapes are made here. Compiled
+// into the core.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,12 @@ namespace Pelvira.Engine
 		}
 
 		public readonly List<Feature> Features = new List<Feature>();
+
+		/// <summary>The features that add material (joins and new bodies), in order.</summary>
+		public IEnumerable<Feature> Material
+		{
+			get { return Features.Where(f => f.Operation == PartFeatureOperation.Join || f.Operation == PartFeatureOperation.NewBody); }
+		}
 
 		/// <summary>The object that the next feature is made for.</summary>
 		public McObjectId NextOwner = McObjectId.Null;

@@ -1,11 +1,12 @@
 using System;
 using Pelvira.DatabaseServices;
+using Pelvira.Engine;
 
 namespace Pelvira
 {
   // What 008 asks of an id besides the rest: the object (or feature) that hosts it, the document
-  // that holds it, its class, its reactors removed. The engine's ids are of objects: none is of a
-  // face, an edge or another part of an object.
+  // that holds it, its class, its reactors removed, and whether it names a face or an edge of a
+  // solid (the modeller's, Pelvira.Engine.NativeFaces) rather than an object.
   public partial struct McObjectId
   {
     /// <summary>The feature that a part of a body belongs to, else the object's owner, else the object itself.</summary>
@@ -28,11 +29,18 @@ namespace Pelvira
       }
     }
 
-    public bool IsSubEntity { get { return false; } }
+    public bool IsSubEntity { get { return IsFace || IsEdge; } }
 
-    public bool IsFace { get { return false; } }
+    public bool IsFace { get { return IsPart(true); } }
 
-    public bool IsEdge { get { return false; } }
+    public bool IsEdge { get { return IsPart(false); } }
+
+    private bool IsPart(bool face)
+    {
+      McObjectId solid;
+      int part;
+      return NativeFaces.Find(this, out solid, out part) && NativeFaces.IsFace(part) == face;
+    }
 
     /// <summary>The Guid of the 3D feature that the id names.</summary>
     public Guid MdFtrGuidOf3dFeature

@@ -35,11 +35,15 @@ namespace Pelvira
       return entity == null ? null : entity.DbEntity;
     }
 
-    /// <summary>The object that owns the object; Null for none.</summary>
+    /// <summary>The object that owns the object (the solid of a face or edge); Null for none.</summary>
     public McObjectId ParentId
     {
       get
       {
+        McObjectId solid;
+        int part;
+        if (Pelvira.Engine.NativeFaces.Find(this, out solid, out part))
+          return solid;
         McDbEntity entity = ToDbEnity();
         return entity == null ? Null : entity.ParentId;
       }

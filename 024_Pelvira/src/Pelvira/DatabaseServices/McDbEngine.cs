@@ -458,11 +458,12 @@ namespace Pelvira.DatabaseServices
         if (custom != null)
         {
           BoundBlock bound = custom.GetBound();
-          // an object that tells no bounds has the extents of what it draws
+          // an object that tells no bounds has the extents of what it draws (a 3D object that
+          // draws nothing: of its solid body, which the modeller draws)
           if ((object)bound == null)
             foreach (EntityGeometry piece in custom.GeometryCache)
               bound = (object)bound == null ? piece.BndBlock : bound.MergeWith(piece.BndBlock);
-          return bound;
+          return (object)bound == null ? EngineBounds.OfBody(ID) : bound;
         }
         Pelvira.Symbols.Tables.McTable table = Entity as Pelvira.Symbols.Tables.McTable;
         if (table != null)
