@@ -20,22 +20,8 @@ namespace McKM.Tests
 	/// the command's body runs once its gate lets it pass, with the host stand-in answering the prompts.
 	/// </summary>
 	[Collection("host")]
-	public class ViewsSpecsBehindGateTests : Host
+	public class ViewsSpecsBehindGateTests : BehindTheGate
 	{
-		/// <summary>The managed objects of a class in the drawing.</summary>
-		private static T[] Objects<T>()
-		{
-			return Database.Active.Objects.Select(o => o.Managed).OfType<T>().ToArray();
-		}
-
-		/// <summary>Runs a command's body behind its gate as the host runs the command: by a name of its own, with the lines that answer its prompts.</summary>
-		private string Behind(Action body, params string[] answers)
-		{
-			McContext.RegisterCommand("behindGate", () => body(), CommandFlags.Modal);
-			Assert.True(Run("behindGate", out string printed, answers));
-			return printed;
-		}
-
 		/// <summary>
 		/// A beam or column placed by the points answered, as stBeam and stColumn's body places it
 		/// (KMCommands._cmd_insKmObject; its edit window is WPF), with the standard part that a new
@@ -44,7 +30,7 @@ namespace McKM.Tests
 		private KmObjectInstance PlaceProfile(bool column, params string[] points)
 		{
 			KmObjectInstance profile = null;
-			Behind(() =>
+			RunBehindTheGate(() =>
 			{
 				KmProject project = KmProject.GetCurrent();
 				KmViewInstance view = project.GetOrCreateWorkingViewInstance(null, Point3d.Origin, project.Is3dMode, true, null, project.CorrectProjType(KmProject.PrjType.KM));
@@ -60,22 +46,17 @@ namespace McKM.Tests
 			return KmProject.GetCurrent().CreateView(null, KmView.KmViewType.k3d, Plane3d.XYPlane, null, KmProject.PrjType.KM).PlaceObject();
 		}
 
-		private static string Handle(McObjectId id)
-		{
-			return id.Handle.ToString("X");
-		}
-
 		[Fact]
 		public void ProfilesArePlacedInA3dViewAndAnAssemblyIsMadeOfThem()
 		{
 			hresult placed = hresult.s_Ok;
 			// the view's place not answered: the view goes
-			Behind(() => placed = Add3dView(), "");
+			RunBehindTheGate(() => placed = Add3dView(), "");
 			Assert.Equal(hresult.e_Fail, placed);
-			Assert.Empty(Objects<KmViewInstance>());
-			Behind(() => placed = Add3dView(), "5000,5000");
+			Assert.Empty(Placed<KmViewInstance>());
+			RunBehindTheGate(() => placed = Add3dView(), "5000,5000");
 			Assert.Equal(hresult.s_Ok, placed);
-			KmViewInstance view = Objects<KmViewInstance>().Single();
+			KmViewInstance view = Placed<KmViewInstance>().Single();
 			Assert.True(view.Is3d);
 			// stKmUse3dModels' body: the profiles are placed in 3D, in the view
 			KmProject.GetCurrent().Is3dMode = true;
@@ -84,10 +65,10 @@ namespace McKM.Tests
 			Assert.Equal(new[] { beam.ID, column.ID }, view.KmV.GetKmObjInstancesIds());
 			// stMakeAsmOccFromObjs' body: the view selected with them is no part and is left out; the
 			// beam gives the occurrence its origin, and the occurrence's view is moved to the point
-			string printed = Behind(() => typeof(CommandMakeAsm).GetMethod("MakeAsmFromObj", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { true }),
+			string printed = RunBehindTheGate(() => typeof(CommandMakeAsm).GetMethod("MakeAsmFromObj", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { true }),
 				Handle(beam.ID) + "," + Handle(column.ID) + "," + Handle(view.ID), "0,0,3000", "20000,5000");
 			Assert.Contains(string.Format(McKM.Resources.Strings.NumOfObjsMoved, McKM.Resources.Strings.Construction, 2), printed);
-			KmAsmOccInst occurrence = Objects<KmAsmOccInst>().Single();
+			KmAsmOccInst occurrence = Placed<KmAsmOccInst>().Single();
 			Assert.Equal(view.ID, occurrence.HostViewInst.ID);
 			Assert.Equal(new[] { occurrence.ID }, view.KmV.GetKmObjInstancesIds());
 			KmViewInstance source = occurrence.SrcViewId.GetObjectOfType<KmViewInstance>();
@@ -119,10 +100,10 @@ namespace McKM.Tests
 				PlaceProfile(true, "500,500");
 				// stCreateSpecification's body; the table's place not answered, the table goes
 				Action specify = () => new KmSpecTable().ShowUpdatedTable(KmProject.GetCurrent().GetActiveGroup(), (KmGroup)null, false);
-				Behind(specify, CommandLineWindow.Escape);
-				Assert.Empty(Objects<McTable>());
-				Behind(specify, "500,500");
-				McTable table = Objects<McTable>().Single();
+				RunBehindTheGate(specify, CommandLineWindow.Escape);
+				Assert.Empty(Placed<McTable>());
+				RunBehindTheGate(specify, "500,500");
+				McTable table = Placed<McTable>().Single();
 				Assert.Equal(new[] { "Балки", "Колонны" }, new[] { table[3, 4].Value, table[3, 5].Value });
 				Assert.Equal(new[] { "ГОСТ 26020-83", "I20Б1", "1", "0.135", "0.068", "0.203" }, new[] { 0, 2, 3, 4, 5, 6 }.Select(column => table[5, column].Value));
 				Assert.Equal(new[] { McKM.Resources.Strings.Tbl_AllProfiles, "0.203" }, new[] { table[7, 0].Value, table[7, 6].Value });
