@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Pelvira;
-using Pelvira.AplicationServices;
-using Pelvira.DatabaseServices;
 using Pelvira.Engine;
 using Pelvira.Geometry;
-using Pelvira.Runtime;
 using Xunit;
 
 namespace McKM.Tests

@@ -1,14 +1,11 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Pelvira;
 using Pelvira.AplicationServices;
-using Pelvira.DatabaseServices;
 using Pelvira.DataServices;
 using Pelvira.Engine;
 using Pelvira.Geometry;
-using Pelvira.Runtime;
 using Pelvira.Symbols.Tables;
 using Xunit;
 
@@ -22,21 +19,10 @@ namespace McKM.Tests
 	[Collection("host")]
 	public class ViewsSpecsBehindGateTests : BehindTheGate
 	{
-		/// <summary>
-		/// A beam or column placed by the points answered, as stBeam and stColumn's body places it
-		/// (KMCommands._cmd_insKmObject; its edit window is WPF), with the standard part that a new
-		/// profile takes when no other was used before, if the library holds it.
-		/// </summary>
-		private KmObjectInstance PlaceProfile(bool column, params string[] points)
+		/// <summary>A beam or column of a double tee placed by the points answered (PlaceProfile).</summary>
+		private static KmObjectInstance PlaceProfile(bool column, params string[] points)
 		{
-			KmObjectInstance profile = null;
-			RunBehindTheGate(() =>
-			{
-				KmProject project = KmProject.GetCurrent();
-				KmViewInstance view = project.GetOrCreateWorkingViewInstance(null, Point3d.Origin, project.Is3dMode, true, null, project.CorrectProjType(KmProject.PrjType.KM));
-				profile = view.CreateObjectInstance(project.CreateObjectInGroup(view.HostKmGroup, column, null), !view.Is3d);
-				Assert.Equal(hresult.s_Ok, profile.PlaceObject());
-			}, points);
+			Assert.Equal(hresult.s_Ok, PlaceProfile(column, KmObject.KmCompositeSectionType.k1DoubleTee, out KmObjectInstance profile, points));
 			return profile;
 		}
 
