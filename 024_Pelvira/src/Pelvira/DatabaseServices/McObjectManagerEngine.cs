@@ -53,7 +53,7 @@ namespace Pelvira.DatabaseServices
       DrawingObject obj = Find(id);
       if (obj == null)
         return McDocument.Of(Database.FindDocument(id.m_id));
-      McObject managed = obj == null ? null : obj.Managed as McObject;
+      McObject managed = obj.Managed as McObject;
       // the engine keeps the object while its drawing holds it (a command's Dispose leaves it
       // whole): one disposed while out of its drawing (erased, then undone) is handed out again
       // with its pointer
