@@ -40,22 +40,32 @@ test)
 	trap 'kill $xvfb; rm -rf "$home"' EXIT
 	until [ -s "$home/display" ]; do kill -0 $xvfb || exit 1; sleep 0.1; done
 	export DISPLAY=:$(cat "$home/display") HOME="$home" TMPDIR="$home"
-	status=0
 	for project in tests/*/*.csproj; do
 		name=$(basename "$project" .csproj)
 		# one test at a time, as the host runs its commands on one thread; a run that hangs gets
-		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped
-		timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || status=1
+		# its threads dumped (SIGQUIT) after 10 minutes, then is stopped. The runner's status is
+		# not the tests': Mono may abort its timer thread after the results are written
+		timeout -s QUIT -k 10 600 mono "$runner" "bin/$name.dll" -noappdomain -parallel none -xml "TestResults/$name.xml" || true
 	done
-	python3 - <<'PY'
-import glob, xml.etree.ElementTree as ET
+	# the status follows the results: a failed test or error, or a program that left no results
+	# (it stopped or was stopped before its end), fails the run and is counted as failed
+	python3 - tests/*/*.csproj <<'PY'
+import os, sys, xml.etree.ElementTree as ET
 passed = failed = 0
-for f in glob.glob("TestResults/*.xml"):
-    for a in ET.parse(f).getroot().iter("assembly"):
+for project in sys.argv[1:]:
+    name = os.path.splitext(os.path.basename(project))[0]
+    try:
+        assemblies = list(ET.parse(f"TestResults/{name}.xml").getroot().iter("assembly"))
+    except (OSError, ET.ParseError):
+        assemblies = []
+    if not assemblies:
+        print(f"{name}: no results")
+        failed += 1
+    for a in assemblies:
         passed += int(a.get("passed", 0)); failed += int(a.get("failed", 0)) + int(a.get("errors", 0))
 print(f"{passed} passed, {failed} failed")
+sys.exit(1 if failed else 0)
 PY
-	exit $status
 	;;
 start)
 	install

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 using Pelvira.DatabaseServices;
 using Pelvira.Engine;
 using Xunit;
@@ -15,6 +16,8 @@ namespace McKM.Tests
 		{
 			NativeHost.Stop();
 			NativeHost.Start();
+			// each test starts as a new user would: no settings that an earlier placement stored
+			Registry.CurrentUser.DeleteSubKeyTree(KmUtil.RegGetModulePath(), false);
 			Database.Reset();
 			McDocumentsManager.CreateDocument();
 			NativeHost.Output = Printed;
