@@ -695,7 +695,7 @@ namespace McKM
         using (McUndoPoint undoPoint = new McUndoPoint())
         {
           undoPoint.Start();
-          var flags = McEntity.PlaceFlags.Normal;
+          var flags = McEntity.PlaceFlags.kNone;
           KmBoltedConnectionInstance boltedConnectionInstance = null;
 
 
@@ -738,7 +738,7 @@ namespace McKM
                       prevBoltedConnectionInstance.MarkNoteID = McObjectId.Null;
                       // The kMultipleInsertion flag marks copies. Only the first placement reads
                       // the cycle and multiple modes.
-                      flags = McEntity.PlaceFlags.Normal;
+                      flags = McEntity.PlaceFlags.kMultipleInsertion;
                       tempUndo.Stop();
                       isBoltedConnectionInstanceCreated = true;
                     }
@@ -777,7 +777,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.Normal)
+          if (flags != McEntity.PlaceFlags.kMultipleInsertion)
           {
             bool isCycleInsertion = boltedConnectionInstance.IsCycleInsertion;
             isMultipleInsertion = boltedConnectionInstance.IsMultipleInsertion;
@@ -824,7 +824,7 @@ namespace McKM
           KmJointInstance theJoint = KmProject.GetCurrent().CreateJoint(jointAssist.ActiveGroup, jointAssist.OriginObjIds,
                          jointAssist.BasePoint_dcs, jointAssist.BoundSize, jointAssist.Scale, null, null);
           if (theJoint != null)
-            hr = theJoint.PlaceObject(McEntity.PlaceFlags.Normal);
+            hr = theJoint.PlaceObject(McEntity.PlaceFlags.kNone);
         }
         catch (System.Exception)
         {
@@ -869,7 +869,7 @@ namespace McKM
             undoPoint.Start();
 
             KmPlateInstance where = null;
-            var flags = McEntity.PlaceFlags.Normal;
+            var flags = McEntity.PlaceFlags.kNone;
 
             // Copies are made the same way as bolted connections. Here any failure throws, which
             // rolls back the current plate and ends the command.
@@ -899,7 +899,7 @@ namespace McKM
                     KmGenericObjects.BindKmObject(metaPlate, portion, false);
                     where.SetIncludeInSpecification(prevPlateInstance.IncludeInSpecification);
                     where.MarkNoteID = McObjectId.Null;
-                    flags |= McEntity.PlaceFlags.Normal;
+                    flags |= McEntity.PlaceFlags.kMultipleInsertion;
                     bSuccess = true;
                   }
                 }
@@ -921,7 +921,7 @@ namespace McKM
             KmViewInstance where_ = where.HostViewInst; // Получим другое - начальной вставки не всегда хозяин!
             if (where_ != null) { where_.Redraw(true); }
 
-            if (((int)flags & (int)McEntity.PlaceFlags.Normal) == 0)
+            if (((int)flags & (int)McEntity.PlaceFlags.kMultipleInsertion) == 0)
             {//если первоначальная вставка
               bool isCycleInsertion = where.IsCycleInsertion;
               isMultipleInsertion = where.IsMultipleInsertion;
@@ -1556,7 +1556,7 @@ namespace McKM
       // without changes.
       if (selectedObjectsInput.GetObjectOfType<KmJoint3dInstance>() == null)
       {
-        if (new KmJoint3dInstance().PlaceObject(McEntity.PlaceFlags.Normal).IsFailure())
+        if (new KmJoint3dInstance().PlaceObject(McEntity.PlaceFlags.kMultipleInsertion).IsFailure())
         {
           undoPoint.Undo();
           return;
@@ -1649,7 +1649,7 @@ namespace McKM
       if (selidsTwoSolidsIdsIC.Count == 2)
       {
         tmpWeld.WeldData = tmpWeldData;
-        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.Normal) == hresult.e_Fail)
+        if (tmpWeld.PlaceObject(McEntity.PlaceFlags.kNone) == hresult.e_Fail)
         {
           tmpWeld.DbEntity.Erase();
           return;
@@ -1686,7 +1686,7 @@ namespace McKM
           if (eachPair.Value.mWelds.Count != 0)
           {
             weldEntitiesList.Last().WeldData = new WeldData(eachPair.Value.mWelds, 1.0);
-            if (weldEntitiesList.Last().PlaceObject(McEntity.PlaceFlags.Normal) ==
+            if (weldEntitiesList.Last().PlaceObject(McEntity.PlaceFlags.kNone) ==
                 hresult.e_Fail)
               tmpWeld.DbEntity.Erase();
           }
@@ -1921,7 +1921,7 @@ namespace McKM
         {
           undoPoint.Start();
 
-          McEntity.PlaceFlags flags = McEntity.PlaceFlags.Normal;
+          McEntity.PlaceFlags flags = McEntity.PlaceFlags.kNone;
           KmFenceInst fenceInstance = null;
           Matrix3d tfmToWorld = Matrix3d.Identity;
 
@@ -1962,7 +1962,7 @@ namespace McKM
                       KmGenericObjects.BindKmObject(metaFence, portion, false);
                       fenceInstance.SetIncludeInSpecification(prevFenceInstance.IncludeInSpecification);
                       prevFenceInstance.MarkNoteID = McObjectId.Null;
-                      flags = McEntity.PlaceFlags.Wout_Params;
+                      flags = McEntity.PlaceFlags.kMultipleInsertion;
                       tempUndo.Stop();
                       isFenceCreated = true;
                     }
@@ -1994,7 +1994,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.Wout_Params)
+          if (flags != McEntity.PlaceFlags.kMultipleInsertion)
           {
             bool isCycleInsertion = fenceInstance.IsCycleInsertion;
             isMultipleInsertion = fenceInstance.IsMultipleInsertion;
@@ -2033,7 +2033,7 @@ namespace McKM
         {
           undoPoint.Start();
 
-          McEntity.PlaceFlags flags = McEntity.PlaceFlags.Normal;
+          McEntity.PlaceFlags flags = McEntity.PlaceFlags.kNone;
           KmPileInst pileInstance = null;
 
           if (prevPileInstance != null && isMultipleInsertion)
@@ -2067,7 +2067,7 @@ namespace McKM
                       KmGenericObjects.BindKmObject(metaPile, portion, false);
                       pileInstance.SetIncludeInSpecification(prevPileInstance.IncludeInSpecification);
                       pileInstance.MarkNoteID = McObjectId.Null;
-                      flags = McEntity.PlaceFlags.Wout_Params;
+                      flags = McEntity.PlaceFlags.kMultipleInsertion;
                       tempUndo.Stop();
                       isPileCreated = true;
                     }
@@ -2099,7 +2099,7 @@ namespace McKM
           {
             viProduced.Redraw(true);
           }
-          if (flags != McEntity.PlaceFlags.Wout_Params)
+          if (flags != McEntity.PlaceFlags.kMultipleInsertion)
           {
             bool isCycleInsertion = pileInstance.IsCycleInsertion;
             isMultipleInsertion = pileInstance.IsMultipleInsertion;
@@ -2560,10 +2560,10 @@ namespace McKM
                 _plateInstance = new KmPlateInstance(where_vi.Is3d);
               }
 
-              McEntity.PlaceFlags flags = McEntity.PlaceFlags.Normal;
-              flags |= McEntity.PlaceFlags.Normal |
-                       McEntity.PlaceFlags.Normal |
-                       McEntity.PlaceFlags.Normal;
+              McEntity.PlaceFlags flags = McEntity.PlaceFlags.kNone;
+              flags |= McEntity.PlaceFlags.kSelect_3D_Solid |
+                       McEntity.PlaceFlags.kNotSubmitSolid |
+                       McEntity.PlaceFlags.kEditor;
 
               if (_plateInstance.PlaceObject(flags) != hresult.s_Ok) { throw new OperationCanceledException(); }
 
@@ -2672,7 +2672,7 @@ namespace McKM
 
               // Only the first placement reads the cycle or multiple flags from the object. Later
               // copies keep looping with the mode captured then.
-              if (((int)flags & (int)McEntity.PlaceFlags.Normal) == 0)   // если первоначальная вставка
+              if (((int)flags & (int)McEntity.PlaceFlags.kMultipleInsertion) == 0)   // если первоначальная вставка
               {
                 bool isCycleInsertion = _plateInstance.IsCycleInsertion;
                 isMultipleInsertion = _plateInstance.IsMultipleInsertion;

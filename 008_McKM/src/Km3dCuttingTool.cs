@@ -386,7 +386,7 @@ namespace McKM
 						else
 							joint.Location = KmJoint3dLocation.AxisIntersection;
 
-						if (joint.PlaceObject(McEntity.PlaceFlags.Normal | McEntity.PlaceFlags.Normal).IsFailure())
+						if (joint.PlaceObject(McEntity.PlaceFlags.Undo | McEntity.PlaceFlags.Append).IsFailure())
 							return false;
 
 						id = joint.ID;

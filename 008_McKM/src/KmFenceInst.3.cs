@@ -633,7 +633,7 @@ namespace McKM
         /// Starts placing of current object with jigging.
         /// </summary>
         /// <param name="lInsertType">One of PlaceFlags values (like Normal for usual placing with jig,
-        /// Wout_Params for multiple inserts, etc)</param>
+        /// Repeat for multiple inserts, etc)</param>
         /// <returns>Code indicating success or reason of failure.</returns>
         public override hresult PlaceObject(PlaceFlags lInsertType)
         {
@@ -657,7 +657,7 @@ namespace McKM
             InputJig.PropertyInpector.SetSource(this);
 
             // start jigging	
-            if (lInsertType != PlaceFlags.Wout_Params)
+            if (lInsertType != PlaceFlags.Repeat)
             {
                 InputJig.PropertyInpector.UpdateProperties();
                 if (initialEdit() != hresult.s_Ok)
@@ -875,7 +875,7 @@ namespace McKM
         {
             // A repeat insert of an arbitrary outline needs only one point, the new position. A
             // failed input or cancel erases the unfinished entity.
-            if (IsMultipleInsertion && lInsertType == PlaceFlags.Wout_Params)
+            if (IsMultipleInsertion && lInsertType == PlaceFlags.Repeat)
             {
                 if (jig.GetPoint().Result != InputResult.ResultCode.Normal)
                 {
@@ -952,7 +952,7 @@ namespace McKM
             // Until a count is set by hand, the length left over after m_l1 and n spans of m_l2 is
             // passed to _Stretch. For example, with length 5000, l1 = 200, n = 4 and l2 = 1000, it
             // gets 800.
-            if (lInsertType != PlaceFlags.Wout_Params && !m__bInitial_nCount_IsSet)
+            if (lInsertType != PlaceFlags.Repeat && !m__bInitial_nCount_IsSet)
             {
                 _Stretch(hLength - m_l1 - (m_n * m_l2));
             }

@@ -1111,7 +1111,7 @@ namespace McKM
 
                     KmJoint3dInstance newJoint = new KmJoint3dInstance();
 
-                    if (!newJoint.PlaceObject(McEntity.PlaceFlags.Wout_Params | McEntity.PlaceFlags.Wout_Params).IsFailure())
+                    if (!newJoint.PlaceObject(McEntity.PlaceFlags.NO_PARAM | McEntity.PlaceFlags.NO_EDIT).IsFailure())
                     {
                         bool bProfilesIncluded = true;
                         foreach (McObjectId profileId in profileIds)
@@ -2310,7 +2310,7 @@ namespace McKM
             List<McObjectId> profileIds = new List<McObjectId>();
 
             // Place joint along profile.
-            if ((placeFlags & McEntity.PlaceFlags.Wout_Params) == 0)
+            if ((placeFlags & McEntity.PlaceFlags.NO_PARAM) == 0)
             {
                 using (InputJig jig = new InputJig { For3d = true })
                 {
@@ -2385,7 +2385,7 @@ namespace McKM
             dbEntity.Update();
 
             // Edit joint.
-            if ((placeFlags & McEntity.PlaceFlags.Wout_Params) == 0)
+            if ((placeFlags & McEntity.PlaceFlags.NO_EDIT) == 0)
             {
                 Joint3DEditor.EditJoint(ID);
                 return 0;
@@ -3728,7 +3728,7 @@ namespace McKM
                                                                            }
                                                                            else
                                                                            {
-                                                                               return entity.PlaceObject(McEntity.PlaceFlags.Wout_Params).IsSuccess();
+                                                                               return entity.PlaceObject(McEntity.PlaceFlags.NO_EDIT).IsSuccess();
                                                                            }
                                                                        }
 

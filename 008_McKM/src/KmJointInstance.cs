@@ -2101,7 +2101,7 @@ namespace McKM
             // While locked, PlaceObject keeps the existing designation instead of drawing a new
             // one from the project.
             m__bLockIndex = true;
-            PlaceObject(PlaceFlags.Wout_Position);
+            PlaceObject(PlaceFlags.kAutoDisplace);
             m__bLockIndex = false;
 
             Matrix3d mxEcsNew;
@@ -2136,7 +2136,7 @@ namespace McKM
             // recreated.
             RebuildClonedObjects_2_0(false);
             m__bLockIndex = true;
-            PlaceObject(PlaceFlags.Wout_Position);
+            PlaceObject(PlaceFlags.kAutoDisplace);
             m__bLockIndex = false;
 
             Matrix3d mxEcsNew;
@@ -2211,7 +2211,7 @@ namespace McKM
                 var oJMark = new KmJointMark();
                 oJMark.JointInsID = this.ID;
                 // не AutoDisplace
-                if (oJMark.PlaceObject(McEntity.PlaceFlags.Normal) != hresult.s_Ok)
+                if (oJMark.PlaceObject(McEntity.PlaceFlags.kPlace) != hresult.s_Ok)
                 {
                     isMarkerAdded = false;
                 }
@@ -2333,7 +2333,7 @@ namespace McKM
                 }
             }
             Point3d pntTmp = m_DefPt_dcs;
-            if (PlaceFlags.Normal == lInsertType)
+            if (PlaceFlags.kPlace == lInsertType)
             {
                 InputJig jig = new InputJig();
                 jig.ExcludeObject(ID);
@@ -2442,7 +2442,7 @@ namespace McKM
             {
                 DesignationJointIns = ExtractNewDesignation();
             }
-            if (lInsertType == PlaceFlags.Normal)
+            if (lInsertType == PlaceFlags.kPlace)
             {
                 var oJMark = new KmJointMark();
                 oJMark.JointInsID = this.ID;

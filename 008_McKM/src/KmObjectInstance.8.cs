@@ -467,7 +467,7 @@ namespace McKM
             // way.
             m__bInPlaceObject = true;
 
-            if (lInsertType == McEntity.PlaceFlags.Normal)
+            if (lInsertType == McEntity.PlaceFlags.kInsert)
             {
                 if (DbEntity.DocumentID.IsNull)
                 {

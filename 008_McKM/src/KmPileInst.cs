@@ -3263,7 +3263,7 @@ using Constants = Pelvira.Constants;
             this.SetPositionNum(newPosNum, false);
 
             // A repeated insertion (a copy of the pile placed before) skips the edit dialog.
-            if ((lInsertType != McEntity.PlaceFlags.Wout_Params) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
+            if ((lInsertType != McEntity.PlaceFlags.Undo) && (initialEdit() != hresult.s_Ok)) return unchecked((hresult)0x80004005);
 
             if (null != this.HostViewInst)
                 this.HostViewInst.DbEntity.Highlight(true);

@@ -266,7 +266,7 @@ namespace McKM
             SetHostView(tvi);
 
             PropertyInpector.SetSource(this);
-            if ((lInsertType & PlaceFlags.Silent) != PlaceFlags.Silent)
+            if ((lInsertType & PlaceFlags.kNoUISource) != PlaceFlags.kNoUISource)
             {
                 // The entity stays invisible during initial editing, so no half-configured plate
                 // is drawn.
@@ -280,7 +280,7 @@ namespace McKM
             }
             // The interactive jig runs only with a UI source, and then only for 3D or when the
             // meta-plate is still the one bound above.
-            bool bJigActive = (lInsertType & PlaceFlags.Silent) != PlaceFlags.Silent && (Is3d || MetaPlate == metaPlate);
+            bool bJigActive = (lInsertType & PlaceFlags.kNoUISource) != PlaceFlags.kNoUISource && (Is3d || MetaPlate == metaPlate);
 
             m__targetViewInstancesCandidates = HostGroup.GetViewsInstancesByDoc(null, true, true);
             InputJig jig = new InputJig();
@@ -506,7 +506,7 @@ namespace McKM
                 // side.
                 _AdjustTfmByContour();
             }
-            else if ((lInsertType & PlaceFlags.Silent) != PlaceFlags.Silent)
+            else if ((lInsertType & PlaceFlags.kNoJig) != PlaceFlags.kNoJig)
             {
                 // only add to KmGroup. Don't change position
                 if (Util.FLT(DbEntity.Visibility, 1.0))
@@ -539,7 +539,7 @@ namespace McKM
             var tvi1 = tviOld;
             // The host view is looked up again at the plate's origin when a view was targeted
             // during the jig, or when placing without a UI source.
-            if (tvi1 != null || ((lInsertType & PlaceFlags.Silent) == PlaceFlags.Silent))
+            if (tvi1 != null || ((lInsertType & PlaceFlags.kNoUISource) == PlaceFlags.kNoUISource))
             {
                 // в случае, когда мы устанавливаем плиту после выбора опорного контура
                 // из коллекции через DuplicateBaseContourJigFactory.

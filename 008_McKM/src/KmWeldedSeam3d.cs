@@ -224,7 +224,7 @@ namespace McKM
         /// </summary>
         public override hresult PlaceObject()
         {
-            return PlaceObject(McEntity.PlaceFlags.Normal);
+            return PlaceObject(McEntity.PlaceFlags.eplfFreePlace);
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace McKM
 
             // With point sets supplied, no input is asked and the id lists stay empty after the
             // clear above.
-            if ((lInsertType & McEntity.PlaceFlags.Normal) == 0)
+            if ((lInsertType & McEntity.PlaceFlags.eplfUsePointSets) == 0)
             {
                 using (var inputJig = new InputJig())
                 {

@@ -65,8 +65,8 @@ namespace McKM.Tests
 
 			// stPile: a pile at a point, numbered in turn; placed without its window (whose edit asks
 			// the licence again and is WPF), as the command places the copies of its multiple mode
-			RunBehindTheGate(() => Assert.True(Place(new KmPileInst(), McEntity.PlaceFlags.Wout_Params)), "0,0");
-			RunBehindTheGate(() => Assert.True(Place(new KmPileInst(), McEntity.PlaceFlags.Wout_Params)), "5000,0");
+			RunBehindTheGate(() => Assert.True(Place(new KmPileInst(), McEntity.PlaceFlags.kMultipleInsertion)), "0,0");
+			RunBehindTheGate(() => Assert.True(Place(new KmPileInst(), McEntity.PlaceFlags.kMultipleInsertion)), "5000,0");
 			KmPileInst[] piles = Placed<KmPileInst>().OrderBy(p => p.PositionNum).ToArray();
 			Assert.Equal(new[] { 1, 2 }, piles.Select(p => p.PositionNum));
 			Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(5000, 0, 0) }, piles.Select(Origin));

@@ -28,7 +28,7 @@ namespace McKM.Facade
 
                     // Any result other than S_OK, including S_FALSE, counts as failure and
                     // triggers the rollback.
-                    if (ent_new.PlaceObject(McEntity.PlaceFlags.Normal) != hresult.s_Ok)
+                    if (ent_new.PlaceObject(McEntity.PlaceFlags.None) != hresult.s_Ok)
                         throw new Exception();
 
                     ent_new.DbEntity.Update();

@@ -114,7 +114,7 @@ namespace McKM.Tests
             if (!this.DbEntity.DocumentID.IsNull)
                 return hresult.s_False;
 
-            return base.PlaceObject(PlaceFlags.Normal);
+            return base.PlaceObject(PlaceFlags.None);
         }
         public override bool GetGripPoints(GripPointsInfo info)
         {

@@ -1967,7 +1967,7 @@ namespace McKM.Tests
 			}
  
 
-			tb.PlaceObject( McEntity.PlaceFlags.Normal );
+			tb.PlaceObject( McEntity.PlaceFlags.Edit );
 
 
 
@@ -2045,7 +2045,7 @@ namespace McKM.Tests
 				tb2[1, 8].Value=(t40 );
 				tb2[1, 9].Value=(t41 );
 
-				tb2.PlaceObject( McEntity.PlaceFlags.Normal );
+				tb2.PlaceObject( McEntity.PlaceFlags.Edit );
 
 			}
   

@@ -199,7 +199,33 @@ namespace Pelvira.DatabaseServices
 			/// <summary>
 			/// No window at all.
 			/// </summary>
-			All = Silent | Wout_Params | Wout_Position
+			All = Silent | Wout_Params | Wout_Position,
+			/// <summary>
+			/// The usual placement, as PlaceObject() starts it.
+			/// </summary>
+			kNone = Normal, None = Normal, kInsert = Normal,
+			/// <summary>
+			/// The object may be moved aside to avoid collisions (placed without its position window).
+			/// </summary>
+			kAutoDisplace = Wout_Position,
+			/// <summary>
+			/// A copy of the object placed before it (multiple insertion), which skips its edit window.
+			/// </summary>
+			kMultipleInsertion = 0x8, Repeat = kMultipleInsertion, Undo = kMultipleInsertion,
+			Append = 0x10,
+			Edit = 0x20,
+			kPlace = 0x40,
+			kLocate = 0x80,
+			kNoJig = 0x100,
+			kNoUISource = 0x200,
+			kSelect_3D_Solid = 0x400,
+			kNotSubmitSolid = 0x800,
+			kEditor = 0x1000,
+			NO_PARAM = 0x2000,
+			NO_EDIT = 0x4000,
+			eplfFreePlace = 0x8000,
+			eplfUsePointSets = 0x10000,
+			Create3DHostByContourFlag = 0x20000
 		}
 
 		/// <summary>
