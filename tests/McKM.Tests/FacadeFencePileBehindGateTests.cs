@@ -62,6 +62,12 @@ namespace McKM.Tests
 			KmFenceInst[] fences = Placed<KmFenceInst>().OrderBy(f => Origin(f).Y).ToArray();
 			Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(0, 3000, 0) }, fences.Select(Origin));
 			Assert.Equal(new[] { 4, 3 }, fences.Select(f => f.Count_n));
+			// a copy of the command's multiple insertion (kMultipleInsertion, the fence's Repeat)
+			// keeps the spans of the fence it copies, however long it is drawn
+			var copy = (KmFenceInst)((McDbObject)fences[1].DbEntity.Clone()).Entity;
+			RunBehindTheGate(() => Assert.True(Place(copy, McEntity.PlaceFlags.kMultipleInsertion)), "LinearContour", "0,9000", "6000,9000");
+			Assert.Equal(new Point3d(0, 9000, 0), Origin(copy));
+			Assert.Equal(3, copy.Count_n);
 
 			// stPile: a pile at a point, numbered in turn; placed without its window (whose edit asks
 			// the licence again and is WPF), as the command places the copies of its multiple mode
