@@ -29,10 +29,11 @@ namespace Pelvira.Geometry
         /// <param name="maxPt">maximumPoint максимальная по координатам точка призмы.</param>
         public BoundBlock(Point3d minPt, Point3d maxPt)
         {
-            // The orthogonal initial state comes first, so the two ExtendTo calls grow an
-            // axis-aligned box. Passing (0,0,0) and (2,1,1) in either order gives the same box,
+            // The orthogonal initial state comes first and is invalidated, so the two ExtendTo
+            // calls build an axis-aligned box. Passing (0,0,0) and (2,1,1) in either order gives the same box,
             // with corners at those two points.
             m_pboundBlock = mcadincl.NewMbbObj3(isOrtogonal: true);
+            mcadincl.MbbInvalidate(m_pboundBlock);
             mcadincl.MbbExtendTo(m_pboundBlock, minPt);
             mcadincl.MbbExtendTo(m_pboundBlock, maxPt);
             // Keeps this instance reachable until the native call above has returned, so a
