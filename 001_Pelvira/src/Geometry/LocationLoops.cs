@@ -169,9 +169,9 @@ namespace Pelvira.Geometry
             if (loops2 == null)
                 return false;
 
-            // Throws if either Internal list is null. Holes are compared in order, so the same
+            // A null Internal list counts as empty. Holes are compared in order, so the same
             // holes in a different order count as unequal.
-            if (Internal.Count != loops2.Internal.Count)
+            if ((Internal != null ? Internal.Count : 0) != (loops2.Internal != null ? loops2.Internal.Count : 0))
                 return false;
 
             if (External is null && loops2.External is not null)
@@ -183,7 +183,7 @@ namespace Pelvira.Geometry
             if (External is not null && loops2.External is not null && !External.IsEqualTo(loops2.External))
                 return false;
 
-            int count = Internal.Count;
+            int count = Internal != null ? Internal.Count : 0;
             for (int i = 0; i < count; i++)
             {
                 Polyline3d first = Internal[i];

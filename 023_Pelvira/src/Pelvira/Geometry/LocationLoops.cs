@@ -178,8 +178,8 @@ namespace Pelvira.Geometry
         {
             if (loops2 == null)
                 return false;
-            // Requires both Internal lists to be non-null.
-            if (Internal.Count != loops2.Internal.Count)
+            // A null Internal list counts as empty.
+            if ((Internal != null ? Internal.Count : 0) != (loops2.Internal != null ? loops2.Internal.Count : 0))
                 return false;
             if (ReferenceEquals(External, null) && !ReferenceEquals(loops2.External, null))
                 return false;
@@ -188,7 +188,7 @@ namespace Pelvira.Geometry
             if (!ReferenceEquals(External, null) && !ReferenceEquals(loops2.External, null) && !External.IsEqualTo((object)loops2.External))
                 return false;
 
-            int nCount = Internal.Count;
+            int nCount = Internal != null ? Internal.Count : 0;
             // Holes are matched by position, so the same holes in a different order compare
             // unequal.
             for (int i = 0; i < nCount; i++)
