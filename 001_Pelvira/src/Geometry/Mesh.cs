@@ -1027,7 +1027,12 @@ namespace Pelvira.Geometry
                         throw new ArgumentException(@"out of range index");
                     }
 
-                    return new Edge(owner, index, index2, isColumnArray);
+                    if (index >= 0 && index < Count && index2 >= 0 && index2 < owner.NumCols - 1)
+                    {
+                        return new Edge(owner, index, index2, isColumnArray);
+                    }
+
+                    throw new ArgumentException(@"out of range index");
                 }
             }
 

@@ -1173,8 +1173,6 @@ namespace Pelvira.Geometry
 			{
 				get
 				{
-					// Only the vertical branch rejects negative indices; the horizontal branch
-					// checks the upper bounds alone.
 					if (this.isColumnArray)
 					{
 						// A column of vertical edges has NumRows - 1 edges, one between each pair
@@ -1184,7 +1182,7 @@ namespace Pelvira.Geometry
 							throw new ArgumentException("out of range index");
 						}
 					}
-					else if (index >= this.Count || index2 >= this.owner.NumCols - 1)
+					else if (index < 0 || index >= this.Count || index2 < 0 || index2 >= this.owner.NumCols - 1)
 					{
 						throw new ArgumentException("out of range index");
 					}
