@@ -218,14 +218,14 @@ namespace Pelvira.Geometry {
     }
 
     /// <summary>
-    /// LeftRight and LeftLeft share 16, so a set bit cannot tell them apart, and RightLeft (8) sits
-    /// below them.
+    /// LeftRight uses 4 and LeftLeft 16, so a set bit tells them apart, and RightLeft (8) sits
+    /// between them.
     /// </summary>
     [Flags]
     public enum GeomXConfig
     {
         Unknown = 2,
-        LeftRight = 16,
+        LeftRight = 4,
         RightLeft = 8,
         LeftLeft = 16,
         RightRight = 32,
