@@ -226,9 +226,8 @@ namespace Pelvira
         /// <returns></returns>
         public virtual ICollection GetStandardValues()
         {
-            // This asks for a converter for the descriptor object itself, not for the property
-            // value's type.
-            TypeConverter tc = TypeDescriptor.GetConverter(this);
+            // This asks for a converter for the property value's type.
+            TypeConverter tc = TypeDescriptor.GetConverter(PropertyType);
             return tc.GetStandardValues();
         }
 
