@@ -1432,7 +1432,9 @@ namespace CalvoNia
             menuStrip.Items.Add(itemTitle);
             foreach (uint customId in remNets.Keys)
             {
-                ToolStripMenuItem item = new ToolStripMenuItem(customId.ToString(McContext.GetCulture()));
+                McNetCustomInfo netCustomInfo = null;
+                uint shownId = m_mapCustomInfo.TryGetValue(customId, out netCustomInfo) ? netCustomInfo.CustomId : 0;
+                ToolStripMenuItem item = new ToolStripMenuItem(shownId.ToString(McContext.GetCulture()));
                 item.Tag = customId;
                 menuStrip.Items.Add(item);
             }
@@ -1454,6 +1456,10 @@ namespace CalvoNia
                                 {
                                     foreach (uint idCur in listFrom)
                                     {
+                                        if (idCur != obj.ObjNetId)
+                                        {
+                                            continue;
+                                        }
                                         // Both key orders are collected, because a link may be
                                         // stored either way round.
                                         remKeys.Add(Main.MakeUInt64(idLink, idCur));
