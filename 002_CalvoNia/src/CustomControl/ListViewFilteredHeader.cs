@@ -60,9 +60,13 @@ namespace CalvoNia.CustomControl
 				if (m_bHeaderSortOrder != value)
 				{
 					m_bHeaderSortOrder = value;
-					// ChangeSort derives the order from the arrow currently shown, so the value
-					// stored just above is replaced there.
+					// ChangeSort derives the order from the arrow currently shown, so it runs a
+					// second time when the first flip does not give the requested order.
 					ChangeSort(m_idxHeaderSortColumn);
+					if (m_bHeaderSortOrder != value)
+					{
+						ChangeSort(m_idxHeaderSortColumn);
+					}
 				}
 			}
 		}
