@@ -1389,7 +1389,7 @@ namespace CalvoNia
             {
               var userName = nextSource.GetProperty("userName") as McDynPropertyImpl2;
 
-              XmlAttribute attributeName = XTool.GetAttribute(nextLibNode.xNode, "name");
+              XmlAttribute attributeName = XTool.GetAttribute(nextLibNode.xNode, "userName");
               if (null != attributeName && null != userName)
               {
                 attributeName.Value = (string)userName.Value;
@@ -1706,6 +1706,15 @@ namespace CalvoNia
         {
           //Cannot drag a selected node onto itself
           return;
+        }
+        for (TreeNode ancestor = hitInfo.Node.Parent; null != ancestor; ancestor = ancestor.Parent)
+        {
+          if ((int)DragDropEffects.Move == ((int)e.AllowedEffect & (int)DragDropEffects.Move) &&
+            (ancestor.IsSelected || m_hsetSelLibNodeTags.Contains((long)ancestor.Tag)))
+          {
+            //Cannot move a selected node into its own subtree
+            return;
+          }
         }
       }
 
