@@ -1314,17 +1314,18 @@ namespace CalvoNia
                             cntr = geom.EllipArc.Center;
                             norm = geom.EllipArc.Normal;
                         }
+                        dir = pointTo - cntr;
                         if (mode == GeomDirectionModes.Perpendicular_Backward)
                         {
                             dir = -dir;
                         }
                         else if (mode == GeomDirectionModes.Parallel_Forward)
                         {
-                            dir = dir.RotateBy(Math.PI / 2, geom.CircArc.Normal);
+                            dir = dir.RotateBy(Math.PI / 2, norm);
                         }
                         else if (mode == GeomDirectionModes.Parallel_Backward)
                         {
-                            dir = dir.RotateBy(-Math.PI / 2, geom.CircArc.Normal);
+                            dir = dir.RotateBy(-Math.PI / 2, norm);
                         }
                         break;
                     }
