@@ -159,12 +159,11 @@ namespace CalvoNia
                         !vd.IsZeroLength(Main.tol))
                     {
                         Vector3d vSide;
-                        // The return value is ignored; on failure vSide keeps its initial value
-                        // and the side check still runs with it.
-                        GetSideVector(args, out vSide);
+                        // The side check runs only when the side vector could be computed.
+                        bool bSide = GetSideVector(args, out vSide);
                         // A direction more than 90 degrees from the cursor side is flipped so the
                         // connector faces the side the cursor is on.
-                        if (!vSide.IsZeroLength(Main.tol) && vSide.GetAngleTo(vd) > Math.PI / 2)
+                        if (bSide && !vSide.IsZeroLength(Main.tol) && vSide.GetAngleTo(vd) > Math.PI / 2)
                         {
                             m_object.Param.Data = 4;
                             vd = -vd;
