@@ -61,7 +61,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             }
             String strMsg = string.Format(McContext.GetCulture(), "SerializationBinder:\r\nUnknownType = {0}\r\nAssemblyName = {1}", typeName, assemblyName);
             Main.ErrorDebugMessage(strMsg);
-            return null;
+            throw new System.Runtime.Serialization.SerializationException(strMsg);
         }
     };
 
