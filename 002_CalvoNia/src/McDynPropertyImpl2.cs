@@ -364,9 +364,9 @@ namespace CalvoNia
             }
             else if (m_sSystemName == "SystemComboBox_color" && Main.IsNumeric(typeCodeSetVal))
             {
-                // A numeric value for the color combo box is read as ARGB. The cast is an
-                // unboxing, so it needs a boxed Int32.
-                m_Value = System.Drawing.Color.FromArgb((int)value);
+                // A numeric value for the color combo box is read as ARGB. Any numeric type is
+                // accepted; its low 32 bits give the color.
+                m_Value = System.Drawing.Color.FromArgb(unchecked((int)Convert.ToInt64(value)));
             }
             else
             {
