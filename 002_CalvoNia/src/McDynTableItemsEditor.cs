@@ -85,9 +85,9 @@ namespace CalvoNia
                     }
 
                     dlg.ColumnValues.Add(propValue.SubValuesList);
-                    // The column type is read from the current Value, so a null Value here would
-                    // throw.
-                    dlg.ColumnTypes.Add(propValue.Value.GetType());
+                    // The column type is read from the current Value; a null Value falls back to
+                    // object.
+                    dlg.ColumnTypes.Add(propValue.Value != null ? propValue.Value.GetType() : typeof(object));
                     dlg.ColumnNames.Add(Util.ObjectToString(propInfo2.Value));
                 }
 
@@ -107,7 +107,8 @@ namespace CalvoNia
                     var valuesInfo = subObj.GetProperty("value") as McDynPropertyImpl2;
                     var listInfo = subObj.GetProperty("ListItems") as McDynPropertyImpl2;
 
-                    if (valuesInfo == null || listInfo == null || null == listInfo.SubValuesList)
+                    if (valuesInfo == null || listInfo == null || null == listInfo.SubValuesList ||
+                        null == valuesInfo.SubValuesList)
                     {
                         continue;
                     }
