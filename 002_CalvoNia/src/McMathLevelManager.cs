@@ -79,11 +79,18 @@ namespace CalvoNia
                 return false;
             }
             // The path matrix is reallocated only when the point count changes. Otherwise the old
-            // array is reused, and cells the algorithm never writes keep earlier values.
+            // array is reused; every cell is reset to -1 (no intermediate) before the algorithm runs.
             if (m_nMatrPathSize != N || m_matrPathIdx == null)
             {
                 m_matrPathIdx = new int[N, N];
                 m_nMatrPathSize = N;
+            }
+            for (int i = 0; i < N; i++)
+            {
+                for (int j = 0; j < N; j++)
+                {
+                    m_matrPathIdx[i, j] = -1;
+                }
             }
 
             TimeSpan timeSpan = CalculateShortPath_AlgorithmFloyd_Parallel(N, ref matrL, ref m_matrPathIdx);
@@ -310,14 +317,14 @@ namespace CalvoNia
         }   // PrintLengthMatrix
 
         /// <summary>
-        /// Recursively inserts the intermediate points between from and to. The value 0 in the
-        /// index matrix is taken as "direct edge", so point index 0 is never inserted as an
-        /// intermediate. Already visited (from,to) pairs are skipped to stop cycles.
+        /// Recursively inserts the intermediate points between from and to. The value -1 in the
+        /// index matrix is taken as "direct edge" (no intermediate).
+        /// Already visited (from,to) pairs are skipped to stop cycles.
         /// </summary>
         private void RestorePath_ByAlgorithmFloyd(int from, int to, int[,] matrPathIdx, List<int> path, HashSet<Int64> hsetPassedIndices)
         {
               int intermediate = matrPathIdx[from, to];
-              if (intermediate == 0)
+              if (intermediate < 0)
               {
                   return;
               }
