@@ -94,7 +94,7 @@ namespace CalvoNia
         {
             // если данных нет - выходим потихоньку,
             // если объект - первый, выходим тихо
-            if ((m_MgrProject == null) || (node == null) || (DbObject == null) || firstObject)
+            if ((node == null) || (DbObject == null) || firstObject)
                 return false;
 
             // проверяем, наш ли объект?
@@ -103,6 +103,8 @@ namespace CalvoNia
                 // The active project is checked again before writing, since the node may come from
                 // a project that is not yet active.
                 CheckActiveProject();
+                if (m_MgrProject == null)
+                    return false;
 
                 // Обновляем свойства узла.
                 if (NetObj is McConnectorObj2)
@@ -136,15 +138,17 @@ namespace CalvoNia
 
         public override void ObjectTransfered(McEntity newObject, McObjNode oldNode)
         {
-            // Without a captured manager there is nowhere to register the copied object, so it is
-            // skipped.
-            if ((m_MgrProject == null) || (newObject == null) || (oldNode == null))
+            if ((newObject == null) || (oldNode == null))
                 return;
 
             // если сетевой объект
             if (newObject.Cast<McDynPropObject2>() is McDynPropObject2 NetObj)
             {
                 CheckActiveProject();
+                // Without a captured manager there is nowhere to register the copied object, so it
+                // is skipped.
+                if (m_MgrProject == null)
+                    return;
 
                 // Order matters: the default state is reset first, then network IDs are renewed,
                 // and only then are sub-objects rebuilt from them.
