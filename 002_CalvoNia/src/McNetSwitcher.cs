@@ -129,14 +129,16 @@ namespace CalvoNia
 
              McProjectHeader header = new McProjectHeader(project, netRoot);
 
-            // With 2 network nodes found, the new net gets ID 3; IDs reused after a deletion are
-            // not detected.
+            // With 2 network nodes found, the new net starts from ID 3 and skips IDs already held
+            // by a manager of this project.
             uint netId = 1;
             // считаем имеющиеся сетевые узлы, новая сеть получает следующий номер
             String prjTypeStr = String.Format ( McContext.GetCulture (), "[node-type=\"{0}\"]", "Network" ); 
             List <McPrjNode> arrGroupNode = netRoot.SelectNodes(prjTypeStr, false);
             if (arrGroupNode != null)
                     netId = (uint)(arrGroupNode.Count + 1);
+            while (FindNetwork(idProject, netId) != null)
+                netId++;
 
             // The manager is registered but not activated; callers must call ActivateNetwork.
             McTopManager netTopMgr = new McTopManager(project, netRoot, netId);
