@@ -464,6 +464,8 @@ namespace CalvoNia
 						continue;
 
 					string sType = Util.ObjectToString(dynConnectType.GetValue());
+					if (sType.Length == 0)
+						sType = Properties.Resources.IDS_UNDEFINED_TYPE;
 					bool flagType = false;
 					// Presence in mapConnectTypes is enough here; the type's own tick flag is not
 					// checked, only the template tick.
