@@ -618,7 +618,7 @@ namespace CalvoNia
 					}
 
                     McNetCustomInfo netInfoTrace = null;
-					if (traceNetInfo.TryGetValue(seg.NetId, out netInfoTrace))
+					if (null != traceNetInfo && traceNetInfo.TryGetValue(seg.NetId, out netInfoTrace))
 					{
 						placeNear.TemplateUId = netInfoTrace.TemplateUId;
 					}
