@@ -250,6 +250,7 @@ namespace CalvoNia
                         if ((param != null) && bHighlight)
                         {
                             this.m_paramEnd = param;
+                            this.m_paramEnd.ID = objectId;
                         }
                         else
                         {
