@@ -376,11 +376,9 @@ namespace CalvoNia
             //добавление информации о существующих свойствах в карту тегов для
             //уникального идентификатора существующего свойства
             String uniqueId = XTool.GetAttributeValue(libNode.xNode, "UniqueId");
-            // Dictionary.Add throws on a repeated UniqueId, so two XML nodes carrying the same
-            // UniqueId make the second add fail with an exception after the maps above were
-            // already updated.
+            // A repeated UniqueId maps to the most recently added node.
             if (uniqueId != String.Empty)
-                m_mapUniqueId2Tag.Add(uniqueId, libNode.tag);
+                m_mapUniqueId2Tag[uniqueId] = libNode.tag;
 
             return true;
         }
@@ -399,11 +397,30 @@ namespace CalvoNia
             // never added still returns true and still decrements the counts below.
             m_mapLibNodes.Remove(libNode.tag);
             m_mapSystemName2Tag.Remove(libNode.SystemName);
+            if (libNode.xNode != null)
+            {
+                String uniqueId = XTool.GetAttributeValue(libNode.xNode, "UniqueId");
+                long uniqueTag;
+                if (uniqueId != String.Empty && m_mapUniqueId2Tag.TryGetValue(uniqueId, out uniqueTag) && uniqueTag == libNode.tag)
+                    m_mapUniqueId2Tag.Remove(uniqueId);
+            }
 
-            // Kind is decided here by value being null, unlike AddLibraryNode which uses the
-            // element name; InitGroupNode and InitTableNode both leave value null, so a removed
-            // table is counted down as a group.
-            if (libNode.value == null)
+            // Tables are recognised by the element name; otherwise kind is decided by value
+            // being null, since InitGroupNode and InitTableNode both leave value null.
+            if (libNode.xNode != null && libNode.xNode.Name == "table")
+            {
+                m_nTableCount--;
+
+                int nValues = 0;
+                if (m_mapTableDisplayNames.TryGetValue(libNode.DisplayName, out nValues))
+                {
+                    if (--nValues > 0)
+                        m_mapTableDisplayNames[libNode.DisplayName] = nValues;
+                    else
+                        m_mapTableDisplayNames.Remove(libNode.DisplayName);
+                }
+            }
+            else if (libNode.value == null)
             {
                 m_nGroupCount--;
 
