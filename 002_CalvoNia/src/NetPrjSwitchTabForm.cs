@@ -276,6 +276,7 @@ namespace CalvoNia
             // keeps stale nodes from being unchecked or used for a context menu later.
             m_NodeActiveNetwork = null;
             m_NodeContextMenu = null;
+            m_hsetCheckedNodes.Clear();
             treeViewSwitcher.Nodes.Clear();
             treeViewSwitcher.ImageList = McContext.CommonImageList;
             m_TreeState = SwitchTreeStates.Empty;
@@ -871,7 +872,7 @@ namespace CalvoNia
             // means the edit was cancelled without changes, so nothing is written.
             e.CancelEdit = true;
             if (e.Node == null || e.Label == null) return;
-            if (e.Node.Tag is uint)
+            if (e.Node.Tag is uint && e.Node.Name == m_sKeyNetwork)
             {
                 uint netId = (uint)(e.Node.Tag);
                 McTopManager mgrTop = Main.NetSwitcher.FindNetwork(Main.NetSwitcher.ActiveManager.ProjectID, netId);
