@@ -87,6 +87,8 @@ namespace CalvoNia
 
             // Идентификаторы временных объектов для удаления после создания шаблона графики.
             List<McObjectId> addedEntsId    = new List<McObjectId>();
+            // Исходные параметры выборки точек подключения, временно привязанных к вспомогательной графике.
+            List<KeyValuePair<McConnectorObj2, McGeomParam>> listSavedParams = new List<KeyValuePair<McConnectorObj2, McGeomParam>>();
 
             HashSet<McObjectId>     hsetEntIdSS = new HashSet<McObjectId>();    // Список выбранных объектов.
 
@@ -132,6 +134,7 @@ namespace CalvoNia
                         if (param != null)
                         {
                             param.Data = 0L;
+                            listSavedParams.Add(new KeyValuePair<McConnectorObj2, McGeomParam>(connector, connector.Param));
                             connector.Param    = param;
                         }
                     }
@@ -501,6 +504,11 @@ namespace CalvoNia
                 // Удаление временной вспомогательной графики.
                 if (addedEntsId.Count > 0)
                 {
+                    foreach (KeyValuePair<McConnectorObj2, McGeomParam> saved in listSavedParams)
+                    {   // Восстановить исходные параметры выборки точек подключения.
+                        saved.Key.Param = saved.Value;
+                    }
+                    listSavedParams.Clear();
                     foreach (McObjectId entId in addedEntsId)
                     {
                         McObjectManager.RemoveFromContainer(entId);
