@@ -67,8 +67,8 @@ namespace CalvoNia
 					Main.RegPutKeyValue(keyChild, "", sGlobState);
 					foreach (TreeNode subNode in ChildNode.Nodes)
 					{
-						// Only checked sub-objects are written, so unchecking one never deletes
-						// its old value; the loader only ever sets checks from these values and
+						// Only checked sub-objects are written, and the old value of an unchecked
+						// one is deleted; the loader only ever sets checks from these values and
 						// leaves the rest as they are.
 						if (subNode.Checked)
 						{
@@ -79,6 +79,10 @@ namespace CalvoNia
 							string sSubState = string.Format(McContext.GetCulture(), "c{0}",
 															subNode.Checked ? 1 : 0);
 							Main.RegPutKeyValue(keyChild, sSubName, sSubState);
+						}
+						else if (keyChild != null)
+						{
+							keyChild.DeleteValue(string.Format(McContext.GetCulture(), "{0}", (int)subNode.Tag), false);
 						}
 					}
 					Main.RegCloseKey(keyChild);
