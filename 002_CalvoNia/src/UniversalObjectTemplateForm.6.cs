@@ -174,10 +174,18 @@ namespace CalvoNia
                 int idxSubEnti = 0;
                 foreach (TreeNode nodeSub in treeViewObject.SelectedNode.Nodes)
                 {
-                    // The children list and the tree nodes are walked side by side; the index only
-                    // moves on when a child resolves to McDynPropObject2.
-                    McObjectId idEntiSub = childrenIds[idxSubEnti];
-                    McDynPropObject2 entitySub = idEntiSub.GetObject() as McDynPropObject2;
+                    // The children list and the tree nodes are walked side by side; children that
+                    // do not resolve to McDynPropObject2 are skipped.
+                    McDynPropObject2 entitySub = null;
+                    while (entitySub == null && idxSubEnti < childrenIds.Count)
+                    {
+                        McObjectId idEntiSub = childrenIds[idxSubEnti];
+                        entitySub = idEntiSub.GetObject() as McDynPropObject2;
+                        if (entitySub == null)
+                        {
+                            idxSubEnti++;
+                        }
+                    }
                     if (entitySub != null)
                     {
                         nodeSub.Tag = idxSubEnti;
