@@ -10,11 +10,11 @@ namespace CalvoNia.Windows
     public struct HDHITTESTINFO
     {
         /// <summary>
-        /// These fields are declared as long (64-bit), while the native POINT uses 32-bit ints;
+        /// These fields are declared as int (32-bit), matching the native POINT;
         /// size and offsets follow these declarations.
         /// </summary>
-        public long x;
-        public long y;
+        public int x;
+        public int y;
         public uint flags;
         public int iItem;
     }
