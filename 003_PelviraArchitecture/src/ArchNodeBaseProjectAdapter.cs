@@ -41,7 +41,7 @@ namespace Pelvira.Architecture
 
 			var type = typeof(TTargetType);
 
-			if (type.IsEnum && Enum.GetUnderlyingType(type) == value.GetType())
+			if (type.IsEnum && value != null && Enum.GetUnderlyingType(type) == value.GetType())
 			{
 				typedValue = (TTargetType)value;
 				return true;

@@ -1365,7 +1365,7 @@ namespace Pelvira.Architecture.FloorPlans
 
             // When target type is enumeration and value has underlying type of this enumeration.
             var targetType = typeof(TTargetType);
-            if (targetType.IsEnum && (Enum.GetUnderlyingType(targetType) == value.GetType()))
+            if (targetType.IsEnum && value != null && (Enum.GetUnderlyingType(targetType) == value.GetType()))
             {
                 typedValue = (TTargetType)value;
                 return true;

@@ -746,7 +746,7 @@ namespace Pelvira.Architecture.Persistance
 			}
 
 			var targetType = typeof(TTargetType);
-			if (targetType.IsEnum && Enum.GetUnderlyingType(targetType) == value.GetType())
+			if (targetType.IsEnum && value != null && Enum.GetUnderlyingType(targetType) == value.GetType())
 			{
 				typedValue = (TTargetType)value;
 				return true;
