@@ -995,7 +995,7 @@ namespace Pelvira.Architecture.Commands
 
 			// Записываем данные о конструкции пола
 			
-			if (flooringInfo.Layers.Count == 0)
+			if (flooringInfo == null || flooringInfo.Layers.Count == 0)
 			{
 				// A kind with no layers still takes one row copied from the template.
 				if(!rows.CopyRange(_iTemplateRow, startRow, 1, false))
@@ -1042,12 +1042,12 @@ namespace Pelvira.Architecture.Commands
 				table[startRow, _iRoomIdColumn].Value = roomGroup.RoomNames;
 			}
 			
-			if (!string.IsNullOrEmpty(flooringInfo.Label))
+			if (flooringInfo != null && !string.IsNullOrEmpty(flooringInfo.Label))
 			{
 				table[startRow, _iFloorTypeColumn].Value = flooringInfo.Label;
 			}
 			
-			if (!string.IsNullOrEmpty(flooringInfo.Emf))
+			if (flooringInfo != null && !string.IsNullOrEmpty(flooringInfo.Emf))
 			{
 				// Необходимо встроить в таблицу
 				

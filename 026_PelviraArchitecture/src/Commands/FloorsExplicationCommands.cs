@@ -560,7 +560,7 @@ namespace Pelvira.Architecture.Commands
             // FlooringId always comes from _flooringInfoTable through RoomInfo.Create, so it
             // indexes this list.
             FlooringInfo flInfo = _flooringInfoTable[roomGroup.FlooringId];
-            if (flInfo.Layers.Count == 0)
+            if (flInfo == null || flInfo.Layers.Count == 0)
             {
                 // A build-up without layers still gets one row, so its label, drawing and area are
                 // shown.
@@ -594,10 +594,10 @@ namespace Pelvira.Architecture.Commands
                 table[currentRow, _iRoomIdColumn].Value = roomGroup.RoomNames;
             }
 
-            if (!string.IsNullOrEmpty(flInfo.Label))
+            if (flInfo != null && !string.IsNullOrEmpty(flInfo.Label))
                 table[currentRow, _iFloorTypeColumn].Value = flInfo.Label;
 
-            if (!string.IsNullOrEmpty(flInfo.Emf))
+            if (flInfo != null && !string.IsNullOrEmpty(flInfo.Emf))
             {
                 string emfFolder = McContext.GetDataPath(McContext.DataPathType.mcTableSymbols);
                 table[currentRow, _iFloorDrawingColumn].EmbedBlock(flInfo.Emf, emfFolder);
