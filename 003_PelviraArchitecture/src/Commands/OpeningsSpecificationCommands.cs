@@ -305,7 +305,9 @@ namespace Pelvira.Architecture.Commands
 						}
 
 						//Создаем таблицу по конфигурации:
-						const long tableConfigurationId = 5824333821000942488L;
+						long tableConfigurationId = (((int)McContext.ConfigurationID & 0x4000000) == 0)
+								? 5824333821000942488L
+								: 5944151580251452946L;
 						using (var newTable = new McTable())
 						{
 								//Если не удалось загрузить таблицу из блока, выходим.
