@@ -528,7 +528,15 @@ namespace Pelvira.Architecture.Controls
         int index = m_objectsSource.IndexOf(dataGridView1.CurrentRow.DataBoundItem);
         if (index >= 0)
         {
-          m_objectsSource.Insert(index, ObjectInfoByFlooring.CreateNew(_objectInfoList));
+          var current = (FlooringInfo)dataGridView1.CurrentRow.DataBoundItem;
+          var fl = ObjectInfoByFlooring.CreateNew(_objectInfoList);
+          foreach (var p in fl.Properties)
+          {
+            var next = current.Properties.FirstOrDefault(s => s.Node.ParentNode == p.Node.ParentNode);
+            if (next != null)
+              p.Node.ParentNode.InsertBefore(p.Node, next.Node);
+          }
+          m_objectsSource.Insert(index, fl);
           dataGridView1.CurrentCell = dataGridView1[0, index];
         }
       }

@@ -1113,10 +1113,17 @@ namespace Pelvira.Architecture.Controls
                 int n = m_objectsSource.IndexOf(dataGridView1.CurrentRow.DataBoundItem);
                 if (n >= 0)
                 {
-                    // The new layer is inserted into the collection at the current row's position.
-                    // CreateNew appends its XML node at the end, so the XML order can differ until
-                    // the next rebind.
-                    m_objectsSource.Insert(n, ObjectInfoByFlooring.CreateNew(_objectInfoList));
+                    // The new layer is inserted into the collection at the current row's position,
+                    // and its XML node of each element before the current row's.
+                    var current = (FlooringInfo)dataGridView1.CurrentRow.DataBoundItem;
+                    var newObj = ObjectInfoByFlooring.CreateNew(_objectInfoList);
+                    foreach (var p in newObj.Properties)
+                    {
+                        var next = current.Properties.FirstOrDefault(s => s.Node.ParentNode == p.Node.ParentNode);
+                        if (next != null)
+                            p.Node.ParentNode.InsertBefore(p.Node, next.Node);
+                    }
+                    m_objectsSource.Insert(n, newObj);
                     dataGridView1.CurrentCell = dataGridView1[0, n];
                 }
             }
