@@ -214,13 +214,13 @@ namespace Pelvira.Architecture.Controls
                     if (p == null) 
                         continue;
 
-                    // CreateNew is expected to add the row to the objects itself; the result is
-                    // not added to the binding list here.
+                    // The row created by CreateNew is added to the binding list once filled in.
                     var newObj = ObjectInfo.CreateNew(m_objectInfoList);
                     newObj.CalculateBy = "aperture";
                     newObj.ElementType = RoomDialogResources.GarnitureCtl_WallsAndPartitions;
                     // Throws if the opening has no convertible "rS" property.
                     newObj.RealValue = Convert.ToDouble(p.ObjectProperties["rS"]);
+                    m_objectsSource.Add(newObj);
                 }
 
                 // Changes are written straight to the objects, without waiting for OK.

@@ -248,6 +248,7 @@ namespace Renlelia
                         info.CalculateBy = "aperture";                        
                         info.ElementType = Properties.Resources.Garniture_WallsAndPartitions;                        
                         info.RealValue = Convert.ToDouble(mps.ObjectProperties["rS"]);
+                        m_objectsSource.Add(info);
                     }
                 }
                 // The objects are saved only after all rows have been rebuilt, so removals and
