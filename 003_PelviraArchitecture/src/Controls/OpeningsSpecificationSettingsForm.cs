@@ -213,6 +213,7 @@ public class OpeningsSpecificationSettingsForm : Form
         foreach (string openingType in _openingTypesListBox.CheckedItems)
             settings.OpeningTypes.Add(openingType);
 
+        settings.GroupNames.Clear();
         foreach (string floorName in _groupsListBox.Items)
             settings.GroupNames.Add(floorName);
     }

@@ -236,14 +236,15 @@ namespace Pelvira.Architecture.Controls
             settings.FillMassColumn = _fillMassColumnCheckBox.Checked;
             settings.Grouping = GroupingStyle;
 
-            // Types are replaced with the checked items in their listbox order. Group names are
-            // appended to whatever the passed settings already hold.
+            // Types and group names are replaced with the checked items and the groups in their
+            // listbox order.
             settings.OpeningTypes.Clear();
             foreach (var checkedItem in _openingTypesListBox.CheckedItems)
             {
                 settings.OpeningTypes.Add((string)checkedItem);
             }
 
+            settings.GroupNames.Clear();
             foreach (string groupName in _groupsListBox.Items)
                 settings.GroupNames.Add(groupName);
         }
