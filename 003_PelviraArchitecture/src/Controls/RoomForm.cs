@@ -1061,13 +1061,13 @@ namespace Pelvira.Architecture.Controls
         {
             try
             {
-                // Tab 0 is the parameters tab. Tab i maps to Pages[i - 1], so that order must
-                // match the order of TabPages.
+                // Tab 0 is the parameters tab. Other tabs map to Pages through GetPageByTabIndex,
+                // so that order must match the order of TabPages.
                 if (tabControl1.SelectedIndex == 0)
                 {
                     Pelvira.AplicationServices.McContext.CallHelp("MCS_HELP_ROOM", this.Handle);
                 }
-                else if (Pages[tabControl1.SelectedIndex - 1] is IMgdDialog mgdPage)
+                else if (GetPageByTabIndex(tabControl1.SelectedIndex) is IMgdDialog mgdPage)
                     mgdPage.OnEvent((int)EconstType.mgHELP, null, this);
             }
             catch { }
@@ -1085,7 +1085,7 @@ namespace Pelvira.Architecture.Controls
                 {
                     McParamManager.CallOptions("18048", this);
                 }
-                else if (Pages[tabControl1.SelectedIndex - 1] is IMgdDialog mgdPage)
+                else if (GetPageByTabIndex(tabControl1.SelectedIndex) is IMgdDialog mgdPage)
                     mgdPage.OnEvent((int)EconstType.mgCALL_OPTIONS, null, this);
             }
             catch { }
@@ -1923,12 +1923,19 @@ namespace Pelvira.Architecture.Controls
         }
         private void tabControl1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Uses the same tab index → Pages[i - 1] mapping as Help_Click and Options_Click.
+            // Uses the same tab index → page mapping as Help_Click and Options_Click.
             if (tabControl1.SelectedIndex > 0)
             {
-                if (Pages[tabControl1.SelectedIndex - 1] is IMgdDialog mgdPage)
+                if (GetPageByTabIndex(tabControl1.SelectedIndex) is IMgdDialog mgdPage)
                     mgdPage.OnEvent((int)EconstType.mgACTIVATE, null, this);
             }
+        }
+        private Control GetPageByTabIndex(int tabIndex)
+        {
+            // Without the flooring tab, tabs from index 2 show the pages that follow it in Pages.
+            if (tabIndex >= 2 && !tabControl1.TabPages.Contains(tabPage3))
+                return Pages[tabIndex];
+            return Pages[tabIndex - 1];
         }
         #endregion
         #region designer

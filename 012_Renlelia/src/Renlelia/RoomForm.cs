@@ -249,8 +249,8 @@ namespace Renlelia
                     McRoom.Fire_OnShowForm(this, showArgs);
                     List<object> extraControls = showArgs.controlList;
                     // Pages order follows the tabs after tab 0: garniture, flooring, then add-in
-                    // controls. Handlers index Pages by tab index minus one, which breaks once
-                    // tabPage3 is removed, because Pages still holds the flooring control.
+                    // controls. Handlers find a tab's page through GetPageByTabIndex, as Pages
+                    // still holds the flooring control once tabPage3 is removed.
                     for (int count = extraControls.Count, j = 0; j < count; j++)
                     {
                         Control control = extraControls[j] as Control;
@@ -1064,9 +1064,9 @@ namespace Renlelia
                 {
                     McContext.CallHelp("MCS_HELP_ROOM", this.Handle);
                 }
-                else if (Pages[tabControl1.SelectedIndex - 1] is IMgdDialog)
+                else if (GetPageByTabIndex(tabControl1.SelectedIndex) is IMgdDialog)
                 {
-                    ((IMgdDialog)Pages[tabControl1.SelectedIndex - 1]).OnEvent(5, null, this);
+                    ((IMgdDialog)GetPageByTabIndex(tabControl1.SelectedIndex)).OnEvent(5, null, this);
                 }
             }
             catch
@@ -1082,9 +1082,9 @@ namespace Renlelia
                 {
                     McParamManager.CallOptions("18048", this);
                 }
-                else if (Pages[tabControl1.SelectedIndex - 1] is IMgdDialog)
+                else if (GetPageByTabIndex(tabControl1.SelectedIndex) is IMgdDialog)
                 {
-                    ((IMgdDialog)Pages[tabControl1.SelectedIndex - 1]).OnEvent(11, null, this);
+                    ((IMgdDialog)GetPageByTabIndex(tabControl1.SelectedIndex)).OnEvent(11, null, this);
                 }
             }
             catch
@@ -1942,12 +1942,20 @@ namespace Renlelia
         {
             if (tabControl1.SelectedIndex > 0)
             {
-                IMgdDialog dialog = Pages[tabControl1.SelectedIndex - 1] as IMgdDialog;
+                IMgdDialog dialog = GetPageByTabIndex(tabControl1.SelectedIndex) as IMgdDialog;
                 if (dialog != null)
                 {
                     dialog.OnEvent(4, null, this);
                 }
             }
+        }
+
+        private Control GetPageByTabIndex(int tabIndex)
+        {
+            // Without the flooring tab, tabs from index 2 show the pages that follow it in Pages.
+            if (tabIndex >= 2 && !tabControl1.TabPages.Contains(tabPage3))
+                return Pages[tabIndex];
+            return Pages[tabIndex - 1];
         }
 
         protected override void Dispose(bool disposing)
