@@ -383,16 +383,16 @@ namespace Pelvira.Architecture.Controls
         // slots.
         var roomsGroupList = new List<string>(roomsGroup.Garnitures);
 
-        foreach (var garniture in this.Garnitures)
+        for (var i = 0; i < this.Garnitures.Length; i++)
         {
+          var garniture = this.Garnitures[i];
           if (string.IsNullOrEmpty(garniture)) continue;
           var index = roomsGroupList.IndexOf(garniture);
           if (index > -1)
           {
             // The value is taken from the other group at the index where the name was found and
-            // added to this group's slot at that same index, so both groups are expected to use
-            // the same slot layout.
-            this.GarnitureValues[index] += Round(roomsGroup.GarnitureValues[index]);
+            // added to this group's slot that holds the same name.
+            this.GarnitureValues[i] += Round(roomsGroup.GarnitureValues[index]);
             roomsGroupList[index] = null;
           }
         }
@@ -2166,9 +2166,9 @@ namespace Pelvira.Architecture.Controls
         for (int j = 0; j < garnitures.Count; j++)
         {
           var header = headerColomn + (j * 2);
-          // The merge covers one row per room in externalList, starting at lastPosition.
+          // The merge covers the rows written for this group, starting at lastPosition.
           var mergeR = new McTable.RectRange(
-              header, lastPosition, header, lastPosition + externalList.Count - 1);
+              header, lastPosition, header, this._generalTable.Rows.Count - 1);
           this._generalTable.Merge(mergeR);
           this._generalTable[lastPosition, header].Value = garnituresCommun[j];
 

@@ -1968,8 +1968,8 @@ namespace Renlelia
                 
                 for (int i = 0; i < garnitures.Count; i++) {
 
-                    // Height groups.Count - 1 spans one row per room of the group.
-                    Rectangle rM = new Rectangle(beginCol + 1 + i * 2, rowRange, 0, groups.Count - 1);
+                    // The merge spans the rows written for the group, from rowRange on.
+                    Rectangle rM = new Rectangle(beginCol + 1 + i * 2, rowRange, 0, generalTable.Rows.Count - 1 - rowRange);
 
                     generalTable.Merge(rM);
 
