@@ -1020,6 +1020,7 @@ namespace Pelvira.Architecture.Ifc
             {
                 string message = Resources.IfcExport_StoreyObjectExport_ErrorNotification + ": " + ex.Message;
                 McContext.DebugOutputMessage(message);
+                _errorLog.Append(message + "\n");
                 parentZone.Model.CancelTransaction();
             }
             finally

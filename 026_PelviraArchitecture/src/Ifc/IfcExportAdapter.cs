@@ -939,9 +939,9 @@ namespace Pelvira.Architecture.Ifc
             var ifcObjects = new List<MeasurableObject>();
 
             // Each node is built in its own transaction. If creating one element fails, the
-            // failure is only sent to debug output and the transaction is cancelled, so the export
-            // goes on with the other nodes. A FormatException when ending the transaction goes to
-            // the error log.
+            // failure is sent to debug output and the error log and the transaction is cancelled,
+            // so the export goes on with the other nodes. A FormatException when ending the
+            // transaction goes to the error log.
             parentZone.Model.BeginTransaction();
             try
             {
@@ -1051,6 +1051,7 @@ namespace Pelvira.Architecture.Ifc
                 {
                     var errorMessage = Resources.IfcExport_ProductExport_ErrorNotification + ": " + exception.Message;
                     McContext.DebugOutputMessage(errorMessage);
+                    _errorLog.Append(errorMessage + "\n");
                     parentZone.Model.CancelTransaction();
                 }
             }
