@@ -97,9 +97,10 @@ namespace Pelvira.Architecture.Ifc
                     errorMessage = _errorLog.ToString();
                     _model = null;
                     // The wall map is per import: opening parents are resolved by wall GUID only
-                    // within one model. The style map is not cleared here, so styles created by
-                    // earlier imports are reused when a later model carries the same type GUID.
+                    // within one model. The style map is cleared too, so styles are reused only
+                    // within the project they were created in.
                     _wallMap.Clear();
+                    _styleMap.Clear();
                     _errorLog.Clear();
                 }
             }
@@ -120,6 +121,7 @@ namespace Pelvira.Architecture.Ifc
             {
                 // Nullable so the log only prints an id when reading IfcId itself did not throw.
                 int? archNodeIfcId = null;
+                var styleGuids = _styleMap.Keys.ToList();
                 using (var transaction = RepositoryTransaction.BeginWith(ownerNode, TransactionTypes.ReadWrite))
                 {
                     try
@@ -147,6 +149,9 @@ namespace Pelvira.Architecture.Ifc
                         // partial nodes are rolled back by the undo.
                         archNode = null;
                         transaction.Undo();
+                        // Styles made in the undone transaction are forgotten with it.
+                        foreach (var styleGuid in _styleMap.Keys.Except(styleGuids).ToList())
+                            _styleMap.Remove(styleGuid);
                         _errorLog.Append(String.Format("\nFailed to import IFC-object of type {0}. ",
                             ifcChild.GetType()));
                         if (archNodeIfcId != null)
@@ -738,6 +743,7 @@ namespace Pelvira.Architecture.Ifc
                     if (tr != null)
                     {
                         MeasurableObject measurableObject = ifcObject as MeasurableObject;
+                        var styleGuids = _styleMap.Keys.ToList();
                         try
                         {
                             // Objects always go into the first plan of the storey.
@@ -809,6 +815,8 @@ namespace Pelvira.Architecture.Ifc
                             // A failed typed conversion is undone and not rethrown; the fallback
                             // below then stores it as a generic entity node.
                             tr.Undo();
+                            foreach (var styleGuid in _styleMap.Keys.Except(styleGuids).ToList())
+                                _styleMap.Remove(styleGuid);
                         }
                         // Any object a typed creator rejects with null still lands on the plan as
                         // a generic entity node, so nothing is lost from the model.

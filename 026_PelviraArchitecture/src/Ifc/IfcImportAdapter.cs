@@ -171,6 +171,7 @@ namespace Pelvira.Architecture.Ifc
 
                 // Each object and its whole subtree import inside one transaction. On failure the
                 // subtree is undone and logged, and importing its siblings goes on.
+                var styleGuids = _styleMap.Keys.ToList();
                 using (var transaction = NodeStorageTransaction.BeginWith(ownerNode))
                 {
                     try
@@ -199,6 +200,9 @@ namespace Pelvira.Architecture.Ifc
                     {
                         importedNode = null;
                         transaction.Undo();
+                        // Styles made in the undone transaction are forgotten with it.
+                        foreach (var styleGuid in _styleMap.Keys.Except(styleGuids).ToList())
+                            _styleMap.Remove(styleGuid);
                         _errorLog.Append($"\nFailed to import IFC-object of type {ifcChild.GetType()}. ");
                         if (ifcId.HasValue)
                         {
@@ -886,6 +890,7 @@ namespace Pelvira.Architecture.Ifc
                     if (transaction != null)
                     {
                         var measurableObject = ifcObject as LorreVan.MeasurableObject;
+                        var styleGuids = _styleMap.Keys.ToList();
                         try
                         {
                             var floorPlan = storeyNode.FloorPlans.FirstOrDefault();
@@ -952,6 +957,8 @@ namespace Pelvira.Architecture.Ifc
                         catch (Exception)
                         {
                             transaction.Undo();
+                            foreach (var styleGuid in _styleMap.Keys.Except(styleGuids).ToList())
+                                _styleMap.Remove(styleGuid);
                         }
 
                         if (createdNode == null && measurableObject != null)
