@@ -31,6 +31,8 @@ namespace Pelvira.Architecture.Ifc
 
             // The type name is upper-cased before lookup, so the entity may report it in any case.
             ExpressType ifcType = IfcMetaData.ExpressType(ifcObject.IfcType.ToUpperInvariant());
+            if (ifcType == null)
+                return new IfcContainedObjectNode(ifcObject, parent);
 
             // IsAssignableFrom also matches subtypes, so the first matching check wins and any
             // reordering changes the result. Types that match nothing become
