@@ -212,13 +212,17 @@ namespace Pelvira.Architecture.Ifc.ViewModels
 		public void Dispose()
 		{
 
+			var node = ArchObject as IfcArchNodeBase;
+			if (node != null)
+			{
+				node.Children.CollectionChanged -= ifcNodeChildren_CollectionChanged;
+			}
+
 			var arch = ArchObject as IfcArchNode;
 			if (arch != null)
 			{
+				// Selected is subscribed only for IfcArchNode.
 				arch.Selected -= Entity_Selected;
-				// Unsubscribes only for IfcArchNode; the children handler added for other
-				// IfcArchNodeBase nodes stays attached.
-				arch.Children.CollectionChanged -= ifcNodeChildren_CollectionChanged;
 			}
 
 			ClearChildren();
