@@ -73,7 +73,7 @@ namespace Pelvira.Architecture
 		#endregion
 
         /// <summary>
-        /// Built lazily on first use from the model held at that moment, and reused after that.
+        /// Built lazily on first use from the model held at that moment, and reused until the model is replaced.
         /// </summary>
         private IIfcToMcIfcEntityConverter IfcConverter
         {
@@ -165,12 +165,14 @@ namespace Pelvira.Architecture
 	        }
 
 	        _ifcModel = ifcModel;
+	        _converter = null;
 	        return ifcModel;
 	    }
 
 	    public void SetModel(Model model)
         {
             _ifcModel = model;
+            _converter = null;
             if (model == null)
             {
                 return;

@@ -31,7 +31,7 @@ namespace Pelvira.Architecture
         /// </summary>
         private Model _ifcModel;
         /// <summary>
-        /// Created on first use of IfcConverter and then kept.
+        /// Created on first use of IfcConverter and kept until the model is replaced.
         /// </summary>
         private IConverter<BaseObject, Pelvira.Ifc.IfcViewer.IMcIfcEntity> _converter;
         #endregion
@@ -104,8 +104,8 @@ namespace Pelvira.Architecture
         {
             get
             {
-                // Built once, for the model held at first use; a later SetModel does not rebuild
-                // it. Stays null while the IFC viewer app is unavailable, and is retried on the
+                // Built for the model held at first use, and again once the model is replaced.
+                // Stays null while the IFC viewer app is unavailable, and is retried on the
                 // next read.
                 if (_converter == null)
                 {
@@ -206,6 +206,7 @@ namespace Pelvira.Architecture
 
             // Replaces the cached model even with null.
             _ifcModel = model;
+            _converter = null;
             return model;
         }
 
@@ -214,6 +215,7 @@ namespace Pelvira.Architecture
             // Assigned before the null check, so null clears the cached model while the stored
             // file name and key stay as they were.
             _ifcModel = model;
+            _converter = null;
             if (model == null)
             {
                 return;
