@@ -356,9 +356,10 @@ namespace Pelvira.Architecture
 						objectValue = entitySlabBase.AxisAlignment;
 						return true;
 					case "loops":
-						// The body contour is wrapped in a one-element array so it is stored in
+						// The body contour, if any, is wrapped in a one-element array so it is stored in
 						// the same format that RoofNode and SlabNode loops are read back from.
-						var locationLoopss = new LocationLoops[]{ entitySlabBase.BodyContour.TransformBy(this.GetTfm().Inverse()) };
+						var locationLoopss = null == entitySlabBase.BodyContour ? new LocationLoops[0]
+							: new LocationLoops[]{ entitySlabBase.BodyContour.TransformBy(this.GetTfm().Inverse()) };
 						objectValue = ArchitectAdapter.StoreLoops(locationLoopss);
 						return true;
 					case "EdgeType":

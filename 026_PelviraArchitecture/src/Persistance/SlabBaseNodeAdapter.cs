@@ -131,9 +131,10 @@ namespace Pelvira.Architecture.Persistance
                 {
                     case "AxisAlignment": objectValue = o.AxisAlignment; return true;
                     case "loops":
-                        // Stores the body contour as a single loop in project space, mirroring the
-                        // setter, which reads only the first loop.
-                        var contours = new[] { o.BodyContour.TransformBy(GetTfm().Inverse()) };
+                        // Stores the body contour, if any, as a single loop in project space, mirroring
+                        // the setter, which reads only the first loop.
+                        var contours = null == o.BodyContour ? new LocationLoops[0]
+                            : new[] { o.BodyContour.TransformBy(GetTfm().Inverse()) };
                         objectValue = ArchitectureProjectAdapter.StoreLoops(contours);
                         return true;
 
