@@ -105,12 +105,18 @@ namespace Pelvira.Architecture.Materials
                         }
 
                         // This renames the caller's Material object in place.
-                        item.Name = item.Name + nameIndices[item.Name]++;
+                        string baseName = item.Name;
+                        string newName;
+                        do
+                        {
+                            newName = baseName + nameIndices[baseName]++;
+                        }
+                        while (materials.Any(m => String.Equals(m.Name, newName)));
+                        item.Name = newName;
 
                     }
 
-                    // Renamed names are not checked again, so "Brick2" can still match a stored
-                    // name.
+                    // Renamed names skip counters whose result already matches a stored name.
                     materials.Add(item);
                 }
             }

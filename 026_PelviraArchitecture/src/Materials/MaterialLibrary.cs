@@ -102,10 +102,12 @@ namespace Pelvira.Architecture.Materials
                         materialsMap.Add(item.Name, 2);
 
                     // The caller's item is renamed in place. Three items named "Brick" over an
-                    // existing "Brick" become "Brick2", "Brick3", "Brick4". The suffixed name is
-                    // not re-checked against the library, and names repeated only within the batch
-                    // are not suffixed.
-                    item.Name = item.Name + materialsMap[item.Name]++;
+                    // existing "Brick" become "Brick2", "Brick3", "Brick4"; a counter whose name
+                    // is already stored is skipped.
+                    var baseName = item.Name;
+                    do
+                        item.Name = baseName + materialsMap[baseName]++;
+                    while (currentMaterials.Any(material => string.Equals(material.Name, item.Name)));
                 }
 
                 // Items with clashing names and no postfix request were skipped above; everything
