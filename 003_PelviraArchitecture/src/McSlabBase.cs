@@ -1507,10 +1507,12 @@ namespace Pelvira.Architecture
 				}
 			}
 
-			// The pivot points go through their setters, so the minimum axis length is enforced
-			// after the transform as well.
-			PivotAxisStartPoint = PivotAxisStartPoint.TransformBy(tfm);
-			PivotAxisEndPoint = PivotAxisEndPoint.TransformBy(tfm);
+			// Both pivot points are transformed before either is stored. The end point goes
+			// through its setter, so the minimum axis length is enforced after the transform as well.
+			var pivotStart = _pivotAxisStartPoint.TransformBy(tfm);
+			var pivotEnd = _pivotAxisEndPoint.TransformBy(tfm);
+			_pivotAxisStartPoint = pivotStart;
+			PivotAxisEndPoint = pivotEnd;
 		}
 
 		public override hresult PlaceObject()
