@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace Pelvira.Architecture.Persistance
 {
@@ -58,8 +59,7 @@ namespace Pelvira.Architecture.Persistance
         
         /// <summary>
         /// Offers the property's standard values as a non-exclusive list, so typed text is accepted
-        /// too. String conversion is claimed, but the actual conversion is left to the base
-        /// TypeConverter.
+        /// too. Text matching a standard value converts to that value; other text is kept as typed.
         /// </summary>
         private class McDynamicPropertyStandardValuesTypeConverter : TypeConverter
         {
@@ -78,6 +78,19 @@ namespace Pelvira.Architecture.Persistance
                 if (sourceType == typeof(string))
                     return true;
                 return base.CanConvertFrom(context, sourceType);
+            }
+
+            public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+            {
+                string text = value as string;
+                if (text != null)
+                {
+                    foreach (object standardValue in _property.GetStandardValues())
+                        if (standardValue != null && standardValue.ToString() == text)
+                            return standardValue;
+                    return text;
+                }
+                return base.ConvertFrom(context, culture, value);
             }
 
             public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)

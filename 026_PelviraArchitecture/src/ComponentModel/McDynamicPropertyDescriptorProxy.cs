@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using Pelvira.Architecture.Models;
 using Pelvira.Architecture.Persistance;
 
@@ -66,10 +67,24 @@ namespace Pelvira.Architecture.ComponentModel
             public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
             {
                 // Declaring string support lets the grid accept typed text and show values as
-                // text, while the actual conversion is left to the base TypeConverter.
+                // text: text matching a standard value converts to that value, other text is kept
+                // as typed.
                 if (sourceType == typeof (string))
                     return true;
                 return base.CanConvertFrom(context, sourceType);
+            }
+
+            public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+            {
+                string text = value as string;
+                if (text != null)
+                {
+                    foreach (object standardValue in _property.GetStandardValues())
+                        if (standardValue != null && standardValue.ToString() == text)
+                            return standardValue;
+                    return text;
+                }
+                return base.ConvertFrom(context, culture, value);
             }
 
             public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
