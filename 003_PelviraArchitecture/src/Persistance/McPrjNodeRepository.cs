@@ -201,10 +201,13 @@ namespace Pelvira.Architecture.Persistance
                         foreach( ArchNodeBase childNode in childrenFromBaseCash.Where( child => !IsErased(child) ) )
                         {
                             ArchNodeBase childFromCash;
-                            // A child already activated in this transaction is skipped here and
-                            // not added to the result.
+                            // A child already activated in this transaction is taken from there.
                             if (Transaction.GetActivatedFromCash(childNode.Id, out childFromCash))
+                            {
+                                if (!IsErased(childFromCash))
+                                    childNodes.Add(childFromCash);
                                 continue;
+                            }
 
                             if (!Transaction.ActivateNode(childNode))
                                 continue;
@@ -351,7 +354,11 @@ namespace Pelvira.Architecture.Persistance
                             {
                                 ArchNodeBase childFromCash;
                                 if (Transaction.GetActivatedFromCash(child.Id, out childFromCash))
+                                {
+                                    if (!IsErased(childFromCash))
+                                        nodes.Add(childFromCash);
                                     continue;
+                                }
 
                                 if (!Transaction.ActivateNode(child))
                                     continue;
@@ -371,14 +378,11 @@ namespace Pelvira.Architecture.Persistance
             }
 
             /// <summary>
-            /// A null groupNodes leaves any existing entry for the key unchanged.
+            /// A null groupNodes caches the group as known to be absent.
             /// </summary>
             public void CacheGroup( string groupKey, IEnumerable<ArchNodeBase> groupNodes )
             {
-                if( groupNodes != null )
-                {
-                    _groups[groupKey] = groupNodes != null ? groupNodes.Select( groupNode => groupNode.Id ).ToArray() : null;
-                }
+                _groups[groupKey] = groupNodes != null ? groupNodes.Select( groupNode => groupNode.Id ).ToArray() : null;
             }
 
             #endregion
@@ -1388,9 +1392,9 @@ namespace Pelvira.Architecture.Persistance
                 return null;
             }
             var childNode = GetOrCreateActivatedFromCash( id );
-            CopyObjProperties( this, (McPrjNodeRepository)childNode.NodeRepository );
             if( childNode != null )
             {
+                CopyObjProperties( this, (McPrjNodeRepository)childNode.NodeRepository );
                 const_mcprjnoderep.Cache.CacheChild( childNode.Id );
             }
             return childNode;
