@@ -423,7 +423,8 @@ namespace Pelvira.Architecture.Persistance
             if (trans.ActivateNode(obj2))
                 return trans;
 
-            // The failed transaction is not disposed here; its undo point stays open.
+            // The failed transaction is disposed here so its undo point is closed.
+            trans.Dispose();
             return null;
         }
 
