@@ -370,6 +370,8 @@ namespace Pelvira.Architecture
             return copy;
         }
 
+        private static readonly HashSet<Guid> MainObjectsBeingErased = new HashSet<Guid>();
+
         public override void Erase()
         {
             // A main object first erases all its dependent copies, then itself, and finally its
@@ -377,9 +379,17 @@ namespace Pelvira.Architecture
             if (IsMain)
             {
                 // delete all "child" objects using this object as a main one
-                foreach (var plan in GetDependentObjects())
+                MainObjectsBeingErased.Add(Id);
+                try
                 {
-                    plan.Erase();
+                    foreach (var plan in GetDependentObjects())
+                    {
+                        plan.Erase();
+                    }
+                }
+                finally
+                {
+                    MainObjectsBeingErased.Remove(Id);
                 }
 
 
@@ -409,6 +419,7 @@ namespace Pelvira.Architecture
                 //     - dependent object doesn't have any other dependent objects
                 // the main object is ultimately become obsolete
                 if (oldMainStoreyObject.StoreyPlan is UbiquitousBuildingPlanNode
+                    && !MainObjectsBeingErased.Contains(oldMainStoreyObject.Id)
                     && oldMainStoreyObject.GetDependentObjects().IsEmpty())
                     oldMainStoreyObject.Erase();
             }

@@ -271,6 +271,8 @@ namespace Pelvira.Architecture
             return copy;
         }
 
+        private static readonly HashSet<Guid> MainProductsBeingErased = new HashSet<Guid>();
+
         /// <summary>
         /// Instance counts change here only; other paths must not change them, or they drift.
         /// </summary>
@@ -293,8 +295,10 @@ namespace Pelvira.Architecture
 
                 base.Erase();
 
-                // A main product on the ubiquitous plan is erased once its last copy goes.
-                if (mainInstance.FloorPlan is UbiquitousFloorPlanNode && mainInstance.GetDependentProducts().IsEmpty())
+                // A main product on the ubiquitous plan is erased once its last copy goes, unless
+                // it is the one erasing its copies.
+                if (mainInstance.FloorPlan is UbiquitousFloorPlanNode && !MainProductsBeingErased.Contains(mainInstance.Id)
+                    && mainInstance.GetDependentProducts().IsEmpty())
                 {
                     mainInstance.Erase();
                 }
@@ -303,9 +307,17 @@ namespace Pelvira.Architecture
             {
                 // A main product takes its dependents with it, then drops the position once
                 // nothing uses it.
-                foreach (var product in GetDependentProducts())
+                MainProductsBeingErased.Add(Id);
+                try
                 {
-                    product.Erase();
+                    foreach (var product in GetDependentProducts())
+                    {
+                        product.Erase();
+                    }
+                }
+                finally
+                {
+                    MainProductsBeingErased.Remove(Id);
                 }
 
                 base.Erase();
