@@ -71,8 +71,8 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>
-        /// Only the own properties of the direct parent are looked at here. A value the parent
-        /// itself inherits is not found, although Items does list it.
+        /// Values not stored on this style are looked up through the whole parent chain, as Items
+        /// lists them.
         /// </summary>
         public StyleProperty GetProperty(string propertyName)
         {
@@ -86,7 +86,7 @@ namespace Pelvira.Architecture
                 var parentProperties = parentStyle.StyleProperties;
                 if (parentProperties != null)
                 {
-                    property = parentProperties.GetOwnProperty(propertyName);
+                    property = parentProperties.GetProperty(propertyName);
                     if (property != null)
                         return property.CloneAsInhereted();
                 }

@@ -67,13 +67,13 @@ namespace Pelvira.Architecture
                 return styleProperty;
             }
 
-            // Only the direct parent's own properties are searched here, and a match is returned
-            // as a read-only inherited copy.
+            // The parent's properties are searched through its whole parent chain, as Items lists
+            // them, and a match is returned as a read-only inherited copy.
             StyleNode parentStyle = _style.ParentStyle;
             StylePropertyCollection parentStyleProperties = parentStyle?.StyleProperties;
             if (parentStyleProperties != null)
             {
-                styleProperty = parentStyleProperties.GetOwnProperty(propertyName);
+                styleProperty = parentStyleProperties.GetProperty(propertyName);
                 if (styleProperty != null)
                 {
                     return styleProperty.CloneAsInhereted();
