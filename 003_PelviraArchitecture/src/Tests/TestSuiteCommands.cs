@@ -21,7 +21,8 @@ namespace Pelvira.Architecture.Tests
         [CommandMethod("TestArch", CommandFlags.ExcludeFromLisp)]
         public static void TestArch()
         {
-            var logFileNotifier = new LogFileNotifier(LogFilename);
+            using (var logFileNotifier = new LogFileNotifier(LogFilename))
+            {
             // The dispatcher of the thread running the command serves as the UI dispatcher, so
             // results are forwarded on that thread.
             var runner = new TestingRunner(
@@ -32,6 +33,7 @@ namespace Pelvira.Architecture.Tests
             // Runs only the fast stages and stops after the first stage that reports failures.
             // TestArchFull runs every stage.
             runner.RunFast();
+            }
         }
 
         [CommandMethod("TestArchFull", CommandFlags.ExcludeFromLisp)]
@@ -39,13 +41,15 @@ namespace Pelvira.Architecture.Tests
         {
             try
             {
-                var logFileNotifier = new LogFileNotifier(LogFilename);
+                using (var logFileNotifier = new LogFileNotifier(LogFilename))
+                {
                 var runner = new TestingRunner(
                         Dispatcher.CurrentDispatcher, logFileNotifier)
                     {
                         TraceTests = false
                     };
                 runner.RunAll();
+                }
             }
             catch (Exception)
             {

@@ -24,12 +24,13 @@ namespace Pelvira.Architecture.Tests
         [CommandMethod("TestArch", CommandFlags.Modal)]
         public static void TestArch()
         {
-            // The notifier is never disposed, so the file stays open after the command ends.
-            var fileNotifier = new LogFileNotifier(LogFilename);
+            using (var fileNotifier = new LogFileNotifier(LogFilename))
+            {
             var testingRunner = new TestingRunner(Dispatcher.CurrentDispatcher, fileNotifier)
                                     {TraceTests = false};
             // Fast run: later stages are skipped after any failure.
             testingRunner.RunFast();
+            }
         }
 
         [CommandMethod("TestArchFull", CommandFlags.Modal)]
@@ -39,10 +40,12 @@ namespace Pelvira.Architecture.Tests
             // it.
             try
             {
-                var fileNotifier = new LogFileNotifier(LogFilename);
+                using (var fileNotifier = new LogFileNotifier(LogFilename))
+                {
                 var testingRunner = new TestingRunner(Dispatcher.CurrentDispatcher, fileNotifier)
                                         {TraceTests = false};
                 testingRunner.RunAll();
+                }
             }
             catch (Exception)
             {
