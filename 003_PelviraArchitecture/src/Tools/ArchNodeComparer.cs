@@ -108,7 +108,7 @@ namespace Pelvira.Architecture.Tools
                     return _naturalStringComparer.Compare(nodeVmX.Name, nodeVmY.Name);
                 }
 
-                return -1;
+                return 0;
             }
             // A null on either side compares as equal to anything.
             return 0;

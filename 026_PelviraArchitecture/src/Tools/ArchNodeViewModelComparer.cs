@@ -144,9 +144,7 @@ namespace Pelvira.Architecture.Tools
                 return _naturalStringComparer.Compare(nodeVmX.Name, nodeVmY.Name);
             }
 
-            // Mixed types always return -1 for either argument order, so Compare(a, b) and
-            // Compare(b, a) both give -1.
-            return -1;
+            return 0;
         }
 
         /// <summary>
