@@ -11,8 +11,8 @@ namespace Pelvira.Architecture.Tools
 	internal class ObservableDictionaryContainer<TKey, TValue>
 	{
 		/// <summary>
-		/// Every Set appends here, so setting an existing key again leaves the old value in this
-		/// list beside the new one.
+		/// Every Set appends here; setting an existing key again first removes the old value from
+		/// this list.
 		/// </summary>
 		private readonly CustomObservableCollection<TValue> _solutions;
 		private readonly ReadOnlyObservableCollection<TValue> _readOnlyItems;
@@ -43,6 +43,8 @@ namespace Pelvira.Architecture.Tools
 
 		public void Set(TValue value, TKey key)
 		{
+			if (_keyValueMap.TryGetValue(key, out TValue oldValue))
+				_solutions.Remove(oldValue);
 			_keyValueMap[key] = value;
 			_solutions.Add(value);
 		}

@@ -27,11 +27,13 @@ namespace Pelvira.Architecture.Tools
                 : default;
         }
         /// <summary>
-        /// Setting an existing key replaces the map entry but still adds the value to the list, so
-        /// the list can then hold both the old and new values.
+        /// Setting an existing key replaces the map entry; its old value leaves the list and the
+        /// new one is added.
         /// </summary>
         public void Set(TValue value, TKey key)
         {
+            if (_keyValueMap.TryGetValue(key, out var oldValue))
+                _solutions.Remove(oldValue);
             _keyValueMap[key] = value;
             _solutions.Add(value);
         }
