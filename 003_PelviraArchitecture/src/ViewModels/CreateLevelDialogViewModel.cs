@@ -155,8 +155,8 @@ namespace Pelvira.Architecture.ViewModels
 
                 if (this._defaultNames.Count == 0)
                 {
-                    // When every configured name is already used, no item is preselected and
-                    // validation rules are never registered.
+                    // When every configured name is already used, no item is preselected.
+                    this.InitValidationRules();
                     return;
                 }
 
@@ -310,12 +310,14 @@ namespace Pelvira.Architecture.ViewModels
             ////Уровень не найден?
             if (!isFound)
             {
-                // Fallback stacks above the highest level; with no levels at all _highLevel is
-                // -100000, giving -97000 for a 3000 height.
+                // Fallback stacks above the highest level; with no levels at all the elevation
+                // is 0.
                 if (setifNotFound)
                 {
                     //// Устанавливаем высоту на этаж выше самого верхнего уровня.
-                    this.Level = this._highLevel + this._defaultStoreyHeight;
+                    this.Level = this._existingLevels.Any()
+                        ? this._highLevel + this._defaultStoreyHeight
+                        : 0.0;
                     this.NotifyPropertyChanged(() => this.FormatedLevel);
                 }
             }
