@@ -560,6 +560,7 @@ namespace Pelvira.Architecture.ViewModels
                 if (DialogManager.Instance.ShowDialog<Controls.MaterialLibraryDialog>(window.GetWin32Window().Handle, vm))
                 {
                     vm.UpdateMaterialLibrary();
+                    m_materials = null;
                     NotifyPropertyChanged(() => Materials);
                 }
             }
@@ -746,7 +747,7 @@ namespace Pelvira.Architecture.ViewModels
 
                     NotifyPropertyChanged(() => Priority);
                     NotifyPropertyChanged(() => MaterialName);
-                    Hatch = matValue.Hatch;
+                    Hatch = _materialLayer.Hatch;
                 }
             }
         }

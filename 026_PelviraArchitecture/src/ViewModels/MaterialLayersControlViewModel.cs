@@ -247,8 +247,8 @@ namespace Pelvira.Architecture.ViewModels
 				if (_materials == null)
 				{
 					_materials = new List<MaterialViewModel>();
-					// Built once on first read. Every MaterialViewModel receives the same list
-					// that is being filled here.
+					// Built on first read, and again once the library dialog changed the library.
+					// Every MaterialViewModel receives the same list that is being filled here.
 					_materials.AddRange(new MaterialCollection().Select(material => new MaterialViewModel(material, _materials)));
 				}
 
@@ -609,11 +609,12 @@ namespace Pelvira.Architecture.ViewModels
 					return;
 
 				// The library changes are written back only when the dialog returns true.
-				// Materials is then re-notified so bindings refresh.
+				// Materials is then rebuilt and re-notified so bindings refresh.
 				MaterialLibraryDialogViewModel materialLibraryDialogVm = new MaterialLibraryDialogViewModel(Pelvira.Architecture.Materials.MaterialLibrary.Materials);
 				if (DialogManager.Instance.ShowDialog<MaterialLibraryDialog>(owner.GetWin32Window().Handle, materialLibraryDialogVm))
 				{
 					materialLibraryDialogVm.UpdateMaterialLibrary();
+					_materials = null;
 					this.NotifyPropertyChanged(() => this.Materials);
 				}
 			}
