@@ -192,6 +192,9 @@ namespace Pelvira.Architecture.ViewModels
 
                 // A valid selection is required. The command is guarded by CanExecute, but
                 // EditSelectedMaterialHatch calls this directly.
+                if (!CanExecuteSelectedMaterialCommands(obj))
+                    return;
+
                 EntityGeometry geometry = _materials[_selectedMaterialIndex].Hatch;
 
                 if (geometry == null)

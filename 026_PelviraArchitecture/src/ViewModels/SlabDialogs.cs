@@ -301,6 +301,10 @@ namespace Pelvira.Architecture.ViewModels
                 if (window is null)
                     return;
 
+                // EditSelectedMaterialHatch calls this without the command's check of the selection.
+                if (!CanExecuteSelectedMaterialCommands(obj))
+                    return;
+
                 EntityGeometry hatchGeom = _materials[_selectedMaterialIndex].Hatch;
                 if (hatchGeom == null)
                 {
