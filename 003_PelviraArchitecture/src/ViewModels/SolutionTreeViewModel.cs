@@ -128,7 +128,7 @@ namespace Pelvira.Architecture.ViewModels
 
             foreach (var pair in _projectRootNodes)
             {
-                foreach (var children in pair.Value.OfType<IDisposable>())
+                foreach (var children in (pair.Value ?? Enumerable.Empty<ArchTreeNodeViewModel>()).OfType<IDisposable>())
                 {
                     children.Dispose();
                 }
@@ -150,7 +150,7 @@ namespace Pelvira.Architecture.ViewModels
             IEnumerable<ArchTreeNodeViewModel> viewModels;
             if (_projectRootNodes.TryGetValue(project.Id, out viewModels))
             {
-                foreach (var archTreeNodeViewModel in viewModels)
+                foreach (var archTreeNodeViewModel in viewModels ?? Enumerable.Empty<ArchTreeNodeViewModel>())
                 {
                     Items.Remove(archTreeNodeViewModel);
                     var disposableNode = archTreeNodeViewModel as IDisposable;
