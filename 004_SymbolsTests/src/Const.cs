@@ -477,10 +477,10 @@ namespace SymbolsTests
                     {
                         var opt = par.Value["Повернуть на 180"];
                         // The rotation keystroke must come before the point, matching the prompt
-                        // order. The raw cell is typed, so the full label is entered when the row
-                        // holds it. The vertical test types just "R".
+                        // order. Only "R" is typed, even when the row holds the full label, as in
+                        // the vertical test.
                         if ((opt == "R") || (opt == "R-повернуть луч на 180 градусов"))
-                            dataList.Add(cStr + opt + ENT);
+                            dataList.Add(cStr + "R" + ENT);
 
                         var value = par.Value["Точка вставки"];
                         dataList.Add(cStr + value + ENT);
@@ -583,7 +583,7 @@ namespace SymbolsTests
                     {
                         var opt = par.Value["Повернуть на 180"];
                         if ((opt == "R") || (opt == "R-повернуть луч на 180 градусов"))
-                            dataList.Add(cStr + opt + ENT);
+                            dataList.Add(cStr + "R" + ENT);
 
                         var value = par.Value["Точка вставки"];
                         dataList.Add(cStr + value + ENT);
@@ -698,15 +698,10 @@ namespace SymbolsTests
                         var value = par.Value["Точка вставки"];
                         dataList.Add(cStr + value + ENT);
                         value = par.Value["Угол"];
-                        // A comma in the angle means a point was given. That case needs an ESC to
-                        // close the command. A plain numeric angle gets no ESC, so the command is
-                        // left to finish after the number.
-                        if (value.Contains(',')) {
-                            dataList.Add(cStr + value + ENT);
-                            dataList.Add("c " + ESC);
-                        }
-                        else
-                            dataList.Add(cStr + value + ENT);
+                        // The angle, a point or a plain number, is followed by an ESC to close
+                        // the command.
+                        dataList.Add(cStr + value + ENT);
+                        dataList.Add("c " + ESC);
                         Test.ExecuteCommand("mcconsthb", "", dataList);
                     }
                     
