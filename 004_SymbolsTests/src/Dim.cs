@@ -1344,7 +1344,7 @@ namespace SymbolsTests
                         // Общая форма записи
                         ptObj = TestTool.Test.getPositionFromPoint(o2);
                         pText = ptObj.X.ToString().Replace(',', '.') + "," + ptObj.Y.ToString().Replace(',', '.') + "," + ptObj.Z.ToString().Replace(',', '.');
-                        obj = obj + @"obj=" + o1 + @",pt" + pText + " ";
+                        obj = obj + @"obj=" + o1 + @",pt=" + pText + " ";
 
 
                         // Заполнение Положение линии
@@ -4759,6 +4759,7 @@ namespace SymbolsTests
                         TestTool.Test.ExecuteCommand("dimjogged",
                              "",
                              Data);
+                        testSet.handleCheckFull(TestTool.Constant.HANDLE_RESULT, item, ids);
                     }
                     else
                     {
