@@ -256,9 +256,11 @@ namespace SymbolsTests
                         // An empty OPT entry is appended after all the picks.
                         strCommand += " OPT=";
 
-                        McContext.ShowNotification("splevel " + strCommand);
+                        McContext.ShowNotification("sppllevel " + strCommand);
 
-                        McContext.TestExecuteCommand("splevel", strCommand);
+                        McContext.TestExecuteCommand("sppllevel", strCommand);
+
+                        testSet.handleCheckFull(@"Объекты", TestValues, aOldId);
                     }
 
                 }
@@ -476,6 +478,7 @@ namespace SymbolsTests
                         aData.Add(cStr + ESC);
 
                         TestTool.Test.ExecuteCommand("sppllevel", "", aData);
+                        testSet.handleCheckFull("Объектыы", TestValues, aOldId);
                     }
                 }
                 catch (Exception e) {
