@@ -849,7 +849,7 @@ namespace SymbolsTests
                   res = res + "pt=" + pt1 + " ";
 
                   // Linders
-                      pt = Test.getPositionFromPoint(par.Value["Выноски"]);
+                      pt = Test.getPositionFromPoint(Arrs[0]);
                       pt1 = pt.X.ToString().Replace(',', '.') + "," + pt.Y.ToString().Replace(',', '.') + "," + pt.Z.ToString().Replace(',', '.');
                       res = res + "pt=" + pt1 + " ";
                   
