@@ -77,9 +77,9 @@ namespace SymbolsTests {
                         // interaction.
                         exec += " WM=DLG,WM_COMMAND,IDOK";
                         
-                        McContext.ShowNotification("mcsurf " + exec);
+                        McContext.ShowNotification("mcsurfold " + exec);
 
-                        McContext.TestExecuteCommand("mcsurf", exec);
+                        McContext.TestExecuteCommand("mcsurfold", exec);
                         testSet.handleCheck1("Объекты", test, ids);
 
                     }
@@ -174,9 +174,11 @@ namespace SymbolsTests {
 
                         McBaseLeader Lp = mrg.Leader;
                         // Every leader cell entry becomes a segment from that point to the origin.
-                        // An empty leader cell is still split and passed to setPoint.
-                        foreach (string str in test.Value["Выноски"].Split(';')) {
-                            McBLSegment BLG = Lp.AddSegment(Common.setPoint(str.Split(',')), mrg.Origin);
+                        // An empty leader cell adds no segment.
+                        if (test.Value["Выноски"].Trim() != "") {
+                            foreach (string str in test.Value["Выноски"].Split(';')) {
+                                McBLSegment BLG = Lp.AddSegment(Common.setPoint(str.Split(',')), mrg.Origin);
+                            }
                         }
                         // Arrows are set after all segments have been added, so the arrow setting
                         // applies to the whole leader.
