@@ -318,15 +318,14 @@ namespace SymbolsTests
 
                         // 2.1. Точка вставки, м
                         var s = "";
-                        // pt and s are built here but never passed on; the command is only given
-                        // the marker size. Nothing in this step reads the insertion point.
+                        // pt and s give the insertion point script passed to the create command.
                         var pt = Test.getPositionFromPoint(item.Value["Точка вставки"]);
                         s = s + " PT=" + pt.X.ToString().Replace(',', '.') + "," + pt.Y.ToString().Replace(',', '.') + "," + pt.Z.ToString().Replace(',', '.');
                         s = s + " OPT=";
-                        McContext.ShowNotification("spmrku " + item.Value["Размер маркера"]);
-                        // The marker-size text is the whole argument string of the create command,
-                        // so it must be in the form the command reads as input.
-                        McContext.TestExecuteCommand("spmrku", item.Value["Размер маркера"]);
+                        McContext.ShowNotification("spmrku " + s);
+                        // The insertion point script is the whole argument string of the create
+                        // command; the marker size is set in the edit step below.
+                        McContext.TestExecuteCommand("spmrku", s);
 
                         // check results
                         testSet.handleCheckFull(tag, item, idsPrior);
@@ -388,14 +387,13 @@ namespace SymbolsTests
             string tag = "Объекты";
 
             // Операции с набором данных - создать, заполнить данными, выполнить цикл проверок  ( функция, в которой цикл : перебор построчно foreach (Param item in list); и проверка для каждой строки, завершение функции testCheck и т.п.
-            testSet = new Common(tag, heads, T_SPDSSYMBOLS_CREATE_STATIONING_EX);
+            testSet = new Common(tag, heads, T_SPDSSYMBOLS_CREATE_STATIONING);
             // Non-EX tests build one argument string for TestExecuteCommand and do not read this
             // list, so this reference goes unused here; the EX variants fill the same DataList
             // with scripted input instead.
             var list_input = testSet.DataList;
-            // Note that this Common is built with the _EX command name rather than
-            // T_SPDSSYMBOLS_CREATE_STATIONING, unlike the other non-EX tests, so the data set it
-            // loads is the one keyed by that name.
+            // This Common is built with T_SPDSSYMBOLS_CREATE_STATIONING, like the other non-EX
+            // tests, so the data set it loads is the one keyed by that name.
             foreach (Param item in testSet.List)
             {
                 testSet.showRow();
