@@ -161,8 +161,8 @@ namespace SymbolsTests
                         {
                             options += " PT=0,0,0";
                         }
-                        McContext.ShowNotification("mcholechart "+param.Value["Перечень координат"]);
-                        McContext.TestExecuteCommand("mcholechart", param.Value["Перечень координат"]);
+                        McContext.ShowNotification("mcholechart "+options);
+                        McContext.TestExecuteCommand("mcholechart", options);
                         testSet.handleCheckCoordSystem("Объекты", param, mcObjectIds);
                     }
                     else
@@ -1014,7 +1014,7 @@ namespace SymbolsTests
                         if (coords)
                         {
                             dataList.Add(wStr + @"Таблица отверстий/#32770/0/go>/ToolbarWindow32/0/tc3");
-                            dataList.Add(cStr + @"0,0,0");
+                            dataList.Add(cStr + @"0,0,0" + ENT);
                             coord = true;
                         }
                         if (numbers) dataList.Add(wStr + @"Таблица отверстий/#32770/0/go>/ToolbarWindow32/0/tc7");
