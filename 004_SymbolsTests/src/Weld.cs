@@ -867,7 +867,6 @@ namespace SymbolsTests
                             McContext.ShowNotification("count ent list " + e1.Entity.GeometryCache.Count.ToString() + ", geo " + i.ToString() +"  "+ e1.Entity.GeometryCache[i].GeometryType);
                             mj4.BeforeCutGeometry.Add(e1.Entity.GeometryCache[i]);
                         }
-                        mj4.BeforeCutGeometry.AddRange(e1.Entity.GeometryCache);
                         McContext.ShowNotification("count weldj "+mj4.BeforeCutGeometry.Count.ToString());
 
                         for (int i = 0; i < mj4.BeforeCutGeometry.Count; i++) McContext.ShowNotification(mj4.BeforeCutGeometry[i].ToString());
@@ -1237,7 +1236,7 @@ namespace SymbolsTests
                         dataStr.Add("w Сварное соединение/#32770/0/go>ОК/Button/0/bc0");
 
                         // Z is always sent as 0, whatever the circle's own Z is.
-                        dataStr.Add(cStr+rx.ToString() +","+a.Center.Y+",0{ENTER}");
+                        dataStr.Add(cStr+rx.ToString().Replace(',', '.') +","+a.Center.Y.ToString().Replace(',', '.')+",0{ENTER}");
                         TestTool.Test.ExecuteCommand ("mcwj", "", dataStr);
                         testSet.handleCheck1(Common.OBJECTS, p, id);
 
