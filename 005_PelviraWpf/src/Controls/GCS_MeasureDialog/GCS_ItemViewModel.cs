@@ -83,8 +83,8 @@ namespace Pelvira.Wpf.Controls.GCS_MeasureDialog
             get 
             {
                 StringBuilder sb = new StringBuilder();
-                // Any format other than fixed or scientific leaves only the digits, giving a bare
-                // precision such as "3", which is not a standard numeric format on its own.
+                // Any format other than fixed or scientific gets no format specifier and no
+                // precision, so the value is shown in the general format.
                 if (m_mf == MeasureFormat.eFixed)
                 {
                     sb.Append("F");
@@ -93,7 +93,8 @@ namespace Pelvira.Wpf.Controls.GCS_MeasureDialog
                 {
                     sb.Append("e");
                 }
-                sb.Append(m_Precision);
+                if (sb.Length > 0)
+                    sb.Append(m_Precision);
 
                 // Formatting goes through the virtual conversion, so derived rows show the value
                 // in their chosen unit while this base row shows it as stored.

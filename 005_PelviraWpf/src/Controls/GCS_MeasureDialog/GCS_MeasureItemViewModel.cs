@@ -37,7 +37,8 @@ namespace Pelvira.Wpf.Controls.GCS_MeasureDialog
                 {
                     sb.Append("e");
                 }
-                sb.Append(this.Precision);
+                if (sb.Length > 0)
+                    sb.Append(this.Precision);
 
                 double rValue = ConvertValueToCurrentUnits();
                 string strValue = rValue.ToString(sb.ToString(), McContext.GetCulture());
