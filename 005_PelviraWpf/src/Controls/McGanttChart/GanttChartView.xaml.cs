@@ -935,7 +935,7 @@ namespace Pelvira.Wpf.Controls.McGanttChart
             }
 
             // The start-date line is added after the shaded spans.
-            BackgroundItems.Add(new StartDateViewModel(StartLineOffset, BackgroundScrollViewer.ActualWidth));
+            BackgroundItems.Add(new StartDateViewModel(StartLineOffset, BackgroundScrollViewer.ActualHeight));
 
             BackgroundVirtualCanvas.DelayUpdate = delayLineRedraw;
         }
