@@ -674,6 +674,10 @@ namespace Pelvira.Wpf.Controls.McGanttChart
                         i <= param.ToDate;
                         i = i.AddMonths(param.Period))
                     {
+                        if (param.MonthDay > DateTime.DaysInMonth(i.Year, i.Month))
+                        {
+                            continue;
+                        }
                         var tmpDate = new DateTime(i.Year, i.Month, param.MonthDay);
                         if ((tmpDate >= param.FromDate) && (tmpDate <= param.ToDate))
                         {

@@ -760,6 +760,10 @@ namespace Renlelia.GanttChartWpfControl
 				for (DateTime d = new DateTime(param.FromDate.Year, param.FromDate.Month, 1);
 					d <= param.ToDate; d = d.AddMonths(param.Period))
 				{
+					if (param.MonthDay > DateTime.DaysInMonth(d.Year, d.Month))
+					{
+						continue;
+					}
 					DateTime daytime = new DateTime(d.Year, d.Month, param.MonthDay);
 					if (daytime >= param.FromDate && daytime <= param.ToDate)
 					{
