@@ -290,7 +290,7 @@ namespace Pelvira.Wpf.Controls
             Point adjustedPosition = PlacementTarget.GetLocationInVisual(TreeViewViewport);
             // The editor may reach only to the viewport's right edge. For example, a 300-wide
             // viewport with the target at X = 120 gives 180.
-            rval = TreeViewViewport.ActualWidth - adjustedPosition.X;
+            rval = Math.Max(0, TreeViewViewport.ActualWidth - adjustedPosition.X);
             return rval;
         }
 
