@@ -83,6 +83,7 @@ namespace Pelvira.Wpf.Media
                 MemoryStream memStream = new MemoryStream();
                 Bitmap icon = McContext.MainIcon.ToBitmap();
                 icon.Save(memStream, ImageFormat.Png);
+                memStream.Position = 0;
                 return BitmapFrame.Create(memStream);
             }
         }
