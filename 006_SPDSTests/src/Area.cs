@@ -248,10 +248,10 @@ namespace SPDSTests
                         string[] polygons = row.Value["Построение"].Split(';');
                         for (int i = 0; i < polygons.Length; i++)
                         {
-                            // Unlike the first test, there is no length guard here. A token
-                            // shorter than two characters, such as the empty piece from ";;",
-                            // throws, and the catch records the row as failed.
-                            if (polygons[i][0] == '0' && polygons[i][1] == 'x')
+                            // As in the first test, the length check keeps a token shorter than
+                            // two characters, such as the empty piece from ";;", from being
+                            // indexed past its end. Such a token is typed as an option.
+                            if (polygons[i].Length > 1 && polygons[i][0] == '0' && polygons[i][1] == 'x')
                             {
                                 // These tests work with world positions, because points are
                                 // entered through the screen input script and not through
@@ -358,7 +358,7 @@ namespace SPDSTests
                         string[] polygons = row.Value["Построение"].Split(';');
                         for (int i = 0; i < polygons.Length; i++)
                         {
-                            if (polygons[i][0] == '0' && polygons[i][1] == 'x')
+                            if (polygons[i].Length > 1 && polygons[i][0] == '0' && polygons[i][1] == 'x')
                             {
                                 var pt = Test.getWorldPositionFromPoint(polygons[i]);
                                 DataList.Add(sStr + pt.X.ToString() + "," + pt.Y.ToString());
@@ -456,7 +456,7 @@ namespace SPDSTests
                         string[] polygons = row.Value["Построение"].Split(';');
                         for (int i = 0; i < polygons.Length; i++)
                         {
-                            if (polygons[i][0] == '0' && polygons[i][1] == 'x')
+                            if (polygons[i].Length > 1 && polygons[i][0] == '0' && polygons[i][1] == 'x')
                             {
                                 var pt = Test.getWorldPositionFromPoint(polygons[i]);
                                 DataList.Add(sStr + pt.X.ToString() + "," + pt.Y.ToString());
@@ -554,7 +554,7 @@ namespace SPDSTests
                         string[] polygons = row.Value["Построение"].Split(';');
                         for (int i = 0; i < polygons.Length; i++)
                         {
-                            if (polygons[i][0] == '0' && polygons[i][1] == 'x')
+                            if (polygons[i].Length > 1 && polygons[i][0] == '0' && polygons[i][1] == 'x')
                             {
                                 var pt = Test.getWorldPositionFromPoint(polygons[i]);
                                 DataList.Add(sStr + pt.X.ToString() + "," + pt.Y.ToString());
@@ -652,7 +652,7 @@ namespace SPDSTests
                         string[] polygons = row.Value["Построение"].Split(';');
                         for (int i = 0; i < polygons.Length; i++)
                         {
-                            if (polygons[i][0] == '0' && polygons[i][1] == 'x')
+                            if (polygons[i].Length > 1 && polygons[i][0] == '0' && polygons[i][1] == 'x')
                             {
                                 var pt = Test.getWorldPositionFromPoint(polygons[i]);
                                 DataList.Add(sStr + pt.X.ToString() + "," + pt.Y.ToString());
@@ -820,7 +820,7 @@ namespace SPDSTests
                         string[] polygons = row.Value["Построение"].Split(';');
                         for (int i = 0; i < polygons.Length; i++)
                         {
-                            if (polygons[i][0] == '0' && polygons[i][1] == 'x')
+                            if (polygons[i].Length > 1 && polygons[i][0] == '0' && polygons[i][1] == 'x')
                             {
                                 var pt = Test.getWorldPositionFromPoint(polygons[i]);
                                 DataList.Add(sStr + pt.X.ToString() + "," + pt.Y.ToString());
