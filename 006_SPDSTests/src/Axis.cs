@@ -154,9 +154,9 @@ namespace SPDSTests
                         string com = @"";
 
                         Point3d pt = TestTool.Test.getPositionFromPoint(param.Value["Центр"]);
-                        // Coordinates here are concatenated with the current culture's formatting
-                        // and without a separator replacement.
-                        com = @"pt=" + pt.X + @"," + pt.Y + @"," + pt.Z;
+                        // Coordinates here are formatted with the current culture, and a decimal
+                        // comma is replaced with a dot.
+                        com = @"pt=" + pt.X.ToString().Replace(',', '.') + @"," + pt.Y.ToString().Replace(',', '.') + @"," + pt.Z.ToString().Replace(',', '.');
                         string strnum = "";
                         string stropt = "";
 
@@ -165,7 +165,7 @@ namespace SPDSTests
                         if (param.Value["Радиус"][0] == '0' && param.Value["Радиус"][1] == 'x')
                         {
                             pt = TestTool.Test.getPositionFromPoint(param.Value["Радиус"]);
-                            com = com + @" " + @"pt=" + pt.X + @"," + pt.Y + @"," + pt.Z;
+                            com = com + @" " + @"pt=" + pt.X.ToString().Replace(',', '.') + @"," + pt.Y.ToString().Replace(',', '.') + @"," + pt.Z.ToString().Replace(',', '.');
                         }
                         else
                         {
@@ -178,7 +178,7 @@ namespace SPDSTests
                             if (param.Value["Угол1"][0] == '0' && param.Value["Угол1"][1] == 'x')
                             {
                                 pt = TestTool.Test.getPositionFromPoint(param.Value["Угол1"]);
-                                com = com + @" " + @"pt=" + pt.X + @"," + pt.Y + @"," + pt.Z;
+                                com = com + @" " + @"pt=" + pt.X.ToString().Replace(',', '.') + @"," + pt.Y.ToString().Replace(',', '.') + @"," + pt.Z.ToString().Replace(',', '.');
                             }
                             else
                             {
@@ -196,7 +196,7 @@ namespace SPDSTests
                             if (param.Value["Угол2"][0] == '0' && param.Value["Угол2"][1] == 'x')
                             {
                                 pt = TestTool.Test.getPositionFromPoint(param.Value["Угол2"]);
-                                com = com + @" " + @"pt=" + pt.X + @"," + pt.Y + @"," + pt.Z;
+                                com = com + @" " + @"pt=" + pt.X.ToString().Replace(',', '.') + @"," + pt.Y.ToString().Replace(',', '.') + @"," + pt.Z.ToString().Replace(',', '.');
                             }
                             else
                             {
@@ -222,7 +222,7 @@ namespace SPDSTests
                                 if (arr[i][0] == '0' && arr[i][1] == 'x')
                                 {
                                     pt = TestTool.Test.getPositionFromPoint(arr[i]);
-                                    com = com + @" " + @"pt=" + pt.X + @"," + pt.Y + @"," + pt.Z;
+                                    com = com + @" " + @"pt=" + pt.X.ToString().Replace(',', '.') + @"," + pt.Y.ToString().Replace(',', '.') + @"," + pt.Z.ToString().Replace(',', '.');
                                 }
                                 else
                                     if (Int32.TryParse(arr[i], out int n))
@@ -476,6 +476,7 @@ namespace SPDSTests
             
                         McContext.ShowNotification(com);
                         McContext.TestExecuteCommand("spseparatemarkers", com);
+                        testSet.handleCheckFull(@"Объекты", param, ids);
                       
                     }
                     else
