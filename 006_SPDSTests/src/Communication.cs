@@ -73,6 +73,13 @@ namespace SPDSTests
                             // 12.5.
                             string ptOP = "pt=" + pt.X.ToString().Replace(',', '.') + "," + pt.Y.ToString().Replace(',', '.') + "," + pt.Z.ToString().Replace(',', '.');
                             pars += "obj=" + objParam;
+                            if (ptParam.Length > 0 && direction.Length > 0)
+                            {
+                                pars += " " + ptOP;
+                                pt = Test.getPositionFromPoint(direction);
+                                ptOP = "pt=" + pt.X.ToString().Replace(',', '.') + "," + pt.Y.ToString().Replace(',', '.') + "," + pt.Z.ToString().Replace(',', '.');
+                                pars += " " + ptOP;
+                            }
                         }
                     }
                     else if (objParam.Length == 0)
