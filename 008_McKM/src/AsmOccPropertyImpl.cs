@@ -183,8 +183,8 @@ namespace McKM
         {
             get
             {
-                // Visible properties always get DisableEditing added to their attributes.
-                if (IsBrowsable)
+                // Visible read-only properties get DisableEditing added to their attributes.
+                if (IsBrowsable && IsReadOnly)
                     return m_exAttr | ExAttributesProperties.ReadOnly;
                 else
                     return m_exAttr;
