@@ -119,8 +119,17 @@ namespace McKM
 					else
 					{
 						// Without an assembly occurrence, the target is the project's working
-						// group and CurAsmOccViewInst stays null.
+						// group and CurAsmOccViewInst is the host view of the first object that has one.
 						curAsmOccGroup = KmProject.TryGetCurrent().GetWorkingGroup(false, KmProject.PrjType.ByContext);
+						foreach (var objId in m_objsForNewAsm)
+						{
+							var ent = objId.GetObjectOfType<McEntity>();
+							CurAsmOccViewInst = (ent as IKmGenericObjInst)?.HostViewInst;
+							if (CurAsmOccViewInst == null)
+								CurAsmOccViewInst = (ent as IRfGenericObjInst)?.HostViewInst;
+							if (CurAsmOccViewInst != null)
+								break;
+						}
 					}
 					#endregion
 
@@ -707,8 +716,13 @@ namespace McKM
 					var vec = Matrix3d.Displacement(currPlacementPt - ptPlacement);
 					ptPlacement = ptPlacement.TransformBy(vec);
 				}
-				else
+				else if (pt.Result != InputResult.ResultCode.Cancel)
 					break;
+				else
+				{
+					TG.HideAll();
+					return false;
+				}
 			}
 			TG.HideAll();
 			currPlacementPt = bAsmOccPlaced ? firstPlacementPt : secondPlacementPt;
