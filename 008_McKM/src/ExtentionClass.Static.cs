@@ -69,6 +69,11 @@ namespace McKM
                         // was rebuilt from the original.
                         objOrigin.GetDbEntity().Erase();        // Erase Object
                     }
+                    else
+                    {
+                        newObj.GetDbEntity().Erase();
+                        return false;
+                    }
                 }
                 else
                 {   // On same KmView - only relocate view
@@ -79,7 +84,7 @@ namespace McKM
                 // Redraw original view
                 orgView.Redraw(false);
             }
-            catch { }
+            catch { return false; }
 
             return true;
         }

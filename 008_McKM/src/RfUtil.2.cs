@@ -229,8 +229,8 @@ namespace McKM
         /// Moves a rebar object into another view. A bar that has a parent distribution is moved
         /// through that distribution, so the bar never leaves its owner. When the target view is in
         /// another host group, the object is cloned into that group and the source is erased.
-        /// Inside one group it is reassigned with ChangeView. Returns true even when an exception
-        /// is swallowed, so true only means the call got past its early checks.
+        /// Inside one group it is reassigned with ChangeView. Returns false when the copy fails
+        /// (its clones erased) or an exception is caught.
         /// </summary>
         internal static bool ChangeViewForObject(this IRfGenericObjInst objOrigin, KmViewInstance destView, Dictionary<McObjectId, McObjectId> ids_src2dest)
         {
@@ -259,7 +259,7 @@ namespace McKM
                     return false;
                 // The cloned entities are first added to the source document, and only then handed
                 // to the copy routine. The source objects are erased only when that copy reports
-                // success, so a failed copy leaves the original in place and the clones unplaced.
+                // success; a failed copy leaves the original in place and erases the clones.
                 if (destGrp != hostGrp)
                 {
                     // need to clone object and insert it in other host group
@@ -273,7 +273,7 @@ namespace McKM
                         ent_idmap.Add(pair.Key, cloneEnt);
                     }
                     // The indexer throws if the clone map has no entry for the main entity. That
-                    // exception is caught by the outer catch, and the method still returns true.
+                    // exception is caught by the outer catch, and the method returns false.
                     var cloneEntMain = ent_idmap[dbEnt.ID];
                     if (cloneEntMain == null)
                         return false;
@@ -300,6 +300,12 @@ namespace McKM
                                 cloneEnt.Erase();
                         }
                     }
+                    else
+                    {
+                        foreach (var cloneEnt in ent_idmap.Values)
+                            cloneEnt.Erase();
+                        return false;
+                    }
                 }
                 else
                 {
@@ -310,7 +316,7 @@ namespace McKM
                 // The old view is redrawn in both branches because the object has left it.
                 hostView.Redraw(false);
             }
-            catch { }
+            catch { return false; }
             return true;
         }
 
