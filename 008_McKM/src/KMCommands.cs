@@ -733,9 +733,9 @@ namespace McKM
                     {
                       KmGenericObjects.BindKmObject(metaBoltedConnection, portion, false);
                       boltedConnectionInstance.SetIncludeInSpecification(prevBoltedConnectionInstance.IncludeInSpecification);
-                      // The mark note is cleared on the previous connection, not on the copy. The
-                      // plate and pile commands clear it on the new instance.
-                      prevBoltedConnectionInstance.MarkNoteID = McObjectId.Null;
+                      // The mark note is cleared on the copy, as the plate and pile commands
+                      // also do for the new instance.
+                      boltedConnectionInstance.MarkNoteID = McObjectId.Null;
                       // The kMultipleInsertion flag marks copies. Only the first placement reads
                       // the cycle and multiple modes.
                       flags = McEntity.PlaceFlags.kMultipleInsertion;
@@ -2166,6 +2166,7 @@ namespace McKM
 
       using (var undoPoint = new McUndoPoint())
       {
+        undoPoint.Start();
         try
         {
           var selectionSet = McObjectManager.SelectionSet.CurrentSelection;
@@ -2670,6 +2671,11 @@ namespace McKM
               if (where_ != null)
                 where_.Redraw(true);  // и поставим на перерисовку
 
+              // The plate becomes fully visible after each successful pass, before the loop ends
+              // or continues.
+              _plateDbEntity.Visibility = 1.0;
+              _plateDbEntity.Update();
+
               // Only the first placement reads the cycle or multiple flags from the object. Later
               // copies keep looping with the mode captured then.
               if (((int)flags & (int)McEntity.PlaceFlags.kMultipleInsertion) == 0)   // если первоначальная вставка
@@ -2681,10 +2687,6 @@ namespace McKM
                   break;
                 }
               }
-              // The plate becomes fully visible only after a successful pass that continues the
-              // loop. When the first plate ends the loop with break, this line is skipped.
-              _plateDbEntity.Visibility = 1.0;
-              _plateDbEntity.Update();
 
               prevPlateInstance = _plateInstance;
 
