@@ -634,7 +634,7 @@ namespace McKM {
             // Для 2d - версии (PutEnumerable) не записывается MarkNoteTypeDependOnStateObj,
             // т.к. при переходе в 3d-чертеж иначе значение m_typeMarkNote изменится и произойдет потеря данных
             if (stream.Mode == SerializationMode.kUndo && McObjectManager.CurrentCommandMode == CommandModes.kRegenerateCommand) {
-                stream.PutEnumerable(this.MarkNoteTypeDependOnStateObj);
+                stream.PutEnumerable(m_typeMarkNote);
             } else {
                 stream.PutEnumerable(m_typeMarkNote);
             }
