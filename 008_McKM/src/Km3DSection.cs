@@ -1048,20 +1048,21 @@ namespace McKM
         private bool TransformEndPnt(Point3d newPnt_dcs, Matrix3d ucs)
         {
             Point3d startPt = m_StartPoint.TransformBy(m_tfm);
-            Vector3d yDir = Vector3d.ZAxis.TransformBy(ucs);
+            Vector3d yDir = Vector3d.ZAxis.TransformBy(ucs).GetNormal();
             Vector3d xDir = newPnt_dcs - startPt;
-            // When the new point coincides with the start, the UCS X axis is used as the width
-            // direction.
+            xDir = xDir - yDir * xDir.DotProduct(yDir);
+            // When the new point coincides with the start or lies straight above it, the UCS X
+            // axis is used as the width direction (and the width check below refuses it).
             if (xDir.IsZeroLength(KmUtil.Tol))
                 xDir = Vector3d.XAxis.TransformBy(ucs);
             else
                 xDir = xDir.GetNormal();
             Vector3d zDir = xDir.CrossProduct(yDir);
-            // A new point straight along the UCS Z axis gives no usable frame, and nothing
-            // changes.
+            // A frame without a Z axis is no usable frame, and nothing changes.
             if (zDir.IsZeroLength(KmUtil.Tol))
                 return false;
-            double width = newPnt_dcs.DistanceTo(startPt);
+            zDir = zDir.GetNormal();
+            double width = (newPnt_dcs - startPt).DotProduct(xDir);
             // Ends closer than 50 units to the start are refused, so the box keeps a width of at
             // least 50.
             if (Util.FLT(width, 50d, KmUtil.dTol))
@@ -1104,6 +1105,8 @@ namespace McKM
         public void SetAssocLink(bool bStartParam, bool bEndParam)
         {
             this.TryModify();
+            Matrix3d oldTfm = m_tfm;
+            Point3d oldEnd = m_EndPoint;
             InputJig jig = new InputJig();
             if (bStartParam)
                 jig.MouseMove = new EventHandler<InputEventArgs>(OnSelectStartAssoc);
@@ -1113,7 +1116,13 @@ namespace McKM
             jig.For3d = true;
             InputResult res = jig.GetPoint("Выберите точку привязки");
             if (res.Result != InputResult.ResultCode.Normal)
+            {
+                this.TryModify();
+                m_tfm = oldTfm;
+                m_EndPoint = oldEnd;
+                DbEntity.Update();
                 return;
+            }
             Matrix3d tfm;
             GetECS(out tfm);
             this.TryModify();
@@ -1124,6 +1133,11 @@ namespace McKM
                 double dist = m_EndPoint.TransformBy(tfm).DistanceTo(res.Point);
                 if (Util.FGE(dist, 50d, KmUtil.dTol))
                     OnPlace_processArg(res, true, false);
+                else
+                {
+                    m_tfm = oldTfm;
+                    m_EndPoint = oldEnd;
+                }
             }
             else if (bEndParam)
             {

@@ -1819,24 +1819,25 @@ namespace McKM {
         private bool TransformEndPnt(Point3d newPnt_dcs, Matrix3d ucs) {
             // определяем все 3 вектора.
             var perpXDir = m_StartPoint.TransformBy(m_tfm);
-            Vector3d fromViewDir = Vector3d.ZAxis.TransformBy(ucs);
+            Vector3d fromViewDir = Vector3d.ZAxis.TransformBy(ucs).GetNormal();
             Vector3d dirX = newPnt_dcs - perpXDir;
-            // An end point on top of the start falls back to the UCS X direction. The width check
-            // below then rejects it because the width is under 50.
+            dirX = dirX - fromViewDir * dirX.DotProduct(fromViewDir);
+            // An end point on top of or straight above the start falls back to the UCS X
+            // direction. The width check below then rejects it because the width is under 50.
             if (dirX.IsZeroLength(KmUtil.Tol)) { // если ничего не указано, то одинаковое направление координат.
                 dirX = Vector3d.XAxis.TransformBy(ucs);
             } else {
                 dirX = dirX.GetNormal();
             }
             // The new ECS keeps the UCS Z axis as its Y (height) axis and takes Z from X cross
-            // view, so the cube stands upright in the UCS. An end point along the UCS Z direction
-            // gives a zero cross product and is rejected.
+            // view, so the cube stands upright in the UCS; X is the direction to the end point
+            // projected onto the UCS XY plane, and the width is measured along it.
             Vector3d dirY = dirX.CrossProduct(fromViewDir);
             // проверка
             if (dirY.IsZeroLength(KmUtil.Tol)) {
                 return false;
             }
-            double diffWidth = newPnt_dcs.DistanceTo(perpXDir);
+            double diffWidth = (newPnt_dcs - perpXDir).DotProduct(dirX);
             // The end point must lie at least 50 units from the start; shorter widths are rejected
             // without changes.
             if (Util.FLT(diffWidth, 50, KmUtil.dTol))
@@ -1887,6 +1888,8 @@ namespace McKM {
         /// </summary>
         public void SetAssocLink(bool bStartParam, bool bEndParam) {
             TryModify();
+            Matrix3d oldTfm = m_tfm;
+            Point3d oldEnd = m_EndPoint;
             InputJig jig = new InputJig();
             if (bStartParam) {
                 jig.MouseMove = OnSelectStartAssoc;
@@ -1907,6 +1910,9 @@ namespace McKM {
                     // the link is not stored.
                     if (Util.FGE(endPnt.DistanceTo(res.Point), 50, KmUtil.dTol)) {
                         OnPlace_processArg(res, true, false);
+                    } else {
+                        m_tfm = oldTfm;
+                        m_EndPoint = oldEnd;
                     }
                 } else if (bEndParam) {
                     var startPnt = this.m_StartPoint.TransformBy(tfm);
@@ -1914,6 +1920,11 @@ namespace McKM {
                         OnPlace_processArg(res, false, true);
                     }
                 }
+                this.DbEntity.Update();
+            } else {
+                TryModify();
+                m_tfm = oldTfm;
+                m_EndPoint = oldEnd;
                 this.DbEntity.Update();
             }
         }
