@@ -333,8 +333,8 @@ namespace McKM
                     string cmd = input.GetCommand().UserInput;
                     if (string.IsNullOrEmpty(cmd))
                         distance = rDistance;
-                    else
-                        KmUtil.ObjectToDouble(cmd, out distance);
+                    else if (!KmUtil.ObjectToDouble(cmd, out distance))
+                        return GetDistance(input, prompt, objectId, ptStart, ptEnd, distanceCallback, defaultValue, out distance);
                 }
                 else if (inputResult.Result == InputResult.ResultCode.Command)
                     return input.GetCommand().CommandID; // Unknown command (trak jig hook)
