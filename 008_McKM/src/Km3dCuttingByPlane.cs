@@ -780,7 +780,7 @@ namespace McKM
                     }
                     else
                     {
-                        helperPlane = new Plane3d(objectInfo.EndMidPointLocal, -Vector3d.ZAxis);
+                        helperPlane = new Plane3d(objectInfo.StartMidPointLocal, -Vector3d.ZAxis);
                     }
                     helperBody = new Pelvira.Mc3D.SolidBody(solidBody.HasHistory);
                     helperBody.AppendModelFrom(solidBody);
@@ -1878,7 +1878,7 @@ namespace McKM
             bool needRotate = Util.FNE(rRotAngleRad, 0, KmUtil.dTol);
             if (needRotate)
             {
-                Vector3d rotAxis = CutFromEnd ? -Vector3d.ZAxis : Vector3d.ZAxis;
+                Vector3d rotAxis = CutFromEnd ? Vector3d.ZAxis : -Vector3d.ZAxis;
                 // GetNearLeg rotates about the section centre and flips the axis with the cut
                 // side, while GetCuttingPlane and SetCuttingPlane flip the angle and use their own
                 // centres.
