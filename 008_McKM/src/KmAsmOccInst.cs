@@ -4118,8 +4118,8 @@ namespace McKM
 
         /// <summary>
         /// Keys written here must match OnMcDeserialization. Ids are flagged as guids so that they
-        /// survive across documents. Null gsm entries are skipped, so "id_gsmLen" can be larger
-        /// than the number of IdObj_ entries actually written.
+        /// survive across documents. Null gsm entries are written as a null id with markers of -1,
+        /// so "id_gsmLen" matches the number of IdObj_ entries written.
         /// </summary>
         public override hresult OnMcSerialization(McSerializationInfo info)
         {
@@ -4180,6 +4180,13 @@ namespace McKM
                             info.Add(idx, id_gsmMarkers.Firstgsm);
                             idx = "lGsm_" + i.ToString();
                             info.Add(idx, id_gsmMarkers.Lastgsm);
+                            ++i;
+                        }
+                        else
+                        {
+                            info.Add("IdObj_" + i.ToString(), McObjectId.Null);
+                            info.Add("fGsm_" + i.ToString(), -1);
+                            info.Add("lGsm_" + i.ToString(), -1);
                             ++i;
                         }
                     }
