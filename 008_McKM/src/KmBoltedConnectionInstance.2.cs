@@ -42,7 +42,7 @@ namespace McKM {
             // the helper still returns the last entry, so a negative result here only comes from
             // an empty list.
             double diaList = GetFirstGreaterValue(lngList, thickness);
-            if (diaList < 0) {
+            if (!Util.FGT(diaList, thickness)) {
                 // The current diameter has no long enough length, so the larger diameters after it
                 // are searched.
                 if (bGetDiameter) {                                                  
@@ -273,7 +273,8 @@ namespace McKM {
                 oldHostViewInst.KmV.RemoveKmObjectById(ID, oldHostViewInst);
 
             m_IdHostView = viewInst.ID;
-            newKmV.AddKmObjectById(ID);
+            if (newKmV != null)
+                newKmV.AddKmObjectById(ID);
             KmGroup hostGroup = viewInst.HostKmGroup;
             if (Is3d)
                 if (hostGroup != null)
@@ -380,9 +381,9 @@ namespace McKM {
                         Matrix3d conTfm = curTfm.PreMultiplyBy(Matrix3d.Displacement(-(vecZ * (dpred * 0.5))));
                         Matrix3d conInv = prevConTfm.Inverse();
                         prevConTfm = conTfm;
-                        // This line uses PostMultiplyBy where the other bodies use PreMultiplyBy,
-                        // so the order of this composition differs from theirs.
-                        conBody.TransformBy(conInv.PostMultiplyBy(conTfm)); 
+                        // This line uses PreMultiplyBy as the other bodies do, so the order of
+                        // this composition matches theirs.
+                        conBody.TransformBy(conInv.PreMultiplyBy(conTfm)); 
                     }
                     Matrix3d lowerTfm = curTfm.PreMultiplyBy(Matrix3d.Displacement(-(vecZ * dpred)));
                     Matrix3d lowInv = prevLowerTfm.Inverse();
