@@ -526,10 +526,10 @@ namespace McKM
                 double massNuts = 0;
                 foreach (var nut in m_nutsArr)
                 {
-                    // Only GetCount(1) is counted for nuts, while height and washer mass use
-                    // GetCount(0) + GetCount(1). Example: a nut of 0.02 with counts 1 and 2 adds
-                    // 0.04 to the mass but three heights to GetNutsAndWashersHeight.
-                    massNuts += nut.m_rMass * (nut.GetCount(1));
+                    // Nuts use GetCount(0) + GetCount(1), like height and washer mass. Example: a
+                    // nut of 0.02 with counts 1 and 2 adds 0.06 to the mass and three heights to
+                    // GetNutsAndWashersHeight.
+                    massNuts += nut.m_rMass * (nut.GetCount(0) + nut.GetCount(1));
                 }
                 double massWashers = 0;
                 foreach (var washer in m_washersArr)
