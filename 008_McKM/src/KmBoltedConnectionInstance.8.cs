@@ -266,7 +266,7 @@ namespace McKM
                     GetProperty("OuterDiam", parent, index),
                     GetProperty("UpperCount", parent, index),
                     GetProperty("LowerCount", parent, index),
-                    GetProperty("Mass", parent, index),
+                    GetProperty("MarkNote", parent, index),
                     GetProperty("PresClass", parent, index),
                     GetProperty("TechPrm", parent, index),
                     GetProperty("Mark", parent, index),
@@ -747,11 +747,10 @@ namespace McKM
                 {
                     case IppDefinitionType.TwoEdges:                      //2E
                     case IppDefinitionType.Fixed:
-                        RecalculateAssocParams2E(plane, curOrigin); break;
+                        succeeded = RecalculateAssocParams2E(plane, curOrigin); break;
                 }
 
-                // succeeded is never set by the switch, so this always returns false whether or
-                // not the params were recalculated.
+                // succeeded stays false for definition types the switch does not handle.
                 return succeeded;
             }
             public bool GetAssocTransform(out Matrix3d resTfm)
