@@ -1008,8 +1008,8 @@ namespace McKM
 
             m_viewType2d = value;
 
-            // HostViewInst is dereferenced without a null check, so this needs a host view.
-            if (HostViewInst.IsProjectionView)
+            // Without a host view the projection-specific handling is skipped.
+            if (HostViewInst?.IsProjectionView == true)
             {
                 //для вооьбщутвида режим холостого болтового соединения игнорируем
                 if (m_viewType2d != ViewType2D.Full)
