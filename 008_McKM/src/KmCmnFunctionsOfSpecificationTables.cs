@@ -360,8 +360,8 @@ namespace McKM
 		}
 
 		/// <summary>
-		/// Counts trailing rows until it meets a cSectionDelete3 row. Row 0 is never examined. If
-		/// no such row exists, the result is Rows.Count - 1.
+		/// Counts the trailing Footer rows, up to the first other row. Row 0 is never examined. If
+		/// the last row is no Footer row, the result is 0.
 		/// </summary>
 		public int GetFooterSize()
 		{
@@ -374,7 +374,7 @@ namespace McKM
 			{
 				for (int num2 = m_Table.Rows.Count - 1; num2 > 0; num2--)
 				{
-					if (m_Table.Rows[num2].SectionType == SectionTypeEnum.Footer)
+					if (m_Table.Rows[num2].SectionType != SectionTypeEnum.Footer)
 					{
 						break;
 					}

@@ -411,15 +411,15 @@ namespace McKM
 
         public int GetFooterSize()
         {
-            // This counts rows from the bottom upward until the nearest Footer row, without
-            // counting that row; row 0 is never examined. With 10 rows and a Footer at row 7, it
-            // returns 2. With no Footer row, it returns Rows.Count - 1.
+            // This counts the trailing Footer rows from the bottom upward, stopping at the first
+            // non-Footer row; row 0 is never examined. With 10 rows and Footer rows 8 and 9, it
+            // returns 2. With no Footer row at the bottom, it returns 0.
             if (m_Table == null) return 0;
 
             int result = 0;
             for (int j = m_Table.Rows.Count - 1; j > 0; j--)
             {
-                if (m_Table.Rows[j].SectionType == SectionTypeEnum.Footer) break;
+                if (m_Table.Rows[j].SectionType != SectionTypeEnum.Footer) break;
 
                 result++;
             }
