@@ -358,12 +358,16 @@ namespace McKM
 
 		protected void AddGroupDescriptions(KmGroup group, int nInsertCount)
 		{
-			// A group already collected only adds its insert count; its parts and nested groups
-			// are not collected again, so each group appears once in the table with a summed
-			// multiplier.
+			// A group already collected only adds its insert count and passes the extra count on
+			// to its nested groups; its parts are not collected again, so each group appears once
+			// in the table with a summed multiplier.
 			if (maDescriptions.TryGetValue(group.ID.ToString(), out KmGroupObjects desc))
 			{
 				desc.mnInsertCount += nInsertCount;
+				foreach (var sub in group.GetSubGroups())
+					AddGroupDescriptions(sub, nInsertCount * sub.Count);
+				foreach (var i in group.GetContainingAsmOccs())
+					AddGroupDescriptions(i, i.GetCountOfContainingAsmOccs(true, group) * nInsertCount);
 				return;
 			}
 			desc = new KmGroupObjects();
