@@ -357,7 +357,7 @@ namespace McKM
             /// </summary>
             public int CompareTo(KmConstructionDescription obj)
             {
-                int iRes = msElementType.CompareTo(obj.msElementType);
+                int iRes = string.Compare(msElementType, obj.msElementType);
                 if (iRes != 0)
                     return iRes;
                 iRes = msSectionType.CompareTo(obj.msSectionType);
