@@ -204,10 +204,9 @@ namespace McKM
 				{
 					List<KmElemDescription> aTmp = new List<KmElemDescription>();
 					McParametricObject pmo = mo.GetContainedStdItemRef().GetParametricObject_ro();
-					// A metaobject with no parametric object stops processing of the whole group
-					// here, including the plates below.
+					// A metaobject with no parametric object is skipped here.
 					if (pmo == null)
-						return;
+						continue;
 
 					KmElemDescription ed = new KmElemDescription();
 					ed.m_sPartPosition = mo.PartPosition;
@@ -243,10 +242,10 @@ namespace McKM
 
 			foreach (KmMetaPlate mp in group.GetContainingMetaPlates())
 			{
-				// A plate with a non-positive count ends the plate loop and the method, so any
-				// plates after it are not listed.
+				// A plate with a non-positive count is skipped, and the plates after it are still
+				// listed.
 				if (mp.GetCount(true) <= 0)
-					return;
+					continue;
 				KmElemDescription ed = new KmElemDescription();
 				McPropertySource prop_src = mp.PrjNode;
 				McProperties node_props = prop_src.ObjectProperties;
@@ -271,8 +270,8 @@ namespace McKM
 		}
 
 		/// <summary>
-		/// Reports true when the group's own Count is zero or less. A non-positive count on a
-		/// parent is never reached, because the loop exits once parent changes.
+		/// Reports true when the group's own Count, or that of any parent up to the active
+		/// group, is zero or less.
 		/// </summary>
 		private bool isZeroGroupCount(KmGroup group, KmGroup activegroup) // Ничего не посчитано в группе                        
 		{
@@ -290,18 +289,18 @@ namespace McKM
 					return true;
 				}
 
-				if (group.ID == activegroup.ID)
+				if (parent.ID == activegroup.ID)
 				{
 					return false;
 				}
+
+				if (aGroupIDs.IndexOf(parent.ID) != -1)
+				{
+					return false;
+				}
+                aGroupIDs.Add(parent.ID);
 
 				parent = parent.ParentGroup;
-
-				if (aGroupIDs.IndexOf(group.ID) != -1)
-				{
-					return false;
-				}
-                aGroupIDs.Add(group.ID);
 			}
 		}
 
