@@ -1293,9 +1293,12 @@ namespace McKM
 
                 _hostViewId = viewInstance.ID;
 
-                // cView is used here without a null check, although the same-view test above
-                // allows it to be null.
-                cView.AddKmObjectById(this.ID);
+                // cView may be null here, since the same-view test above allows it; the object is
+                // then added to no view object.
+                if (cView != null)
+                {
+                    cView.AddKmObjectById(this.ID);
+                }
 
                 // The graphic type is fixed by the first view the object is placed in and is not
                 // changed by later moves.
