@@ -497,9 +497,9 @@ namespace McKM
 				return PlateDesignation;
 			}
 
-			// Substring(0, 4) throws when the designation is shorter than four characters. The
-			// same applies to the one-character Substring below when it is empty.
-			if( PlateDesignation.Substring( 0, 4 ).Equals( "Лист" ) )
+			// A designation shorter than four characters does not match the prefix, and an empty
+			// designation yields an empty first character below.
+			if( PlateDesignation.StartsWith( "Лист", StringComparison.Ordinal ) )
 			{
 				PlateDesignation = PlateDesignation.Substring( 4, PlateDesignation.Count() - 4 );
 				PlateDesignation = PlateDesignation.Trim();
@@ -507,7 +507,7 @@ namespace McKM
 			}
 			else
 			{
-				string find = PlateDesignation.Substring( 0, 1 );
+				string find = PlateDesignation.Length > 0 ? PlateDesignation.Substring( 0, 1 ) : "";
 				bool fl = find.Equals( "-" );
 
 				if( plate.StdPartUID == PlateUID_TU_36_26_11_5_89 )
@@ -554,8 +554,8 @@ namespace McKM
 			if( isLenta( plate ) )
 			{
 				// The unboxing cast assumes the property holds a double. If the property is
-				// absent, the "" default makes the cast throw.
-				double length = (double)props.GetValueEx( "plateLength", "" );
+				// absent, the 0.0 default is used.
+				double length = (double)props.GetValueEx( "plateLength", 0.0 );
 				desc.m_sLength = GetLength( length );
 			}
 
@@ -828,11 +828,15 @@ namespace McKM
 		}
 
 		/// <summary>
-		/// The description lists and dictionaries are fields and are never cleared here, so
-		/// repeated fills on the same instance accumulate rows from earlier runs.
+		/// The description lists and dictionaries are fields and are cleared here, so
+		/// repeated fills on the same instance start from empty collections.
 		/// </summary>
 		protected void InitDescriptionsForElementsSpecification()
 		{
+			maDescriptions.Clear();
+			maCompositeElemDescriptions.Clear();
+			m_aGroupedByNode.Clear();
+
 			msCurrentStandardMaterial = Pelvira.AplicationServices.McParamManager.GetStringParam( UI.MaterialStore.PID_MATERIAL_STANDARD ); 
 
 			var subgroups = KmSpecTable.GetAllSubGroups( mTableOwner, KmProject.PrjType.KM );
