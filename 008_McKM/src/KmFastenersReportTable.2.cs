@@ -223,6 +223,7 @@ namespace McKM
 		protected void AddRfMetaParametricDescription(KmGroup group, RfMetaObject metaObj, int nInsertCount)
 		{
 			KmFastenerDescription desc = new KmFastenerDescription();
+			desc.msThickness = "";
 
 			if (metaObj is RfMetaParametric)
 			{
@@ -246,8 +247,7 @@ namespace McKM
 						if (objParam != null)
 						{
 							McProperties mcProp = mcEntity.ObjectProperties;
-							// With no property list the thickness stays null, which the hash
-							// tolerates but CompareTo does not.
+							// With no property list the thickness stays empty.
 							if (mcProp == null)
 								break;
 							foreach (McProperty prop in mcProp)
@@ -263,13 +263,12 @@ namespace McKM
 				desc.msName = mp.DBName;
 				desc.msLength = KmSpecTable.GetStringProperty(objParam, "L");
 				desc.miNumber = nInstCount;
-				// Total mass is taken from the object as is, not multiplied by the insert count,
-				// unlike the count.
+				// Total mass from the object is multiplied by the insert count, like the count.
 				dTotalMass = mp.GetTotalMass();
 				if (dTotalMass < 0.0)
 					desc.mdMass = 0.0;
 				else
-					desc.mdMass = dTotalMass;
+					desc.mdMass = dTotalMass * nInsertCount;
 				desc.msGOST = mp.GetDesignationForSpecification();
 				desc.msClass = KmSpecTable.GetStringProperty(objParam, "PresClass");
 
