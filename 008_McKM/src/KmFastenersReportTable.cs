@@ -45,8 +45,9 @@ namespace McKM
 
             /// <summary>
             /// Orders by name, then length, standard and thickness, using culture-aware string
-            /// comparison. Lengths compare as text, so "100" sorts before "20". A null field on
-            /// this side throws; a null field on the other side sorts it first.
+            /// comparison. Lengths compare as text, so "100" sorts before "20". A null name, length
+            /// or standard on this side throws; a null field on the other side sorts it first. A
+            /// null thickness on either side sorts first.
             /// </summary>
             public int CompareTo(KmFastenerDescription obj)
             {
@@ -62,7 +63,7 @@ namespace McKM
                 if (iRet != 0)
                     return iRet;
 
-                iRet = this.msThickness.CompareTo(obj.msThickness);
+                iRet = String.Compare(this.msThickness, obj.msThickness);
                 if (iRet != 0)
                     return iRet;
                 return 0;
@@ -498,7 +499,7 @@ namespace McKM
             }
             else
             {
-                desc.mdMass = dMass;
+                desc.mdMass = dMass * nInsertCount;
             }
             desc.msGOST = rfMeta.GetDesignationForSpecification();
             desc.msClass = KmSpecTable.GetStringProperty(firstParametrObj, "PresClass");
