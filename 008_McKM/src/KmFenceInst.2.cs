@@ -128,7 +128,8 @@ namespace McKM
             }
             else
             {
-                m_board_L = LenBoard_L;
+                FenceLengths res = CalculateLengthsForVerticalStands();
+                m_board_L = res.len + res.l8 + res.l9;
                 m_BoardTypedByUser = false;
             }
             ResetMass();
@@ -1107,7 +1108,7 @@ namespace McKM
             dRes = u_Height * lengthConv * (u_Width * lengthConv) * m_density;
 
             // в случае плиты есть особенность с массой (MAVG-734)
-            var item = KmMain.ParametricCache.GetElements4Section(KmPlateInstance.TechFilterIndex).Where(x => x.Value.Name == this.m_sBoardStandard).FirstOrDefault();
+            var item = KmMain.ParametricCache.GetElements4Section(KmPlateInstance.TechFilterIndex).Where(x => x.Value.Description == this.m_sBoardStandard).FirstOrDefault();
             var plateUid = item.Key;
             // For the two plate standards listed here the thickness is not multiplied in, so the
             // product stays length × height × density. For every other standard the result is
