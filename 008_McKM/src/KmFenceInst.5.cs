@@ -65,7 +65,7 @@ namespace McKM
             foreach (var poly in listPolylStand)
             {
                 poly.TransformBy(movementMatrix);
-                unitedPolyl.Add(poly);
+                unitedPolyl.Add(poly.Clone() as Polyline3d);
             }
             // This displacement is relative to the previous post, not to the base point. The posts
             // therefore land at cumulative distances m_l1, m_l1 + m_l2 and so on, and the steps
@@ -80,7 +80,7 @@ namespace McKM
             foreach (var poly in listPolylStand)
             {
                 poly.TransformBy(movementMatrix);
-                unitedPolyl.Add(poly);
+                unitedPolyl.Add(poly.Clone() as Polyline3d);
             }
             // m_n intermediate spans of m_l2 each. Nothing is added when m_l2 is zero or less, or
             // when m_n is zero.
@@ -98,7 +98,7 @@ namespace McKM
                     foreach (var poly in listPolylStand)
                     {
                         poly.TransformBy(movementMatrix);
-                        unitedPolyl.Add(poly);
+                        unitedPolyl.Add(poly.Clone() as Polyline3d);
                     }
                 }
             }
@@ -116,7 +116,7 @@ namespace McKM
                 foreach (var poly in listPolylStand)
                 {
                     poly.TransformBy(movementMatrix);
-                    unitedPolyl.Add(poly);
+                    unitedPolyl.Add(poly.Clone() as Polyline3d);
                 }
             }
             // The toe board lies just below the post outline. With post bounds 60 high and
