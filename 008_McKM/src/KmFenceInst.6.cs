@@ -184,11 +184,14 @@ namespace McKM {
 				return null;
 			}
 			double fValue;
-			// A purely linear polyline is only split at the end point; the piece before it is
-			// returned.
+			// A purely linear polyline is split at the end point and then at the start point; the
+			// piece between them is returned.
 			if (poly.Linear) {
 				poly.GetParamAtPoint(cutPntEnd, out fValue);
 				poly.GetSplitCurves(fValue, out Curve3d cur1, out Curve3d cur2);
+				if (!cutPntStart.IsEqualTo(poly.StartPoint, KmUtil.Tol) && cur1.IsOn(cutPntStart)) {
+					cur1.GetSplitCurves(cur1.ParamOf(cutPntStart, KmUtil.Tol), out Curve3d cur3, out cur1);
+				}
 				return new Polyline3d(cur1);
 			}
 
