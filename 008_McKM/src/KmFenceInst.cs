@@ -301,7 +301,7 @@ namespace McKM
 			// For a polyline drawn by points in top view the offsets follow the tangent at the
 			// attach point, so the text sits beside the nearest segment rather than along the
 			// fixed X axis.
-			if (m_CurrentView == ViewType.Top && m_drawingMethod == DrawingMethods.Arbitrary)//Если объект строился по точкам, то выноску нужно строить к ближайшему участку
+			if (m_CurrentView == ViewType.Top && m_drawingMethod == DrawingMethods.Arbitrary && m_basePolyline != null)//Если объект строился по точкам, то выноску нужно строить к ближайшему участку
 			{
 				m_basePolyline.GetFirstDeriv(ptMarkStand, ref unitV);
 				unitV = unitV.Normal;//нам нужен единичный вектор
