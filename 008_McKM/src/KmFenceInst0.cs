@@ -393,7 +393,7 @@ namespace McKM
                 oldViewInst.KmV.RemoveKmObjectById(ID, oldViewInst);
 
             m_IdHostView = viewInst.ID;
-            newKmV.AddKmObjectById(ID);
+            newKmV?.AddKmObjectById(ID);
 
             // Mark notes for elements, the board mark and the fence mark are moved along with the
             // fence, from the old view to the new one.
@@ -548,10 +548,9 @@ namespace McKM
                 if (delta < 0)
                 {
                     Point3d startPnt = new Point3d();
-                    // The start is cut at distance newL1 from the current start. Example: l1 500
-                    // changed to 300 cuts at 300, so 300 are removed rather than the 200
-                    // difference.
-                    m_basePolyline.GetPointAtDist(Math.Abs(newL1), ref startPnt);
+                    // The start is cut at the difference between the old and new lengths. Example:
+                    // l1 500 changed to 300 cuts at 200, so 200 are removed.
+                    m_basePolyline.GetPointAtDist(Math.Abs(delta), ref startPnt);
                     Polyline3d newPoly = CutPolyline(m_basePolyline, startPnt, ePnt);
                     if (newPoly != null)
                     {
