@@ -39,6 +39,9 @@ namespace McKM
 
         public static int s_iSessionForAsmOcc = -1;
 
+        // Value of bIncludeInSpecOnly that the cached occurrence list was built with.
+        private static bool s_bIncludeInSpecOnlyForAsmOcc = false;
+
         public enum AsmPosForObjects
         {
             None,
@@ -633,7 +636,7 @@ namespace McKM
             // Single-entry cache: it is only valid for the current object-manager session, and
             // only one source/destination pair is held at a time (see the Clear below). Any other
             // pair recomputes and replaces the cache.
-            if (s_iSessionForAsmOcc == McObjectManager.CurrentSession && s_mapSrcGrpToAsmOccInsNodes != null
+            if (s_iSessionForAsmOcc == McObjectManager.CurrentSession && s_bIncludeInSpecOnlyForAsmOcc == bIncludeInSpecOnly && s_mapSrcGrpToAsmOccInsNodes != null
                 && s_mapSrcGrpToAsmOccInsNodes.TryGetValue(thisGroupId, out mapDstGrpToAsmOccInsNodes) && mapDstGrpToAsmOccInsNodes.TryGetValue(dstGroupId, out insNodes))
             {
                 return insNodes.Count;
@@ -702,7 +705,7 @@ namespace McKM
 
                 s_mapSrcGrpToAsmOccInsNodes.Add(thisGroupId, mapDstGrpToAsmOccInsNodes);
                 s_iSessionForAsmOcc = McObjectManager.CurrentSession;
-
+                s_bIncludeInSpecOnlyForAsmOcc = bIncludeInSpecOnly;
             }
 
             return res;
@@ -3127,7 +3130,7 @@ namespace McKM
         {
             if (m_McPrjNode == null)
                 return null;
-            KmProject destProject = destGroup.Project;
+            KmProject destProject = destGroup == null ? null : destGroup.Project;
             destProject = this.GetDestCopyMoveProjectHelper(destGroup, destProject);
             if (destProject == null)
                 return null;
@@ -3953,7 +3956,7 @@ namespace McKM
                         if (dbEnt != null)
                         {
                             var table = dbEnt.Entity.Cast<McTable>();
-                            if (table != null)
+                            if (table != null && (!bActiveDocOnly || table.DbEntity.DocumentID == actDocId))
                                 res.Add(table);
                         }
                     }
