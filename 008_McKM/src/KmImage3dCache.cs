@@ -110,7 +110,12 @@ namespace McKM
 			}
 
 			SetDirty(doc);
-			s_kmId_to_item[num] = new CacheItem(internalId, img);
+			CacheItem newItem = new CacheItem(internalId, img);
+			if (s_kmId_to_item.TryGetValue(num, out var oldItem))
+			{
+				newItem.m_refCount = oldItem.m_refCount;
+			}
+			s_kmId_to_item[num] = newItem;
 
 			return num;
 		}
