@@ -256,6 +256,7 @@ public class KmJoint
         AddIndex2FreeSet(iOldIdx);
         RemoveIndexFromUsedSet(iOldIdx);
         AddIndex2UsedSet(iNewIdx);
+        RemoveIndexFromFreeSet(iNewIdx);
         // вставить значение индекса стыка в его объект
         m_McPrjNode.ObjectProperties["JointIndex"] = iNewIdx;
         // The view name shows the index, while SetDesignationJoint writes the designation into the
@@ -373,7 +374,7 @@ public class KmJoint
         // Считывав минимальное свободное значения
         int iNextIdx = (int)jointsDataNode.ObjectProperties.GetValueEx("NextIndex", 0);
         // проверяем, что все в порядке, следующее значение пустое или занятое
-        if (iNextIdx < 1 || lstIdx.Contains(iNextIdx))
+        if (sSetKey == "UsedIndices" && (iNextIdx < 1 || lstIdx.Contains(iNextIdx)))
         {
             iNextIdx = KmUtil.FindMinFreePosNumber(lstIdx);
             jointsDataNode.ObjectProperties["NextIndex"] = iNextIdx;
@@ -814,6 +815,9 @@ public class KmJoint
             // The designation is released and the next free designation recomputed before the node
             // is erased, because afterwards the root data node can no longer be reached.
             RemoveDesignation2UsedSet(strOldDes, true);
+            int iOldIdx = Index;
+            RemoveIndexFromUsedSet(iOldIdx);
+            AddIndex2FreeSet(iOldIdx);
 
             // Удаление узла стыка
             this.PrjNode.Erase(false);
