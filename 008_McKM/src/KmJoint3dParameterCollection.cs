@@ -66,7 +66,7 @@ namespace McKM
         {
             get
             {
-                return _dictionary[parameterName];
+                return _dictionary[parameterName].ParameterValue;
             }
             set
             {
