@@ -72,7 +72,8 @@ namespace McKM
 
         public override bool Equals(object obj)
         {
-            return object.Equals(SystemName, obj);
+            var other = obj as KmJoint3dPartParamInfo;
+            return other != null && object.Equals(SystemName, other.SystemName);
         }
 
         public override int GetHashCode()
