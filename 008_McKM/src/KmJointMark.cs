@@ -472,6 +472,7 @@ namespace McKM
 				{
 					var currentId = McObjectId.Parse(m__strID);
 					var newOne = currentId.GetObjectOfType<KmJointMark>();
+					if (newOne == null) return hresult.s_Ok;
 
 
 					//привязать к новому вхождению - то id старый уже не правильный - то отдельно переделывать id
