@@ -559,7 +559,7 @@ namespace McKM
                 double ret = 0;
                 // Hole diameter and pack thickness are read as doubles. A detached node gives 0.
                 if (m_McPrjNode != null)
-                    ret = (double)PrjNode.ObjectProperties.GetValueEx("bcHoleDiameter", "");
+                    ret = PrjNode.ObjectProperties.GetDoubleValue("bcHoleDiameter", 0);
                 return ret;
             }
         }
@@ -569,7 +569,7 @@ namespace McKM
             {
                 double ret = 0;
                 if (m_McPrjNode != null)
-                    ret = (double)PrjNode.ObjectProperties.GetValueEx("bcPackThickness", "");
+                    ret = PrjNode.ObjectProperties.GetDoubleValue("bcPackThickness", 0);
                 return ret;
             }
         }
@@ -702,11 +702,11 @@ namespace McKM
             // count includes only connections marked for the bill of materials, unless the count
             // has been overridden.
             int instCount = GetCount(true);
-            double mass = BoltData.Mass;
+            double mass = BoltData.GetOverridedMass();
             foreach (Nut nut in NutsArr)
-                mass += nut.Mass;
+                mass += nut.GetOverridedMass();
             foreach (Washer washer in WashersArr)
-                mass += washer.Mass;
+                mass += washer.GetOverridedMass();
 
             return mass * instCount;
         }
@@ -1355,16 +1355,19 @@ namespace McKM
         }
 
         static List<string> s_propNamesToSync;
+        static int s_iNutCountToSync, s_iWasherCountToSync;
         /// <summary>
-        /// The list is built on the first call and cached in a static field, so every later call
-        /// returns that same list whatever counts are passed. For nut and washer counts of 4 and 4
+        /// The list is built on the first call and cached in a static field, and it is rebuilt
+        /// when a later call passes other counts. For nut and washer counts of 4 and 4
         /// it holds 4 general names, 4 bolt names, 7 names per nut (28), 7 per washer (28) and 10
         /// layout and count names, which is 74 in all.
         /// </summary>
         private static List<string> _getPropsToSyncForMetaBoltedConnection(int iNutCount, int iWasherCount)
         {
-            if (s_propNamesToSync != null)
+            if (s_propNamesToSync != null && s_iNutCountToSync == iNutCount && s_iWasherCountToSync == iWasherCount)
                 return s_propNamesToSync;
+            s_iNutCountToSync = iNutCount;
+            s_iWasherCountToSync = iWasherCount;
             s_propNamesToSync = new List<string>();
             {
                 s_propNamesToSync.Add("rfDenomin");

@@ -1435,7 +1435,7 @@ namespace McKM
 				descr.m_position = connData.PartPosition;
 				descr.m_designation = connData.Standard;
 				descr.m_denomination = connData.Denomination;
-				descr.m_mass = RfUtil.RoundToMaxDecimals(connData.Mass, 2, 4);
+				descr.m_mass = RfUtil.RoundToMaxDecimals(connData.GetOverridedMass(), 2, 4);
 				descr.m_count = objCount;
 				// m_srcObj marks the bolt, nut and washer rows for
 				// MergeBoltedConnectionComponents.
@@ -1453,7 +1453,7 @@ namespace McKM
 					nutDescr.m_position = currNut.PartPosition;
 					nutDescr.m_designation = currNut.Standard;
 					nutDescr.m_denomination = currNut.Denomination;
-					nutDescr.m_mass = RfUtil.RoundToMaxDecimals(currNut.Mass, 2, 4);
+					nutDescr.m_mass = RfUtil.RoundToMaxDecimals(currNut.GetOverridedMass(), 2, 4);
 					// Nuts count only LowerCount per connection; washers count upper and lower.
 					nutDescr.m_count = objCount * currNut.LowerCount;
 					nutDescr.m_srcObj = metaObj;
@@ -1471,7 +1471,7 @@ namespace McKM
 					washerDescr.m_position = currWasher.PartPosition;
 					washerDescr.m_designation = currWasher.Standard;
 					washerDescr.m_denomination = currWasher.Denomination;
-					washerDescr.m_mass = RfUtil.RoundToMaxDecimals(currWasher.Mass, 2, 4);
+					washerDescr.m_mass = RfUtil.RoundToMaxDecimals(currWasher.GetOverridedMass(), 2, 4);
 					washerDescr.m_count = objCount * (currWasher.UpperCount + currWasher.LowerCount);
 					washerDescr.m_srcObj = metaObj;
 
