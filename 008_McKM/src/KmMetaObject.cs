@@ -2333,7 +2333,7 @@ namespace McKM
                             McDbEntity dbEntGeomObj = obj.GetObject(false);
                             // The synced length is applied to each instance before the properties
                             // are copied.
-                            if (this.SyncLength)
+                            if (this.SyncLength && dbEntGeomObj != null)
                             {
                                 KmObjectInstance kmoi = dbEntGeomObj.Entity as KmObjectInstance;
                                 if (kmoi != null)
