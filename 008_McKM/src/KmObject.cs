@@ -1883,16 +1883,16 @@ namespace McKM
             Dictionary<KmAlignmentType, double> mapData= new Dictionary<KmAlignmentType, double>();
 
             // The two corners and the center keep their Z from the bounds. The six other anchors
-            // are built with Z 0, so ptOrigin is best given in the plane of the bounds.
+            // take the Z of the center, so ptOrigin is best given in the plane of the bounds.
             mapData[KmAlignmentType.kLeftBottom] = ptOrigin.DistanceTo(leftBottom);
             mapData[KmAlignmentType.kRightTop] = ptOrigin.DistanceTo(rightTop);
             mapData[KmAlignmentType.kCenter] = ptOrigin.DistanceTo(center);
-            mapData[KmAlignmentType.kLeftTop] = ptOrigin.DistanceTo(new Point3d(leftBottom.X, rightTop.Y, 0.0));
-            mapData[KmAlignmentType.kLeftMiddle] = ptOrigin.DistanceTo(new Point3d(leftBottom.X, center.Y, 0.0));
-            mapData[KmAlignmentType.kRightMiddle] = ptOrigin.DistanceTo(new Point3d(rightTop.X, center.Y, 0.0));
-            mapData[KmAlignmentType.kRightBottom] = ptOrigin.DistanceTo(new Point3d(rightTop.X, leftBottom.Y, 0.0));
-            mapData[KmAlignmentType.kTopMiddle] = ptOrigin.DistanceTo(new Point3d(center.X, rightTop.Y, 0.0));
-            mapData[KmAlignmentType.kBottomMiddle] = ptOrigin.DistanceTo(new Point3d(center.X, leftBottom.Y, 0.0));
+            mapData[KmAlignmentType.kLeftTop] = ptOrigin.DistanceTo(new Point3d(leftBottom.X, rightTop.Y, center.Z));
+            mapData[KmAlignmentType.kLeftMiddle] = ptOrigin.DistanceTo(new Point3d(leftBottom.X, center.Y, center.Z));
+            mapData[KmAlignmentType.kRightMiddle] = ptOrigin.DistanceTo(new Point3d(rightTop.X, center.Y, center.Z));
+            mapData[KmAlignmentType.kRightBottom] = ptOrigin.DistanceTo(new Point3d(rightTop.X, leftBottom.Y, center.Z));
+            mapData[KmAlignmentType.kTopMiddle] = ptOrigin.DistanceTo(new Point3d(center.X, rightTop.Y, center.Z));
+            mapData[KmAlignmentType.kBottomMiddle] = ptOrigin.DistanceTo(new Point3d(center.X, leftBottom.Y, center.Z));
 
             // Despite the name, this holds a plain distance, not a squared one.
             double curMinDistSquare = Double.MaxValue;
