@@ -117,9 +117,9 @@ namespace McKM
 			get { return _idAttachTo; }
 			set 
 			{ 
-				// Only ids of KmObjectInstance objects are accepted. If the type check rejects a
-				// null id, the setter cannot clear the base object, and the id stays unchanged.
-				if (_idAttachTo != value && value.IdentifiesObjectOfTypeID(KmObjectInstance.TypeID)) 
+				// Only ids of KmObjectInstance objects are accepted. A null id is also accepted,
+				// so the setter can clear the base object.
+				if (_idAttachTo != value && (value.IsNull || value.IdentifiesObjectOfTypeID(KmObjectInstance.TypeID))) 
 				{ 
 					// Clearing to null raises no change event. A non-null id registers the owner
 					// as a reactor, so OnReactor is called when the base object changes or is
@@ -144,7 +144,7 @@ namespace McKM
 			get { return _idSecondary; }
 			set 
 			{ 
-				if (_idSecondary != value && value.IdentifiesObjectOfTypeID(KmObjectInstance.TypeID)) 
+				if (_idSecondary != value && (value.IsNull || value.IdentifiesObjectOfTypeID(KmObjectInstance.TypeID))) 
 				{ 
 					if (!value.IsNull)
 					{
@@ -231,10 +231,9 @@ namespace McKM
                     _planeOffsetPropertyContainer.ValueChanged += (s, e) =>
                     {
                         // The plane offset affects placement for every attachment type in
-                        // GetAttachmentMatrix. This handler, however, raises the change event only
-                        // for side and axis-intersection attachment, so with ObjectEnd a change
-                        // alone fires no ParametersChanged.
-                        if (AttachmentType == KmObjectAttachmentType.ObjectSide || AttachmentType == KmObjectAttachmentType.AxesIntersection)
+                        // GetAttachmentMatrix. This handler raises the change event for end,
+                        // side and axis-intersection attachment.
+                        if (AttachmentType == KmObjectAttachmentType.ObjectEnd || AttachmentType == KmObjectAttachmentType.ObjectSide || AttachmentType == KmObjectAttachmentType.AxesIntersection)
                         {
                             OnParametersChanged();
                         }
@@ -1177,8 +1176,7 @@ namespace McKM
 			{
 				if(erased)
 				{
-					// On erase, the setter is called with a null id. Whether it takes effect
-					// depends on the type check in IdAttachTo.
+					// On erase, the setter is called with a null id, which clears the base object.
 					IdAttachTo = McObjectId.Null;
 				}
 				else
