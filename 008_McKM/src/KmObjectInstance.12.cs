@@ -291,8 +291,8 @@ namespace McKM
               return false;
 
             rSizeX = b.AsNumber * 2.0;
-            // Both axes are set to the doubled leg width, so the bounds here are square.
-            rSizeY = rSizeX;
+            // X is the doubled leg width and Y is a single leg.
+            rSizeY = b.AsNumber;
           }
           break;
 
@@ -737,6 +737,7 @@ namespace McKM
       SetSectionType(from.SectionType, true, true);
 
       m_bIsColumn = from.m_bIsColumn;
+      bMatched = true;
 
       // 3. massage user parameters
       bool bOnlyChanged = true;
