@@ -318,9 +318,9 @@ public partial class KmObjectInstance : McOverlappedBase, I3dQueryable, IMcDynam
 
 		var pntC = grip.AltPosition;
 		var pnt2 = grip.Position;
-		// This reduces to pnt2 = pntC + offset, so the angle is measured from the pivot along the
-		// drag offset.
-		pnt2 += offset + (pntC - pnt2);
+		// The grip's new position is taken, so the angle is measured from the pivot to where the
+		// grip was dragged.
+		pnt2 += offset;
 		var dir2 = pnt2 - pntC;
 		var ang1 = hView.GetAngleTo(dir2, vViewNorm);
 
