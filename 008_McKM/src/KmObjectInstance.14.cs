@@ -195,10 +195,9 @@ namespace McKM
 
 			}
 
-			// Runs even when no cutting with the grip's id was found; the null test on the cutting
-			// is inside the block above, so a missing id reaches cutting.IsEmpty here with cutting
-			// null.
-			if (!(obj.ID.IsNull || cutting.IsEmpty))
+			// Runs even when no cutting with the grip's id was found; a missing cutting is not
+			// included in the joint.
+			if (cutting != null && !(obj.ID.IsNull || cutting.IsEmpty))
 			{
 				obj.IncludeInJoint(cutting);
 			}
