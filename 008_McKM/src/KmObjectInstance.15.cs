@@ -419,7 +419,11 @@ namespace McKM
         {
             // An object not yet in the database is moved only as a whole entity.
             if (obj.ID.IsNull)
+            {
                 obj.DbEntity.Transform(Matrix3d.Displacement(offset));
+                obj.DbEntity.Update();
+                return;
+            }
             var instView = obj.HostViewInst;
             if (instView == null)
                 return;
