@@ -721,7 +721,9 @@ namespace McKM
             Point3d end = GetEnd();
             double dscale = this.DbEntity.DScale;
             // The end is unscaled in the same way as when dragging.
-            if (Util.FNE(dscale, 1.0))
+            KmViewInstance scaleHostView = HostViewInst;
+            if (Util.FNE(dscale, 1.0) && !Is3d && scaleHostView is not null && scaleHostView.IsSchematic
+                && KmObject.KmSchematicDrawType.kLine == GetSchematicInstanceDrawType())
             {
                 end = start + (end - start) / dscale;
             }
