@@ -284,6 +284,7 @@ namespace McKM
                     KmViewInstance hostViewInst1 = HostViewInst;
                     if (!hostViewInst1.ContainsOtherObj(m_MarkNoteID))
                         hostViewInst1.ReferenceDesignObject(m_MarkNoteID);
+                    m__bInRebuildMarkNote = false;
                     return true;
                 }
                 McObjectManager.Erase(MarkNoteID);
