@@ -407,9 +407,9 @@ namespace McKM {
 
             Matrix3d ecsNew;
             newInst.GetECS(out ecsNew);
-            // Both boxes are built from the original's BoundingBox. Only the ECS differs, so each
-            // box sits where one of the two members now lies.
-            var boundsNew = objInst.DbEntity.BoundingBox;
+            // Each box is built from its own member's BoundingBox and ECS, so each box sits where
+            // one of the two members now lies.
+            var boundsNew = newInst.DbEntity.BoundingBox;
             boundsNew = boundsNew.TransformBy(ecsNew);
 
             var allObj = KmJoint3dInstance.GetJointIds(objInst);
