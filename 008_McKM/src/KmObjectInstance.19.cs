@@ -396,6 +396,7 @@ namespace McKM
                     {
                         secondPtOnAxis_lcs = axisLineSeg_lcs.ClosestPointTo(a.Point.TransformBy(tfm.Inverse()), KmUtil.Tol);
                         var storeLeng = LengthFragment;
+                        var storeDist = DistToFragment;
                         LengthFragment = firstPtOnAxis_lcs.DistanceTo(secondPtOnAxis_lcs);
                         // The length is moved by 1 at the axis ends in the same way as the first
                         // point.
@@ -425,7 +426,10 @@ namespace McKM
                                 return;
                             }
                             else
+                            {
                                 LengthFragment = storeLeng;
+                                DistToFragment = storeDist;
+                            }
                         }
                         else
                         {
