@@ -762,14 +762,17 @@ namespace McKM
                                                         {
                                                             // With no matching mark, the whole current mark is
                                                             // renamed, which affects every instance bound to it.
-                                                            mo.SetPartPosition(posVal);
+                                                            if (!mo.SetPartPosition(posVal))
+                                                                return false;
                                                             this.ResetInfoNameCached();
+
+                                                            extStoredVal = posVal;
+                                                            return true;
                                                         }
                                                         else
                                                         {
-                                                            // extStoredVal is set only on the rebinding path.
-                                                            // Renaming leaves bSetPosValue false, so the method
-                                                            // returns false for it.
+                                                            // On the rebinding path extStoredVal is set only when
+                                                            // the binding succeeds.
                                                             if (KmGenericObjects.BindKmObjectInstance(mo3, this, true))
                                                             {
                                                                 this.TryModify();
@@ -1079,6 +1082,7 @@ namespace McKM
                                                 // Only columns accept this. The length follows from
                                                 // top minus bottom and goes through the geometric
                                                 // length handler.
+                                                var dOldEnd = objThis.GetEndLevel();
                                                 if (!IsColumn || !objThis.SetEndLevel(rValue))
                                                 {
                                                     return false;
@@ -1087,10 +1091,13 @@ namespace McKM
                                                 var vdCalclen = objThis.GetEndLevel() - objThis.GetStartLevel();
 
                                                 object tmp = null;
-                                                // Top 3000 with bottom 0 gives length 3000. The
-                                                // result of the nested call is ignored, so a
-                                                // rejected length still reports success.
-                                                this._SetPropertyValue("prtGeomLength", vdCalclen, ref tmp);
+                                                // Top 3000 with bottom 0 gives length 3000. A
+                                                // rejected length restores the previous top level.
+                                                if (!this._SetPropertyValue("prtGeomLength", vdCalclen, ref tmp))
+                                                {
+                                                    objThis.SetEndLevel(dOldEnd);
+                                                    return false;
+                                                }
 
                                                 extStoredVal = propValue;
 
