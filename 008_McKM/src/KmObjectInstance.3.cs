@@ -389,7 +389,7 @@ namespace McKM
       if (McObjectManager.CurrentCommandMode == McObjectManager.CommandMode.kConvertKmExec && m_stdItem != null)
       {
         double dLen = m_geomLen;
-        if (dLen < KmUtil.Tol.EqualPoint) dLen = (m_End_dcs - m_Start_dcs).Length;
+        if (dLen < KmUtil.Tol.EqualPoint) dLen = dwMinor <= 7 ? (m__End_vcs - m__Start_vcs).Length : (m_End_dcs - m_Start_dcs).Length;
         var std = m_stdItem.StdPartRef;
         //------------выправить длину
         if (true)
