@@ -862,7 +862,8 @@ namespace McKM
             m_IdHostView = viewInst.ID;
             // The object is removed from the old view before being added to the new one, so it is
             // never listed in both.
-            newView.AddKmObjectById(this.ID);
+            if (newView != null)
+                newView.AddKmObjectById(this.ID);
 
             if (UpdateWcsPosition && oldView != null)
             {
@@ -956,6 +957,8 @@ namespace McKM
             ResetInfoNameCached();
             if (MarkContentType == KmObject.KmMarkContentType.kDimensionType)
                 DbEntity.AddChangesFlags(256u);
+            if (m_presentType == KmObject.KmPresentType.kSchematic)
+                m_mapSchematicParams.Clear();
 
             if (!KmProjAdapter.IsSyncPropsNow && m__bInInitialEdit)
             {
