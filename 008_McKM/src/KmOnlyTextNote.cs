@@ -245,6 +245,7 @@ namespace McKM
 				{
 					UpdateMarkText();
 					InitializeParams();
+					UpdateScale();
 				}
 			}
 			get
