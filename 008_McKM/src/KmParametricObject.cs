@@ -812,9 +812,8 @@ namespace McKM
 
       // Идентификаторы объектов, которые соединяются в узле. Версия 2.
       m_jointIds.Clear();
-      // Example: a 1.1 block, as write produces, fails this check, so joint ids already in the
-      // stream are not consumed and end-of-block handling must skip them.
-      if (version1 > 2)
+      // A 1.1 block, as write produces, holds them.
+      if (version1 >= 1)
       {
         McObjectId[] jointIds = null;
         if (!stream.GetIdArr(out jointIds))
@@ -945,9 +944,9 @@ namespace McKM
       object paramValue;
       if (_parametricObjectRef.m_params.TryGetValue(propertyName, out paramValue))
       {
-        // Equals is called on the stored value, so a parameter that holds null would throw here;
+        // The static Equals is used, so a parameter that holds null is compared safely;
         // an equal value returns false without modifying.
-        if (paramValue.Equals(value))
+        if (Equals(paramValue, value))
         {
           return false;
         }
