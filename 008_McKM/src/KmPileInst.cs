@@ -491,10 +491,10 @@ using Constants = Pelvira.Constants;
 
         public static bool TypeConditionalConvertToEnum(string strCondType, out TypeConditionalDisplay condType)
         {
-            // An unknown name gives IndexOf -1, which is cast to an out-of-range enum value. The
-            // method still returns true.
-            condType = (TypeConditionalDisplay)GetConditionalNames().IndexOf(strCondType);
-            return true;
+            // An unknown name gives IndexOf -1. The method then returns false.
+            int idx = GetConditionalNames().IndexOf(strCondType);
+            condType = (TypeConditionalDisplay)Math.Max(idx, 0);
+            return 0 <= idx;
         }
         
         public static bool AlignmentTypeConvertToString(AlignmentType altType, out string strAltType)
@@ -1216,13 +1216,12 @@ using Constants = Pelvira.Constants;
             TryModify();
             m_pileName = sNewVal;
 
-            // IndexOf > 0 is never true for the single-entry list, so the else branch is taken for
-            // every name.
-            if (this.GetPileTypeList().IndexOf(sNewVal) > 0)
+            // A name found in the type list is reinforced. Any other name is taken as metal.
+            if (this.GetPileTypeList().IndexOf(sNewVal) >= 0)
             {
                 m_currentPileType = PileType.Reinforced;
                 SetUid(this.GetRFListUID()[0], false);
-                m_currentPileType = (PileType)GetPileTypeList().IndexOf(sNewVal);
+                m_currentPileType = PileType.Reinforced;
                 SetStandard(this.GetRFListNamePile()[0], false);
             }
             else
@@ -1401,10 +1400,10 @@ using Constants = Pelvira.Constants;
         private void SetStandard(string sNewVal, bool bUpdateAllInstances)
         {
             if (m_standard == sNewVal) return;
-            // Only names found in the reinforced catalog list are accepted. Anything else is
-            // ignored.
+            // For reinforced piles only names found in the reinforced catalog list are accepted.
+            // Anything else is ignored.
             int idx = this.GetRFListNamePile().IndexOf(sNewVal);
-            if (-1 == idx) return;
+            if ((-1 == idx) && (m_currentPileType != PileType.Metal)) return;
             TryModify();
             m_standard = sNewVal;
 
