@@ -513,7 +513,7 @@ namespace McKM
             // The search for width starts at the chosen thickness row and looks only at later rows
             // with the same thickness. An exact width match stops the search; otherwise the
             // nearest width wins.
-            for (i = foundIdx; i < listT.Count; ++i)
+            for (i = foundIdx; foundIdx > -1 && i < listT.Count; ++i)
             {
               Double curT = Util.ToDoubleEx(listT[i]);
               if (!Util.FNE(curT, foundT))
@@ -537,8 +537,8 @@ namespace McKM
             }
             #endregion
             
-            // If the size list is empty, foundIdx stays -1 and the loop over widths still reads
-            // index -1, so a non-empty list is required here.
+            // If the size list is empty, foundIdx stays -1, the loop over widths is skipped and
+            // no designation is taken.
             if (foundIdxBiggerON > -1)
               newDesignation = listDesigantions[foundIdxBiggerON];
           }
