@@ -658,6 +658,8 @@ namespace McKM
 
       //-----------------------------------
       // Трансформируем полилинию обратно
+      if (!offset.IsZeroLength())
+        plateExPline = plateExPline.TransformBy(Matrix3d.Displacement(offset).Inverse()) as Polyline3d;
       plateExPline = plateExPline.TransformBy(cs.Inverse()) as Polyline3d;
       // Holes are cloned so the new loops do not share objects with m_listPolyIntHoles_xy.
       List<Polyline3d> holes = new List<Polyline3d>();
