@@ -408,7 +408,7 @@ namespace McKM
                             m_userRadiusChanged = true;
                         }
                         m_dRadius = myValue;
-                        extStoredVal = Thickness;
+                        extStoredVal = myValue;
                         return true;
                     }
                 case "lineOnProj":
@@ -1035,10 +1035,11 @@ namespace McKM
                 {
                     //один раз может быть -позиция и обозначение плейта распространяется на табло
                     KmViewInstance hostView = this.HostViewInst;
-                    if (hostView.ContainsOtherObj(this.m_MarkNoteID) == false)
+                    if (hostView != null && hostView.ContainsOtherObj(this.m_MarkNoteID) == false)
                     {
                         hostView.ReferenceDesignObject(this.m_MarkNoteID);
                     }
+                    m__bInRebuildMarkNote = false;
                     return true;
                 }
                 // An existing note is erased and its ID cleared before a new one is made, so the
