@@ -257,7 +257,7 @@ namespace McKM
                 oldViewInst.KmV.RemoveKmObjectById(ID, oldViewInst);
             }
             m_IdHostView = viewInst.ID;
-            oldView.AddKmObjectById(ID);
+            oldView?.AddKmObjectById(ID);
             KmGroup grp = viewInst.HostKmGroup;
             // In 3D the solid takes the assembly color of the group that owns the view.
             if (Is3d && grp != null)
