@@ -334,7 +334,7 @@ namespace McKM
         }
 
         m_dRadius = radius;
-        extStoredVal = Thickness;
+        extStoredVal = radius;
         return true;
 
         case "lineOnProj":
