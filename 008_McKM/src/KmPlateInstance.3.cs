@@ -723,9 +723,12 @@ namespace McKM
             {
                 mappingPolys.Add(retList[0].Polyline);
             }
-            foreach (var mappingPoly in mappingPolys)
+            for (int i = 0; i < mappingPolys.Count; i++)
             {
-                SetOverlayContours(mappingPoly);
+                if (i == 0)
+                    SetOverlayContours(mappingPolys[i]);
+                else if (!Is3d)
+                    Contours.Add(mappingPolys[i]);
             }
 
             //если нужно отображать заливку для данной детали
