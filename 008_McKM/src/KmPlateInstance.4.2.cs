@@ -511,7 +511,7 @@ namespace McKM
                         // индекс главной оси определяется по вычислению - на самом деле, а потом отсекается.
                         // индекс оси симметрии
                         GetIdxPline4CurvedTopBottomPlate(out idxMainLine, out idxConvLine, out _);
-                        bool bLinesIndices = geoms.Count >= idxMainLine;
+                        bool bLinesIndices = geoms.Count > idxMainLine;
                         if (m_bMainCentralAxes && bLinesIndices)
                         {
                             Color col = dc.Color;
