@@ -103,7 +103,7 @@ namespace McKM
         GetIdxPline4CurvedTopBottomPlate(out var idxBound, out var idx, out var ftag);
         // The axis geometry is expected at idxBound. It is removed below so the final loop does
         // not draw it a second time with its own line type.
-        bool bCentralAxesAllowed = geometries.Count >= idxBound;
+        bool bCentralAxesAllowed = geometries.Count > idxBound;
 
         // 1. Две взаимно перпендикулярные осевые через центр пластины. 
         // Выводим если есть флаг m_bMainCentralAxes
