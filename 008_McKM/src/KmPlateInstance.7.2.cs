@@ -26,7 +26,8 @@ namespace McKM
 
 			// Side offsets depend on the alignment. With thickness 10: centred gives base 5 and
 			// invert -5. Internal gives base 10 and invert 5. External gives base -10 and invert
-			// -5. In each case the two sides stay one thickness apart.
+			// -5. With the centre line these are the three lines that the plate draws
+			// (GetSideContours4CurvedPlate), which span one thickness.
 			var dOffsetBase = m_rThickness / 2;
 			var dOffsetInvert = -m_rThickness / 2;
 			if (m_alignType == KmObject.KmAlignmentType.kInternal)
@@ -692,7 +693,7 @@ namespace McKM
 			{
 				// An open primitive cannot be aligned by offset and is only moved to follow the
 				// cursor.
-				DbEntity.Transform(Matrix3d.Displacement(lclPoint.GetAsVector()));
+				DbEntity.Transform(Matrix3d.Displacement(args.Point - Point3d.Origin.TransformBy(tfm)));
 				DbEntity.Update();
 				return;
 			}
