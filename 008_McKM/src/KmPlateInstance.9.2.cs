@@ -735,8 +735,10 @@ namespace McKM
             if (!plateExPline.Vertices.MakeFilletAtVertex(idxVertices, dRadius))
                 return false;
 
-            // Only the inverse ECS transform is applied; the alignment offset applied earlier is
-            // not removed here.
+            // The alignment offset applied earlier is removed, then the inverse ECS transform is
+            // applied.
+            if (!ofsVector.IsZeroLength())
+                plateExPline = plateExPline.TransformBy(Matrix3d.Displacement(-ofsVector)) as Polyline3d;
             plateExPline = plateExPline.TransformBy(tfm.Inverse()) as Polyline3d;
 
             var t_listPolyIntHoles = new List<Polyline3d>();
@@ -770,9 +772,10 @@ namespace McKM
             if (!plateExPline.IsPlanar(out Plane3d plane))
                 return 0;
 
-            // Assumes both segments at the vertex are lines; arc-line vertices are filtered out
-            // before this call, but two arcs still reach here and would make lineSeg1 or lineSeg2
-            // null.
+            // Both segments at the vertex must be lines; arc-line vertices are filtered out
+            // before this call, and a vertex between two arcs gives no radius from the cursor.
+            if (lineSeg1 == null || lineSeg2 == null)
+                return 0;
             double angle = lineSeg1.Direction.GetAngleTo(lineSeg2.Direction, plane.Normal);
 
             // Rotating the second direction by half the angle gives the bisector of the corner,
