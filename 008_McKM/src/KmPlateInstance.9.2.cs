@@ -85,6 +85,7 @@ namespace McKM
                     commands.State(-1, command_ID);
                     commands.Complete();
                     nPnt = 0;
+                    planeContour = new Polyline3d();
                     m_TG.HideAll();
                     if (command_ID == 3)
                     {

@@ -641,6 +641,7 @@ namespace McKM
                     commPlane.Complete();
                     // Switching mode restarts the point count.
                     nPnt = 0;
+                    planeContour = new Polyline3d();
                     m_TG.HideAll();
                     if (commPlID == 3)
                     {
