@@ -101,7 +101,11 @@ namespace McKM
 				McProperties propsTo = psTo.ObjectProperties;
 
 				if (propsFrom == null || propsTo == null)
+				{
+					KmProjAdapter.IsSyncPropsNow = bInUpdateFromDb;
+					KmProjAdapter.SyncCopyCachedProps = false;
 					return 0;
+				}
 
 				// Both sets are rebuilt together if either is null. The lists contain a few
 				// repeated names, which the HashSet collapses.
