@@ -1558,7 +1558,8 @@ namespace McKM
                         newKvi.ReferenceDesignObject(newFenceInst.BoardMarkId);
                     }
                     instance.SetMarkNoteContent();
-                    srcView.Redraw(false);
+                    if (srcView != null)
+                        srcView.Redraw(false);
                 }
             }
             if (!bIsCut)
@@ -2574,9 +2575,9 @@ namespace McKM
                                         string strItem = token;
                                         int nIndex = strItem.IndexOf('=');
                                         int nItem = (nIndex > 0) ? Convert.ToInt32(strItem.Substring(0, nIndex)) : -1;
-                                        newStr.Append("!").Append(id).Append('=');
+                                        newStr.Append("!");
                                         if (id == nItem)
-                                            newStr.Append(strDimTypeID_Part);
+                                            newStr.Append(id).Append('=').Append(strDimTypeID_Part);
                                         else newStr.Append(strItem);
                                     }
                                 }
@@ -2618,9 +2619,9 @@ namespace McKM
                                         string strItem = token;
                                         int nIndex = strItem.IndexOf('=');
                                         int nItem = (nIndex > 0) ? Convert.ToInt32(strItem.Substring(0, nIndex)) : -1;
-                                        newStr.Append("!").Append(id).Append('=');
+                                        newStr.Append("!");
                                         if (id == nItem)
-                                            newStr.Append(strDimTypeID_Part);
+                                            newStr.Append(id).Append('=').Append(strDimTypeID_Part);
                                         else newStr.Append(strItem);
                                     }
                                 }
