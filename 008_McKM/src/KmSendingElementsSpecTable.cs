@@ -76,11 +76,12 @@ namespace McKM
             }
 
             KmSendElemDescription val = null;
-            // The same object reached again through another insertion adds its count to the
-            // existing row. The mass already stored in that row is not recalculated.
+            // The same object reached again through another insertion adds its count and mass to
+            // the existing row.
             if (gr.mapObjects.TryGetValue(elem.mID, out val))
             {
                 val.mnCount += elem.mnCount; //увеличим количество
+                val.mdSumRoundMass += elem.mdSumRoundMass;
                 return;
             }
 
@@ -294,14 +295,8 @@ namespace McKM
                 // Each occurrence count of an assembly is multiplied by the insertion count of the
                 // enclosing group, so nested repetitions multiply along the path.
                 int nRepetitions = asm.GetCountOfContainingAsmOccs(true, group); //общее кол-во таких узлов в текущей группе             
+                // Subgroups of the assembly are handled inside this call.
                 AddGroup4SESpec(asm, nRepetitions * nInsertCount);
-                var mapSubGroups = asm.GetSubGroups();
-                foreach (KmGroup subGr in mapSubGroups)
-                {
-                    // With sub-grouping off, the extra subGr.Count factor has no effect, because
-                    // the element count then comes from the active group.
-                    AddGroup4SESpec(subGr, nRepetitions * nInsertCount * subGr.Count); // subGr.Count - неважно, если bBySubGroups==false
-                }
             }
         }
 
