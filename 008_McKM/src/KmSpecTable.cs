@@ -1423,10 +1423,9 @@ namespace McKM
                 desc.m_dblMass *= nCount;
                 desc.mObjType = sObjType;
                 desc.m_nCategory = 6;
-                // A zero-mass component ends processing of the whole object, so the components
-                // after it are not added either.
+                // A zero-mass component is skipped; the components after it are still added.
                 if (desc.m_dblMass == 0.0)
-                    return;          // исключаем из спецификации как нереально только что созданную 
+                    continue;          // исключаем из спецификации как нереально только что созданную 
                 aDescriptions.Add(desc);
             }
         }
@@ -1516,6 +1515,7 @@ namespace McKM
             try
             {
                 m_aDescriptions.Clear();
+                msCurrentStandardMaterial = McParamManager.GetStringParam(22001);
                 // A single fence is described alone under its host group's name.
                 if (ctxObject is KmMetaFence oFence)
                 {
@@ -2293,6 +2293,7 @@ namespace McKM
                     if (prev != tableId)
                     {
                         bUpdate = false;
+                        ClearTable(m_Table);
                         if (tableId != 0)
                             ((McPropertySource)(m_Table.DbEntity)).CustomProperties[sTemplateId] = tableId;
                     }
