@@ -937,7 +937,7 @@ namespace McKM
 		//s1.s5.05.01.КМР - новый класс joint в 2010SP8
 		public static Guid KmJointMarkClassTypeID					= new Guid(McKM.KmUtil.KmJointMarkStrClassTypeID);		//в 2010sp7
 		//s1.s5.06.01.КМР Добавлены объекты поясняющих надписей
-		public static Guid KmOnlyTextNoteClassTypeID				= new Guid(McKM.KmUtil.KmJointMarkStrClassTypeID); 
+		public static Guid KmOnlyTextNoteClassTypeID				= new Guid(McKM.KmUtil.KmOnlyTextNoteStrClassTypeID); 
 		public static Guid KmJointInstanceClassTypeID				= new Guid(McKM.KmUtil.KmJointInstanceStrClassTypeID);	//light проекция
 		public static Guid KmJoint3dInstanceClassTypeID				= new Guid(McKM.KmUtil.KmJoint3dInstanceStrClassTypeID); //в 2011 3d проекция
 		public static Guid KmPlateClassTypeID						= new Guid(McKM.KmUtil.KmPlateStrClassTypeID);
@@ -2214,16 +2214,14 @@ namespace McKM
 
 				if (!(curve is LineSeg3d))
 				{
-					// The sample parameter is 0.05·j·(Lower+Upper) for j = 1..19. On an interval
-					// [0, L] this walks from 5% to 95% of L. On an interval that does not start at
-					// 0 the samples shift, because the code adds the bounds instead of taking
-					// their span.
+					// The sample parameter is Lower + 0.05·j·(Upper-Lower) for j = 1..19, so it
+					// walks from 5% to 95% of the interval span wherever the interval starts.
 					Interval boundedBy = curve.GetInterval();
 
-					double i = boundedBy.Lower + boundedBy.Upper;
+					double i = boundedBy.Upper - boundedBy.Lower;
 					for (int j = 1; j < 20; j++)
 					{
-						double u = i * 0.05 * j;
+						double u = boundedBy.Lower + i * 0.05 * j;
 
 						Point3d pt = curve.EvalPoint(u);
 						pts.Add(pt);
