@@ -196,8 +196,9 @@ namespace McKM
 
             try
             {
-                if (!OnCopyRfObjectInsertion(instFrom.GetDbEntity(), instTo.GetDbEntity()))
+                if (!viewInstCopy.OnCopyRfObjectInsertion(instFrom.GetDbEntity(), instTo.GetDbEntity()))
                     throw new System.InvalidOperationException();
+                instTo.SetTmpView(viewInstCopy);
 
                 instTo.GetDbEntity().Transform(tfmPlacementDisp);
                 instTo.SetUseInSpecification(instFrom.GetUseInSpecification());
@@ -521,9 +522,8 @@ namespace McKM
                     HashSet<IKmGenericMetaObj> objMetaOrgsRunouts = new HashSet<IKmGenericMetaObj>();
                     foreach(var inst in rfObjInsts)
                     {
-                        // A failure on a single object is logged and swallowed here, so the rest
-                        // of the view's objects are still moved. Checks inside this block that
-                        // throw therefore do not undo the move.
+                        // A failure on a single object is logged and rethrown here, so checks
+                        // inside this block that throw reach the outer catch and undo the move.
                         try
                         {
                         IKmGenericObjInst objInst = inst as IKmGenericObjInst;
@@ -647,6 +647,7 @@ namespace McKM
                         catch
                         {
                             KmUtil.DbgErrMsg("Failed to process one of the containing view's object");
+                            throw;
                         }
                     }
                     foreach (IKmGenericMetaObj metaObj in objMetaOrgsRunouts)
@@ -702,8 +703,7 @@ namespace McKM
             } catch { KmUtil.DbgErrMsg("Failed to order insertions by InsIndex"); }
 
             HashSet<RfMetaObject> metaObjsRunouts = new HashSet<RfMetaObject>();
-            // A failure on one instance is logged and the loop continues, so other instances are
-            // still moved and the caller's undo is not triggered.
+            // A failure on one instance is logged and rethrown, so the caller undoes the move.
             foreach (IRfGenericObjInst rfObjInst in rfInsts)
             {
                 try
@@ -769,6 +769,7 @@ namespace McKM
                 catch
                 {
                     KmUtil.DbgErrMsg("Failed to process one of the containing view's object");
+                    throw;
                 }
             }
             foreach (RfMetaObject metaObj in metaObjsRunouts)
