@@ -636,8 +636,12 @@ namespace McKM {
                     }
                 }
 
-                if (srcGrp.CopySrcGroupAsmOccToAnotherProject(dstGrp, prjTo.CorrectProjType(KmProject.PrjType.KM), kmAsmOccInstFrom.SrcViewId, Matrix3d.Identity, ref id_dest) == null)
+                if (srcGrp.CopySrcGroupAsmOccToAnotherProject(dstGrp, prjTo.CorrectProjType(KmProject.PrjType.KM), kmAsmOccInstFrom.SrcViewId, Matrix3d.Identity, ref id_dest) == null) {
+                    foreach (var vI in locked) {
+                        vI.IsLocked = true;
+                    }
                     return false;
+                }
 
                 bSrcCopiedNow = true;
 
@@ -694,7 +698,7 @@ namespace McKM {
                 // on the copied assembly listing its objects in the same order. For example, index
                 // 2 in the source list selects the third id in the copy.
                 var objId = kmAsmOccInstFrom.ObjsSrcIds.ToList().IndexOf(kmAsmOccInstFrom.ObjForOriginPointID);
-                if (kmAsmOccInstTo.ObjsSrcIds.Count > objId) {
+                if (objId >= 0 && kmAsmOccInstTo.ObjsSrcIds.Count > objId) {
                     kmAsmOccInstTo.ObjForOriginPointID = kmAsmOccInstTo.ObjsSrcIds.ElementAt(objId);
                 }
             } else {
