@@ -40,6 +40,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
             Plane3d oldPl_acs = m_Plane_acs;
+            m_Plane_acs = new Plane3d();
             if (m_Plane_acs.read(S) == hresult.e_Fail)
             {
                 return hresult.e_Fail;

@@ -447,6 +447,7 @@ namespace McKM {
             // The plane before reading is kept so the view is rebuilt only when the stored plane
             // really differs within KmUtil.Tol.
             var oldPlane = this.m_Plane_acs;
+            this.m_Plane_acs = new Plane3d();
             if (!info.GetObject("Plane_acs", m_Plane_acs)) {
                 return hresult.e_Fail;
             }
