@@ -170,14 +170,14 @@ namespace McKM
                     {
                         // Only the recorded columns are compared. Cell values are compared as
                         // text, taken in the same order as at Init.
-                        if (col.Value[row].CompareTo(table[row, col.Key].Value) != 0)
+                        if (string.Compare(col.Value[row], (string)table[row, col.Key].Value) != 0)
                         {
                             return true;
                         }
                     }
                 }
             }
-            catch { }
+            catch { return true; }
             return false;
         }
     }
