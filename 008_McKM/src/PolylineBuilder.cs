@@ -266,13 +266,13 @@ namespace McKM
             if (m_selectionType == CommandType.Arc && m_arcType == ArcBuildingType.TreePoints)
             {
                 // The first click in three-point mode stores the start vertex and the clicked
-                // middle point. The segment added at that click comes from the count-1 branch, a
-                // line to the middle point.
+                // middle point. No segment is added until the third point is clicked.
                 if (m_threePoints.Count == 0)
                     m_threePoints.Add(m_mainPoly.Vertices.Last().Point);
 
                 m_threePoints.Add(pnt);
-                AddSegment(pnt, m_mainPoly);
+                if (m_threePoints.Count == 3)
+                    AddSegment(pnt, m_mainPoly);
 
                 // After the third point the mode returns to the tangent arc and the list is
                 // cleared, so the next arc starts with an empty set of points.
@@ -295,7 +295,7 @@ namespace McKM
             switch (m_selectionType)
             {
                 case CommandType.Line:
-                    seg = CreateLineSegment(pnt, poly.Vertices.Last().Point);
+                    seg = CreateLineSegment(poly.Vertices.Last().Point, pnt);
                     break;
                 case CommandType.Arc:
                     seg = CreateArcSegment(pnt, poly);
