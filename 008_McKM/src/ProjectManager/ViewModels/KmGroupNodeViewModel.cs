@@ -559,7 +559,9 @@ namespace McKM.ProjectManager.ViewModels
           if (group.GetSubGroups().Count > 0 || group.GetViews(true).Count > 0 ||
               group.GetContainingMetaObjects().Count > 0 || group.GetContainingMetaPlates().Count > 0 ||
               group.GetContainingMetaPiles().Count > 0 || group.GetContainingMetaFences().Count > 0 ||
-              group.GetContainedRfMetaObjects().Count > 0)
+              group.GetContainedRfMetaObjects().Count > 0 ||
+              (group.GetContainingAsmOccs() != null && group.GetContainingAsmOccs().Any()) ||
+              (group.GetContainingAllKmMetaObjects() != null && group.GetContainingAllKmMetaObjects().Any()))
           {
             if (ChildrenCount == 0)
               AddChildNode(null);
