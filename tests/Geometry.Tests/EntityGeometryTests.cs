@@ -128,5 +128,13 @@ namespace Geometry.Tests
 			Assert.True(shell.GetShellVertices()[2].IsEqualTo(new Point3d(2, 1, 0), Tol));
 			Assert.True(StreamedCopy(geom).IsEqualTo(geom, Tol));
 		}
+
+		[Fact]
+		public void MeshEdgeOutsideTheGridIsRefused()
+		{
+			Mesh grid = new Mesh(3, 4);
+			Assert.Throws<ArgumentException>(() => grid.Edges.Horizontal[3, 0]);
+			Assert.Throws<ArgumentException>(() => grid.Edges.Horizontal[0, 3]);
+		}
 	}
 }
