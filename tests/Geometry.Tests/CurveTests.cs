@@ -92,5 +92,12 @@ namespace Geometry.Tests
 			CircArc3d arc = new CircArc3d(Point3d.Origin, Vector3d.ZAxis, Vector3d.XAxis, 2, -Math.PI / 4, Math.PI / 4);
 			Assert.Equal(2.0, arc.OrthoBoundBlock().GetMaximumPoint().X, 12);
 		}
+
+		[Fact]
+		public void LoopsWithoutAHoleListCompare()
+		{
+			Polyline3d outline = Polyline3d.CreateRectangle(new Point3d(0, 0, 0), new Point3d(4, 3, 0));
+			Assert.True(new LocationLoops(outline, null).IsEqualTo(new LocationLoops(outline)));
+		}
 	}
 }
