@@ -34,5 +34,15 @@ namespace SymbolsTests.Tests
 			Assert.Contains("TESTERROR - Создано объектов: 0", printed);
 			Assert.Equal("Создано объектов: 0", Windows.GetRegistryValue("resultMessage"));
 		}
+
+		[Fact]
+		public void OutlineEndingWithASeparatorRunsItsRow()
+		{
+			string corner = Hex(AddPoint(0, 0));
+			Table(new[] { "Стек", "Тип построения", "Построение", "Положение текста", "Текст1", "Текст2", "Текст3", "Высота текста", "Граница", "Объекты", "Образец" },
+				new[] { corner, "", corner + ";" + Hex(AddPoint(5, 0)) + ";", Hex(AddPoint(2, 2)), "", "", "", "", "", "", "" });
+			Assert.Contains("TESTSUCCES", Run("T_AREAS_CREATE_AREA1", "0"));
+			Assert.Equal("1", Windows.GetRegistryValue("resultType"));
+		}
 	}
 }
