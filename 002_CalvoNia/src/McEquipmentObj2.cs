@@ -527,10 +527,8 @@ namespace CalvoNia
 				{
 					Point3d pnt0 = grip.AltPosition;
 					Point3d pnt1 = grip.Position;
-					// pnt1 - pnt0 reduces to grip.Position + offset - AltPosition, so dir runs
-					// from the origin to where the grip was dropped. For origin (0,0,0), grip
-					// (10,0,0) and offset (0,10,0), dir is (10,10,0) and the turn is 45 degrees
-					// about the normal.
+					// This reduces to AltPosition + offset: the offset of a grip with an
+					// AltPosition is taken from that pivot, so dir is the drag vector itself.
 					pnt1 = pnt1 + offset + (pnt0 - pnt1);
 					Vector3d dir = pnt1 - pnt0;
 
