@@ -1,5 +1,6 @@
 using System.Linq;
 using Pelvira.DatabaseServices;
+using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
 using Xunit;
 
@@ -19,6 +20,15 @@ namespace CalvoNia.Tests
 			string printed = Host.Run("Port", "10,5\n\n");
 			McConnectorObj2 port = Host.Objects<McConnectorObj2>().Single();
 			Assert.True(port.ucsOrigin.IsEqualTo(new Point3d(10, 5, 0)), printed);
+		}
+
+		[Fact]
+		public void APortTypedOnACircleFacesAwayFromItsCentre()
+		{
+			DbCircle circle = new CircArc3d(Point3d.Origin, Vector3d.ZAxis, 10);
+			circle.DbEntity.AddToCurrentDocument();
+			string printed = Host.Run("Port", "0,10\n\n");
+			Assert.True(Host.Objects<McConnectorObj2>().Single().ucsX.IsCodirectionalTo(Vector3d.YAxis), printed);
 		}
 
 		[Fact]
