@@ -58,6 +58,32 @@ namespace CalvoNia.Tests
 		}
 
 		[Fact]
+		public void TracingAddLaysATraceThroughThePortBetweenTwoDirectionalTraces()
+		{
+			// the first port (index 0 of the scheme) is the middle of the path
+			Host.Run("Port", "0,0\n\n");
+			Host.Run("Port", "-10,0\n\n");
+			Host.Run("Port", "0,10\n\n");
+			Host.Run("Trace", "-10,0\n0,0\n\n");
+			Host.Run("Trace", "0,0\n0,10\n\n");
+			List<McConnectorObj2> ports = Host.Objects<McConnectorObj2>();
+			List<McTraceObj2> routes = Host.Objects<McTraceObj2>();
+			foreach (McTraceObj2 route in routes)
+			{
+				route.TryModify();
+				route.Directional = true;
+			}
+			Main.NetSwitcher.ActiveManager.MgrScheme.LinkTableWrite(new Dictionary<uint, List<uint>>
+			{
+				{ ports[1].ObjNetId, new List<uint> { ports[2].ObjNetId } },
+				{ ports[2].ObjNetId, new List<uint> { ports[1].ObjNetId } }
+			}, null);
+			TracingAdd();
+			McTraceObj2 laid = Host.Objects<McTraceObj2>().Except(routes).Single();
+			Assert.Equal(new[] { new Point3d(-10, 0, 0), new Point3d(0, 0, 0), new Point3d(0, 10, 0) }, laid.Trace.Points.ToArray());
+		}
+
+		[Fact]
 		public void ATraceTypedFromAPortStartsOnThePort()
 		{
 			Host.Run("Port", "0,0\n\n");
