@@ -26,5 +26,20 @@ namespace CalvoNia.Tests
 			TreeView networks = tab.Controls.OfType<TreeView>().Single();
 			Assert.Equal(new[] { "Network1", "Equipment", "Traces", "Connectors", "Connector.1" }, Host.Nodes(networks.Nodes).Select(n => n.Text));
 		}
+
+		[Fact]
+		public void RenamingAPortInTheConnectionTabLeavesTheNetworksNameAlone()
+		{
+			Host.Run("Port", "0,0\n\n");
+			NativeHost.BuildProjectBar();
+			NetPrjSwitchTabForm tab = (NetPrjSwitchTabForm)McProjectManager.GetSideBar().GetActiveSubWindow();
+			tab.UpdateProject();
+			TreeView networks = tab.Controls.OfType<TreeView>().Single();
+			TreeNode port = Host.Nodes(networks.Nodes).Single(n => n.Text == "Connector.1");
+			port.BeginEdit();
+			networks.Controls.OfType<TextBox>().Single().Text = "Pump inlet";
+			port.EndEdit(false);
+			Assert.Equal("Network1", Main.NetSwitcher.ActiveManager.NetName);
+		}
 	}
 }
