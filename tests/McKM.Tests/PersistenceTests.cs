@@ -78,6 +78,16 @@ namespace McKM.Tests
 		}
 
 		[Fact]
+		public void AParametricObjectComesBackJoinedToItsJoints()
+		{
+			KmJoint3dInstance joint = new KmJoint3dInstance();
+			Assert.True(joint.DbEntity.AddToCurrentDocument());
+			KmParametricObject part = new KmParametricObject();
+			Assert.True(part.AttachToJoint(joint.ID));
+			Assert.Equal(new[] { joint.ID }, WrittenAndReadBack(part).GetJointIds());
+		}
+
+		[Fact]
 		public void RfObjectsComeBackWithTheirValues()
 		{
 			RfBarInstance bar = new RfBarInstance();
