@@ -93,6 +93,12 @@ namespace McKM.Tests
 				Assert.Equal(new[] { "Балки", "Колонны" }, new[] { table[3, 4].Value, table[3, 5].Value });
 				Assert.Equal(new[] { "ГОСТ 26020-83", "I20Б1", "1", "0.135", "0.068", "0.203" }, new[] { 0, 2, 3, 4, 5, 6 }.Select(column => table[5, column].Value));
 				Assert.Equal(new[] { McKM.Resources.Strings.Tbl_AllProfiles, "0.203" }, new[] { table[7, 0].Value, table[7, 6].Value });
+				// stUpdateSpecification's body: the table is filled again in place, its column captions
+				// kept and its last row the last numbered one (a table without footer rows)
+				string caption = table[2, 0].Value;
+				RunBehindTheGate(specify);
+				table = Placed<McTable>().Single();
+				Assert.Equal(new[] { caption, "6" }, new[] { table[2, 0].Value, table[table.Rows.Count - 1, 3].Value });
 			}
 			finally
 			{
