@@ -67,6 +67,29 @@ namespace McKM.Tests
 		}
 
 		[Fact]
+		public void EscapeAtThePlaceOfANewAssemblyOccurrenceUndoesIt()
+		{
+			// stMakeAsmOccFromObjs' body, the occurrence's place answered with Escape
+			RunBehindTheGate(() => Add3dView(), "5000,5000");
+			KmProject.GetCurrent().Is3dMode = true;
+			KmObjectInstance beam = PlaceProfile(false, "0,0,3000", "6000,0,3000");
+			RunBehindTheGate(() => Call("CommandMakeAsm", "MakeAsmFromObj", true), Handle(beam.ID), CommandLineWindow.Escape);
+			Assert.Empty(Placed<KmAsmOccInst>());
+		}
+
+		[Fact]
+		public void ProfilesChosenGoToANewConstruction()
+		{
+			// stMakeAsmFromObjs' body: the profiles chosen go to a view of a new construction of the
+			// working group, of the kind of their view
+			KmObjectInstance beam = PlaceProfile(false, "0,0", "6000,0");
+			KmObjectInstance column = PlaceProfile(true, "500,500");
+			string printed = RunBehindTheGate(() => Call("CommandMakeAsm", "MakeAsmFromObj", false), Handle(beam.ID) + "," + Handle(column.ID));
+			Assert.Contains(string.Format(McKM.Resources.Strings.NumOfObjsMoved, McKM.Resources.Strings.Construction, 2), printed);
+			Assert.All(Placed<KmObjectInstance>(), profile => Assert.Equal(McKM.Resources.Strings.Construction, profile.HostViewInst.HostKmGroup.Name));
+		}
+
+		[Fact]
 		public void ASpecificationListsTheSizeOfTheProfilesPlacedWithTheMassOfEachType()
 		{
 			// the library's standard part that a new profile takes, its first size
