@@ -170,6 +170,51 @@ namespace Renlelia.Tests
 			Assert.Equal(new[] { "Hall|Plaster", "Office|Plaster" }, rows.Skip(3).ToArray());
 		}
 
+		/// <summary>A page that a plug-in adds to the room dialog, with its own tab; it keeps the events that it gets.</summary>
+		private class PlugInPage : UserControl, Pelvira.DataServices.IMgdDialog
+		{
+			public readonly TabPage Tab = new TabPage("Plug-in");
+			public readonly List<int> Events = new List<int>();
+			public IntPtr GetHandle() { return Handle; }
+			public bool OnEvent(int Event, object param1, object param2) { Events.Add(Event); return true; }
+			public bool SetObjects(List<McObjectId> objects) { return true; }
+			public bool SetParameter(string name, object val) { return true; }
+			public object GetParameter(string name) { return name == "tab" ? Tab : null; }
+		}
+
+		/// <summary>
+		/// The tab of a page that a plug-in adds to the room dialog, chosen in a language without
+		/// the dialog's flooring tab, activates that page (event 4).
+		/// </summary>
+		[Fact]
+		public void ThePageOfAPlugInIsActivatedWhenItsTabIsChosen()
+		{
+			McRoom room = Room("106", "Store");
+			PlugInPage page = new PlugInPage();
+			EventHandler<OnShowFormEventArgs> shown = (sender, e) =>
+			{
+				e.controlList.Add(page);
+				((Form)sender).Shown += (form, args) =>
+				{
+					((TabControl)page.Tab.Parent).SelectedTab = page.Tab;
+					((Form)form).Close();
+				};
+			};
+			McRoom.OnShowForm += shown;
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+			System.Threading.Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
+			try
+			{
+				Host.Run("edit", Host.Handle(room.ID) + "\n");
+			}
+			finally
+			{
+				McRoom.OnShowForm -= shown;
+				System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+			}
+			Assert.Contains(4, page.Events);
+		}
+
 		[Fact]
 		public void TableroomsWithNothingChosenOpensNoForm()
 		{
