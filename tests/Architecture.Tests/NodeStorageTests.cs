@@ -52,6 +52,27 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
+		/// A product of the building's construction-lines plan (the ubiquitous plan), copied onto
+		/// the storey's plan, erased, takes its copy and their position with it.
+		/// </summary>
+		[Fact]
+		public void AProductOfTheUbiquitousPlanErasedTakesItsCopyAndPositionWithIt()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				var building = BuildProject(solution).Sites.Single().Buildings.Single();
+				var wall = new WallNode(building.UbiquitousFloorPlan);
+				building.UbiquitousFloorPlan.EnsureProductsExistanceOnDependantFloorPlans();
+				var position = wall.Position;
+				Assert.Equal(2, position.ProductInstanceCount);
+				wall.Erase();
+				Assert.Empty(building.Storeys.Single().FloorPlans.Single().GetProducts());
+				Assert.Equal(0, position.ProductInstanceCount);
+			}
+		}
+
+		/// <summary>
 		/// In the drawing's project, what a transaction made and then undid is gone (the drawing's
 		/// undo takes it back), while what a closed one made stays.
 		/// </summary>
