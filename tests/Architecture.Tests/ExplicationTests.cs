@@ -103,6 +103,27 @@ namespace Architecture.Tests
 			Assert.Equal("Public", rebuilt[2, 0].Value);
 		}
 
+		/// <summary>
+		/// explfloors writes a room whose flooring the room dialog never filled (no flooring XML)
+		/// on a row of its own, with no layers, beside the rooms that have one.
+		/// </summary>
+		[Fact]
+		public void ExplfloorsWritesARoomWithNoFlooringOnARowOfItsOwn()
+		{
+			Renlelia.Tests.Host.TableTemplate(20674, 7001, new[] { "$HeaderNameOrNumber", "Floor", "Drawing", "Layers", "Thickness", "Units", "Area" },
+				new[] { "", "$RowNameOrNumberType", "$RowDrawing", "$RowElementsFloor", "$RowThickness", "$RowUnits", "$RowSquare" });
+			McRoom office = Room("101", "Office", "Offices", 4000, 2500, "Tile");
+			McRoom hall = Room("102", "Hall", "Public", 2000, 1500, "Stone");
+			hall.DbEntity.ObjectProperties["mc_flooring"] = "";
+			string printed = Renlelia.Tests.Host.Run("explfloors", Handle(office.ID) + " " + Handle(hall.ID) + "\n5,5\n", form =>
+			{
+				((FloorsExplicationSettingsForm)form).ExplicationSettings.RoomIdentificationType = RoomIdentificationType.RoomNumber;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			Assert.EndsWith("\n101|Tile||Tile|20|mm|10000000\n102||||||3000000", Cells(Tables().Single()));
+		}
+
 		/// <summary>The cells of a table, a row a line, cells parted by "|".</summary>
 		private static string Cells(McObjectId id)
 		{
