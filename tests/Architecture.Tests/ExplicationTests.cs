@@ -259,6 +259,20 @@ namespace Architecture.Tests
 			Assert.Equal(cells, Cells(rebuilt));
 		}
 
+		/// <summary>
+		/// The template of tablerooms (a floor, number and name column, a finish and area column
+		/// pair for each element, a note) and two rooms for it, 101 Office and 102 Hall.
+		/// </summary>
+		private static void TwoRoomsAndTheirTableTemplate(out McRoom office, out McRoom hall)
+		{
+			Renlelia.Tests.Host.TableTemplate(20670, 7003, new[] { "$HeaderFloor", "$HeaderNumber", "$HeaderName", "Finishing", "", "Note" },
+				new[] { "", "", "", "$HeaderElementName", "$HeaderPerimeterOrSquare", "" },
+				new[] { "", "$Section", "", "", "", "" },
+				new[] { "", "$RowNumber", "$RowName", "", "", "$RowNote" });
+			office = Room("101", "Office", "", 4000, 2500, "Tile");
+			hall = Room("102", "Hall", "", 2000, 1500, "Stone");
+		}
+
 		/// <summary>A finishing of a room: its element, its finish and the area it covers.</summary>
 		private static string Finishing(string element, string finish, double value)
 		{
@@ -273,12 +287,8 @@ namespace Architecture.Tests
 		[Fact]
 		public void TableroomsWritesTheFinishesOfEachRoomAndItsEditRebuildsIt()
 		{
-			Renlelia.Tests.Host.TableTemplate(20670, 7003, new[] { "$HeaderFloor", "$HeaderNumber", "$HeaderName", "Finishing", "", "Note" },
-				new[] { "", "", "", "$HeaderElementName", "$HeaderPerimeterOrSquare", "" },
-				new[] { "", "$Section", "", "", "", "" },
-				new[] { "", "$RowNumber", "$RowName", "", "", "$RowNote" });
-			McRoom office = Room("101", "Office", "", 4000, 2500, "Tile");
-			McRoom hall = Room("102", "Hall", "", 2000, 1500, "Stone");
+			McRoom office, hall;
+			TwoRoomsAndTheirTableTemplate(out office, out hall);
 			office.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture>" + Finishing("Walls", "Paint", 30) + Finishing("Ceiling", "Plaster", 10) + "</garniture></root>";
 			hall.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture>" + Finishing("Walls", "Tiles", 20) + "</garniture></root>";
 			string printed = Renlelia.Tests.Host.Run("tablerooms", Handle(office.ID) + " " + Handle(hall.ID) + "\n5,5\n", form => ((Button)form.AcceptButton).PerformClick());
@@ -297,6 +307,28 @@ namespace Architecture.Tests
 			McObjectId rebuilt = Tables().Single();
 			Assert.NotEqual(tableId, rebuilt);
 			Assert.Equal(new[] { "101|Plaster|10|Paint|30|", "102||-|Tiles|20|" }, Cells(rebuilt).Split('\n').Skip(2).ToArray());
+		}
+
+		/// <summary>
+		/// tablerooms with summing on writes rooms of the same finishes on one row, each finish
+		/// with its own areas summed, whatever order each room lists them in.
+		/// </summary>
+		[Fact]
+		public void TableroomsSumsEachFinishOfRoomsThatListThemInAnotherOrder()
+		{
+			McRoom office, hall;
+			TwoRoomsAndTheirTableTemplate(out office, out hall);
+			office.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture>" + Finishing("Walls", "Paint", 30) + Finishing("Walls", "Tiles", 20) + "</garniture></root>";
+			hall.DbEntity.ObjectProperties["mc_garniture"] = "<root><garniture>" + Finishing("Walls", "Tiles", 5) + Finishing("Walls", "Paint", 7) + "</garniture></root>";
+			string printed = Renlelia.Tests.Host.Run("tablerooms", Handle(office.ID) + " " + Handle(hall.ID) + "\n5,5\n", form =>
+			{
+				Renlelia.Tests.Host.Find<CheckBox>(form, "_summarizeCheckBox").Checked = true;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			string row = Cells(Tables().Single()).Split('\n').Last();
+			Assert.Contains("|Paint|37|", row);
+			Assert.Contains("|Tiles|25|", row);
 		}
 	}
 }
