@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Pelvira.Architecture;
 using Pelvira.Engine;
+using Pelvira.Geometry;
 using Xunit;
 
 namespace Architecture.Tests
@@ -30,6 +31,24 @@ namespace Architecture.Tests
 			Assert.All(placed, o => Assert.Equal(6000 * 4000, o.GrossArea, 3));
 			Assert.All(placed, o => Assert.Equal(20000, o.Perimeter, 3));
 			Assert.All(placed, o => Assert.Null(o.DbEntity.ProjectNode));
+		}
+
+		/// <summary>
+		/// A slab turned (here nearly half round about the middle of its slope's pivot axis, so the
+		/// axis's start comes near where its end was) keeps its pivot axis, turned.
+		/// </summary>
+		[Fact]
+		public void ASlabTurnedKeepsItsPivotAxisTurned()
+		{
+			Host.Run("Slab", "0,0\n6000,0\n6000,4000\n0,4000\n\n");
+			McSlab slab = Database.Active.Objects.Where(o => !o.Erased).Select(o => o.Managed).OfType<McSlab>().Single();
+			Point3d start = new Point3d(1000, 2000, 0), end = new Point3d(5000, 2000, 0);
+			slab.PivotAxisStartPoint = start;
+			slab.PivotAxisEndPoint = end;
+			Matrix3d turn = Matrix3d.Rotation(Math.PI * 179 / 180, Vector3d.ZAxis, new Point3d(3000, 2000, 0));
+			Assert.True(slab.DbEntity.Transform(turn));
+			Assert.True(slab.PivotAxisStartPoint.DistanceTo(start.TransformBy(turn)) < 1e-6, slab.PivotAxisStartPoint.ToString());
+			Assert.True(slab.PivotAxisEndPoint.DistanceTo(end.TransformBy(turn)) < 1e-6, slab.PivotAxisEndPoint.ToString());
 		}
 
 		/// <summary>
