@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 
@@ -908,10 +909,9 @@ namespace McKM
             XmlNode textHeightNode = attributeCollection.GetNamedItem(m_TextHeightXmlAttr);
             if (textHeightNode != null)
             {
-                // Double.Parse uses the current culture, matching the ToString in write; a file
-                // written under a culture with another decimal separator may fail to parse or
-                // parse differently.
-                TextHeight = Double.Parse(textHeightNode.Value);
+                // write uses ToString with the current culture, so the decimal separator may be a
+                // comma or a dot; both are read as the decimal point, whatever the culture here.
+                TextHeight = Double.Parse(textHeightNode.Value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
             }
 
             XmlNode textStyleNode = attributeCollection.GetNamedItem(m_TextStyleXmlAttr);
