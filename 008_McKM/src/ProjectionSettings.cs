@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 using Pelvira.Mc3D;
 using Pelvira;
 using Multicad.ApplicationServices;
@@ -764,7 +765,7 @@ namespace McKM
       System.Xml.XmlNode AttrTextHeight = Attributes.GetNamedItem(m_TextHeightXmlAttr);
       if(AttrTextHeight != null)
         {
-        TextHeight = Double.Parse(AttrTextHeight.Value);
+        TextHeight = Double.Parse(AttrTextHeight.Value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture);
         }
       System.Xml.XmlNode AttrTextStyle = Attributes.GetNamedItem(m_TextStyleXmlAttr);
       if(AttrTextStyle != null)
