@@ -566,9 +566,8 @@ namespace McKM
                 oldView.KmV.RemoveKmObjectById(this.ID, oldView);
             }
             m_IdHostView = viewInst.ID;
-            // newKmViw comes from viewInst.KmV and is not null-checked here. A view without KmV
-            // throws at this call.
-            newKmViw.AddKmObjectById(this.ID);
+            // newKmViw comes from viewInst.KmV. A view without KmV gets no object entry here.
+            newKmViw?.AddKmObjectById(this.ID);
 
             if (!m_horizontalDistrib.MarkNoteID.IsNull)
             {
@@ -712,6 +711,11 @@ namespace McKM
                 if (metaObj.GetBoundInsertionsCount(false) > 1)
                 {
                     bindResult = CreateMetaAreaAndBindObject(hostGroup, metaObj.SubTypeID);
+                    if (bindResult)
+                    {
+                        m__guidMO = Guid.Empty;
+                        RfMetaObj?.SetPartPosition(value);
+                    }
                 }
                 else
                 {
@@ -3692,6 +3696,11 @@ namespace McKM
                     while (note.Leader.DelSegment(note.Leader.Count - 1)) ;
 
                     var pts = m__listCutLines.Select(ls => ls.MidPoint.TransformBy(tfm)).ToArray();
+                    if (pts.Length == 0)
+                    {
+                        note.DbEntity.Update();
+                        return;
+                    }
 
                     var rLeaderLength = 10 * scale;
 

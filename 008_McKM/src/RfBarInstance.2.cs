@@ -329,7 +329,9 @@ namespace McKM
             else if (rfMetaObj.GetBoundInsertionsCount(false) > 1)
             {
                 // if we have more than one insertion - we don't want to break group on rf calculation
-                bRes = CreateMetaBarAndBindObject(hostGroup, rfMetaObj.SubTypeID);
+                bRes = CreateMetaBarAndBindObject(hostGroup, rfMetaObj.SubTypeID, out RfMetaBar newMetaBar);
+                if (bRes)
+                    newMetaBar.SetPartPosition(value);
             }
             else
             {

@@ -705,7 +705,14 @@ namespace McKM
                 bOk = newMetaObj.BindObject(DbEntity.ProjectNode, true);
             }
             else if (metaObj.GetBoundInsertionsCount(false) > 1)                                                            // метаобъект с таким обозначением не найден, у метаобъекта есть больше одного привязанного объекта, создадим новый метаобъект с данным обозначением
+            {
                 bOk = CreateMetaGridAndBindObject(hostGroup, metaObj.SubTypeID);
+                if (bOk)
+                {
+                    m__guidMO = Guid.Empty;
+                    RfMetaObj?.SetPartPosition(value);
+                }
+            }
             else                                                                                                       // метаобъект с таким обозначением не найден, но привязан он один, меняем метаобъекту имя
                 bOk = metaObj.SetPartPosition(value);
             if (bOk)
