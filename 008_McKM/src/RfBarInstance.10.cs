@@ -565,11 +565,13 @@ namespace McKM
                         if (Math.Abs(cross) > coeff)
                             multCoeff = Math.Sign(cross);
 
-                        perpVec = perpVec * multCoeff;
+                        var pnt = e.Point + perpVec * (multCoeff * m_rfBar.Radius);
+
+                        if (multCoeff < 0)
+                            perpVec = -perpVec;
 
                         // Offsetting by the radius makes the section touch the curve instead of
                         // having its centre on it.
-                        var pnt = e.Point + perpVec * m_rfBar.Radius;
                         // установить позицию сечения в точку
                         SetRfBarPosition(pnt, true);
 
