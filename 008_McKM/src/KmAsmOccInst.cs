@@ -3106,7 +3106,7 @@ namespace McKM
             }
 
             m_IdHostView = viewInst.ID;
-            view.AddKmObjectById(ID);
+            view?.AddKmObjectById(ID);
             return true;
         }
 

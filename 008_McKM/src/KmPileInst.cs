@@ -754,7 +754,7 @@ using Constants = Pelvira.Constants;
 
             m_IdHostView = viewInst.ID;
 
-            vieww.AddKmObjectById(ID);
+            vieww?.AddKmObjectById(ID);
 
             // Only one mark object is re-referenced. A note takes priority over a lone text.
             if (!m_MarkNoteID.IsNull) viewInst.RefDerefDesignObject(m_MarkNoteID, oldHostView);

@@ -507,7 +507,7 @@ namespace McKM
                 oldViewInst.KmV.RemoveKmObjectById(this.ID, oldViewInst);
 
             m_IdHostView = viewInst.ID;
-            newViewDefinition.AddKmObjectById(this.ID);
+            newViewDefinition?.AddKmObjectById(this.ID);
 
             if (!m_markNoteId.IsNull)
             {

@@ -904,7 +904,7 @@ namespace McKM
                 oldViewInst.KmV.RemoveKmObjectById(ID, oldViewInst);
             m_IdHostView = viewInst.ID;
 
-            view.AddKmObjectById(ID);
+            view?.AddKmObjectById(ID);
 
             return true;
         }
