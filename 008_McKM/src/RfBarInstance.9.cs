@@ -737,8 +737,9 @@ namespace McKM
                         // The default answer is No (2), so the source object is erased only on an
                         // explicit Yes.
                         m_jig.BuildCommand(2, -1).Add(1, Yes, "Y").Add(2, No, "N").Complete();
-                        m_jig.GetTextInput(Rf_RemoveSourceObject);
-                        if (m_jig.GetCommand().CommandID == 1)
+                        if (!m_jig.GetTextInput(Rf_RemoveSourceObject))
+                            return;
+                        if (m_jig.GetCommand()?.CommandID == 1)
                             entity.Erase();
                     }
                 }
