@@ -52,9 +52,9 @@ namespace McKM
 
                 var points = new List<Tuple<RfBarInstance, Point3d>>();
                 points.AddRange(sections.Select(sec => Tuple.Create(sec, sec.GetSectionCenterWithTrimmedOffsetECS())));
-                // Points are sorted by X only, so points with equal X keep their input order; the
+                // Points are sorted by X, then by Y for points with equal X; the
                 // chain needs a sorted sweep to give a consistent hull.
-                points = points.OrderBy(t => t.Item2.X).ToList();
+                points = points.OrderBy(t => t.Item2.X).ThenBy(t => t.Item2.Y).ToList();
 
                 var n = sections.Count;
                 var k = 0;
