@@ -395,8 +395,11 @@ namespace McKM
                             double u = obj.GetFullDistributionLength() - dBaseDistance;
                             // The overrun is taken off the start offset and rounded down, never
                             // below zero.
-                            double rNewStartOffset = Math.Floor(obj.StartOffset - u);
-                            obj.SetStartOffset(Math.Max(0, rNewStartOffset), true);
+                            if (Util.FGT(u, 0))
+                            {
+                                double rNewStartOffset = Math.Floor(obj.StartOffset - u);
+                                obj.SetStartOffset(Math.Max(0, rNewStartOffset), true);
+                            }
                         }
                     }
 
