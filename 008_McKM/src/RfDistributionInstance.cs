@@ -889,7 +889,8 @@ namespace McKM
          if (ContainsSnapSection() == false)
          {
             Curve3d distributionTrajectory = TrajectoryCurve;
-            distributionTrajectory.ReverseParam();
+            if (distributionTrajectory != null)
+               distributionTrajectory.ReverseParam();
 
             if (SetTrajectoryGeometry(distributionTrajectory, true))
             {
