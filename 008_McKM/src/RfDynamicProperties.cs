@@ -624,7 +624,7 @@ namespace McKM
                 // An int is treated as an index into the list; any other value is treated as
                 // display text and passed on unchecked.
                 if (val is int nVal)
-                    stdvalue = standValues[RfExtensions.Clamp(nVal, 0, standValues.Count)];
+                    stdvalue = standValues[RfExtensions.Clamp(nVal, 0, standValues.Count - 1)];
                 else
                     stdvalue = val.ToString();
 
