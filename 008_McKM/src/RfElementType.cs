@@ -439,6 +439,16 @@ namespace McKM
         }
         private void WriteToProjectNode(McPrjNode typeinfoNode)
         {
+            // Removed nodes are looked up through the project by GUID. A node that is already gone
+            // is skipped. The list is not cleared after erasing. They are erased first, so a new
+            // subtype that took a removed one's ID does not reuse its node.
+            if(m_removedIDs!=null)
+            foreach (var id in m_removedIDs)
+            {
+                var node = typeinfoNode.Project.GetNode(id.ToGuid());
+                if(node != null)
+                    node.Erase();
+            }
 
             // The type is written first, and its subtypes are created under the type node that
             // comes back.
@@ -449,16 +459,6 @@ namespace McKM
 
             foreach (var elType in m_subtypesMap.Values)
                 AddTypeToProject(typeNode, SUBTYPE_NODE, elType);
-
-            // Removed nodes are looked up through the project by GUID. A node that is already gone
-            // is skipped. The list is not cleared after erasing.
-            if(m_removedIDs!=null)
-            foreach (var id in m_removedIDs)
-            {
-                var node = typeinfoNode.Project.GetNode(id.ToGuid());
-                if(node != null)
-                    node.Erase();
-            }
         }
         //-----------------------------------------------------------------------
         public static void WriteToProject(ICollection<RfElementType> typesColl, KmProject proj)
@@ -485,15 +485,15 @@ namespace McKM
         static private McPrjNode AddTypeToProject(McPrjNode rootNode, string sNodeType, RfTypeData data)
         {
             McPrjNode typeNode = null;
-            // Only an item loaded from a project node has a NodeId. Any other item always gets a
-            // new child node.
+            // Only an item loaded from a project node has a NodeId. Any other item is matched by
+            // its node type and ID below.
             if (!data.NodeId.IsNull)
                 typeNode = rootNode.Project.GetNode(data.NodeId.ToGuid()) as McPrjNode;
 
-            // The result of this lookup is discarded, so an existing node is matched only through
-            // its NodeId.
-            if (typeNode != null)
-                rootNode.SelectSingleNode("[node-type = \"" + sNodeType + "\"] and [id = \"" + data.ID + "\"]");
+            // Without a node found through its NodeId, an existing child with the same node type
+            // and ID is reused.
+            if (typeNode == null)
+                typeNode = rootNode.SelectSingleNode("[node-type = \"" + sNodeType + "\"] and [id = \"" + data.ID + "\"]") as McPrjNode;
             if (typeNode == null)
             {
                 typeNode = rootNode.Create(sNodeType);
@@ -671,7 +671,7 @@ namespace McKM
                 if (bPlural)
                 {
                     int n;
-                    if (m_sPluralName.StartsWith(baseType.m_sPluralName) && int.TryParse(m_sPluralName.Remove(0, baseType.m_sPluralName.Length), out n))
+                    if (m_sPluralName != null && m_sPluralName.StartsWith(baseType.m_sPluralName) && int.TryParse(m_sPluralName.Remove(0, baseType.m_sPluralName.Length), out n))
                         return hresult.s_Ok;
                 }
                 else
