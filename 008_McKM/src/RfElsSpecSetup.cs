@@ -335,7 +335,7 @@ namespace McKM
       foreach (var section in m_sectionsMap.Values)
       {
         // A removed section's node is erased instead of rewritten. Found by SecID matched against
-        // the node Name.
+        // the node's "secId" property.
         if (section.Removed)
         {
           var sectionNode = section.FindSectionNode(cats);
@@ -920,9 +920,9 @@ namespace McKM
 
       public McPrjNode FindSectionNode(McPrjNode rootNode)
       {
-        // Lookup matches the node Name against SecID. WriteToProject, however, stores m_sName as
+        // Lookup matches the "secId" property against SecID. WriteToProject stores m_sName as
         // the Name and the id under "secId".
-        return rootNode.SelectSingleNode("[node-type = \"" + SECTION_NODE + "\"] and [Name = \"" + m_sSecID + "\"]", false);
+        return rootNode.SelectSingleNode("[node-type = \"" + SECTION_NODE + "\"] and [secId = \"" + m_sSecID + "\"]", false);
       }
 
       public static Section FromNode(McPrjNode node)
