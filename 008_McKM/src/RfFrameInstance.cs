@@ -106,11 +106,11 @@ namespace McKM
       //------------------------------------------------------
       if (oldViewInst != null)
       {
-        oldViewInst.KmV.RemoveKmObjectById(ID, oldViewInst);
+        oldViewInst.KmV?.RemoveKmObjectById(ID, oldViewInst);
       }
 
       m_IdHostView = viewInst.ID;
-      viewNew.AddKmObjectById(ID);
+      viewNew?.AddKmObjectById(ID);
 
       return true;
     }
