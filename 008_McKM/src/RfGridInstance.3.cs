@@ -437,7 +437,7 @@ namespace McKM
             List<Polyline3d> cutContours;
             // The offset's components are used only as the cache shift. GetProjectionGeometry
             // zeroes the one along the view.
-            var vOff = Vector3d.YAxis;
+            var vOff = RfExtensions.GetOffsetVector(m_aligment, Length, Width);
             GetProjectionGeometry(m_projection, m_barView, out cutContours, ref vOff);
         }
 
@@ -488,7 +488,7 @@ namespace McKM
                             m__strID = ID.ToString();
                             return hresult.s_Ok;
                         }
-                        if (!m_IdHostView.IsNull)
+                        if (m_IdHostView.IsNull)
                         {
                             if (TryModify())
                                 m_StateFlags |= RfStateFlags.GeometryChanged;
