@@ -2819,7 +2819,7 @@ namespace McKM
                             case "Name":
                             case "Info":
                                 {
-                                    res = new RfStringProperty("Name", Resources.Strings.StrName, "", () => metaObj.GetInfoName(), null);
+                                    res = new RfStringProperty("Name", Resources.Strings.StrName, "", () => metaObj != null ? metaObj.GetInfoName() : string.Empty, null);
                                     return res;
                                 }
                             case "prtpos":

@@ -262,14 +262,13 @@ namespace McKM
                     return new RfDoubleProperty("rfMass", McKM.Resources.Strings.UnitWeightKg, McKM.Resources.Strings.Rf_Grid, GetMass);
             }
 
-            // RfMetaObj may be null. "Name"/"Info" dereference it without a check, while the other
-            // cases below check it first.
+            // RfMetaObj may be null, so each case below checks it before use.
             var meta = RfMetaObj;
             switch (name)
             {
                 case "Name":
                 case "Info":
-                    return new RfStringProperty("Name", McKM.Resources.Strings.StrName, "", meta.GetInfoName);
+                    return new RfStringProperty("Name", McKM.Resources.Strings.StrName, "", () => meta != null ? meta.GetInfoName() : string.Empty);
                 case "prtpos":
                     List<string> values = null;
                     if (meta != null)
