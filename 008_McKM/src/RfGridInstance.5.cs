@@ -802,7 +802,7 @@ namespace McKM
 
             /// <summary>
             /// This must mirror the frames chosen in OnGetParamAtPoint: schematic geometry uses the
-            /// alignment offset alone, and cached geometry uses the ECS alone.
+            /// alignment offset combined with the ECS, and cached geometry uses the ECS alone.
             /// </summary>
             public hresult OnGetPointAtParam(ref Point3d pnt, McGeomParam param, ref EntityGeometry geom)
             {
@@ -822,7 +822,7 @@ namespace McKM
                     if (m__grid.PresentationMode == RfPresentationMode.Schematic)
                     {
                         geomList = m__grid.GetSchematicGeometry();
-                        mTfm = mJointOffs;
+                        mTfm = mJointOffs.PreMultiplyBy(mWcs);
                     }
                     else
                         mTfm = mWcs;
@@ -864,7 +864,7 @@ namespace McKM
 						return hresult.e_Fail;
 				}
 
-                int gIdx = RfExtensions.Clamp(param.GSMarker, 0, listBars.Count);
+                int gIdx = RfExtensions.Clamp(param.GSMarker, 0, listBars.Count - 1);
                 double prm = RfExtensions.Clamp(param.Param, 0.0, 1.0);
                 Point3d ptOnBar = listBars[gIdx].EvalPoint(prm);
                 pnt = ptOnBar.TransformBy(mTfm);
