@@ -534,7 +534,7 @@ namespace McKM
             // Order: drop from the old view, store the new ID, add to the new view, reference the
             // mark notes, then let each distribution move its own objects.
             m_IdHostView = viewInst.ID;
-            newKmView.AddKmObjectById(ID);
+            newKmView?.AddKmObjectById(ID);
             if (!m_horizontalDistrib.MarkNoteID.IsNull)
                 viewInst.ReferenceDesignObject(m_horizontalDistrib.MarkNoteID);
             if (!m_verticalDistrib.MarkNoteID.IsNull)
