@@ -126,6 +126,8 @@ namespace McKM
       /// </summary>
       internal void UpdateDependedProperties()
       {
+        if (m_distr == null)
+          return;
         // Список стандартов пополняется по настройкам
         var lst = m_grid.Restrictions.GetAvailableReinfStandards(m_distr.m__dirEnum);
         m_barStandard.SetValuesList(lst.Select(g => g.Standard));
@@ -190,6 +192,8 @@ namespace McKM
       internal List<McDynamicProperty> GetProperties()
       {
         var lst = new List<McDynamicProperty>();
+        if (m_distr == null)
+          return lst;
         lst.Add(m_barStandard);
         lst.Add(m_barClass);
         lst.Add(m_barDiameter);
