@@ -251,12 +251,19 @@ namespace McKM
         if (group == null)
           return -1;
 
-        // If a group was added more than once, only its first count is returned.
+        // If a group was added more than once, its counts are summed.
         var index = m_groups.IndexOf(group);
         if (index < 0)
           return -1;
 
-        return m_eltDescriptions[index].m_count;
+        double total = 0;
+        for (int i = index; i < m_groups.Count; i++)
+        {
+          if (group.Equals(m_groups[i]))
+            total += m_eltDescriptions[i].m_count;
+        }
+
+        return total;
       }
 
       /// <summary>
