@@ -151,11 +151,11 @@ namespace McKM
 
             if (Pelvira.Util.FLT(rOffset, 25))
                 return 25;
-            // For this type the horizontal offset is fixed at 25 whatever was entered, unlike the
+            // For this type the horizontal offset is kept as entered, unlike the
             // other heavy types, which snap to a multiple of 25.
             if (m_grid.GridType == RfGridType.HeavyLenghtwiseWork && dir == RfGridDistribDirection.Horizontal)
             {
-                return 25;
+                return rOffset;
             }
 
             // Rounds to the nearest multiple of 25, e.g. 112 gives 4.48 and so 100, while 113
