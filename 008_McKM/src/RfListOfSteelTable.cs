@@ -191,7 +191,7 @@ namespace McKM
                 iRow++;
             }
             // If marksMap is empty, the loop never runs and this deletes the template row itself.
-            m_Table.Rows.Delete(iRow - 1);
+            m_Table.Rows.Delete(iRow);
 
             if (UpdateTablePart(ElementCategory.Strain, elementsByCategory, marksMap))
             {
@@ -796,6 +796,8 @@ namespace McKM
                     return m_hostGroup;
 
                 KmGroup parentGroup = (asmOccRel == null) ? m_hostGroup.ParentGroup : asmOccRel;
+                if (parentGroup == null)
+                    return m_hostGroup;
 
                 // The search climbs ParentGroup until it reaches a group that gets its own row. If
                 // the top is reached without a match, the element stays on its original group.
