@@ -484,9 +484,8 @@ namespace McKM
                 if (TryGetSubType(out var rfType))
                     flags = rfType.m_denomination;
 
-                // rfType is read even when TryGetSubType fails; an exception there is caught and
-                // yields an empty name.
-                return GetDenomination(CalcMode, flags, GetObjectType(), Diameter, StandardClass, GetLengthFromSingleObject(), rfType.ID);
+                // When TryGetSubType fails, no sub type ID is passed and the default flags apply.
+                return GetDenomination(CalcMode, flags, GetObjectType(), Diameter, StandardClass, GetLengthFromSingleObject(), rfType?.ID);
             }
             catch { }
             return "";
