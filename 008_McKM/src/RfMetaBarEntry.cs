@@ -116,8 +116,9 @@ namespace McKM
         }
 
         /// <summary>
-        /// Merges only bars of the same standard, class and diameter; only the length is summed,
-        /// and the count, mass per unit and lap settings of the other entry are dropped.
+        /// Merges only bars of the same standard, class and diameter; the running lengths of both
+        /// entries are summed into one bar of that length, and the mass per unit and lap settings
+        /// of the other entry are dropped.
         /// </summary>
         public bool TryMerge(RfMetaBarEntry other)
         {
@@ -141,7 +142,8 @@ namespace McKM
                 return false;
             }
 
-            m_rLength += other.m_rLength;
+            m_rLength = m_rLength * m_iCount + other.m_rLength * other.m_iCount;
+            m_iCount = 1;
 
             return true;
         }
