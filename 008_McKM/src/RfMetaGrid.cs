@@ -350,6 +350,7 @@ namespace McKM
                 {
                     UpdateObjects(false);
                 }
+                return true;
             }
             catch
             { }
