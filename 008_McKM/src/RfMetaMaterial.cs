@@ -80,6 +80,8 @@ namespace McKM {
                 if (!objNode.UpdateNode(rfContour.DbEntity, isStretching)) {
                     return false;
                 }
+
+                return true;
             }
             catch { }
 
