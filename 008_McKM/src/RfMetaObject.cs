@@ -526,8 +526,9 @@ namespace McKM
 			m_PrjNode.ObjectProperties["_pos"] = value;
 
             // Обновление позиции во всех узлах проекта изделия 
-            if (bUpdateAllNodes)
-                HostGroup.UpdateAllNodesAndPos(m_PrjNode, value, null);
+            KmGroup grp = HostGroup;
+            if (bUpdateAllNodes && grp != null)
+                grp.UpdateAllNodesAndPos(m_PrjNode, value, null);
 
             return true;
 		}
