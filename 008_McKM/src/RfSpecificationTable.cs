@@ -95,7 +95,7 @@ namespace McKM
                 var docTables = GetTablesFromGroup(rootGroup, ctxName);
 
 
-                docTables = FilterRootNodeTables(ctxName, docTables);
+                docTables = FilterRootNodeTables(null, docTables);
 
                 activeDocTable = GetActiveDocTable(docTables);
 
