@@ -33,8 +33,8 @@ namespace McKM
 
     /// <summary>
     /// Replaces each tag with its positional index, e.g. "Ø{Диаметр} L={длина}" becomes "Ø{0}
-    /// L={1}". Tags are lowercased while the text is not, so a tag written with capitals in the
-    /// source stays in place.
+    /// L={1}". Tags are lowercased, and are matched in the text regardless of case, so a tag
+    /// written with capitals in the source is replaced too.
     /// </summary>
     public static string TagsToStringFormat(string value)
     {
@@ -45,6 +45,9 @@ namespace McKM
       for (int i = 0; i < tags.Length; ++i)
       {
         var sTag = "{" + tags[i] + "}";
+        var idx = retVal.ToLower().IndexOf(sTag, StringComparison.Ordinal);
+        if (idx >= 0)
+          sTag = retVal.Substring(idx, sTag.Length);
         retVal = RfExtensions.ReplaceFirst(retVal, sTag, "{" + i.ToString() + "}");
       }
       return retVal;
