@@ -88,7 +88,7 @@ namespace McKM{
       if(asmOcc == null || asmOcc.DbEntity.DocumentID.IsNull) return Matrix3d.Identity;
 
       McDbEntity basePoint = asmOcc.ObjForOriginPointID.GetObjectOfType<McDbEntity>();
-      if(basePoint == null || basePoint.DocumentID.IsNull){ return Matrix3d.Identity; }
+      if(basePoint == null || basePoint.DocumentID.IsNull || basePoint.DocumentID == asmOcc.DbEntity.DocumentID){ return Matrix3d.Identity; }
 
       Matrix3d AsEcsTf = basePoint.GetEcsTransform();
       Point3d AsEcsOrg = Point3d.Origin.TransformBy(AsEcsTf);
