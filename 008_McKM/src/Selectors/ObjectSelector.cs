@@ -84,9 +84,9 @@ namespace McKM.Selectors
 
         protected virtual void OnMouseMove(object sender, InputEventArgs e)
         {
-            // Hover events fire only when the geometry type matches exactly. With the default
-            // kAll, only geometry whose type equals kAll passes.
-            if (MouseMove != null && e.Geometry.GeometryType == GeometryType)
+            // Hover events fire only when the geometry type is among the allowed types. With the
+            // default kAll, every geometry type passes.
+            if (MouseMove != null && (e.Geometry.GeometryType & GeometryType) != 0)
             {
                 MouseMove(this, new SelectedItemsEventArgs(e.ObjectId, e.Point));
             }
