@@ -2261,6 +2261,18 @@ namespace McKM
 				eSpecType.Attributes.Append(xmlDefValueMarkContentType);
 			}
 
+			if (SpecTypeSettings.AreBoltedConnectionPresentTypeRequired(this.m_ID))
+			{
+				// PresentType="..."
+				XmlAttribute xmlDefValuePresentType = xDoc.CreateAttribute(m_PresentTypeXmlAttr);
+				KmBoltedConnectionInstance.ViewType2D presentType = KmBoltedConnectionInstance.ViewType2D.Full;
+				this.m_BoltedConnPresentType_Dict.TryGetValue(McObjectId.Null, out presentType);
+				XmlText xmlValuePresentType = xDoc.CreateTextNode(presentType.ToString());
+				xmlDefValuePresentType.AppendChild(xmlValuePresentType);
+
+				eSpecType.Attributes.Append(xmlDefValuePresentType);
+			}
+
 			parentNode.AppendChild(eSpecType);
 
 			return hresult.s_Ok;
@@ -2284,6 +2296,7 @@ namespace McKM
 
 			m_BoltedConnMarkNoteType_Dict.Clear();
 			m_BoltedConnMarkContentType_Dict.Clear();
+			m_BoltedConnPresentType_Dict.Clear();
 
 			// Version
 
@@ -2409,6 +2422,15 @@ namespace McKM
 				XmlNode nodeMarkContentType = attrColl.GetNamedItem(m_MarkContentTypeXmlAttr);
 				if (nodeMarkContentType != null)
 					m_BoltedConnMarkContentType_Dict[BoltedConnectionCompID.ObjTypeID] = (KmBoltedConnectionInstance.MarkNoteFlags)Enum.Parse(typeof(KmBoltedConnectionInstance.MarkNoteFlags), nodeMarkContentType.Value);
+			}
+
+			if (SpecTypeSettings.AreBoltedConnectionPresentTypeRequired(m_ID))
+			{
+				// m_BoltedConnPresentType_Dict entries
+
+				XmlNode nodePresentType = attrColl.GetNamedItem(m_PresentTypeXmlAttr);
+				if (nodePresentType != null)
+					m_BoltedConnPresentType_Dict[McObjectId.Null] = (KmBoltedConnectionInstance.ViewType2D)Enum.Parse(typeof(KmBoltedConnectionInstance.ViewType2D), nodePresentType.Value);
 			}
 
 			return hresult.s_Ok;

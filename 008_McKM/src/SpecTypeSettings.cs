@@ -2395,6 +2395,18 @@ namespace McKM
                 }
             }
 
+            if (AreBoltedConnectionPresentTypeRequired(m_ID))
+            {
+                XmlAttribute presentType = xDoc.CreateAttribute(m_PresentTypeXmlAttr);
+
+                KmBoltedConnectionInstance.ViewType2D presentTypeForNull;
+                m_BoltedConnPresentType_Dict.TryGetValue(McObjectId.Null, out presentTypeForNull);
+                XmlText szPresentType = xDoc.CreateTextNode(presentTypeForNull.ToString());
+                presentType.AppendChild(szPresentType);
+
+                thisNode.Attributes.Append(presentType);
+            }
+
             #endregion
 
             parentNode.AppendChild(thisNode);
@@ -2414,6 +2426,7 @@ namespace McKM
             m_MarkContentType_Dict.Clear();
             m_BoltedConnMarkNoteType_Dict.Clear();
             m_BoltedConnMarkContentType_Dict.Clear();
+            m_BoltedConnPresentType_Dict.Clear();
 
             XmlAttributeCollection atrColl = node.Attributes;
 
@@ -2537,6 +2550,16 @@ namespace McKM
                         m_BoltedConnMarkContentType_Dict[BoltedConnectionCompID.GetIdForComponentType(componentType)]
                             = (KmBoltedConnectionInstance.MarkNoteFlags)(Enum.Parse(typeof(KmBoltedConnectionInstance.MarkNoteFlags), markContentTypeNode.Value));
                     }
+                }
+            }
+
+            if (AreBoltedConnectionPresentTypeRequired(m_ID))
+            {
+                XmlNode presentTypeNode = atrColl.GetNamedItem(m_PresentTypeXmlAttr);
+                if (presentTypeNode != null)
+                {
+                    m_BoltedConnPresentType_Dict[McObjectId.Null]
+                        = (KmBoltedConnectionInstance.ViewType2D)(Enum.Parse(typeof(KmBoltedConnectionInstance.ViewType2D), presentTypeNode.Value));
                 }
             }
 
