@@ -203,6 +203,10 @@ namespace McKM
             // Fields are read in exactly the order write puts them.
             S.GetInt(out m_NId);
             S.GetMatrix(ref m_TfmToParent3D);
+            if (m_StdPartRef == null)
+            {
+                m_StdPartRef = new McParametricObjectRef();
+            }
             m_StdPartRef.read(S);
             S.GetInt(out m_StdClassID);
             S.GetDouble(out m_ActualHeight);
@@ -210,8 +214,9 @@ namespace McKM
             int cnt_cached_graphics = 0;
             S.GetInt(out cnt_cached_graphics);
             EntityGeometry egeom = null;
-            for (int k = 0; k < m_TwoDimCentratedSimpleSection.Count; k++)
+            for (int k = 0; k < cnt_cached_graphics; k++)
             {
+                egeom = null;
                 S.GetGeomEnt(ref egeom);
                 m_TwoDimCentratedSimpleSection.Add(egeom);
             }
@@ -577,6 +582,7 @@ namespace McKM
 
                 ParentGeomModified();
                 m_TwoDimCentratedSimpleSection = STDObj.DbEntity.Explode();
+                m_bPropsChanged = false;
             }
             // Callers receive clones, so transforming the result never alters the cache.
             List<EntityGeometry> clonedList = new List<EntityGeometry>();
