@@ -831,7 +831,8 @@ namespace McKM.Tests
                 for (int j = i + 1; j < mSolidIds.Count; j++)
                 {
                     obj = mSolidIds[j].GetObjectOfType<McDbEntity>();
-                    // Unlike the outer object, this one is used without a null check.
+                    // Like the outer object, an id that does not resolve is skipped.
+                    if (obj == null) continue;
                     BoundBlock bbj = obj.BoundingBox;
                     if (!bbi.IsDisjoint(bbj))
                     {
@@ -1003,17 +1004,18 @@ namespace McKM.Tests
                     Point3d crv1First = curves[(i + 1) % ccount].EvalPoint(ivl.Lower);
                     Point3d crv1Second = curves[(i + 1) % ccount].EvalPoint(ivl.Upper);
                     // first: the curves share a start or share an end. second: an end of one meets
-                    // the start of the other. Fit points are then copied forward for first and
-                    // backward for second. This keeps the literal test order, and the direction
-                    // chosen may not match the actual joint.
+                    // the start of the other. Each curve's fit points are copied forward or
+                    // backward so that the run passes through the actual joint.
                     var first = crvSecond.IsEqualTo(crv1Second) || crvFirst.IsEqualTo(crv1First);
                     var second = crvFirst.IsEqualTo(crv1Second) || crv1First.IsEqualTo(crvSecond);
+                    var fromEnd = crvSecond.IsEqualTo(crv1First) || crvSecond.IsEqualTo(crv1Second);
+                    var nextFromStart = crv1First.IsEqualTo(crvSecond) || crv1First.IsEqualTo(crvFirst);
                     if (first || second)
                     {
                         if (!addPnts)
                         {
                             count = curves[i].NumFitPoints;
-                            if (first)
+                            if (fromEnd)
                             {
                                 for (int j = 0; j < count; j++)
                                 {
@@ -1033,7 +1035,7 @@ namespace McKM.Tests
                             addPnts = true;
                         }
                         count = curves[(i + 1) % ccount].NumFitPoints;
-                        if (first)
+                        if (nextFromStart)
                         {
                             for (int j = 0; j < count; j++)
                             {
@@ -1063,11 +1065,11 @@ namespace McKM.Tests
                     }
                 }
             }
-            // The last curve is always added when no run is open, even when the wrap-around pass
-            // already added it to a run.
+            // When no run is open, the last curve is added here only if the loop did not reach it,
+            // that is with two curves.
             if (!addPnts)
             {
-                if (curves.Count > 0)
+                if (iter < ccount)
                     result.Add(curves[curves.Count - 1]);
             }
             else result.Add(new NurbCurve3d(sewPnts));
