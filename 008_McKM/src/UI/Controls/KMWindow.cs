@@ -244,7 +244,14 @@ namespace McKM.UI.Controls
                         // Otherwise the window is closed directly.
                         if (ComponentDispatcher.IsThreadModal)
                         {
-                            this.DialogResult = false;
+                            try
+                            {
+                                this.DialogResult = false;
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                this.Close();
+                            }
                         }
                         else
                             this.Close();
@@ -255,7 +262,14 @@ namespace McKM.UI.Controls
                             
                         if (ComponentDispatcher.IsThreadModal)
                         {
-                            this.DialogResult = true;
+                            try
+                            {
+                                this.DialogResult = true;
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                this.Close();
+                            }
                         }
                         else
                             this.Close();
