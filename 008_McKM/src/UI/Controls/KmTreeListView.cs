@@ -474,6 +474,10 @@ namespace McKM.UI.Controls
                         }
 
                         newItem = this.ItemContainerGenerator.ContainerFromIndex(iIndexOfNewElement) as TreeViewItem;
+                        while (bUp && (newItem != null) && (newItem.IsExpanded) && (newItem.Items != null) && (newItem.Items.Count > 0))
+                        {
+                            newItem = newItem.ItemContainerGenerator.ContainerFromIndex(newItem.Items.Count - 1) as TreeViewItem;
+                        }
                         if (newItem != null)
                         {
                             newItem.Focus();
