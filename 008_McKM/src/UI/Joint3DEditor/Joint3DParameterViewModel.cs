@@ -73,7 +73,10 @@ namespace McKM.UI.Joint3DEditor
                         if (!string.IsNullOrEmpty(_name))
                             Joint3DService.SetParameterName(Parent.JointId, prevName, Name);
                         else
+                        {
                             Joint3DService.RemoveParameter(Parent.JointId, prevName);
+                            IsNew = true;
+                        }
                     }
                 }
             }
