@@ -109,7 +109,15 @@ namespace McKM.UI.Joint3DEditor
         /// </summary>
         public void Load(object dispatcher)
         {
-            List<KmJoint3dTemplate> list = KmJoint3dTemplate.GetTemplatesFromDB();
+            List<KmJoint3dTemplate> list;
+            try
+            {
+                list = KmJoint3dTemplate.GetTemplatesFromDB();
+            }
+            catch (Exception)
+            {
+                list = new List<KmJoint3dTemplate>();
+            }
             ObservableCollection<Joint3DTemplateViewModel> collection = new ObservableCollection<Joint3DTemplateViewModel>();
 
             foreach (KmJoint3dTemplate item in list)
