@@ -112,7 +112,7 @@ namespace McKM.UI.Joint3DEditor
                 {
                     // Matching is by reference to the component object, so a child that is
                     // replaced by an equal but new object gets a new view model.
-                    if (ReferenceEquals(((Joint3DComponentViewModel)itemsCollection[j]).JointComponent, componentChild))
+                    if (ReferenceEquals((itemsCollection[j] as Joint3DComponentViewModel)?.JointComponent, componentChild))
                     {
                         break;
                     }
@@ -130,8 +130,7 @@ namespace McKM.UI.Joint3DEditor
                 else
                 {
                     // CreateItem may return something that is not a Joint3DComponentViewModel;
-                    // then null is inserted and not updated, and the cast in the search above
-                    // would yield null there too.
+                    // then null is inserted and not updated, and the search above skips it.
                     childViewModel = Joint3DStructureViewModel.CreateItem(componentChild) as Joint3DComponentViewModel;
 
                     itemsCollection.Insert(i, childViewModel);

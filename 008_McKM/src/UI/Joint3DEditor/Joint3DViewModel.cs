@@ -143,7 +143,7 @@ namespace McKM.UI.Joint3DEditor
                 int j = i;
                 for (; j < itemsCount; j++)
                 {
-                    if (ReferenceEquals(((Joint3DComponentViewModel)itemsCollection[j]).JointComponent, componentChild))
+                    if (ReferenceEquals((itemsCollection[j] as Joint3DComponentViewModel)?.JointComponent, componentChild))
                     {
                         break;
                     }

@@ -56,7 +56,8 @@ namespace McKM.UI.Joint3DEditor
                 // The search starts at i because slots before it already hold matched children.
                 for (; j < count; ++j)
                 {
-                    if (((JointComponentViewModel)selfItems[j]).JointComponent == childComponent)
+                    JointComponentViewModel existingItem = selfItems[j] as JointComponentViewModel;
+                    if (existingItem != null && existingItem.JointComponent == childComponent)
                         break;
                 }
 

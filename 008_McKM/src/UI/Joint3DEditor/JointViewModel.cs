@@ -175,7 +175,7 @@ namespace McKM.UI.Joint3DEditor
                 // components; matching is by reference equality of component objects.
                 for (; j < newItemCount; j++)
                 {
-                    if (((JointComponentViewModel)newItems[j]).JointComponent == nextComponent)
+                    if ((newItems[j] as JointComponentViewModel)?.JointComponent == nextComponent)
                         break;
                 }
                 JointComponentViewModel newItem = null;
