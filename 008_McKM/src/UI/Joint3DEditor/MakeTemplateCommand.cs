@@ -6,7 +6,7 @@ namespace McKM.UI.Joint3DEditor;
 internal class MakeTemplateCommand : UICommandBase
 {
 	public MakeTemplateCommand(Joint3DEditorViewModel owner) 
-		: base("ApplyTemplate", owner)
+		: base("MakeTemplate", owner)
 	{
 		Header = McKM.UI.Joint3DEditor.Resources.CmdName_MakeTemplate;
 		Description = McKM.UI.Joint3DEditor.Resources.CmdName_MakeTemplate;
