@@ -50,6 +50,9 @@ namespace McKM.UI.Joint3DEditor
         private IInputElement _focusedElement;
         private string _focusedPropertyName;
         private bool _documentChangesCompletedPending;
+        private HashSet<McObjectId> _pendingAppendedObjectIds;
+        private HashSet<McObjectId> _pendingChangedObjectIds;
+        private HashSet<McObjectId> _pendingErasedObjectIds;
         private bool _undoRedoPending;
         private bool _loadingFromRegistryStorage;
 
@@ -429,16 +432,10 @@ namespace McKM.UI.Joint3DEditor
 
         /// <summary>
         /// Notifications are coalesced. While a DocumentChangesCompleted call is still queued,
-        /// later notifications return here at once, so their id sets are dropped rather than merged
-        /// into the queued call.
+        /// the id sets of later notifications are merged into the queued call.
         /// </summary>
         private void GlobalEvents_ChangesCompleted(object sender, ChangesEventsArgs e)
         {
-            if (_documentChangesCompletedPending)
-            {
-                return;
-            }
-
             try
             {
                 var erasedObjectIds = new HashSet<McObjectId>();
@@ -476,10 +473,21 @@ namespace McKM.UI.Joint3DEditor
                 // The call is deferred to the dispatcher. The flag is set only while the operation
                 // is still Pending, so an operation that already ran or was aborted never blocks
                 // later notifications.
+                if (_documentChangesCompletedPending)
+                {
+                    _pendingAppendedObjectIds.UnionWith(appendedObjectIds);
+                    _pendingChangedObjectIds.UnionWith(changedObjectIds);
+                    _pendingErasedObjectIds.UnionWith(erasedObjectIds);
+                    return;
+                }
+
                 var dispOp = Dispatcher.BeginInvoke(new Action<HashSet<McObjectId>, HashSet<McObjectId>, HashSet<McObjectId>>(DocumentChangesCompleted), appendedObjectIds, changedObjectIds, erasedObjectIds);
 
                 if (dispOp != null && dispOp.Status == DispatcherOperationStatus.Pending)
                 {
+                    _pendingAppendedObjectIds = appendedObjectIds;
+                    _pendingChangedObjectIds = changedObjectIds;
+                    _pendingErasedObjectIds = erasedObjectIds;
                     _documentChangesCompletedPending = true;
                 }
             }
