@@ -124,7 +124,7 @@ namespace McKM.UI.NewInterface
         }
 
         /// <summary>
-        /// Enabling hooks the wheel and Unloaded handlers. Disabling unhooks only the wheel
+        /// Enabling hooks the wheel, Unloaded and Loaded handlers. Disabling unhooks only the wheel
         /// handler.
         /// </summary>
         private static void IsFontSizeAssistEnabled_Changed(DependencyObject target, DependencyPropertyChangedEventArgs e)
@@ -140,19 +140,29 @@ namespace McKM.UI.NewInterface
             {
                 elem.PreviewMouseWheel += new MouseWheelEventHandler(OnPreviewMouseWheel);
                 elem.Unloaded += FrameworkElement_Unloaded;
+                elem.Loaded += FrameworkElement_Loaded;
             }
             else
                 elem.PreviewMouseWheel -= new MouseWheelEventHandler(OnPreviewMouseWheel);
         }
         /// <summary>
-        /// On unload the element stops reacting to the wheel and leaves the default group.
+        /// On unload the element stops reacting to the wheel and leaves its group; loading it
+        /// again restores both.
         /// </summary>
         private static void FrameworkElement_Unloaded(object sender, RoutedEventArgs e)
         {
             FrameworkElement elem = sender as FrameworkElement;
             if (elem == null) return;
             elem.PreviewMouseWheel -= new MouseWheelEventHandler(OnPreviewMouseWheel);
-            RemoveFromBaseFontSizeGroup(elem);
+            RemoveFromBaseFontSizeGroup(elem, (string)elem.GetValue(GroupNameProperty));
+        }
+        private static void FrameworkElement_Loaded(object sender, RoutedEventArgs e)
+        {
+            FrameworkElement elem = sender as FrameworkElement;
+            if (elem == null) return;
+            elem.PreviewMouseWheel -= new MouseWheelEventHandler(OnPreviewMouseWheel);
+            if (GetIsFontSizeAssistEnabled(elem)) elem.PreviewMouseWheel += new MouseWheelEventHandler(OnPreviewMouseWheel);
+            AddToBaseFontSizeGroup(elem);
         }
         private static void OnPreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
@@ -273,8 +283,8 @@ namespace McKM.UI.NewInterface
         }
 
         /// <summary>
-        /// Enabling hooks Unloaded and joins the group named by GroupName. Disabling leaves the
-        /// default group.
+        /// Enabling hooks Unloaded and Loaded and joins the group named by GroupName. Disabling
+        /// leaves that group.
         /// </summary>
         private static void SynchronizeBaseFontSize_Changed(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
@@ -287,11 +297,12 @@ namespace McKM.UI.NewInterface
             if (newValue == true)
             {
                 elem.Unloaded += FrameworkElement_Unloaded;
+                elem.Loaded += FrameworkElement_Loaded;
                 AddToBaseFontSizeGroup(elem);
             }
             else
             {
-                RemoveFromBaseFontSizeGroup(elem);
+                RemoveFromBaseFontSizeGroup(elem, (string)elem.GetValue(GroupNameProperty));
             }
         }
 
