@@ -33,6 +33,8 @@ namespace TalnoLia.UI.ViewModels
             // provided as to what was added and where
             // Per documentation (https://msdn.microsoft.com/en-ca/library/ms668604.aspx?f=255&MSPPError=-2147217396),
             // Reset is normal recommend way for bulk operation.
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
@@ -50,6 +52,8 @@ namespace TalnoLia.UI.ViewModels
             // provided as to what was removed and where
             // Per documentation (https://msdn.microsoft.com/en-ca/library/ms668604.aspx?f=255&MSPPError=-2147217396),
             // Reset is normal recommend way for bulk operation.
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
@@ -70,6 +74,8 @@ namespace TalnoLia.UI.ViewModels
                 Items.Add(item);
 
             // A single Reset covers both the clear and the adds, so bound views rebuild once.
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
+            OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
     }
