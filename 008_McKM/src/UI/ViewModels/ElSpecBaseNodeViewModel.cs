@@ -34,9 +34,9 @@ namespace McKM.UI.ViewModels
             { return m_ParentTypeLocalName != null ? m_ParentTypeLocalName : String.Empty; }
             set
             {
-                // Equals is called on the stored field, so this throws if the current value is
-                // null. The getter hides null, but the setter does not guard against it.
-                if (!m_ParentTypeLocalName.Equals(value))
+                // The static string comparison accepts a null stored value as well as a null
+                // new value.
+                if (!string.Equals(m_ParentTypeLocalName, value))
                 {
                     m_ParentTypeLocalName = value;
                     NotifyPropertyChanged(() => ParentTypeLocalName);
@@ -52,7 +52,7 @@ namespace McKM.UI.ViewModels
             {
                 // Same null behaviour as ParentTypeLocalName. Sections override this setter with a
                 // null-aware comparison.
-                if (!m_LocalName.Equals(value))
+                if (!string.Equals(m_LocalName, value))
                 {
                     m_LocalName = value;
                     NotifyPropertyChanged(() => LocalName);
