@@ -289,7 +289,7 @@ namespace McKM.UI.ViewModels
                 int lastIndex = m_ElSpecSubtypesCollView.Count - 1;
 
                 // ElSpecNewNodeViewModel не отображается в списке
-                if (m_ElSpecSubtypesCollView.GetItemAt(lastIndex) is ElSpecNewNodeViewModel)
+                if (lastIndex >= 0 && m_ElSpecSubtypesCollView.GetItemAt(lastIndex) is ElSpecNewNodeViewModel)
                 {
                     if (lastIndex > 0)
                     {
