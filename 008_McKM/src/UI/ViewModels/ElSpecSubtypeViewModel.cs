@@ -73,11 +73,11 @@ namespace McKM.UI.ViewModels
                     m_TypeRef = subtypeRef.Parent.TypeRef;
                 }
 
-                if (specTypes != null)
+                // Both names stay empty when Parent is null: the subtype's data is found through
+                // its parent type.
+                if (specTypes != null && subtypeRef.Parent != null)
                 {
                     sLocalName = subtypeRef.GetSubtypeData(specTypes).m_sLocalName;
-                    // This assumes Parent is not null whenever specTypes is given; the null check
-                    // above covers only the TypeRef copy.
                     sParentLocalName = subtypeRef.Parent.GetTypeData(specTypes).m_sLocalName;
                 }
             }
