@@ -2230,6 +2230,10 @@ namespace McKM.UI.ViewModels
 					}
 				}
 				Is_IntermElemBtn_Enabled = bEnabled;
+				if ((bEnabled == false) && m_Is_IntermElemBtn_Checked)
+				{
+					Is_HandRailBtn_Checked = true;
+				}
 			}
 		}
 
