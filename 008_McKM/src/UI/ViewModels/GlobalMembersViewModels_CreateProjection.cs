@@ -486,7 +486,8 @@ public class ObjectTypeParamsViewModel : ViewProjectionTreeNodeBase {
             // удаляем прежние объекты
             foreach (KeyValuePair<McObjectId, ObjectParamsViewModel> pair in dictExistingObjects) {
                 m_ChildNodesColl.Remove( pair.Value );
-                m_McObjectIdToObjectVM.Remove( pair.Key );
+                if (m_McObjectIdToObjectVM.TryGetValue( pair.Key, out ObjectParamsViewModel currentVM ) && currentVM == pair.Value)
+                    m_McObjectIdToObjectVM.Remove( pair.Key );
             }
         }
     }
