@@ -146,10 +146,9 @@ namespace McKM.UI.ViewModels
                 if (value != m_bDisplayLoopInsertButton)
                 {
                     m_bDisplayLoopInsertButton = value;
-                    // Showing the loop insert button resets loop insert, so a value read earlier
-                    // from the registry does not stay on unseen. Hiding the button leaves the
-                    // value as it is.
-                    if (m_bDisplayLoopInsertButton)
+                    // Hiding the loop insert button resets loop insert, so it does not stay on
+                    // unseen. Showing the button leaves the value as it is.
+                    if (!m_bDisplayLoopInsertButton)
                     {
                         IsLoopInsert = false;
                     }
@@ -875,8 +874,9 @@ namespace McKM.UI.ViewModels
             if (KmDialogsUtils.RegRead_bool(regStorage, strRegName, out value))
             {
                 // The order matters: if both stored values are true, the later MultipleInsert
-                // assignment switches IsLoopInsert back off, so MultipleInsert wins.
-                IsLoopInsert = value;
+                // assignment switches IsLoopInsert back off, so MultipleInsert wins. A stored
+                // loop insert is taken only while its button is shown.
+                IsLoopInsert = value && DisplayLoopInsertButton;
             }
 
             strRegName = Util.GetNameOf(() => MultipleInsert);
@@ -1447,7 +1447,7 @@ namespace McKM.UI.ViewModels
             if (m_ViewType_Property != null)
             {
                 ViewTypeProperty = new KmMultiObjectsPropertyViewModel(m_ViewType_Property,
-                    new KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback(On_ViewType_Changed), string.Empty);
+                    new KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback(NotifyChanged_ViewTypes), string.Empty);
 
                 // Each flag property wraps the shared view-side property, so setting one writes
                 // that enum value to every edited object.
