@@ -572,6 +572,8 @@ namespace McKM.UI.ViewModels
 
             if (Property != boltConnCompPropertyID.Property) return false;
 
+            if (!object.Equals(m_BoltedConnectionCompID, boltConnCompPropertyID.m_BoltedConnectionCompID)) return false;
+
             return true;
         }
 
