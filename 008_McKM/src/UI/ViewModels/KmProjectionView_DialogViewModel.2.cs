@@ -1559,7 +1559,7 @@ namespace McKM.UI.ViewModels
         }
         private bool m_bDisposed = false;
         /// <summary>
-        /// Highlight is cleared only once, whether cleanup comes from Dispose or from the
+        /// Highlight is cleared only once, and only when cleanup comes from Dispose, not from the
         /// finalizer. GC.SuppressFinalize after Dispose prevents the finalizer from running later.
         /// </summary>
         protected virtual void Dispose(bool disposing)
@@ -1568,7 +1568,8 @@ namespace McKM.UI.ViewModels
             // the dialog closes.
             if (m_bDisposed == false)
             {
-                ClearHighlight();
+                if (disposing)
+                    ClearHighlight();
                 m_bDisposed = true;
             }
         }

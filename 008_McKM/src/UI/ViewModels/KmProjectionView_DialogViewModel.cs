@@ -1666,7 +1666,8 @@ namespace McKM.UI.ViewModels
         {
             if (m_bDisposed)
                 return;
-            ClearHighlight();
+            if (disposing)
+                ClearHighlight();
             m_bDisposed = true;
         }
         #endregion
