@@ -725,7 +725,7 @@ namespace McKM.UI.ViewModels
                             {
                                 bool bCurValue;
                                 bool bIsOverriden;
-                                bCurValue = typeSettings.GetShowHoles(prjObjID, out bIsOverriden);
+                                bCurValue = typeSettings.GetShowHoles(srcObjID, out bIsOverriden);
 
                                 // если необходимое состояние и текущее не совпали
                                 if (bCurValue != prjObj.EnableHoles)

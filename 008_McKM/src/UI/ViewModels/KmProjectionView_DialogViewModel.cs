@@ -1333,7 +1333,7 @@ namespace McKM.UI.ViewModels
                             if (ProjSettings.SpecTypeSettingsDict.TryGetValue(typeId, out specTypeSettings))
                             {
                                 bool bHolesWasSet;
-                                bool bShowHoles = specTypeSettings.GetShowHoles(prjObj, out bHolesWasSet);
+                                bool bShowHoles = specTypeSettings.GetShowHoles(objID, out bHolesWasSet);
                                 if (bShowHoles != projInstKM_Joint.EnableHoles)
                                 {
                                     projInstKM_Joint.EnableHoles = bShowHoles;
