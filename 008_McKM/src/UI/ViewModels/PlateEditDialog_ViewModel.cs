@@ -366,9 +366,9 @@ namespace McKM.UI.ViewModels
             {
                 if (m_ViewType_Property != null && !m_ViewType_Property.AreValuesDifferent)
                 {
-                    // Right, top and bottom views all fall through to the rectangular label; only
-                    // the left view and the front view have their own labels.
-                    if (Is_Left_ViewType)
+                    // Top and bottom views fall through to the rectangular label; the left and
+                    // right views share the side-view label and the front view has its own label.
+                    if (Is_Left_ViewType || Is_Right_ViewType)
                         return Resources.Strings.SideView;
                     else if (Is_Front_ViewType)
                         return Resources.Strings.ArbitraryContour;
@@ -1381,11 +1381,11 @@ namespace McKM.UI.ViewModels
                 if (m_IncludeInSpec_Property != null)
                     IncludeInSpecProperty = new KmMultiObjectsPropertyViewModel(m_IncludeInSpec_Property, null);
 
-                m_Designation_Property = new KmMultiObjectsProperty(objects, "plateName");
+                m_Designation_Property = new KmMultiObjectsProperty(objects, "plateDesignation");
                 if (m_Designation_Property != null)
                     DesignationProperty = new KmMultiObjectsPropertyViewModel(m_Designation_Property, string.Empty);
 
-                m_Denomination_Property = new KmMultiObjectsProperty(objects, "plateDesignation");
+                m_Denomination_Property = new KmMultiObjectsProperty(objects, "plateName");
                 if (m_Denomination_Property != null)
                     DenominationProperty = new KmMultiObjectsPropertyViewModel(m_Denomination_Property, string.Empty);
 
