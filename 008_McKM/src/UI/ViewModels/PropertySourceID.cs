@@ -601,6 +601,10 @@ namespace McKM.UI.ViewModels
             {
                 return false;
             }
+            if (!object.Equals(m_BoltedConnectionCompID, bcPropId.BoltedConnectionCompID))
+            {
+                return false;
+            }
             return true;
         }
         public override int GetHashCode()
