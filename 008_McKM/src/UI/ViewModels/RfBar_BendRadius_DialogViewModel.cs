@@ -5,8 +5,7 @@ namespace McKM.UI.ViewModels
 {
     /// <summary>
     /// Accepts digits with an optional fractional part and an optional trailing "d" or "D", e.g.
-    /// "12", "2.5", "3d". Empty or null input fails even though the pattern itself matches an empty
-    /// string.
+    /// "12", "2.5", "3d". Input without a digit, such as "", "." or "d", fails.
     /// </summary>
     public class BendStringRule : System.Windows.Controls.ValidationRule
     {
@@ -14,7 +13,7 @@ namespace McKM.UI.ViewModels
         /// The lazy "??" quantifiers change nothing for a whole-string match: each optional part is
         /// still taken when it is present.
         /// </summary>
-        private const string strRegExTemplate = @"^\d*(\.\d*)??d??$";
+        private const string strRegExTemplate = @"^(\d+(\.\d*)??|\.\d+)d??$";
 
         public override System.Windows.Controls.ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
         {
