@@ -147,7 +147,8 @@ public partial class Fence_EditDialog : KMWindow, IDisposable
         // Repeated calls do nothing after the first.
         if (!m_bDisposed)
         {
-            DataContext = null;
+            if (disposing)
+                DataContext = null;
             m_bDisposed = true;
         }
     }
