@@ -144,13 +144,14 @@ namespace McKM.UI.Views
 		}
 
 		/// <summary>
-		/// The same cleanup runs once, whether called from Dispose or from the finalizer.
+		/// The cleanup runs once; the DataContext is cleared only when called from Dispose.
 		/// </summary>
 		protected virtual void Dispose(bool disposing)
 		{
 			if (!m_bDisposed)
 			{
-				DataContext = null;
+				if (disposing)
+					DataContext = null;
 				m_bDisposed = true;
 			}
 		}
