@@ -47,8 +47,8 @@ namespace McKM
             string propertyName, 
             IEnumerable<object> standardValues)
         {
-            // Picks a converter from the owner's property type: int, double, enum, otherwise
-            // NullableConverter.
+            // Picks a converter from the owner's property type: int, double, enum, NullableConverter
+            // for Nullable<T>, otherwise the type's default converter.
             var propertyType = owner.GetType().GetProperty(propertyName).PropertyType;
             TypeConverter? converter;
 
@@ -68,7 +68,9 @@ namespace McKM
             }
             else 
             {
-                converter = new NullableConverter(propertyType);
+                converter = Nullable.GetUnderlyingType(propertyType) != null
+                    ? new NullableConverter(propertyType)
+                    : TypeDescriptor.GetConverter(propertyType);
             }
             
             return new ValueProperty(itemInfo, owner, propertyName, converter, standardValues);
@@ -132,9 +134,9 @@ namespace McKM
         /// <summary> Показывает, может ли значение быть сконвертировано </summary>
         public override bool IsValid(ITypeDescriptorContext context, object value)
         {
-            // Every '.' is replaced with ',' before parsing, so "1.2" and "1,2" give the same
-            // result; parsing uses the current culture.
-            return double.TryParse(value.ToString().Replace('.', ',').ToString(), out var _);
+            // Every ',' is replaced with '.' before parsing, so "1.2" and "1,2" give the same
+            // result; parsing uses the invariant culture.
+            return double.TryParse(value.ToString().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var _);
         }
 
         /// <summary> Конвертация из типа value </summary>
@@ -142,8 +144,8 @@ namespace McKM
         {
             // Normalised the same way as IsValid, so a value that passes the check converts the
             // same way.
-            value = value.ToString().Replace('.', ',');
-            return base.ConvertFrom(context, culture, value);
+            value = value.ToString().Replace(',', '.');
+            return base.ConvertFrom(context, CultureInfo.InvariantCulture, value);
         }
     }
 }
