@@ -504,14 +504,33 @@ namespace DalmeDex.CheckIM
                 return;
             }
 
+            ObservableCollection<JsRuleQuery> rulesTree = null;
+            try
+            {
+                rulesTree = JsonConvert.DeserializeObject<ObservableCollection<JsRuleQuery>>(System.IO.File.ReadAllText(oFile.FileName));
+            }
+            catch (Exception ex)
+            {
+                McContext.DebugOutputMessage(ex);
+            }
+            if (rulesTree == null)
+            {
+                return;
+            }
+
             // The lookup is emptied first; AssignRulesParents then refills it from the imported
             // tree only.
             ActiveDocRep.CheckIMRulesDict.Clear();
 
             //// НУР по импорту правил ЗСК.
-            var rulesTree = JsonConvert.DeserializeObject<ObservableCollection<JsRuleQuery>>(System.IO.File.ReadAllText(oFile.FileName));
             AssignRulesParents(rulesTree);
-            treeView.ItemsSource = rulesTree;
+            ActiveDocRep.CheckIMRules.Clear();
+            foreach (var importedRule in rulesTree)
+            {
+                ActiveDocRep.CheckIMRules.Add(importedRule);
+            }
+            treeView.ItemsSource = null;
+            treeView.ItemsSource = ActiveDocRep.CheckIMRules;
 
             //// Количество активных некомпозитных правил документа.
             ActiveDocRep.CheckIMNotFolderEnabledRulesCount = 0;
@@ -800,7 +819,7 @@ namespace DalmeDex.CheckIM
 
                         // This puts back the type keys that the user chose, so the saved rule and
                         // the checkbox UI are left unchanged by the run.
-                        for (int iObType = 0; iObType < 2; iObType++)
+                        for (int iObType = 0; iObType < 2 && (_objectIfcTypesLeft.Any() || _objectIfcTypesRight.Any()); iObType++)
                         {
                             HashSet<string> _objectIfcTypes = iObType == 0 ? jsRQ.ObjectIfcTypesLeft : jsRQ.ObjectIfcTypesRight;
                             HashSet<string> objectIfcTypes = iObType == 0 ? _objectIfcTypesLeft : _objectIfcTypesRight;
