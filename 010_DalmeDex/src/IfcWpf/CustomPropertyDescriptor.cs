@@ -84,10 +84,10 @@ namespace DalmeDex.IfcWpf
 
         public override object GetValue(object component)
         {
-            // While an edit is pending on the panel, every descriptor returns the pending value,
-            // not only the one being edited.
+            // While an edit is pending on the panel, only the descriptor being edited returns the
+            // pending value.
             IfcWpfWindow ifcWpfPanel = Initializer.IfcPanelInstance;
-            if (ifcWpfPanel != null && ifcWpfPanel.m_property != null)
+            if (ifcWpfPanel != null && ifcWpfPanel.m_property != null && object.ReferenceEquals(ifcWpfPanel.m_property, m_property))
             {
                 return ifcWpfPanel.m_propValue;
             }
