@@ -348,10 +348,10 @@ namespace DalmeDex.IfcWpf.GD
                 // Если введенный вариант объединения отличается от текущего
                 if (!userPattern.SequenceEqual(m_aDocRep.GroupingPattern))
                 {
-                    // A change is applied when both patterns are empty or the new one differs from
-                    // the stored user pattern.
+                    // A change is applied when both patterns are empty, the new one is not empty,
+                    // or the new one differs from the stored user pattern.
                     if (!userPattern.Any() && !m_aDocRep.UserGroupingPattern.Any() ||
-                        !userPattern.SequenceEqual(m_aDocRep.UserGroupingPattern))
+                        userPattern.Any() || !userPattern.SequenceEqual(m_aDocRep.UserGroupingPattern))
                     {
                         // The stored expanded item belongs to the old tree layout and would be
                         // invalid after regrouping.
