@@ -83,9 +83,10 @@ namespace DalmeDex.IfcWpf.ISD
             }
             catch (Exception ex)
             {
-                // A failed save is only logged; the window still closes below, so the user gets no
-                // sign that nothing was written.
+                // A failed save is logged and shown, and the window stays open so the edits are kept.
                 McContext.DebugOutputMessage(ex);
+                MessageBox.Show(ex.Message);
+                return;
             }
 
             // The window arrives as the command parameter; without it the settings are saved and
