@@ -162,9 +162,18 @@ namespace DalmeDex.IfcWpf
                 var selectedIfcFileReps =
                     new Dictionary<string, KeyValuePair<ObservableCollection<TviRep>, int>>();
                 var selectedIfcFileVirtualCatalogPaths = new Dictionary<string, string>();
-                // Every selected node must be a changed project file. The first node that fails
-                // ends the whole update, but files already removed in earlier iterations stay
-                // removed, and the watcher is still restarted.
+                // Every selected node must be a changed project file. All nodes are checked before
+                // any file is removed, so a failing node ends the update with nothing removed, and
+                // the watcher is still restarted.
+                foreach (var tviRep in m_aDocRep.SelectedTviRepsWithIndices.Values)
+                {
+                    var checkedIfcFileRep = tviRep.IsProjectNode && tviRep.IfcNodeRep != null
+                        ? GetIfcFileRep(tviRep.IfcNodeRep)
+                        : null;
+                    if (checkedIfcFileRep == null || !checkedIfcFileRep.IsFileChanged)
+                        return;
+                }
+
                 foreach (var tviRep in m_aDocRep.SelectedTviRepsWithIndices.Values)
                 {
                     if (!tviRep.IsProjectNode)
@@ -201,11 +210,11 @@ namespace DalmeDex.IfcWpf
                     var tviRepCollection = selectedIfcFileRep.Value.Key;
                     var tviRepCollectionIndex = selectedIfcFileRep.Value.Value;
                     var ifcFileVirtualCatalogPath = selectedIfcFileVirtualCatalogPaths[ifcPath];
-                    // A failed import stops the loop. Files left after it stay removed and the
-                    // tree is not refreshed, because the refresh calls come after the loop.
+                    // A failed import skips that file, and the loop goes on with the remaining
+                    // files before the tree is refreshed.
                     var isImported = access.ImportIFC(ifcPath, false);
                     if (!isImported)
-                        return;
+                        continue;
                     var ifcNodes = access.GetIfcNodes(m_aDocRep.Id, ifcPath);
                     var ifcFileToTreeViewAdding =
                         new IfcFileRep(access, this, m_aDocRep, ifcPath, ifcNodes, ifcFileVirtualCatalogPath);
@@ -441,9 +450,12 @@ namespace DalmeDex.IfcWpf
 
                 // This stops once an ancestor's visibility is unchanged, since nothing higher up
                 // can change either.
-                flag = tviRep1.Visibility != visibility1;
-                if (!flag)
+                flag = tviRep1.Visibility == visibility1;
+                if (flag)
                     break;
+                visibility = tviRep1.Visibility;
+                tviRep = tviRep1;
+                tviRep1 = tviRep1.Parent;
             }
         }
 
