@@ -427,6 +427,11 @@ namespace DalmeDex.IfcWpf
                 Initializer.DocReps.Remove(docId);
                 Initializer.DocRepsModal.Remove(docId);
 
+                if (m_aDocRep != null && m_aDocRep.Id != docId)
+                {
+                    return;
+                }
+
                 // The model file watcher is stopped before the representation goes, so it cannot
                 // report on a closed document.
                 InterruptExistingModelFilesChangeCheckThread();
