@@ -13,6 +13,7 @@ namespace DalmeDex.IfcWpf
     {
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
+            base.OnItemsChanged(e);
             int delta = 0;
             // A removal brings its items in OldItems, an add in NewItems; Reset and other actions
             // give null here, which the empty array covers.
