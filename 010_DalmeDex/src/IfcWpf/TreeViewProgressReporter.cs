@@ -37,6 +37,7 @@ namespace DalmeDex.IfcWpf
                 }
 
                 m_currentPosition = 0;
+                m_gradeStepsCounter = 0;
                 m_mcsProgress.SetPosition(m_currentPosition);
                 m_stepsCount = stepsCount;
                 m_mcsProgress.SetRange(0, (int)m_RANGE_MAX_VALUE);
