@@ -459,9 +459,8 @@ namespace DalmeDex.IfcWpf
                 ImageSource = Globals.IfcNodeImages[default(Pelvira.BimAccess.IfcCommonType)];
             }
             // A property or value index of 0 or less, or one missing from GroupingValues, yields
-            // an empty name. That branch dereferences docRep even when it is null, unless
-            // propertyIndex <= 0 or valueIndex <= 0 short-circuits first.
-            if (propertyIndex > 0 && valueIndex > 0 && 
+            // an empty name. A null docRep also yields an empty name.
+            if (propertyIndex > 0 && valueIndex > 0 && docRep != null &&
                 docRep.GroupingValues.ContainsKey(propertyIndex) && 
                 docRep.GroupingValues[propertyIndex].ContainsKey(valueIndex))
             {
@@ -475,14 +474,14 @@ namespace DalmeDex.IfcWpf
 
         void TviReps_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            if ((e == null) || (e.NewItems == null))
+            if ((e == null) || (e.NewItems == null && e.OldItems == null))
             {
                 return;
             }
             int deltaCount = 0;
-            // Removals report their items in OldItems, not NewItems. Because of the early return
-            // above, only the Add branch is ever reached.
-            foreach (var tviRep in e.NewItems)
+            // Removals report their items in OldItems, not NewItems, so those are counted when
+            // there are no new items.
+            foreach (var tviRep in e.NewItems ?? e.OldItems)
             {
                 // A hidden subgroup adds nothing to the count. A hidden subgroup also skips the
                 // IfcNodeRep test, because the else-if only runs when the first condition fails.
