@@ -489,6 +489,10 @@ namespace DalmeDex
 								}
 							}
 						}
+						else
+						{
+							firstModelSheet = sheetIds.Select(id => McDocumentsManager.GetDocument(id)).FirstOrDefault(s => (s != null) && s.IsModel);
+						}
 
 						// If no sheet matches the viewpoint's sheet name, or the name is null, the
 						// first model sheet is activated. Because the loop stops on a match,
