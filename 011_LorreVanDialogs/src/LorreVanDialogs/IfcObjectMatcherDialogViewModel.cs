@@ -231,7 +231,11 @@ namespace LorreVanDialogs
 			// Selecting through the property runs the full matching pass; IndexOf gives minus one
 			// if the current collection is not in the list.
 			if (m_model.AvailablePropertyMapCollections.Count > 0)
+			{
 				SelectedMapCollectionIndex = m_model.AvailablePropertyMapCollections.IndexOf(m_model.CurrentPropertyMapCollection);
+				if (m_currentPropertyMapsClone == null)
+					m_currentPropertyMapsClone = new PropertyMapCollection();
+			}
 			else
 			{
 				SelectedMapCollectionIndex = -1;
@@ -410,16 +414,23 @@ namespace LorreVanDialogs
 			if (treeNode != null)
 			{
 				MatchObject<object> projectModel = treeNode.MatchObject;
-				// Only roots are handled; property sets below the root are not iterated, only
-				// direct properties.
+				// Only roots are handled; properties inside the sets below the root are cleared
+				// too.
 				if (projectModel != null && projectModel.MatchObjectType == MatchObjectType.RootObject)
 				{
 					// Со всех свойств убираем проекцию
-					foreach (MatchObject<object> matchProperty in projectModel.Properties)
-						if (matchProperty.MatchObjectType == MatchObjectType.Property)
-							SetMatchingEntity(matchProperty, null, true);
+					ClearPropertyMatches(projectModel);
 				}
 			}
+		}
+
+		private void ClearPropertyMatches(MatchObject<object> container)
+		{
+			foreach (MatchObject<object> matchProperty in container.Properties)
+				if (matchProperty.MatchObjectType == MatchObjectType.Property)
+					SetMatchingEntity(matchProperty, null, true);
+				else
+					ClearPropertyMatches(matchProperty);
 		}
 
 		#region Override events handlers
@@ -499,7 +510,7 @@ namespace LorreVanDialogs
 			private static MatchObject<TAssocObj> CreateMatchObject(AbstractPropertySet propertySet, MatchObject<TAssocObj> container, MatchState defaultState)
 			{
 				MatchObject<TAssocObj> partition = new MatchObject<TAssocObj>(propertySet.Name, defaultState, null, propertySet as TAssocObj, MatchObjectType.PropertySet);
-				// CreateMatchObject already adds the set to the container, and AddPropertySet adds
+				// CreateMatchObject adds the set to the container, so AddPropertySet does not add
 				// it again.
 				container.Properties.Add(partition);	// Устанавливается родитель
 				// Properties
@@ -520,7 +531,7 @@ namespace LorreVanDialogs
 
 			private static void AddPropertySet(AbstractPropertySet propertySet, MatchObject<TAssocObj> container)
 			{
-				container.Properties.Add(CreateMatchObject(propertySet, container, container.DefaultState));
+				CreateMatchObject(propertySet, container, container.DefaultState);
 			}
 
 			private static void AddProperty(AbstractProperty property, MatchObject<TAssocObj> container)
@@ -537,7 +548,7 @@ namespace LorreVanDialogs
 				}
 				else if (property is CompositeProperty)
 				{
-					container.Properties.Add(CreateMatchObject(property as CompositeProperty, container, container.DefaultState));
+					CreateMatchObject(property as CompositeProperty, container, container.DefaultState);
 				}
 			}
 		}
