@@ -210,9 +210,9 @@ namespace LorreVanDialogs
                         {
                             if (AllSiblingsAre(MatchState.Matched))
                             {
-                                // A parent whose children are all Matched becomes Matched only if
-                                // it has its own matches. Otherwise it stays PartiallyMatchedNode.
-                                if (parent.MatchedObjects.Count > 0)
+                                // A parent whose children are all Matched becomes Matched if it is
+                                // a property set or has its own matches. Otherwise it stays PartiallyMatchedNode.
+                                if (parent.MatchedObjects.Count > 0 || parent.MatchObjectType == MatchObjectType.PropertySet)
                                     parent.SetState(MatchState.Matched);
                                 else 
                                     parent.SetState(MatchState.PartiallyMatchedNode);
@@ -266,6 +266,8 @@ namespace LorreVanDialogs
                 matchedObjects.Remove(value);
                 if (!IsRoot)
                 {
+                    if (Parent.MatchObjectType == MatchObjectType.Property)
+                        Parent.MatchedPropertiesCount--;
                     GetRoot().MatchedPropertiesCount--;
                 }
                 if (matchedObjects.Count == 0)
@@ -310,6 +312,8 @@ namespace LorreVanDialogs
             if (value.MatchObjectType != MatchObjectType)
                 throw new ApplicationException(
                     @"Попытка сопоставить объект и свойство объекта или выполнить другое недопустимое сопоставление");
+            if (value.MatchType == MatchType.OneToOne && value.matchedObjects.Count > 0 && !value.MatchesObject(this))
+                throw new ApplicationException(@"Попытка сопоставления не свойства с несколькими объектами");
             matchedObjects.Add(value);
             if (!IsRoot)
             {
@@ -324,8 +328,8 @@ namespace LorreVanDialogs
                 GetRoot().OnPropertyMatchAdded(GetRoot(), new MatchObjectChangeEventArgs<T>(this, value));
             }
             // Adds the reverse link. The MatchesObject guard on the other side ends the recursion.
-            // Note that a OneToOne partner that already has a match will throw here, after this
-            // side has already been updated.
+            // A OneToOne partner that already has a match is rejected before this side is
+            // updated.
             value.AddMatchedObject(this);
 
             // The state follows how many of this object's properties are matched. An object with
