@@ -42,16 +42,18 @@ namespace LorreVanDialogs
         }
         private static MatchObject<TAssocObj> DoMerge(MatchObject<TAssocObj> mergeFromObject, MatchObject<TAssocObj> mergeToObject)
         {
-            // When mergeToObject has more than one property, it is first rebuilt by merging itself
-            // into an emptied copy. This collapses same-named properties inside it before
-            // mergeFromObject is merged in.
+            // When mergeToObject has more than one property, its properties are first rebuilt by
+            // merging it into an emptied copy and are then put back into mergeToObject. This collapses
+            // same-named properties inside it before mergeFromObject is merged in.
             if (mergeToObject == null) return null;
             if (mergeToObject.Properties.Count > 1)
             {
                 var leftObject = new MatchObject<TAssocObj>(mergeToObject);
                 leftObject.Properties.Clear();
                 leftObject = DoMerge(mergeToObject, leftObject);
-                mergeToObject = leftObject;
+                mergeToObject.Properties.Clear();
+                foreach (var lp in leftObject.Properties)
+                    mergeToObject.Properties.Add(lp);
             }
             if (mergeFromObject == null) return mergeToObject;
             foreach (var p in mergeFromObject.Properties)
