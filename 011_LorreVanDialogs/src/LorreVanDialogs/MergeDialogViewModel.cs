@@ -99,15 +99,16 @@ namespace LorreVanDialogs
 
             // The flattened list starts with the project, so FirstOrDefault keeps only the root.
             // Nested containers stay reachable through its Properties.
-            m_LeftMatchNodes.Add(PopulateContainerCollection(m_modelResult).FirstOrDefault(a => a.AssociatedObject is Project));
-            m_RightMatchNodes.Add(PopulateContainerCollection(m_modelUpdate).FirstOrDefault(a => a.AssociatedObject is Project));
-            // Only the two roots are passed, so the Guid pairing inside compares the two projects
-            // only.
-            GuessContainersMatch(m_LeftMatchNodes, m_RightMatchNodes);
+            List<MatchObject<BaseObject>> leftContainers = PopulateContainerCollection(m_modelResult);
+            List<MatchObject<BaseObject>> rightContainers = PopulateContainerCollection(m_modelUpdate);
+            m_LeftMatchNodes.Add(leftContainers.FirstOrDefault(a => a.AssociatedObject is Project));
+            m_RightMatchNodes.Add(rightContainers.FirstOrDefault(a => a.AssociatedObject is Project));
 
-            // Attached after guessing, so matches made during GuessContainersMatch never reach
-            // these handlers. Only the right root is subscribed.
-            InitContainerObjectsMatchEvents(m_RightMatchNodes);
+            // Attached before guessing, so matches made during GuessContainersMatch reach
+            // these handlers. Every right container is subscribed.
+            InitContainerObjectsMatchEvents(rightContainers);
+            // The flattened lists are passed, so the Guid pairing inside compares all containers.
+            GuessContainersMatch(leftContainers, rightContainers);
             
         }
 
