@@ -95,7 +95,7 @@ namespace MyControls.TableTreeView
 
 
         /// <summary>
-        /// Parents are cleared but the tree view is not asked to recalculate bounds, unlike Remove.
+        /// Parents are cleared and the tree view is asked to recalculate bounds, like Remove.
         /// </summary>
         public void Clear()
         {
@@ -104,6 +104,10 @@ namespace MyControls.TableTreeView
                 treeNode.Parent = null;
             }
             nodes.Clear();
+            if (MasterNode.TreeView != null)
+            {
+                MasterNode.TreeView.RecalculateNodeBounds();
+            }
         }
 
         public bool Contains(TableTreeNode treeNode)
@@ -135,7 +139,7 @@ namespace MyControls.TableTreeView
         }
 
         /// <summary>
-        /// Unlike Add, the Insert overloads neither detach from an old parent, resync check state,
+        /// Unlike Add, the Insert overloads neither resync check state,
         /// recalculate bounds nor refresh bound data.
         /// </summary>
         public void Insert(int index, string text)
@@ -149,6 +153,10 @@ namespace MyControls.TableTreeView
 
         public void Insert(int index, TableTreeNode treeNode)
         {
+            if (treeNode.Parent != null)
+            {
+                treeNode.Parent.Nodes.Remove(treeNode);
+            }
             treeNode.Parent = this.MasterNode;
             nodes.Insert(index, treeNode);
         }
