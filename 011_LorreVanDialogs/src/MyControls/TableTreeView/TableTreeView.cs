@@ -1342,7 +1342,7 @@ namespace MyControls.TableTreeView
                 // The point is built from the node's bounds plus the header height so that
                 // hit-testing lands on that node's row.
                 NodeHighlight_MouseMove(this, new MouseEventArgs(MouseButtons.None,
-                    0, Node.Bounds.Left, Node.Bounds.Top + Header.Height - 1, 0));
+                    0, Node.Bounds.Left, Node.Bounds.Top + Header.Height - 1 - VScrollbar.Value * itemHeight, 0));
                 HighlightedNode = Node;
             }
             else
