@@ -45,7 +45,7 @@ namespace Pelvira.Controls
                 String val = initialFormattedValue as String;
                 if (val == null)
                     val = String.Empty;
-                ctl.SetupControls((String)Value, val);
+                ctl.SetupControls((Value == null || Value is String) ? (String)Value : Convert.ToString(Value), val);
                 // If the edit began with the cursor on the button, the editor starts in the
                 // pressed state.
                 if (CheckInButton())
@@ -168,8 +168,8 @@ namespace Pelvira.Controls
                 if (dl != null)
                     foreach (var item in dl)
                     {
-                        if (Value == FilterItemOnProperty(item, ValueMember).ToString())
-                            return FilterItemOnProperty(item, DisplayMember).ToString();
+                        if (Value == Convert.ToString(FilterItemOnProperty(item, ValueMember)))
+                            return Convert.ToString(FilterItemOnProperty(item, DisplayMember));
                     }
             }
             return String.Empty;
