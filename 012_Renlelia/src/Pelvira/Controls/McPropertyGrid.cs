@@ -234,6 +234,16 @@ namespace Pelvira.Controls
         public MCPropertyTypeConverter2() : base() 
         {
         }
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            return sourceType == typeof(String) || base.CanConvertFrom(context, sourceType);
+        }
+        public override Object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, Object value)
+        {
+            if (value is String)
+                return Double.Parse(((String)value).Trim(), CultureInfo.CurrentCulture);
+            return base.ConvertFrom(context, culture, value);
+        }
         public override Object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, Object value, Type destinationType)
         {
             if (destinationType == typeof(String) && value is double)
