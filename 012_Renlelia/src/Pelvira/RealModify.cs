@@ -122,8 +122,8 @@ namespace Pelvira.WinForms
                         RegistryKey rkey = Registry.CurrentUser.CreateSubKey(kname);
                         if (rkey != null)
                         {
-                            rkey.SetValue("X", fr.Location.X);
-                            rkey.SetValue("Y", fr.Location.Y);
+                            rkey.SetValue("X", (fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Location : fr.Location).X);
+                            rkey.SetValue("Y", (fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Location : fr.Location).Y);
                         }
                     }
                     //Если стили формы не запрещают её перетаскивание (FormBorderStyle.Fixed3D и т.д.)
@@ -136,8 +136,8 @@ namespace Pelvira.WinForms
                         RegistryKey rkey = Registry.CurrentUser.CreateSubKey(kname);
                         if (rkey != null)
                         {
-                            rkey.SetValue("Width", fr.Width);
-                            rkey.SetValue("Height", fr.Height);
+                            rkey.SetValue("Width", fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Width : fr.Width);
+                            rkey.SetValue("Height", fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Height : fr.Height);
                         }
                     }
                     //Если на форме есть элементы управления
