@@ -61,15 +61,14 @@ namespace Pelvira.Text
                     {
                         // Looks two fragments ahead for a compatible embedded field (\mcembed then
                         // \mccmptbl) so that \embo is separated from the preceding word by one
-                        // space. Indexing i + 2 assumes such a tag is never among the last two
-                        // fragments.
-                        if ((frgm as Tag).Name == "embo" && node.Fragments[i + 2] is Node && ((node.Fragments[i + 2] as Node).Fragments[0] is Tag && ((node.Fragments[i + 2] as Node).Fragments[0] as Tag).Name == "mcembed") && ((node.Fragments[i + 2] as Node).Fragments[1] is Tag && ((node.Fragments[i + 2] as Node).Fragments[1] as Tag).Name == "mccmptbl" && !text.ToString().EndsWith(" ")))
+                        // space. The check is skipped when fewer than two fragments follow.
+                        if ((frgm as Tag).Name == "embo" && i + 2 < node.Fragments.Count && node.Fragments[i + 2] is Node && ((node.Fragments[i + 2] as Node).Fragments[0] is Tag && ((node.Fragments[i + 2] as Node).Fragments[0] as Tag).Name == "mcembed") && ((node.Fragments[i + 2] as Node).Fragments[1] is Tag && ((node.Fragments[i + 2] as Node).Fragments[1] as Tag).Name == "mccmptbl" && !text.ToString().EndsWith(" ")))
                             text.Append(" ");
                         text.Append(frgm);
                         // Does the same after \impr0 that closes a compatible field two fragments
-                        // back. Indexing i - 2 assumes \impr0 is never the first or second
+                        // back. The check is skipped when \impr0 is the first or second
                         // fragment.
-                        if ((frgm as Tag).Name == "impr" && (frgm as Tag).StringParameter == "0" && node.Fragments[i - 2] is Node && ((node.Fragments[i - 2] as Node).Fragments[0] is Tag && ((node.Fragments[i - 2] as Node).Fragments[0] as Tag).Name == "mcembed") && ((node.Fragments[i - 2] as Node).Fragments[1] is Tag && ((node.Fragments[i - 2] as Node).Fragments[1] as Tag).Name == "mccmptbl" && !text.ToString().EndsWith(" ")))
+                        if ((frgm as Tag).Name == "impr" && (frgm as Tag).StringParameter == "0" && i >= 2 && node.Fragments[i - 2] is Node && ((node.Fragments[i - 2] as Node).Fragments[0] is Tag && ((node.Fragments[i - 2] as Node).Fragments[0] as Tag).Name == "mcembed") && ((node.Fragments[i - 2] as Node).Fragments[1] is Tag && ((node.Fragments[i - 2] as Node).Fragments[1] as Tag).Name == "mccmptbl" && !text.ToString().EndsWith(" ")))
                             text.Append(" ");
                     }
                     else
