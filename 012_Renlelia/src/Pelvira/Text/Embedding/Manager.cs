@@ -142,18 +142,11 @@ namespace Pelvira.Text.Embedding
                     // above for compatible mode. The Value getter relies on \mcval being the
                     // group's first fragment.
                     node = Pelvira.Text.RTF.Node.Parse(@"{\mcval\f3 " + sb + "}");
-                    // Assumes the last child of the fragment is the previous value node, and
-                    // removes it unconditionally before the new one is appended.
-                    Fragment.RemoveFragment(Fragment.Fragments.Count - 1);
                 }
                 else
                 {
                     Pelvira.Text.RTF.Plain fragment = new Pelvira.Text.RTF.Plain(value);
                     String font_tag = @"{\mcval\f";
-                    // Here the last child is removed only when it is a node, unlike the RTF
-                    // branch, which always removes it.
-                    if (Fragment.Fragments[Fragment.Fragments.Count - 1] is Pelvira.Text.RTF.Node)
-                        Fragment.RemoveFragment(Fragment.Fragments.Count - 1);
                     // font_tag always ends in "f" at this point, so "3" is always appended, which
                     // gives \f3.
                     if (!Char.IsDigit(font_tag[font_tag.Length - 1]))
@@ -161,9 +154,20 @@ namespace Pelvira.Text.Embedding
                     font_tag += " ";
                     node = Pelvira.Text.RTF.Node.Parse(font_tag + fragment + "}");
                 }
+                // Removes the previous value node, found by its leading mcval tag, before the
+                // new one is appended.
+                for (int i = Fragment.Fragments.Count - 1; i >= 0; --i)
+                {
+                    Pelvira.Text.RTF.Node prev = Fragment.Fragments[i] as Pelvira.Text.RTF.Node;
+                    if (prev != null && prev.Fragments.Count > 0
+                     && prev.Fragments[0] is Pelvira.Text.RTF.Tag
+                     && (prev.Fragments[0] as Pelvira.Text.RTF.Tag).Name == "mcval")
+                    {
+                        Fragment.RemoveFragment(i);
+                        break;
+                    }
+                }
                 // The parent link is set before insertion, so the new node sits as the last child.
-                // Both value branches remove the last child on the assumption that the value node
-                // stays there.
                 node.Parent = Fragment;
                 Fragment.InsertFragment(Fragment.Fragments.Count, node);
                 Properties["val"] = value;
@@ -244,15 +248,14 @@ namespace Pelvira.Text.Embedding
             {
                 object isCompatibleMode = false;
                 Properties.TryGetValue(@"mccmptbl", out isCompatibleMode);
-                // True when the mccmptbl property is missing or not a string: a missing key makes
-                // TryGetValue reset the out value to null, and null differs from "". Only a stored
-                // empty string yields false.
-                return (isCompatibleMode as String) != "";
+                // A stored Boolean is returned as is. A missing key gives false; any other stored
+                // value is true unless it is an empty string.
+                return isCompatibleMode is Boolean ? (Boolean)isCompatibleMode
+                    : isCompatibleMode != null && (isCompatibleMode as String) != "";
             }
             set
             {
-                // The setter stores a Boolean, so through the getter above, either true or false
-                // reads back as true.
+                // The setter stores a Boolean, which the getter above reads back as is.
                 Properties[@"mccmptbl"] = value;
             }
         }

@@ -100,21 +100,24 @@ namespace Renlelia.Formats.RTF.Embedding
                     }
                     builder.Append("}");
                     val = Node.Parse("{\\mcval\\f3 " + builder + "}");
-                    // The old value group is assumed to be the last fragment and is replaced.
-                    this.Fragment.RemoveFragment(this.Fragment.Fragments.Length - 1);
                 }
                 else
                 {
                     var plain = new Plain(value);
                     // The font string always ends in 'f', so font 3 is always used here.
                     var font = "{\\mcval\\f";
-                    if (this.Fragment.Fragments[this.Fragment.Fragments.Length - 1] is Node)
-                        this.Fragment.RemoveFragment(this.Fragment.Fragments.Length - 1);
                     if (!Char.IsDigit(font[font.Length - 1]))
                         font += "3";
                     font += " ";
                     val = Node.Parse(font + plain + "}");
                 }
+                // The old value group, found by its leading mcval tag, is replaced.
+                for (int i = this.Fragment.Fragments.Length - 1; i >= 0; --i)
+                    if (this.Fragment.Fragments[i] is Node && (this.Fragment.Fragments[i] as Node).Fragments.Length > 0 && (this.Fragment.Fragments[i] as Node).Fragments[0] is Tag && ((this.Fragment.Fragments[i] as Node).Fragments[0] as Tag).Name == "mcval")
+                    {
+                        this.Fragment.RemoveFragment(i);
+                        break;
+                    }
                 val.Parent = this.Fragment;
                 this.Fragment.InsertFragment(this.Fragment.Fragments.Length, val);
             }
