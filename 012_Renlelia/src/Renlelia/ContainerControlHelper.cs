@@ -145,8 +145,8 @@ namespace Renlelia
                         RegistryKey regkey = Registry.CurrentUser.CreateSubKey( pos );
                         if (regkey != null)
                         {
-                            regkey.SetValue("X", fr.Location.X);
-                            regkey.SetValue("Y", fr.Location.Y);
+                            regkey.SetValue("X", fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.X : fr.Location.X);
+                            regkey.SetValue("Y", fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Y : fr.Location.Y);
                             regkey.Close();
                         }
                     }
@@ -161,8 +161,8 @@ namespace Renlelia
                         RegistryKey regkey = Registry.CurrentUser.CreateSubKey(formSize);
                         if (regkey != null)
                         {
-                            regkey.SetValue("Width", fr.Width);
-                            regkey.SetValue("Height", fr.Height);
+                            regkey.SetValue("Width", fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Width : fr.Width);
+                            regkey.SetValue("Height", fr.WindowState == FormWindowState.Minimized ? fr.RestoreBounds.Height : fr.Height);
                             regkey.Close();
                         }
                     }
