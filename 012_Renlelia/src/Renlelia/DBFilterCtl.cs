@@ -116,7 +116,9 @@ namespace Renlelia
                 frm.Text = title;                              
                 if (edSvc != null)
                 {
-                    return edSvc.ShowDialog(frm);
+                    DialogResult res = edSvc.ShowDialog(frm);
+                    frm.RemoveControl();
+                    return res;
                 }
                 else
                 {
@@ -1111,7 +1113,13 @@ namespace Renlelia
             }
             // When this stays empty, UpdateOptionalList shows every value in black.
             if (!string.IsNullOrEmpty(mainCond) || !string.IsNullOrEmpty(nonMainCond))
-                res = string.Format(".//element[@chk=1{0}]/subitem[{1}{2}]/prop[@name=\"{3}\"]", mainCond, m_ExQuery, nonMainCond, sKeyName);
+            {
+                string subCond = (string.IsNullOrEmpty(m_ExQuery) ? "true()" : m_ExQuery) + nonMainCond;
+                if ((bool)listView2.Groups[sKeyName].Tag)
+                    res = string.Format(".//element[@chk=1{0}{1}]/prop[@name=\"{2}\"]", mainCond, (m_ExQuery.Length > 0 || nonMainCond.Length > 0) ? " and subitem[" + subCond + "]" : string.Empty, sKeyName);
+                else
+                    res = string.Format(".//element[@chk=1{0}]/subitem[{1}]/prop[@name=\"{2}\"]", mainCond, subCond, sKeyName);
+            }
 
             return res;
         }
