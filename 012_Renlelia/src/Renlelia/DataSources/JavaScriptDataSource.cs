@@ -746,13 +746,16 @@ namespace Renlelia.DataSources
         }
 
         /// <summary>
-        /// Subscribes without setting subscribed, so Dispose will not unsubscribe these handlers.
+        /// Subscribes once and sets subscribed, so Dispose unsubscribes these handlers.
         /// </summary>
         protected override void OnAttached(IDataSourceConsumer consumer)
         {
+            if (subscribed)
+                return;
             Pelvira.AplicationServices.GlobalEvents.ObjectAppended += GlobalEvents_ObjectAppended;
             Pelvira.AplicationServices.GlobalEvents.ObjectChanged += GlobalEvents_ObjectChanged;
             Pelvira.AplicationServices.GlobalEvents.ObjectErased += GlobalEvents_ObjectErased;
+            subscribed = true;
         }
 
         void GlobalEvents_ObjectErased(object sender, Pelvira.AplicationServices.ObjectEventArgs e)
@@ -793,7 +796,7 @@ namespace Renlelia.DataSources
         }
 
         /// <summary>
-        /// Unsubscribes only what the deserialization path subscribed; it is also called from the
+        /// Unsubscribes what attachment or deserialization subscribed; it is also called from the
         /// finalizer.
         /// </summary>
         public void Dispose()
