@@ -147,7 +147,7 @@ namespace Renlelia.DataSources
 
         IList<int> indexes = prm as IList<int>;
         if (
-            prm != null && indexes.Count != 0 &&
+            indexes != null && indexes.Count != 0 &&
             Mode == InsertRowFeatureMode.Insert)
         {
           TableElement te = ds.Consumer as TableElement;
@@ -419,6 +419,7 @@ namespace Renlelia.DataSources
         // Sorts the caller's list in place in descending order, since the comparer returns y - x.
         // Later removals then hit lower indexes that earlier removals have not shifted. The swap
         // callback exchanges two elements with three XORs and no temporary.
+        if (indexes != null)
         Pelvira.Util.MergeSort<int>(indexes, (x, y) => y - x, (x, y) =>
         {
           indexes[x] = (indexes[x] ^ indexes[y]);
