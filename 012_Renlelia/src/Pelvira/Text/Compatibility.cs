@@ -276,10 +276,12 @@ namespace Pelvira.Text
                     StringBuilder newTag = new StringBuilder();
                     string object_name = "";
                     int space_pos = startTag.IndexOf(' ');
+                    if (space_pos < 0)
+                        space_pos = startTag.IndexOf('>');
                     if (space_pos >= 0)
                     {
-                        // The element name runs from after '<' to the first space. For example,
-                        // "<ref obj=..." gives "ref". With no space the name stays empty.
+                        // The element name runs from after '<' to the first space, or to '>' when
+                        // there is none. For example, "<ref obj=..." gives "ref".
                         object_name = startTag.Substring(1, space_pos - 1);
                     }
                     DataSet ds = new DataSet();
@@ -316,8 +318,8 @@ namespace Pelvira.Text
                     // Each XML attribute becomes a column of the first table, and its value is
                     // read from the first row. This turns every attribute into a {\*\mcNAME value}
                     // group.
-                    DataColumnCollection columns = ds.Tables[0].Columns;
-                    DataRowCollection rows = ds.Tables[0].Rows;
+                    DataColumnCollection columns = ds.Tables.Count > 0 ? ds.Tables[0].Columns : new DataTable().Columns;
+                    DataRowCollection rows = ds.Tables.Count > 0 ? ds.Tables[0].Rows : new DataTable().Rows;
                     for (int j = 0; j < columns.Count; j++)
                     {
                         newTag.Append("{\\*\\mc");

@@ -199,7 +199,10 @@ namespace Renlelia.Formats.RTF
                     StringBuilder val = new StringBuilder();
                     // Text between '<' and the first space is the tag type, e.g. "<ref id="7">"
                     // gives "ref".
-                    string tag_type = refStart.Substring(1, refStart.IndexOf(' ') - 1);
+                    int typeEnd = refStart.IndexOf(' ');
+                    if (typeEnd == -1)
+                        typeEnd = refStart.IndexOf('>');
+                    string tag_type = refStart.Substring(1, typeEnd - 1);
                     var Attrs = new DataSet();
                     var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
                     // The opening tag is closed artificially so DataSet can read its attributes as
@@ -208,8 +211,8 @@ namespace Renlelia.Formats.RTF
                         Attrs.ReadXml(reader);
                     val.Append("{\\mcembed\\mccmptbl\\mc");
                     val.Append(tag_type);
-                    var cols = Attrs.Tables[0].Columns;
-                    var rows = Attrs.Tables[0].Rows;
+                    var cols = Attrs.Tables.Count > 0 ? Attrs.Tables[0].Columns : new DataTable().Columns;
+                    var rows = Attrs.Tables.Count > 0 ? Attrs.Tables[0].Rows : new DataTable().Rows;
                     for (int j = 0; j < cols.Count; ++j)
                     {
                         val.Append("{\\*\\mc");
@@ -230,10 +233,10 @@ namespace Renlelia.Formats.RTF
                         data.RemoveAt(refend + 1);
                     data.RemoveRange(refstart, refend - refstart);
                     data.Insert(refstart, val.ToString());
-                    // Walks back to the nearest space entry and removes it so no stray separator
-                    // is left before the new group.
-                    for (; refstart > 0 && data[refstart] != " "; --refstart);
-                    if (refstart != 0)
+                    // Walks back over the toggle tags before the new group to a space entry and
+                    // removes it so no stray separator is left; text in between stops the walk.
+                    for (--refstart; refstart > 0 && data[refstart] != " " && data[refstart].StartsWith("\\"); --refstart);
+                    if (refstart > 0 && data[refstart] == " ")
                         data.RemoveAt(refstart);
                     if (root.Fragments.Length > (i + 1) && root.Fragments[(i + 1)] is Plain && (root.Fragments[(i + 1)] as Plain).Text == " ")
                     {
