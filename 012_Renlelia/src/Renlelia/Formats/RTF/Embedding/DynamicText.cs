@@ -169,10 +169,9 @@ namespace Renlelia.Formats.RTF.Embedding
             {
                 object res = false;
                 Properties.TryGetValue("mccmptbl", out res);
-                // A missing key yields null, which differs from "", and the setter stores a bool,
-                // which `as string` also turns into null; so this is true unless the stored value
-                // is exactly "".
-                return res as string != "";
+                // A missing key yields null and means false; a stored bool is returned as is, and
+                // any other stored value means the marker is present.
+                return res is bool b ? b : res != null;
             }
             set
             {
