@@ -536,9 +536,8 @@ namespace Renlelia.Formats.RTF
                             viewUnderline = true;
                             LineSegment underline = new LineSegment();
                             underline.Point = state.UnderlineStartPoint;
-                            // This width is the absolute caret X, not the distance from the
-                            // underline start.
-                            underline.Size.Width = state.Caret.X;
+                            // This width is the distance from the underline start to the caret.
+                            underline.Size.Width = state.Caret.X - underline.Point.X;
                             underline.Point.Y -= 0.15 * state.FontSize;
                             res.Lines[res.Lines.Count - 1].Segments.Add(underline);
                             state.UnderlineStartPoint = state.Caret.Clone() as Point<double>;
@@ -896,7 +895,7 @@ namespace Renlelia.Formats.RTF
 				}
 				else
 				{
-					rtfRoot.InsertFragment(ax, Tag.Parse(@"\slmult0"));
+					rtfRoot.InsertFragment(0, Tag.Parse(@"\slmult0"));
 					rtfRoot.InsertFragment(1, Tag.Parse(@"\sl-" + (int)(value)));
 				}
         }
@@ -921,6 +920,7 @@ namespace Renlelia.Formats.RTF
 
                 }
             }
+            carr = rtfRoot.Fragments;
             int ax = -1;
             for (int i = 0; i < carr.Length; i++)
             {
@@ -929,7 +929,7 @@ namespace Renlelia.Formats.RTF
                              ax = i; break;
                         }
             }
-            rtfRoot.InsertFragment(ax, Tag.Parse(@"\ul"));
+            rtfRoot.InsertFragment(ax == -1 ? 0 : ax, Tag.Parse(@"\ul"));
             rtfRoot.InsertFragment(carr.Length, Tag.Parse(@"\ulnone"));
         }
         public void SingleParagraph()
@@ -978,12 +978,12 @@ namespace Renlelia.Formats.RTF
                         cur++;
                         if (lastInFrag)
                         {
-                            // The fragment's text was changed, so the search starts again on the
-                            // updated plain text.
-                            fragPos = 0;
-                            ind = -1;
-                            cur = 0;
-                            pt = rtfRoot.PlainText;
+                            // The fragment's text was changed, so the search continues on the
+                            // updated plain text after this fragment.
+                            string npt = rtfRoot.PlainText;
+                            fragPos = npt.Length - (pt.Length - fragPos);
+                            ind = fragPos - 1;
+                            pt = npt;
                         }
                     }
                     else
@@ -1017,7 +1017,7 @@ namespace Renlelia.Formats.RTF
                 }
             }
             else
-            sourceText = sourceText.Replace(pattern, text);
+            SourceText = sourceText.Replace(pattern, text);
         }
         #endregion
         #endregion
@@ -1026,7 +1026,8 @@ namespace Renlelia.Formats.RTF
         {
             if (node == null) node = rtfRoot;
             if (node == null) throw new ArgumentNullException("node");
-            (embeddedObjects ?? (embeddedObjects = new Dictionary<Fragment, EmbeddedObject>())).Clear();
+            if (embeddedObjects == null) embeddedObjects = new Dictionary<Fragment, EmbeddedObject>();
+            else if (node == rtfRoot) embeddedObjects.Clear();
             for (int i = 0; i < node.Fragments.Length; i++)
             {
                 if (node.Fragments[i] is Node)
@@ -1089,7 +1090,7 @@ namespace Renlelia.Formats.RTF
         {
             get
             {
-                if (bounds == null)
+                if (bounds == null || explodedGeometry == null)
                 {
                     makeGeometry(measureDelegate);
                 }
@@ -1419,6 +1420,7 @@ namespace Renlelia.Formats.RTF
                 if (n != null)
                     rtfRoot.Append(n);
                 sourceText = rtfRoot.ToString();
+                explodedGeometry = null;
             }
             else
             {
@@ -1430,7 +1432,7 @@ namespace Renlelia.Formats.RTF
                     sourceText = _rtfRoot.ToString();
                 }
                 else
-                    sourceText += text;
+                    SourceText = sourceText + text;
             }
         }
 
