@@ -93,15 +93,15 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
                 foreach (var item in list)
                 {
                     var itemType = item.GetType();
-                    var valueProperty = itemType.GetProperty(valueMemberName);
-                    var valueFromDataSource = valueProperty.GetValue(item, null);
+                    var valueProperty = TypeDescriptor.GetProperties(item)[valueMemberName];
+                    var valueFromDataSource = valueProperty.GetValue(item);
                     if (valueFromDataSource.Equals(value))
                     {
                         //Если есть DisplayMember, то вывожу его
                         if (!string.IsNullOrEmpty(displayMemberName))
                         {
-                            var displayProperty = itemType.GetProperty(displayMemberName);
-                            var displayText = displayProperty.GetValue(item, null).ToString();
+                            var displayProperty = TypeDescriptor.GetProperties(item)[displayMemberName];
+                            var displayText = displayProperty.GetValue(item).ToString();
                             return displayText;
                         }
                         else
@@ -153,8 +153,8 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
                 foreach (var item in list)
                 {
                     var itemType = item.GetType();
-                    var displayProperty = itemType.GetProperty(displayMemberName);
-                    var displayText = displayProperty.GetValue(item, null) as string;
+                    var displayProperty = TypeDescriptor.GetProperties(item)[displayMemberName];
+                    var displayText = displayProperty.GetValue(item) as string;
                     // Only string display members can match; other types give null from the cast
                     // and are skipped.
                     if (displayText != null
@@ -162,8 +162,8 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
                     {
                         if (!string.IsNullOrEmpty(valueMemberName))
                         {
-                            var valueProperty = itemType.GetProperty(valueMemberName);
-                            var valueFromDataSource = valueProperty.GetValue(item, null);
+                            var valueProperty = TypeDescriptor.GetProperties(item)[valueMemberName];
+                            var valueFromDataSource = valueProperty.GetValue(item);
                             return valueFromDataSource;
                         }
                         else

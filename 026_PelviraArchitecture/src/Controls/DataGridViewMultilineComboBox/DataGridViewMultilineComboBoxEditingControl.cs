@@ -146,16 +146,16 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
                 foreach (object item in source)
                 {
                     Type type = item.GetType();
-                    PropertyInfo valueMemberProperty = type.GetProperty(valueMemberName);
-                    object memberValue = valueMemberProperty.GetValue(item, null);
+                    PropertyDescriptor valueMemberProperty = TypeDescriptor.GetProperties(item)[valueMemberName];
+                    object memberValue = valueMemberProperty.GetValue(item);
                     // The first item whose value member equals the value wins, so duplicate values
                     // always show the first item's text.
                     if (memberValue.Equals(value))
                     {
                         if (!String.IsNullOrEmpty(displayMemberName))
                         {
-                            PropertyInfo displayMemberProperty = type.GetProperty(displayMemberName);
-                            return displayMemberProperty.GetValue(item, null).ToString();
+                            PropertyDescriptor displayMemberProperty = TypeDescriptor.GetProperties(item)[displayMemberName];
+                            return displayMemberProperty.GetValue(item).ToString();
                         }
                         else
                             return Pelvira.Util.ObjectToString(memberValue);
@@ -187,14 +187,14 @@ namespace Pelvira.Architecture.Controls.DataGridViewMultilineComboBox
                 foreach (object item in source)
                 {
                     Type type = item.GetType();
-                    PropertyInfo displayMemberProperty = type.GetProperty(displayMemberName);
-                    string memberValue = displayMemberProperty.GetValue(item, null) as string;
+                    PropertyDescriptor displayMemberProperty = TypeDescriptor.GetProperties(item)[displayMemberName];
+                    string memberValue = displayMemberProperty.GetValue(item) as string;
                     if ((memberValue != null) && memberValue.Equals(formattedValue))
                     {
                         if (!String.IsNullOrEmpty(valueMemberName))
                         {
-                            PropertyInfo valueMemberProperty = type.GetProperty(valueMemberName);
-                            return valueMemberProperty.GetValue(item, null);
+                            PropertyDescriptor valueMemberProperty = TypeDescriptor.GetProperties(item)[valueMemberName];
+                            return valueMemberProperty.GetValue(item);
                         }
                         else
                             return item;

@@ -324,11 +324,11 @@ namespace Renlelia.GUI.Controls.DataGridViewMultilineComboBox
 				{
 					Type itemType = item.GetType();
 
-					object currentValue = itemType.GetProperty(valueMemberName).GetValue(item, null);
+					object currentValue = TypeDescriptor.GetProperties(item)[valueMemberName].GetValue(item);
 					if (currentValue.Equals(value))
 					{
 						if (!string.IsNullOrEmpty(displayMemberName))
-							return itemType.GetProperty(displayMemberName).GetValue(item, null).ToString();
+							return TypeDescriptor.GetProperties(item)[displayMemberName].GetValue(item).ToString();
 						else
 							return Pelvira.Util.ObjectToString(currentValue);
 					}
@@ -372,11 +372,11 @@ namespace Renlelia.GUI.Controls.DataGridViewMultilineComboBox
 				{
 					Type itemType = item.GetType();
 
-					string currentFormattedValue = itemType.GetProperty(displayMemberName).GetValue(item, null) as string;
+					string currentFormattedValue = TypeDescriptor.GetProperties(item)[displayMemberName].GetValue(item) as string;
 					if (currentFormattedValue != null && currentFormattedValue.Equals(formattedValue))
 					{
 						if (!string.IsNullOrEmpty(valueMemberName))
-							return itemType.GetProperty(valueMemberName).GetValue(item, null);
+							return TypeDescriptor.GetProperties(item)[valueMemberName].GetValue(item);
 						else
 							return item;
 					}
