@@ -235,7 +235,7 @@ namespace Pelvira.Controls
             if (m_ShowButton)
             {
                 // Calculate buttons location
-                Rectangle buttonRect = ButtonRect();
+                Rectangle buttonRect = ButtonRect(rowIndex);
                 if (ComboBoxRenderer.IsSupported)
                 {
                     // Use new Theme API to a draw a dropdown button thats shows
@@ -243,12 +243,12 @@ namespace Pelvira.Controls
                     ComboBoxState state = ComboBoxState.Normal;
                     // Pressed and hovered both draw the themed button in the Hot state. Otherwise
                     // only the arrow is drawn, with no button frame.
-                    if (m_MouseDownInButton)
+                    if (m_MouseDownInButton && m_ButtonRowIndex == rowIndex)
                     {
                         state = ComboBoxState.Hot;
                         ComboBoxRenderer.DrawDropDownButton(graphics, buttonRect, state);
                     }
-                    else if (m_MouseOverButton)
+                    else if (m_MouseOverButton && m_ButtonRowIndex == rowIndex)
                     {
                         state = ComboBoxState.Hot;
                         ComboBoxRenderer.DrawDropDownButton(graphics, buttonRect, state);
@@ -273,11 +273,11 @@ namespace Pelvira.Controls
                 {
                     // So use the old ComboBoxStyle to draw the button
                     ButtonState bstate = ButtonState.Flat;
-                    if (m_MouseDownInButton)
+                    if (m_MouseDownInButton && m_ButtonRowIndex == rowIndex)
                     {
                         bstate = ButtonState.Flat | ButtonState.Pushed;
                     }
-                    Rectangle rect = ButtonRect();
+                    Rectangle rect = ButtonRect(rowIndex);
                     // The button is not drawn when the rectangle is empty, which happens once the
                     // cell is 1 pixel high or less.
                     if (rect.Height > 0 && rect.Width > 0)
@@ -292,9 +292,9 @@ namespace Pelvira.Controls
         /// Top 40, height 22 gives (163, 40, 16, 21). A cell off screen gives a rectangle of
         /// negative height that contains no point.
         /// </summary>
-        private Rectangle ButtonRect()
+        private Rectangle ButtonRect(int rowIndex)
         {
-            Rectangle cellRect = DataGridView.GetCellDisplayRectangle(ColumnIndex, RowIndex, false);
+            Rectangle cellRect = DataGridView.GetCellDisplayRectangle(ColumnIndex, rowIndex, false);
             return new Rectangle((cellRect.Right - ButtonWidth - 1), cellRect.Top, ButtonWidth, cellRect.Height - 1);
         }
         /// <summary>
@@ -303,10 +303,14 @@ namespace Pelvira.Controls
         /// </summary>
         public bool CheckInButton()
         {
+            return CheckInButton(RowIndex);
+        }
+        private bool CheckInButton(int rowIndex)
+        {
             bool gridInButton = false;
             if (m_ShowButton)
             {
-                Rectangle buttonRect = ButtonRect();
+                Rectangle buttonRect = ButtonRect(rowIndex);
                 // Get the mouse position relative to the cell
                 Point mousePosition = DataGridView.PointToClient(Control.MousePosition);
                 if (buttonRect.Contains(mousePosition))
@@ -319,11 +323,12 @@ namespace Pelvira.Controls
         /// </summary>
         protected override void OnMouseClick(DataGridViewCellMouseEventArgs e)
         {
-            if (!CheckInButton())
+            if (!CheckInButton(e.RowIndex))
                 base.OnMouseClick(e);
         }
         private bool m_MouseDownInButton = false;
         private bool m_MouseOverButton = false;
+        private int m_ButtonRowIndex = -1;
 
         /// <summary>
         /// The flag is reset on every press, so a press outside the button clears a stale pressed
@@ -333,10 +338,11 @@ namespace Pelvira.Controls
         {
             base.OnMouseDown(e);
             m_MouseDownInButton = false;
-            if (CheckInButton())
+            if (CheckInButton(e.RowIndex))
             {
                 m_MouseDownInButton = true;
-                DataGridView.InvalidateCell(this);
+                m_ButtonRowIndex = e.RowIndex;
+                DataGridView.InvalidateCell(ColumnIndex, e.RowIndex);
             }
         }
         protected override void OnMouseUp(DataGridViewCellMouseEventArgs e)
@@ -344,7 +350,7 @@ namespace Pelvira.Controls
             if (m_MouseDownInButton)
             {
                 m_MouseDownInButton = false;
-                DataGridView.InvalidateCell(this);
+                DataGridView.InvalidateCell(ColumnIndex, m_ButtonRowIndex);
             }
             base.OnMouseUp(e);
         }
@@ -353,23 +359,24 @@ namespace Pelvira.Controls
             if (m_MouseDownInButton)
             {
                 m_MouseDownInButton = false;
-                DataGridView.InvalidateCell(this);
+                DataGridView.InvalidateCell(ColumnIndex, rowIndex);
             }
             if (m_MouseOverButton)
             {
                 m_MouseOverButton = false;
-                DataGridView.InvalidateCell(this);
+                DataGridView.InvalidateCell(ColumnIndex, rowIndex);
             }
             base.OnMouseLeave(rowIndex);
         }
         protected override void OnMouseMove(DataGridViewCellMouseEventArgs e)
         {
             // The cell repaints only when the hover state changes, not on every move.
-            bool t = CheckInButton();
+            bool t = CheckInButton(e.RowIndex);
             if (m_MouseOverButton != t)
             {
                 m_MouseOverButton = t;
-                DataGridView.InvalidateCell(this);
+                m_ButtonRowIndex = e.RowIndex;
+                DataGridView.InvalidateCell(ColumnIndex, e.RowIndex);
             }
             base.OnMouseMove(e);
         }

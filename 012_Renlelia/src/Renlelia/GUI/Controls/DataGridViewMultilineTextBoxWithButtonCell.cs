@@ -224,9 +224,9 @@ namespace Renlelia.GUI.Controls
 
                     foreach (object item in l)
                     {
-                        if (Value == FilterItemOnProperty(item, this.ValueMember).ToString())
+                        if (Value == Convert.ToString(FilterItemOnProperty(item, this.ValueMember)))
                         {
-                            return FilterItemOnProperty(item, this.DisplayMember).ToString();
+                            return Convert.ToString(FilterItemOnProperty(item, this.DisplayMember));
                         }
                     }
                 }
@@ -335,18 +335,18 @@ namespace Renlelia.GUI.Controls
 
             if (m_ShowButton)
             {
-                Rectangle _buttonRect = ButtonRect();
+                Rectangle _buttonRect = ButtonRect(rowIndex);
                 ComboBoxState _state;
                 if (ComboBoxRenderer.IsSupported)
                 {
                     _state = ComboBoxState.Normal;
                     // Pressed and hovered both draw the themed button in the Hot state.
-                    if (m_MouseDownInButton)
+                    if (m_MouseDownInButton && m_ButtonRowIndex == rowIndex)
                     {
                         _state = ComboBoxState.Hot;
                         ComboBoxRenderer.DrawDropDownButton(graphics, _buttonRect, _state);
                     }
-                    else if (m_MouseOverButton)
+                    else if (m_MouseOverButton && m_ButtonRowIndex == rowIndex)
                     {
                         _state = ComboBoxState.Hot;
                         ComboBoxRenderer.DrawDropDownButton(graphics, _buttonRect, _state);
@@ -372,12 +372,12 @@ namespace Renlelia.GUI.Controls
                 else
                 {
                     ButtonState _bstate = ButtonState.Flat;
-                    if (m_MouseDownInButton)
+                    if (m_MouseDownInButton && m_ButtonRowIndex == rowIndex)
                     {
 
                         _bstate = ButtonState.Flat | ButtonState.Pushed;
                     }
-                    Rectangle _buttonRectRefresh = ButtonRect();
+                    Rectangle _buttonRectRefresh = ButtonRect(rowIndex);
                     // GetCellDisplayRectangle is empty for a cell not on screen, which leaves the
                     // height at -1, so nothing is drawn.
                     if (_buttonRectRefresh.Height > 0 && _buttonRectRefresh.Width > 0)
@@ -395,9 +395,9 @@ namespace Renlelia.GUI.Controls
         /// Grid client coordinates, not cell-relative. Example: a cell with Right 200, Top 40 and
         /// Height 22 gives X 183, Y 40, 16 wide, 21 high.
         /// </summary>
-        private Rectangle ButtonRect()
+        private Rectangle ButtonRect(int rowIndex)
         {
-            Rectangle _cellRect = this.DataGridView.GetCellDisplayRectangle(this.ColumnIndex, this.RowIndex, false);
+            Rectangle _cellRect = this.DataGridView.GetCellDisplayRectangle(this.ColumnIndex, rowIndex, false);
             return new Rectangle(_cellRect.Right - DataGridViewMultilineTextBoxWithButtonCell.ButtonWidth - 1, _cellRect.Top,
                 DataGridViewMultilineTextBoxWithButtonCell.ButtonWidth, _cellRect.Height - 1);
         }
@@ -405,11 +405,16 @@ namespace Renlelia.GUI.Controls
 
         public bool CheckInButton()
         {
+            return CheckInButton(this.RowIndex);
+        }
+
+        private bool CheckInButton(int rowIndex)
+        {
             bool _buttonFound = false;
             if (m_ShowButton)
             {
 
-                Rectangle _buttonRect = ButtonRect();
+                Rectangle _buttonRect = ButtonRect(rowIndex);
                 // Uses the current mouse position, not event coordinates, converted to the same
                 // grid client space as ButtonRect.
                 Point _p = this.DataGridView.PointToClient(Control.MousePosition);
@@ -425,7 +430,7 @@ namespace Renlelia.GUI.Controls
         {
 
             // Clicks on the button are not passed to the base handler.
-            if (!this.CheckInButton())
+            if (!this.CheckInButton(e.RowIndex))
             {
                 base.OnMouseClick(e);
             }
@@ -437,10 +442,11 @@ namespace Renlelia.GUI.Controls
             base.OnMouseDown(e);
             // Reset on every press, so a press outside the button clears a stale pressed state.
             m_MouseDownInButton = false;
-            if (CheckInButton())
+            if (CheckInButton(e.RowIndex))
             {
                 m_MouseDownInButton = true;
-                this.DataGridView.InvalidateCell(this);
+                m_ButtonRowIndex = e.RowIndex;
+                this.DataGridView.InvalidateCell(this.ColumnIndex, e.RowIndex);
             }
         }
 
@@ -452,7 +458,7 @@ namespace Renlelia.GUI.Controls
             if (this.m_MouseDownInButton)
             {
                 m_MouseDownInButton = false;
-                this.DataGridView.InvalidateCell(this);
+                this.DataGridView.InvalidateCell(this.ColumnIndex, m_ButtonRowIndex);
             }
 
 
@@ -464,31 +470,33 @@ namespace Renlelia.GUI.Controls
             if (m_MouseDownInButton)
             {
                 m_MouseDownInButton = false;
-                this.DataGridView.InvalidateCell(this);
+                this.DataGridView.InvalidateCell(this.ColumnIndex, rowIndex);
             }
             if (m_MouseOverButton)
             {
                 m_MouseOverButton = false;
-                this.DataGridView.InvalidateCell(this);
+                this.DataGridView.InvalidateCell(this.ColumnIndex, rowIndex);
             }
             base.OnMouseLeave(rowIndex);
         }
 
         protected override void OnMouseMove(DataGridViewCellMouseEventArgs e)
         {
-            bool _btnPressed = CheckInButton();
+            bool _btnPressed = CheckInButton(e.RowIndex);
 
             // Repaints only when the hover state flips, not on every move.
             if (m_MouseOverButton != _btnPressed)
             {
                 m_MouseOverButton = _btnPressed;
-                this.DataGridView.InvalidateCell(this);
+                m_ButtonRowIndex = e.RowIndex;
+                this.DataGridView.InvalidateCell(this.ColumnIndex, e.RowIndex);
             }
 
             base.OnMouseMove(e);
         }
         private bool m_MouseDownInButton = false;
         private bool m_MouseOverButton = false;
+        private int m_ButtonRowIndex = -1;
         #endregion
 
 
