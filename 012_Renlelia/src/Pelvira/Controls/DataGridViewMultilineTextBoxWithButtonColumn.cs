@@ -130,10 +130,10 @@ namespace Pelvira.Controls
             }
             set
             {
-                // Null is allowed; any other template must pass the IsAssignableFrom check against
-                // the cell type, or an InvalidCastException is thrown.
+                // Null is allowed; any other template must be the cell type or a subclass of it,
+                // or an InvalidCastException is thrown.
                 if (value != null                    
-                    && !value.GetType().IsAssignableFrom(typeof(DataGridViewMultilineTextBoxWithButtonCell)))
+                    && !typeof(DataGridViewMultilineTextBoxWithButtonCell).IsAssignableFrom(value.GetType()))
                 {
                     throw new System.InvalidCastException("Must be a DataGridViewMultilineTextBoxWithButtonCell");
                 }

@@ -93,10 +93,10 @@ namespace Renlelia.GUI.Controls
                 return base.CellTemplate;
             }
             set {
-                // Rejects any template that is not this cell type or a base of it; null is
+                // Rejects any template that is not this cell type or a subclass of it; null is
                 // allowed.
                 if (value != null &&
-                    !value.GetType().IsAssignableFrom(typeof(DataGridViewMultilineTextBoxWithButtonCell))) {
+                    !typeof(DataGridViewMultilineTextBoxWithButtonCell).IsAssignableFrom(value.GetType())) {
                     throw new InvalidCastException("Must be a DataGridViewMultilineTextBoxWithButtonCell");
                 }
                 base.CellTemplate = value;
