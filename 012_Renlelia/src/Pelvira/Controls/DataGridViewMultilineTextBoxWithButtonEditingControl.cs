@@ -587,9 +587,9 @@ namespace Pelvira.Controls
         public class LocalListBox : ListBox
         {
             /// <summary>
-            /// Each channel is 20 below the window colour; odd rows use this shade.
+            /// Each channel is 20 below the window colour, limited to 0; odd rows use this shade.
             /// </summary>
-            SolidBrush m_brush = new SolidBrush(Color.FromArgb(SystemColors.Window.R - 20, SystemColors.Window.G - 20, SystemColors.Window.B - 20));
+            SolidBrush m_brush = new SolidBrush(Color.FromArgb(Math.Max(0, SystemColors.Window.R - 20), Math.Max(0, SystemColors.Window.G - 20), Math.Max(0, SystemColors.Window.B - 20)));
             public LocalListBox()
                 : base()
             {

@@ -538,9 +538,9 @@ namespace Renlelia.GUI.Controls
         {
             /// <summary>
             /// Odd rows are drawn 20 per channel darker than the window colour; a channel below 20
-            /// would make FromArgb throw.
+            /// is limited to 0.
             /// </summary>
-            private SolidBrush m_brush = new SolidBrush(Color.FromArgb(SystemColors.Window.R - 20, SystemColors.Window.G - 20, SystemColors.Window.B - 20));
+            private SolidBrush m_brush = new SolidBrush(Color.FromArgb(Math.Max(0, SystemColors.Window.R - 20), Math.Max(0, SystemColors.Window.G - 20), Math.Max(0, SystemColors.Window.B - 20)));
 
             public LocalListBox() {
                 // Variable item heights let multiline item text take as many lines as it needs.
