@@ -29,6 +29,8 @@ namespace Renlelia.GUI.Forms
         {
             McObjectId id = McObjectManager.SelectObject("Выберете объект");
             McObject mco = id.GetObject();
+            if (mco == null)
+                return;
 
             PropertyListForm frm = new PropertyListForm(mco);
             if (frm.ShowDialog() == DialogResult.OK)
