@@ -177,6 +177,7 @@ namespace Renlelia.GUI.Forms
         private Renlelia.GUI.Controls.TableEditor tableEditor;
         private static readonly Renlelia.Settings.McRegStorage settings = new Renlelia.Settings.McRegStorage();
         private McUndoPoint undoPoint;
+        private bool closingFromMenu;
 
         /// <summary>
         /// Mirrors the in-place cell editor's text into the formula text box. A failed cast or null
@@ -682,6 +683,8 @@ namespace Renlelia.GUI.Forms
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            if (!closingFromMenu)
+                undoPoint.Stop();
             // Disposes right after closing, so the form cannot be shown again after it is closed.
             base.Dispose();
         }
@@ -986,8 +989,8 @@ namespace Renlelia.GUI.Forms
         }
 
         /// <summary>
-        /// Enter renames the active cell through History. The delegates act on whichever cell is
-        /// active when undo runs, not on the cell edited here.
+        /// Enter renames the active cell through History. The delegates act on the cell edited
+        /// here, whichever cell is active when undo runs.
         /// </summary>
         private void mnemonicEditBox_KeyDown(object sender, KeyEventArgs e)
         {
@@ -996,17 +999,18 @@ namespace Renlelia.GUI.Forms
                 e.SuppressKeyPress = true;
                 try
                 {
-                    string oldValue = tableEditor.ActiveCell.Mnemonic;
+                    var cell = tableEditor.ActiveCell;
+                    string oldValue = cell.Mnemonic;
                     string newValue = mnemonicEditBox.Text;
                     tableEditor.History.Add(
                     delegate
                     {
-                        tableEditor.ActiveCell.Mnemonic = oldValue;
+                        cell.Mnemonic = oldValue;
                         mnemonicEditBox.Text = oldValue;
                     },
                     delegate
                     {
-                        tableEditor.ActiveCell.Mnemonic = newValue;
+                        cell.Mnemonic = newValue;
                         mnemonicEditBox.Text = newValue;
                     },
                     true);
@@ -1626,6 +1630,7 @@ namespace Renlelia.GUI.Forms
         /// </summary>
         private void closeToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            closingFromMenu = true;
             this.Close();
             this.undoPoint.Stop();
         }
@@ -1635,6 +1640,7 @@ namespace Renlelia.GUI.Forms
         /// </summary>
         private void closeWithoutSaveToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            closingFromMenu = true;
             this.Close();
             undoPoint.GetModifiedObjects();
             undoPoint.Undo();
