@@ -645,9 +645,9 @@ namespace Pelvira.Wpf.Controls.McGanttChart
                     // are trimmed.
                     for (var i = new DateTime(param.FromDate.Year, 1, 1); i <= param.ToDate; i = i.AddMonths(12))
                     {
-                        // Month is zero-based in the parameters, hence the plus one; an invalid
-                        // day, such as February 30, throws here.
-                        var tmpDate = new DateTime(i.Year, param.Month + 1, param.MonthDay);
+                        // Month is zero-based in the parameters, hence the plus one; a day past
+                        // the month's end, such as February 29 in a common year, is limited to it.
+                        var tmpDate = new DateTime(i.Year, param.Month + 1, Math.Min(param.MonthDay, DateTime.DaysInMonth(i.Year, param.Month + 1)));
                         if ((tmpDate >= param.FromDate) && (tmpDate <= param.ToDate))
                         {
                             dates.Add(tmpDate);

@@ -734,7 +734,7 @@ namespace Renlelia.GanttChartWpfControl
 			case 2:
 				for (DateTime year = new DateTime(param.FromDate.Year, 1, 1); year <= param.ToDate; year = year.AddMonths(12))
 				{
-					DateTime d = new DateTime(year.Year, param.Month + 1, param.MonthDay);
+					DateTime d = new DateTime(year.Year, param.Month + 1, Math.Min(param.MonthDay, DateTime.DaysInMonth(year.Year, param.Month + 1)));
 					if (d >= param.FromDate && d <= param.ToDate)
 					{
 						dates.Add(d);
