@@ -388,6 +388,9 @@ namespace Renlelia
                 // The contour is rebuilt only when editing a single room.
                 if (IsWallArea && objects.Count == 1)
                     objects[0].WallGroups.RebuildContour();
+
+                m_Value = null;
+                NotifyPropertyChanged("FormatedValue");
             }
         }
 
@@ -551,9 +554,14 @@ namespace Renlelia
                             * 0.001; // перевод из квадратных миллиметров
                 }
                 else
+                {
+                    double h = Convert.ToDouble(ps.ObjectProperties["height"]);
+                    if (h == -1)
+                        h = Convert.ToDouble(obj.source.ObjectProperties["height"]);
                     value = Convert.ToDouble(obj.source.ObjectProperties["Perimeter"])
-                            * Convert.ToDouble(ps.ObjectProperties["height"])
+                            * h
                             * 0.001;// перевод из квадратных миллиметров
+                }
             }
             else if (calculate_by == "perimeter")
             {

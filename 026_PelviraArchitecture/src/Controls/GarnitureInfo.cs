@@ -458,6 +458,8 @@ namespace Pelvira.Architecture.Controls
                 {
                     objects[0].WallGroups.RebuildContour();
                 }
+                m_Value = null;
+                NotifyPropertyChanged("FormatedValue");
             }
         }
 
@@ -639,8 +641,11 @@ namespace Pelvira.Architecture.Controls
                 else
                 {
                     // Used when the room has no wall groups: the stored room perimeter with this
-                    // line's own height, and -1 is not replaced here.
-                    val = Convert.ToDouble(obj.source.ObjectProperties["Perimeter"]) * Convert.ToDouble(ps.ObjectProperties["height"]) * 0.001;
+                    // line's own height, where -1 again means the room's height.
+                    double height = Convert.ToDouble(ps.ObjectProperties["height"]);
+                    if (height == -1)
+                        height = Convert.ToDouble(obj.source.ObjectProperties["height"]);
+                    val = Convert.ToDouble(obj.source.ObjectProperties["Perimeter"]) * height * 0.001;
                 }
             }
             else if (calc_by.StartsWith(GarnitureInfo.CalcBy_Perimeter))
