@@ -139,9 +139,12 @@ namespace Renlelia.JavaScript
                         return new MemberInfo[] { members[c] };
                 return null;
             }
-            // First() throws when no type has the prefix, so an unknown name raises an exception
-            // here instead of returning null.
-            var t = NiL.JS.NamespaceProvider.GetTypesByPrefix(@namespace + "." + name).First();
+            // Only a type whose full name is the member or lies below it counts; an unknown name
+            // returns null.
+            var prefix = @namespace + "." + name;
+            var t = NiL.JS.NamespaceProvider.GetTypesByPrefix(prefix).FirstOrDefault(x => x.FullName == prefix || x.FullName.StartsWith(prefix + ".", StringComparison.Ordinal));
+            if (t == null)
+                return null;
             var ind = t.FullName.IndexOf('.', @namespace.Length + 1);
             if (ind == -1)
                 return new MemberInfo[] { t };
