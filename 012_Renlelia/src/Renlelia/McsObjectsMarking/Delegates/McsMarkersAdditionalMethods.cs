@@ -21,8 +21,8 @@ namespace Renlelia.McsObjectsMarking.Delegates {
             // A size within 0.000001 of zero counts as flat.
             if (IsAprEqlsRlVls(bBl.SizeByX, 0) || IsAprEqlsRlVls(bBl.SizeByY, 0))
                 return -1;
-            // Returns the full diagonal of the box, e.g. a 3 by 4 box gives 5.
-            return Math.Sqrt(Math.Pow(bBl.SizeByX, 2.0) + Math.Pow(bBl.SizeByY, 2.0));
+            // Returns half the diagonal of the box, e.g. a 3 by 4 box gives 2.5.
+            return Math.Sqrt(Math.Pow(bBl.SizeByX, 2.0) + Math.Pow(bBl.SizeByY, 2.0)) / 2.0;
         }       
 
     }
