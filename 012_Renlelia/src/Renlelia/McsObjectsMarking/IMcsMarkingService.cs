@@ -472,8 +472,8 @@ namespace Renlelia.McsObjectsMarking
                 context.IncreasePosition();
                 for (int j = 0; j < i; j++)
                 {
-                    // The displacement step runs only when IsDisjoint returns true for the pair.
-                    if (mergedMarkersBoundForEveryObj[i].IsDisjoint(mergedMarkersBoundForEveryObj[j]))
+                    // The displacement step runs only when IsDisjoint returns false for the pair.
+                    if (!mergedMarkersBoundForEveryObj[i].IsDisjoint(mergedMarkersBoundForEveryObj[j]))
                     {
                         BoundBlock newBound = mergedMarkersBoundForEveryObj[i];
                         BoundBlock currRecordedPoint = mergedMarkersBoundForEveryObj[j];
@@ -489,7 +489,7 @@ namespace Renlelia.McsObjectsMarking
                 }
                 for (int j = i + 1; j < mergedMarkersBoundForEveryObj.Count; j++)
                 {
-                    if (mergedMarkersBoundForEveryObj[i].IsDisjoint(mergedMarkersBoundForEveryObj[j]))
+                    if (!mergedMarkersBoundForEveryObj[i].IsDisjoint(mergedMarkersBoundForEveryObj[j]))
                     {
                         BoundBlock newBound = mergedMarkersBoundForEveryObj[i];
                         BoundBlock currRecordedPoint = mergedMarkersBoundForEveryObj[j];
