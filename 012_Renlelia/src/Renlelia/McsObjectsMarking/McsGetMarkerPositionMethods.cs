@@ -76,10 +76,11 @@ namespace Renlelia.McsObjectsMarking
                     // Each marker gets a slice of the full turn proportional to its radius; the
                     // slices sum to 2*PI.
                     corrArr[i] = (Math.PI * pi2 * objRads[i] / sumAngl);
-                    // Ring radius at which a marker of radius r fits its slice: r / sin(slice/2).
+                    // Ring radius at which a marker of radius r fits its slice: r / sin(slice/2),
+                    // with the half slice capped at PI/2.
                     // A slice of PI/3 gives r / 0.5 = 2r. The largest value is used for all
                     // markers.
-                    double currRadius = objRads[i] / Math.Sin(corrArr[i] / pi2);
+                    double currRadius = objRads[i] / Math.Sin(Math.Min(corrArr[i] / pi2, Math.PI / pi2));
                     if (currRadius > maxRadius)
                         maxRadius = currRadius;
                 }
@@ -134,9 +135,9 @@ namespace Renlelia.McsObjectsMarking
             // box is flat in X or Y.
             double tol = Renlelia.McsObjectsMarking.McsMarkersPositionsBaseMethods.radiusCirclBy2DBoundBlock(objEntity.BoundingBox) / 3.0;
             var positions = new List<AnnotationPos>();
-            // The step is built from the ring radius, not from marker sizes, so all markers are
-            // spaced equally.
-            double corrFunc = (Math.PI * pi2 * tol);
+            // The step is a full turn divided by the marker count, not built from marker sizes, so
+            // all markers are spaced equally.
+            double corrFunc = (Math.PI * pi2 / markers.Count);
 
             if (markers.Count > 0)
             {
