@@ -82,7 +82,8 @@ namespace Renlelia.McsObjectsMarking
                 // The first marker is shifted left of the room centre and the second to the right.
                 double mod = (iter == 0 ? -1 : 1);
 
-                // corrMarkerPoss is freshly allocated and all zero here, so both offsets are zero.
+                // Each marker is offset from the room centre by half of its text width.
+                corrMarkerPoss[i] = markers[i].TextBounds.SizeByX / 2;
                 McBase.Point3d pos = roomPoint + new McBase.Vector3d(mod * corrMarkerPoss[i] * tol, 0, 0);
                 McBase.Vector3d offsTxVec = markersPositions[i]._textPos - markers[i].TextBounds.Center;
                 markersPositions[i]._textPos = pos + offsTxVec;
