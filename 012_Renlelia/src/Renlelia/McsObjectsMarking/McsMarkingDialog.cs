@@ -383,6 +383,7 @@ namespace Renlelia.McsObjectsMarking
 			// Cleared first so that if selection throws, the old ids are not reused.
 			// CheckForSelectedObjects then rejects the null value.
 			_selectedObjectsIds = null;
+			_patternsTypesObjects = null;
 
 			Pelvira.DatabaseServices.McSelectionSet selSet = new Pelvira.DatabaseServices.McSelectionSet();
 			selSet.ShowModalForm(this);
@@ -395,6 +396,7 @@ namespace Renlelia.McsObjectsMarking
 			// Hidden so the user can pick objects in the drawing, and shown again afterwards.
 			this.Hide();
 			_selectedObjectsIds = null;
+			_patternsTypesObjects = null;
 			_selectedObjectsIds = Pelvira.DatabaseServices.McObjectManager.SelectObjects(Renlelia.Properties.Resources.SelectObj);
 			labelSelectedObjects.Text = Renlelia.Properties.Resources.YouHaveSelected + Convert.ToString(_selectedObjectsIds.Length) + Renlelia.Properties.Resources.Objs;
 			this.Show();
@@ -597,7 +599,7 @@ namespace Renlelia.McsObjectsMarking
 		}
 
 		/// <summary>
-		/// Checking a folder checks each unchecked child, and each of those raises AfterCheck
+		/// Checking a folder by mouse or keyboard checks each unchecked child, and each of those raises AfterCheck
 		/// again. Every child therefore updates the counter and its own Tag through this same
 		/// handler. The counter includes folder nodes, so it is not a count of markers alone.
 		/// </summary>
@@ -614,7 +616,7 @@ namespace Renlelia.McsObjectsMarking
 
 			if (e.Node.Checked) // если это категория, то все дочерние - True
 			{
-				if (e.Node.Level == 0)
+				if (e.Node.Level == 0 && e.Action != TreeViewAction.Unknown)
 				{
 					for (int k = 0; k < e.Node.Nodes.Count; k++)
 					{
@@ -682,8 +684,8 @@ namespace Renlelia.McsObjectsMarking
 			}
 			else
 			{
-				// Restoring Checked on a folder raises AfterCheck, which checks all its children
-				// and changes _checkedMarkersCount again.
+				// Restoring Checked on a folder raises AfterCheck, which changes
+				// _checkedMarkersCount again.
 				for (int i = 0; i < treeViewMarkingType.Nodes.Count; i++)
 				{
 					if (treeViewMarkingType.Nodes[i].Tag != null)
