@@ -201,9 +201,8 @@ namespace Renlelia.PlacingService
                     (mark, entity, joints) =>
                     {
                         if (mark.Fixed || entity.Avatar.IsKindOf(typeof (McAnnotation))) return;
-                        // This count includes AnnotationPlace joints for every host, not just this
-                        // entity.
-                        joints.Add(new AnnotationPlace((AnnotationWrapper) mark, entity, joints.Count(x=>x is AnnotationPlace)));
+                        // This count includes only AnnotationPlace joints already on this entity.
+                        joints.Add(new AnnotationPlace((AnnotationWrapper) mark, entity, joints.Count(x=>x is AnnotationPlace && (x as AnnotationPlace).Host==entity)));
                     })
             }
         };
