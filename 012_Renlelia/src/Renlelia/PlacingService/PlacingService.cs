@@ -257,9 +257,10 @@ namespace Renlelia.PlacingService
             int result = 0;
             var connection = default(Connection);
 
-            // This runs before the argument checks, so a host that cannot be read throws here
-            // rather than reaching the "Invalid argument" path.
-            var donorEnt = @object.GetObject().Cast<McDbEntity>();
+            // This runs before the argument checks, so a host that cannot be read yields null and
+            // reaches the "Invalid argument" path.
+            var donorObj = @object.GetObject();
+            var donorEnt = donorObj == null ? null : donorObj.Cast<McDbEntity>();
             if (donorEnt == null || templateIds == null || markers == null)
             {
                 McContext.DebugOutputMessage("Invalid argument");
