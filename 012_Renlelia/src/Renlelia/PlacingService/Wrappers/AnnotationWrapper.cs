@@ -37,9 +37,8 @@ namespace Renlelia.PlacingService.Wrappers
                 if (an != null)
                 {
                     var it = an.TextPosition;
-                    // The text position is moved by minus v while the cached bounds move by plus
-                    // v.
-                    an.TextPosition = new Point3d(it.X - v.X, it.Y - v.Y, it.Z - v.Z);
+                    // The text position is moved by v, the same as the cached bounds.
+                    an.TextPosition = new Point3d(it.X + v.X, it.Y + v.Y, it.Z + v.Z);
                 }
             }
         }
