@@ -448,7 +448,10 @@ namespace Renlelia
                 {
                     Split();
                     TabElement te = new TabElement(Parent.document);
-                    Parent.document.Elements.Insert(CurrentElementIndex + 1, te);
+                    if (m_posInElement == 0 && CurrentElement is PrintElement && (CurrentElement as PrintElement).Length > 0)
+                        Parent.document.Elements.Insert(CurrentElementIndex, te);
+                    else
+                        Parent.document.Elements.Insert(CurrentElementIndex + 1, te);
                 }
                 else if (str == "\r" || str == "\r\n" || str == "\n\r" || str == "\n")
                 {//перевод строки создает новый параграф
@@ -651,7 +654,8 @@ namespace Renlelia
                         (Parent.document.Elements[i] as PrintElement).TextProperties.Font = FontCacher.GetFont(d);
                     }
 
-                    iPosition += (Parent.document.Elements[i] as PrintElement).Length;
+                    if (Parent.document.Elements[i] is PrintElement)
+                        iPosition += (Parent.document.Elements[i] as PrintElement).Length;
 
                     if (iPosition >= end)
                         break;

@@ -668,13 +668,17 @@ namespace Pelvira.WinForms.Controls
 					RemoveSelection(false);
 				}
 
-				// A tab or a non-breaking space becomes its own element after the current one, so
-				// Split comes first to cut the text at the caret.
+				// A tab or a non-breaking space becomes its own element after the current one (a tab
+				// at the start of a non-empty one goes before it), so Split comes first to cut the
+				// text at the caret.
 				if (sStrToInsert == "\t")
 				{
 					Split();
 					TabElement tabElement = new TabElement(Parent.Document);
-					Parent.Document.Elements.Insert(CurrentElementIndex + 1, tabElement);
+					if (m_posInElement == 0 && CurrentElement is PrintElement && (CurrentElement as PrintElement).Length > 0)
+						Parent.Document.Elements.Insert(CurrentElementIndex, tabElement);
+					else
+						Parent.Document.Elements.Insert(CurrentElementIndex + 1, tabElement);
 				}
 				else if (sStrToInsert == '\u00A0'.ToString())
 				{
