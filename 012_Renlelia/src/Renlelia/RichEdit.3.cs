@@ -75,6 +75,8 @@ namespace Renlelia
                         startPosition--;
                         if (sim == 0)
                         {
+                            if (index == 0)
+                                break;
                             index--;
                             currentElement = Parent.document.Elements[index];
                             if (!(currentElement is PrintText))
@@ -94,7 +96,9 @@ namespace Renlelia
                     // part of the word is selected.
                     if (m_posInElement == (CurrentElement as PrintText).Text.Length)
                     {
-                        if (CurrentElementIndex + 1 == Parent.document.Elements.Count)
+                        if (CurrentElementIndex + 1 == Parent.document.Elements.Count
+                            || !(Parent.document.Elements[CurrentElementIndex + 1] is PrintText)
+                            || (Parent.document.Elements[CurrentElementIndex + 1] as PrintText).Text.Length == 0)
                         {
                             SelectionStart = startPosition;
                             SelectionLength = endPosition - startPosition;
@@ -127,7 +131,10 @@ namespace Renlelia
                             else
                                 sim = -1;
                             if ((currentElement as PrintText).Text.Length == 0)
+                            {
+                                endPosition--;
                                 continue;
+                            }
                         }
                         sim++;
                         c = (currentElement as PrintText).Text[sim];
