@@ -589,6 +589,8 @@ namespace Renlelia
                         result.Append("}"); // конец описания уровня нумерации
                     }
 
+                    result.Append("\\listid").Append(list.Key);
+
                     result.Append("}"); // конец описания списка нумерации
                 }
 

@@ -520,7 +520,7 @@ namespace Pelvira.WinForms.Controls
 					rtf.Append("{\\*\\listtable");
 					foreach (KeyValuePair<int, int> list in lists)
 					{
-						rtf.Append("{\\list\\listtemplateid").Append(list.Key);
+						rtf.Append("{\\list\\listtemplateid").Append(list.Key).Append("\\listid").Append(list.Key);
 						foreach (NumerationLevel level in document.NumerationDescriptors[list.Key].Levels)
 						{
 							rtf.Append("{\\listlevel\\levelnfc").Append((int)level.Mode).Append("\\levelstartat").Append(level.StartIndex)
