@@ -415,7 +415,8 @@ namespace Renlelia {
             }
             public
             Fraction(Document parent) : base(parent) {
-
+                this.Numerator = new LinkedList<Element>();
+                this.Denomenator = new LinkedList<Element>();
             }
             public
             override
@@ -711,18 +712,18 @@ namespace Renlelia {
             #region Implementation
             /// <summary>
             /// Toggles a single style flag. If the flag is present it is removed, otherwise it is
-            /// added. The replacement font is requested from FontCacher with only the Style set on
-            /// a fresh descriptor.
+            /// added. The replacement font is requested from FontCacher with a descriptor built
+            /// from the current font and the new Style.
             /// </summary>
             private
             void
             ChangeFontEffects(FontStyle value) {
                 var fstyle = _font.Style;
                 switch (((value & _font.Style) != 0) ? 1 : 2) {
-                    case 1: _font = FontCacher.GetFont(new FontDescriptor() {       // в этому случае от style отнимается value черех система флагов
+                    case 1: _font = FontCacher.GetFont(new FontDescriptor(_font) {       // в этому случае от style отнимается value черех система флагов
                         Style = (FontStyle)((int)fstyle & ~((int)value))
                     }); break;
-                    case 2: _font = FontCacher.GetFont(new FontDescriptor() {
+                    case 2: _font = FontCacher.GetFont(new FontDescriptor(_font) {
                         Style = fstyle | value
                     }); break; // FontStyle style не содержит FontStyle value, сложить значения через логическое "или"
                 }
@@ -848,11 +849,11 @@ namespace Renlelia {
             FirstLineIndent {
                 get {
                     // NaN means the indent was not set explicitly. The list level's indent is used
-                    // first, then the document default, then -18. The list lookup reads
-                    // _owner.Parent before that is checked for null.
+                    // first, then the document default, then -18. The list lookup is skipped
+                    // when _owner.Parent is null.
                     if (Single.IsNaN(_firstLineIndent)) {
                         ListDescriptor d;
-                        if ((this._listDescriptorId != 0) && this._owner.Parent.ListTable.TryGetValue(this._listDescriptorId, out d)) { return d.Levels[_listLevel].FirstLineIndent; }
+                        if ((this._listDescriptorId != 0) && this._owner.Parent != null && this._owner.Parent.ListTable.TryGetValue(this._listDescriptorId, out d)) { return d.Levels[_listLevel].FirstLineIndent; }
                         if (this._owner.Parent != null) { return this._owner.Parent.FirstLineIndentDefault; }
                         return -18;
                     }
@@ -869,7 +870,7 @@ namespace Renlelia {
                     // Resolved in the same order as FirstLineIndent, with a final fallback of 36.
                     if (Single.IsNaN(_lineIndent)) {
                         ListDescriptor d;
-                        if ((this._listDescriptorId != 0) && this._owner.Parent.ListTable.TryGetValue(this._listDescriptorId, out d)) { return d.Levels[_listLevel].LineIndent; }
+                        if ((this._listDescriptorId != 0) && this._owner.Parent != null && this._owner.Parent.ListTable.TryGetValue(this._listDescriptorId, out d)) { return d.Levels[_listLevel].LineIndent; }
                         if (this._owner.Parent != null) { return this._owner.Parent.LineIndentDefault; }
                         return 36;
                     }
@@ -1094,8 +1095,7 @@ namespace Renlelia {
                         if (value == -1) {
                             this.numerationLevel = 0;
                             this.mode = NumerationMode.None;
-                        }
-                        if (value <= 9) {
+                        } else if (value <= 9) {
                             this.numerationLevel = value;
                         }
                         OnChanged(EventArgs.Empty);
