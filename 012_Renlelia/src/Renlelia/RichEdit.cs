@@ -144,8 +144,7 @@ namespace Renlelia
                 // by whole element lengths while walking backwards.
                 iPosition -= Caret.PositionInElement;
                 iCurrElemIdx--;
-                // Elements that are not PrintElement do not lower iCurrElemIdx, so the loop only
-                // ends if every element before the caret is a PrintElement.
+                // Elements that are not PrintElement are stepped over without changing iPosition.
                 while (iCurrElemIdx > -1)
                 {
                     currElement = document.Elements[iCurrElemIdx] as PrintElement;
@@ -178,8 +177,8 @@ namespace Renlelia
                             }
                         }
                         iPosition -= currElement.Length;
-                        iCurrElemIdx--;
                     }
+                    iCurrElemIdx--;
                 }
                 if (bRes)
                 {
@@ -246,8 +245,8 @@ namespace Renlelia
                             }
                         }
                         iPosition += currElement.Length;
-                        iCurrElemIdx++;
                     }
+                    iCurrElemIdx++;
                 }
                 iCurrElemIdx--;
                 if (bRes)
@@ -347,6 +346,11 @@ namespace Renlelia
         }
 
         /// <summary>
+        /// Set when the last Copy with a selection could not put the text on the clipboard.
+        /// </summary>
+        private bool _copyFailed;
+
+        /// <summary>
         /// copy text to clipboard
         /// </summary>
         public void Copy()
@@ -355,6 +359,7 @@ namespace Renlelia
             // may be left cleared.
             if (this.Caret.SelectionLength != 0)
             {
+                _copyFailed = false;
                 try
                 {
                     int iStart = Math.Min(this.Caret.SelectionStart, this.Caret.SelectionStart + this.Caret.SelectionLength);
@@ -390,6 +395,7 @@ namespace Renlelia
                 }
                 catch
                 {
+                    _copyFailed = true;
                 }
             }
         }
@@ -405,6 +411,10 @@ namespace Renlelia
             int end = Math.Max(Caret.SelectionStart, Caret.SelectionStart + Caret.SelectionLength);
             string clipboardContent = "";
             this.Copy();
+            if (start != end && _copyFailed)
+            {
+                return;
+            }
             // The content is read back from the clipboard only when there is a selection; if
             // another process changes the clipboard in between, undo pastes whatever is there now.
             if (start != end && System.Windows.Forms.Clipboard.ContainsData("RichEditFormat"))
