@@ -184,7 +184,9 @@ namespace Renlelia.Scripting.Expressions
         public virtual SObject GetEntity(string name, bool create)
         {
             SObject res = null;
-            // Prototype entries win over this context's own entries with the same name.
+            // This context's own entries win over prototype entries with the same name.
+            if (entities != null && entities.TryGetValue(name, out res))
+                return res;
             if (this.Prototype != null && this.Prototype != this)
                 res = this.Prototype.GetEntity(name, false);
 
