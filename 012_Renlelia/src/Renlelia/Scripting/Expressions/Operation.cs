@@ -320,6 +320,8 @@ namespace Renlelia.Scripting.Expressions
 							{
 								if (!(First is Operation))
 									throw new ArgumentException("Invalid range description");
+								while (char.IsWhiteSpace(code[index - 1]))
+									index--;
 								index -= First.Code.Length;
 								op = true;
 								First = new Range(code, index);

@@ -21,11 +21,11 @@ namespace Renlelia.Scripting.Expressions
             // A cell reference is letters for the column followed by digits for the row.
             Regex regex = new Regex(@"([a-zA-Z]+)(\d+)");
             
-            // Match may start later than index if other text precedes the reference; the parse
-            // then goes on from index plus the match length.
+            // The reference must start exactly at index; the parse then goes on from index plus
+            // the match length.
             var match = regex.Match(code, index);
             
-            if (!match.Success)
+            if (!match.Success || match.Index != index)
                 throw new ArgumentException("Invalid range defenition");
             
             startColumn = Util.ConvertIndex(match.Groups[1].Value);
@@ -48,9 +48,11 @@ namespace Renlelia.Scripting.Expressions
                 index++;
             while (char.IsWhiteSpace(code[index]));
 
-            // The end cell is matched in a substring, so its match is not required to start
-            // exactly at index.
-            match = regex.Match(code.Substring(index));
+            // The end cell must also start exactly at index.
+            match = regex.Match(code, index);
+
+            if (!match.Success || match.Index != index)
+                throw new ArgumentException("Invalid range defenition");
 
             endColumn = Util.ConvertIndex(match.Groups[1].Value);
 
