@@ -125,8 +125,7 @@ namespace Renlelia.TableToDocsShapers
             wordParagraf.Range.Font.Color = Microsoft.Office.Interop.Word.WdColor.wdColorBlack;
             wordParagraf.Range.Font.Italic = 0;
             wordParagraf.Range.Font.Underline = Microsoft.Office.Interop.Word.WdUnderline.wdUnderlineNone;
-            // Clears the text just placed in the paragraph, so a paragraph added without a
-            // template ends up empty.
+            // Clears the paragraph's text, so the text is placed only after this call.
             wordParagraf.Range.Text = "";
             wordParagraf.Range.Paragraphs.Alignment = Microsoft.Office.Interop.Word.WdParagraphAlignment.wdAlignParagraphLeft;
             wordParagraf.Range.ParagraphFormat.LineSpacingRule = Microsoft.Office.Interop.Word.WdLineSpacing.wdLineSpaceSingle;
@@ -304,10 +303,7 @@ namespace Renlelia.TableToDocsShapers
                     wordDocument.Close(ref _falseObj, ref _missingObj, ref _missingObj);
                     wordDocument = null;
                 }
-                // A failed open quits the whole Word instance and sets the caller's reference to
-                // null. When _appSource is passed, every later Word call on the report fails.
-                wordApp.Quit(ref _missingObj, ref _missingObj, ref _missingObj);
-                wordApp = null;
+                // A failed open leaves the Word instance running for the caller.
                 return null;
             }
             return wordDocument;
@@ -559,8 +555,8 @@ namespace Renlelia.TableToDocsShapers
             if (template == null)
             {
                 wordParagraf = targetDoc.Paragraphs.Add(ref paragrafEnd);
-                wordParagraf.Range.Text = CompileText(leftText, rightText, pasteToTheEnd);
                 MakeStandartParagrafFormat(wordParagraf);
+                wordParagraf.Range.Text = CompileText(leftText, rightText, pasteToTheEnd);
             }
             else
             {
@@ -584,8 +580,7 @@ namespace Renlelia.TableToDocsShapers
                 wordParagraf.LeftIndent = template.Paragraphs[takeTemplateFromParagraf].LeftIndent;
                 wordParagraf.RightIndent = template.Paragraphs[takeTemplateFromParagraf].RightIndent;
 
-                // Text is set after formatting. In the template-free branch, formatting runs after
-                // the text instead.
+                // Text is set after formatting, as in the template-free branch.
                 wordParagraf.Range.Text = CompileText(leftText, rightText, pasteToTheEnd);
             }
             return true;
@@ -879,7 +874,7 @@ namespace Renlelia.TableToDocsShapers
                 return false;
             }
             // The template is opened after both source files are read. A source that fails to open
-            // quits Word before this point.
+            // returns before this point.
             Microsoft.Office.Interop.Word._Document tmp = GetTemplate(template);
             if (tmp == null)
             {
@@ -1018,12 +1013,13 @@ namespace Renlelia.TableToDocsShapers
             }
 
             String sourceName = (String)source;
-            // The opened document is kept open, not closed, so every successful check leaves one
-            // more document open in Word.
-            if (OpenDocFile(ref _appSource, sourceName) == null)
+            // The opened document is closed again, keeping the Word instance running.
+            Microsoft.Office.Interop.Word._Document doc = OpenDocFile(ref _appSource, sourceName);
+            if (doc == null)
             {
                 return false;
             }
+            CloseDoc(ref _appSource, ref doc, false);
             
             return true;
         }
