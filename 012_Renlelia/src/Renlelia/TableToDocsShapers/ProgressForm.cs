@@ -67,7 +67,7 @@ namespace Renlelia.TableToDocsShapers
             this.position++;
             // Redraws only when more than 40 ms have passed since lastUpdate. Because lastUpdate
             // is never assigned, it stays 0, so this is true nearly always.
-            if (Environment.TickCount - this.lastUpdate > 40)
+            if (unchecked((uint)(Environment.TickCount - this.lastUpdate)) > 40)
             {
                 // Value throws once position goes past Maximum, so the callers must not increase
                 // it beyond GetMax().
@@ -79,7 +79,7 @@ namespace Renlelia.TableToDocsShapers
         public void IncreasePosition(int inc)
         {
             this.position+=inc;
-            if (Environment.TickCount - lastUpdate > 40)
+            if (unchecked((uint)(Environment.TickCount - lastUpdate)) > 40)
             {
                 progressBar_ReportCreation.Value = this.position;
                 progressBar_ReportCreation.Refresh();
