@@ -146,7 +146,7 @@ namespace Renlelia
 
         //DwmExtendFrameIntoClientArea
         [DllImport("dwmapi.dll", PreserveSig = true, EntryPoint = "DwmExtendFrameIntoClientArea")]
-        private static extern Int32 _DwmExtendFrameIntoClientArea(IntPtr hWnd, ref Int32[] pMarInset);
+        private static extern Int32 _DwmExtendFrameIntoClientArea(IntPtr hWnd, Int32[] pMarInset);
         /// <summary>
         /// Kept out of line so a missing dwmapi.dll surfaces as an exception inside the caller,
         /// which the public wrapper below can catch.
@@ -154,7 +154,7 @@ namespace Renlelia
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void DwmExtendFrameIntoClientAreaCaller(IntPtr hWnd, ref Int32[] pMarInset)
         {
-            _DwmExtendFrameIntoClientArea(hWnd, ref pMarInset);
+            _DwmExtendFrameIntoClientArea(hWnd, pMarInset);
             return;
         }
         public static void DwmExtendFrameIntoClientArea(IntPtr hWnd, ref Int32[] pMarInset)
