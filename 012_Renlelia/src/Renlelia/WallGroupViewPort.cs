@@ -15,6 +15,22 @@ namespace Renlelia
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern IntPtr SetWindowLong(IntPtr hWnd, int nIndex, IntPtr newWndProc);
 
+        [DllImport("user32.dll", EntryPoint = "GetWindowLongPtr", CharSet = CharSet.Auto)]
+        private static extern IntPtr GetWindowLongPtr64(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr", CharSet = CharSet.Auto)]
+        private static extern IntPtr SetWindowLongPtr64(IntPtr hWnd, int nIndex, IntPtr newWndProc);
+
+        private static IntPtr GetWindowLongAny(IntPtr hWnd, int nIndex)
+        {
+            return IntPtr.Size == 8 ? GetWindowLongPtr64(hWnd, nIndex) : GetWindowLong(hWnd, nIndex);
+        }
+
+        private static IntPtr SetWindowLongAny(IntPtr hWnd, int nIndex, IntPtr newWndProc)
+        {
+            return IntPtr.Size == 8 ? SetWindowLongPtr64(hWnd, nIndex, newWndProc) : SetWindowLong(hWnd, nIndex, newWndProc);
+        }
+
         delegate int WindowProcedure(IntPtr hWnd, uint msg, uint wParam, int lParam);
 
         IntPtr _oldWindowProc = IntPtr.Zero;
@@ -47,20 +63,20 @@ namespace Renlelia
             // Skipped when a hook is already installed. Installing twice would store this
             // procedure as the "old" one, so every message would be forwarded back into itself.
             if (this.Handle != IntPtr.Zero && _oldWindowProc == IntPtr.Zero)
-                _oldWindowProc = SetWindowLong(this.Handle, -4, Marshal.GetFunctionPointerForDelegate(_newWindowProc));
+                _oldWindowProc = SetWindowLongAny(this.Handle, -4, Marshal.GetFunctionPointerForDelegate(_newWindowProc));
         }
 
         void UninstallHook()
         {
             if (this.Handle != IntPtr.Zero && _oldWindowProc != IntPtr.Zero)
             {
-                IntPtr proc = GetWindowLong(this.Handle, -4);
+                IntPtr proc = GetWindowLongAny(this.Handle, -4);
                 IntPtr component = Marshal.GetFunctionPointerForDelegate(_newWindowProc);
                 // Restores the old procedure only if this hook is still the current one. If
                 // another hook was installed later, nothing is removed.
                 if (proc == component)
                 {
-                    SetWindowLong(this.Handle, -4, _oldWindowProc);
+                    SetWindowLongAny(this.Handle, -4, _oldWindowProc);
                     _oldWindowProc = IntPtr.Zero;
                 }
             }
