@@ -59,22 +59,22 @@ namespace Renlelia
 			state.LastParagraphDelemitter.TextProperties.Brush	   = state.Brush;
 			state.LastParagraphDelemitter.TextProperties.FontEffects = state.Effects;
 
-			// The guard does not cover pos + 1 itself, so a \par that is the last fragment of its
-			// node reaches Fragments[pos + 1] out of range.
+			// Fragments[pos + 1] is read only where it exists; a \par that is the last fragment of
+			// its node gets list id 0.
 			if (node.Fragments.Count > pos && pos > -1) {
 				// Только в текущем заходе на разбор подобного кода нашелся такой прикол:
 				// {
 				// {\plain\f0\fs22{\listtext ...
 				// неизвестно почему, но в \}) } пере \par вставилось два node-а
 				// solution: \listtext должен находиться не далее 1-го фрагмента после \par
-				if (!(node.Fragments[pos + 1] is Pelvira.Text.RTF.Node) && node.Fragments.Count > pos + 2)
+				if (node.Fragments.Count > pos + 2 && !(node.Fragments[pos + 1] is Pelvira.Text.RTF.Node))
 					if (node.Fragments[pos + 2] is Pelvira.Text.RTF.Node)
 						pos = pos + 1;
 				
 				// A paragraph counts as a list item only when the next group holds a \listtext
 				// tag; it then takes the list id remembered from the last \ls, otherwise the id is
 				// reset to 0.
-				if (node.Fragments[pos + 1] is Pelvira.Text.RTF.Node) {
+				if (node.Fragments.Count > pos + 1 && node.Fragments[pos + 1] is Pelvira.Text.RTF.Node) {
 					var n1 = node.Fragments[pos + 1] as Pelvira.Text.RTF.Node;
 					if (n1.Fragments.Count > 0) {
 						var n2 = n1.Fragments.OfType<Pelvira.Text.RTF.Tag>().Where(x => x.Name == "listtext");						
@@ -235,9 +235,8 @@ namespace Renlelia
 							blue = tag.Parameter; 
 							break;
 						default: 
-							// Any other tag inside an entry makes the parser skip fragments until
-							// the next ';', and that ';' does not store a colour.
-							inToken = true; 
+							// Any other tag inside an entry is ignored; the entry is still stored
+							// at the next ';'.
 							break;
 					}
 				  } else if (node.Fragments[i] is Pelvira.Text.RTF.Plain && (node.Fragments[i] as Pelvira.Text.RTF.Plain).Text == ";") { 
