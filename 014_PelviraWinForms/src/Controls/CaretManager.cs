@@ -759,7 +759,7 @@ namespace Pelvira.WinForms.Controls
 						AcceptPosition(m_position);
 					}
 
-					PrintText printTextElement = Parent.Document.Elements[CurrentElementIndex] as PrintText; // Текущий текстовый элемент
+					PrintText printTextElement = CurrentElementIndex < Parent.Document.Elements.Count ? Parent.Document.Elements[CurrentElementIndex] as PrintText : null; // Текущий текстовый элемент
 					if (printTextElement == null || Parent.Document.Elements.Count <= CurrentElementIndex)
 					{
 						printTextElement = new PrintText(Parent.Document)
@@ -782,7 +782,7 @@ namespace Pelvira.WinForms.Controls
 							printTextElement.TextProperties.CopyFrom((Parent.Document.Elements[CurrentElementIndex] as NonBreakingSpaceElement).TextProperties);
 						}
 
-						Parent.Document.Elements.Insert(CurrentElementIndex + 1, printTextElement);
+						Parent.Document.Elements.Insert(Math.Min(CurrentElementIndex + 1, Parent.Document.Elements.Count), printTextElement);
 					}
 					else
 					{
