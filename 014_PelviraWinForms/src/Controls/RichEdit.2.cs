@@ -116,6 +116,7 @@ namespace Pelvira.WinForms.Controls
                     // Shift is read once here and captured, so undo and redo replay the direction
                     // of the original press even if modifier keys differ later.
                     bool bShiftPressed = ((ModifierKeys & Keys.Shift) != Keys.None);
+                    bool bShiftLowered = false;
 
                     // Текущий параграф
                     ParagraphDelimiter prevPar = null;
@@ -169,7 +170,10 @@ namespace Pelvira.WinForms.Controls
                                                 {
                                                     // Если нажат Shift - отменяем смещение
                                                     if (bShiftPressed)
-                                                        par.Properties.NumerationLevel += 1;
+                                                    {
+                                                        if (bShiftLowered)
+                                                            par.Properties.NumerationLevel += 1;
+                                                    }
                                                     else par.Properties.NumerationLevel -= 1;
                                                 }
                                                 else
@@ -240,7 +244,8 @@ namespace Pelvira.WinForms.Controls
                                                     {
                                                         // Shift+Tab stops at level 0 and never lowers the
                                                         // level below it.
-                                                        if (par.Properties.NumerationLevel > 0)
+                                                        bShiftLowered = par.Properties.NumerationLevel > 0;
+                                                        if (bShiftLowered)
                                                             par.Properties.NumerationLevel -= 1;
                                                     }
                                                     else
