@@ -312,6 +312,9 @@ namespace Pelvira.WinForms.Controls
                 Caret.AcceptPosition(Caret.Position);
             }
 
+            if (gbuf == null)
+                return;
+
             // Painting always goes into the gbuf buffer graphics, not into a Graphics from the
             // window.
             PaintEventArgs pe = new PaintEventArgs(gbuf.Graphics, this.ClientRectangle);
@@ -470,6 +473,7 @@ namespace Pelvira.WinForms.Controls
             int selLength = Caret.SelectionLength;
             int iSelStart = 0;
             int iSelEnd = 0;
+            bool bInserted = false;
             // Selection bounds are read in order, start before end.
             Caret.GetSelectionPositions(out iSelStart, out iSelEnd);
             History.ExecuteAndStore(() =>
@@ -478,7 +482,7 @@ namespace Pelvira.WinForms.Controls
                 // the close bracket, which is back at iSelEnd once the open one is gone.
                 if (iSelStart != iSelEnd)
                 {
-                    if (iSelStart > 0)
+                    if (iSelStart > 0 && bInserted)
                     {
                         Caret.SelectionStart = iSelStart;
                         Caret.SelectionLength = 1;
@@ -508,7 +512,8 @@ namespace Pelvira.WinForms.Controls
                 if (selLength != 0)
                 {
                     // With a paragraph selected, brackets are not added.
-                    if (!IsAnyParagraphSelected())
+                    bInserted = !IsAnyParagraphSelected();
+                    if (bInserted)
                     {
                         Caret.SelectionStart = Caret.Position;
                         Caret.SelectionLength = 0;
@@ -1140,9 +1145,9 @@ namespace Pelvira.WinForms.Controls
             if (this.Document.Elements == null) return;
             if (Document.Elements.Count < 1) return;
 
-            // Decides which delimiter ends the search. With Include any ParagraphDelimiter stops
-            // it. In other modes only a numbered one stops it, so unnumbered paragraphs join the
-            // one around them.
+            // Decides which delimiter ends the search. With Include only a numbered one stops it,
+            // so unnumbered paragraphs join the one around them. In other modes any
+            // ParagraphDelimiter stops it.
             Func<int, bool> conditionFunc =
                 (j) => mode != NonNumeratedParsMode.Include ? !(Document.Elements[j] is ParagraphDelimiter) : (!(Document.Elements[j] is ParagraphDelimiter) || !(Document.Elements[j] as ParagraphDelimiter).IsNumerated());
 
