@@ -69,7 +69,7 @@ namespace Pelvira.WinForms.Controls {
             /// or is not empty. Empty paragraphs with no numbering in between are skipped.
             /// </summary>
             public void MakeCurrentParNumerated() {
-                var paragraph = CurrentParagraph;
+                var paragraph = CurrentParagraph != null ? CurrentParagraph.PrevParagraph : null;
                 while( paragraph != null ) {
                     if( paragraph.Properties.NumerationDescriptorID != 0 || paragraph.Elements.Count != 0 ) {
                         break;
@@ -962,7 +962,7 @@ namespace Pelvira.WinForms.Controls {
                     }
                 } else if( CurrentElement != null && ( CurrentElement is PrintElement ) ) {
                     if( findLeftBound ) {
-                        newPos -= ( CurrentElement as PrintElement ).Length - m_posInElement;
+                        newPos -= m_posInElement;
                         newPosInElement = 0;
                     } else {
                         newPos += ( CurrentElement as PrintElement ).Length - m_posInElement;
