@@ -406,9 +406,15 @@ namespace Renlelia
 								case "list":
 									listtable = new ListDescriptor();
 									break;
+								case "listid":
+									// Overrides name a list by its list id, so that id replaces the template
+									// id the list was stored under; a list without one keeps its template id.
+									foreach (int key in p.listTable.Where(d => d.Value == listtable).Select(d => d.Key).ToList())
+										p.listTable.Remove(key);
+									goto case "listtemplateid";
 								case "listtemplateid":
 
-									// If a template id is already bound to a different descriptor,
+									// If an id is already bound to a different descriptor,
 									// the whole list table stops being read at that point.
 									if (p.listTable.ContainsKey(tag1.Parameter) && p.listTable[tag1.Parameter] != listtable)
 										return false;

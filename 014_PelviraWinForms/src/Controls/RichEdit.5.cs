@@ -379,8 +379,8 @@ namespace Pelvira.WinForms.Controls
 
                         for (int i = 1; i < node.Fragments.Count; i++)
                         {
-                            // Any tag other than red, green or blue makes the reader skip
-                            // fragments up to and including the next ';'.
+                            // Tags other than red, green or blue are ignored, so the entry is
+                            // still stored at its ';'.
                             if (colorIsProread)
                             {
                                 colorIsProread = !((node.Fragments[i] is Plain) && ((node.Fragments[i] as Plain).Text == ";"));
@@ -403,7 +403,6 @@ namespace Pelvira.WinForms.Controls
                                         blue = tag.Parameter;
                                         break;
                                     default:
-                                        colorIsProread = true;
                                         break;
                                 }
                             }
@@ -637,8 +636,15 @@ namespace Pelvira.WinForms.Controls
                                             case "list":
                                                 dscr = new NumerationDescriptor();
                                                 break;
+                                            case "listid":
+                                                // Overrides name a list by its list id, so that id
+                                                // replaces the template id the list was stored
+                                                // under; a list without one keeps its template id.
+                                                foreach (int key in p.dictNumerationDescriptors.Where(d => d.Value == dscr).Select(d => d.Key).ToList())
+                                                    p.dictNumerationDescriptors.Remove(key);
+                                                goto case "listtemplateid";
                                             case "listtemplateid":
-                                                // A template id already bound to a different
+                                                // An id already bound to a different
                                                 // descriptor ends reading of the whole list table,
                                                 // and later lists are not read.
                                                 if (p.dictNumerationDescriptors.ContainsKey(itab.Parameter))
