@@ -525,7 +525,7 @@ namespace Pelvira.WinForms.Controls
 								PrintText printText = this.Document.Elements[i] as PrintText;
 								if (printText.Text.Length > 0 && char.IsWhiteSpace(printText.Text[0]))
 								{
-									num3 += printText.Text.Length;
+									num3++;
 								}
 							}
 						}
@@ -542,19 +542,11 @@ namespace Pelvira.WinForms.Controls
 								// its share of whitespace elements seen so far. With 30 spare
 								// pixels and 3 spaces, words after the first space shift 10, after
 								// the second 20.
-								num2 = num * (float)num4 / (float)num3;
+								num2 = (num3 > 0) ? num * (float)num4 / (float)num3 : 0f;
 								printElement.Location = new PointF(printElement.Location.X + num2, printElement.Location.Y + height);
 							}
 						}
 						prewDragedPos = index;
-						if (pp != null && pp.LineSpacingMult)
-						{
-							y += height * pp.LineSpacing;
-						}
-						else
-						{
-							y += Math.Max((pp == null) ? 0f : pp.LineSpacing, height);
-						}
 						heightIsValid = false;
 						x = pp.LineIndent;
 						return num;
