@@ -47,8 +47,8 @@ namespace Pelvira.WinForms.Controls
 		{
 			ToolStripMenuItem itemMenu = new ToolStripMenuItem();
 			itemMenu.Text = MenuItemText;
-			// Command is called without a null check, so a click with no command set throws.
-			itemMenu.Click += (s, e) => Command.Invoke();
+			// A click with no command set does nothing.
+			itemMenu.Click += (s, e) => { if (Command != null) Command.Invoke(); };
 			// A null submenu list gives a plain item; each element builds its own item, so nested
 			// submenus and separators can be mixed.
 			if (this.SubMenuElements != null)
