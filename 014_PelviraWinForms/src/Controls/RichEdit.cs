@@ -265,7 +265,7 @@ namespace Pelvira.WinForms.Controls
 						// Embedded blocks are rebuilt from their source so the visible text
 						// matches the source, keeping the original text properties.
 						string visibleEmbedTextWithTags = Pelvira.Text.McEmbedHelper.GetVisibleEmbedTextWithTags(mcEmbededBlock.Source);
-						string text = RichEdit.plainToRtf(visibleEmbedTextWithTags);
+						string text = RichEdit.plainToRtf(visibleEmbedTextWithTags, false);
 						McEmbededBlock mcEmbededBlock2 = new McEmbededBlock(this.Document, mcEmbededBlock.Source);
 						mcEmbededBlock2.TextProperties.CopyFrom(mcEmbededBlock.TextProperties);
 						mcEmbededBlock2.UpdateVisibleValue(text);

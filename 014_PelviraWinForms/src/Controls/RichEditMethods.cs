@@ -113,10 +113,14 @@ namespace Pelvira.WinForms.Controls
         /// plain text
         /// </param>
         ///
+        /// <param name="escape">
+        /// false keeps RTF tags in the text, as an embed's visible text carries them
+        /// </param>
+        ///
         /// <returns>
         /// converted string
         /// </returns>
-        protected static string plainToRtf(string plain)
+        protected static string plainToRtf(string plain, bool escape = true)
         {
             StringBuilder sb = new StringBuilder(@"{\rtf1");
             sb.Append(@"\ansi");
@@ -139,7 +143,7 @@ namespace Pelvira.WinForms.Controls
                         if (i > 0)
                             sb.Append(@" ");
 
-                        sb.Append(lines[i]);
+                        sb.Append(escape ? new Plain(lines[i]).ToString() : lines[i]);
                         sb.Append(@"\par");
                     }
 
@@ -294,7 +298,8 @@ namespace Pelvira.WinForms.Controls
                     if (Document.Elements[i] is ParagraphDelimiter &&
                         (Document.Elements[i] as ParagraphDelimiter).HasVisibleText())
                         return true;
-                    count += (Document.Elements[i] as PrintElement).Length;
+                    if (Document.Elements[i] is PrintElement)
+                        count += (Document.Elements[i] as PrintElement).Length;
                 }
                 else
                 {
@@ -402,7 +407,7 @@ namespace Pelvira.WinForms.Controls
         {
             PointF lastPositionInRText = pe.Location;
             float newW = lastPositionInRText.X;
-            var str = (pe as PrintText).Text;
+            var str = pe is PrintText ? (pe as PrintText).Text : string.Empty;
             float firstPosition = newW;
             // When the element starts right of the caret X, the caret goes to the element start
             // without measuring.
