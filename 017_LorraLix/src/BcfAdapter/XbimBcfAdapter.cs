@@ -179,7 +179,7 @@ namespace BcfAdapter
             // ReSharper disable once UnusedVariable
             bool isBcfVersion_lower_2_1 = isBcfVersion_1_0 || IsBcfVersionLower_2_1(bcfVersion);
 
-            var customComment = new CustomComment(bcfComment.Topic.ID);
+            var customComment = new CustomComment(bcfComment.Topic != null ? bcfComment.Topic.ID : customTopic.Guid);
             customComment.Author = bcfComment.Author;
             customComment.Comment = bcfComment.Comment;
             customComment.Date = bcfComment.Date;
@@ -1393,7 +1393,7 @@ namespace BcfAdapter
                         {
                             // In 1.0 a comment whose viewpoint snapshot is not the topic's first
                             // snapshot is removed rather than written.
-                            if(editedComment.Viewpoints[0].SnapshotName != editedTopic.Snapshots[0].Key)
+                            if(editedComment.Viewpoints[0].SnapshotName != Path.GetFileNameWithoutExtension(editedTopic.Snapshots[0].Key))
                             {
                                 nativeTopic.Markup.Comments.RemoveAll(x => x.Guid == editedComment.Guid);
                                 continue;
