@@ -92,12 +92,10 @@ namespace BcfWpf {
         private BitmapImage ByteArrayToBitmapImage(byte[] byteArray) {
             System.Drawing.Bitmap bitmap;
             // convert to bitmap first
-            using(var stream = new MemoryStream(byteArray)) {
-                bitmap = new System.Drawing.Bitmap(stream);
-            }
-            
+            using(var stream = new MemoryStream(byteArray))
             // bitmap to bitmap image
             using(var memory = new MemoryStream()) {
+                bitmap = new System.Drawing.Bitmap(stream);
                 // Re-encoding as Bmp gives WPF a single, known format to decode, whatever format
                 // the incoming bytes used.
                 bitmap.Save(memory, ImageFormat.Bmp);
