@@ -1687,9 +1687,9 @@ namespace LorraLix.BcfWpf
             {
                 var tvi = bcfTreeViewItems[i];
 
-                // After the last saved index, the iterator is never reset, so indexing past the
-                // end throws and the activation catch ends it.
-                if (treeViewItemIndicesIterator != -1 && i == m_aDocRep.ExpandedTviIndices[treeViewItemIndicesIterator])
+                // After the last saved index, the iterator stays past the end and the remaining
+                // items are collapsed.
+                if (treeViewItemIndicesIterator != -1 && treeViewItemIndicesIterator < m_aDocRep.ExpandedTviIndices.Count && i == m_aDocRep.ExpandedTviIndices[treeViewItemIndicesIterator])
                 {
                     tvi.IsExpanded = true;
                     treeViewItemIndicesIterator += 1;
