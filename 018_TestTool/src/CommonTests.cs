@@ -83,7 +83,7 @@ namespace TestTool
                             {
                                 // Empty pieces, such as the one after the trailing ';' of a handle
                                 // list, are skipped here. The other commands that build a
-                                // selection do not skip them.
+                                // selection skip them as well.
                                 if (str1.Length != 0)
                                 {
                                     entId = McObjectId.FromHandle(Test.strHandleToLong(str1));
@@ -495,6 +495,7 @@ namespace TestTool
                         else
                         {
                             McContext.ShowNotification("Test failure");
+                            throw new Exception("Test failure");
                         }
 
                     }//if
@@ -556,8 +557,9 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
-                            // Each handle in the cell is added to the selection, including empty
-                            // pieces, so a trailing ';' passes an empty string to strHandleToLong.
+                            // Each handle in the cell is added to the selection. Empty pieces,
+                            // such as the one after a trailing ';', are skipped.
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -626,6 +628,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -696,6 +699,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -781,6 +785,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -847,6 +852,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -915,6 +921,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -987,6 +994,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -1057,6 +1065,7 @@ namespace TestTool
                         McObjectId entId = new McObjectId();
                         foreach (string str in arrayObjects)
                         {
+                            if (str.Length == 0) continue;
                             entId = McObjectId.FromHandle(Test.strHandleToLong(str));
                             McObjectManager.SelectionSet.AddToSelection(entId);
                         }
@@ -1454,15 +1463,16 @@ namespace TestTool
                             result = true;
                         }
 
-                        // Each contour overwrites result, so the outcome is decided by the last
-                        // contour that has matching point counts. A contour with a different count
-                        // is skipped and does not fail the hatch.
+                        // Any contour with a differing point or a different point count fails
+                        // the hatch.
                         if (pointsDiffer)
                         {
                             Pelvira.AplicationServices.McContext.ShowNotification("false");
-                            result = false;
+                            return false;
                         }
                     }
+                    else
+                        return false;
                 }
             }
 
