@@ -826,7 +826,7 @@ namespace TestTool
 
             // Запускаем процесс
             System.Diagnostics.Process process = System.Diagnostics.Process.Start(procStartInfo);
-            
+            process.StandardOutput.ReadToEnd();
             process.WaitForExit();
 
         }

@@ -294,12 +294,12 @@ namespace TestTool
 					bool fl = false;
 					for (int j = 0; j < entity.Columns.Count; j++)
 					{
-						if (entity.Rows[i].Cells[j].FillColor == Test.falseColor)
+						if (entity.Rows[i].Cells[j].FillColor == Test.trueColor)
 						{
 							fl = true;
 						}
 					}
-					if (!fl)
+					if (fl)
 					{
 						entity.Rows.Delete(i);
 					}
@@ -529,6 +529,7 @@ namespace TestTool
 						UseShellExecute = false,
 					};
 				Process p = Process.Start(procInfo);
+				p.StandardOutput.ReadToEnd();
 				p.WaitForExit();
 			}
 		}

@@ -54,10 +54,11 @@ namespace TestTool.Tests
 			Assert.NotEqual(Test.trueColor, table[1, 0].FillColor);
 			Assert.NotEqual(Test.trueColor, passed.GetObjectOfType<McDbEntity>().Color);
 			passed.GetObjectOfType<McDbEntity>().Color = Test.trueColor;
+			table[1, 0].FillColor = Test.trueColor;
 			Run("T_DEL_TRUE_OBJECTS");
 			Assert.Equal(new[] { other }, Test.GetIds(Guid.Empty, "0").ToArray());
 			Run("T_DEL_TRUE_ROWSTABLE");
-			Assert.Equal(1, table.Rows.Count);
+			Assert.Equal(2, table.Rows.Count);
 		}
 	}
 }
