@@ -64,7 +64,7 @@ namespace LorreVan.Architecture
             get
             {
                 var relProjectsElement = Model.RelationHelper.ProjectsElement(this).FirstOrDefault();
-                return relProjectsElement != null ? Model.Objects(relProjectsElement.RelatedFeatureElement) as MaterialElement : null;
+                return relProjectsElement != null ? Model.Objects(relProjectsElement.RelatingElement) as MaterialElement : null;
             }
         }
         
