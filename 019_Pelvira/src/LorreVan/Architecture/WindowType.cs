@@ -175,7 +175,7 @@ namespace LorreVan.Architecture
 						// project units, and their panel property sets are not attached.
 						UnitOfMeasure uomMeters = new UnitOfMeasure(model, UnitName.Meters, UnitPrefix.None);
 
-						depth = UnitConverter.ConvertValue(0.1, Project.DefaultUnits.DefaultLengthUnit, uomMeters);
+						depth = UnitConverter.ConvertValue(0.1, uomMeters, Project.DefaultUnits.DefaultLengthUnit);
 
 						ifc4.Interfaces.IIfcRepresentationItem panelIfcRepresentationItem = IfcCreator.ExtrudedAreaSolidRect(model, height, width, depth, width / 2.0, depth / 2.0);
 						ifcRepresentationItems.Add(panelIfcRepresentationItem);
