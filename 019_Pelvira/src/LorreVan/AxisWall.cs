@@ -158,9 +158,10 @@ namespace LorreVan
             }
             catch (Exception)
             {
-                // The exception is not rethrown, so callers are not told that the representation
-                // failed.
+                // The change is cancelled and the exception is rethrown, so callers are told that
+                // the representation failed.
                 CancelObjectChange();
+                throw;
             }
             finally
             {

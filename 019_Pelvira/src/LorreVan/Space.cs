@@ -251,6 +251,7 @@ namespace LorreVan
             catch (Exception)
             {
                 CancelObjectChange();
+                throw;
             }
             finally
             {
