@@ -42,11 +42,11 @@ namespace LorreVan.Collections
 
             foreach (var fixturePort in Owner.Ports)
             {
-                // Matches the fixture port on either side of a connection, but always takes the
-                // relating port as the lamp side.
+                // Matches the fixture port on either side of a connection and takes the opposite
+                // port as the lamp side.
                 var lampPort = Owner.Model.RelationHelper.GetRelationsByType<IIfcRelConnectsPorts>()
                     .Where(a => a.RelatedPort == fixturePort.Native || a.RelatingPort == fixturePort.Native)
-                    .Select(a => a.RelatingPort).FirstOrDefault();
+                    .Select(a => a.RelatingPort == fixturePort.Native ? a.RelatedPort : a.RelatingPort).FirstOrDefault();
                 if (lampPort != null)
                 {
                     var lamp = Owner.Model.RelationHelper.GetRelationsByType<IIfcRelConnectsPortToElement>()
