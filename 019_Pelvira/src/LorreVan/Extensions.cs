@@ -87,8 +87,8 @@ namespace LorreVan
             List<Point3d> intersections;
             if (pline.IntersectWith(projector, out intersections))
             {
-                // Takes the farthest intersection from the point, not the nearest.
-                closestPointProjection = intersections.OrderByDescending(projectedPoint.DistanceTo).First();
+                // Takes the nearest intersection from the point.
+                closestPointProjection = intersections.OrderBy(projectedPoint.DistanceTo).First();
                 return true;
             }
 
