@@ -69,6 +69,12 @@ namespace LorreVan.IfcAccess
         /// </summary>
         internal override bool TryGetProperty<T>(string propertyName, out T property)
         {
+            PropertyInfo prop;
+            if (!HasProperty(propertyName, out prop))
+            {
+                property = default(T);
+                return false;
+            }
             property = CreateAbstractPropertyFrom(this, propertyName) as T;
             return property != null;
         }
@@ -156,11 +162,11 @@ namespace LorreVan.IfcAccess
                             propertyName, Native.GetType().Name));
                     }
                 }
-                else if (typeof(IIfcValue).IsAssignableFrom(prop.PropertyType))
+                else if (typeof(IIfcValue).IsAssignableFrom(Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType))
                 {
                     // This needs an exact runtime type match. A value of another IIfcValue type is
                     // skipped without error and the old value stays.
-                    if(value.GetType() == prop.PropertyType)
+                    if(value.GetType() == (Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType))
                     {
                         prop.SetValue(Native, value, null);
                     }
