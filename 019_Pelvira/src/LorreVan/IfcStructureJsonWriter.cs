@@ -191,11 +191,9 @@ namespace LorreVan
 			if (null == SItem)
 				return false;
 
-			// Items missing from the container are skipped, but indices in "Children" still count
-			// them, so they point into the full list.
+			// Items missing from the container are written with their guid only, so indices in
+			// "Children" point into the full list.
 			IfcItem item = _container.Get(SItem.Id);
-			if (null == item)
-				return false;
 
 			// Пишем guid 
 			_jsWriter.WriteWhitespace("\n");
@@ -205,20 +203,20 @@ namespace LorreVan
 				_jsWriter.WriteWhitespace(_sIndent);
 			}
 			_jsWriter.WriteStartObject(); // object begin
-			WriteProperty("guid", item.Id);
+			WriteProperty("guid", SItem.Id);
 			
 			// Пишем тип элемента
-			IfcProperty property = item.Properties.FirstOrDefault(p => p.Name == "IfcType");
+			IfcProperty property = null == item ? null : item.Properties.FirstOrDefault(p => p.Name == "IfcType");
 			if (null != property)
 				WriteProperty(property.Name, property.Value);
 
 			// Пишем объектное имя элемента (если есть)
-			property = item.Properties.FirstOrDefault(p => p.Name == "Name");
+			property = null == item ? null : item.Properties.FirstOrDefault(p => p.Name == "Name");
 			if (null != property)
 				WriteProperty(property.Name, property.Value);
 
 			// Пишем порядок расположения дочерних элементов
-			if (item.ChildrenIds.Count > 0)
+			if (SItem.Children.Count > 0)
 			{
 				_jsWriter.WriteWhitespace("\n");
 				if (!string.IsNullOrEmpty(_sIndent))
