@@ -269,17 +269,17 @@ namespace LorreVan.Internal
                 throw new System.ArgumentException("Type of the transformed object is not supported.",
                     "transformedGeometry");
 
+            bool isVector = sourceCsTransformedGeometry is Vector3d;
             Location sourceCsToWcs = sourceCsOwner.Coordinates.GetWorldPosition();
             ctTransformer.TransformBy(sourceCsToWcs.Lcs);
-            ctTransformer.TranslateBy(sourceCsToWcs.Translation);
+            if (!isVector) ctTransformer.TranslateBy(sourceCsToWcs.Translation);
 
             // A null target leaves the geometry in world coordinates.
             if(targetCsOwner != null)
             {
                 Location wcsToTargetLcs = targetCsOwner.Coordinates.GetWorldPosition();
-                // Vectors are also shifted here, since TranslateBy on a vector adds the offset to
-                // it.
-                ctTransformer.TranslateBy(wcsToTargetLcs.Translation.Negate());
+                // Vectors are directions, so they are not shifted here.
+                if (!isVector) ctTransformer.TranslateBy(wcsToTargetLcs.Translation.Negate());
                 ctTransformer.TransformBy(wcsToTargetLcs.Lcs.Inverse());
             }
 
@@ -400,7 +400,8 @@ namespace LorreVan.Internal
                 public override void TranslateBy(Vector3d v)
                 {
                     // Moves only the origin; the axes are directions and stay as they are.
-                    _transformedObject.Origin += v;
+                    _transformedObject = new Location(_transformedObject.Origin + v, _transformedObject.Axes.X,
+                        _transformedObject.Axes.Y, _transformedObject.Axes.Z);
                 }
             }
 
