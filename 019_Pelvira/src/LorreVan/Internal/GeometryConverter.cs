@@ -539,9 +539,9 @@ namespace LorreVan.Internal
             double mScaleZ = operation.Scl;
             Vector3d baseAxis1 = operation.Axis1 != null ? operation.Axis1.ConvertToMc() : Vector3d.XAxis;
             Vector3d baseAxis2 = operation.Axis2 != null ? operation.Axis2.ConvertToMc() : Vector3d.YAxis;
-            // The third axis stays the world Z unless a 3D non-uniform operator gives Axis3; other
-            // 3D operators keep Z even if they carry their own third axis.
-            Vector3d baseAxis3 = Vector3d.ZAxis;
+            // The third axis stays the world Z unless a 3D operator gives Axis3.
+            Vector3d baseAxis3 = (operation as IIfcCartesianTransformationOperator3D)?.Axis3 != null
+                ? (operation as IIfcCartesianTransformationOperator3D).Axis3.ConvertToMc() : Vector3d.ZAxis;
 
             // The type test is repeated inside the conditional, so the else branch of that
             // expression never runs; only the 2D non-uniform operator changes the Y scale here.
@@ -570,9 +570,9 @@ namespace LorreVan.Internal
                     baseAxis1.Y, baseAxis2.Y, baseAxis3.Y, 0,
                     baseAxis1.Z, baseAxis2.Z, baseAxis3.Z, 0,
                     0, 0, 0, 1});
-            // The order is displacement, then scale, then axes. Post-multiplying means a point is
-            // first turned into the axis frame, then scaled, then moved to LocalOrigin.
-            return m.PostMultiplyBy(mScale).PostMultiplyBy(mAxes);
+            // The order is displacement, then axes, then scale. Post-multiplying means a point is
+            // first scaled, then turned into the axis frame, then moved to LocalOrigin.
+            return m.PostMultiplyBy(mAxes).PostMultiplyBy(mScale);
         }
 
         /// <summary>
