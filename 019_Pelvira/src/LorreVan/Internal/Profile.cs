@@ -14,7 +14,8 @@ namespace LorreVan.Internal
         /// </summary>
         public static BoundBlock BoundingBox(this IIfcProfileDef profile)
         {
-            return profile.GetContour().BoundingBox;
+            var contour = profile.GetContour();
+            return contour != null ? contour.BoundingBox : default(BoundBlock);
         }
 
         /// <summary>
