@@ -80,13 +80,13 @@ namespace LorreVan.Internal
 
         #region Методы
         /// <summary>
-        /// Reuses the IFC object of a project default unit with the same name and category. Only
+        /// Reuses the IFC object of a project default unit with the same name, category and dimensionality. Only
         /// when there is none does it create a new one inside an object change. The result is
         /// cached in m_NativeIfcObject, so this runs once per instance.
         /// </summary>
         private void InitNative()
         {
-            Unit defaultNamedUnit = Model.Project.DefaultUnits.FirstOrDefault(a => a.UnitName == UnitName && a.UnitCategory == UnitCategory);
+            Unit defaultNamedUnit = Model.Project.DefaultUnits.FirstOrDefault(a => a.UnitName == UnitName && a.UnitCategory == UnitCategory && a.Dimensionality == Dimensionality);
            
             IfcUnit ifcNamedUnit = null;
             if (defaultNamedUnit == null)
@@ -626,9 +626,9 @@ namespace LorreVan.Internal
             /// </summary>
             private static UnitInfo GetUserDefinedUnitInfo(IfcUnit ifcUnit)
             {
-                // This starts at 1, not 0, so an IfcMonetaryUnit, context-dependent unit or
-                // derived unit reaching the end gets the DECA prefix from GetIfcSiPrefix.
-                int siPrefixExponent = 1;
+                // This starts at 0, so an IfcMonetaryUnit, context-dependent unit or
+                // derived unit reaching the end gets no prefix from GetIfcSiPrefix.
+                int siPrefixExponent = 0;
                 double convertionFactorToSi = 1;
                 Nullable<IfcSIUnitName> ifcSiUnitName = null;
                 Nullable<IfcUnitEnum> ifcUnitCategory = null;
@@ -829,7 +829,7 @@ namespace LorreVan.Internal
                 {
                     UnitInfo unitInfo = item.Value;
                     bool unitEnumEquals = (unitInfo.IfcUnitCategory == siUnitCategory);
-                    bool convertFactorEquals = (Math.Abs(unitInfo.ConvertionFactorToSiUnit - conversionFactorToSiUnit) < maxMistake);
+                    bool convertFactorEquals = (Math.Abs(unitInfo.ConvertionFactorToSiUnit * Math.Pow(10, unitInfo.SiPrefixExponent) - conversionFactorToSiUnit) < maxMistake);
                     if (unitEnumEquals && convertFactorEquals)
                         return item.Key;
                 }
@@ -1058,7 +1058,7 @@ namespace LorreVan.Internal
 
                 /// <summary>
                 /// This is a copy constructor that also fixes the dimensionality. SiRelativeShift
-                /// is not copied, so copies of the Celsius entry have a shift of 0. When
+                /// is copied as well, so copies of the Celsius entry keep their shift. When
                 /// dimensionality is 1, Areal and Volumetric categories are set to 2 and 3, so that
                 /// the dimensionality reflects the category.
                 /// </summary>
@@ -1074,6 +1074,7 @@ namespace LorreVan.Internal
                     this.McName = unitInfo.McName;
                     this.LorreVanUnitString = unitInfo.LorreVanUnitString;
                     this.IfcSiPrefix = unitInfo.IfcSiPrefix;
+                    this.SiRelativeShift = unitInfo.SiRelativeShift;
 
                     if (dimensionality == 1)
                     {
