@@ -114,7 +114,7 @@ namespace LorreVan.Internal
                 return _unitTypesMap ?? (_unitTypesMap = new Dictionary<Type, object>
                 {
 #pragma warning disable 612,618
-                    {typeof(IfcMonetaryUnit), MonetaryUnit},
+                    {typeof(IfcMonetaryMeasure), MonetaryUnit},
 #pragma warning restore 612,618
 #region NoUnits
                     { typeof(IfcComplexNumber), null },// Mathematical values
