@@ -99,7 +99,7 @@ namespace LorreVan.Json
                         int iKeywordsCount = aKeyWords.Count;
 
                         // Tokens without a value are structural: start or end of an object, array
-                        // or constructor.
+                        // or constructor, or else a null value.
                         if (oJsonReader.Value == null)
                         {
                             // Matches only the first object of the top-level array, i.e.
@@ -171,6 +171,16 @@ namespace LorreVan.Json
                                     if (iToken == JsonToken.StartConstructor) { break; }
                                 }
                             }
+                            else
+                            if (JsonToken.Null == oJsonReader.TokenType)
+                            {
+                                aTokens.RemoveAt(aTokens.Count - 1);
+                                if (aTokens.Count > 0 && aTokens[aTokens.Count - 1] == JsonToken.PropertyName)
+                                {
+                                    aTokens.RemoveAt(aTokens.Count - 1);
+                                    if (aKeyWords.Count > 0) { aKeyWords.RemoveAt(aKeyWords.Count - 1); }
+                                }
+                            }
                         }
                         else
                         if (JsonToken.PropertyName == oJsonReader.TokenType)
@@ -207,13 +217,12 @@ namespace LorreVan.Json
                             }
                         }
                         else
-                        if (_Layer != null)
                         {
                             // iKeywordsCount was taken before this token, so the last keyword is
                             // the name of the property this value belongs to.
                             if (JsonToken.String == oJsonReader.TokenType)
                             {
-                                if (iKeywordsCount >= 2 && aKeyWords[iKeywordsCount - 2] == _sLayer)
+                                if (_Layer != null && iKeywordsCount >= 2 && aKeyWords[iKeywordsCount - 2] == _sLayer)
                                 {
                                     switch (aKeyWords[iKeywordsCount - 1])
                                     {
@@ -238,7 +247,7 @@ namespace LorreVan.Json
                                     }
                                 }
                                 else
-                                if (iKeywordsCount >= 3 && aKeyWords[iKeywordsCount - 3] == _sLayer && aKeyWords[iKeywordsCount - 2] == _sApply)
+                                if (_Layer != null && iKeywordsCount >= 3 && aKeyWords[iKeywordsCount - 3] == _sLayer && aKeyWords[iKeywordsCount - 2] == _sApply)
                                 {
                                     if (aKeyWords[iKeywordsCount - 1] == _sColor)
                                     {
@@ -276,7 +285,7 @@ namespace LorreVan.Json
                             if ((JsonToken.Float == oJsonReader.TokenType || JsonToken.Integer == oJsonReader.TokenType))
                             {
                                 if (iKeywordsCount >= 4 && aKeyWords[iKeywordsCount - 4] == _sLayer && aKeyWords[iKeywordsCount - 3] == _sApply && 
-                                    aKeyWords[iKeywordsCount - 2] == _sTranslation)
+                                    aKeyWords[iKeywordsCount - 2] == _sTranslation && _Layer != null)
                                 {
                                     // Offset is copied, changed and assigned back, so the new
                                     // component reaches the layer whether Vector3d is a struct or
@@ -297,13 +306,13 @@ namespace LorreVan.Json
                                 }
                                 else
                                 if (iKeywordsCount >= 3 && aKeyWords[iKeywordsCount - 3] == _sLayer && aKeyWords[iKeywordsCount - 2] == _sApply && 
-                                    aKeyWords[iKeywordsCount - 1] == _sTransparency)
+                                    aKeyWords[iKeywordsCount - 1] == _sTransparency && _Layer != null)
                                 {
                                     _Layer.Apply.Transparency = Convert.ToSingle(oJsonReader.Value);
                                 }
                                 else
                                 if (iKeywordsCount >= 5 && aKeyWords[iKeywordsCount - 5] == _sLayer && aKeyWords[iKeywordsCount - 4] == _sApply && 
-                                    aKeyWords[iKeywordsCount - 3] == _sCamera && aKeyWords[iKeywordsCount - 2] == _sPosition)
+                                    aKeyWords[iKeywordsCount - 3] == _sCamera && aKeyWords[iKeywordsCount - 2] == _sPosition && _Layer != null)
                                 {
                                     // Position is copied, changed and assigned back in the same
                                     // way as the offset above.
@@ -318,7 +327,7 @@ namespace LorreVan.Json
                                 }
                                 else
                                 if (iKeywordsCount >= 4 && aKeyWords[iKeywordsCount - 4] == _sLayer && aKeyWords[iKeywordsCount - 3] == _sApply && 
-                                    aKeyWords[iKeywordsCount - 2] == _sCamera)
+                                    aKeyWords[iKeywordsCount - 2] == _sCamera && _Layer != null)
                                 {
                                     switch(aKeyWords[iKeywordsCount - 1])
                                     {
@@ -349,7 +358,7 @@ namespace LorreVan.Json
                                     }
                                 }
                                 else
-                                if (iKeywordsCount >= 3 && aKeyWords[iKeywordsCount - 3] == _sLayer && aKeyWords[iKeywordsCount - 2] == _sApply && aKeyWords[iKeywordsCount - 1] == _sVisibility)
+                                if (_Layer != null && iKeywordsCount >= 3 && aKeyWords[iKeywordsCount - 3] == _sLayer && aKeyWords[iKeywordsCount - 2] == _sApply && aKeyWords[iKeywordsCount - 1] == _sVisibility)
                                 {
                                     _Layer.Apply.Visibility = Convert.ToBoolean(oJsonReader.Value);
                                 }
