@@ -163,12 +163,14 @@ namespace LorreVan
 		/// <returns>Стиль поверхности для материала.</returns>
 		public IIfcSurfaceStyle GetSurfaceStyle()
 		{
-			// Follows only the first entry at each level; if anything on the chain is missing, the
-			// result is null.
+			// Follows the most recently added representation, then only the first entry at each
+			// level below it; if anything on the chain is missing, the result is null.
+			if (null == Model)
+				return null;
 			var representation = Model.RelationHelper.GetMaterialRepresentation(this);
 			if (null != representation)
 			{
-				var itemRepresentation = representation.Representations.FirstOrDefault();
+				var itemRepresentation = representation.Representations.LastOrDefault();
 				if (null != itemRepresentation)
 				{
 					var styledItem = itemRepresentation.Items.OfType<IIfcStyledItem>().FirstOrDefault();
