@@ -60,7 +60,7 @@ namespace LorreVan
                     m = value;
 
                 if (Native != null)
-                    Native.Material = m?.Native;
+                    Native.Material = m == null ? null : (m.Native ?? new Material(Model, m.Name).Native);
                 else
                     _material = m;
             }
@@ -82,7 +82,7 @@ namespace LorreVan
 
 		/// <summary>
 		/// Writes a new layer record into the model. The air type maps to IsVentilated as true for
-		/// ventilated, null for unventilated and false for solid.
+		/// ventilated, unknown for unventilated and false for solid.
 		/// </summary>
 		internal MaterialLayer(Model model, double thickness, Material material = null, MaterialLayerType materialVentilationType = MaterialLayerType.Solid) : base(model, true)
 		{
@@ -95,7 +95,7 @@ namespace LorreVan
 						Native.IsVentilated = true;
 						break;
 					case MaterialLayerType.UnventilatedAirGap:
-						Native.IsVentilated = null;
+						Native.IsVentilated = new IfcLogical((bool?)null);
 						break;
 					default:
 						Native.IsVentilated = false;
