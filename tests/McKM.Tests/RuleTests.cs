@@ -173,5 +173,18 @@ namespace McKM.Tests
 				Assert.True(kind.SetValue(offer), offer);
 			Assert.Equal(KmObject.KmCompositeSectionType.k1Rectangular, kind.GetValue());
 		}
+
+		[Fact]
+		public void TheReinforcementTypesSavedAgainKeepOneNodeForEachSubtype()
+		{
+			// pasting objects of two subtypes from another project copies each in turn, saving the types each time
+			KmProject project = KmProject.GetCurrent();
+			RfElementType other = RfSpecificationTypes.GetTypesFromProjectXML().GetElementType("PartKM");
+			Assert.True(project.CopyRfSubTypeFromAnotherProject(other.AddNewSubtype()));
+			Assert.True(project.CopyRfSubTypeFromAnotherProject(other.AddNewSubtype()));
+			Pelvira.Projects.McPrjNode spec = project.PrjNode.GetChildNode("rf_specification");
+			object[] subtypes = spec.SelectNodes("[node-type = \"subtype\"]", true).Select(n => n.CustomProperties["id"]).ToArray();
+			Assert.Equal(subtypes.Distinct(), subtypes);
+		}
 	}
 }
