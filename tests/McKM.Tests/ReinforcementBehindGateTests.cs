@@ -55,5 +55,20 @@ namespace McKM.Tests
 			Assert.Equal(2000 / placed.HorizontalDistrib.DistrStep, placed.HorizontalDistrib.RfCount);
 			Assert.Equal(3000 / placed.VerticalDistrib.DistrStep, placed.VerticalDistrib.RfCount);
 		}
+
+		[Fact]
+		public void ABarSharingItsPositionTakesTheNewPositionGivenIt()
+		{
+			DataService.GetFolder(@"DB\BearingStructures\ReinforcedConcrete", true);
+			RunBehindTheGate(() => Call("RfCommands", "_InsertRfBarInstance", RfBarInstance.BarPlaceMode.Common), "0,0", "1000,0", "");
+			RunBehindTheGate(() => Call("RfCommands", "_InsertRfBarInstance", RfBarInstance.BarPlaceMode.Common), "0,2000", "@1000,0", "");
+			RfBarInstance[] bars = Placed<RfBarInstance>();
+			RunBehindTheGate(() => Assert.True(bars[1].SetPartPosition(bars[0].RfMetaObj.PartPosition)));
+			Assert.Equal(2, bars[0].RfMetaObj.GetBoundInsertionsCount(false));
+			// the first bar leaves the shared position for a new one of its own
+			RunBehindTheGate(() => Assert.True(bars[0].SetPartPosition("5")));
+			Assert.Equal("5", bars[0].RfMetaObj.PartPosition);
+			Assert.Equal(1, bars[1].RfMetaObj.GetBoundInsertionsCount(false));
+		}
 	}
 }
