@@ -37,6 +37,23 @@ namespace McKM.Tests
 		}
 
 		[Fact]
+		public void UnderADecimalPointCultureATypedDecimalIsTakenAsIs()
+		{
+			var fastening = new KmThreadedFasteningInstance();
+			var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+			try
+			{
+				Assert.True(RunMenu(fastening, "stepHorizontal", "12.5", "finish"));
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(12.5, fastening.StepHorizontal);
+		}
+
+		[Fact]
 		public void BackReturnsToTheMainMenuAndUndoEndsItUnfinished()
 		{
 			var fastening = new KmThreadedFasteningInstance();
