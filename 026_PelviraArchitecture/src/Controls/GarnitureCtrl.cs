@@ -197,6 +197,7 @@ namespace Pelvira.Architecture.Controls
                         newInfo.CalculateBy = "aperture";
                         newInfo.ElementType = RoomDialogResources.GarnitureCtl_WallsAndPartitions;
                         newInfo.RealValue = Convert.ToDouble(source.ObjectProperties["rS"]);
+                        m_objectsSource.Add(newInfo);
                     }
                 }
 
