@@ -78,5 +78,14 @@ namespace Renlelia.Tests
 			});
 			Assert.Contains("(Mark) = \"M1\"", printed);
 		}
+
+		[Fact]
+		public void ShowPropertiesWithNothingPickedEndsWithoutAForm()
+		{
+			bool shown = false;
+			string printed = Host.Run("showProperties", "\n", form => shown = true);
+			Assert.DoesNotContain("Exception", printed);
+			Assert.False(shown);
+		}
 	}
 }
