@@ -56,5 +56,12 @@ namespace LorreVan.Tests
 			Assert.ThrowsAny<Exception>(() => model.OpenIfcFile(file));
 			Assert.Empty(model.Objects<LineWall>());
 		}
+
+		[Fact]
+		public void AnUnventilatedAirGapLayerReadsBackAsOne()
+		{
+			System.Collections.Generic.IEnumerable<MaterialLayer> layers = new MaterialLayerSet(new Model(XbimSchemaVersion.Ifc2X3), new[] { new MaterialLayer(50, null, MaterialLayerType.UnventilatedAirGap) });
+			Assert.Equal(MaterialLayerType.UnventilatedAirGap, layers.Single().IsAir);
+		}
 	}
 }
