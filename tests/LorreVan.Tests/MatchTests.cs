@@ -36,6 +36,21 @@ namespace LorreVan.Tests
 		}
 
 		[Fact]
+		public void APropertySetWhosePropertiesAreAllMatchedIsMatchedAndSoIsItsMatchedObject()
+		{
+			var wall = new MatchObject<string>("Wall", MatchState.Unmatched, null, "wall");
+			var set = wall.Properties.Add(new MatchObject<string>("Pset_WallCommon", MatchState.Unmatched, null, "set", MatchObjectType.PropertySet));
+			var rating = set.Properties.Add("FireRating");
+			var entry = new MatchObject<string>("AxisWall", MatchState.Unmatched, null, "entry");
+			var entryRating = entry.Properties.Add("FireRating");
+
+			wall.AddMatchedObject(entry);
+			rating.AddMatchedObject(entryRating);
+			Assert.Equal(MatchState.Matched, set.State);
+			Assert.Equal(MatchState.Matched, wall.State);
+		}
+
+		[Fact]
 		public void ASecondMatchOfAOneToOneObjectAndAMatchOfAnObjectWithAPropertyAreRefused()
 		{
 			var wall = new MatchObject<string>("Wall", MatchState.Unmatched, null, "wall");
