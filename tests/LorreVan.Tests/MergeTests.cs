@@ -116,6 +116,24 @@ namespace LorreVan.Tests
 			Assert.Single(merged.XBimModel.Instances.OfType<IIfcRelContainedInSpatialStructure>(), r => r.RelatedElements.Any(e => e.GlobalId == moved.GlobalId));
 		}
 
+		/// <summary>
+		/// The merge dialog pairs the projects of a model and of an update built apart (no GlobalId
+		/// in common), so the update's storey with its space comes into the model's project.
+		/// </summary>
+		[Fact]
+		public void TheMergeDialogBringsAnUpdateWhoseProjectHasAnotherGuidIntoTheProject()
+		{
+			var current = Data.BuildStorey(out _);
+			var update = Data.BuildStorey(out _);
+			update.Objects<Space>().Single().Name = "Study";
+
+			new MergeDialogViewModel(current, update).Inmerge();
+
+			var merged = Reopen(current, "merged5.ifc");
+			Assert.Single(merged.Objects<Project>());
+			Assert.Equal(new[] { "Living room", "Study" }, merged.Objects<Space>().Select(s => s.Name).OrderBy(n => n));
+		}
+
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
