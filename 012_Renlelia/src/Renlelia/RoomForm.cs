@@ -1931,7 +1931,7 @@ namespace Renlelia
         /// </summary>
         protected override bool ProcessDialogKey(Keys keyData)
         {
-            if ((keyData & Keys.Return) != 0)
+            if ((keyData & Keys.KeyCode) == Keys.Return)
             {
                 return button5.Focused || button5.ContainsFocus;
             }
