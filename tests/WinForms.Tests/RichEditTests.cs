@@ -63,5 +63,12 @@ namespace WinForms.Tests
 				Assert.Equal("one two\r\nthree", edit.Text);
 			}
 		}
+
+		[Fact]
+		public void PlainTextKeepsBackslashesAndBraces()
+		{
+			using (RichEdit edit = new RichEdit { Text = @"C:\b{x}" })
+				Assert.Equal(@"C:\b{x}", edit.Text);
+		}
 	}
 }
