@@ -70,5 +70,16 @@ namespace WinForms.Tests
 			using (RichEdit edit = new RichEdit { Text = @"C:\b{x}" })
 				Assert.Equal(@"C:\b{x}", edit.Text);
 		}
+
+		[Fact]
+		public void TabAtTheStartOfAParagraphGoesBeforeItsText()
+		{
+			using (RichEdit edit = load())
+			{
+				edit.Position = 8;
+				edit.Caret.Insert("\t");
+				Assert.Equal("one two\r\n\tthree", edit.Text);
+			}
+		}
 	}
 }
