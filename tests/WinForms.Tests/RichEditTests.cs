@@ -81,5 +81,12 @@ namespace WinForms.Tests
 				Assert.Equal("one two\r\n\tthree", edit.Text);
 			}
 		}
+
+		[Fact]
+		public void ColourEntriesWithOtherWordsKeepTheirIndex()
+		{
+			using (RichEdit edit = new RichEdit { Rtf = @"{\rtf1\ansi{\colortbl;\red255\green0\blue0\ctint128;\red0\green0\blue255;}\cf2 blue}" })
+				Assert.Equal(System.Drawing.Color.Blue.ToArgb(), edit.Document.Elements.OfType<RichEdit.PrintText>().Single(t => t.Text == "blue").TextProperties.Brush.Color.ToArgb());
+		}
 	}
 }
