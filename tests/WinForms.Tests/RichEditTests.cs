@@ -88,5 +88,17 @@ namespace WinForms.Tests
 			using (RichEdit edit = new RichEdit { Rtf = @"{\rtf1\ansi{\colortbl;\red255\green0\blue0\ctint128;\red0\green0\blue255;}\cf2 blue}" })
 				Assert.Equal(System.Drawing.Color.Blue.ToArgb(), edit.Document.Elements.OfType<RichEdit.PrintText>().Single(t => t.Text == "blue").TextProperties.Brush.Color.ToArgb());
 		}
+
+		[Fact]
+		public void ListsAreNumberedAsTheirOverridesNameThemAndKeepItWhenSaved()
+		{
+			const string lists = @"{\rtf1\ansi{\*\listtable{\list\listtemplateid-11{\listlevel\levelnfc0\levelstartat1{\leveltext\'02\'00.;}{\levelnumbers\'01;}}\listid900}"
+				+ @"{\list\listtemplateid-22{\listlevel\levelnfc4\levelstartat1{\leveltext\'02\'00);}{\levelnumbers\'01;}}\listid800}}"
+				+ @"{\*\listoverridetable{\listoverride\listid800\listoverridecount0\ls1}{\listoverride\listid900\listoverridecount0\ls2}}\pard\ls1 one\par\pard\ls2 two}";
+			using (RichEdit edit = new RichEdit { Rtf = lists })
+			using (RichEdit saved = new RichEdit { Rtf = edit.Rtf })
+				foreach (RichEdit e in new[] { edit, saved })
+					Assert.Equal(new[] { "a", "1" }, e.Document.Elements.OfType<RichEdit.ParagraphDelimiter>().Select(d => d.GetRawNumber()));
+		}
 	}
 }
