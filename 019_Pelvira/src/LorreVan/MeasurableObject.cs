@@ -153,7 +153,7 @@ namespace LorreVan
     {
       get
       {
-        // The footprint is computed once and cached; a null result is not cached, so it is
+        // The footprint is computed and cached until the representation changes; a null result is not cached, so it is
         // recomputed on each read until a shape appears.
         if (_footprint == null)
         {
@@ -579,6 +579,7 @@ namespace LorreVan
 
       if (isRepItemChanged)
       {
+        _footprint = null;
         //Для обновления геометрии объекта требуется задать Native.Representation = null и присвоить значение, иначе коллекция не очищается и геометрия пересекается и искажается.
         Native.Representation = null;
         Native.Representation = rep;
