@@ -882,7 +882,7 @@ namespace LorreVan
 						var toValidate = _transaction.Modified();
 						// Only entities modified in this transaction are validated, including
 						// inverse relationships.
-						IEnumerable<ValidationResult> results = validator.Validate(toValidate);
+						IEnumerable<ValidationResult> results = validateModelChanges ? validator.Validate(toValidate) : Enumerable.Empty<ValidationResult>();
 						if (results.Count() != 0)
 						{
 							foreach (var e in new IfcValidationReporter(results))
