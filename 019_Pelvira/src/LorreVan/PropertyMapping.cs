@@ -544,7 +544,7 @@ namespace LorreVan
                   value, _propertyName));
         }
       }
-      catch(InvalidOperationException)
+      catch(Exception)
       {
         // when an exception occurs, discard all changes:
         _owner.CancelObjectChange();
