@@ -286,7 +286,7 @@ namespace LorreVan
           // Присваивать значение можно только простому свойству
           if (prop is SimpleProperty ifcSimpleProp)
           {
-            IIfcValue oldValue = ifcSimpleProp.Value;
+            IIfcValue oldValue = ifcSimpleProp.Value ?? (IIfcValue)Activator.CreateInstance(GetPropertyValueType(map.IfcValueType));
             if (!IsCompatible(value, oldValue))
             {
               // Checking here stops a value from being converted into an IFC type that cannot hold
