@@ -123,7 +123,7 @@ namespace LorreVan
             if (base_constr.IsConstructor && base_constr.DeclaringType == this.GetType())
                 return;
             // если данный объект является унаследованным классом от класса, в котором объявлен конструктор, из которого был вызван данный метод
-            if(this.GetType().IsSubclassOf(base_constr.DeclaringType))
+            if(base_constr.IsConstructor && caller.GetMethod().DeclaringType != this.GetType() && this.GetType().IsSubclassOf(base_constr.DeclaringType))
                 return;
 
             _model.endTransaction(true);
