@@ -234,30 +234,28 @@ namespace LorreVan
                             // Moves the room normal from space coordinates into the element frame
                             // and then into the modifier frame, so GetProfile takes the opening
                             // section facing the room.
-                            var internalNormalInLcs = internalNormal.TransformBy(space.LocalMatrix.Lcs.Inverse());
-                            var normalInLcs = internalNormalInLcs.TransformBy(ArchitecturalElement.LocalMatrix.Lcs);
-                            var normal = normalInLcs.TransformBy(modifier.LocalMatrix.Lcs);
+                            var internalNormalInLcs = internalNormal.TransformBy(space.LocalMatrix.Lcs);
+                            var normalInLcs = internalNormalInLcs.TransformBy(ArchitecturalElement.LocalMatrix.Lcs.Inverse());
+                            var normal = normalInLcs.TransformBy(modifier.LocalMatrix.Lcs.Inverse());
                             var innerContour = Representation.GetProfile(modifier, normal);
                             if (innerContour != null)
                             {
                                 var modifierLocation = modifier.LocalMatrix;
                                 // Moves the opening profile the reverse way: modifier to element,
-                                // element to world, world into space coordinates. Rotation always
-                                // goes before translation at each level, so this order must be
-                                // kept.
+                                // element to world, world into space coordinates. Leaving a frame,
+                                // rotation goes before translation; entering one, translation is
+                                // removed before rotation is undone, so this order must be kept.
                                 innerContour = innerContour.TransformBy(modifierLocation.Lcs);
                                 innerContour = innerContour.TranslateBy(modifierLocation.Translation);
                                 innerContour = innerContour.TransformBy(ArchitecturalElement.LocalMatrix.Lcs);
                                 innerContour = innerContour.TranslateBy(ArchitecturalElement.LocalMatrix.Translation);
-                                innerContour = innerContour.TransformBy(space.LocalMatrix.Lcs.Inverse());
                                 innerContour = innerContour.TranslateBy(space.LocalMatrix.Translation.Negate());
+                                innerContour = innerContour.TransformBy(space.LocalMatrix.Lcs.Inverse());
                                 var firstPoint = contour.Outer.Points.First();
                                 var n = contour.Outer.GetNormal();
-                                // The plane's anchor keeps only the coordinates of firstPoint
-                                // along the normal's axes. Example: n = (0,1,0) and firstPoint
-                                // (2,5,0) give anchor (0,5,0). This holds only for faces aligned
-                                // with an axis.
-                                Curve3d innerCurve = innerContour.Outer.Project(new Plane3d(new Point3d(firstPoint.X * Math.Abs(n.X), firstPoint.Y * Math.Abs(n.Y), firstPoint.Z * Math.Abs(n.Z)), n), n, new Tolerance(Model.Project.Precision)) as Curve3d;
+                                // The plane is anchored at firstPoint, which lies on the face,
+                                // so it works for faces in any orientation.
+                                Curve3d innerCurve = innerContour.Outer.Project(new Plane3d(firstPoint, n), n, new Tolerance(Model.Project.Precision)) as Curve3d;
                                 // When projection does not give a Curve3d, null is added to Inner,
                                 // so code that reads Inner must handle null entries.
                                 innerContour.Outer = innerCurve == null ? null : new Polyline3d(innerCurve);
