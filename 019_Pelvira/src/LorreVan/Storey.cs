@@ -158,11 +158,11 @@ namespace LorreVan
                 var storeyCollection = ParentBuilding.Storeys;
                 // Storeys are matched by their native IFC entity because collection items are
                 // wrapper instances. For a storey not listed directly in the building, owner is
-                // null, idx becomes 0, and owner.Elevation throws.
+                // null and the default height is reported.
                 var owner = storeyCollection.FirstOrDefault(a => a.Native == this.Native);
                 int idx = storeyCollection.IndexOf(owner) + 1;
                 double result = 0d;
-                if (storeyCollection.Count() > idx)
+                if (owner is not null && storeyCollection.Count() > idx)
                 {
                     result = storeyCollection[idx].Elevation - owner.Elevation;
                 }
