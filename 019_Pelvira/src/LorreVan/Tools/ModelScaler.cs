@@ -26,6 +26,7 @@ namespace LorreVan.Tools
         /// </summary>
         private double _scalingFactor;
         private int _roundingDigitsCount;
+        private HashSet<IIfcPropertyEnumeration> _scaledEnumerations;
 
         public void ScaleToMmLengthUnit(Model m)
         {
@@ -35,6 +36,7 @@ namespace LorreVan.Tools
             // The factor is read before the unit is changed; once the unit is millimetres the
             // factor would come out as 1.
             _scalingFactor = GetScalingFactor(m);
+            _scaledEnumerations = new HashSet<IIfcPropertyEnumeration>();
             // A model already in millimetres, or one without a project or length unit, gives a
             // factor of about 1 and is left untouched.
             if (Math.Abs(_scalingFactor - 1.0) < 0.00001)
@@ -97,7 +99,7 @@ namespace LorreVan.Tools
                             if (expressProperty.IsInverse)
                                 continue;
 
-                            var propType = expressProperty.PropertyInfo.PropertyType;
+                            var propType = Nullable.GetUnderlyingType(expressProperty.PropertyInfo.PropertyType) ?? expressProperty.PropertyInfo.PropertyType;
                             if (propType == ifcPositiveLengthType)
                             {
                                 var oldValueObj = expressProperty.PropertyInfo.GetValue(e);
@@ -248,12 +250,12 @@ namespace LorreVan.Tools
         private void Scale(IIfcPropertyEnumeratedValue prop)
         {
             var propDef = prop.EnumerationReference;
-            // Values are rescaled unless the linked enumeration declares its own unit; both the
-            // property values and the allowed values of the linked enumeration are changed.
+            // Values are rescaled unless the linked enumeration declares its own unit; the allowed
+            // values of the linked enumeration are changed once, however many properties share it.
             if (!(propDef != null && propDef.Unit != null))
             {
                 Scale(prop.EnumerationValues);
-                if (propDef != null)
+                if (propDef != null && _scaledEnumerations.Add(propDef))
                     Scale(propDef.EnumerationValues);
             }
         }
