@@ -236,9 +236,9 @@ namespace LorreVan
 
             // An entity with no defining type gives null here, so only maps whose IfcTypeClass is
             // null survive this filter.
-            classMaps = classMaps.Where(c => c.IfcTypeClass == ifcTypeClass).ToArray();
+            classMaps = classMaps.Where(c => c.IfcTypeClass == null ? ifcTypeClass == null : ifcTypeClass != null && c.IfcTypeClass.IsAssignableFrom(ifcTypeClass)).ToArray();
             if (!classMaps.Any())
-                classMaps = _classMaps.Where(c => c.IfcClass.IsAssignableFrom(ifcObjectClass) && (c.IfcTypeClass == ifcTypeClass || c.IfcTypeClass == null)).ToArray();
+                classMaps = _classMaps.Where(c => c.IfcClass.IsAssignableFrom(ifcObjectClass) && (c.IfcTypeClass == null || (ifcTypeClass != null && c.IfcTypeClass.IsAssignableFrom(ifcTypeClass)))).ToArray();
 
             baseTypes = classMaps;
             return baseTypes.Any();
