@@ -114,7 +114,7 @@ namespace LorreVan.Units
                 return _unitTypesMap ??= new Dictionary<Type, object>
                 {
                     // Simple measures
-                    { typeof(IIfcMonetaryUnit), MonetaryUnit },
+                    { typeof(IfcMonetaryMeasure), MonetaryUnit },
                     { typeof(IfcComplexNumber), null},
                     { typeof(IfcPositiveRatioMeasure), null},
                     { typeof(IfcRatioMeasure), null},
