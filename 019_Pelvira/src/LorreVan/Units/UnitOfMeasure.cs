@@ -123,10 +123,10 @@ namespace LorreVan.Units
 
         private void InitNative()
         {
-            // A project default unit with the same name and category is reused, so the file gets
-            // one shared entity rather than a duplicate. New entities are only created when no
-            // default matches.
-            UnitOfMeasure defaultSameUnit = Model.Project.DefaultUnits.FirstOrDefault(a => a.UnitName == this.UnitName && a.UnitCategory == this.UnitCategory);
+            // A project default unit with the same name, category and dimensionality is reused, so
+            // the file gets one shared entity rather than a duplicate. New entities are only
+            // created when no default matches.
+            UnitOfMeasure defaultSameUnit = Model.Project.DefaultUnits.FirstOrDefault(a => a.UnitName == this.UnitName && a.UnitCategory == this.UnitCategory && a.Dimensionality == this.Dimensionality);
             if (defaultSameUnit == null)
             {
                 try
@@ -174,9 +174,9 @@ namespace LorreVan.Units
                     {
                     });
                     ifcUnit.Prefix = _UnitInfo.IfcSiPrefix;
-                    ifcUnit.Name = (IfcSIUnitName)_UnitInfo.IfcSiUnitName;
+                    ifcUnit.Name = GetIfcSiUnitName();
 
-                    ifcUnit.UnitType = _UnitInfo.IfcUnitCategory.Value;
+                    ifcUnit.UnitType = (this.UnitCategory == UnitCategory.Linear) ? GetIfcNamedUnitType() : _UnitInfo.IfcUnitCategory.Value;
 
                     unit = ifcUnit;
                 }
@@ -192,17 +192,17 @@ namespace LorreVan.Units
                     {
                     });
                     ifcUnit.Prefix = _UnitInfo.IfcSiPrefix;
-                    ifcUnit.Name = (IfcSIUnitName)_UnitInfo.IfcSiUnitName;
+                    ifcUnit.Name = GetIfcSiUnitName();
 
                     var measure = factory.MeasureWithUnit(null);
                     measure.UnitComponent = ifcUnit;
-                    measure.ValueComponent = new IfcReal(_UnitInfo.ConvertionFactorToSiUnit);
+                    measure.ValueComponent = new IfcReal(Math.Pow(_UnitInfo.ConvertionFactorToSiUnit, (this.UnitCategory == UnitCategory.Linear) ? this.Dimensionality : 1));
                     ifcUnitC.ConversionFactor = measure;
 
-                    ifcUnitC.UnitType = _UnitInfo.IfcUnitCategory.Value;
+                    ifcUnitC.UnitType = (this.UnitCategory == UnitCategory.Linear) ? GetIfcNamedUnitType() : _UnitInfo.IfcUnitCategory.Value;
                     // Dimensions must be a separate entity created in the same model, so Convert
                     // copies the xBIM exponent values into a new IfcDimensionalExponents.
-                    ifcUnitC.Dimensions = Convert(this.Model, XbimDimensionalExponents.DimensionsForSiUnit(_UnitInfo.IfcSiUnitName));
+                    ifcUnitC.Dimensions = Convert(this.Model, XbimDimensionalExponents.DimensionsForSiUnit(GetIfcSiUnitName()));
 
                     unit = ifcUnitC;
                 }
@@ -236,6 +236,16 @@ namespace LorreVan.Units
 
             // The result may be null.
             return unit;
+        }
+
+        private IfcSIUnitName GetIfcSiUnitName()
+        {
+            IfcSIUnitName name = (IfcSIUnitName)_UnitInfo.IfcSiUnitName;
+            if (name == IfcSIUnitName.METRE && this.Dimensionality == 2)
+                return IfcSIUnitName.SQUARE_METRE;
+            if (name == IfcSIUnitName.METRE && this.Dimensionality == 3)
+                return IfcSIUnitName.CUBIC_METRE;
+            return name;
         }
 
         /// <summary>
@@ -780,13 +790,13 @@ namespace LorreVan.Units
                     if ((SiUnitName == IfcSIUnitName.CUBIC_METRE) || (SiUnitName == IfcSIUnitName.SQUARE_METRE))
                         SiUnitName = IfcSIUnitName.METRE;
 
-                    // The first row with the same SI name and prefix wins. A null prefix only
+                    // The first row with the same SI name and prefix and a factor of one wins. A null prefix only
                     // matches rows whose prefix is also null.
                     foreach (var unitInfoItem in Items)
                     {
                         var unitInfo = unitInfoItem.Value;
                         
-                        if ((unitInfo.IfcSiUnitName == SiUnitName) && (unitInfo.IfcSiPrefix == SiPrefix))
+                        if ((unitInfo.IfcSiUnitName == SiUnitName) && (unitInfo.IfcSiPrefix == SiPrefix) && Pelvira.Util.FEQ(unitInfo.ConvertionFactorToSiUnit, 1.0))
                         {
                             unitName = unitInfoItem.Key;
                             break;
@@ -817,7 +827,7 @@ namespace LorreVan.Units
             private static UnitInfo GetUserDefinedUnitInfo(IIfcUnit ifcUnit)
             {
                 // These starting values are kept when the unit is neither SI nor conversion-based.
-                int siPrefixExponent = 1;
+                int siPrefixExponent = 0;
                 double convertionFactor = 1.0;
                 IfcSIUnitName? siNamedUnit = null;
                 IfcUnitEnum? unitType = null;
@@ -954,8 +964,8 @@ namespace LorreVan.Units
             private static UnitName? GetConvertionBasedUnit(double conversionFactorToSiUnit, IfcUnitEnum siUnitCategory)
             {
                 // The tolerance is 1% of the incoming factor. A factor of 0.3048 accepts table
-                // values within ±0.003048, so Feet matches. The table factor is compared as
-                // stored: per square or cubic metre for area and volume rows.
+                // values within ±0.003048, so Feet matches. The table factor is scaled by its SI
+                // prefix and is per square or cubic metre for area and volume rows.
                 var delta = conversionFactorToSiUnit * 0.01; // погрешность сравнения 1%
                 
                 foreach (var item in Items)
@@ -964,7 +974,7 @@ namespace LorreVan.Units
                     var typeEquals = (unitInfo.IfcUnitCategory == siUnitCategory);
                     // The first row whose type and factor both match is returned. If no row
                     // matches, null is returned so the caller can fall back to UserDefined.
-                    var factorEquals = (Math.Abs(unitInfo.ConvertionFactorToSiUnit - conversionFactorToSiUnit) < delta);
+                    var factorEquals = (Math.Abs(unitInfo.ConvertionFactorToSiUnit * Math.Pow(10, unitInfo.SiPrefixExponent) - conversionFactorToSiUnit) < delta);
 
                     if (typeEquals && factorEquals)
                         return item.Key;
@@ -1178,7 +1188,7 @@ namespace LorreVan.Units
                 /// <summary>
                 /// This copies a row with a new dimensionality. A request of 1 is raised to 2 for
                 /// Areal and 3 for Volumetric rows, so an area unit never reports as
-                /// one-dimensional. SiRelativeShift is not among the copied fields.
+                /// one-dimensional. SiRelativeShift is copied as well.
                 /// </summary>
                 internal UnitInfo(UnitInfo unitInfo, int dimensionality)
                 {
@@ -1192,6 +1202,7 @@ namespace LorreVan.Units
                     this.McUnitName = unitInfo.McUnitName;
                     this.LorreVanUnitString = unitInfo.LorreVanUnitString;
                     this.IfcSiPrefix = unitInfo.IfcSiPrefix;
+                    this.SiRelativeShift = unitInfo.SiRelativeShift;
                     // Only a requested dimensionality of 1 is adjusted. Explicit values of 2 or 3
                     // are kept as given.
                     if (dimensionality == 1)
