@@ -115,32 +115,32 @@ namespace Pelvira.Architecture
             // Erased, appended and changed sets are forwarded in that order, each only when
             // non-empty, with a new WorkingDocument per notification.
             var deleted = e.getErased().Select(id => id.ToGuid()).ToArray();
-            if (deleted.Any()) Instance.ObjectsDeleted(document: new WorkingDocument(), ids: deleted);
+            if (deleted.Any()) ObjectsDeleted(document: new WorkingDocument(), ids: deleted);
             var created = e.getAppended().Select(id => id.ToGuid()).ToArray();
-            if (created.Any()) Instance.ObjectsCreated(document: new WorkingDocument(), ids: created);
+            if (created.Any()) ObjectsCreated(document: new WorkingDocument(), ids: created);
             var changed = e.getChanged();
-            if (changed.Any()) Instance.ChangesCompleted(document: new WorkingDocument(), changedObjects: changed);
+            if (changed.Any()) ChangesCompleted(document: new WorkingDocument(), changedObjects: changed);
         }
 
         private void GlobalEvents_CloseDocument(object sender, DocumentEventArgs e)
         {
             // Each notification wraps the host document in a new Document.
-            Instance.OnDocumentClosed(new Architecture.Document(e.Document));
+            OnDocumentClosed(new Architecture.Document(e.Document));
         }
 
         private void GlobalEvents_ActivateDocument(object sender, DocumentEventArgs e)
         {
-            Instance.OnDocumentActivated(new Architecture.Document(e.Document));
+            OnDocumentActivated(new Architecture.Document(e.Document));
         }
 
         private void GlobalEvents_OnCommandEnded(object sender, StringEventArgs e)
         {
-            Instance.OnCommandEnded();
+            OnCommandEnded();
         }
 
         private void GlobalEvents_OnCommandStart(object sender, StringEventArgs e)
         {
-            Instance.OnCommandStart();
+            OnCommandStart();
         }
 
         #endregion
