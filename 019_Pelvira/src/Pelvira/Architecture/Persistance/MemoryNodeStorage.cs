@@ -153,6 +153,8 @@ namespace Pelvira.Architecture.Persistance
             var memoryNodeStorage = (MemoryNodeStorage)newParentNodeStorage;
             var nodeStorage = CreateNodeStorage(memoryNodeStorage);
             memoryNodeStorage._childNodeStorages.Add(nodeStorage);
+            nodeStorage.Name_Core = Name_Core;
+            nodeStorage.LinkTo_Core = LinkTo_Core;
 
             foreach (var childNode in _childNodeStorages)
             {
