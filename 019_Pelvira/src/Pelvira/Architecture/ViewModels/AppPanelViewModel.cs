@@ -187,7 +187,8 @@ namespace Pelvira.Architecture.ViewModels
             // The first node's command instances stand in for all nodes, so they must act on the
             // whole selection.
             var referenceCommands = selectedItems
-                .First().ContextMenu.OfType<MultiTargetCommandBase>().ToArray();
+                .First().ContextMenu?.OfType<MultiTargetCommandBase>().ToArray()
+                ?? new MultiTargetCommandBase[0];
             foreach (var referenceCommand in referenceCommands)
             {
                 var contains = true;
@@ -195,10 +196,10 @@ namespace Pelvira.Architecture.ViewModels
                 
                 foreach(var item in selectedItems)
                 {
-                    var testTypes = item.ContextMenu
+                    var testTypes = item.ContextMenu?
                         .Select(c => c?.GetType())
                         .ToArray();
-                    if(!testTypes.Contains(testType))
+                    if(testTypes == null || !testTypes.Contains(testType))
                     {
                         contains = false;
                         break;
