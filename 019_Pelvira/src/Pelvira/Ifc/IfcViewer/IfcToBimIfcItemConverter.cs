@@ -73,7 +73,7 @@ namespace Pelvira.Ifc.IfcViewer
 				// The last property named "Name" sets the name used in the log messages.
 				if (prop.Name == "Name")
 				{
-					itemName = prop.Value.ToString();
+					itemName = prop.Value?.ToString() ?? "";
 				}
 			}
 
