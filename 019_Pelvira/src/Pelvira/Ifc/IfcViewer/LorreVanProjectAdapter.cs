@@ -64,7 +64,7 @@ namespace Pelvira.Ifc.IfcViewer
             {
                 node = new IfcRoofNode(ifcObject, parentNode, this);
             }
-            else if (ifcType.StartsWith("ifcspace", cmp))
+            else if (string.Equals(ifcType, "ifcspace", cmp))
             {
                 node = new IfcSpaceNode(ifcObject, parentNode, this);
             }
