@@ -279,7 +279,7 @@ namespace Pelvira.Ifc.IfcViewer
             if (!info.GetValue(Keys.ShapeCount, out shapeCount))
                 return hresult.e_Fail;
 
-            if (_shapes.Count != shapeCount)
+            _bound = null;
             {
                 _shapes.Clear();
                 for (int i = 0; i < shapeCount; i++)
@@ -612,12 +612,12 @@ namespace Pelvira.Ifc.IfcViewer
                     if (inst != null && _mcProperties != null)
                         _mcProperties.Add(inst);
                 }
-                else if (property.Value != ifcProperty.Value)
+                else if (property.Value != value)
                 {
                     if (!this.TryModify())
                         return;
 
-                    property.Value = ifcProperty.Value;
+                    property.Value = value;
                 }
             }
         }
@@ -672,6 +672,8 @@ namespace Pelvira.Ifc.IfcViewer
             foreach (var p in ifcProperties)
             {
                 var prop = InitIfcDynamicProperty(ifcEntity, p);
+                if (prop == null)
+                    continue;
                 prop.ShowDisplayNamePrefix = bShowDisplayNamePrefix;
                 customStrongTypedProperties.Add(prop);
             }
@@ -924,8 +926,8 @@ namespace Pelvira.Ifc.IfcViewer
             info.Add(Keys.PropertyCategory + keySuffix, property.Category);
             info.Add(Keys.PropertyCategoryIndex + keySuffix, property.CategoryIndex);
             
-            // A value the drawing cannot store is only logged, and the remaining keys are still
-            // written.
+            // A value the drawing cannot store is logged and written as its text, and the
+            // remaining keys are still written.
             if (!info.Add(Keys.PropertyValue + keySuffix, (property.Value)))
             {
                 var message = String.Format(
@@ -933,6 +935,7 @@ namespace Pelvira.Ifc.IfcViewer
                     property.Value, property.Name, GetType().Name, DbEntity.ID);
 
                 McContext.DebugOutputMessage(message);
+                info.Add(Keys.PropertyValue + keySuffix, Convert.ToString(property.Value) ?? string.Empty);
             } 
         }
 
