@@ -23,6 +23,7 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 		private double _totalProgress;
 		private double _lastNotifiedProgress;
 		private Project _exportedProject;
+		private LorreVan.Model _exportedModel;
 
 		/// <summary>
 		/// Null input yields null. The map and the current project are cleared in finally, so no
@@ -50,8 +51,9 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 			}
 			finally
 			{
-				_exportedObjectsMap = null;
+				_exportedObjectsMap = new Dictionary<Guid, BaseObject>();
 				_exportedProject = null;
+				_exportedModel = null;
 
 			}
 		}
@@ -67,6 +69,13 @@ namespace Pelvira.Ifc.IfcViewer.Tools
 
 			if (model == null)
 				model = GetNewModel();
+
+			if (!ReferenceEquals(model, _exportedModel))
+			{
+				_exportedObjectsMap = new Dictionary<Guid, BaseObject>();
+				_exportedProject = null;
+				_exportedModel = model;
+			}
 
 			CreateIfcEntity(model, null, mcProjectEntity, progressStep);
 
