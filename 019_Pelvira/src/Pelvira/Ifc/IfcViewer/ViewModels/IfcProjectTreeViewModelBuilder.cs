@@ -115,6 +115,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
         /// </summary>
         public void SetCustomGroupingConfiguration(IEnumerable<GroupingConfigurationKey> groupingConfiguration)
         {
+            var newKeys = groupingConfiguration.ToList();
             if (_customGroupingConfiguration == null)
             {
                 _customGroupingConfiguration = new List<GroupingConfigurationKey>();
@@ -123,7 +124,7 @@ namespace Pelvira.Ifc.IfcViewer.ViewModels
             {
                 _customGroupingConfiguration.Clear();
             }
-            _customGroupingConfiguration.AddRange(groupingConfiguration);
+            _customGroupingConfiguration.AddRange(newKeys);
         }
         
         private List<GroupingConfigurationKey> GetDefaultGroupingConfiguration(IfcTreeModeComboBoxCommandItem.Mode mode)
