@@ -71,16 +71,16 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary
                         _long = Convert.ToInt64(s);
                         TargetProperty = _long;
                         break;
-                    // For the unsigned types the text is only validated here; TargetProperty is
-                    // not assigned.
+                    // For the unsigned types the parsed value is assigned to TargetProperty as
+                    // well.
                     case (int)TypeMode.UInt16:
-                        UInt16 _ushort = Convert.ToUInt16(s); break;
+                        UInt16 _ushort = Convert.ToUInt16(s); TargetProperty = _ushort; break;
 
                     case (int)TypeMode.UInt32:
-                        UInt32 _uint = Convert.ToUInt32(s); break;
+                        UInt32 _uint = Convert.ToUInt32(s); TargetProperty = _uint; break;
                         
                     case (int)TypeMode.UInt64:
-                        UInt64 _ulong = Convert.ToUInt64(s); break;
+                        UInt64 _ulong = Convert.ToUInt64(s); TargetProperty = _ulong; break;
                     default:
                         tb.ForeColor = Color.Red;
                         break;
