@@ -1042,7 +1042,11 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 		}
 
 		private void RedrawGrid(bool fillColor) {
+			Image oldImage = panelProp.Image;
 			panelProp.Image = null;
+			if (oldImage != null) {
+				oldImage.Dispose();
+			}
 			// The Bitmap constructor throws ArgumentException when width or height is 0, so
 			// panelProp must have a nonzero size before any redraw.
 			panelProp.Image = new Bitmap(panelProp.Width, panelProp.Height);
@@ -1055,6 +1059,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 					_categories[i].DrawGrid(buffer, _drawPen, false, _drawPenMiddleLine, _extendedZoneBrush, _activeRowBrush, _activeRowColor);
 				}
 			}
+			buffer.Dispose();
 		}
 
 		private int FullGridHeight() {
