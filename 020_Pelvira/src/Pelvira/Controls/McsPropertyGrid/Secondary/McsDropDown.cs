@@ -58,11 +58,16 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
             // Nothing is drawn unless the editor reports paint support; otherwise a fresh bitmap
             // sized like the picture box replaces the preview on every call.
             if (this._mcsEditor._uiEditor.GetPaintValueSupported()) {
+                System.Drawing.Image oldImage = this.pictureBox.Image;
                 this.pictureBox.Image = new System.Drawing.Bitmap(this.pictureBox.Width, this.pictureBox.Height);
+                if (oldImage != null) {
+                    oldImage.Dispose();
+                }
                 System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(this.pictureBox.Image);
                 System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(this.richTextBox.Left, this.richTextBox.Top, this.pictureBox.Width, this.pictureBox.Height);
                 System.Drawing.Design.PaintValueEventArgs paintValueEventArgs = new System.Drawing.Design.PaintValueEventArgs(this._context, this.Value, graphics, bounds);
                 this._mcsEditor._uiEditor.PaintValue(paintValueEventArgs);
+                graphics.Dispose();
             }
         }
 
@@ -109,7 +114,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
             if (obj2 != null) {
                 this._value = obj2;
                 this.PaintValue();
+                this.richTextBox.TextChanged -= this.richTextBox_TextChanged;
                 this.richTextBox.Text = this._value.ToString();
+                this.richTextBox.TextChanged += this.richTextBox_TextChanged;
             }
             else {
                 this.ForeColor = Color.Red;
@@ -226,6 +233,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
             this.richTextBox.Name = "richTextBox";
             this.richTextBox.Size = new System.Drawing.Size(100, 13);
             this.richTextBox.TabIndex = 3;
+            this.richTextBox.TextChanged += new System.EventHandler(this.richTextBox_TextChanged);
             // 
             // button
             // 
