@@ -20,13 +20,13 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary
         #region IServiceProvider Members
 
         /// <summary>
-        /// Returns the editor service whatever serviceType is asked for, so every GetService call
-        /// yields the same object.
+        /// Returns the editor service when serviceType is a type it satisfies, otherwise null,
+        /// so every matching GetService call yields the same object.
         /// </summary>
         public object GetService(System.Type serviceType)
         {
 
-            return _propertyManager;
+            return serviceType != null && serviceType.IsInstanceOfType(_propertyManager) ? _propertyManager : null;
         }
 
         #endregion
