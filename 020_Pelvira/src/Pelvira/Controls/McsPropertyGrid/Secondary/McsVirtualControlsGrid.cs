@@ -67,6 +67,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
             this._titleControl.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             this._titleControl.MouseDown += new MouseEventHandler(this.title_MouseDown);
             this._titleCheckBox.MouseDown += new MouseEventHandler(this.title_CheckBoxMouseDown);
+            this._titleCheckBox.CheckedChanged += new EventHandler(this.title_CheckBoxCheckedChanged);
             parentControlCollection.Add(this._titleControl);
             parentControlCollection.Add(this._titleCheckBox);
             this._titleControl.Show();
@@ -270,7 +271,7 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
                                     this._rows[j].SetVisible(makeVisible);
                                 }
                                 if (this._rows[j].IsVisible()) {
-                                    this._rows[j].SetXY(this._rows[j].GetX(), controlY);
+                                    this._rows[j].SetXY(this._rows[j].GetX(), this._startY + controlY);
                                     controlY += this._rows[j].GetHeight();
                                 }
                             }
@@ -405,6 +406,10 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
 
         private void title_CheckBoxMouseDown(object sender, MouseEventArgs e) {
             this.SetEnabled(this._titleCheckBox.Checked);
+        }
+
+        private void title_CheckBoxCheckedChanged(object sender, EventArgs e) {
+            this._isCategoryEnabled = this._titleCheckBox.Checked;
         }
 
 
