@@ -143,8 +143,8 @@ namespace Pelvira.Text.Rtf
 		/// </summary>
 		private bool _readNextChar = true;
 		/// <summary>
-		/// Starts at -1, so the first reported character has index -1 because the post-increment
-		/// passes the old value.
+		/// Starts at -1, so the first reported character has index 0 because the pre-increment
+		/// passes the new value.
 		/// </summary>
 		private int _characterIndex = -1;
 
@@ -1120,7 +1120,7 @@ namespace Pelvira.Text.Rtf
 
 			if (!_state.SkipGroup && !_ignoreHiddenText && !_ignoreAnyText)
 			{
-				var args = new RtfCharacterOccuredEventArgs(c, _characterIndex++);
+				var args = new RtfCharacterOccuredEventArgs(c, ++_characterIndex);
 				OnCharacterOccured(args);
 				RaiseCharacterOccuredEvent(args);
 			}
