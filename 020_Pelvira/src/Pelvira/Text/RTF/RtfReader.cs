@@ -629,7 +629,7 @@ namespace Pelvira.Text.Rtf
         }
 
         /// <summary>
-        /// If the input ends inside a hidden run, the queue is replayed. That path does not flush
+        /// If the input ends inside a hidden run, the queue is replayed. That path then flushes
         /// _fragmentBuffer afterwards.
         /// </summary>
         protected override void OnStop()
@@ -637,6 +637,7 @@ namespace Pelvira.Text.Rtf
             if (_fillingCustomsQueue)
             {
                 ProcessCustomsQueue();
+                ProcessFragment(null);
             }
             else
             {
@@ -1101,11 +1102,11 @@ namespace Pelvira.Text.Rtf
 
                     result = embedding;
 
-                    // The element's value is read only when the reader reports HasValue on the
-                    // element node itself. Otherwise Value is left unset and closed stays false,
-                    // so the embedding continues in the Body part.
+                    // The element's value is read from the text node that follows a non-empty
+                    // element. When its end tag does not come next, closed stays false, so the
+                    // embedding continues in the Body part.
                     isEmpty = reader.IsEmptyElement;
-                    if (!isEmpty && reader.HasValue)
+                    if (!isEmpty)
                     {
                         if (!reader.Read())
                         {
@@ -1167,11 +1168,6 @@ namespace Pelvira.Text.Rtf
         /// </summary>
         private void Process_TTCreateEmbedding(RtfControlWordOccurredEventArgs e)
         {
-            if (_embedding != null)
-            {
-                return;
-            }
-
             // Если слово находится во вложенной группе и это mcobj, то это свойство встраивания, а не его тип.
             // На уровне группы встраивания здесь создаем встраивание
             int currentGroupLevel = GroupLevel;
@@ -1183,6 +1179,10 @@ namespace Pelvira.Text.Rtf
                 return;
             }
             else if (currentGroupLevel != _ttEmbeddingGroupLevel)
+            {
+                return;
+            }
+            if (_embedding != null)
             {
                 return;
             }
