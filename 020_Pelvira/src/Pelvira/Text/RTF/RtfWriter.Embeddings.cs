@@ -438,6 +438,7 @@ namespace Pelvira.Text.Rtf
                 {
                     Write(_embeddingValueBuffer.Text);
                     _embeddingValueBuffer.Clear();
+                    CloseGroup();
                     return false;
                 }
 
