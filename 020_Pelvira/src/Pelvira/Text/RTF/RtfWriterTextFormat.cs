@@ -200,6 +200,8 @@ namespace Pelvira.Text.Rtf
 			if (_data.Reset)
 			{
 				_rtfWriter.WriteControlWord(@"plain");
+				_data.FixedProperties = RtfTextFormat.Default;
+				_bFontSizeHasBeenWrittenAtLeastOnce = false;
 				_data.Reset = false;
 			}
 
