@@ -21,9 +21,6 @@ namespace Renlelia.DataSources
         public string EntityName                
         {
             get { return proto.EntityName; }
-            // This setter assigns the property to itself, so any set recurses until the stack
-            // overflows; only reading is usable.
-            set { EntityName = value; }
         }
 
         /// <summary>
