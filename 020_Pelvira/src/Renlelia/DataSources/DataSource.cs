@@ -225,7 +225,7 @@ namespace Renlelia.DataSources
                     {
                         // Evaluations on one shared context are serialised, and the handler added
                         // below stays attached only while the lock is held.
-                        lock (Parent.context)
+                        lock (Parent.Context)
                         {
 
 
