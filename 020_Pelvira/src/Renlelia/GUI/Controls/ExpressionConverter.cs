@@ -30,7 +30,7 @@ return " + code + @"
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A null parameter falls back to a placeholder expression text instead of failing.
-            createFunction((parameter ?? "return '<Parameter needed>'").ToString());
+            createFunction((parameter ?? "'<Parameter needed>'").ToString());
     
             // The first argument tells the script the direction: true here, false in ConvertBack.
             return function.Invoke(new Arguments() { true, TypeProxy.Proxy(value), new JSObject(targetType) }).Value;
@@ -38,7 +38,7 @@ return " + code + @"
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            createFunction((parameter ?? "return '<Parameter needed>'").ToString());
+            createFunction((parameter ?? "'<Parameter needed>'").ToString());
 
             return function.Invoke(new Arguments() { false, TypeProxy.Proxy(value), new JSObject(targetType) }).Value;
         }
