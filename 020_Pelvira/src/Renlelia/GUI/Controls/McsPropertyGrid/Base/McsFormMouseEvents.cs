@@ -491,7 +491,12 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Base
             _startX = x;
             _startY = y;
             if (newX)
+            {
+                _control.Width = _rightPart - _middleSpacingBeforeControls - _rightSpacingBeforeControls;
+                _control.Left = _startX + _extendingZone + _leftSpacingBeforeControls + _nestedLevel * _nestedZone + //левая часть
+                    _header.Width + _middleSpacingBeforeControls + _middleSpacingBeforeControls;
                 MoveControlForImage();
+            }
         }
         /// <summary>
         /// Функция перемещения контрола для изображения
