@@ -211,7 +211,7 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
                     if (-1 == _cb.SelectedIndex && 1 < text.Length && '*' == text[0] && '*' == text[text.Length - 1])
                         return;
                     else
-                        if (0 == _cb.SelectedIndex) // current layer
+                        if (Equals(_cb.SelectedItem is ValueContainer ? (_cb.SelectedItem as ValueContainer).RealValue : _cb.SelectedItem, Brilelio.Properties.Resources.IDS_Current)) // current layer
                         {
                             TargetProperty = McsTypeConverterManager.ConvertFromInUIEditor(_property, String.Empty);
                             return;
