@@ -436,8 +436,9 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
 
         private void textBox_Leave(object sender, System.EventArgs e)
         {
-            // Leaving without edits does not reassign the value.
-            if (!Equals(this.TargetProperty, this.tb.Text))
+            // Leaving without edits does not reassign the value. An unedited rich text box keeps
+            // its RTF value even though its plain Text differs from it.
+            if (!Equals(this.TargetProperty, this.tb.Text) && (this.tb.Modified || !(this.tb is RichTextBox)))
             {
                 string text = this.tb.Text;
                 object val = McsTypeConverterManager.ConvertFromInUIEditor(_property, text);
@@ -480,7 +481,10 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
                 RichTextBox richTb = Pelvira.Text.RTF.Node.Parse(str, true) == null ? null : tb as RichTextBox;
                 if (richTb != null)
                 {
+                    this.tb.TextChanged -= textBox_Changed;
                     richTb.Rtf = str;
+                    this.tb.TextChanged += textBox_Changed;
+                    richTb.Modified = false;
                 }
                 else this.tb.Text = Convert.ToString(startPropertyValue);
             }
