@@ -178,8 +178,8 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
 		{
             // A null result leaves the current value and display unchanged.
             if (value == null) return;
-			// Exact type match only; subclasses and other types are ignored silently.
-			if (value.GetType().Equals(_targetPropertyType))
+			// Values of the target type or a derived type are accepted; other types are ignored silently.
+			if (_targetPropertyType != null && _targetPropertyType.IsInstanceOfType(value))
 			{
                 _value = value;
                 PaintValue();
