@@ -531,8 +531,9 @@ namespace Renlelia.GUI.Controls {
                         int R = 0, G = 0, B = 0;
 						for (int i = 1; i < node.Fragments.Length; i++) {
 							if (skipping) {
-								skipping = !(!(node.Fragments[i] is Plain) || (node.Fragments[i] as Plain).Text != ";");
-								continue; }
+								skipping = !(node.Fragments[i] is Plain) || (node.Fragments[i] as Plain).Text != ";";
+								if (skipping)
+									continue; }
 							if (node.Fragments[i] is Tag) {
 								tag = node.Fragments[i] as Tag;
 								switch (tag.Name) {
@@ -1022,6 +1023,7 @@ namespace Renlelia.GUI.Controls {
             public override void Update() {
                 switch (this.Properties.Numeration.Mode) {
                     case NumerationMode.Bullet:
+                        this.Elements.Clear();
                         PointF ml = this.Location;
                         // Location is zeroed while the children are added, so restoring it shifts
                         // the new children, which are created at the origin, by the block's
@@ -1648,7 +1650,7 @@ namespace Renlelia.GUI.Controls {
             /// Почердачный поток мигания курсора.
             /// (позволяет выполнять параллельную отрисовку курсора, например, при перемещении чего-либо).
             /// </summary>
-            Thread blinkThread;
+            volatile Thread blinkThread;
             #region	RichEdit._Caret.Position.
             int position;
             float height;
@@ -1857,7 +1859,7 @@ namespace Renlelia.GUI.Controls {
 							!Parent.ParentForm.IsDisposed && Parent.IsHandleCreated)
 							Parent.Invoke(drawFunc);
 					} catch { }
-					try { Thread.Sleep(BlinkTime); } catch (ThreadAbortException) { Thread.CurrentThread.Join(); return; }
+					try { Thread.Sleep(BlinkTime); } catch (ThreadAbortException) { return; }
 				}
 				this.blinkThread = null;
 			} // RichEdit._Caret.cursorDraw-Cicle().
@@ -1877,7 +1879,7 @@ namespace Renlelia.GUI.Controls {
 				// The constructor waits until the worker has stored its thread, so Dispose always
 				// finds it.
 				ThreadPool.QueueUserWorkItem(this.cursorDrawCicle);
-				while (this.blinkThread == null) ;
+				while (this.blinkThread == null) Thread.Sleep(1);
 			} // RichEdit._Caret.ctor().
 			#endregion Implement ctor.
 			#region Implement IDisposable
@@ -1904,9 +1906,9 @@ namespace Renlelia.GUI.Controls {
 					this.RemoveChar();
 				int p = this.position;
 				// Each element is inserted right after the caret's element, so walking backwards
-				// leaves them in their original order. The pasted document's leading delimiter and
-				// its last two elements are left out, and empty texts are skipped.
-				for (int i = doc.Elements.Count - 3; i > 0; i--) {
+				// leaves them in their original order. The pasted document's leading delimiter is
+				// left out, and empty texts are skipped.
+				for (int i = doc.Elements.Count - 1; i > 0; i--) {
 					if (doc.Elements[i] is _PrintElement) {
 						if ((doc.Elements[i] as _PrintElement).Length > 0) {
 							this.Parent.document.Elements.Insert(this.CurrentElementIndex + 1, doc.Elements[i]);
@@ -1992,6 +1994,9 @@ namespace Renlelia.GUI.Controls {
 						npt.TextProperties.Visible = true;
 						npt.TextProperties.Offset = 0;
 						npt.TextProperties.Brush = _State.DefaultBrush;
+						this.Parent.document.Elements.Insert(
+							this.CurrentElementIndex + 1,
+							npt);
 					} else {
 						string ostr = cpt != null ? cpt.Text : "";
 						// Whitespace and words are kept in separate text elements because layout
