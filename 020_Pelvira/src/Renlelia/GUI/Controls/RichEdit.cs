@@ -217,6 +217,8 @@ namespace Renlelia.GUI.Controls {
 				prewPos = caret.Position;
 				if (caret.Position == caret.SelectionStart)
 					prewPos += caret.SelectionLength;
+				else if (caret.SelectionLength != 0)
+					prewPos = caret.SelectionStart;
 			}
 		}
         //Ввод с клавиатуры
@@ -492,6 +494,7 @@ namespace Renlelia.GUI.Controls {
 						if (x + pel.Size.Width > windowWrap)
 							dragg(i);
 						height = Math.Max(heightIsValid ? height : 0, pel.Size.Height);
+						heightIsValid = true;
 						pel.Location = new PointF(x, y - pel.Size.Height * 0.84f - pel.TextProperties.Offset);
 						x += pel.Size.Width;
 						// Tabs inside a block, such as the one after a bullet, advance x for the
@@ -661,7 +664,7 @@ namespace Renlelia.GUI.Controls {
 				if (this.caret.CurrentElement != null) {
 					this.caret.Position = this.pointToTextpos(
 						new Point(int.MaxValue, (int)(((this.caret.CurrentElement as _PrintElement).Location.Y +
-						(this.caret.CurrentElement as _PrintElement).Size.Height))));
+						(this.caret.CurrentElement as _PrintElement).Size.Height - vScrollBar1.Value))));
 				}
 				this.caret.Redraw();
 				return; }
@@ -673,7 +676,7 @@ namespace Renlelia.GUI.Controls {
                 if (this.caret.CurrentElement != null) {
                     this.caret.Position = this.pointToTextpos(
                         new Point(int.MinValue, (int)(((this.caret.CurrentElement as _PrintElement).Location.Y +
-                        (this.caret.CurrentElement as _PrintElement).Size.Height))));
+                        (this.caret.CurrentElement as _PrintElement).Size.Height - vScrollBar1.Value))));
                 }
                 this.caret.Redraw();
                 return; }
@@ -708,7 +711,7 @@ namespace Renlelia.GUI.Controls {
         int pointToTextpos(Point pt) {
 			// Converts to document coordinates. Every delimiter counts as one position, as in
 			// _Caret.Position, and the element right after a delimiter is not hit-tested.
-			float px = pt.X + hScrollBar1.Value;
+			float px = (float)pt.X + hScrollBar1.Value;
 			float py = pt.Y + vScrollBar1.Value;
 			int p = 0;
 			List<_Element> el = document.Elements;
