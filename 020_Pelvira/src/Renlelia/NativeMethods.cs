@@ -13,10 +13,17 @@ namespace Renlelia
         /// DWM functions exist only in dwmapi.dll on Windows Vista and later; calling them on an
         /// older system throws DllNotFoundException.
         /// </summary>
-        [DllImport("dwmapi.dll")]
-        public static extern int DwmExtendFrameIntoClientArea(
+        public static int DwmExtendFrameIntoClientArea(
            IntPtr hWnd,
-           ref int[] pMarInset);
+           ref int[] pMarInset)
+        {
+            return DwmExtendFrameIntoClientAreaNative(hWnd, pMarInset);
+        }
+
+        [DllImport("dwmapi.dll", EntryPoint = "DwmExtendFrameIntoClientArea")]
+        private static extern int DwmExtendFrameIntoClientAreaNative(
+           IntPtr hWnd,
+           int[] pMarInset);
 
         /// <summary>
         /// With PreserveSig false, a failing HRESULT is thrown as an exception, and the BOOL out
