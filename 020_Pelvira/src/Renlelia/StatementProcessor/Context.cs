@@ -90,7 +90,7 @@ namespace Renlelia.StatementProcessor
             defaultContext.Add("RND", new StatementFunction(x =>
             {
                 if (x.Length == 0) return (Object)double.NaN;
-                if (x.Length == 1) return (Object)(double)(int)x[0].Value;
+                if (x.Length == 1) { double one; double.TryParse(x[0].Value.ToString(), out one); return (Object)(double)(int)one; }
 
                 // The second argument gives the decimal places. Math.Round throws unless it is
                 // between 0 and 15.
