@@ -50,7 +50,7 @@ namespace Renlelia.StatementProcessor {
 				// The priority group is the high nibble of the Operations value. The pending
 				// operator is folded first when its group is higher. On an equal group it is
 				// folded only when the incoming type shares a bit with GetField.
-				if(((int) p.Peek()&0xF0)>((int) z.Type&0xF0)||((int) p.Peek()&0xF0)==((int) z.Type&0xF0)&&(z.Type&Operations.GetField)!=0) {
+				while(p.Count>0&&(((int) p.Peek()&0xF0)>((int) z.Type&0xF0)||((int) p.Peek()&0xF0)==((int) z.Type&0xF0)&&(z.Type&Operations.GetField)!=0)) {
 					Operation x=new Operation();
 					x.type=p.Pop();
 					x.operation=o.Pop();
@@ -97,8 +97,7 @@ namespace Renlelia.StatementProcessor {
 			if(!m.Success) {
 				// If no plain operand matches, the only other form allowed is a parenthesised
 				// group, which may carry a sign before the bracket.
-				r=new Regex(@"^\s*(?:(?:[\!\+-]?\()|(?:\([\+-]?))");
-				m=r.Match(code);
+				m=new Regex(@"^\s*(?:(?:[\!\+-]?\()|(?:\([\+-]?))").Match(code);
 				if(m.Success) {
 					string v=m.Groups[0].Value;
 					if(v[0]=='-'||v[0]=='+'||v[0]=='!') {
@@ -134,9 +133,8 @@ namespace Renlelia.StatementProcessor {
 				if(v[0]=='-'||v[0]=='+'||v[0]=='!') {
 					unaryOperator=v[0];
 					v=v.Substring(1);
-					// The sign is also cut from code, so the offsets below match v.
-					code=code.Substring(1);
-					n+=v.Length;
+					// The offset covers the leading whitespace and the sign as well as v.
+					n=m.Groups[0].Length;
 				} else
 					n=m.Groups[0].Length;
 				// An identifier becomes a GetField node with no First. At run time it is looked up
@@ -642,9 +640,9 @@ namespace Renlelia.StatementProcessor {
 							else if(x is double)
 								return (double) x==0;
 							else if(x is string)
-								return !string.IsNullOrEmpty((string) x);
+								return string.IsNullOrEmpty((string) x);
 							else
-								return x!=null;
+								return x==null;
 					}
 				default:
 					break;
@@ -872,7 +870,7 @@ namespace Renlelia.StatementProcessor {
 							else if(y is double)
 								return false;
 						}
-						return string.Compare(x.ToString(),y.ToString())>0;
+						return string.Compare(x.ToString(),y.ToString())<0;
 					}
 				case Operations.More: {
 						Object a=First.Process(context);
@@ -1067,7 +1065,7 @@ namespace Renlelia.StatementProcessor {
 							else if(y is double)
 								return false;
 						}
-						return string.Compare(x.ToString(),y.ToString())!=0;
+						return string.Compare(x.ToString(),y.ToString())>=0;
 					}
 				case Operations.NotEqual: {
 						Object a=First.Process(context);
