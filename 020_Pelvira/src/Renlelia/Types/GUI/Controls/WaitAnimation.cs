@@ -54,12 +54,20 @@ namespace Renlelia.Types.GUI.Controls
                 {
                     if (IsHandleCreated)
                     {
+                        bool restart = drawThread != null && drawThread.IsAlive;
+                        if (restart)
+                        {
+                            drawThread.Abort();
+                            drawThread.Join();
+                        }
                         if (gruph != null)
                             gruph.Dispose();
                         // The drawing thread renders through this Graphics, so it is recreated
-                        // after a resize. A thread that is already running keeps the buffer it
-                        // allocated at the old size.
+                        // after a resize. A thread that was running is started again with a
+                        // buffer at the new size.
                         gruph = CreateGraphics();
+                        if (restart)
+                            Start();
                     }
                 }
                 catch (Exception)
