@@ -702,10 +702,12 @@ namespace Pelvira.Units
 			// Tried in this order: current culture, then invariant, then comma decimal.
 			// NumberStyles.Float allows no group separators, so "1,5" fails invariant and is read
 			// as 1.5 by the third try.
-			if (!Double.TryParse(str, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out curVal))
-				if (!Double.TryParse(str, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out curVal))
-					Double.TryParse(str, NumberStyles.Float, CultInfo, out curVal);
-			return curVal;
+			double result;
+			if (!Double.TryParse(str, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out result))
+				if (!Double.TryParse(str, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out result))
+					if (!Double.TryParse(str, NumberStyles.Float, CultInfo, out result))
+						result = curVal;
+			return result;
 		}
 
 		/// <summary> Преобразование строки {str} из текущей культуры к invariant + ru-RU + curVal
