@@ -209,38 +209,38 @@ namespace McBimChecking {
           // A null parameter or value skips the rule, but text that is not a number fails the
           // whole check.
           if (rule.Parameters.First() != null && null != rule.Parameters.First().Value) {
-            if (!double.TryParse(rule.Parameters.First().Value, out var minDistance))
+            if (!Pelvira.Util.ToDoubleEx(rule.Parameters.First().Value, out var minDistance))
               return false;
             Methods.CheckMinDistance(report, ruleName, objectsL, objectsR, minDistance, m_TOLERANCE);
           }
         }
         else if (ruleType == "MaxDistance" && rule.Parameters.Count == 1) {
           if (rule.Parameters.First() != null && null != rule.Parameters.First().Value) {
-            if (!double.TryParse(rule.Parameters.First().Value, out var maxDistance))
+            if (!Pelvira.Util.ToDoubleEx(rule.Parameters.First().Value, out var maxDistance))
               return false;
             Methods.CheckMaxDistance(report, ruleName, objectsL, objectsR, maxDistance, m_TOLERANCE);
           }
         }
         else if (ruleType == "PointOnLine" && rule.Parameters.Count == 11) {
-          if (!double.TryParse(rule.Parameters[0].Value, out var startIntervalLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[0].Value, out var startIntervalLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[1].Value, out var endIntervalLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[1].Value, out var endIntervalLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[2].Value, out var xOriginLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[2].Value, out var xOriginLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[3].Value, out var yOriginLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[3].Value, out var yOriginLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[4].Value, out var zOriginLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[4].Value, out var zOriginLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[5].Value, out var dirXLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[5].Value, out var dirXLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[6].Value, out var dirYLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[6].Value, out var dirYLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[7].Value, out var dirZLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[7].Value, out var dirZLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[8].Value, out var radiusLeft))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[8].Value, out var radiusLeft))
             return false;
-          if (!double.TryParse(rule.Parameters[9].Value, out var minDistance))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[9].Value, out var minDistance))
             return false;
           // The topology id must parse as an integer, but it is not passed on to the check.
           if (!int.TryParse(rule.Parameters[10].Value, out var topologyId))
@@ -270,20 +270,20 @@ namespace McBimChecking {
         }
         else if (ruleType== "ObjectProjectionsIntersection" && rule.Parameters.Count == 3) {
           // The three parameters are the X, Y and Z of the projection direction vector.
-          if (!double.TryParse(rule.Parameters[0].Value, out var x))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[0].Value, out var x))
             return false;
-          if (!double.TryParse(rule.Parameters[1].Value, out var y))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[1].Value, out var y))
             return false;
-          if (!double.TryParse(rule.Parameters[2].Value, out var z))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[2].Value, out var z))
             return false;
           Methods.CheckCollisionForItemProjections(report, ruleName, objectsL, objectsR, new MbVector3D(x, y, z), m_TOLERANCE);
         }
         else if (ruleType== "ObjectProjectionFullInclusionInObjectProjection" && rule.Parameters.Count == 3) {
-          if (!double.TryParse(rule.Parameters[0].Value, out var x))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[0].Value, out var x))
             return false;
-          if (!double.TryParse(rule.Parameters[1].Value, out var y))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[1].Value, out var y))
             return false;
-          if (!double.TryParse(rule.Parameters[2].Value, out var z))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[2].Value, out var z))
             return false;
           Methods.CheckIsContainerItemsProjectionFullyIncludeCheckableItemsProjection(report, ruleName, objectsL, objectsR, new MbVector3D(x, y, z));
         }
@@ -307,11 +307,11 @@ namespace McBimChecking {
             return false;
           if (!int.TryParse(rule.Parameters[1].Value, out var extraDimensionsCount))
             return false;
-          if (!double.TryParse(rule.Parameters[2].Value, out var divisionFactor))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[2].Value, out var divisionFactor))
             return false;
-          if (!double.TryParse(rule.Parameters[3].Value, out var minimalValue))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[3].Value, out var minimalValue))
             return false;
-          if (!double.TryParse(rule.Parameters[4].Value, out var maximalValue))
+          if (!Pelvira.Util.ToDoubleEx(rule.Parameters[4].Value, out var maximalValue))
             return false;
           Methods.CheckValueOfNumericAttribute(report, ruleName, objectsL, attributeName, extraDimensionsCount, divisionFactor,
               minimalValue, maximalValue);
