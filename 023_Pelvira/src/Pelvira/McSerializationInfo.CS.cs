@@ -171,7 +171,7 @@ namespace Pelvira {
                     // Проверка на перечислимый тип
                     if (typeV.IsEnum) {
                         // Enum преобразуем в тип System::Int32
-                        m_info.AddValue(nameF, (int)value, typeof(int));
+                        m_info.AddValue(nameF, Convert.ToInt32(value), typeof(int));
                     }
                     else {
                         // Не валидный параметр
@@ -913,7 +913,7 @@ namespace Pelvira {
                                 il.Emit(OpCodes.Ldarg_1);
                                 // Each loop pass loads args[cArg] from the object array in
                                 // argument 1 onto the stack, in declaration order.
-                                il.Emit(OpCodes.Ldc_I4_S, cArg);
+                                il.Emit(OpCodes.Ldc_I4, cArg);
                                 il.Emit(OpCodes.Ldelem_Ref);
                                 Type typePI = pi.ParameterType;
                                 // Primitive parameters arrive boxed, so they are unboxed to the
