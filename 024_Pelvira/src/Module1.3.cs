@@ -1046,7 +1046,7 @@ internal static unsafe bool IsNullHandle(int @null, NativeValueHandle* p)
     {
         _com_issue_error(unchecked((int)2147500035));
     }
-    return IsNotEmpty(p, 0);
+    return IsEmptyAcx(p, 0);
 }
 
 internal static unsafe int IntToWide(int _Value, Native.IntBuffer* _Dest, int _Radix)
