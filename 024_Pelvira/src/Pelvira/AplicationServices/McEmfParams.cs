@@ -105,9 +105,10 @@ namespace Pelvira.AplicationServices
 
         private unsafe void Release()
         {
-            // The native buffer is freed here. The pointer is not set to null afterwards, so it
+            // The native buffer is freed here. The pointer is set to null afterwards, so properties
             // must not be used after Dispose.
             Module1.delete(m_pUmObj);
+            m_pUmObj = null;
         }
 
         [HandleProcessCorruptedStateExceptions]
