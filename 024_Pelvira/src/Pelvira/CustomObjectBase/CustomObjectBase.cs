@@ -445,6 +445,9 @@ namespace Pelvira.CustomObjectBase
         [NonSerialized]
         internal unsafe IMcNetMcEntity* m_pClass;
 
+        [NonSerialized]
+        private bool m_saverCreatedForWrite;
+
         public virtual void OnDeserialization(object sender)
         {
             DBInfoSaver saver = this.m_saver;
@@ -486,6 +489,7 @@ namespace Pelvira.CustomObjectBase
             // duration of the write.
             if (!McSerializationContext.IsDwgSerialize(context))
             {
+                this.m_saverCreatedForWrite = (this.m_saver == null);
                 this.CreateSaver();
             }
         }
@@ -493,10 +497,11 @@ namespace Pelvira.CustomObjectBase
         [OnSerialized()]
         internal void OnSerializedInternalMethod(StreamingContext context)
         {
-            if (!McSerializationContext.IsDwgSerialize(context))
+            if (!McSerializationContext.IsDwgSerialize(context) && this.m_saverCreatedForWrite)
             {
-                // The saver is dropped after a non-DWG write, so the object is left as it was
-                // before OnSerializing.
+                // A saver created for a non-DWG write is dropped after it, so the object is left
+                // as it was before OnSerializing.
+                this.m_saverCreatedForWrite = false;
                 this.ClearSaver();
             }
         }
