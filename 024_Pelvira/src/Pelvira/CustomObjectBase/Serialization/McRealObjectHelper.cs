@@ -200,7 +200,7 @@ namespace Pelvira.CustomObjectBase.Serialization
     /// <summary>
     /// Maps type names that referred to the mapimgd assembly onto MapiBaseTypes.
     /// </summary>
-    internal partial class McRealObjectBinder : SerializationBinder
+    internal class McRealObjectBinder : SerializationBinder
     {
         private string assemVer;
         private string typeVer;
@@ -238,6 +238,11 @@ namespace Pelvira.CustomObjectBase.Serialization
             this.typeVer = typeName;
         }
         #endregion
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            return ResolveTypeMovedFromMapimgdToMapiBaseTypes(assemblyName, typeName);
+        }
 
         /// <summary>
         /// First tries the bare type name in MapiBaseTypes, then rewrites every ", mapimgd…"
