@@ -329,12 +329,12 @@ namespace Pelvira.Geometry{
       if( (object)obj == null)
         return null;
 
-      // The native call runs on obj's own block before the copy is made.
-      Module1.iog( obj.pboundBlock, scale );
+      // The copy constructor gives the result its own native block, and the native call runs on
+      // that copy, so obj keeps its state.
+      BoundBlock result = new BoundBlock(obj);
+      Module1.iog( result.pboundBlock, scale );
 
-      // The copy constructor gives the result its own native block, built from obj's state after
-      // the call above.
-      return new BoundBlock(obj);
+      return result;
     }
 
     /// <summary>
@@ -348,10 +348,11 @@ namespace Pelvira.Geometry{
       if( (object)obj == null)
         return null;
 
-      // The native call runs on obj's own block before the copy is made.
-      Module1.iof( obj.pboundBlock, scale );
+      // The native call runs on the copy's own block, so obj keeps its state.
+      BoundBlock result = new BoundBlock(obj);
+      Module1.iof( result.pboundBlock, scale );
 
-      return new BoundBlock(obj);
+      return result;
     }
 
     /// <summary>
