@@ -66,7 +66,13 @@ namespace Pelvira.Geometry {
 			}
 			// A missing or empty "arrDbl" leaves pUmObj null, so the deserialized vector holds no
 			// native object.
-			double[] extArr = (double[])info.GetValue("arrDbl", typeof(double[]));
+			double[] extArr;
+			try {
+				extArr = (double[])info.GetValue("arrDbl", typeof(double[]));
+			}
+			catch (SerializationException) {
+				extArr = null;
+			}
 			if (extArr != null) {
 				int extSize = extArr.Length;
 				if (extSize != 0) {
