@@ -43,6 +43,7 @@ namespace Pelvira.Objects
             bool success = false;
             try
             {
+                m_ExtClassTypeID = extClassTypeID;
                 m_NativeExtEnt = new McEntityExtension(this, extClassTypeID);
                 success = true;
             }
