@@ -321,7 +321,7 @@ namespace Pelvira.Symbols
             [return: MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
             public bool isParallelTo(McAxisEntity pLine, bool backThis)
             {
-                return isParallelTo(pLine, false, false);
+                return isParallelTo(pLine, backThis, false);
             }
 
             /// <summary>Whether the line of the axis entity is parallel to this axis (both straight).</summary>
