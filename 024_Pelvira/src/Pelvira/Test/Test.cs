@@ -136,8 +136,8 @@ namespace Pelvira.Test
 		}
 
 		/// <summary>
-		/// Passes 1 to the native release for a non-null id. m_id is not cleared, so a second
-		/// Dispose would release the same pointer again.
+		/// Passes 1 to the native release for a non-null id. m_id is then cleared, so a second
+		/// Dispose does nothing.
 		/// </summary>
 		private unsafe void ReleaseId()
 		{
@@ -145,6 +145,7 @@ namespace Pelvira.Test
 			if (ptr != null)
 			{
 				global::Module1.som(ptr, 1u);
+				this.m_id = null;
 			}
 		}
 
