@@ -1227,7 +1227,7 @@ internal partial class Module1
 			}
 			else
 			{
-				delete(h, 251uL);
+				delete(h, (ulong)sizeof(mcsBoundBlock));
 			}
 		}
 		return h;
@@ -1376,7 +1376,7 @@ internal partial class Module1
 		Type type = obj.GetType();
 		// For collections, the element type is taken from the first generic argument, the array
 		// element type, or, for a plain ICollection, the type of the first element.
-		if (type.IsArray || (type.IsGenericType && typeof(ICollection<>).IsAssignableFrom(type)) || typeof(ICollection).IsAssignableFrom(type))
+		if (type.IsArray || (type.IsGenericType && Array.Exists(type.GetInterfaces(), i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ICollection<>))) || typeof(ICollection).IsAssignableFrom(type))
 		{
 			Type type2 = null;
 			if (type.IsGenericType)
