@@ -443,23 +443,33 @@ namespace Pelvira.Architecture
                                 // does not already hold an instance at the same position. A copy
                                 // is placed on the drawing only when its floor plan is shown
                                 // there.
+                                bool isOnNewStorey = false;
                                 foreach (FloorPlanNode newFloorPlan in newStorey.FloorPlans)
                                 {
                                     ProductNodeBase productOnNewFloorPlan = product.Position.GetProductInstanceOn(newFloorPlan);
-                                    if (productOnNewFloorPlan == null)
+                                    if (productOnNewFloorPlan != null)
+                                    {
+                                        isOnNewStorey = true;
+                                    }
+                                    else
                                     {
                                         ProductNodeBase newProductNode = product.CopyTo(newFloorPlan);
+                                        if (newProductNode != null)
+                                        {
+                                            isOnNewStorey = true;
+                                        }
                                         if (newProductNode != null && newFloorPlan.IsOnDrawing)
                                         {
                                             newProductNode.PlaceOnDrawing();
                                         }
                                     }
                                 }
-                                // The original is erased even when the new storey has no floor
-                                // plans, or when every floor plan already held an instance. In
-                                // that case the product leaves its old storey without a new copy
-                                // being made.
-                                product.Erase();
+                                // The original is erased only when the new storey holds a copy or
+                                // an existing instance of the product.
+                                if (isOnNewStorey)
+                                {
+                                    product.Erase();
+                                }
                             }
                         }
                     }
