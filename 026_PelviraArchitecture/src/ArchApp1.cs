@@ -725,14 +725,17 @@ namespace Pelvira.Architecture
                                 // A copy is made only on plans of the new storey where the object
                                 // has no instance yet. It is drawn only if that plan is on the
                                 // drawing.
+                                var isOnNewStorey = false;
                                 foreach (var newStoreyPlan in newStorey.StoreyPlans)
                                 {
                                     var objInstance = objRepository.Position.GetInstanceOn(newStoreyPlan);
+                                    isOnNewStorey |= objInstance != null;
                                     if (objInstance == null)
                                     {
                                         var newStoreyObject = objRepository.CopyTo(newStoreyPlan);
                                         if (newStoreyObject != null)
                                         {
+                                            isOnNewStorey = true;
                                             if (newStoreyPlan.IsOnDrawing)
                                             {
                                                 newStoreyObject.PlaceOnDrawing();
@@ -740,9 +743,12 @@ namespace Pelvira.Architecture
                                         }
                                     }
                                 }
-                                // The original is erased whatever the number of copies made,
-                                // including zero when the new storey has no plans.
-                                objRepository.Erase();
+                                // The original is erased only when the new storey holds a copy or
+                                // an instance of the object.
+                                if (isOnNewStorey)
+                                {
+                                    objRepository.Erase();
+                                }
                             }
                         }
                         finally
