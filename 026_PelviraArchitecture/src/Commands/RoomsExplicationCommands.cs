@@ -597,10 +597,11 @@ namespace Pelvira.Architecture.Commands
                 _iRoomCategoryColumn = iColumn;
                 if (!_explicationSettings.DisplayCategory)
                 {
-                  // Deleting the category column while scanning shifts the later columns left, and
-                  // columnCount is not refreshed, so the indices found after it refer to the
-                  // shifted layout.
+                  // Deleting the category column while scanning shifts the later columns left, so
+                  // columnCount is reduced and the shifted column is scanned again.
                   table.Columns.Delete(_iRoomCategoryColumn);
+                  --columnCount;
+                  --iColumn;
                 }
               }
               break;
@@ -716,10 +717,9 @@ namespace Pelvira.Architecture.Commands
           table.Rows.CopyRange(_iRecordTemplateRow, table.Rows.Count, 1, false);
           var lastRow = table.Rows.Count - 1;
 
-          // The number and name go to fixed columns 0 and 1, and the category to column 3, not to
-          // the indices found in the template.
-          table[lastRow, 0].Value = info.RoomNumber;
-          table[lastRow, 1].Value = info.RoomDescription;
+          // The number, name and category go to the column indices found in the template.
+          table[lastRow, _iRoomNumberColumn].Value = info.RoomNumber;
+          table[lastRow, _iRoomNameColumn].Value = info.RoomDescription;
 
           var roomArea = _explicationSettings.ExcludeWallFinishing ? info.RoomFinishedArea : info.RoomArea;
           var lastCell = table[lastRow, _iRoomAreaColumn];
@@ -733,7 +733,7 @@ namespace Pelvira.Architecture.Commands
 
           if (_explicationSettings.DisplayCategory)
           {
-            table[lastRow, 3].Value = info.RoomCategory;
+            table[lastRow, _iRoomCategoryColumn].Value = info.RoomCategory;
           }
         }
       }
