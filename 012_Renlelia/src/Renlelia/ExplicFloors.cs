@@ -352,7 +352,7 @@ namespace Renlelia
             try
             {
                 {
-                    if (!onStart()) { return; }
+                    if (!onStart()) { throw new Exception("bad room data"); }
                     countValuesAfterPoint = McParamManager.GetInt32Param(19630);
                     if (propsObjs == null || propsObjs.Count == 0)
                     {

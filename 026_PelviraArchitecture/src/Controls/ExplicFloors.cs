@@ -301,7 +301,7 @@ namespace Pelvira.Architecture.Controls {
 			//Формируем
 			try {
 				if(!onStart()) {
-					return;
+					throw new Exception("bad room data");
 				}
 				//Число значимых цифр после десятичного разделителя
 				countValuesAfterPoint = AplProp.McParamManager.GetInt32Param(19630);
