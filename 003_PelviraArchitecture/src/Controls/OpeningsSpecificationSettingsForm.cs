@@ -173,12 +173,17 @@ public class OpeningsSpecificationSettingsForm : Form
                     break;
             }
 
-            // With saved settings, only the saved types that still occur are listed, in the saved
-            // order and all checked. Types that occur but are not in the saved list are not shown.
+            // With saved settings, the saved types that still occur are listed first, in the saved
+            // order and checked. Types that occur but are not in the saved list follow, unchecked.
             foreach (var item in settings.OpeningTypes)
             {
                 if (openingTypes.Contains(item))
                     _openingTypesListBox.Items.Add(item, true);
+            }
+            foreach (var item in openingTypes)
+            {
+                if (!_openingTypesListBox.Items.Contains(item))
+                    _openingTypesListBox.Items.Add(item, false);
             }
         }
         else

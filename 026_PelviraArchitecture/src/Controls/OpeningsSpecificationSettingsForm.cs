@@ -200,13 +200,19 @@ namespace Pelvira.Architecture.Controls
                         break;
                 }
 
-                // With saved settings, only types saved there and also present in the model are
-                // listed, in the saved order. Model types missing from the settings are not shown
-                // at all.
+                // With saved settings, types saved there and also present in the model are
+                // listed first and checked, in the saved order. Model types missing from the
+                // settings follow, unchecked.
                 foreach (var openingType in settings.OpeningTypes)
                 {
                     if (oOpeningTypes.Contains(openingType))
                         _openingTypesListBox.Items.Add(openingType, true);
+                }
+
+                foreach (var openingType in oOpeningTypes)
+                {
+                    if (!_openingTypesListBox.Items.Contains(openingType))
+                        _openingTypesListBox.Items.Add(openingType, false);
                 }
 
             }
