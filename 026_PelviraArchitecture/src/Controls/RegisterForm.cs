@@ -1961,10 +1961,9 @@ namespace Pelvira.Architecture.Controls
             {
                 for (int j = 0; j < garnitures.Count; ++j)
                 {
-                    // The garniture name column is merged over externalList.Count rows starting at
-                    // currRow. This assumes every object in the list produced exactly one row;
-                    // objects without a matching finishing add no row.
-                    Rectangle mergeRect = new Rectangle(beginCol + 1 + j * 2, currRow, 0, externalList.Count - 1);
+                    // The garniture name column is merged over the rows written starting at
+                    // currRow; objects without a matching finishing add no row.
+                    Rectangle mergeRect = new Rectangle(beginCol + 1 + j * 2, currRow, 0, generalTable.Rows.Count - 1 - currRow);
                     generalTable.Merge(mergeRect);
                     generalTable[currRow, beginCol + 1 + j * 2].Value = addiotionalDescrition[j];
                 }
