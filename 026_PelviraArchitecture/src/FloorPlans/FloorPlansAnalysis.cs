@@ -113,6 +113,8 @@ namespace Pelvira.Architecture.FloorPlans
     {
         public override Type BindToType(string assemblyName, string typeName)
         {
+            // Geometry written by this build names Pelvira.Geometry; it is matched as the older names.
+            typeName = typeName.Replace("Pelvira.Geometry.", "Multicad.Geometry.");
             if (typeName.StartsWith("Multicad.Geometry.EntityGeometry"))
             {
                 return typeof(EntityGeometry);
@@ -140,11 +142,11 @@ namespace Pelvira.Architecture.FloorPlans
                 return typeof(List<List<Polyline3d>>);
             }            
 
-            // Any type not matched above is refused: the name is logged as an error and null is
-            // returned, leaving the formatter to handle the unbound type.
+            // Any type not matched above is refused: the name is logged as an error and a
+            // SerializationException is thrown, so the formatter does not bind the type.
             string message = string.Format(McContext.GetCulture(), "BimGeometryBinder:\r\nUnknown TypeName = {0}\r\nAssemblyName = {1}", typeName.ToString(), assemblyName.ToString());
             McContext.DebugOutputMessage(message, McContext.DebugMessageTypeEnum.Error);
-            return null;
+            throw new SerializationException(message);
         }
     }
 }
