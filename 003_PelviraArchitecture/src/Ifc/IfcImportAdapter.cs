@@ -429,8 +429,8 @@ namespace Pelvira.Architecture.Ifc
             var node = new RoofNode(owner);
             var style = CreateMaterialStyle(node, slab.DefiningType);
             node.Style = style;
-            InitSlabMaterials(node, slab, style);
             slabDto.Fill<RoofNode, McRoof>(node);
+            InitSlabMaterials(node, slab, style);
             return node;
         }
 
@@ -444,8 +444,8 @@ namespace Pelvira.Architecture.Ifc
             var node = new SlabNode(owner);
             var style = CreateMaterialStyle(node, slab.DefiningType);
             node.Style = style;
-            InitSlabMaterials(node, slab, style);
             slabDto.Fill<SlabNode, McSlab>(node);
+            InitSlabMaterials(node, slab, style);
             node.SlabType = slabDto.SlabType;
             return node;
         }

@@ -106,17 +106,19 @@ namespace Pelvira.Architecture.Ifc
 
             try
             {
-                Import(model, projectNode.Solution);
+                // Whatever is still in the map was not claimed by any imported object, so it has
+                // vanished from the model and is erased. The erase happens only when the import
+                // produced a project.
+                if (Import(model, projectNode.Solution) != null)
+                {
+                    foreach (var unresolvedNode in _existingObjectsMap.Values)
+                    {
+                        unresolvedNode.Erase();
+                    }
+                }
             }
             finally
             {
-                // Whatever is still in the map was not claimed by any imported object, so it has
-                // vanished from the model and is erased. This runs in finally, so the erase
-                // happens even when Import throws.
-                foreach (var unresolvedNode in _existingObjectsMap.Values)
-                {
-                    unresolvedNode.Erase();
-                }
                 _existingObjectsMap.Clear();
             }
         }
@@ -492,8 +494,8 @@ namespace Pelvira.Architecture.Ifc
             {
                 var style = CreateMaterialStyle(node, slab.DefiningType);
                 node.Style = style;
-                InitSlabMaterials(node, slab, style);
                 slabDto.Fill<RoofNode, McRoof>(node);
+                InitSlabMaterials(node, slab, style);
             }
 
             return node;
@@ -514,8 +516,8 @@ namespace Pelvira.Architecture.Ifc
             {
                 var style = CreateMaterialStyle(node, slab.DefiningType);
                 node.Style = style;
-                InitSlabMaterials(node, slab, style);
                 slabDto.Fill<SlabNode, McSlab>(node);
+                InitSlabMaterials(node, slab, style);
                 node.SlabType = slabDto.SlabType;
             }
 

@@ -338,9 +338,9 @@ namespace Pelvira.Architecture.Ifc
             {
                 StyleNode materialStyle = this.CreateMaterialStyle(result, slab.DefiningType);
                 result.Style = materialStyle;
-                this.InitSlabMaterials(result, slab, materialStyle);
 
                 data.Fill(result);
+                this.InitSlabMaterials(result, slab, materialStyle);
             }
 
             return result;
@@ -360,9 +360,9 @@ namespace Pelvira.Architecture.Ifc
             {
                 StyleNode materialStyle = this.CreateMaterialStyle(result, slab.DefiningType);
                 result.Style = materialStyle;
-                this.InitSlabMaterials(result, slab, materialStyle);
 
                 data.Fill(result);
+                this.InitSlabMaterials(result, slab, materialStyle);
                 result.SlabType = data.SlabType;
             }
 
