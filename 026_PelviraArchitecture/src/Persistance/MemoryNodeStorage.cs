@@ -234,6 +234,8 @@ namespace Pelvira.Architecture.Persistance
          // copy finds its parent already in the tree.
          MemoryNodeStorage copiedNodeStorage = CreateNodeStorage(memoryParentNodeStorage);
          memoryParentNodeStorage._childNodeStorages.Add(copiedNodeStorage);
+         copiedNodeStorage.Name_Core = Name_Core;
+         copiedNodeStorage.LinkTo_Core = LinkTo_Core;
 
          foreach (MemoryNodeStorage childNodeStorage in _childNodeStorages)
             childNodeStorage.CopyNode(copiedNodeStorage);
@@ -704,9 +706,8 @@ namespace Pelvira.Architecture.Persistance
 
          public object GetValue()
          {
-            // Reads the Prj dictionary directly, so a missing name throws KeyNotFoundException,
-            // unlike GetPrjProperty, which returns null.
-            return _nodeStorage._properties[PropertyStorageType.Prj][_propertyName];
+            // Reads the Prj dictionary like GetPrjProperty, so a missing name returns null.
+            return _nodeStorage.GetPropertyBase(_propertyName, PropertyStorageType.Prj);
          }
 
          public override object GetValue(object component)
