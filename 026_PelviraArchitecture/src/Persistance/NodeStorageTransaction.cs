@@ -339,7 +339,8 @@ namespace Pelvira.Architecture.Persistance
                     this.Unregister(key);
 
                 foreach (var keyValuePair in transaction._cache)
-                    this._cache[keyValuePair.Key] = keyValuePair.Value;
+                    this._cache[keyValuePair.Key] = new TransactionCacheItem(keyValuePair.Value.NodeStorage,
+                        this._cache.TryGetValue(keyValuePair.Key, out var existingItem) && existingItem.IsMain);
             }
         }
 
