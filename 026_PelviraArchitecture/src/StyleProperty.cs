@@ -79,13 +79,14 @@ namespace Pelvira.Architecture
         }
 
         /// <summary>
-        /// Shallow copy: the clone shares the style, converter and cached attribute array, so the
-        /// cache still holds the original inherited flag until IsOptional changes.
+        /// Shallow copy: the clone shares the style and converter; its attribute cache is cleared
+        /// so the next read rebuilds it with the inherited flag.
         /// </summary>
         public StyleProperty CloneAsInhereted()
         {
             var clone = (StyleProperty)this.MemberwiseClone();
             clone._isInhereted = true;
+            clone._attributes = null;
             return clone;
         }
 
