@@ -92,7 +92,7 @@ namespace Pelvira.Architecture.ViewModels
 				{
 					_materialLayer.Material = newMaterial;
 					NotifyPropertyChanged(() => this.Material);
-					if (value != null)
+					if (newMaterial != null)
 					{
 						_materialLayer.Priority = newMaterial.Priority;
 						this._materialLayer.Hatch = newMaterial.Hatch;
