@@ -535,6 +535,7 @@ namespace Pelvira.Architecture.ViewModels
 			if (newIndex >= 0 && newIndex < MaterialLayers.Count)
 			{
 				MaterialLayers.Move(this.SelectedLayerIndex, newIndex);
+				this.SelectedLayerIndex = newIndex;
 			}
 		}
 
