@@ -138,6 +138,8 @@ namespace Pelvira.Architecture.ViewModels
                 }
                 if (bRowFullfiled == false)
                     continue;
+                if (this._originalNodes.Any(n => n.Id == mainObject.Id))
+                    continue;
                 this._originalNodes.Add(mainObject);
             }
         }
