@@ -102,6 +102,11 @@ namespace Pelvira.Architecture.ViewModels
                     {
                         var instances = p.GetAllProductInstances();
                         var mainProductNode = initialProductNode.MainProduct;
+                        if (_productsByInitialProduct.ContainsKey(mainProductNode.Id))
+                        {
+                            continue;
+                        }
+
                         // The row is filled with nulls first so that instances can be stored by
                         // floor plan index in any order.
                         var productsRow = new List<ProductNodeBase>(_floorPlanVms.Count);
