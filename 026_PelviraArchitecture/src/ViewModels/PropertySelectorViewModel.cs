@@ -67,8 +67,9 @@ namespace Pelvira.Architecture.ViewModels
                 if (_isSelected == value) return;
 
                 _isSelected = value;
-                // SelectedValue also depends on IsSelected but is not announced here.
+                // SelectedValue also depends on IsSelected, so bindings to it must re-read too.
                 NotifyPropertyChanged(() => IsSelected);
+                NotifyPropertyChanged(() => SelectedValue);
             }
         }
 
