@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using LorreVan.Architecture;
+using Pelvira.Geometry;
 using Xbim.Common.Step21;
 using Xbim.Ifc4.Interfaces;
+using Xbim.Ifc4.MeasureResource;
 using Xunit;
 
 namespace LorreVan.Tests
@@ -55,6 +57,67 @@ namespace LorreVan.Tests
 			var model = new Model(XbimSchemaVersion.Ifc2X3);
 			Assert.ThrowsAny<Exception>(() => model.OpenIfcFile(file));
 			Assert.Empty(model.Objects<LineWall>());
+		}
+
+		[Fact]
+		public void ASpaceGivenANewOutlineReportsTheNewFootprint()
+		{
+			var space = Data.BuildStorey(out _).Objects<Space>().Single();
+			Assert.Equal(24000000, space.Footprint.Area, 0);
+			space.SetRepresentation(2700, new Contour(new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(3000, 0, 0), new Point3d(3000, 4000, 0), new Point3d(0, 4000, 0), new Point3d(0, 0, 0) }.ToList())));
+			Assert.Equal(12000000, space.Footprint.Area, 0);
+		}
+
+		[Fact]
+		public void AnEmptyPropertyReadFromAFileCanBeSet()
+		{
+			var file = Data.TempFile("storey-empty.ifc");
+			Assert.True(Data.BuildStorey(out var built).Save(file));
+			File.WriteAllText(file, File.ReadAllText(file).Replace("IFCPROPERTYSINGLEVALUE('FireRating',$,IFCLABEL('REI 60'),$)", "IFCPROPERTYSINGLEVALUE('LoadBearing',$,$,$)"));
+			var read = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.True(read.OpenIfcFile(file));
+			var wall = read.Objects<LineWall>().Single(w => w.Guid == built.Guid);
+			wall.Properties["LoadBearing"].SetValue(true);
+			Assert.Equal(true, wall.Properties["LoadBearing"].GetValue());
+		}
+
+		[Fact]
+		public void AStoreyNestedInAStoreyHasTheDefaultHeight()
+		{
+			var storey = new Project(new Model(XbimSchemaVersion.Ifc2X3), "House").CreateBuilding().CreateStorey();
+			Assert.Equal(5d, storey.CreateStorey().Height);
+		}
+
+		[Fact]
+		public void AFileInNanometresReadsBackInNanometres()
+		{
+			var file = Data.TempFile("storey-nm.ifc");
+			Assert.True(Data.BuildStorey(out _).Save(file));
+			File.WriteAllText(file, File.ReadAllText(file).Replace(".LENGTHUNIT.,.MILLI.,.METRE.", ".LENGTHUNIT.,.NANO.,.METRE."));
+			var read = new Model(XbimSchemaVersion.Ifc2X3);
+			Assert.True(read.OpenIfcFile(file));
+			Assert.Equal(UnitName.Nanometers, read.Project.DefaultUnits.DefaultLengthUnit.UnitName);
+		}
+
+		/// <summary>
+		/// A model in metres scaled to millimetres: the storey's optional elevation, and an
+		/// enumeration that two properties share, are scaled once.
+		/// </summary>
+		[Fact]
+		public void AModelInMetresScaledToMillimetresScalesTheElevationAndASharedEnumerationOnce()
+		{
+			var model = new Model(XbimSchemaVersion.Ifc4);
+			new Project(model, "House").CreateBuilding().CreateStorey().Elevation = 3;
+			var file = Data.TempFile("storey-m.ifc");
+			Assert.True(model.Save(file));
+			var text = File.ReadAllText(file).Replace(".LENGTHUNIT.,.MILLI.,.METRE.", ".LENGTHUNIT.,$,.METRE.");
+			File.WriteAllText(file, text.Insert(text.LastIndexOf("ENDSEC;", StringComparison.Ordinal), "#9001=IFCPROPERTYENUMERATION('Widths',(IFCLENGTHMEASURE(2.)),$);\n" +
+				"#9002=IFCPROPERTYENUMERATEDVALUE('A',$,(IFCLENGTHMEASURE(2.)),#9001);\n#9003=IFCPROPERTYENUMERATEDVALUE('B',$,(IFCLENGTHMEASURE(2.)),#9001);\n"));
+			var read = new Model(XbimSchemaVersion.Ifc4);
+			Assert.True(read.OpenIfcFile(file));
+			new LorreVan.Tools.ModelScaler().ScaleToMmLengthUnit(read);
+			Assert.Equal(3000, read.Objects<Storey>().Single().Elevation, 3);
+			Assert.Equal(2000, (double)(IfcLengthMeasure)read.XBimModel.Instances.OfType<IIfcPropertyEnumeration>().Single().EnumerationValues.Single(), 3);
 		}
 
 		[Fact]
