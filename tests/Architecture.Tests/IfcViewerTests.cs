@@ -31,5 +31,12 @@ namespace Architecture.Tests
 			Assert.Equal("Concrete", copy.GetPropertyValueOrNull("Material", "Pset_WallCommon"));
 		}
 
+		/// <summary>An IFC type whose name only begins with IfcSpace is an object of the tree, not a space.</summary>
+		[Fact]
+		public void ASpaceHeaterIsAContainedObjectOfTheTree()
+		{
+			var heater = new McIfcEntity { IfcType = "IfcSpaceHeater" };
+			Assert.IsType<IfcContainedObjectNode>(new LorreVanProjectAdapter().Convert(heater, null));
+		}
 	}
 }
