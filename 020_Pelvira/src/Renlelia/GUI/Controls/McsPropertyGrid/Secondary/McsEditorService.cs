@@ -54,11 +54,11 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
 
         #region Implementation of IServiceProvider
         /// <summary>
-        /// The same editor service is returned for every requested service type.
+        /// The editor service is returned when serviceType is a type it satisfies, otherwise null.
         /// </summary>
         public object GetService(Type serviceType)
         {
-            return _service;
+            return serviceType != null && serviceType.IsInstanceOfType(_service) ? _service : null;
         }
 
         #endregion
