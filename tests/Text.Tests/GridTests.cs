@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.ComponentModel;
 using System.Windows.Forms;
 using Pelvira.Controls.McsPropertyGrid.Base;
 using Xunit;
@@ -18,6 +19,23 @@ public class GridTests
         public bool Visible { get; set; }
         public Color Color { get; set; }
         public Font Font { get; set; }
+    }
+
+    public class PathEditor : System.Drawing.Design.UITypeEditor { }
+
+    public class Counted
+    {
+        public uint Count { get; set; }
+        [Editor(typeof(PathEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        public string Path { get; set; }
+    }
+
+    static Control Editor(McsPropertyGrid grid, string name)
+    {
+        Control rows = grid.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>())
+            .SelectMany(c => c.Controls.Cast<Control>()).OfType<PictureBox>().Single();
+        Label label = rows.Controls.OfType<Label>().Single(l => l.Text == name);
+        return rows.Controls.Cast<Control>().Single(c => !(c is Label) && c.Top == label.Top);
     }
 
     [Fact]
@@ -62,6 +80,50 @@ public class GridTests
             editor("Width").Text = "wide";
             leave.Invoke(editor("Width"), new object[] { EventArgs.Empty });
             Assert.Equal(3.75, sample.Width);
+        }
+    }
+
+    [Fact]
+    public void AnUnsignedNumberIsWrittenBackWhenItsBoxIsLeft()
+    {
+        var sample = new Counted { Count = 3 };
+        using (var grid = new McsPropertyGrid { Size = new Size(400, 500) })
+        {
+            grid.CreateControl();
+            grid.SelectedObject = sample;
+            Editor(grid, "Count").Text = "7";
+            typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Editor(grid, "Count"), new object[] { EventArgs.Empty });
+            Assert.Equal(7u, sample.Count);
+        }
+    }
+
+    [Fact]
+    public void TextTypedIntoATypeEditorRowIsWrittenBack()
+    {
+        var sample = new Counted { Path = "a.txt" };
+        using (var grid = new McsPropertyGrid { Size = new Size(400, 500) })
+        {
+            grid.CreateControl();
+            grid.SelectedObject = sample;
+            TextBox box = Editor(grid, "Path").Controls.OfType<TextBox>().Single();
+            Assert.Equal("a.txt", box.Text);
+            box.Text = "b.txt";
+            Assert.Equal("b.txt", sample.Path);
+        }
+    }
+
+    [Fact]
+    public void ACategoryUncheckedByAClickIsDisabled()
+    {
+        using (var grid = new McsPropertyGrid { Size = new Size(400, 500), CategoriesEnabledButtonVisible = true })
+        {
+            grid.CreateControl();
+            grid.SelectedObject = new Counted();
+            CheckBox box = grid.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>())
+                .SelectMany(c => c.Controls.Cast<Control>()).OfType<PictureBox>().Single().Controls.OfType<CheckBox>().Single();
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+            box.Checked = false;
+            Assert.Equal(0, grid.IsCategoryEnabled("Misc"));
         }
     }
 }
