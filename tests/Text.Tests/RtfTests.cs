@@ -70,4 +70,31 @@ public class RtfTests
         Assert.Equal("Beam B1", RtfFilter.Filter(rtf, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.TrimMultipleWhitespaces));
         Assert.NotEqual("Beam B1", RtfFilter.Filter(rtf, RtfFormat.TT, RtfFeatures.None, RtfReaderFlags.None));
     }
+
+    [Fact]
+    public void HiddenTextAtTheEndOfTheInputIsKept()
+    {
+        Assert.Equal("Beam B1", RtfFilter.Filter(@"{\rtf1\ansi\pard Beam \v B1", RtfFormat.TT, RtfFeatures.All, RtfReaderFlags.HiddenTextAllowed));
+    }
+
+    [Fact]
+    public void AHyperlinkWithItsLabelInOneHiddenRunKeepsTheLabelAndEnds()
+    {
+        string tt = RtfFilter.Filter(@"{\rtf1\ansi\pard See \v<a href=""http://x"">site</a>\v0  now\par}", RtfFormat.TT, RtfFeatures.All, RtfReaderFlags.None);
+        Assert.Contains(@"{\mcembed\mchref{\*\mcaddress http://x}{\mcval site}}now", tt);
+    }
+
+    [Fact]
+    public void TheSpecLeaderOfASpecPositionReferenceIsRead()
+    {
+        string rtf = @"{\rtf1\ansi\pard No {\mcembed\mcspcref{\*\mcobj 11111111-2222-3333-4444-555555555555}{\*\mcspec 21111111-2222-3333-4444-555555555555}{\*\mcrecord 7}{\*\mcpos 8}{\mcval 4}}\par}";
+        Assert.Contains(@"{\*\mcobj 11111111-2222-3333-4444-555555555555}", RtfFilter.Filter(rtf, RtfFormat.TT, RtfFeatures.All, RtfReaderFlags.None));
+    }
+
+    [Fact]
+    public void TextAfterAReferenceTemplateWrittenAsTTStaysOutsideIt()
+    {
+        string tt = RtfFilter.Filter(@"{\rtf1\ansi\pard Sheet \v <ref class=""{11111111-2222-3333-4444-555555555555}"" type=""1"" name=""Mark"" formula=""f"">\v0 B1\v </ref>\v0  of 3\par}", RtfFormat.TT, RtfFeatures.All, RtfReaderFlags.None);
+        Assert.EndsWith("of 3", RtfFilter.Filter(tt, RtfFormat.TT, RtfFeatures.All, RtfReaderFlags.None));
+    }
 }
