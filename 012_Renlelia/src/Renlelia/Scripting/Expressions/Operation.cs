@@ -60,12 +60,11 @@ namespace Renlelia.Scripting.Expressions
 			{
 				stack.Push(node.First);
 				// Reduce the pending operator when it binds tighter than the incoming one, or when
-				// both share a group and the incoming one carries a GetField bit. Only one
-				// reduction is made per incoming node, so a deeper stack is folded by the final
-				// loop.
-				if (((int)operations.Peek() & 0xF0) > ((int)node.Type & 0xF0) ||
+				// both share a group and the incoming one carries a GetField bit, as long as the
+				// pending operators allow it.
+				while (operations.Count > 0 && (((int)operations.Peek() & 0xF0) > ((int)node.Type & 0xF0) ||
 					(((int)operations.Peek() & 0xF0) == ((int)node.Type & 0xF0)) &&
-						((node.Type & Operations.GetField) != 0))
+						((node.Type & Operations.GetField) != 0)))
 					stack.Push(new Operation { Type = operations.Pop(), operation = operatoins.Pop(), Second = stack.Pop(), First = stack.Pop() });
 				// A node of type None is the tail of the chain; its First has already been pushed
 				// as the last operand.
@@ -109,11 +108,8 @@ namespace Renlelia.Scripting.Expressions
 				{
 					modif = value[0];
 					value = value.Substring(1);
-					code = code.Substring(1);
-					index += value.Length;
 				}
-				else
-					index += m1.Groups[0].Length;
+				index += m1.Groups[0].Length;
 				// A value that starts like an identifier becomes an unqualified field lookup
 				// (First == null), resolved against the context at run time.
 				Match m2 = nameRegex.Match(value);
@@ -1267,8 +1263,7 @@ namespace Renlelia.Scripting.Expressions
 							else
 								val = (val as SObject[])[0];
 						}
-						// Numbers are falsy when zero and null is falsy. A non-empty string gives
-						// true here, so it is negated the opposite way from numbers.
+						// Numbers are falsy when zero and null is falsy, and so is an empty string.
 						if (val is bool)
 							return !(bool)val;
 						if (val is int)
@@ -1278,8 +1273,8 @@ namespace Renlelia.Scripting.Expressions
 						if (val is double)
 							return (double)val == 0;
 						if (val is string)
-							return !string.IsNullOrEmpty((string)val);
-						return val != null;
+							return string.IsNullOrEmpty((string)val);
+						return val == null;
 					}
 				default:
 					throw new InvalidOperationException();
