@@ -44,4 +44,51 @@ public class ScriptTests
 
         Assert.Throws<ArgumentException>(() => new Script("Main() { undefined(); }", Language.CSharp));
     }
+
+    static object Eval(string code)
+    {
+        return Value(new Operation(code).Process(new Context()));
+    }
+
+    [Fact]
+    public void OperatorsOfThreePriorityLevelsGroupByPriority()
+    {
+        Assert.Equal(15.0, Eval("1+2*3^2-4"));
+    }
+
+    [Fact]
+    public void ASignedOperandInBracketsIsParsed()
+    {
+        Assert.Equal(-6.0, Eval("2*(-3)"));
+    }
+
+    [Fact]
+    public void AFieldIsReadAfterABracketedGroup()
+    {
+        Assert.Null(Eval("(\"ab\").x"));
+    }
+
+    [Fact]
+    public void NotOfANonEmptyStringIsFalse()
+    {
+        Assert.Equal(false, Eval("!(\"a\")"));
+    }
+
+    [Fact]
+    public void ASmallerStringIsLessThanALargerOne()
+    {
+        Assert.Equal(true, Eval("\"a\"<\"b\""));
+    }
+
+    [Fact]
+    public void AStringIsGreaterOrEqualToItself()
+    {
+        Assert.Equal(true, Eval("\"a\">=\"a\""));
+    }
+
+    [Fact]
+    public void RndOfADoubleGivesItsWholePart()
+    {
+        Assert.Equal(2.0, Eval("RND(2.7)"));
+    }
 }
