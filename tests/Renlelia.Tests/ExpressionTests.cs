@@ -38,6 +38,24 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
+		public void OperatorsOfThreePriorityLevelsGroupByPriority()
+		{
+			Assert.Equal("15", Eval("1+2*3^2-4"));
+		}
+
+		[Fact]
+		public void ASignedOperandInBracketsIsParsed()
+		{
+			Assert.Equal("-6", Eval("2*(-3)"));
+		}
+
+		[Fact]
+		public void NotOfANonEmptyStringIsFalse()
+		{
+			Assert.Equal("false", Eval("!(\"a\")"));
+		}
+
+		[Fact]
 		public void NamesComeFromTheContextItsPrototypeOrItsRequestHandler()
 		{
 			Context context = new Context();
