@@ -329,10 +329,9 @@ namespace Pelvira.Geometry
 		{
 			get
 			{
-				// The bound is Vertices.Count, which is the row count, not rows times columns, so
-				// a flat index at or beyond NumRows is rejected even when the mesh holds that many
-				// vertices.
-				if (index >= 0 && index < this.Vertices.Count)
+				// The bound is Vertices.AllCount, which is rows times columns, so every vertex of
+				// the mesh can be reached by a flat index.
+				if (index >= 0 && index < this.Vertices.AllCount)
 				{
 					// The offset is multiplied and then divided by 24, so it equals index and
 					// pointer arithmetic steps one McGePoint3d per index; the vertices are read as
@@ -1725,7 +1724,7 @@ namespace Pelvira.Geometry
 				{
 					int numRows = this.owner.NumRows;
 					// Face rows sit between vertex rows, so there are NumRows - 1 of them; with
-					// zero rows the count is -1, which is not 0 and so makes Faces build a list.
+					// zero rows the count is -1.
 					int result = numRows - 1;
 					return result;
 				}
@@ -1736,9 +1735,9 @@ namespace Pelvira.Geometry
 				get
 				{
 					List<Mesh.Face> result;
-					// Only a count of exactly 0 returns null; a one-row mesh therefore gets null,
-					// and a negative count reaches the List constructor as a negative capacity.
-					if (this.Count == 0)
+					// A count of 0 or less returns null; a one-row or zero-row mesh therefore
+					// gets null.
+					if (this.Count <= 0)
 					{
 						result = null;
 					}
