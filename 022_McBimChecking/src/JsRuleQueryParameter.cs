@@ -37,7 +37,7 @@ namespace McBimChecking {
     public bool IsValueValid {
       get {
         switch ((m_dataType ?? string.Empty).ToLowerInvariant()) {
-          case "double": return double.TryParse(m_value, out _);
+          case "double": return Pelvira.Util.ToDoubleEx(m_value, out _);
           case "int": return int.TryParse(m_value, out _);
           case "bool": return bool.TryParse(m_value, out _);
           default: return true;
