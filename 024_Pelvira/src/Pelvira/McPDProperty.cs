@@ -192,7 +192,7 @@ internal partial class Module1
 		}
 		Type type = obj.GetType();
 		// Non-collection objects are accepted only as the three geometry or id types listed below.
-		if (!type.IsArray && !(type.IsGenericType && typeof(ICollection<>).IsAssignableFrom(type)) && !typeof(ICollection).IsAssignableFrom(type))
+		if (!type.IsArray && !(type.IsGenericType && Array.Exists(type.GetInterfaces(), i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ICollection<>))) && !typeof(ICollection).IsAssignableFrom(type))
 		{
 			if (type == typeof(McObjectId))
 			{
