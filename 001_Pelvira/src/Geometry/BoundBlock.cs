@@ -551,10 +551,10 @@ namespace Pelvira.Geometry
             {
                 return null;
             }
-            // The native call acts on obj's own block. The returned value is a separate copy taken
-            // afterwards.
-            mcadincl.MbbMakeCanonical(obj.m_pboundBlock, scale);
-            return new BoundBlock(obj);
+            // The native call acts on the returned copy's own block, so obj keeps its state.
+            BoundBlock result = new BoundBlock(obj);
+            mcadincl.MbbMakeCanonical(result.m_pboundBlock, scale);
+            return result;
         }
 
         /// <summary>
@@ -569,9 +569,10 @@ namespace Pelvira.Geometry
             {
                 return null;
             }
-            // Acts on obj's own block before the copy is taken, the same as the * operator.
-            mcadincl.MbbCompress(obj.m_pboundBlock, scale);
-            return new BoundBlock(obj);
+            // Acts on the copy's own block, the same as the * operator.
+            BoundBlock result = new BoundBlock(obj);
+            mcadincl.MbbCompress(result.m_pboundBlock, scale);
+            return result;
         }
 
         /// <summary>
