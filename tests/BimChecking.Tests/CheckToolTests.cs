@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -174,6 +175,27 @@ namespace BimChecking.Tests
 			JObject report = Check(model, new[] { Rule("min", "MinDistance", walls, walls, "5"), Rule("max", "MaxDistance", walls, walls, "4.2") });
 			Assert.Equivalent(new[] { $"5:{first}:{second}", $"5:{first}:{third}" }, Entries(report, "min"), true);
 			Assert.Equal(new[] { $"4.2:{first}:{third}" }, Entries(report, "max"));
+		}
+
+		/// <summary>On a machine whose numbers have a decimal comma, a rule's distance written with a dot is read as written.</summary>
+		[Fact]
+		public void ADistanceWithADotIsReadAsWrittenWhereTheCultureHasADecimalComma()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				IfcModel model = new IfcModel();
+				int first, second, third;
+				Walls(model, out first, out second, out third);
+				string[] walls = { "IfcWall" };
+				JObject report = Check(model, new[] { Rule("max", "MaxDistance", walls, walls, "4.2") });
+				Assert.Equal(new[] { $":{first}:{third}" }, Entries(report, "max").Select(e => e.Substring(e.IndexOf(':'))));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		/// <summary>
