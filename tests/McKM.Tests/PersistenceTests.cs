@@ -115,6 +115,21 @@ namespace McKM.Tests
 			Assert.Equal(50, WrittenAndReadBack(distribution).VerticalDisplacement);
 		}
 
+		/// <summary>test_tableExt's object is written with the type of its extension (a table), which a drawing opened again reads.</summary>
+		[Fact]
+		public void ATableExtensionIsWrittenWithTheTypeOfItsExtension()
+		{
+			McStream stream = new McStream();
+			Assert.Equal(hresult.s_Ok, new McTableExt(CreateObjectFlags.None).write(stream));
+			stream.SeekStart();
+			short major, minor;
+			Assert.True(stream.GetVersion(out major, out minor));
+			Assert.True(stream.GetVersion(out major, out minor));
+			System.Guid type = System.Guid.Empty;
+			Assert.True(stream.GetGUID(ref type));
+			Assert.Equal(Pelvira.Symbols.Tables.McTable.TypeID, type);
+		}
+
 		/// <summary>A closed rectangle of the drawing (a standard geometry object); its handle, as the prompts name it.</summary>
 		private static string Rectangle(double x0, double y0, double x1, double y1)
 		{
