@@ -170,6 +170,28 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
+		/// explrooms writes each room's number, name and category in the columns where the template
+		/// names them, and a hidden category's column goes from a template that has it before the name.
+		/// </summary>
+		[Theory]
+		[InlineData(true, "Number|Category|Name|Area\n101|Staff|Office|10000000")]
+		[InlineData(false, "Number|Name|Area\n101|Office|10000000")]
+		public void ExplroomsFillsTheColumnsThatTheTemplateNames(bool displayCategory, string cells)
+		{
+			Renlelia.Tests.Host.TableTemplate(20672, 7002, new[] { "Number", "Category", "Name", "Area" }, new[] { "$Section", "", "", "" },
+				new[] { "$RowNumber", "$RowCategory", "$RowName", "$Square" });
+			McRoom office = Room("101", "Office", "", 4000, 2500, "Tile");
+			office.Category = "Staff";
+			string printed = Renlelia.Tests.Host.Run("explrooms", Handle(office.ID) + "\n5,5\n", form =>
+			{
+				((RoomsExplicationSettingsForm)form).ExplicationSettings.DisplayCategory = displayCategory;
+				((Button)form.AcceptButton).PerformClick();
+			});
+			Assert.True(printed.IndexOf("Exception", StringComparison.Ordinal) < 0, printed);
+			Assert.Equal(cells, Cells(Tables().Single()));
+		}
+
+		/// <summary>
 		/// explrooms with no template table in the catalogue ends as its code says, placing nothing,
 		/// and the rooms that it read (and disposed) keep their numbers, names and areas.
 		/// </summary>
