@@ -99,6 +99,25 @@ namespace Architecture.Tests
 			}
 		}
 
+		/// <summary>
+		/// The update of an imported project from its file, once the file holds no project (an IFC
+		/// file with no entities), imports nothing and keeps the project's walls.
+		/// </summary>
+		[Fact]
+		public void AnUpdateFromAFileWithNoProjectKeepsTheProject()
+		{
+			string path = StoreyFile();
+			Assert.DoesNotContain("Exception", RunOnFile("IfcImportSb", path));
+			File.WriteAllText(path, "ISO-10303-21;\nHEADER;\nFILE_DESCRIPTION((''),'2;1');\nFILE_NAME('','',(''),(''),'','','');\nFILE_SCHEMA(('IFC4'));\nENDSEC;\nDATA;\nENDSEC;\nEND-ISO-10303-21;\n");
+			SolutionNode solution = ArchApp.CreateArchSolutionFromMcProject(Pelvira.Projects.McProjectManager.GetProject(Pelvira.Projects.McProjectManager.GetPrjType.GetCurrent, Pelvira.Projects.McProjectManager.Root_ARCH));
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				ProjectNode project = solution.NodeStorage.GetChildren<ProjectNode>(false).Single();
+				ARRoot.App.IfcUpdate(project);
+				Assert.Equal(2, project.NodeStorage.GetChildren<FloorPlanNode>(true).Single().GetProducts<WallNode>().Count());
+			}
+		}
+
 		/// <summary>A file that is not IFC STEP text is refused: no project, nothing in the drawing.</summary>
 		[Fact]
 		public void AFileThatIsNotIfcIsRefused()
