@@ -96,5 +96,18 @@ namespace Architecture.Tests
 				Assert.Equal(new[] { "Kept" }, solution.NodeStorage.GetChildren<ProjectNode>(false).Select(p => p.Name).ToArray());
 			}
 		}
+
+		/// <summary>The descriptor of a property never set reads null, as the property's getter does.</summary>
+		[Fact]
+		public void TheDescriptorOfAPropertyNeverSetReadsNull()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.Read))
+			{
+				var descriptor = (System.ComponentModel.PropertyDescriptor)solution.NodeStorage.GetPrjPropertyDescriptor("Note");
+				Assert.Null(descriptor.GetValue(null));
+			}
+		}
+
 	}
 }
