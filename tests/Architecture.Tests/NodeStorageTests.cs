@@ -109,5 +109,26 @@ namespace Architecture.Tests
 			}
 		}
 
+		/// <summary>
+		/// A nested transaction that takes a node held by another transaction gives it back when
+		/// it ends; its parent's end leaves that node with the other transaction.
+		/// </summary>
+		[Fact]
+		public void ANestedTransactionsParentLeavesANodeOfAnotherTransactionWithIt()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			var other = new SolutionNode(new MemoryNodeStorage());
+			using (var holder = NodeStorageTransaction.BeginWith(other, TransactionTypes.ReadWrite))
+			{
+				using (var parent = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+				{
+					using (var child = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+					{
+						Assert.True(child.ActivateNode(other));
+					}
+				}
+				Assert.Same(holder, other.NodeStorage.Transaction);
+			}
+		}
 	}
 }
