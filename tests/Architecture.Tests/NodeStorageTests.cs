@@ -130,5 +130,18 @@ namespace Architecture.Tests
 				Assert.Same(holder, other.NodeStorage.Transaction);
 			}
 		}
+
+		/// <summary>A node's copy has the node's name.</summary>
+		[Fact]
+		public void ACopiedNodeKeepsItsName()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				var storey = BuildProject(solution).Sites.Single().Buildings.Single().Storeys.Single();
+				var copy = storey.FloorPlans.Single().NodeStorage.CopyNode(storey.NodeStorage);
+				Assert.Equal("Plan 1", copy.Name);
+			}
+		}
 	}
 }
