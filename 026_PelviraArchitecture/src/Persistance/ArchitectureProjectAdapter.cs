@@ -598,7 +598,7 @@ namespace Pelvira.Architecture.Persistance
 			{
 				MemoryStream mem = new MemoryStream(Convert.FromBase64String(buf.Substring(2)));
 				BinaryFormatter bf = new BinaryFormatter();
-				bf.Binder = new RestrictedBinder(typeof(Polyline3d).Assembly, typeof(T).Assembly);
+				bf.Binder = new FloorPlans.BimGeometryBinder();
 				try
 				{
 					return bf.Deserialize(mem) as T;
@@ -610,42 +610,6 @@ namespace Pelvira.Architecture.Persistance
 			}
 
 			return McEntity.DeserializeNewFromBase64String(buf) as T;
-		}
-
-		private sealed class RestrictedBinder : System.Runtime.Serialization.SerializationBinder
-		{
-			readonly System.Reflection.Assembly[] _allowed;
-
-			public RestrictedBinder(params System.Reflection.Assembly[] allowed)
-			{
-				_allowed = allowed;
-			}
-
-			public override Type BindToType(string assemblyName, string typeName)
-			{
-				Type type = Type.GetType(typeName + ", " + assemblyName, false);
-				if (type == null)
-					type = _allowed.Select(a => a.GetType(typeName, false)).FirstOrDefault(t => t != null);
-				if (type == null || !IsAllowed(type))
-					throw new System.Runtime.Serialization.SerializationException("Type is not allowed: " + typeName);
-				return type;
-			}
-
-			bool IsAllowed(Type type)
-			{
-				if (type.IsArray)
-					return IsAllowed(type.GetElementType());
-				if (type.IsGenericType)
-				{
-					if (!type.GetGenericArguments().All(IsAllowed))
-						return false;
-					type = type.GetGenericTypeDefinition();
-				}
-				if (type.Assembly != typeof(object).Assembly && _allowed.Contains(type.Assembly))
-					return true;
-				return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
-					|| type == typeof(DateTime) || type == typeof(Guid) || type.Namespace == "System.Collections.Generic";
-			}
 		}
 
 		public static string StoreLoops(IEnumerable<LocationLoops> holedAreas)
