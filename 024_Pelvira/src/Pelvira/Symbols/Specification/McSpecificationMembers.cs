@@ -6,7 +6,7 @@ using Pelvira.Engine;
 
 namespace Pelvira.Symbols.Specification
 {
-	// The members of the specification classes (GradientMarker.cs) that their callers use (012's
+	// The members of the specification classes (McSpecification.cs) that their callers use (012's
 	// position references, the overloads beside them) and that no file holds: a specification with
 	// its records read, found, selected, sorted and copied; a record's fields; a style's fields and
 	// partitions; the linked files; a position leader with its items; a specification object with
