@@ -263,10 +263,10 @@ namespace Pelvira
         ///     уверены на сто процентов в их корректном удалении.
         /// </para>
        /// </remarks>   
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Both the disposing and finalizing paths end in _finalizeObj.
-            if (A_0)
+            if (disposing)
             {
                 _releaseObj();
                 return;

@@ -54,8 +54,8 @@ namespace Pelvira.Bim {
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0) {
-			if(A_0) {
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+			if(disposing) {
 				Destroy();
 			}
 			else {

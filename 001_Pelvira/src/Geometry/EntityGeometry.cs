@@ -990,12 +990,12 @@ namespace Pelvira.Geometry
         }
 
         /// <summary>
-        /// Both paths release the native object. A_0 is true when called from Dispose() and false
+        /// Both paths release the native object. disposing is true when called from Dispose() and false
         /// from a finalizer.
         /// </summary>
-        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 DisposeManaged();
             }

@@ -1927,32 +1927,32 @@ namespace Pelvira.Geometry
 
         public unsafe Mesh(int nRows, int nCols) : base(GeEntityDelFlag.kOwnIt)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 // The raw block is allocated first and then built in place by m_mcsMeshPtrNew. If
-                // that call throws, flag3 stays false and the finally block below destroys and
+                // that call throws, built stays false and the finally block below destroys and
                 // frees the half-made block. If allocation returned null, nothing was built, so
-                // flag3 is set to true and no cleanup runs.
+                // built is set to true and no cleanup runs.
                 mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
-                bool flag3 = false;
+                bool built = false;
                 mcsMesh* ptr0;
                 try
                 {
                     if (ptr != null)
                     {
                         ptr0 = m_mcsMeshPtrNew(ptr, nRows, nCols);
-                        flag3 = true;
+                        built = true;
                     }
                     else
                     {
                         ptr0 = null;
-                        flag3 = true;
+                        built = true;
                     }
                 }
                 finally
                 {
-                    if (!flag3)
+                    if (!built)
                     {
                         // This runs only when the in-place constructor threw. It frees the raw
                         // block so it does not leak before the exception reaches the outer
@@ -1964,13 +1964,13 @@ namespace Pelvira.Geometry
                 // dereferences this pointer without checking it.
                 m_pUmObj = (void*)ptr0;
                 GC.KeepAlive(this);
-                flag = true;
+                constructed = true;
             }
             finally
             {
                 // If any step above threw, the base entity is released at once, so a failed
                 // constructor never leaves a partly owned native pointer behind.
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -1979,7 +1979,7 @@ namespace Pelvira.Geometry
 
         public unsafe Mesh(Mesh extObj) : base(GeEntityDelFlag.kOwnIt)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 // A null source is replaced by a new empty mesh, so copying null gives an empty
@@ -1989,7 +1989,7 @@ namespace Pelvira.Geometry
                     extObj = new Mesh();
                 }
                 mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
-                bool flag3 = false;
+                bool built = false;
                 mcsMesh* ptr0;
                 try
                 {
@@ -1999,28 +1999,28 @@ namespace Pelvira.Geometry
                         // managed source is only read here, and this object keeps no reference to
                         // it.
                         ptr0 = m_mcsMeshPtrNew(ptr, (mcsMesh*)extObj.m_pUmObj);
-                        flag3 = true;
+                        built = true;
                     }
                     else
                     {
                         ptr0 = null;
-                        flag3 = true;
+                        built = true;
                     }
                 }
                 finally
                 {
-                    if (!flag3)
+                    if (!built)
                     {
                         ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
                     }
                 }
                 m_pUmObj = (void*)ptr0;
                 GC.KeepAlive(this);
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -2029,39 +2029,39 @@ namespace Pelvira.Geometry
 
         public unsafe Mesh() : base(GeEntityDelFlag.kOwnIt)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
-                bool flag3 = false;
+                bool built = false;
                 mcsMesh* ptr0;
                 try
                 {
                     if (ptr != null)
                     {
                         ptr0 = m_mcsMeshPtrNew(ptr);
-                        flag3 = true;
+                        built = true;
                     }
                     else
                     {
                         ptr0 = null;
-                        flag3 = true;
+                        built = true;
                     }
                 }
                 finally
                 {
-                    if (!flag3)
+                    if (!built)
                     {
                         ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
                     }
                 }
                 m_pUmObj = (void*)ptr0;
                 GC.KeepAlive(this);
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -2070,28 +2070,28 @@ namespace Pelvira.Geometry
 
         internal unsafe Mesh(ICollection<Point3d> vertices, ICollection<Vector3d> normals, ICollection<int> indices) : base(GeEntityDelFlag.kOwnIt)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
-                bool flag3 = false;
+                bool built = false;
                 mcsMesh* ptr0;
                 try
                 {
                     if (ptr != null)
                     {
                         ptr0 = m_mcsMeshPtrNew(ptr);
-                        flag3 = true;
+                        built = true;
                     }
                     else
                     {
                         ptr0 = null;
-                        flag3 = true;
+                        built = true;
                     }
                 }
                 finally
                 {
-                    if (!flag3)
+                    if (!built)
                     {
                         ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
                     }
@@ -2101,11 +2101,11 @@ namespace Pelvira.Geometry
                 // false, the constructor still succeeds and the object remains an empty mesh.
                 InitAsShell(vertices, normals, indices);
                 GC.KeepAlive(this);
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -2119,7 +2119,7 @@ namespace Pelvira.Geometry
         /// </summary>
         internal unsafe Mesh(mcsMesh* extObj, GeEntityDelFlag atDel) : base(atDel)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 if (extObj == null)
@@ -2127,11 +2127,11 @@ namespace Pelvira.Geometry
                     throw new NullReferenceException(@"Исключение в конструкторе объекта типа " + GetType().ToString());
                 }
                 m_pUmObj = (void*)extObj;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -2144,28 +2144,28 @@ namespace Pelvira.Geometry
         /// </summary>
         internal unsafe Mesh(mcsMesh* extObj) : base(GeEntityDelFlag.kOwnIt)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
-                bool flag3 = false;
+                bool built = false;
                 mcsMesh* ptr0;
                 try
                 {
                     if (ptr != null)
                     {
                         ptr0 = m_mcsMeshPtrNew(ptr);
-                        flag3 = true;
+                        built = true;
                     }
                     else
                     {
                         ptr0 = null;
-                        flag3 = true;
+                        built = true;
                     }
                 }
                 finally
                 {
-                    if (!flag3)
+                    if (!built)
                     {
                         ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
                     }
@@ -2178,11 +2178,11 @@ namespace Pelvira.Geometry
                     m_mcsCopyMesh(ptr0, extObj);
                 }
                 GC.KeepAlive(this);
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -2191,11 +2191,11 @@ namespace Pelvira.Geometry
 
         internal unsafe Mesh(ref mcsMesh extObj) : base(GeEntityDelFlag.kOwnIt)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {
                 mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
-                bool flag3 = false;
+                bool built = false;
                 mcsMesh* ptr0;
                 try
                 {
@@ -2207,28 +2207,28 @@ namespace Pelvira.Geometry
                         {
                             ptr0 = m_mcsMeshPtrNew(ptr, source);
                         }
-                        flag3 = true;
+                        built = true;
                     }
                     else
                     {
                         ptr0 = null;
-                        flag3 = true;
+                        built = true;
                     }
                 }
                 finally
                 {
-                    if (!flag3)
+                    if (!built)
                     {
                         ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
                     }
                 }
                 m_pUmObj = (void*)ptr0;
                 GC.KeepAlive(this);
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }

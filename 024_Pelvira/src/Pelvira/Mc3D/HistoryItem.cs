@@ -58,18 +58,18 @@ namespace Pelvira.Mc3D
       /// </summary>
       internal unsafe void setFromNativeInfo(Mc3dHistItemErroInfo* nativeInfo)
       {
-        int num = Module1.vwk(nativeInfo);
+        int count = Module1.vwk(nativeInfo);
         Records = new List<InfoRecord>();
-        int num2 = 0;
-        if (0 < num)
+        int index = 0;
+        if (0 < count)
         {
           do
           {
-            InfoRecord item = new InfoRecord(nativeInfo, num2);
+            InfoRecord item = new InfoRecord(nativeInfo, index);
             Records.Add(item);
-            num2++;
+            index++;
           }
-          while (num2 < num);
+          while (index < count);
         }
       }
 
@@ -142,30 +142,30 @@ namespace Pelvira.Mc3D
           {
             return ErrorSeverity.Ok;
           }
-          bool flag = false;
-          int num = 0;
+          bool hasWarning = false;
+          int index = 0;
           if (0 < records.Count)
           {
             do
             {
-              if (Records[num].Severity == ErrorSeverity.Error)
+              if (Records[index].Severity == ErrorSeverity.Error)
               {
                 return ErrorSeverity.Error;
               }
-              bool flag2;
-              if (Records[num].Severity == ErrorSeverity.Warning)
+              bool warningSoFar;
+              if (Records[index].Severity == ErrorSeverity.Warning)
               {
-                flag2 = true;
+                warningSoFar = true;
               }
               else
               {
-                flag2 = flag;
+                warningSoFar = hasWarning;
               }
-              flag = flag2;
-              num++;
+              hasWarning = warningSoFar;
+              index++;
             }
-            while (num < Records.Count);
-            if (flag)
+            while (index < Records.Count);
+            if (hasWarning)
             {
               return ErrorSeverity.Warning;
             }

@@ -156,28 +156,28 @@ namespace Pelvira.CustomObjectBase.Serialization
         /// </summary>
         public static void SetObjectDataForType(object obj, Type type, SerializationInfo info, StreamingContext context)
         {
-            MemberInfo[] objArray1 = FormatterServices.GetSerializableMembers(type, context);
-            var valuesList = new List<object>(objArray1.Length);
-            var infosList = new List<MemberInfo>(objArray1.Length);
-            foreach (var info2 in objArray1)
+            MemberInfo[] members = FormatterServices.GetSerializableMembers(type, context);
+            var valuesList = new List<object>(members.Length);
+            var infosList = new List<MemberInfo>(members.Length);
+            foreach (var member in members)
             {
                 Type memType = null;
                 // Only fields and properties are read; members of other kinds are skipped.
-                if (info2.MemberType == MemberTypes.Field)
+                if (member.MemberType == MemberTypes.Field)
                 {
-                    memType = (info2 as FieldInfo).FieldType;
+                    memType = (member as FieldInfo).FieldType;
                 }
                 else
-                    if (info2.MemberType == MemberTypes.Property)
+                    if (member.MemberType == MemberTypes.Property)
                     {
-                        memType = (info2 as PropertyInfo).PropertyType;
+                        memType = (member as PropertyInfo).PropertyType;
                     }
                 try
                 {
                     if (memType != null)
                     {
-                        valuesList.Add(info.GetValue(info2.Name, memType));
-                        infosList.Add(info2);
+                        valuesList.Add(info.GetValue(member.Name, memType));
+                        infosList.Add(member);
                     }
                 }
                 catch (Exception)
@@ -193,11 +193,11 @@ namespace Pelvira.CustomObjectBase.Serialization
         /// </summary>
         public static void GetObjectDataForType(object obj, Type type, SerializationInfo info, StreamingContext context)
         {
-            MemberInfo[] objArray1 = FormatterServices.GetSerializableMembers(type, context);
-            object[] objArray2 = FormatterServices.GetObjectData(obj, objArray1);
-            for (int num2 = 0; num2 < objArray1.Length; num2++)
+            MemberInfo[] members = FormatterServices.GetSerializableMembers(type, context);
+            object[] values = FormatterServices.GetObjectData(obj, members);
+            for (int index = 0; index < members.Length; index++)
             {
-                info.AddValue(objArray1[num2].Name, objArray2[num2]);
+                info.AddValue(members[index].Name, values[index]);
             }
         }
 
@@ -216,7 +216,7 @@ namespace Pelvira.CustomObjectBase.Serialization
                     object[] args= new object[] { t.FullName };
                     throw new SerializationException(string.Format(System.Globalization.CultureInfo.CurrentCulture, "Serialization ConstructorNotFound", args));
                 }
-                object[] objArray1 = new object[2] { info, context };
+                object[] ctorArgs = new object[2] { info, context };
                 McCustomBase mcb = obj as McCustomBase;
                 if (mcb != null)
                 {
@@ -224,7 +224,7 @@ namespace Pelvira.CustomObjectBase.Serialization
                     // references to the object.
                     mcb.m_eAddRefMode = McObject.RefCountMode.IsolateObject;//set the object in non-adding state
                 }
-                ctor.Invoke(obj, objArray1);
+                ctor.Invoke(obj, ctorArgs);
             }
             McSurrogateSelector.SetObjectDataForType(obj, t, info, context);
         }
