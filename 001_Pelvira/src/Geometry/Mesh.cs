@@ -68,8 +68,7 @@ namespace Pelvira.Geometry
                 {
                     // The coordinate is copied out into a new Point3d, so changing the result does
                     // not move the vertex.
-                    Point3d ptr = new Point3d(m_mcsCoordinatesGet((mcsMesh*)owner.m_pUmObj, currRow, currCol));
-                    Point3d result = ptr;
+                    Point3d result = new Point3d(m_mcsCoordinatesGet((mcsMesh*)owner.m_pUmObj, currRow, currCol));
                     // This keeps the handle, and through it the owner, reachable until the native
                     // call has returned.
                     GC.KeepAlive(this);
@@ -81,8 +80,7 @@ namespace Pelvira.Geometry
             {
                 get
                 {
-                    Vector3d ptr = new Vector3d(m_mcsNormalGet((mcsMesh*)owner.m_pUmObj, currRow, currCol));
-                    Vector3d result = ptr;
+                    Vector3d result = new Vector3d(m_mcsNormalGet((mcsMesh*)owner.m_pUmObj, currRow, currCol));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -94,8 +92,7 @@ namespace Pelvira.Geometry
                 {
                     // The native colour slot is read as a raw 32-bit value and converted with
                     // BimCvt. The setter writes the converted value back into the same slot.
-                    Color ptr = BimCvt.convert(*((uint*)m_mcsColorGet((mcsMesh*)owner.m_pUmObj, currRow, currCol)));
-                    Color result = ptr;
+                    Color result = BimCvt.convert(*((uint*)m_mcsColorGet((mcsMesh*)owner.m_pUmObj, currRow, currCol)));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -246,9 +243,7 @@ namespace Pelvira.Geometry
 
             public virtual IEnumerator<Vertex> GetEnumerator()
             {
-                VertexEnumerator ptr = new VertexEnumerator(this);
-                VertexEnumerator result = ptr;
-                return result;
+                return new VertexEnumerator(this);
             }
 
             /// <summary>
@@ -257,9 +252,7 @@ namespace Pelvira.Geometry
             /// </summary>
             public virtual IEnumerator GetEnumerator2()
             {
-                VertexEnumerator ptr = new VertexEnumerator(this);
-                VertexEnumerator result = ptr;
-                return result;
+                return new VertexEnumerator(this);
             }
 
             IEnumerator IEnumerable.GetEnumerator()
@@ -303,9 +296,7 @@ namespace Pelvira.Geometry
                     {
                         // The row handle is built from the enumerator position with no range
                         // check. It is valid only after MoveNext has returned true.
-                        VertsRow ptr = new VertsRow(owner.owner, position);
-                        VertsRow result = ptr;
-                        return result;
+                        return new VertsRow(owner.owner, position);
                     }
                 }
 
@@ -313,9 +304,7 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        VertsRow ptr = new VertsRow(owner.owner, position);
-                        VertsRow result = ptr;
-                        return result;
+                        return new VertsRow(owner.owner, position);
                     }
                 }
 
@@ -515,16 +504,12 @@ namespace Pelvira.Geometry
 
             public virtual IEnumerator<VertsRow> GetEnumerator()
             {
-                VertsRowEnumerator ptr = new VertsRowEnumerator(this);
-                VertsRowEnumerator result = ptr;
-                return result;
+                return new VertsRowEnumerator(this);
             }
 
             public virtual IEnumerator GetEnumerator2()
             {
-                VertsRowEnumerator ptr = new VertsRowEnumerator(this);
-                VertsRowEnumerator result = ptr;
-                return result;
+                return new VertsRowEnumerator(this);
             }
 
             IEnumerator IEnumerable.GetEnumerator()
@@ -635,8 +620,7 @@ namespace Pelvira.Geometry
                 {
                     // The colour is stored as a raw 32-bit value and converted both ways with
                     // BimCvt, the same as for vertex and face colours.
-                    Color ptr = BimCvt.convert(*((uint*)m_mcsEdgeColorGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number)));
-                    Color result = ptr;
+                    Color result = BimCvt.convert(*((uint*)m_mcsEdgeColorGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number)));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -808,16 +792,12 @@ namespace Pelvira.Geometry
 
             public virtual IEnumerator<Edge> GetEnumerator()
             {
-                EdgesEnumerator ptr = new EdgesEnumerator(this);
-                EdgesEnumerator result = ptr;
-                return result;
+                return new EdgesEnumerator(this);
             }
 
             public virtual IEnumerator GetEnumerator2()
             {
-                EdgesEnumerator ptr = new EdgesEnumerator(this);
-                EdgesEnumerator result = ptr;
-                return result;
+                return new EdgesEnumerator(this);
             }
 
             IEnumerator IEnumerable.GetEnumerator()
@@ -1080,16 +1060,12 @@ namespace Pelvira.Geometry
 
             public virtual IEnumerator<EdgeRow> GetEnumerator()
             {
-                CollectionEdgesEnumerator ptr = new CollectionEdgesEnumerator(this);
-                CollectionEdgesEnumerator result = ptr;
-                return result;
+                return new CollectionEdgesEnumerator(this);
             }
 
             public virtual IEnumerator GetEnumerator2()
             {
-                CollectionEdgesEnumerator ptr = new CollectionEdgesEnumerator(this);
-                CollectionEdgesEnumerator result = ptr;
-                return result;
+                return new CollectionEdgesEnumerator(this);
             }
 
             IEnumerator IEnumerable.GetEnumerator()
@@ -1379,8 +1355,7 @@ namespace Pelvira.Geometry
                 {
                     // The face normal is copied out. Changing the returned vector does not change
                     // the mesh.
-                    Vector3d ptr = new Vector3d(m_mcsGetFaceNormal((mcsMesh*)owner.m_pUmObj, row, col));
-                    Vector3d result = ptr;
+                    Vector3d result = new Vector3d(m_mcsGetFaceNormal((mcsMesh*)owner.m_pUmObj, row, col));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -1439,8 +1414,7 @@ namespace Pelvira.Geometry
             {
                 get
                 {
-                    Color ptr = BimCvt.convert(*((uint*)m_mcsGetFaceColor((mcsMesh*)owner.m_pUmObj, row, col)));
-                    Color result = ptr;
+                    Color result = BimCvt.convert(*((uint*)m_mcsGetFaceColor((mcsMesh*)owner.m_pUmObj, row, col)));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -1584,16 +1558,12 @@ namespace Pelvira.Geometry
 
             public virtual IEnumerator<Face> GetEnumerator()
             {
-                MeshFaceEnumerator ptr = new MeshFaceEnumerator(this);
-                MeshFaceEnumerator result = ptr;
-                return result;
+                return new MeshFaceEnumerator(this);
             }
 
             public virtual IEnumerator GetEnumerator2()
             {
-                MeshFaceEnumerator ptr = new MeshFaceEnumerator(this);
-                MeshFaceEnumerator result = ptr;
-                return result;
+                return new MeshFaceEnumerator(this);
             }
 
             IEnumerator IEnumerable.GetEnumerator()
@@ -1635,9 +1605,7 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        FaceRow ptr = new FaceRow(owner.owner, position);
-                        FaceRow result = ptr;
-                        return result;
+                        return new FaceRow(owner.owner, position);
                     }
                 }
 
@@ -1645,9 +1613,7 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        FaceRow ptr = new FaceRow(owner.owner, position);
-                        FaceRow result = ptr;
-                        return result;
+                        return new FaceRow(owner.owner, position);
                     }
                 }
 
@@ -1886,16 +1852,12 @@ namespace Pelvira.Geometry
 
             public virtual IEnumerator<FaceRow> GetEnumerator()
             {
-                FacesEnumerator ptr = new FacesEnumerator(this);
-                FacesEnumerator result = ptr;
-                return result;
+                return new FacesEnumerator(this);
             }
 
             public virtual IEnumerator GetEnumerator2()
             {
-                FacesEnumerator ptr = new FacesEnumerator(this);
-                FacesEnumerator result = ptr;
-                return result;
+                return new FacesEnumerator(this);
             }
 
             IEnumerator IEnumerable.GetEnumerator()
@@ -2418,8 +2380,7 @@ namespace Pelvira.Geometry
                 // For example, a 3 by 4 mesh accepts rows 0 to 2 and columns 0 to 3.
                 if (index >= 0 && index < NumRows && index2 >= 0 && index2 < NumCols)
                 {
-                    Point3d ptr = new Point3d(m_mcsCoordinatesGet((mcsMesh*)m_pUmObj, index, index2));
-                    Point3d result = ptr;
+                    Point3d result = new Point3d(m_mcsCoordinatesGet((mcsMesh*)m_pUmObj, index, index2));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -2435,9 +2396,7 @@ namespace Pelvira.Geometry
         {
             get
             {
-                VertsRows ptr = new VertsRows(this);
-                VertsRows result = ptr;
-                return result;
+                return new VertsRows(this);
             }
         }
 
@@ -2445,9 +2404,7 @@ namespace Pelvira.Geometry
         {
             get
             {
-                EdgesData ptr = new EdgesData(this);
-                EdgesData result = ptr;
-                return result;
+                return new EdgesData(this);
             }
         }
 
@@ -2455,9 +2412,7 @@ namespace Pelvira.Geometry
         {
             get
             {
-                FaceRows ptr = new FaceRows(this);
-                FaceRows result = ptr;
-                return result;
+                return new FaceRows(this);
             }
         }
 
