@@ -43,10 +43,10 @@ namespace McKM
 			// The template row is the row after the header rows. Example: with 2 header rows, the
 			// borders come from row 3, column 0. If there is no such row, maBorders stays empty
 			// and later SetBordersToTable calls do nothing.
-			int num = GetHeaderSize(table) + 1;
-			if (num < table.Rows.Count && num > 0 && table.Columns.Count > 0)
+			int templateRow = GetHeaderSize(table) + 1;
+			if (templateRow < table.Rows.Count && templateRow > 0 && table.Columns.Count > 0)
 			{
-				Cell cell = table[num, 0];
+				Cell cell = table[templateRow, 0];
 				int borderLineweight = cell.GetBorderLineweight(BorderTypesEnum.Left);
 				int borderLineweight2 = cell.GetBorderLineweight(BorderTypesEnum.Right);
 				int borderLineweight3 = cell.GetBorderLineweight(BorderTypesEnum.Bottom);
@@ -69,8 +69,8 @@ namespace McKM
 			{
 				for (int i = nStartIndex; i <= nLastIndex; i++)
 				{
-					int num = table.Columns.Count - 1;
-					for (int j = 0; j <= num; j++)
+					int lastColumn = table.Columns.Count - 1;
+					for (int j = 0; j <= lastColumn; j++)
 					{
 						Cell cell = table[i, j];
 						foreach (KeyValuePair<BorderTypesEnum, int> maBorder in maBorders)
@@ -86,18 +86,18 @@ namespace McKM
 		{
 			// This clears the border template as well.
 			maBorders.Clear();
-			int num = GetHeaderSize(table) + 1;
+			int templateRow = GetHeaderSize(table) + 1;
 			int count = table.Columns.Count;
 			checked
 			{
-				if (num < table.Rows.Count && num > 0 && table.Columns.Count > 0)
+				if (templateRow < table.Rows.Count && templateRow > 0 && table.Columns.Count > 0)
 				{
 					maHorizontalFits = new HorizontalFitsEnum[count];
 					maVerticalFits = new VerticalFitsEnum[count];
-					int num2 = count - 1;
-					for (int i = 0; i <= num2; i++)
+					int lastColumn = count - 1;
+					for (int i = 0; i <= lastColumn; i++)
 					{
-						Cell cell = table[num, i];
+						Cell cell = table[templateRow, i];
 						maHorizontalFits[i] = cell.HorzFits;
 						maVerticalFits[i] = cell.VertFits;
 					}
@@ -116,8 +116,8 @@ namespace McKM
 			}
 			checked
 			{
-				int num = table.Columns.Count - 1;
-				for (int i = 0; i <= num; i++)
+				int lastColumn = table.Columns.Count - 1;
+				for (int i = 0; i <= lastColumn; i++)
 				{
 					// Columns beyond the template's width get right-horizontal and center-vertical
 					// alignment.
@@ -143,48 +143,48 @@ namespace McKM
 
 		public void ResizeTable(int nNewRowCount, int nNewColCount, double dRowHeight = -1.0)
 		{
-			int count = m_Table.Rows.Count;
-			int num = GetFooterSize();
-			if (nNewRowCount > count)
+			int rowCount = m_Table.Rows.Count;
+			int footerSize = GetFooterSize();
+			if (nNewRowCount > rowCount)
 			{
 				// New rows are inserted before the footer block, so footer rows stay at the
 				// bottom. Example: 10 rows with a 2-row footer growing to 13 inserts 3 rows at
 				// index 8.
-				m_Table.Rows.AddRange(checked(count - num), checked(nNewRowCount - count));
+				m_Table.Rows.AddRange(checked(rowCount - footerSize), checked(nNewRowCount - rowCount));
 				if (dRowHeight > 0.0)
 				{
-					int num2 = checked(count - num);
-					int num3 = checked(nNewRowCount - count - 1);
+					int rowIndex = checked(rowCount - footerSize);
+					int lastNewRow = checked(nNewRowCount - rowCount - 1);
 					int i = 0;
-					while (i <= num3)
+					while (i <= lastNewRow)
 					{
-						m_Table.Rows[num2].Height = dRowHeight;
-						checked { num2++; }
+						m_Table.Rows[rowIndex].Height = dRowHeight;
+						checked { rowIndex++; }
 						checked { i++; }
 					}
 				}
 			}
-			if (nNewRowCount < count)
+			if (nNewRowCount < rowCount)
 			{
 				// Deletes rows that end just above the footer so the footer survives. Example: 13
 				// rows, footer 2, target 10 removes rows 8 to 10. With fewer than nNewRowCount
 				// rows above the footer, the start index falls into the header.
-				m_Table.Rows.DeleteRange(checked(nNewRowCount - num), checked(count - nNewRowCount));
+				m_Table.Rows.DeleteRange(checked(nNewRowCount - footerSize), checked(rowCount - nNewRowCount));
 			}
-			int count2 = m_Table.Columns.Count;
-			if (nNewColCount > count2)
+			int columnCount = m_Table.Columns.Count;
+			if (nNewColCount > columnCount)
 			{
-				m_Table.Columns.AddRange(-1, checked(nNewColCount - count2));
+				m_Table.Columns.AddRange(-1, checked(nNewColCount - columnCount));
 			}
-			if (nNewColCount < count2)
+			if (nNewColCount < columnCount)
 			{
-				m_Table.Columns.DeleteRange(nNewColCount, checked(count2 - nNewColCount));
+				m_Table.Columns.DeleteRange(nNewColCount, checked(columnCount - nNewColCount));
 			}
 			int headerSize = GetHeaderSize();
 			// Borders and fits are reapplied only to the body rows, from the first non-header row
 			// to the last row before the footer, so new rows match the template.
-			SetBordersToTable(m_Table, headerSize, checked(m_Table.Rows.Count - 1 - num));
-			SetFitsToTable(m_Table, headerSize, checked(m_Table.Rows.Count - 1 - num));
+			SetBordersToTable(m_Table, headerSize, checked(m_Table.Rows.Count - 1 - footerSize));
+			SetFitsToTable(m_Table, headerSize, checked(m_Table.Rows.Count - 1 - footerSize));
 		}
 
 		public virtual List<McTable> GetTablesFromGroup(KmGroup group, KmGroup ctxGroup)
@@ -249,12 +249,12 @@ namespace McKM
 		/// </summary>
 		protected void SetBorderLineweight4Cells(int nSizeCaption)
 		{
-			int count = m_Table.Rows.Count;
-			int count2 = m_Table.Columns.Count;
+			int rowCount = m_Table.Rows.Count;
+			int columnCount = m_Table.Columns.Count;
 			checked
 			{
-				int num = count - 1;
-				for (int i = 0; i <= num; i++)
+				int lastRow = rowCount - 1;
+				for (int i = 0; i <= lastRow; i++)
 				{
 					BorderTypesEnum borderTypesEnum = BorderTypesEnum.None;
 					if (i == 0)
@@ -275,12 +275,12 @@ namespace McKM
 						{
 							borderTypesEnum |= BorderTypesEnum.Top;
 						}
-						if (i == count - 1)
+						if (i == rowCount - 1)
 						{
 							borderTypesEnum |= BorderTypesEnum.Bottom;
 						}
-						int num2 = count2 - 1;
-						for (int j = 0; j <= num2; j++)
+						int lastColumn = columnCount - 1;
+						for (int j = 0; j <= lastColumn; j++)
 						{
 							// 50 is applied as a single lineweight to all flagged sides at once.
 							m_Table[i, j].SetBorderLineweight(borderTypesEnum, 50);
@@ -296,14 +296,14 @@ namespace McKM
 		/// </summary>
 		protected void SetBorderLineweightAllSides()
 		{
-			int count = m_Table.Rows.Count;
-			int count2 = m_Table.Columns.Count;
-			BorderTypesEnum borderTypesEnum2 = BorderTypesEnum.None;
-			borderTypesEnum2 |= BorderTypesEnum.Right | BorderTypesEnum.Left | BorderTypesEnum.Top | BorderTypesEnum.Bottom;
+			int rowCount = m_Table.Rows.Count;
+			int columnCount = m_Table.Columns.Count;
+			BorderTypesEnum allSides = BorderTypesEnum.None;
+			allSides |= BorderTypesEnum.Right | BorderTypesEnum.Left | BorderTypesEnum.Top | BorderTypesEnum.Bottom;
 			checked
 			{
-				int num = count - 1;
-				for (int i = 0; i <= num; i++)
+				int lastRow = rowCount - 1;
+				for (int i = 0; i <= lastRow; i++)
 				{
 					if (i != 1)
 					{
@@ -315,10 +315,10 @@ namespace McKM
 						}
 						else
 						{
-							borderType = borderTypesEnum2;
+							borderType = allSides;
 						}
-						int num2 = count2 - 1;
-						for (int j = 0; j <= num2; j++)
+						int lastColumn = columnCount - 1;
+						for (int j = 0; j <= lastColumn; j++)
 						{
 							m_Table[i, j].SetBorderLineweight(borderType, 50);
 						}
@@ -337,20 +337,20 @@ namespace McKM
 			{
 				return 0;
 			}
-			int num = 0;
+			int headerSize = 0;
 			checked
 			{
-				int count = table.Rows.Count - 1;
-				for (int i = 0; i <= count; i++)
+				int lastRow = table.Rows.Count - 1;
+				for (int i = 0; i <= lastRow; i++)
 				{
 					SectionTypeEnum sectionType = table.Rows[i].SectionType;
-					if (sectionType != 0 && sectionType != SectionTypeEnum.HeaderFirst)
+					if (sectionType != SectionTypeEnum.Header && sectionType != SectionTypeEnum.HeaderFirst)
 					{
 						break;
 					}
-					num++;
+					headerSize++;
 				}
-				return num;
+				return headerSize;
 			}
 		}
 
@@ -369,18 +369,18 @@ namespace McKM
 			{
 				return 0;
 			}
-			int num = 0;
+			int footerSize = 0;
 			checked
 			{
-				for (int num2 = m_Table.Rows.Count - 1; num2 > 0; num2--)
+				for (int row = m_Table.Rows.Count - 1; row > 0; row--)
 				{
-					if (m_Table.Rows[num2].SectionType != SectionTypeEnum.Footer)
+					if (m_Table.Rows[row].SectionType != SectionTypeEnum.Footer)
 					{
 						break;
 					}
-					num++;
+					footerSize++;
 				}
-				return num;
+				return footerSize;
 			}
 		}
 
@@ -390,10 +390,10 @@ namespace McKM
 			double result = 8.0;
 			checked
 			{
-				int num = GetHeaderSize(table) + 1;
-				if (num < table.Rows.Count)
+				int templateRow = GetHeaderSize(table) + 1;
+				if (templateRow < table.Rows.Count)
 				{
-					result = table.Rows[num].Height;
+					result = table.Rows[templateRow].Height;
 				}
 				return result;
 			}
@@ -416,13 +416,13 @@ namespace McKM
 		/// </summary>
 		public static double GetRoundValue(double dValue, int decimals)
 		{
-			double num = 10.0;
+			double factor = 10.0;
 			if (decimals >= 0)
 			{
-				num = Math.Pow(10.0, decimals);
+				factor = Math.Pow(10.0, decimals);
 			}
-			double value = dValue * num;
-			return Math.Ceiling(value) / num;
+			double value = dValue * factor;
+			return Math.Ceiling(value) / factor;
 		}
 
 		private static void AutoUpdate_KM_Table(KM_SpecificationType type, KmGroup group, KmGroup ctxGroup, bool bRecursively)
@@ -521,12 +521,12 @@ namespace McKM
 		/// </summary>
 		public static double GetRoundValue(double dValue, int decimals)
 		{
-			double num = 10.0;
+			double factor = 10.0;
 			if (decimals >= 0)
 			{
-				num = Math.Pow(10.0, decimals);
+				factor = Math.Pow(10.0, decimals);
 			}
-			return Math.Round(dValue * num) / num;
+			return Math.Round(dValue * factor) / factor;
 		}
 
 		protected List<McTable> GetTablesFromGroup()
@@ -610,7 +610,7 @@ namespace McKM
 			try
 			{
 				List<McTable> tablesFromGroup = GetTablesFromGroup();
-				bool flag = false;
+				bool failed = false;
 				foreach (McTable item in tablesFromGroup)
 				{
 					if (item != null)
@@ -621,11 +621,11 @@ namespace McKM
 						CopyDefCellProps(m_Table, mTableTemplate);
 						if (!FillCurrentKMDTable(bUpdate: true))
 						{
-							flag = true;
+							failed = true;
 						}
 					}
 				}
-				if (flag)
+				if (failed)
 				{
 					KmUtil.DbgErrMsg("Error");
 				}
@@ -727,12 +727,12 @@ namespace McKM
 			{
 				// Values are cleared from row nCap + 1 to the last row, including any footer rows.
 				// Cell formatting is kept.
-				int num = nCap + 1;
-				int count = m_Table.Rows.Count - 1;
-				for (int i = num; i <= count; i++)
+				int firstRow = nCap + 1;
+				int lastRow = m_Table.Rows.Count - 1;
+				for (int i = firstRow; i <= lastRow; i++)
 				{
-					int num2 = m_Table.Columns.Count - 1;
-					for (int j = 0; j <= num2; j++)
+					int lastColumn = m_Table.Columns.Count - 1;
+					for (int j = 0; j <= lastColumn; j++)
 					{
 						m_Table[i, j].Value = "";
 					}

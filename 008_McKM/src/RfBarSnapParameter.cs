@@ -80,14 +80,14 @@ namespace McKM
 		/// </summary>
 		private void SetDistanceOnCurve(Curve3d curve, Point3d point)
 		{
-			Point3d point2 = curve.ClosestPointTo(point, KmUtil.Tol);
-			double num = curve.ParamOf(point2, KmUtil.Tol);
+			Point3d closest = curve.ClosestPointTo(point, KmUtil.Tol);
+			double param = curve.ParamOf(closest, KmUtil.Tol);
 			Interval interval = curve.GetInterval();
-			double num2 = interval.Length * 0.5;
+			double halfLength = interval.Length * 0.5;
 			// The split is at half of the parameter interval's length, not at its midpoint value,
 			// so for an interval that does not start at zero the choice of end can differ from the
 			// nearer end.
-			this.m_rDist = ((num > num2) ? (-curve.Length(num, interval.Upper)) : curve.Length(interval.Lower, num));
+			this.m_rDist = ((param > halfLength) ? (-curve.Length(param, interval.Upper)) : curve.Length(interval.Lower, param));
 		}
 
 		public bool GetSnapPointByDist(Curve3d curve, out Point3d point, out Vector3d tangent)
@@ -102,23 +102,23 @@ namespace McKM
 			else
 			{
 				Interval interval = curve.GetInterval();
-				double num = curve.Length(interval.Lower, interval.Upper);
-				double num2 = this.m_rDist;
+				double length = curve.Length(interval.Lower, interval.Upper);
+				double distance = this.m_rDist;
 				// A negative distance is counted back from the end, then clamped to [0, length].
 				// On a curve of length 5, -2 gives 3 and -7 gives 0.
-				if (num2 < 0.0)
+				if (distance < 0.0)
 				{
-					num2 += num;
+					distance += length;
 				}
-				if (num2 < 0.0)
+				if (distance < 0.0)
 				{
-					num2 = 0.0;
+					distance = 0.0;
 				}
-				if (num2 > num)
+				if (distance > length)
 				{
-					num2 = num;
+					distance = length;
 				}
-				double parameter = curve.ParamAtLength(interval.Lower, num2);
+				double parameter = curve.ParamAtLength(interval.Lower, distance);
 				List<Vector3d> list = default;
 				point = curve.EvalPoint(parameter, 1, ref list);
 				// The Y axis is the fallback tangent when no derivative comes back.
@@ -268,16 +268,16 @@ namespace McKM
 			}
 			else
 			{
-				int num;
-				bool flag2 = !info.GetValue("Major", out num);
+				int major;
+				bool flag2 = !info.GetValue("Major", out major);
 				if (flag2)
 				{
 					result = hresult.e_Fail;
 				}
 				else
 				{
-					int num2;
-					bool flag3 = !info.GetValue("Minor", out num2);
+					int minor;
+					bool flag3 = !info.GetValue("Minor", out minor);
 					if (flag3)
 					{
 						result = hresult.e_Fail;
@@ -286,7 +286,7 @@ namespace McKM
 					{
 						// Only major version 1 is accepted; the minor version is read but not
 						// checked.
-						bool flag4 = num != 1;
+						bool flag4 = major != 1;
 						if (flag4)
 						{
 							result = hresult.e_Fail;
@@ -316,24 +316,24 @@ namespace McKM
 									}
 									else
 									{
-										int num3;
-										bool flag8 = !info.GetValue("side", out num3);
+										int side;
+										bool flag8 = !info.GetValue("side", out side);
 										if (flag8)
 										{
 											result = hresult.e_Fail;
 										}
 										else
 										{
-											this.m_side = (RfBarSnapParameter.ShapSide)num3;
-											int num4;
-											bool flag9 = !info.GetValue("segT", out num4);
+											this.m_side = (RfBarSnapParameter.ShapSide)side;
+											int segmentType;
+											bool flag9 = !info.GetValue("segT", out segmentType);
 											if (flag9)
 											{
 												result = hresult.e_Fail;
 											}
 											else
 											{
-												this.m_segmType = (RfBarSnapParameter.SegmentType)num4;
+												this.m_segmType = (RfBarSnapParameter.SegmentType)segmentType;
 												result = hresult.s_Ok;
 											}
 										}
@@ -349,9 +349,9 @@ namespace McKM
 
 		public hresult read(McStream S)
 		{
-			short num;
+			short major;
 			short iVerMinor;
-			bool flag = !S.GetVersion(out num, out iVerMinor);
+			bool flag = !S.GetVersion(out major, out iVerMinor);
 			hresult result;
 			if (flag)
 			{
@@ -361,7 +361,7 @@ namespace McKM
 			{
 				// Major versions 2 and 3 are read the same way, except that only version 3 has a
 				// block terminator.
-				bool flag2 = num != 2 && num != 3;
+				bool flag2 = major != 2 && major != 3;
 				if (flag2)
 				{
 					result = hresult.e_Fail;
@@ -371,12 +371,12 @@ namespace McKM
 					S.GetId(ref this.m_barId);
 					S.GetInt(out this.m_iSegmIdx);
 					S.GetDouble(out this.m_rDist);
-					int num2;
-					S.GetInt(out num2);
-					this.m_side = (RfBarSnapParameter.ShapSide)num2;
-					int num3;
-					S.GetInt(out num3);
-					this.m_segmType = (RfBarSnapParameter.SegmentType)num3;
+					int side;
+					S.GetInt(out side);
+					this.m_side = (RfBarSnapParameter.ShapSide)side;
+					int segmentType;
+					S.GetInt(out segmentType);
+					this.m_segmType = (RfBarSnapParameter.SegmentType)segmentType;
 					// The assembly occurrence id is present from minor version 1; older data
 					// leaves it at its current value.
 					bool flag3 = iVerMinor >= 1;
@@ -384,7 +384,7 @@ namespace McKM
 					{
 						S.GetId(ref this.m_asmOccId);
 					}
-					bool flag4 = num == 3;
+					bool flag4 = major == 3;
 					if (flag4)
 					{
 						S.ReadVersionBlockEnd();
