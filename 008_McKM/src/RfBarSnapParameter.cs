@@ -269,16 +269,14 @@ namespace McKM
 			else
 			{
 				int major;
-				bool flag2 = !info.GetValue("Major", out major);
-				if (flag2)
+				if (!info.GetValue("Major", out major))
 				{
 					result = hresult.e_Fail;
 				}
 				else
 				{
 					int minor;
-					bool flag3 = !info.GetValue("Minor", out minor);
-					if (flag3)
+					if (!info.GetValue("Minor", out minor))
 					{
 						result = hresult.e_Fail;
 					}
@@ -286,15 +284,13 @@ namespace McKM
 					{
 						// Only major version 1 is accepted; the minor version is read but not
 						// checked.
-						bool flag4 = major != 1;
-						if (flag4)
+						if (major != 1)
 						{
 							result = hresult.e_Fail;
 						}
 						else
 						{
-							bool flag5 = !info.GetValue("brId", out this.m_barId);
-							if (flag5)
+							if (!info.GetValue("brId", out this.m_barId))
 							{
 								result = hresult.e_Fail;
 							}
@@ -302,23 +298,20 @@ namespace McKM
 							{
 								// Fields are read in order, and the first missing one fails the
 								// whole read. Fields read before it stay overwritten.
-								bool flag6 = !info.GetValue("iSegId", out this.m_iSegmIdx);
-								if (flag6)
+								if (!info.GetValue("iSegId", out this.m_iSegmIdx))
 								{
 									result = hresult.e_Fail;
 								}
 								else
 								{
-									bool flag7 = !info.GetValue("rDst", out this.m_rDist);
-									if (flag7)
+									if (!info.GetValue("rDst", out this.m_rDist))
 									{
 										result = hresult.e_Fail;
 									}
 									else
 									{
 										int side;
-										bool flag8 = !info.GetValue("side", out side);
-										if (flag8)
+										if (!info.GetValue("side", out side))
 										{
 											result = hresult.e_Fail;
 										}
@@ -326,8 +319,7 @@ namespace McKM
 										{
 											this.m_side = (RfBarSnapParameter.ShapSide)side;
 											int segmentType;
-											bool flag9 = !info.GetValue("segT", out segmentType);
-											if (flag9)
+											if (!info.GetValue("segT", out segmentType))
 											{
 												result = hresult.e_Fail;
 											}
@@ -361,8 +353,7 @@ namespace McKM
 			{
 				// Major versions 2 and 3 are read the same way, except that only version 3 has a
 				// block terminator.
-				bool flag2 = major != 2 && major != 3;
-				if (flag2)
+				if (major != 2 && major != 3)
 				{
 					result = hresult.e_Fail;
 				}
@@ -379,13 +370,11 @@ namespace McKM
 					this.m_segmType = (RfBarSnapParameter.SegmentType)segmentType;
 					// The assembly occurrence id is present from minor version 1; older data
 					// leaves it at its current value.
-					bool flag3 = iVerMinor >= 1;
-					if (flag3)
+					if (iVerMinor >= 1)
 					{
 						S.GetId(ref this.m_asmOccId);
 					}
-					bool flag4 = major == 3;
-					if (flag4)
+					if (major == 3)
 					{
 						S.ReadVersionBlockEnd();
 					}
