@@ -349,7 +349,7 @@ namespace CalvoNia
         public hresult FinalizePlaceObject(bool bEnableAttachStart, bool bEnableAttachEnd)
         {
             McEntity item;
-            double num;
+            double endAttachDistance;
             double rAttachAngle;
             if (!this.m_paramEnd.ID.IsNull)
             {
@@ -406,13 +406,13 @@ namespace CalvoNia
                     (item as Pelvira.CustomObjectBase.McCustomBase)?.TryModify();
                     item.DbEntity.AddReactor(this.m_object.ID, true);
                     this.m_object.ParamEnd = this.m_paramEnd;
-                    num = -1.0;
+                    endAttachDistance = -1.0;
                     rAttachAngle = -1.0;
-                    if (this.CalcSpecialAttachParametersToTrace(item, this.m_paramEnd, false, ref num, ref rAttachAngle))
+                    if (this.CalcSpecialAttachParametersToTrace(item, this.m_paramEnd, false, ref endAttachDistance, ref rAttachAngle))
                     {
-                        if (Math.Sign(num) > -1)
+                        if (Math.Sign(endAttachDistance) > -1)
                         {
-                            this.m_object.AttachDistanceEnd = num;
+                            this.m_object.AttachDistanceEnd = endAttachDistance;
                         }
                         if (Math.Sign(rAttachAngle) > -1)
                         {
@@ -439,9 +439,9 @@ namespace CalvoNia
             }
             // The derivative is taken 0.0001 inside the route's start or end, not at the vertex
             // itself.
-            double num2 = 0.0001;
+            double inset = 0.0001;
             Polyline3d traceThis = this.m_object.Trace;
-            double len = bStartAttach ? num2 : (traceThis.Length - num2);
+            double len = bStartAttach ? inset : (traceThis.Length - inset);
             Vector3d vector = new Vector3d();
             if (!traceThis.GetFirstDeriv(len, ref vector))
             {
@@ -451,21 +451,21 @@ namespace CalvoNia
             // The integer part of Param is the segment index and the fraction the relative
             // position. Example: Param 2.25 on a 40-unit segment gives segment 2 and distance 10.
             int intRelativeParam = (int)paramAttach.Param;
-            double num3 = paramAttach.Param - intRelativeParam;
-            bool flag = true;
+            double fraction = paramAttach.Param - intRelativeParam;
+            bool firstTry = true;
             while (true)
             {
-                double num4 = 0.0;
-                double num5 = 0.0;
+                double lower = 0.0;
+                double upper = 0.0;
                 Curve3d geom = trace.Segments.GetSegAt((uint)intRelativeParam, true);
                 if (geom == null)
                 {
                     return false;
                 }
                 Interval interval = geom.GetInterval();
-                num4 = interval.Lower; num5 = interval.Upper;
-                double num6 = geom.Length(num4, num5);
-                rAttachDistance = num6 * num3;
+                lower = interval.Lower; upper = interval.Upper;
+                double segmentLength = geom.Length(lower, upper);
+                rAttachDistance = segmentLength * fraction;
                 List<Vector3d> pvector = new List<Vector3d>();
                 double newU = geom.ParamAtLength(0.0, rAttachDistance, true);
                 geom.EvalPoint(newU, 1, ref pvector);
@@ -477,7 +477,7 @@ namespace CalvoNia
                 if (tangent.IsPerpendicularTo(vector, Main.tol))
                 {
                     rAttachAngle = tangent.GetAngleTo(vector, tangent.CrossProduct(vector));
-                    if (!flag)
+                    if (!firstTry)
                     {
                         // After stepping back, Param is rewritten onto the previous segment with
                         // LargeRelativeParam added.
@@ -486,14 +486,14 @@ namespace CalvoNia
                     break;
                 }
                 // A parallel hit exactly at a segment's start is retried once at the end of the
-                // previous segment (fraction 1.0); the flag limits this to one step back.
-                if (!tangent.IsParallelTo(vector, Main.tol) || !Util.FEQ(num3, 0.0, 0.0001) || (intRelativeParam <= 0) || !flag)
+                // previous segment (fraction 1.0); firstTry limits this to one step back.
+                if (!tangent.IsParallelTo(vector, Main.tol) || !Util.FEQ(fraction, 0.0, 0.0001) || (intRelativeParam <= 0) || !firstTry)
                 {
                     break;
                 }
-                flag = false;
+                firstTry = false;
                 intRelativeParam--;
-                num3 = 1.0;
+                fraction = 1.0;
             }
             return true;
         }

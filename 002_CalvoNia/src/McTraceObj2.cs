@@ -1141,18 +1141,18 @@ namespace CalvoNia
                 }
                 else if (null != arcPrev && null != arcNext)
                 {
-                    int num2 = 0;
+                    int intersectionCount = 0;
                     Point3d p1 = Point3d.Origin, p2 = Point3d.Origin, res = Point3d.Origin;
                     var circArc1 = new CircArc3d(arcPrev.Center, arcPrev.Normal, arcPrev.Radius);
                     var circArc2 = new CircArc3d(arcNext.Center, arcNext.Normal, arcNext.Radius);
-                    if (circArc1.IntersectWith(circArc2, out num2, out p1, out p2, Main.tol))
+                    if (circArc1.IntersectWith(circArc2, out intersectionCount, out p1, out p2, Main.tol))
                     {
                         bool isFound = true;
-                        if (1 == num2)
+                        if (1 == intersectionCount)
                         {
                             res = p1;
                         }
-                        else if (2 == num2)
+                        else if (2 == intersectionCount)
                         {
                             double dist1 = (p1 - arcPrev.EndPoint).LengthSqrd;
                             double dist2 = (p2 - arcPrev.EndPoint).LengthSqrd;
