@@ -46,13 +46,13 @@ namespace DalmeDex.IfcWpf
 							IfcNodeRep node = enumerator.Current;
 							if (IsNonGroupingIfcNodeRep(node))
 							{
-								bool flag2 = false;
+								bool inPattern = false;
 								if (node.PropertiesValues.ContainsKey(5))
 								{
 									int childTypeIndex = node.PropertiesValues[5];
-									flag2 = m_aDocRep.GroupingPattern.Exists((KeyValuePair<int, GroupingElement> x) => x.Key == childTypeIndex);
+									inPattern = m_aDocRep.GroupingPattern.Exists((KeyValuePair<int, GroupingElement> x) => x.Key == childTypeIndex);
 								}
-								if (flag2)
+								if (inPattern)
 								{
 									list.Add(node);
 								}
@@ -193,37 +193,37 @@ namespace DalmeDex.IfcWpf
 
 		private string GetFolderFullPath(TviRepFolder tviRepFolder)
 		{
-			string text = GetFolderText(tviRepFolder);
+			string path = GetFolderText(tviRepFolder);
 			// Walks up through folder parents only. Each level is prefixed with a backslash, so
 			// for a folder B inside A the result is "A\B".
 			for (TviRepFolder treeVieItemFolderParent = tviRepFolder.Parent as TviRepFolder; treeVieItemFolderParent != null; treeVieItemFolderParent = (treeVieItemFolderParent.Parent as TviRepFolder))
 			{
-				text = string.Format("{0}\\{1}", GetFolderText(treeVieItemFolderParent), text);
+				path = string.Format("{0}\\{1}", GetFolderText(treeVieItemFolderParent), path);
 			}
-			return text;
+			return path;
 		}
 
 		public int GetTreeViewProgressReporterStepsCountByGroupingNodeReps(ICollection<IfcFileRep> ifcFileReps)
 		{
-			int num = 0;
+			int steps = 0;
 			foreach (IfcFileRep ifcFileRep in ifcFileReps)
 			{
-				num += ifcFileRep.GroupingNodeIndices.Count;
+				steps += ifcFileRep.GroupingNodeIndices.Count;
 			}
-			return num;
+			return steps;
 		}
 
 		public int GetTreeViewProgressReporterStepsCountByGroupingPatternKey(ICollection<IfcFileRep> ifcFileReps, int groupingPatternKey)
 		{
-			int num = 0;
+			int steps = 0;
 			foreach (IfcFileRep ifcFileRep in ifcFileReps)
 			{
 				if (ifcFileRep.NodeIndicesByType.ContainsKey(groupingPatternKey))
 				{
-					num += ifcFileRep.NodeIndicesByType[groupingPatternKey].Count;
+					steps += ifcFileRep.NodeIndicesByType[groupingPatternKey].Count;
 				}
 			}
-			return num;
+			return steps;
 		}
 
 		/// <summary>
@@ -232,16 +232,16 @@ namespace DalmeDex.IfcWpf
 		/// </summary>
 		private int GetFolderInsertIndex(ObservableCollection<TviRep> tviRepCollection)
 		{
-			int num = 0;
+			int folderCount = 0;
 			foreach (TviRep tviRep in tviRepCollection)
 			{
 				if (!(tviRep is TviRepFolder))
 				{
 					break;
 				}
-				num++;
+				folderCount++;
 			}
-			return num;
+			return folderCount;
 		}
 
 		private void SetIfcWpfWindowInteraction()
@@ -426,7 +426,7 @@ namespace DalmeDex.IfcWpf
 		}
 
 		/// <summary>
-		/// Applies a coordination-issue viewpoint. Listed components get the "flag" visibility and
+		/// Applies a coordination-issue viewpoint. Listed components get the listedVisible visibility and
 		/// all other nodes get the opposite, except spaces, space boundaries and openings under
 		/// view setup hints. Selected components are forced visible and then selected in the
 		/// drawing.
@@ -483,12 +483,12 @@ namespace DalmeDex.IfcWpf
 						}
 					}
 				}
-				bool flag = false;
-				bool flag2 = false;
+				bool listedVisible = false;
+				bool useHints = false;
 				// Version 1.0, or no version, treats listed components as the visible set.
 				if (viewpoint.BcfVerison == null || viewpoint.BcfVerison == "1.0")
 				{
-					flag = true;
+					listedVisible = true;
 				}
 				else if (viewpoint.BcfVerison == "2.0")
 				{
@@ -498,15 +498,15 @@ namespace DalmeDex.IfcWpf
 					if (viewpoint.Components.Count != 0)
 					{
 						CustomComponent customComponent = viewpoint.Components[0];
-						bool flag3;
-						if (customComponent.Visible != null && bool.TryParse(customComponent.Visible, out flag3))
+						bool visible;
+						if (customComponent.Visible != null && bool.TryParse(customComponent.Visible, out visible))
 						{
-							flag = flag3;
+							listedVisible = visible;
 						}
 					}
 					else
 					{
-						flag = false;
+						listedVisible = false;
 					}
 				}
 				else
@@ -516,11 +516,11 @@ namespace DalmeDex.IfcWpf
 					{
 						// Newer versions list exceptions to the default. For example,
 						// DefaultVisibility=true means the listed nodes are hidden.
-						flag = !viewpoint.DefaultVisibility.Value;
+						listedVisible = !viewpoint.DefaultVisibility.Value;
 					}
 					if (viewpoint.ViewSetupHints != null)
 					{
-						flag2 = true;
+						useHints = true;
 					}
 				}
 				Dictionary<string, HashSet<Guid>> dictionary = new Dictionary<string, HashSet<Guid>>();
@@ -540,7 +540,7 @@ namespace DalmeDex.IfcWpf
 								ifcNodeRep.Node.Id
 							});
 						}
-						ifcNodeRep.Visibility = flag;
+						ifcNodeRep.Visibility = listedVisible;
 					}
 				}
 				Dictionary<string, HashSet<Guid>> dictionary2 = new Dictionary<string, HashSet<Guid>>();
@@ -550,9 +550,9 @@ namespace DalmeDex.IfcWpf
 					if (!hashSet2.Contains(key))
 					{
 						IfcNodeRep value = keyValuePair.Value;
-						bool flag4 = false;
-						bool flag5 = false;
-						bool flag6 = false;
+						bool isSpace = false;
+						bool isSpaceBoundary = false;
+						bool isOpening = false;
 						if (value.PropertiesValues.ContainsKey(5))
 						{
 							int item = value.PropertiesValues[5];
@@ -560,15 +560,15 @@ namespace DalmeDex.IfcWpf
 							// space-boundaries and openings hints.
 							if (item == 13)
 							{
-								flag4 = true;
+								isSpace = true;
 							}
 							else if (item == 14)
 							{
-								flag5 = true;
+								isSpaceBoundary = true;
 							}
 							else if (item == 15)
 							{
-								flag6 = true;
+								isOpening = true;
 							}
 						}
 						if (m_aDocRep.IfcFileReps.ContainsKey(value.IfcFileRepKey))
@@ -576,30 +576,30 @@ namespace DalmeDex.IfcWpf
 							Guid id = value.Node.Id;
 							string filePath2 = m_aDocRep.IfcFileReps[value.IfcFileRepKey].FilePath;
 							Dictionary<string, HashSet<Guid>> dictionary3 = dictionary2;
-							if (flag2 && (flag4 || flag5 || flag6))
+							if (useHints && (isSpace || isSpaceBoundary || isOpening))
 							{
-								if (flag4)
+								if (isSpace)
 								{
 									// When a hint value matches the listed-node state, the node
 									// joins the listed batch, so one call per file sets both
 									// groups.
-									if (viewpoint.ViewSetupHints.SpacesVisible == flag)
+									if (viewpoint.ViewSetupHints.SpacesVisible == listedVisible)
 									{
 										dictionary3 = dictionary;
 									}
 									value.Visibility = viewpoint.ViewSetupHints.SpacesVisible;
 								}
-								else if (flag5)
+								else if (isSpaceBoundary)
 								{
-									if (viewpoint.ViewSetupHints.SpaceBoundariesVisible == flag)
+									if (viewpoint.ViewSetupHints.SpaceBoundariesVisible == listedVisible)
 									{
 										dictionary3 = dictionary;
 									}
 									value.Visibility = viewpoint.ViewSetupHints.SpaceBoundariesVisible;
 								}
-								else if (flag6)
+								else if (isOpening)
 								{
-									if (viewpoint.ViewSetupHints.OpeningsVisible == flag)
+									if (viewpoint.ViewSetupHints.OpeningsVisible == listedVisible)
 									{
 										dictionary3 = dictionary;
 									}
@@ -608,7 +608,7 @@ namespace DalmeDex.IfcWpf
 							}
 							else
 							{
-								value.Visibility = !flag;
+								value.Visibility = !listedVisible;
 							}
 							if (dictionary3.ContainsKey(filePath2))
 							{
@@ -628,7 +628,7 @@ namespace DalmeDex.IfcWpf
 				// Selected nodes go into whichever batch ends up visible. When listed nodes are
 				// visible that is the listed batch, otherwise the other batch, since selection
 				// must stay shown.
-				if (flag)
+				if (listedVisible)
 				{
 					dictionary4 = dictionary;
 				}
@@ -660,11 +660,11 @@ namespace DalmeDex.IfcWpf
 				}
 				foreach (KeyValuePair<string, HashSet<Guid>> keyValuePair2 in dictionary)
 				{
-					access.SetNodesVisibility(m_aDocRep.Id, keyValuePair2.Key, keyValuePair2.Value, flag);
+					access.SetNodesVisibility(m_aDocRep.Id, keyValuePair2.Key, keyValuePair2.Value, listedVisible);
 				}
 				foreach (KeyValuePair<string, HashSet<Guid>> keyValuePair3 in dictionary2)
 				{
-					access.SetNodesVisibility(m_aDocRep.Id, keyValuePair3.Key, keyValuePair3.Value, !flag);
+					access.SetNodesVisibility(m_aDocRep.Id, keyValuePair3.Key, keyValuePair3.Value, !listedVisible);
 				}
 				// The tree-update flags in finally are set even when this call or an earlier one
 				// throws, so the panel always refreshes.
@@ -771,18 +771,18 @@ namespace DalmeDex.IfcWpf
 				return;
 			}
 			ObservableCollection<TviRep> observableCollection = null;
-			foreach (string text in paths)
+			foreach (string path in paths)
 			{
 				// Every path starts again from the root collection. Segments matched by name reuse
 				// existing folders, and missing segments are created in place.
 				observableCollection = m_aDocRep.TviReps;
-				if (!string.IsNullOrWhiteSpace(text))
+				if (!string.IsNullOrWhiteSpace(path))
 				{
-					string[] array = text.Split(new[] { '\\' }, StringSplitOptions.None);
+					string[] array = path.Split(new[] { '\\' }, StringSplitOptions.None);
 					for (int i = 0; i < array.Length; i++)
 					{
-						string text2 = array[i];
-						bool flag = false;
+						string folderName = array[i];
+						bool found = false;
 						if (observableCollection != null)
 						{
 							foreach (TviRep tviRep in observableCollection)
@@ -790,18 +790,18 @@ namespace DalmeDex.IfcWpf
 								if (tviRep is TviRepFolder)
 								{
 									string name = ((TviRepFolder)(object)tviRep).Name;
-									if (name != null && name == text2)
+									if (name != null && name == folderName)
 									{
 										observableCollection = tviRep.TviReps;
-										flag = true;
+										found = true;
 										break;
 									}
 								}
 							}
 						}
-						if (!flag)
+						if (!found)
 						{
-							TviRepFolder tviRepFolder = CreateFolderTreeItem(text2, -1);
+							TviRepFolder tviRepFolder = CreateFolderTreeItem(folderName, -1);
 							observableCollection.Insert(GetFolderInsertIndex(observableCollection), tviRepFolder);
 							observableCollection = tviRepFolder.TviReps;
 						}
@@ -923,7 +923,7 @@ namespace DalmeDex.IfcWpf
 				string folderEditText = m_editingTviRepFolder.FolderEditText;
 				if (isSaving)
 				{
-					bool flag = false;
+					bool nameAccepted = false;
 					ObservableCollection<TviRep> tviRepCollection = null;
 					if (m_editingTviRepFolder.Parent == null)
 					{
@@ -939,14 +939,14 @@ namespace DalmeDex.IfcWpf
 						// notice is shown only for a real rename that collides.
 						if (IsFolderNameUnique(folderEditText, tviRepCollection))
 						{
-							flag = true;
+							nameAccepted = true;
 						}
 						else if (folderEditText != name)
 						{
 							McContext.ShowNotification(DalmeDex.Properties.Resources.IDS_ENTERED_NAME_WAS_NOT_SAVED_BECAUSE_IS_NOT_UNIQUE);
 						}
 					}
-					if (flag)
+					if (nameAccepted)
 					{
 						m_editingTviRepFolder.Name = folderEditText;
 						// A rename changes the full path of every nested folder, so each file held
@@ -959,11 +959,11 @@ namespace DalmeDex.IfcWpf
 								if (folder.IfcFileRepIndices.Any<int>())
 								{
 									string virtualCatalogPath = GetFolderFullPath(folder);
-									foreach (int num in folder.IfcFileRepIndices)
+									foreach (int fileRepIndex in folder.IfcFileRepIndices)
 									{
-										if (m_aDocRep.IfcFileReps.ContainsKey(num))
+										if (m_aDocRep.IfcFileReps.ContainsKey(fileRepIndex))
 										{
-											IfcFileRep ifcFileRep = m_aDocRep.IfcFileReps[num];
+											IfcFileRep ifcFileRep = m_aDocRep.IfcFileReps[fileRepIndex];
 											if (ifcFileRep != null)
 											{
 												ifcFileRep.VirtualCatalogPath = virtualCatalogPath;
@@ -988,30 +988,30 @@ namespace DalmeDex.IfcWpf
 			{
 				str = GetFolderFullPath(m_importTargetTviRepFolder);
 			}
-			string text = string.Empty;
+			string relativePath = string.Empty;
 			if (!string.IsNullOrWhiteSpace(folderPath))
 			{
 				string[] array = folderPath.Split(new[] { '\\' }, StringSplitOptions.None);
-				int num = array.Length;
-				if (num > 0)
+				int segmentCount = array.Length;
+				if (segmentCount > 0)
 				{
 					string directoryName = Path.GetDirectoryName(ifcFilePath);
 					// Only file directories that start with folderPath qualify. The result is the
 					// last segment of folderPath plus the remainder. For example, folderPath
 					// "C:\a\b" and file "C:\a\b\c\f.ifc" give "b\c".
-					int num2 = directoryName.IndexOf(folderPath);
-					if (num2 == 0)
+					int position = directoryName.IndexOf(folderPath);
+					if (position == 0)
 					{
-						string text2 = array[num - 1];
-						string value = directoryName.Remove(num2, folderPath.Length);
-						text = text2 + value;
+						string lastSegment = array[segmentCount - 1];
+						string value = directoryName.Remove(position, folderPath.Length);
+						relativePath = lastSegment + value;
 					}
 				}
 			}
 			// The separator is added only when both the target-folder path and the relative part
 			// are non-empty.
-			string arg = (!string.IsNullOrWhiteSpace(str) && !string.IsNullOrWhiteSpace(text)) ? "\\" : string.Empty;
-			return str + arg + text;
+			string arg = (!string.IsNullOrWhiteSpace(str) && !string.IsNullOrWhiteSpace(relativePath)) ? "\\" : string.Empty;
+			return str + arg + relativePath;
 		}
 	}
 }
