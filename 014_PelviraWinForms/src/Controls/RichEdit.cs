@@ -31,12 +31,12 @@ namespace Pelvira.WinForms.Controls
 		/// </summary>
 		private static int uptopow2(int x)
 		{
-			long num = 1L;
-			while (num < (long)x)
+			long power = 1L;
+			while (power < (long)x)
 			{
-				num <<= 1;
+				power <<= 1;
 			}
-			return (int)(num & 2147483647L);
+			return (int)(power & 2147483647L);
 		}
 
 		protected List<float> _prevLineSpacingList { get; set; }
@@ -222,9 +222,9 @@ namespace Pelvira.WinForms.Controls
 						}
 						else
 						{
-							int num = this.GenerateUniqueNumDescriptorID();
-							this.Document.NumerationDescriptors.Add(num, new NumerationDescriptor());
-							paragraphDelimiter.Properties.NumerationDescriptorID = num;
+							int descriptorId = this.GenerateUniqueNumDescriptorID();
+							this.Document.NumerationDescriptors.Add(descriptorId, new NumerationDescriptor());
+							paragraphDelimiter.Properties.NumerationDescriptorID = descriptorId;
 						}
 					}
 					break;
@@ -265,10 +265,10 @@ namespace Pelvira.WinForms.Controls
 						// Embedded blocks are rebuilt from their source so the visible text
 						// matches the source, keeping the original text properties.
 						string visibleEmbedTextWithTags = Pelvira.Text.McEmbedHelper.GetVisibleEmbedTextWithTags(mcEmbededBlock.Source);
-						string text = RichEdit.plainToRtf(visibleEmbedTextWithTags, false);
+						string rtf = RichEdit.plainToRtf(visibleEmbedTextWithTags, false);
 						McEmbededBlock mcEmbededBlock2 = new McEmbededBlock(this.Document, mcEmbededBlock.Source);
 						mcEmbededBlock2.TextProperties.CopyFrom(mcEmbededBlock.TextProperties);
-						mcEmbededBlock2.UpdateVisibleValue(text);
+						mcEmbededBlock2.UpdateVisibleValue(rtf);
 						this.Document.Elements[i] = mcEmbededBlock2;
 						this.Refresh();
 					}
@@ -323,16 +323,16 @@ namespace Pelvira.WinForms.Controls
 						// Assigning the font replaces the effects, so strikeout and underline are
 						// toggled back wherever the new font differs from the element's old
 						// setting.
-						bool flag = value.Strikeout && !printElement.TextProperties.Font.Strikeout;
-						bool flag2 = !value.Strikeout && printElement.TextProperties.Font.Strikeout;
-						bool flag3 = value.Underline && !printElement.TextProperties.Font.Underline;
-						bool flag4 = !value.Underline && printElement.TextProperties.Font.Underline;
+						bool strikeoutAdded = value.Strikeout && !printElement.TextProperties.Font.Strikeout;
+						bool strikeoutRemoved = !value.Strikeout && printElement.TextProperties.Font.Strikeout;
+						bool underlineAdded = value.Underline && !printElement.TextProperties.Font.Underline;
+						bool underlineRemoved = !value.Underline && printElement.TextProperties.Font.Underline;
 						printElement.TextProperties.Font = value;
-						if (flag || flag2)
+						if (strikeoutAdded || strikeoutRemoved)
 						{
 							printElement.TextProperties.ChangeFontEffects(FontStyle.Strikeout);
 						}
-						if (flag3 || flag4)
+						if (underlineAdded || underlineRemoved)
 						{
 							printElement.TextProperties.ChangeFontEffects(FontStyle.Underline);
 						}
@@ -496,16 +496,16 @@ namespace Pelvira.WinForms.Controls
 
 		private float calcAlignOffset(ref float x, ref float y, ref int prewDragedPos, float wrapBound, int index, float height, ref bool heightIsValid, ParagraphProperties pp)
 		{
-			float num = 0f;
+			float offset = 0f;
 			if (pp != null)
 			{
 				switch (pp.HorizontalAlignment)
 				{
 				case Pelvira.Text.HorizontalAlignment.Center:
-					num += (wrapBound - x) * 0.5f;
+					offset += (wrapBound - x) * 0.5f;
 					break;
 				case Pelvira.Text.HorizontalAlignment.Right:
-					num += wrapBound - x;
+					offset += wrapBound - x;
 					break;
 				case Pelvira.Text.HorizontalAlignment.Justify:
 				{
@@ -514,10 +514,10 @@ namespace Pelvira.WinForms.Controls
 					// end or a paragraph delimiter), which leaves that line left aligned.
 					if (parCount != index && (parCount <= index || !(this.Document.Elements[index] is ParagraphDelimiter)))
 					{
-						float num2 = 0f;
-						int num3 = 0;
-						int num4 = 0;
-						num += wrapBound - x;
+						float shift = 0f;
+						int spaceCount = 0;
+						int spacesSeen = 0;
+						offset += wrapBound - x;
 						for (int i = prewDragedPos; i < index; i++)
 						{
 							if (this.Document.Elements[i] != null && this.Document.Elements[i] is PrintText)
@@ -525,7 +525,7 @@ namespace Pelvira.WinForms.Controls
 								PrintText printText = this.Document.Elements[i] as PrintText;
 								if (printText.Text.Length > 0 && char.IsWhiteSpace(printText.Text[0]))
 								{
-									num3++;
+									spaceCount++;
 								}
 							}
 						}
@@ -536,26 +536,26 @@ namespace Pelvira.WinForms.Controls
 								PrintElement printElement = this.Document.Elements[j] as PrintElement;
 								if (printElement is PrintText && (printElement as PrintText).Text.Length > 0 && char.IsWhiteSpace((printElement as PrintText).Text[0]))
 								{
-									num4++;
+									spacesSeen++;
 								}
 								// Free space is spread by whitespace count: each element moves by
 								// its share of whitespace elements seen so far. With 30 spare
 								// pixels and 3 spaces, words after the first space shift 10, after
 								// the second 20.
-								num2 = (num3 > 0) ? num * (float)num4 / (float)num3 : 0f;
-								printElement.Location = new PointF(printElement.Location.X + num2, printElement.Location.Y + height);
+								shift = (spaceCount > 0) ? offset * (float)spacesSeen / (float)spaceCount : 0f;
+								printElement.Location = new PointF(printElement.Location.X + shift, printElement.Location.Y + height);
 							}
 						}
 						prewDragedPos = index;
 						heightIsValid = false;
 						x = pp.LineIndent;
-						return num;
+						return offset;
 					}
 					break;
 				}
 				}
 			}
-			return num;
+			return offset;
 		}
 
 		private void updateLocations_newLine(ref float x, ref float y, ref int prewDragedPos, float wrapBound, int index, float height, ref bool heightIsValid, ParagraphProperties pp)
@@ -602,29 +602,29 @@ namespace Pelvira.WinForms.Controls
 
 		private int getFirstIndexOfNonBreakingText(int iCurIndex)
 		{
-			int num = iCurIndex;
-			int num2 = -1;
-			while (num >= 0)
+			int index = iCurIndex;
+			int nonBreakingIndex = -1;
+			while (index >= 0)
 			{
-				if (this.Document.Elements[num] is NonBreakingSpaceElement)
+				if (this.Document.Elements[index] is NonBreakingSpaceElement)
 				{
-					num2 = num;
+					nonBreakingIndex = index;
 				}
-				bool isParagraph = this.Document.Elements[num] is ParagraphDelimiter;
-				bool isTab = this.Document.Elements[num] is TabElement;
-				bool isEmbeded = this.Document.Elements[num] is McEmbededBlock;
+				bool isParagraph = this.Document.Elements[index] is ParagraphDelimiter;
+				bool isTab = this.Document.Elements[index] is TabElement;
+				bool isEmbeded = this.Document.Elements[index] is McEmbededBlock;
 				// A whitespace run just before a non-breaking space does not end the scan, so text
 				// joined by the non-breaking space is treated as one unbreakable word.
-				bool isWhiteSpace = num != num2 - 1 && this.Document.Elements[num] is PrintText && (this.Document.Elements[num] as PrintText).IsWhiteSpace();
+				bool isWhiteSpace = index != nonBreakingIndex - 1 && this.Document.Elements[index] is PrintText && (this.Document.Elements[index] as PrintText).IsWhiteSpace();
 				if (isParagraph || isTab || isEmbeded || isWhiteSpace)
 				{
 					break;
 				}
-				num--;
+				index--;
 			}
 			// Returns the index just after the boundary found, or 0 when the scan reaches the
 			// document start.
-			return num + 1;
+			return index + 1;
 		}
 
 		private void updateLocations(bool lazy)
@@ -633,16 +633,16 @@ namespace Pelvira.WinForms.Controls
 			{
 				if (this.Document != null)
 				{
-					float num = 0f;
-					float num2 = 0f;
-					float num3 = 0f;
-					int num4 = 0;
-					bool flag = true;
-					float num5 = 0f;
+					float y = 0f;
+					float x = 0f;
+					float maxWidth = 0f;
+					int textLength = 0;
+					bool heightIsValid = true;
+					float lineHeight = 0f;
 					int prewDragedPos = 0;
-					bool flag2 = false;
-					bool flag3 = false;
-					float num6 = this.Document.WordWrap == WordWrapMode.ByDocument ? this.Document.WordWrapWidth : ((this.Document.WordWrap == WordWrapMode.ByWindow) ? ((float)this._visibleAreaSize.Width) : ((this.Document.WordWrap == WordWrapMode.ByDefault) ? 612f : 3.40282347E+38f));
+					bool paragraphHasElements = false;
+					bool inNonBreakingRun = false;
+					float wrapBound = this.Document.WordWrap == WordWrapMode.ByDocument ? this.Document.WordWrapWidth : ((this.Document.WordWrap == WordWrapMode.ByWindow) ? ((float)this._visibleAreaSize.Width) : ((this.Document.WordWrap == WordWrapMode.ByDefault) ? 612f : 3.40282347E+38f));
 					// Wrap width: ByDocument uses the document's own width, ByWindow the visible
 					// client width less any shown scroll bar, ByDefault a fixed 612, anything else
 					// float.MaxValue so no line ever wraps.
@@ -652,30 +652,30 @@ namespace Pelvira.WinForms.Controls
 						Element element = this.Document.Elements[i];
 						if (element is ParagraphDelimiter)
 						{
-							this.updateLocations_newLine(ref num2, ref num, ref prewDragedPos, num6, i, num5, ref flag, paragraphProperties);
+							this.updateLocations_newLine(ref x, ref y, ref prewDragedPos, wrapBound, i, lineHeight, ref heightIsValid, paragraphProperties);
 							paragraphProperties = (element as ParagraphDelimiter).Properties;
-							num2 = (float)paragraphProperties.FirstLineIndent;
-							num2 += (float)paragraphProperties.LineIndent;
-							flag3 = false;
+							x = (float)paragraphProperties.FirstLineIndent;
+							x += (float)paragraphProperties.LineIndent;
+							inNonBreakingRun = false;
 						}
 						if (element is PrintElement)
 						{
 							if (element is NonBreakingSpaceElement)
 							{
-								flag3 = true;
+								inNonBreakingRun = true;
 							}
 							if (element is TabElement)
 							{
-								flag3 = false;
-								this.updateLocations_tab(ref num2);
+								inNonBreakingRun = false;
+								this.updateLocations_tab(ref x);
 							}
 							if (element is PrintText && (element as PrintText).IsWhiteSpace())
 							{
-								flag3 = false;
+								inNonBreakingRun = false;
 							}
 							if (element is McEmbededBlock)
 							{
-								flag3 = false;
+								inNonBreakingRun = false;
 							}
 							PrintElement printElement = element as PrintElement;
 							// Superscript and subscript together are contradictory, so both flags
@@ -684,21 +684,21 @@ namespace Pelvira.WinForms.Controls
 							{
 								printElement.TextProperties.FontEffects &= ~(Effects.Superscript | Effects.Subscript);
 							}
-							bool flag4 = false;
-							if (num2 + printElement.Size.Width > num6)
+							bool placed = false;
+							if (x + printElement.Size.Width > wrapBound)
 							{
-								if (flag3)
+								if (inNonBreakingRun)
 								{
 									// The element would cross the wrap bound inside a non-breaking
 									// run, so the break moves back to where that run begins rather
 									// than splitting it.
 									int firstIndexOfNonBreakingText = this.getFirstIndexOfNonBreakingText(i);
-									this.updateLocations_newLine(ref num2, ref num, ref prewDragedPos, num6, firstIndexOfNonBreakingText, num5, ref flag, paragraphProperties);
+									this.updateLocations_newLine(ref x, ref y, ref prewDragedPos, wrapBound, firstIndexOfNonBreakingText, lineHeight, ref heightIsValid, paragraphProperties);
 									PointF location = printElement.Location;
 									// If the element then fits, layout restarts from the run's
 									// first element; i is reset so the outer loop lays the run out
 									// again on the new line.
-									if (location.X + printElement.Size.Width < num6)
+									if (location.X + printElement.Size.Width < wrapBound)
 									{
 										element = this.Document.Elements[firstIndexOfNonBreakingText];
 										printElement = (this.Document.Elements[firstIndexOfNonBreakingText] as PrintElement);
@@ -709,37 +709,37 @@ namespace Pelvira.WinForms.Controls
 										// Otherwise the run is wider than a line: the current line
 										// is closed here and this element keeps the Y of the run's
 										// first element instead of being placed again.
-										float value = this.calcAlignOffset(ref num2, ref num, ref prewDragedPos, num6, i, num5, ref flag, paragraphProperties);
+										float value = this.calcAlignOffset(ref x, ref y, ref prewDragedPos, wrapBound, i, lineHeight, ref heightIsValid, paragraphProperties);
 										for (int j = prewDragedPos; j < i; j++)
 										{
 											PrintElement printElement2 = this.Document.Elements[j] as PrintElement;
 											if (printElement2 != null)
 											{
-												printElement2.Location = new PointF(printElement2.Location.X + value, printElement2.Location.Y + num5);
+												printElement2.Location = new PointF(printElement2.Location.X + value, printElement2.Location.Y + lineHeight);
 											}
 										}
 										printElement.Location = new PointF(printElement.Location.X, (this.Document.Elements[firstIndexOfNonBreakingText] as PrintElement).Location.Y);
 										prewDragedPos = i;
-										num += num5;
-										flag4 = true;
+										y += lineHeight;
+										placed = true;
 									}
 								}
 								else
 								{
-									this.updateLocations_newLine(ref num2, ref num, ref prewDragedPos, num6, i, num5, ref flag, paragraphProperties);
+									this.updateLocations_newLine(ref x, ref y, ref prewDragedPos, wrapBound, i, lineHeight, ref heightIsValid, paragraphProperties);
 								}
 							}
-							// A line's height is the tallest element on it; flag is false right
+							// A line's height is the tallest element on it; heightIsValid is false right
 							// after a line break, which resets the running maximum to this
 							// element's height.
-							num5 = Math.Max(flag ? num5 : 0f, printElement.Size.Height);
-							flag = true;
-							if (!flag4)
+							lineHeight = Math.Max(heightIsValid ? lineHeight : 0f, printElement.Size.Height);
+							heightIsValid = true;
+							if (!placed)
 							{
 								// Offset shifts the element vertically from the baseline; a
 								// positive offset moves it up.
-								printElement.Location = new PointF(num2, num - printElement.TextProperties.Offset);
-								num2 += printElement.Size.Width;
+								printElement.Location = new PointF(x, y - printElement.TextProperties.Offset);
+								x += printElement.Size.Width;
 							}
 							if (element is PrintBlock)
 							{
@@ -750,40 +750,40 @@ namespace Pelvira.WinForms.Controls
 									{
 										if (current is TabElement)
 										{
-											if (paragraphDelimiter != null && paragraphDelimiter.Properties.TabIndent != null && Util.FGT((double)(paragraphDelimiter.Properties.TabIndent ?? 0f), (double)num2))
+											if (paragraphDelimiter != null && paragraphDelimiter.Properties.TabIndent != null && Util.FGT((double)(paragraphDelimiter.Properties.TabIndent ?? 0f), (double)x))
 											{
-												num2 = paragraphDelimiter.Properties.TabIndent ?? 0f;
+												x = paragraphDelimiter.Properties.TabIndent ?? 0f;
 											}
 											else
 											{
-												this.updateLocations_tab(ref num2);
+												this.updateLocations_tab(ref x);
 											}
 										}
 									}
-									else if (current is NonBreakingSpaceElement && !flag3)
+									else if (current is NonBreakingSpaceElement && !inNonBreakingRun)
 									{
-										flag3 = true;
+										inNonBreakingRun = true;
 									}
-									else if (flag3 && current is PrintText && (current as PrintText).IsWhiteSpace())
+									else if (inNonBreakingRun && current is PrintText && (current as PrintText).IsWhiteSpace())
 									{
-										flag3 = false;
+										inNonBreakingRun = false;
 									}
 								}
-								flag2 = true;
+								paragraphHasElements = true;
 							}
-							num4 += printElement.Length;
-							num3 = Math.Max(num2, num3);
-							flag2 = true;
+							textLength += printElement.Length;
+							maxWidth = Math.Max(x, maxWidth);
+							paragraphHasElements = true;
 						}
 						// Reset at every paragraph delimiter.
-						flag2 &= !(element is ParagraphDelimiter);
+						paragraphHasElements &= !(element is ParagraphDelimiter);
 					}
 					// Closes the last line: alignment and line height are also applied to text
 					// after the final paragraph delimiter.
-					this.updateLocations_newLine(ref num2, ref num, ref prewDragedPos, num6, this.Document.Elements.Count, num5, ref flag, paragraphProperties);
+					this.updateLocations_newLine(ref x, ref y, ref prewDragedPos, wrapBound, this.Document.Elements.Count, lineHeight, ref heightIsValid, paragraphProperties);
 					// A fixed 100-pixel margin is added to the widest line so the horizontal range
 					// reaches a little past the last character.
-					num3 += 100f;
+					maxWidth += 100f;
 					int visibleHeight = this.Height;
 					if (this.hScrollBar.Visible)
 					{
@@ -792,20 +792,20 @@ namespace Pelvira.WinForms.Controls
 					// Overflow is total laid-out height minus control height less the horizontal
 					// bar. Example: content 900, height 400, no bar gives 500, LargeChange 90,
 					// Maximum 590, so the thumb can reach the last page.
-					int overflow = (int)num - visibleHeight;
+					int overflow = (int)y - visibleHeight;
 					// Scroll bar metrics are rewritten only when the needed range changes, so
 					// repeated layouts keep the current ranges untouched.
 					if (Math.Max(0, overflow) != this.vScrollBar.Maximum)
 					{
-						this.vScrollBar.SmallChange = (int)num / 20;
-						int largeChange = (int)num / 10;
+						this.vScrollBar.SmallChange = (int)y / 20;
+						int largeChange = (int)y / 10;
 						this.vScrollBar.LargeChange = largeChange;
 						this.vScrollBar.Maximum = Math.Max(0, overflow + largeChange);
 					}
 					this.vScrollBar.Enabled = (overflow > 0);
-					if (Math.Max(0, (int)num3 - this._visibleAreaSize.Width) != this.hScrollBar.Maximum)
+					if (Math.Max(0, (int)maxWidth - this._visibleAreaSize.Width) != this.hScrollBar.Maximum)
 					{
-						this.hScrollBar.Maximum = Math.Max(0, (int)num3 - this._visibleAreaSize.Width);
+						this.hScrollBar.Maximum = Math.Max(0, (int)maxWidth - this._visibleAreaSize.Width);
 						this.hScrollBar.Enabled = (this.hScrollBar.Maximum != 0);
 					}
 				}
@@ -817,8 +817,8 @@ namespace Pelvira.WinForms.Controls
 
 		private PrintElement getElemetByPoint(Point pt)
 		{
-			float num = (float)pt.X + (float)this.hScrollBar.Value;
-			float num2 = (float)pt.Y + (float)this.vScrollBar.Value;
+			float pointX = (float)pt.X + (float)this.hScrollBar.Value;
+			float pointY = (float)pt.Y + (float)this.vScrollBar.Value;
 			List<Element> elements = this.Document.Elements;
 			PrintElement printElement = null;
 			for (int i = 0; i < elements.Count; i++)
@@ -829,13 +829,13 @@ namespace Pelvira.WinForms.Controls
 					PointF location = printElement.Location;
 					// Location.Y is the line bottom once layout ends, so an element spans Y -
 					// height to Y.
-					if (location.Y - printElement.Size.Height < num2)
+					if (location.Y - printElement.Size.Height < pointY)
 					{
 						PointF location2 = printElement.Location;
-						if (location2.Y > num2)
+						if (location2.Y > pointY)
 						{
 							PointF location3 = printElement.Location;
-							if (location3.X < num && printElement.Location.X + printElement.Size.Width > num)
+							if (location3.X < pointX && printElement.Location.X + printElement.Size.Width > pointX)
 							{
 								return printElement;
 							}
@@ -851,34 +851,34 @@ namespace Pelvira.WinForms.Controls
 			try
 			{
 				PointF location = pt.Location;
-				float num = location.X - (float)this.hScrollBar.Value;
+				float screenX = location.X - (float)this.hScrollBar.Value;
 				PointF location2 = pt.Location;
-				float num2 = location2.Y - (float)this.vScrollBar.Value;
-				if (num2 <= (float)this.Height)
+				float screenY = location2.Y - (float)this.vScrollBar.Value;
+				if (screenY <= (float)this.Height)
 				{
-					if (num2 + pt.Size.Height > 0f)
+					if (screenY + pt.Size.Height > 0f)
 					{
-						if (num < (float)this._visibleAreaSize.Width)
+						if (screenX < (float)this._visibleAreaSize.Width)
 						{
-							if (num + pt.Size.Width > 0f && pt.Text != "")
+							if (screenX + pt.Size.Width > 0f && pt.Text != "")
 							{
 								// Draws a highlight only where this element's character range
 								// [printedLength, printedLength + length) overlaps the selection.
 								if (selLength != 0 && printedLength + pt.Text.Length > selStart && printedLength < selStart + selLength)
 								{
 									int val = selStart - printedLength;
-									int num3 = Math.Max(0, val);
+									int selFrom = Math.Max(0, val);
 									int val2 = selStart + selLength - printedLength;
-									int num4 = Math.Min(pt.Text.Length, val2);
+									int selTo = Math.Min(pt.Text.Length, val2);
 									SizeF size = pt.Size;
 									// The ratio of laid-out width to fresh measurement lets
 									// partial-text widths match the element's actual drawn width.
-									float num5 = size.Width / this._measureDel(pt.Text, pt.TextProperties.Font).Width;
+									float widthScale = size.Width / this._measureDel(pt.Text, pt.TextProperties.Font).Width;
 									PointF location3 = pt.Location;
-									float num6 = location3.X + this._measureDel(pt.Text.Substring(0, num3), pt.TextProperties.Font).Width * num5;
-									float num7 = pt.Location.X + this._measureDel(pt.Text.Substring(0, num4), pt.TextProperties.Font).Width * num5;
-									float x = num6 - (float)this.hScrollBar.Value - 1f;
-									float width = num7 - num6 + 1f;
+									float selLeft = location3.X + this._measureDel(pt.Text.Substring(0, selFrom), pt.TextProperties.Font).Width * widthScale;
+									float selRight = pt.Location.X + this._measureDel(pt.Text.Substring(0, selTo), pt.TextProperties.Font).Width * widthScale;
+									float x = selLeft - (float)this.hScrollBar.Value - 1f;
+									float width = selRight - selLeft + 1f;
 									float height = (float)this.Font.Height * rLineSpacingCoef + 1f;
 									rYUpperLeft -= 1f;
 									if (selectionBrush == null)
@@ -907,18 +907,18 @@ namespace Pelvira.WinForms.Controls
 										TextRenderer.DrawText(this.gbuf.Graphics, pt.Text, FontCacher.GetFont(new FontDescriptor(pt.TextProperties.Font)
 										{
 											Size = pt.TextProperties.Font.Size * 0.8f
-										}), new Point((int)num, (int)(num2 - (float)pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
+										}), new Point((int)screenX, (int)(screenY - (float)pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 									}
 									else if ((pt.TextProperties.FontEffects & Effects.Subscript) == Effects.Subscript)
 									{
 										TextRenderer.DrawText(this.gbuf.Graphics, pt.Text, FontCacher.GetFont(new FontDescriptor(pt.TextProperties.Font)
 										{
 											Size = pt.TextProperties.Font.Size * 0.8f
-										}), new Point((int)num, (int)(num2 + (float)pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
+										}), new Point((int)screenX, (int)(screenY + (float)pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 									}
 									else
 									{
-										TextRenderer.DrawText(this.gbuf.Graphics, pt.Text, pt.TextProperties.Font, new Point((int)num, (int)num2), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
+										TextRenderer.DrawText(this.gbuf.Graphics, pt.Text, pt.TextProperties.Font, new Point((int)screenX, (int)screenY), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 									}
 								}
 							}
