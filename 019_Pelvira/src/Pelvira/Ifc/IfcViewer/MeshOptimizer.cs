@@ -14,58 +14,58 @@ namespace Pelvira.Ifc.IfcViewer
     {
         public void Optimize(List<ShapeData> shapes)
         {
-            List<ShapeData> list = new List<ShapeData>();
+            List<ShapeData> merged = new List<ShapeData>();
             var group = shapes.GroupBy(s => new ColorAndTransparency(s.Color, s.Transparency));
             foreach (var g in group)
             {
                 // A group of one is kept as is; only groups of two or more get a merged mesh.
                 if (g.Count() > 1)
                 {
-                    int num = 0;
-                    int num2 = 0;
-                    int num3 = 0;
+                    int vertexCount = 0;
+                    int normalCount = 0;
+                    int indexCount = 0;
                     foreach (var shape in g)
                     {
-                        num = num + shape.Mesh.GetShellVertices().Count;
-                        num2 = num2 + shape.Mesh.GetShellNormals().Count;
-                        num3 = num3 + shape.Mesh.GetShellIndices().Count;
+                        vertexCount = vertexCount + shape.Mesh.GetShellVertices().Count;
+                        normalCount = normalCount + shape.Mesh.GetShellNormals().Count;
+                        indexCount = indexCount + shape.Mesh.GetShellIndices().Count;
                     }
                     // Capacities are summed up front so the merged lists never grow while being
                     // filled.
-                    List<Point3d> list2 = new List<Point3d>(num);
-                    List<Vector3d> list3 = new List<Vector3d>(num2);
-                    List<int> list4 = new List<int>(num3);
-                    foreach (ShapeData shape2 in g)
+                    List<Point3d> vertices = new List<Point3d>(vertexCount);
+                    List<Vector3d> normals = new List<Vector3d>(normalCount);
+                    List<int> indices = new List<int>(indexCount);
+                    foreach (ShapeData shape in g)
                     {
-                        List<int> shellIndices = shape2.Mesh.GetShellIndices();
+                        List<int> shellIndices = shape.Mesh.GetShellIndices();
                         // Indices must be shifted by the vertex count already copied, before this
                         // shape's vertices are appended. With 8 vertices copied, index 2 becomes
                         // 10.
-                        ShiftTriangleIndecesBy(shellIndices, list2.Count);
-                        list4.AddRange(shellIndices);
-                        list2.AddRange(shape2.Mesh.GetShellVertices());
-                        list3.AddRange(shape2.Mesh.GetShellNormals());
+                        ShiftTriangleIndecesBy(shellIndices, vertices.Count);
+                        indices.AddRange(shellIndices);
+                        vertices.AddRange(shape.Mesh.GetShellVertices());
+                        normals.AddRange(shape.Mesh.GetShellNormals());
                     }
                     Mesh mesh = new Mesh();
-                    mesh.InitAsShell(list2, list3, list4);
+                    mesh.InitAsShell(vertices, normals, indices);
                     ShapeData data = new ShapeData()
                     {
                         Mesh = mesh,
                         Color = g.Key.Color,
                         Transparency = g.Key.Transparency
                     };
-                    list.Add(data);
+                    merged.Add(data);
                 }
                 else if(g.Count() == 1)
                 {
-                    list.Add(g.First());
+                    merged.Add(g.First());
                 }
                 
             }
             // The input list is replaced in place, so callers keep the same list reference.
             shapes.Clear();
             // Shapes are ordered by ascending transparency in the result.
-            shapes.AddRange(list.OrderBy(s=>s.Transparency));
+            shapes.AddRange(merged.OrderBy(s=>s.Transparency));
         }
 
         /// <summary>
