@@ -154,8 +154,7 @@ namespace Pelvira.Geometry
                     get
                     {
                         VertsRow ptr = owner;
-                        Vertex result = new Vertex(ptr.owner, ptr.currNumb, position);
-                        return result;
+                        return new Vertex(ptr.owner, ptr.currNumb, position);
                     }
                 }
 
@@ -675,8 +674,7 @@ namespace Pelvira.Geometry
                     get
                     {
                         EdgeRow ptr = owner;
-                        Edge result = new Edge(ptr.owner, ptr.currNumb, position, ptr.isColumn);
-                        return result;
+                        return new Edge(ptr.owner, ptr.currNumb, position, ptr.isColumn);
                     }
                 }
 
@@ -851,8 +849,7 @@ namespace Pelvira.Geometry
                     get
                     {
                         EdgesRows ptr = owner;
-                        EdgeRow result = new EdgeRow(ptr.owner, position, ptr.isColumnArray);
-                        return result;
+                        return new EdgeRow(ptr.owner, position, ptr.isColumnArray);
                     }
                 }
 
@@ -911,8 +908,7 @@ namespace Pelvira.Geometry
                         int perRow = owner.NumCols - 1;
                         total = owner.NumRows * perRow;
                     }
-                    int result = total < 0 ? 0 : total;
-                    return result;
+                    return total < 0 ? 0 : total;
                 }
             }
 
@@ -1102,8 +1098,7 @@ namespace Pelvira.Geometry
                     rowEdges = owner.NumRows * perRow;
                     perColumn = owner.NumRows - 1;
                     total = owner.NumCols * perColumn + rowEdges;
-                    int result = total < 0 ? 0 : total;
-                    return result;
+                    return total < 0 ? 0 : total;
                 }
             }
 
@@ -1468,8 +1463,7 @@ namespace Pelvira.Geometry
                     get
                     {
                         FaceRow ptr = owner;
-                        Face result = new Face(ptr.owner, ptr.currNumb, position);
-                        return result;
+                        return new Face(ptr.owner, ptr.currNumb, position);
                     }
                 }
 
