@@ -1878,7 +1878,7 @@ namespace Pelvira.Geometry
         [SpecialName]
         internal unsafe mcsMesh* op_Implicit()
         {
-            return (mcsMesh*)(void*)m_pUmObj;
+            return (mcsMesh*)m_pUmObj;
         }
 
         public unsafe Mesh(int nRows, int nCols) : base(GeEntityDelFlag.kOwnIt)
@@ -1890,7 +1890,7 @@ namespace Pelvira.Geometry
                 // that call throws, built stays false and the finally block below destroys and
                 // frees the half-made block. If allocation returned null, nothing was built, so
                 // built is set to true and no cleanup runs.
-                mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
+                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
                 mcsMesh* ptr0;
                 try
@@ -1944,7 +1944,7 @@ namespace Pelvira.Geometry
                 {
                     extObj = new Mesh();
                 }
-                mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
+                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
                 mcsMesh* ptr0;
                 try
@@ -1988,7 +1988,7 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
+                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
                 mcsMesh* ptr0;
                 try
@@ -2029,7 +2029,7 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
+                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
                 mcsMesh* ptr0;
                 try
@@ -2103,7 +2103,7 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
+                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
                 mcsMesh* ptr0;
                 try
@@ -2150,7 +2150,7 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)(void*)m_crtNew(88ul);
+                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
                 mcsMesh* ptr0;
                 try

@@ -295,7 +295,7 @@ namespace Pelvira.Mc3D
         }
         ((IDisposable)val2).Dispose();
       }
-      return (IMc3dHistoryItem*)m_pClass;
+      return m_pClass;
     }
   }
 }
