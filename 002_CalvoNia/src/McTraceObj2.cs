@@ -1406,7 +1406,7 @@ namespace CalvoNia
                     }
                     else if (obj is McConnectorObj2)
                     {
-                        if (McDynPropObject2.IsEnableConnectionTo(this, obj as McDynPropObject2) &&
+                        if (McDynPropObject2.IsEnableConnectionTo(this, obj) &&
                             (obj as McConnectorObj2).ucsOrigin.IsEqualTo(grip.Position + offset, Main.tol))
                         {
                             /// Либо коннтейнер, либо оборудование
