@@ -430,11 +430,11 @@ namespace Pelvira.WinForms.Controls
 					}
 					else
 					{
-						System.Drawing.Size proposedSize = new System.Drawing.Size(2147483647, 2147483647);
+						System.Drawing.Size proposedSize = new System.Drawing.Size(int.MaxValue, int.MaxValue);
 						size = TextRenderer.MeasureText(str, font, proposedSize, TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 						// A font-size-dependent amount, size^0.9, is taken off the measured width.
 						// At size 10 that is about 7.9 pixels.
-						width = (float)size.Width - (float)Math.Pow((double)font.Size, 0.90000000000000002);
+						width = (float)size.Width - (float)Math.Pow((double)font.Size, 0.9);
 						return new SizeF(width, (float)Math.Max(size.Height, font.Height));
 					}
 				}
@@ -642,7 +642,7 @@ namespace Pelvira.WinForms.Controls
 					int prewDragedPos = 0;
 					bool paragraphHasElements = false;
 					bool inNonBreakingRun = false;
-					float wrapBound = this.Document.WordWrap == WordWrapMode.ByDocument ? this.Document.WordWrapWidth : ((this.Document.WordWrap == WordWrapMode.ByWindow) ? ((float)this._visibleAreaSize.Width) : ((this.Document.WordWrap == WordWrapMode.ByDefault) ? 612f : 3.40282347E+38f));
+					float wrapBound = this.Document.WordWrap == WordWrapMode.ByDocument ? this.Document.WordWrapWidth : ((this.Document.WordWrap == WordWrapMode.ByWindow) ? ((float)this._visibleAreaSize.Width) : ((this.Document.WordWrap == WordWrapMode.ByDefault) ? 612f : float.MaxValue));
 					// Wrap width: ByDocument uses the document's own width, ByWindow the visible
 					// client width less any shown scroll bar, ByDefault a fixed 612, anything else
 					// float.MaxValue so no line ever wraps.
