@@ -25,7 +25,7 @@ namespace Pelvira.Geometry
                 if (extPnt == null)
                 {
                     // Null native pointers are refused.
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // Stored without copying. atDel decides whether it is deleted.
                 m_pUmObj = extPnt;
@@ -84,11 +84,11 @@ namespace Pelvira.Geometry
             // The arc is stored as center, normal, reference vector, radius and start and end
             // angles. The key names must stay as they are for readers.
             Point3d centP = Center;
-            info.AddValue("CntPnt", (object)centP, typeof(Point3d));
+            info.AddValue("CntPnt", centP, typeof(Point3d));
             Vector3d vec = Normal;
-            info.AddValue("NrmVct", (object)vec, typeof(Vector3d));
+            info.AddValue("NrmVct", vec, typeof(Vector3d));
             Vector3d norm = RefVector;
-            info.AddValue("RefVct", (object)norm, typeof(Vector3d));
+            info.AddValue("RefVct", norm, typeof(Vector3d));
             info.AddValue("Radius", Radius);
             // The angles are measured from RefVector about Normal, so all three values are needed
             // to rebuild the same arc.

@@ -25,7 +25,7 @@ namespace Pelvira.Geometry
                 if (extPnt == null)
                 {
                     // Null native pointers are refused.
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // Stored without copying. Ownership follows atDel.
                 m_pUmObj = extPnt;
@@ -84,11 +84,11 @@ namespace Pelvira.Geometry
             // The arc is stored as center, both axis vectors, both radii and two angles under
             // short key names. Readers depend on these exact keys.
             Point3d center = Center;
-            info.AddValue("CntPnt", (object)center, typeof(Point3d));
+            info.AddValue("CntPnt", center, typeof(Point3d));
             Vector3d vec = MajorAxis;
-            info.AddValue("MajAx", (object)vec, typeof(Vector3d));
+            info.AddValue("MajAx", vec, typeof(Vector3d));
             Vector3d norm = MinorAxis;
-            info.AddValue("MinAx", (object)norm, typeof(Vector3d));
+            info.AddValue("MinAx", norm, typeof(Vector3d));
             info.AddValue("MajRad", MajorRadius);
             info.AddValue("MinRad", MinorRadius);
             // The angles are written as "Angl1" and "Angl2", unlike the circular arc's "StAngl"

@@ -30,7 +30,7 @@ namespace Pelvira.Geometry
                 if (extPnt == null)
                 {
                     // Null native pointers are refused.
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // Stored without copying. atDel decides whether it is deleted with the wrapper.
                 m_pUmObj = extPnt;
@@ -131,9 +131,9 @@ namespace Pelvira.Geometry
             // A line is stored as a point on it plus a direction. The key names, including
             // "Lenght", must match whatever reads them back.
             Point3d pnt = PointOnLine;
-            info.AddValue("StartPnt", (object)pnt, typeof(Point3d));
+            info.AddValue("StartPnt", pnt, typeof(Point3d));
             Vector3d vec = Direction;
-            info.AddValue("Direction", (object)vec, typeof(Vector3d));
+            info.AddValue("Direction", vec, typeof(Vector3d));
             // The length is taken over the parameter range 0 to 1, which on an unbounded line is
             // the span those two parameters cover.
             info.AddValue("Lenght", Length(0.0, 1.0));

@@ -45,7 +45,7 @@ namespace Pelvira.Geometry
                 if (crv == null)
                 {
                     // A linear wrapper is never built around a null native pointer.
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 m_pUmObj = crv;
             }

@@ -21,7 +21,7 @@ namespace Pelvira.Geometry
                 // Null native pointers are refused.
                 if (extPnt == null)
                 {
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // Stored without copying. Deletion on dispose follows atDel.
                 m_pUmObj = extPnt;
@@ -80,9 +80,9 @@ namespace Pelvira.Geometry
             // A segment is fully stored by its two end points under "StartPnt" and "EndPnt".
             // Readers depend on these key names.
             Point3d startP = StartPoint;
-            info.AddValue("StartPnt", (object)startP, typeof(Point3d));
+            info.AddValue("StartPnt", startP, typeof(Point3d));
             Point3d endP = EndPoint;
-            info.AddValue("EndPnt", (object)endP, typeof(Point3d));
+            info.AddValue("EndPnt", endP, typeof(Point3d));
         }
     }
 }

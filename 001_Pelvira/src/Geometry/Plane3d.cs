@@ -21,7 +21,7 @@ namespace Pelvira.Geometry
                 {
                     // Null native pointers are refused, so a constructed Plane3d always holds a
                     // native plane.
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // The pointer is stored without copying. atDel decides whether disposal deletes
                 // it.

@@ -38,7 +38,7 @@ namespace Pelvira.Geometry
                 // A planar wrapper is never built around a null native pointer.
                 if (pExt == null)
                 {
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // Ownership follows atDel as passed to the base class.
                 m_pUmObj = pExt;

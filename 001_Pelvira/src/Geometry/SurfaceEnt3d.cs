@@ -44,7 +44,7 @@ namespace Pelvira.Geometry
                 // always holds a non-null object.
                 if (extSrf == null)
                 {
-                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + ((object)this).GetType().ToString());
+                    throw new global::System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 // Whether this wrapper deletes the object later is decided by atDel, which is
                 // passed to the base class.
