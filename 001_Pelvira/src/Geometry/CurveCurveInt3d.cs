@@ -27,7 +27,7 @@ namespace Pelvira.Geometry
                     throw new System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
                 ;
-                m_pUmObj = (void*)extPnt;
+                m_pUmObj = extPnt;
                 initialized = true;
             }
 

@@ -92,7 +92,7 @@ namespace Pelvira.Geometry
                 {
                     // The native colour slot is read as a raw 32-bit value and converted with
                     // BimCvt. The setter writes the converted value back into the same slot.
-                    Color result = BimCvt.convert(*((uint*)m_mcsColorGet((mcsMesh*)owner.m_pUmObj, currRow, currCol)));
+                    Color result = BimCvt.convert(*m_mcsColorGet((mcsMesh*)owner.m_pUmObj, currRow, currCol));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -619,7 +619,7 @@ namespace Pelvira.Geometry
                 {
                     // The colour is stored as a raw 32-bit value and converted both ways with
                     // BimCvt, the same as for vertex and face colours.
-                    Color result = BimCvt.convert(*((uint*)m_mcsEdgeColorGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number)));
+                    Color result = BimCvt.convert(*m_mcsEdgeColorGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -1409,7 +1409,7 @@ namespace Pelvira.Geometry
             {
                 get
                 {
-                    Color result = BimCvt.convert(*((uint*)m_mcsGetFaceColor((mcsMesh*)owner.m_pUmObj, row, col)));
+                    Color result = BimCvt.convert(*m_mcsGetFaceColor((mcsMesh*)owner.m_pUmObj, row, col));
                     GC.KeepAlive(this);
                     return result;
                 }
@@ -1913,12 +1913,12 @@ namespace Pelvira.Geometry
                         // This runs only when the in-place constructor threw. It frees the raw
                         // block so it does not leak before the exception reaches the outer
                         // finally.
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
                     }
                 }
                 // If allocation failed, m_pUmObj is set to null here. Every later member casts and
                 // dereferences this pointer without checking it.
-                m_pUmObj = (void*)ptr0;
+                m_pUmObj = ptr0;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -1967,10 +1967,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
                     }
                 }
-                m_pUmObj = (void*)ptr0;
+                m_pUmObj = ptr0;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -2008,10 +2008,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
                     }
                 }
-                m_pUmObj = (void*)ptr0;
+                m_pUmObj = ptr0;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -2049,10 +2049,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
                     }
                 }
-                m_pUmObj = (void*)ptr0;
+                m_pUmObj = ptr0;
                 // The mesh is first built empty and then filled as a shell. If InitAsShell returns
                 // false, the constructor still succeeds and the object remains an empty mesh.
                 InitAsShell(vertices, normals, indices);
@@ -2082,7 +2082,7 @@ namespace Pelvira.Geometry
                 {
                     throw new NullReferenceException(@"Исключение в конструкторе объекта типа " + GetType().ToString());
                 }
-                m_pUmObj = (void*)extObj;
+                m_pUmObj = extObj;
                 constructed = true;
             }
             finally
@@ -2123,10 +2123,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
                     }
                 }
-                m_pUmObj = (void*)ptr0;
+                m_pUmObj = ptr0;
                 // The copy is skipped when the source is null, and it also runs only after
                 // m_pUmObj is set, so a failed copy is cleaned up through the base.
                 if (extObj != null)
@@ -2175,10 +2175,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), (void*)ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
                     }
                 }
-                m_pUmObj = (void*)ptr0;
+                m_pUmObj = ptr0;
                 GC.KeepAlive(this);
                 constructed = true;
             }

@@ -50,7 +50,7 @@ public unsafe partial class Polyline3d : Pelvira.Geometry.Curve3d, ICloneable, I
             // A null native pointer is rejected before it is stored, so m_pUmObj is never left
             // pointing at nothing after a successful construction.
             if(extPln == null) throw new System.NullReferenceException("extPln was a null reference");
-            m_pUmObj = (void*)extPln;
+            m_pUmObj = extPln;
             fSuccessfully = true;
         }
         finally

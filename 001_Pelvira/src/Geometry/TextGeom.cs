@@ -52,7 +52,7 @@ namespace Pelvira.Geometry
             {
                 if (tem0 != null)
                 {
-                    tem1 = Module1.dde((mcsText*)tem0);
+                    tem1 = Module1.dde(tem0);
                 }
                 else
                 {
@@ -63,10 +63,10 @@ namespace Pelvira.Geometry
             }
             catch
             {
-                Module1.___CxxCallUnwindDelDtor((delegate* <void*, void>)(&Module1.dcd), (void*)tem0);
+                Module1.___CxxCallUnwindDelDtor((delegate* <void*, void>)(&Module1.dcd), tem0);
                 throw;
             }
-            m_pUmObj = (void*)tem1;
+            m_pUmObj = tem1;
             // Keeps this wrapper reachable until the native pointer is stored, so a finalizer
             // cannot release it mid-construction. The same call follows every native access in
             // this class.
@@ -92,7 +92,7 @@ namespace Pelvira.Geometry
             {
                 if (native != null)
                 {
-                    tem0 = Module1.dde((mcsText*)native);
+                    tem0 = Module1.dde(native);
                 }
                 else
                 {
@@ -101,10 +101,10 @@ namespace Pelvira.Geometry
             }
             catch
             {
-                Module1.___CxxCallUnwindDelDtor((delegate* <void*, void>)(&Module1.dcd), (void*)native);
+                Module1.___CxxCallUnwindDelDtor((delegate* <void*, void>)(&Module1.dcd), native);
                 throw;
             }
-            m_pUmObj = (void *)tem0;
+            m_pUmObj = tem0;
             // The copy runs only after the pointer is stored; if allocation returned null, the
             // copy receives a null destination.
             Module1.cpt(tem0, inTxt);
@@ -258,7 +258,7 @@ namespace Pelvira.Geometry
             {
                 // The native getter returns a pointer to the stored value; it is read at once,
                 // before the wrapper can be released.
-                double retVal = ((double*)Module1.djr((mcsText*)m_pUmObj))[0];
+                double retVal = Module1.djr((mcsText*)m_pUmObj)[0];
                 GC.KeepAlive(this);
                 return retVal;
 
@@ -274,7 +274,7 @@ namespace Pelvira.Geometry
         {
             get
             {
-                double retVal =((double *)Module1.djp((mcsText*)m_pUmObj))[0];
+                double retVal = Module1.djp((mcsText*)m_pUmObj)[0];
                 GC.KeepAlive(this);
                 return retVal;
             }
@@ -289,7 +289,7 @@ namespace Pelvira.Geometry
         {
             get
             {
-                double retVal =((double *) Module1.djn((mcsText*)m_pUmObj))[0];
+                double retVal = Module1.djn((mcsText*)m_pUmObj)[0];
                 GC.KeepAlive(this);
 
                 return retVal;
@@ -306,7 +306,7 @@ namespace Pelvira.Geometry
         {
             get
             {
-                double retVal = ((double*)Module1.djl((mcsText*)m_pUmObj))[0];
+                double retVal = Module1.djl((mcsText*)m_pUmObj)[0];
                 GC.KeepAlive(this);
 
                 return retVal;
