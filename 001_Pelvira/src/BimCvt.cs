@@ -69,9 +69,9 @@ internal static class BimCvt
         }
 
         // Example: 0x00336699 gives R=0x99, G=0x66, B=0x33.
-        return Color.FromArgb((int)(byte)(clr),
-                          (int)(byte)((ushort)(clr) >> 8),
-                          (int)(byte)(clr >> 16));
+        return Color.FromArgb((byte)(clr),
+                          (byte)((ushort)(clr) >> 8),
+                          (byte)(clr >> 16));
     }
     /// <summary>
     /// Inverse of convert(uint). The result has 0 in the high byte unless RGB is zero and alpha is
@@ -79,7 +79,7 @@ internal static class BimCvt
     /// </summary>
     public static uint convert(Color color)
     {
-       uint ui = (uint)(color.R | (uint)color.G << 8 | (uint)color.B << 8 << 8);
+       uint ui = color.R | (uint)color.G << 8 | (uint)color.B << 8 << 8;
         if (ui == 0)
         {
             // Shifting alpha into bit 31 makes the int negative. For example, alpha 255 gives

@@ -503,7 +503,7 @@ namespace Pelvira.Geometry
 
         internal void SetSourceGeomOwner(object obj)
         {
-            m_pExtGeomCnt = (object) obj;
+            m_pExtGeomCnt = obj;
         }
 
         [SpecialName]
@@ -604,14 +604,14 @@ namespace Pelvira.Geometry
 
                 try
                 {
-                    this.m_pUmObj = (void*)((pMem != null) ? NativeMethods.ConstructObjGeomRef(pMem) : null);
+                    this.m_pUmObj = (pMem != null) ? NativeMethods.ConstructObjGeomRef(pMem) : null;
                     constructed = true;
                 }
                 finally
                 {
                     if (!constructed)
                     {
-                        NativeMethods.delete((void*)pMem, 0xa8uL);
+                        NativeMethods.delete(pMem, 0xa8uL);
                     }
                 }
                 GC.KeepAlive(this);
@@ -669,7 +669,7 @@ namespace Pelvira.Geometry
                 {
                     throw new System.NullReferenceException("Исключение в конструкторе объекта типа " + this.GetType().ToString());
                 }
-                m_pUmObj = (void*)extObj;
+                m_pUmObj = extObj;
                 constructed = true;
             }
             finally
@@ -705,10 +705,10 @@ namespace Pelvira.Geometry
                 {
                     if (!constructed)
                     {
-                        NativeMethods.delete((void*)pMem, 0xa8uL);
+                        NativeMethods.delete(pMem, 0xa8uL);
                     }
                 }
-                this.m_pUmObj = (void*)pObj;
+                this.m_pUmObj = pObj;
                 // A null extObj is not an error here. It leaves the freshly constructed default
                 // reference, whereas the (extObj, atDel) overload throws on null.
                 if (extObj != null)
@@ -808,7 +808,7 @@ namespace Pelvira.Geometry
             {
                 bool flag = NativeMethods.GetHardReference((mcsObjGeomRef*)m_pUmObj);
                 GC.KeepAlive(this);
-                return (bool)flag;
+                return flag;
             }
             [param: MarshalAs(UnmanagedType.U1)]
 
@@ -826,7 +826,7 @@ namespace Pelvira.Geometry
             {
                 bool flag = NativeMethods.GetSnapable((mcsObjGeomRef*)m_pUmObj);
                 GC.KeepAlive(this);
-                return (bool)flag;
+                return flag;
             }
             [param: MarshalAs(UnmanagedType.U1)]
 
@@ -921,7 +921,7 @@ namespace Pelvira.Geometry
             }
             bool flag = NativeMethods.IsEqualObjGeomRef((mcsObjGeomRef*)m_pUmObj, ((ObjGeomRef)extObj).op_Implicit(), tol.op_Implicit());
             GC.KeepAlive(this);
-            return (bool)flag;
+            return flag;
         }
     }
     #endregion ObjGeomRef
@@ -1224,7 +1224,7 @@ namespace Pelvira.Geometry
         {
             // The conversion always builds a new Point3dOnCurve over crv. Each implicit use
             // creates a separate wrapper.
-            Point3dOnCurve pnt = new Point3dOnCurve((Curve3d)crv);
+            Point3dOnCurve pnt = new Point3dOnCurve(crv);
             return pnt;
         }
     }

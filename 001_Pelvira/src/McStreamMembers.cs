@@ -230,7 +230,7 @@ namespace Pelvira
         [return: MarshalAs(UnmanagedType.U1)]
         public bool PutStream(McStream stream)
         {
-            return (object)stream != null && Put(TagType.SubStream, GeStream.FromBytes(stream.Data.ToBytes(0)));
+            return stream != null && Put(TagType.SubStream, GeStream.FromBytes(stream.Data.ToBytes(0)));
         }
 
         [return: MarshalAs(UnmanagedType.U1)]

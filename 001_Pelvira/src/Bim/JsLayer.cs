@@ -107,7 +107,7 @@ namespace Pelvira.Bim
             _Apply.Translation.Flags = (uint)layer->flags2;
             _Apply.Transparency = (float)layer->transparency;
             _Apply.Visibility = layer->visibility;
-            _Apply.Color = BimCvt.convert((uint)layer->colorValue);
+            _Apply.Color = BimCvt.convert(layer->colorValue);
             // This must stay after every setter call above, otherwise the setters would add bits
             // on top of the native mask.
             _Apply.Flags = (uint)layer->flags;
