@@ -282,7 +282,7 @@ namespace Pelvira.Units
 				// is not unit text from the user.
 				if (values[i].m_dimensionStr == "=DEFAULT=")
 					continue;
-				MeasureItem item = mdb.GetItem(category, values[i].m_dimensionStr, (MeasureItem)null);
+				MeasureItem item = mdb.GetItem(category, values[i].m_dimensionStr, null);
 				if (item != null)
 					return true;
 			}
@@ -751,8 +751,8 @@ namespace Pelvira.Units
 			outFractPart1 = (int)Math.Floor(oFrac * outFractPart2);
 			if (outFractPart1 < outFractPart2)
 			{
-				if (Math.Abs(oFrac - ((double)outFractPart1 / (double)outFractPart2)) >
-					 Math.Abs(oFrac - ((double)(outFractPart1 + 1) / (double)outFractPart2)))
+				if (Math.Abs(oFrac - (outFractPart1 / (double)outFractPart2)) >
+					 Math.Abs(oFrac - ((outFractPart1 + 1) / (double)outFractPart2)))
 					outFractPart1 += 1;
 			}
 

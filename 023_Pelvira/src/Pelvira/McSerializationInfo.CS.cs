@@ -159,7 +159,7 @@ namespace Pelvira {
                     // A self-saving object is passed to the typed overload with its runtime type
                     // and returns from there. The key registration below does not run on this
                     // path.
-                    return Add(name, (object)objS, objS.GetType());
+                    return Add(name, objS, objS.GetType());
                 }
                 // Supported type
                 Type typeV = value.GetType();
@@ -805,7 +805,7 @@ namespace Pelvira {
             // McObject declares the method.
             System.Reflection.MethodInfo mi = null;
             // Входные параметры
-            if (null != objS && !string.IsNullOrEmpty(nameMethod) && !((Type)null == typeS)) {
+            if (null != objS && !string.IsNullOrEmpty(nameMethod) && !(null == typeS)) {
                 // The cache key is the full name of the requested type plus the method name. A
                 // result found on a base type is stored under the derived type's key, so later
                 // calls skip the base walk.
@@ -820,7 +820,7 @@ namespace Pelvira {
                 // -поиск метода
                 mi = typeS.GetMethod(nameMethod);
                 // Поиск метода в предков
-                if ((System.Reflection.MethodInfo)null == mi) {
+                if (null == mi) {
                     Type typeP = typeS;
                     do {
                         typeP = typeP.BaseType;
@@ -832,10 +832,10 @@ namespace Pelvira {
                         // -поиск метода
                         mi = typeP.GetMethod(nameMethod);
                     }
-                    while ((System.Reflection.MethodInfo)null != mi);
+                    while (null != mi);
                 }
                 // Регистрировать только найденное
-                if ((System.Reflection.MethodInfo)null != mi) {
+                if (null != mi) {
                     // A method that only McObject itself declares counts as not implemented by the
                     // class. Null is cached for it, so later lookups return null through the cache
                     // without reflection.
@@ -860,7 +860,7 @@ namespace Pelvira {
         /// <param name="args">Аргументы метода</param>
         object _InvokeNotOverride(System.Reflection.MethodInfo mi, object objTarget, object[] args) {
             // Входные параметры
-            if (!((System.Reflection.MethodInfo)null == mi) && null != objTarget && null != args) {
+            if (!(null == mi) && null != objTarget && null != args) {
                 // Имя метода
                 System.Text.StringBuilder buf = new System.Text.StringBuilder();
                 // The key joins the target's runtime type name, the declaring type and the method

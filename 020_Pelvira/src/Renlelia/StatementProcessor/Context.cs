@@ -202,7 +202,7 @@ namespace Renlelia.StatementProcessor
                 for (int i = 0; i < res.Length; ++i)
                     result[i] = (Object)res[i];
 
-                return new Object((object)result);
+                return new Object(result);
             }
             ));
             // Parses each argument as rich text and appends it to the first one.

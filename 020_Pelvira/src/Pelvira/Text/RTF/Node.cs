@@ -108,7 +108,7 @@ namespace Pelvira.Text.RTF
 					position -= plain.Text.Length;
 					continue;
 				}
-				Node owner = (Node)plain.Parent;
+				Node owner = plain.Parent;
 				int index = owner.fragments.IndexOf(plain);
 				if (position < plain.Text.Length)
 				{

@@ -12,14 +12,14 @@ namespace Pelvira.Text.Rtf
 		/// The default colour is only the sign bit set, so no RGB value built from three bytes can
 		/// ever equal it.
 		/// </summary>
-		public static RtfColor Default = new RtfColor { _drgb = ((int)unchecked((int)0x80000000)) };
+		public static RtfColor Default = new RtfColor { _drgb = unchecked((int)0x80000000) };
 		private const int DefMask = -2147483648;
 		private int _drgb;
 
 		public RtfColor(byte r, byte g, byte b)
 		{
 			// Packs the colour as 0x00RRGGBB; for example r=1, g=2, b=3 gives 0x010203.
-			this._drgb = ((int)r << 16) | ((int)g << 8) | ((int)b);
+			this._drgb = (r << 16) | (g << 8) | b;
 		}
 
 		public RtfColor(int drgb)

@@ -141,7 +141,7 @@ public double LineWeightValue
 			return double.NaN;
 		}
 		// This needs a selection. Example: an item of 35 gives 0.35.
-		return (double)((int)base.Items[this.SelectedIndex]) * 0.01;
+		return (int)base.Items[this.SelectedIndex] * 0.01;
 	}
 }
 public McEntityComboBox()
@@ -187,7 +187,7 @@ public string GetValueAsString(object value)
 			default:
 				// Example: 25 becomes "0.25 mm". There are always two decimals and at least one
 				// integer digit.
-				text = (0.01 * (double)((int)value)).ToString("#####################0.00") + " " + Resources.IDS_mm;
+				text = (0.01 * (int)value).ToString("#####################0.00") + " " + Resources.IDS_mm;
 				break;
 			}
 		}
@@ -263,7 +263,7 @@ protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs e)
 				e.Graphics.DrawRectangle(System.Drawing.Pens.Black, e.Bounds.X + 5, e.Bounds.Y + 1, base.ItemHeight - 3, base.ItemHeight - 3);
 				using (System.Drawing.SolidBrush solidBrush3 = new System.Drawing.SolidBrush(e.ForeColor))
 				{
-					e.Graphics.DrawString(text ?? ((System.Drawing.Color)obj).ToKnownColor().ToString(), this.Font, solidBrush3, (float)(e.Bounds.X + 6 + base.ItemHeight), (float)(e.Bounds.Y + num));
+					e.Graphics.DrawString(text ?? ((System.Drawing.Color)obj).ToKnownColor().ToString(), this.Font, solidBrush3, e.Bounds.X + 6 + base.ItemHeight, e.Bounds.Y + num);
 				}
 				drawn = true;
 			}
@@ -278,13 +278,13 @@ protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs e)
 				{
 					// Pen width is 0.05 px per hundredth of a millimetre: 100 (1.00 mm) draws 5 px
 					// wide.
-					pen.Width = (float)(0.05 * (double)((int)obj));
+					pen.Width = (float)(0.05 * (int)obj);
 					// A 50 px line centred vertically; the label starts at X + 60, right after it.
-					e.Graphics.DrawLine(pen, (float)e.Bounds.X + 5f, (float)e.Bounds.Y + (float)e.Bounds.Height * 0.5f, (float)e.Bounds.X + 55f, (float)e.Bounds.Y + (float)e.Bounds.Height * 0.5f);
+					e.Graphics.DrawLine(pen, e.Bounds.X + 5f, e.Bounds.Y + e.Bounds.Height * 0.5f, e.Bounds.X + 55f, e.Bounds.Y + e.Bounds.Height * 0.5f);
 				}
 				using (System.Drawing.SolidBrush solidBrush4 = new System.Drawing.SolidBrush(e.ForeColor))
 				{
-					e.Graphics.DrawString(text, this.Font, solidBrush4, (float)(e.Bounds.X + 60), (float)(e.Bounds.Y + num));
+					e.Graphics.DrawString(text, this.Font, solidBrush4, e.Bounds.X + 60, e.Bounds.Y + num);
 				}
 				drawn = true;
 			}
@@ -296,7 +296,7 @@ protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs e)
 	{
 		using (System.Drawing.SolidBrush solidBrush5 = new System.Drawing.SolidBrush(e.ForeColor))
 		{
-			e.Graphics.DrawString(text, this.Font, solidBrush5, (float)(e.Bounds.X + 3), (float)(e.Bounds.Y + num));
+			e.Graphics.DrawString(text, this.Font, solidBrush5, e.Bounds.X + 3, e.Bounds.Y + num);
 		}
 	}
 }

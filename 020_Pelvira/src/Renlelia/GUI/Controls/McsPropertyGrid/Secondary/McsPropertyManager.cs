@@ -44,7 +44,7 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
 
                 for (int j = 0; j < cprops.Count; j++)
                 {
-                    PropertyDescriptor cpname = cprops[j] as PropertyDescriptor;
+                    PropertyDescriptor cpname = cprops[j];
                     // Match by exact property type and name, taking the first match per owner.
                     // Analogs are appended in owner order, so on success index i belongs to
                     // owners[i].
