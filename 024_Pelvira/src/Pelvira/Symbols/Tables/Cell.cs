@@ -57,7 +57,7 @@ namespace Pelvira.Symbols.Tables
 			get	{
 				// Each read goes to the table, so repeated reads are not cached and reflect later
 				// edits made through any other path.
-				return (string)owner.GetCellText(ownerRow, ownerColumn);}
+				return owner.GetCellText(ownerRow, ownerColumn);}
 			set	{
 				
 				owner.SetCellText(ownerRow, ownerColumn, value);
@@ -70,7 +70,7 @@ namespace Pelvira.Symbols.Tables
 		public string ValueFormula
 		{
 			get	{
-				return (string)owner.GetCellFormula(ownerRow, ownerColumn);}
+				return owner.GetCellFormula(ownerRow, ownerColumn);}
 			set	{
 				
 				owner.SetCellFormula(ownerRow, ownerColumn, value);
@@ -83,7 +83,7 @@ namespace Pelvira.Symbols.Tables
 		public string ValueComment
 		{
 			get	{
-				return (string)owner.GetCellComment(ownerRow, ownerColumn);}
+				return owner.GetCellComment(ownerRow, ownerColumn);}
 			set	{
 				
 				owner.SetCellComment(ownerRow, ownerColumn, value);
@@ -112,20 +112,20 @@ namespace Pelvira.Symbols.Tables
 		public int RowIndex
 		{
 			get	{
-				return (int)ownerRow;}
+				return ownerRow;}
 		}
 		
 		public int ColumnIndex
 		{
 			get	{
-				return (int)ownerColumn;}
+				return ownerColumn;}
 		}
 		
 		//Summary: The cell text horizontal alignment.
 		public Pelvira.Geometry.HorizTextAlign HorizontalTextAlign
 		{
 			get	{
-				return (Pelvira.Geometry.HorizTextAlign)owner.GetCellHorizAlign(ownerRow, ownerColumn);}
+				return owner.GetCellHorizAlign(ownerRow, ownerColumn);}
 			set	{
 				
 				// The table setters take the value first and then row and column, while the text
@@ -140,7 +140,7 @@ namespace Pelvira.Symbols.Tables
 		public Pelvira.Geometry.VertTextAlign VerticalTextAlign
 		{
 			get	{
-				return (Pelvira.Geometry.VertTextAlign)owner.GetCellVertAlign(ownerRow, ownerColumn);}
+				return owner.GetCellVertAlign(ownerRow, ownerColumn);}
 			set	{
 				
 				owner.SetCellVertAlign(value, ownerRow, ownerColumn);
@@ -153,7 +153,7 @@ namespace Pelvira.Symbols.Tables
 		public HorizontalFitsEnum HorzFits
 		{
 			get	{
-				return (HorizontalFitsEnum)owner.GetCellHorzFit(ownerRow, ownerColumn);}
+				return owner.GetCellHorzFit(ownerRow, ownerColumn);}
 			set	{
 				// The value is passed straight through with no range check on the enum.
 				owner.SetCellHorzFit(value, ownerRow, ownerColumn);
@@ -165,7 +165,7 @@ namespace Pelvira.Symbols.Tables
 		public VerticalFitsEnum VertFits
 		{
 			get	{
-				return (VerticalFitsEnum)owner.GetCellVertFit(ownerRow, ownerColumn);}
+				return owner.GetCellVertFit(ownerRow, ownerColumn);}
 			set	{owner.SetCellVertFit(value, ownerRow, ownerColumn);}
 		}
 		
@@ -173,7 +173,7 @@ namespace Pelvira.Symbols.Tables
 		public string TextStyle
 		{
 			get	{
-				return (string)owner.GetCellTextStyle(ownerRow, ownerColumn);}
+				return owner.GetCellTextStyle(ownerRow, ownerColumn);}
 			set	{
 				
 				owner.SetCellTextStyle(value, ownerRow, ownerColumn);
@@ -214,14 +214,14 @@ namespace Pelvira.Symbols.Tables
 		public int TextWidth
 		{
 			get	{
-				return (int)owner.GetCellTextWeight(ownerRow, ownerColumn);}
+				return owner.GetCellTextWeight(ownerRow, ownerColumn);}
 			set	{owner.SetCellTextWeight(value, ownerRow, ownerColumn);}
 		}
 		
 		public System.Drawing.Color TextColor
 		{
 			get	{
-				return (System.Drawing.Color)owner.GetCellTextColor(ownerRow, ownerColumn);}
+				return owner.GetCellTextColor(ownerRow, ownerColumn);}
 			set	{owner.SetCellTextColor(value, ownerRow, ownerColumn);}
 		}
 		
@@ -460,21 +460,21 @@ namespace Pelvira.Symbols.Tables
 		public System.Drawing.Color FillColor
 		{
 			get	{
-				return (System.Drawing.Color)owner.GetCellFillColor(ownerRow, ownerColumn);}
+				return owner.GetCellFillColor(ownerRow, ownerColumn);}
 			set	{owner.SetCellFillColor(ownerRow, ownerColumn, value);}
 		}
 		
 		public CellFormatEnum Type
 		{
 			get	{
-				return (CellFormatEnum)owner.GetCellType(ownerRow, ownerColumn);}
+				return owner.GetCellType(ownerRow, ownerColumn);}
 			set	{owner.SetCellType(ownerRow, ownerColumn, value);}
 		}
 		
 		public CellPrecisionEnum Precision
 		{
 			get	{
-				return (CellPrecisionEnum)owner.GetCellPrecision(ownerRow, ownerColumn);}
+				return owner.GetCellPrecision(ownerRow, ownerColumn);}
 			set	{owner.SetCellPrecision(ownerRow, ownerColumn, value);}
 		}
 		
@@ -486,7 +486,7 @@ namespace Pelvira.Symbols.Tables
 		{
 			[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			get	{
-				return (bool)owner.GetCellZeros(ownerRow, ownerColumn);}
+				return owner.GetCellZeros(ownerRow, ownerColumn);}
 			[param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			set	{owner.SetCellZeros(ownerRow, ownerColumn, value);}
 		}
@@ -495,7 +495,7 @@ namespace Pelvira.Symbols.Tables
 		{
 			[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			get	{
-				return (bool)owner.GetCellEnabled(ownerRow, ownerColumn);}
+				return owner.GetCellEnabled(ownerRow, ownerColumn);}
 			[param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			set	{owner.SetCellEnabled(ownerRow, ownerColumn, value);}
 		}
@@ -507,14 +507,14 @@ namespace Pelvira.Symbols.Tables
 		{
 			[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			get	{
-				return (bool)owner.GetCellReadOnly(ownerRow, ownerColumn);}
+				return owner.GetCellReadOnly(ownerRow, ownerColumn);}
 		}
 		
 		public bool Wipeout
 		{
 			[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			get	{
-				return (bool)owner.GetCellWipeout(ownerRow, ownerColumn);}
+				return owner.GetCellWipeout(ownerRow, ownerColumn);}
 			[param: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 			set	{owner.SetCellWipeout(ownerRow, ownerColumn, value);}
 		}
@@ -537,7 +537,7 @@ namespace Pelvira.Symbols.Tables
 		public int GSMarker
 		{
 			get	{
-				return (int)owner.GetGSMarkerOfCell(ownerRow, ownerColumn);}
+				return owner.GetGSMarkerOfCell(ownerRow, ownerColumn);}
 		}
 		
 		/// <summary>
@@ -547,7 +547,7 @@ namespace Pelvira.Symbols.Tables
 		public System.Drawing.Rectangle Rect
 		{
 			get	{
-				return (System.Drawing.Rectangle)owner.GetCellRectAbs(ownerRow, ownerColumn);}
+				return owner.GetCellRectAbs(ownerRow, ownerColumn);}
 		}
 		
 		// Summary: internal (not part of API)
