@@ -24,7 +24,7 @@ namespace Pelvira.Architecture
             PtObjectHandle handle;
             if (m_pClass == null)
             {
-                handle = new PtObjectHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new PtObjectHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
@@ -102,7 +102,7 @@ namespace Pelvira.Architecture
             get
             {
                 // The collection is created once per wrapper on first access and then reused.
-                if ((object)m_pCollection == null)
+                if (m_pCollection == null)
                 {
                     m_pCollection = new Pelvira.Architecture.McPTBaseWall.WallSubObjectsCollection(this);
                 }
@@ -119,7 +119,7 @@ namespace Pelvira.Architecture
             PtBaseWallHandle handle;
             if (m_pClass == null)
             {
-                handle = new PtBaseWallHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new PtBaseWallHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {

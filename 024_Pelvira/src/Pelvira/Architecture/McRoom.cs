@@ -46,7 +46,7 @@ namespace Pelvira.Architecture
             RoomHandle handle;
             if (m_pClass == null)
             {
-                handle = new RoomHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new RoomHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {

@@ -24,7 +24,7 @@ namespace Pelvira.Dimensions
             McAngularDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McAngularDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
+                handle = new McAngularDimensionHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

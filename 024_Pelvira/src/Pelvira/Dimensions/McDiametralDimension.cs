@@ -24,7 +24,7 @@ namespace Pelvira.Dimensions
             McDiametralDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McDiametralDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
+                handle = new McDiametralDimensionHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

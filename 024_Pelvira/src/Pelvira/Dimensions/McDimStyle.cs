@@ -20,7 +20,7 @@ namespace Pelvira.Dimensions
             McDimStyleHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McDimStyleHandle((global::IUnknown*)((McObject)this).GetIntPtr());
+                handle = new McDimStyleHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

@@ -39,7 +39,7 @@ namespace Pelvira.Dimensions
             McDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
+                handle = new McDimensionHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

@@ -24,7 +24,7 @@ namespace Pelvira.Dimensions
             McLinearDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McLinearDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
+                handle = new McLinearDimensionHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

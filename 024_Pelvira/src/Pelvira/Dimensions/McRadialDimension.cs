@@ -24,7 +24,7 @@ namespace Pelvira.Dimensions
             McRadialDimensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McRadialDimensionHandle((global::IUnknown*)((global::Pelvira.McObject)this).GetIntPtr());
+                handle = new McRadialDimensionHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

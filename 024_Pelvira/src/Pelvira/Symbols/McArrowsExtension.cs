@@ -21,7 +21,7 @@ namespace Pelvira.Symbols
             McArrowsExtensionHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McArrowsExtensionHandle((global::IUnknown*)((McObject)this).GetIntPtr());
+                handle = new McArrowsExtensionHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

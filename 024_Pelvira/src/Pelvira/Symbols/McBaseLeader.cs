@@ -35,7 +35,7 @@ namespace Pelvira.Symbols
             McBaseLeaderHandle guard = null;
             if (this.m_pClass == null)
             {
-                handle = new McBaseLeaderHandle((global::IUnknown*)((McObject)this).GetIntPtr());
+                handle = new McBaseLeaderHandle((global::IUnknown*)this.GetIntPtr());
                 bool assigned = false;
                 try
                 {

@@ -100,7 +100,7 @@ namespace Pelvira.Symbols
             HoleFillHandle handle;
             if (m_pClass == null)
             {
-                handle = new HoleFillHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new HoleFillHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {

@@ -129,7 +129,7 @@ namespace Pelvira.Symbols
                 // The handle wraps the object's own IUnknown pointer. The cast below takes the
                 // typed interface pointer out of it, and that raw pointer is what gets cached in
                 // m_pClass.
-                handle = new EntitySurfHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new EntitySurfHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
@@ -304,7 +304,7 @@ namespace Pelvira.Symbols
             RoughnessHandle handle;
             if (m_pClass == null)
             {
-                handle = new RoughnessHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new RoughnessHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {

@@ -104,7 +104,7 @@ namespace Pelvira.Symbols
             WeldJointHandle handle;
             if (m_pClass == null)
             {
-                handle = new WeldJointHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new WeldJointHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {

@@ -473,7 +473,7 @@ namespace Pelvira.Symbols.Specification
         [return: MarshalAs(UnmanagedType.U1)]
         public bool Copy(SpecRecord pRecordTo, int iRecordFrom)
         {
-            return Copy(pRecordTo, iRecordFrom, (SpecStyle)null);
+            return Copy(pRecordTo, iRecordFrom, null);
         }
 
         /// <summary>
@@ -558,7 +558,7 @@ namespace Pelvira.Symbols.Specification
             SpecificationObjectHandle handle;
             if (m_pClass == null)
             {
-                handle = new SpecificationObjectHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new SpecificationObjectHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
@@ -639,7 +639,7 @@ namespace Pelvira.Symbols.Specification
             SpcLeaderHandle handle;
             if (m_pClass == null)
             {
-                handle = new SpcLeaderHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new SpcLeaderHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
@@ -754,7 +754,7 @@ namespace Pelvira.Symbols.Specification
             SpecNativeCodeUtilitiesHandle handle;
             if (m_pClass == null)
             {
-                handle = new SpecNativeCodeUtilitiesHandle((IUnknown*)((McObject)this).GetIntPtr());
+                handle = new SpecNativeCodeUtilitiesHandle((IUnknown*)this.GetIntPtr());
                 var assigned = default(bool);
                 try
                 {
