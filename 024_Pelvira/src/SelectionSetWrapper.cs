@@ -20,7 +20,7 @@ internal partial class SelectionSetWrapper : IDisposable
 	{
 		// Returns the stored pointer without a null check on the wrapper, so passing a null
 		// wrapper throws.
-		return (IMcSelectionSet*)wrapper.SelectionSetPtr;
+		return wrapper.SelectionSetPtr;
 	}
 
 	// Summary: internal (not part of API)

@@ -46,7 +46,7 @@ namespace Pelvira.AplicationServices
 
   public partial class NativeView
   {
-    private unsafe Engine.ViewCamera EngineCamera { get { return (Engine.ViewCamera)NativeObjects.Get((void*)GetIntPtr()); } }
+    private unsafe Engine.ViewCamera EngineCamera { get { return (Engine.ViewCamera)NativeObjects.Get(GetIntPtr()); } }
 
     public bool GetCamera(ref CameraData camera)
     {

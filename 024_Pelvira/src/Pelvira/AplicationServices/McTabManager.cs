@@ -41,7 +41,7 @@ namespace Pelvira.AplicationServices
             {
                 // Frees the raw block if initialisation throws, so a failed constructor leaves no
                 // allocation behind.
-                Module1.tyq((void*)pC); // operator delete
+                Module1.tyq(pC); // operator delete
                 throw;
             }
             // Set only after successful initialisation; a null block from typ leaves it null.

@@ -34,7 +34,7 @@ namespace Pelvira.AplicationServices
             m_Sheets.Clear();
             if (this.m_pSheetAdapters != null)
             {
-                Module1.tyq((void*)this.m_pSheetAdapters);
+                Module1.tyq(this.m_pSheetAdapters);
                 this.m_pSheetAdapters = null;
             }
         }

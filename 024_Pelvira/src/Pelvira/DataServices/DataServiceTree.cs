@@ -49,7 +49,7 @@ namespace Pelvira.DataServices
 
     public Element ShowCreateElementDialog(IntPtr parentWindowHandle, string elementName, string folderPath)
     {
-      return ShowCreateElementDialog((IWin32Window)null, elementName, folderPath);
+      return ShowCreateElementDialog(null, elementName, folderPath);
     }
 
     /// <summary>Lists the elements that pass the filter and returns those whose ids are answered (separated by commas).</summary>
@@ -74,7 +74,7 @@ namespace Pelvira.DataServices
 
     public ICollection<Element> ShowElementBrowseDialog(ElementFilter filter, IntPtr parentWindowHandle)
     {
-      return ShowElementBrowseDialog(filter, (IWin32Window)null);
+      return ShowElementBrowseDialog(filter, null);
     }
 
     /// <summary>Asks for a folder below a root path (the selected path on an empty answer).</summary>

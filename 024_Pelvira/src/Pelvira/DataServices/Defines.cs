@@ -280,7 +280,7 @@ namespace Pelvira.DataServices {
       public enum DocType { Text = 0, Binary = 1 , ObjContainer = 6, SystemInfo = 4, Header = 5, Undefined=-1, Preview=3 };
       internal UInt32 m_dwOwnerThreadID;
       internal unsafe IDBDocument *m_pDoc;
-      internal unsafe IDBDocument *GetImpObj() { return (IDBDocument *)this.m_pDoc; }
+      internal unsafe IDBDocument *GetImpObj() { return this.m_pDoc; }
 
       private unsafe void ReleaseNative() {
         NativeMethods.ReleaseDocument(this.m_pDoc, this.m_dwOwnerThreadID);
@@ -309,7 +309,7 @@ namespace Pelvira.DataServices {
       internal UInt32 m_dwOwnerThreadID;
       internal unsafe IDBElement *m_pElement;
       public unsafe bool IsObjectContainer { get { return NativeMethods.IsObjectContainer(this.m_pElement); } }
-      internal unsafe IDBElement *GetImpObj() { return (IDBElement *)this.m_pElement; }
+      internal unsafe IDBElement *GetImpObj() { return this.m_pElement; }
 
       private unsafe void ReleaseNative() {
         NativeMethods.ReleaseElement(this.m_pElement, this.m_dwOwnerThreadID);
@@ -370,7 +370,7 @@ namespace Pelvira.DataServices {
     public partial class Folder: IDisposable {
       internal UInt32 m_dwOwnerThreadID;
       internal unsafe IDBFolder *m_pFolder;
-      internal unsafe IDBFolder *GetImpObj() { return (IDBFolder *)this.m_pFolder; }
+      internal unsafe IDBFolder *GetImpObj() { return this.m_pFolder; }
 
       private unsafe void ReleaseNative() {
         NativeMethods.ReleaseFolder(this.m_pFolder, this.m_dwOwnerThreadID);

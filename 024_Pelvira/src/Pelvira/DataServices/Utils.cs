@@ -159,7 +159,7 @@ namespace Pelvira.DataServices {
             this.m_pNative = pNative;
             this.m_bAddRef = false;
           }
-          internal unsafe CMcNetNotebook* GetImpObj() { return (CMcNetNotebook*)this.m_pNative; }
+          internal unsafe CMcNetNotebook* GetImpObj() { return this.m_pNative; }
 
           private void DisposeNative() {
             this.ReleaseNative();
@@ -192,7 +192,7 @@ namespace Pelvira.DataServices {
             this.m_pNative = pNative;
           }
 
-          internal unsafe McNotebookTableControl* GetImpObj() { return (McNotebookTableControl*)this.m_pNative; }
+          internal unsafe McNotebookTableControl* GetImpObj() { return this.m_pNative; }
 
           private void DisposeNative() {
             this.ReleaseNative();

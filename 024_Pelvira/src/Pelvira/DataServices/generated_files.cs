@@ -59,7 +59,7 @@ namespace Pelvira.DataServices {
         this.m_pNative = pNative;
         this.m_bAddRef = false;
       }
-      internal unsafe McDBElementFilterCtrl *GetImpObj() { return (McDBElementFilterCtrl *)this.m_pNative; }
+      internal unsafe McDBElementFilterCtrl *GetImpObj() { return this.m_pNative; }
       private void DisposeNative() {
         this.ReleaseNative();
       }
@@ -106,7 +106,7 @@ namespace Pelvira.DataServices {
             this.m_pClass = (IMcCalculator *)handle;
           }
         }
-        return (IMcCalculator *)this.m_pClass;
+        return this.m_pClass;
       }
       [EditorBrowsable(EditorBrowsableState.Never)]
       public override unsafe void mcs_reset(bool bCallFromDispose) {

@@ -131,7 +131,7 @@ namespace Pelvira.DatabaseServices
                 // process.
                 if (m_Style == null)
                 {
-                    m_Style = new Pelvira.DatabaseServices.McStyle(*(IMcStyleManager**)Module1.__imp_gpMcStyleManager);
+                    m_Style = new Pelvira.DatabaseServices.McStyle(*Module1.__imp_gpMcStyleManager);
                 }
                 return m_Style;
             }

@@ -108,13 +108,13 @@ namespace Pelvira.Graphics
         /// <summary>запись образа в файл</summary>
         public virtual hresult write(McStream stream)
         {
-            return (hresult)Module1.WriteImage(m_pImage, (IMcsStream*)(stream.m_pS), true);
+            return (hresult)Module1.WriteImage(m_pImage, stream.m_pS, true);
         }
 
         /// <summary>чтения образа из файла</summary>
         public virtual hresult read(McStream stream)
         {
-            return (hresult)Module1.ReadImage(m_pImage, (IMcsStream*)(stream.m_pS));
+            return (hresult)Module1.ReadImage(m_pImage, stream.m_pS);
         }
 
         //=============================================== IMcStreamSerializable METHODS ================================================
@@ -141,7 +141,7 @@ namespace Pelvira.Graphics
                 return false;
 
             // A negative result code counts as failure. Zero and positive codes count as success.
-            bool bReturn = Module1.WriteImage(GetImage(), (IMcsStream*)(Stream_to.m_pS), true) < 0 ? false : true;
+            bool bReturn = Module1.WriteImage(GetImage(), Stream_to.m_pS, true) < 0 ? false : true;
             return bReturn;
         }
         /// <summary>Read</summary>
@@ -154,7 +154,7 @@ namespace Pelvira.Graphics
                 Clear();
                 return false;
             }
-            bool bReturn = Module1.ReadImage(GetImage(), (IMcsStream*)(Stream_from.m_pS)) < 0 ? false : true;
+            bool bReturn = Module1.ReadImage(GetImage(), Stream_from.m_pS) < 0 ? false : true;
             return bReturn;
         }
         /// <summary>Image data</summary>

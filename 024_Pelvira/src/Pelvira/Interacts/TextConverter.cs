@@ -35,7 +35,7 @@ namespace Pelvira.Interacts
                         m_pClass = (IMcTextConverter*)x;
                     }
                 }
-                return (IMcTextConverter*)m_pClass;
+                return m_pClass;
             }
         }
     }

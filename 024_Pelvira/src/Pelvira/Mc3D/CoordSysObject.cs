@@ -46,7 +46,7 @@ namespace Pelvira.Mc3D
         }
         ((IDisposable)val2).Dispose();
       }
-      return (IMc3dCoordSysObject*)m_pClass;
+      return m_pClass;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]

@@ -52,7 +52,7 @@ namespace Pelvira.Mc3D
         }
         ((IDisposable)val2).Dispose();
       }
-      return (IMcPlanarSketch*)m_pClass;
+      return m_pClass;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
