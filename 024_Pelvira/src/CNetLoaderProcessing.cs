@@ -170,7 +170,7 @@ internal sealed partial class CNetLoader {
           // MakeAsmFromObj takes a switch) is off.
           ParameterInfo[] parameters = target.GetParameters();
           Type parameter = parameters.Length == 1 ? parameters[0].ParameterType : null;
-          object[] arguments = parameter == null ? null : new object[] { parameter == typeof(CommandFlags) ? (object)attr.Flags : parameter == typeof(bool) ? (object)false : new List<string>() };
+          object[] arguments = parameter == null ? null : new object[] { parameter == typeof(CommandFlags) ? attr.Flags : parameter == typeof(bool) ? false : new List<string>() };
           target.Invoke(target.IsStatic ? null : instance, arguments);
         };
         m_Commands.Add(NativeHost.AddCommand(attr.GlobalName, attr.Flags, execute, null));

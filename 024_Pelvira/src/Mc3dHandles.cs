@@ -33,7 +33,7 @@ internal partial class FilletFeatureHandle : System.IDisposable {
     /// </summary>
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class ThreadFeatureHandle : System.IDisposable {
@@ -67,7 +67,7 @@ internal partial class ThreadFeatureHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class BooleanFeatureHandle : System.IDisposable {
@@ -97,7 +97,7 @@ internal partial class BooleanFeatureHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class Mc3dConstraintHandle : System.IDisposable {
@@ -127,7 +127,7 @@ internal partial class Mc3dConstraintHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class Mc3dSolidHandle : System.IDisposable {
@@ -156,7 +156,7 @@ internal partial class Mc3dSolidHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class Mc3dAlienSolidHandle : System.IDisposable {
@@ -186,7 +186,7 @@ internal partial class Mc3dAlienSolidHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class SectionHandle : System.IDisposable {
@@ -215,7 +215,7 @@ internal partial class SectionHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class DrawingViewHandle : System.IDisposable {
@@ -245,7 +245,7 @@ internal partial class DrawingViewHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class DocHistoryHandle : System.IDisposable {
@@ -275,7 +275,7 @@ internal partial class DocHistoryHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }
 internal partial class NetFeatureEntityHandle : System.IDisposable {
@@ -305,6 +305,6 @@ internal partial class NetFeatureEntityHandle : System.IDisposable {
 
     public void Dispose() {
         Dispose(true);
-        System.GC.SuppressFinalize((object)this);
+        System.GC.SuppressFinalize(this);
     }
 }

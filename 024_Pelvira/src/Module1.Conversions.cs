@@ -26,7 +26,7 @@ internal partial class Module1
 						{
 							return Color.FromArgb(255, 0, 0, 0);
 						}
-						return Color.FromArgb((int)(byte)clr, (int)(byte)((ushort)clr >>> 8), (int)(byte)(clr >> 16));
+						return Color.FromArgb((byte)clr, (byte)((ushort)clr >>> 8), (byte)(clr >> 16));
 					}
 					return Color.FromArgb(254, 0, 0, 0);
 				}

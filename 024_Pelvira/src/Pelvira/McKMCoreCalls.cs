@@ -310,7 +310,7 @@ namespace Pelvira.DatabaseServices
     /// <summary>Whether the input was cancelled (no result, or Cancel): !jig.GetTextInput(...) is true when nothing was answered.</summary>
     public static bool operator !(InputResult result)
     {
-      return (object)result == null || result.Result == ResultCode.Cancel;
+      return result == null || result.Result == ResultCode.Cancel;
     }
   }
 }

@@ -36,7 +36,7 @@ namespace Pelvira
         {
             // The McProperty is itself a PropertyDescriptor, and its Source becomes the object
             // that values are read from and written to.
-            m_pd = (System.ComponentModel.PropertyDescriptor)pd;
+            m_pd = pd;
             m_context = pd.Source;
         }
         public McPDProperty(System.ComponentModel.PropertyDescriptor pd, object context)

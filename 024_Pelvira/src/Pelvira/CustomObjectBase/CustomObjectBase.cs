@@ -306,7 +306,7 @@ namespace Pelvira.CustomObjectBase
             // afterwards: a closed contour needs more than 3 segments, an open one more than 2. A
             // closed triangle (3 segments) gets no remove mode; an open polyline with 3 segments
             // does.
-            bool bEnableRemove = cntSegments > (((Curve3d)contour).IsClosed() ? 3 : 2) ? true : false;
+            bool bEnableRemove = cntSegments > (contour.IsClosed() ? 3 : 2) ? true : false;
 
             Point3d pt1;
             Point3d pt2;
@@ -359,12 +359,12 @@ namespace Pelvira.CustomObjectBase
                     {
                         pt1 = ca.StartPoint;
                         pt2 = ca.EndPoint;
-                        double par1 = ((Curve3d)ca).ParamOf(pt1, tol);
-                        double par2 = ((Curve3d)ca).ParamOf(pt2, tol);
+                        double par1 = ca.ParamOf(pt1, tol);
+                        double par2 = ca.ParamOf(pt2, tol);
                         // The midpoint is taken at the mean of the end parameters, not at the
                         // chord midpoint, so it lies on the arc. Order 1 asks for the first
                         // derivative, which is the tangent used for the grip direction.
-                        Point3d midPt = ((Curve3d)ca).EvalPoint((par2+par1)*0.5, 1, ref derivatives);
+                        Point3d midPt = ca.EvalPoint((par2+par1)*0.5, 1, ref derivatives);
 
                         // If no derivative comes back, this arc gets no grip and no id is used.
                         if (null != derivatives && derivatives.Count != 0)
@@ -477,7 +477,7 @@ namespace Pelvira.CustomObjectBase
         internal void SetRealObject(object obj)
         {
             // The new saver is not bound to this object, and it replaces any existing saver.
-            DBInfoSaver info1 = new DBInfoSaver((McCustomBase)null);
+            DBInfoSaver info1 = new DBInfoSaver(null);
             this.m_saver = info1;
             info1.SetRealObject(obj);
         }

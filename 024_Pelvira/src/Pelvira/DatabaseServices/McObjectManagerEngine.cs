@@ -287,7 +287,7 @@ namespace Pelvira.DatabaseServices
       foreach (McObjectId id in ids)
       {
         McDbEntity source = id.GetObjectOfType<McDbEntity>();
-        McDbEntity copy = source == null ? null : source.Clone(true) as McDbEntity;
+        McDbEntity copy = source == null ? null : source.Clone(true);
         if (copy == null)
           continue;
         if (addToDocument)

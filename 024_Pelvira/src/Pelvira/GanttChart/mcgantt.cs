@@ -878,7 +878,7 @@ namespace Pelvira.GanttChart
 
         public int EnteredByOccurrencs
         {
-            set { _enteredByOccurrencs = (int)value; }
+            set { _enteredByOccurrencs = value; }
             get { return _enteredByOccurrencs; }
         }
 

@@ -48,7 +48,7 @@ namespace Pelvira.Mc3D
         public List<McObjectId> GetStartFEV()
         {
             // Surfaces only, SURFACES.
-            return GetStartFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetStartFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetEndFEV()
         {
-            return GetEndFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetEndFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetSideFEV()
         {
-            return GetSideFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetSideFEV(EntityGeomType.SURFACES);
         }
     }
 }

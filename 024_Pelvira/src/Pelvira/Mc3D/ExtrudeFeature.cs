@@ -50,7 +50,7 @@ namespace Pelvira.Mc3D
         public List<McObjectId> GetStartFEV()
         {
             // The convenience overloads restrict the result to surfaces, SURFACES.
-            return GetStartFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetStartFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetEndFEV()
         {
-            return GetEndFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetEndFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetSideFEV()
         {
-            return GetSideFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetSideFEV(EntityGeomType.SURFACES);
         }
     }
 }

@@ -78,7 +78,7 @@ namespace Pelvira.Mc3D
         public List<McObjectId> GetStartFEV()
         {
             // Surfaces only, SURFACES.
-            return GetStartFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetStartFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetEndFEV()
         {
-            return GetEndFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetEndFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetSideFEV()
         {
-            return GetSideFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetSideFEV(EntityGeomType.SURFACES);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Pelvira.Mc3D
         public List<McObjectId> GetStartFEV()
         {
             // Restricted to surface polygons, as in the other overloads.
-            return GetStartFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetStartFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetEndFEV()
         {
-            return GetEndFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetEndFEV(EntityGeomType.SURFACES);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Pelvira.Mc3D
         /// <returns>Массив ID полигонов элементарного объема.</returns>
         public List<McObjectId> GetSideFEV()
         {
-            return GetSideFEV((EntityGeomType)(EntityGeomType.SURFACES));
+            return GetSideFEV(EntityGeomType.SURFACES);
         }
     }
 }

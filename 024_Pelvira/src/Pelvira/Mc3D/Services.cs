@@ -60,7 +60,7 @@ namespace Pelvira.Mc3D
 		public static PlanarSketch GetActiveEditSketch()
 		{
 			// A null document is passed to the overload, which then resolves the document itself.
-			return GetActiveEditSketch((McDocument)null);
+			return GetActiveEditSketch(null);
 		}
 		
 		/// <summary>
@@ -71,7 +71,7 @@ namespace Pelvira.Mc3D
 		{
 			// Same null-document form as GetActiveEditSketch, but returns the identifier instead
 			// of the sketch object.
-			return GetActiveEditSketchID((McDocument)null);
+			return GetActiveEditSketchID(null);
 		}
 	}
 }

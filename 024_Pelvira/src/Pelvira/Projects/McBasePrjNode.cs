@@ -53,7 +53,7 @@ public partial class McBasePrjNode : McPropertySource {
 
   public List<McNodeGroup> GroupedBy() {
     // A null type passes through to the overload taking a group type.
-    return GroupedBy((string)null);
+    return GroupedBy(null);
   }
 
 };

@@ -55,7 +55,7 @@ public partial class McNodeGroup : McBasePrjNode {
   public ICollection<McBasePrjNode> Items {
     get {
       // Reference comparison avoids any overloaded equality on the collection type.
-      if ((object)m_pCollection == null) {
+      if (m_pCollection == null) {
         m_pCollection = new NodeGroupIdCollection(this);
       }
       return m_pCollection;

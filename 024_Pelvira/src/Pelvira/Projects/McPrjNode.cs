@@ -79,7 +79,7 @@ public partial class McPrjNode : McBasePrjNode {
 
   public bool SetObject(McDbEntity pEnt) {
     // Places the entity at insertion index 0.
-    return SetObject((McDbObject)pEnt, 0);
+    return SetObject(pEnt, 0);
   }
 
   public bool SetObjects(ICollection<McObjectId> objects) {
@@ -100,7 +100,7 @@ public partial class McPrjNode : McBasePrjNode {
 
   public McNodeGroup GetGroup(string groupType) {
     // A null name passes through to the two-argument lookup.
-    return GetGroup(groupType, (string)null);
+    return GetGroup(groupType, null);
   }
 
 };

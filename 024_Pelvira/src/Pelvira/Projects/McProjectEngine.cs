@@ -174,7 +174,7 @@ public partial class McPrjNode {
   }
 
   public McInsertionNode CreateInsertion(string name) {
-    return CreateInsertion((McDocument)null, name);
+    return CreateInsertion(null, name);
   }
 
   /// <summary>

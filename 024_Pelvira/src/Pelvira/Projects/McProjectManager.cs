@@ -27,12 +27,12 @@ public sealed partial class McProjectManager {
 
   public static McProject GetProject(McProjectManager.GetPrjType CreateType, string desiredRoot) {
     // Null document and empty fourth argument are passed to the full overload.
-    return GetProject((McDocument)null, CreateType, desiredRoot, string.Empty);
+    return GetProject(null, CreateType, desiredRoot, string.Empty);
   }
 
   public static McProject GetProject(string desiredRoot) {
     // Not (0) is passed, so no create, open or current mode is requested.
-    return GetProject((McDocument)null, McProjectManager.GetPrjType.Not, desiredRoot, string.Empty);
+    return GetProject(null, McProjectManager.GetPrjType.Not, desiredRoot, string.Empty);
   }
 
 };

@@ -94,7 +94,7 @@ public partial class McObjNode {
       string[] parts = remote.Split('@');
       if (parts.Length != 2)
         continue;
-      for (McPrjNode node = ContextParent; node != null; node = node.Parent as McPrjNode) {
+      for (McPrjNode node = ContextParent; node != null; node = node.Parent) {
         if (node.NodeType == parts[1]) {
           ObjectProperties[name] = node.ObjectProperties[parts[0]];
           break;
@@ -116,7 +116,7 @@ public partial class McDbEntity {
   public Pelvira.Projects.McObjNode GetNamedProjectNode(string name) {
     if (string.IsNullOrEmpty(name))
       return ProjectNode;
-    return ObjectNodes().Find(objNode => ((Pelvira.Projects.McInsertionNode)objNode.Parent).NamedNodeId == name);
+    return ObjectNodes().Find(objNode => objNode.Parent.NamedNodeId == name);
   }
 
   /// <summary>The object nodes of the entity in its document's project: its main one and those under which it belongs by a name.</summary>

@@ -36,7 +36,7 @@ namespace Pelvira.Projects
                 }
                 finally
                 {
-                    ((IDisposable)intptr).Dispose();
+                    intptr.Dispose();
                 }
             }
             return m_pClass;
@@ -72,7 +72,7 @@ namespace Pelvira.Projects
                 }
                 finally
                 {
-                    ((IDisposable)intptr).Dispose();
+                    intptr.Dispose();
                 }
             }
             return m_pClass;
@@ -147,7 +147,7 @@ namespace Pelvira.Projects
                 }
                 finally
                 {
-                    ((IDisposable)intptr).Dispose();
+                    intptr.Dispose();
                 }
             }
             return m_pClass;

@@ -209,7 +209,7 @@ namespace Pelvira.Symbols
             /// </summary>
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
             {
-                return this.GetEnumerator2() as System.Collections.IEnumerator;
+                return this.GetEnumerator2();
             }
 
             /// <summary>

@@ -27,7 +27,7 @@ namespace Pelvira.CustomObjectBase.Serialization
         b = ReadByte();
 
         // Each byte adds 7 bits at the next position, so 0xAC,0x02 rebuilds 300.
-        result |= ((uint)b & 0x7Fu) << bitsRead;
+        result |= (b & 0x7Fu) << bitsRead;
 
         bitsRead += 7;
       }

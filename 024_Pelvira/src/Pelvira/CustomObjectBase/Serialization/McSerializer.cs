@@ -125,8 +125,8 @@ namespace Pelvira.CustomObjectBase.Serialization
 				}
 				else
 				{
-					type = ((object)current).GetType();
-					writeTypeName = null == (object)(ctx.m_curentObject as Pelvira.DatabaseServices.McEntity);
+					type = current.GetType();
+					writeTypeName = null == (ctx.m_curentObject as Pelvira.DatabaseServices.McEntity);
 					typeName = "";
 					if (writeTypeName)
 					{
@@ -892,7 +892,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteBoolArray(byte tag, Boolean[] flagArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)flagArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)flagArray.Length);
 			int num = 0;
 			if (0 < flagArray.Length)
 			{
@@ -908,7 +908,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteCharArray(byte tag, Char[] chrArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)chrArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)chrArray.Length);
 			int num = 0;
 			if (0 < chrArray.Length)
 			{
@@ -924,7 +924,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteSByteArray(byte tag, SByte[] sByteArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)sByteArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)sByteArray.Length);
 			int num = 0;
 			if (0 < sByteArray.Length)
 			{
@@ -940,7 +940,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteInt16Array(byte tag, Int16[] i16Array, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)i16Array.Length));
+			writer.Write7BitEncodedUInt((UInt32)i16Array.Length);
 			int num = 0;
 			if (0 < i16Array.Length)
 			{
@@ -956,7 +956,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteUInt16Array(byte tag, UInt16[] ui16Array, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)ui16Array.Length));
+			writer.Write7BitEncodedUInt((UInt32)ui16Array.Length);
 			int num = 0;
 			if (0 < ui16Array.Length)
 			{
@@ -972,7 +972,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteInt64Array(byte tag, long[] i64Array, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)i64Array.Length));
+			writer.Write7BitEncodedUInt((UInt32)i64Array.Length);
 			int num = 0;
 			if (0 < i64Array.Length)
 			{
@@ -988,7 +988,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteUInt64Array(byte tag, ulong[] ui64Array, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)ui64Array.Length));
+			writer.Write7BitEncodedUInt((UInt32)ui64Array.Length);
 			int num = 0;
 			if (0 < ui64Array.Length)
 			{
@@ -1004,7 +1004,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteSingleArray(byte tag, float[] singleArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)singleArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)singleArray.Length);
 			int num = 0;
 			if (0 < singleArray.Length)
 			{
@@ -1020,7 +1020,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteDoubleArray(byte tag, double[] dblArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)dblArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)dblArray.Length);
 			int num = 0;
 			if (0 < dblArray.Length)
 			{
@@ -1036,7 +1036,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteDecimalArray(byte tag, decimal[] decArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)decArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)decArray.Length);
 			int num = 0;
 			if (0 < decArray.Length)
 			{
@@ -1052,7 +1052,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 		private void WriteStringArray(byte tag, string[] strArray, McBinaryWriter writer)
 		{
 			writer.Write(tag);
-			writer.Write7BitEncodedUInt((UInt32)((int)strArray.Length));
+			writer.Write7BitEncodedUInt((UInt32)strArray.Length);
 			int num = 0;
 			if (0 < strArray.Length)
 			{

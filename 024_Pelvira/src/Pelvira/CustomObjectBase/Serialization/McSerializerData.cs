@@ -226,7 +226,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 			}
 			if (current == null)
 				return null;
-			Type type = ((object)current).GetType();
+			Type type = current.GetType();
 			McSerializationInfo info = new McSerializationInfo(type, ctx);
 			if (!_Read_Codes_n_Data(reader, stream, info, ctx) || !info.GetObject(type.Name, current))
 				return null;
