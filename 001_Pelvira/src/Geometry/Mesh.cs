@@ -458,9 +458,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsVertNormalsCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasVertNormals = m_mcsVertNormalsCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasVertNormals;
                 }
             }
 
@@ -469,9 +469,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsVertColorsCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasVertColors = m_mcsVertColorsCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasVertColors;
                 }
             }
 
@@ -569,9 +569,9 @@ namespace Pelvira.Geometry
                 {
                     // The native accessor gives a pointer into per-edge storage. Get and set both
                     // go through it with no copy.
-                    int num = *(m_mcsEdgeLineTypeGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number));
+                    int lineType = *(m_mcsEdgeLineTypeGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number));
                     GC.KeepAlive(this);
-                    return num;
+                    return lineType;
                 }
                 set
                 {
@@ -584,9 +584,9 @@ namespace Pelvira.Geometry
             {
                 get
                 {
-                    int num = *(m_mcsEdgeGsMarkerGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number));
+                    int gsMarker = *(m_mcsEdgeGsMarkerGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number));
                     GC.KeepAlive(this);
-                    return num;
+                    return gsMarker;
                 }
                 set
                 {
@@ -601,9 +601,9 @@ namespace Pelvira.Geometry
                 get
                 {
                     // Visibility is stored as one byte. Any nonzero value reads as visible.
-                    bool flag = *((byte*)m_mcsEdgeVisibilityGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number)) != 0;
+                    bool visible = *((byte*)m_mcsEdgeVisibilityGet((mcsMesh*)owner.m_pUmObj, isColumn, baseNumber, number)) != 0;
                     GC.KeepAlive(this);
-                    return flag;
+                    return visible;
                 }
                 [param: MarshalAs(UnmanagedType.U1)]
                 set
@@ -1215,9 +1215,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsEdgesLinetypesCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasEdgeLineTypes = m_mcsEdgesLinetypesCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasEdgeLineTypes;
                 }
             }
 
@@ -1226,9 +1226,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsEdgesVisibilityCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasEdgeVisibilities = m_mcsEdgesVisibilityCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasEdgeVisibilities;
                 }
             }
 
@@ -1237,9 +1237,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsEdgesGsMarkerCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasEdgeGsMarkers = m_mcsEdgesGsMarkerCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasEdgeGsMarkers;
                 }
             }
 
@@ -1248,9 +1248,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsEdgesColorCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasEdgeColors = m_mcsEdgesColorCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasEdgeColors;
                 }
             }
 
@@ -1360,9 +1360,9 @@ namespace Pelvira.Geometry
             {
                 get
                 {
-                    int num = *(m_mcsGetFaceGsMarker((mcsMesh*)owner.m_pUmObj, row, col));
+                    int gsMarker = *(m_mcsGetFaceGsMarker((mcsMesh*)owner.m_pUmObj, row, col));
                     GC.KeepAlive(this);
-                    return num;
+                    return gsMarker;
                 }
                 set
                 {
@@ -1377,9 +1377,9 @@ namespace Pelvira.Geometry
                 get
                 {
                     // Face visibility is stored as one byte. Any nonzero value reads as visible.
-                    bool flag = *((byte*)m_mcsGetFaceVisibility((mcsMesh*)owner.m_pUmObj, row, col)) != 0;
+                    bool visible = *((byte*)m_mcsGetFaceVisibility((mcsMesh*)owner.m_pUmObj, row, col)) != 0;
                     GC.KeepAlive(this);
-                    return flag;
+                    return visible;
                 }
                 [param: MarshalAs(UnmanagedType.U1)]
                 set
@@ -1394,9 +1394,9 @@ namespace Pelvira.Geometry
                 get
                 {
                     // Transparency is one raw byte, read and written as-is with no scaling.
-                    byte num = *(m_mcsGetFaceTransparency((mcsMesh*)owner.m_pUmObj, row, col));
+                    byte transparency = *(m_mcsGetFaceTransparency((mcsMesh*)owner.m_pUmObj, row, col));
                     GC.KeepAlive(this);
-                    return num;
+                    return transparency;
                 }
                 set
                 {
@@ -1729,9 +1729,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsFacesNormalsCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasFaceNormals = m_mcsFacesNormalsCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasFaceNormals;
                 }
             }
 
@@ -1740,9 +1740,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsFacesVisibilityCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasFaceVisibilities = m_mcsFacesVisibilityCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasFaceVisibilities;
                 }
             }
 
@@ -1751,9 +1751,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsFacesTransparencyCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasFaceTransparencies = m_mcsFacesTransparencyCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasFaceTransparencies;
                 }
             }
 
@@ -1762,9 +1762,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsFacesGsMarkerCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasFaceGsMarkers = m_mcsFacesGsMarkerCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasFaceGsMarkers;
                 }
             }
 
@@ -1773,9 +1773,9 @@ namespace Pelvira.Geometry
                 [return: MarshalAs(UnmanagedType.U1)]
                 get
                 {
-                    bool flag = m_mcsFacesColorCheck((mcsMesh*)owner.m_pUmObj);
+                    bool hasFaceColors = m_mcsFacesColorCheck((mcsMesh*)owner.m_pUmObj);
                     GC.KeepAlive(this);
-                    return flag;
+                    return hasFaceColors;
                 }
             }
 
@@ -2197,9 +2197,9 @@ namespace Pelvira.Geometry
         /// </summary>
         public virtual unsafe hresult write(McStream stream)
         {
-            bool flag = m_mcsWriteMesh((mcsMesh*)m_pUmObj, stream.m_pS);
+            bool succeeded = m_mcsWriteMesh((mcsMesh*)m_pUmObj, stream.m_pS);
             GC.KeepAlive(this);
-            return flag ? hresult.s_Ok : hresult.e_Fail;
+            return succeeded ? hresult.s_Ok : hresult.e_Fail;
         }
 
         /// <summary>
@@ -2208,9 +2208,9 @@ namespace Pelvira.Geometry
         /// </summary>
         public virtual unsafe hresult read(McStream stream)
         {
-            bool flag = m_mcsReadMesh((mcsMesh*)m_pUmObj, stream.m_pS);
+            bool succeeded = m_mcsReadMesh((mcsMesh*)m_pUmObj, stream.m_pS);
             GC.KeepAlive(this);
-            return flag ? hresult.s_Ok : hresult.e_Fail;
+            return succeeded ? hresult.s_Ok : hresult.e_Fail;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -2226,39 +2226,39 @@ namespace Pelvira.Geometry
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool Init(int nRows, int nCols)
         {
-            bool flag = m_mcsMeshInit((mcsMesh*)m_pUmObj, nRows, nCols);
+            bool initialized = m_mcsMeshInit((mcsMesh*)m_pUmObj, nRows, nCols);
             GC.KeepAlive(this);
-            return flag;
+            return initialized;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool InitAsShell(ICollection<Point3d> vertices, ICollection<Vector3d> normals, ICollection<int> indices, ShellInternalEdgesHideMethod edgesHideMethod)
         {
-            bool flag = InitAsShell(vertices, normals, indices);
-            if (flag)
+            bool built = InitAsShell(vertices, normals, indices);
+            if (built)
             {
                 // Internal edges are hidden only after a successful shell build. On failure, the
                 // method returns false without touching edge visibility.
                 m_mcsShellInternalEdgesHide((mcsMesh*)m_pUmObj, (global::ShellInternalEdgesHideMethod)edgesHideMethod);
             }
             GC.KeepAlive(this);
-            return flag;
+            return built;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsShell()
         {
-            bool flag = m_mcsIsShellMesh((mcsMesh*)m_pUmObj);
+            bool isShell = m_mcsIsShellMesh((mcsMesh*)m_pUmObj);
             GC.KeepAlive(this);
-            return flag;
+            return isShell;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool HideShellInternalEdges(ShellInternalEdgesHideMethod edgesHideMethod)
         {
-            bool flag = m_mcsShellInternalEdgesHide((mcsMesh*)m_pUmObj, (global::ShellInternalEdgesHideMethod)edgesHideMethod);
+            bool hidden = m_mcsShellInternalEdgesHide((mcsMesh*)m_pUmObj, (global::ShellInternalEdgesHideMethod)edgesHideMethod);
             GC.KeepAlive(this);
-            return flag;
+            return hidden;
         }
 
         public unsafe void ShowShellInternalEdges()
@@ -2314,9 +2314,9 @@ namespace Pelvira.Geometry
         {
             get
             {
-                int num = m_mcsGetMeshNumRows((mcsMesh*)m_pUmObj);
+                int numRows = m_mcsGetMeshNumRows((mcsMesh*)m_pUmObj);
                 GC.KeepAlive(this);
-                return num;
+                return numRows;
             }
         }
 
@@ -2324,9 +2324,9 @@ namespace Pelvira.Geometry
         {
             get
             {
-                int num = m_mcsGetMeshNumCols((mcsMesh*)m_pUmObj);
+                int numCols = m_mcsGetMeshNumCols((mcsMesh*)m_pUmObj);
                 GC.KeepAlive(this);
-                return num;
+                return numCols;
             }
         }
 
@@ -2338,9 +2338,9 @@ namespace Pelvira.Geometry
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool flag = m_mcsHasMeshVertData((mcsMesh*)m_pUmObj);
+                bool hasVertsData = m_mcsHasMeshVertData((mcsMesh*)m_pUmObj);
                 GC.KeepAlive(this);
-                return flag;
+                return hasVertsData;
             }
         }
 
@@ -2349,9 +2349,9 @@ namespace Pelvira.Geometry
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool flag = m_mcsHasMeshEdgesData((mcsMesh*)m_pUmObj);
+                bool hasEdgesData = m_mcsHasMeshEdgesData((mcsMesh*)m_pUmObj);
                 GC.KeepAlive(this);
-                return flag;
+                return hasEdgesData;
             }
         }
 
@@ -2360,9 +2360,9 @@ namespace Pelvira.Geometry
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool flag = m_mcsHasMeshFacesData((mcsMesh*)m_pUmObj);
+                bool hasFacesData = m_mcsHasMeshFacesData((mcsMesh*)m_pUmObj);
                 GC.KeepAlive(this);
-                return flag;
+                return hasFacesData;
             }
         }
 
@@ -2468,9 +2468,9 @@ namespace Pelvira.Geometry
             }
             // With fCmpGeomOnly set, the native side is asked to compare geometry only. The
             // overload below always passes false.
-            bool flag = m_mcsMeshIsEqual((mcsMesh*)m_pUmObj, ((Mesh)extObj).op_Implicit(), fCmpGeomOnly, tol.op_Implicit());
+            bool equal = m_mcsMeshIsEqual((mcsMesh*)m_pUmObj, ((Mesh)extObj).op_Implicit(), fCmpGeomOnly, tol.op_Implicit());
             GC.KeepAlive(this);
-            return flag;
+            return equal;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -2484,9 +2484,9 @@ namespace Pelvira.Geometry
             {
                 return false;
             }
-            bool flag = m_mcsMeshIsEqual((mcsMesh*)m_pUmObj, ((Mesh)extObj).op_Implicit(), false, tol.op_Implicit());
+            bool equal = m_mcsMeshIsEqual((mcsMesh*)m_pUmObj, ((Mesh)extObj).op_Implicit(), false, tol.op_Implicit());
             GC.KeepAlive(this);
-            return flag;
+            return equal;
         }
     }
 }

@@ -14,9 +14,9 @@ namespace Pelvira.Geometry
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool InitAsShell(ICollection<Point3d> vertices, ICollection<Vector3d> normals, ICollection<int> indices)
         {
-            bool flag = m_mcsMeshInitAsShell((mcsMesh*)m_pUmObj, vertices, normals, indices);
+            bool built = m_mcsMeshInitAsShell((mcsMesh*)m_pUmObj, vertices, normals, indices);
             GC.KeepAlive(this);
-            return flag;
+            return built;
         }
 
         /// <summary>The vertices of a shell, or null when the mesh is not one.</summary>
