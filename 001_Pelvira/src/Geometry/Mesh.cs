@@ -142,10 +142,10 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        VertsRow ptr = owner;
+                        VertsRow row = owner;
                         // A new Vertex is made on each access to Current, so two reads give
                         // separate but equal handles.
-                        return new Vertex(ptr.owner, ptr.currNumb, position);
+                        return new Vertex(row.owner, row.currNumb, position);
                     }
                 }
 
@@ -153,8 +153,8 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        VertsRow ptr = owner;
-                        return new Vertex(ptr.owner, ptr.currNumb, position);
+                        VertsRow row = owner;
+                        return new Vertex(row.owner, row.currNumb, position);
                     }
                 }
 
@@ -390,10 +390,10 @@ namespace Pelvira.Geometry
                 {
                     int col, row, cols, rows;
                     int total = owner.NumCols * owner.NumRows;
-                    List<Vertex> ptr;
+                    List<Vertex> vertices;
                     if (total == 0)
                     {
-                        ptr = null;
+                        vertices = null;
                     }
                     else
                     {
@@ -421,9 +421,9 @@ namespace Pelvira.Geometry
                             }
                             while (row < rows);
                         }
-                        ptr = list;
+                        vertices = list;
                     }
-                    return ptr;
+                    return vertices;
                 }
             }
 
@@ -664,8 +664,8 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        EdgeRow ptr = owner;
-                        return new Edge(ptr.owner, ptr.currNumb, position, ptr.isColumn);
+                        EdgeRow row = owner;
+                        return new Edge(row.owner, row.currNumb, position, row.isColumn);
                     }
                 }
 
@@ -673,8 +673,8 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        EdgeRow ptr = owner;
-                        return new Edge(ptr.owner, ptr.currNumb, position, ptr.isColumn);
+                        EdgeRow row = owner;
+                        return new Edge(row.owner, row.currNumb, position, row.isColumn);
                     }
                 }
 
@@ -837,10 +837,10 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        EdgesRows ptr = owner;
+                        EdgesRows rows = owner;
                         // The position becomes the line number, and the line inherits this
                         // collection's direction.
-                        return new EdgeRow(ptr.owner, position, ptr.isColumnArray);
+                        return new EdgeRow(rows.owner, position, rows.isColumnArray);
                     }
                 }
 
@@ -848,8 +848,8 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        EdgesRows ptr = owner;
-                        return new EdgeRow(ptr.owner, position, ptr.isColumnArray);
+                        EdgesRows rows = owner;
+                        return new EdgeRow(rows.owner, position, rows.isColumnArray);
                     }
                 }
 
@@ -930,7 +930,7 @@ namespace Pelvira.Geometry
                     int lines;
                     // The capacity is the line count, not the edge count. The list grows as
                     // needed.
-                    List<Edge> ptr = new List<Edge>(Count);
+                    List<Edge> edges = new List<Edge>(Count);
                     if (isColumnArray)
                     {
                         lines = owner.NumCols;
@@ -957,7 +957,7 @@ namespace Pelvira.Geometry
                             {
                                 do
                                 {
-                                    ptr.Add(new Edge(owner, line, item, isColumnArray));
+                                    edges.Add(new Edge(owner, line, item, isColumnArray));
                                     item = item + 1;
                                 }
                                 while (item < items);
@@ -966,7 +966,7 @@ namespace Pelvira.Geometry
                         }
                         while (line < lines);
                     }
-                    return ptr;
+                    return edges;
                 }
             }
 
@@ -1119,7 +1119,7 @@ namespace Pelvira.Geometry
                     int line;
                     int items;
                     int lines;
-                    List<Edge> ptr = new List<Edge>(Count);
+                    List<Edge> edges = new List<Edge>(Count);
                     pass = 0;
                     do
                     {
@@ -1140,7 +1140,7 @@ namespace Pelvira.Geometry
                             items = owner.NumCols - 1;
                         }
                         line = 0;
-                        bool flag;
+                        bool isColumn;
                         if (0 < lines)
                         {
                             do
@@ -1151,16 +1151,16 @@ namespace Pelvira.Geometry
                                     do
                                     {
                                         // Pass 1 makes column edges and pass 0 makes row edges.
-                                        // The flag must match the loop bounds set above.
+                                        // isColumn must match the loop bounds set above.
                                         if (pass != 0)
                                         {
-                                            flag = true;
+                                            isColumn = true;
                                         }
                                         else
                                         {
-                                            flag = false;
+                                            isColumn = false;
                                         }
-                                        ptr.Add(new Edge(owner, line, item, flag));
+                                        edges.Add(new Edge(owner, line, item, isColumn));
                                         item = item + 1;
                                     }
                                     while (item < items);
@@ -1172,7 +1172,7 @@ namespace Pelvira.Geometry
                         pass = pass + 1;
                     }
                     while (pass < 2);
-                    return ptr;
+                    return edges;
                 }
             }
 
@@ -1453,8 +1453,8 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        FaceRow ptr = owner;
-                        return new Face(ptr.owner, ptr.currNumb, position);
+                        FaceRow row = owner;
+                        return new Face(row.owner, row.currNumb, position);
                     }
                 }
 
@@ -1462,8 +1462,8 @@ namespace Pelvira.Geometry
                 {
                     get
                     {
-                        FaceRow ptr = owner;
-                        return new Face(ptr.owner, ptr.currNumb, position);
+                        FaceRow row = owner;
+                        return new Face(row.owner, row.currNumb, position);
                     }
                 }
 
@@ -1666,7 +1666,7 @@ namespace Pelvira.Geometry
                     int row;
                     int cols;
                     int rows;
-                    List<Face> ptr = new List<Face>(Count);
+                    List<Face> faces = new List<Face>(Count);
                     rows = owner.NumRows - 1;
                     cols = owner.NumCols - 1;
                     row = 0;
@@ -1679,7 +1679,7 @@ namespace Pelvira.Geometry
                             {
                                 do
                                 {
-                                    ptr.Add(new Face(owner, row, col));
+                                    faces.Add(new Face(owner, row, col));
                                     col = col + 1;
                                 }
                                 while (col < cols);
@@ -1688,7 +1688,7 @@ namespace Pelvira.Geometry
                         }
                         while (row < rows);
                     }
-                    return ptr;
+                    return faces;
                 }
             }
 
@@ -1890,19 +1890,19 @@ namespace Pelvira.Geometry
                 // that call throws, built stays false and the finally block below destroys and
                 // frees the half-made block. If allocation returned null, nothing was built, so
                 // built is set to true and no cleanup runs.
-                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
+                mcsMesh* block = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
-                mcsMesh* ptr0;
+                mcsMesh* mesh;
                 try
                 {
-                    if (ptr != null)
+                    if (block != null)
                     {
-                        ptr0 = m_mcsMeshPtrNew(ptr, nRows, nCols);
+                        mesh = m_mcsMeshPtrNew(block, nRows, nCols);
                         built = true;
                     }
                     else
                     {
-                        ptr0 = null;
+                        mesh = null;
                         built = true;
                     }
                 }
@@ -1913,12 +1913,12 @@ namespace Pelvira.Geometry
                         // This runs only when the in-place constructor threw. It frees the raw
                         // block so it does not leak before the exception reaches the outer
                         // finally.
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), block);
                     }
                 }
                 // If allocation failed, m_pUmObj is set to null here. Every later member casts and
                 // dereferences this pointer without checking it.
-                m_pUmObj = ptr0;
+                m_pUmObj = mesh;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -1944,22 +1944,22 @@ namespace Pelvira.Geometry
                 {
                     extObj = new Mesh();
                 }
-                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
+                mcsMesh* block = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
-                mcsMesh* ptr0;
+                mcsMesh* mesh;
                 try
                 {
-                    if (ptr != null)
+                    if (block != null)
                     {
                         // The new native mesh is built from the source's native object. The
                         // managed source is only read here, and this object keeps no reference to
                         // it.
-                        ptr0 = m_mcsMeshPtrNew(ptr, (mcsMesh*)extObj.m_pUmObj);
+                        mesh = m_mcsMeshPtrNew(block, (mcsMesh*)extObj.m_pUmObj);
                         built = true;
                     }
                     else
                     {
-                        ptr0 = null;
+                        mesh = null;
                         built = true;
                     }
                 }
@@ -1967,10 +1967,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), block);
                     }
                 }
-                m_pUmObj = ptr0;
+                m_pUmObj = mesh;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -1988,19 +1988,19 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
+                mcsMesh* block = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
-                mcsMesh* ptr0;
+                mcsMesh* mesh;
                 try
                 {
-                    if (ptr != null)
+                    if (block != null)
                     {
-                        ptr0 = m_mcsMeshPtrNew(ptr);
+                        mesh = m_mcsMeshPtrNew(block);
                         built = true;
                     }
                     else
                     {
-                        ptr0 = null;
+                        mesh = null;
                         built = true;
                     }
                 }
@@ -2008,10 +2008,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), block);
                     }
                 }
-                m_pUmObj = ptr0;
+                m_pUmObj = mesh;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -2029,19 +2029,19 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
+                mcsMesh* block = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
-                mcsMesh* ptr0;
+                mcsMesh* mesh;
                 try
                 {
-                    if (ptr != null)
+                    if (block != null)
                     {
-                        ptr0 = m_mcsMeshPtrNew(ptr);
+                        mesh = m_mcsMeshPtrNew(block);
                         built = true;
                     }
                     else
                     {
-                        ptr0 = null;
+                        mesh = null;
                         built = true;
                     }
                 }
@@ -2049,10 +2049,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), block);
                     }
                 }
-                m_pUmObj = ptr0;
+                m_pUmObj = mesh;
                 // The mesh is first built empty and then filled as a shell. If InitAsShell returns
                 // false, the constructor still succeeds and the object remains an empty mesh.
                 InitAsShell(vertices, normals, indices);
@@ -2103,19 +2103,19 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
+                mcsMesh* block = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
-                mcsMesh* ptr0;
+                mcsMesh* mesh;
                 try
                 {
-                    if (ptr != null)
+                    if (block != null)
                     {
-                        ptr0 = m_mcsMeshPtrNew(ptr);
+                        mesh = m_mcsMeshPtrNew(block);
                         built = true;
                     }
                     else
                     {
-                        ptr0 = null;
+                        mesh = null;
                         built = true;
                     }
                 }
@@ -2123,15 +2123,15 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), block);
                     }
                 }
-                m_pUmObj = ptr0;
+                m_pUmObj = mesh;
                 // The copy is skipped when the source is null, and it also runs only after
                 // m_pUmObj is set, so a failed copy is cleaned up through the base.
                 if (extObj != null)
                 {
-                    m_mcsCopyMesh(ptr0, extObj);
+                    m_mcsCopyMesh(mesh, extObj);
                 }
                 GC.KeepAlive(this);
                 constructed = true;
@@ -2150,24 +2150,24 @@ namespace Pelvira.Geometry
             bool constructed = false;
             try
             {
-                mcsMesh* ptr = (mcsMesh*)m_crtNew(88ul);
+                mcsMesh* block = (mcsMesh*)m_crtNew(88ul);
                 bool built = false;
-                mcsMesh* ptr0;
+                mcsMesh* mesh;
                 try
                 {
-                    if (ptr != null)
+                    if (block != null)
                     {
                         // The managed reference is pinned only while the native copy constructor
                         // reads it, so the garbage collector cannot move it during the call.
                         fixed (mcsMesh* source = &extObj)
                         {
-                            ptr0 = m_mcsMeshPtrNew(ptr, source);
+                            mesh = m_mcsMeshPtrNew(block, source);
                         }
                         built = true;
                     }
                     else
                     {
-                        ptr0 = null;
+                        mesh = null;
                         built = true;
                     }
                 }
@@ -2175,10 +2175,10 @@ namespace Pelvira.Geometry
                 {
                     if (!built)
                     {
-                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), ptr);
+                        ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&w_obj_ge_mesh_dtor), block);
                     }
                 }
-                m_pUmObj = ptr0;
+                m_pUmObj = mesh;
                 GC.KeepAlive(this);
                 constructed = true;
             }
@@ -2274,11 +2274,11 @@ namespace Pelvira.Geometry
         public unsafe List<int> GetShellIndices()
         {
             int position;
-            mcsMesh* ptr = (mcsMesh*)m_pUmObj;
+            mcsMesh* mesh = (mcsMesh*)m_pUmObj;
             List<int> result = null;
-            if (ptr != null && m_mcsIsShellMesh(ptr))
+            if (mesh != null && m_mcsIsShellMesh(mesh))
             {
-                mcsIntArray* indices = m_mcsGetShellIndices(ptr);
+                mcsIntArray* indices = m_mcsGetShellIndices(mesh);
                 // The list is sized to the native array length. The length is read again on each
                 // pass, so every value read stays inside the current native array.
                 result = new List<int>(m_mcsGetArrLen(indices));
@@ -2447,8 +2447,7 @@ namespace Pelvira.Geometry
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool IsOn(Point3d pnt)
         {
-            Tolerance ptr = Tolerance.Global;
-            return IsOn(pnt, ptr);
+            return IsOn(pnt, Tolerance.Global);
         }
 
         /// <summary>
