@@ -33,28 +33,28 @@ namespace Pelvira.Geometry
     /// </summary>
     public unsafe GeomKnotVector(int size, int growSize, double eps)
     {
-      void* ptr = NativeMethods.New(0x20);
-      bool flag = false;
+      void* block = NativeMethods.New(0x20);
+      bool built = false;
       McGeKnotVector* resulting;
       try
       {
-        if (ptr != null)
+        if (block != null)
         {
-          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) ptr, size, growSize, eps);
+          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) block, size, growSize, eps);
         }
         else
         {
           resulting = null;
         }
-        flag = true;
+        built = true;
       }
       finally
       {
         // Frees the raw allocation only when the native constructor threw, so the block never
         // leaks.
-        if (!flag)
+        if (!built)
         {
-          NativeMethods.Delete(ptr, 0x20);
+          NativeMethods.Delete(block, 0x20);
         }
       }
       this.m_pUmObj = resulting;
@@ -62,27 +62,27 @@ namespace Pelvira.Geometry
 
     public unsafe GeomKnotVector(int size, int growSize)
     {
-      void* ptr = NativeMethods.New(0x20);
-      bool flag = false;
+      void* block = NativeMethods.New(0x20);
+      bool built = false;
       McGeKnotVector* resulting;
       try
       {
-        if (ptr != null)
+        if (block != null)
         {
           // Without an explicit eps the tolerance defaults to 1E-09.
-          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) ptr, size, growSize, 1E-09);
+          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) block, size, growSize, 1E-09);
         }
         else
         {
           resulting = null;
         }
-        flag = true;
+        built = true;
       }
       finally
       {
-        if (!flag)
+        if (!built)
         {
-          NativeMethods.Delete(ptr, 0x20);
+          NativeMethods.Delete(block, 0x20);
         }
       }
       this.m_pUmObj = resulting;
@@ -90,26 +90,26 @@ namespace Pelvira.Geometry
 
     public unsafe GeomKnotVector(double eps)
     {
-      void* ptr = NativeMethods.New(0x20);
-      bool flag = false;
+      void* block = NativeMethods.New(0x20);
+      bool built = false;
       McGeKnotVector* resulting;
       try
       {
-        if (ptr != null)
+        if (block != null)
         {
-          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) ptr, eps);
+          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) block, eps);
         }
         else
         {
           resulting = null;
         }
-        flag = true;
+        built = true;
       }
       finally
       {
-        if (!flag)
+        if (!built)
         {
-          NativeMethods.Delete(ptr, 0x20);
+          NativeMethods.Delete(block, 0x20);
         }
       }
       this.m_pUmObj = resulting;
@@ -117,26 +117,26 @@ namespace Pelvira.Geometry
 
     public unsafe GeomKnotVector()
     {
-      void* ptr = NativeMethods.New(0x20);
-      bool flag = false;
+      void* block = NativeMethods.New(0x20);
+      bool built = false;
       McGeKnotVector* resulting;
       try
       {
-        if (ptr != null)
+        if (block != null)
         {
-          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) ptr, 1E-09);
+          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) block, 1E-09);
         }
         else
         {
           resulting = null;
         }
-        flag = true;
+        built = true;
       }
       finally
       {
-        if (!flag)
+        if (!built)
         {
-          NativeMethods.Delete(ptr, 0x20);
+          NativeMethods.Delete(block, 0x20);
         }
       }
       this.m_pUmObj = resulting;
@@ -148,26 +148,26 @@ namespace Pelvira.Geometry
     /// </summary>
     internal unsafe GeomKnotVector(ref McGeKnotVector unmanagedObject)
     {
-      void* ptr = NativeMethods.New(0x20);
-      bool flag = false;
+      void* block = NativeMethods.New(0x20);
+      bool built = false;
       McGeKnotVector* resulting;
       try
       {
-        if (ptr != null)
+        if (block != null)
         {
-          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) ptr, 1E-09);
+          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) block, 1E-09);
         }
         else
         {
           resulting = null;
         }
-        flag = true;
+        built = true;
       }
       finally
       {
-        if (!flag)
+        if (!built)
         {
-          NativeMethods.Delete(ptr, 0x20);
+          NativeMethods.Delete(block, 0x20);
         }
       }
       this.m_pUmObj = resulting;
@@ -179,26 +179,26 @@ namespace Pelvira.Geometry
 
     internal unsafe GeomKnotVector(McGeKnotVector* unmanagedPointer)
     {
-      void* ptr = NativeMethods.New(0x20);
-      bool flag = false;
+      void* block = NativeMethods.New(0x20);
+      bool built = false;
       McGeKnotVector* resulting;
       try
       {
-        if (ptr != null)
+        if (block != null)
         {
-          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) ptr, 1E-09);
+          resulting = NativeMethods.mcgeGeKnotVectorCPP((McGeKnotVector*) block, 1E-09);
         }
         else
         {
           resulting = null;
         }
-        flag = true;
+        built = true;
       }
       finally
       {
-        if (!flag)
+        if (!built)
         {
-          NativeMethods.Delete(ptr, 0x20);
+          NativeMethods.Delete(block, 0x20);
         }
       }
       this.m_pUmObj = resulting;
