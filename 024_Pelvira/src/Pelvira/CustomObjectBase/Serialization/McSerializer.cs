@@ -893,15 +893,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)flagArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < flagArray.Length)
 			{
 				do
 				{
-					writer.Write(flagArray[num]);
-					num++;
+					writer.Write(flagArray[i]);
+					i++;
 				}
-				while (num < flagArray.Length);
+				while (i < flagArray.Length);
 			}
 		}
 
@@ -909,15 +909,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)chrArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < chrArray.Length)
 			{
 				do
 				{
-					writer.Write(chrArray[num]);
-					num++;
+					writer.Write(chrArray[i]);
+					i++;
 				}
-				while (num < chrArray.Length);
+				while (i < chrArray.Length);
 			}
 		}
 
@@ -925,15 +925,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)sByteArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < sByteArray.Length)
 			{
 				do
 				{
-					writer.Write(sByteArray[num]);
-					num++;
+					writer.Write(sByteArray[i]);
+					i++;
 				}
-				while (num < sByteArray.Length);
+				while (i < sByteArray.Length);
 			}
 		}
 
@@ -941,15 +941,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)i16Array.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < i16Array.Length)
 			{
 				do
 				{
-					writer.Write(i16Array[num]);
-					num++;
+					writer.Write(i16Array[i]);
+					i++;
 				}
-				while (num < i16Array.Length);
+				while (i < i16Array.Length);
 			}
 		}
 
@@ -957,15 +957,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)ui16Array.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < ui16Array.Length)
 			{
 				do
 				{
-					writer.Write(ui16Array[num]);
-					num++;
+					writer.Write(ui16Array[i]);
+					i++;
 				}
-				while (num < ui16Array.Length);
+				while (i < ui16Array.Length);
 			}
 		}
 
@@ -973,15 +973,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)i64Array.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < i64Array.Length)
 			{
 				do
 				{
-					writer.Write(i64Array[num]);
-					num++;
+					writer.Write(i64Array[i]);
+					i++;
 				}
-				while (num < i64Array.Length);
+				while (i < i64Array.Length);
 			}
 		}
 
@@ -989,15 +989,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)ui64Array.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < ui64Array.Length)
 			{
 				do
 				{
-					writer.Write(ui64Array[num]);
-					num++;
+					writer.Write(ui64Array[i]);
+					i++;
 				}
-				while (num < ui64Array.Length);
+				while (i < ui64Array.Length);
 			}
 		}
 
@@ -1005,15 +1005,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)singleArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < singleArray.Length)
 			{
 				do
 				{
-					writer.Write(singleArray[num]);
-					num++;
+					writer.Write(singleArray[i]);
+					i++;
 				}
-				while (num < singleArray.Length);
+				while (i < singleArray.Length);
 			}
 		}
 
@@ -1021,15 +1021,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)dblArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < dblArray.Length)
 			{
 				do
 				{
-					writer.Write(dblArray[num]);
-					num++;
+					writer.Write(dblArray[i]);
+					i++;
 				}
-				while (num < dblArray.Length);
+				while (i < dblArray.Length);
 			}
 		}
 
@@ -1037,15 +1037,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)decArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < decArray.Length)
 			{
 				do
 				{
-					writer.Write(decArray[num]);
-					num++;
+					writer.Write(decArray[i]);
+					i++;
 				}
-				while (num < decArray.Length);
+				while (i < decArray.Length);
 			}
 		}
 
@@ -1053,15 +1053,15 @@ namespace Pelvira.CustomObjectBase.Serialization
 		{
 			writer.Write(tag);
 			writer.Write7BitEncodedUInt((UInt32)strArray.Length);
-			int num = 0;
+			int i = 0;
 			if (0 < strArray.Length)
 			{
 				do
 				{
-					writer.Write(strArray[num]);
-					num++;
+					writer.Write(strArray[i]);
+					i++;
 				}
-				while (num < strArray.Length);
+				while (i < strArray.Length);
 			}
 		}
 	}
