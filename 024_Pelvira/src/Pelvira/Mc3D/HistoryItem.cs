@@ -274,26 +274,26 @@ namespace Pelvira.Mc3D
     /// </summary>
     internal unsafe IMc3dHistoryItem* GetImpObj()
     {
-      HistoryItemHandle val2;
-      HistoryItemHandle val = null;
+      HistoryItemHandle handle;
+      HistoryItemHandle handleToDispose = null;
       if (m_pClass == null)
       {
-        val2 = new HistoryItemHandle((IUnknown*)GetIntPtr());
-        bool val3 = false;
+        handle = new HistoryItemHandle((IUnknown*)GetIntPtr());
+        bool copied = false;
         try
         {
-          val = val2;
-          m_pClass = (IMc3dHistoryItem*)val2;
-          val3 = true;
+          handleToDispose = handle;
+          m_pClass = (IMc3dHistoryItem*)handle;
+          copied = true;
         }
         finally
         {
-          if (!val3)
+          if (!copied)
           {
-            ((IDisposable)val).Dispose();
+            ((IDisposable)handleToDispose).Dispose();
           }
         }
-        ((IDisposable)val2).Dispose();
+        ((IDisposable)handle).Dispose();
       }
       return m_pClass;
     }

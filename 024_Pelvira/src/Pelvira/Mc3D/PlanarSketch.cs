@@ -31,26 +31,26 @@ namespace Pelvira.Mc3D
     /// </summary>
     internal unsafe IMcPlanarSketch* GetImpObj()
     {
-      PlanarSketchHandle val2;
-      PlanarSketchHandle val = null;
+      PlanarSketchHandle handle;
+      PlanarSketchHandle handleToDispose = null;
       if (m_pClass == null)
       {
-        val2 = new PlanarSketchHandle((IUnknown*)GetIntPtr());
-        bool val3 = false;
+        handle = new PlanarSketchHandle((IUnknown*)GetIntPtr());
+        bool copied = false;
         try
         {
-          val = val2;
-          m_pClass = (IMcPlanarSketch*)val2;
-          val3 = true;
+          handleToDispose = handle;
+          m_pClass = (IMcPlanarSketch*)handle;
+          copied = true;
         }
         finally
         {
-          if (!val3)
+          if (!copied)
           {
-            ((IDisposable)val).Dispose();
+            ((IDisposable)handleToDispose).Dispose();
           }
         }
-        ((IDisposable)val2).Dispose();
+        ((IDisposable)handle).Dispose();
       }
       return m_pClass;
     }

@@ -25,26 +25,26 @@ namespace Pelvira.Mc3D
     /// </summary>
     internal unsafe IMc3dWorkAxis* GetImpObj()
     {
-      WorkAxisHandle val2;
-      WorkAxisHandle val = null;
+      WorkAxisHandle handle;
+      WorkAxisHandle handleToDispose = null;
       if (m_pClass == null)
       {
-        val2 = new WorkAxisHandle((IUnknown*)GetIntPtr());
-        bool val3 = false;
+        handle = new WorkAxisHandle((IUnknown*)GetIntPtr());
+        bool copied = false;
         try
         {
-          val = val2;
-          m_pClass = (IMc3dWorkAxis*)val2;
-          val3 = true;
+          handleToDispose = handle;
+          m_pClass = (IMc3dWorkAxis*)handle;
+          copied = true;
         }
         finally
         {
-          if (!val3)
+          if (!copied)
           {
-            ((IDisposable)val).Dispose();
+            ((IDisposable)handleToDispose).Dispose();
           }
         }
-        ((IDisposable)val2).Dispose();
+        ((IDisposable)handle).Dispose();
       }
       return m_pClass;
     }
