@@ -62,8 +62,7 @@ namespace Pelvira.Objects
     {
       // The managed Guid is converted to the native GUID layout before binding; the
       // single-argument overload passes the null GUID instead.
-      _GUID val = Module1.rco(extObjClass);
-      return bind(pNetEntBindTo, val);
+      return bind(pNetEntBindTo, Module1.rco(extObjClass));
     }
 
     internal void resetProps()
@@ -79,45 +78,45 @@ namespace Pelvira.Objects
       resetProps();
       // Raw native block of 80 bytes; it is constructed in place by the call below and freed by
       // the unwind handler if that throws.
-      McEntExtProps* val = (McEntExtProps*)Module1.usk(80ul);
+      McEntExtProps* block = (McEntExtProps*)Module1.usk(80ul);
       // Stays false only when construction throws, which is the one case where the finally block
       // must free the raw block.
-      bool val2 = false;
-      McEntExtProps* val3;
+      bool built = false;
+      McEntExtProps* props;
       try
       {
-        if (val != null)
+        if (block != null)
         {
-          val3 = Module1.rgk(val, pEntPropsFrom, 1);
-          val2 = true;
+          props = Module1.rgk(block, pEntPropsFrom, 1);
+          built = true;
         }
         else
         {
-          val3 = null;
-          val2 = true;
+          props = null;
+          built = true;
         }
       }
       finally
       {
-        if (!val2)
+        if (!built)
         {
-          Module1.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&Module1.uvh), val);
+          Module1.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&Module1.uvh), block);
         }
       }
       // When the allocation returned null, the property source wraps a null native pointer rather
       // than throwing.
-      _mpExtProps = new McPropertySource((IMcPropertySource*)val3);
+      _mpExtProps = new McPropertySource((IMcPropertySource*)props);
     }
 
     [HandleProcessCorruptedStateExceptions]
     /// <summary>
     /// dispose
     /// </summary>
-    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool a)
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
       // On disposal only the property wrappers are reset; the base class release runs in finally,
       // so it happens even if the reset throws.
-      if (a)
+      if (disposing)
       {
         try
         {
