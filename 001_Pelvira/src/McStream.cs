@@ -806,9 +806,9 @@ namespace Pelvira.Geometry
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool flag = NativeMethods.GetHardReference((mcsObjGeomRef*)m_pUmObj);
+                bool isHardReference = NativeMethods.GetHardReference((mcsObjGeomRef*)m_pUmObj);
                 GC.KeepAlive(this);
-                return flag;
+                return isHardReference;
             }
             [param: MarshalAs(UnmanagedType.U1)]
 
@@ -824,9 +824,9 @@ namespace Pelvira.Geometry
             [return: MarshalAs(UnmanagedType.U1)]
             get
             {
-                bool flag = NativeMethods.GetSnapable((mcsObjGeomRef*)m_pUmObj);
+                bool isSnapable = NativeMethods.GetSnapable((mcsObjGeomRef*)m_pUmObj);
                 GC.KeepAlive(this);
-                return flag;
+                return isSnapable;
             }
             [param: MarshalAs(UnmanagedType.U1)]
 
@@ -919,9 +919,9 @@ namespace Pelvira.Geometry
             {
                 return false;
             }
-            bool flag = NativeMethods.IsEqualObjGeomRef((mcsObjGeomRef*)m_pUmObj, ((ObjGeomRef)extObj).op_Implicit(), tol.op_Implicit());
+            bool equal = NativeMethods.IsEqualObjGeomRef((mcsObjGeomRef*)m_pUmObj, ((ObjGeomRef)extObj).op_Implicit(), tol.op_Implicit());
             GC.KeepAlive(this);
-            return flag;
+            return equal;
         }
     }
     #endregion ObjGeomRef
