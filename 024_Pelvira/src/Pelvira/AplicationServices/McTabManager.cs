@@ -32,10 +32,10 @@ namespace Pelvira.AplicationServices
             // Raw 24-byte block, then initialised in place by uah; the size must match the native
             // record.
             NativeRecord25* pC = (NativeRecord25*)Module1.typ(24ul);
-            NativeRecord25* ptr;
+            NativeRecord25* sheetAdapters;
             try
             {
-                ptr = pC != null ? Module1.uah(pC) : null;
+                sheetAdapters = pC != null ? Module1.uah(pC) : null;
             }
             catch
             {
@@ -45,7 +45,7 @@ namespace Pelvira.AplicationServices
                 throw;
             }
             // Set only after successful initialisation; a null block from typ leaves it null.
-            this.m_pSheetAdapters = ptr;
+            this.m_pSheetAdapters = sheetAdapters;
         }
 
         ~McTabManager()
