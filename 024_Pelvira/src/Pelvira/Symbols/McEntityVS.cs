@@ -88,16 +88,16 @@ namespace Pelvira.Symbols
 			if (this.m_pClass == null)
 			{
 				handle = new global::McEntityVSHandle((global::IUnknown*)base.GetIntPtr());
-				bool flag = false;
+				bool copied = false;
 				try
 				{
 					pending = handle;
 					this.m_pClass = (global::IMcEntityVS*)handle;
-					flag = true;
+					copied = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!copied)
 					{
 						((global::System.IDisposable)pending).Dispose();
 					}

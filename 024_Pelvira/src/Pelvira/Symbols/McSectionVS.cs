@@ -60,16 +60,16 @@ namespace Pelvira.Symbols
 			if (this.m_pClass == null)
 			{
 				handle = new global::McEntitySectionHandle((global::IUnknown*)base.GetIntPtr());
-				bool flag = false;
+				bool copied = false;
 				try
 				{
 					pending = handle;
 					this.m_pClass = (global::IMcEntitySection*)handle;
-					flag = true;
+					copied = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!copied)
 					{
 						((global::System.IDisposable)pending).Dispose();
 					}

@@ -19,16 +19,16 @@ namespace Pelvira.Symbols
 			if (this.m_pClass == null)
 			{
 				handle = new global::McSorterVSHandle((global::IUnknown*)base.GetIntPtr());
-				bool flag = false;
+				bool copied = false;
 				try
 				{
 					pending = handle;
 					this.m_pClass = (global::IMcVSSorter*)handle;
-					flag = true;
+					copied = true;
 				}
 				finally
 				{
-					if (!flag)
+					if (!copied)
 					{
 						((global::System.IDisposable)pending).Dispose();
 					}

@@ -172,17 +172,17 @@ namespace Pelvira.CustomObjectBase.Serialization
 		[return: MarshalAs(UnmanagedType.U1)]
 		public static bool IsDwgSerialize(StreamingContext context)
 		{
-			bool flag;
+			bool isDwgSerialize;
 			McSerializationContext mcContext = McSurrogateSelector.GetMcContext(context);
 			if (null != mcContext && McSerializationContext.SerializationType.System == mcContext.Type)
 			{
-				flag = true;
+				isDwgSerialize = true;
 			}
 			else
 			{
-				flag = false;
+				isDwgSerialize = false;
 			}
-			return flag;
+			return isDwgSerialize;
 		}
 	}
 }
