@@ -279,8 +279,7 @@ namespace Pelvira.Geometry
                 mcsHatch* inHatch = (mcsHatch*)pUmObj;
                 // Only X and Y are stored natively; Z is always 0, whatever the contours'
                 // elevation.
-                Point3d ret = new Point3d((*inHatch).geom.ptOrig.fX, (*inHatch).geom.ptOrig.fY, 0);
-                return ret;
+                return new Point3d((*inHatch).geom.ptOrig.fX, (*inHatch).geom.ptOrig.fY, 0);
             }
             // Z is dropped: only X and Y are stored.
             set

@@ -92,8 +92,7 @@ namespace Pelvira.Mc3D
         {
           // Corner points are built in the plane's 2D coordinates with Z always 0; they are not
           // transformed into world space.
-          Point3d result = new Point3d(_originX, _height + _originY, 0.0);
-          return result;
+          return new Point3d(_originX, _height + _originY, 0.0);
         }
       }
 
@@ -104,8 +103,7 @@ namespace Pelvira.Mc3D
       {
         get
         {
-          Point3d result = new Point3d(_width + _originX, _height + _originY, 0.0);
-          return result;
+          return new Point3d(_width + _originX, _height + _originY, 0.0);
         }
       }
 
@@ -116,8 +114,7 @@ namespace Pelvira.Mc3D
       {
         get
         {
-          Point3d result = new Point3d(_width + _originX, _originY, 0.0);
-          return result;
+          return new Point3d(_width + _originX, _originY, 0.0);
         }
       }
 
@@ -128,8 +125,7 @@ namespace Pelvira.Mc3D
       {
         get
         {
-          Point3d result = new Point3d(_originX, _originY, 0.0);
-          return result;
+          return new Point3d(_originX, _originY, 0.0);
         }
       }
 
