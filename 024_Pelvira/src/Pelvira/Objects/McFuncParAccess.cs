@@ -134,8 +134,7 @@ namespace Pelvira.Objects
     public bool CallMethod(string methodName)
     {
       // This forwards to the overload with null arguments.
-      var result = CallMethod(methodName, null);
-      return result;
+      return CallMethod(methodName, null);
     }
 
     public static unsafe string ViewTypeToString(ViewType viewType)
