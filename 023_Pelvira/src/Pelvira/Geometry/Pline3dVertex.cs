@@ -300,13 +300,12 @@ namespace Pelvira.Geometry
 		{
 			// The curve is wrapped as a reference to native data held by this vertex, so the
 			// vertex is recorded as its owner.
-			Curve3d curve3d = Curve3d.convertFromNativeCurve(MCNET_PLINE3DVT_GetHeldCurve(m_pUmObj), GeEntityDelFlag.kReference);
-			Curve3d curve3d2 = curve3d;
-			if (curve3d2 != null)
+			Curve3d curve = Curve3d.convertFromNativeCurve(MCNET_PLINE3DVT_GetHeldCurve(m_pUmObj), GeEntityDelFlag.kReference);
+			if (curve != null)
 			{
-				curve3d2.SetSourceGeomOwner(this);
+				curve.SetSourceGeomOwner(this);
 			}
-			return curve3d;
+			return curve;
 		}
 
 		[HandleProcessCorruptedStateExceptions]
