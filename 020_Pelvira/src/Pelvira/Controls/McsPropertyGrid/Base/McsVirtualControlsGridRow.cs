@@ -56,10 +56,10 @@ namespace Pelvira.Controls.McsPropertyGrid.Base
             _rowColor = rowColor;
             
             //Проверка является ли свойство логическим
-            object val1 = _propertyOwners[editorIndex];
+            object owner = _propertyOwners[editorIndex];
             // Only the first descriptor decides the row type, while the owner is taken at
             // editorIndex, so a group mixing types is typed by its first property.
-            if (McsTypeConverterManager.GetType(_properties[0], val1).ToString() == "System.Boolean")
+            if (McsTypeConverterManager.GetType(_properties[0], owner).ToString() == "System.Boolean")
             {
                 _isPropertyBool = true;
             }

@@ -110,9 +110,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
         public void JustSetValueWithoutEvent(object val) {
             this.ForeColor = Color.Black;
             this.richTextBox.ForeColor = Color.Black;
-            object obj2 = this._mcsEditor.CheckValue(val);
-            if (obj2 != null) {
-                this._value = obj2;
+            object accepted = this._mcsEditor.CheckValue(val);
+            if (accepted != null) {
+                this._value = accepted;
                 this.PaintValue();
                 this.richTextBox.TextChanged -= this.richTextBox_TextChanged;
                 this.richTextBox.Text = this._value.ToString();
@@ -161,9 +161,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
             set {
                 this.ForeColor = Color.Black;
                 this.richTextBox.ForeColor = Color.Black;
-                object obj2 = this._mcsEditor.ValueChanged(value);
-                if (obj2 != null) {
-                    this._value = obj2;
+                object accepted = this._mcsEditor.ValueChanged(value);
+                if (accepted != null) {
+                    this._value = accepted;
                     this.PaintValue();
                     // When the text differs, setting it raises richTextBox_TextChanged, which
                     // converts the text again and raises ValueChanged a second time.
@@ -184,9 +184,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
         private void richTextBox_TextChanged(object sender, EventArgs e) {
             this.ForeColor = Color.Black;
             this.richTextBox.ForeColor = Color.Black;
-            object obj2 = this._mcsEditor.ValueChanged(this.richTextBox.Text);
-            if (obj2 != null) {
-                this._value = obj2;
+            object accepted = this._mcsEditor.ValueChanged(this.richTextBox.Text);
+            if (accepted != null) {
+                this._value = accepted;
                 this.PaintValue();
             }
             else {

@@ -228,11 +228,11 @@ namespace Renlelia.GUI.Controls.McsPropertyGrid.Secondary
             }
             for (int i = 0; i < propertyOwners.Length; i++)
             {
-                object val1 = GetValue(properties[i], propertyOwners[i], useConvertion);
+                object ownerValue = GetValue(properties[i], propertyOwners[i], useConvertion);
 
                 // With useConvertion the comparison is between converted texts. Any mismatch
                 // returns the "*Different*" marker string instead of a value.
-                if (!val.Equals(val1))
+                if (!val.Equals(ownerValue))
                 {
                     return "*" + Brilelio.Properties.Resources.Different + "*";
                 }
