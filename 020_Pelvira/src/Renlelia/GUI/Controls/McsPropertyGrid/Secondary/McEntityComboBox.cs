@@ -219,72 +219,72 @@ protected override void OnDropDownStyleChanged(System.EventArgs e)
 protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs e)
 {
 	base.OnDrawItem(e);
-	using (System.Drawing.SolidBrush solidBrush = new System.Drawing.SolidBrush(e.BackColor))
+	using (System.Drawing.SolidBrush backBrush = new System.Drawing.SolidBrush(e.BackColor))
 	{
-		e.Graphics.FillRectangle(solidBrush, e.Bounds);
+		e.Graphics.FillRectangle(backBrush, e.Bounds);
 	}
-	object obj;
+	object item;
 	// Index -1 is the edit area with no selection. It shows the "*Different*" placeholder.
 	if (e.Index == -1)
 	{
-		obj = null;
+		item = null;
 	}
 	else
 	{
-		obj = base.Items[e.Index];
+		item = base.Items[e.Index];
 	}
 	// When focused, text is drawn one pixel lower.
-	int num = this.ContainsFocus ? 1 : 0;
+	int textOffsetY = this.ContainsFocus ? 1 : 0;
 	string text;
-	if (obj == null)
+	if (item == null)
 	{
 		text = "*" + Resources.Different + "*";
 	}
 	else
 	{
-		text = this.GetValueAsString(obj);
+		text = this.GetValueAsString(item);
 	}
 	bool drawn = false;
 	switch (this._mode)
 	{
 	case McEntityComboBox.ComboBoxMode.Color:
-		if (e.Index >= 0 && e.Index < base.Items.Count && obj is System.Drawing.Color)
+		if (e.Index >= 0 && e.Index < base.Items.Count && item is System.Drawing.Color)
 		{
 			// List rows always get a swatch. The edit area gets one only when Text equals the
 			// item's ToString; otherwise it falls through to plain text.
-			if ((e.State & System.Windows.Forms.DrawItemState.ComboBoxEdit) == System.Windows.Forms.DrawItemState.None || !(obj.ToString() != this.Text))
+			if ((e.State & System.Windows.Forms.DrawItemState.ComboBoxEdit) == System.Windows.Forms.DrawItemState.None || !(item.ToString() != this.Text))
 			{
-				using (System.Drawing.SolidBrush solidBrush2 = new System.Drawing.SolidBrush((System.Drawing.Color)obj))
+				using (System.Drawing.SolidBrush swatchBrush = new System.Drawing.SolidBrush((System.Drawing.Color)item))
 				{
 					// The square is ItemHeight - 3 pixels, inset 5 px; the text starts just past
 					// it at X + 6 + ItemHeight.
-					e.Graphics.FillRectangle(solidBrush2, e.Bounds.X + 5, e.Bounds.Y + 1, base.ItemHeight - 3, base.ItemHeight - 3);
+					e.Graphics.FillRectangle(swatchBrush, e.Bounds.X + 5, e.Bounds.Y + 1, base.ItemHeight - 3, base.ItemHeight - 3);
 				}
 				e.Graphics.DrawRectangle(System.Drawing.Pens.Black, e.Bounds.X + 5, e.Bounds.Y + 1, base.ItemHeight - 3, base.ItemHeight - 3);
-				using (System.Drawing.SolidBrush solidBrush3 = new System.Drawing.SolidBrush(e.ForeColor))
+				using (System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush(e.ForeColor))
 				{
-					e.Graphics.DrawString(text ?? ((System.Drawing.Color)obj).ToKnownColor().ToString(), this.Font, solidBrush3, e.Bounds.X + 6 + base.ItemHeight, e.Bounds.Y + num);
+					e.Graphics.DrawString(text ?? ((System.Drawing.Color)item).ToKnownColor().ToString(), this.Font, textBrush, e.Bounds.X + 6 + base.ItemHeight, e.Bounds.Y + textOffsetY);
 				}
 				drawn = true;
 			}
 		}
 		break;
 	case McEntityComboBox.ComboBoxMode.LineWeight:
-		if (e.Index >= 0 && e.Index < base.Items.Count && obj is int)
+		if (e.Index >= 0 && e.Index < base.Items.Count && item is int)
 		{
-			if ((e.State & System.Windows.Forms.DrawItemState.ComboBoxEdit) == System.Windows.Forms.DrawItemState.None || !(obj.ToString() != this.Text))
+			if ((e.State & System.Windows.Forms.DrawItemState.ComboBoxEdit) == System.Windows.Forms.DrawItemState.None || !(item.ToString() != this.Text))
 			{
 				using (System.Drawing.Pen pen = new System.Drawing.Pen(e.ForeColor))
 				{
 					// Pen width is 0.05 px per hundredth of a millimetre: 100 (1.00 mm) draws 5 px
 					// wide.
-					pen.Width = (float)(0.05 * (int)obj);
+					pen.Width = (float)(0.05 * (int)item);
 					// A 50 px line centred vertically; the label starts at X + 60, right after it.
 					e.Graphics.DrawLine(pen, e.Bounds.X + 5f, e.Bounds.Y + e.Bounds.Height * 0.5f, e.Bounds.X + 55f, e.Bounds.Y + e.Bounds.Height * 0.5f);
 				}
-				using (System.Drawing.SolidBrush solidBrush4 = new System.Drawing.SolidBrush(e.ForeColor))
+				using (System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush(e.ForeColor))
 				{
-					e.Graphics.DrawString(text, this.Font, solidBrush4, e.Bounds.X + 60, e.Bounds.Y + num);
+					e.Graphics.DrawString(text, this.Font, textBrush, e.Bounds.X + 60, e.Bounds.Y + textOffsetY);
 				}
 				drawn = true;
 			}
@@ -294,9 +294,9 @@ protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs e)
 	// Layer and line-type items, and the edit-area cases skipped above, are drawn as text only.
 	if (!drawn)
 	{
-		using (System.Drawing.SolidBrush solidBrush5 = new System.Drawing.SolidBrush(e.ForeColor))
+		using (System.Drawing.SolidBrush textBrush = new System.Drawing.SolidBrush(e.ForeColor))
 		{
-			e.Graphics.DrawString(text, this.Font, solidBrush5, e.Bounds.X + 3, e.Bounds.Y + num);
+			e.Graphics.DrawString(text, this.Font, textBrush, e.Bounds.X + 3, e.Bounds.Y + textOffsetY);
 		}
 	}
 }
