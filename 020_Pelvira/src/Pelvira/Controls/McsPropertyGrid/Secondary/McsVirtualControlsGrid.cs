@@ -82,11 +82,11 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
         /// gives the first row.
         /// </summary>
         private int FindRowIndex(int coordY) {
-            int num = this._startY + this._titleHeight;
+            int bottom = this._startY + this._titleHeight;
             for (int index = 0; index < this._rows.Count; index++) {
                 if (this._rows[index].IsVisible()) {
-                    num += this._rows[index].GetHeight();
-                    if (num > coordY) {
+                    bottom += this._rows[index].GetHeight();
+                    if (bottom > coordY) {
                         return this._rows[index].GetIndex();
                     }
                 }
@@ -195,13 +195,13 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary {
         /// Includes the title band and counts only visible rows.
         /// </summary>
         public int GridHeight() {
-            int num = this._titleHeight;
+            int height = this._titleHeight;
             for (int index = 0; index < this._rows.Count; index++) {
                 if (this._rows[index].IsVisible()) {
-                    num += this._rows[index].GetHeight();
+                    height += this._rows[index].GetHeight();
                 }
             }
-            return num;
+            return height;
         }
 
         /// <summary>
