@@ -79,9 +79,9 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary
         {
             for (int i = 0; i < propertyes.Count; ++i)
             {
-                object obj = propertyes[i].GetEditor(editorBaseType);
-                if (obj != null)
-                    return obj;
+                object editor = propertyes[i].GetEditor(editorBaseType);
+                if (editor != null)
+                    return editor;
 
             }//end of for
 
@@ -96,8 +96,8 @@ namespace Pelvira.Controls.McsPropertyGrid.Secondary
         {
             for (int i = 0; i < propertyes.Count; ++i)
             {
-                object obj = propertyes[i].GetEditor(editorBaseType);
-                if (obj != null)
+                object editor = propertyes[i].GetEditor(editorBaseType);
+                if (editor != null)
                     return i;
 
             }//end of for
