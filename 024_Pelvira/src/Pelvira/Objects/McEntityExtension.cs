@@ -473,14 +473,14 @@ namespace Pelvira.Objects
       }
       // The expression is wrapped as an assignment to this variable, so "2*pi" runs as
       // "expressionresult = 2*pi" and the result is then read back as a real number.
-      string text = "expressionresult";
-      string script = text + " = " + expression;
+      string resultName = "expressionresult";
+      string script = resultName + " = " + expression;
       McParser parser = Parser;
       // pi and e are reassigned on every call, overwriting any values a caller set under those
       // names.
       parser.SetVariableValue("pi", System.Math.PI);
       parser.SetVariableValue("e", System.Math.E);
-      if (parser.ExecuteScript(script) && parser.GetRealVariableValue(text, out result))
+      if (parser.ExecuteScript(script) && parser.GetRealVariableValue(resultName, out result))
       {
         return true;
       }
