@@ -1039,11 +1039,11 @@ namespace Pelvira {
                     // The stored object is read back as is, with no conversion. An int stored
                     // under a name and read as long fails the exact type check below and returns
                     // false.
-                    object obj = m_info.GetValue(nameF, typeof(object));
+                    object stored = m_info.GetValue(nameF, typeof(object));
                     // The runtime type must equal T exactly. A null stored value or an enum stored
                     // as int never matches a struct read of another type.
-                    if (null != obj && obj.GetType() == typeof(T)) {
-                        value = (T)obj;
+                    if (null != stored && stored.GetType() == typeof(T)) {
+                        value = (T)stored;
                         return true;
                     }
                 }
@@ -1065,21 +1065,21 @@ namespace Pelvira {
             if (!string.IsNullOrEmpty(name)) {
                 string nameF = _MakeFullName(name);
                 if (m_mapKeys.ContainsKey(nameF)) {
-                    object obj = m_info.GetValue(nameF, typeof(object));
+                    object stored = m_info.GetValue(nameF, typeof(object));
                     // A name stored with a null value reads back as success with null, for any
                     // reference type.
-                    if (null == obj) {
-                        value = obj as T;
+                    if (null == stored) {
+                        value = stored as T;
                         return true;
                     }
                     // Reading as object accepts any stored value regardless of its type.
                     if (typeof(object) == typeof(T)) {
-                        value = obj as T;
+                        value = stored as T;
                         return true;
                     }
                     // Only the exact type matches; a derived object is rejected.
-                    if (obj.GetType() == typeof(T)) {
-                        value = obj as T;
+                    if (stored.GetType() == typeof(T)) {
+                        value = stored as T;
                         return true;
                     }
                 }
