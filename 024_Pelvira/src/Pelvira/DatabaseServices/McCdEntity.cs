@@ -26,9 +26,9 @@ namespace Pelvira.DatabaseServices
             {
                 if (m_pClass == null)
                 {
-                    using (CdEntityPtr ptr = new CdEntityPtr((global::IUnknown*)GetIntPtr()))
+                    using (CdEntityPtr handle = new CdEntityPtr((global::IUnknown*)GetIntPtr()))
                     {
-                        m_pClass = (IMcCdEntity*)ptr;
+                        m_pClass = (IMcCdEntity*)handle;
                     }
                 }
                 return m_pClass;

@@ -27,9 +27,9 @@ namespace Pelvira.DatabaseServices
 				{
 					// The EntityPtr wrapper is disposed at the end of this block, so only the raw
 					// pointer taken from it survives in m_pClass.
-					using (EntityPtr ptr = new EntityPtr((global::IUnknown*)GetIntPtr()))
+					using (EntityPtr handle = new EntityPtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcEntity*)ptr;
+						m_pClass = (IMcEntity*)handle;
 					}
 				}
 				return m_pClass;

@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (TextHandle ptr = new TextHandle((global::IUnknown*)GetIntPtr()))
+					using (TextHandle handle = new TextHandle((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcText*)ptr;
+						m_pClass = (IMcText*)handle;
 					}
 				}
 				return m_pClass;

@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (ArcPtr ptr = new ArcPtr((global::IUnknown*)GetIntPtr()))
+					using (ArcPtr handle = new ArcPtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcArc*)ptr;
+						m_pClass = (IMcArc*)handle;
 					}
 				}
 				return m_pClass;

@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (CirclePtr ptr = new CirclePtr((global::IUnknown*)GetIntPtr()))
+					using (CirclePtr handle = new CirclePtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcCircle*)ptr;
+						m_pClass = (IMcCircle*)handle;
 					}
 				}
 				return m_pClass;

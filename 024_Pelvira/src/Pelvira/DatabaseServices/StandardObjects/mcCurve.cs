@@ -27,9 +27,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (CurvePtr ptr = new CurvePtr((global::IUnknown*)GetIntPtr()))
+					using (CurvePtr handle = new CurvePtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcCurve*)ptr;
+						m_pClass = (IMcCurve*)handle;
 					}
 				}
 				return m_pClass;

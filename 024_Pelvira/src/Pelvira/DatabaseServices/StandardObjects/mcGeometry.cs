@@ -26,9 +26,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (GeometryPtr ptr = new GeometryPtr((global::IUnknown*)GetIntPtr()))
+					using (GeometryPtr handle = new GeometryPtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcGeometry*)ptr;
+						m_pClass = (IMcGeometry*)handle;
 					}
 				}
 				return m_pClass;

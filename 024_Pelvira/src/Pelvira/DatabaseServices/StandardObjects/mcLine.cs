@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (LinePtr ptr = new LinePtr((global::IUnknown*)GetIntPtr()))
+					using (LinePtr handle = new LinePtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcLine*)ptr;
+						m_pClass = (IMcLine*)handle;
 					}
 				}
 				return m_pClass;

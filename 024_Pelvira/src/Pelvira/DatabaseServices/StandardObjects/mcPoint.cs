@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (PointPtr ptr = new PointPtr((global::IUnknown*)GetIntPtr()))
+					using (PointPtr handle = new PointPtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcPoint*)ptr;
+						m_pClass = (IMcPoint*)handle;
 					}
 				}
 				return m_pClass;

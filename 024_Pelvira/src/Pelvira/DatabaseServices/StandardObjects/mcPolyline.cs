@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (PolylinePtr ptr = new PolylinePtr((global::IUnknown*)GetIntPtr()))
+					using (PolylinePtr handle = new PolylinePtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcPolyline*)ptr;
+						m_pClass = (IMcPolyline*)handle;
 					}
 				}
 				return m_pClass;

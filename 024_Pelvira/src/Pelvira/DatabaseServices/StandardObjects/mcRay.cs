@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (RayPtr ptr = new RayPtr((global::IUnknown*)GetIntPtr()))
+					using (RayPtr handle = new RayPtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcRay*)ptr;
+						m_pClass = (IMcRay*)handle;
 					}
 				}
 				return m_pClass;

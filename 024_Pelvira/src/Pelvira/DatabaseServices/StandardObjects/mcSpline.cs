@@ -23,9 +23,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (SplinePtr ptr = new SplinePtr((global::IUnknown*)GetIntPtr()))
+					using (SplinePtr handle = new SplinePtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcSpline*)ptr;
+						m_pClass = (IMcSpline*)handle;
 					}
 				}
 				return m_pClass;

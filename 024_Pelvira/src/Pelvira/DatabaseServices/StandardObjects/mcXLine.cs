@@ -22,9 +22,9 @@ namespace Pelvira.DatabaseServices.StandardObjects
 			{
 				if (m_pClass == null)
 				{
-					using (XLinePtr ptr = new XLinePtr((global::IUnknown*)GetIntPtr()))
+					using (XLinePtr handle = new XLinePtr((global::IUnknown*)GetIntPtr()))
 					{
-						m_pClass = (IMcXLine*)ptr;
+						m_pClass = (IMcXLine*)handle;
 					}
 				}
 				return m_pClass;
