@@ -629,13 +629,13 @@ namespace Pelvira.Geometry
             {
                 return false;
             }
-            BoundBlock obj2 = obj as BoundBlock;
-            if ((global::System.Object)obj2 == null)
+            BoundBlock other = obj as BoundBlock;
+            if ((global::System.Object)other == null)
             {
                 return false;
             }
             // The same native comparison as ==, so Equals and == agree for non-null boxes.
-            bool result = mcadincl.MbbIsEqualTo3(m_pboundBlock, obj2.m_pboundBlock);
+            bool result = mcadincl.MbbIsEqualTo3(m_pboundBlock, other.m_pboundBlock);
             global::System.GC.KeepAlive(this);
             return result;
         }
