@@ -231,8 +231,7 @@ namespace Pelvira.Geometry
 			get
 			{
 				// Each read builds a new wrapper around what the native side returns.
-				EllipArc3d ellipArc3d = new EllipArc3d(MCNET_PLINE3DVT_GetEllipse(m_pUmObj));
-				return ellipArc3d;
+				return new EllipArc3d(MCNET_PLINE3DVT_GetEllipse(m_pUmObj));
 			}
 			set
 			{
@@ -248,8 +247,7 @@ namespace Pelvira.Geometry
 		{
 			get
 			{
-				NurbCurve3d nurbCurve3d = new NurbCurve3d(MCNET_PLINE3DVT_GetNurbCurve(m_pUmObj));
-				return nurbCurve3d;
+				return new NurbCurve3d(MCNET_PLINE3DVT_GetNurbCurve(m_pUmObj));
 			}
 			set
 			{
