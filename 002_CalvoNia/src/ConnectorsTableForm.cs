@@ -1442,7 +1442,7 @@ namespace CalvoNia
             {
                 uint event_customId = (uint)e.ClickedItem.Tag;
                 List<UInt64> remKeys = new List<ulong>();
-                if (event_customId == (uint)0)
+                if (event_customId == 0)
                 {
                     foreach (McDynPropObject2 obj in objSelList)
                     {

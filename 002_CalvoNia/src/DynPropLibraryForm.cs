@@ -470,7 +470,7 @@ namespace CalvoNia
         {
           string sUserName = XTool.GetAttributeValue(libNode.xNode, "name");
           string sDisplayName = McDynPropObject2.SystemKey2UserName("userName");
-          McDynPropertyImpl2 dp = new McDynPropertyImpl2(source, sMainCategory, "userName", sDisplayName, (object)sUserName);
+          McDynPropertyImpl2 dp = new McDynPropertyImpl2(source, sMainCategory, "userName", sDisplayName, sUserName);
           source.AddProperty(dp);
         }
         else if ("table" == libNode.xNode.Name)
@@ -478,13 +478,13 @@ namespace CalvoNia
           string sSysName = "sysName";
           string sUserName = XTool.GetAttributeValue(libNode.xNode, sSysName);
           string sDisplayName = McDynPropObject2.SystemKey2UserName(sSysName);
-          McDynPropertyImpl2 dp = new McDynPropertyImpl2(source, sMainCategory, sSysName, sDisplayName, (object)sUserName);
+          McDynPropertyImpl2 dp = new McDynPropertyImpl2(source, sMainCategory, sSysName, sDisplayName, sUserName);
           source.AddProperty(dp);
 
           sSysName = "userName";
           sUserName = XTool.GetAttributeValue(libNode.xNode, sSysName);
           sDisplayName = McDynPropObject2.SystemKey2UserName(sSysName);
-          dp = new McDynPropertyImpl2(source, sMainCategory, sSysName, sDisplayName, (object)sUserName);
+          dp = new McDynPropertyImpl2(source, sMainCategory, sSysName, sDisplayName, sUserName);
           source.AddProperty(dp);
 
           sSysName = "table";
@@ -532,7 +532,7 @@ namespace CalvoNia
           {
             String sVal = XTool.GetAttributeValue(libNode.xNode, nextField);
             String sDisplayName = McDynPropObject2.SystemKey2UserName(nextField);
-            McDynPropertyImpl2 dp = new McDynPropertyImpl2(source, sMainCategory, nextField, sDisplayName, (object)sVal);
+            McDynPropertyImpl2 dp = new McDynPropertyImpl2(source, sMainCategory, nextField, sDisplayName, sVal);
             if ("SystemComboBox" == sValType)
             {
               dp.SetReadOnly(true);
@@ -541,7 +541,7 @@ namespace CalvoNia
             {
               // CheckBox values are stored as text in the XML but edited as bool. Any value other
               // than "true", ignoring case, reads as false.
-              dp.Value = (object)(sVal.ToLower() == "true");
+              dp.Value = sVal.ToLower() == "true";
             }
             if ("ComboBox" == sValType && "value" == nextField)
             {
@@ -2350,23 +2350,23 @@ namespace CalvoNia
         //ctrlType attribute --------->
         XTool.AddCreateAttribute(nwXmlNode, "ctrlType", sNodeType);
         //dataType attribute --------->
-        XTool.AddCreateAttribute(nwXmlNode, "dataType", ((string)"CheckBox" == sNodeType) ? ("bool") : ("string"));
+        XTool.AddCreateAttribute(nwXmlNode, "dataType", ("CheckBox" == sNodeType) ? ("bool") : ("string"));
         //depend attribute (default - none)
         XTool.AddCreateAttribute(nwXmlNode, "depend", McDynPropertyImpl2.DependTypes.None.ToString());
         // A new ComboBox gets two placeholder items by default. Under a table it gets one item per
         // row instead, so it lines up with the existing columns.
-        if ((string)"ComboBox" == sNodeType)
+        if ("ComboBox" == sNodeType)
         {
           //fixed attribute (default - true) ComboBox only
           XTool.AddCreateAttribute(nwXmlNode, "fixed", "true");
           //maxCount attribute (default - empty) ComboBox only
           XTool.AddCreateAttribute(nwXmlNode, "maxCount", string.Empty);
         }
-        if ((string)"CheckBox" == sNodeType)
+        if ("CheckBox" == sNodeType)
         {
           XTool.AddCreateAttribute(nwXmlNode, "value", "true");
         }
-        else if ((string)"ComboBox" == sNodeType)
+        else if ("ComboBox" == sNodeType)
         {
           XTool.AddCreateAttribute(nwXmlNode, "value", Properties.Resources.IDS_STRING + "1");
         }
@@ -2375,7 +2375,7 @@ namespace CalvoNia
           XTool.AddCreateAttribute(nwXmlNode, "value", string.Empty);
         }
 
-        if ((string)"ComboBox" == sNodeType)
+        if ("ComboBox" == sNodeType)
         {
           int nCountSubItems = 2;
           List<string> listSubItems = new List<string>();

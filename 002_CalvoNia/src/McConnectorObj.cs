@@ -16,7 +16,7 @@ namespace CalvoNia
 	/// Соединитель
 	/// </summary>
 	/// Класс устарел
-	[CustomEntity(625, "74924BCD-93F9-4CE3-962D-CAF0A145D91C", (string)null, "CalvoNia.Properties.Resources.resources/IDS_CONNECTOR")]
+	[CustomEntity(625, "74924BCD-93F9-4CE3-962D-CAF0A145D91C", null, "CalvoNia.Properties.Resources.resources/IDS_CONNECTOR")]
 	[ObsoleteEntity]
 	[Serializable]
 	public class McConnectorObj: McDynPropObject, IWizSymbol, IPointEntity, IMcConvertableToNewVersion

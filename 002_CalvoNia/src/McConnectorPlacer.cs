@@ -48,11 +48,11 @@ namespace CalvoNia
             vSide = Vector3d.Identity;
             if (null == args)
                 return false;
-            Vector3d vNormal = ((PlaneEnt3d)args.ViewPlane).Normal;
+            Vector3d vNormal = args.ViewPlane.Normal;
             if (vNormal.IsZeroLength(Main.tol))
                 return false;
             Curve3d curveRoute = args.Geometry.AsCurve();
-            if (null == (GeEntity3d)curveRoute)
+            if (null == curveRoute)
                 return false;
             Point3d ptStart = Point3d.Origin;
             if (!curveRoute.HasStartPoint(ref ptStart))
@@ -65,7 +65,7 @@ namespace CalvoNia
             if (!cProject.IsKindOf(GeEntityId.geCurve3d))
                 return false;
             Curve3d cRoute = cProject as Curve3d;
-            if (null == (GeEntity3d)cRoute)
+            if (null == cRoute)
                 return false;
 
             Point3d ptMouse = args.RawPoint.Project(vPlaneProject, vNormal);
@@ -99,8 +99,8 @@ namespace CalvoNia
                 m_object.ucsOrigin = args.Point;
                 // Placement adds the object with Visibility 0, so it is shown only once the cursor
                 // first moves.
-                if ((m_object as McEntity).DbEntity.Visibility == 0.0d)
-                    (m_object as McEntity).DbEntity.Visibility = 1.0d;
+                if (m_object.DbEntity.Visibility == 0.0d)
+                    m_object.DbEntity.Visibility = 1.0d;
 
                 bool isTraceAttach = false;
                 McTraceObj2 traceObj = null;
@@ -131,7 +131,7 @@ namespace CalvoNia
                             if (McDynPropObject2.IsEnableConnectionTo(m_object, traceObj))
                             {
                                 isTraceAttach = true;
-                                gpNew = ((McCustomBase)traceObj).OnGetParamAtPoint(traceCurve.ClosestPointTo(m_object.ucsOrigin));
+                                gpNew = traceObj.OnGetParamAtPoint(traceCurve.ClosestPointTo(m_object.ucsOrigin));
                                 if (null != gpNew)
                                     m_object.Param = gpNew;
                             }
@@ -154,7 +154,7 @@ namespace CalvoNia
                     // none.
                     if (null == geometry || geometry.GeometryType == EntityGeomType.kNull)
                         geometry = args.Geometry;
-                    Vector3d vd = Main.GetGeomParamDirection(geometry, m_object.ucsOrigin, (Main.GeomDirectionModes)((int)(long)m_object.Param.Data));
+                    Vector3d vd = Main.GetGeomParamDirection(geometry, m_object.ucsOrigin, (Main.GeomDirectionModes)((int)m_object.Param.Data));
                     if (!isTraceAttach &&
                         !vd.IsZeroLength(Main.tol))
                     {
@@ -180,7 +180,7 @@ namespace CalvoNia
                     if (isTraceAttach)
                     {
                         m_object.Param.Data = 1;
-                        vd = Main.GetGeomParamDirection(geometry, m_object.ucsOrigin, (Main.GeomDirectionModes)((int)(long)m_object.Param.Data));
+                        vd = Main.GetGeomParamDirection(geometry, m_object.ucsOrigin, (Main.GeomDirectionModes)((int)m_object.Param.Data));
                         Point3d ptProject = traceCurve.ClosestPointTo(args.RawPoint);
                         // Perpendicular from the cursor to the route tangent line; it becomes the
                         // connector's Y axis.

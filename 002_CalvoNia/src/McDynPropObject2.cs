@@ -304,7 +304,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             {
                 info.Add(p + "SVMC", false);
             }
-            info.Add(p + "Dpnd", (McDynPropertyImpl2.DependTypes)(val.Depend));
+            info.Add(p + "Dpnd", val.Depend);
             info.Add(p + "Cat", val.Category);
             info.Add(p + "UnCt", val.UnitCategory);
             info.Add(p + "UnNm", val.UnitName);
@@ -316,8 +316,8 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         while (markerEnum.MoveNext())
         {
             string p = "marker" + nCount1.ToString() + ".";
-            info.Add(p + "Key", (Int64)(markerEnum.Current.Key));
-            info.Add(p + "Value", (McObjectId)(markerEnum.Current.Value));
+            info.Add(p + "Key", markerEnum.Current.Key);
+            info.Add(p + "Value", markerEnum.Current.Value);
             nCount1++;
         }
 
@@ -1339,7 +1339,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             if (objTrace.IsMeasureLinetype())
             {
                 var eCat = MeasureCategory.Linear;
-                var eName = ((DocumentDefaults)new DocumentDefaultsImpl()).getUnitName(eCat);
+                var eName = new DocumentDefaultsImpl().getUnitName(eCat);
                 sLenUnit = UnitUtils.GetUnitString(eCat, eName);
             }
             string sCatLT = objGroup;
@@ -2424,7 +2424,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
                             LinetypeParameter lpParam = listPrm[nP];
                             if (lpParam.typeParam == param)
                             {
-                                TypeCode codePrm = System.Type.GetTypeCode(((object)lpParam.Value).GetType());
+                                TypeCode codePrm = System.Type.GetTypeCode(lpParam.Value.GetType());
                                 TypeCode codeMem = System.Type.GetTypeCode(newProp.Value.GetType());
                                 if (codePrm == codeMem)
                                 {
@@ -2460,7 +2460,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
             {
                 if (newProp.Value is Int32)
                 {
-                    this.ZOrder = (double)((Int32)newProp.Value);
+                    this.ZOrder = (Int32)newProp.Value;
                 }
             }
             //convert string values through the existing property's converter
@@ -2566,7 +2566,7 @@ public class McDynPropObject2 : McOverlappedBase, IMcDynamicProperties
         }
         else if (propSeted.Name == ("SystemEditBox_order"))
         {
-            this.ZOrder = (double)((Int32)propSeted.Value);
+            this.ZOrder = (Int32)propSeted.Value;
         }
         else
         {

@@ -445,7 +445,7 @@ namespace CalvoNia
         m_Owner.OnSetNewPropertyValue(this);		// устанавливаем для табличек, временно - здесь
 		m_Owner.OnUpdatePropertyTakeSource(this);	// анализуем если ссылочное св-во
 		m_Owner.OnUpdatePropertySyncColumn(this);	// анализуем если колоночное связанное св-во, можно ведь через Tag реализовать тоже, но не в этом смысле
-        m_Owner.ObjNetState |= (UInt32)NetStates.ChangedData;    // вроде вызывать принудительно нужно там где изменения будут важны, например для свойств от св-на
+        m_Owner.ObjNetState |= NetStates.ChangedData;    // вроде вызывать принудительно нужно там где изменения будут важны, например для свойств от св-на
         return true;
     }   // SetValue
 
@@ -477,7 +477,7 @@ namespace CalvoNia
             // These system names are hidden from the property window.
             if ("ctrlType" == m_sSystemName || "dataType" == m_sSystemName)
             {   // скрываем
-                return (ExAttributesProperties)(ExAttributesProperties.Hided);
+                return ExAttributesProperties.Hided;
             }
             else if ("TemplateCmd" == m_sSystemName || "CustomLT" == m_sSystemName)
             {   // Присваиваем для автобот-рисования
@@ -490,7 +490,7 @@ namespace CalvoNia
                     return (ExAttributesProperties.AsComponentOfAutoDraw | ExAttributesProperties.IsPropertyTakeSource);
                 }
             }
-            return (ExAttributesProperties)(ExAttributesProperties.None);
+            return ExAttributesProperties.None;
         }  // get
     }   // ExtendedAtributes
     public override Units.MeasureCategory UnitCategory

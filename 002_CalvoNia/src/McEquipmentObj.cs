@@ -15,7 +15,7 @@ namespace CalvoNia
 	/// <summary>
 	/// оборудование
 	/// </summary>
-    [CustomEntity(624, "585BE51F-FEA9-4485-99B6-46A60BE67450", (string)null, "CalvoNia.Properties.Resources.resources/IDS_EQUIPMENT")]
+    [CustomEntity(624, "585BE51F-FEA9-4485-99B6-46A60BE67450", null, "CalvoNia.Properties.Resources.resources/IDS_EQUIPMENT")]
 	[ObsoleteEntity]
 	[Serializable]
 	public class McEquipmentObj: McDynPropObject, IAreaObject, IPointEntity, IMcConvertableToNewVersion

@@ -49,8 +49,8 @@ namespace CalvoNia
 				if (m_ucsOrigin.IsEqualTo(value, Main.tol)) return;
 				if (!TryModify()) return;
 				m_ucsOrigin = value;
-				m_ObjectNetState |= (uint)
-					NetStates.ChangedGeometry;
+				m_ObjectNetState |=
+                    NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -62,8 +62,8 @@ namespace CalvoNia
 				if (m_ucsX.IsEqualTo(value, Main.tol)) return;
 				if (!TryModify()) return;
 				m_ucsX = value;
-				m_ObjectNetState |= (uint)
-					NetStates.ChangedGeometry;
+				m_ObjectNetState |=
+                    NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -75,8 +75,8 @@ namespace CalvoNia
 				if (m_ucsY.IsEqualTo(value, Main.tol)) return;
 				if (!TryModify()) return;
 				m_ucsY = value;
-				m_ObjectNetState |= (uint)
-					NetStates.ChangedGeometry;
+				m_ObjectNetState |=
+                    NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -100,8 +100,8 @@ namespace CalvoNia
 				// The list is stored as given, not copied, so later changes the caller makes to it
 				// affect this object.
 				m_arrGraphics = value;
-				m_ObjectNetState |= (uint)
-					NetStates.ChangedGeometry;
+				m_ObjectNetState |=
+                    NetStates.ChangedGeometry;
 			}
 		}
 		[Browsable(false)]
@@ -135,7 +135,7 @@ namespace CalvoNia
 				if (!TryModify()) return;
 				m_uidTraceTemplate = value;
 				m_ObjectNetState |=
-					(uint)NetStates.ChangedData;
+                    NetStates.ChangedData;
 			}
 		}
 		public List<Polyline3d> GetArea()
@@ -438,7 +438,7 @@ namespace CalvoNia
 			// stored moves alone.
 			if (!DbEntity.ID.IsNull)
 			{
-				m_ObjectNetState |= (uint)NetStates.ChangedGeometry;
+				m_ObjectNetState |= NetStates.ChangedGeometry;
 				foreach (McObjectId idChild in DbEntity.ChildrenIds)
 				{
 					McDynPropObject2 obj = idChild.GetObject()
@@ -447,7 +447,7 @@ namespace CalvoNia
 					{
 						obj.TryModify();
 						obj.OnTransform(tfm);
-						obj.ObjNetState |= (uint)NetStates.ChangedGeometry;
+						obj.ObjNetState |= NetStates.ChangedGeometry;
 					}
 				}
 			}

@@ -231,7 +231,7 @@ namespace CalvoNia
       // The object is excluded from the jig's picking so the cursor never snaps to or hits the
       // object being placed.
       m_jig.ExcludeObject(m_object.ID);
-      string strRedirect = string.Format(McContext.GetCulture(), Properties.Resources.IDS_CMD_DIALOG, (int)100);
+      string strRedirect = string.Format(McContext.GetCulture(), Properties.Resources.IDS_CMD_DIALOG, 100);
       string strCommands = "2;-1;-1" + strRedirect;
       m_jig.SetCommands(strCommands);
       m_jig.AutoHighlight = true;

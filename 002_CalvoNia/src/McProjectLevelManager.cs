@@ -635,7 +635,7 @@ namespace CalvoNia
         if (QueryNetObjects.AllEquipment == queryType)
         {
           // Общее кол-во подчинённых узлов
-          oValue = node.CustomProperties.GetValueEx("ChildrenCount", (Int32)0);
+          oValue = node.CustomProperties.GetValueEx("ChildrenCount", 0);
           if (typeof(Int32) == oValue.GetType())
             CustomInfo.ChildrenCount = (Int32)oValue;
 
@@ -646,7 +646,7 @@ namespace CalvoNia
             CustomInfo.Direction = (Vector3d)oValue;
 
           // Привязка к шаблону трассы для автотрассовки
-          oValue = node.CustomProperties.GetValueEx("TemplateTraceUid", (Int32)0);
+          oValue = node.CustomProperties.GetValueEx("TemplateTraceUid", 0);
           if (typeof(Int64) == oValue.GetType())
             CustomInfo.TemplateTraceUId = (Int64)oValue;
         }
@@ -662,7 +662,7 @@ namespace CalvoNia
             CustomInfo.Direction = (Vector3d)oValue;
 
           // Привязка к шаблону трассы для автотрассовки
-          oValue = node.CustomProperties.GetValueEx("TemplateTraceUid", (Int32)0);
+          oValue = node.CustomProperties.GetValueEx("TemplateTraceUid", 0);
           if (typeof(Int64) == oValue.GetType())
             CustomInfo.TemplateTraceUId = (Int64)oValue;
         }
@@ -1039,7 +1039,7 @@ namespace CalvoNia
               // The arc is rebuilt with the start point as its reference vector and a start angle
               // of 0. The stored Start therefore sets the arc's orientation, and the stored End is
               // kept only as a point.
-              Vector3d vecD = (Vector3d)(segCur.ptStart - ptCenter);
+              Vector3d vecD = segCur.ptStart - ptCenter;
 
               segCur.geom = new CircArc3d(ptCenter, vecNormal, vecD, vecD.Length, 0, dbAngle);
               segCur.gType = EntityGeomType.kCircArc;
@@ -1158,16 +1158,16 @@ namespace CalvoNia
         McObjNode nodeObj = entity.ProjectNode;
         if (null != nodeObj)
         {
-          McInsertionNode insertNode = (McInsertionNode)nodeObj.Parent;
+          McInsertionNode insertNode = nodeObj.Parent;
           if (null != insertNode)
           {
-            McPrjNode nodeSublist = (McPrjNode)insertNode.Parent;
+            McPrjNode nodeSublist = insertNode.Parent;
             if (null != nodeSublist)
             {
-              McPrjNode nodeList = (McPrjNode)nodeSublist.Parent;
+              McPrjNode nodeList = nodeSublist.Parent;
               if (null != nodeList)
               {
-                McPrjNode nodeRoot = (McPrjNode)nodeList.Parent;
+                McPrjNode nodeRoot = nodeList.Parent;
                 if (null != nodeRoot)
                 {
                   try
@@ -1195,10 +1195,10 @@ namespace CalvoNia
         McObjNode nodeObj = entity.ProjectNode;
         if (null != nodeObj)
         {
-          McInsertionNode insertNode = (McInsertionNode)nodeObj.Parent;
+          McInsertionNode insertNode = nodeObj.Parent;
           if (null != insertNode)
           {
-            McPrjNode nodeSublist = (McPrjNode)insertNode.Parent;
+            McPrjNode nodeSublist = insertNode.Parent;
             if (null != nodeSublist)
             {
               project = nodeSublist.Project;

@@ -18,7 +18,7 @@ namespace CalvoNia
     /// <summary>
     /// Соответствует старой версии
     /// </summary>
-    [CustomEntity(634,"C130548E-370C-4BB6-8A7B-6ADF7AE08526",(string)null,"CalvoNia.Properties.Resources.resources/IDS_SCHEMATIC_LINKS")]
+    [CustomEntity(634,"C130548E-370C-4BB6-8A7B-6ADF7AE08526", null, "CalvoNia.Properties.Resources.resources/IDS_SCHEMATIC_LINKS")]
     [ObsoleteEntity]
     [Serializable]
     public class McSchematicLinksObj :

@@ -572,14 +572,14 @@ namespace CalvoNia
 					placeNear.bHasDirection = bHasDirection;
 					LineSeg3d lnSeg = new LineSeg3d(seg.ptStart, seg.ptEnd);
 					Point3d ptNearInLine = ((LineEnt3d)lnSeg).Line.ClosestPointTo(pnt.pos);
-					Point3d ptNearInSeg = ((Curve3d)lnSeg).ClosestPointTo(pnt.pos);
+					Point3d ptNearInSeg = lnSeg.ClosestPointTo(pnt.pos);
 					Point3d pntDirection = Point3d.Origin;
 
 					if (placeNear.bHasDirection)
                     {
 						// A connector direction perpendicular to the line never meets it, so the
 						// plain nearest point is used instead.
-						if (vecDirection.IsPerpendicularTo(((LineEnt3d)lnSeg).Direction, Main.tol))
+						if (vecDirection.IsPerpendicularTo(lnSeg.Direction, Main.tol))
 						{
 							placeNear.bHasDirection = false;
 						}
@@ -594,7 +594,7 @@ namespace CalvoNia
 							// away from the line with direction (1,0,0) gives a point 3 units
 							// along X. Its nearest place on the segment becomes the join target.
 							pntDirection = pntStartPerp + vecDirPerp * vectorTmp.Length;
-							ptNearInSeg = ((Curve3d)lnSeg).ClosestPointTo(pntDirection);
+							ptNearInSeg = lnSeg.ClosestPointTo(pntDirection);
 						}					
 					}
 					else
@@ -625,7 +625,7 @@ namespace CalvoNia
 					placeNear.SegSchemeId = seg.SchemeId;
                     // The squared length is enough, because it is only compared with other squared
                     // lengths.
-                    placeNear.rDistParam = ((Vector3d)(ptNearInSeg - pnt.pos)).LengthSqrd;
+                    placeNear.rDistParam = (ptNearInSeg - pnt.pos).LengthSqrd;
 					placeNear.ptNear = ptNearInSeg;
 					placeNear.ptDirection = pntDirection; 
 					listPlaceNear.Add(placeNear);

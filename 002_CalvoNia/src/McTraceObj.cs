@@ -16,7 +16,7 @@ namespace CalvoNia
 	/// <summary>
 	/// Трасса
 	/// </summary>
-	[CustomEntity(626,"239F72E3-0BDF-466f-9A40-835D39FF14A0", (string)null, "CalvoNia.Properties.Resources.resources/IDS_TRACE")]
+	[CustomEntity(626,"239F72E3-0BDF-466f-9A40-835D39FF14A0", null, "CalvoNia.Properties.Resources.resources/IDS_TRACE")]
 	[ObsoleteEntity]
 	[Serializable]
 	public class McTraceObj: McDynPropObject, IPathEntity, IMcConvertableToNewVersion

@@ -1402,7 +1402,7 @@ namespace CalvoNia
                     McGeomParam newParamAlign = null;
                     if (obj is McTraceObj2)
                     {
-                        newParamAlign = (obj as McEntity).DbEntity.GetParamAtPoint(grip.Position + offset);
+                        newParamAlign = obj.DbEntity.GetParamAtPoint(grip.Position + offset);
                     }
                     else if (obj is McConnectorObj2)
                     {

@@ -403,7 +403,7 @@ namespace CalvoNia
                 }
 
                 NodeEquipment = new TreeNode();
-                NodeEquipment.Text = (string)Properties.Resources.IDS_EQUIPMENT;
+                NodeEquipment.Text = Properties.Resources.IDS_EQUIPMENT;
                 NodeEquipment.Name = m_sKeyGroupEquipment;
                 // Group nodes carry an int Tag of -1 rather than a uint, which makes
                 // BeforeLabelEdit refuse to rename them and keeps them out of the uint casts
@@ -417,7 +417,7 @@ namespace CalvoNia
                 AddObjectsNodes(mgrTop, NodeEquipment, QueryNetObjects.AllEquipment, m_sKeyEquipment);
 
                 NodeTrace = new TreeNode();
-                NodeTrace.Text = (string)Properties.Resources.IDS_TRACES;
+                NodeTrace.Text = Properties.Resources.IDS_TRACES;
                 NodeTrace.Name = m_sKeyGroupTrace;
                 NodeTrace.Tag = -1;
                 NodeTrace.SelectedImageIndex = NodeTrace.ImageIndex = McDynPropObject2.GetObjectImageIndex(821);
@@ -425,7 +425,7 @@ namespace CalvoNia
                 AddObjectsNodes(mgrTop, NodeTrace, QueryNetObjects.AllTraces, m_sKeyTrace);
 
                 NodeConnector = new TreeNode();
-                NodeConnector.Text = (string)Properties.Resources.IDS_CONNECTORS;
+                NodeConnector.Text = Properties.Resources.IDS_CONNECTORS;
                 NodeConnector.Name = m_sKeyGroupConnector;
                 NodeConnector.Tag = -1;
                 NodeConnector.SelectedImageIndex = NodeConnector.ImageIndex = McDynPropObject2.GetObjectImageIndex(820);
@@ -688,11 +688,11 @@ namespace CalvoNia
             // tracing item for a network node can appear.
             if (m_TreeState == SwitchTreeStates.NetWorks)
             {
-                ToolStripMenuItem menu_new = new ToolStripMenuItem((string)Properties.Resources.IDS_CREATE_NEW_NETWORK);
+                ToolStripMenuItem menu_new = new ToolStripMenuItem(Properties.Resources.IDS_CREATE_NEW_NETWORK);
                 menu_new.Tag = NetTreeViewSwitchCommands.CreateNewNetwork;
                 menu.Items.Add(menu_new);
 
-                ToolStripMenuItem menu_edit = new ToolStripMenuItem((string)Properties.Resources.IDS_EDIT_CHECKED_OBJECTD);
+                ToolStripMenuItem menu_edit = new ToolStripMenuItem(Properties.Resources.IDS_EDIT_CHECKED_OBJECTD);
                 menu_edit.Tag = NetTreeViewSwitchCommands.EditCheckedObjects;
                 // Editing is offered only while at least one object node is checked.
                 menu_edit.Enabled = (m_hsetCheckedNodes.Count > 0);
@@ -700,7 +700,7 @@ namespace CalvoNia
 
                 menu.Items.Add(new ToolStripSeparator());
 
-                ToolStripMenuItem menu_rebuild = new ToolStripMenuItem((string)Properties.Resources.IDS_REFRESH);
+                ToolStripMenuItem menu_rebuild = new ToolStripMenuItem(Properties.Resources.IDS_REFRESH);
                 menu_rebuild.Tag = NetTreeViewSwitchCommands.RebuildTree;
                 menu.Items.Add(menu_rebuild);
             }
@@ -711,7 +711,7 @@ namespace CalvoNia
             {
                 menu.Items.Add(new ToolStripSeparator());
 
-                ToolStripMenuItem menu_torasingMake = new ToolStripMenuItem((string)Properties.Resources.IDS_MAKE_TRACING);
+                ToolStripMenuItem menu_torasingMake = new ToolStripMenuItem(Properties.Resources.IDS_MAKE_TRACING);
                 menu_torasingMake.Tag = NetTreeViewSwitchCommands.TracingAdd;
                 menu.Items.Add(menu_torasingMake);
             }

@@ -352,7 +352,7 @@ namespace CalvoNia
 
                 // By default the template is stored in unscaled units. With a style Scale of 100,
                 // the graphics are multiplied by 0.01.
-                double measureScale = (double)1 / measureScaleAtUcs;
+                double measureScale = 1 / measureScaleAtUcs;
 
                 // Тип объекта оборудования.
                 const int equipmentType = 822;

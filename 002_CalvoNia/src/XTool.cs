@@ -62,8 +62,8 @@ namespace CalvoNia
       out Element elemLib,
       out Pelvira.DataServices.Document docLib)
     {
-      elemLib = (Element) null;
-      docLib = (Pelvira.DataServices.Document) null;
+      elemLib = null;
+      docLib = null;
       connection = new Connection();
       if (connection == null)
         return false;
@@ -133,8 +133,8 @@ namespace CalvoNia
       out Element elemLib,
       out Pelvira.DataServices.Document docLib)
     {
-      elemLib = (Element) null;
-      docLib = (Pelvira.DataServices.Document) null;
+      elemLib = null;
+      docLib = null;
       connection = new Connection();
       if (connection == null)
         return false;
@@ -219,7 +219,7 @@ namespace CalvoNia
       if (binaryData == null || binaryData.Length == 0)
         return false;
       string defaultLibraryPath = XTool.GetDefaultLibraryPath();
-      FileStream fileStream = (FileStream) null;
+      FileStream fileStream = null;
       if (System.IO.File.Exists(defaultLibraryPath))
       {
         // An existing file is truncated first. OpenOrCreate alone would leave stale bytes past the
@@ -289,7 +289,7 @@ namespace CalvoNia
       bool flag = System.IO.File.Exists(defaultLibraryPath);
       if (!flag)
         flag = this.CreateDefaultLibraryXml(defaultLibraryPath);
-      return flag ? this.LoadLibraryXml(defaultLibraryPath) : (McXPropLibrary) null;
+      return flag ? this.LoadLibraryXml(defaultLibraryPath) : null;
     }
 
     /// <summary>Инициализировать набор записей из XML файла</summary>
@@ -299,7 +299,7 @@ namespace CalvoNia
       bool flag = System.IO.File.Exists(defaultLibraryPath);
       if (!flag)
         flag = this.CreateDefaultLibraryXml(defaultLibraryPath);
-      return flag ? this.LoadSystemRecordsXml(defaultLibraryPath) : (McXRecordSet) null;
+      return flag ? this.LoadSystemRecordsXml(defaultLibraryPath) : null;
     }
 
     /// <summary>Создать xml файл настроек по умолчанию</summary>
@@ -313,10 +313,10 @@ namespace CalvoNia
         XmlDocument xmlDocument = new XmlDocument();
         // The version written here is the literal 1.1, matching m_nxLibraryMajorVer and
         // m_nxLibraryMinorVer. It must be kept in step with those constants by hand.
-        string str = "<?xml version='1.0' encoding='utf-8' standalone='yes'?>" + string.Format((IFormatProvider) McContext.GetCulture(), "<{0} version='{1}.{2}'></{3}>", (object) "root", (object) 1, (object) 1, (object) "root");
-        xmlDocument.Load((TextReader) new StringReader(str));
+        string str = "<?xml version='1.0' encoding='utf-8' standalone='yes'?>" + string.Format(McContext.GetCulture(), "<{0} version='{1}.{2}'></{3}>", "root", 1, 1, "root");
+        xmlDocument.Load(new StringReader(str));
         XmlNode xmlNode = xmlDocument.SelectSingleNode("root");
-        xmlNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_CTRL_TYPES));
+        xmlNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_CTRL_TYPES));
         XmlNode ctrlTypesNode = xmlDocument.CreateElement("CtrlTypes");
         string[] ctrlTypes = new string[4]
         {
@@ -332,7 +332,7 @@ namespace CalvoNia
           ctrlTypesNode.AppendChild(typeNode);
         }
         xmlNode.AppendChild(ctrlTypesNode);
-        xmlNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_DATA_TYPES));
+        xmlNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_DATA_TYPES));
         XmlNode dataTypesNode = xmlDocument.CreateElement("DataTypes");
         string[] dataTypes = new string[8]
         {
@@ -352,9 +352,9 @@ namespace CalvoNia
           dataTypesNode.AppendChild(typeNode);
         }
         xmlNode.AppendChild(dataTypesNode);
-        xmlNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_ATTRIBUTES));
+        xmlNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_ATTRIBUTES));
         XmlNode attributesNode = xmlDocument.CreateElement("Attributes");
-        attributesNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_COMMON_ATTRIBUTES));
+        attributesNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_COMMON_ATTRIBUTES));
         XmlNode commonAttrsNode = xmlDocument.CreateElement("CommonAttributes");
         string[] commonAttrs = new string[6]
         {
@@ -372,7 +372,7 @@ namespace CalvoNia
           commonAttrsNode.AppendChild(attrNode);
         }
         attributesNode.AppendChild(commonAttrsNode);
-        attributesNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_DIGIT_ATTRIBUTES));
+        attributesNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_DIGIT_ATTRIBUTES));
         XmlNode digitAttrsNode = xmlDocument.CreateElement("DigitAttributes");
         string[] digitAttrs = new string[2]{ "min", "max" };
         for (int index = 0; index < digitAttrs.Length; ++index)
@@ -382,7 +382,7 @@ namespace CalvoNia
           digitAttrsNode.AppendChild(attrNode);
         }
         attributesNode.AppendChild(digitAttrsNode);
-        attributesNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_REAL_ATTRIBUTES));
+        attributesNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_REAL_ATTRIBUTES));
         XmlNode realAttrsNode = xmlDocument.CreateElement("RealAttributes");
         string[] realAttrs = new string[2]
         {
@@ -396,7 +396,7 @@ namespace CalvoNia
           realAttrsNode.AppendChild(attrNode);
         }
         attributesNode.AppendChild(realAttrsNode);
-        attributesNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_LIST_ATTRIBUTES));
+        attributesNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_LIST_ATTRIBUTES));
         XmlNode listAttrsNode = xmlDocument.CreateElement("ListAttributes");
         string[] listAttrs = new string[2]
         {
@@ -411,7 +411,7 @@ namespace CalvoNia
         }
         attributesNode.AppendChild(listAttrsNode);
         xmlNode.AppendChild(attributesNode);
-        xmlNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_SYSTEM_RECORDS));
+        xmlNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_SYSTEM_RECORDS));
         XmlNode sysRecordsNode = xmlDocument.CreateElement("SysRecords");
         XmlNode recordNode = xmlDocument.CreateElement("record");
         XTool.AddCreateAttribute(recordNode, "name", "ConnectType");
@@ -432,7 +432,7 @@ namespace CalvoNia
           XTool.LocalizedKey("value") + "1",
           XTool.LocalizedKey("value") + "2"
         };
-        xmlNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_SYSTEM_PROPERTIES));
+        xmlNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_SYSTEM_PROPERTIES));
         XmlNode systemPropsNode = xmlDocument.CreateElement("SystemProperties");
         XmlNode editGroup = xmlDocument.CreateElement("group");
         XTool.AddCreateAttribute(editGroup, "name", XTool.LocalizedKey("EditBoxes"));
@@ -488,7 +488,7 @@ namespace CalvoNia
         XTool.AddCreateProperty(comboGroup, "SystemEditBox", "order", "1", false, ref propCount);
         systemPropsNode.AppendChild(comboGroup);
         xmlNode.AppendChild(systemPropsNode);
-        xmlNode.AppendChild((XmlNode) xmlDocument.CreateComment(Resources.IDS_USER_PROPERTIES));
+        xmlNode.AppendChild(xmlDocument.CreateComment(Resources.IDS_USER_PROPERTIES));
         XmlNode userPropsNode = xmlDocument.CreateElement("UserProperties");
         xmlNode.AppendChild(userPropsNode);
         xmlDocument.Save(sFilePath);
@@ -511,13 +511,13 @@ namespace CalvoNia
       ref int nPropCount)
     {
       if (xNode == null || xNode.OwnerDocument == null)
-        return (XmlNode) null;
+        return null;
       try
       {
         XmlNode node = xNode.OwnerDocument.CreateElement("prop");
         string sysName = sCtrlType + "_" + sValType;
         if (bAutoIncSysName)
-          sysName += nPropCount.ToString((IFormatProvider) McContext.GetCulture());
+          sysName += nPropCount.ToString(McContext.GetCulture());
         string userName = XTool.LocalizedKey(sCtrlType) + " :" + sValType;
         // System combo boxes get a fixed sysName without a counter, and a localized name of the
         // data type only.
@@ -558,7 +558,7 @@ namespace CalvoNia
       catch (Exception ex)
       {
         McContext.DebugOutputMessage(ex);
-        return (XmlNode) null;
+        return null;
       }
     }
 
@@ -568,7 +568,7 @@ namespace CalvoNia
       // An empty or null list adds nothing and returns null, so no empty ListItems element is ever
       // written.
       if (xNode == null || xNode.OwnerDocument == null || items == null || items.Length < 1)
-        return (XmlNode) null;
+        return null;
       try
       {
         XmlNode newChild = xNode.OwnerDocument.CreateElement("ListItems");
@@ -583,7 +583,7 @@ namespace CalvoNia
       catch (Exception ex)
       {
         McContext.DebugOutputMessage(ex);
-        return (XmlNode) null;
+        return null;
       }
     }
 
@@ -591,7 +591,7 @@ namespace CalvoNia
     public static XmlAttribute AddCreateAttribute(XmlNode xNode, string sName, string sValue)
     {
       if (xNode == null || xNode.OwnerDocument == null)
-        return (XmlAttribute) null;
+        return null;
       try
       {
         XmlAttribute attribute = xNode.OwnerDocument.CreateAttribute(sName);
@@ -602,7 +602,7 @@ namespace CalvoNia
       catch (Exception ex)
       {
         McContext.DebugOutputMessage(ex);
-        return (XmlAttribute) null;
+        return null;
       }
     }
 
@@ -610,7 +610,7 @@ namespace CalvoNia
     public static XmlAttribute GetAttribute(XmlNode xNode, string sName)
     {
       if (xNode == null)
-        return (XmlAttribute) null;
+        return null;
       try
       {
         return xNode.Attributes.GetNamedItem(sName) as XmlAttribute;
@@ -618,7 +618,7 @@ namespace CalvoNia
       catch (Exception ex)
       {
         McContext.DebugOutputMessage(ex);
-        return (XmlAttribute) null;
+        return null;
       }
     }
 
@@ -659,14 +659,14 @@ namespace CalvoNia
           library.VirtualRoot.SubNodes.Add(propGroupNode);
           XTool.LoadProperyGroup(rootGroup, propGroupNode, library);
         }
-        xmlDocument = (XmlDocument) null;
+        xmlDocument = null;
         return library;
       }
       catch (Exception ex)
       {
         McContext.DebugOutputMessage(ex);
       }
-      return (McXPropLibrary) null;
+      return null;
     }
 
     /// <summary>Перезагрузить узлы библиотеки свойств из загруженного документа xml</summary>
@@ -708,14 +708,14 @@ namespace CalvoNia
           XmlNodeList xListRecords = node.SelectNodes("record");
           XTool.LoadSystemRecords(xListRecords, xRecords);
         }
-        xmlDocument = (XmlDocument) null;
+        xmlDocument = null;
         return xRecords;
       }
       catch (Exception ex)
       {
         McContext.DebugOutputMessage(ex);
       }
-      return (McXRecordSet) null;
+      return null;
     }
 
     /// <summary>Загрузить набор записей из XML файла</summary>
@@ -726,7 +726,7 @@ namespace CalvoNia
       foreach (XmlNode xListRecord in xListRecords)
       {
         string attributeValue = XTool.GetAttributeValue(xListRecord, "name");
-        object ovalue = (object) null;
+        object ovalue = null;
         // Records without ListItems are not added. A record whose ListItems holds no items is
         // still added, with an empty list.
         XmlNode listItemsNode = xListRecord.SelectSingleNode("ListItems");
@@ -741,7 +741,7 @@ namespace CalvoNia
               XmlNode itemNode = xmlNodeList[i];
               stringList.Add(itemNode.InnerText);
             }
-            ovalue = (object) stringList;
+            ovalue = stringList;
           }
         }
         if (ovalue != null)
@@ -806,7 +806,7 @@ namespace CalvoNia
       McDynPropObject2 owner)
     {
       if (libNode == null || owner == null || libNode.xNode == null || libNode.xNode.Name == "table")
-        return (McDynPropertyImpl2) null;
+        return null;
       // Table nodes are rejected above because they hold groups, not a single value. From here on
       // the value is created as given and then converted to its data type.
       McDynPropertyImpl2 property = new McDynPropertyImpl2(owner, libNode.GroupName, libNode.SystemName, libNode.DisplayName, libNode.value);
@@ -834,36 +834,36 @@ namespace CalvoNia
           // A stored value that is not a valid integer falls back to 0, so a bad library entry
           // still produces a usable property. The real and bool branches below fall back to 0.0
           // and false in the same way.
-          property.Value = (object) int.Parse(Util.ObjectToString(property.Value));
+          property.Value = int.Parse(Util.ObjectToString(property.Value));
         }
         catch (Exception ex)
         {
           McContext.DebugOutputMessage(ex);
-          property.Value = (object) 0;
+          property.Value = 0;
         }
       }
       else if ("real" == dataType)
       {
         try
         {
-          property.Value = (object) Util.ToDoubleEx(Util.ObjectToString(property.Value));
+          property.Value = Util.ToDoubleEx(Util.ObjectToString(property.Value));
         }
         catch (Exception ex)
         {
           McContext.DebugOutputMessage(ex);
-          property.Value = (object) 0.0;
+          property.Value = 0.0;
         }
       }
       else if ("bool" == dataType)
       {
         try
         {
-          property.Value = (object) bool.Parse(Util.ObjectToString(property.Value));
+          property.Value = bool.Parse(Util.ObjectToString(property.Value));
         }
         catch (Exception ex)
         {
           McContext.DebugOutputMessage(ex);
-          property.Value = (object) false;
+          property.Value = false;
         }
       }
       else if ("color" == dataType)
@@ -883,13 +883,13 @@ namespace CalvoNia
               // Each list item is parsed to the property's data type. An item that fails to parse
               // is logged and dropped, so the resulting list can be shorter than the list stored
               // in the library.
-              string s = libNode.listSubItems[index].ToString((IFormatProvider) McContext.GetCulture());
+              string s = libNode.listSubItems[index].ToString(McContext.GetCulture());
               if ("int" == dataType)
-                property.SubValuesList.Add((object) int.Parse(s));
+                property.SubValuesList.Add(int.Parse(s));
               else if ("real" == dataType)
-                property.SubValuesList.Add((object) Util.ToDoubleEx(s));
+                property.SubValuesList.Add(Util.ToDoubleEx(s));
               else
-                property.SubValuesList.Add((object) s);
+                property.SubValuesList.Add(s);
             }
             catch (Exception ex)
             {
@@ -907,7 +907,7 @@ namespace CalvoNia
         {
           try
           {
-            property.SubValuesMaxCount = (object) int.Parse(maxCount);
+            property.SubValuesMaxCount = int.Parse(maxCount);
           }
           catch (Exception ex)
           {
@@ -935,7 +935,7 @@ namespace CalvoNia
         {
           try
           {
-            property.MinValue = (object) int.Parse(minValue);
+            property.MinValue = int.Parse(minValue);
           }
           catch (Exception ex)
           {
@@ -947,7 +947,7 @@ namespace CalvoNia
         {
           try
           {
-            property.MaxValue = (object) int.Parse(maxValue);
+            property.MaxValue = int.Parse(maxValue);
           }
           catch (Exception ex)
           {
@@ -962,7 +962,7 @@ namespace CalvoNia
         {
           try
           {
-            property.MinValue = (object) Util.ToDoubleEx(minValue);
+            property.MinValue = Util.ToDoubleEx(minValue);
           }
           catch (Exception ex)
           {
@@ -974,7 +974,7 @@ namespace CalvoNia
         {
           try
           {
-            property.MaxValue = (object) Util.ToDoubleEx(maxValue);
+            property.MaxValue = Util.ToDoubleEx(maxValue);
           }
           catch (Exception ex)
           {
@@ -1027,13 +1027,13 @@ namespace CalvoNia
     /// <summary>Получить значение цвета по строковому описанию</summary>
     public static object MakeColorValue(string sValue)
     {
-      object obj = (object) sValue;
+      object obj = sValue;
       if ("ByLayer" == sValue)
-        obj = (object) Pelvira.Constants.Colors.ByLayer;
+        obj = Pelvira.Constants.Colors.ByLayer;
       else if ("ByBlock" == sValue)
-        obj = (object) Pelvira.Constants.Colors.ByBlock;
+        obj = Pelvira.Constants.Colors.ByBlock;
       else if ("ByObject" == sValue)
-        obj = (object) Pelvira.Constants.Colors.ByObject;
+        obj = Pelvira.Constants.Colors.ByObject;
       else if (sValue.StartsWith("RGB"))
       {
         int red = 0;
@@ -1063,7 +1063,7 @@ namespace CalvoNia
           }
           // Color.FromArgb throws for any component outside 0..255. The catch then returns the
           // original string, not a colour.
-          obj = (object) Color.FromArgb(red, green, blue);
+          obj = Color.FromArgb(red, green, blue);
         }
         catch (Exception ex)
         {
@@ -1076,20 +1076,20 @@ namespace CalvoNia
     /// <summary>Получить значение линейной толщины по строковому описанию</summary>
     public static object MakeLineweightValue(string sValue)
     {
-      object obj = (object) sValue;
+      object obj = sValue;
       if ("ByLayer" == sValue)
-        obj = (object) Pelvira.Constants.LineWeights.ByLayer;
+        obj = Pelvira.Constants.LineWeights.ByLayer;
       else if ("ByBlock" == sValue)
-        obj = (object) Pelvira.Constants.LineWeights.ByBlock;
+        obj = Pelvira.Constants.LineWeights.ByBlock;
       else if ("ByObject" == sValue)
-        obj = (object) Pelvira.Constants.LineWeights.ByObject;
+        obj = Pelvira.Constants.LineWeights.ByObject;
       else
       {
         try
         {
           // A value that is not one of the By* keywords and not an integer is returned unchanged
           // as a string. So the caller can get either an int or a string here.
-          obj = (object) int.Parse(sValue);
+          obj = int.Parse(sValue);
         }
         catch (Exception ex)
         {

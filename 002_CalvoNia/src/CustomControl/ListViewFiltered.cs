@@ -431,7 +431,7 @@ namespace CalvoNia.CustomControl
                         // Shading uses the header's rectangle of the sort column and fills the
                         // full control height over the erased background. The Graphics and brush
                         // are not disposed here.
-                        Rectangle rc = m_ctrlHeader.RectInfo[(int)m_idxSortColumn];
+                        Rectangle rc = m_ctrlHeader.RectInfo[m_idxSortColumn];
                         Graphics g = Graphics.FromHdc(msg.WParam);
                         g.FillRectangle(new SolidBrush(m_colorShade), rc.Left, this.Top, rc.Width, this.Height);
                     }
@@ -642,12 +642,12 @@ namespace CalvoNia.CustomControl
                             // the row after drawing, and every other cell is set back to the
                             // control's BackColor while shading is on.
                             if (m_bShaded)
-                                lvi.BackColor = (iSubItem == (int)m_idxSortColumn) ? m_colorShade : this.BackColor;
+                                lvi.BackColor = (iSubItem == m_idxSortColumn) ? m_colorShade : this.BackColor;
                         }
                         else if (iSubItem < lvi.SubItems.Count && lvi.SubItems[iSubItem] != null)
                         {
                             if (m_bShaded)
-                                lvi.SubItems[iSubItem].BackColor = (iSubItem == (int)m_idxSortColumn) ? m_colorShade : this.BackColor;
+                                lvi.SubItems[iSubItem].BackColor = (iSubItem == m_idxSortColumn) ? m_colorShade : this.BackColor;
                         }
 
                         if (SampleDrawSubItem != null && lvi.SubItems[iSubItem] != null)
@@ -702,11 +702,11 @@ namespace CalvoNia.CustomControl
                     // the default result lets the system draw it.
                     if (iItem < m_ctrlHeader.ColumnNames.Count)
                     {
-                        Rectangle rc = m_ctrlHeader.RectInfo[(int)iItem];
-                        String strColumnTitle = m_ctrlHeader.ColumnNames[(int)iItem];
-                        string strFilter = m_ctrlHeader.FilterCollection[(int)iItem];
+                        Rectangle rc = m_ctrlHeader.RectInfo[iItem];
+                        String strColumnTitle = m_ctrlHeader.ColumnNames[iItem];
+                        string strFilter = m_ctrlHeader.FilterCollection[iItem];
 
-                        HorizontalAlignment align = m_ctrlHeader.Alignment[(int)iItem];
+                        HorizontalAlignment align = m_ctrlHeader.Alignment[iItem];
 
                         Rectangle rcItem = new Rectangle(nmCustomDraw.rc.left, nmCustomDraw.rc.top, nmCustomDraw.rc.right - nmCustomDraw.rc.left, nmCustomDraw.rc.bottom - nmCustomDraw.rc.top);
 
@@ -736,7 +736,7 @@ namespace CalvoNia.CustomControl
                         g.DrawLine(new Pen(colorControlDark, 1), rcItem.Left + 1, rcItem.Bottom - 2, rcItem.Right - 1, rcItem.Bottom - 2);
 
                         // draw potential sort symbol and column header
-                        if (iItem == (int)m_idxSortColumn && m_bDrawSortImage)
+                        if (iItem == m_idxSortColumn && m_bDrawSortImage)
                         {
                             // center image on the square separation line
                             int x = rcItem.Left + rcItem.Width / 2 - 1;
@@ -951,7 +951,7 @@ namespace CalvoNia.CustomControl
             }
 
             // get current header filter text
-            string strFilter = m_ctrlHeader.FilterCollection[(int)idxColumn].Trim();
+            string strFilter = m_ctrlHeader.FilterCollection[idxColumn].Trim();
 
             // skip if no filter text
             if (strFilter.Length > 0)
@@ -1263,7 +1263,7 @@ namespace CalvoNia.CustomControl
             m_menu_NumberFilter.Enabled = !m_menu_NumberFilter.Checked;
             m_menu_DateFilter.Enabled = !m_menu_DateFilter.Checked;
 
-            switch (m_ctrlHeader.Alignment[(int)m_idxFilterBtnColumn])
+            switch (m_ctrlHeader.Alignment[m_idxFilterBtnColumn])
             {
                 case HorizontalAlignment.Center:
                     m_menu_AlignLeft.Checked = false;

@@ -494,7 +494,7 @@ namespace CalvoNia.CustomControl
 			// repaints.
 			base.WndProc(ref msg);
 
-			switch ((int)msg.Msg)
+			switch (msg.Msg)
 			{
 				case WM_MOUSEMOVE:
 					{
