@@ -1813,7 +1813,7 @@ namespace Pelvira.Architecture.Controls
             throw new AtExceptionXML(
                             ex,
                             indGrp,
-                            (string)groupsByGroup[indGrp].nameGroup,
+                            groupsByGroup[indGrp].nameGroup,
                             (string)curProps[j].prs["description"],
                             "Ошибка Класса ObjectInfo");
           }
@@ -1900,7 +1900,7 @@ namespace Pelvira.Architecture.Controls
               throw new AtExceptionXML(
                               ex,
                               k,
-                              (string)groupsByGroup[indGrp].nameGroup,
+                              groupsByGroup[indGrp].nameGroup,
                               (string)curProps[j].prs["description"],
                               "Ошибка XML");
             }
@@ -1928,7 +1928,7 @@ namespace Pelvira.Architecture.Controls
           if (this._currentPosition + partStepEl < 1000)
           {
             this._currentPosition += partStepEl;
-            this._progr.SetPosition((double)this._currentPosition);
+            this._progr.SetPosition(_currentPosition);
           }
         }
 
@@ -2157,7 +2157,7 @@ namespace Pelvira.Architecture.Controls
         if (this._currentPosition + partStep < 1000)
         {
           this._currentPosition += partStep;
-          this._progr.SetPosition((double)(this._currentPosition + partStep));
+          this._progr.SetPosition(this._currentPosition + partStep);
         }
       }
       //Объединяем элементы и записываем в соответвующие ячейки таблицы
@@ -2304,7 +2304,7 @@ namespace Pelvira.Architecture.Controls
         var modelTable = new McTable();
         // The template table is loaded each time from the id stored in a user parameter; if that
         // fails the dialog simply stays open.
-        if (!modelTable.LoadFromBase((long)McParamManager.GetInt64Param(20670)))
+        if (!modelTable.LoadFromBase(McParamManager.GetInt64Param(20670)))
           return;
 
         this._generalTable = modelTable;
@@ -2557,7 +2557,7 @@ namespace Pelvira.Architecture.Controls
         // and 1000 set once the table is complete.
         int stepNumber = 770;
         this._currentPosition = 30;
-        this._progr.SetPosition((int)this._currentPosition);
+        this._progr.SetPosition(_currentPosition);
 
         if (this._byFloor != ChoiceByFloor.None)
         {
@@ -2974,7 +2974,7 @@ namespace Pelvira.Architecture.Controls
             {
               RoomsFinishingTableForm.ActComparerPrps(elementInsideProps, this._propsObjs[i], this._byNumbers);
               this._currentPosition += partStep;
-              this._progr.SetPosition((int)this._currentPosition);
+              this._progr.SetPosition(_currentPosition);
             }
 
             this.WriteGroup(elementInsideProps, typesGarniture, false, stepNumber - writeModelStep);
@@ -2986,7 +2986,7 @@ namespace Pelvira.Architecture.Controls
         this._progr.SetPosition(1000);
         // The command name here differs in letter case from the one SaveSettingsToTable writes
         // over it.
-        var custProps = ((McEntity)this._generalTable).DbEntity.CustomProperties;
+        var custProps = _generalTable.DbEntity.CustomProperties;
         if (custProps != null)
         {
           var mcDeisContent = new string[] { "editConfigTable" , RoomsTableResources.EditTableConfiguration };

@@ -76,7 +76,7 @@ namespace Pelvira.Architecture.Ifc
 
             // 100 is always reported at the end, even when there was no model or project to
             // convert.
-            OnProgressChanged(new ProgressChangedEventArgs((int)(100), null));
+            OnProgressChanged(new ProgressChangedEventArgs(100, null));
 
             return entity;
         }
