@@ -308,8 +308,8 @@ namespace SymbolsTests
                                                 // plus perX, at height y plus perY.
                                                 DbLine line = new DbLine();
                                                 line.Line = new Pelvira.Geometry.LineSeg3d(new Pelvira.Geometry.Point3d(x, y+perY, 0), new Pelvira.Geometry.Point3d(x + perX, y+perY, 0));
-                                                ((McDbEntity)line.DbEntity).Color = Test.trueColor;
-                                                ((McDbEntity)line.DbEntity).LineWeight = 1;
+                                                line.DbEntity.Color = Test.trueColor;
+                                                line.DbEntity.LineWeight = 1;
                                                 ((McDbObject)line.DbEntity).AddToCurrentDocument();
                                             }
                                             y += perY;

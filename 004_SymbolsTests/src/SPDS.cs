@@ -528,14 +528,14 @@ namespace SymbolsTests
                             McObjectManager.SelectionSet.AddToSelection(obj.ID);
                             McObjectManager.SelectionSet.SetSelection(obj.ID);
 
-                            (obj as Pelvira.McPropertySource).ObjectProperties["Text"] = txt;
+                            obj.ObjectProperties["Text"] = txt;
                             if (item.Value["Страница"].Length != 0)
                             {
                                 // Страница has to be an integer. Anything else makes int.Parse
                                 // throw, and the row fails after the node has already been
                                 // created.
                                 int page = int.Parse(item.Value["Страница"]);
-                                (obj as Pelvira.McPropertySource).ObjectProperties["Comment"] = page.ToString();
+                                obj.ObjectProperties["Comment"] = page.ToString();
                             }
                         }
                     }
