@@ -153,7 +153,7 @@ namespace Pelvira.Wpf
                 bool visible = IsWindowEnabled(McContext.MainWindowHandle);
                 tbb.HideWindow();
 
-                object reference = Pelvira.Text.Rtf.RtfEmbeddedReferenceExtensions.PickReferenceFromDrawing(McObjectId.Null, (string)null);
+                object reference = Pelvira.Text.Rtf.RtfEmbeddedReferenceExtensions.PickReferenceFromDrawing(McObjectId.Null, null);
 
                 String text = null;
 
@@ -179,7 +179,7 @@ namespace Pelvira.Wpf
                 {
                     e.Handled = true;
                 }
-                ((UIElement)tbb).ShowWindow(visible);
+                tbb.ShowWindow(visible);
             }
         }
 

@@ -269,7 +269,7 @@ namespace Pelvira.Wpf.Menus
 					{
 						// A null culture asks WPF for the display string in the current culture's
 						// format.
-						return ( ( KeyGesture)gesture ).GetDisplayStringForCulture( (CultureInfo)null );
+						return ( ( KeyGesture)gesture ).GetDisplayStringForCulture(null);
 					}
 				}
 			}

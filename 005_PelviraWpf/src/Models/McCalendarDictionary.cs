@@ -28,7 +28,7 @@ namespace Pelvira.Wpf.Models
                 if (week != null)
                     day = week.Days.FirstOrDefault(item => item.DayOfWeek == date.DayOfWeek);
             }
-            return day != null ? (IList<TimePeriod>)day.TimePeriods : new List<TimePeriod>();
+            return day != null ? day.TimePeriods : new List<TimePeriod>();
         }
     }
 }

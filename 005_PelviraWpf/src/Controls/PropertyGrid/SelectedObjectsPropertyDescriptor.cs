@@ -29,7 +29,7 @@ namespace Pelvira.Wpf.Controls.PropertyGrid
         /// null or empty list they stay empty strings and a null type.
         /// </summary>
         public SelectedObjectsPropertyDescriptor(string sysName, List<PropertyDescriptor> descriptors, object[] PropertyOwners)
-            : base(sysName, (Attribute[])null)
+            : base(sysName, null)
         {
             m_PropertyOwners = PropertyOwners;
             m_descriptors = descriptors;
