@@ -815,7 +815,7 @@ namespace DalmeDex
 			if (bcfFileNames != null)
 			{
 				var mcStream = new McStream();
-				if (!mcStream.PutVersion((short)1, (short)0))
+				if (!mcStream.PutVersion(1, 0))
 					return false;
 
 				if (!mcStream.PutStringArr(bcfFileNames.ToArray()))

@@ -177,7 +177,7 @@ namespace DalmeDex.IfcWpf
         {
             if (ifcNodeRep != null && ifcNodeRep.TviRep != null)
             {
-                UpdateTviRepCheckBoxState((TviRep)ifcNodeRep.TviRep);
+                UpdateTviRepCheckBoxState(ifcNodeRep.TviRep);
             }
         }
 

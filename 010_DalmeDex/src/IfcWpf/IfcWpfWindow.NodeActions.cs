@@ -403,7 +403,7 @@ namespace DalmeDex.IfcWpf
                     {
                         if (ifcNodeRep.TviRep != null && ifcNodeRep.TviRep.Visibility)
                         {
-                            tviRepsMarkedAsVisibleToUpdateButton.Add((TviRep)ifcNodeRep.TviRep);
+                            tviRepsMarkedAsVisibleToUpdateButton.Add(ifcNodeRep.TviRep);
                         }
                     }
 
@@ -417,7 +417,7 @@ namespace DalmeDex.IfcWpf
                         {
                             if (childIfcNode.TviRep != null && childIfcNode.TviRep.Visibility)
                             {
-                                tviRepsMarkedAsVisibleToUpdateButton.Add((TviRep)childIfcNode.TviRep);
+                                tviRepsMarkedAsVisibleToUpdateButton.Add(childIfcNode.TviRep);
                             }
                         }
                     }
