@@ -365,7 +365,7 @@ namespace LorreVanDialogs
             // 
             // prevStepButton
             // 
-            this.prevStepButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.prevStepButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.prevStepButton.Location = new System.Drawing.Point(394, 11);
             this.prevStepButton.Name = "prevStepButton";
             this.prevStepButton.Size = new System.Drawing.Size(75, 23);
@@ -375,7 +375,7 @@ namespace LorreVanDialogs
             // 
             // nextStepButton
             // 
-            this.nextStepButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.nextStepButton.Anchor = (System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right);
             this.nextStepButton.Location = new System.Drawing.Point(475, 11);
             this.nextStepButton.Name = "nextStepButton";
             this.nextStepButton.Size = new System.Drawing.Size(75, 23);

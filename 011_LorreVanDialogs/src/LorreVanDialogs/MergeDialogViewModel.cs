@@ -180,10 +180,10 @@ namespace LorreVanDialogs
             Dictionary<Guid, Guid> containerDictionary = new Dictionary<Guid, Guid>();
             foreach (MatchObject<BaseObject> containerObject in containerObjects)
             {
-                Guid containerObjectGuid = ((BaseObjectDefinition)containerObject.AssociatedObject).Guid;
+                Guid containerObjectGuid = containerObject.AssociatedObject.Guid;
                 foreach (MatchObject<BaseObject> containerEntity in containerEntites)
                 {
-                    Guid containerEntityGuid = ((BaseObjectDefinition)containerEntity.AssociatedObject).Guid;
+                    Guid containerEntityGuid = containerEntity.AssociatedObject.Guid;
 
                     if (containerObjectGuid == containerEntityGuid)
                     {
@@ -197,8 +197,8 @@ namespace LorreVanDialogs
             // First throws InvalidOperationException if either side has no Project.
             MatchObject<BaseObject> objectProject = containerObjects.First(a => a.AssociatedObject is Project);
             MatchObject<BaseObject> entityProject = containerEntites.First(a => a.AssociatedObject is Project);
-            Guid objectProjectGuid = ((BaseObjectDefinition)objectProject.AssociatedObject).Guid;
-            Guid entityProjectGuid = ((BaseObjectDefinition)entityProject.AssociatedObject).Guid;
+            Guid objectProjectGuid = objectProject.AssociatedObject.Guid;
+            Guid entityProjectGuid = entityProject.AssociatedObject.Guid;
 
             Guid matchedEntityGuid;
             bool isProjectAlreadyMatched = containerDictionary.TryGetValue(objectProjectGuid, out matchedEntityGuid);
@@ -247,14 +247,14 @@ namespace LorreVanDialogs
 
         private void containerObject_MatchRemoved(object sender, MatchObjectChangeEventArgs<BaseObject> e)
         {
-            RemoveObjectMap(((BaseObjectDefinition)e.MatchedObject.AssociatedObject).Guid);
+            RemoveObjectMap(e.MatchedObject.AssociatedObject.Guid);
         }
 
         private void containerObject_MatchAdded(object sender, MatchObjectChangeEventArgs<BaseObject> e)
         {
             // Both casts throw InvalidCastException if either object is not a
             // BaseObjectDefinition.
-            AddObjectMap(((BaseObjectDefinition)e.MatchedObject.AssociatedObject).Guid, ((BaseObjectDefinition)e.ChangedMatch.AssociatedObject).Guid);
+            AddObjectMap(e.MatchedObject.AssociatedObject.Guid, e.ChangedMatch.AssociatedObject.Guid);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace LorreVanDialogs
         {
             // Throws InvalidCastException when the associated object is not a
             // BaseObjectDefinition.
-            get { return ((BaseObjectDefinition)m_MatchObject.AssociatedObject).Guid.ToString(); }
+            get { return m_MatchObject.AssociatedObject.Guid.ToString(); }
         }
 
         public string MatchingObject

@@ -29,7 +29,7 @@ namespace MyControls.TableTreeView
             }
             // Alpha is kept; channels are truncated, e.g. R 200 with factor 0.95 gives 190 and R
             // 15 gives 14.
-            return Color.FromArgb((int)color.A, (int)(color.R * brightnessFactor), (int)(color.G * brightnessFactor), (int)(color.B * brightnessFactor));
+            return Color.FromArgb(color.A, (int)(color.R * brightnessFactor), (int)(color.G * brightnessFactor), (int)(color.B * brightnessFactor));
         }
     }
 }
