@@ -25,7 +25,7 @@ namespace Renlelia {
             // The break object is created empty and gets its geometry through the interactive
             // placement that follows.
             Break2d br2d = new Break2d();
-            ((McEntity)br2d).PlaceObject();
+            br2d.PlaceObject();
         }
         #endregion
     }

@@ -1367,7 +1367,7 @@ namespace Renlelia
                 return null;
             // Создаем соовествующий объект.
             String strQuery = String.Format("//technics[@index={0}]/filter_props", m_CurrentTechIndex);
-            XmlNode src = (XmlNode)(m_XmlFull.SelectSingleNode(strQuery));
+            XmlNode src = m_XmlFull.SelectSingleNode(strQuery);
             McXmlPropertySrc source = new McXmlPropertySrc();
             source.init(src);
             foreach (string key in source.ObjectProperties.GetNames())

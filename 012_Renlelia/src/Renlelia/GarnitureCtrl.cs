@@ -211,7 +211,7 @@ namespace Renlelia
                     regs["show_wall_pickup"] = toolStripButton_showWalls.Checked;
                     // The splitter is stored as a fraction of the width, so it scales on restore.
                     // For example, 400 of 600 pixels is stored as about 0.667.
-                    regs["spliterdistance"] = (double)splitContainer1.SplitterDistance / (double)splitContainer1.Size.Width;
+                    regs["spliterdistance"] = splitContainer1.SplitterDistance / (double)splitContainer1.Size.Width;
                 }
                 return true;
             }
@@ -230,7 +230,7 @@ namespace Renlelia
                 {
                     // Only aperture rows whose first property source has an "auto" property are
                     // removed. Aperture rows added by hand are kept.
-                    if ((m_garnitureElements[i].CalculateBy == "aperture") && ((m_garnitureElements[i].props[0] as McPropertySource).ObjectProperties["auto"] != null)) //удаление авто.окон
+                    if ((m_garnitureElements[i].CalculateBy == "aperture") && (m_garnitureElements[i].props[0].ObjectProperties["auto"] != null)) //удаление авто.окон
                     {
                         m_garnitureElements.RemoveAt(i);
                         i--;
@@ -749,7 +749,7 @@ namespace Renlelia
             if(m_objectInfoList.Count == 1)
             {
                 ObjectInfo.CommonGarnitureSource.SaveDefultGarniture(m_objectInfoList[0].GetGarnitureRoot());
-                McEntity entity = (m_objectInfoList[0].source as McObject).Cast<McEntity>();
+                McEntity entity = m_objectInfoList[0].source.Cast<McEntity>();
                 if (entity != null)
                 {
                     // The room's own event for saved standards is in no file: the custom event
@@ -1223,7 +1223,7 @@ namespace Renlelia
             while (result.Result == InputResult.ResultCode.Normal)
             {
                 List<McObjectId> entList = m_objectPainter.GetEntitiesByPoint(
-                    ((InputEventArgs)result).RawPoint, true, 4);
+                    result.RawPoint, true, 4);
 
                 if (entList.Count == 1)
                 {
@@ -1412,7 +1412,7 @@ namespace Renlelia
             this.columnDescription = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.m_objectsSource = new System.Windows.Forms.BindingSource(this.components);
             this.listView_wallGroups = new System.Windows.Forms.ListView();
-            this.columnHeader1 = ((System.Windows.Forms.ColumnHeader)(new System.Windows.Forms.ColumnHeader()));
+            this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
             this.m_wallGroupToolStrip = new Renlelia.GUI.Controls.McToolStrip();
             this.toolStripButton_NewWallGroup = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_DeleteGroup = new System.Windows.Forms.ToolStripButton();
@@ -1778,7 +1778,7 @@ namespace Renlelia
             this.columnDescription = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.m_objectsSource = new System.Windows.Forms.BindingSource(this.components);
             this.listView_wallGroups = new System.Windows.Forms.ListView();
-            this.columnHeader1 = ((System.Windows.Forms.ColumnHeader)(new System.Windows.Forms.ColumnHeader()));
+            this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
             this.m_wallGroupToolStrip = new Renlelia.GUI.Controls.McToolStrip();
             this.toolStripButton_NewWallGroup = new System.Windows.Forms.ToolStripButton();
             this.toolStripButton_DeleteGroup = new System.Windows.Forms.ToolStripButton();

@@ -567,7 +567,7 @@ namespace Renlelia
             {
                 // Objects that are not rooms have no offset calculation, so the stored "Perimeter"
                 // is used without adjusting for thickness.
-                McRoom room = ((McObject) obj.source).Cast<McRoom>();
+                McRoom room = obj.source.Cast<McRoom>();
                 if (room != null)
                 {
                     double thickness = Convert.ToDouble(ps.ObjectProperties["thickness"]);
@@ -580,7 +580,7 @@ namespace Renlelia
             }
             else if (calculate_by == "square")
             {
-                McRoom room = ((McObject) obj.source).Cast<McRoom>();
+                McRoom room = obj.source.Cast<McRoom>();
                 if (room != null)
                 {
                     double thickness = Convert.ToDouble(ps.ObjectProperties["thickness"]);
@@ -593,7 +593,7 @@ namespace Renlelia
             {
                 // Any rule not matched above, including the mixed marker "*", is calculated as
                 // floor area.
-                McRoom room = ((McObject) obj.source).Cast<McRoom>();
+                McRoom room = obj.source.Cast<McRoom>();
                 if (room != null)
                 {
                     double thickness = Convert.ToDouble(ps.ObjectProperties["thickness"]);

@@ -605,7 +605,7 @@ namespace Renlelia {
 				string separationSideLetter = string.Empty;
 				if (mcsPrjSep != null)
 				{
-					separationSideLetter = (string)((McPropertySource)mcsPrjSep).ObjectProperties["SideNumber"]??string.Empty;
+					separationSideLetter = (string)mcsPrjSep.ObjectProperties["SideNumber"]??string.Empty;
 				}
 
 				//0. Создание item и добавление его в таблицу
@@ -613,7 +613,7 @@ namespace Renlelia {
 				ListViewItem item = new ListViewItem(GeneralOperations.GetPropertiesValuesOfElementFromProject(node, validPropertiesNames, null));
 				// The node must carry an int "image" property, or this cast throws and the node is
 				// skipped.
-				item.ImageIndex = ((int)((McPropertySource)node).ObjectProperties["image"]);
+				item.ImageIndex = ((int)node.ObjectProperties["image"]);
 				this.listViewElements.Items.Add(item);
 
 				//добавляем сторону
@@ -653,7 +653,7 @@ namespace Renlelia {
 						foreach (McPrjNode subItem in listOfsubItems)
 						{
 							SubItem si = new SubItem();
-							si.name = ((McPropertySource)subItem).ObjectProperties[subImageName].ToString();
+							si.name = subItem.ObjectProperties[subImageName].ToString();
 							si.xElement = subItem;
 							subItemsList.Add(si);
 						}
@@ -1135,7 +1135,7 @@ namespace Renlelia {
 							{
 								// An unchecked value stays grey only when it would not bring back
 								// any item that is currently filtered out.
-								if (!GeneralOperations.IsElementMustBeFiltered((XmlElement)(((ItemInfo)((ListViewItem)gFiltered.Items[j]).Tag).xTag), current.Name, current.Text))
+								if (!GeneralOperations.IsElementMustBeFiltered((XmlElement)(((ItemInfo)gFiltered.Items[j].Tag).xTag), current.Name, current.Text))
 								{
 									current.ForeColor = SystemColors.ControlText;
 								}
@@ -1423,7 +1423,7 @@ namespace Renlelia {
 			result[0] = res[1];
 			result[1] = res[2];
 			// The ctrl must have an "alias" attribute, or this throws a null reference.
-			result[2] = (imgCtrl.Attributes["alias"] as XmlAttribute).Value;
+			result[2] = imgCtrl.Attributes["alias"].Value;
 
 			return result;
 
@@ -1610,7 +1610,7 @@ namespace Renlelia {
 					if (_objHaveSubItems == false || !GeneralOperations.isTreeRootItem(element))
 					{
 						McPrjNode currNode = tempNode.Create("DBTechnics");
-						((McPropertySource)currNode).ObjectProperties["index"] = _currentTechIndex;
+                        currNode.ObjectProperties["index"] = _currentTechIndex;
 						if (GeneralOperations.setItemInfo2PrjNode(currNode, element, _currentTechIndex, _filterProperties, _xmlTechFilter))
 						{
 							result.Add(currNode);
@@ -1647,7 +1647,7 @@ namespace Renlelia {
 				if (_objHaveSubItems == false || !GeneralOperations.isTreeRootItem(element))
 				{
 					McPrjNode currNode = tempNode.Create("DBTechnics");
-					((McPropertySource)currNode).ObjectProperties["index"] = _currentTechIndex;
+                    currNode.ObjectProperties["index"] = _currentTechIndex;
 
 					if (GeneralOperations.setItemInfo2PrjNode(currNode, element, _currentTechIndex, _filterProperties, _xmlTechFilter))
 					{
@@ -1832,13 +1832,13 @@ namespace Renlelia {
 			{
 				// -7777 asks the controller whether the "add to project" button should be shown.
 				// That button's tag, -7778, is checked in toolStripButton_Click.
-				if (CallBack().CallBack((int)-7777, "", ""))
+				if (CallBack().CallBack(-7777, "", ""))
 				{
 					ToolStripButton button = new ToolStripButton();
 					button.ImageIndex = 231;
 					button.ToolTipText = Properties.Resources.IDS_ADD_TO_PROJECT;
 					button.Click += toolStripButton_Click;
-					button.Tag = (object)-7778;
+					button.Tag = -7778;
 					this.toolStrip_TechTypeBar.Items.Add(button);
 					this.toolStrip_TechTypeBar.Items.Add(new ToolStripSeparator());
 				}
@@ -1994,7 +1994,7 @@ namespace Renlelia {
 						text = ii.Parent.Text;
 					}
 
-					object typeValue = ((McPropertySource)parentSrc).ObjectProperties["strCraneType"];
+					object typeValue = parentSrc.ObjectProperties["strCraneType"];
 					if (typeValue != null)
 					{
 						craneType = typeValue.ToString();
@@ -2028,7 +2028,7 @@ namespace Renlelia {
 					if (prjNode != null)
 					{
 
-						object typeValue = ((McPropertySource)prjNode).ObjectProperties["strCraneType"];
+						object typeValue = prjNode.ObjectProperties["strCraneType"];
 						if (typeValue != null)
 						{
 							craneType = typeValue.ToString();
@@ -2049,7 +2049,7 @@ namespace Renlelia {
 						descFieldValue = GeneralOperations.GetDescriptionText(prjNode, desctibtionPrjNode);
 						webBrowser_Desc.DocumentText = GeneralOperations.ParseAndAddLinks(descFieldValue);
 						webBrowser_Desc.Document.BackColor = SystemColors.Control;
-						GeneralOperations.ShowPreview((string)((McPropertySource)prjNode).ObjectProperties["MCSUID"], this.pictureBox_Preview);
+						GeneralOperations.ShowPreview((string)prjNode.ObjectProperties["MCSUID"], this.pictureBox_Preview);
 					}
 					else
 					{

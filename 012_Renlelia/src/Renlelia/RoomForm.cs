@@ -881,7 +881,7 @@ namespace Renlelia
             {
                 OverrideArea.Enabled = false;
             }
-            beginProportion = (double)splitContainer3.SplitterDistance / (double)splitContainer3.Width;
+            beginProportion = splitContainer3.SplitterDistance / (double)splitContainer3.Width;
             toolStrip1.Renderer = new ToolStripSystemRendererWithoutLine();
             toolStrip2.Renderer = new ToolStripSystemRendererWithoutLine();
             toolStrip4.Renderer = new ToolStripSystemRendererWithoutLine();
@@ -1692,7 +1692,7 @@ namespace Renlelia
 
         private void OnResizeBeginEvent(object sender, EventArgs e)
         {
-            beginProportion = (double)splitContainer3.SplitterDistance / (double)splitContainer3.Width;
+            beginProportion = splitContainer3.SplitterDistance / (double)splitContainer3.Width;
             Resizing = true;
         }
 

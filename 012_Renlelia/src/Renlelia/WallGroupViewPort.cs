@@ -48,8 +48,8 @@ namespace Renlelia
             {
                 // The high word of wParam is the wheel delta and the low word holds key-state
                 // flags, which are kept unchanged.
-                ushort high = (ushort)((((uint)wParam) >> 16) & 0xFFFF);
-                ushort low = (ushort)(((uint)wParam) & 0xFFFF);
+                ushort high = (ushort)((wParam >> 16) & 0xFFFF);
+                ushort low = (ushort)(wParam & 0xFFFF);
                 // Negates the delta, so 120 becomes -120 (0xFF88). -32768 has no positive
                 // counterpart and stays as it is.
                 high = (ushort)(-(short)high);

@@ -33,7 +33,7 @@ namespace Pelvira.Text
             DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
             // When several descriptions are present, the first one returned wins.
             if (attributes.Length > 0 && attributes[0] is DescriptionAttribute)
-                _ret = (attributes[0] as DescriptionAttribute).Description;
+                _ret = attributes[0].Description;
             else
                 _ret = embdType.ToString();
 

@@ -268,7 +268,7 @@ namespace Renlelia.DataSources
                 }
                 set
                 {
-                    ((Pelvira.DatabaseServices.McEntity)cell.Owner.Parent).TryModify();
+                    cell.Owner.Parent.TryModify();
                     cell.Content.BackValue = Pelvira.Util.ObjectToString(value ?? "");
                 }
             }

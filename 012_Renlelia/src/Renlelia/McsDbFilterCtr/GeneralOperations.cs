@@ -156,7 +156,7 @@ namespace Renlelia.McsDbFilterCtr
             texts.Add(!string.IsNullOrEmpty(node.Name) ? node.Name : parentName ?? string.Empty);
             if (names != null)
                 foreach (string property in names)
-                    texts.Add(Util.ObjectToString(((McPropertySource)node).ObjectProperties[property]) ?? string.Empty);
+                    texts.Add(Util.ObjectToString(node.ObjectProperties[property]) ?? string.Empty);
             return texts.ToArray();
         }
 
@@ -206,7 +206,7 @@ namespace Renlelia.McsDbFilterCtr
             if (project == null)
                 return names;
             foreach (McPrjNode node in project.SelectNodes(string.Format(CultureInfo.InvariantCulture, "[node-type=\"{0}\"] and [index={1}]", TechnicsNodeType, techIndex), true))
-                foreach (string name in ((McPropertySource)node).ObjectProperties.GetNames())
+                foreach (string name in node.ObjectProperties.GetNames())
                     if (!names.Contains(name))
                         names.Add(name);
             return names;
@@ -345,7 +345,7 @@ namespace Renlelia.McsDbFilterCtr
             McXmlPropertySrc source = new McXmlPropertySrc();
             source.init(filterProps.CloneNode(true));
             foreach (string key in source.ObjectProperties.GetNames())
-                source.ObjectProperties[key] = ((McPropertySource)filterNode).ObjectProperties[key];
+                source.ObjectProperties[key] = filterNode.ObjectProperties[key];
             return source;
         }
 
@@ -360,7 +360,7 @@ namespace Renlelia.McsDbFilterCtr
             ItemInfo info = item == null ? null : item.Tag as ItemInfo;
             if (node == null || info == null)
                 return false;
-            McProperties properties = ((McPropertySource)node).ObjectProperties;
+            McProperties properties = node.ObjectProperties;
             ItemInfo parent;
             if (info.Parent != null)
             {
@@ -390,12 +390,12 @@ namespace Renlelia.McsDbFilterCtr
                 McPrjNode subNode = node.Create("subitem");
                 source = SourceOf(info.xElement);
                 foreach (string name in source.ObjectProperties.GetNames())
-                    ((McPropertySource)subNode).ObjectProperties[name] = source.ObjectProperties[name];
+                    subNode.ObjectProperties[name] = source.ObjectProperties[name];
             }
             McPrjNode filterNode = node.Create("filter");
             if (filter != null && filter.m_propSrc != null)
                 foreach (string key in filter.m_propSrc.GetNames())
-                    ((McPropertySource)filterNode).ObjectProperties[key] = filter.m_propSrc[key];
+                    filterNode.ObjectProperties[key] = filter.m_propSrc[key];
             return true;
         }
 

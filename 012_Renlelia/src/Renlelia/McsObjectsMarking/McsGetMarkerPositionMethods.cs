@@ -38,7 +38,7 @@ namespace Renlelia.McsObjectsMarking
             // entity's own bounding box, which may include room markers.
             if (objDb is SellaTor.McRoom)
             {
-                point = (objDb.Cast<SellaTor.McRoom>().Loops[0].External as McBase.Curve3d).boundBlock().Center;
+                point = objDb.Cast<SellaTor.McRoom>().Loops[0].External.boundBlock().Center;
             }
             else
             {
@@ -124,7 +124,7 @@ namespace Renlelia.McsObjectsMarking
 
             if (objDb is SellaTor.McRoom)
             {
-                point = (objDb.Cast<SellaTor.McRoom>().Loops[0].External as McBase.Curve3d).boundBlock().Center;
+                point = objDb.Cast<SellaTor.McRoom>().Loops[0].External.boundBlock().Center;
             }
             else
             {

@@ -69,7 +69,7 @@ namespace Renlelia.McsObjectsMarking
                                                                                 List<McAnnotation> markers, ref List<AnnotationPos> markersPositions)
         {
             double tol = 1.5;
-            McBase.Point3d roomPoint = (currRoom.Loops[0].External as McBase.Curve3d).boundBlock().Center;
+            McBase.Point3d roomPoint = currRoom.Loops[0].External.boundBlock().Center;
             int iter = 0;
             var corrMarkerPoss = new double[markers.Count];
 
@@ -95,7 +95,7 @@ namespace Renlelia.McsObjectsMarking
         public static void SetPosForOneMarker(ref SellaTor.McRoom currRoom, McBase.Vector3d offsetRoomAndAreaMarker,
                                                                                 List<McAnnotation> markers, ref List<AnnotationPos> markersPositions)
         {
-            McBase.Point3d roomPoint = (currRoom.Loops[0].External as McBase.Curve3d).boundBlock().Center;
+            McBase.Point3d roomPoint = currRoom.Loops[0].External.boundBlock().Center;
 
             // Centres the first marker's text bounds on the room centre while keeping the text
             // anchor's offset from them.

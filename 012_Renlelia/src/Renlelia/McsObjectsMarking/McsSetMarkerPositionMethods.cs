@@ -72,7 +72,7 @@ namespace Renlelia.McsObjectsMarking
             var currRoom = objDb.Cast<SellaTor.McRoom>();
 
             var outContour = currRoom.Loops[0].External as McBase.Curve3d;
-            McBase.Point3d roomPoint = (outContour as McBase.Curve3d).boundBlock().Center;
+            McBase.Point3d roomPoint = outContour.boundBlock().Center;
 
             int iterator = 0;
             double summRads = 0.0;

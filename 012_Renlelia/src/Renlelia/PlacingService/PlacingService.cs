@@ -143,7 +143,7 @@ namespace Renlelia.PlacingService
                 & unsolved; i++)
             {
                 unsolved = false;
-                double progress = Math.Sqrt(((double)i) / (double)iterationLimit);
+                double progress = Math.Sqrt(i / (double)iterationLimit);
                 for (int j = 0; j < joints.Count; j++)
                 {
                     if (joints[j] == null) continue;

@@ -108,8 +108,8 @@ namespace Renlelia.TableToDocsShapers
             // 
             // progressBar_ReportCreation
             // 
-            this.progressBar_ReportCreation.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.progressBar_ReportCreation.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+            | System.Windows.Forms.AnchorStyles.Right);
             this.progressBar_ReportCreation.Location = new System.Drawing.Point(12, 36);
             this.progressBar_ReportCreation.Name = "progressBar_ReportCreation";
             this.progressBar_ReportCreation.Size = new System.Drawing.Size(570, 30);

@@ -440,16 +440,16 @@ namespace Renlelia.TableToDocsShapers
 
             var xmRootProxyElement = (XmlElement)_source.LastChild.AppendChild(_source.CreateElement(_targetRootAppTegName)); 
 
-            CreateAttr((XmlElement)xmRootProxyElement, _attrTemplateName, templateLocation);            //создаём в xml шаблон
-            CreateAttr((XmlElement)xmRootProxyElement, _attrItemColumnName, itemColumnName);            //и имена полей с итемом и с ид документов
-            CreateAttr((XmlElement)xmRootProxyElement, _attrPartidaColumnName, partidaColumnName);
-            CreateAttr((XmlElement)xmRootProxyElement, _attrIdColumnName, idColumnName);
-            CreateAttr((XmlElement)xmRootProxyElement, _attrUnColumnName, unColumnName);
+            CreateAttr(xmRootProxyElement, _attrTemplateName, templateLocation);            //создаём в xml шаблон
+            CreateAttr(xmRootProxyElement, _attrItemColumnName, itemColumnName);            //и имена полей с итемом и с ид документов
+            CreateAttr(xmRootProxyElement, _attrPartidaColumnName, partidaColumnName);
+            CreateAttr(xmRootProxyElement, _attrIdColumnName, idColumnName);
+            CreateAttr(xmRootProxyElement, _attrUnColumnName, unColumnName);
             string strAutoSave = "0";
             if (autoSave)
                 strAutoSave = "1";
-            CreateAttr((XmlElement)xmRootProxyElement, _attrAutoSave, strAutoSave);
-            CreateAttr((XmlElement)xmRootProxyElement, _attrAutoSaveLocation, autoSaveLocation);
+            CreateAttr(xmRootProxyElement, _attrAutoSave, strAutoSave);
+            CreateAttr(xmRootProxyElement, _attrAutoSaveLocation, autoSaveLocation);
 
             for (int i = 0; i < elementsLocations.Length; i++)
             {                                                                           //создаём записи ресурсов в xml

@@ -42,7 +42,7 @@ namespace Renlelia.GUI.Controls
             this.textBox1 = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             this.textBox1.AcceptsReturn = true;
-            this.textBox1.Anchor = (System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right));
+            this.textBox1.Anchor = (((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) | System.Windows.Forms.AnchorStyles.Left) | System.Windows.Forms.AnchorStyles.Right);
             this.textBox1.AutoCompleteMode = System.Windows.Forms.AutoCompleteMode.SuggestAppend;
             this.textBox1.AutoCompleteSource = System.Windows.Forms.AutoCompleteSource.CustomSource;
             this.textBox1.Location = new System.Drawing.Point(0, 0);
@@ -332,7 +332,7 @@ namespace Renlelia.GUI.Controls
                 } else {
                     textBox1.Text = textBox1.Text.Replace("\r", "");
                     textBox1.Text = textBox1.Text.TrimEnd(new char[] { '\n' });
-                    return (Object)textBox1.Text;
+                    return textBox1.Text;
                 }
             }
             set {
@@ -428,7 +428,7 @@ namespace Renlelia.GUI.Controls
                 } else {
                     String res = textBox1.Text.Replace("\n", "");
                     res = res.TrimEnd(new char[] { '\r' });
-                    return (Object)res;
+                    return res;
                 }
             }
             return this.EditingControlFormattedValue;

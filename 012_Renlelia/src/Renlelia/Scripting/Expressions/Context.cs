@@ -55,8 +55,8 @@ namespace Renlelia.Scripting.Expressions
 
                     // Both inserts use index i, so the second lands before the first; the order in
                     // the output is the reverse of the insert order.
-                    node.InsertFragment(i, (Fragment)Tag.Parse(@"\fs17"));
-                    node.InsertFragment(i, (Fragment)Tag.Parse(@"\dn0"));
+                    node.InsertFragment(i, Tag.Parse(@"\fs17"));
+                    node.InsertFragment(i, Tag.Parse(@"\dn0"));
 
                     // Extra arguments are appended after the formatted first argument.
                     for (int j = 1; j < x.Length; j++)
@@ -82,8 +82,8 @@ namespace Renlelia.Scripting.Expressions
                     if (i == node.Fragments.Count)
                         return node.ToString();
 
-                    node.InsertFragment(i, (Fragment)Tag.Parse(@"\fs13"));
-                    node.InsertFragment(i, (Fragment)Tag.Parse(@"\dn4"));
+                    node.InsertFragment(i, Tag.Parse(@"\fs13"));
+                    node.InsertFragment(i, Tag.Parse(@"\dn4"));
 
                     return (SObject)node.ToString();
                 })
@@ -105,8 +105,8 @@ namespace Renlelia.Scripting.Expressions
                     if (i == node.Fragments.Count)
                         return node.ToString();
 
-                    node.InsertFragment(i, (Fragment)Tag.Parse(@"\fs13"));
-                    node.InsertFragment(i, (Fragment)Tag.Parse(@"\up4"));
+                    node.InsertFragment(i, Tag.Parse(@"\fs13"));
+                    node.InsertFragment(i, Tag.Parse(@"\up4"));
 
                     return (SObject)node.ToString();
                 })
