@@ -184,7 +184,7 @@ namespace Pelvira.WinForms.Controls
                     fontHg = (int)Math.Round(fHg);
                     // Rounds the font height up unless it is within 0.1 of a whole number: 13.4
                     // rounds to 13 and becomes 14, while 13.05 stays 13.
-                    if (!Util.FEQ((double)fHg, (double)fontHg, 0.1))
+                    if (!Util.FEQ((double)fHg, fontHg, 0.1))
                         fontHg += 1;
                 }
 
@@ -989,7 +989,7 @@ namespace Pelvira.WinForms.Controls
             while (pd != null)
             {
                 pd.Properties.LineSpacing = spacings[i];
-                pd = pd.NextParagraph as ParagraphDelimiter;
+                pd = pd.NextParagraph;
                 ++i;
             }
 
@@ -1011,7 +1011,7 @@ namespace Pelvira.WinForms.Controls
                 // stays.
                 if (Util.FLT(lineSpacing, minSpacing))
                     pd.Properties.LineSpacing = minSpacing;
-                pd = pd.NextParagraph as ParagraphDelimiter;
+                pd = pd.NextParagraph;
             }
             Refresh();
             IsLineSpacingIncreased = true;
@@ -1216,7 +1216,7 @@ namespace Pelvira.WinForms.Controls
             if (Document.Elements.Count < 1 || !(Document.Elements[0] is ParagraphDelimiter))
                 return referencedObjects;
 
-            for (var pd = Document.Elements[0] as ParagraphDelimiter; pd != null; pd = pd.NextParagraph as ParagraphDelimiter)
+            for (var pd = Document.Elements[0] as ParagraphDelimiter; pd != null; pd = pd.NextParagraph)
             {
                 List<McObjectId> ids = pd.GetReferencedElems();
                 if (ids.Count > 0)

@@ -885,10 +885,10 @@ namespace Pelvira.WinForms.Controls
                         // LineSpacing is computed from the flag as it stands when sl runs. A later
                         // slmult changes only the flag. With the flag set, \sl360 gives 1.5. With
                         // it cleared, \sl-360 gives 360 / 50.8 ≈ 7.09.
-                        state.LastParagraphDelemitter.Properties.LineSpacing = (float)tag.Parameter / 240.0f;
+                        state.LastParagraphDelemitter.Properties.LineSpacing = tag.Parameter / 240.0f;
                         
                         if(!state.LastParagraphDelemitter.Properties.LineSpacingMult)
-                            state.LastParagraphDelemitter.Properties.LineSpacing = (float)tag.Parameter / 50.8f; 
+                            state.LastParagraphDelemitter.Properties.LineSpacing = tag.Parameter / 50.8f; 
                         
                         return true;
                     });
@@ -903,14 +903,14 @@ namespace Pelvira.WinForms.Controls
                     processors.Add("sa", delegate(Node node,Tag tag,RtfDocumentState state,RTFDocument document)
                     {
                         // 240 twips count as 1. For example, \sa120 gives 0.5.
-                        state.LastParagraphDelemitter.Properties.SpacingAfter = (float)tag.Parameter / 240.0f;
+                        state.LastParagraphDelemitter.Properties.SpacingAfter = tag.Parameter / 240.0f;
 
                         return true;
                     });
 
                     processors.Add("sb", delegate(Node node, Tag tag, RtfDocumentState state,RTFDocument document)
                     {
-                        state.LastParagraphDelemitter.Properties.SpacingBefore = (float)tag.Parameter / 240.0f;
+                        state.LastParagraphDelemitter.Properties.SpacingBefore = tag.Parameter / 240.0f;
 
                         return true;
                     });

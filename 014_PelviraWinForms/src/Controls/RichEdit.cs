@@ -32,7 +32,7 @@ namespace Pelvira.WinForms.Controls
 		private static int uptopow2(int x)
 		{
 			long power = 1L;
-			while (power < (long)x)
+			while (power < x)
 			{
 				power <<= 1;
 			}
@@ -434,8 +434,8 @@ namespace Pelvira.WinForms.Controls
 						size = TextRenderer.MeasureText(str, font, proposedSize, TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 						// A font-size-dependent amount, size^0.9, is taken off the measured width.
 						// At size 10 that is about 7.9 pixels.
-						width = (float)size.Width - (float)Math.Pow((double)font.Size, 0.9);
-						return new SizeF(width, (float)Math.Max(size.Height, font.Height));
+						width = size.Width - (float)Math.Pow((double)font.Size, 0.9);
+						return new SizeF(width, Math.Max(size.Height, font.Height));
 					}
 				}
 				catch (System.Exception value)
@@ -443,8 +443,8 @@ namespace Pelvira.WinForms.Controls
 					Console.WriteLine(value);
 					throw;
 				}
-				width = (float)size.Width;
-				return new SizeF(width, (float)Math.Max(size.Height, font.Height));
+				width = size.Width;
+				return new SizeF(width, Math.Max(size.Height, font.Height));
 			};
 			this.SuspendRefresh = false;
 			this.Refresh();
@@ -542,7 +542,7 @@ namespace Pelvira.WinForms.Controls
 								// its share of whitespace elements seen so far. With 30 spare
 								// pixels and 3 spaces, words after the first space shift 10, after
 								// the second 20.
-								shift = (spaceCount > 0) ? offset * (float)spacesSeen / (float)spaceCount : 0f;
+								shift = (spaceCount > 0) ? offset * spacesSeen / spaceCount : 0f;
 								printElement.Location = new PointF(printElement.Location.X + shift, printElement.Location.Y + height);
 							}
 						}
@@ -642,7 +642,7 @@ namespace Pelvira.WinForms.Controls
 					int prewDragedPos = 0;
 					bool paragraphHasElements = false;
 					bool inNonBreakingRun = false;
-					float wrapBound = this.Document.WordWrap == WordWrapMode.ByDocument ? this.Document.WordWrapWidth : ((this.Document.WordWrap == WordWrapMode.ByWindow) ? ((float)this._visibleAreaSize.Width) : ((this.Document.WordWrap == WordWrapMode.ByDefault) ? 612f : float.MaxValue));
+					float wrapBound = this.Document.WordWrap == WordWrapMode.ByDocument ? this.Document.WordWrapWidth : ((this.Document.WordWrap == WordWrapMode.ByWindow) ? _visibleAreaSize.Width : ((this.Document.WordWrap == WordWrapMode.ByDefault) ? 612f : float.MaxValue));
 					// Wrap width: ByDocument uses the document's own width, ByWindow the visible
 					// client width less any shown scroll bar, ByDefault a fixed 612, anything else
 					// float.MaxValue so no line ever wraps.
@@ -817,8 +817,8 @@ namespace Pelvira.WinForms.Controls
 
 		private PrintElement getElemetByPoint(Point pt)
 		{
-			float pointX = (float)pt.X + (float)this.hScrollBar.Value;
-			float pointY = (float)pt.Y + (float)this.vScrollBar.Value;
+			float pointX = pt.X + (float)this.hScrollBar.Value;
+			float pointY = pt.Y + (float)this.vScrollBar.Value;
 			List<Element> elements = this.Document.Elements;
 			PrintElement printElement = null;
 			for (int i = 0; i < elements.Count; i++)
@@ -851,14 +851,14 @@ namespace Pelvira.WinForms.Controls
 			try
 			{
 				PointF location = pt.Location;
-				float screenX = location.X - (float)this.hScrollBar.Value;
+				float screenX = location.X - hScrollBar.Value;
 				PointF location2 = pt.Location;
-				float screenY = location2.Y - (float)this.vScrollBar.Value;
-				if (screenY <= (float)this.Height)
+				float screenY = location2.Y - vScrollBar.Value;
+				if (screenY <= Height)
 				{
 					if (screenY + pt.Size.Height > 0f)
 					{
-						if (screenX < (float)this._visibleAreaSize.Width)
+						if (screenX < _visibleAreaSize.Width)
 						{
 							if (screenX + pt.Size.Width > 0f && pt.Text != "")
 							{
@@ -877,9 +877,9 @@ namespace Pelvira.WinForms.Controls
 									PointF location3 = pt.Location;
 									float selLeft = location3.X + this._measureDel(pt.Text.Substring(0, selFrom), pt.TextProperties.Font).Width * widthScale;
 									float selRight = pt.Location.X + this._measureDel(pt.Text.Substring(0, selTo), pt.TextProperties.Font).Width * widthScale;
-									float x = selLeft - (float)this.hScrollBar.Value - 1f;
+									float x = selLeft - hScrollBar.Value - 1f;
 									float width = selRight - selLeft + 1f;
-									float height = (float)this.Font.Height * rLineSpacingCoef + 1f;
+									float height = Font.Height * rLineSpacingCoef + 1f;
 									rYUpperLeft -= 1f;
 									if (selectionBrush == null)
 									{
@@ -907,14 +907,14 @@ namespace Pelvira.WinForms.Controls
 										TextRenderer.DrawText(this.gbuf.Graphics, pt.Text, FontCacher.GetFont(new FontDescriptor(pt.TextProperties.Font)
 										{
 											Size = pt.TextProperties.Font.Size * 0.8f
-										}), new Point((int)screenX, (int)(screenY - (float)pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
+										}), new Point((int)screenX, (int)(screenY - pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 									}
 									else if ((pt.TextProperties.FontEffects & Effects.Subscript) == Effects.Subscript)
 									{
 										TextRenderer.DrawText(this.gbuf.Graphics, pt.Text, FontCacher.GetFont(new FontDescriptor(pt.TextProperties.Font)
 										{
 											Size = pt.TextProperties.Font.Size * 0.8f
-										}), new Point((int)screenX, (int)(screenY + (float)pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
+										}), new Point((int)screenX, (int)(screenY + pt.TextProperties.Font.Height * 0.2f)), (pt.TextProperties.Brush ?? (Brushes.Black as SolidBrush)).Color, TextFormatFlags.Bottom | TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding);
 									}
 									else
 									{

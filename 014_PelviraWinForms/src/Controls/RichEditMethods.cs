@@ -180,8 +180,8 @@ namespace Pelvira.WinForms.Controls
         protected int pointToTextpos(Point pt, out bool outOfParagraph)
         {
             outOfParagraph = false;
-            float x = (float)(pt.X + hScrollBar.Value);
-            float y = (float)(pt.Y + vScrollBar.Value);
+            float x = pt.X + hScrollBar.Value;
+            float y = pt.Y + vScrollBar.Value;
 
             var elems = Document.Elements;
 
