@@ -1362,7 +1362,7 @@ namespace BcfAdapter
                                 bcfViewpoint.Snapshot = editedViewpoint.SnapshotName + ".png";
                                 bcfViewpoint.Viewpoint = editedViewpoint.ViewpointName + ".bcfv";
                                 // Viewpoint index exists only from 2.1 onward.
-                                bcfViewpoint.Index = isBcfVersionLower_2_1 ? (int?)null : editedViewpoint.Index;
+                                bcfViewpoint.Index = isBcfVersionLower_2_1 ? null : editedViewpoint.Index;
 
                                 nativeTopic.Markup.Viewpoints.Add(bcfViewpoint);
                             }
@@ -1458,14 +1458,14 @@ namespace BcfAdapter
             markupTopic.CreationAuthor = customTopic.CreationAuthor;
             markupTopic.CreationDate = customTopic.CreationDate;
             markupTopic.Description = customTopic.Description;
-            markupTopic.Index = isBcfVersionOf_1_0 ? (int?)null : customTopic.Index;
+            markupTopic.Index = isBcfVersionOf_1_0 ? null : customTopic.Index;
             markupTopic.ModifiedAuthor = customTopic.ModifiedAuthor;
             markupTopic.ModifiedDate = customTopic.ModifiedDate;
             markupTopic.Priority = customTopic.Priority;
             markupTopic.ReferenceLink = customTopic.ReferenceLink;
             // Due date and stage are not written for 1.0 and 2.0.
-            markupTopic.DueDate = (isBcfVersionOf_1_0 || isBcfVersionOf_2_0) ? (DateTime?)null : customTopic.DueDate;
-            markupTopic.Stage = (isBcfVersionOf_1_0 || isBcfVersionOf_2_0) ? (string)null : customTopic.Stage;
+            markupTopic.DueDate = (isBcfVersionOf_1_0 || isBcfVersionOf_2_0) ? null : customTopic.DueDate;
+            markupTopic.Stage = (isBcfVersionOf_1_0 || isBcfVersionOf_2_0) ? null : customTopic.Stage;
             // An empty title is replaced by a resource string, so a topic is never written without
             // a title.
             markupTopic.Title = string.IsNullOrEmpty(title) ? LorraLix.Properties.Resources.IDS_EMPTY_TOPIC : title;
