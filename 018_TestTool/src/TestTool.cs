@@ -188,7 +188,7 @@ namespace TestTool
 					foreach (McProperties.PropertyType prpswanted in Enum.GetValues(typeof(McProperties.PropertyType)))
 					{
 						McContext.ShowNotification(">>" + prpswanted.ToString());
-						var propss = ((McPropertySource)obj).GetProperties(prpswanted);
+						var propss = obj.GetProperties(prpswanted);
 						if (propss != null)
 						{
 							var props = propss.GetProps();
