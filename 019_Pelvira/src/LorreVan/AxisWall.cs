@@ -67,7 +67,7 @@ namespace LorreVan
                     LineSeg3d lineCenterLine = lineWall.LineSegCenterLine;
                     if (lineCenterLine != null)
                     {
-                        result.AddGeometry((Curve3d)lineCenterLine);
+                        result.AddGeometry(lineCenterLine);
                         return result;
                     }
                 }
@@ -77,7 +77,7 @@ namespace LorreVan
                     CircArc3d arcCenterLine = arcWall.CircArcCenterLine;
                     if (arcCenterLine != null)
                     {
-                        result.AddGeometry((Curve3d)arcCenterLine);
+                        result.AddGeometry(arcCenterLine);
                         return result;
                     }
                 }
@@ -106,7 +106,7 @@ namespace LorreVan
         {
             get
             {
-                Property property = Properties["Width"] as Property;
+                Property property = Properties["Width"];
                 double value = Materials.Thickness;
                 if(value>0)
                     return UnitConverter.ConvertValue(value, Model.Project.DefaultUnits.DefaultLengthUnit,property.Unit);

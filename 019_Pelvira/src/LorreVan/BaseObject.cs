@@ -113,7 +113,7 @@ namespace LorreVan
                 var parents = Model.Objects<BaseObject>(links, bIncludeSbimInvalid);
                 foreach (var item0 in parents)
                 {
-                    var item = item0 as BaseObject;
+                    var item = item0;
                     // чтобы BaseObject это можно было использовать 
                     if (item is T) yield return item as T;
 

@@ -36,7 +36,7 @@ namespace LorreVan
             }
             set
             {
-                Properties["Name"].SetValue((string)value, x =>
+                Properties["Name"].SetValue(value, x =>
                     {
                         // Turning null into empty (or empty into null) is skipped, so no change is
                         // written to the model for it.
@@ -54,7 +54,7 @@ namespace LorreVan
             }
             set
             {
-                Properties["Comment"].SetValue((string)value, x =>
+                Properties["Comment"].SetValue(value, x =>
                 {
                     if (string.IsNullOrEmpty(Native.Description) && string.IsNullOrEmpty(value)) return;
                     Native.Description = x;

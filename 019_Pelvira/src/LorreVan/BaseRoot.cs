@@ -8,7 +8,7 @@ namespace LorreVan
     public abstract class BaseRoot : Root
     {
         internal BaseRoot(Model model, bool bCreateDbRecord) : base(model, bCreateDbRecord) { }
-        internal BaseRoot(Model model, IPersistEntity ifc) : base(model, (object)ifc) { }
+        internal BaseRoot(Model model, IPersistEntity ifc) : base(model, ifc) { }
 
         public new IPersistEntity Native { get { return (IPersistEntity)this._NativeIfcObject; } }
 

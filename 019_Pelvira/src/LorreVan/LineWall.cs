@@ -41,13 +41,13 @@ namespace LorreVan
         /// justification offset.
         /// </summary>
         public LineWall(SpatialZoneObject parentZone, MaterialLayerSet materials, double height, Point3d startPoint, Point3d endPoint, MaterialJustify axisJustify = MaterialJustify.FromBaseline)
-            : base(parentZone?.Model, new Location(startPoint, startPoint.GetVectorTo(endPoint)), (MeasurableObject) parentZone)
+            : base(parentZone?.Model, new Location(startPoint, startPoint.GetVectorTo(endPoint)), parentZone)
         {
             try
             {
                 var wallRepresentationPrerequisites = new DefaultWallRepresentationParameters()
                 {
-                    Materials = new MaterialLayerSetUsage((MaterialElement) this, materials, IfcLayerSetDirectionEnum.AXIS2, axisJustify),
+                    Materials = new MaterialLayerSetUsage(this, materials, IfcLayerSetDirectionEnum.AXIS2, axisJustify),
                     StartPoint = startPoint,
                     EndPoint = endPoint,
                     Height = height

@@ -69,7 +69,7 @@ namespace LorreVan
 				else if (_NativeIfcObject is IIfcMaterialLayer)
 				{
 					var material = (_NativeIfcObject as IIfcMaterialLayer).Material;
-					name = material != null ? material.Name : (IfcLabel)(string)null;
+					name = material != null ? material.Name : (IfcLabel)null;
 				}
 				else
 					name = _name;

@@ -95,7 +95,7 @@ namespace LorreVan
 						Native.IsVentilated = true;
 						break;
 					case MaterialLayerType.UnventilatedAirGap:
-						Native.IsVentilated = new IfcLogical((bool?)null);
+						Native.IsVentilated = new IfcLogical(null);
 						break;
 					default:
 						Native.IsVentilated = false;

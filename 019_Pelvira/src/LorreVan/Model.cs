@@ -228,7 +228,7 @@ namespace LorreVan
 		{
 			// An empty store has no building to read a placement from, so the transform stays at
 			// identity.
-			if ((null == _xBimModel) || (((IReadOnlyEntityCollection)_xBimModel.Instances).Count == 0))
+			if ((null == _xBimModel) || (_xBimModel.Instances.Count == 0))
 				return false;
 
 			bool bRet = false;

@@ -83,7 +83,7 @@ namespace LorreVan
 					mesh.Read(((IXbimShapeGeometryData)shapeData).ShapeData, transform);
 					break;
 				case XbimGeometryType.Polyhedron:
-					mesh.Read(((XbimShapeGeometry)shapeData).ShapeData, transform);
+					mesh.Read(shapeData.ShapeData, transform);
 					break;
 				default:
 					break;

@@ -26,12 +26,12 @@ namespace LorreVan
         }
 
         internal PolyWall(Model model, Location location, SpatialZoneObject parent)
-            : base(model, location, (MeasurableObject)parent)
+            : base(model, location, parent)
         {
         }
         #endregion
         public PolyWall(Model model, SpatialZoneObject parentZone, Location location, double height, Contour footprint, Material material = null) 
-            : base(model, location, (MeasurableObject)parentZone)
+            : base(model, location, parentZone)
         {
             try
             {

@@ -130,7 +130,7 @@ namespace LorreVan
       if (propertyValue == null)
         return null;
 
-      var rawValue = (propertyValue as IExpressValueType).Value;
+      var rawValue = propertyValue.Value;
 
       var ifcUnitOfMeasure = this.GetIfcUnitOverwrite(map); 
 

@@ -91,7 +91,7 @@ namespace LorreVan
         /// <summary>
         /// The new sub-site has no name or description.
         /// </summary>
-        public Site CreateSite() => new Site(this as Site);
+        public Site CreateSite() => new Site(this);
 
         protected override IPersistEntity CreateIfcEntity(Create factory)
         {

@@ -35,7 +35,7 @@ namespace LorreVan.Architecture
     /// </summary>
     public class Door : ArchitectureElement
     {
-        internal Door(Model model, IIfcDoor ifc) : base(model, (IIfcBuildingElement)ifc)
+        internal Door(Model model, IIfcDoor ifc) : base(model, ifc)
         {
         }
 

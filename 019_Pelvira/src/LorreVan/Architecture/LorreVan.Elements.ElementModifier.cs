@@ -84,7 +84,7 @@ namespace LorreVan.Architecture
                         // A wall without a centre line falls back to the X axis.
                         return Vector3d.XAxis;
                     }
-                    Point3d ptOnFp = (this.Footprint.Outer as Polyline3d).GetCenterPoint();
+                    Point3d ptOnFp = Footprint.Outer.GetCenterPoint();
                     Point3dOnCurve ptSt;
                     Vector3d dirSt = new Vector3d();
 
@@ -119,7 +119,7 @@ namespace LorreVan.Architecture
                     MaterialElement modified = this.ModifiedBuildingElement;
                     if (modified is AxisWall)
                     {
-                        Polyline3d footprint = this.Footprint.Outer as Polyline3d;
+                        Polyline3d footprint = Footprint.Outer;
                         // A line through the footprint centre along the wall direction cuts the
                         // footprint, and the two furthest hits give the width.
                         Line3d ln = new Line3d(footprint.GetCenterPoint(), this.WidthDir);

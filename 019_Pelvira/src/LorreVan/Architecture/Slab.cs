@@ -174,7 +174,7 @@ namespace LorreVan.Architecture
 			// Without a body location, the body is lifted by the layer set offset so geometry and
 			// layers line up.
 			lcsExtrudedBodyCs = lcsExtrudedBodyCs ?? new Internal.Location(new MCG.Point3d(0, 0, Materials.OffsetFromBaseline));
-			var contour = new Contour(lcsExternalContour, (IEnumerable<MCG.Polyline3d>)null);
+			var contour = new Contour(lcsExternalContour, null);
 			SetExtrudedBodyRepresentation(depth, contour, lcsExtrudedBodyCs, lcsExtrusionDirection);
 			SetFootprintRepresentation(contour);
 		}

@@ -33,7 +33,7 @@ namespace LorreVan.IfcAccess
         public override string Name
         {
             // The cast to IIfcProperty reaches the Name declared on that interface.
-            get { return ((IIfcProperty)Native).Name; }
+            get { return Native.Name; }
         }
 
         #region AbstractProperty override

@@ -70,7 +70,7 @@ namespace LorreVan.IfcAccess
         /// </summary>
         public override string Name
         {
-            get { return ((IIfcProperty)Native).Name; }
+            get { return Native.Name; }
         }
 
         protected override IPersistEntity CreateIfcEntity(Create factory)

@@ -31,7 +31,7 @@ namespace LorreVan.IfcAccess
         public override string Name
         {
             // The cast to IIfcPhysicalQuantity reaches the Name declared on that interface.
-            get { return ((IIfcPhysicalQuantity)Native).Name; }
+            get { return Native.Name; }
         }
 
         public override IIfcValue Value
@@ -79,7 +79,7 @@ namespace LorreVan.IfcAccess
                 // anything is written.
                 if (unit.Native is Xbim.Ifc4.MeasureResource.IfcNamedUnit == false)
                     throw new ArgumentOutOfRangeException("value", "IIfcPhysicalSimpleQuantity принимает единицы измерения только типа IfcNamedUnit.");
-                Native.Unit = (IIfcNamedUnit)(unit.Native as Xbim.Ifc4.MeasureResource.IfcNamedUnit);
+                Native.Unit = unit.Native as Xbim.Ifc4.MeasureResource.IfcNamedUnit;
             }
         }
 

@@ -444,13 +444,13 @@ namespace LorreVan.Internal
                 /// <summary>
                 /// Cloned so transforms never alter the caller's entity.
                 /// </summary>
-                public GeEntity3dTransformer(GeEntity3d p) : base((TGeEntity3d)(object)p.Clone())
+                public GeEntity3dTransformer(GeEntity3d p) : base((TGeEntity3d)p.Clone())
                 {
                 }
 
                 public override void TransformBy(Matrix3d tfm)
                 {
-                    _transformedObject = (TGeEntity3d)(object)((GeEntity3d)(object)_transformedObject).TransformBy(tfm);
+                    _transformedObject = (TGeEntity3d)((GeEntity3d)(object)_transformedObject).TransformBy(tfm);
                 }
 
                 public override void TranslateBy(Vector3d v)

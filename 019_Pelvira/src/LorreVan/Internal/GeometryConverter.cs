@@ -139,7 +139,7 @@ namespace LorreVan.Internal
             // Missing coordinates of a 2D point become z = 0.
             double[] v = new double[3];
             var coordinates = ifcPoint.Coordinates;
-            var ptDim = ((IIfcCartesianPoint)ifcPoint).Dim;
+            var ptDim = ifcPoint.Dim;
             int nDim = (int)ptDim;
 
             for (int i = 0; i < nDim; i++)

@@ -289,7 +289,7 @@ namespace LorreVan.Internal
         /// The representation of a material, in which its styles are kept.
         /// </summary>
         public static IIfcMaterialDefinitionRepresentation MaterialDefinitionRepresentation(Material material)
-            => New(material.Model, f => f.MaterialDefinitionRepresentation(r => r.RepresentedMaterial = (IIfcMaterial)material.Native));
+            => New(material.Model, f => f.MaterialDefinitionRepresentation(r => r.RepresentedMaterial = material.Native));
 
         public static IIfcSurfaceStyleShading SurfaceStyleShading(Model model, Color color, IfcNormalisedRatioMeasure? transparency = null)
             => New(model, f => f.SurfaceStyleShading(s =>
@@ -368,8 +368,8 @@ namespace LorreVan.Internal
         public static IIfcRelFillsElement RelFillsElement(Model model, MaterialElement element, Architecture.Opening opening)
             => New(model, f => f.RelFillsElement(r =>
             {
-                r.RelatedBuildingElement = (IIfcElement)element.Native;
-                r.RelatingOpeningElement = (IIfcOpeningElement)opening.Native;
+                r.RelatedBuildingElement = element.Native;
+                r.RelatingOpeningElement = opening.Native;
             }));
 
         public static IIfcRelConnectsPorts RelConnectsPorts(Model model, IIfcPort relatingPort, IIfcPort relatedPort)
@@ -401,7 +401,7 @@ namespace LorreVan.Internal
             => New(model, f => f.RelSpaceBoundary(r =>
             {
                 r.RelatingSpace = space;
-                r.RelatedBuildingElement = (IIfcElement)boundingElement?.Native;
+                r.RelatedBuildingElement = (boundingElement?.Native);
                 r.ConnectionGeometry = f.ConnectionCurveGeometry(g => g.CurveOnRelatingElement = BoundedCurve(model, footprint));
                 r.PhysicalOrVirtualBoundary = IfcPhysicalOrVirtualEnum.PHYSICAL;
                 r.InternalOrExternalBoundary = otherSide == SpaceBoundaryOtherSideIs.Unknown

@@ -122,7 +122,7 @@ namespace LorreVan.Technological
                 // Ports are found by scanning every port-to-element relation in the model.
                 var ports = Model.RelationHelper.GetRelationsByType<IIfcRelConnectsPortToElement>()
                     .Where(a => a.RelatedElement == this.Native);
-                return Model.Objects<DistributionPort>((IEnumerable<IPersistEntity>)ports.Select(a => a.RelatingPort));
+                return Model.Objects<DistributionPort>(ports.Select(a => a.RelatingPort));
             }
         }
 

@@ -163,11 +163,11 @@ namespace LorreVan.Tools
         {
             if (_rel is IIfcRelAggregates)
             {
-                Remove(((IIfcRelAggregates)_rel).RelatedObjects, (IIfcObjectDefinition)item);
+                Remove(((IIfcRelAggregates)_rel).RelatedObjects, item);
             }
             if (_rel is IIfcRelNests)
             {
-                Remove(((IIfcRelNests)_rel).RelatedObjects, (IIfcObjectDefinition)item);
+                Remove(((IIfcRelNests)_rel).RelatedObjects, item);
             }
         }
     }
@@ -204,7 +204,7 @@ namespace LorreVan.Tools
 
         void IRelated<IIfcObjectDefinition>.RemoveRelated(IIfcObjectDefinition item)
         {
-            Remove(_rel.RelatedObjects, (IIfcObjectDefinition)item);
+            Remove(_rel.RelatedObjects, item);
         }
     }
 

@@ -501,7 +501,7 @@ namespace LorreVan.Units
             if (Enum.TryParse(name.ToString(), out mcUnitName))
                 return true;
 
-            mcUnitName = (Pelvira.Units.Name)0;
+            mcUnitName = 0;
             return false;
         }
 

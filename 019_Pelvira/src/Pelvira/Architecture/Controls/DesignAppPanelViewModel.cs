@@ -22,7 +22,7 @@ namespace Pelvira.Architecture.Controls
             {
                 Name = "Child1"
             };
-            ((ItemViewModelBase)childItem1).IsSelected = true;
+            childItem1.IsSelected = true;
 
             // This node shows checked, expanded children with a checkbox, so the checkbox and
             // expander templates are exercised.

@@ -139,8 +139,8 @@ namespace Pelvira.Ifc.IfcViewer
 
     private bool NeedIfcViewerPanel()
     {
-      return (McContext.ApplicationID == (ApplicationID)ApplicationID.BDSmart 
-        || McContext.PlatformID == (PlatformID)PlatformID.BimManualPlatform);
+      return (McContext.ApplicationID == ApplicationID.BDSmart
+        || McContext.PlatformID == PlatformID.BimManualPlatform);
     }
 
     #endregion

@@ -118,7 +118,7 @@ namespace Pelvira.Ifc.IfcViewer.Tools
                         sp.Unit != null ? sp.Unit.ToString() : null,
                         propertySetName,
                         propertySetIndex,
-                        sp.Value != null ? ((IExpressValueType)sp.Value).Value : null,
+                        sp.Value != null ? sp.Value.Value : null,
                         NameWithUnitFormat)
                     );
             }
