@@ -573,7 +573,7 @@ namespace McBimChecking.C3DNetWrapper
             foreach (var item in containerItems)
             {
                 // A duplicate is moved so the model item's own solid keeps its position.
-                MbSolid solidClone = (MbSolid)item.Solid.Duplicate(new MbRegDuplicate());
+                MbSolid solidClone = item.Solid.Duplicate(new MbRegDuplicate());
                 solidClone.Move(new MbVector3D(vN.x * cubeDiag, vN.y * cubeDiag, vN.z * cubeDiag), new MbRegTransform());
                 containerItemSolids.Add(solidClone);
             }
@@ -1103,7 +1103,7 @@ namespace McBimChecking.C3DNetWrapper
                 List<MbSolid> oneFaceSolids = new List<MbSolid>();
                 for (uint i = 0; i < projection.shell.facesCount; i++)
                 {
-                    MbFace face = projection.shell.GetFace((uint)i);
+                    MbFace face = projection.shell.GetFace(i);
                     if (face != null)
                     {
                         MbSolid oneFaceSolid = null;

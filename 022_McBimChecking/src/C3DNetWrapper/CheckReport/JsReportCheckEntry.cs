@@ -41,7 +41,7 @@ namespace McBimChecking.C3DNetWrapper.CheckReport
                 if (m_isResolved != value)
                 {
                     m_isResolved = value;
-                    ResolveDate = value ? DateTime.Now : (DateTime?)null;
+                    ResolveDate = value ? DateTime.Now : null;
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsResolved)));
                     PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ResolveDate)));
                 }
