@@ -96,7 +96,7 @@ namespace Pelvira.Architecture
 				hatchNode.PatternName = hatch.PatternName;
 				// An automatic origin is stored as no origin, and GetHatch turns a missing origin
 				// back into AutoOrigin.
-				hatchNode.Origin = !hatch.AutoOrigin ? hatch.Origin : (Point3d?)null;
+				hatchNode.Origin = !hatch.AutoOrigin ? hatch.Origin : null;
 				hatchNode.PatternStyle = hatch.Style;
 				hatchNode.IsTwinnedPattern = hatch.PatternDouble;
 				hatchNode.PatternType = hatch.PattType;

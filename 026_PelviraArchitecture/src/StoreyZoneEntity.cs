@@ -129,7 +129,7 @@ namespace Pelvira.Architecture
 		{
 			// The base data must be written first under "McCustomBase" and read back the same way
 			// in OnMcDeserialization.
-			info.Add( "McCustomBase", (object)this, typeof( StoreyZoneEntity ).BaseType );
+			info.Add( "McCustomBase", this, typeof( StoreyZoneEntity ).BaseType );
 			info.Add( "Major", _MajorVersion );
 			info.Add( "Minor", _MinorVersion );
 
@@ -283,7 +283,7 @@ namespace Pelvira.Architecture
 			jig.MouseMove = delegate( object s, InputEventArgs a )
 			{
 				TryModify();
-				_pntEnd = (Point3d)a.Point;
+				_pntEnd = a.Point;
 				DbEntity.Update();
 			};
 			inpRes = jig.GetPoint( Resources.SelectSecondPoint );

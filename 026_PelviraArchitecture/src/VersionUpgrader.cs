@@ -322,7 +322,7 @@ namespace Pelvira.Architecture
 			var storeyNodes = solutionNode.SelectNodes("[node-type=\"storey\"]", true);
 			foreach (var storeyNode in storeyNodes)
 			{
-				var levelGroup = storeyNode.GetGroup("level") as McNodeGroup;
+				var levelGroup = storeyNode.GetGroup("level");
 				if (levelGroup != null)
 				{
 					var group = levelGroup.Items;

@@ -61,7 +61,7 @@ namespace Pelvira.Architecture.Controls
                 get
                 {
                     if (Properties.Count > 0)
-                        return (string)(((McPropertySource)Properties[0]).ObjectProperties["cont"]); else
+                        return (string)(Properties[0].ObjectProperties["cont"]); else
                         return string.Empty;
                 }
             }
@@ -79,7 +79,7 @@ namespace Pelvira.Architecture.Controls
                     if (_flooring == null)
                     {
                         if (Properties.Count > 0)
-                            _flooring = (string)(((McPropertySource)Properties[0]).ObjectProperties["cont"]); else
+                            _flooring = (string)(Properties[0].ObjectProperties["cont"]); else
                             _flooring = string.Empty;
                     }
                     return _flooring;

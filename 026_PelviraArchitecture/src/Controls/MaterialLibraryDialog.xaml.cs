@@ -27,7 +27,7 @@ namespace Pelvira.Architecture.Controls
 			get
 			{
 				// Window position, visibility and size are persisted between openings.
-				return (WindowPersistedParameters) (WindowPersistedParameters.Position | WindowPersistedParameters.Visibility | WindowPersistedParameters.Size);
+				return WindowPersistedParameters.Position | WindowPersistedParameters.Visibility | WindowPersistedParameters.Size;
 			}
 		}
 

@@ -856,12 +856,12 @@ namespace Pelvira.Architecture.Controls
 
             // ItemCheck fires before CheckedItems changes. BeginInvoke postpones the refresh and
             // the OK-state update until the new check state is in place.
-            BeginInvoke((Action)UpdateGroupsListBox);
+            BeginInvoke(UpdateGroupsListBox);
 
-            BeginInvoke((Action)(() =>
+            BeginInvoke(() =>
                 {
                     _okButton.Enabled = _openingTypesListBox.CheckedItems.Count > 0;
-                }));
+                });
         }
 
         /// <summary>

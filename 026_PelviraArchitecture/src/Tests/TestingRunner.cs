@@ -135,7 +135,7 @@ namespace Pelvira.Architecture.Tests
                                        _totalTestCount - _failedTestCount));
             // Collected messages are handed to the target on the UI thread; Invoke blocks until
             // that finishes.
-            _dispatcher.Invoke((Action) (ResultCollector.NotifyTargetAboutCollectedNotifications));
+            _dispatcher.Invoke(ResultCollector.NotifyTargetAboutCollectedNotifications);
             // Per-pass counters and messages are reset so the next pass starts from zero, while
             // the total keeps the failures.
             TotalFailedTestsCount += _failedTestCount;

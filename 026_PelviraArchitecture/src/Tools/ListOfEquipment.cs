@@ -119,7 +119,7 @@ namespace Pelvira.Architecture.Tools
         {
             var table = new McTable();
             if(!table.LoadFromBase(GetTableDbId())) return null;
-            if (((McEntity)table).PlaceObject(McEntity.PlaceFlags.Normal).IsFailure()) return null;
+            if (table.PlaceObject(McEntity.PlaceFlags.Normal).IsFailure()) return null;
             _equipmentTableId = ((McObject) table).ID;
             return table;
         }
@@ -233,7 +233,7 @@ namespace Pelvira.Architecture.Tools
 
             // Restores the template row height saved in its comment by SetTable.
             int height = Util.ToInt32Ex(table[_iTemplateTableRow, 0].ValueComment, 10);
-            rs[_iTemplateTableRow].Height = (double)height;
+            rs[_iTemplateTableRow].Height = height;
             // Despite its name, this holds a row index: the last filled row, starting at the
             // template row.
             var iCol = _iTemplateTableRow;

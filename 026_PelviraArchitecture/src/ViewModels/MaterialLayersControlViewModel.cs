@@ -662,7 +662,7 @@ namespace Pelvira.Architecture.ViewModels
 				}
 				else
 				{
-					((McPTBaseWall)((McPTWall)mcEntity)).SubObjects.Clear();
+					((McPTWall)mcEntity).SubObjects.Clear();
 				}
 			}
 			else

@@ -247,7 +247,7 @@ namespace Pelvira.Architecture.ViewModels
                 {
                     Material m = _materials[_selectedMaterialIndex].Material;
 
-                    var newMaterial = new Material((IMaterial)m);
+                    var newMaterial = new Material(m);
                     newMaterial.Priority = newMaterial.Priority + 1;
                     
                     newMaterialVm = new MaterialViewModel(newMaterial, _materials);
@@ -257,7 +257,7 @@ namespace Pelvira.Architecture.ViewModels
                 }
                 else
                 {
-                    var newMaterial = new Material((IMaterial)Materials.Last().Material);
+                    var newMaterial = new Material(Materials.Last().Material);
                     newMaterial.Priority = newMaterial.Priority + 1;
                     
                     newMaterialVm = new MaterialViewModel(newMaterial, _materials);
@@ -402,7 +402,7 @@ namespace Pelvira.Architecture.ViewModels
                 return string.Empty;
 
             // A null geometry or a null hatch gives an empty name.
-            var hatch = (Hatch)hatchEntity.HatchGeom;
+            var hatch = hatchEntity.HatchGeom;
             if (hatch == null)
                 return string.Empty;
 

@@ -70,14 +70,14 @@ namespace Pelvira.Architecture.Ifc.Tools
             var plane = new Plane3d();
             var viewDir = new Vector3d(0, 0, -1);
             var outerEntity = contour.Outer.Project(plane, viewDir, Tolerance.Global) as Curve3d;
-            var outerPolyline = outerEntity == null ? (Polyline3d)null : new Polyline3d(outerEntity);
+            var outerPolyline = outerEntity == null ? null : new Polyline3d(outerEntity);
             outerPolyline = outerPolyline.SimplifyEllipseSegments();
 
             var inners = new List<Polyline3d>();
             foreach (var inner in contour.Inner)
             {
                 var innerEntity = inner.Project(plane, viewDir, Tolerance.Global) as Curve3d;
-                var innerPolyline = innerEntity == null ? (Polyline3d)null : new Polyline3d(innerEntity);
+                var innerPolyline = innerEntity == null ? null : new Polyline3d(innerEntity);
                 innerPolyline = innerPolyline.SimplifyEllipseSegments();
 
                 inners.Add(innerPolyline);
