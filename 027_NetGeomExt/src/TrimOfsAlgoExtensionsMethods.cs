@@ -37,16 +37,16 @@ namespace NetGeomExt
         {
             // Segments that are not colinear cannot overlap along a line, so parameter comparison
             // below is meaningful only after this check.
-            if (!(seg as LineEnt3d).IsColinearTo(other as LineEnt3d))
+            if (!seg.IsColinearTo(other))
                 return false;
 
             // Endpoints of other are projected onto seg's parameter space, so both segments are
             // compared as ranges on one axis.
-            double par_0 = (seg as Curve3d).ParamOf(other.StartPoint, tol);
-            double par_1 = (seg as Curve3d).ParamOf(other.EndPoint, tol);
+            double par_0 = seg.ParamOf(other.StartPoint, tol);
+            double par_1 = seg.ParamOf(other.EndPoint, tol);
 
 
-            Interval pl_range = (seg as Curve3d).GetInterval();
+            Interval pl_range = seg.GetInterval();
 
 
             // Order the two parameters so the interval below is well formed whatever direction
