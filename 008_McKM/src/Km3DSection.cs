@@ -163,22 +163,22 @@ namespace McKM
                     try
                     {
                         McObjNode node = DbEntity.ProjectNode;
-                        if ((object)node != null)
+                        if (node != null)
                         {
                             McInsertionNode parent = node.Parent;
-                            if ((object)parent != null)
+                            if (parent != null)
                             {
                                 // Walks from this object's node to its parent insertion, then to
                                 // the first group named "InclKmIns"; that group's parent holds the
                                 // view as its first object node.
-                                List<McNodeGroup> groups = ((McBasePrjNode)parent).GroupedBy("InclKmIns");
+                                List<McNodeGroup> groups = parent.GroupedBy("InclKmIns");
                                 if (groups != null && groups.Count > 0)
                                 {
                                     McPrjNode prjNode = groups[0].Parent;
-                                    if ((object)prjNode != null)
+                                    if (prjNode != null)
                                     {
                                         McObjNode viewNode = prjNode.GetFirstObjectNode(0);
-                                        if ((object)viewNode != null)
+                                        if (viewNode != null)
                                             m_srcViewID = viewNode.GetDBObjectID(false);
                                     }
                                 }
@@ -303,7 +303,7 @@ namespace McKM
                 if (ID.IsNull)
                     return true;
                 McObjNode node = DbEntity.ProjectNode;
-                if ((object)node != null)
+                if (node != null)
                 {
                     KmProject project = KmProject.ProjectFromNode(node);
                     if (project == null)
@@ -344,7 +344,7 @@ namespace McKM
                         DbEntity.Transform(Matrix3d.Displacement(shift));
                         if (HasAssocAtEnd && m_LinkPrmEnd.CalculatePoint(ref endPt))
                         {
-                            if ((object)DbEntity.Document == null)
+                            if (DbEntity.Document == null)
                                 return;
                             TransformEndPnt(endPt, DbEntity.Document.UCS);
                         }
@@ -352,7 +352,7 @@ namespace McKM
                 }
                 else if (m_LinkPrmEnd.ID == ent.ID && m_LinkPrmEnd.CalculatePoint(ref endPt))
                 {
-                    if ((object)DbEntity.Document == null)
+                    if (DbEntity.Document == null)
                         return;
                     TransformEndPnt(endPt, DbEntity.Document.UCS);
                 }
@@ -496,7 +496,7 @@ namespace McKM
                 Vector3d gripDir = gripPt - basePt;
                 Point3d newPt = gripPt + localOffset;
                 Line3d line = new Line3d(basePt, gripDir);
-                Point3d projPt = ((Curve3d)line).ClosestPointTo(newPt);
+                Point3d projPt = line.ClosestPointTo(newPt);
                 Vector3d delta = projPt - gripPt;
                 if (delta.IsZeroLength(KmUtil.Tol))
                     return;
@@ -527,7 +527,7 @@ namespace McKM
                 Vector3d gripDir = gripPt - center;
                 Point3d newPt = gripPt + localOffset;
                 Line3d line = new Line3d(center, gripDir);
-                Point3d projPt = ((Curve3d)line).ClosestPointTo(newPt);
+                Point3d projPt = line.ClosestPointTo(newPt);
                 Vector3d delta = projPt - gripPt;
                 if (delta.IsZeroLength(KmUtil.Tol))
                     return;
@@ -567,7 +567,7 @@ namespace McKM
             Point3d newPt = grip.Position + offset;
             if (grip.Id == 3)
             {
-                if ((object)DbEntity.Document == null)
+                if (DbEntity.Document == null)
                     return;
                 obj.TransformEndPnt(newPt, DbEntity.Document.UCS);
                 // Moving a grip by hand breaks its link, so the link cannot pull the point back on
@@ -688,12 +688,12 @@ namespace McKM
                 geoms.Add(new EntityGeometry(edge));
             }
 
-            Polyline3d topPline = ((GeEntity3d)centerPline).Clone() as Polyline3d;
-            topPline = ((GeEntity3d)topPline).TransformBy(topTfm) as Polyline3d;
+            Polyline3d topPline = centerPline.Clone() as Polyline3d;
+            topPline = topPline.TransformBy(topTfm) as Polyline3d;
             geoms.Add(new EntityGeometry(topPline));
 
-            Polyline3d btmPline = ((GeEntity3d)centerPline).Clone() as Polyline3d;
-            btmPline = ((GeEntity3d)btmPline).TransformBy(btmTfm) as Polyline3d;
+            Polyline3d btmPline = centerPline.Clone() as Polyline3d;
+            btmPline = btmPline.TransformBy(btmTfm) as Polyline3d;
             geoms.Add(new EntityGeometry(btmPline));
             return geoms;
         }
@@ -773,12 +773,12 @@ namespace McKM
                 // overwritten with this copy's own id once the view is re-linked.
                 McObjectId srcId = McObjectId.Parse(m__strID);
                 Km3DSection srcSection = srcId.GetObjectOfType<Km3DSection>();
-                if ((object)srcSection == null)
+                if (srcSection == null)
                     return hresult.e_Abort;
                 KmViewInstance viewInst = srcSection.HostViewInst;
                 // The host view is only re-attached when it lives in the same document as the
                 // copy; a copy into another document keeps no view link.
-                if (viewInst != null && ((McEntity)viewInst).DbEntity.DocumentID == DbEntity.DocumentID)
+                if (viewInst != null && viewInst.DbEntity.DocumentID == DbEntity.DocumentID)
                     SetHostView(viewInst);
                 m_srcViewID_guid = McObjectId.Null;
                 m__strID = ID.ToString();
@@ -857,7 +857,7 @@ namespace McKM
                     m_LinkPrmStart = geomParam;
                 McObjectId linkId = m_LinkPrmStart.ID;
                 McEntity linkEnt = linkId.GetObjectOfType<McEntity>();
-                if ((object)linkEnt != null)
+                if (linkEnt != null)
                     KmUtil.AddReactor(m_LinkPrmStart.ID, ID, true);
             }
             if (bEndAt)
@@ -866,7 +866,7 @@ namespace McKM
                     m_LinkPrmEnd = geomParam;
                 McObjectId linkId = m_LinkPrmEnd.ID;
                 McEntity linkEnt = linkId.GetObjectOfType<McEntity>();
-                if ((object)linkEnt != null)
+                if (linkEnt != null)
                     KmUtil.AddReactor(m_LinkPrmEnd.ID, ID, true);
             }
         }
@@ -884,7 +884,7 @@ namespace McKM
             {
                 McObjectId linkId = m_LinkPrmStart.ID;
                 McEntity linkEnt = linkId.GetObjectOfType<McEntity>();
-                if ((object)linkEnt != null)
+                if (linkEnt != null)
                     KmUtil.AddReactor(m_LinkPrmStart.ID, ID, true);
             }
             else
@@ -896,7 +896,7 @@ namespace McKM
         private void OnPlace_SecondPoint(object _em, InputEventArgs args)
         {
             McDocument doc = DbEntity.Document;
-            if ((object)doc == null)
+            if (doc == null)
                 return;
             Vector3d xAxis = default(Vector3d), yAxis = default(Vector3d), zAxis = default(Vector3d);
             Point3d origin = default(Point3d);
@@ -911,7 +911,7 @@ namespace McKM
             Point3d intersPt = default(Point3d);
             // When the ray runs parallel to the plane, the end is left unchanged for this mouse
             // move.
-            if (!((PlaneEnt3d)plane).IntersectWith((LineEnt3d)new Line3d(args.Point, lookDir), out intersPt))
+            if (!plane.IntersectWith(new Line3d(args.Point, lookDir), out intersPt))
                 return;
             TransformEndPnt(intersPt, ucs);
         }
@@ -930,8 +930,8 @@ namespace McKM
             Line3d objLine = new Line3d(objCenter, yAxis);
             Line3d secLine = new Line3d(Center.TransformBy(secTfm), secDir);
             Point3d closestPt = default(Point3d);
-            ((Curve3d)objLine).ClosestPointTo((Curve3d)secLine, out closestPt);
-            Plane3d secPlane = (Plane3d)((GeEntity3d)Plane3d.XYPlane).TransformBy(secTfm);
+            objLine.ClosestPointTo(secLine, out closestPt);
+            Plane3d secPlane = (Plane3d)Plane3d.XYPlane.TransformBy(secTfm);
             dist = secPlane.SignedDistanceTo(closestPt);
             return Math.Abs(dist);
         }
@@ -955,7 +955,7 @@ namespace McKM
             foreach (McObjectId objId in objIds)
             {
                 McDbEntity ent = objId.GetObjectOfType<McDbEntity>();
-                if ((object)ent != null && !bounds.IsDisjoint(ent.BoundingBox))
+                if (ent != null && !bounds.IsDisjoint(ent.BoundingBox))
                     result.Add(objId);
             }
             return result;
@@ -982,7 +982,7 @@ namespace McKM
                 oldView.DereferenceDesignObject(ID);
             m_srcViewID = viewInst.ID;
             viewInst.ReferenceDesignObject(ID);
-            ((McEntity)viewInst).DbEntity.AddReactor(ID, true);
+            viewInst.DbEntity.AddReactor(ID, true);
             return true;
         }
 
@@ -1000,7 +1000,7 @@ namespace McKM
             {
                 McObjectId linkId = m_LinkPrmStart.ID;
                 McEntity linkEnt = linkId.GetObjectOfType<McEntity>();
-                if ((object)linkEnt != null && linkEnt is IKmGenericObjInst)
+                if (linkEnt != null && linkEnt is IKmGenericObjInst)
                     objInst = linkEnt as IKmGenericObjInst;
                 if (objInst != null && objInst.HostViewInst != null)
                     return SetHostView(objInst.HostViewInst);
@@ -1009,7 +1009,7 @@ namespace McKM
             {
                 McObjectId linkId = m_LinkPrmEnd.ID;
                 McEntity linkEnt = linkId.GetObjectOfType<McEntity>();
-                if ((object)linkEnt != null && linkEnt is IKmGenericObjInst)
+                if (linkEnt != null && linkEnt is IKmGenericObjInst)
                     objInst = linkEnt as IKmGenericObjInst;
                 if (objInst != null && objInst.HostViewInst != null)
                     return SetHostView(objInst.HostViewInst);
@@ -1157,7 +1157,7 @@ namespace McKM
         {
             // Major version 1 is required by read; bumping the minor keeps older readers able to
             // load, while bumping the major turns older copies into proxies.
-            stream.PutVersion((short)1, (short)1);
+            stream.PutVersion(1, 1);
             stream.PutPoint(m_StartPoint);
             stream.PutPoint(m_EndPoint);
             stream.PutMatrix(m_tfm);
@@ -1258,7 +1258,7 @@ namespace McKM
             foreach (string propName in propNames)
             {
                 McDynamicProperty prop = _GetProperty(propName);
-                if ((object)prop != null)
+                if (prop != null)
                     props.Add(prop);
             }
             return props;

@@ -363,12 +363,12 @@ namespace McKM
             {
                 // This writes version 1. The read method rejects anything else, so raising this
                 // number needs a matching branch there.
-                S.PutVersion((short)1, (short)0);
+                S.PutVersion(1, 0);
 
-                S.PutInt((Int32)(m_iOrder));
-                S.PutDouble((Double)(m_rDiameter));
-                S.PutI64((long)(m_iElementId));
-                S.PutDouble((Double)(m_rHeight));
+                S.PutInt(m_iOrder);
+                S.PutDouble(m_rDiameter);
+                S.PutI64(m_iElementId);
+                S.PutDouble(m_rHeight);
 
                 S.WriteVersionBlockEnd();
 
@@ -654,21 +654,21 @@ namespace McKM
             /// </summary>
             public hresult write(McStream S)
             {
-                S.PutVersion((short)1, (short)0);
+                S.PutVersion(1, 0);
 
-                S.PutInt((Int32)(m_iOrder));
-                S.PutDouble((Double)(m_rSize));
-                S.PutDouble((Double)(m_rInnerDiameter));
-                S.PutDouble((Double)(m_rHeight));
-                S.PutDouble((Double)(m_rChamferSize));
-                S.PutDouble((Double)(m_rMass));
-                S.PutString((String)(m_sStandard));
-                S.PutString((String)(m_sDenomination));
-                S.PutString((String)(m_sTechparams));
-                S.PutDouble((Double)(m_rPresClass));
-                S.PutString((String)(m_sMark));
-                S.PutString((String)(m_sObjDescription));
-                S.PutI64((long)(m_iElementId));
+                S.PutInt(m_iOrder);
+                S.PutDouble(m_rSize);
+                S.PutDouble(m_rInnerDiameter);
+                S.PutDouble(m_rHeight);
+                S.PutDouble(m_rChamferSize);
+                S.PutDouble(m_rMass);
+                S.PutString(m_sStandard);
+                S.PutString(m_sDenomination);
+                S.PutString(m_sTechparams);
+                S.PutDouble(m_rPresClass);
+                S.PutString(m_sMark);
+                S.PutString(m_sObjDescription);
+                S.PutI64(m_iElementId);
                 // This throws if m_dynamicData is null, so only nuts created through
                 // FromParametricObject or read can be written.
                 m_dynamicData.write(S);

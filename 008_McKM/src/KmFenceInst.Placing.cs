@@ -61,7 +61,7 @@ namespace McKM
                 {
                     return;
                 }
-                string parCode = (string)((McPropertySource)((McEntity)mc).DbEntity).ObjectProperties.GetValueEx("PrmCodes", "0:0");
+                string parCode = (string)((McEntity)mc).DbEntity.ObjectProperties.GetValueEx("PrmCodes", "0:0");
                 element.ParCode = parCode;
                 element.TypeDim = typeDim;
                 ResetMass();
@@ -303,7 +303,7 @@ namespace McKM
             if (KJI == null)
                 return false;
             // Получаем точку в системе координат соединения (Используя оболочка соединения и отрезание от нее самой ограда)
-            Polyline3d jointFrame = (KJI.Frame as Polyline3d).Clone() as Polyline3d;
+            Polyline3d jointFrame = KJI.Frame.Clone() as Polyline3d;
             Matrix3d tfmCoord;
             KJI.GetECS(out tfmCoord);
             jointFrame = jointFrame.TransformBy(tfmCoord) as Polyline3d;
@@ -446,7 +446,7 @@ namespace McKM
                 GetECS(out pMat);
                 for (int gi = 0; gi < geoms.Count; gi++)
                 {
-                    if ((int)geoms[gi].GSMarker == (int)param.GSMarker && geoms[gi].GetPointAtParam(param.Param, ref _pnt))
+                    if (geoms[gi].GSMarker == param.GSMarker && geoms[gi].GetPointAtParam(param.Param, ref _pnt))
                     {
                         pnt = _pnt.TransformBy(pMat);
                         // A coordinate system geometry returns its point as is, without the object
@@ -457,7 +457,7 @@ namespace McKM
                         }
                         // A clone of the matched geometry is handed back only when the caller
                         // passed a non-null geom.
-                        if ((EntityGeometry)null != geom)
+                        if (null != geom)
                         {
                             geom = (EntityGeometry)geoms[gi].Clone();
                         }
@@ -583,11 +583,11 @@ namespace McKM
                     {
                         if (old_VI != null)
                         {
-                            ((McEntity)old_VI).DbEntity.Highlight(false);
+                            old_VI.DbEntity.Highlight(false);
 
                         }
                         m__IdTempHostView = idVI;
-                        ((McEntity)new_vi).DbEntity.Highlight(true);
+                        new_vi.DbEntity.Highlight(true);
                     }
                 }
             }
@@ -721,7 +721,7 @@ namespace McKM
             IKmGenericMetaObj currentKmMO = MetaFence;
             if (currentKmMO == null)
             {
-                currentKmMO = (IKmGenericMetaObj)HG.Project.CreateKmGenericMetaObject("metafences", "metafence", HG, "Fence");
+                currentKmMO = HG.Project.CreateKmGenericMetaObject("metafences", "metafence", HG, "Fence");
             }
             if (currentKmMO == null)
             {
@@ -729,11 +729,11 @@ namespace McKM
             }
             // A fence object in the group is created only when one is not already bound.
             KmFence currentKmSObj = FenceObj;
-            if ((KmFence)null == currentKmSObj)
+            if (null == currentKmSObj)
             {
                 currentKmSObj = HG.Project.CreateFenceInGroup(HG);
             }
-            if ((KmFence)null == currentKmSObj)
+            if (null == currentKmSObj)
             {
                 return false;
             }
@@ -754,7 +754,7 @@ namespace McKM
             {
                 kmf = HG.Project.CreateFenceInGroup(HG);
             }
-            if ((KmFence)null == kmf)
+            if (null == kmf)
             {
                 return false;
             }
@@ -782,11 +782,11 @@ namespace McKM
             // group yet.
             if (HostGroup == null)
             {
-                if (!kmMO.UpdateByTemplate((IKmGenericObjInst)this))
+                if (!kmMO.UpdateByTemplate(this))
                 {
                     return false;
                 }
-                if (!KmGenericObjects.BindKmObject(kmMO, (IKmGenericObj)FenceObj, false))
+                if (!KmGenericObjects.BindKmObject(kmMO, FenceObj, false))
                 {
                     return false;
                 }

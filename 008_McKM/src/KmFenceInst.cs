@@ -352,7 +352,7 @@ namespace McKM
 			}
 			// If the note cannot be added to the document nothing is linked and the element keeps
 			// a null id.
-			if (!McObjectManager.Add2Document((McDbObject)((McEntity)mnpMarkStand).DbEntity))
+			if (!McObjectManager.Add2Document(mnpMarkStand.DbEntity))
 			{
 				return false;
 			}
@@ -362,7 +362,7 @@ namespace McKM
 				// Reactors are set both ways so that the fence and its note are notified of each
 				// other's changes.
 				DbEntity.AddReactor(element.MarkNoteId, true);
-				((McEntity)mnpMarkStand).DbEntity.AddReactor(ID, true);
+                mnpMarkStand.DbEntity.AddReactor(ID, true);
 				SetMarkNoteContentForElement(element);
 				KmViewInstance viewInst = HostViewInst;
 				if (viewInst != null)
@@ -388,8 +388,8 @@ namespace McKM
 				as McNotePosition;
 			if (mnpMarkStand != null)
 			{
-				McDbEntity mnpClone = ((McDbObject)((McEntity)mnpMarkStand).DbEntity)
-					.Clone() as McDbEntity;
+				McDbEntity mnpClone = mnpMarkStand.DbEntity
+                    .Clone() as McDbEntity;
 				if (mnpClone != null)
 				{
 					// The first matrix moves the whole note; the second, built with the flag
@@ -397,7 +397,7 @@ namespace McKM
 					Matrix3d matFromAtoB = KmUtil.GetMatrixFromTo(
 						fenceInstOrigin, this, true);
 					mnpClone.Transform(matFromAtoB);
-					mnpResult = ((McDbObject)mnpClone).Entity as McNotePosition;
+					mnpResult = mnpClone.Entity as McNotePosition;
 					if (mnpResult.Leader.Count > 0)
 					{
 						McBLSegmentList childs = mnpResult.Leader.Childs;
@@ -475,7 +475,7 @@ namespace McKM
 		private Point3d GetMarkPnt_dcs_ForStand()
 		{
 			Matrix3d fromECStoWCS;
-			((McEntity)this).GetECS(out fromECStoWCS);
+            this.GetECS(out fromECStoWCS);
 			// With intermediate rails the point is at H minus h1/2, between the rail and the top;
 			// otherwise at mid height. Example: H 1100 and h1 500 give 850.
 			Vector3d vHeight = GetYAxisForFrontView() * (m_h1 > KmUtil.dTol ? m_H - m_h1 / 2.0 : m_H / 2.0);//Для промежуточных элементов берем точкой выноски на осевой линии
@@ -492,7 +492,7 @@ namespace McKM
 		private Point3d GetMarkPnt_dcs_ForHandRail()
 		{
 			Matrix3d fromECStoWCS;
-			((McEntity)this).GetECS(out fromECStoWCS);
+            this.GetECS(out fromECStoWCS);
 			// Front view puts the attach point at half the first span l1 along X, for example 600
 			// when l1 is 1200.
 			Vector3d vLen2 = Vector3d.XAxis * m_l1 / 2.0;
@@ -522,7 +522,7 @@ namespace McKM
 		private Point3d GetMarkPnt_dcs_ForInterElement()
 		{
 			Matrix3d fromECStoWCS;
-			((McEntity)this).GetECS(out fromECStoWCS);
+            this.GetECS(out fromECStoWCS);
 			Vector3d vHeight = GetYAxisForFrontView() * (m_H - m_h1);
 			Vector3d vLen2 = Vector3d.XAxis * m_l1 / 2.0;
 			Point3d pnt3d = m_baseLine.StartPoint + vHeight;//Слева от первой стойки
@@ -538,7 +538,7 @@ namespace McKM
 		private Point3d GetMarkPnt_dcs_ForBoardElement()
 		{
 			Matrix3d fromECStoWCS;
-			((McEntity)this).GetECS(out fromECStoWCS);
+            this.GetECS(out fromECStoWCS);
 			Vector3d vHeight = GetYAxisForFrontView() * m_board_H;
 			// The board note sits one third into the first span so it does not meet the other
 			// notes at half span.
@@ -612,7 +612,7 @@ namespace McKM
 				mnpMarkStand.Arrow = Arrows.None;
 				markNote = mnpMarkStand;
 			}
-			if (!McObjectManager.Add2Document((McDbObject)((McEntity)mnpMarkStand).DbEntity))
+			if (!McObjectManager.Add2Document(mnpMarkStand.DbEntity))
 			{
 				return false;
 			}
@@ -620,7 +620,7 @@ namespace McKM
 			{
 				BoardMarkId = ((McObject)markNote).ID;
 				DbEntity.AddReactor(BoardMarkId, true);
-				((McEntity)mnpMarkStand).DbEntity.AddReactor(this.ID, true);
+                mnpMarkStand.DbEntity.AddReactor(this.ID, true);
 				//импорт данных в запись
 				SetMarkNoteContentForBoardElement();
 				KmViewInstance viewInst = HostViewInst;
@@ -705,12 +705,12 @@ namespace McKM
 
 			// Unlike the element and board notes, a failure to add is not checked here, so the id
 			// is stored anyway.
-			McObjectManager.Add2Document((McDbObject)((McEntity)mnpMarkStand).DbEntity);
+			McObjectManager.Add2Document(mnpMarkStand.DbEntity);
 			if (markNote != null)
 			{
 				m_FenceMarkId = ((McObject)markNote).ID;
 				DbEntity.AddReactor(m_FenceMarkId, true);
-				((McEntity)mnpMarkStand).DbEntity.AddReactor(this.ID, true);
+                mnpMarkStand.DbEntity.AddReactor(this.ID, true);
 				//импорт данных в запись
 				SetMarkNoteContentForFence();
 				KmViewInstance viewInst = HostViewInst;
@@ -746,7 +746,7 @@ namespace McKM
 				pnt3d = new Point3d(Len_L / 2.0, 0.0, 0.0);
 			}
 			Matrix3d ecs;
-			((McEntity)this).GetECS(out ecs);
+            this.GetECS(out ecs);
 			pnt3d = pnt3d.TransformBy(ecs);
 			return pnt3d;
 		}
@@ -758,7 +758,7 @@ namespace McKM
 				return;
 			}
 			string firstLine = MetaFence.PartPosition;
-			McNotePosition markNote = (McNotePosition)m_FenceMarkId.GetObjectOfType<McNotePosition>();
+			McNotePosition markNote = m_FenceMarkId.GetObjectOfType<McNotePosition>();
 			if (markNote != null)
 			{
 				markNote.FirstLine = firstLine;
@@ -1051,7 +1051,7 @@ namespace McKM
 					secondLine = element.Material;
 					break;
 			}
-			McNotePosition mnp = (McNotePosition)element.MarkNoteId.GetObjectOfType<McNotePosition>();
+			McNotePosition mnp = element.MarkNoteId.GetObjectOfType<McNotePosition>();
 			if (mnp != null)
 			{
 				mnp.FirstLine = firstLine;
@@ -1093,7 +1093,7 @@ namespace McKM
 					secondLine = BoardMaterial;
 					break;
 			}
-			McNotePosition markNote = (McNotePosition)m_boardMarkId.GetObjectOfType<McNotePosition>();
+			McNotePosition markNote = m_boardMarkId.GetObjectOfType<McNotePosition>();
 			if (markNote != null)
 			{
 				markNote.FirstLine = firstLine;

@@ -703,7 +703,7 @@ namespace McKM
 					clonedObj00.ViewSide = McParametricObject.ViewType.Front;
 				}
 
-				((clonedObj00 as McEntity).DbEntity as McDbObject).Update();
+				clonedObj00.DbEntity.Update();
 				return clonedObj00;
 			}
 			else if ((clonedObjIns is KmPlateInstance) && (srcObjIns3D is KmPlateInstance))
@@ -843,8 +843,8 @@ namespace McKM
 				// The turn is applied after the mirror and displacement, so the whole image
 				// rotates about its placed origin in the section view.
 				displAtSecWnd = displAtSecWnd.PreMultiplyBy(turnMat);
-				(clonedObj00 as McEntity).DbEntity.Transform(displAtSecWnd);
-				((clonedObj00 as McEntity).DbEntity as McDbObject).Update();
+				clonedObj00.DbEntity.Transform(displAtSecWnd);
+				clonedObj00.DbEntity.Update();
 				return clonedObj00;
 			}
 			else if ((clonedObjIns is KmBoltedConnectionInstance) && (srcObjIns3D is KmBoltedConnectionInstance))
@@ -931,8 +931,8 @@ namespace McKM
 				clonedObj00.SetViewSide(viewSide);
 				Matrix3d turnPlMatr = Matrix3d.Rotation(turnAng, Vector3d.ZAxis, pImgOrigin);
 				displAtSecWnd = displAtSecWnd.PreMultiplyBy(turnPlMatr);
-				(clonedObj00 as McEntity).DbEntity.Transform(displAtSecWnd);
-				((clonedObj00 as McEntity).DbEntity as McDbObject).Update();
+				clonedObj00.DbEntity.Transform(displAtSecWnd);
+				clonedObj00.DbEntity.Update();
 				return clonedObj00;
 
 			}
@@ -948,15 +948,15 @@ namespace McKM
 		public static IKmGenericObjInst Get2DClone(this IKmGenericObjInst objIns3D, Vector3d projDir, KmViewInstance hostViewIns)
 		{
 			//создадим клон, перенесем в секционное окно
-			IKmGenericObjInst ins = ((objIns3D.GetDbEntity() as McDbObject).Clone(false).Entity) as IKmGenericObjInst;
+			IKmGenericObjInst ins = (objIns3D.GetDbEntity().Clone(false).Entity) as IKmGenericObjInst;
 			ins.Make2D();
 			//если клон еще не в документе - добавить его
-			if (((ins.GetDbEntity() as McDbObject).DocumentID.IsNull) &&
-				(!((hostViewIns as McEntity).DbEntity as McDbObject).Document.AddObject((ins.GetDbEntity() as McDbObject))))
+			if ((ins.GetDbEntity().DocumentID.IsNull) &&
+				(!hostViewIns.DbEntity.Document.AddObject(ins.GetDbEntity())))
 			{
 				return null;
 			}
-			((ins.GetDbEntity() as McDbObject)).Update();
+			ins.GetDbEntity().Update();
 			Matrix3d viewTfmToDoc = Matrix3d.Identity;
 			// The view must accept the copy; if it refuses, null is returned and the clone already
 			// added stays in the document.
@@ -986,10 +986,10 @@ namespace McKM
 				// switched on so the image follows the source length.
 				McParametricObject parObj = McParametricDetailedCache.Get(McParametricObjectRef.Make2dFrom(ko3.m_stdItem.StdPartRef), true);
 				ko3.SetContainedStdItem(parObj);
-				object valToSet = (bool)true;
+				object valToSet = true;
 				object prevVal = null;
-				ko3.SetPropertyValue("useSyncLength", (object)valToSet, ref prevVal);
-				((ko3 as McEntity).DbEntity as McDbObject).Update();
+				ko3.SetPropertyValue("useSyncLength", valToSet, ref prevVal);
+				ko3.DbEntity.Update();
 			}
 			else
 			if (ins is KmPlateInstance)
@@ -999,7 +999,7 @@ namespace McKM
 				{
 					plateIns.SetIncludeInSpecification(false);
 				}
-				((plateIns as McEntity).DbEntity as McDbObject).Update();
+				plateIns.DbEntity.Update();
 			}
 			else
 			if (ins is KmBoltedConnectionInstance)
@@ -1010,7 +1010,7 @@ namespace McKM
 					boltedConInst.SetIncludeInSpecification(false);
 
 				}
-				((boltedConInst as McEntity).DbEntity as McDbObject).Update();
+				boltedConInst.DbEntity.Update();
 			}
 			Matrix3d secTfm;
 			// The projection direction passed in is replaced by the one the view computes,

@@ -1982,12 +1982,12 @@ namespace McKM
             // Block starts.
             if (!stream.ReadVersionBlockStart(out iClassVersion, out iActionVersion))
             {
-                return (hresult)hresult.e_Fail;
+                return hresult.e_Fail;
             }
 
             if (iClassVersion != 1)
             {
-                return (hresult) hresult.e_Fail;
+                return hresult.e_Fail;
             }
 
             // Set defaults.
@@ -1998,7 +1998,7 @@ namespace McKM
             // Data.
             if (!stream.GetMatrix(ref _tfm))
             {
-                return (hresult)hresult.e_Fail;
+                return hresult.e_Fail;
             }
 
             hresult hr = _componentTree.read(stream);
@@ -2014,7 +2014,7 @@ namespace McKM
                 KmJoint3dLocation location = KmJoint3dLocation.KmObjectEnd;
                 if (!stream.GetEnumerable(out location))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
                 LocationProperty.Value = location;
             }
@@ -2028,14 +2028,14 @@ namespace McKM
 
                 if (!stream.GetString(out strTemp))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 CategoryProperty.Value = strTemp;
 
                 if (!stream.GetString(out strTemp))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 NameProperty.Value = strTemp;
@@ -2053,14 +2053,14 @@ namespace McKM
 
                 if (!stream.GetString(out _script))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
             }
 
             // End.
             if (!stream.ReadVersionBlockEnd())
             {
-                return (hresult)hresult.e_Fail;
+                return hresult.e_Fail;
             }
 
             return 0;
@@ -4907,12 +4907,12 @@ namespace McKM
 
                 if (!stream.ReadVersionBlockStart(out iClassVersion, out iActionVersion))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 if (iClassVersion != 1)
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 // Defaults.
@@ -4926,19 +4926,19 @@ namespace McKM
                 // Data.
                 if (!stream.GetString(out _qualifier))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 if (!stream.GetId(ref _objectId))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 if (iActionVersion >= 1)
                 {
                     if (!stream.GetString(out _script))
                     {
-                        return (hresult)hresult.e_Fail;
+                        return hresult.e_Fail;
                     }
                 }
 
@@ -4948,7 +4948,7 @@ namespace McKM
                     int nExtensions = 0;
                     if (!stream.GetInt(out nExtensions))
                     {
-                        return (hresult)hresult.e_Fail;
+                        return hresult.e_Fail;
                     }
 
                     for (int i = 0; i < nExtensions; i++)
@@ -4956,7 +4956,7 @@ namespace McKM
                         ComponentExtensionId extId = default(ComponentExtensionId);
                         if (!stream.GetEnumerable(out extId))
                         {
-                            return (hresult)hresult.e_Fail;
+                            return hresult.e_Fail;
                         }
 
                         object ext;
@@ -4965,7 +4965,7 @@ namespace McKM
                             McStream extStream = null;
                             if (!stream.GetStream(ref extStream))
                             {
-                                return (hresult)hresult.e_Fail;                                
+                                return hresult.e_Fail;                                
                             }
 
                             hresult hr = ((IMcStreamSerializable)ext).read(extStream);
@@ -4986,21 +4986,21 @@ namespace McKM
                 // End.
                 if (!stream.ReadVersionBlockEnd())
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 // Children.
                 int iChildCount = 0;
                 if (!stream.GetInt(out iChildCount))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
                 for (int i = 0; i < iChildCount; i++)
                 {
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
                     if (!stream.GetEnumerable(out componentType))
                     {
-                        return (hresult)hresult.e_Fail;
+                        return hresult.e_Fail;
                     }
 
                     ComponentBase childComponent = CreateComponent(componentType);
@@ -5012,7 +5012,7 @@ namespace McKM
 
                     if (!_children.Add(childComponent))
                     {
-                        return (hresult)hresult.e_Fail;
+                        return hresult.e_Fail;
                     }
                 }
 
@@ -5316,12 +5316,12 @@ namespace McKM
 
                 if (!stream.ReadVersionBlockStart(out iClassVersion, out iActionVersion))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 if (iClassVersion != 1)
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 _rootComponents.Clear();
@@ -5329,7 +5329,7 @@ namespace McKM
                 int iComponentCount = 0;
                 if (!stream.GetInt(out iComponentCount))
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 for (int i = 0; i < iComponentCount; i++)
@@ -5337,7 +5337,7 @@ namespace McKM
                     KmJoint3dComponentType componentType = default(KmJoint3dComponentType);
                     if (!stream.GetEnumerable(out componentType))
                     {
-                        return (hresult)hresult.e_Fail;
+                        return hresult.e_Fail;
                     }
 
                     ComponentBase component = CreateComponent(componentType);
@@ -5349,13 +5349,13 @@ namespace McKM
 
                     if (!_rootComponents.Add(component))
                     {
-                        return (hresult)hresult.e_Fail;
+                        return hresult.e_Fail;
                     }
                 }
 
                 if (!stream.ReadVersionBlockEnd())
                 {
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
                 }
 
                 return 0;

@@ -776,7 +776,7 @@ namespace McKM
             m_ptOriginBasePoint_vcs = Point3d.Origin;
             m_polyFrame = new Polyline3d();
             // Loaded objects skip the style defaults; their values come from the stream.
-            if (((CreateObjectFlags)flags & CreateObjectFlags.Loading) == 0)
+            if ((flags & CreateObjectFlags.Loading) == 0)
             {
                 DbEntity.Scale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.Scale;
                 DbEntity.DScale = Pelvira.DatabaseServices.McObjectManager.CurrentStyle.MeasureScale;
@@ -3039,7 +3039,7 @@ namespace McKM
                 {
                     continue;
                 }
-                var oCloneEnt = ((McDbObject)instObj.GetDbEntity()).Clone() as McDbEntity;
+                var oCloneEnt = instObj.GetDbEntity().Clone() as McDbEntity;
                 if (oCloneEnt == null)
                 {
                     continue;
@@ -3051,7 +3051,7 @@ namespace McKM
                 }
                 oCloneInstObj.GetDbEntity().Visibility = 0;
                 ((McDbObject)oCloneInstObj.GetDbEntity()).AddToCurrentDocument();
-                if (((McDbObject)oCloneInstObj.GetDbEntity()).DocumentID.IsNull)
+                if (oCloneInstObj.GetDbEntity().DocumentID.IsNull)
                 {
                     continue;
                 }
@@ -3319,7 +3319,7 @@ namespace McKM
             //clone occ instances
             foreach (var asmOccInst in asmOccs)
             {
-                var cloneOccInst = ((McDbObject)asmOccInst.DbEntity).Clone() as McDbEntity;
+                var cloneOccInst = asmOccInst.DbEntity.Clone() as McDbEntity;
                 if (cloneOccInst == null)
                 {
                     continue;
@@ -3334,7 +3334,7 @@ namespace McKM
                 // An identity transform is applied right after adding to the document, before the
                 // copy is set up.
                 occInst.DbEntity.Transform(Matrix3d.Identity);
-                if (((McDbObject)occInst.DbEntity).DocumentID.IsNull)
+                if (occInst.DbEntity.DocumentID.IsNull)
                 {
                     continue;
                 }
@@ -3384,15 +3384,15 @@ namespace McKM
                     var ent = objId.GetObjectOfType<McDbEntity>();
                     if (ent != null)
                     {
-                        var oCloneEnt = ((McDbObject)ent).Clone() as McDbEntity;
+                        var oCloneEnt = ent.Clone() as McDbEntity;
                         if (oCloneEnt != null)
                         {
-                            var entCopy = ((McDbObject)oCloneEnt).Entity;
+                            var entCopy = oCloneEnt.Entity;
                             if (entCopy != null)
                             {
                                 entCopy.DbEntity.Visibility = 0;
                                 ((McDbObject)entCopy.DbEntity).AddToCurrentDocument();
-                                var entCopyCd = ((McDbObject)oCloneEnt).ID.GetObjectOfType<McCdEntity>();
+                                var entCopyCd = oCloneEnt.ID.GetObjectOfType<McCdEntity>();
                                 if (entCopyCd != null)
                                 {
                                     // One below the joint's own ZOrder, so copied annotation draws
@@ -3402,7 +3402,7 @@ namespace McKM
                                     entCopy.DbEntity.Update();
                                 }
                                 entCopy.DbEntity.Transform(Matrix3d.Identity);
-                                if (((McDbObject)entCopy.DbEntity).DocumentID.IsNull)
+                                if (entCopy.DbEntity.DocumentID.IsNull)
                                 {
                                     continue;
                                 }
@@ -3754,7 +3754,7 @@ namespace McKM
                 if (regObject != null)
                 {
                     Matrix3d mxEcs;
-                    (regObject as McEntity).GetECS(out mxEcs);
+                    regObject.GetECS(out mxEcs);
                     foreach (EntityGeometry geom in regObject.BeforeCutGeometry)
                     {
                         geom.TransformBy(mxEcs);

@@ -60,24 +60,24 @@ namespace McKM
 						part = McParametricDetailedCache.Get(poInfo3d);
 						if (null == part)
 							return null;
-						double rRotation = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprRotation, (McParametricObject)part);
-						double rOffsetX = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprOffsetX, (McParametricObject)part);
-						double rOffsetY = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprOffsetY, (McParametricObject)part);
+						double rRotation = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprRotation, part);
+						double rOffsetX = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprOffsetX, part);
+						double rOffsetY = compSection.m_Parts[iPart].GetExpressionResult(info.m_sExprOffsetY, part);
 						Matrix3d m1 = Matrix3d.Rotation(Util.AtoR(rRotation), Vector3d.ZAxis, Point3d.Origin);
 						Matrix3d m2 = Matrix3d.Displacement(Vector3d.XAxis * rOffsetX);
 						Matrix3d m3 = Matrix3d.Displacement(Vector3d.YAxis * rOffsetY);
 						// The offsets are applied after the rotation, so each part is turned about
 						// the origin first and then shifted along the drawing X and Y axes.
 						Matrix3d sectMatrix = m1.PreMultiplyBy(m2).PreMultiplyBy(m3);
-						if (Util.FNE(((McEntity)part).DbEntity.DScale, this.DbEntity.DScale))
+						if (Util.FNE(part.DbEntity.DScale, this.DbEntity.DScale))
 						{
 							// Parts are drawn at their own DScale, so the geometry is first
 							// divided by this object's DScale and then, unless the part's DScale
 							// is 1, multiplied by the part's. A part at 2 inside an object at 4
 							// ends up scaled by 0.5.
 							Matrix3d matrScaleLocal = Matrix3d.Scaling(1 / this.DbEntity.DScale, Point3d.Origin);
-							if (!KmUtil.Equ(((McEntity)part).DbEntity.DScale, 1))
-								matrScaleLocal = matrScaleLocal.PreMultiplyBy(Matrix3d.Scaling(1 * ((McEntity)part).DbEntity.DScale, Point3d.Origin));
+							if (!KmUtil.Equ(part.DbEntity.DScale, 1))
+								matrScaleLocal = matrScaleLocal.PreMultiplyBy(Matrix3d.Scaling(1 * part.DbEntity.DScale, Point3d.Origin));
 							sectMatrix = sectMatrix.PreMultiplyBy(matrScaleLocal);
 						}
 
@@ -102,7 +102,7 @@ namespace McKM
 						// added to numGeomsPerObject must match what is appended to
 						// outDrawGeometry, so that callers can split the flat list back into
 						// parts.
-						List<EntityGeometry> outPartGeoms = ((McEntity)part).DbEntity.Explode();
+						List<EntityGeometry> outPartGeoms = part.DbEntity.Explode();
 						foreach (EntityGeometry eg in outPartGeoms)
 							eg.TransformBy(m);
 						outDrawGeometry.AddRange(outPartGeoms);
@@ -113,9 +113,9 @@ namespace McKM
 
 
 						Matrix3d ecs;
-						((McEntity)part).GetECS(out ecs);
+                        part.GetECS(out ecs);
 
-						foreach (Polyline3d pline in ((McCdEntity)part).Contours)
+						foreach (Polyline3d pline in part.Contours)
 						{
 							Polyline3d transPline = pline.TransformBy(ecs) as Polyline3d;
 							if (null == transPline)
@@ -141,12 +141,12 @@ namespace McKM
 						part = McParametricDetailedCache.Get(poInfo3d);
 						if (null == part)
 							return null;
-						if (Util.FNE(((McEntity)part).DbEntity.DScale, this.DbEntity.DScale))
+						if (Util.FNE(part.DbEntity.DScale, this.DbEntity.DScale))
 						{
 							Matrix3d matrScaleLocal = Matrix3d.Scaling(1 / this.DbEntity.DScale, Point3d.Origin);
-							List<EntityGeometry> explodedPart1 = ((McEntity)part).DbEntity.Explode();
-							if (!KmUtil.Equ(((McEntity)part).DbEntity.DScale, 1))
-								matrScaleLocal = matrScaleLocal.PreMultiplyBy(Matrix3d.Scaling(1 * ((McEntity)part).DbEntity.DScale, Point3d.Origin));
+							List<EntityGeometry> explodedPart1 = part.DbEntity.Explode();
+							if (!KmUtil.Equ(part.DbEntity.DScale, 1))
+								matrScaleLocal = matrScaleLocal.PreMultiplyBy(Matrix3d.Scaling(1 * part.DbEntity.DScale, Point3d.Origin));
 							foreach (EntityGeometry egg in explodedPart1)
 								egg.TransformBy(matrScaleLocal);
 							outDrawGeometry.AddRange(explodedPart1);
@@ -154,9 +154,9 @@ namespace McKM
 								numGeomsPerObject.Add(explodedPart1.Count);
 
 							Matrix3d ecs;
-							((McEntity)part).GetECS(out ecs);
+                            part.GetECS(out ecs);
 
-							foreach (Polyline3d pline in ((McCdEntity)part).Contours)
+							foreach (Polyline3d pline in part.Contours)
 							{
 								Polyline3d transPline = pline.TransformBy(ecs) as Polyline3d;
 								if (null == transPline)
@@ -169,7 +169,7 @@ namespace McKM
 						}
 						else
 						{
-							List<EntityGeometry> explodedPart2 = ((McEntity)part).DbEntity.Explode();
+							List<EntityGeometry> explodedPart2 = part.DbEntity.Explode();
 							outDrawGeometry.AddRange(explodedPart2);
 							if (numGeomsPerObject != null)
 								numGeomsPerObject.Add(explodedPart2.Count);
@@ -183,7 +183,7 @@ namespace McKM
 								// below so that they match the geometry.
 								Vector3d zSectionAxis = (part.Direction).CrossProduct(part.PlaneVector);
 								Matrix3d m1diagonal = Matrix3d.Rotation(Math.PI, zSectionAxis, part.Origin);
-								double rZShift = (double)((McPropertySource)part.DbEntity).ObjectProperties.GetValueEx("L", 1.0);
+								double rZShift = (double)part.DbEntity.ObjectProperties.GetValueEx("L", 1.0);
 								Matrix3d m2diagonal = Matrix3d.Displacement(part.Direction * rZShift);
 								m4diagonal = m1diagonal.PreMultiplyBy(m2diagonal);
 								// This transforms everything collected so far in outDrawGeometry.
@@ -195,9 +195,9 @@ namespace McKM
 							}
 							{
 								Matrix3d ecs;
-								((McEntity)part).GetECS(out ecs);
+                                part.GetECS(out ecs);
 
-								foreach (Polyline3d pline in ((McCdEntity)part).Contours)
+								foreach (Polyline3d pline in part.Contours)
 								{
 									Polyline3d transPline = pline.TransformBy(ecs) as Polyline3d;
 									if (null == transPline)
@@ -229,7 +229,7 @@ namespace McKM
 							if (sVal.IsUndefined)
 								sVal = part.Protected.GetOrDefault(s);
 							if (sVal.IsUndefined)
-								sVal.Value = calc.CalcExpression(s, (McParametricObject)part);
+								sVal.Value = calc.CalcExpression(s, part);
 							if (!sVal.IsUndefined)
 							{
 								data.m_mapMainParams["s"] = sVal.AsNumber;
@@ -241,7 +241,7 @@ namespace McKM
 						if (hVal.IsUndefined)
 							hVal = part.Protected.GetOrDefault(h);
 						if (hVal.IsUndefined)
-							hVal.Value = calc.CalcExpression(h, (McParametricObject)part);
+							hVal.Value = calc.CalcExpression(h, part);
 						if (!hVal.IsUndefined)
 							data.m_mapMainParams[h] = hVal.AsNumber;
 					}
@@ -255,7 +255,7 @@ namespace McKM
 				{
 					double scale = this.DbEntity.Scale;
 					Matrix3d ecs;
-					((McEntity)this).GetECS(out ecs);
+                    this.GetECS(out ecs);
 					Matrix3d matrInvEcs = ecs.Inverse();
 					Point3d p0 = GetStart().TransformBy(matrInvEcs);
 					Point3d p1 = GetEnd().TransformBy(matrInvEcs);

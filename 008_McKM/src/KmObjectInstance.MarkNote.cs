@@ -27,7 +27,7 @@ namespace McKM
                 return;
             McNotePosition objPositionNoteForReattach = m_MarkNoteID.GetObjectOfType<McNotePosition>();
 
-            if ((McNotePosition)null == objPositionNoteForReattach)
+            if (null == objPositionNoteForReattach)
                 return;
 
             // Без этого падает при старте
@@ -72,7 +72,7 @@ namespace McKM
                 McBLSegment objSegment = null;
                 if (lstSegmentsValid.Count > 0)
                     objSegment = lstSegmentsValid[0];
-                if ((McBLSegment)null != objSegment)
+                if (null != objSegment)
                 {
                     Point3d ptAttach = Point3d.Origin;
                     McGeomParam objGeomParamPrev = objSegment.Companion;
@@ -93,12 +93,12 @@ namespace McKM
 
             // The preferred point may fall outside the cut geometry. In that case the centre of
             // the uncut geometry bounds is tried instead.
-            if ((McGeomParam)null == objReferenceNew)
+            if (null == objReferenceNew)
             {
                 ptForMarkNote = KmUtil.GetOrthoBounds(GetCachedBeforeCutGeometry_dcs(), false).Center;
                 objReferenceNew = DbEntity.GetParamAtPoint(ptForMarkNote);
             }
-            if ((McGeomParam)null != objReferenceNew && !objReferenceNew.IsNull)
+            if (null != objReferenceNew && !objReferenceNew.IsNull)
             {
                 objPositionNoteForReattach.Leader.AddSegmentToObject(ptForMarkNote, objReferenceNew);
                 // Обновить позицию выноски
@@ -127,9 +127,9 @@ namespace McKM
                 if (ID.IsNull)
                     return true;
                 McObjNode objNodeMy = DbEntity.ProjectNode;
-                if ((McObjNode)null != objNodeMy)
+                if (null != objNodeMy)
                 {
-                    if ((KmProject)null == KmProject.ProjectFromNode(objNodeMy))
+                    if (null == KmProject.ProjectFromNode(objNodeMy))
                         return false;
                 }
                 return true;
@@ -140,21 +140,21 @@ namespace McKM
         {
             get
             {
-                if ((McDbEntity)null == DbEntity)
+                if (null == DbEntity)
                     return null;
                 McObjNode prjNode = DbEntity.ProjectNode;
 
                 // If the entity has no project node, the node is looked up through the object with
                 // the stored string ID.
-                if ((McObjNode)null == prjNode)
+                if (null == prjNode)
                 {
                     McObject objTmp = (m__strID == null) ? null : McObjectManager.GetObject(McObjectId.Parse(m__strID));
-                    McDbEntity objDbEntityTmp = ((object)objTmp == null) ? null : objTmp.Cast<McDbEntity>();
+                    McDbEntity objDbEntityTmp = (objTmp == null) ? null : objTmp.Cast<McDbEntity>();
                     if (objDbEntityTmp != null)
                     {
                         prjNode = objDbEntityTmp.ProjectNode;
                     }
-                    if ((McObjNode)null == prjNode)
+                    if (null == prjNode)
                         return null;
                 }
                 return KmProject.ProjectFromNode(prjNode.Cast<McPrjNode>());
@@ -170,7 +170,7 @@ namespace McKM
         {
             centerPoint_dcs = Point3d.Origin;
             Polyline3d outline = HostViewInst.GetViewFrame_dcs();
-            if ((Polyline3d)null == outline)
+            if (null == outline)
                 return false;
 
             EntityGeometry cutterGeometry = null;
@@ -218,7 +218,7 @@ namespace McKM
         {
             centerPoint_dcs = Point3d.Origin;
             KmJointInstance objJointInstance = HostViewInst as KmJointInstance;
-            if ((KmViewInstance)null == objJointInstance)
+            if (null == objJointInstance)
                 return false;
 
             Polyline3d copiedFrame = objJointInstance.Frame.Clone() as Polyline3d;
@@ -298,7 +298,7 @@ namespace McKM
                 return true;
 
             McDocument objDocMC = DbEntity.Document;
-            if ((McDocument)null == objDocMC)
+            if (null == objDocMC)
                 return false;
 
             double dSomeScale = McObjectManager.CurrentStyle.Scale;
@@ -325,10 +325,10 @@ namespace McKM
                 if (null != objInstOrigin)
                 {
                     McNotePosition objMarkNotePositionFromOrigin = objInstOrigin.MarkNoteID.GetObject() as McNotePosition;
-                    if ((McNotePosition)null != objMarkNotePositionFromOrigin)
+                    if (null != objMarkNotePositionFromOrigin)
                     {
                         McDbEntity objDbEntTransform = objMarkNotePositionFromOrigin.DbEntity.Clone() as McDbEntity;
-                        if ((McDbEntity)null != objDbEntTransform)
+                        if (null != objDbEntTransform)
                         {
                           // The cloned note is moved from the origin instance to this one; the
                           // second matrix, which is computed without the same flag, is used only
@@ -358,7 +358,7 @@ namespace McKM
                               }
                           }
                           McGeomParam refGeomParamNew = DbEntity.GetParamAtPoint(ptFreeEndNew);
-                          if ((McGeomParam)null != refGeomParamNew)
+                          if (null != refGeomParamNew)
                           {
                               objMarkNotePosition.Leader.AddSegmentToObject(ptFreeEndNew, refGeomParamNew);
                           }
@@ -367,7 +367,7 @@ namespace McKM
                     else
                         return false;
                 }
-                if ((McNotePosition)null == objMarkNotePosition)
+                if (null == objMarkNotePosition)
                 {
                     objMarkNotePosition = new McNotePosition();
 
@@ -406,7 +406,7 @@ namespace McKM
                     Point3d ptText = ptRefSch + new Vector3d(10.0 * dSomeScale, 10.0 * dSomeScale, 0.0);
                     objMarkNotePosition.Origin = ptText;
                     McGeomParam objGeomParam = DbEntity.GetParamAtPoint(ptRef);
-                    if ((McGeomParam)null != objGeomParam)
+                    if (null != objGeomParam)
                         objMarkNotePosition.Leader.AddSegmentToObject(ptRefSch, objGeomParam);
                     else
                         objMarkNotePosition.Leader.AddSegment(ptRefSch, ptText);
@@ -422,10 +422,10 @@ namespace McKM
                 if (null != objInstOrigin)
                 {
                     McNoteLinearMark objMarkNoteLinearMarkFromOrigin = objInstOrigin.MarkNoteID.GetObject() as McNoteLinearMark;
-                    if ((McNoteLinearMark)null != objMarkNoteLinearMarkFromOrigin)
+                    if (null != objMarkNoteLinearMarkFromOrigin)
                     {
                         McDbEntity objDbEntTransform = objMarkNoteLinearMarkFromOrigin.DbEntity.Clone() as McDbEntity;
-                        if ((McDbEntity)null != objDbEntTransform)
+                        if (null != objDbEntTransform)
                         {
                             Matrix3d matTransform = KmUtil.GetMatrixFromTo(objInstOrigin, this, true);
                             objDbEntTransform.Transform(matTransform);
@@ -433,7 +433,7 @@ namespace McKM
                         }
                     }
                 }
-                if ((McNoteLinearMark)null == objMarkNoteLinearMark)
+                if (null == objMarkNoteLinearMark)
                 {
                     double dScaleInstance = DbEntity.DScale;
                     if (Util.FNE(dScaleInstance, 1))
@@ -475,10 +475,10 @@ namespace McKM
                     }
                 }
                 McGeomParam objGeomParam1 = DbEntity.GetParamAtPoint(ptStart);
-                if ((McGeomParam)null != objGeomParam1)
+                if (null != objGeomParam1)
                     objMarkNoteLinearMark.FirstGeomParam = objGeomParam1;
                 McGeomParam objGeomParam2 = DbEntity.GetParamAtPoint(ptEnd);
-                if ((McGeomParam)null != objGeomParam2)
+                if (null != objGeomParam2)
                     objMarkNoteLinearMark.SecondGeomParam = objGeomParam2;
                 if (!McObjectManager.Add2Document(objMarkNoteLinearMark.DbEntity, objDocMC))
                     return false;
@@ -511,7 +511,7 @@ namespace McKM
 
                 SetMarkNoteContent();
                 KmViewInstance objViewInstance = HostViewInst;
-                if ((KmViewInstance)null != objViewInstance)
+                if (null != objViewInstance)
                     objViewInstance.ReferenceDesignObject(m_MarkNoteID);
             }
             return true;
@@ -520,11 +520,11 @@ namespace McKM
         public void SetContent4OnlyTextNote()
         {
             KmOnlyTextNote objOnlyTextNote = m_MarkNoteID.GetObjectOfType<KmOnlyTextNote>();
-            if ((KmOnlyTextNote)null == objOnlyTextNote)
+            if (null == objOnlyTextNote)
                 return;
 
             KmMetaObject objKmMetaObject = MetaObject;
-            if ((KmMetaObject)null != objKmMetaObject)
+            if (null != objKmMetaObject)
             {
                 objOnlyTextNote.ObjPosition = objKmMetaObject.AsmPosition.ToString();
                 objOnlyTextNote.Material = objKmMetaObject.PartMaterial;
@@ -550,11 +550,11 @@ namespace McKM
                 return;
 
             McEntity objMarkNoteEntity = m_MarkNoteID.GetObjectOfType<McEntity>();
-            if ((McEntity)null == objMarkNoteEntity)
+            if (null == objMarkNoteEntity)
                 return;
 
             KmMetaObject objKmMetaObject = MetaObject;
-            if ((KmMetaObject)null == objKmMetaObject)
+            if (null == objKmMetaObject)
                 return;
 
             // In kPosAndDimType both position and dimension go into separate lines. Otherwise the
@@ -569,7 +569,7 @@ namespace McKM
                 m_typeMarkContent == KmObject.KmMarkContentType.kPosAndMaterial)
             {
                 KmGroup objGroup = HostGroup;
-                if ((KmGroup)null != objGroup && objGroup.ShowProfilesPosNum)
+                if (null != objGroup && objGroup.ShowProfilesPosNum)
                     paramPos = objKmMetaObject.AsmPosition.ToString();
                 else
                     paramPos = objKmMetaObject.PartPosition;
@@ -579,7 +579,7 @@ namespace McKM
                 m_typeMarkContent == KmObject.KmMarkContentType.kDimTypeAndMaterial)
             {
                 McDynamicProperty objDimTypeFormat = _GetProperty("prtdt4note");
-                if ((McDynamicProperty)null != objDimTypeFormat)
+                if (null != objDimTypeFormat)
                 {
                     if (blnParamPosAndDimInSingleString)
                         paramDim = objDimTypeFormat.GetValue().ToString();
@@ -595,7 +595,7 @@ namespace McKM
             if (m_typeMarkNote == KmObject.KmMarkNoteType.kPositionNote)
             {
                 McNotePosition objMarkNotePosition = objMarkNoteEntity as McNotePosition;
-                if ((McNotePosition)null != objMarkNotePosition)
+                if (null != objMarkNotePosition)
                 {
                     // Lines are written only when they differ, so that an unchanged note is not
                     // modified.
@@ -608,7 +608,7 @@ namespace McKM
             else if (m_typeMarkNote == KmObject.KmMarkNoteType.kLinearMarkNote)
             {
                 McNoteLinearMark objMarkLinearLength = objMarkNoteEntity as McNoteLinearMark;
-                if ((McNoteLinearMark)null != objMarkLinearLength)
+                if (null != objMarkLinearLength)
                 {
                     if (objMarkLinearLength.FirstLine != paramPos)
                         objMarkLinearLength.FirstLine = paramPos;

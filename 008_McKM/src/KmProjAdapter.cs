@@ -1017,7 +1017,7 @@ namespace McKM
 		{
 			KmObjectInstance objInst = null;
 
-			McObjNode objNode = ((McObject)node).Cast<McObjNode>();
+			McObjNode objNode = node.Cast<McObjNode>();
 			McDbEntity enty = null;
 			if (objNode != null)
 			{
@@ -1025,7 +1025,7 @@ namespace McKM
 			}
 			else
 			{
-				McInsertionNode instNode = ((McObject)node).Cast<McInsertionNode>();
+				McInsertionNode instNode = node.Cast<McInsertionNode>();
 				if (instNode != null)
 				{
 					var listObjs = instNode.GetObjects();
@@ -1039,7 +1039,7 @@ namespace McKM
 
 			if (enty != null)
 			{
-				objInst = ((McDbObject)enty).Entity as KmObjectInstance;
+				objInst = enty.Entity as KmObjectInstance;
 			}
              
 			return objInst;
@@ -1056,7 +1056,7 @@ namespace McKM
 				if (node == null)
 					return false;
 
-				McPrjNode prjNode = ((McObject)node).Cast<McPrjNode>();
+				McPrjNode prjNode = node.Cast<McPrjNode>();
 				if (prjNode == null)
 					return false;
 
@@ -1099,8 +1099,8 @@ namespace McKM
 			// list.
 			if (!before) // after delete
 			{
-				McObjNode objNode = ((McObject)node).Cast<McObjNode>();
-				McInsertionNode iNode = ((McObject)node).Cast<McInsertionNode>();
+				McObjNode objNode = node.Cast<McObjNode>();
+				McInsertionNode iNode = node.Cast<McInsertionNode>();
 				if (iNode != null && objNode == null)
 				{           
 					McProject projParent = null;
@@ -1132,8 +1132,8 @@ namespace McKM
 
 			try
 			{
-				McInsertionNode iNode = ((McObject)node).Cast<McInsertionNode>();
-				McObjNode objNode = ((McObject)node).Cast<McObjNode>();
+				McInsertionNode iNode = node.Cast<McInsertionNode>();
+				McObjNode objNode = node.Cast<McObjNode>();
 
 				bool bArmRod = false;
 				if (iNode != null && iNode.Name.Equals("rfobj"))
@@ -1204,8 +1204,8 @@ namespace McKM
 
 			try
 			{
-				McObjNode objNode = ((McObject)node).Cast<McObjNode>();
-				McInsertionNode iNode = ((McObject)node).Cast<McInsertionNode>();
+				McObjNode objNode = node.Cast<McObjNode>();
+				McInsertionNode iNode = node.Cast<McInsertionNode>();
 				if (iNode != null && objNode == null)
 				{
 					McProject projParent = null;
@@ -1539,12 +1539,12 @@ namespace McKM
 				ex = paramObj.Public.GetOrDefault("Quantity");
 				if (!ex.IsUndefined)
 				{
-					((McPropertySource)objNode).ObjectProperties["Quantity"] = ex.AsNumber;
+                    objNode.ObjectProperties["Quantity"] = ex.AsNumber;
 				}
 
 				//Position - если есть метаобъект - проверим совпадает ли - если нет - запишем туда, а если совпадает - обратно запишем его сюда
 				var metaObj = RfMetaObject.GetBoundMetaObject(paramObj.DbEntity.ProjectNode) as RfMetaParametric;
-				var exPos = paramObj.Public.GetOrDefault("rfPosition") as Pelvira.ExValue;
+				var exPos = paramObj.Public.GetOrDefault("rfPosition");
 				if (!exPos.IsUndefined)
 				{
 					if (metaObj != null)
@@ -1663,7 +1663,7 @@ namespace McKM
 				var metaObj = RfMetaObject.GetBoundMetaObject(paramObj.DbEntity.ProjectNode);
 				if (metaObj != null)
 				{
-					var exPos = paramObj.Public.GetOrDefault("rfPosition") as Pelvira.ExValue; // положение в группе
+					var exPos = paramObj.Public.GetOrDefault("rfPosition"); // положение в группе
 					if (!exPos.IsUndefined)
 					{
 							// In this direction the meta object's position always wins and is

@@ -358,13 +358,13 @@ namespace McKM
         public override hresult OnEdit(Point3d pnt, McEntity.EditFlags lFlag)
         {
             if (McNativeGate.IsExternalEditorActive())
-                return (hresult)hresult.e_AccessDenied;
+                return hresult.e_AccessDenied;
 
             if (!KmMain.IsKmLicensed(true))
-                return (hresult)hresult.e_AccessDenied;
+                return hresult.e_AccessDenied;
 
             if (DbEntity.ProjectNode != null && KmProject.ProjectFromNode(DbEntity.ProjectNode) == null)
-                return (hresult)hresult.e_Fail;
+                return hresult.e_Fail;
 
             if (IsProjectionView)
             {
@@ -423,7 +423,7 @@ namespace McKM
             // Runs for every view type, including when no temporary objects were created above.
             RemoveTempExcludedObjects();
 
-            return (hresult)hresult.s_Ok;
+            return hresult.s_Ok;
         }
         #endregion
 
@@ -567,7 +567,7 @@ namespace McKM
             try
             {
                 if (DbEntity.DocumentID.IsNull && !DbEntity.AddToCurrentDocument())
-                    return (hresult)hresult.e_Fail;
+                    return hresult.e_Fail;
 
                 // Throwing this exception leads to the cleanup at the end, where the entity is
                 // erased and E_FAIL is returned.
@@ -651,13 +651,13 @@ namespace McKM
                     }
                 }
 
-                return (hresult)hresult.s_Ok;
+                return hresult.s_Ok;
             }
             catch
             { }
 
             DbEntity.Erase();
-            return (hresult)hresult.e_Fail;
+            return hresult.e_Fail;
         }
         #endregion
 
@@ -807,7 +807,7 @@ namespace McKM
 
                 var dbGeo = new GeometryBuilder(this);
                 this.OnDraw(dbGeo);
-                return (hresult)hresult.s_Ok;
+                return hresult.s_Ok;
             }
             else if (ev == McEntity.EventsEx.Transfered)
             {
@@ -854,7 +854,7 @@ namespace McKM
                     // Updated last, so the registration calls above still get the source id.
                     m__strID = ID.ToString();
 
-                    return (hresult)hresult.s_Ok;
+                    return hresult.s_Ok;
                 }
             }
 
@@ -870,7 +870,7 @@ namespace McKM
                     if (TryModify() && HasAssocDefinition)
                         m_bPlaneChanged = true;
 
-                    return (hresult)hresult.s_Ok;
+                    return hresult.s_Ok;
 
                 case McEntity.Events.Regenerate:
                     if (IsProjectionView)
@@ -879,11 +879,11 @@ namespace McKM
                         UpdateClonedObjForProjView();
                         SetMeasureScaleOfAddedObjects();
                     }
-                    return (hresult)hresult.s_Ok;
+                    return hresult.s_Ok;
 
                 case McEntity.Events.AfterAdd:
                     m__strID = ID.ToString();
-                    return (hresult)hresult.s_Ok;
+                    return hresult.s_Ok;
             }
 
             return base.OnEvent(ev, param);

@@ -49,7 +49,7 @@ namespace McKM
         {
             get
             {
-                ((McEntity)this).GetECS(out Matrix3d tfm);
+                this.GetECS(out Matrix3d tfm);
                 return m_ptDistribStart.TransformBy(tfm);
             }
         }
@@ -208,7 +208,7 @@ namespace McKM
 
         public List<Polyline3d> GetECSContours()
         {
-            ((McEntity)this).GetECS(out Matrix3d tfm);
+            this.GetECS(out Matrix3d tfm);
             var contourlist = new List<Polyline3d>();
             foreach (var pline in m_listContrours)
             {
@@ -230,7 +230,7 @@ namespace McKM
             {
                 return false;
             }
-            ((McEntity)this).GetECS(out Matrix3d tfm);
+            this.GetECS(out Matrix3d tfm);
             foreach (var contour in m_listContrours)
             {
                 contour.TransformBy(tfm);
@@ -416,7 +416,7 @@ namespace McKM
             {
                 return -1;
             }
-            ((McEntity)this).GetECS(out Matrix3d tfm);
+            this.GetECS(out Matrix3d tfm);
 
             var rod2WorldTfm = GetDistribTfm();
             rod2WorldTfm = rod2WorldTfm.PreMultiplyBy(tfm);
@@ -473,7 +473,7 @@ namespace McKM
             }
             if (queryRes)
             {
-                ((McEntity)this).GetECS(out Matrix3d tfm);
+                this.GetECS(out Matrix3d tfm);
                 Matrix3d rod2World = GetDistribTfm().PreMultiplyBy(tfm);
                 center = center.TransformBy(rod2World);
             }
@@ -598,7 +598,7 @@ namespace McKM
             {
                 return false;
             }
-            ((McEntity)this).GetECS(out Matrix3d tfm);
+            this.GetECS(out Matrix3d tfm);
 
             var doc = this.DbEntity.Document;
             if (doc == null)
@@ -1464,7 +1464,7 @@ namespace McKM
 
         private bool GetInversedECS(out Matrix3d tfm)
         {
-            var ecsRes = ((McEntity)this).GetECS(out Matrix3d ecsTfm);
+            var ecsRes = this.GetECS(out Matrix3d ecsTfm);
             tfm = ecsTfm.Inverse();
             return ecsRes;
         }
@@ -1745,7 +1745,7 @@ namespace McKM
             {
                 if (markNote == null)
                     continue;
-                if (!((McDbObject)(markNote.DbEntity)).DocumentID.IsNull && !McObjectManager.IsInGroupOperation(markNote.ID))
+                if (!markNote.DbEntity.DocumentID.IsNull && !McObjectManager.IsInGroupOperation(markNote.ID))
                 {
                     markNote.DbEntity.Transform(tfm);
                 }
@@ -2236,7 +2236,7 @@ namespace McKM
                 }
             }
 
-            ((McEntity)this).GetECS(out Matrix3d tfm);
+            this.GetECS(out Matrix3d tfm);
             var ptStart = m_ptDistribStart.TransformBy(tfm);
             var distribSmartGrip = new McSmartGrip<RfAreaInstance>(ptStart);
             distribSmartGrip.Color = Color.Red;
@@ -2395,7 +2395,7 @@ namespace McKM
                 return hresult.e_Fail;
             }
 
-            ((McEntity)this).GetECS(out Matrix3d tfm);
+            this.GetECS(out Matrix3d tfm);
             var hostView = RfUtil.OnEndSelectView(Point3d.Origin.TransformBy(tfm));
             SetHostView(hostView);
             if (hostView is KmJointInstance)
@@ -2595,7 +2595,7 @@ namespace McKM
         public override void OnErase()
         {
             KmMain.RegErasedRfMetaObject(this.RfMetaObj);
-            if ((((int)(McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.MoveCopy)) != 0))
+            if (((McObjectManager.CurrentCommandMode & McObjectManager.CommandMode.MoveCopy) != 0))
             {
                 return;
             }
@@ -3102,7 +3102,7 @@ namespace McKM
                 }
 
                 var rangeObj = new McRange() { ArrowType = Arrows.Arrow };
-                ((McEntity)m_area).DbEntity.Document.AddObject(rangeObj.DbEntity);
+                m_area.DbEntity.Document.AddObject(rangeObj.DbEntity);
                 m_rangeObjectId = rangeObj.ID;
 
                 rangeObj.DbEntity.AddReactor(m_area.ID, false);
@@ -3256,7 +3256,7 @@ namespace McKM
                 param.Data = this == m_area.m_horizontalDistrib ? 1 : 2;
 
                 var distr2worldTfm = m_area.GetDistribTfm();
-                ((McEntity)m_area).GetECS(out Matrix3d tfm);
+                m_area.GetECS(out Matrix3d tfm);
 
                 tfm = distr2worldTfm.PreMultiplyBy(tfm);
                 var invTfm = tfm.Inverse();
@@ -3347,7 +3347,7 @@ namespace McKM
                 {
                     return hresult.e_Fail;
                 }
-                ((McEntity)m_area).GetECS(out Matrix3d genMat);
+                m_area.GetECS(out Matrix3d genMat);
 
                 var distTfm = m_area.GetDistribTfm();
                 genMat = distTfm.PreMultiplyBy(genMat);
@@ -3471,7 +3471,7 @@ namespace McKM
                     return;
                 }
 
-                var genScale = ((McEntity)m_area).DbEntity.Scale;
+                var genScale = m_area.DbEntity.Scale;
                 if (!Util.FEQ(genScale, markNote.DbEntity.Scale))
                 {
                     markNote.DbEntity.Scale = genScale;
@@ -3493,12 +3493,12 @@ namespace McKM
                 if (relocNote == null)
                     return false;
 
-                var scale = ((McEntity)m_area).DbEntity.Scale;
+                var scale = m_area.DbEntity.Scale;
                 double rDistTo;
                 if (relocNote.Leader.Childs.Count == 0)
                 {
                     var distrTfm = m_area.GetDistribTfm();
-                    ((McEntity)m_area).GetECS(out Matrix3d tfm);
+                    m_area.GetECS(out Matrix3d tfm);
                     tfm = distrTfm.PreMultiplyBy(tfm);
 
                     var pickPt = m__listCutLines.Count > 0 ? m__listCutLines[m__listCutLines.Count - 1].MidPoint : Point3d.Origin;
@@ -3627,11 +3627,11 @@ namespace McKM
                 }
 
                 var ectTfm = m_area.GetDistribTfm();
-                ((McEntity)m_area).GetECS(out Matrix3d tfm);
+                m_area.GetECS(out Matrix3d tfm);
                 tfm = ectTfm.PreMultiplyBy(tfm);
 
-                var scale = ((McEntity)m_area).DbEntity.Scale;
-                var dscale = ((McEntity)m_area).DbEntity.DScale;
+                var scale = m_area.DbEntity.Scale;
+                var dscale = m_area.DbEntity.DScale;
 
                 if (m_markNoteId.IdentifiesObjectOfType<McNotePosition>())
                 {
@@ -4500,7 +4500,7 @@ namespace McKM
                 {
                     return;
                 }
-                ((McEntity)m_area).GetECS(out Matrix3d tfm);
+                m_area.GetECS(out Matrix3d tfm);
                 var centralGrip = new McSmartGrip<RfAreaInstance>(m_ptSketchBarPosition.TransformBy(tfm));
                 centralGrip.MoveGrip = (RfAreaInstance obj, McBaseGrip grip, Vector3d offset) =>
                 {

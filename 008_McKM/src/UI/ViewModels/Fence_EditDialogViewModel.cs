@@ -200,85 +200,85 @@ namespace McKM.UI.ViewModels
 				m_L_Property = new KmMultiObjectsProperty(m_objects, "L");
 				if (m_L_Property != null)
 				{
-					L_Property = new KmMultiObjectsPropertyViewModel(m_L_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					L_Property = new KmMultiObjectsPropertyViewModel(m_L_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l1_Property = new KmMultiObjectsProperty(m_objects, "l1");
 				if (m_l1_Property != null)
 				{
-					l1_Property = new KmMultiObjectsPropertyViewModel(m_l1_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l1_Property = new KmMultiObjectsPropertyViewModel(m_l1_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l2_Property = new KmMultiObjectsProperty(m_objects, "l2");
 				if (m_l2_Property != null)
 				{
-					l2_Property = new KmMultiObjectsPropertyViewModel(m_l2_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l2_Property = new KmMultiObjectsPropertyViewModel(m_l2_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l3_Property = new KmMultiObjectsProperty(m_objects, "l3");
 				if (m_l3_Property != null)
 				{
-					l3_Property = new KmMultiObjectsPropertyViewModel(m_l3_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l3_Property = new KmMultiObjectsPropertyViewModel(m_l3_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l4_Property = new KmMultiObjectsProperty(m_objects, "l4");
 				if (m_l4_Property != null)
 				{
-					l4_Property = new KmMultiObjectsPropertyViewModel(m_l4_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l4_Property = new KmMultiObjectsPropertyViewModel(m_l4_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l5_Property = new KmMultiObjectsProperty(m_objects, "l5");
 				if (m_l5_Property != null)
 				{
-					l5_Property = new KmMultiObjectsPropertyViewModel(m_l5_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l5_Property = new KmMultiObjectsPropertyViewModel(m_l5_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l6_Property = new KmMultiObjectsProperty(m_objects, "l6");
 				if (m_l6_Property != null)
 				{
-					l6_Property = new KmMultiObjectsPropertyViewModel(m_l6_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l6_Property = new KmMultiObjectsPropertyViewModel(m_l6_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l7_Property = new KmMultiObjectsProperty(m_objects, "l7");
 				if (m_l7_Property != null)
 				{
-					l7_Property = new KmMultiObjectsPropertyViewModel(m_l7_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l7_Property = new KmMultiObjectsPropertyViewModel(m_l7_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l8_Property = new KmMultiObjectsProperty(m_objects, "l8");
 				if (m_l8_Property != null)
 				{
-					l8_Property = new KmMultiObjectsPropertyViewModel(m_l8_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l8_Property = new KmMultiObjectsPropertyViewModel(m_l8_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_l9_Property = new KmMultiObjectsProperty(m_objects, "l9");
 				if (m_l9_Property != null)
 				{
-					l9_Property = new KmMultiObjectsPropertyViewModel(m_l9_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					l9_Property = new KmMultiObjectsPropertyViewModel(m_l9_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_n_Property = new KmFences_n_Property(m_objects);
 				if (m_n_Property != null)
 				{
-					n_Property = new KmFence_n_PropertyViewModel(m_n_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed);
+					n_Property = new KmFence_n_PropertyViewModel(m_n_Property, On_DimProp_Changed);
 				}
 
 				m_H_Property = new KmMultiObjectsProperty(m_objects, "H");
 				if (m_H_Property != null)
 				{
-					H_Property = new KmMultiObjectsPropertyViewModel(m_H_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					H_Property = new KmMultiObjectsPropertyViewModel(m_H_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_h1_Property = new KmMultiObjectsProperty(m_objects, "h1");
 				if (m_h1_Property != null)
 				{
-					h1_Property = new KmMultiObjectsPropertyViewModel(m_h1_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					h1_Property = new KmMultiObjectsPropertyViewModel(m_h1_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				m_hk_Property = new KmMultiObjectsProperty(m_objects, "hk");
 				if (m_hk_Property != null)
 				{
-					hk_Property = new KmMultiObjectsPropertyViewModel(m_hk_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_DimProp_Changed, String.Empty);
+					hk_Property = new KmMultiObjectsPropertyViewModel(m_hk_Property, On_DimProp_Changed, String.Empty);
 				}
 
 				//***********************************************************************************************
@@ -306,7 +306,7 @@ namespace McKM.UI.ViewModels
 					m_IsTopView_Property = new KmMultiObjects_EnumProperty(m_View_Property, KmFenceInst.ViewType.Top, false, m_ViewTypeConverter);
 					m_IsSideView_Property = new KmMultiObjects_EnumProperty(m_View_Property, KmFenceInst.ViewType.Side, false, m_ViewTypeConverter);
 					m_IsFrontView_Property = new KmMultiObjects_EnumProperty(m_View_Property, KmFenceInst.ViewType.Front, false, m_ViewTypeConverter);
-					ViewProperty = new KmMultiObjectsPropertyViewModel(m_View_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_ViewType_Changed, String.Empty);
+					ViewProperty = new KmMultiObjectsPropertyViewModel(m_View_Property, On_ViewType_Changed, String.Empty);
 				}
 
 
@@ -317,7 +317,7 @@ namespace McKM.UI.ViewModels
 				{
 					m_IsSchematicPresentType_Property = new KmMultiObjects_EnumProperty(m_PresentType_Property, KmObject.KmPresentType.kSchematic, false, m_PresentType_Converter);
 					m_IsExactPresentType_Property = new KmMultiObjects_EnumProperty(m_PresentType_Property, KmObject.KmPresentType.kExact, false, m_PresentType_Converter);
-					PresentTypeProperty = new KmMultiObjectsPropertyViewModel(m_PresentType_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_PresentType_Changed, String.Empty);
+					PresentTypeProperty = new KmMultiObjectsPropertyViewModel(m_PresentType_Property, On_PresentType_Changed, String.Empty);
 				}
 
 
@@ -330,7 +330,7 @@ namespace McKM.UI.ViewModels
 					m_IsCondType2_Property = new KmMultiObjects_EnumProperty(m_CondType_Property, KmPileInst.TypeConditionalDisplay.type_2, false, m_PileTypeConditionalDisplayConverter);
 					m_IsCondType3_Property = new KmMultiObjects_EnumProperty(m_CondType_Property, KmPileInst.TypeConditionalDisplay.type_3, false, m_PileTypeConditionalDisplayConverter);
 					m_IsCondType4_Property = new KmMultiObjects_EnumProperty(m_CondType_Property, KmPileInst.TypeConditionalDisplay.type_4, false, m_PileTypeConditionalDisplayConverter);
-					CondTypeProperty = new KmMultiObjectsPropertyViewModel(m_CondType_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_CondType_Changed, String.Empty);
+					CondTypeProperty = new KmMultiObjectsPropertyViewModel(m_CondType_Property, On_CondType_Changed, String.Empty);
 				}
 
 				//***********************************************************************************************
@@ -347,7 +347,7 @@ namespace McKM.UI.ViewModels
 				m_IsBoardElementIncluded_Property = new KmMultiObjectsProperty(m_objects, "isBoard");
 				if (m_IsBoardElementIncluded_Property != null)
 				{
-					IsBoardElementIncluded_Property = new KmMultiObjectsPropertyViewModel(m_IsBoardElementIncluded_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_IsBoardElementIncluded_Changed, false);
+					IsBoardElementIncluded_Property = new KmMultiObjectsPropertyViewModel(m_IsBoardElementIncluded_Property, On_IsBoardElementIncluded_Changed, false);
 				}
 
 				m_BoardElementH_Property = new KmMultiObjectsProperty(m_objects, "board_H");
@@ -365,7 +365,7 @@ namespace McKM.UI.ViewModels
 				m_BoardElementStandard_Property = new KmMultiObjectsProperty(m_objects, "boardStndrt");
 				if (m_BoardElementStandard_Property != null)
 				{
-					BoardElementStandard_Property = new KmMultiObjectsPropertyViewModel(m_BoardElementStandard_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_Standart_Changed, String.Empty);
+					BoardElementStandard_Property = new KmMultiObjectsPropertyViewModel(m_BoardElementStandard_Property, On_Standart_Changed, String.Empty);
 				}
 
 				m_BoardElementMaterial_Property = new KmMultiObjectsProperty(m_objects, "boardMaterial");
@@ -494,7 +494,7 @@ namespace McKM.UI.ViewModels
 				m_ObjectType_Property = new KmMultiObjectsProperty(m_objects, "objType");
 				if (m_ObjectType_Property != null)
 				{
-					ObjectTypeProperty = new KmMultiObjectsPropertyViewModel(m_ObjectType_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_ObjectType_Changed, String.Empty);
+					ObjectTypeProperty = new KmMultiObjectsPropertyViewModel(m_ObjectType_Property, On_ObjectType_Changed, String.Empty);
 				}
 			}
 			//***********************************************************************************************
@@ -3281,11 +3281,11 @@ namespace McKM.UI.ViewModels
 				// model.
 				if (m_bDisplayOnlyMetaObjectProperties)
 				{
-					PositionProperty = new KmMultiObjectsPropertyViewModel(m_PartPosition_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_Position_Changed, String.Empty);
+					PositionProperty = new KmMultiObjectsPropertyViewModel(m_PartPosition_Property, On_Position_Changed, String.Empty);
 				}
 				else
 				{
-					PositionProperty = new Position_PropertyViewModel(this, m_PartPosition_Property, (KmMultiObjectsPropertyBaseViewModel.OnValueChangedCallback)On_Position_Changed);
+					PositionProperty = new Position_PropertyViewModel(this, m_PartPosition_Property, On_Position_Changed);
 				}
 			}
 			NotifyPropertyChanged(() => PositionProperty);
