@@ -38,55 +38,55 @@ namespace CalvoNia
 			{
 				return;
 			}
-			List<TreeNode> list = new List<TreeNode>();
-			List<TreeNode> list2 = new List<TreeNode>();
-			foreach (TreeNode current in this.m_hsetCheckedTemplateNodes)
+			List<TreeNode> objectNodes = new List<TreeNode>();
+			List<TreeNode> subObjectNodes = new List<TreeNode>();
+			foreach (TreeNode checkedNode in this.m_hsetCheckedTemplateNodes)
 			{
-				if (current.Name.StartsWith(this.m_MgrDbTemplates.SubObjectNodeSymbol))
+				if (checkedNode.Name.StartsWith(this.m_MgrDbTemplates.SubObjectNodeSymbol))
 				{
-					list2.Add(current);
+					subObjectNodes.Add(checkedNode);
 				}
 				else
 				{
-					if (current.Name.StartsWith(this.m_MgrDbTemplates.ObjectNodeSymbol))
+					if (checkedNode.Name.StartsWith(this.m_MgrDbTemplates.ObjectNodeSymbol))
 					{
-						list.Add(current);
+						objectNodes.Add(checkedNode);
 					}
 				}
 			}
-			if (list.Count == 0 && list2.Count == 0)
+			if (objectNodes.Count == 0 && subObjectNodes.Count == 0)
 			{
 				return;
 			}
 			// BeginUpdate is paired with EndUpdate at the end; every early return comes before
 			// this point, so the tree is never left suspended.
 			this.treeViewTemplate.BeginUpdate();
-			foreach (TreeNode current2 in list)
+			foreach (TreeNode objectNode in objectNodes)
 			{
-				if (current2.Nodes.Count > 0)
+				if (objectNode.Nodes.Count > 0)
 				{
-					for (int i = 0; i < current2.Nodes.Count; i++)
+					for (int i = 0; i < objectNode.Nodes.Count; i++)
 					{
 						// A sub-object under a checked object node is refreshed by the object
 						// pass, so it is taken out of the separate sub-object pass to avoid
 						// handling it twice.
-						list2.Remove(current2.Nodes[i]);
+						subObjectNodes.Remove(objectNode.Nodes[i]);
 					}
 				}
-				McDynPropObject2 mcDynPropObject = this.m_MgrDbTemplates.GetTemplateObject((long)current2.Tag) as McDynPropObject2;
+				McDynPropObject2 mcDynPropObject = this.m_MgrDbTemplates.GetTemplateObject((long)objectNode.Tag) as McDynPropObject2;
 				if (mcDynPropObject != null)
 				{
 					// When the child count still matches the node count, nodes map to children by
 					// position and only their captions are refreshed; otherwise the child list
 					// changed shape and the branch is rebuilt.
-					if (mcDynPropObject.DbEntity.ChildrenIds.Count == current2.Nodes.Count)
+					if (mcDynPropObject.DbEntity.ChildrenIds.Count == objectNode.Nodes.Count)
 					{
 						for (int j = 0; j < mcDynPropObject.DbEntity.ChildrenIds.Count; j++)
 						{
 							McDynPropObject2 mcDynPropObject2 = mcDynPropObject.DbEntity.ChildrenIds[j].GetObject() as McDynPropObject2;
 							if (mcDynPropObject2 != null)
 							{
-								current2.Nodes[j].Text = Pelvira.Util.ObjectToString(mcDynPropObject2.GetProperty("Name").GetValue());
+								objectNode.Nodes[j].Text = Pelvira.Util.ObjectToString(mcDynPropObject2.GetProperty("Name").GetValue());
 							}
 						}
 					}
@@ -94,11 +94,11 @@ namespace CalvoNia
 					{
 						// Old child nodes leave the checked set before they are cleared, so the
 						// set never keeps nodes that are no longer in the tree.
-						for (int k = 0; k < current2.Nodes.Count; k++)
+						for (int k = 0; k < objectNode.Nodes.Count; k++)
 						{
-							this.m_hsetCheckedTemplateNodes.Remove(current2.Nodes[k]);
+							this.m_hsetCheckedTemplateNodes.Remove(objectNode.Nodes[k]);
 						}
-						current2.Nodes.Clear();
+						objectNode.Nodes.Clear();
 						for (int l = 0; l < mcDynPropObject.DbEntity.ChildrenIds.Count; l++)
 						{
 							McObjectId mcObjectId = mcDynPropObject.DbEntity.ChildrenIds[l];
@@ -118,32 +118,32 @@ namespace CalvoNia
 								treeNode.Name = this.m_MgrDbTemplates.SubObjectNodeSymbol + l.ToString(McContext.GetCulture());
 								treeNode.SelectedImageIndex = (treeNode.ImageIndex = McDynPropObject2.GetObjectImageIndex(defaultClassFilter));
 								treeNode.Checked = true;
-								current2.Nodes.Add(treeNode);
+								objectNode.Nodes.Add(treeNode);
 								this.m_hsetCheckedTemplateNodes.Add(treeNode);
 							}
 						}
 					}
 				}
 			}
-			if (list2.Count > 0)
+			if (subObjectNodes.Count > 0)
 			{
-				foreach (TreeNode current3 in list2)
+				foreach (TreeNode subObjectNode in subObjectNodes)
 				{
 					// A sub-object node's parent is the object node, whose long Tag is the
 					// template id.
-					McDynPropObject2 mcDynPropObject4 = this.m_MgrDbTemplates.GetTemplateObject((long)current3.Parent.Tag) as McDynPropObject2;
+					McDynPropObject2 mcDynPropObject4 = this.m_MgrDbTemplates.GetTemplateObject((long)subObjectNode.Parent.Tag) as McDynPropObject2;
 					if (mcDynPropObject4 != null)
 					{
-						int num = (int)current3.Tag;
+						int childIndex = (int)subObjectNode.Tag;
 						// The stored index can be out of date if children were removed, so it is
 						// range-checked before indexing ChildrenIds.
-						if (num > -1 && num < mcDynPropObject4.DbEntity.ChildrenIds.Count)
+						if (childIndex > -1 && childIndex < mcDynPropObject4.DbEntity.ChildrenIds.Count)
 						{
-							McObjectId mcObjectId2 = mcDynPropObject4.DbEntity.ChildrenIds[num];
+							McObjectId mcObjectId2 = mcDynPropObject4.DbEntity.ChildrenIds[childIndex];
 							McDynPropObject2 mcDynPropObject5 = mcObjectId2.GetObject() as McDynPropObject2;
 							if (mcDynPropObject5 != null)
 							{
-								current3.Text = Pelvira.Util.ObjectToString(mcDynPropObject5.GetProperty("Name").GetValue());
+								subObjectNode.Text = Pelvira.Util.ObjectToString(mcDynPropObject5.GetProperty("Name").GetValue());
 							}
 						}
 					}
@@ -282,8 +282,8 @@ namespace CalvoNia
 			if (Main.XLibrary != null && selectedLibNodeList != null)
 			{
 				string text = string.Empty;
-				int num = McXPropLibrary.LibNodes2Text(selectedLibNodeList, ref text);
-				if (num > 0)
+				int nodeCount = McXPropLibrary.LibNodes2Text(selectedLibNodeList, ref text);
+				if (nodeCount > 0)
 				{
 					this.treeViewLibrary.DoDragDrop(text, DragDropEffects.Copy);
 				}
@@ -301,39 +301,39 @@ namespace CalvoNia
 			{
 				return null;
 			}
-			List<TreeNode> list = new List<TreeNode>();
+			List<TreeNode> descendantNodes = new List<TreeNode>();
 			for (int i = 0; i < selectedNodes.Count; i++)
 			{
 				List<TreeNode> childrenNodesRecursive = this.GetChildrenNodesRecursive(selectedNodes[i]);
-				list.AddRange(childrenNodesRecursive);
+				descendantNodes.AddRange(childrenNodesRecursive);
 			}
-			if (list.Count > 0)
+			if (descendantNodes.Count > 0)
 			{
-				selectedNodes.AddRange(list);
+				selectedNodes.AddRange(descendantNodes);
 			}
 			HashSet<long> hashSet = new HashSet<long>();
-			List<McXLibNode> list2 = null;
+			List<McXLibNode> libNodes = null;
 			// Duplicates can appear when both a node and its descendants are selected; the id set
 			// keeps one entry per node.
 			for (int j = 0; j < selectedNodes.Count; j++)
 			{
 				TreeNode treeNode = selectedNodes[j];
-				long num = (long)treeNode.Tag;
-				if (!hashSet.Contains(num))
+				long nodeId = (long)treeNode.Tag;
+				if (!hashSet.Contains(nodeId))
 				{
-					hashSet.Add(num);
-					McXLibNode libraryNode = Main.XLibrary.GetLibraryNode(num);
+					hashSet.Add(nodeId);
+					McXLibNode libraryNode = Main.XLibrary.GetLibraryNode(nodeId);
 					if (libraryNode != null && libraryNode.xNode != null && !(libraryNode.xNode.Name == "group"))
 					{
-						if (list2 == null)
+						if (libNodes == null)
 						{
-							list2 = new List<McXLibNode>();
+							libNodes = new List<McXLibNode>();
 						}
-						list2.Add(libraryNode);
+						libNodes.Add(libraryNode);
 					}
 				}
 			}
-			return list2;
+			return libNodes;
 		}
 		/// <summary>
 		/// Returns the leaves under a node, or the node itself when it has no children. Inner nodes
@@ -511,7 +511,7 @@ namespace CalvoNia
 			{
 				return;
 			}
-			int num = -1;
+			int dataType = -1;
 			TreeNode parent;
 			// Walks up from the selection to the nearest ancestor with an int Tag that is not a
 			// sub-object node; that Tag is the data type of the new template. If none is found the
@@ -525,23 +525,23 @@ namespace CalvoNia
 			}
 			if (parent != null && parent.Tag is int)
 			{
-				num = (int)parent.Tag;
+				dataType = (int)parent.Tag;
 			}
-			string typeLocalName = McDynPropObject2.GetObjectLocalName(num);
-			string dbFolder4Template = McDynPropObject2.GetDbFolder4Template(num);
+			string typeLocalName = McDynPropObject2.GetObjectLocalName(dataType);
+			string dbFolder4Template = McDynPropObject2.GetDbFolder4Template(dataType);
 			Element mcDataFile = this.m_MgrDbTemplates.AskTemplatePath(this, typeLocalName, dbFolder4Template);
 			if (mcDataFile == null)
 			{
 				return;
 			}
-			McDynPropObject2 mcDynPropObject = McDynPropObject2.CreateObject4DataType(num);
+			McDynPropObject2 mcDynPropObject = McDynPropObject2.CreateObject4DataType(dataType);
 			if (mcDynPropObject == null)
 			{
 				return;
 			}
 			// The data type is written onto the database element before the object is saved into
 			// it.
-			mcDataFile.DataType = num;
+			mcDataFile.DataType = dataType;
 			mcDataFile.Update();
 			mcDynPropObject.CustomName = mcDataFile.Name;
 			mcDynPropObject.Save2Element(this.m_MgrDbTemplates.Connection, mcDataFile, true);
@@ -612,13 +612,13 @@ namespace CalvoNia
 			// inside the parent template.
 			if (this.treeViewTemplate.SelectedNode.Tag is long)
 			{
-				long num = (long)this.treeViewTemplate.SelectedNode.Tag;
-				McDynPropObject2 mcDynPropObject = this.m_MgrDbTemplates.GetTemplateObject(num) as McDynPropObject2;
+				long templateId = (long)this.treeViewTemplate.SelectedNode.Tag;
+				McDynPropObject2 mcDynPropObject = this.m_MgrDbTemplates.GetTemplateObject(templateId) as McDynPropObject2;
 				if (mcDynPropObject == null)
 				{
 					return;
 				}
-				if (!this.m_MgrDbTemplates.EraseTemplate(num))
+				if (!this.m_MgrDbTemplates.EraseTemplate(templateId))
 				{
 					return;
 				}
@@ -626,7 +626,7 @@ namespace CalvoNia
 				{
 					this.m_listInputObjects.Remove(mcDynPropObject);
 				}
-				Main.RemoveDatabaseTemplate(num, mcDynPropObject.GetDefaultClassFilter());
+				Main.RemoveDatabaseTemplate(templateId, mcDynPropObject.GetDefaultClassFilter());
 			}
 			else
 			{
@@ -636,19 +636,19 @@ namespace CalvoNia
 					{
 						return;
 					}
-					long num2 = (long)this.treeViewTemplate.SelectedNode.Parent.Tag;
-					McDynPropObject2 mcDynPropObject2 = this.m_MgrDbTemplates.GetTemplateObject(num2) as McDynPropObject2;
+					long parentTemplateId = (long)this.treeViewTemplate.SelectedNode.Parent.Tag;
+					McDynPropObject2 mcDynPropObject2 = this.m_MgrDbTemplates.GetTemplateObject(parentTemplateId) as McDynPropObject2;
 					if (mcDynPropObject2 == null)
 					{
 						return;
 					}
-					int num3 = (int)this.treeViewTemplate.SelectedNode.Tag;
+					int childIndex = (int)this.treeViewTemplate.SelectedNode.Tag;
 					List<McObjectId> childrenIds = mcDynPropObject2.DbEntity.ChildrenIds;
-					if (num3 < 0 || num3 >= childrenIds.Count)
+					if (childIndex < 0 || childIndex >= childrenIds.Count)
 					{
 						return;
 					}
-					McObjectId mcObjectId = childrenIds[num3];
+					McObjectId mcObjectId = childrenIds[childIndex];
 					McDynPropObject2 mcDynPropObject3 = mcObjectId.GetObject() as McDynPropObject2;
 					if (mcDynPropObject3 == null)
 					{
@@ -710,18 +710,18 @@ namespace CalvoNia
 			// 0,1,2.
 			if (this.treeViewTemplate.SelectedNode.Tag is long)
 			{
-				int num4 = 0;
+				int newIndex = 0;
 				foreach (TreeNode treeNode in this.treeViewTemplate.SelectedNode.Nodes)
 				{
-					treeNode.Tag = num4;
+					treeNode.Tag = newIndex;
 					// The first character of the old name is kept as the node kind prefix and the
 					// new index is appended.
 					treeNode.Name = string.Concat(new object[]
 					{
 						treeNode.Name[0],
-						num4.ToString(McContext.GetCulture())
+						newIndex.ToString(McContext.GetCulture())
 					});
-					num4++;
+					newIndex++;
 				}
 			}
 			this.UpdateObjectsTabSet(true);

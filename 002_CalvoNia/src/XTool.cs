@@ -286,20 +286,20 @@ namespace CalvoNia
       // This is checked again because the creation above may have failed, and because the database
       // read can succeed without the file being usable. The file is created once more as a last
       // attempt before loading.
-      bool flag = System.IO.File.Exists(defaultLibraryPath);
-      if (!flag)
-        flag = this.CreateDefaultLibraryXml(defaultLibraryPath);
-      return flag ? this.LoadLibraryXml(defaultLibraryPath) : null;
+      bool libraryFileExists = System.IO.File.Exists(defaultLibraryPath);
+      if (!libraryFileExists)
+        libraryFileExists = this.CreateDefaultLibraryXml(defaultLibraryPath);
+      return libraryFileExists ? this.LoadLibraryXml(defaultLibraryPath) : null;
     }
 
     /// <summary>Инициализировать набор записей из XML файла</summary>
     public McXRecordSet InitSystemRecordsXml()
     {
       string defaultLibraryPath = XTool.GetDefaultLibraryPath();
-      bool flag = System.IO.File.Exists(defaultLibraryPath);
-      if (!flag)
-        flag = this.CreateDefaultLibraryXml(defaultLibraryPath);
-      return flag ? this.LoadSystemRecordsXml(defaultLibraryPath) : null;
+      bool libraryFileExists = System.IO.File.Exists(defaultLibraryPath);
+      if (!libraryFileExists)
+        libraryFileExists = this.CreateDefaultLibraryXml(defaultLibraryPath);
+      return libraryFileExists ? this.LoadSystemRecordsXml(defaultLibraryPath) : null;
     }
 
     /// <summary>Создать xml файл настроек по умолчанию</summary>
