@@ -146,26 +146,26 @@ namespace McKM
 
 		public bool UpdateAllDependedObjects()
 		{
-			bool flag = false;
+			bool anyUpdated = false;
 			foreach (McObjectId markNotesId in m_bcData.GetMarkNotesIds())
 			{
-				flag |= UpdateMarkNote(markNotesId);
+				anyUpdated |= UpdateMarkNote(markNotesId);
 			}
-			return flag;
+			return anyUpdated;
 		}
 
 		public bool UpdateDependedObjects(HashSet<McObjectId> hashSet)
 		{
-			bool flag = false;
+			bool anyUpdated = false;
 			List<McObjectId> markNotesIds = m_bcData.GetMarkNotesIds();
 			foreach (McObjectId item in hashSet)
 			{
 				if (markNotesIds.Contains(item))
 				{
-					flag |= UpdateMarkNote(item);
+					anyUpdated |= UpdateMarkNote(item);
 				}
 			}
-			return flag;
+			return anyUpdated;
 		}
 
 		public void OnSolidBodyFeatureIsBuilt(SolidBodyFeatureIsBuiltArgs args)
@@ -197,21 +197,21 @@ namespace McKM
 				list = (from a in list
 					orderby ptOrigin.DistanceTo(a)
 					select a).ToList();
-				List<LineSeg3d> list2 = new List<LineSeg3d>();
+				List<LineSeg3d> segments = new List<LineSeg3d>();
 				for (int i = 0; i < list.Count; i += 2)
 				{
 					Point3d point3d = list[i];
 					Point3d point3d2 = point3d;
-					int num = i + 1;
-					if (num < list.Count)
+					int exitIndex = i + 1;
+					if (exitIndex < list.Count)
 					{
-						point3d2 = list[num];
+						point3d2 = list[exitIndex];
 					}
-					list2.Add(new LineSeg3d(point3d, point3d2));
+					segments.Add(new LineSeg3d(point3d, point3d2));
 				}
 				// Only the entry/exit pair nearest the origin is kept, so a part pierced several
 				// times contributes just the wall the bolt actually passes through.
-				LineSeg3d min = list2.GetMin((LineSeg3d a) => ptOrigin.DistanceTo(a.EvalPoint(0.0)));
+				LineSeg3d min = segments.GetMin((LineSeg3d a) => ptOrigin.DistanceTo(a.EvalPoint(0.0)));
 				list.Clear();
 				list.Add(min.StartPoint);
 				list.Add(min.EndPoint);
@@ -225,35 +225,35 @@ namespace McKM
 			{
 				return;
 			}
-			List<Point3d> list3 = new List<Point3d>();
+			List<Point3d> allPoints = new List<Point3d>();
 			foreach (KeyValuePair<McObjectId, List<Point3d>> item in m__rayIntPointsMap)
 			{
 				if (item.Value != null)
 				{
-					list3.AddRange(item.Value);
+					allPoints.AddRange(item.Value);
 				}
 			}
 			// At least one entry/exit pair is needed to measure a thickness; with fewer points the
 			// depth and position are kept as they are.
-			if (list3.Count < 2)
+			if (allPoints.Count < 2)
 			{
 				return;
 			}
 			// Points are ordered by their signed distance along the bolt axis, so the first and
 			// last elements are the outermost faces of the pack.
-			Point3d[] array = (from a in list3
+			Point3d[] array = (from a in allPoints
 				orderby vZAxis.DotProduct(a - ptOrigin)
 				select a).ToArray();
 			// Thickness is the axial span between the outermost faces, e.g. faces at -5 and 25
 			// along Z give a pack of 30.
-			double num2 = Math.Abs(vZAxis.DotProduct(array[0] - array[array.Length - 1]));
+			double thickness = Math.Abs(vZAxis.DotProduct(array[0] - array[array.Length - 1]));
 			m_ippDefData.GetDepth(out var rDepth, 0, 0, -1);
 			// Depth and bolt length are rewritten only when the thickness really changed, which
 			// avoids modifying the object on every rebuild.
-			if (!Util.FEQ(num2, rDepth))
+			if (!Util.FEQ(thickness, rDepth))
 			{
-				m_ippDefData.SetDepth(num2);
-				double boltLengthForThickness = GetBoltLengthForThickness(num2);
+				m_ippDefData.SetDepth(thickness);
+				double boltLengthForThickness = GetBoltLengthForThickness(thickness);
 				// A non-positive length means no bolt length fits this thickness, and the current
 				// length is kept.
 				if (boltLengthForThickness > 0.0)
@@ -306,7 +306,7 @@ namespace McKM
 
 		private bool OnDrawExactProjection(GeometryBuilder dc)
 		{
-			int num = 0;
+			int geometryIndex = 0;
 			Get2dProjectionFrom3dModel(out var arrGeoms);
 			// Returning false lets the caller fall back to ordinary drawing when there is no exact
 			// projection.
@@ -317,7 +317,7 @@ namespace McKM
 			foreach (EntityGeometry item in arrGeoms)
 			{
 				// Each geometry gets a consecutive index in draw order.
-				dc.DrawGeometry(item, num++);
+				dc.DrawGeometry(item, geometryIndex++);
 			}
 			return true;
 		}
@@ -482,12 +482,12 @@ namespace McKM
 			// world coordinates.
 			Point3d origin = Point3d.Origin - Vector3d.YAxis * m_bcData.m_connector.m_rHeadHeight;
 			origin = origin.TransformBy(m);
-			int num = 0;
+			int noteIndex = 0;
 			if (m_bcData.m_connector.GetMarkFlags() != MarkNoteFlags.None)
 			{
 				// The running counter stacks position notes downward, one note height each, with
 				// bolt, washers and nuts in that order.
-				CreateNewMarkNote(origin, 0, "BoltMarkNote", num++, m_bcData.m_connector.GetDynamicData());
+				CreateNewMarkNote(origin, 0, "BoltMarkNote", noteIndex++, m_bcData.m_connector.GetDynamicData());
 			}
 			WasherData[] washersArr = m_bcData.WashersArr;
 			for (int i = 0; i < washersArr.Length; i++)
@@ -495,7 +495,7 @@ namespace McKM
 				WasherData washerData = washersArr[i];
 				if (washerData.GetMarkFlags() != MarkNoteFlags.None)
 				{
-					CreateNewMarkNote(origin, washerData.m_iOrder, "MarkNote_Washer_" + i, num++, washerData.GetDynamicData());
+					CreateNewMarkNote(origin, washerData.m_iOrder, "MarkNote_Washer_" + i, noteIndex++, washerData.GetDynamicData());
 				}
 			}
 			NutData[] nutsArr = m_bcData.NutsArr;
@@ -504,7 +504,7 @@ namespace McKM
 				NutData nutData = nutsArr[j];
 				if (nutData.GetMarkFlags() != MarkNoteFlags.None)
 				{
-					CreateNewMarkNote(origin, nutData.m_iOrder, "MarkNote_Nut_" + j, num++, nutData.GetDynamicData());
+					CreateNewMarkNote(origin, nutData.m_iOrder, "MarkNote_Nut_" + j, noteIndex++, nutData.GetDynamicData());
 				}
 			}
 		}
@@ -538,10 +538,10 @@ namespace McKM
 				new RichText(resNote.DbEntity.ObjectProperties.GetValueEx(strNoteProp, "").ToString()).InsertReference(this, strBoltProp, strNoteProp, resNote);
 				return false;
 			};
-			int num = 0;
+			int lineIndex = 0;
 			if (m_bcData.m_connector.GetMarkFlags() != MarkNoteFlags.None)
 			{
-				func("NoteM_String" + num++, "BoltMarkNote");
+				func("NoteM_String" + lineIndex++, "BoltMarkNote");
 			}
 			WasherData[] washersArr = m_bcData.WashersArr;
 			for (int i = 0; i < washersArr.Length; i++)
@@ -549,7 +549,7 @@ namespace McKM
 				WasherData washerData = washersArr[i];
 				if (washerData.GetMarkFlags() != MarkNoteFlags.None)
 				{
-					func("NoteM_String" + num++, "MarkNote_Washer_" + i);
+					func("NoteM_String" + lineIndex++, "MarkNote_Washer_" + i);
 				}
 			}
 			NutData[] nutsArr = m_bcData.NutsArr;
@@ -558,7 +558,7 @@ namespace McKM
 				NutData nutData = nutsArr[j];
 				if (nutData.GetMarkFlags() != MarkNoteFlags.None)
 				{
-					func("NoteM_String" + num++, "MarkNote_Nut_" + j);
+					func("NoteM_String" + lineIndex++, "MarkNote_Nut_" + j);
 				}
 			}
 			// Only a note that is not yet in a document is placed, sized and linked; a reused note
