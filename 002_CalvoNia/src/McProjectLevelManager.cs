@@ -1270,8 +1270,7 @@ namespace CalvoNia
       if (null == node)
         return null;
       
-      Object obj = node.CustomProperties.GetValueEx<Object>(sPropName, null);
-      return obj;
+      return node.CustomProperties.GetValueEx<Object>(sPropName, null);
     }
 
     // Общая часть считывания/записи параметров в реестр
