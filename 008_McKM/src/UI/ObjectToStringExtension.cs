@@ -23,8 +23,7 @@ namespace McKM.UI
       // A null Object gives null rather than an empty string, so the target property gets null.
       if (Object != null)
       {
-        string str1 = Object.ToString();
-        return str1;
+        return Object.ToString();
       }
       return null;
     }
