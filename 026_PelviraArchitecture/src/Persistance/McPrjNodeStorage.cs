@@ -911,8 +911,7 @@ namespace Pelvira.Architecture.Persistance
             var objNode = ObjNode;
             if (objNode != null)
             {
-                var obj = objNode.GetObject(false);
-                return obj;
+                return objNode.GetObject(false);
             }
 
             return null;
