@@ -201,7 +201,7 @@ namespace McKM
 			_onGetCuttedFragment = (tool, frag) =>
 			{
 				List<EntityGeometry> superior = null;
-				McCxImage img = frag.GetModelPreview((SolidBody.PreviewType)3, KmUtil.dTol);
+				McCxImage img = frag.GetModelPreview(SolidBody.PreviewType.FE, KmUtil.dTol);
 				if (img != null)
 				{
 					img.ToGeomEntArray(out superior);

@@ -14,7 +14,7 @@ namespace McKM
 	{
 		#region Динамические свойства
 		private const Pelvira.ExAttributesProperties c_exAttrRefresh = (Pelvira.ExAttributesProperties)16;
-		private const Pelvira.McDynamicProperty.StandardValueTypeEnum c_stdValTypeList = (Pelvira.McDynamicProperty.StandardValueTypeEnum)3;
+		private const Pelvira.McDynamicProperty.StandardValueTypeEnum c_stdValTypeList = Pelvira.McDynamicProperty.StandardValueTypeEnum.NonExclusive;
 		private const long c_noMaterialStandardUID = 5760438453484717746L;
 
 		/// <summary>

@@ -618,7 +618,7 @@ namespace McKM
             // The flag is set only for the duration of the edit call. Anything that reads it sees
             // true only inside OnEdit.
             m__bInInitialEdit = true;
-            hresult outCode = OnEdit(Point3d.Origin, (EditFlags)256);
+            hresult outCode = OnEdit(Point3d.Origin, EditFlags.EditByDialog);
             m__bInInitialEdit = false;
             if (outCode == hresult.e_Abort)
                 outCode = hresult.e_Abort;

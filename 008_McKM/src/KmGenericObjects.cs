@@ -1040,7 +1040,7 @@ namespace McKM
 				SolidBody sb = objWSB.GetSolidBody(false);
 				if (sb != null)
 				{
-					McCxImage srcImg = sb.GetModelPreview((SolidBody.PreviewType)3, -1d);
+					McCxImage srcImg = sb.GetModelPreview(SolidBody.PreviewType.FE, -1d);
 					if (srcImg == null)
 					{
 						return lEntGeoms;

@@ -533,7 +533,7 @@ namespace McKM
                      // Position pick-list: the positions of all objects of the same type in the
                      // host group, sorted, with the new-mark entry appended last so that it is
                      // never sorted in among them.
-                     res.SetStdValType((McDynamicProperty.StandardValueTypeEnum)3);
+                     res.SetStdValType(McDynamicProperty.StandardValueTypeEnum.NonExclusive);
                      List<KmMetaObject> sameTypeObjs = mtdObj.HostGroup.GetContainingMetaObjects(mtdObj.ObjectTypeID);
                      lv = new List<string>();
                      foreach (KmMetaObject mo in sameTypeObjs)

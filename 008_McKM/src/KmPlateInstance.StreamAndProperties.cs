@@ -322,9 +322,9 @@ namespace McKM
             if (!stream.GetId(ref m_IdHostView)) return hresult.e_Fail;
             if (!stream.GetString(out m__strID)) return hresult.e_Fail;
 
-            // In command mode 32 the stored string id is replaced with the id of this object, as
+            // In the Open command mode the stored string id is replaced with the id of this object, as
             // long as the object already has a non-null ID.
-            if (McObjectManager.AllCurrentCommandModes == (McObjectManager.CommandMode)32)
+            if (McObjectManager.AllCurrentCommandModes == McObjectManager.CommandMode.Open)
             {
                 if (!this.ID.IsNull)
                 {
@@ -1025,13 +1025,13 @@ namespace McKM
         public KmPlateInstance()
             : base(ObjectOverlays.OverlayModeEnum.OverlayOnly) // все PlateInstance только наложенные
         {
-            onCreate((CreateObjectFlags)0, false);
+            onCreate(CreateObjectFlags.None, false);
         }
 
         public KmPlateInstance(bool b3d)
             : base(ObjectOverlays.OverlayModeEnum.OverlayOnly) // все PlateInstance только наложенные
         {
-            onCreate((CreateObjectFlags)0, b3d);
+            onCreate(CreateObjectFlags.None, b3d);
         }
 
         public KmPlateInstance(CreateObjectFlags flags)

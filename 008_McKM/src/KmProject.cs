@@ -47,7 +47,7 @@ namespace McKM
             }
         }
 
-        private static McProject GetProjectInternal(string desiredRoot) { return GetProjectInternal(null, (McProjectManager.GetPrjType)0, desiredRoot, ""); }
+        private static McProject GetProjectInternal(string desiredRoot) { return GetProjectInternal(null, McProjectManager.GetPrjType.Not, desiredRoot, ""); }
         private static McProject GetProjectInternal(McProjectManager.GetPrjType CreateType, string desiredRoot) { return GetProjectInternal(null, CreateType, desiredRoot, ""); }
         private static McProject GetProjectInternal(McDocument pDoc, McProjectManager.GetPrjType CreateType, string desiredRoot, string path) 
         {

@@ -573,10 +573,10 @@ namespace McKM
             for (int iRow = 0; iRow < m_Table.Rows.Count; iRow++)
             {
                 SectionTypeEnum type = m_Table.Rows[iRow].SectionType;
-                // Header rows are counted from the top while the section type is 0 or bit 16.
+                // Header rows are counted from the top while the section type is Header or HeaderFirst.
                 // Counting stops at the first other row, so header rows further down are not
                 // counted.
-                if (type == (SectionTypeEnum)0 || type == (SectionTypeEnum)(1 << 16))
+                if (type == SectionTypeEnum.Header || type == SectionTypeEnum.HeaderFirst)
                 {
                     ++iHdrSizer;
                     continue;
