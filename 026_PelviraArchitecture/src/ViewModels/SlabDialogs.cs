@@ -441,7 +441,7 @@ namespace Pelvira.Architecture.ViewModels
         private McSlabBase _slab;
 
         public static string PropertyGridStoragePath => 
-            McContext.GetDataPath((McContext.DataPathType)73) + "\\Architecture\\SlabDialog\\PropertyGrid";
+            McContext.GetDataPath(McContext.DataPathType.DATA_REG_PATH) + "\\Architecture\\SlabDialog\\PropertyGrid";
 
         /// <summary>
         /// Remembers whether the slab has materials, so geometry changes can tell when the property

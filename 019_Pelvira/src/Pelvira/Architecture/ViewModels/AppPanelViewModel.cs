@@ -27,7 +27,7 @@ namespace Pelvira.Architecture.ViewModels
         /// <summary>
         /// The storage path is built from a data path type code the CAD API resolves.
         /// </summary>
-        public static string PropertyGridStoragePath => McContext.GetDataPath((McContext.DataPathType)73) + @"\Architecture\AppPanel\PropertyGrid";
+        public static string PropertyGridStoragePath => McContext.GetDataPath(McContext.DataPathType.DATA_REG_PATH) + @"\Architecture\AppPanel\PropertyGrid";
 
         public SolutionTreeViewModel CurrentSolution
         {
