@@ -13,7 +13,7 @@ namespace McKM
 	partial class KmFenceInst : McOverlappedBase, IMcDynamicProperties, IKmGenericObjInst, IMcStreamSerializable
 	{
 		#region Динамические свойства
-		private const Pelvira.ExAttributesProperties c_exAttrRefresh = (Pelvira.ExAttributesProperties)16;
+		private const Pelvira.ExAttributesProperties c_exAttrRefresh = Pelvira.ExAttributesProperties.RefreshListAfterChange;
 		private const Pelvira.McDynamicProperty.StandardValueTypeEnum c_stdValTypeList = Pelvira.McDynamicProperty.StandardValueTypeEnum.NonExclusive;
 		private const long c_noMaterialStandardUID = 5760438453484717746L;
 

@@ -108,7 +108,7 @@ namespace McKM
                      res.SetValues(lv);
                   }
                   res.SetReadOnly(-1);
-                  res.SetExAttributes((ExAttributesProperties)16);
+                  res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                }
                res.SetBrowsable(1);
                return res;
@@ -134,7 +134,7 @@ namespace McKM
             case "prtSectionType":
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.SectionType, KmObject.SectionTypeToString(SectionType));
                res.SetCategory(McKM.Resources.Strings.Requisites);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                res.SetReadOnly(-1);
                if (KmProjAdapter.IsSyncPropsNow == false && KmMetaObject.IsUpdateByTemplateObj == false)
                {
@@ -158,7 +158,7 @@ namespace McKM
                else
                   res.SetBrowsable(-1);
 
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                res.SetReadOnly(-1);
                return res;
             case "hatchProp":
@@ -200,7 +200,7 @@ namespace McKM
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.Rf_Presentation, KmObject.PresentTypeToString(PresentType));
                res.SetCategory(McKM.Resources.Strings.View);
                res.SetReadOnly(-1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                if (KmProjAdapter.IsSyncPropsNow == false && KmMetaObject.IsUpdateByTemplateObj == false)
                {
                   lv = new List<string>();
@@ -218,7 +218,7 @@ namespace McKM
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.Projection, KmObject.ParametricViewTypeToString(ViewSide));
                res.SetCategory(McKM.Resources.Strings.View);
                res.SetReadOnly(-1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                if (KmProjAdapter.IsSyncPropsNow == false && KmMetaObject.IsUpdateByTemplateObj == false)
                {
                   lv = new List<string>();
@@ -254,7 +254,7 @@ namespace McKM
             case "prtGeomLength":
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.Length, GetLengthOfThisInstance(m_isCutLength));
                res.SetCategory(McKM.Resources.Strings.Geometry);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                // The length becomes read-only when the instance is created by a primitive, since
                // that object then drives the geometry.
                res.SetReadOnly(CreateByPrimitive ? 1 : -1);
@@ -287,7 +287,7 @@ namespace McKM
                // An existing association can still be edited. When there is none, the flag is
                // read-only, so it cannot be switched on from the panel.
                res.SetReadOnly(HasAssocAtStart ? -1 : 1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                return res;
             case "AssocLinkAtEnd":
                if (!Is3d)
@@ -298,7 +298,7 @@ namespace McKM
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.AssocLinkAtEnd, HasAssocAtEnd);
                res.SetCategory(McKM.Resources.Strings.Geometry);
                res.SetReadOnly(HasAssocAtEnd ? -1 : 1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                return res;
             case "AssocLinkOnAxis":
                if (!Is3d)
@@ -309,7 +309,7 @@ namespace McKM
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.AssocLinkOnAxis, HasAssocOnAxis);
                res.SetCategory(McKM.Resources.Strings.Geometry);
                res.SetReadOnly(HasAssocOnAxis ? -1 : 1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                return res;
             case "bend_X":
                if (!Is3d)
@@ -417,7 +417,7 @@ namespace McKM
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.MarkDesignation, KmObject.MarkNoteTypeToString(MarkNoteTypeDependOnStateObj));
                res.SetCategory(McKM.Resources.Strings.Marking);
                res.SetReadOnly(-1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                if (KmProjAdapter.IsSyncPropsNow == false && KmMetaObject.IsUpdateByTemplateObj == false)
                {
                   lv = new List<string>();
@@ -486,7 +486,7 @@ namespace McKM
                res = new KmProp(this, -1, pname, McKM.Resources.Strings.SyncGeom, m_dLengthForSync);
                res.SetCategory(McKM.Resources.Strings.Geometry);
                res.SetBrowsable(-1);
-               res.SetExAttributes((ExAttributesProperties)16);
+               res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                return res;
          }
 
@@ -527,7 +527,7 @@ namespace McKM
                case "prtpos":
                   res = new KmProp(this, -1, pname, McKM.Resources.Strings.ObjPropPartPosition, mtdObj.PartPosition);
                   res.SetReadOnly(-1);
-                  res.SetExAttributes((ExAttributesProperties)16);
+                  res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                   if (KmProjAdapter.IsSyncPropsNow == false && KmMetaObject.IsUpdateByTemplateObj == false)
                   {
                      // Position pick-list: the positions of all objects of the same type in the
@@ -605,7 +605,7 @@ namespace McKM
                         res.SetValues(lv);
                      }
                      res.SetReadOnly(-1);
-                     res.SetExAttributes((ExAttributesProperties)16);
+                     res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                      res.SetCategory(McKM.Resources.Strings.Requisites);
                   }
                   return res;
@@ -645,7 +645,7 @@ namespace McKM
                      }
                      res = new KmProp(this, -1, pname, McKM.Resources.Strings.GridDimTypeProp, dt);
                      res.SetReadOnly(-1);
-                     res.SetExAttributes((ExAttributesProperties)16);
+                     res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                      res.SetCategory(McKM.Resources.Strings.Requisites);
                      if (lv != null)
                      {
@@ -681,7 +681,7 @@ namespace McKM
                         res = new KmProp(this, -1, pname, McKM.Resources.Strings.ObjPropLenInBOM + McKM.Resources.Strings.FromObject, Length);
                         res.SetReadOnly(1);
                      }
-                     res.SetExAttributes((ExAttributesProperties)16);
+                     res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                      res.SetCategory(McKM.Resources.Strings.BOM);
                      return res;
                   }
@@ -701,7 +701,7 @@ namespace McKM
                   res = new KmProp(this, -1, pname, McKM.Resources.Strings.Consider, mtdObj.TypeLength);
                   res.SetCategory(McKM.Resources.Strings.BOM);
                   res.SetReadOnly(-1);
-                  res.SetExAttributes((ExAttributesProperties)16);
+                  res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                   lv = new List<string>();
                   lv.Add(McKM.Resources.Strings.BySeparatePosition);
                   lv.Add(McKM.Resources.Strings.ByRunningMeters);
@@ -711,7 +711,7 @@ namespace McKM
                   res = new KmProp(this, -1, pname, McKM.Resources.Strings.LengthOfCutting, m_isCutLength);
                   res.SetCategory(McKM.Resources.Strings.BOM);
                   res.SetReadOnly(-1);
-                  res.SetExAttributes((ExAttributesProperties)16);
+                  res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                   res.SetBrowsable(IsCutProfile() ? 1 : -1);
                   return res;
                case "Mass":
@@ -747,7 +747,7 @@ namespace McKM
                      res = new KmProp(this, -1, pname, McKM.Resources.Strings.PM_BottomLevel, om.GetStartLevel());
                      res.SetReadOnly(-1);
                      res.SetCategory(McKM.Resources.Strings.Geometry);
-                     res.SetExAttributes((ExAttributesProperties)16);
+                     res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                   }
                   return res;
                case "TopLevel":
@@ -756,7 +756,7 @@ namespace McKM
                      res = new KmProp(this, -1, pname, McKM.Resources.Strings.PM_TopLevel, om.GetEndLevel());
                      res.SetReadOnly(this.CreateByPrimitive == true ? 1 : -1);
                      res.SetCategory(McKM.Resources.Strings.Geometry);
-                     res.SetExAttributes((ExAttributesProperties)16);
+                     res.SetExAttributes(ExAttributesProperties.RefreshListAfterChange);
                   }
                   return res;
                case "IncludeInCalc":

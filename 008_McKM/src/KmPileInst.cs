@@ -3596,7 +3596,7 @@ using Constants = Pelvira.Constants;
                             }
 
                             mainProp.SetReadOnly(-1);
-                            mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                            mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         }
                         mainProp.SetBrowsable(1);
                         return mainProp;
@@ -3631,7 +3631,7 @@ using Constants = Pelvira.Constants;
                         mainProp = new PilePropertyImpl(this, McKM.Resources.Strings.PileShell, name, McKM.Resources.Strings.PileShell, m_isShell);
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(-1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3659,7 +3659,7 @@ using Constants = Pelvira.Constants;
                         mainProp = new PilePropertyImpl(this, McKM.Resources.Strings.PileShell, name, McKM.Resources.Strings.PileShell_H, m_shell_H);
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(m_isShell ? -1 : 1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3669,7 +3669,7 @@ using Constants = Pelvira.Constants;
                         mainProp = new PilePropertyImpl(this, McKM.Resources.Strings.PileShell, name, McKM.Resources.Strings.PileShell_hh, m_shell_h);
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(m_isShell ? -1 : 1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3695,7 +3695,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(-1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3731,7 +3731,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(m_CurrentViewType == ViewType.Front ? 1 : -1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3745,7 +3745,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(-1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3763,7 +3763,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(bIsMetalPile ? 1 : -1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3781,7 +3781,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(-1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3873,7 +3873,7 @@ using Constants = Pelvira.Constants;
                         mainProp = new PilePropertyImpl(this, McKM.Resources.Strings.PileNameProps, "pe_Len", McKM.Resources.Strings.PileLength, m_Length);
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(bIsMetalPile ? -1 : 1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3891,7 +3891,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(-1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3908,7 +3908,7 @@ using Constants = Pelvira.Constants;
                         }
                         mainProp.SetBrowsable(1);
                         mainProp.SetReadOnly(-1);
-                        mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                        mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
                         return mainProp;
                     }
 
@@ -3961,7 +3961,7 @@ using Constants = Pelvira.Constants;
                             mainProp = new PilePropertyImpl(this, McKM.Resources.Strings.BOM, name, McKM.Resources.Strings.PileMark, metaObj.PartPosition);
                             mainProp.SetBrowsable(1);
                             mainProp.SetReadOnly(-1);
-                            mainProp.SetExAttributes((Pelvira.ExAttributesProperties)0x00000010);
+                            mainProp.SetExAttributes(Pelvira.ExAttributesProperties.RefreshListAfterChange);
 
                             // During sync or template updates the list is skipped, since it is
                             // only needed for the UI.
