@@ -1026,7 +1026,7 @@ namespace McKM
                 int count = GetCount();
                 // The total mass is the unit mass pe_mass times GetCount(), which honours the
                 // override. For example, 125.5 kg × 4 = 502 kg.
-                dblTotalRebar *= (double)count;
+                dblTotalRebar *= count;
             }
             return dblTotalRebar;
         }

@@ -864,7 +864,7 @@ namespace McKM
 
         case "plateTypeDim":
           prop.SetDisplayName(Strings.DimensionType);
-          List<string> lstDesignation = KmMain.ParametricCache.GetElementParamValuesList((long)StdPartUID, "Designation", McParametricCache.ListMode.Unique_NoSort);
+          List<string> lstDesignation = KmMain.ParametricCache.GetElementParamValuesList(StdPartUID, "Designation", McParametricCache.ListMode.Unique_NoSort);
           if (lstDesignation != null)
             prop.SetValues(lstDesignation);
           prop.SetExAttributes(ExAttributesProperties.EAProp_NonUnique);
@@ -905,7 +905,7 @@ namespace McKM
 
         case "plateThickness":
           prop.SetDisplayName(Strings.Thickness + ", мм");
-          List<string> lstVal = KmMain.ParametricCache.GetElementParamValuesList((long)StdPartUID, "t", McParametricCache.ListMode.Unique_NoSort);
+          List<string> lstVal = KmMain.ParametricCache.GetElementParamValuesList(StdPartUID, "t", McParametricCache.ListMode.Unique_NoSort);
 
           if (lstVal != null)
           {

@@ -2838,9 +2838,9 @@ using Constants = Pelvira.Constants;
                 ModifyDirectionGrip(obj, grp, offset);
             });
 
-            (gripArrowPoint as McBaseGrip).AltPosition = m_baseLine.StartPoint.TransformBy(matECS);
-            (gripArrowPoint as McBaseGrip).DrawRubber = true;
-            (gripArrowPoint as McBaseGrip).AlignCamera = true;
+            gripArrowPoint.AltPosition = m_baseLine.StartPoint.TransformBy(matECS);
+            gripArrowPoint.DrawRubber = true;
+            gripArrowPoint.AlignCamera = true;
             info.AppendGrip(gripArrowPoint);
         }
 
@@ -3237,7 +3237,7 @@ using Constants = Pelvira.Constants;
 
             KmPile pileObj = PileObj;
             if (null == pileObj) pileObj = kmGrp.Project.CreatePileInGroup(kmGrp);
-            if ((KmPile)null == pileObj) return unchecked((hresult)0x80004004);
+            if (null == pileObj) return unchecked((hresult)0x80004004);
 
             if (null == this.DbEntity.ProjectNode)
             {

@@ -589,7 +589,7 @@ namespace McKM
       exclusive = true;
 
       string[] namesProps = PublicPropertySystemNames;
-      List<McDynamicProperty> resProp = new List<McDynamicProperty>{Capacity = (int)namesProps.Length};
+      List<McDynamicProperty> resProp = new List<McDynamicProperty>{Capacity = namesProps.Length};
 
       if (!IsProjectOk)
         return resProp;

@@ -615,7 +615,7 @@ namespace McKM
 				return hresult.e_Fail;
 			}
 
-			return (hresult)0;
+			return hresult.s_Ok;
 		}
 
 		public static EntityGeometry SquareGeom(Point3d centerPntLcl, double dSize, Matrix3d tfm,

@@ -452,7 +452,7 @@ namespace McKM
                 dc.Color = item.Color;
                 dc.LineType = item.LineType;
                 dc.LineWidth = item.Weight;
-                dc.DrawGeometry(item as EntityGeometry, idx++);
+                dc.DrawGeometry(item, idx++);
             }
             // A second projection is taken only to find the outer outline for Contours. It is
             // moved into the object's coordinates in the same way as the drawn geometry.

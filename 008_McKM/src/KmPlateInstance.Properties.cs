@@ -28,7 +28,7 @@ namespace McKM
             switch (name)
             {
                 case "objType":
-                    res = Prop(name, Strings.ElementType, sync ? (object)ObjTypeID : LocalisedObjTypeName, Strings.BOM, -1);
+                    res = Prop(name, Strings.ElementType, sync ? ObjTypeID : LocalisedObjTypeName, Strings.BOM, -1);
                     KmProject prj = KmProject.TryGetCurrent();
                     if (!sync && prj != null)
                         res.SetValues(prj.GetLocalizedObjectTypesNamesByTypeID("PartKM", "Plate", false));

@@ -1200,7 +1200,7 @@ namespace McKM
                         {
                             Matrix3d mxMatrix = KmUtil.GetMatrixFromTo(plateInstOrigin, this, true);
                             notePosClone.Transform(mxMatrix);
-                            mcObjectClone = notePosClone.Entity as McObject;
+                            mcObjectClone = notePosClone.Entity;
                         }
                     }
                 }

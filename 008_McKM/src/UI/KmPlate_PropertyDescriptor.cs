@@ -76,7 +76,7 @@ namespace McKM.UI
           // can be found.
           iSortOrder = 14;
           McContext.DebugOutputMessage("Warning! iSortOrder for KmMetaPlate property " +
-                                       "\"" + (string)property.Name + "\" " + "is not set.");
+                                       "\"" + property.Name + "\" " + "is not set.");
           break;
       }
     }

@@ -82,7 +82,7 @@ namespace McKM.UI.Controls
                 if (m_Owner == null)
                     return;
 
-                Size rcs = ((UIElement)m_Owner).RenderSize;
+                Size rcs = m_Owner.RenderSize;
 
                 // Before layout the owner size is zero; no marker is drawn until it has a positive
                 // size.
