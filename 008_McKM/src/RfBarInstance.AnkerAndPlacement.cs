@@ -393,7 +393,7 @@ namespace McKM
                 tangent = -tangent.GetNormal();
                 Vector3d anchorRadius = ((grip.Position + offset).TransformBy(ecsInv) - attachPoint).GetNormal();
                 Vector3d crossedVector = anchorRadius.CrossProduct(tangent);
-                double sign = (double)Math.Sign(crossedVector.DotProduct(-normal));
+                double sign = Math.Sign(crossedVector.DotProduct(-normal));
                 double angle = Util.RtoA(anchorRadius.GetAngleTo(tangent));
                 AnkerAngle = ArcAngleToStandardAnkerAngle(angle * sign);
 

@@ -28,7 +28,7 @@ namespace McKM
                 return false;
             // The entity properties are copied before any setter runs, and the scale is then
             // forced to 1 so the old drawing scale does not distort the converted geometry.
-            RfUtil.CopyDbEntity(((McEntity)oldBase).DbEntity, DbEntity);
+            RfUtil.CopyDbEntity(oldBase.DbEntity, DbEntity);
             DbEntity.DScale = 1;
             // An old rod whose calculation mode is the enum default becomes Manual; any other
             // value becomes Auto.
@@ -105,7 +105,7 @@ namespace McKM
             {
                 // A dot becomes a straight segment that starts at its position and runs along +X
                 // for the old rod length, and it is shown as a filled section.
-                SetBaseShape(new LineSeg3d(dot.Position, dot.Position + Vector3d.XAxis * ((McOrfBaseRod)dot).Length));
+                SetBaseShape(new LineSeg3d(dot.Position, dot.Position + Vector3d.XAxis * dot.Length));
                 SetProjectionView(RfProjectionView.Section);
                 SetView(ViewType.Fill);
             }
@@ -333,7 +333,7 @@ namespace McKM
             /// </summary>
             public Point3d GetPositionECS()
             {
-                ((McEntity)m_bar).GetECS(out Matrix3d ecs);
+                m_bar.GetECS(out Matrix3d ecs);
                 return GetPosition().TransformBy(ecs);
             }
             /// <summary>

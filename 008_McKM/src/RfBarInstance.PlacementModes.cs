@@ -101,7 +101,7 @@ namespace McKM
                 // must be moved into the drawing by the bar's ECS before it is shown.
                 List<EntityGeometry> geoms = m_bar.GetFrontalProjectionGeometry(Color.Black);
 
-                ((McEntity)m_bar).GetECS(out Matrix3d transform);
+                m_bar.GetECS(out Matrix3d transform);
 
                 // When the bar yields no geometry nothing is shown, and the screen stays cleared.
                 if (geoms != null)
@@ -279,7 +279,7 @@ namespace McKM
                 m_jig.SetDynamicDimensionValues = OnSetDDValues; 
                 // The view instances of the host group are excluded from snapping, so the cursor
                 // does not snap to the object being built.
-                m_excludeIds.AddRange( m_rfBar.HostGroup.GetViewsInstancesByDoc((McDocument)null, true, true).Select(x => ((McObject)x).ID));
+                m_excludeIds.AddRange( m_rfBar.HostGroup.GetViewsInstancesByDoc(null, true, true).Select(x => ((McObject)x).ID));
                 m_excludeIds.Add(((McObject)m_rfBar).ID);
                 m_jig.ExcludeObjects(m_excludeIds);
                 InputResult inp = null;
@@ -556,7 +556,7 @@ namespace McKM
                         // side of the curve the user points to.
                         var cross = perpVec.DotProduct(e.RawPoint - e.Point);
 
-                        var coeff = ((McDbObject)m_rfBar.DbEntity).Document.ActiveView.GetPixelSize() * 2;
+                        var coeff = m_rfBar.DbEntity.Document.ActiveView.GetPixelSize() * 2;
 
                         double multCoeff = 0;
 
@@ -575,7 +575,7 @@ namespace McKM
                         // установить позицию сечения в точку
                         SetRfBarPosition(pnt, true);
 
-                        ((McEntity)m_rfBar).GetECS(out Matrix3d m);
+                        m_rfBar.GetECS(out Matrix3d m);
 
                         // The bar is turned so its local Y axis lines up with the chosen
                         // perpendicular; angles are measured about the negative Z axis.
@@ -798,7 +798,7 @@ namespace McKM
                 // of its group.
                 var excludeIds = new List<McObjectId>();
                 // exclude all created view reference
-                foreach (var instance in m_rfBar.HostGroup.GetViewsInstancesByDoc((McDocument)null, true, true))
+                foreach (var instance in m_rfBar.HostGroup.GetViewsInstancesByDoc(null, true, true))
                     excludeIds.Add(((McObject)instance).ID);
 
                 // self-exclude
@@ -945,7 +945,7 @@ namespace McKM
                 // When no geometry comes back the bar entity is updated directly instead of shown
                 // as a preview.
                 var geoms = m_rfBar.GetFrontalProjectionGeometry(Color.Black);
-                ((McEntity)m_rfBar).GetECS(out Matrix3d transform);
+                m_rfBar.GetECS(out Matrix3d transform);
                 if (geoms != null)
                 {
                     foreach (var geom in geoms)

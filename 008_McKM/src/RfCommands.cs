@@ -486,7 +486,7 @@ namespace McKM
                     // code above.
                     if (!bPlaceMode && barPlaceMode!= RfBarInstance.BarPlaceMode.Section) result = false;
 
-                    ((McDbObject)obj.DbEntity).Update();
+                    obj.DbEntity.Update();
 
                     // The last bar is stored before the settings are written, and only after a
                     // successful placement, so a cancelled bar is never used as the source for the
@@ -585,7 +585,7 @@ namespace McKM
                     if (!m_cmd_bCycleMode && !m_cmd_bMultipleMode) result = false;
                     if (!bPlaceMode) result = false;
 
-                    ((McDbObject)obj.DbEntity).Update();
+                    obj.DbEntity.Update();
 
                     m_cmd_LastGridInst = obj;
                     obj.WriteToRegister(reg_storage);

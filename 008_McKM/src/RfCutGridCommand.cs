@@ -372,7 +372,7 @@ namespace McKM
 
             foreach (var item in res)
             {
-                var newbar = bar.DbEntity.Clone(false) as McDbEntity;
+                var newbar = bar.DbEntity.Clone(false);
                 var newRfBar = newbar.Entity.Cast<RfBarInstance>();
 
                 var startOverhang = 0.0;

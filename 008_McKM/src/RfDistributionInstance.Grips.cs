@@ -548,7 +548,7 @@ namespace McKM
             {
                 // Each cut axis piece gets its own clone of the source bar, made visible and
                 // reshaped to that piece.
-                McDbEntity entClone = rfBar.DbEntity.Clone(false) as McDbEntity;
+                McDbEntity entClone = rfBar.DbEntity.Clone(false);
                 if (entClone != null)
                 {
                     entClone.Visibility = 1;
@@ -564,11 +564,11 @@ namespace McKM
             AddRfBarsToProjectTask task = new AddRfBarsToProjectTask();
             RfMetaBar meta = rfBar.RfMetaObj;
             KmProject prj = KmProject.GetCurrent();
-            KmGroup group = ((RfMetaObject)meta != null) ? meta.HostGroup
+            KmGroup group = (meta != null) ? meta.HostGroup
             : prj.GetWorkingGroup(false, KmProject.PrjType.ByContext);
             var sPartPosition = rfBar.GetPartPosition();
             var bUseInSpec = rfBar.UseInSpecification;
-            int iBoundInsertionsCount = ((RfMetaObject)meta != null) ? meta.GetBoundInsertionsCount(false) : 0;
+            int iBoundInsertionsCount = (meta != null) ? meta.GetBoundInsertionsCount(false) : 0;
             // The part position is carried over only when the meta object has at most one bound
             // insertion; otherwise the new bars get an empty position.
             if ((meta != null) && iBoundInsertionsCount <= 1)

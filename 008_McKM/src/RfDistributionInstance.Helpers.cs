@@ -150,7 +150,7 @@ namespace McKM
 				var tfm = invEcs.PreMultiplyBy(trajMatrs[i]).PreMultiplyBy(myEcs);
 				// Entities are cloned without being added to the document; the caller owns the
 				// returned bars.
-				var copiedEnt = rfBar.DbEntity.Clone(false) as McDbEntity;
+				var copiedEnt = rfBar.DbEntity.Clone(false);
 				if (copiedEnt != null)
 				{
 					// The source bar may be hidden while it is distributed, so each copy is made
@@ -647,7 +647,7 @@ namespace McKM
 			}
 			else if (DbEntity.ProjectNode != null)
 			{
-				McObjNode projNode = DbEntity.ProjectNode as McObjNode;
+				McObjNode projNode = DbEntity.ProjectNode;
 				projNode.Erase(false);
 			}
 

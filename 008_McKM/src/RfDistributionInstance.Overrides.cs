@@ -144,7 +144,7 @@ namespace McKM
             // Writes version 4.2. Everything after the projection matrix (the identifier, the
             // count multiplier, the centre-projection flag) is positional, so any new field must
             // go at the end, with a version bump.
-            S.PutVersion((short)4, (short)2);
+            S.PutVersion(4, 2);
             S.PutUInt32((uint)m_StateFlags);
             S.PutUInt32((uint)m_markFlags);
             S.PutMatrix(m_tfm);

@@ -547,7 +547,7 @@ namespace McKM
          int elenmentsCount = GetElementsCount();
          RfBarInstance rfBar = SourceRfBar;
          if (rfBar == null || rfBar.CalculationMode == RfCalculationMode.BySeparatePosition)
-            return (double)elenmentsCount;
+            return elenmentsCount;
 
          // In the non-separate mode the count becomes a total length: a bar of length 1200
          // repeated 10 times gives 1200 * 10 / 1000 = 12.

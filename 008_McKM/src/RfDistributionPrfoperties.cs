@@ -694,7 +694,7 @@ namespace McKM
                 }
 
                 RfMetaBar metaBar = m_barOwner.RfMetaObj;
-                if (!(metaBar == (RfMetaObject)null))
+                if (!(metaBar == null))
                 {
                     // In running-meters mode the caption gets a unit suffix, e.g. the length
                     // caption followed by ", " and the running-meters label.

@@ -181,7 +181,7 @@ namespace McKM
 
                         // Displacement is shown and editable only for direction 0 of a LightOffset
                         // grid. Every other distribution gets a hidden, read-only copy.
-                        bool onlyForFirst = (int)m__dirEnum == 0 && (m__grid.GridType == RfGridType.LightOffset);
+                        bool onlyForFirst = m__dirEnum == 0 && (m__grid.GridType == RfGridType.LightOffset);
                         p9.SetBrowsable(onlyForFirst);
                         p9.SetReadOnly(!onlyForFirst);
                         return p9;
@@ -209,7 +209,7 @@ namespace McKM
                         {
                             // Direction 0 labels its overhangs top and bottom instead of left and
                             // right.
-                            bool top = (int)m__dirEnum == 0;
+                            bool top = m__dirEnum == 0;
                             string strLeft = Rf_LeftOverhang;
                             string strRight = Rf_RightOverhang;
                             if (top)

@@ -470,7 +470,7 @@ namespace McKM
                 var cutModProp = GetProperty("CutMode");
                 try
                 {
-                    var val = RfExtensions.GetValueOrDefault(rs, "OverlayOptionsA", (object)1);
+                    var val = RfExtensions.GetValueOrDefault(rs, "OverlayOptionsA", 1);
                     cutModProp.SetValue(val);
                 }
                 catch (Exception ex)

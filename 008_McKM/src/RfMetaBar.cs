@@ -812,7 +812,7 @@ namespace McKM
                 }
                 // The geometry settings, base polyline and knots of one instance become the master
                 // values that UpdateObjects then pushes to every copy.
-                KmProjAdapter.CopyProps_Specific(instLengthFrom.DbEntity as McDbEntity, this.BasePrjNode, s_GeomPropsToSync);
+                KmProjAdapter.CopyProps_Specific(instLengthFrom.DbEntity, this.BasePrjNode, s_GeomPropsToSync);
                 this.BasePrjNode.ObjectProperties["rfGeomToSync"] = instLengthFrom.SerializeBaseShapePolyline();
                 this.BasePrjNode.ObjectProperties["rfKnotsToSync"] = instLengthFrom.SerializeKnots();
                 UpdateObjects(true);
@@ -838,7 +838,7 @@ namespace McKM
                     if (rfDistribs.Count == 0) return false;
                     instFrom = rfDistribs[0];
                 }
-                KmProjAdapter.CopyProps_Specific(instFrom.DbEntity as McDbEntity, this.BasePrjNode, s_DistribPropsToSync);
+                KmProjAdapter.CopyProps_Specific(instFrom.DbEntity, this.BasePrjNode, s_DistribPropsToSync);
                 this.BasePrjNode.ObjectProperties["rfDistrGeomToSync"] = instFrom.SerializeGeometry();
                 UpdateObjects(true);
             }

@@ -1012,7 +1012,7 @@ namespace McKM
                 {
                     foreach (var item in grp.Items)
                     {
-                        McInsertionNode insNode = ((McBasePrjNode)item).Cast<McInsertionNode>();
+                        McInsertionNode insNode = item.Cast<McInsertionNode>();
                         if (insNode != null)
                         {
                             // With bIncludeInSpecOnly only insertions flagged "rfUseInSpec" are
@@ -1199,7 +1199,7 @@ namespace McKM
 		public override bool Equals(object obj)
 		{
 			// Equality uses the node's own id, while GetHashCode uses the base node's id.
-			RfMetaObject rhs = (RfMetaObject)(obj as RfMetaObject);
+			RfMetaObject rhs = obj as RfMetaObject;
 			if (rhs == null)
 				return false;
 			McPrjNode grpNodeLhs = this.m_PrjNode;
@@ -1539,7 +1539,7 @@ namespace McKM
         public virtual System.Collections.Generic.ICollection<McDynamicProperty> GetProperties(out bool exclusive)
         {
             exclusive = false;
-            return null as IList<McDynamicProperty>;
+            return null;
         }
  
         public virtual McDynamicProperty GetProperty(string name)

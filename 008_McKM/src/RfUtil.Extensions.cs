@@ -498,7 +498,7 @@ namespace McKM
             {
                 // Parsing uses the current culture, so the decimal separator depends on the system
                 // locale.
-                if (Double.TryParse((string)value, out double dValue))
+                if (Double.TryParse(value, out double dValue))
                    return dValue;
             }
             else

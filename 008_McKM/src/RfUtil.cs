@@ -789,7 +789,7 @@ namespace McKM{
     /// </summary>
     static RfMetaObject CreateRfMetaObjectFromElement(RfDbElementData element, KmProject proj, KmGroup group, McParametricObject parentObj){
       if(group == null) return null;
-      var qty = (double)element.m_rAmount;
+      var qty = element.m_rAmount;
       // Bars with an unknown standard are rejected rather than created with wrong data.
       if(element.m_sType == "Арматура"){
         if(!RfBarGost.ContainsGost(element.m_sStandard)){

@@ -77,7 +77,7 @@ namespace McKM.UI
 					KmGroup group = prj.GetWorkingGroup(true, partPrj);
 					if (group != null)
 					{
-						Pelvira.McObject nodeObj = group.PrjNode as Pelvira.McObject;
+						Pelvira.McObject nodeObj = group.PrjNode;
 						if (nodeObj != null)
 						{
 							nodeId = nodeObj.ID;

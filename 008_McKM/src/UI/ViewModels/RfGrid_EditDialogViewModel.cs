@@ -204,13 +204,13 @@ namespace McKM.UI.ViewModels
                 this.m_ShowDimensionsProperty = new KmMultiObjectsProperty(m_RfGridInstances, "ShowDimsProp");
                 if (this.m_ShowDimensionsProperty != null)
                 {
-                    ShowDimensionsProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_ShowDimensionsProperty, (object)null);
+                    ShowDimensionsProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_ShowDimensionsProperty, null);
                 }
 
                 this.m_UseInSpecProperty = new KmMultiObjectsProperty(m_RfGridInstances, "rfUseInSpec");
                 if (this.m_UseInSpecProperty != null)
                 {
-                    UseInSpecProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_UseInSpecProperty, (object)null);
+                    UseInSpecProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_UseInSpecProperty, null);
                 }
 
                 this.m_ObjectTypeProperty = new KmMultiObjectsProperty(m_RfGridInstances, "rfObjType");
@@ -243,7 +243,7 @@ namespace McKM.UI.ViewModels
                     this.m_IsFiniteBarsPresentation_Property = new KmMultiObjects_EnumProperty(this.m_PresentationProperty, McKM.Resources.Strings.FiniteBars, false);
                     this.m_IsSchematicPresentation_Property = new KmMultiObjects_EnumProperty(this.m_PresentationProperty, McKM.Resources.Strings.PresentType_Schematic, false);
 
-                    PresentationProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_PresentationProperty, (object)null);
+                    PresentationProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_PresentationProperty, null);
                 }
                 this.m_ProjectionProperty = new KmMultiObjectsProperty(m_RfGridInstances, "Projection");
                 if (this.m_ProjectionProperty != null)
@@ -254,7 +254,7 @@ namespace McKM.UI.ViewModels
                     this.m_IsBotProjection_Property = new KmMultiObjects_EnumProperty(this.m_ProjectionProperty, McKM.Resources.Strings.ViewOrientName_Bottom, false);
                     this.m_IsFrontProjection_Property = new KmMultiObjects_EnumProperty(this.m_ProjectionProperty, McKM.Resources.Strings.ViewOrientName_Front, false);
 
-                    ProjectionProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_ProjectionProperty, (object)null);
+                    ProjectionProperty_VM = new KmMultiObjectsPropertyViewModel(this.m_ProjectionProperty, null);
                 }
 
                 this.m_AlignmentProperty = new KmMultiObjectsProperty(m_RfGridInstances, "FormationProp");
