@@ -553,7 +553,7 @@ namespace McKM
 
             // Writes version 4.2; the read4 branches on the minor number must stay in step with
             // the fields written here and their order.
-            stream.WriteVersionBlockStart((short)4, (short)2);
+            stream.WriteVersionBlockStart(4, 2);
 
             stream.PutId(_cuttingObjectId);
             stream.PutBool(_cutFromEnd);
@@ -857,7 +857,7 @@ namespace McKM
             {
                 return false;
             }
-            if (Parent == null && !AddToObject((object)mcObject)) // Добавляем резку к объекту
+            if (Parent == null && !AddToObject(mcObject)) // Добавляем резку к объекту
             {
                 return false;
             }
@@ -1042,7 +1042,7 @@ namespace McKM
                                     input2.SetCommands(dcommands.ToString());
                                 }
 
-                                iEditOption = Km3dUtil.GetDistance(input2, (Action<double, Point3d, Point3d>)null, Input3dOptions.AllowEnter, olddepth, out dDepth, out inputResult);
+                                iEditOption = Km3dUtil.GetDistance(input2, null, Input3dOptions.AllowEnter, olddepth, out dDepth, out inputResult);
 
                                 if (iResult == 3)
                                 {
@@ -1208,7 +1208,7 @@ namespace McKM
                                     input2.SetCommands(acommands.ToString());
                                 }
 
-                                iEditOption = iResult = Km3dUtil.GetAngle(input2, (Action<double>)null, Input3dOptions.AllowEnter, olddepth, out dAngle, out inputResult);
+                                iEditOption = iResult = Km3dUtil.GetAngle(input2, null, Input3dOptions.AllowEnter, olddepth, out dAngle, out inputResult);
                             }
 
                             if (iResult > 0)

@@ -579,7 +579,7 @@ namespace McKM {
                 var p__o = grip.Position;
                 Line3d axisLightDir = new Line3d(p__o, Vector3d.YAxis.TransformBy(tfm));
                 Point3d intersecPt = default;
-                ((Curve3d)new Line3d(grip.Position + offset, normal)).ClosestPointTo((Curve3d)axisLightDir, out intersecPt, KmUtil.Tol);
+                new Line3d(grip.Position + offset, normal).ClosestPointTo(axisLightDir, out intersecPt, KmUtil.Tol);
                 offset = intersecPt - grip.Position;
                 // преобразовываем в lcs
                 var offsetInLcs = offset.TransformBy(invTfm);
@@ -589,7 +589,7 @@ namespace McKM {
                 var p_o = p__o.TransformBy(invTfm);
                 var v_c = p_o - o_o;
                 var o_p = p_o + offsetInLcs;
-                var v_c_p = ((Curve3d)new Line3d(o_o, v_c)).ClosestPointTo(o_p) - p_o;
+                var v_c_p = new Line3d(o_o, v_c).ClosestPointTo(o_p) - p_o;
                 // Moves under the tolerance are ignored so tiny jitter doesn't mark the object as
                 // modified.
                 if (v_c_p.IsZeroLength(KmUtil.Tol))
@@ -621,7 +621,7 @@ namespace McKM {
                 var p_o = p__o.TransformBy(invTfm);
                 var v_c = p_o - o_o;
                 var o_p = p_o + offsetInLcs;
-                var v_c_p = ((Curve3d)new Line3d(o_o, v_c)).ClosestPointTo(o_p) - p_o;
+                var v_c_p = new Line3d(o_o, v_c).ClosestPointTo(o_p) - p_o;
                 if (v_c_p.IsZeroLength(KmUtil.Tol))
                     return;
 
@@ -690,7 +690,7 @@ namespace McKM {
             if (!plane.IntersectWith(new Line3d(p__o, dirProj), out tmpPnt)) {
                 return;
             }
-            Point3d resultPoint = ((Curve3d)axisLightDir).ClosestPointTo(tmpPnt, KmUtil.Tol);
+            Point3d resultPoint = axisLightDir.ClosestPointTo(tmpPnt, KmUtil.Tol);
             resultPoint += -yDirInWcs; // отличие основной грани
 
             // Grip 3 moves the end, which re-orients the cube and drops the end anchor. Grip 2
@@ -2272,7 +2272,7 @@ namespace McKM {
 
             Point3d ul = Point3d.Origin - Vector3d.YAxis * BottomHigth;
             Point3d rl = Point3d.Origin + Vector3d.XAxis * Width + Vector3d.YAxis * TopHigth;
-            BoundBlock bound = ((Curve3d)Polyline3d.CreateRectangle(ul, rl)).OrthoBoundBlock();
+            BoundBlock bound = Polyline3d.CreateRectangle(ul, rl).OrthoBoundBlock();
 
             BoundBlock curBound = doc.SpaceBounds;
             if (!curBound.IsValid) // если рабочее поле пустое, то оставляем по умолчанию: масштаб 1:1.

@@ -464,7 +464,7 @@ namespace McKM
 			if (dbEnt == null || dbEnt.Entity == null)
 				return false;
 			var cloneEnt = dbEnt.Entity as KmWeldInst;
-			cloneEnt.WeldData = (srcWeld as KmWeldInst).WeldData;
+			cloneEnt.WeldData = srcWeld.WeldData;
 			cloneEnt.WeldDisplayType3D = KmWeldInst.DisplayType3D.SolidOnFacesAndProjDours;
 			cloneEnt.Make2D();
 			if (cloneEnt.DbEntity.DocumentID.IsNull)

@@ -641,7 +641,7 @@ namespace McKM
                         if (! objMetaOrgsRunouts.Contains(metaObjOrg))
                             if (1> KmGenericObjects.GetBoundKmObjs(metaObjOrg, true).Count)
                         {
-                                objMetaOrgsRunouts.Add((IKmGenericMetaObj)metaObjOrg);
+                                objMetaOrgsRunouts.Add(metaObjOrg);
                         }
                         }
                         catch

@@ -638,7 +638,7 @@ namespace McKM
                 res.Append(", ");
                 // The scale name comes from this view's measure scale, DScale, as converted by the
                 // current style.
-                string scale = McObjectManager.CurrentStyle.MeasureScaleToName(((McEntity)this).DbEntity.DScale);
+                string scale = McObjectManager.CurrentStyle.MeasureScaleToName(this.DbEntity.DScale);
                 res.Append(scale);
             }
 
@@ -727,7 +727,7 @@ namespace McKM
             res.DbEntity.LineTypeScale = this.DbEntity.LineTypeScale;
 
             // If the document does not accept the note, its id is not stored.
-            if (!((McDbObject)this.DbEntity).Document.AddObject(res.DbEntity))
+            if (!this.DbEntity.Document.AddObject(res.DbEntity))
             {
                 return;
             }

@@ -871,7 +871,7 @@ namespace McKM
                 McInsertionNode newInsertionNode = null;
 
                 McObjNode objNode = asmOccInst.DbEntity.ProjectNode;
-                newInsertionNode = objNode.Parent as McInsertionNode;
+                newInsertionNode = objNode.Parent;
                 objPropSet1 = KmUtil.getPropsSet(objNode.ObjectProperties);
                 objPropSet2 = KmUtil.getPropsSet(newInsertionNode.ObjectProperties);
                 // Groups holding the old insertion are remembered so the new insertion can be put
@@ -956,7 +956,7 @@ namespace McKM
                 if (existingobj != null)
                 {
                     McObjNode objNode = objInst.GetDbEntity().ProjectNode;
-                    newInsertionNode = objNode.Parent as McInsertionNode;
+                    newInsertionNode = objNode.Parent;
                     // Already attached to the same project node: the existing insertion is
                     // returned unchanged.
                     if (existingobj.PrjNode.ID == obj.PrjNode.ID)
@@ -1045,7 +1045,7 @@ namespace McKM
                 if (existingobj != null)
                 {
                     McObjNode objNode = objInst.GetDbEntity().ProjectNode;
-                    newInsertionNode = objNode.Parent as McInsertionNode;
+                    newInsertionNode = objNode.Parent;
                     if (existingobj.PrjNode.ID == obj.PrjNode.ID)
                     {
                         return newInsertionNode;

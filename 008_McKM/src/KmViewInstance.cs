@@ -165,7 +165,7 @@ namespace McKM {
         /// </summary>
         String GraphicTypeToString(GraphicType newVal) {
 
-            if ((int)newVal == (int)GraphicType.CordSystem) {
+            if (newVal == (int)GraphicType.CordSystem) {
                 return "Координатная система";
             }
             else {
@@ -185,7 +185,7 @@ namespace McKM {
             KmViewInstance other = obj as KmViewInstance;
             // The cast makes this call the overloaded operator, which handles null before calling
             // Equals.
-            if (other == (KmViewInstance)null) {
+            if (other == null) {
                 return false;
             }
             if (!base.ID.Equals(other.ID)) {

@@ -517,7 +517,7 @@ namespace McKM
         public hresult write(McStream stream, Boolean writeObjectsData)
         {
             // версия  
-            stream.PutVersion((Int16)m_Major, (Int16)m_Minor);
+            stream.PutVersion(m_Major, m_Minor);
 
             stream.PutEnumerable(m_Designation);
             stream.PutEnumerable(m_ViewDirection);

@@ -1593,7 +1593,7 @@ namespace McKM
         public hresult write(McStream stream, Boolean writeObjectsData)
         {
             // Version
-            stream.PutVersion((Int16)m_Major, (Int16)m_Minor);
+            stream.PutVersion(m_Major, m_Minor);
 
             // SpecTypeID
             hresult res = m_ID.write(stream);

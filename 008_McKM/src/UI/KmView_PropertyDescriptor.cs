@@ -74,7 +74,7 @@ namespace McKM.UI
           // conversion moves on to the next instance.
           foreach (KmJointInstance jnt in lst)
           {
-            if ((KmViewInstance)jnt == null)
+            if (jnt == null)
               continue;
 
             McDynamicProperty prop = jnt.GetProperty("JointCount");

@@ -22,7 +22,7 @@ namespace McKM.UI.ViewModels
         /// <summary>
         /// Коды результатов операций
         /// </summary>
-        private static readonly Pelvira.hresult HR_OK = (Pelvira.hresult)0;
+        private static readonly Pelvira.hresult HR_OK = 0;
         private static readonly Pelvira.hresult HR_FAIL = unchecked((Pelvira.hresult)(-2147467259));
         private static readonly Pelvira.hresult HR_INCORRECT_VERSION = unchecked((Pelvira.hresult)(-2147173872));
         #endregion

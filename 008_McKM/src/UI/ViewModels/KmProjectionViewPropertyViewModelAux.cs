@@ -476,7 +476,7 @@ namespace McKM.UI.ViewModels
         /// <returns>Результат сравннения</returns>
         public virtual bool Equals(PropertyID other)
         {
-            if ((object)other == null) return false;
+            if (other == null) return false;
 
             // A null source on this side skips the source comparison entirely and only the
             // property kind decides.
