@@ -1506,7 +1506,7 @@ namespace McKM
             // The field order below must match read() exactly; read() accepts only this main
             // version and rejects all others.
             stream.WriteVersionBlockStart((short)Stream.VersionBlock.Version.Ver104,
-                                          (short)0);
+                                          0);
 
             // Written first because read() uses it to decide whether the 3D block further down is
             // present.

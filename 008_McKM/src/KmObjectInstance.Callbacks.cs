@@ -47,11 +47,11 @@ namespace McKM
 			{
 				Vector3d vector3d;
 				Point3d point3d = default(Point3d);
-				vector3d = ((PlaneEnt3d)e.ViewPlane).Normal;
+				vector3d = e.ViewPlane.Normal;
 				// The cursor is projected along the view normal onto the rotation plane; if the
 				// ray is parallel to the plane there is no point and the preview is left
 				// unchanged.
-				if (!((PlaneEnt3d)this.plane).IntersectWith(new Line3d(e.Point, vector3d), out point3d))
+				if (!this.plane.IntersectWith(new Line3d(e.Point, vector3d), out point3d))
 				{
 					return;
 				}
@@ -159,7 +159,7 @@ namespace McKM
 					// axis is used, so picks off the axis still land on it.
 					if (!a.Computed)
 					{
-						((Curve3d)line3d).ClosestPointTo(this.objAxis, out point3d1);
+						line3d.ClosestPointTo(this.objAxis, out point3d1);
 					}
 					else
 					{

@@ -132,7 +132,7 @@ namespace McKM {
             v.bSpecifyLength = false;
             v.iWhere2CutFrom = 1;
             v.objAxis = v.objInst.GetPath4Extrude_lcs(v.objInst.GetLengthOfThisInstance(false));
-            v.objAxis = (v.objAxis as GeEntity3d).TransformBy(v.objTfm) as Curve3d;
+            v.objAxis = v.objAxis.TransformBy(v.objTfm) as Curve3d;
             v.TG = new McTransientGraphics();
             // A member counts as bent when either bend is non-zero. The mouse move handler reads
             // this flag.

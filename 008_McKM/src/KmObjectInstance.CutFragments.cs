@@ -200,8 +200,8 @@ namespace McKM
                 var sPrmCodes	 	= rs.GetStringOrDefault("PrmCodes", "0:1");
                 if (!string.IsNullOrEmpty(sPrmCodes))
                 {
-                    (parObj as McEntity).DbEntity.ObjectProperties["PrmCodes"] = sPrmCodes;
-                    (parObj as McEntity).DbEntity.Update();
+                    parObj.DbEntity.ObjectProperties["PrmCodes"] = sPrmCodes;
+                    parObj.DbEntity.Update();
                     var parObjRef		= new McParametricObjectRef(parObj);
                     if (parObjRef == null)
                         return;

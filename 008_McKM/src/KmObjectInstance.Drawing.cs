@@ -290,7 +290,7 @@ namespace McKM
             var contourBuilder = new ContourBuilder();
 
             // A contour that is not a Polyline3d becomes null and is skipped, with no hatching.
-            var saveContour = contourBuilder.GetOuterContour(all2dSections, KmUtil.dTol) as Polyline3d;
+            var saveContour = contourBuilder.GetOuterContour(all2dSections, KmUtil.dTol);
 
             if (saveContour != null)
             {

@@ -325,7 +325,7 @@ namespace McKM
                     locPt = m_Start_dcs + vdir * m__rPreSetedLength;
                 }
                 else if (!args.Computed &&
-                         (bool)McParamManager.GetBoolParam(KmUtil.IdGridEnabled))
+                         McParamManager.GetBoolParam(KmUtil.IdGridEnabled))
                 {
                     // задана привязка к сетке установки
 

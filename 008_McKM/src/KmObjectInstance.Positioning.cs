@@ -923,7 +923,7 @@ namespace McKM
           if (Is3d && (m_presentType != KmObject.KmPresentType.kSchematic))
           {
             //Сделать главное - перестроить SolidBody
-            SolidBody sb = GetSolidBody() as SolidBody;
+            SolidBody sb = GetSolidBody();
             if (sb != null)
               BuildSolidBody(sb);
             else

@@ -200,7 +200,7 @@ namespace McKM
                                 // changes flag used below for mark updates.
                                 if (!m_MarkNoteID.IsNull && m_typeMarkContent == KmObject.KmMarkContentType.kPosition)
                                 {
-                                    ((McDbObject)DbEntity).AddChangesFlags(256u);
+                                    DbEntity.AddChangesFlags(256u);
                                 }
 
                                 return true;
@@ -374,12 +374,12 @@ namespace McKM
                                     _bNeedToReplaceMarkNote = true;
                                 }
 
-                                ((McDbObject)DbEntity).Update();
+                                DbEntity.Update();
 
                                 // The note can be rebuilt or reattached only once the entity
                                 // belongs to a document. A changed note kind needs a full rebuild.
                                 // Otherwise only reattaching to the new geometry is needed.
-                                if (!((McDbObject)DbEntity).DocumentID.IsNull &&
+                                if (!DbEntity.DocumentID.IsNull &&
                                     MarkNoteTypeDependOnStateObj != KmObject.KmMarkNoteType.kNone)
                                 {
                                     if (_bNeedToReplaceMarkNote)
@@ -655,7 +655,7 @@ namespace McKM
 
                                 extStoredVal = propValue;
 
-                                ((McDbObject)DbEntity).AddChangesFlags(256u);
+                                DbEntity.AddChangesFlags(256u);
                                 return true;
                             }
                         case "objInsMarkNoteType":
@@ -695,7 +695,7 @@ namespace McKM
 
                                 // The note can be rebuilt only when the entity is in a document,
                                 // and the special mark parameter is kept when it is rebuilt.
-                                if (!((McDbObject)DbEntity).DocumentID.IsNull)
+                                if (!DbEntity.DocumentID.IsNull)
                                 {
                                     RebuildMarkNote(null, m_rSpecialMarkParam);
                                 }
@@ -838,11 +838,11 @@ namespace McKM
                                                             (MarkContentType == KmObject.KmMarkContentType.kPosition ||
                                                             MarkContentType == KmObject.KmMarkContentType.kPosAndDimType))
                                                         {
-                                                            ((McDbObject)DbEntity).AddChangesFlags(256u);
+                                                            DbEntity.AddChangesFlags(256u);
                                                         }
                                                         else if (grp.ShowProfilesPosNum)
                                                         {
-                                                            ((McDbObject)DbEntity).AddChangesFlags(256u);
+                                                            DbEntity.AddChangesFlags(256u);
                                                         }
                                                     }
 

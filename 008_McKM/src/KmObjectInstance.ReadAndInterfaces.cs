@@ -454,7 +454,7 @@ namespace McKM
 			if ( m_stdItem == null ) return dPerimeter;
 			// The section is drawn as a 2D horizontal XZ view, and the last contour becomes the
 			// cross-section outline.
-			McParametricObject prmObj = (McParametricObject) McParametricDetailedCache.Get( new McParametricObjectRef( m_stdItem.StdPartRef ) { m_Is3d = false }, true);
+			McParametricObject prmObj = McParametricDetailedCache.Get( new McParametricObjectRef( m_stdItem.StdPartRef ) { m_Is3d = false }, true);
 			if ( prmObj == null ) return dPerimeter;
 			prmObj.RealView = McParametricObject.ViewType.Top;
 			prmObj.ViewInXY = McParametricObject.ViewType.Top;

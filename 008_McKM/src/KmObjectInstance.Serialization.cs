@@ -328,7 +328,7 @@ namespace McKM
         string strName = "SchematicParam_" + i.ToString();
         string strPrmName = "";
         if (!info.GetValue(strName + "_name", out strPrmName)) return hresult.e_Fail;
-        double dblVal = (double)0;
+        double dblVal = 0;
         if (!info.GetValue(strName + "_val", out dblVal)) return hresult.e_Fail;
         m_mapSchematicParams.Add(strPrmName, dblVal);
       }
@@ -501,7 +501,7 @@ namespace McKM
       {
         string strPrmName = "";
         S.GetString(out strPrmName);
-        double dblVal = (double)0;
+        double dblVal = 0;
         S.GetDouble(out dblVal);
         m_mapSchematicParams.Add(strPrmName, dblVal);
       }

@@ -363,7 +363,7 @@ using Constants = Pelvira.Constants;
     {
       // Unlike GetProperties, this returns null when the project is not ready.
       if (!this.IsProjectOk)
-        return (McDynamicProperty)null;
+        return null;
       return this._GetProperty(name_arg);
     }
 

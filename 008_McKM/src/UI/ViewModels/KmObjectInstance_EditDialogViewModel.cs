@@ -1560,13 +1560,13 @@ namespace McKM.UI.ViewModels
             m_IncludeInSpec_Property = new KmMultiObjectsProperty(objects, "IncludeInCalc");
             if (m_IncludeInSpec_Property != null)
             {
-                IncludeInSpecProperty = new KmMultiObjectsPropertyViewModel(m_IncludeInSpec_Property, (object)null);
+                IncludeInSpecProperty = new KmMultiObjectsPropertyViewModel(m_IncludeInSpec_Property, null);
             }
 
             m_IsUniqForBoE_Property = new KmMultiObjectsProperty(objects, "UniqBoE");
             if (m_IsUniqForBoE_Property != null)
             {
-                IsUniqForBoEProperty = new KmMultiObjectsPropertyViewModel(m_IsUniqForBoE_Property, (object)null);
+                IsUniqForBoEProperty = new KmMultiObjectsPropertyViewModel(m_IsUniqForBoE_Property, null);
             }
 
             m_ObjectType_Property = new KmMultiObjectsProperty(objects, "objType");
