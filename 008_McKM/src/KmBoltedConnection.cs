@@ -22,7 +22,7 @@ namespace McKM
             get
             {
                 // meta-objet KmMetaBoltedConnection
-                return (IKmGenericMetaObj?)MetaBoltedConnection;
+                return MetaBoltedConnection;
             }
         }
 
@@ -148,7 +148,7 @@ namespace McKM
                 return null;
             // The meta node is the parent of the single "BoundBoltedConnections" grouping; zero or
             // several groupings give null, and several also log a debug error.
-            List<Pelvira.Projects.McNodeGroup>? fakeLinks = ((Pelvira.Projects.McBasePrjNode)KmBCNode).GroupedBy("BoundBoltedConnections");
+            List<Pelvira.Projects.McNodeGroup>? fakeLinks = KmBCNode.GroupedBy("BoundBoltedConnections");
             if (fakeLinks != null)
             {
                 if (fakeLinks.Count != 1)

@@ -470,7 +470,7 @@ namespace McKM
       var pl3d = new Polyline3d();
       var vec = new Vector3d(0, rRadius, 0);
       const int iVerticesN = 6;
-      double rAngle = Pelvira.Util.AtoR(360.0 / (double)iVerticesN);
+      double rAngle = Pelvira.Util.AtoR(360.0 / iVerticesN);
       // Seven points are added so that the seventh, after a full 360 degrees of rotation, closes
       // the hexagon at its first vertex. The shape is centred on Z from -h/2 to +h/2.
       for (int i = 0; i < iVerticesN + 1; ++i)

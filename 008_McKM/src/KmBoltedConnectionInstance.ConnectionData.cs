@@ -403,7 +403,7 @@ namespace McKM
                 }                
 
                 if (bAddConnector)
-                    comps.Add((IBoltedConnectionComponent)m_connector);
+                    comps.Add(m_connector);
 
                 return comps;
             }

@@ -291,7 +291,7 @@ namespace McKM
 				if (markNotePos == null)
 					continue;
 
-				var hostDocument = ((McDbObject)markNotePos.DbEntity).DocumentID;
+				var hostDocument = markNotePos.DbEntity.DocumentID;
 				//may be is not appended to mcdocument:
 				if (hostDocument.IsNull)
 					continue;
@@ -592,9 +592,9 @@ namespace McKM
 		public override hresult read(McStream S)
 		{
 			if (!S.GetVersion(out short ver, out short subVer))
-				return unchecked((hresult)hresult.e_Fail);
+				return hresult.e_Fail;
 			if (ver != 1)
-				return unchecked((hresult)hresult.e_Fail);
+				return hresult.e_Fail;
 
 			//--version 1
 			S.GetUInt32(out uint flags);
@@ -623,7 +623,7 @@ namespace McKM
 			m_3dImpl.read(S);
 			m_bIs2dExactProjection = false;
 			if (!S.GetBool(out m_bIs2dExactProjection))
-				return unchecked((hresult)hresult.e_Fail);
+				return hresult.e_Fail;
 			if (subVer >= 1)
 			{
 				//--version 1

@@ -325,7 +325,7 @@ namespace McKM
                 // type all count as absent.
                 if (m_assocParams.Count <= idx)
                     return false;
-                if ((object)m_assocParams[idx] == null || (m_assocParams[idx]).IsNull)
+                if (m_assocParams[idx] == null || (m_assocParams[idx]).IsNull)
                     return false;
                 EntityGeometry geom = m_assocParams[idx].GetGeometry();
 

@@ -388,7 +388,7 @@ namespace McKM
                                (value) => { return parent.SetMarkFlags(data, value); });
                             // The designation type is shown only when the parent has a note type
                             // other than 0.
-                            property.SetBrowsable((int)parent.TypeOfMarkNote != 0);
+                            property.SetBrowsable(parent.TypeOfMarkNote != 0);
                             return property;
                         }
                     default:

@@ -179,7 +179,7 @@ namespace McKM
 				return;
 			}
 			m_ippDefData.GetPosition(out var m, 0, 0);
-			((McEntity)this).GetECS(out var m2);
+			this.GetECS(out var m2);
 			// Position inside the connection is combined with the entity ECS to get the bolt axis
 			// in world coordinates.
 			m = m2.PreMultiplyBy(m);
@@ -296,7 +296,7 @@ namespace McKM
 			// Projected geometry arrives in world coordinates and is brought back into this
 			// entity's ECS, because drawing happens in local space.
 			arrGeoms = hostViewInst.Get2dProjectionFrom3dModel(base.ID);
-			((McEntity)this).GetECS(out var m);
+			this.GetECS(out var m);
 			foreach (EntityGeometry arrGeom in arrGeoms)
 			{
 				arrGeom.TransformBy(m.Inverse());
@@ -477,7 +477,7 @@ namespace McKM
 
 		private void CreateNewPositionNotes()
 		{
-			((McEntity)this).GetECS(out var m);
+			this.GetECS(out var m);
 			// The note anchor is placed one head height below the local origin before moving to
 			// world coordinates.
 			Point3d origin = Point3d.Origin - Vector3d.YAxis * m_bcData.m_connector.m_rHeadHeight;
@@ -511,7 +511,7 @@ namespace McKM
 
 		private McNoteMultilayer CreateNewMultiLayerNote()
 		{
-			((McEntity)this).GetECS(out var m);
+			this.GetECS(out var m);
 			Point3d origin = Point3d.Origin - Vector3d.YAxis * m_bcData.m_connector.m_rHeadHeight;
 			origin = origin.TransformBy(m);
 			double scale = McObjectManager.CurrentStyle.Scale;

@@ -882,7 +882,7 @@ namespace McKM
             return DbEntity.Explode();
         }
 
-        public IKmGenericObj KmO => (IKmGenericObj)FenceObj;
+        public IKmGenericObj KmO => FenceObj;
 
         public KmFence FenceObj
         {

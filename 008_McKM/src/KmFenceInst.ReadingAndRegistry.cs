@@ -465,7 +465,7 @@ namespace McKM
           var paramObject = KmMain.ParametricCache.GetCopy(uid);
 
           //---Установить PrmCodes объекту
-          ((McPropertySource) paramObject.DbEntity).ObjectProperties["PrmCodes"] = sMarkParamName;
+          paramObject.DbEntity.ObjectProperties["PrmCodes"] = sMarkParamName;
 
           //---Установить ему Standard и TypeDim
           //Получить его TypeDim

@@ -456,18 +456,18 @@ namespace McKM
             poly.GetFirstDeriv(point, ref vec);
             // The angle is signed around Z, so tangents pointing in negative Y directions rotate
             // clockwise rather than flipping.
-            var angle = Vector3d.XAxis.GetAngleTo(vec, (Vector3d)Vector3d.ZAxis);
+            var angle = Vector3d.XAxis.GetAngleTo(vec, Vector3d.ZAxis);
             var matr = Matrix3d.Displacement(point.GetAsVector());
-            var matr2=Matrix3d.Rotation(angle, (Vector3d)Vector3d.ZAxis, point);
+            var matr2=Matrix3d.Rotation(angle, Vector3d.ZAxis, point);
             return matr.PreMultiplyBy(matr2);
         }
         Matrix3d GetTfmMatrixForGeom(Polyline3d poly, Point3d pnt)
         {
             Vector3d vec = new();
             poly.GetFirstDeriv(pnt, ref vec);
-            var angle = Vector3d.XAxis.GetAngleTo(vec, (Vector3d)Vector3d.ZAxis);
+            var angle = Vector3d.XAxis.GetAngleTo(vec, Vector3d.ZAxis);
             var matr = Matrix3d.Displacement(pnt.GetAsVector());
-            var matr2 = Matrix3d.Rotation(angle, (Vector3d)Vector3d.ZAxis, pnt);
+            var matr2 = Matrix3d.Rotation(angle, Vector3d.ZAxis, pnt);
             return matr.PreMultiplyBy(matr2);
         }
         /// <summary>

@@ -770,18 +770,18 @@ public class KmJoint
             foreach (KmJointInstance Ins in allObjs)
             {
                 Ins.DbEntity.Transform(transform);
-                ((McDbObject)Ins.DbEntity).Update();
+                Ins.DbEntity.Update();
                 foreach (McObjectId id in Ins.AppendedInstancesIds)
                 {
                     var instance = id.GetObjectOfType<McDbEntity>();
                     if (instance != null)
-                        ((McDbObject)instance).Update();
+                        instance.Update();
                 }
                 foreach (McObjectId id in Ins.ClonedObjectsIds)
                 {
                     var instance = id.GetObjectOfType<McDbEntity>();
                     if (instance != null)
-                        ((McDbObject)instance).Update();
+                        instance.Update();
                 }
                 // Reading the geometry cache after the updates refreshes it for display.
                 var cache = Ins.GeometryCache;

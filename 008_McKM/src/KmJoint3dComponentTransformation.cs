@@ -306,11 +306,11 @@ namespace McKM
             double fullAngle = 2 * Math.PI;
 
             var noGradAngle = angle % fullAngle;
-            if (noGradAngle < -fullAngle / (double)2)
+            if (noGradAngle < -fullAngle / 2)
             {
                 noGradAngle = noGradAngle + fullAngle;
             }
-            else if (noGradAngle > fullAngle / (double)2)
+            else if (noGradAngle > fullAngle / 2)
             {
                 noGradAngle = noGradAngle - fullAngle;
             }
@@ -406,7 +406,7 @@ namespace McKM
                             else
                             {
                                 Matrix3d jointTfm;
-                                ((McEntity)joint).GetECS(out jointTfm);
+                                joint.GetECS(out jointTfm);
                                 Point3d jointPnt = Point3d.Origin.TransformBy(jointTfm);
                                 Point3d start = profile.GetStart();
                                 Point3d end = profile.GetEnd();
@@ -429,7 +429,7 @@ namespace McKM
                             if (rotateEnd)
                             {
                                 Matrix3d tfmToJoint;
-                                ((McEntity)profile).GetECS(out tfmToJoint);
+                                profile.GetECS(out tfmToJoint);
                                 // The profile end is taken into the profile's ECS, so the shift is
                                 // relative to that profile.
                                 Vector3d translation = profile.GetEnd().TransformBy(tfmToJoint.Inverse()) - Point3d.Origin;

@@ -102,7 +102,7 @@ namespace McKM
             if (stream == null) return hresult.e_InvalidArg;
             // Block version 1.0; read rejects any other major version, so a format change must
             // bump the major here and in read together.
-            stream.WriteVersionBlockStart((Int16)1, 0);
+            stream.WriteVersionBlockStart(1, 0);
             stream.PutString(ParameterName);
             KmJoint3dParameterValueType vt = ParameterValueType;
             stream.PutEnumerable(vt);

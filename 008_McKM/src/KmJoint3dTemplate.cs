@@ -347,7 +347,7 @@ namespace McKM
                     return false;
 
                 // Writes version 1.0. Raising the major version makes Read reject the description.
-                if (!stream.WriteVersionBlockStart((short)1, 0))
+                if (!stream.WriteVersionBlockStart(1, 0))
                     return false;
                 // Name and Category must be written in the same order that Read expects them.
                 if (!stream.PutString(this.Name))

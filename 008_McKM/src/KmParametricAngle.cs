@@ -208,7 +208,7 @@ namespace McKM
         {
             // Version 1.0. read rejects any major version other than 1, so a change in layout has
             // to keep this version in step with read.
-            stream.WriteVersionBlockStart((short)1, (short)0);
+            stream.WriteVersionBlockStart(1, 0);
             base.write(stream);
             // The flag is written after the base data, and read must take it back in that same
             // order.

@@ -394,7 +394,7 @@ public class KmThreadedFasteningInstance : McOverlappedBase, IMcDynamicPropertie
     {
         // Version 1.3. Each subversion added fields at the end, and read gates them on subversion
         // > 0, > 1 and > 2.
-        if (!stream.WriteVersionBlockStart((short)1, (short)3))
+        if (!stream.WriteVersionBlockStart(1, 3))
         {
             return hresult.e_Fail;
         }

@@ -82,7 +82,7 @@ namespace McKM.UI.Joint3DEditor
                     // Обновление CanExecute команд не происходит автоматически, даже если объявить.
                     // CanExecuteChanged у команды связывается с CommandManager.RequerySuggested, который вызывается только всякий раз,
                     // когда фокус меняется на новый элемент верхнего уровня в приложении.
-                    ((DelegateCommand)ApplyTemplateCommand).RaiseCanExecuteChanged();
+                    ApplyTemplateCommand.RaiseCanExecuteChanged();
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace McKM.UI.Joint3DEditor
             // При изменении выделения в библиотеке надо обновить CanExecute команды применения типового конструктива
             if (e.PropertyName == nameof(SelectedTemplate))
             {
-                ((DelegateCommand)ApplyTemplateCommand).RaiseCanExecuteChanged();
+                ApplyTemplateCommand.RaiseCanExecuteChanged();
             }
         }
 

@@ -452,9 +452,9 @@ namespace McKM.UI.Joint3DEditor
 
                         // The cast assumes every tree item also implements IItemsSourceViewModel.
                         // An item that does not will throw here.
-                        if (((IItemsSourceViewModel)viewModel).HasItems)
+                        if (viewModel.HasItems)
                         {
-                            selectRecursively((IItemsSourceViewModel)viewModel);
+                            selectRecursively(viewModel);
                             if (bSelected)
                             {
                                 viewModel.IsExpanded = true;

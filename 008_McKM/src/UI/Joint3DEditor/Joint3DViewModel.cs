@@ -206,7 +206,7 @@ namespace McKM.UI.Joint3DEditor
             // through TryCreateNewParameter.
             _parameters.Add(new Joint3DParameterViewModel(this, null, null) { IsNew = true });
 
-            ((DelegateCommand)RemoveParameterCommand).RaiseCanExecuteChanged();
+            RemoveParameterCommand.RaiseCanExecuteChanged();
         }
     }
 }

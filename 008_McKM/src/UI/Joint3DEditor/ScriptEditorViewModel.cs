@@ -63,7 +63,7 @@ namespace McKM.UI.Joint3DEditor
                     // longer push script or selection changes into this editor.
                     if (_jointStructureItem != null)
                     {
-                        ((ViewModelBase)_jointStructureItem).PropertyChanged -= PropertyItem_PropertyChanged;
+                        _jointStructureItem.PropertyChanged -= PropertyItem_PropertyChanged;
                         _jointStructureItem.PropertyItemsSource.SelectedItems.CollectionChanged -= JointStructureItem_PropertyItemSelectionChanged;
                     }
 
@@ -71,7 +71,7 @@ namespace McKM.UI.Joint3DEditor
 
                     if (_jointStructureItem != null)
                     {
-                        ((ViewModelBase)_jointStructureItem).PropertyChanged += PropertyItem_PropertyChanged;
+                        _jointStructureItem.PropertyChanged += PropertyItem_PropertyChanged;
                         _jointStructureItem.PropertyItemsSource.SelectedItems.CollectionChanged += JointStructureItem_PropertyItemSelectionChanged;
                     }
 
@@ -341,7 +341,7 @@ namespace McKM.UI.Joint3DEditor
             }
 
             // Cast to object so the check compares references and skips any overloaded equality.
-            if ((object)_propertyItem != propertyItem)
+            if (_propertyItem != propertyItem)
             {
                 if (_propertyItem != null)
                 {
