@@ -388,7 +388,7 @@ namespace McKM
 					return false;
 
 				KmFastenerDescription item = obj as KmFastenerDescription;
-				if ((System.Object)item == null)
+				if (item == null)
 					return false;
 
 				return Equals(item);

@@ -351,7 +351,7 @@ namespace McKM
 
                 try
                 {
-                    return (RfAssemblyTypes)Convert.ToInt32(m_McPrjNode.ObjectProperties.GetValueEx("rfAsmType", (int)0));
+                    return (RfAssemblyTypes)Convert.ToInt32(m_McPrjNode.ObjectProperties.GetValueEx("rfAsmType", 0));
                 }
                 catch { }
                 return RfAssemblyTypes.None;
@@ -392,7 +392,7 @@ namespace McKM
 
                 try
                 {
-                    return Convert.ToInt32(m_McPrjNode.ObjectProperties.GetValueEx("rfPrtCount", (int)0));
+                    return Convert.ToInt32(m_McPrjNode.ObjectProperties.GetValueEx("rfPrtCount", 0));
                 }
                 catch { }
                 return 0;
@@ -512,7 +512,7 @@ namespace McKM
                 if (m_McPrjNode == null)
                     return;
 
-                var curVal = m_McPrjNode.ObjectProperties.GetValueEx("KmColor", (object)null);
+                var curVal = m_McPrjNode.ObjectProperties.GetValueEx("KmColor", null);
                 // Writing the same colour is skipped, which avoids refreshing every view.
                 if (curVal != null && System.Drawing.Color.FromArgb((int)curVal) == value)
                     return;
@@ -1282,7 +1282,7 @@ namespace McKM
                         return false;
                     // The sentinel -1 (or a missing property) means "not overridden". Any value of
                     // 0 or more is a user override, including 0.
-                    return (int)m_McPrjNode.ObjectProperties.GetValueEx("grpusecount", (int)-1) > -1;
+                    return (int)m_McPrjNode.ObjectProperties.GetValueEx("grpusecount", -1) > -1;
                 }
                 catch { }
                 return false;
@@ -1305,7 +1305,7 @@ namespace McKM
             {
                 try
                 {
-                    int sVal = (int)m_McPrjNode.ObjectProperties.GetValueEx("IncludeInCalc", (int)0);
+                    int sVal = (int)m_McPrjNode.ObjectProperties.GetValueEx("IncludeInCalc", 0);
                     if (sVal > 0)
                         return true;
                 }
@@ -2888,7 +2888,7 @@ namespace McKM
                     var prjNodeSelf = this.PrjNode;
                     if (prjNodeSelf != null)
                     {
-                        iPos = (int)prjNodeSelf.ObjectProperties.GetValueEx(idAsm, (int)0);
+                        iPos = (int)prjNodeSelf.ObjectProperties.GetValueEx(idAsm, 0);
                         eachAsmPos.Remove(iPos);
                         if (iPos < 1 || iPos == iNewPos || eachAsmPos.Contains(iPos))
                         {
@@ -2947,7 +2947,7 @@ namespace McKM
                 if (prjNodeSelf != null)
                 {
                     string idAsm = assemb.ID.ToString() + "_pos";
-                    int iPos = (int)prjNodeSelf.ObjectProperties.GetValueEx(idAsm, (int)0);
+                    int iPos = (int)prjNodeSelf.ObjectProperties.GetValueEx(idAsm, 0);
                     includedNums.Add(iPos);
                 }
             }

@@ -998,8 +998,8 @@ namespace McKM
             {
                 if (view.Is3d == b3d)
                 {
-                    BoundBlock viewBound = ((McEntity)view).DbEntity.BoundingBox;
-                    if ((BoundBlock)null != viewBound)
+                    BoundBlock viewBound = view.DbEntity.BoundingBox;
+                    if (null != viewBound)
                     {
                         if (viewBound.Contains(selPt_dcs))
                         {
@@ -1176,11 +1176,11 @@ namespace McKM
             if (doc == null)
                 return null;
 
-            if ((KmViewInstance)null == viewInst)
+            if (null == viewInst)
                 return null;
 
             KmGroup srcGroupFrom = viewInst.HostKmGroup;
-            if ((KmGroup)null == srcGroupFrom)
+            if (null == srcGroupFrom)
                 return null;
 
             if (srcGroupFrom.GroupType != KmGroup.KmGroupType.kConstruction)
@@ -1241,7 +1241,7 @@ namespace McKM
             if (doc == null)
                 return null;
 
-            if ((KmGroup)null == srcGroupFrom)
+            if (null == srcGroupFrom)
                 return null;
 
             if (srcGroupFrom.GroupType != KmGroup.KmGroupType.kConstruction)
@@ -2928,7 +2928,7 @@ namespace McKM
         {
             if (!IsValid || td == null)
                 return false;
-            if ((object)m__TypesData != (object)td)
+            if (m__TypesData != td)
                 m__TypesData = td;
             
             StringBuilder str = new StringBuilder();
@@ -4023,7 +4023,7 @@ namespace McKM
                     McDbEntity ent = vObjs[0].GetObject(false);
                     if (ent != null)
                         plateInst = ent.Entity as KmPlateInstance;
-                    if ((object)plateInst == null)
+                    if (plateInst == null)
                     {
                         nErrs++;
                         plateNode.Erase(true);
@@ -4602,7 +4602,7 @@ namespace McKM
             {
                 try
                 {
-                    if ((object)m_representativePlate == null)
+                    if (m_representativePlate == null)
                         return null;
                     McPrjNode metaPlateNode = metaplatesDirNode.Create("metaplate");
                     metaPlateNode.Name = "metaplate";

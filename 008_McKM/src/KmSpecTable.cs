@@ -951,7 +951,7 @@ namespace McKM
             {
                 CompositeSection sect = KmMain.GetCompositeSection(mo.SectionType, 0);
                 if (sect != null && sect.CountSection > 0)
-                    nInstCount = (int)sect.CountSection;
+                    nInstCount = sect.CountSection;
             }
             var StdObj_ro = mo.GetContainedStdItemRef().GetParametricObject_ro();
             if (StdObj_ro == null)
@@ -1264,7 +1264,7 @@ namespace McKM
                     ++i;
                 }
             }
-            double dblVal = (double)iCountError / (double)iCount;
+            double dblVal = iCountError / (double)iCount;
             table.DbEntity.AddToCurrentDocument();
         }
 
@@ -1533,7 +1533,7 @@ namespace McKM
                 if (ctxObject is not KmGroup ogroup)
                     return false;
 
-                KmGroup? group = ogroup as KmGroup;
+                KmGroup? group = ogroup;
                 if (group == null)
                     return false;
 
@@ -2282,26 +2282,26 @@ namespace McKM
 
                 string sTemplateId = "TemplateId";
 
-                var hasTemplateId = ((McPropertySource)m_Table.DbEntity).CustomProperties.GetNames().Contains(sTemplateId);
+                var hasTemplateId = m_Table.DbEntity.CustomProperties.GetNames().Contains(sTemplateId);
 
                 if (bUpdate)
                 {
                     long prev = 0;
                     if (hasTemplateId)
-                        prev = (long)((McPropertySource)(m_Table.DbEntity)).CustomProperties[sTemplateId];
+                        prev = (long)m_Table.DbEntity.CustomProperties[sTemplateId];
                     // A changed template forces a full redraw instead of an in-place update.
                     if (prev != tableId)
                     {
                         bUpdate = false;
                         ClearTable(m_Table);
                         if (tableId != 0)
-                            ((McPropertySource)(m_Table.DbEntity)).CustomProperties[sTemplateId] = tableId;
+                            m_Table.DbEntity.CustomProperties[sTemplateId] = tableId;
                     }
                 }
                 else
                     if (bTemplateExist)
                 {
-                    ((McPropertySource)(m_Table.DbEntity)).CustomProperties[sTemplateId] = tableId;
+                    m_Table.DbEntity.CustomProperties[sTemplateId] = tableId;
                 }
                 if (loaded)
                 {

@@ -45,7 +45,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -61,7 +61,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -73,7 +73,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -85,7 +85,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -97,7 +97,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -117,7 +117,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -130,7 +130,7 @@ namespace McKM
                         string[] aValues = new string[table.Rows.Count];
                         for (int row = 0; row < m_nRowsCount; row++)
                         {
-                            aValues[row] = (string)table[row, col].Value;
+                            aValues[row] = table[row, col].Value;
                         }
                         m_aColumns.Add(col, aValues);
                     }
@@ -170,7 +170,7 @@ namespace McKM
                     {
                         // Only the recorded columns are compared. Cell values are compared as
                         // text, taken in the same order as at Init.
-                        if (string.Compare(col.Value[row], (string)table[row, col.Key].Value) != 0)
+                        if (string.Compare(col.Value[row], table[row, col.Key].Value) != 0)
                         {
                             return true;
                         }

@@ -493,7 +493,7 @@ namespace McKM
             // Without a node found through its NodeId, an existing child with the same node type
             // and ID is reused.
             if (typeNode == null)
-                typeNode = rootNode.SelectSingleNode("[node-type = \"" + sNodeType + "\"] and [id = \"" + data.ID + "\"]") as McPrjNode;
+                typeNode = rootNode.SelectSingleNode("[node-type = \"" + sNodeType + "\"] and [id = \"" + data.ID + "\"]");
             if (typeNode == null)
             {
                 typeNode = rootNode.Create(sNodeType);

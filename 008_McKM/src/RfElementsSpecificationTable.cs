@@ -1548,7 +1548,7 @@ namespace McKM
 					// Компонент_Обозначение
 					if (designFlag == RfDesignationType.Standard)
 					{
-						descr.m_designation = (element as TypeElement).Standard;
+						descr.m_designation = element.Standard;
 					}
 
 					// Компонент_Длина

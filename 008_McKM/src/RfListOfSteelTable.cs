@@ -355,7 +355,7 @@ namespace McKM
                     if (metaPlate.GetCount(true) == 0)
                         return result;
 
-                    McProperties mcProps = (metaPlate.PrjNode as McPropertySource).ObjectProperties;
+                    McProperties mcProps = metaPlate.PrjNode.ObjectProperties;
                     string plateStandard = (string)mcProps.GetValueEx("plateStdStandard", "none");
                     // Plates of this standard are excluded from the table.
                     if (plateStandard == "ГОСТ 14918-80")
