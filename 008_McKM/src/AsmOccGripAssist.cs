@@ -129,7 +129,7 @@ namespace McKM
             // the source entity id.
             if (asmOccIns.ID.IsNull)
             {
-                var newObj = objSrc.DbEntity.Clone(true) as McDbEntity;
+                var newObj = objSrc.DbEntity.Clone(true);
                 if (newObj.SetObjectID(McObjectId.Null))
                 {
                     asmOccIns.TryModify();
@@ -168,7 +168,7 @@ namespace McKM
 
             if (asmOccIns.ID.IsNull)
             {
-                McDbEntity newObj = objSrc.DbEntity.Clone(true) as McDbEntity;
+                McDbEntity newObj = objSrc.DbEntity.Clone(true);
                 if (newObj.SetObjectID(McObjectId.Null))
                 {
                     asmOccIns.TryModify();

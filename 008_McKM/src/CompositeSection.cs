@@ -233,7 +233,7 @@ namespace McKM
                 if (!bXmlPresent)
                 {    
                     string xmlStr = @"<?xml version='1.0' encoding='utf-8' standalone='yes'?>";
-                    string rootStr = string.Format(Pelvira.AplicationServices.McContext.GetCulture(), "<{0} version='{1}.{2}'></{3}>", SEKeys.Root, 1, (int)1, SEKeys.Root);
+                    string rootStr = string.Format(Pelvira.AplicationServices.McContext.GetCulture(), "<{0} version='{1}.{2}'></{3}>", SEKeys.Root, 1, 1, SEKeys.Root);
 
                     xmlDoc.Load(new StringReader(xmlStr + rootStr));
                 }

@@ -1392,7 +1392,7 @@ namespace McKM
         InputResult input = inputJig.GetPoint(strPromptPoint);
         if (input.Result == InputResult.ResultCode.Normal)
         {
-          points[iPoint] = ((InputEventArgs)input).Point;
+          points[iPoint] = input.Point;
 
           //проверяем, чтобы не было повторений в отслеживаемых точках
           bool bDifferentPoints = true;
@@ -1736,7 +1736,7 @@ namespace McKM
       {
         return;
       }
-      repTable.ShowUpdatedTable(theProject.GetActiveGroup(), (KmGroup)null, false);
+      repTable.ShowUpdatedTable(theProject.GetActiveGroup(), null, false);
 
     }
 
@@ -2592,7 +2592,7 @@ namespace McKM
                 KmJoint3dComponentClass.JointProfile
               }, contextIDs);
 
-              InputEventArgs inputArgs = (InputEventArgs)SpecifySurface(contextIDs);
+              InputEventArgs inputArgs = SpecifySurface(contextIDs);
               if (_hostViewInstance != null)
               {
                 _plateInstance.SetHostView(_hostViewInstance);

@@ -273,11 +273,11 @@ namespace McKM
         public static Int32 ShowPlane(this Plane3d plane, double dSize)
         {
             Mesh planeMesh = new Mesh();
-            Vector3d upGmVec = ((PlaneEnt3d)plane).Normal;
-            Point3d cornerPt_0 = ((PlaneEnt3d)plane).PointOnPlane - ((PlaneEnt3d)plane).DirU * dSize / 2d - ((PlaneEnt3d)plane).DirV * dSize / 2d;
-            Point3d cornerPt_1 = cornerPt_0 + ((PlaneEnt3d)plane).DirV * dSize;
-            Point3d cornerPt_2 = cornerPt_1 + ((PlaneEnt3d)plane).DirU * dSize;
-            Point3d cornerPt_3 = cornerPt_2 - ((PlaneEnt3d)plane).DirV * dSize;
+            Vector3d upGmVec = plane.Normal;
+            Point3d cornerPt_0 = plane.PointOnPlane - plane.DirU * dSize / 2d - plane.DirV * dSize / 2d;
+            Point3d cornerPt_1 = cornerPt_0 + plane.DirV * dSize;
+            Point3d cornerPt_2 = cornerPt_1 + plane.DirU * dSize;
+            Point3d cornerPt_3 = cornerPt_2 - plane.DirV * dSize;
             List<Point3d> cornerPts = new List<Point3d>();
             cornerPts.Add(cornerPt_0);
             cornerPts.Add(cornerPt_1);

@@ -423,7 +423,7 @@ namespace McKM
                 activeView.WorldToDc(pt2d, out point2nd);
                 // Device Y grows downward, so moving the cursor up the screen makes yDifference
                 // negative relative to the axis point.
-                double yDifference = (double)(point1st.Y - point2nd.Y);
+                double yDifference = point1st.Y - point2nd.Y;
                 // angleCallback has no null check, unlike the other callbacks here, so the caller
                 // must supply it.
                 rAngle = angleCallback(yDifference, rDistance1st, rDistance2nd);

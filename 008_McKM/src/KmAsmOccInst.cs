@@ -548,7 +548,7 @@ namespace McKM
                     Matrix3d dispMatrix = GetOriginPtObjTfmWORotation().PreMultiplyBy(ecs);
                     AsmOccGripAssist newGrip =
                         AsmOccGripAssist.CreateGripMove(grip,
-                        ((McEntity)customBase).DbEntity.ID,
+                        customBase.DbEntity.ID,
                         dispMatrix) as AsmOccGripAssist;
 
                     if (!pnt_wcs.IsEqualTo(newGrip.Position, KmUtil.Tol))
@@ -1147,7 +1147,7 @@ namespace McKM
             foreach (EntityGeometry g in BeforeCutGeometry)
             {
                 var objRef = g.RefObj;
-                if (objRef == (ObjGeomRef)null)
+                if (objRef == null)
                     continue;
 
                 var dbEnt = objRef.ObjectId.GetObjectOfType<McDbEntity>();
@@ -1647,7 +1647,7 @@ namespace McKM
                 foreach (EntityGeometry g in geoms)
                 {
                     var objRef = g.RefObj;
-                    if (objRef == (ObjGeomRef)null)
+                    if (objRef == null)
                         continue;
 
                     var dbEnt = objRef.ObjectId.GetObjectOfType<McDbEntity>();
@@ -3067,7 +3067,7 @@ namespace McKM
                 var inNode = InsertionNode;
                 if (inNode == null)
                     return false;
-                inNode.ObjectProperties["UniqBoE"] = (object)bNewVal;
+                inNode.ObjectProperties["UniqBoE"] = bNewVal;
             }
 
             return true;
@@ -3172,7 +3172,7 @@ namespace McKM
                 this.m_3dImpl.Extension3d.Cast<Mc3dSolid>().GeomChanged = true;
             }
             if (bGeomChanged)
-                ((McDbObject)this.DbEntity).AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
+                this.DbEntity.AddChangesFlags((uint)McDbObject.ObjChangesType.Geom);
 
         }
 

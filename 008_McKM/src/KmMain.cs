@@ -436,7 +436,7 @@ namespace McKM
                     metaBar.SetPartPosition(task.m_sPartPosition);
             }
             foreach (RfBarInstance bar in bars)
-                RfMetaObject.SetIncludeInCalc(bar.DbEntity.ProjectNode?.Parent as Pelvira.Projects.McInsertionNode, task.m_bUseInSpec);
+                RfMetaObject.SetIncludeInCalc(bar.DbEntity.ProjectNode?.Parent, task.m_bUseInSpec);
         }
 
         private static void ClearRegistries()

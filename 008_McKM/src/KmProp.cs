@@ -154,7 +154,7 @@ namespace McKM
                     else if (m_Val == null) return null; else return m_Val.GetType();
                 }
                 else
-                    return ((PropertyDescriptor)m_ExtProp).PropertyType;
+                    return m_ExtProp.PropertyType;
             }
         }
 

@@ -1355,8 +1355,8 @@ namespace McKM
 					return (bDefVal);
 				}
 
-				return (bool)(object)(
-					((McPropertySource)cs).GetProperties(McProperties.PropertyType.All)
+				return (bool)(
+					cs.GetProperties(McProperties.PropertyType.All)
 					.GetValueEx(PropName, bDefVal));
 			}
 			catch
@@ -1383,8 +1383,8 @@ namespace McKM
 					return (dblDefVal);
 				}
 
-				return (double)(object)(
-					((McPropertySource)cs).GetProperties(McProperties.PropertyType.All)
+				return (double)(
+					cs.GetProperties(McProperties.PropertyType.All)
 					.GetValueEx(PropName, dblDefVal));
 			}
 			catch
@@ -1411,9 +1411,9 @@ namespace McKM
 					return (ptDefVal);
 				}
 
-				McProperties props = ((McPropertySource)cs).GetProperties(McProperties.PropertyType.All);
+				McProperties props = cs.GetProperties(McProperties.PropertyType.All);
 
-				return (Point3d)(object)props.GetValueEx(PropName, ptDefVal);
+				return (Point3d)props.GetValueEx(PropName, ptDefVal);
 			}
 			catch
 			{
@@ -1439,8 +1439,8 @@ namespace McKM
 					return (vecDefVal);
 				}
 
-				return (Vector3d)(object)(
-					((McPropertySource)cs).GetProperties(McProperties.PropertyType.All)
+				return (Vector3d)(
+					cs.GetProperties(McProperties.PropertyType.All)
 					.GetValueEx(PropName, vecDefVal));
 			}
 			catch

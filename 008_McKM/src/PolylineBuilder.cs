@@ -231,7 +231,7 @@ namespace McKM
         {
             if (res.Result == InputResult.ResultCode.Normal)
             {
-                ProcessNormalResult(((InputEventArgs)res).Point);
+                ProcessNormalResult(res.Point);
             }
             else if (res.Result == InputResult.ResultCode.Normal)
                 return false;

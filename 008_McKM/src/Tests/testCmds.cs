@@ -1191,7 +1191,7 @@ namespace McKM.Tests
                             McDynamicProperty prop = plates[0].GetProperty("plateThickness");
                             if (prop != null)
                             {
-                                prop.SetValue((int) 25);
+                                prop.SetValue(25);
                             }
                         }
                     }
@@ -1870,7 +1870,7 @@ namespace McKM.Tests
 							area = format.DbEntity.BoundingBox;
 						}
 					}
-					plotter.Plot((McDocument) null, area, 0, false, "MAPI.Net.Sheet");
+					plotter.Plot(null, area, 0, false, "MAPI.Net.Sheet");
 					// The command stops after the first successful plot.
 					return;
 				}

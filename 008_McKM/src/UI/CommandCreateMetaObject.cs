@@ -56,7 +56,7 @@ namespace McKM.UI
             if (projManagerVM.IsInCommand)
                 return false;
 
-            var treeView_SelectedNodeVM = (KmNodeViewModel)projManagerVM.SingleSelectedKmNodeVM;
+            var treeView_SelectedNodeVM = projManagerVM.SingleSelectedKmNodeVM;
             if (treeView_SelectedNodeVM == null)
                 return true;
 

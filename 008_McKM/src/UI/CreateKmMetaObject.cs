@@ -165,7 +165,7 @@ namespace McKM.UI
 					KmGroup group = prj.GetWorkingGroup(true, partPrj);
 					if (group != null)
 					{
-						Pelvira.McObject nodeObj = group.PrjNode as Pelvira.McObject;
+						Pelvira.McObject nodeObj = group.PrjNode;
 						if (nodeObj != null)
 						{
 							nodeId = nodeObj.ID;
@@ -274,7 +274,7 @@ namespace McKM.UI
 					KmGroup group = prj.GetWorkingGroup(true, partPrj);
 					if (group != null)
 					{
-						Pelvira.McObject nodeObj = group.PrjNode as Pelvira.McObject;
+						Pelvira.McObject nodeObj = group.PrjNode;
 						if (nodeObj != null)
 						{
 							nodeId = nodeObj.ID;
@@ -340,7 +340,7 @@ namespace McKM.UI
 					KmGroup group = prj.GetWorkingGroup(true, partPrj);
 					if (group != null)
 					{
-						Pelvira.McObject nodeObj = group.PrjNode as Pelvira.McObject;
+						Pelvira.McObject nodeObj = group.PrjNode;
 						if (nodeObj != null)
 						{
 							nodeId = nodeObj.ID;
@@ -405,7 +405,7 @@ namespace McKM.UI
 					KmGroup group = prj.GetWorkingGroup(true, partPrj);
 					if (group != null)
 					{
-						Pelvira.McObject nodeObj = group.PrjNode as Pelvira.McObject;
+						Pelvira.McObject nodeObj = group.PrjNode;
 						if (nodeObj != null)
 						{
 							nodeId = nodeObj.ID;

@@ -97,7 +97,7 @@ namespace McKM.UI
         {
             if (rs != null && property != null)
             {
-                var key = property.SystemName as string;
+                var key = property.SystemName;
                 if (!String.IsNullOrEmpty(key))
                 {
                     if (rs.ContainsKey(key))

@@ -108,7 +108,7 @@ namespace McKM.UI
                 {
                     // Each getter returns null when the document, project or node is missing, or
                     // when the node is not a project node.
-                    McBasePrjNode basePrjNode = prj.GetNode(groupPrjNodeID.ToGuid()) as McBasePrjNode;
+                    McBasePrjNode basePrjNode = prj.GetNode(groupPrjNodeID.ToGuid());
                     McPrj nodeGroup = basePrjNode as McPrj;
                     if (nodeGroup != null)
                     {
@@ -2106,7 +2106,7 @@ namespace McKM.UI
                                                 McDbEntity ent = objnode.GetObject(false);
                                                 if (ent != null)
                                                 {
-                                                    McEntity dbObj = ((McDbObject)ent).Entity;
+                                                    McEntity dbObj = ent.Entity;
 
                                                     if (dbObj != null)
                                                     {

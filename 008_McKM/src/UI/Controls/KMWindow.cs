@@ -148,7 +148,7 @@ namespace McKM.UI.Controls
                 DependencyObject currentObj = e.OriginalSource as DependencyObject;
                 if (currentObj != null)
                 {
-                    textBoxItNow = (TextBox)currentObj.FindVisualParent<TextBox>();
+                    textBoxItNow = currentObj.FindVisualParent<TextBox>();
                 }
             }
 

@@ -51,7 +51,7 @@ namespace McKM.UI.Controls
                 DependencyObject currentObj = currentObject as DependencyObject;
                 if (currentObj != null)
                 {
-                    currentItem = (TreeViewItem)currentObj.FindVisualParent<TreeViewItem>();
+                    currentItem = currentObj.FindVisualParent<TreeViewItem>();
                 }
             }
 
@@ -87,7 +87,7 @@ namespace McKM.UI.Controls
                         DependencyObject currentObj = e.OriginalSource as DependencyObject;
                         if (currentObj != null)
                         {
-                            comboBox = (ComboBox)currentObj.FindVisualParent<ComboBox>();
+                            comboBox = currentObj.FindVisualParent<ComboBox>();
                         }
                     }
                     if (comboBox != null)
@@ -103,7 +103,7 @@ namespace McKM.UI.Controls
                         DependencyObject currentObj = e.OriginalSource as DependencyObject;
                         if (currentObj != null)
                         {
-                            mCTreeViewItem = (TreeViewItem)currentObj.FindVisualParent<TreeViewItem>();
+                            mCTreeViewItem = currentObj.FindVisualParent<TreeViewItem>();
                         }
                     }
 
@@ -289,7 +289,7 @@ namespace McKM.UI.Controls
 
                 // The parent is found through the visual tree, not the logical one. A top-level
                 // row has no TreeViewItem parent and goes to the branch for the list's own items.
-                TreeViewItem parent = (TreeViewItem)currentItem.FindVisualParent<TreeViewItem>();
+                TreeViewItem parent = currentItem.FindVisualParent<TreeViewItem>();
                 if (parent != null)
                 {
                     if (parent.Items == null)
@@ -320,7 +320,7 @@ namespace McKM.UI.Controls
                             do
                             {
                                 currentItem = parent;
-                                parent = (TreeViewItem)currentItem.FindVisualParent<TreeViewItem>();
+                                parent = currentItem.FindVisualParent<TreeViewItem>();
                                 if (parent == null)
                                 {
                                     itemContainerGenerator = this.ItemContainerGenerator;
