@@ -40,6 +40,14 @@ namespace Pelvira {
             return (int)hr >= 0;
         }
 
+        /// <summary>
+        /// Whether Add stores values of the type as they are (enums, stored as Int32, and objects
+        /// aside); false before the first McSerializationInfo has made the list.
+        /// </summary>
+        internal static bool IsSupportedType(Type type) {
+            return null != m_mapSupportedTypes && m_mapSupportedTypes.ContainsKey(type);
+        }
+
         /// <summary>Writes version 1.1, the format of the geometry's own values.</summary>
         internal void AddVersion() {
             Add("Major", 1);

@@ -198,7 +198,8 @@ namespace Pelvira.CustomObjectBase.Serialization
     }
 
     /// <summary>
-    /// Maps type names that referred to the mapimgd assembly onto MapiBaseTypes.
+    /// Maps type names that referred to the mapimgd assembly onto MapiBaseTypes, and admits only
+    /// the types of the values that McSerializationInfo stores.
     /// </summary>
     internal class McRealObjectBinder : SerializationBinder
     {
@@ -241,7 +242,12 @@ namespace Pelvira.CustomObjectBase.Serialization
 
         public override Type BindToType(string assemblyName, string typeName)
         {
-            return ResolveTypeMovedFromMapimgdToMapiBaseTypes(assemblyName, typeName);
+            Type resultType = ResolveTypeMovedFromMapimgdToMapiBaseTypes(assemblyName, typeName);
+            if (resultType == null || !McSerializationInfo.IsSupportedType(resultType))
+            {
+                throw new SerializationException("Type is not allowed: " + typeName);
+            }
+            return resultType;
         }
 
         /// <summary>
