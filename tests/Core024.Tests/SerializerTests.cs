@@ -45,12 +45,13 @@ namespace Core024.Tests
 		}
 
 		/// <summary>
-		/// A value that the binary formatter holds in stored data is read back when it is one of the
-		/// values that the serializer stores (a point); one of another type (a list) is not made and
-		/// the object is not read.
+		/// A value that the binary formatter holds in stored data, under a tag of no value type or of
+		/// no array type, is read back when it is one of the values that the serializer stores (a
+		/// point); one of another type (a list) is not made and the object is not read.
 		/// </summary>
 		[Theory]
 		[InlineData(0)]
+		[InlineData(152)]
 		public void AFormattedValueIsReadOnlyWhenItIsOfATypeTheSerializerStores(byte tag)
 		{
 			NativeHost.Start();

@@ -841,7 +841,7 @@ namespace Pelvira.CustomObjectBase.Serialization
 					{
 						int memoryStreamLength = reader.Read7BitEncodedInt();
 						MemoryStream memoryStream = new MemoryStream(reader.ReadBytes(memoryStreamLength));
-						value = (new BinaryFormatter()).Deserialize(memoryStream);
+						value = (new BinaryFormatter { Binder = new McRealObjectBinder() }).Deserialize(memoryStream);
 					}
 					else
 					{
