@@ -678,6 +678,7 @@ namespace Pelvira.Architecture
 				var serialized = new MemoryStream(Convert.FromBase64String(buf.Substring(2)));
 
 				var bFormatter = new BinaryFormatter();
+				bFormatter.Binder = new FloorPlans.BimGeometryBinder();
 
 				try
 				{
