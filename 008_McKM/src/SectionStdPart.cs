@@ -1,8 +1,10 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using Pelvira;
 using Pelvira.Runtime;
@@ -57,10 +59,12 @@ namespace McKM
             sbCode.AppendLine("public class RuntimeClass {");
             sbCode.AppendLine("public double CalcExpression() {");
 
+            HashSet<string> names = new HashSet<string>();
             foreach (Pelvira.ExValue pp in m_PublicParams)
             {
                 if (Pelvira.Services.ValTps.NUM == pp.ValueType)
                 {
+                    names.Add(pp.Name);
                     sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
                 }
             }
@@ -68,10 +72,25 @@ namespace McKM
             {
                 if (Pelvira.Services.ValTps.NUM == pp.ValueType)
                 {
+                    names.Add(pp.Name);
                     sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
                 }
             }
 
+            // Only a formula is compiled: numbers, operators, parentheses, the parameters (plain
+            // names) and the members of Math; any other text gives 0, as a failed compilation does.
+            Match formula = Regex.Match(sExpression, @"^(?>\d*\.?\d+(?:[eE][+-]?\d+)?|[\s+\-*/%(),?:<>=!&|]|(?<name>[\p{L}_][\p{L}\p{Nd}_]*(?:\.[\p{L}_][\p{L}\p{Nd}_]*)?))*$");
+            if (!formula.Success || names.Any(name => !Regex.IsMatch(name, @"^[\p{L}_][\p{L}\p{Nd}_]*$")))
+            {
+                return 0;
+            }
+            foreach (Capture name in formula.Groups["name"].Captures)
+            {
+                if (!names.Contains(name.Value) && !name.Value.StartsWith("Math.", StringComparison.Ordinal))
+                {
+                    return 0;
+                }
+            }
             sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double result = {0};\r\n", sExpression);
 
             sbCode.AppendLine("return result;}}}");
