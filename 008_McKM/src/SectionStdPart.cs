@@ -65,7 +65,7 @@ namespace McKM
                 if (Pelvira.Services.ValTps.NUM == pp.ValueType)
                 {
                     names.Add(pp.Name);
-                    sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
+                    sbCode.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
                 }
             }
             foreach (Pelvira.ExValue pp in m_ProtectedParams)
@@ -73,7 +73,7 @@ namespace McKM
                 if (Pelvira.Services.ValTps.NUM == pp.ValueType)
                 {
                     names.Add(pp.Name);
-                    sbCode.AppendFormat(Pelvira.AplicationServices.McContext.GetCulture(), "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
+                    sbCode.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "double {0} = {1};\r\n", pp.Name, pp.AsNumber);
                 }
             }
 

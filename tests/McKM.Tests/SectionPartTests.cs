@@ -34,5 +34,22 @@ namespace McKM.Tests
 			Assert.Equal(17.0, Call(sectionPart, "_RunTime_GetExpressionResult", "Math.Max(b, t) * 2 + t"));
 			Assert.Equal(0.0, Call(sectionPart, "_RunTime_GetExpressionResult", "DateTime.Today.Year"));
 		}
+
+		/// <summary>A fractional parameter keeps its value in the compiled expression under a user interface whose decimal separator is a comma.</summary>
+		[Fact]
+		public void AFractionalParameterIsCompiledWithItsValueUnderACommaCulture()
+		{
+			object sectionPart = SectionPart();
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentUICulture;
+			System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("ru-RU");
+			try
+			{
+				Assert.Equal(15.0, Call(sectionPart, "_RunTime_GetExpressionResult", "b * 2"));
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentUICulture = culture;
+			}
+		}
 	}
 }
