@@ -70,12 +70,13 @@ namespace Pelvira.Architecture.ViewModels
 
                if (o.Included.HasValue && o.Included.Value && !o.IsMaster)
                {
-                  // A dependent cell copies from the master plan of the same storey; without one
-                  // nothing is created.
+                  // A dependent cell copies from the master plan of the same storey, whose node is
+                  // read from the row, where a master ticked above has put its new copy; without
+                  // one nothing is created.
                   var masterIndex = item.GetMasterNodeIndex(o.Index);
                   if (masterIndex >= 0)
                   {
-                     var newNode = item.Items[masterIndex].Node.CopyTo(this._vm.FloorPlans[o.Index].FloorPlan);
+                     var newNode = this._vm.GetNodesRow(o.TreeNode.Id)[masterIndex].CopyTo(this._vm.FloorPlans[o.Index].FloorPlan);
                      if (newNode != null)
                      {
                         //достаем тот объект для которого был добавлен + в целую строку                              
