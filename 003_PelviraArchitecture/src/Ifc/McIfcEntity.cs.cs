@@ -255,10 +255,8 @@ namespace Pelvira.Architecture.Ifc
             {
                 return hresult.E_INVALIDARG;
             }
-            // Stored shapes are read only when their count differs from the current list. With an
-            // equal count, the shapes already in memory are kept and the stored meshes are not
-            // read.
-            if (_shapes.Count != count)
+            // The stored shapes replace the ones in memory, also when their count is the same (an
+            // undo after Make2d).
             {
                 _shapes.Clear();
                 for (var i = 0; i < count; ++i)
@@ -296,8 +294,7 @@ namespace Pelvira.Architecture.Ifc
             {
                 return hresult.E_INVALIDARG;
             }
-            // As with shapes, stored properties are read only when their count differs from the
-            // current list.
+            // Stored properties are read only when their count differs from the current list.
             if (_properties.Count != propertyCount)
             {
                 _properties.Clear();
