@@ -70,10 +70,10 @@ namespace Pelvira.Architecture.Models
 
         public void ClearProjects()
         {
-            // Reset is raised before the list is emptied, so handlers still see the old projects
-            // during the event.
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            // Reset is raised after the list is emptied, so handlers that read it again find it
+            // empty.
             _projects.Clear();
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
