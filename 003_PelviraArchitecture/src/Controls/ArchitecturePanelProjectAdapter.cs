@@ -14,7 +14,7 @@ namespace Pelvira.Architecture.Controls
 
     private readonly ArchApp _app;
     private readonly ArchWpfControlHostBase _panel;
-    private readonly ArchWPFControl _archWpfControl;
+    private ArchWPFControl _archWpfControl;
 
     #endregion Private Fields
 
@@ -36,10 +36,16 @@ namespace Pelvira.Architecture.Controls
 
     #region Public Properties
 
+    /// <summary>
+    /// Asked of the panel host again while it has none yet: the 2007 host makes its panel on
+    /// first paint, after this adapter is made.
+    /// </summary>
     public ArchWPFControl ArchPanel
     {
       get
       {
+        if (this._archWpfControl == null && this._panel != null)
+          this._archWpfControl = this._panel.GetArchAppPanel();
         return this._archWpfControl;
       }
     }
