@@ -1235,7 +1235,6 @@ namespace SymbolsTests
                       // "Шаг угла наклона" must parse as a number here. An empty cell or
                       // "Произвольный" throws and fails the row.
                       mcNoteComb.LineAngleStep = Test.DegreeToRadian(double.Parse(par.Value["Шаг угла наклона"]));
-                      mcNoteComb.LineAngleStep = 0;
 
                       Common.addObject(mcNoteComb.DbEntity);
                       testSet.handleCheck1("Объекты", par, oldIds);

@@ -67,6 +67,22 @@ namespace SymbolsTests.Tests
 			Assert.All(made, id => Assert.Equal(Test.trueColor, id.GetObjectOfType<McDbEntity>().Color));
 		}
 	
+		/// <summary>The objects of a class that the row's test wrote in its Объекты cell.</summary>
+		private static T Made<T>(McTable table, string[] header) where T : class
+		{
+			string[] handles = table[1, Array.IndexOf(header, "Объекты")].Value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+			return handles.Select(h => McObjectId.FromHandle(Test.strHandleToLong(h)).GetObject()).OfType<T>().Single();
+		}
+
+		[Fact]
+		public void CombNoteGetsTheAngleStepOfItsRow()
+		{
+			string[] header = "Точка вставки;Полка;Тексты;Стрелка;Выноски;Шаг угла наклона;Объекты;Многострочный текст;Рамка;Ориентация гребня;Выравнивание;Количество объектов;Образец;Коментарий".Split(';');
+			McTable table = Table(header, Row("#P1|#P2|a;b|1|#P3|15||0|0|0|1|||"));
+			Assert.Contains("TESTSUCCES", Run("T_NOTE_CREATE_NOTEC_MCAD", "0"));
+			Assert.Equal(Math.PI / 12, Made<Pelvira.Symbols.McNoteComb>(table, header).LineAngleStep, 6);
+		}
+
 		[Fact]
 		public void RowWhoseHandleNamesNoObjectFailsTheTestAndTheNextRowsRun()
 		{
