@@ -438,7 +438,7 @@ namespace SymbolsTests
                         bool isTu = false;
                         if (data.Value["Повернуто"] == "0") isTu = false; else isTu = true;
 
-                        section.Dir = (int)ang;
+                        section.Dir = ang;
                         // With an empty sheet cell the section keeps its default sheet, and the
                         // symbol copies that default below.
                         if (sheet.Length != 0) section.Sheet = int.Parse(sheet);

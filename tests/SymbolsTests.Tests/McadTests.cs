@@ -84,6 +84,16 @@ namespace SymbolsTests.Tests
 		}
 
 		[Fact]
+		public void SectionPointsFromItsLastTrajectoryPointToTheDirectionPoint()
+		{
+			string[] header = "Траектории;Направление;Разрез/Сечение;Точка вставки обозначения;Буква;Индекс;Масштаб;Повернуто;Развернуто;Зона;Лист;Объекты;Количество объектов;Образец;Примечание".Split(';');
+			// straight up from the trajectory's last point
+			McTable table = Table(header, Row("#P1;#P2|" + Hex(AddPoint(20, 50)) + "|1|#P3|А|1|1:2|0|1|z|3||||"));
+			Assert.Contains("TESTSUCCES", Run("T_VIEWS_CREATE_SECT_MCAD", "0"));
+			Assert.Equal(Math.PI / 2, Made<Pelvira.Symbols.McSectionVS>(table, header).Dir, 6);
+		}
+
+		[Fact]
 		public void RowWhoseHandleNamesNoObjectFailsTheTestAndTheNextRowsRun()
 		{
 			string columns = "Окружности;Номер;Описание;Стандарт;Шероховатость;Шаг резьбы;Представление;Сектора;Обозначение центра;Объекты;Количество объектов;Образец;Примечание";

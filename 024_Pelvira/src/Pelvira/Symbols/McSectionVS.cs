@@ -23,10 +23,10 @@ namespace Pelvira.Symbols
 		{
 		}
 
-		/// <summary>The direction of the arrows.</summary>
-		public int Dir
+		/// <summary>The direction of the arrows, in radians.</summary>
+		public double Dir
 		{
-		    get { return NativeGet("Dir", 0); }
+		    get { return NativeGet("Dir", 0.0); }
 		    set { NativeSet("Dir", value); }
 		}
 
