@@ -383,15 +383,13 @@ namespace McKM
             {
                 int pos = simpleName.IndexOf('_');
                 // pos must be past the prefix; "Obj_X" gives an empty middle, which
-                // Convert.ToInt32 rejects.
+                // int.TryParse rejects.
                 if (pos > 0)
                 {
                     // The digits sit between the three-letter "Obj" and the first underscore;
-                    // "Obj12_Length" yields 12 and "Length". A non-numeric middle makes
-                    // Convert.ToInt32 throw.
+                    // "Obj12_Length" yields 12 and "Length". A non-numeric middle gives -1.
                     string prefix = simpleName.Substring(3, pos - 3);
-                    subObjId = Convert.ToInt32(prefix);
-                    if (subObjId < 0)
+                    if (!int.TryParse(prefix, out subObjId) || subObjId < 0)
                     {
                         subObjId = -1;
                     }

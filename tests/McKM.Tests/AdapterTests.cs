@@ -25,6 +25,14 @@ namespace McKM.Tests
 		}
 
 		[Fact]
+		public void APropertyNameOfObjAndLettersBeforeAnUnderscoreIsNoSubobjectsProperty()
+		{
+			KmProp.CheckPropNamePrefix("ObjDesc_Bolt_1", out string name, out int subObjId);
+			Assert.Equal("ObjDesc_Bolt_1", name);
+			Assert.Equal(-1, subObjId);
+		}
+
+		[Fact]
 		public void AMetaplateTakesThePlatesThicknessThroughThePlatesNode()
 		{
 			KmProject project = KmProject.GetCurrent();
