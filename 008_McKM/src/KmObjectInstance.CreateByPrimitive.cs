@@ -546,6 +546,7 @@ namespace McKM
                 }
                 else if (point0.Result == InputResult.ResultCode.Normal)
                 {
+                    pnts[nPnt] = point0.Point;
                     nPnt++;
                     tg.HideAll();
                     if (nPnt > 2)
