@@ -505,8 +505,8 @@ namespace McKM
                 var geom = new PolylineGeometry(pltmp2);
                 geom.Visibility = KmUtil.NoGeomVisibility;
                 geom.Color = HostViewInst.GeomColor;
+                tg.HideAll();
                 tg.Show(geom);
-                ((McTransientGraphics)s).HideAll();
                 // The preview copy was reversed only for display and is turned back afterwards.
                 if (bReversePlineByMousePos)
                 {
