@@ -382,7 +382,7 @@ namespace McKM
         }
 
         /// <summary>
-        /// The options are XY, XZ and YZ. Cancel switches the plane option and asks again. The
+        /// The options are XY, XZ and YZ. Choosing one switches the plane option and asks again. The
         /// picked point is projected along the view normal onto the XY plane. If that projection
         /// fails, for example when the view direction is parallel to XY, the method returns false.
         /// </summary>
@@ -412,7 +412,7 @@ namespace McKM
             while (true)
             {
                 pointResult = jig.GetPoint(McKM.Resources.Strings.SpecifyBasePointOfPlane);
-                if (pointResult.Result != InputResult.ResultCode.Cancel)
+                if (pointResult.Result != InputResult.ResultCode.Command)
                     break;
 
                 iCmdIdx = jig.GetCommand().CommandID;
@@ -447,9 +447,9 @@ namespace McKM
         }
 
         /// <summary>
-        /// Cancel resets the point count and the stored points and then asks for a new work plane,
-        /// falling back to XY. The third accepted point ends input. Any other result aborts with
-        /// false.
+        /// A plane option resets the point count and the stored points and then asks for a new work
+        /// plane, falling back to XY. The third accepted point ends input. Any other result aborts
+        /// with false.
         /// </summary>
         private bool CreateArcBy3Points(InputJig jig,  out Curve3d arc)
         {
@@ -534,7 +534,7 @@ namespace McKM
 
                 InputResult point0 = jig.GetPoint(sPromt);
                 tg.HideAll();
-                if (point0.Result == InputResult.ResultCode.Cancel)
+                if (point0.Result == InputResult.ResultCode.Command)
                 {
                     nPnt = 0;
                     pnts = new Point3d[3];
@@ -589,7 +589,7 @@ namespace McKM
             {
                 var selectionResult = jig.SelectObjects(McKM.Resources.Strings.Bend, ref idsProfilePath);
 
-                if (selectionResult == InputResult.ResultCode.Cancel)
+                if (selectionResult == InputResult.ResultCode.Command)
                 {
                     int iCmdIdx = jig.GetCommand().CommandID;
                     switch (iCmdIdx)
