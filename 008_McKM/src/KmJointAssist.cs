@@ -396,9 +396,8 @@ namespace McKM
                                 {
                                     collisionMarkIds.Add(rfGridInst.HorizontalDistribution.MarkNoteID);
                                 }
-                                // DimensionsIds of the vertical distribution is added to directly
-                                // with AddRange, so this list is the vertical distribution's own
-                                // list, not a copy.
+                                // DimensionsIds gives a copy, so adding the horizontal ids to it
+                                // leaves the vertical distribution's own list as it is.
                                 List<McObjectId> linearMarkIds = rfGridInst.VerticalDistribution.DimensionsIds;
                                 linearMarkIds.AddRange(rfGridInst.HorizontalDistribution.DimensionsIds);
                                 foreach (McObjectId markId in linearMarkIds)
