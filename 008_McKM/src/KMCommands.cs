@@ -2931,8 +2931,8 @@ namespace McKM
         CmdOption cmdOption = CmdOption.Location;
         CmdOption ocmDirection = CmdOption.XY;
         CmdOption currentCommand = CmdOption.None;
-        // Only the Location branch reads input. The other menu branches just rebuild the command
-        // list, so choosing them without a later Finish keyword loops again with the same option.
+        // The Location branch reads points and keywords. The other menu branches only rebuild the
+        // command list and then read a keyword of the main menu; any other answer asks again.
         while (cmdOption != CmdOption.Finish)
         {
           cb.Reset();
@@ -3221,6 +3221,18 @@ namespace McKM
             cb.Insert(nOptions++, (int)CmdOption.Width, "Ширина", "Width");
             cb.State(-1, -1);
             cb.Complete();
+          }
+          if (cmdOption != CmdOption.Location)
+          {
+            InputResult.ResultCode nRes = inputJig.GetPoint(Resources.Strings.PlateSpecifyInsertPoint).Result;
+            if (nRes == InputResult.ResultCode.Cancel)
+            {
+              throw new OperationCanceledException();
+            }
+            else if (nRes == InputResult.ResultCode.Command && GetOptionLevel(inputJig.GetCommand().CommandID) == 1)
+            {
+              cmdOption = (CmdOption)inputJig.GetCommand().CommandID;
+            }
           }
         }
       }
