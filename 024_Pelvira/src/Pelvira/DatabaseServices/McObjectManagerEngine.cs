@@ -134,7 +134,10 @@ namespace Pelvira.DatabaseServices
       return entity != null && Add2Container(entity.DbEntity);
     }
 
-    /// <summary>Erases the object of an id from its document, or takes it out of the container; false if there is none.</summary>
+    /// <summary>The objects whose erasure is under way: one erased again meanwhile (by a reactor told of it) is erased once.</summary>
+    private static readonly HashSet<Guid> erasing = new HashSet<Guid>();
+
+    /// <summary>Erases the object of an id from its document, or takes it out of the container; false if there is none, or its erasure is under way.</summary>
     public static bool Erase(McObjectId id)
     {
       Drawing drawing;
@@ -143,11 +146,20 @@ namespace Pelvira.DatabaseServices
         return false;
       if (drawing == null)
         return Database.Uncontain(obj);
-      McCustomBase custom = obj.Managed as McCustomBase;
-      if (custom != null)
-        custom.OnErase();
-      McEntity entity = obj.Managed as McEntity;
-      McDbEntity.NotifyReactors(obj, entity == null ? null : entity.DbEntity, true);
+      if (!erasing.Add(id.m_id))
+        return false;
+      try
+      {
+        McCustomBase custom = obj.Managed as McCustomBase;
+        if (custom != null)
+          custom.OnErase();
+        McEntity entity = obj.Managed as McEntity;
+        McDbEntity.NotifyReactors(obj, entity == null ? null : entity.DbEntity, true);
+      }
+      finally
+      {
+        erasing.Remove(id.m_id);
+      }
       bool selected = drawing.Selection.Contains(id.m_id);
       drawing.Erase(id.m_id);
       GlobalEvents.FireObjectErased(id);
