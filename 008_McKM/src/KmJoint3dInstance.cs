@@ -997,9 +997,8 @@ namespace McKM
             ComponentCollectionNested components = _componentTree.Components;
             int iComponentCount = components.Count;
 
-            // The count is taken once; components removed during the loop shift later ones down,
-            // so some may be skipped by index.
-            for (int i = 0; i < iComponentCount; i++)
+            // Walked from the end, so a component removed shifts none of those still to visit.
+            for (int i = iComponentCount - 1; i >= 0; i--)
             {
                 ComponentBase component = components[i];
 
