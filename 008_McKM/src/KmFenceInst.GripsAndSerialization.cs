@@ -457,6 +457,7 @@ namespace McKM
 			if (!info.GetValue("l4", out m_l4)) return hresult.e_InvalidArg;
 			if (!info.GetValue("l5", out m_l5)) return hresult.e_InvalidArg;
 			if (!info.GetValue("l6", out m_l6)) return hresult.e_InvalidArg;
+			if (!info.GetValue("l7", out m_l7)) return hresult.e_InvalidArg;
 			if (!info.GetValue("l8", out m_l8)) return hresult.e_InvalidArg;
 			if (!info.GetValue("l9", out m_l9)) return hresult.e_InvalidArg;
 			if (!info.GetValue("n", out m_n)) return hresult.e_InvalidArg;

@@ -77,6 +77,23 @@ namespace McKM.Tests
 			Assert.Equal(McParametricObject.ViewType.Top, WrittenAndReadBack(bolts).ViewSide);
 		}
 
+		/// <summary>A fence written as keyed values of McSerializationInfo and read into a new fence.</summary>
+		[Fact]
+		public void AFenceReadFromItsKeyedValuesComesBackWithItsLengths()
+		{
+			KmFenceInst fence = new KmFenceInst();
+			object stored = null;
+			Assert.True(fence.SetPropertyValue("l7", 250.0, ref stored));
+			McSerializationContext context = new McSerializationContext(null, false);
+			context.CurrentObject = fence;
+			byte[] data = new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
+			KmFenceInst copy = new KmFenceInst();
+			context = new McSerializationContext(null, false);
+			context.CurrentObject = copy;
+			Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
+			Assert.Equal(250, copy.Len_l7);
+		}
+
 		[Fact]
 		public void AParametricObjectComesBackJoinedToItsJoints()
 		{
