@@ -227,9 +227,6 @@ namespace McKM
 
         public override bool SetValue(object value)
         {
-            if (!IsContainer)
-                return (_owner != null) && _owner.SetPropertyValue(Name, value);
-
             if (_stdValuesInverted != null && value is string)
             {
                 T val;
@@ -238,6 +235,9 @@ namespace McKM
 
                 value = val;
             }
+            if (!IsContainer)
+                return (_owner != null) && _owner.SetPropertyValue(Name, value);
+
             // A string that failed to map to T never reaches this point. A value of another type
             // fails the is-check and is rejected. _value.Equals throws if a reference-typed _value
             // is null.
