@@ -219,16 +219,15 @@ namespace DalmeDex.IfcWpf
                         CheckedIfcObjectHandlesModify(ifcNodeRep, checkBoxState);
                         TreeViewItem treeViewItemParent = null;
                         // Goes up through ParentIndex until it finds a node whose tree item has
-                        // been built, or until it reaches the project at index 0.
+                        // been built, or until it reaches the project at index 0 or a node whose
+                        // file or parent is not there.
                         while (treeViewItemParent == null)
                         {
                             if (m_aDocRep.IfcFileReps.ContainsKey(ifcNodeRep.IfcFileRepKey))
                             {
                                 var ifcFileRep = m_aDocRep.IfcFileReps[ifcNodeRep.IfcFileRepKey];
-                                // continue repeats this same check, and the loop only stops
-                                // through a break.
                                 if (ifcFileRep == null)
-                                    continue;
+                                    break;
 
                                 var parentIndex = ifcNodeRep.ParentIndex;
                                 if (parentIndex == 0) // Project
@@ -244,7 +243,11 @@ namespace DalmeDex.IfcWpf
                                         break;
                                     }
                                 }
+                                else
+                                    break;
                             }
+                            else
+                                break;
                         }
                     }
                     else
