@@ -355,10 +355,6 @@ namespace DalmeDex
             // before its border, the selection brush before the inactive selection, and the text
             // brush before the inverted text.
             BackgroundBrush = GetBackgroundBrush();
-            // Recomputes its own inputs through GetBackgroundBrush and GetInactiveSelectionBrush.
-            // GetInactiveSelectionBrush still reads the m_selectionBrush field, which is updated
-            // only later on line 331, so here it uses the previous selection colour.
-            SelectionBrushWithOpacityForInactiveElement = GetSelectionBrushWithOpacityForInactiveElement();
             BorderBrush = GetBorderBrush();
             BorderBrushWithOpacityForInactiveElement = GetBorderBrushWithOpacityForInactiveElement();
             GridLinesBrush = GetGridLinesBrush();
@@ -367,6 +363,9 @@ namespace DalmeDex
             MouseOverBorderBrush = GetMouseOverBorderBrush();
             SelectionBrush = GetSelectionBrush();
             InactiveSelectionBrush = GetInactiveSelectionBrush();
+            // Recomputes its own inputs through GetBackgroundBrush and GetInactiveSelectionBrush,
+            // which reads the m_selectionBrush field set just above.
+            SelectionBrushWithOpacityForInactiveElement = GetSelectionBrushWithOpacityForInactiveElement();
             TextBrush = GetTextBrush();
             // Depends on the selection-with-opacity brush and the text brush, both recomputed
             // internally. Only the field order of TextBrushInverted after TextBrush matters here.
