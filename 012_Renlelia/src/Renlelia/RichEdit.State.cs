@@ -112,9 +112,6 @@ namespace Renlelia
                     // changes the passed object itself.
                     if (fdesc != null && fdesc.FamilyName != "CS Standard")
                         fdesc.FamilyName = "CS Standard";
-                    // The same descriptor is pushed up to every ancestor, so a font change inside
-                    // a nested group also stays after the group closes.
-                    if (parent != null) parent.FontDescriptor = value;
                 }
             }
 

@@ -272,8 +272,8 @@ namespace Renlelia
 					// the entry, so "Arial;" gives "Arial". When fontname is null, Substring(0,
 					// -1) throws, so an entry with no name text cannot be read.
 					state.FontTable[key] = new Renlelia.GUI.FontDescriptor() { CharSet = (int) (byte) charset ,FamilyName = (fontname ?? "").Substring(0, (fontname ?? "").Length - 1).Trim() };
-					// Each font that is read also becomes the current font, so the last table
-					// entry stays in effect until a \f or \plain.
+					// Each font that is read also becomes the current font of the table's group,
+					// so the last table entry stays in effect there until a \f or \plain.
 					state.FontDescriptor = state.FontTable[key];
 				}
 			}
