@@ -765,9 +765,9 @@ namespace CalvoNia
                         Vector3d vX = this.ucsX;
                         Vector3d normal = vX.CrossProduct(ucsY);
                         ucsX = dir.GetNormal();
-                        // ucsY is rebuilt by turning the new ucsX 90 degrees about the old normal,
-                        // keeping the frame orthogonal and on the same side.
-                        ucsY = ucsX.RotateBy(Util.AtoR(90.0), normal);
+                        // ucsY is rebuilt as the old normal crossed with the new ucsX: square to
+                        // ucsX even when ucsX is tilted out of the old plane, and on the same side.
+                        ucsY = normal.CrossProduct(ucsX).GetNormal();
                         bModif = true;
                     }
                 }

@@ -67,6 +67,22 @@ namespace CalvoNia.Tests
 		}
 
 		[Fact]
+		public void APortTiltedOutOfItsEquipmentsPlaneKeepsItsAxesAtRightAngles()
+		{
+			Host.Run("Equipment", "20,20\n\n\n");
+			McEquipmentObj2 equipment = Host.Objects<McEquipmentObj2>().Single();
+			Host.Run("Port", "10,5\n\n");
+			McConnectorObj2 port = Host.Objects<McConnectorObj2>().Single();
+			port.HasDirection = true;
+			port.Param = new Pelvira.McGeomParam { ID = equipment.ID, Data = 5 };
+			port.AssocFreeXAngle = 0.3;
+			port.AssocFreeNormalAngle = 0.5;
+			port.OnPersistentReactor(equipment.DbEntity, false);
+			Assert.False(port.ucsX.IsCodirectionalTo(Vector3d.XAxis));
+			Assert.Equal(0, port.ucsX.DotProduct(port.ucsY), 6);
+		}
+
+		[Fact]
 		public void APortPlacedIsKeptForTheNextPlacing()
 		{
 			Host.Run("Port", "10,5\n\n");
