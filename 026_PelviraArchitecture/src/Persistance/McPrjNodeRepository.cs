@@ -406,15 +406,11 @@ namespace Pelvira.Architecture.Persistance
             }
 
             /// <summary>
-            /// Null is never stored here, because of the outer check, so SetGroup_Core's null call
-            /// leaves the old group entry in place.
+            /// Null is stored as a cached "no group", as SetGroup_Core does when it erases the group.
             /// </summary>
             public void CacheGroup(string groupKey, IEnumerable<ArchNodeBase> groupNodes)
             {
-                if (groupNodes != null)
-                {
-                    _groups[groupKey] = groupNodes != null ? groupNodes.Select(groupNode => groupNode.Id).ToArray() : null;
-                }
+                _groups[groupKey] = groupNodes != null ? groupNodes.Select(groupNode => groupNode.Id).ToArray() : null;
             }
 
 
