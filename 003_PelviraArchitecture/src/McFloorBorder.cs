@@ -41,7 +41,7 @@ namespace Pelvira.Architecture
 		private Point3d _pntStart = new Point3d(50, 50);
 		private Point3d _pntEnd = new Point3d(50, 50);
 		/// <summary>
-		/// Serialized and exposed as Direction, but drawing and transforms never use it.
+		/// Serialized and exposed as Direction: the side of the rectangle, turned with it.
 		/// </summary>
 		private Vector3d _vecDirection = Vector3d.XAxis;
 
@@ -188,20 +188,20 @@ namespace Pelvira.Architecture
 		{
 			dc.Clear();
 
-			// The zone is the axis-aligned rectangle spanned by the two corners, so Direction does
-			// not rotate it.
-			Polyline3d pl3d = Polyline3d.CreateRectangle(_pntStart, _pntEnd);
+			// The zone is the rectangle spanned by the two corners, its sides along Direction.
+			Polyline3d pl3d = StoreyZoneEntity.CreateRectangle(_pntStart, _pntEnd, _vecDirection);
 			dc.DrawPolyline(pl3d);
 			dc.Color = Color.Blue;
-			// Axis markers scale with the measure scale: with DScale 2 the lines are 2000 units
-			// long with 200-unit arrowheads.
+			// Axis markers, along Direction and square to it, scale with the measure scale: with
+			// DScale 2 the lines are 2000 units long with 200-unit arrowheads.
 			double dScale = DbEntity.DScale;
-			dc.DrawLine(_pntStart, _pntStart +1000*dScale* Vector3d.XAxis);
-			dc.DrawArrow(_pntStart+1000*dScale*Vector3d.XAxis, -Vector3d.XAxis, Arrows.End, 100*dScale);
+			Vector3d xAxis = _vecDirection.GetNormal(), yAxis = Vector3d.ZAxis.CrossProduct(xAxis);
+			dc.DrawLine(_pntStart, _pntStart +1000*dScale* xAxis);
+			dc.DrawArrow(_pntStart+1000*dScale*xAxis, -xAxis, Arrows.End, 100*dScale);
 
 			dc.Color = Color.Red;
-			dc.DrawLine(_pntStart, _pntStart +1000*DbEntity.DScale*Vector3d.YAxis);
-			dc.DrawArrow(_pntStart+1000*dScale*Vector3d.YAxis, -Vector3d.YAxis, Arrows.End, 100*dScale);
+			dc.DrawLine(_pntStart, _pntStart +1000*DbEntity.DScale*yAxis);
+			dc.DrawArrow(_pntStart+1000*dScale*yAxis, -yAxis, Arrows.End, 100*dScale);
 		}
 		#endregion
 
@@ -213,12 +213,13 @@ namespace Pelvira.Architecture
 
 		public override void OnTransform(Matrix3d tfm)
 		{
-			// Both corners are transformed, so rotation keeps only the corners and the rectangle
-			// is rebuilt axis-aligned on redraw.
+			// Both corners and Direction, the rectangle's side, are transformed, so a rotated
+			// rectangle keeps its shape.
 			if (!TryModify())
 				return;
 			_pntStart = _pntStart.TransformBy(tfm);
 			_pntEnd = _pntEnd.TransformBy(tfm);
+			_vecDirection = _vecDirection.TransformBy(tfm);
 		}
 
 		/// <summary>
@@ -327,7 +328,7 @@ namespace Pelvira.Architecture
 
 		public List<Polyline3d> GetArea()
 		{
-			return new List<Polyline3d> { Polyline3d.CreateRectangle(_pntStart, _pntEnd) };
+			return new List<Polyline3d> { StoreyZoneEntity.CreateRectangle(_pntStart, _pntEnd, _vecDirection) };
 		}
 
 		public List<McObjectId> GetInsideObjects()

@@ -137,27 +137,40 @@ namespace Pelvira.Architecture
 
 		public override void OnDraw(GeometryBuilder dc)
 		{
-			// The zone is drawn as the rectangle spanned by the two corners, plus X and Y axis
-			// markers at the start point.
+			// The zone is drawn as the rectangle spanned by the two corners, plus axis markers
+			// along Direction and square to it at the start point.
 			dc.Clear();
 
-			var solid = Polyline3d.CreateRectangle(_pntStart, _pntEnd);
+			var solid = CreateRectangle(_pntStart, _pntEnd, _vecDirection);
 			dc.DrawPolyline(solid);
 
 			dc.Color = Color.Blue;
 			// Marker length and arrow size follow the measure scale; with DScale 1 the axis lines
 			// are 1000 long and the arrowheads 100.
 			double scale = DbEntity.DScale;
-			dc.DrawLine(_pntStart, _pntStart + Vector3d.XAxis * 1000 * scale);
-			dc.DrawArrow(_pntStart + Vector3d.XAxis * 1000 * scale, -Vector3d.XAxis, Arrows.CLOSED, 100 * scale);
+			Vector3d xAxis = _vecDirection.GetNormal(), yAxis = Vector3d.ZAxis.CrossProduct(xAxis);
+			dc.DrawLine(_pntStart, _pntStart + xAxis * 1000 * scale);
+			dc.DrawArrow(_pntStart + xAxis * 1000 * scale, -xAxis, Arrows.CLOSED, 100 * scale);
 
 			dc.Color = Color.Red;
-			dc.DrawLine(_pntStart, _pntStart + Vector3d.YAxis * 1000 * DbEntity.DScale);
-			dc.DrawArrow(_pntStart + Vector3d.YAxis * 1000 * scale, -Vector3d.YAxis, Arrows.CLOSED, 100 * scale);
+			dc.DrawLine(_pntStart, _pntStart + yAxis * 1000 * DbEntity.DScale);
+			dc.DrawArrow(_pntStart + yAxis * 1000 * scale, -yAxis, Arrows.CLOSED, 100 * scale);
 		}
 
 		/// <summary>
-		/// Only the two corners are transformed; the direction vector is left unchanged.
+		/// The rectangle between the two corners, its sides along direction and square to it (for
+		/// McFloorBorder too).
+		/// </summary>
+		internal static Polyline3d CreateRectangle(Point3d start, Point3d end, Vector3d direction)
+		{
+			Matrix3d toZone = Matrix3d.Rotation(Vector3d.XAxis.GetAngleTo(direction, Vector3d.ZAxis), Vector3d.ZAxis, start);
+			Polyline3d rectangle = Polyline3d.CreateRectangle(start, end.TransformBy(toZone.Inverse()));
+			rectangle.TransformBy(toZone);
+			return rectangle;
+		}
+
+		/// <summary>
+		/// The two corners and the direction vector, the rectangle's side, are transformed.
 		/// </summary>
 		public override void OnTransform(Matrix3d tfm)
 		{
@@ -165,9 +178,10 @@ namespace Pelvira.Architecture
 
 			_pntStart = _pntStart.TransformBy(tfm);
 			_pntEnd = _pntEnd.TransformBy(tfm);
+			_vecDirection = _vecDirection.TransformBy(tfm);
 		}
 
-		public List<Polyline3d> GetArea() => new List<Polyline3d>() { Polyline3d.CreateRectangle(_pntStart, _pntEnd) };
+		public List<Polyline3d> GetArea() => new List<Polyline3d>() { CreateRectangle(_pntStart, _pntEnd, _vecDirection) };
 		/// <summary>
 		/// No inside objects are reported, and the rectangle is never cut.
 		/// </summary>

@@ -155,24 +155,25 @@ namespace Pelvira.Architecture
 		{
 			dc.Clear();
 
-            Polyline3d pl = Polyline3d.CreateRectangle(_pntStart, _pntEnd);
+            Polyline3d pl = StoreyZoneEntity.CreateRectangle(_pntStart, _pntEnd, _vecDirection);
 			dc.DrawPolyline(pl);
 
 			dc.Color = Color.Blue;
 			double sc = DbEntity.DScale;
-			// The axis markers are scaled by DScale, so their on-screen length follows the measure
-			// scale set in onCreate; with DScale 1 each axis line is 1000 units long and its
-			// arrowhead 100.
-			dc.DrawLine(_pntStart, _pntStart + Vector3d.XAxis * 1000 * sc);
-			dc.DrawArrow(_pntStart + Vector3d.XAxis * 1000 * sc, -Vector3d.XAxis, Arrows.Open, 100*sc);
+			Vector3d xAxis = _vecDirection.GetNormal(), yAxis = Vector3d.ZAxis.CrossProduct(xAxis);
+			// The axis markers, along the direction and square to it, are scaled by DScale, so
+			// their on-screen length follows the measure scale set in onCreate; with DScale 1 each
+			// axis line is 1000 units long and its arrowhead 100.
+			dc.DrawLine(_pntStart, _pntStart + xAxis * 1000 * sc);
+			dc.DrawArrow(_pntStart + xAxis * 1000 * sc, -xAxis, Arrows.Open, 100*sc);
 
 			dc.Color = Color.Red;
-			dc.DrawLine(_pntStart, _pntStart + Vector3d.YAxis * 1000 * DbEntity.DScale);
-			dc.DrawArrow(_pntStart + Vector3d.YAxis * 1000 * sc, -Vector3d.YAxis, Arrows.Open, 100 * sc);
+			dc.DrawLine(_pntStart, _pntStart + yAxis * 1000 * DbEntity.DScale);
+			dc.DrawArrow(_pntStart + yAxis * 1000 * sc, -yAxis, Arrows.Open, 100 * sc);
 		}
 		
 		/// <summary>
-		/// Only the two corners are transformed; the direction vector is left unchanged.
+		/// The two corners and the direction, the rectangle's side, are transformed.
 		/// </summary>
 		public override void OnTransform(Matrix3d tfm)
         {
@@ -182,6 +183,7 @@ namespace Pelvira.Architecture
 			// Трансформируем угловые точки
 			_pntStart = _pntStart.TransformBy(tfm);
 			_pntEnd = _pntEnd.TransformBy(tfm);
+			_vecDirection = _vecDirection.TransformBy(tfm);
 		}		
 		protected void TransformObjects(Matrix3d tfm)
 		{
@@ -275,11 +277,12 @@ namespace Pelvira.Architecture
 		}
 
         /// <summary>
-        /// The zone area is always a single rectangle spanned by the two corners.
+        /// The zone area is always a single rectangle spanned by the two corners, its sides along
+        /// the direction.
         /// </summary>
         public List<Polyline3d> GetArea()
         {
-            return new List<Polyline3d> { Polyline3d.CreateRectangle(_pntStart, _pntEnd) };
+            return new List<Polyline3d> { StoreyZoneEntity.CreateRectangle(_pntStart, _pntEnd, _vecDirection) };
         }
 
         public List<McObjectId> GetInsideObjects()

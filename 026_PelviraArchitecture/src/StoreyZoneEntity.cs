@@ -184,31 +184,45 @@ namespace Pelvira.Architecture
 			//3D геометрия
 			dc.Clear();
 
-			Polyline3d poly = Polyline3d.CreateRectangle( _pntStart, _pntEnd );
+			Polyline3d poly = CreateRectangle( _pntStart, _pntEnd, _vecDirection );
 			dc.DrawPolyline( poly );
 
 			//Ось направления
 			dc.Color = Color.Blue;
 			double dScale = DbEntity.DScale;
-			// Axis lines are 1000 drawing units times DScale, and arrows are 100 times DScale. For
-			// example, DScale 0.5 gives 500-long axes.
-			dc.DrawLine( _pntStart, _pntStart + Vector3d.XAxis * 1000 * dScale );
-			dc.DrawArrow( _pntStart + Vector3d.XAxis * 1000 * dScale, -Vector3d.XAxis, Arrows.Open90, 100 * dScale );
+			Vector3d xAxis = _vecDirection.GetNormal(), yAxis = Vector3d.ZAxis.CrossProduct( xAxis );
+			// Axis lines, along Direction and square to it, are 1000 drawing units times DScale,
+			// and arrows are 100 times DScale. For example, DScale 0.5 gives 500-long axes.
+			dc.DrawLine( _pntStart, _pntStart + xAxis * 1000 * dScale );
+			dc.DrawArrow( _pntStart + xAxis * 1000 * dScale, -xAxis, Arrows.Open90, 100 * dScale );
 			dc.Color = Color.Red;
-			dc.DrawLine( _pntStart, _pntStart + Vector3d.YAxis * 1000 * DbEntity.DScale );
-			dc.DrawArrow( _pntStart + Vector3d.YAxis * 1000 * dScale, -Vector3d.YAxis, Arrows.Open90, 100 * dScale );
+			dc.DrawLine( _pntStart, _pntStart + yAxis * 1000 * DbEntity.DScale );
+			dc.DrawArrow( _pntStart + yAxis * 1000 * dScale, -yAxis, Arrows.Open90, 100 * dScale );
+		}
+
+		/// <summary>
+		/// The rectangle between the two corners, its sides along direction and square to it (for
+		/// McFloorBorder too).
+		/// </summary>
+		internal static Polyline3d CreateRectangle( Point3d start, Point3d end, Vector3d direction )
+		{
+			Matrix3d toZone = Matrix3d.Rotation( Vector3d.XAxis.GetAngleTo( direction, Vector3d.ZAxis ), Vector3d.ZAxis, start );
+			Polyline3d poly = Polyline3d.CreateRectangle( start, end.TransformBy( toZone.Inverse() ) );
+			poly.TransformBy( toZone );
+			return poly;
 		}
 
 		//-----------------------------------------------------------------------------
 		//Трансформирование пользовательского объекта
 		public override void OnTransform( Matrix3d tfm )
 		{
-			// The rectangle is stored as two corners only, so rotation changes the corners, but
-			// Direction is not transformed.
+			// The rectangle is stored as two corners and Direction, its side, so all three are
+			// transformed.
 			if( !TryModify() ) return;
 			//Трансформирование данных пользовательского объекта
 			_pntStart = _pntStart.TransformBy( tfm );
 			_pntEnd = _pntEnd.TransformBy( tfm );
+			_vecDirection = _vecDirection.TransformBy( tfm );
 		}
 
 		protected void TransformObjects( Matrix3d tfm )
@@ -321,12 +335,12 @@ namespace Pelvira.Architecture
 		#region IAreaObject Members
 
 		/// <summary>
-		/// The area is always a single axis-aligned rectangle between the two corners, ignoring
+		/// The area is always a single rectangle between the two corners, its sides along
 		/// Direction.
 		/// </summary>
 		public System.Collections.Generic.List<Polyline3d> GetArea()
 		{
-			return new System.Collections.Generic.List<Polyline3d> { Polyline3d.CreateRectangle( _pntStart, _pntEnd ) };
+			return new System.Collections.Generic.List<Polyline3d> { CreateRectangle( _pntStart, _pntEnd, _vecDirection ) };
 		}
 
 		public System.Collections.Generic.List<McObjectId> GetInsideObjects()

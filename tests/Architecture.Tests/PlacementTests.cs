@@ -75,5 +75,24 @@ namespace Architecture.Tests
 				Assert.Equal(new[] { style.Id, Guid.Empty }, plan.GetProducts<SlabNode>().Select(slab => slab.StyleId).ToArray());
 			}
 		}
+
+		/// <summary>A storey plan zone (either of its two classes) turned by 30 degrees keeps its shape, turned.</summary>
+		[Fact]
+		public void AStoreyZoneTurnedKeepsItsRectangleTurned()
+		{
+			StoreyZoneEntity zone = new StoreyZoneEntity();
+			McFloorBorder border = new McFloorBorder();
+			zone.End = border.End = new Point3d(4000, 3000, 0);
+			zone.Position = border.Position = Point3d.Origin;
+			Matrix3d turn = Matrix3d.Rotation(Math.PI / 6, Vector3d.ZAxis, Point3d.Origin);
+			foreach (Pelvira.CustomObjectBase.McCustomBase placed in new Pelvira.CustomObjectBase.McCustomBase[] { zone, border })
+			{
+				placed.DbEntity.AddToCurrentDocument();
+				Assert.True(placed.DbEntity.Transform(turn));
+				Point3d[] area = ((Pelvira.DataServices.IAreaObject)placed).GetArea().Single().Points.ToArray();
+				foreach (Point3d corner in new[] { new Point3d(0, 0, 0), new Point3d(4000, 0, 0), new Point3d(4000, 3000, 0), new Point3d(0, 3000, 0) })
+					Assert.Contains(area, point => point.DistanceTo(corner.TransformBy(turn)) < 1e-6);
+			}
+		}
 	}
 }
