@@ -126,5 +126,15 @@ namespace LorreVan.Tests
 			System.Collections.Generic.IEnumerable<MaterialLayer> layers = new MaterialLayerSet(new Model(XbimSchemaVersion.Ifc2X3), new[] { new MaterialLayer(50, null, MaterialLayerType.UnventilatedAirGap) });
 			Assert.Equal(MaterialLayerType.UnventilatedAirGap, layers.Single().IsAir);
 		}
+
+		[Fact]
+		public void AWallJustifiedRightReportsItsLayersJustifiedRight()
+		{
+			var model = new Model(XbimSchemaVersion.Ifc2X3);
+			var storey = new Project(model, "House").CreateBuilding().CreateStorey();
+			var layers = new MaterialLayerSet(model, new[] { new MaterialLayer(300, new Material(model, "Brick")) }, "Wall 300");
+			var wall = new LineWall(storey, layers, 3000, new Point3d(0, 0, 0), new Point3d(6000, 0, 0), MaterialJustify.Right);
+			Assert.Equal(MaterialJustify.Right, wall.Materials.Justify);
+		}
 	}
 }

@@ -114,9 +114,9 @@ namespace LorreVan
 			if (Precision.IsEqual(model, thickness / 2, Math.Abs(offsetFromBaseLine)))
 				calcJustify = MaterialJustify.Center;
 			else if (Precision.IsEqual(model, offsetFromBaseLine, 0))
-				calcJustify = posAlignment ? MaterialJustify.Left : MaterialJustify.Right;
-			else if (Precision.IsEqual(model, Math.Abs(offsetFromBaseLine), Math.Abs(thickness)))
 				calcJustify = posAlignment ? MaterialJustify.Right : MaterialJustify.Left;
+			else if (Precision.IsEqual(model, Math.Abs(offsetFromBaseLine), Math.Abs(thickness)))
+				calcJustify = posAlignment ? MaterialJustify.Left : MaterialJustify.Right;
 			else
 				calcJustify = MaterialJustify.FromBaseline;
 			return calcJustify;
