@@ -136,5 +136,13 @@ namespace LorreVan.Tests
 			var wall = new LineWall(storey, layers, 3000, new Point3d(0, 0, 0), new Point3d(6000, 0, 0), MaterialJustify.Right);
 			Assert.Equal(MaterialJustify.Right, wall.Materials.Justify);
 		}
+
+		[Fact]
+		public void AnAddressGivenNewLinesHoldsOnlyTheNewLines()
+		{
+			var address = new PostalAddress(new Model(XbimSchemaVersion.Ifc4), new[] { "Old street 1" });
+			address.AddressLines = new[] { "New street 2" };
+			Assert.Equal(new[] { "New street 2" }, address.AddressLines);
+		}
 	}
 }

@@ -109,13 +109,11 @@ namespace LorreVan
                 Model.beginTransaction("Setting Address Lines");
                 try
                 {
-                    // A null or empty value clears all lines; a non-empty value is appended to the
-                    // existing lines rather than replacing them, so setting ["A"] on a list
-                    // holding ["B"] yields ["B", "A"].
+                    // A null or empty value clears all lines; a non-empty value replaces the
+                    // existing lines, so setting ["A"] on a list holding ["B"] yields ["A"].
+                    Native.AddressLines.Clear();
                     if (value != null && value.Count() > 0)
                         Native.AddressLines.AddRange(value.Select(s => new IfcLabel(s)));
-                    else
-                        Native.AddressLines.Clear();
                 }
                 finally
                 {
