@@ -20,11 +20,10 @@ namespace LorreVan.Technological
 
         #endregion
 
-        protected IIfcPipeFittingType Template
+        protected IIfcDuctFittingType Template
         {
-            // The cast yields null unless the template is an IIfcPipeFittingType; a duct fitting
-            // typed with a duct fitting type reads null here.
-            get { return base.Template as IIfcPipeFittingType; }
+            // The cast yields null unless the template is an IIfcDuctFittingType.
+            get { return base.Template as IIfcDuctFittingType; }
         }
     }
 }
