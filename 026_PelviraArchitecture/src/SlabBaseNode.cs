@@ -13,6 +13,7 @@ namespace Pelvira.Architecture
         public int Index { get; set; }
         public string Comment { get; set; }
         public ContourNode Element { get; set; }
+        public SlabElementEmbeddingType EmbeddingType { get; set; }
     }
 
     internal abstract class SlabBaseNode : MaterialProductNode
@@ -175,15 +176,15 @@ namespace Pelvira.Architecture
                 var embNode = (ContourNode)embElPosNode.GetProductInstanceOn(FloorPlan);
                 if (embNode == null) continue;//если не найдено, то уходим на следующую итерацию
                 var embElComment = Position.GetProperty("slab_emb_el_comment" + embElNumSuffix, String.Empty);
-                // The embedding type is read, with Opening as the default, but it is not put into
-                // the result.
+                // The embedding type is read, with Opening as the default.
                 var embElType = Position.GetProperty("slab_emb_el_type" + embElNumSuffix, SlabElementEmbeddingType.Opening);
 
                 var newNodeItem = new SlabNodeEmbeddedElement()
                 {
                     Index = embElNumSuffixNumVal,
                     Comment = embElComment,
-                    Element = embNode
+                    Element = embNode,
+                    EmbeddingType = embElType
                 };
                 res.Add(newNodeItem);
             }

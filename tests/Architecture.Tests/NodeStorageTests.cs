@@ -143,5 +143,19 @@ namespace Architecture.Tests
 				Assert.Equal("Plan 1", copy.Name);
 			}
 		}
+
+		/// <summary>An element embedded in a slab reads back with the embedding type it was given.</summary>
+		[Fact]
+		public void AnElementEmbeddedInASlabReadsBackWithItsEmbeddingType()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				var plan = BuildProject(solution).Sites.Single().Buildings.Single().Storeys.Single().FloorPlans.Single();
+				var slab = new SlabNode(plan);
+				slab.AddEmbeddedElement(new ContourNode(plan), "Niche", SlabElementEmbeddingType.Concave);
+				Assert.Equal(SlabElementEmbeddingType.Concave, slab.GetEmbeddedElements().Single().EmbeddingType);
+			}
+		}
 	}
 }

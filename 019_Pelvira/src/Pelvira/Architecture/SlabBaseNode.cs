@@ -181,7 +181,8 @@ namespace Pelvira.Architecture
                     {
                         Index = order,
                         Comment = comment,
-                        Element = embElem
+                        Element = embElem,
+                        EmbeddingType = embType
                     };
                     res.Add(res1);
                 }

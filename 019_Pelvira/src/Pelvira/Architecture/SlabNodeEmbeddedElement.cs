@@ -11,6 +11,8 @@ namespace Pelvira.Architecture
 
         public ContourNode Element { get; set; }
 
+        public SlabElementEmbeddingType EmbeddingType { get; set; }
+
         public SlabNodeEmbeddedElement()
         {
         }
