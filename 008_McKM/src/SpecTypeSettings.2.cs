@@ -30,6 +30,8 @@ namespace McKM
 		private const string m_ShowHolesXmlAttr = "ShowHoles";
 		private const string m_MarkNoteTypeXmlAttr = "MarkNoteType";
 		private const string m_MarkContentTypeXmlAttr = "MarkContentType";
+		private const string m_BoltedConnMarkNoteTypeXmlAttr = "BoltedConnMarkNoteType";
+		private const string m_BoltedConnMarkContentTypeXmlAttr = "BoltedConnMarkContentType";
 
 		// version
 		private const int m_Major = 1;
@@ -2235,10 +2237,10 @@ namespace McKM
 			if (SpecTypeSettings.AreBoltedConnectionMarkNoteTypeRequired(this.m_ID))
 			{
 				// MarkNoteType="..."
-				XmlAttribute xmlDefValueMarkNoteType = xDoc.CreateAttribute(m_MarkNoteTypeXmlAttr);
+				XmlAttribute xmlDefValueMarkNoteType = xDoc.CreateAttribute(SpecTypeSettings.AreMarkNoteTypeRequired(this.m_ID) ? m_BoltedConnMarkNoteTypeXmlAttr : m_MarkNoteTypeXmlAttr);
 				// The bolted-connection mark note uses the same attribute name as the KmObject
-				// mark note. The two are told apart on reading only by which predicates the
-				// SpecTypeID satisfies.
+				// mark note, except for a type that has both (a Part with a Plate subtype), which
+				// writes it as BoltedConnMarkNoteType.
 				KmBoltedConnectionInstance.MarkNoteType markNoteType;
 				this.m_BoltedConnMarkNoteType_Dict.TryGetValue(McObjectId.Null, out markNoteType);
 				XmlText xmlValueMarkNoteType = xDoc.CreateTextNode(markNoteType.ToString());
@@ -2249,8 +2251,8 @@ namespace McKM
 
 			if (SpecTypeSettings.AreBoltedConnectionMarkContentTypeRequired(this.m_ID))
 			{
-				// MarkContentType="..."
-				XmlAttribute xmlDefValueMarkContentType = xDoc.CreateAttribute(m_MarkContentTypeXmlAttr);
+				// MarkContentType="..." (BoltedConnMarkContentType="..." for a type that has both)
+				XmlAttribute xmlDefValueMarkContentType = xDoc.CreateAttribute(SpecTypeSettings.AreMarkContentTypeRequired(this.m_ID) ? m_BoltedConnMarkContentTypeXmlAttr : m_MarkContentTypeXmlAttr);
 				KmBoltedConnectionInstance.MarkNoteFlags markContentType;
 				// When ObjTypeID is missing, TryGetValue leaves the flags at
 				// default(MarkNoteFlags).
@@ -2407,10 +2409,9 @@ namespace McKM
 			{
 				// m_BoltedConnMarkNoteType_Dict entries
 
-				XmlNode nodeMarkNoteType = attrColl.GetNamedItem(m_MarkNoteTypeXmlAttr);
-				// Reads the shared MarkNoteType attribute as a bolted-connection value. If the
-				// type also satisfies AreMarkNoteTypeRequired, the same text is parsed as both
-				// enums.
+				XmlNode nodeMarkNoteType = attrColl.GetNamedItem(SpecTypeSettings.AreMarkNoteTypeRequired(m_ID) ? m_BoltedConnMarkNoteTypeXmlAttr : m_MarkNoteTypeXmlAttr);
+				// Reads the shared MarkNoteType attribute as a bolted-connection value, or
+				// BoltedConnMarkNoteType if the type also satisfies AreMarkNoteTypeRequired.
 				if (nodeMarkNoteType != null)
 					m_BoltedConnMarkNoteType_Dict[McObjectId.Null] = (KmBoltedConnectionInstance.MarkNoteType)Enum.Parse(typeof(KmBoltedConnectionInstance.MarkNoteType), nodeMarkNoteType.Value);
 			}
@@ -2419,7 +2420,7 @@ namespace McKM
 			{
 				// m_BoltedConnMarkContentType_Dict entries
 
-				XmlNode nodeMarkContentType = attrColl.GetNamedItem(m_MarkContentTypeXmlAttr);
+				XmlNode nodeMarkContentType = attrColl.GetNamedItem(SpecTypeSettings.AreMarkContentTypeRequired(m_ID) ? m_BoltedConnMarkContentTypeXmlAttr : m_MarkContentTypeXmlAttr);
 				if (nodeMarkContentType != null)
 					m_BoltedConnMarkContentType_Dict[BoltedConnectionCompID.ObjTypeID] = (KmBoltedConnectionInstance.MarkNoteFlags)Enum.Parse(typeof(KmBoltedConnectionInstance.MarkNoteFlags), nodeMarkContentType.Value);
 			}

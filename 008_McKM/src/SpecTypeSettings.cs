@@ -34,6 +34,8 @@ namespace McKM
 
         private const string m_MarkContentTypeXmlAttr = "MarkContentType";
 
+        private const string m_BoltedConnMarkNoteTypeXmlAttr = "BoltedConnMarkNoteType";
+
         /// <summary>
         /// Written into both the stream and the XML. Readers refuse any other major. Readers gate
         /// whole sections on the minor, so a new stream section needs a higher m_Minor.
@@ -2366,7 +2368,9 @@ namespace McKM
 
             if (AreBoltedConnectionMarkNoteTypeRequired(m_ID))
             {
-                XmlAttribute markNoteType = xDoc.CreateAttribute(m_MarkNoteTypeXmlAttr);
+                // A type that has the KmObject mark note too (a Part with a Plate subtype) writes
+                // this one as BoltedConnMarkNoteType.
+                XmlAttribute markNoteType = xDoc.CreateAttribute(AreMarkNoteTypeRequired(m_ID) ? m_BoltedConnMarkNoteTypeXmlAttr : m_MarkNoteTypeXmlAttr);
 
                 KmBoltedConnectionInstance.MarkNoteType markNoteTypeForNull;
                 m_BoltedConnMarkNoteType_Dict.TryGetValue(McObjectId.Null, out markNoteTypeForNull);
@@ -2532,7 +2536,7 @@ namespace McKM
 
             if (AreBoltedConnectionMarkNoteTypeRequired(m_ID))
             {
-                XmlNode markNoteTypeNode = atrColl.GetNamedItem(m_MarkNoteTypeXmlAttr);
+                XmlNode markNoteTypeNode = atrColl.GetNamedItem(AreMarkNoteTypeRequired(m_ID) ? m_BoltedConnMarkNoteTypeXmlAttr : m_MarkNoteTypeXmlAttr);
                 if (markNoteTypeNode != null)
                 {
                     m_BoltedConnMarkNoteType_Dict[McObjectId.Null]

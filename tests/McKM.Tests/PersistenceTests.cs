@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Xml;
 using McKM.Facade;
 using Pelvira;
 using Pelvira.AplicationServices;
@@ -92,6 +93,29 @@ namespace McKM.Tests
 			context.CurrentObject = copy;
 			Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
 			Assert.Equal(250, copy.Len_l7);
+		}
+
+		/// <summary>The settings of a Part type with a Plate subtype, which has both kinds of mark note, written to XML and read back.</summary>
+		[Fact]
+		public void APartTypeWithAPlateSubtypeComesBackFromXmlWithBothMarkNotes()
+		{
+			SpecTypeSettings settings = new SpecTypeSettings(new SpecTypeID("Part", "Plate"));
+			settings.SetMarkNoteType(KmObject.KmMarkNoteType.kPositionNote);
+			settings.SetMarkContentType(KmObject.KmMarkContentType.kDesignation);
+			settings.SetBoltedConnMarkNoteType(KmBoltedConnectionInstance.MarkNoteType.Comb);
+			settings.SetBoltedConnMarkContentType(KmBoltedConnectionInstance.MarkNoteFlags.Standard);
+			XmlDocument doc = new XmlDocument();
+			XmlElement projection = doc.CreateElement("Projection");
+			Assert.Equal(hresult.s_Ok, settings.write(doc, projection));
+			Assert.Equal(hresult.s_Ok, SpecTypeSettings.ReadFromXml(out SpecTypeSettings read, (XmlElement)projection.FirstChild));
+			read.GetMarkNoteType(out KmObject.KmMarkNoteType note, out _);
+			read.GetMarkContentType(out KmObject.KmMarkContentType content, out _);
+			read.GetBoltedConnMarkNoteType(out KmBoltedConnectionInstance.MarkNoteType boltedNote, out _);
+			read.GetBoltedConnMarkContentType(out KmBoltedConnectionInstance.MarkNoteFlags boltedContent, out _);
+			Assert.Equal(KmObject.KmMarkNoteType.kPositionNote, note);
+			Assert.Equal(KmObject.KmMarkContentType.kDesignation, content);
+			Assert.Equal(KmBoltedConnectionInstance.MarkNoteType.Comb, boltedNote);
+			Assert.Equal(KmBoltedConnectionInstance.MarkNoteFlags.Standard, boltedContent);
 		}
 
 		[Fact]
