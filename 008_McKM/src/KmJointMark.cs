@@ -598,7 +598,7 @@ namespace McKM
 
 		//данные файлового потока	
 		const short curMajor = 2;
-		const short curMinor = 2;
+		const short curMinor = 3;
 
 		//данные потока свойств
 		const int infoMajor = 1;
@@ -720,6 +720,8 @@ namespace McKM
 
 			S.PutBool(m_bHideMark);
 
+			S.PutInt((int)m_currentMarkType);
+
 			//end 
 			S.WriteVersionBlockEnd();
 
@@ -766,6 +768,13 @@ namespace McKM
 			if (minor > 1)
 			{
 				if (!S.GetBool(out m_bHideMark)) return hresult.e_Fail;
+			}
+			m_currentMarkType = JointMarkerType.Rhomb;
+			if (minor > 2)
+			{
+				int markType;
+				if (!S.GetInt(out markType)) return hresult.e_Fail;
+				m_currentMarkType = (JointMarkerType)markType;
 			}
 			
 

@@ -95,6 +95,16 @@ namespace McKM.Tests
 			Assert.Equal(250, copy.Len_l7);
 		}
 
+		/// <summary>A joint marker drawn as a circle, written and read back as a new marker.</summary>
+		[Fact]
+		public void AJointMarkerComesBackWithItsMarkerType()
+		{
+			KmJointMark marker = new KmJointMark();
+			object stored = null;
+			Assert.True(marker.SetPropertyValue("markType", Resources.Strings.JMCircle, ref stored));
+			Assert.Equal(Resources.Strings.JMCircle, WrittenAndReadBack(marker).GetProperty("markType").GetValue());
+		}
+
 		/// <summary>The settings of a Part type with a Plate subtype, which has both kinds of mark note, written to XML and read back.</summary>
 		[Fact]
 		public void APartTypeWithAPlateSubtypeComesBackFromXmlWithBothMarkNotes()
