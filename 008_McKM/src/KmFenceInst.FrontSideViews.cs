@@ -634,9 +634,9 @@ namespace McKM
             sta_point = m_baseLine.StartPoint + Vector3d.YAxis * m_H;
             res.AddRange(GetElementGeomForCondView(sta_point, a_sta_sht_h, Vector3d.YAxis));
 
-            // A middle element is drawn only when m_h1 is above tolerance. The post line is then
-            // split into segments between the element symbols.
-            if (Util.FGT(m_h1, 0, KmUtil.dTol))
+            // A middle element is drawn only when it is on and m_h1 is above tolerance. The post
+            // line is then split into segments between the element symbols.
+            if (IsIntermediateElementOn && Util.FGT(m_h1, 0, KmUtil.dTol))
             {
                 Point3d sta_point2 = sta_point - Vector3d.YAxis * m_h1;
                 res.AddRange(GetElementGeomForCondView(sta_point2, a_sta_sht_h, Vector3d.YAxis));

@@ -1,6 +1,7 @@
 using System.Linq;
 using McKM.Facade;
 using Pelvira;
+using Pelvira.CustomObjectBase;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
@@ -76,6 +77,20 @@ namespace McKM.Tests
 			KmPileInst[] piles = Placed<KmPileInst>().OrderBy(p => p.PositionNum).ToArray();
 			Assert.Equal(new[] { 1, 2 }, piles.Select(p => p.PositionNum));
 			Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(5000, 0, 0) }, piles.Select(Origin));
+		}
+
+		/// <summary>A fence's conditional side view with the intermediate element switched off.</summary>
+		[Fact]
+		public void AFenceSideViewWithoutItsIntermediateElementDrawsNoSymbolOfIt()
+		{
+			var fence = new KmFenceInst();
+			RunBehindTheGate(() => Assert.True(Place(fence, McEntity.PlaceFlags.Normal)), "LinearContour", "0,0", "5000,0");
+			fence.ViewTypeValue = KmFenceInst.ViewType.Side;
+			fence.IsIntermediateElementOn = false;
+			var drawn = new GeometryBuilder();
+			fence.OnDraw(drawn);
+			// the handrail's symbol and the post from it down to the base, as with no height h1
+			Assert.Equal(2, drawn.Drawn.Count);
 		}
 	}
 }
