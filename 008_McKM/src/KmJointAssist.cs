@@ -302,6 +302,7 @@ namespace McKM
             List<McObjectId> collisionMarkIds = new List<McObjectId>();
 
             m_viewInst = null;
+            m_originObjIds.Clear();
             HashSet<McObjectId> viewInstIds = new HashSet<McObjectId>();
             foreach (McObjectId objId in allObjIds)
             {
