@@ -1325,6 +1325,7 @@ namespace McKM
 
                     // Delete the copy of old joint to generate new one.
                     funcDeleteJoint(jointCopy);
+                    jointCopy = null;
                     iCurrentJointConfiguration = 0;
 
                     if (currentConfigurations != null)
