@@ -1351,7 +1351,7 @@ namespace McKM
                     return 0;
                 }
 
-                if (result.Result == InputResult.ResultCode.Normal)
+                if (result.Result == InputResult.ResultCode.Enter)
                 {
                     int iCopiesCount = copyJointIds.Count;
                     if (outputJointCopyIds != null)
