@@ -183,15 +183,6 @@ namespace Pelvira.Units
             // error text.
             outValue = "*ERROR*NOT*PARSED*";
 
-            MeasureItemDB db = MeasureItemDB.Get();
-            MeasureItem inputMeasureUnit = db.GetItem(MeasureCategory.Angular, inputUnit);
-            if (inputMeasureUnit == null)
-            {
-                // The *srcValue* is in the internal programming language units - RADIANS
-                return false;
-            }
-            
-
             // use default values if default is specified
             if (g_defaultsGetter != null)
             {
@@ -221,6 +212,14 @@ namespace Pelvira.Units
                     inputUnit = Name.Gradians;
                 else // Everything else is always in degrees
                     inputUnit = Name.Degrees;
+            }
+
+            MeasureItemDB db = MeasureItemDB.Get();
+            MeasureItem inputMeasureUnit = db.GetItem(MeasureCategory.Angular, inputUnit);
+            if (inputMeasureUnit == null)
+            {
+                // The *srcValue* is in the internal programming language units - RADIANS
+                return false;
             }
 
             // Any value still at its Default marker means no document defaults were available, and

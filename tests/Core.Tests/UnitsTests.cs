@@ -87,6 +87,14 @@ namespace Core.Tests
 		}
 
 		[Fact]
+		public void AnAngleInTheDefaultUnitIsTakenInTheUnitOfItsMode()
+		{
+			string text;
+			Assert.True(UnitUtils.Ang2Str(Math.PI / 6, out text, 0, 0, AngularMode.Radians, Name.Default, 4, AngularSuppressZero.DisplayAll, DisplayFormat.UsingSpaces));
+			Assert.Equal("0.5236r", text);
+		}
+
+		[Fact]
 		public void AreasAndVolumesConvertBothWays()
 		{
 			string text;
