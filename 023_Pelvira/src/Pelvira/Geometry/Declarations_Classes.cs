@@ -196,28 +196,30 @@ namespace Pelvira.Geometry
         public unsafe double SizeByZ { get { return GeBoundBlock.jdp(m_pboundBlock); } }
 
         /// <summary>
-        /// The native call scales the left operand in place before the copy is made, so after "b *
-        /// 2" both b and the result hold the scaled block. A null operand yields null rather than
+        /// The native call scales the copy's own block, so after "b * 2" b keeps its state and
+        /// only the result holds the scaled block. A null operand yields null rather than
         /// throwing.
         /// </summary>
         public unsafe static BoundBlock operator *(BoundBlock obj, double scale)
         {
             if (ReferenceEquals(obj, null))
                 return null;
-            GeBoundBlock.jdm(obj.m_pboundBlock, scale);
-            return new BoundBlock(obj);
+            BoundBlock result = new BoundBlock(obj);
+            GeBoundBlock.jdm(result.m_pboundBlock, scale);
+            return result;
         }
 
         /// <summary>
-        /// Like the multiply operator, this divides the left operand in place and then copies it; a
+        /// Like the multiply operator, this copies the left operand and divides the copy; a
         /// null operand yields null.
         /// </summary>
         public unsafe static BoundBlock operator /(BoundBlock obj, double scale)
         {
             if (ReferenceEquals(obj, null))
                 return null;
-            GeBoundBlock.jdl(obj.m_pboundBlock, scale);
-            return new BoundBlock(obj);
+            BoundBlock result = new BoundBlock(obj);
+            GeBoundBlock.jdl(result.m_pboundBlock, scale);
+            return result;
         }
         #endregion Static functions
 
