@@ -122,8 +122,15 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static BstrWrapper* AssignBstr(BstrWrapper* left, BstrWrapper* right)
 	{
-		*(long*)left = *(long*)right;
+		// The right block gains its reference before the old left one is released, so a
+		// wrapper assigned its own block keeps it.
+		ulong data = (ulong)(*(long*)right);
+		if (data != 0L)
+		{
+			AddRefBstrData((BstrWrapper.Data_t*)data);
+		}
 		ReleaseBstr2(left);
+		*(long*)left = *(long*)right;
 		return left;
 	}
 
