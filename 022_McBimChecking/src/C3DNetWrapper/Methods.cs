@@ -1711,18 +1711,21 @@ namespace McBimChecking.C3DNetWrapper
             }
             else
             {
-                // When the boxes are apart and their distance is already below the minimum, the
-                // pair is recorded from the box distance alone. The exact distance is computed
-                // only to fill Output, and only when it also falls below the minimum.
+                // The box distance is only a lower bound of the solids' distance: when the boxes
+                // are apart and closer than the minimum, the exact distance is computed, and the
+                // pair is recorded unless it is found and reaches the minimum. Output gets the
+                // exact distance when it is found below the minimum.
                 if (Util.FLT(GetDistanceBetweenItemCubes(leftCube.xMin, leftCube.yMin, leftCube.zMin, leftCube.xMax, leftCube.yMax, leftCube.zMax, false,
                     rightCube.xMin, rightCube.yMin, rightCube.zMin, rightCube.xMax, rightCube.yMax, rightCube.zMax, false, tolerance), minDistance, tolerance))
                 {
+                    double dist = GetDistanceBetweenItems(itemLeft.Solid.shell, itemRight.Solid.shell, tolerance);
+                    if (Util.FGE(dist, 0, tolerance) && Util.FGE(dist, minDistance, tolerance))
+                        return result;
                     result = false;
                     JsReportCheckEntry entry = new JsReportCheckEntry(minDistance.ToString(),
                         new List<string>() { itemLeft.IfcGlobalId }, new List<string>() { itemRight.IfcGlobalId });
                     if (isCalculateDistanceAccurate)
                     {
-                        double dist = GetDistanceBetweenItems(itemLeft.Solid.shell, itemRight.Solid.shell, tolerance);
                         if (Util.FGE(dist, 0, tolerance) && Util.FLT(dist, minDistance, tolerance))
                         {
                             entry.Output = dist.ToString();
@@ -1784,10 +1787,11 @@ namespace McBimChecking.C3DNetWrapper
             else
             {
                 // The solids are at least as far apart as their boxes. A box distance above the
-                // maximum therefore already means the solids exceed it, and the exact distance is
-                // needed only for Output.
+                // maximum therefore already means the solids exceed it; below it, only the exact
+                // distance, where found, can show that they do.
                 if (Util.FGT(GetDistanceBetweenItemCubes(leftCube.xMin, leftCube.yMin, leftCube.zMin, leftCube.xMax, leftCube.yMax, leftCube.zMax, false,
-                    rightCube.xMin, rightCube.yMin, rightCube.zMin, rightCube.xMax, rightCube.yMax, rightCube.zMax, false, tolerance), maxDistance, tolerance))
+                    rightCube.xMin, rightCube.yMin, rightCube.zMin, rightCube.xMax, rightCube.yMax, rightCube.zMax, false, tolerance), maxDistance, tolerance) ||
+                    Util.FGT(GetDistanceBetweenItems(itemLeft.Solid.shell, itemRight.Solid.shell, tolerance), maxDistance, tolerance))
                 {
                     result = false;
                     JsReportCheckEntry entry = new JsReportCheckEntry(maxDistance.ToString(),
