@@ -130,6 +130,14 @@ namespace Geometry.Tests
 		}
 
 		[Fact]
+		public void TextIsOfItsBaseEntityKind()
+		{
+			TextGeom text = new TextGeom();
+			Assert.True(text.IsKindOf(GeEntityId.geTextGeom) && text.IsKindOf(GeEntityId.geEntity3d));
+			Assert.False(text.IsKindOf(GeEntityId.geCurve3d));
+		}
+
+		[Fact]
 		public void MeshEdgeOutsideTheGridIsRefused()
 		{
 			Mesh grid = new Mesh(3, 4);

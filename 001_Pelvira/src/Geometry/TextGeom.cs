@@ -390,8 +390,8 @@ namespace Pelvira.Geometry
 		/// <param name="entType">Тип требуемого объекта</param>
 		/// <returns>Истина - объект имеет заданный тип,  Ложь -в противном случае</returns>
         {
-            // Matches only the exact text-geometry id; any other id returns false.
-            return (entType == GeEntityId.geTextGeom);
+            // Matches the text-geometry id and its base kind, the 3D entity id.
+            return (entType == GeEntityId.geTextGeom || entType == GeEntityId.geEntity3d);
         }//IsKindOf
 
         //--------------------------------------------------         

@@ -358,8 +358,8 @@ namespace Pelvira.Geometry
         /// <returns>true - данный класс наследует грани указанного класса</returns>
 		public override bool IsKindOf(GeEntityId entType)
 		{
-			// Matches only geTextGeom itself and not any base kind such as geEntity3d.
-			return (entType == GeEntityId.geTextGeom);
+			// Matches geTextGeom itself and its base kind geEntity3d.
+			return (entType == GeEntityId.geTextGeom || entType == GeEntityId.geEntity3d);
 		}
 
 		/// <summary>
