@@ -2212,6 +2212,10 @@ namespace McKM
                                 result.Result = InputResult.ResultCode.Normal;
                             }
                             m_currentMode = CmdMode.SecondPoint;
+                            if (result.Result == InputResult.ResultCode.Normal)
+                            {
+                                continue;
+                            }
                             break;
                     }
                     if (result.Result == InputResult.ResultCode.Cancel)

@@ -57,6 +57,18 @@ namespace McKM.Tests
 		}
 
 		[Fact]
+		public void ARectangularContourWhoseWidthIsLeftEmptyAtItsSizesTakesItsSecondPoint()
+		{
+			DataService.GetFolder(@"DB\BearingStructures\ReinforcedConcrete", true);
+			RfContourInstance.s_bLengthInitByUser = RfContourInstance.s_bWidthInitByUser = false;
+			// stRfContour: its length typed at the sizes option, its width left empty, then the second point and no holes
+			string printed = RunBehindTheGate(() => Assert.Equal(hresult.s_Ok, new RfContourInstance().PlaceObject()),
+				Resources.Strings.Rectangular, "0,0", "S", "3000", "", "3000,2000", "N");
+			Assert.Equal(2, printed.Split('\n').Count(l => l.StartsWith(Resources.Strings.SpecifySecondPoint)));
+			Assert.Single(printed.Split('\n'), l => l.StartsWith(Resources.Strings.AddHoles));
+		}
+
+		[Fact]
 		public void ABarSharingItsPositionTakesTheNewPositionGivenIt()
 		{
 			DataService.GetFolder(@"DB\BearingStructures\ReinforcedConcrete", true);
