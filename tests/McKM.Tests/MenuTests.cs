@@ -54,6 +54,15 @@ namespace McKM.Tests
 		}
 
 		[Fact]
+		public void PickingTheFaceOfTheArrayEndsAtTheFinishKeyword()
+		{
+			// the property panel's selector asks for a point on a face until one is picked, Enter or finish
+			NativeHost.Input = new System.IO.StringReader("finish\n\n");
+			new KmThreadedFasteningInstance().RunSelector();
+			Assert.Single(Printed.ToString().Split('\n'), l => l.StartsWith("Укажите точку на плоскости для вставки"));
+		}
+
+		[Fact]
 		public void BackReturnsToTheMainMenuAndUndoEndsItUnfinished()
 		{
 			var fastening = new KmThreadedFasteningInstance();

@@ -38,7 +38,7 @@ namespace McKM.Selectors
             {
                 _jig = CreateInputJig(OnMouseMove);
                 InputResult result;
-                // Any result other than kOk, kReturn or kEntityOut prompts again.
+                // Any result other than a pick, Enter or the finish keyword prompts again.
                 do
                 {
                     result = _jig.GetEntity(Title, (uint)GeometryType);
@@ -48,7 +48,7 @@ namespace McKM.Selectors
                         OnSelect(result.ObjectId, result.Point);
                         break;
                     }
-                    else if (result.Result == InputResult.ResultCode.Enter)
+                    else if (result.Result == InputResult.ResultCode.Enter || result.Result == InputResult.ResultCode.Command)
                     {
                         Stop();
                         break;
