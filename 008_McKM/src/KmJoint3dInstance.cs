@@ -1348,11 +1348,13 @@ namespace McKM
                 {
                     // On cancel, copies already placed stay in the drawing, but none are reported
                     // to the caller.
+                    funcDeleteJoint(jointCopy);
                     return 0;
                 }
 
                 if (result.Result == InputResult.ResultCode.Enter)
                 {
+                    funcDeleteJoint(jointCopy);
                     int iCopiesCount = copyJointIds.Count;
                     if (outputJointCopyIds != null)
                     {
