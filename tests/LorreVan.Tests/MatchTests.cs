@@ -51,6 +51,21 @@ namespace LorreVan.Tests
 		}
 
 		[Fact]
+		public void AnObjectMatchedAfterAllThePropertiesOfItsPropertySetIsMatched()
+		{
+			var wall = new MatchObject<string>("Wall", MatchState.Unmatched, null, "wall");
+			var set = wall.Properties.Add(new MatchObject<string>("Pset_WallCommon", MatchState.Unmatched, null, "set", MatchObjectType.PropertySet));
+			var rating = set.Properties.Add("FireRating");
+			var loadBearing = set.Properties.Add("LoadBearing");
+			var entry = new MatchObject<string>("AxisWall", MatchState.Unmatched, null, "entry");
+
+			rating.AddMatchedObject(entry.Properties.Add("FireRating"));
+			loadBearing.AddMatchedObject(entry.Properties.Add("LoadBearing"));
+			wall.AddMatchedObject(entry);
+			Assert.Equal(MatchState.Matched, wall.State);
+		}
+
+		[Fact]
 		public void ASecondMatchOfAOneToOneObjectAndAMatchOfAnObjectWithAPropertyAreRefused()
 		{
 			var wall = new MatchObject<string>("Wall", MatchState.Unmatched, null, "wall");

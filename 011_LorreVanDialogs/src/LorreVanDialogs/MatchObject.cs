@@ -332,9 +332,9 @@ namespace LorreVanDialogs
             // updated.
             value.AddMatchedObject(this);
 
-            // The state follows how many of this object's properties are matched. An object with
-            // no properties has 0 == 0, so it becomes Matched as soon as it gets a match.
-            if (MatchedPropertiesCount == Properties.Count)
+            // The state follows whether all of this object's direct properties (or property sets)
+            // are matched. An object with no properties becomes Matched as soon as it gets a match.
+            if (Properties.All(p => p.State == MatchState.Matched))
                 SetState(MatchState.Matched);
             else if (MatchedPropertiesCount == 0)
                 SetState(DefaultState);
