@@ -181,8 +181,8 @@ namespace DalmeDex.IfcWpf
         /// <summary>
         /// Builds views for every node of one file and registers them in the document's lookup
         /// tables. If any argument is null, it returns at once and leaves the object empty and
-        /// unregistered. Any exception is logged and swallowed, and the progress reporter is
-        /// stopped in both cases.
+        /// unregistered. Any exception is logged and swallowed, the node views made so far are taken
+        /// back out of the document's tables, and the progress reporter is stopped in both cases.
         /// </summary>
         public IfcFileRep(McBimAccess access, IfcWpfWindow ifcWindowInstance, IfcDocRep docRep, string ifcFilePath, List<McNetIfcNode> ifcNodes, string virtualCatalogPath = null)
         {
@@ -644,6 +644,20 @@ namespace DalmeDex.IfcWpf
             catch (Exception exception)
             {
                 McContext.DebugOutputMessage(exception);
+                // The node views of a build that failed are taken back out of the document's
+                // tables, so that no handle, object id or id leads to a view that is not registered.
+                HashSet<IfcNodeRep> failedNodeReps = new HashSet<IfcNodeRep>(m_ifcNodeReps);
+                foreach (var item in docRep.HandlesWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                {
+                    docRep.HandlesWithIfcNodeReps.Remove(item.Key);
+                    docRep.HiddenObjectHandles.Remove(item.Key);
+                }
+                foreach (var item in docRep.McObjectIdWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                    docRep.McObjectIdWithIfcNodeReps.Remove(item.Key);
+                foreach (var item in docRep.GuidsWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                    docRep.GuidsWithIfcNodeReps.Remove(item.Key);
+                foreach (var item in docRep.GlobalIdsWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                    docRep.GlobalIdsWithIfcNodeReps.Remove(item.Key);
             }
 
             TreeViewProgressReporter.Stop();            

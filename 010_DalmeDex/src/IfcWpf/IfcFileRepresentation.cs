@@ -225,8 +225,8 @@ namespace DalmeDex.IfcWpf
             Pelvira.AplicationServices.McContext.DebugOutputMessage("НАЧАЛОСЬ СОЗДАНИЕ ПРЕДСТАВЛЕНИЯ IFC-ФАЙЛА");
             var stopwatch = Stopwatch.StartNew();
             TreeViewProgressReporter treeViewProgressReporter = null;
-            // Any exception in the build is written to the debug output and swallowed, so the view
-            // and the document's maps can be left partly filled and the counter unchanged.
+            // Any exception in the build is written to the debug output and swallowed; the view is
+            // left partly filled and unregistered, and the counter unchanged.
             try {
                 treeViewProgressReporter = new TreeViewProgressReporter($"{DalmeDex.Properties.Resources.IDS_IFC_PANEL_UPDATING} {ifcFilePath}", ifcNodes.Count, docRep.IsModal);
             
@@ -670,6 +670,18 @@ namespace DalmeDex.IfcWpf
             catch (Exception exception)
             {
                 Pelvira.AplicationServices.McContext.DebugOutputMessage(exception);
+                // The node views of a build that failed are taken back out of the document's
+                // tables, so that no handle or id leads to a view that is not registered.
+                HashSet<IfcNodeRepresentation> failedNodeReps = new HashSet<IfcNodeRepresentation>(m_ifcNodeReps);
+                foreach (var item in docRep.HandlesWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                {
+                    docRep.HandlesWithIfcNodeReps.Remove(item.Key);
+                    docRep.HiddenObjectHandles.Remove(item.Key);
+                }
+                foreach (var item in docRep.GuidsWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                    docRep.GuidsWithIfcNodeReps.Remove(item.Key);
+                foreach (var item in docRep.GlobalIdsWithIfcNodeReps.Where(x => failedNodeReps.Contains(x.Value)).ToList())
+                    docRep.GlobalIdsWithIfcNodeReps.Remove(item.Key);
             }
 
             // The progress reporter is stopped whether or not the build threw an exception.
