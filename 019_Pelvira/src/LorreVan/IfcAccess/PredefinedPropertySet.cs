@@ -154,6 +154,8 @@ namespace LorreVan.IfcAccess
                     if (prop.PropertyType.IsGenericType && prop.PropertyType.GetGenericTypeDefinition() == typeof(Nullable<>))
                     {
                         prop.SetValue(Native, null, null);
+                        // A cleared member has no property left to read back.
+                        return null;
                     }
                     else
                     {
@@ -190,8 +192,7 @@ namespace LorreVan.IfcAccess
                         propertyName, prop.PropertyType.Name, Native.GetType().Name, value.GetType()));
             }
             AbstractProperty result;
-            // The result is read back through reflection, so it shows the stored value, or fails
-            // if the member is now null.
+            // The result is read back through reflection, so it shows the stored value.
             if(TryGetProperty(propertyName, out result))
             {
                 return result;
