@@ -126,14 +126,39 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
+		/// An imported building exported twice to the same file: the second export reuses the
+		/// room's space of the first and gives it its boundaries once, not a second set on top.
+		/// </summary>
+		[Fact]
+		public void ARoomExportedAgainToItsFileKeepsOneSetOfBoundaries()
+		{
+			IfcImportTests.RunOnFile("IfcImportSb", IfcImportTests.StoreyFile());
+			ProjectNode project = TreeActionTests.MadeInTheDrawing(solution => solution.Projects.Single());
+			int Boundaries(string path)
+			{
+				using (var model = new Model(XbimSchemaVersion.Ifc2X3))
+				{
+					Assert.True(model.OpenIfcFile(path));
+					Assert.Single(model.Objects<Space>());
+					return model.XBimModel.Instances.OfType<IIfcRelSpaceBoundary>().Count();
+				}
+			}
+			int first = Boundaries(Export(project, "arch-boundaries.ifc"));
+			Assert.NotEqual(0, first);
+			Assert.Equal(first, Boundaries(Export(project, "arch-boundaries.ifc", again: true)));
+		}
+
+		/// <summary>
 		/// Runs IfcExportSb on a project as the project tree's export action hands it over, the file
 		/// named through the export's file provider where its save dialog would name it; the file's
-		/// path. Every object of the project is written: none is reported left out.
+		/// path (written anew, or again over the file of an earlier export). Every object of the
+		/// project is written: none is reported left out.
 		/// </summary>
-		private static string Export(ProjectNode project, string name)
+		private static string Export(ProjectNode project, string name, bool again = false)
 		{
 			string path = Path.Combine(Path.GetTempPath(), name);
-			File.Delete(path);
+			if (!again)
+				File.Delete(path);
 			ARRoot.App.IfcExportFilenameProvider = new Pelvira.Ifc.IfcViewer.Tools.SpecifiedFilenameProvider(path);
 			IfcCommands.ExportedProject = project;
 			try

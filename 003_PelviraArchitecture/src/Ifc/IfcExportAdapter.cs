@@ -579,12 +579,16 @@ namespace Pelvira.Architecture.Ifc
                 {
                     ifcSpace.PlaceInParent(location, parentZone);
                     ifcSpace.SetRepresentation(archNode.Height, contour);
+                    // The boundaries of the earlier export give way to the ones generated below.
+                    foreach (var boundary in ifcSpace.Model.RelationHelper.BoundedBy(ifcSpace).ToList())
+                    {
+                        ifcSpace.Model.RelationHelper.Delete(boundary);
+                    }
                 }
 
                 ifcSpace.Name = archNode.LongName;
                 ifcSpace.Number = archNode.Number;
-                // Boundaries are appended, not replaced, so a reused space keeps any boundaries it
-                // already had.
+                // Boundaries are appended to BoundedBy.
                 ifcSpace.BoundedBy.AddRange(GenerateSpaceBoundaries(room.External, parentZone));
                 spaces.Add(ifcSpace);
                 firstSpace = false;

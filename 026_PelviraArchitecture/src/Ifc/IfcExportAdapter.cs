@@ -603,13 +603,17 @@ namespace Pelvira.Architecture.Ifc
                 {
                     ifcSpace.PlaceInParent(location, parentZone);
                     ifcSpace.SetRepresentation(archNode.Height, contour);
+                    // The boundaries of the earlier export give way to the ones generated below.
+                    foreach (var boundary in ifcSpace.Model.RelationHelper.BoundedBy(ifcSpace).ToList())
+                    {
+                        ifcSpace.Model.RelationHelper.Delete(boundary);
+                    }
                 }
 
                 ifcSpace.Name = archNode.LongName;
                 ifcSpace.Number = archNode.Number;
 
-                // Boundaries are appended to BoundedBy. A space that was reused from an earlier
-                // export may therefore keep its earlier boundaries as well.
+                // Boundaries are appended to BoundedBy.
                 ifcSpace.BoundedBy.AddRange(GenerateSpaceBoundaries(locationLoops.External, parentZone));
                 
                 ifcSpaces.Add(ifcSpace);
