@@ -110,6 +110,26 @@ namespace Architecture.Tests
 		}
 
 		/// <summary>
+		/// A material collection named, or given by its id, in the property grid for an object's
+		/// materials is found in the material group of the project, and set on the object.
+		/// </summary>
+		[Fact]
+		public void AMaterialCollectionNamedInThePropertyGridIsFoundAndSet()
+		{
+			var solution = new SolutionNode(new MemoryNodeStorage());
+			using (var tr = NodeStorageTransaction.BeginWith(solution, TransactionTypes.ReadWrite))
+			{
+				var group = BuildProject(solution).MaterialsRoot.GetMaterialGroup(StyleCategory.Wall);
+				var stored = group.Add(new Pelvira.Architecture.Materials.MaterialLayerCollection { new MaterialLayer(250) }, "Brick 250");
+				var owner = Pelvira.Architecture.ViewModels.MaterialLayersControlViewModel.CreateDefaultMaterialLayersObject();
+				var property = new Pelvira.Architecture.Models.MaterialLayerCollectionProperty(owner, "Materials", group);
+				Assert.Equal(stored.Id, (property.Converter.ConvertFrom(stored.Id.ToString()) as IMaterialLayerCollectionNode)?.Id);
+				property.SetValue(owner, property.Converter.ConvertFrom("Brick 250"));
+				Assert.Equal(250, owner.Materials.Single().Width);
+			}
+		}
+
+		/// <summary>
 		/// A nested transaction that takes a node held by another transaction gives it back when
 		/// it ends; its parent's end leaves that node with the other transaction.
 		/// </summary>

@@ -10,17 +10,19 @@ namespace Pelvira.Architecture.Models {
     /// </summary>
     internal class MaterialLayerCollectionProperty : PropertyDescriptorBase {
         readonly IMaterialLayersObject _owner;
+        readonly MaterialGroupNode _materialGroup;
 
-        public MaterialLayerCollectionProperty(IMaterialLayersObject owner, string propertyName)
+        public MaterialLayerCollectionProperty(IMaterialLayersObject owner, string propertyName, MaterialGroupNode materialGroup)
             : base(propertyName) {
             _owner = owner;
+            _materialGroup = materialGroup;
         }
 
         public override string DisplayName { get { return Properties.Resources.StyleMaterials_PropertyName; } }
 
         public override TypeConverter Converter {
-            // A converter made with no material group offers no standard values.
-            get { return new MaterialLayerCollectionNodeConverter(); }
+            // Names and ids are resolved against the owner's material group.
+            get { return new MaterialLayerCollectionNodeConverter(_materialGroup); }
         }
 
         public override bool IsReadOnly { get { return false; } }
