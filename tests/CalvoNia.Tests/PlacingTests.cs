@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using Pelvira;
 using Pelvira.DatabaseServices;
 using Pelvira.DatabaseServices.StandardObjects;
 using Pelvira.Geometry;
@@ -80,6 +82,23 @@ namespace CalvoNia.Tests
 			port.OnPersistentReactor(equipment.DbEntity, false);
 			Assert.False(port.ucsX.IsCodirectionalTo(Vector3d.XAxis));
 			Assert.Equal(0, port.ucsX.DotProduct(port.ucsY), 6);
+		}
+
+		[Fact]
+		public void AMarkerIsPlacedForATraceWhosePathBendsInAnArc()
+		{
+			Polyline3d path = new Polyline3d(new[] { Point3d.Origin, new Point3d(10, 0, 0) });
+			Assert.True(path.Segments.AddSegment(new CircArc3d(new Point3d(10, 5, 0), Vector3d.ZAxis, -Vector3d.YAxis, 5, 0, System.Math.PI), 0, 0, Tolerance.Global));
+			McTraceObj2 trace = new McTraceObj2 { Trace = path };
+			Assert.True(trace.DbEntity.AddToCurrentDocument());
+			long template = Renlelia.Tests.Host.MarkerTemplate("T1");
+
+			var result = Renlelia.PlacingService.PlacingService.MarkObjects(new Dictionary<McObjectId, IEnumerable<KeyValuePair<long, McObjectId>>>
+			{
+				{ trace.ID, new[] { new KeyValuePair<long, McObjectId>(template, McObjectId.Null) } }
+			});
+
+			Assert.Equal("T1", ((Pelvira.Symbols.McNotePosition)result[trace.ID][template].GetObject()).FirstLine);
 		}
 
 		[Fact]

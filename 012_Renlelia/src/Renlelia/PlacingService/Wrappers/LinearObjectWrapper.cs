@@ -47,7 +47,7 @@ namespace Renlelia.PlacingService.Wrappers
             Polyline3d.SegmentDataOfPolyline sophp = (node.ID.GetObject() as IPathEntity).GetEntityPath().Segments;
             FreeSegmentsSpace = new double[sophp.Count];
             for (int i = 0; i < FreeSegmentsSpace.Length; i++)
-                FreeSegmentsSpace[i] = (sophp[i] as LineSeg3d).Length;
+                FreeSegmentsSpace[i] = sophp[i].GetLength();
 
         }
 
