@@ -45,6 +45,16 @@ public class ScriptTests
         Assert.Throws<ArgumentException>(() => new Script("Main() { undefined(); }", Language.CSharp));
     }
 
+    [Fact]
+    public void AScriptCompilesAfterOneCompiledInMemoryAndWhileADynamicAssemblyIsLoaded()
+    {
+        new Script("Main() { }", Language.CSharp);
+        AppDomain.CurrentDomain.DefineDynamicAssembly(new System.Reflection.AssemblyName("Emitted"), System.Reflection.Emit.AssemblyBuilderAccess.Run);
+        var script = new Script("public static int Y; Main() { Y = 5; }", Language.CSharp);
+        script.Invoke(null);
+        Assert.Equal(5, script.GetParameter("Y"));
+    }
+
     static object Eval(string code)
     {
         return Value(new Operation(code).Process(new Context()));

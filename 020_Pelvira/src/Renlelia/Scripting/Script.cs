@@ -122,14 +122,15 @@ namespace Renlelia.Scripting
             {
                 CSharpCodeProvider provider = new CSharpCodeProvider();
 
-                // Every loaded assembly is referenced so that scripts can use types the host
-                // already has.
+                // Every loaded assembly with a file is referenced so that scripts can use types the
+                // host already has; dynamic and in-memory ones have no file to give the compiler.
                 Assembly [] loadedAssemblies = AppDomain.CurrentDomain.GetAssemblies ();
 
                 List <string > referensedAssemblies = new List<string>(loadedAssemblies.Length );
 
                 for (int i =0;i < loadedAssemblies.Length;i++)
-                    referensedAssemblies.Add(loadedAssemblies[i].Location );
+                    if (!loadedAssemblies[i].IsDynamic && loadedAssemblies[i].Location.Length > 0)
+                        referensedAssemblies.Add(loadedAssemblies[i].Location );
 
                 // The user text becomes the body of a class named Main, so it has to consist of
                 // member declarations such as fields and a constructor.
