@@ -113,6 +113,20 @@ public class GridTests
     }
 
     [Fact]
+    public void TheEditorsOfAnObjectSelectedAgainAreReleased()
+    {
+        using (var grid = new McsPropertyGrid { Size = new Size(400, 500) })
+        {
+            grid.CreateControl();
+            grid.SelectedObject = new Counted { Count = 3 };
+            Control old = Editor(grid, "Count");
+            grid.SelectedObject = new Counted { Count = 4 };
+            Assert.True(old.IsDisposed);
+            Assert.Equal("4", Editor(grid, "Count").Text);
+        }
+    }
+
+    [Fact]
     public void ACategoryUncheckedByAClickIsDisabled()
     {
         using (var grid = new McsPropertyGrid { Size = new Size(400, 500), CategoriesEnabledButtonVisible = true })

@@ -1153,6 +1153,10 @@ namespace Pelvira.Controls.McsPropertyGrid.Base {
 		private void ClearProperties() {
 			_categories = null;
 			_categories = new List<McsVirtualControlsGrid>();
+			// The rows' labels and editors are released; the split line panel is kept for reuse.
+			for (int i = panelProp.Controls.Count - 1; i >= 0; i--)
+				if (panelProp.Controls[i] != _splitPanel)
+					panelProp.Controls[i].Dispose();
 			panelProp.Controls.Clear();
 		}
 
