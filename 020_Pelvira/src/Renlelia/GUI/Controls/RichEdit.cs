@@ -710,18 +710,20 @@ namespace Renlelia.GUI.Controls {
         /// </summary>
         int pointToTextpos(Point pt) {
 			// Converts to document coordinates. Every delimiter counts as one position, as in
-			// _Caret.Position, and the element right after a delimiter is not hit-tested.
+			// _Caret.Position, consecutive ones of empty paragraphs too, and is not hit-tested.
 			float px = (float)pt.X + hScrollBar1.Value;
 			float py = pt.Y + vScrollBar1.Value;
 			int p = 0;
 			List<_Element> el = document.Elements;
 			_PrintElement prel = null;
 			for (int i = 0; i < el.Count; i++) {
-				if (el[i] is _ParagraphDelemitter) {
+				while (el[i] is _ParagraphDelemitter) {
 					p++;
 					i++;
 					if (i == el.Count)
 						break; }
+				if (i == el.Count)
+					break;
 				if (el[i] is _PrintElement) {
 					prel = el[i] as _PrintElement;
 					// The first element whose top lies below the point ends the search one
