@@ -155,9 +155,10 @@ namespace McKM
                 return hresult.e_Fail;
             }
             m_TwoDimCentratedSimpleSection = new List<EntityGeometry>(cnt_cached_graphics);
-            for (int k = 0; k < m_TwoDimCentratedSimpleSection.Count; k++)
+            for (int k = 0; k < cnt_cached_graphics; k++)
             {
-                if(info.GetObject("CachedGraphics_" + k.ToString(), m_TwoDimCentratedSimpleSection[k]))
+                m_TwoDimCentratedSimpleSection.Add(new EntityGeometry());
+                if(!info.GetObject("CachedGraphics_" + k.ToString(), m_TwoDimCentratedSimpleSection[k]))
                 {
                     return hresult.e_Fail;
                 }
@@ -292,9 +293,10 @@ namespace McKM
                 return hresult.e_Fail;
             }
             m_TwoDimCentratedSimpleSection = new List<EntityGeometry>(cnt_cached_graphics);
-            for (int k = 0; k < m_TwoDimCentratedSimpleSection.Count; k++)
+            for (int k = 0; k < cnt_cached_graphics; k++)
             {
-                if (info.GetObject("CachedGraphics_" + k.ToString(), m_TwoDimCentratedSimpleSection[k]))
+                m_TwoDimCentratedSimpleSection.Add(new EntityGeometry());
+                if (!info.GetObject("CachedGraphics_" + k.ToString(), m_TwoDimCentratedSimpleSection[k]))
                 {
                     return hresult.e_Fail;
                 }

@@ -95,6 +95,24 @@ namespace McKM.Tests
 			Assert.Equal(250, copy.Len_l7);
 		}
 
+		/// <summary>An element of a construct with its section cached, written as keyed values of McSerializationInfo and read into a new element.</summary>
+		[Fact]
+		public void AnElementReadFromItsKeyedValuesComesBackWithItsCachedSection()
+		{
+			System.Reflection.FieldInfo cache = typeof(StdItem).GetField("m_TwoDimCentratedSimpleSection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			StdItem item = new StdItem(null, 3, false);
+			cache.SetValue(item, new System.Collections.Generic.List<EntityGeometry> { new EntityGeometry(new LineSeg3d(Point3d.Origin, new Point3d(100, 0, 0))) });
+			McSerializationContext context = new McSerializationContext(null, false);
+			context.CurrentObject = item;
+			byte[] data = new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
+			StdItem copy = new StdItem();
+			context = new McSerializationContext(null, false);
+			context.CurrentObject = copy;
+			Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
+			EntityGeometry section = Assert.Single((System.Collections.Generic.List<EntityGeometry>)cache.GetValue(copy));
+			Assert.Equal(100, section.AsCurve().GetLength(), 6);
+		}
+
 		/// <summary>A joint marker drawn as a circle, written and read back as a new marker.</summary>
 		[Fact]
 		public void AJointMarkerComesBackWithItsMarkerType()
