@@ -295,9 +295,7 @@ namespace McKM.Tests
     }
     public Weld( WeldType type, EntityGeometry ent1, EntityGeometry ent2, Curve3d geom, double weldWidth, int idx)
     {
-      // idx is passed as the width argument and the id is 0; the real width is assigned
-      // afterwards.
-      this.Set( type, ent1, ent2, idx, 0 );
+      this.Set( type, ent1, ent2, weldWidth, idx );
       mWeldGeom = geom;
 
       Interval mwi = geom.GetInterval();
