@@ -731,7 +731,7 @@ namespace McKM{
       var srcGroups = hostGroup.GetSubGroups();
       if(srcGroups == null) return null;
       foreach(var grp in srcGroups)
-        if(!grp.RfAssemblyType.Equals(RfAssemblyTypes.StructElement) && grp.Position == itemMark && grp.Designation == designationAsm)
+        if(!grp.RfAssemblyType.Equals(RfAssemblyTypes.None) && grp.Position == itemMark && grp.Designation == designationAsm)
           return grp;
       return null;
     }

@@ -3,6 +3,7 @@ using System.Linq;
 using Pelvira;
 using Pelvira.Engine;
 using Pelvira.Geometry;
+using Pelvira.Objects;
 using Xunit;
 
 namespace McKM.Tests
@@ -66,6 +67,25 @@ namespace McKM.Tests
 				Resources.Strings.Rectangular, "0,0", "S", "3000", "", "3000,2000", "N");
 			Assert.Equal(2, printed.Split('\n').Count(l => l.StartsWith(Resources.Strings.SpecifySecondPoint)));
 			Assert.Single(printed.Split('\n'), l => l.StartsWith(Resources.Strings.AddHoles));
+		}
+
+		[Fact]
+		public void AProductOfAStructuralElementInsertedAgainGoesToTheAssemblyOfItsMark()
+		{
+			RunBehindTheGate(() =>
+			{
+				KmProject project = KmProject.GetCurrent();
+				KmGroup host = project.GetWorkingGroup(true, project.CorrectProjType(KmProject.PrjType.RF));
+				// the assembly that the product's first insertion made (RfUtil.TryAddToRfProject)
+				KmGroup assembly = host.CreateSubGroup("kmconstruction");
+				assembly.Position = "Б1";
+				assembly.Designation = "1.020-1";
+				Assert.True(assembly.SetRfAssemblyType(RfAssemblyTypes.StructElement));
+				McParametricObject product = new McParametricObject();
+				product.Public.Add(new ExValue("Mark", "Б1"));
+				product.Public.Add(new ExValue("Designation", "1.020-1"));
+				Assert.Equal(assembly.ID, ((KmGroup)Call("RfUtil", "FindRfAssemblyGroup", product, host))?.ID);
+			});
 		}
 
 		[Fact]
