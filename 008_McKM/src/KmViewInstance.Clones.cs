@@ -224,11 +224,28 @@ namespace McKM
 						}
 						else if (objType ==
 								 typeof(McSpdsGridRect))
+						{
 							if (!CreateSpdsGridClone(splId, viewCubeDir, viewCubeTfm, out cloneGridId))
 								continue;
+						}
+						else if (objType == typeof(KmBoltedConnectionInstance))
+						{
+							// A bolted connection is cloned as CreateClonedObj clones it: the view's
+							// sheet takes it as one of its objects, not as a design object.
+							var cloneBolt = KmGenericObjects.Get2DClone(splId.GetObjectOfType<KmBoltedConnectionInstance>(), viewCubeDir, this) as KmBoltedConnectionInstance;
+							if (cloneBolt == null)
+								continue;
+							if (ViewType == KmView.KmViewType.k2dExactProj)
+								cloneBolt.Is2dExactProjection = true;
+							SetMeasureScaleOfObject(cloneBolt);
+							if (!KmV.AddKmObjectById(cloneBolt.ID))
+								continue;
+							cloneGridId = cloneBolt.ID;
+						}
 						// The mapping is stored only if the clone is referenced by the design
-						// object, which keeps the dictionary in step with what the view owns.
-						if (!cloneGridId.IsNull && ReferenceDesignObject(cloneGridId))
+						// object (or, for a bolted connection, taken by the sheet), which keeps the
+						// dictionary in step with what the view owns.
+						if (!cloneGridId.IsNull && (objType == typeof(KmBoltedConnectionInstance) || ReferenceDesignObject(cloneGridId)))
 						{
 							m_idObjInViewCubeForCloneObj[splId] = cloneGridId;
 							SetZOrderOfClonedObjects(viewCubeDir, viewCubeTfm);
