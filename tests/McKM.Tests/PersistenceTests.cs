@@ -78,6 +78,18 @@ namespace McKM.Tests
 			Assert.Equal(McParametricObject.ViewType.Top, WrittenAndReadBack(bolts).ViewSide);
 		}
 
+		/// <summary>The object written as keyed values of McSerializationInfo, read into the copy given.</summary>
+		private static T ReadFromKeyedValues<T>(IMcSerializable obj, T copy) where T : IMcSerializable
+		{
+			McSerializationContext context = new McSerializationContext(null, false);
+			context.CurrentObject = obj;
+			byte[] data = new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
+			context = new McSerializationContext(null, false);
+			context.CurrentObject = copy;
+			Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
+			return copy;
+		}
+
 		/// <summary>A fence written as keyed values of McSerializationInfo and read into a new fence.</summary>
 		[Fact]
 		public void AFenceReadFromItsKeyedValuesComesBackWithItsLengths()
@@ -85,13 +97,7 @@ namespace McKM.Tests
 			KmFenceInst fence = new KmFenceInst();
 			object stored = null;
 			Assert.True(fence.SetPropertyValue("l7", 250.0, ref stored));
-			McSerializationContext context = new McSerializationContext(null, false);
-			context.CurrentObject = fence;
-			byte[] data = new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
-			KmFenceInst copy = new KmFenceInst();
-			context = new McSerializationContext(null, false);
-			context.CurrentObject = copy;
-			Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
+			KmFenceInst copy = ReadFromKeyedValues(fence, new KmFenceInst());
 			Assert.Equal(250, copy.Len_l7);
 		}
 
@@ -102,13 +108,7 @@ namespace McKM.Tests
 			System.Reflection.FieldInfo cache = typeof(StdItem).GetField("m_TwoDimCentratedSimpleSection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 			StdItem item = new StdItem(null, 3, false);
 			cache.SetValue(item, new System.Collections.Generic.List<EntityGeometry> { new EntityGeometry(new LineSeg3d(Point3d.Origin, new Point3d(100, 0, 0))) });
-			McSerializationContext context = new McSerializationContext(null, false);
-			context.CurrentObject = item;
-			byte[] data = new McSerializer().WriteObject(new StreamingContext(StreamingContextStates.All, context)).ToArray();
-			StdItem copy = new StdItem();
-			context = new McSerializationContext(null, false);
-			context.CurrentObject = copy;
-			Assert.NotNull(new McSerializer().ReadObject(new MemoryStream(data), new StreamingContext(StreamingContextStates.All, context)));
+			StdItem copy = ReadFromKeyedValues(item, new StdItem());
 			EntityGeometry section = Assert.Single((System.Collections.Generic.List<EntityGeometry>)cache.GetValue(copy));
 			Assert.Equal(100, section.AsCurve().GetLength(), 6);
 		}
