@@ -244,7 +244,7 @@ namespace McKM.Tests
 
       // The start may move no closer to the current end than twice the weld width, measured along
       // the curve backwards from the upper bound.
-      double maxparam = mWeldGeom.ParamAtLength( mTempInterval.Upper, mWidth * 2 );
+      double maxparam = mWeldGeom.ParamAtLength( mTempInterval.Upper, mWidth * 2, false );
 
       // The chosen start is clamped between the curve's own lower bound and that maximum.
       if( ParamDoc >= maxparam )
