@@ -315,9 +315,9 @@ namespace McKM.Tests
       mId = otherWeld.mId;
       mWidth = otherWeld.mWidth;
 
-      // The interval and curve are shared with the source weld, so trimming the copy trims the
-      // original.
-      mTempInterval = otherWeld.mTempInterval;
+      // The curve is shared with the source weld; the interval is the copy's own, so trimming the
+      // copy leaves the original as it was.
+      mTempInterval = otherWeld.mTempInterval != null ? new Interval( otherWeld.mTempInterval ) : null;
 
       mWeldGeom = otherWeld.mWeldGeom;
       parentsId = new PairId( otherWeld.parentsId );
