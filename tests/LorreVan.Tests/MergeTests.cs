@@ -134,6 +134,23 @@ namespace LorreVan.Tests
 			Assert.Equal(new[] { "Living room", "Study" }, merged.Objects<Space>().Select(s => s.Name).OrderBy(n => n));
 		}
 
+		[Fact]
+		public void AModelWhoseSpaceIsBoundedByAWallMergesItsUpdateAndKeepsTheBoundary()
+		{
+			var current = Data.BuildStorey(out LineWall wall);
+			var trace = new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(6000, 0, 0) }.ToList());
+			current.Objects<Space>().Single().BoundedBy.AddRange(new[] { new SpaceBoundaryParams(SpaceBoundaryOtherSideIs.Other, wall, trace) });
+			var boundary = ((IIfcRoot)current.Objects<Space>().Single().BoundedBy.Single().Native).GlobalId;
+			var update = Reopen(current, "update6.ifc");
+			update.Objects<Space>().Single().Name = "Kitchen";
+
+			new ModelMerger().InMerge(current, update);
+
+			var space = Reopen(current, "merged6.ifc").Objects<Space>().Single();
+			Assert.Equal("Kitchen", space.Name);
+			Assert.Equal(boundary, ((IIfcRoot)space.BoundedBy.Single().Native).GlobalId);
+		}
+
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
