@@ -151,6 +151,18 @@ namespace LorreVan.Tests
 			Assert.Equal(boundary, ((IIfcRoot)space.BoundedBy.Single().Native).GlobalId);
 		}
 
+		[Fact]
+		public void AnOpeningTheUpdateLacksStaysInItsWallWhenItsTypeIsNotDeletable()
+		{
+			var current = Data.BuildStorey(out _);
+			var update = Reopen(current, "update7.ifc");
+			update.Objects<Architecture.Opening>().Single().Delete();
+
+			new ModelMerger().InMerge(current, update);
+
+			Assert.Single(current.XBimModel.Instances.OfType<IIfcRelVoidsElement>());
+		}
+
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]

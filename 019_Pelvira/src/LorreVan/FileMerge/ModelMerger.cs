@@ -709,7 +709,7 @@ namespace LorreVan.FileMerge {
 
                         var targetRelatedObjects = new List<Tuple<RelInfo, IfcRoot>>();
                         foreach (var resultRel in targetRelations) {
-                            bool deleteResultRel = true;
+                            bool deleteResultRel = resultRel.RelatedEntities.All(EntityIsDeletable);
                             foreach (var sourceRelated in sourceRelatedObjects) {
                                 foreach (var resultRelated in resultRel.RelatedEntities) {
                                     // A result relation survives when at least one of its related
