@@ -138,6 +138,13 @@ namespace LorreVan.Tests
 		}
 
 		[Fact]
+		public void ARoundedRectangleRunsAlongItsFourSidesAndFourQuarterArcs()
+		{
+			var outline = Internal.GeometryConverter.RoundedRect(6000, 4000, 500);
+			Assert.Equal(2 * 5000 + 2 * 3000 + 2 * Math.PI * 500, outline.GetLength(), 0);
+		}
+
+		[Fact]
 		public void AnAddressGivenNewLinesHoldsOnlyTheNewLines()
 		{
 			var address = new PostalAddress(new Model(XbimSchemaVersion.Ifc4), new[] { "Old street 1" });

@@ -30,18 +30,19 @@ namespace LorreVan.Internal
 
             var pl = new Polyline3d();
 
-            // Each corner arc sits at the corner inset by r; every arc here is made with the same
-            // axes, X and Y.
-            pl.Segments.AddSegment(new EllipArc3d(new Point3d(-w / 2 + r, h / 2 - r, 0), new Vector3d(1, 0, 0), new Vector3d(0, 1, 0), r, r));
+            // Each corner arc sits at the corner inset by r and is a quarter of its circle. The
+            // arcs are made with the axes X and -Y, so that, their angles rising, they run
+            // clockwise, as the sides do: from the end of one side to the start of the next.
+            pl.Segments.AddSegment(new EllipArc3d(new Point3d(-w / 2 + r, h / 2 - r, 0), new Vector3d(1, 0, 0), new Vector3d(0, -1, 0), r, r, Math.PI, 1.5 * Math.PI));
             //Верхняя кромка
             pl.Segments.AddSegment(new LineSeg3d(new Point3d(-w / 2 + r, h / 2, 0), new Point3d(w / 2 - r, h / 2, 0)));
-            pl.Segments.AddSegment(new EllipArc3d(new Point3d(w / 2 - r, h / 2 - r, 0), new Vector3d(1, 0, 0), new Vector3d(0, 1, 0), r, r));
+            pl.Segments.AddSegment(new EllipArc3d(new Point3d(w / 2 - r, h / 2 - r, 0), new Vector3d(1, 0, 0), new Vector3d(0, -1, 0), r, r, 1.5 * Math.PI, 2 * Math.PI));
             //Правая кромка
             pl.Segments.AddSegment(new LineSeg3d(new Point3d(w / 2, h / 2 - r, 0), new Point3d(w / 2, -h / 2 + r, 0)));
-            pl.Segments.AddSegment(new EllipArc3d(new Point3d(w / 2 - r, -h / 2 + r, 0), new Vector3d(1, 0, 0), new Vector3d(0, 1, 0), r, r));
+            pl.Segments.AddSegment(new EllipArc3d(new Point3d(w / 2 - r, -h / 2 + r, 0), new Vector3d(1, 0, 0), new Vector3d(0, -1, 0), r, r, 0, 0.5 * Math.PI));
             //Нижняя кромка
             pl.Segments.AddSegment(new LineSeg3d(new Point3d(w / 2 - r, -h / 2, 0), new Point3d(-w / 2 + r, -h / 2, 0)));
-            pl.Segments.AddSegment(new EllipArc3d(new Point3d(-w / 2 + r, -h / 2 + r, 0), new Vector3d(1, 0, 0), new Vector3d(0, 1, 0), r, r));
+            pl.Segments.AddSegment(new EllipArc3d(new Point3d(-w / 2 + r, -h / 2 + r, 0), new Vector3d(1, 0, 0), new Vector3d(0, -1, 0), r, r, 0.5 * Math.PI, Math.PI));
             //Левая кромка
             pl.Segments.AddSegment(new LineSeg3d(new Point3d(-w / 2, -h / 2 + r, 0), new Point3d(-w / 2, h / 2 - r, 0)));
             pl.SetClosed(true);
