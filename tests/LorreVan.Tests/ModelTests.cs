@@ -69,6 +69,22 @@ namespace LorreVan.Tests
 		}
 
 		[Fact]
+		public void ABoundaryOfASpaceWithNoElementHasItsInternalNormalTowardsTheRoom()
+		{
+			var model = Data.BuildStorey(out LineWall wall);
+			var space = model.Objects<Space>().Single();
+			var outline = new Polyline3d(new[] { new Point3d(0, 0, 0), new Point3d(6000, 0, 0), new Point3d(6000, 4000, 0), new Point3d(0, 4000, 0), new Point3d(0, 0, 0) }.ToList());
+			var slab = new Slab(model, model.Objects<Storey>().Single(), wall.Materials.MaterialLayerSet, outline);
+			space.BoundedBy.AddRange(new[]
+			{
+				new SpaceBoundaryParams(SpaceBoundaryOtherSideIs.Other, slab, outline),
+				new SpaceBoundaryParams(SpaceBoundaryOtherSideIs.Other, null, new Polyline3d(new[] { new Point3d(0, 4000, 0), new Point3d(0, 0, 0) }.ToList())),
+			});
+			var open = space.BoundedBy.Single(b => b.BoundaryType == SpaceBoundaryType.Unknown);
+			Assert.True(open.GetInternalNormal().IsEqualTo(Vector3d.XAxis));
+		}
+
+		[Fact]
 		public void AnEmptyPropertyReadFromAFileCanBeSet()
 		{
 			var file = Data.TempFile("storey-empty.ifc");

@@ -166,13 +166,13 @@ namespace LorreVan
                     {
                         var representationItem = new RepresentationItem(space, geometryCurve.CurveOnRelatingElement as IIfcCurve);
                         contour = representationItem.GetContour();
-                        // The curve holds only a 2D trace, so walls and doors are extruded here
-                        // into a face; any other type gives null, and the inner-contour step below
-                        // is then skipped.
+                        // The curve holds only a 2D trace, so walls, doors and unknown faces
+                        // (which GetInternalNormal takes as walls) are extruded here into a face.
                         switch (BoundaryType)
                         {
                             case SpaceBoundaryType.Wall:
                             case SpaceBoundaryType.Door:
+                            case SpaceBoundaryType.Unknown:
                                 Polyline3d polyline = new Polyline3d();
                                 for (int i = 0; i < contour.Outer.Points.Count; i++)
                                     polyline.Points.Add(new Point3d(contour.Outer.Points[i].ToArray()));
@@ -264,7 +264,6 @@ namespace LorreVan
                 }
             }
 
-            // May be null for a curve face that is neither a wall, a door, a floor nor a ceiling.
             return contour;
             }
             else throw new ApplicationException("Контур грани не задан явно, но предполагается логически");
