@@ -177,6 +177,7 @@ namespace NetC3D
 	public enum OperationType
 	{
 		Unknown,
+		Difference,
 	}
 
 	/// <summary>The parameters of a Boolean operation: its type, whether to merge faces, the names.</summary>

@@ -1218,7 +1218,7 @@ namespace McBimChecking.C3DNetWrapper
         {
             MbSolid resultSolid = null;
             return ActionSolid.BooleanResult(decreasingSolid, MbeCopyMode.Copy, subtractedSolid, MbeCopyMode.Copy,
-                new MbBooleanOperationParams(OperationType.Unknown, true,
+                new MbBooleanOperationParams(OperationType.Difference, true,
                 new MbSNameMaker()), out resultSolid);
         }
 
