@@ -4090,10 +4090,12 @@ namespace McKM
                 IKmJoint3dComponentCollection rootDocComponents = ComponentTree.Components;
                 IKmJoint3dComponentCollection templateRootDocComponents = jointTemplateInstance.ComponentTree.Components;
 
-                for (int i = 0; i < iComponentCount; i++)
+                for (int i = 0, iProfile = 0; i < iComponentCount; i++)
                 {
-                    // We can get current doc component from the component tree because it have been created and placed in previous codeblock.
-                    IKmJoint3dComponent jointComponent = rootDocComponents[i];
+                    // In pass 2 we can get current doc component from the component tree because it have been created and placed in previous codeblock.
+                    // In pass 1 this joint's tree, cleared, holds only its profiles: a template profile takes the profile of its rank there,
+                    // other components get their objects created as they are read.
+                    IKmJoint3dComponent jointComponent = (iPass == 2) ? rootDocComponents[i] : templateRootDocComponents[i];
                     if (jointComponent == null)
                     {
                         return false;
@@ -4102,7 +4104,10 @@ namespace McKM
                     object jointObject = null;
                     if (iPass == 1)
                     {
-                        jointObject = jointComponent.GetObject();
+                        if (jointComponent.ComponentClass == KmJoint3dComponentClass.FrameProfile && rootDocComponents[iProfile] != null)
+                        {
+                            jointObject = rootDocComponents[iProfile++].GetObject();
+                        }
                     }
                     else if (!idToObjectMap.TryGetValue(jointComponent.ObjectId, out jointObject))
                     {
