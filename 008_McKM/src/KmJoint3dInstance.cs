@@ -4435,7 +4435,8 @@ namespace McKM
                                      });
 
             // Each profile body is trimmed on both sides of the joint to a cylinder of
-            // rBoundRadius, so long members do not dominate the preview.
+            // rBoundRadius, so long members do not dominate the preview: the cylinder runs from
+            // the cut back through the joint, so the part near the joint is kept.
             for (int i = 0; i < nProfiles; i++)
             {
                 LineSeg3d profileSegment = profileAxes[i];
@@ -4475,7 +4476,7 @@ namespace McKM
                     {
                         CircArc3d arc = new CircArc3d(pntCut, vDirection, rBoundRadius);
                         SolidBody body = new SolidBody(false);
-                        if (!body.Extrude(new EntityGeometry(arc), vDirection, profileSegment.Length * 2, BoolOperType.kJoin))
+                        if (!body.Extrude(new EntityGeometry(arc), -vDirection, profileSegment.Length * 2, BoolOperType.kJoin))
                         {
                             return null;
                         }
