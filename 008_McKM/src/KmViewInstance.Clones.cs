@@ -481,7 +481,8 @@ namespace McKM
 			if (dbEnt == null || dbEnt.Entity == null)
 				return false;
 			var cloneEnt = dbEnt.Entity as KmWeldInst;
-			cloneEnt.WeldData = srcWeld.WeldData;
+			// The clone's welds are copies, so projecting them below leaves the source seam's welds whole.
+			cloneEnt.WeldData = new WeldData(srcWeld.WeldData.mWelds.ToDictionary(w => w.Key, w => new Weld(w.Value)), srcWeld.WeldData.mWidth);
 			cloneEnt.WeldDisplayType3D = KmWeldInst.DisplayType3D.SolidOnFacesAndProjDours;
 			cloneEnt.Make2D();
 			if (cloneEnt.DbEntity.DocumentID.IsNull)
