@@ -44,6 +44,14 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
+		public void EqualityLogicAndRemainderGiveTheirResults()
+		{
+			Assert.Equal("true", Eval("7%4==3"));
+			Assert.Equal("false", Eval("(1<2)&&(2<1)"));
+			Assert.Equal("true", Eval("(2<1)||\"a\""));
+		}
+
+		[Fact]
 		public void ASignedOperandInBracketsIsParsed()
 		{
 			Assert.Equal("-6", Eval("2*(-3)"));

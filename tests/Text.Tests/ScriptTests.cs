@@ -85,6 +85,14 @@ public class ScriptTests
     }
 
     [Fact]
+    public void EqualityLogicAndRemainderGiveTheirResults()
+    {
+        Assert.Equal(true, Eval("7%4==3"));
+        Assert.Equal(false, Eval("(1<2)&&(2<1)"));
+        Assert.Equal(true, Eval("(2<1)||\"a\""));
+    }
+
+    [Fact]
     public void ASmallerStringIsLessThanALargerOne()
     {
         Assert.Equal(true, Eval("\"a\"<\"b\""));

@@ -1132,6 +1132,25 @@ namespace Renlelia.StatementProcessor {
 						}
 						return string.Compare(x.ToString(),y.ToString())!=0;
 					}
+				// Equality is NotEqual negated; And and Or take each operand as true or false by
+				// the rules of Not; the remainder takes numbers (true as 1) and gives NaN for others.
+				case Operations.Equal:
+					return !(bool) new Operation { type=Operations.NotEqual,first=First,second=Second }.Process(context).Value;
+				case Operations.And:
+					return !(bool) new Operation { type=Operations.Not,first=First }.Process(context).Value&&!(bool) new Operation { type=Operations.Not,first=Second }.Process(context).Value;
+				case Operations.Or:
+					return !(bool) new Operation { type=Operations.Not,first=First }.Process(context).Value||!(bool) new Operation { type=Operations.Not,first=Second }.Process(context).Value;
+				case Operations.Module: {
+						object x=First.Process(context).Value;
+						object y=Second.Process(context).Value;
+						while(x is Object||x is Object[])
+							x=x is Object ? (x as Object).Value : (x as Object[])[0];
+						while(y is Object||y is Object[])
+							y=y is Object ? (y as Object).Value : (y as Object[])[0];
+						if((x is bool||x is int||x is float||x is double)&&(y is bool||y is int||y is float||y is double))
+							return Convert.ToDouble(x)%Convert.ToDouble(y);
+						return double.NaN;
+					}
 				default:
 					throw new InvalidOperationException();
             }

@@ -1276,6 +1276,26 @@ namespace Renlelia.Scripting.Expressions
 							return string.IsNullOrEmpty((string)val);
 						return val == null;
 					}
+				// Equality is NotEqual negated; And and Or take each operand as true or false by
+				// the rules of Not; the remainder takes numbers (true as 1) and gives NaN for others.
+				case Operations.Equal:
+					return !(bool)new Operation { Type = Operations.NotEqual, First = First, Second = Second }.Process(context).Value;
+				case Operations.And:
+					return !(bool)new Operation { Type = Operations.Not, First = First }.Process(context).Value && !(bool)new Operation { Type = Operations.Not, First = Second }.Process(context).Value;
+				case Operations.Or:
+					return !(bool)new Operation { Type = Operations.Not, First = First }.Process(context).Value || !(bool)new Operation { Type = Operations.Not, First = Second }.Process(context).Value;
+				case Operations.Module:
+					{
+						var val1 = First.Process(context).Value;
+						var val2 = Second.Process(context).Value;
+						while (val1 is SObject || val1 is SObject[])
+							val1 = val1 is SObject ? (val1 as SObject).Value : (val1 as SObject[])[0];
+						while (val2 is SObject || val2 is SObject[])
+							val2 = val2 is SObject ? (val2 as SObject).Value : (val2 as SObject[])[0];
+						if ((val1 is bool || val1 is int || val1 is float || val1 is double) && (val2 is bool || val2 is int || val2 is float || val2 is double))
+							return Convert.ToDouble(val1) % Convert.ToDouble(val2);
+						return double.NaN;
+					}
 				default:
 					throw new InvalidOperationException();
 
