@@ -335,16 +335,16 @@ namespace Renlelia {
 						float up = e.X - y + offset / 2;
 						if (up + PixelsInCent <= ThumbUp2.X) {
 							ThumbUp.X = up;
+							ThumbUpChanged(this, new EventArgs());
+							ThumbBoth.X = up;
 						}
-						ThumbUpChanged(this, new EventArgs());
-						ThumbBoth.X = up;
 					} else {
 						float up = e.X + ((MinRulerStepInInches) - y) + offset / 2;
 						if (up + PixelsInCent <= ThumbUp2.X) {
 							ThumbUp.X = up;
+							ThumbUpChanged(this, new EventArgs());
+							ThumbBoth.X = up;
 						}
-						ThumbUpChanged(this, new EventArgs());
-						ThumbBoth.X = up;
 					}
 					Invalidate();
 
