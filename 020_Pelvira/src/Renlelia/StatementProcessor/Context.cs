@@ -35,6 +35,7 @@ namespace Renlelia.StatementProcessor
         #region standard functions
 
         private static Context defaultContext;
+        private static readonly Random random = new Random();
 
         /// <summary>
         /// Builds the shared default scope once. Every Context made with the parameterless
@@ -108,14 +109,14 @@ namespace Renlelia.StatementProcessor
             }
             ));
             // Returns an int from 0 to max-1, where max is int.MaxValue when there is no parsable
-            // argument. A new Random seeded from the clock ticks is made on each call.
+            // argument. One Random serves every call.
             defaultContext.Add("RANDOM", new StatementFunction(x =>
             {
                 int max = int.MaxValue;
                 double maxtmp = 0;
                 if (x.Length > 0 && double.TryParse(x[0].Value.ToString(), out maxtmp))
                     max = (int)maxtmp;
-                return (Object)(new Random((int)DateTime.Now.Ticks).Next(max));
+                return (Object)random.Next(max);
             }
             ));
             // Only the first two arguments are compared. If either fails to parse, the first is
