@@ -528,6 +528,26 @@ namespace Pelvira.Geometry {
 				Module1.imb(this.pUmObj, pExt);
 			}
 		}
+		/// <summary>
+		/// Reads back what GetObjectData wrote: the point at offset 24 and the normal at 48 are
+		/// written in place, as they have no setters.
+		/// </summary>
+		protected Pline3dVertex(SerializationInfo info, StreamingContext context) : this() {
+			double[] arr = (double[])info.GetValue("Widths", typeof(double[]));
+			this[0] = arr[0];
+			this[1] = arr[1];
+			Bulge = info.GetDouble("Blg");
+			Point3d pnt = (Point3d)info.GetValue("Pnt", typeof(Point3d));
+			Vector3d nrm = (Vector3d)info.GetValue("Nrm", typeof(Vector3d));
+			double* p = (double *)(unchecked(24) + (nint)(pUmObj));
+			p[0] = pnt.X;
+			p[1] = pnt.Y;
+			p[2] = pnt.Z;
+			p[3] = nrm.X;
+			p[4] = nrm.Y;
+			p[5] = nrm.Z;
+			DataSave = info.GetInt64("Data");
+		}
 		private void InnerDispose() {
 			this.InnerDisposeUnmamaged();
 		}
