@@ -44,6 +44,13 @@ namespace Renlelia.Tests
 		}
 
 		[Fact]
+		public void ComparisonsBindTighterThanAndWhichBindsTighterThanOr()
+		{
+			Assert.Equal("true", Eval("1<2&&3<4"));
+			Assert.Equal("true", Eval("1>2&&0||1"));
+		}
+
+		[Fact]
 		public void EqualityLogicAndRemainderGiveTheirResults()
 		{
 			Assert.Equal("true", Eval("7%4==3"));

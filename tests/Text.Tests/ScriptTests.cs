@@ -85,6 +85,13 @@ public class ScriptTests
     }
 
     [Fact]
+    public void ComparisonsBindTighterThanAndWhichBindsTighterThanOr()
+    {
+        Assert.Equal(true, Eval("1<2&&3<4"));
+        Assert.Equal(true, Eval("1>2&&0||1"));
+    }
+
+    [Fact]
     public void EqualityLogicAndRemainderGiveTheirResults()
     {
         Assert.Equal(true, Eval("7%4==3"));
