@@ -592,9 +592,10 @@ namespace McKM
             vy = vy.GetNormal(KmUtil.Tol);
 
             // The far corner from the origin. For an axis-aligned contour with Length 6000 and
-            // Width 1500 it is (6000,1500,0).
+            // Width 1500 it is (6000,1500,0). The sides run along vx and vy.
             var pt = Point3d.Origin + vx * this.Length + vy * this.Width;
-            var polyNew = Polyline3d.CreateRectangle(Point3d.Origin, pt);
+            var polyNew = new Polyline3d(new Point3d[] { Point3d.Origin, Point3d.Origin + vx * this.Length, pt, Point3d.Origin + vy * this.Width });
+            polyNew.SetClosed(true);
             _SetLoops_xy(new LocationLoops(polyNew), bUpdateAllInstances, KmContourType.kRectangle3d);
             return true;
         }

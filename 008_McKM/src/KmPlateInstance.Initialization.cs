@@ -400,10 +400,11 @@ namespace McKM
             vdir_len = vdir_len.GetNormal(KmUtil.Tol);
             vdir_wid = vdir_wid.GetNormal(KmUtil.Tol);
             // The opposite corner lies Length along the first edge and Width along the second,
-            // with the origin as the base corner.
+            // with the origin as the base corner; the sides run along both edges.
             Point3d pt = Point3d.Origin + vdir_len * Length + vdir_wid * Width;
 
-            var polyExternalContour_xy = Polyline3d.CreateRectangle(Point3d.Origin, pt);
+            var polyExternalContour_xy = new Polyline3d(new Point3d[] { Point3d.Origin, Point3d.Origin + vdir_len * Length, pt, Point3d.Origin + vdir_wid * Width });
+            polyExternalContour_xy.SetClosed(true);
             _SetLoops_xy(new LocationLoops(polyExternalContour_xy), bUpdateAllInstances, KmPlate.ContourType.Rect);
 
             return true;
