@@ -420,20 +420,20 @@ namespace McKM
 				aDescriptions.Add( desc );
 			}
 
-			// Count is overwritten rather than summed, while mass is summed below. A second
-			// matching object therefore replaces the row's count with its own count and adds its
-			// per-piece mass to the row's mass.
+			// A second matching object adds its count to the row's count, while the mass column
+			// keeps the mass of one piece.
 			KmElemSpecDescription localdesc = aDescriptions[index];
+			double dRowCount = localdesc.m_sCount.Length == 0 ? 0.0 : Convert.ToDouble( localdesc.m_sCount );
 			if( !bLengthTypeByMeters )
 			{
-				localdesc.m_sCount = nCount.ToString();
+				localdesc.m_sCount = (dRowCount + nCount).ToString();
 			}
 			else
 			{
 				// For running-meter parts the count column holds the total length rounded to two
 				// places instead of a piece count. The mass is then taken from the first instance
 				// only.
-				double dTotalLengthRounded = Math.Round( mo.TotalLength, 2 );
+				double dTotalLengthRounded = Math.Round( dRowCount + mo.TotalLength, 2 );
 				localdesc.m_sCount = dTotalLengthRounded.ToString();
 			}
 
@@ -447,7 +447,7 @@ namespace McKM
 				if( nCount != 0 )
 					dMetalMass = dMetalMass / nCount;
 
-				localdesc.m_dMass += dMetalMass;
+				localdesc.m_dMass = dMetalMass;
 			}
 			else
 			{

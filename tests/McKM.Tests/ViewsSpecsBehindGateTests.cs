@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Pelvira;
@@ -87,6 +89,41 @@ namespace McKM.Tests
 			string printed = RunBehindTheGate(() => Call("CommandMakeAsm", "MakeAsmFromObj", false), Handle(beam.ID) + "," + Handle(column.ID));
 			Assert.Contains(string.Format(McKM.Resources.Strings.NumOfObjsMoved, McKM.Resources.Strings.Construction, 2), printed);
 			Assert.All(Placed<KmObjectInstance>(), profile => Assert.Equal(McKM.Resources.Strings.Construction, profile.HostViewInst.HostKmGroup.Name));
+		}
+
+		[Fact]
+		public void ARowOfTheElementsSpecificationThatTwoPositionsShareCountsThePiecesOfBothWithTheMassOfOne()
+		{
+			// the library's standard part that a new profile takes, of 22.4 kg a piece
+			DataElement standardBeam = DataService.CreateElement(DataService.GetFolder("DB\\Profiles", true), "Двутавр", 0);
+			standardBeam.Id = 5953229839950921681;
+			Pelvira.Engine.DataTable sizes = new Pelvira.Engine.DataTable();
+			sizes.Columns.Add(new DBTableColumnInfo { strName = "massa", lValueType = 1 });
+			sizes.Rows.Add(new object[] { 22.4 });
+			Pelvira.Engine.DataTable.Of(standardBeam).Add(sizes);
+			try
+			{
+				// a beam in each of two constructions, each the first of its own (Б1), the same in all else
+				KmProject project = KmProject.GetCurrent();
+				KmObjectInstance first = PlaceProfile(false, "0,0", "6000,0");
+				Assert.True(project.ActivateGroup(project.CreateRootConstruction(KmProject.PrjType.KM)));
+				KmObjectInstance second = PlaceProfile(false, "0,0", "6000,0");
+				// both described in one list of rows, as the list specifications describe every construction
+				Type row = typeof(KmElementsSpecificationTable).GetNestedType("KmElemSpecDescription", BindingFlags.NonPublic);
+				var rows = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(row));
+				var specification = new KmElementsSpecificationTable();
+				foreach (KmObjectInstance beam in new[] { first, second })
+					Call(specification, "AddDescription", beam.HostViewInst.HostKmGroup, beam.MetaObject, rows);
+				object only = rows.Cast<object>().Single();
+				Assert.Equal("2", row.GetField("m_sCount").GetValue(only));
+				// the mass of one piece (22.4 kg where the part is built from the library afresh:
+				// the parts built are kept for the whole process)
+				Assert.Equal(first.CalculateMass(), (double)row.GetField("m_dMass").GetValue(only), 9);
+			}
+			finally
+			{
+				DataService.Delete(standardBeam);
+			}
 		}
 
 		[Fact]
