@@ -379,13 +379,19 @@ namespace McKM
             }
             return geom;
         }
+        /// <summary>
+        /// The board has no part of its own: as in the straight top view it is a strip
+        /// m_boardThickness deep along the curve, just below half the height of a post's outline.
+        /// </summary>
         List<EntityGeometry> CreateBoardElementForTopViewExact(Curve3d curve)
         {
             List<Polyline3d> polyl;
             var length = curve.LengthOfCurve;
             var tfmMatr = GetTfmMatrixForGeom(new Pelvira.Geometry.Polyline3d(curve), 0);
-            var viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceIntermediateElement);
-            var geom = this.GetStdPartGeom(viewType, McKM.Resources.Strings.FenceIntermediateElement, out polyl, length);
+            var viewType = GetViewTypeForElement(m_CurrentView, McKM.Resources.Strings.FenceStand);
+            double halfHeight = KmUtil.GetOrthoBounds(this.GetStdPartGeom(viewType, McKM.Resources.Strings.FenceStand, out polyl, 0), false).SizeByY / 2;
+            polyl = new List<Polyline3d> { Polyline3d.CreateRectangle(new Point3d(0, -(halfHeight + m_boardThickness), 0), new Point3d(length, -halfHeight, 0)) };
+            var geom = new List<EntityGeometry> { new EntityGeometry(polyl[0]) };
             foreach (var eGeom in geom)
             {
                 eGeom.TransformBy(tfmMatr);
