@@ -413,8 +413,12 @@ namespace McKM
                     }
                 case Events.AfterAdd:
                     {
-                        // The object type id is cached from KmObj on load.
-                        m_StrObjTypeID = KmObj.ObjType;
+                        // The object type id is cached from KmObj on load. An instance added
+                        // before it is attached to the project (a new or cloned one) has no KmObj
+                        // yet and keeps the id it has.
+                        KmObject kmObj = KmObj;
+                        if (kmObj != null)
+                            m_StrObjTypeID = kmObj.ObjType;
 
                         return hresult.s_Ok;
                     }
