@@ -671,24 +671,30 @@ namespace McKM
 
                             if (jig.GetCommand().CommandID == 1)
                             {
-                                CreateBySegments(primitive, out createdParts, false);
+                                CreateBySegments(primitive, out createdParts, bFirstProfileWasCreated);
                             }
                             else
                             {
-                                // The "one profile" option bends this single object along the
-                                // whole path. The X axis is set opposite to the work-plane normal
-                                // before the ECS is read, so the path is stored in the final local
-                                // frame.
-                                TryModify(true);
-                                m_pathForExtrude_lcs = new Polyline3d(primitive);
-                                SetStartEnd(primitive.StartPoint, primitive.EndPoint);
-                                VectorXInDcs = -workPlane.Normal;
+                                // The "one profile" option bends a single object along the whole
+                                // path: this object, or a clone once this one was used for an
+                                // earlier source. The X axis is set opposite to the work-plane
+                                // normal before the ECS is read, so the path is stored in the
+                                // final local frame.
+                                KmObjectInstance newObj = bFirstProfileWasCreated ? GetCloneKmObjectInstance() : this;
+                                if (newObj == null)
+                                {
+                                    continue;
+                                }
+                                newObj.TryModify(true);
+                                newObj.m_pathForExtrude_lcs = new Polyline3d(primitive);
+                                newObj.SetStartEnd(primitive.StartPoint, primitive.EndPoint);
+                                newObj.VectorXInDcs = -workPlane.Normal;
                                 Matrix3d tfm;
-                                this.GetECS(out tfm);
-                                m_pathForExtrude_lcs.TransformBy(tfm.Inverse());
+                                newObj.GetECS(out tfm);
+                                newObj.m_pathForExtrude_lcs.TransformBy(tfm.Inverse());
 
-                                newProfiles = new List<KmObjectInstance>() { this };
-                                UpdateStdItemsLength_ForDimType(true);
+                                createdParts = new List<KmObjectInstance>() { newObj };
+                                newObj.UpdateStdItemsLength_ForDimType(true);
                             }
                             McObjectManager.UpdateAll();
                         }
