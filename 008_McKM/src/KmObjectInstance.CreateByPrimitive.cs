@@ -78,7 +78,7 @@ namespace McKM
 
         /// <summary>
         /// This is a mode loop for the first insertion point. 1 aligns by axis, 2 offsets by an
-        /// object snap point, and 3 uses plain picked points (the start mode). A Cancel result
+        /// object snap point, and 3 uses plain picked points (the start mode). A Command result
         /// means an option was chosen. An Ok result in mode 2 stores the offset and goes back to
         /// mode 3. An Ok result in any other mode ends the loop. Any other result is returned at
         /// once and the command list is left as it is.
@@ -118,7 +118,7 @@ namespace McKM
                     tmpPromt = McKM.Resources.Strings.SelectSnapPoint;
                 tmp = jig.GetPoint(tmpPromt);
 
-                if (tmp.Result == InputResult.ResultCode.Cancel)
+                if (tmp.Result == InputResult.ResultCode.Command)
                 {
                     // When leaving mode 2 by choosing another option, start and end are restored
                     // from the values saved when mode 2 was entered.
