@@ -210,6 +210,7 @@ namespace McKM
                         // The offset is taken in the ECS captured when mode 2 was entered. For
                         // example, with an identity ECS, base (0,0,0) and snap (10,5,0) give an
                         // offset of (10,5,0).
+                        osnapPnt = tmp.Point;
                         var basePntInVcs = basePnt.TransformBy(ecs.Inverse());
                         var osnapPntInVcs = osnapPnt.TransformBy(ecs.Inverse());
                         m_offsetInPlacement = osnapPntInVcs - basePntInVcs;
