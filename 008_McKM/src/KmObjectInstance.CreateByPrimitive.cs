@@ -477,9 +477,8 @@ namespace McKM
             {
                 bool bReversePlineByMousePos = false;
 
-                if (nPnt == 0 && pline4FirstPnts != null)
+                if (nPnt == 0 && pline4FirstPnts.NumberOfVertices > 0)
                 {
-                    pline4FirstPnts.AddVertexAt(0, e.Point, 0.0, 0.0, 0.0);
                     var vec = (e.Point - pline4FirstPnts.StartPoint).GetNormal();
                     var normalPlane12 = (pline4FirstPnts.GetCentroid() - pline4FirstPnts.MidPoint).GetNormal();
 
@@ -539,6 +538,7 @@ namespace McKM
                 {
                     nPnt = 0;
                     pnts = new Point3d[3];
+                    pline4FirstPnts = new Polyline3d();
 
                     if (!CreateWorkPlane(ref iCmdIdx, out workPlane))
                     {
@@ -548,6 +548,7 @@ namespace McKM
                 else if (point0.Result == InputResult.ResultCode.Normal)
                 {
                     pnts[nPnt] = point0.Point;
+                    pline4FirstPnts.AddVertexAt(nPnt, point0.Point, 0.0, 0.0, 0.0);
                     nPnt++;
                     tg.HideAll();
                     if (nPnt > 2)
